@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Bit flags in which All = 7 is Read | Write | Execute.
+/// </summary>
+[Flags]
+internal enum AccessFlags2
+{
+	None = 0, Read = 1, Write = 2, Execute = 4, All = 7
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Alignment of items; Start is 0 and is the default for CreateGrid.
+/// </summary>
+internal enum Alignment2
+{
+	Start = 0, Center = 1, End = 2, Justify = 3,
+}

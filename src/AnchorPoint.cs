@@ -1,0 +1,8 @@
+/// <summary>
+/// Vertical anchor positions.
+/// </summary>
+[EnumDescriptor]
+internal enum AnchorPoint
+{
+	Top, Middle, Bottom
+}

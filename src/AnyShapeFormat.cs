@@ -1,0 +1,57 @@
+internal sealed class AnyShapeFormat : ShapeFormat2
+{
+    // Fields
+
+    public static readonly LogChannel Log
+        = LogFactory.GetChannel("Tinman.Terrain.Shapes.ShapeFormat_Any");
+
+    // Constructors
+
+    internal AnyShapeFormat()
+        : base("Any", "Automatic shape format", null, true)
+    {
+    }
+
+    // Methods
+
+    protected override IRouteSession DoReadShapes(
+        IFlagged data,
+        RouteKind options)
+    {
+        FilePath path = data.DataPath;
+        string pathName = StringUtil.ToLower(path.GetSuffix('.'));
+        bool isDir = PathExtensions.IsFile(path);
+
+        // Walks the registered formats in child order and uses the first one whose IsFlagged
+        // accepts the suffix.
+        for (ShapeFormat2 format = (ShapeFormat2)this.FirstChild; format != null;
+            format = (ShapeFormat2)format.FirstChild)
+        {
+            // The suffix is lowercased first, so "GeoJSON" and "geojson" both match.
+            if (format.IsFlagged(pathName, isDir))
+            {
+                try
+                {
+                    return format.ReadShapes(data, options);
+                }
+                catch (ParseException ex)
+                {
+                    if (Logger.IsEnabled(AnyShapeFormat.Log))
+                    {
+                        Logger.LogException(AnyShapeFormat.Log, ex);
+                    }
+
+                    continue;
+                }
+            }
+        }
+
+        // Reached when no format matched, or every matching format threw a ParseException.
+        throw FileNode.CreateError(
+            "ShapeFormat_Any.DoReadShapes",
+            path,
+            "Any",
+            isDir,
+            pathName);
+    }
+}

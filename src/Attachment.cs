@@ -1,0 +1,59 @@
+/// <summary>
+/// Holds the sources of an attached job.
+/// </summary>
+class Attachment : IPathHolder
+{
+    protected Orientation sourceA, sourceB;
+
+    protected IDataSource job;
+
+    protected MeshTree chunkData;
+
+    protected Triangulator3 heightSource;
+
+    protected Mesh materialSource;
+
+
+
+
+
+    /// <summary>
+    /// Returns a value indicating whether a job is attached.
+    /// </summary>
+    public bool HasJob => job != null;
+
+
+
+    /// <summary>
+    /// Gets the job attached to this object, or null.
+    /// </summary>
+    public IDataSource Job => job;
+
+
+
+    /// <summary>
+    /// Attaches the object to a job.
+    /// </summary>
+    public virtual void Attach(IDataSource a)
+    {
+        // Reads Palette, Renderer, Cache and Model.Layer from a; a must not be null.
+        job = a;
+        heightSource = a.Palette;
+        chunkData = a.Renderer;
+        materialSource = a.Cache;
+        sourceA = a.Model.Layer.First;
+        sourceB = a.Model.Layer.Second;
+    }
+
+    /// <summary>
+    /// Detaches the object from its job.
+    /// </summary>
+    public virtual void Detach()
+    {
+        // sourceA and sourceB are not cleared here, so they keep the last attached layers.
+        heightSource = null;
+        job = null;
+        chunkData = null;
+        materialSource = null;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Axis direction; Horizontal is 0.
+/// </summary>
+[EnumDescriptor]
+internal enum Axis
+{
+	Horizontal, Vertical
+}

@@ -1,0 +1,13 @@
+using System;
+
+#region Annotations
+
+[Benchmark]
+internal sealed class BenchmarkAttribute : Attribute {
+    /// <summary>
+    /// Constructs a new annotation.
+    /// </summary>
+    public BenchmarkAttribute() { }
+}
+
+#endregion

@@ -1,0 +1,44 @@
+using System;
+
+// Triple
+[SecondMarker]
+[Flag]
+[ApiId( "E05EE871-E217-4BF0-8DE7-88C0CBFFE89B" )]
+internal struct BlockLoadJob<T0, T1, T2> : System.IEquatable< BlockLoadJob<T0, T1, T2> >
+{
+  public readonly T0 First;
+  public readonly T1 Second;
+  public readonly T2 Third;
+
+  public static BlockLoadJob<T0, T1, T2> Create( T0 a = default, T1 b = default, T2 x = default )
+  {
+    return new BlockLoadJob<T0, T1, T2>( a, b, x );
+  }
+
+  /// <summary>
+  /// Equal only when all three components match through ArrayMath; the comparison stops at the
+  /// first mismatch.
+  /// </summary>
+  public bool Equals( BlockLoadJob<T0, T1, T2> other )
+  {
+    return ArrayMath<T0>.AreEqual( First, other.First ) &&
+           ArrayMath<T1>.AreEqual( Second, other.Second ) &&
+           ArrayMath<T2>.AreEqual( Third, other.Third );
+  }
+
+  private BlockLoadJob( T0 a, T1 b, T2 x )
+  {
+    this.First = a;
+    this.Second = b;
+    this.Third = x;
+  }
+
+  public override string ToString()
+  {
+    T0 a = this.First;
+    T1 b = this.Second;
+    T2 x = this.Third;
+    // Doubled braces are literal, so a value prints as {a,b,c}.
+    return string.Format( "{{{0},{1},{2}}}", (object) a, (object) b, (object) x );
+  }
+}

@@ -1,0 +1,188 @@
+using System;
+
+/// <summary>
+/// Keyboard fly and rotate mode; speed scales with ground distance so motion feels constant near
+/// and far.
+/// </summary>
+internal sealed class CameraOrbitMode : CameraMode
+{
+    private bool invertControls;
+    private Vector3 velocity;
+    private double groundDistance;
+    private double pendingPitch;
+    private bool orbiting;
+    private double rotationSpeed;
+    private double boostFactor;
+    private Vector3 axisScale;
+    private double friction;
+    private double pendingYaw;
+    private int pendingZoomSteps;
+    private double targetZoom;
+
+    public bool InvertControls
+    {
+        get
+        {
+            return invertControls;
+        }
+    }
+    public bool IsOrbiting
+    {
+        get
+        {
+            return orbiting;
+        }
+    }
+    public override bool IsLocked
+    {
+        get
+        {
+            return true;
+        }
+    }
+    public Vector3 AxisScale
+    {
+        get
+        {
+            return axisScale;
+        }
+        set
+        {
+            // X and Y must be positive to serve as multiplier and divisor; Z may be 0, which makes
+            // speed constant.
+            axisScale = new Vector3((value.X <= 0.0) ? 1.0 : value.X, (value.Y <= 0.0) ? 1.0 : value.Y, (value.Z < 0.0) ? 1.0 : value.Z);
+        }
+    }
+
+    public CameraOrbitMode()
+    {
+        velocity = Vector3.Zero;
+        boostFactor = 3.0;
+        friction = 0.5;
+        axisScale = new Vector3(1.0, 1.0, 0.8);
+        rotationSpeed = -0.1;
+        targetZoom = 1.0;
+    }
+
+    public override void Reset()
+    {
+        velocity = Vector3.Zero;
+        pendingPitch = 0.0;
+        pendingYaw = 0.0;
+        pendingZoomSteps = 0;
+        targetZoom = 1.0;
+    }
+    public override bool Contains(float elapsed)
+    {
+        if (camera == null || ground == null)
+        {
+            return false;
+        }
+        double num = MathUtil.Abs(rotationSpeed);
+        bool flag = false;
+        int num2;
+        int num3;
+        int num4;
+        bool flag2;
+        bool flag3;
+        double roll;
+        if (context != null)
+        {
+            num2 = (context.MatchesRegister(TokenKind2.D) ? 1 : 0) + (context.MatchesRegister(invertControls ? TokenKind2.A : TokenKind2.S) ? -1 : 0);
+            num3 = (context.MatchesRegister(TokenKind2.E) ? 1 : 0) + (context.MatchesRegister(TokenKind2.F) ? -1 : 0);
+            num4 = (context.MatchesRegister(invertControls ? TokenKind2.I : TokenKind2.W) ? 1 : 0) + (context.MatchesRegister(TokenKind2.B) ? -1 : 0);
+            flag2 = context.MatchesRegister(TokenKind2.C);
+            flag3 = PressedStateExtensions.HasPressedFlag(context, CodeFlags.Down);
+            roll = (context.MatchesRegister(invertControls ? TokenKind2.S : TokenKind2.A) ? 1 : 0) + (context.MatchesRegister(TokenKind2.T) ? -1 : 0);
+            // Roll rate is 1200 times |rotationSpeed| degrees per second, converted to radians.
+            roll *= elapsed * 1200f * num * 0.017453292519943295;
+        }
+        else
+        {
+            int num5 = 0;
+            num4 = num5;
+            num3 = num5;
+            num2 = num5;
+            flag3 = (flag2 = false);
+            roll = 0.0;
+        }
+        double yaw = this.pendingYaw * num * 0.017453292519943295;
+        this.pendingYaw = 0.0;
+        double pitch = this.pendingPitch * rotationSpeed * 0.017453292519943295;
+        this.pendingPitch = 0.0;
+        double zoomSteps = this.pendingZoomSteps;
+        this.pendingZoomSteps = 0;
+        if (friction <= 0.0 || friction >= 1.0)
+        {
+            this.velocity = Vector3.Zero;
+        }
+        else
+        {
+            // Friction 0.5 halves velocity every 0.01 s; values outside (0,1) stop instantly.
+            velocity = velocity.Multiply(MathUtil.Pow(1.0 - friction, elapsed * 100f));
+        }
+        velocity = velocity.Add(new Vector3(num2, num3, num4));
+        if (Converter.ToVector32(velocity).ApproxEquals(Vector32.Zero))
+        {
+            velocity = Vector3.Zero;
+        }
+        else
+        {
+            groundDistance = ground.MeasureDistance(camera.State.Position);
+            // Speed = (distance / Y)^Z * X; with defaults 1,1,0.8 a distance of 100 gives about
+            // 39.8 per second.
+            double num6 = MathUtil.Pow(groundDistance / axisScale.Y, axisScale.Z) * axisScale.X;
+            if (flag2)
+            {
+                num6 *= boostFactor;
+            }
+            if (flag3)
+            {
+                num6 /= boostFactor;
+            }
+            double num7 = velocity.Length;
+            // Diagonal input is normalised so pressing two keys is not faster than one.
+            if (num7 > 1.0)
+            {
+                num6 /= num7;
+            }
+            Vector3 step = velocity.Multiply(num6 * elapsed);
+            // Velocity X, Y, Z map to right, up and forward movement.
+            camera.State.Translate(step.Z, step.X, step.Y);
+            camera.State.Position = ground.Project(camera.State.Position, 0.0);
+            flag = true;
+        }
+        if (yaw != 0.0 || pitch != 0.0 || roll != 0.0)
+        {
+            camera.State.Rotate(yaw, pitch, roll);
+            orbiting = (roll != 0.0);
+            flag = true;
+        }
+        else
+        {
+            orbiting = false;
+        }
+        if (zoomSteps != 0.0)
+        {
+            // Each wheel step multiplies zoom by 0.95 (steps may be negative), held within 1 to
+            // 50.
+            targetZoom = MathUtil.Clamp(targetZoom * MathUtil.Pow(0.95, zoomSteps), 1.0, 50.0);
+        }
+        if (camera.State.Zoom != targetZoom)
+        {
+            double num8 = MathUtil.Clamp(MathUtil.Pow(0.001, elapsed), 0.0, 1.0);
+            double num9 = MathUtil.Max(1.0, camera.State.Zoom * num8 + targetZoom * (1.0 - num8));
+            if (MathUtil.Abs(num9 - targetZoom) < 0.001)
+            {
+                num9 = targetZoom;
+            }
+            camera.State.Zoom = num9;
+            flag = true;
+        }
+        if (flag)
+        {
+            this.ApplyLimits(2.0);
+        }
+        return flag;
+    }
+}

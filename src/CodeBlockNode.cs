@@ -1,0 +1,43 @@
+/// <summary>Represents a <c>code</c> block of a documentation comment.</summary>
+internal sealed class CodeBlockNode : InlineNode2 {
+	private readonly DocCommentParser	lines;
+
+	/// <summary>Gets whether this instance allows a parent.</summary>
+	public override bool AllowsParent {
+		get {
+			return false;
+			}
+		}
+
+	/// <summary>Gets the lines of the code block.</summary>
+	[Indexed]
+	public DocCommentParser Lines {
+		get {
+			return lines;
+			}
+		}
+
+	/// <summary>Constructs a new instance of this class.</summary>
+	public CodeBlockNode( DocCommentParser lines ) : base() {
+		this.lines = lines;
+		}
+
+	/// <summary>Executes the specified visitor on this syntax node.</summary>
+	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
+		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+		}
+
+	/// <summary>Clones this instance.</summary>
+	public override SymbolNode Clone() {
+		return this;
+		}
+
+	/// <summary>Renders this instance using the specified writer.</summary>
+	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
+		writer.lwg().lwa( "code" ).lvz( 1 );
+		for ( int i = 0; i < lines.ajwe; i++ ) {
+			writer.lwa( 1 ).lvy( lines.nne( i ), false );
+			}
+		writer.lwg().lvy( 1 ).lwd();
+		}
+	}

@@ -1,0 +1,45 @@
+using System;
+
+/// <summary>
+/// Single-colour texture.
+/// </summary>
+sealed class ColorTexture : TextureSource {
+	private readonly Int64 color;
+	private readonly Int32 hash;
+	private readonly bool srgb;
+	public override ConfigValue ToConfig() =>
+		TextureSchema.Instance.Types().Color.CreateConfig().NewInstance().SetString("color", PackedColor.BaseColors.Format(color)).SetBool("srgb", srgb).Resolve(this);
+	public override PixelFormat Format =>
+		PixelFormat.Rgba16;
+	public override Boolean Equals(IComparableKey other) {
+		if ((Object)other == (Object)this)
+			return true;
+		ColorTexture a;
+		if ((a = other as ColorTexture) == null)
+			return false;
+		// Hashes are compared first as a cheap rejection.
+		if (hash != a.hash)
+			return false;
+		return color == a.color && srgb == a.srgb;
+	}
+	public override Int32 GetHashCode() =>
+		hash;
+	public override ColorBuffer Enter() {
+		ColorBuffer a;
+		// Every sample has the same value, so a 4x4 buffer is enough.
+		a = ColorBuffer.Create(4, 4);
+		a.FillValue(color, 0, 0, -1, -1, 1);
+		return a;
+	}
+	public override SampleLevel CreateTextureBuffer() =>
+		CreateBuffer(Format, srgb);
+	internal ColorTexture(Int64 a, bool b) {
+		color = a;
+		srgb = b;
+		Int32 x = HashCodeCombiner.CombineLong(a, 1920416505);
+		// The srgb flag is folded in as -1 or 0, so the hash tracks both fields that Equals
+		// compares.
+		x = HashCodeCombiner.MixInt(b ? -1 : 0, x);
+		hash = x;
+	}
+}

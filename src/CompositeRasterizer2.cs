@@ -1,0 +1,40 @@
+/// <summary>
+/// Accepts a source only when every inner rasterizer accepts it, and bounds are the intersection of
+/// theirs.
+/// </summary>
+internal sealed class CompositeRasterizer2 : RasterizerBase
+{
+    private readonly IStampStore[] rasterizers;
+
+    public override bool Accepts(IVersionStamp source)
+    {
+        foreach (IStampStore rasterizer in this.rasterizers)
+        {
+            if (!rasterizer.Accepts(source))
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    public override Rect2f GetBounds(IVersionStamp source)
+    {
+        Rect2f bounds = Rect2f.Inverted;
+        foreach (IStampStore rasterizer in this.rasterizers)
+        {
+            bounds = bounds.Intersect(rasterizer.GetBounds(source));
+        }
+        return bounds;
+    }
+
+    public override void Rasterize(IVersionStamp source, Rect2f area, ColorBuffer target, Rect region)
+    {
+        foreach (IStampStore rasterizer in this.rasterizers)
+        {
+            // Every inner rasterizer draws in turn into the same region, so later ones draw over
+            // earlier ones.
+            rasterizer.Rasterize(source, area, target, region);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Rectangle corners.
+/// </summary>
+[EnumDescriptor]
+internal enum Corner
+{
+	TopLeft, TopRight, BottomLeft, BottomRight
+}

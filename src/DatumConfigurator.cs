@@ -1,0 +1,38 @@
+internal sealed class DatumConfigurator : GeoObjectConfigurator<Datum>
+{
+	internal static readonly SingletonBase<DatumConfigurator> Factory = new DefaultSingleton<DatumConfigurator>();
+
+	protected override Datum __n1f3fc9ca5ea8221fcac930e2(ConfigValue value)
+	{
+		// A registered id takes precedence. Only when no id resolves is the datum built from its
+		// fields, with missing fields defaulting to WGS84 and Greenwich.
+		if (value.ValueType == geoSchema)
+		{
+			Datum datum;
+			if ((datum = GeoObjectConfigurator<Datum>.ReadObject(value)) != null)
+			{
+				return datum;
+			}
+			Ellipsoid ellipsoid = Ellipsoid.Provider.__n99e813bd89a9a6a8c69fab4b(value, "ellipsoid");
+			Meridian meridian = Meridian.Catalog.__n99e813bd89a9a6a8c69fab4b(value, "meridian");
+			string name = value.GetString("name", false);
+			if (ellipsoid == null)
+			{
+				ellipsoid = Ellipsoid.WGS84;
+			}
+			if (meridian == null)
+			{
+				meridian = Meridian.Greenwich;
+			}
+			return new Datum(ellipsoid, meridian, name);
+		}
+		return base.__n1f3fc9ca5ea8221fcac930e2(value);
+	}
+
+	[Constructor]
+	public DatumConfigurator()
+	{
+		geoSchema = BuildSchema("Tinman.Georef.Datum").AddTypedField("ellipsoid", Ellipsoid.Provider, null, null).AddTypedField("meridian", Meridian.Catalog, null, null)
+			.Build();
+	}
+}

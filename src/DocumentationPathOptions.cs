@@ -1,0 +1,94 @@
+internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
+{
+    private FilePath antoraYmlPath;
+    private FilePath[] apiTypesPaths;
+    private FilePath bcdPath;
+    private FilePath documentIndexPath;
+    private FilePath documentRootPath;
+    private FilePath nativeLibrariesPath;
+
+    /// <summary>
+    /// <para>Initializes a new instance of the <see cref="DocumentationPathOptions"/> class.</para>
+    /// </summary>
+    public DocumentationPathOptions() : base(true) { }
+
+    public void ValidateOptions(ErrorCollector errors)
+    {
+        // This path is required, and the other relative paths are resolved against it.
+        if (antoraYmlPath == null)
+        {
+            errors.kuu("PathAntoraYml", ConfigMessageFactory.kti(), null);
+        }
+        else if (!PathExtensions.IsFile(antoraYmlPath))
+        {
+            errors.kuu("PathAntoraYml", ConfigMessageFactory.kth(antoraYmlPath, ConfigMessageKind.NotFound), null);
+        }
+
+        if (apiTypesPaths != null)
+        {
+            // Opens a nested error scope per array and per element, so messages are reported under
+            // the property name and index; every element's scope is closed again, even when
+            // nothing is wrong with it.
+            errors.kuu("PathApiTypes", null);
+            for (var index = 0; index < apiTypesPaths.Length; index++)
+            {
+                errors.kut(index, null);
+                if (apiTypesPaths[index] == null)
+                {
+                    errors.kut(ConfigMessageFactory.kti());
+                }
+                else if (!PathExtensions.IsDirectory(apiTypesPaths[index].mtg(antoraYmlPath)))
+                {
+                    errors.kut(ConfigMessageFactory.kti(apiTypesPaths[index], ConfigMessageKind.NotFound));
+                }
+
+                errors.kut();
+            }
+
+            errors.kut();
+        }
+
+        if (bcdPath != null)
+        {
+            if (!PathExtensions.IsFile(bcdPath.mtg(antoraYmlPath)))
+            {
+                errors.kuu("PathBcd", ConfigMessageFactory.kth(bcdPath, ConfigMessageKind.NotFound), null);
+            }
+        }
+
+        if (documentRootPath != null)
+        {
+            if (!PathExtensions.IsFile(documentRootPath.mtg(antoraYmlPath)))
+            {
+                errors.kuu("PathDocumentRoot", ConfigMessageFactory.kth(documentRootPath, ConfigMessageKind.NotFound), null);
+            }
+        }
+
+        if (documentIndexPath != null)
+        {
+            // Unlike the other paths, the index folder is resolved against the document root
+            // rather than against antora.yml.
+            if (!PathExtensions.IsDirectory(documentIndexPath.mtg(documentRootPath)))
+            {
+                errors.kuu("PathDocumentIndex", ConfigMessageFactory.kti(documentIndexPath, ConfigMessageKind.NotFound), null);
+            }
+        }
+
+        // The index and root paths are only meaningful together, so exactly one of them being set
+        // is an error.
+        if (documentIndexPath == null ^ documentRootPath == null)
+        {
+            errors.kuu("PathDocument(Index|Root)", ConfigMessageFactory.kth("Should specify either none or both properties.", ConfigMessageKind.Invalid), null);
+        }
+
+        if (nativeLibrariesPath != null)
+        {
+            if (!PathExtensions.IsDirectory(nativeLibrariesPath.mtg(antoraYmlPath)))
+            {
+                errors.kuu("PathNativeLibraries", ConfigMessageFactory.kti(nativeLibrariesPath, ConfigMessageKind.NotFound), null);
+            }
+        }
+    }
+
+    public static readonly LogChannel Logger = LogFactory.apub("CodeX.Framework.Generator.Asciidoc.DocumentationGenerator");
+}

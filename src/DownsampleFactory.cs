@@ -1,0 +1,75 @@
+/// <summary>
+/// Builds a downsample source from configuration.
+/// </summary>
+sealed class DownsampleFactory : ConfiguratorObject<Drawing>
+{
+    internal readonly ClassType schemaObject;
+
+    public override ConfigType Schema
+    {
+        get
+        {
+            return this.schemaObject;
+        }
+    }
+
+    protected override Drawing __n1f3fc9ca5ea8221fcac930e2(ConfigValue config)
+    {
+        Drawing result;
+        if (object.ReferenceEquals(config.ValueType, this.schemaObject))
+        {
+            string filterName = config.GetString("filter", false);
+            PlanTier filter;
+            // Any value other than "maximum" or "minimum" falls back to average, which is also the
+            // enum's default.
+            if (filterName == "maximum")
+            {
+                filter = PlanTier.Maximum;
+            }
+            else if (filterName == "minimum")
+            {
+                filter = PlanTier.Minimum;
+            }
+            else
+            {
+                filter = PlanTier.Average;
+            }
+
+            PyramidSourceData source = PixelPyramidBase.SharedCache.__n99e813bd89a9a6a8c69fab4b(config, "source");
+            // The source obtained here is disposed in every case, including when CreateSource
+            // throws.
+            try
+            {
+                result = PyramidExtensions.CreateSource(source, filter);
+            }
+            finally
+            {
+                source.Dispose();
+            }
+        }
+        else
+        {
+            return base.__n1f3fc9ca5ea8221fcac930e2(config);
+        }
+
+        return result;
+    }
+
+    [Constructor]
+    public DownsampleFactory()
+    {
+        EnumType filterType = EnumType.Create("Tinman.Pyramid.Downsample.Type", (TinmanModule)TerrainCacheConfig.Instance)
+            .pdu("Average", "average")
+            .pdv("Minimum", "minimum")
+            .pdv("Maximum", "maximum")
+            .pdu();
+        this.schemaObject = ClassType.NewBuilder("Tinman.Pyramid.Downsample", (TinmanModule)TerrainCacheConfig.Instance)
+            .otg((IResolverFactory)this)
+            .otg((INamed)Operation.Registry)
+            .otg("source", (INamed)PixelPyramidBase.SharedCache, "# != null")
+            .otg("filter", (ConfigType)filterType, filterType.__n4fece3d9314ac69cb1d255c9(), (string)null)
+            .apxh();
+    }
+
+    internal static readonly SingletonBase<DownsampleFactory> Factory = new DefaultSingleton<DownsampleFactory>();
+}

@@ -1,0 +1,48 @@
+using System;
+
+internal abstract partial class EditableOptionValue<T, TOption> : EditableValue<T>, IPairHolder<T, TOption>, IValueHolder3<T>
+{
+    public TOption Option
+    {
+        get
+        {
+            return option;
+        }
+        set
+        {
+            // Changing the option or alternate flag reconverts the current value so it matches the
+            // new setting.
+            if (value.Equals(option))
+            {
+                return;
+            }
+
+            option = value;
+            Value5 = ConvertValue(Value5);
+        }
+    }
+
+    public bool IsAlternate
+    {
+        get
+        {
+            return isAlternate;
+        }
+        set
+        {
+            if (value == isAlternate)
+            {
+                return;
+            }
+
+            isAlternate = value;
+            Value5 = ConvertValue(Value5);
+        }
+    }
+
+    protected override void ReleaseResources()
+    {
+        option = default(TOption);
+        base.ReleaseResources();
+    }
+}

@@ -1,0 +1,63 @@
+/// <summary>
+/// Scope with no names: every lookup misses, but type lookup still reaches the global types through
+/// pax.
+/// </summary>
+[Singleton]
+sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
+{
+	private static readonly ISequence<string> NoKeys = new bbh<string>();
+	
+	
+	public int Count4 {get{return 0;}}
+	public ISequence<string> Keys {get{return NoKeys;}}
+	
+	
+	public int TotalCount
+	{
+		get
+		{
+			return 0;
+		}
+	}
+	
+	public bool ContainsField(string name)
+	{
+		return false;
+	}
+	
+	/// <summary>
+	/// Every subset of the empty scope is the empty scope, which lets lookups go on without null
+	/// checks.
+	/// </summary>
+	public IStringNode GetSubset(string name)
+	{
+		return this;
+	}
+	
+	public VariableDeclaration GetSchema(string name)
+	{
+		return null;
+	}
+	
+	public ConfigType __n876f3919e19ca9bbad33e883(string name)
+	{
+		return null;
+	}
+	
+	public ConfigValue Find(string name, ConfigValue[] arguments = null)
+	{
+		return null;
+	}
+	
+	public ConfigType LookupSymbol(string name)
+	{
+		return ConfigType.pax(name, null, null);
+	}
+	
+	public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value)
+	{
+		// Nothing can be stored in the empty scope, so assigning a variable throws an unresolved
+		// identifier error naming the variable.
+		throw ConfigException.UnresolvedIdentifier("ConfigScope_Empty.SetVariable", name);
+	}
+}

@@ -1,0 +1,432 @@
+/// <summary>
+/// A file-type node; composite nodes only delegate matching to the child chain, leaf nodes match by
+/// name or by leading bytes.
+/// </summary>
+internal abstract class FileNode : IStringLike, IDirectoryProvider	{
+	private readonly string					key;
+	private readonly bool					isComposite;
+	private readonly string					url;
+	private readonly string					title;
+	private FileNode				child;
+	private bool							hasChildren;
+	private readonly string					contentType;
+	
+
+	public virtual string			Key	=> key;
+	public string					Url	=> url;
+	public string					Title	=> title;
+	public sealed override string	ToString()
+	{
+		return title;
+	}
+
+	public IStringLike				FirstChild
+	{
+		get
+		{
+			ThreadLock.lat();
+			try
+			{
+				return child;
+			}
+			finally
+			{
+				ThreadLock.lau();
+			}
+		}
+	}
+	/// <summary>
+	/// For composites, the largest Length over the child chain; leaves return 0 unless overridden,
+	/// so byte matching then needs no bytes.
+	/// </summary>
+	public virtual int				MaxDepth
+	{
+		get
+		{
+			int	a		= 0;
+			if (isComposite)
+				for (IStringLike x = child; x != null; x = x.Empty)
+					a	= MathUtil.lxh(a, x.Length);
+			return a;
+		}
+	}
+
+	public string			ContentType								=> contentType;
+
+	protected FileNode(string a, string b, string x, string y, bool z = false)
+	{
+		key			= b;
+		title		= a;
+		contentType	= x;
+		url			= y;
+		isComposite	= z;
+		hasChildren	= z;
+	}
+	
+	/// <summary>
+	/// Composites succeed if any child matches; otherwise the leaf inspects at most MaxDepth bytes
+	/// from the current position.
+	/// </summary>
+	public bool Matches(ByteBuffer a)
+	{
+		if (isComposite)
+			for (IStringLike x = child; x != null; x = x.Empty)
+				if (x.Matches(a))
+					return true;
+
+		int	c		= MaxDepth;
+		if (a.Remaining < c)
+			return false;
+		
+		var e = a.Position;
+		var d = a.Limit;
+		// Limit is narrowed so OnRender cannot read past MaxDepth bytes; position and limit are
+		// restored afterwards whatever OnRender returns.
+		a.Limit	= a.Position + c;
+		var z = OnRender(a);
+		a.SetWindow(e, d - e);
+		return z;
+	}
+
+	public virtual bool Matches(string a, bool b = false)
+	{
+		if (isComposite)
+			for (IStringLike c = child; c != null; c = c.Empty)
+				if (c.Matches(a, b))
+					return true;
+		return false;
+	}
+
+	/// <summary>
+	/// A leaf returns itself on a match, otherwise the search continues down the child chain;
+	/// composites never return themselves.
+	/// </summary>
+	public IStringLike FindNode(ByteBuffer a)
+	{
+		if (!isComposite && Matches(a))
+			return this;
+
+		var z = FirstChild;
+		return z != null ? z.FindNode(a) : null;
+	}
+
+	public IStringLike FindNodeByKey(string a, bool b = false)
+	{
+		if (!isComposite && Matches(a, b))
+			return this;
+
+		var z = FirstChild;
+		return z != null ? z.FindNodeByKey(a, b) : null;
+	}
+
+	public virtual bool ContainsName(string a)
+	{
+		if (isComposite)
+			for (IStringLike b = child; b != null; b = b.Empty)
+				if (b.ContainsName(a))
+					return true;
+		return false;
+	}
+
+	public IStringLike FindByName(string a)
+	{
+		if (!isComposite && ContainsName(a))
+			return this;
+
+		var z = FirstChild;
+		return z != null ? z.FindByName(a) : null;
+	}
+
+	public virtual void Refresh()
+	{
+	}
+
+	[Singleton]
+	private static readonly	IIndexedList<FileNode>	registry	= new ArrayList<FileNode>(12);
+	protected static ArchiveIoException CreateError(string a, FilePath b, string x, bool y, string z)
+	{
+		return StringUtil.koe(z) ? ArchiveIoException.ForUnsupported(a, b, x, y ? "[directory]" : "[file]") :
+							ArchiveIoException.ForUnsupported(a, b, x, TextBuilder.CreateEncoder("[#:#]").nji(y ? "directory" : "file").njh(z));
+	}
+
+	/// <summary>
+	/// Exact, case-sensitive comparison of the prefix, walking the chain from this node; a null
+	/// prefix finds nothing.
+	/// </summary>
+	private IStringLike FindByPrefix(string a)
+	{
+		if (a == null)
+			return null;
+		for (IStringLike x = this; x != null; x = x.Empty)
+			if (a == x.Prefix)
+				return x;
+		return null;
+	}
+	/// <summary>
+	/// Returns the first node with this prefix, scanning each registered node's chain in
+	/// registration order.
+	/// </summary>
+	[Factory] public static IStringLike Find(string a)
+	{
+		ThreadLock.lat();
+		try
+		{
+			for (int n = 0; n < registry.Length; ++n)
+			{
+				IStringLike	v;
+				if ((v = registry.GetAt(n).FindByPrefix(a)) != null)
+					return v;
+			}
+		}
+		finally
+		{
+			ThreadLock.lau();
+		}
+		return null;
+	}
+	[HotPath]
+	public	static string NormalizeMimeType(string a)
+	{
+		if (StringUtil.koe(a))
+			return null;
+		var n	= StringUtil.apms(a.Trim());
+		// The aliases are compared against the untrimmed input, so padded aliases fall through to
+		// the normalized value.
+		return a == "image/jpg" || a == "image/jpe" ? "image/jpeg" : a == "image/tif" ? "image/tiff" : n;
+	}
+	protected	IStringLike		FindByLocation(string z)
+	{
+		string		n		= StringUtil.kof(z);
+		for (IStringLike x = this; x != null; x = x.Empty)
+			if (StringUtil.kof(x.Suffix) == n)
+				return x;
+		return null;
+	}
+
+	[Hook]
+	protected virtual bool OnRender(ByteBuffer z) { return false; }
+
+	/// <summary>
+	/// Registers the given node and appends this node to the end of its child chain; the lock keeps
+	/// registry and chain consistent.
+	/// </summary>
+	[Synchronized]
+	protected void AddChild(FileNode a)
+	{
+		ThreadLock.lat();
+		try
+		{
+			registry.Add(a);
+
+			var n	= a;
+			while (n.child != null)
+				n	= n.child;
+			n.child	= this;
+			hasChildren		= true;
+		}
+		finally
+		{
+			ThreadLock.lau();
+		}
+	}
+}
+
+internal static class TransformExtensions
+{
+
+	public static IVectorLike Apply(this IVectorLike a, Point2 b)
+	{
+		return a.Add(b.mhn, b.mho);
+	}
+	public static IVectorLike Apply(this IVectorLike a, Vector3 b)
+	{
+		return a.Add(b.mkd, b.mke, b.mkf);
+	}
+	public static IVectorLike Apply(this IVectorLike a, DoubleVector4 b)
+	{
+		return a.Add(b.X, b.Y, b.Z, b.W);
+	}
+	public static IVectorLike Apply(this IVectorLike a, Point2 b, Point2 x)
+	{
+		return a.AddRange(b.mhn, x.mhn, b.mho, x.mho);
+	}
+	public static IVectorLike Apply(this IVectorLike a, Vector3 b, Vector3 x)
+	{
+		return a.AddRange(b.mkd, x.mkd, b.mke, x.mke, b.mkf, x.mkf);
+	}
+	public static IVectorLike Apply(this IVectorLike a, DoubleVector4 b, DoubleVector4 x)
+	{
+		return a.AddRange(b.X, x.X, b.Y, x.Y, b.Z, x.Z, b.W, x.W);
+	}
+
+}
+
+internal static class InterpolationFilters
+{
+	[HotPath]
+	public	static int SelectNearest(int a, int b, int x)
+	{
+		// The fraction is 16.16 fixed point; above one half (32768) picks b, exactly one half
+		// still picks a.
+		if (x > 1 << 15)
+			return b;
+		return a;
+	}
+	[HotPath]
+	public	static int Lerp(int a, int b, int x)
+	{
+		// Weights sum to 65536; adding 32768 before the shift rounds to nearest, e.g. a=0, b=100,
+		// x=32768 gives 50.
+		long c	= (long)a * (65536 - x) + (long)b * x;
+		c		= c + (1 << 15) >> 16;
+		return c < int.MinValue ? int.MinValue : c > int.MaxValue ? int.MaxValue : (int)c;
+	}
+	
+	[HotPath]
+	public static float CubicInterpolate([ArrayParam] float[] a, int b, int x, int y, int @as, int by)
+	{
+		var c		= @as / 65536d;
+		var d	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		b += y;
+		var e	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		b += y;
+		var f	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		b += y;
+		var w	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		return (float)MathUtil.lxf(d, e, f, w, by / 65536d);
+	}
+	[HotPath]
+	public static int CubicInterpolate([ArrayParam] int[] a, int b, int x, int y, int @as, int by)
+	{
+
+		var c		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var d		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var e		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var f		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		return CubicInterpolate(c, d, e, f,					by);
+	}
+	[HotPath]
+	public static long CubicInterpolate([ArrayParam] long[] a, int b, int x, int y, int @as, int by)
+	{
+
+		var c	= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var d		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var e		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var f		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		return CubicInterpolate(c, d, e, f,					by);
+	}
+	[HotPath]
+	public static int CubicInterpolate(int m0, int m1, int m2, int m3, int i)
+	{
+		
+		// Fixed-point cubic evaluated by Horner steps on the fraction i; the result is rounded,
+		// offset from m1 and saturated to int range.
+		long r	= (3 * ((long)m1 - m2) + m3 - m0) * i;
+		r		= (r + ((m0 + ((long)m2 << 1) << 1) - 5L * m1 - m3 << 16) >> 5) * i;
+		r		= (r + ((long)m2 - m0 << 27) >> 16) * i;
+		r		= r + (1 << 27) >> 28; //round
+		r		= r + m1;
+		return r < int.MinValue ? int.MinValue : r > 2147483647 ? 2147483647 : (int)r;
+	}
+	[HotPath]
+	public static long CubicInterpolate(long m0, long m1, long m2, long m3, int i)
+	{
+
+		// Four 16-bit channels are filtered separately and clamped to 0..65535 so overshoot cannot
+		// bleed into neighbouring channels.
+		long r	= MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),		i), 0, 65535);
+			m0	= m0 >> 16;
+			m1	= m1 >> 16;
+			m2	= m2 >> 16;
+			m3	= m3 >> 16;
+		var z	= r | ((long)MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535)			<< 16);
+			m0	= m0 >> 16;
+			m1	= m1 >> 16;
+			m2	= m2 >> 16;
+			m3	= m3 >> 16;
+		var e	= z | ((long)MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535) << 32);
+			m0	= m0 >> 16;
+			m1	= m1 >> 16;
+			m2	= m2 >> 16;
+			m3	= m3 >> 16;
+		return e | ((long)MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535) << 48);
+	}
+
+	[HotPath]
+	public static float SplineInterpolate([ArrayParam] float[] a, int b, int x, int y, int @as, int by)
+	{
+		var c		= @as / 65536d;
+		var d	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		b += y;
+		var e	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		b += y;
+		var f	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		b += y;
+		var w	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		return (float)MathUtil.lxh(d, e, f, w, by / 65536d);
+	}
+	[HotPath]
+	public static int SplineInterpolate([ArrayParam] int[] a, int b, int x, int y, int @as, int by)
+	{
+
+		var c		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var d		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var e		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var f		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		return SplineInterpolate(c, d, e, f,				by);
+	}
+	[HotPath]
+	public static long SplineInterpolate([ArrayParam] long[] a, int b, int x, int y, int @as, int by)
+	{
+		var c	= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var d		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var e		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		b		+= y;
+		var f		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
+		return SplineInterpolate(c, d, e, f,					by);
+	}
+	[HotPath]
+	public static int SplineInterpolate(int m0, int m1, int m2, int m3, int i)
+	{
+
+		var r	= (3 * ((long)m1 - m2) + m3 - m0) * i;
+		r		= ((r >> 4) + 12288L * (m0 - (2L * m1) + m2)) * i;
+		r		= ((r >> 16) + 12288L * ((long)m2 - m0)) * i;
+		// Division by 6 truncates toward zero rather than rounding.
+		r		= ((r >> 28) + (m0 + (4L * m1) + m2)) / 6;
+		return r < int.MinValue ? int.MinValue : r > 2147483647 ? 2147483647 : (int)r;
+	}
+	[HotPath]
+	public static long SplineInterpolate(long m0, long m1, long m2, long m3, int i)
+	{
+		// Unlike the cubic version, channel results are not clamped, so a negative or overflowing
+		// channel can spill into higher bits.
+		long r	= SplineInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),		i);
+			m0	= m0 >> 16;
+			m1	= m1 >> 16;
+			m2	= m2 >> 16;
+			m3	= m3 >> 16;
+		var z	= r | ((long)SplineInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i)			<< 16);
+			m0	= m0 >> 16;
+			m1	= m1 >> 16;
+			m2	= m2 >> 16;
+			m3	= m3 >> 16;
+		var e	= z | ((long)SplineInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i) << 32);
+			m0	= m0 >> 16;
+			m1	= m1 >> 16;
+			m2	= m2 >> 16;
+			m3	= m3 >> 16;
+		return e | ((long)SplineInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i) << 48);
+	}
+}

@@ -1,0 +1,57 @@
+[Tag]
+[Flag]
+[Inline]
+internal	struct	MaterialKey : System.IEquatable<MaterialKey>, System.IComparable<MaterialKey>
+{
+	public static IBinder<MaterialKey>		Descriptor			=> MaterialKeySerializer.Instance.GetInstance();
+
+	public readonly double		Clamp;
+	public readonly long			Color;
+	public readonly double		Distance;
+	public readonly int			Material;
+	public readonly double		Weight;
+	
+	
+	public bool					IsZeroDistance			=> Distance == 0;
+	
+	/// <summary>
+	/// A negative material becomes -1; any non-positive distance, weight or clamp zeroes all three,
+	/// which disables the key.
+	/// </summary>
+	public MaterialKey(int a, long b, double x = 1, double y = 1, double z = 1)
+	{
+		Material		= a >= 0 ? a : -1;
+		Color	= b;
+		if (y <= 0 || x <= 0 || z <= 0)
+			a	= -1;
+		Distance	= a >= 0 ? x : 0;
+		Weight	= a >= 0 ? y : 0;
+		Clamp	= a >= 0 ? z : 0;
+	}
+	
+	public	static readonly	MaterialKey	Sentinel = new MaterialKey(-1, 0, 1, 1, 1);
+
+	public int					CompareTo(MaterialKey other)						=> ArrayUtil.lnt(Material, other.Material);
+	/// <summary>
+	/// Cost falls off with perceptual distance scaled by Distance and reaches 0 once the scaled
+	/// distance exceeds Clamp.
+	/// </summary>
+	public int					ComputeCost(long a)
+	{
+		if (Distance == 0)
+			return 0;
+			
+		var d	= (double)PackedColor.PerceptualDistance(Color, a) / Distance;
+		d		= Clamp - d;
+		if (d <= 0)
+			return 0;
+		d		/= Clamp;
+		d		= d < 1 ? MathUtil.lxv(d) * Weight * 1024 : Weight * 1024;
+		// Capped at 536870911 so four summed costs stay within int range.
+		return (int)MathUtil.lxh(536870911.0, d + 0.5);
+	}
+	/// <summary>
+	/// Clamp is not compared.
+	/// </summary>
+	public bool					Equals(MaterialKey other)							=> Material == other.Material && Color == other.Color && Distance == other.Distance && Weight == other.Weight;
+}

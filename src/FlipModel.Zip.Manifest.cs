@@ -1,0 +1,40 @@
+internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPalette>
+{
+	internal readonly ClassType		schema;
+
+	public override ConfigType			Schema			=> schema;
+
+	[Constructor]
+	public						MaterialPaletteSerializer()
+	{
+		schema = ClassType.NewBuilder("Tinman.Material.Keys", TerrainCacheConfig.Instance)
+					.otg(this)
+					.otg("default", MaterialMath.Materials, MaterialMath.Materials.ToValue(MaterialMath.ReplicateByte(0, 255)))
+					.otg("keys", MaterialKey.Descriptor.Name.ToListType(), ConfigValue.NullValue)
+					.apxh();
+	}
+	
+	protected override MaterialPalette ReadValue(ConfigValue a)
+	{
+		if (a.ValueType == schema)
+		{
+			var v	= a.GetChild("keys", false);
+			MaterialPalette z;
+			ConfigList k;
+			// A missing or empty key list yields the default palette, and the stored default
+			// colour is ignored.
+			if (v.IsNull || (k = v.Elements).aksi == 0)
+				z	= MaterialPalette.CreateDefault();
+			else
+			{
+				z	= new MaterialPalette(MaterialMath.Materials.GetValue(a, "default"));
+				for (var n = 0; n < k.aksi; n++)
+					z.SetKey(MaterialKey.Descriptor.FromValue(k.GetAt(n)));
+			}
+			return z;
+		}
+		return base.ReadValue(a);
+	}
+
+	internal	static readonly		SingletonBase<MaterialPaletteSerializer>	Instance	= new DefaultSingleton<MaterialPaletteSerializer>();
+}

@@ -1,0 +1,67 @@
+using System;
+
+
+internal sealed class FlippedProjection : ProjectionBase2
+{
+   readonly Boolean swap;
+   readonly Boolean inv;
+   readonly IRangeValue proj;
+
+   /// <summary>
+   /// Each active flag toggles the wrapped wrapping state.
+   /// </summary>
+   public override Boolean IsWrapping => base.IsWrapping ^ swap ^ inv;
+
+   public override IRangeValue WithFlags(LayerFlags a)
+   {
+      // With neither flip nor invert requested, the wrapper is returned unchanged.
+      if((a & (LayerFlags.Flip | LayerFlags.Invert)) == 0) return this;
+      // The flags this wrapper already holds are XORed into the request before wrapping again.
+      a ^= swap ? LayerFlags.Flip : default(LayerFlags);
+      a ^= inv ? LayerFlags.Invert : default(LayerFlags);
+      return base.WithFlags(a);
+   }
+
+   public override Boolean IsInRange(double lat, double lon) => proj.IsInRange(lat, lon);
+
+   public override Point2 Interpolate(double lat, double lon)
+   {
+      // Negation is applied before the swap. Because negation acts on both axes, Extrapolate can
+      // undo the two in either order.
+      var v = proj.Interpolate(lat, lon);
+      if(inv)
+         v = v.Negate();
+      if(swap)
+         v = new Point2(v.Y, v.X);
+      return v;
+   }
+   public override Point2 Extrapolate(double east, double north)
+   {
+      if(inv)
+      {
+         east = -east;
+         north = -north;
+      }
+      if(swap)
+      {
+         var t = east;
+         east = north;
+         north = t;
+      }
+      return proj.Extrapolate(east, north);
+   }
+
+   public override String ToString() =>
+      (swap & inv) ? TextBuilder.ConcatValueWithString(proj, "_Flip_Inv") :
+      swap ? TextBuilder.ConcatValueWithString(proj, "_Flip") :
+      inv ? TextBuilder.ConcatValueWithString(proj, "_Inv") :
+      proj.ToString();
+
+   internal FlippedProjection(IRangeValue a, LayerFlags f)
+   {
+      proj = a;
+      // Only the Flip and Invert bits are kept. Other flags have no effect here.
+      swap = (f & LayerFlags.Flip) != 0;
+      inv = (f & LayerFlags.Invert) != 0;
+   }
+}

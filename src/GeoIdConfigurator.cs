@@ -1,0 +1,40 @@
+internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
+{
+	internal static readonly SingletonBase<GeoIdConfigurator> Factory = new DefaultSingleton<GeoIdConfigurator>();
+
+	internal readonly ClassType idSchema;
+
+	public override ConfigType Schema => idSchema;
+
+	public override void Apply(ConfigValue value, ErrorCollector errors)
+	{
+		if (value.ValueType == idSchema)
+		{
+			string text = value.GetString("id", false);
+			string text2 = text;
+			// An id that is absent is accepted. Only an id that is present but cannot be parsed is
+			// reported as an error.
+			if (text != null && GeoObjectRef.wri(text2) == null)
+			{
+				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Invalid #: '#'").nji(GeoObjectRef.amwn.Name.__n484a6faa015631815fedf69a(null, null), null).njh(text2, null), ConfigMessageKind.Error));
+			}
+		}
+	}
+
+	protected override GeoObjectRef __n1f3fc9ca5ea8221fcac930e2(ConfigValue value)
+	{
+		if (value.ValueType == idSchema)
+		{
+			// A missing or invalid id resolves to whatever wri returns for that string.
+			return GeoObjectRef.wri(value.GetString("id", false));
+		}
+		return base.__n1f3fc9ca5ea8221fcac930e2(value);
+	}
+
+	[Constructor]
+	public GeoIdConfigurator()
+	{
+		idSchema = ClassType.NewBuilder("Tinman.Georef.Id", TerrainCacheConfig.Instance).WithConfigurator(this).AddFieldWithDefault("id", ConfigType.pam, null)
+			.Build();
+	}
+}

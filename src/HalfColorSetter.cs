@@ -1,0 +1,30 @@
+#region HalfColorSetter
+/// <summary>
+/// Sets colors from the bytes of long values.
+/// </summary>
+internal sealed class HalfColorSetter : ColorSetterBase
+{
+    #region Base overrides
+    #region SetColorFromHalfBits
+    /// <summary>
+    /// Applies the color at the specified index.
+    /// </summary>
+    public override void SetColorFromHalfBits(int index)
+    {
+        var packed = longValues[index];
+
+        // Bytes 0 to 3 of the packed value supply the four channels in order.
+        var s = MaterialMath.GetByte(packed, 0);
+
+        var x = MaterialMath.GetByte(packed, 1);
+
+        var y = MaterialMath.GetByte(packed, 2);
+
+        var w = MaterialMath.GetByte(packed, 3);
+
+        ((ColorTarget)target).SetColor(s, x, y, w);
+    }
+    #endregion // SetColorFromHalfBits
+    #endregion // Base overrides
+}
+#endregion // HalfColorSetter

@@ -1,0 +1,223 @@
+internal sealed class ConstantHeightmap : BaseLayer
+{
+    internal ConstantHeightmap(
+        Sample sample, BufferOptions layers, int width, int height, SwitchState type,
+        Raster surface, VerticalRange range, bool fillZero
+    )
+    {
+        this.sample = sample;
+        // Default is replaced with the full simple layer set, so the stored layers are never
+        // Default and every later layer test sees a concrete mask.
+        this.layers_ = (layers == BufferOptions.Default) ? BufferOptions.AllSimple : layers;
+        this.surface_ = surface;
+        this.range_ = range;
+        this.fillZero = fillZero;
+
+        // A 2-D map keeps its width and height. A 1-D map keeps only a length along its one axis,
+        // with both other sizes zero.
+        switch (type)
+        {
+        case SwitchState.TwoD:
+            this.size(SwitchState.TwoD, 0, width, height);
+            break;
+
+        case SwitchState.OneD:
+            this.size(SwitchState.OneD, width, 0, 0);
+            break;
+
+        default:
+            // Any other map type is reported as an unknown item, and no size is set for it.
+            TinmanException.ReportUnknownItem("Heightmap_Constant.Heightmap_Constant", "MapType", (int) type);
+            break;
+        }
+    }
+
+    protected override void ReleaseResources()
+    {
+        surface_ = null;
+
+        base.ReleaseResources();
+    }
+
+    public override ConfigValue toAnonymous()
+    {
+        ConfigValue anonymous;
+
+        // A 1-D map stores a single "size" entry. A 2-D map stores width, height and the coverage
+        // derived from fillZero.
+        if (MapType == SwitchState.OneD)
+        {
+            anonymous = HeightmapFactory.Serializer.GetInstance().ConstantOp.AsValue().NewInstance()
+                .SetLong("size", SizeAlong);
+        }
+        else
+        {
+            anonymous = HeightmapFactory.Serializer.GetInstance().ConstantOp.AsValue().NewInstance()
+                .SetLong("width", SizeX)
+                .SetLong("height", SizeY)
+                .SetChild("coverage",
+                    ErrorFactory.VisibilityType.ToValue(fillZero ? Visibility.Contained : Visibility.Partial));
+        }
+
+        anonymous
+            .SetChild("layers", LayerSet.Serializer.ToValue(layers_))
+            .SetConfigured("georef", (IFactory) ZoomLevelExtensions.GetFullResolutionView(this))
+            .SetChild("sample", Sample.Serializer.ToValue(sample));
+
+        // The range is written only when the blended mask bit is set in the layers, so decoding
+        // must treat "range" as optional.
+        if ((Layers & BufferOptions.MaskBlended) != 0)
+            anonymous.SetChild("range", VerticalRange.Descriptor.ToValue(Range));
+
+        return anonymous.Resolve(this);
+    }
+
+    public override Raster Surface
+    {
+        get
+        {
+            return surface_;
+        }
+    }
+
+    public override BufferOptions Layers
+    {
+        get
+        {
+            return layers_;
+        }
+    }
+
+    public override RasterGridPosition Extent
+    {
+        get
+        {
+            // With fillZero the region spans the full size. Otherwise the shape uses size minus
+            // one on each axis, e.g. a 513 by 513 grid gives 512 by 512.
+            if (fillZero)
+                return RasterGridPosition.CreateRegion(sizeX_, sizeY_, Visibility.Contained);
+
+            return RasterGridPosition.CreateShaped(mapType_, sizeX_ - 1, sizeY_ - 1, Visibility.Partial);
+        }
+    }
+
+    public override VerticalRange Range
+    {
+        get
+        {
+            return range_;
+        }
+    }
+
+    public override ILayerCanvas Resize(int length)
+    {
+        // The new length is never below 257, so any smaller request resizes to 257.
+        length = MathUtil.Max(257, length);
+
+        if (length == SizeAlong)
+            return this;
+
+        if (MapType == SwitchState.TwoD)
+        {
+            // Both axes scale by (length-1)/(SizeAlong-1) in long arithmetic so the product cannot
+            // overflow int. For example, 513 wide at SizeAlong 513 resized to 257 gives
+            // (512*256/512)+1 = 257.
+            int sizeX = (int) ((long) (SizeX - 1) * (long) (length - 1) / (SizeAlong - 1) + 1);
+            int sizeY = (int) ((long) (SizeY - 1) * (long) (length - 1) / (SizeAlong - 1) + 1);
+
+            // The sizes are computed before disposing, because Dispose releases this instance and
+            // its members must not be read afterwards.
+            Dispose();
+
+            return create(sizeX, sizeY, Visibility.Partial).resample(sample, layers_);
+        }
+
+        Dispose();
+
+        return create(length).resample(sample, layers_);
+    }
+
+    public override ILayerCanvas Adjust(int x, int y, bool zero)
+    {
+        // When the layer settings check reports nothing to change, the same instance is returned
+        // and no allocation happens.
+        if (SourceBase.layerSettings(x, y, Layers))
+            return this;
+
+        int[] subdivide = SourceBase.anyArray();
+
+        if (zero)
+            SourceBase.anySubdivideZero(subdivide, x, y);
+        else
+            SourceBase.anySubdivide(subdivide, x, y);
+
+        BufferOptions layers = SourceBase.anyCombine(this.layers_, SourceBase.anyCombine(subdivide));
+        Sample sample = SourceBase.anyCombine(subdivide, this.sample);
+
+        // If the combined sample matches the current one on the resulting layers, this instance is
+        // kept instead of building an equal copy.
+        if (sample.MatchesOn(this.sample, layers))
+            return this;
+
+        return new ConstantHeightmap(sample, layers, sizeX_, sizeY_, mapType_, surface_, range_, fillZero);
+    }
+
+    protected override void FillRegion(
+        CubemapRect form, int section, HeightmapRegion ids, int xp, int yp, int nx, int ny,
+        BufferOptions partition, bool required
+    )
+    {
+        for (int iy = 0; iy < ny; iy++)
+        {
+            int index = ids.Offset(xp, yp + iy);
+
+            for (int ix = 0; ix < nx; ix++)
+            {
+                // Each cell gets the constant sample when its area lies inside the contained
+                // extent, and the empty sample otherwise.
+                ids.Assign(index++,
+                    isContainedArea(form.ToPoints(ix * section, iy * section, cellShift_, 1), false)
+                        ? sample : Sample.Empty,
+                    partition);
+            }
+        }
+    }
+
+    protected override Sample SampleAt(int x, int y, int status)
+    {
+        return sample;
+    }
+
+    protected override void FillPoints(Edge[] forms, int section, ChannelIndex idBuffer, BufferOptions layers)
+    {
+        for (int i = 0; i < section; i++)
+        {
+            idBuffer.Assign(i,
+                isContainedArea(forms[i], true) ? sample : Sample.Empty,
+                layers);
+        }
+    }
+
+    protected override MirrorMode ResolveKind(CubemapRect formSample, MirrorMode change)
+    {
+        // Every region reports the sample as modified, whatever mode is passed in.
+        return MirrorMode.ModifySample;
+    }
+
+    protected override ILayerCanvas WithCoverage(BufferOptions layers)
+    {
+        ConstantHeightmap it = new ConstantHeightmap(sample, layers, sizeX_, sizeY_, MapType, surface_, range_, fillZero);
+
+        // The replacement is built first and this instance is disposed afterwards, so the caller
+        // must use only the returned canvas.
+        Dispose();
+
+        return it;
+    }
+
+    private Raster surface_;
+    private readonly BufferOptions layers_;
+    private readonly bool fillZero;
+    private readonly VerticalRange range_;
+    private readonly Sample sample;
+}

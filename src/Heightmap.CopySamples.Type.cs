@@ -1,0 +1,51 @@
+internal sealed class CopySamplesFactory : ConfiguratorObject<Drawing>
+{
+    internal readonly ClassType definition;
+
+    public override ConfigType Definition
+    {
+        get
+        {
+            return definition;
+        }
+    }
+
+    protected override Drawing onTypeDecode(ConfigValue record)
+    {
+        // The match is a reference check on the type. Records of other types fall through to the
+        // base decoder.
+        if ((object) record.ValueType == (object) definition)
+        {
+            ILayerCanvas source = BaseLayer.Serializer.Decode(record, "source");
+            FilePath target = record.GetPath("target", false);
+            INameLookup info = DatasetInfo.Serializer.Decode(record, "info");
+            RenderFlags2 options = ErrorFactory.RenderFlagsType.Decode(record, "format");
+            IRenderTarget2 op = RenderOps.Serializer.Decode(record, "op");
+            bool create = record.GetBool("create");
+
+            // The options and op arguments are passed in a different order here than in the
+            // constructor's parameter list.
+            return CellInfoFactory.CopySamples(source, target, info, op, options, create);
+        }
+
+        return base.onTypeDecode(record);
+    }
+
+    [Constructor]
+    public CopySamplesFactory()
+    {
+        definition = ClassType.NewBuilder("Tinman.Heightmap.Copy", (TinmanModule) TerrainCacheConfig.Instance)
+            .Add((IResolverFactory) this)
+            .Add((INamed) Operation.Registry)
+            .Add("source", (INamed) BaseLayer.Serializer, "# != null")
+            .Add("target", ConfigType.Path, "# != null")
+            .Add("format", (INamed) ErrorFactory.RenderFlagsType,
+                ErrorFactory.RenderFlagsType.ToValue(RenderFlags2.Default), (string) null)
+            .Add("info", (INamed) DatasetInfo.Serializer, (ConfigValue) null, (string) null)
+            .Add("op", (INamed) RenderOps.Serializer, (ConfigValue) null, (string) null)
+            .Add("create", ConfigType.Bool, ConfigValue.TrueValue, (string) null)
+            .Build();
+    }
+
+    internal static readonly SingletonBase<CopySamplesFactory> Instance = new DefaultSingleton<CopySamplesFactory>();
+}

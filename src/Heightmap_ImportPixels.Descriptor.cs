@@ -1,0 +1,60 @@
+using System;
+
+/// <summary>
+/// Configuration factory for the pixel import operation.
+/// </summary>
+internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
+    internal readonly ClassType schema;
+
+    public override ConfigType Schema {
+        get {
+            return schema;
+        }
+    }
+
+    protected override Drawing FromValue(ConfigValue value) {
+        if (value.ValueType == schema) {
+            IUnitValue image = UnitValues.Type.Get(value, "image");
+            ILayerCanvas dataset;
+            CubeCoord topLeft = CubeCoord.CoordsType.Get(value, "topLeft");
+            ErrorCode transform = ResolutionUtil.TransformType.Get(value, "transform");
+            Boolean validate = value.GetBool("validate");
+            IntVector4 materials;
+            IntVector4 raw = Converter.ToIntVector4(Converter.Vector4Type.Get(value, "materials"));
+            // Each material channel is clamped to the range -1 to 255.
+            raw = raw.Max(-1, -1, -1, -1);
+            materials = raw.Min(255, 255, 255, 255);
+            dataset = BaseLayer.LayerType.Get(value, "dataset");
+            // The dataset is always disposed, so the created operation must keep its own reference
+            // and cannot use the one read here.
+            try {
+                // An invalid topLeft, which is the schema default, selects the overload that has
+                // no placement or transform.
+                if (topLeft.IsInvalid) {
+                    return CellInfoFactory.Create(dataset, image, validate, materials);
+                }
+                return CellInfoFactory.Create(dataset, image, validate, topLeft, transform, materials);
+            } finally {
+                dataset.Dispose();
+            }
+        } else {
+            return base.FromValue(value);
+        }
+    }
+
+    [Constructor]
+    public HeightmapImportFactory() {
+        schema = ClassType.NewBuilder("Solvedex.Heightmap.Import", (SolvedexModule)TerrainCacheConfig.Instance)
+            .Add((IResolverFactory)this)
+            .Add((INamed)Operation.Registry)
+            .Add("image", (INamed)UnitValues.Type, "# != null")
+            .Add("dataset", (INamed)BaseLayer.LayerType, "# != null")
+            .Add("validate", ConfigType.BoolType, ConfigValue.TrueValue, null)
+            .Add("topLeft", (INamed)CubeCoord.CoordsType, CubeCoord.CoordsType.ToValue(CubeCoord.Invalid), null)
+            .Add("transform", (INamed)ResolutionUtil.TransformType, null, null)
+            .Add("materials", (INamed)Converter.Vector4Type, Converter.Vector4Type.ToValue(new DoubleVector4(0.0, 1.0, 2.0, 3.0)), null)
+            .Build();
+    }
+
+    internal static readonly SingletonBase<HeightmapImportFactory> Instance = new DefaultSingleton<HeightmapImportFactory>();
+}

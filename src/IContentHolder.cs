@@ -1,0 +1,7 @@
+/// <summary>
+/// Exposes a content rectangle.
+/// </summary>
+internal interface IContentHolder
+{
+	Rect Content { get; }
+}

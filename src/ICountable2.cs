@@ -1,0 +1,7 @@
+/// <summary>
+/// Exposes a single count read on top of the disposable cache-object contracts.
+/// </summary>
+internal interface ICountable2 : Disposable, IDisposableResource, System.IDisposable, CacheObject
+{
+	int ReadCount();
+}

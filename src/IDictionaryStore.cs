@@ -1,0 +1,14 @@
+/// <summary>
+/// Store bound to a dataset id with a name registry; Register is marked Synchronized.
+/// </summary>
+internal interface IDictionaryStore : IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, ErrorContext
+{
+	DatasetId Document { get; }
+
+	INameLookup Registry { get; }
+
+	[Synchronized]
+	void Register(INameLookup lookup);
+
+	void Subscribe(DatasetFileCache cache);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Exposes whether the object is open.
+/// </summary>
+internal interface IHasOpenState
+{
+	bool IsOpen { get; }
+}

@@ -1,0 +1,25 @@
+/// <summary>
+/// Measurement that can also be changed, resized, reset and disposed, and can build further
+/// instances of itself through its factory.
+/// </summary>
+internal interface IMutableMeasurement : IFactory2<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable
+{
+	bool IsValid { get; }
+
+	int Rank { get; }
+
+	/// <summary>
+	/// Resolve and Measure are marked Releases, as are the factory members.
+	/// </summary>
+	[Releases]
+	ColorBuffer Resolve();
+
+	int IndexOf(AudioChunk chunk);
+
+	void Reset();
+
+	[Releases]
+	Interval Measure();
+
+	void Resize(int size);
+}

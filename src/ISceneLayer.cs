@@ -1,0 +1,24 @@
+/// <summary>
+/// Scene layer that holds graph nodes; TryRemove returns a bool.
+/// </summary>
+internal interface ISceneLayer : ISceneItem, Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest, IRenderEvents, IDispatcher, IStartable, IMarker
+{
+	[Indexed]
+	ISceneNode Parent { get; }
+
+	bool IsActive5 { get; set; }
+
+	void Bind(Size2 size, IValueMatcher matcher);
+
+	void Register(GeometryBatch batch);
+
+	void Unregister(IElementNode node);
+
+	void Clear();
+
+	void Add(ISceneGraphNode node);
+
+	bool TryRemove(ISceneGraphNode node);
+
+	void Refresh();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Exposes the raster it was sourced from.
+/// </summary>
+internal interface ISourced : ILayerInfo
+{
+	Raster Source { get; }
+}

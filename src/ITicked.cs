@@ -1,0 +1,8 @@
+/// <summary>
+/// Exposes an indexed tick count.
+/// </summary>
+internal interface ITicked
+{
+	[Indexed]
+	long Ticks { get; }
+}

@@ -1,0 +1,28 @@
+/// <summary>
+/// Unit value that can normalise itself, present itself as a measurement, compute a sample level or
+/// convert to a drawing.
+/// </summary>
+internal interface IUnitValue : IFactory2<IUnitValue>, IFactory, System.IEquatable<IUnitValue>
+{
+	[Configure]
+	IMutableMeasurement Normalize();
+
+	[Configure]
+	IMutableMeasurement Normalize(Axes axes);
+
+	IMeasurement AsMeasurement();
+
+	IMeasurement AsMeasurement(Axes axes);
+
+	/// <summary>
+	/// Defaults: Orientation.Auto, no pixel format, level 0, with clamping on.
+	/// </summary>
+	[Configure]
+	SampleLevel Compute(Orientation orientation = Orientation.Auto, PixelFormat format = null, int level = 0, bool clamp = true);
+
+	/// <summary>
+	/// The applicable is marked Borrowed, and apply defaults to true.
+	/// </summary>
+	[Configure]
+	Drawing Convert([Borrowed] IApplicable applicable, bool apply = true);
+}

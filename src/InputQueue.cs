@@ -1,0 +1,153 @@
+/// <summary>
+/// Filters events to a region, turning coordinates to region-relative ones. It creates synthetic
+/// enter and exit events and replays held keys and buttons on crossing.
+/// </summary>
+internal sealed class InputQueue
+{
+    private Rect bounds;
+    private readonly bool[] buttonStates;
+    private Rect limitBounds;
+    private readonly IDeque<ShaderOperand> queue;
+    private bool inside;
+    private readonly bool[] keyStates;
+    private Size2 lastPosition;
+
+    public Rect Bounds
+    {
+        set { this.bounds = value; }
+    }
+
+    public Rect LimitBounds
+    {
+        set { this.limitBounds = value; }
+    }
+
+    public InputQueue()
+    {
+        this.bounds = Rect.Empty;
+        this.lastPosition = Size2.Zero;
+        this.limitBounds = Rect.Infinite;
+        this.buttonStates = new bool[3];
+        this.keyStates = new bool[98];
+        this.queue = new Deque<ShaderOperand>(12);
+    }
+
+    public ShaderOperand Dequeue()
+    {
+        if (this.queue.Length == 0)
+        {
+            return ShaderOperand.Default;
+        }
+
+        return this.queue.RemoveFirst();
+    }
+
+    public void QueueFiltered(ShaderOperand a)
+    {
+        ShaderOperand b = a.Offset(-this.bounds.Left, -this.bounds.Top);
+        if (!a.IsSlotOperand && !a.IsRegisterOperand)
+        {
+            this.queue.AddLast(b);
+            return;
+        }
+
+        // Events sent while dragging pass through even outside the region, so a drag that started
+        // inside keeps receiving input.
+        if ((a.Flags & CodeFlags.Dragging) != 0)
+        {
+            this.queue.AddLast(b);
+        }
+        else if (this.bounds.Contains(a.Position) && this.limitBounds.Contains(a.Position))
+        {
+            this.lastPosition = b.Position;
+            if (this.inside)
+            {
+                this.queue.AddLast(b);
+            }
+            else
+            {
+                // On entry, held buttons and keys are re-posted as presses. The triggering event
+                // is added unless it is itself an enter.
+                this.inside = true;
+                this.queue.AddLast(ShaderOperand.CreateWithFirst(this.lastPosition));
+                for (int x = 0; x < this.buttonStates.Length; x++)
+                {
+                    if (this.buttonStates[x])
+                    {
+                        this.queue.AddLast(ShaderOperand.CreateSlotAlt((SearchDirection) x,
+                            this.lastPosition, 0));
+                    }
+                }
+
+                for (int y = 0; y < this.keyStates.Length; y++)
+                {
+                    if (this.keyStates[y])
+                    {
+                        this.queue.AddLast(ShaderOperand.CreateRegisterAlt((TokenKind2) y,
+                            this.lastPosition, 0));
+                    }
+                }
+
+                if (b.Stage != ProcessingStage.Entered)
+                {
+                    this.queue.AddLast(b);
+                }
+            }
+        }
+        else if (this.inside)
+        {
+            // On exit, held inputs are posted as releases before the exit event, so consumers
+            // never keep stale presses.
+            this.inside = false;
+            for (int z = 0; z < this.buttonStates.Length; z++)
+            {
+                if (this.buttonStates[z])
+                {
+                    this.queue.AddLast(ShaderOperand.CreateSlotWide((SearchDirection) z,
+                        this.lastPosition, 0));
+                }
+            }
+
+            for (int aa = 0; aa < this.keyStates.Length; aa++)
+            {
+                if (this.keyStates[aa])
+                {
+                    this.queue.AddLast(ShaderOperand.CreateRegisterWide((TokenKind2) aa,
+                        this.lastPosition, 0));
+                }
+            }
+            
+            this.queue.AddLast(ShaderOperand.CreateWithSecond(this.lastPosition));
+        }
+
+        switch (a.Stage)
+        {
+            case ProcessingStage.Moved:
+            case ProcessingStage.Scrolled:
+            case ProcessingStage.Typed:
+                // Moves, scrolls and typed text are also queued a second time, in screen
+                // coordinates.
+                this.queue.AddLast(a);
+                return;
+
+            case ProcessingStage.Pressed:
+            case ProcessingStage.Released:
+                break;
+
+            default:
+                return;
+        }
+
+        // Held state is tracked from every press and release, inside or out, so replays on the
+        // next crossing are correct.
+        if (a.Slot != SearchDirection.None)
+        {
+            this.buttonStates[(int) a.Slot] = a.Stage == ProcessingStage.Pressed;
+        }
+
+        if (a.Register != TokenKind2.None)
+        {
+            this.keyStates[(int) a.Register] = a.Stage == ProcessingStage.Pressed;
+        }
+    }
+}

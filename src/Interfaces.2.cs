@@ -1,0 +1,969 @@
+internal interface IDrawSession : Disposable, IDisposableResource, System.IDisposable {
+    void RegisterDelegate(DrawDelegate p0);
+    void UnregisterDelegate(DrawDelegate p0);
+    void RegisterTarget(DrawTarget p0);
+    void UnregisterTarget(DrawTarget p0);
+    void NotifyChanged();
+}
+internal delegate void SampleHandler(RenderContext p0, Rect p1, double p2);
+[System.Flags]
+internal enum RenderFlags3 {
+    None = 0,
+    First = 0x000001,
+    Second = 0x000002,
+    Third = 0x000004,
+    Fourth = 0x000008,
+    Fifth = 0x000010,
+    Sixth = 0x000020,
+    All = 0x00003f,
+}
+internal interface ISceneNode2 : ConfigBase, IPathHolder {
+    bool IsEmpty { get; }
+    Affine3d Transform { get; }
+    ISceneNode2 Combine(ISceneNode2 p0);
+    void Clear();
+    bool Contains(Vector3 p0);
+}
+internal interface IBindingSource : ConfigBase {
+    CoordinateSystem CoordinateSystem { get; set; }
+    Matrix3 Rotation { get; set; }
+    long GetAxisValue(AxisKind p0);
+    IVectorShape GetAxisShape(AxisKind p0);
+}
+/// <summary>
+/// This enum is not marked Flags and its values are sequential, so OR-ing members gives meaningless
+/// results. Horizontal is 0, so it is also default(AxisKind), the value of any field that was never
+/// set.
+/// </summary>
+internal enum AxisKind {
+    Horizontal = 0,
+    Vertical = 0x000001,
+    Diagonal = 0x000002,
+}
+[System.Flags]
+internal enum ModifierKeys {
+    None = 0,
+    Shift = 0x000001,
+    Control = 0x000002,
+    Alt = 0x000004,
+    Meta = 0x000008,
+    Super = 0x000010,
+    /// <summary>
+    /// Standard (0x1f) is exactly Shift | Control | Alt | Meta | Super. Any new modifier bit falls
+    /// outside it unless Standard is widened too.
+    /// </summary>
+    Standard = 0x00001f,
+}
+internal interface ITimedSource : INamedValue {
+    ValueDescriptor Descriptor { get; }
+}
+internal interface IQueryBuilder {
+    IQueryBuilder Any();
+    [HotPath]
+    IQueryBuilder WithFlags(ValueFlags p0);
+    [HotPath]
+    IQueryBuilder WithoutFlags(ValueFlags p0);
+    [HotPath]
+    IQueryBuilder InInterval(Interval p0);
+    [HotPath]
+    IQueryBuilder AtTime(long p0);
+    [HotPath]
+    IQueryBuilder Distinct();
+    [HotPath]
+    [Indexed]
+    IReadOnlyList<INamedValue> Execute();
+}
+internal interface IChangeListener {
+    void OnChanged(IDocumentSession p0, ISceneGraphNode p1, IValueMatcher p2);
+}
+internal interface IValueHolder2<T0> : IChangeListener {
+    T0 Value { get; set; }
+}
+internal interface INamedValue {
+    Interval Range { get; }
+    ValueFlags Flags { get; }
+    /// <summary>
+    /// The second argument is forwarded to the visitor as its context object and may be omitted.
+    /// Default values of optional parameters are compiled into each call site, so changing one has
+    /// no effect on callers until they are rebuilt.
+    /// </summary>
+    void Accept(INodeVisitor p0, object p1 = null);
+    INamedValue WithFlags(ValueFlags p0);
+    bool Matches(INamedValue p0);
+}
+internal interface IValueMatcher : CacheObject {
+    Interval Range { get; }
+    [MemberTag]
+    void Add(INamedValue p0);
+    bool Matches(long p0);
+    bool Matches(Interval p0);
+    bool Matches(ValueFlags p0);
+}
+/// <summary>
+/// Overload resolution uses the static type of the argument. An argument typed as INamedValue
+/// always reaches Visit(INamedValue, object), whatever its runtime type, unless the implementation
+/// dispatches by itself.
+/// </summary>
+internal interface INodeVisitor {
+    void Visit(BoolValue p0, object p1);
+    void Visit(ColorValue p0, object p1);
+    void Visit(DoubleValue p0, object p1);
+    void Visit(INamedValue p0, object p1);
+    void Visit(EnumValue p0, object p1);
+    void Visit(IntValue p0, object p1);
+    void Visit(LongValue p0, object p1);
+    void Visit(PointValue p0, object p1);
+    void Visit(StringValue p0, object p1);
+    void Visit(TimeValue p0, object p1);
+    void Visit(VectorValue p0, object p1);
+}
+[System.Flags]
+internal enum ValueFlags {
+    /// <summary>
+    /// None is 0, so HasFlag(ValueFlags.None) is true for every value. Test for an empty set with
+    /// equality instead.
+    /// </summary>
+    None = 0,
+    Position = 0x000001,
+    Rotation = 0x000002,
+    Scale = 0x000004,
+    Offset = 0x000008,
+    Width = 0x000010,
+    Height = 0x000020,
+    Anchor = 0x000040,
+    Enabled = 0x000080,
+    Color = 0x000100,
+    Opacity = 0x000200,
+    Parent = 0x000400,
+    Label = 0x000800,
+    Radius = 0x001000,
+    /// <summary>
+    /// Reference is far from the other bits but still below the sign bit of the int backing type,
+    /// so values stay non-negative.
+    /// </summary>
+    Reference = 0x40000000,
+    All = 0x40001fff,
+}
+internal interface IPositioned {
+    GeoPosition Position { get; set; }
+}
+internal interface IRotated {
+    Vector3 Rotation { get; set; }
+}
+internal interface IScaled {
+    long Scale { get; set; }
+}
+internal interface IOffsetted {
+    long Offset { get; set; }
+}
+internal interface IWidthted {
+    long Width { get; set; }
+}
+internal interface IHeighted {
+    long Height { get; set; }
+}
+internal interface IAnchored {
+    IComparableKey Anchor { get; set; }
+}
+internal interface IEnabled {
+    bool Enabled { get; set; }
+}
+internal interface IColored {
+    DashPattern Pattern { get; set; }
+}
+internal interface IOpacity {
+    double Opacity { get; set; }
+}
+internal interface IParentNode {
+    ISceneNode2 Parent { get; set; }
+}
+internal interface ILabeled {
+    string Label { get; set; }
+}
+internal interface IRadius {
+    double Radius { get; set; }
+}
+/// <summary>
+/// Only a setter is exposed, so callers can assign the angle but cannot read it back through this
+/// interface.
+/// </summary>
+internal interface IWriteOnlyAngle {
+    double Angle { set; }
+}
+internal interface IReferenced {
+    Interval Reference { get; set; }
+}
+internal interface IReadOnlyReference {
+    Interval Extent { get; }
+}
+internal interface IWeighted {
+    double Weight { get; set; }
+}
+internal interface IMetricsSource {
+    bool ContainsTime(double p0);
+    bool ContainsPoint(Vector3 p0);
+    double GetBounds(out Box p0);
+    bool IsValidAt(double p0);
+}
+/// <summary>
+/// Original is readonly, so its reference cannot be reassigned after construction, while Current
+/// can be replaced at any time. Readonly does not stop the referenced object from being mutated.
+/// </summary>
+internal sealed class ResourceHolder2 {
+    public MapShape Current;
+    public readonly MapShape Original;
+}
+internal enum Alignment3 {
+    Start = 0,
+    Center = 0x000001,
+    End = 0x000002,
+}
+[TestHook]
+[Flag]
+internal partial struct PointBounds2 : System.IEquatable<PointBounds2> {
+    public readonly Vector3 Minimum;
+    public readonly Vector3 Maximum;
+    public readonly Vector3 Center;
+    public readonly double Radius;
+    public readonly double Length;
+}
+/// <summary>
+/// These are sequential ordinals, not bit flags, so Altitude (3) is not Longitude | Latitude. None
+/// (0) is the default value.
+/// </summary>
+internal enum SlotKind {
+    None = 0,
+    Longitude = 0x000001,
+    Latitude = 0x000002,
+    Altitude = 0x000003,
+    Time = 0x000004,
+    Heading = 0x000005,
+    Pitch = 0x000006,
+    Roll = 0x000007,
+    Speed = 0x000008,
+}
+internal interface IVectorValue<T0> : IBoundedReference, IReadOnlyReference, IMatchTest<T0> where T0 : struct {
+    IVectorValue<T0> AppendAll(ISequence<T0> p0);
+    [HotPath]
+    IVectorValue<T0> Clone();
+    [HotPath]
+    T0 GetValueAtIndex(int p0);
+    [HotPath]
+    T0 GetValueAt(double p0);
+    [HotPath]
+    IVectorValue<T0> Rescale(SlotKind p0, double p1, double p2);
+    [HotPath]
+    IVectorValue<T0> Rescale(int p0, double p1, double p2);
+}
+internal interface IBoundedReference : IReadOnlyReference {
+    int Count { get; }
+    Datum Datum { get; }
+    int ChannelCount { get; }
+    SlotKind PrimaryKind { get; }
+    [HotPath]
+    IBoundedReference Resample(GeocentricTransform p0, Interval p1, Interval p2, double p3, bool p4 = true, bool p5 = true);
+    [HotPath]
+    AircraftState GetStateAtIndex(int p0, GeocentricTransform p1 = null, bool p2 = true);
+    [HotPath]
+    AircraftState GetStateAt(double p0, GeocentricTransform p1 = null, bool p2 = true);
+    [HotPath]
+    CameraPose GetPointAtIndex(int p0, GeocentricTransform p1 = null, bool p2 = true);
+    [HotPath]
+    CameraPose GetPointAt(double p0, GeocentricTransform p1 = null, bool p2 = true);
+    [HotPath]
+    int FindIndex(double p0);
+    [HotPath]
+    LatLon GetCoordinateAtIndex(int p0);
+    [HotPath]
+    GeoPosition GetVectorAtIndex(int p0, bool p1 = true);
+    [HotPath]
+    GeoPosition GetVectorAt(double p0, bool p1 = true);
+    [HotPath]
+    LatLon GetCoordinateAt(double p0);
+    [HotPath]
+    Vector3 GetTransformAtIndex(GeocentricTransform p0, int p1);
+    [HotPath]
+    Vector3 GetTransformAt(GeocentricTransform p0, double p1);
+    [HotPath]
+    double GetKnot(int p0);
+    [HotPath]
+    double GetChannelValueAtIndex(int p0, int p1);
+    [HotPath]
+    int IndexOfChannel(SlotKind p0);
+    [HotPath]
+    double GetChannelValueAt(double p0, int p1);
+    [HotPath]
+    Vector3 GetOffsetAtIndex(int p0);
+    [HotPath]
+    Vector3 GetOffsetAt(double p0);
+}
+/// <summary>
+/// Each SetFrames overload returns a map, which allows calls to be chained. Both type parameters
+/// must be value types.
+/// </summary>
+internal interface IConverterMap<T0, T1> where T0 : struct where T1 : struct {
+    IVectorValue<T1> Convert(IVectorValue<T0> p0);
+    T1 ConvertPoint(T0 p0);
+    IConverterMap<T0, T1> SetFrames(Datum p0);
+    IConverterMap<T0, T1> SetFrames(Datum p0, Datum p1, ICopyable p2 = null);
+    IConverterMap<T0, T1> SetFrames(GeocentricTransform p0);
+    IConverterMap<T0, T1> SetFrames(GeocentricTransform p0, GeocentricTransform p1, ICopyable p2 = null);
+}
+internal interface IBufferSource<T0> : IIndexedSource2, Disposable, IDisposableResource, System.IDisposable where T0 : struct {
+    [Releases]
+    T0[] ToArray();
+    [Releases]
+    void ReadAllTo(IMatchTest<T0> p0);
+    [Releases]
+    IReadOnlyList<T0> ReadAll(IIndexedList<T0> p0 = null);
+    [Releases]
+    IVectorValue<T0> ToTrajectory(Datum p0 = null);
+    bool TryReadNext(out T0 p0);
+    [Releases]
+    [Configure]
+    IBufferSource<T0> WithCorrection(GeocentricTransform p0, Corner p1);
+}
+internal interface IIndexedSource2 : Disposable, IDisposableResource, System.IDisposable {
+    [HotPath]
+    int GetChannelIndex(SlotKind p0);
+}
+/// <summary>
+/// The in and out variance markers have no effect here, because variance applies only to reference
+/// types and both parameters are constrained to struct.
+/// </summary>
+internal interface IFunction<in T0, out T1> where T0 : struct where T1 : struct {
+    T1 Compose(T0 p0, double p1, double p2, double p3);
+}
+[ValueLayout]
+internal interface IGridLayout3<T0> where T0 : struct {
+    int ComponentCount { get; }
+    SlotKind Kind { get; }
+    [HotPath]
+    Alignment3 GetAlignment(int p0);
+    [HotPath]
+    double GetComponent(T0 p0, int p1);
+    [HotPath]
+    int IndexOfKind(SlotKind p0);
+    [HotPath]
+    T0 Build(double[][] p0, int p1);
+    [HotPath]
+    T0 WithComponent(T0 p0, int p1, double p2);
+}
+internal interface IDocumentNode2 : Disposable, IDisposableResource, System.IDisposable {
+    Bounds3 Bounds { get; }
+    GeoBox GeoBounds { get; }
+    Rect2d Extent { get; }
+    int ChildCount { get; }
+    DocumentFlags Flags { get; }
+    Datum Datum { get; }
+    CoordinateSystem CoordinateSystem { get; }
+    ISceneNode2 Scene { get; }
+    CoordinateSystem SourceCoordinateSystem { get; }
+    bool IsReadOnly { get; }
+    string Name { get; }
+    double MinimumResolution { get; }
+    double MaximumResolution { get; }
+    [Configure]
+    IDocumentBuilder CreateOptions();
+    IDocumentNode2 GetItem(int p0);
+    int IndexOfName(string p0);
+    int IndexOf(IDocumentNode2 p0);
+    [Synchronized]
+    IVectorShape ReadCustomShape(IProgress p0 = null);
+    [Synchronized]
+    IUnitValue ReadModel(IProgress p0 = null);
+    [Synchronized]
+    IElementNode2 ReadLayer(IProgress p0 = null);
+    [Configure]
+    [Synchronized]
+    PyramidSourceData ReadPyramid(IProgress p0 = null);
+    [Synchronized]
+    MapShape ReadPyramidShape(IProgress p0 = null);
+    [Configure]
+    [Synchronized]
+    ILayerCanvas ReadRaster(IProgress p0 = null);
+    [Synchronized]
+    Shape ReadRasterShape(IProgress p0 = null);
+    [Synchronized]
+    void SaveCustomShape(IVectorShape p0, IProgress p1 = null);
+    [Synchronized]
+    void AppendModel(IUnitValue p0, IProgress p1 = null);
+    [Synchronized]
+    void SaveModel(IUnitValue p0, IProgress p1 = null);
+    [Synchronized]
+    void SavePyramid(PyramidSourceData p0, IProgress p1 = null);
+    [Synchronized]
+    void SavePyramidShape(MapShape p0, IProgress p1 = null);
+    [Synchronized]
+    void SaveRaster(ILayerCanvas p0, IProgress p1 = null);
+    [Synchronized]
+    void SaveRasterShape(Shape p0, IProgress p1 = null);
+}
+/// <summary>
+/// Every With method returns a builder so calls can be chained, and Build produces the node.
+/// </summary>
+internal interface IDocumentBuilder : Disposable, IDisposableResource, System.IDisposable {
+    IDocumentBuilder WithBounds(Bounds3 p0);
+    IDocumentBuilder WithGeoBounds(GeoBox p0);
+    IDocumentBuilder WithExtent(Rect2d p0);
+    [Releases]
+    IDocumentNode2 Build();
+    IDocumentBuilder WithDatum(Datum p0);
+    IDocumentBuilder WithCoordinateSystem(CoordinateSystem p0);
+    IDocumentBuilder WithScene(ISceneNode2 p0);
+    IDocumentBuilder WithSourceCoordinateSystem(CoordinateSystem p0);
+    IDocumentBuilder WithName(string p0);
+    IDocumentBuilder WithMinimumResolution(double p0);
+    IDocumentBuilder WithMaximumResolution(double p0);
+}
+internal interface IRangeSource<T0> : ICountedSource, IIndexedSource2, Disposable, IDisposableResource, System.IDisposable, IBufferSource<T0> where T0 : struct {
+    IRangeSource<T0> SetValue(int p0, double p1);
+    IRangeSource<T0> SetColumn(int p0, int p1);
+    /// <summary>
+    /// When omitted, the target range defaults to 0 through 1.
+    /// </summary>
+    IRangeSource<T0> Rescale(int p0, double p1 = 0, double p2 = 1);
+}
+internal interface ICountedSource : IIndexedSource2, Disposable, IDisposableResource, System.IDisposable {
+    int RowCount { get; }
+    int ColumnCount { get; }
+    int FindColumn(string p0);
+    string GetColumnName(int p0);
+}
+[System.Flags]
+internal enum DocumentFlags {
+    None = 0,
+    Bounds = 0x000001,
+    GeoBounds = 0x000002,
+    Extent = 0x000004,
+    Datum = 0x000008,
+    CoordinateSystem = 0x000010,
+    Scene = 0x000020,
+    Name = 0x000040,
+    All = 0x00007f,
+}
+internal interface IRenderGroup : IGridCell, IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView {
+    [Indexed]
+    IndexBuffer Indices { get; }
+    [Indexed]
+    VertexArray Vertices { get; }
+    [Indexed]
+    VertexArray Instances { get; }
+}
+internal interface IRenderEvents {
+    void Begin(RenderContext p0);
+    void Finish();
+    void TrySetSize(Size2 p0);
+    void Reserve(int p0);
+}
+internal interface IElementNode : CacheObject, IResourceHandle, Disposable, IDisposableResource, System.IDisposable {
+    [Indexed]
+    IGridSource GridSource { get; }
+    [Indexed]
+    ResourceCache2 Cache { get; }
+    Rect Viewport { get; }
+    [Indexed]
+    string Name { get; }
+    [Configure]
+    [Indexed]
+    RenderContext Context { get; }
+    [Indexed]
+    bool IsActive { get; }
+    [Indexed]
+    bool IsVisible { get; }
+    [Indexed]
+    bool IsLost { get; }
+    [Indexed]
+    IGridController Controller { get; }
+    [Indexed]
+    string Description { get; }
+    [Indexed]
+    IGridState State { get; }
+    [Indexed]
+    int FrameIndex { get; }
+    [Indexed]
+    FilePath Path { get; }
+    Size2 Size { get; }
+    [Indexed]
+    IGridFactory Factory { get; }
+    Rect ClipRect { get; }
+    [Indexed]
+    IStateProvider StateProvider { get; }
+    bool Supports(GraphicsObject2 p0);
+    bool CanLoad(IDocumentSource p0);
+    void Invalidate();
+    [MemberTag]
+    void Clear(PaintFlags p0, long p1 = 0, float p2 = 1, int p3 = 0);
+    [Configure]
+    IDirtyTracker CreateDirtyTracker();
+    [Configure]
+    IRenderGroup CreateGroup([Borrowed] VertexArray p0, [Borrowed] IndexBuffer p1 = null, [Borrowed] VertexArray p2 = null);
+    [Configure]
+    IItemSource2 CreateItemSource(GraphicsObject2 p0);
+    [Configure]
+    IContainerNode CreateContainer(int p0, int p1, SurfaceFlags p2, long p3 = 0, float p4 = 1, int p5 = 0);
+    [Configure]
+    IRefreshableNode CreateRefreshable(IDocumentSource p0);
+    [Configure]
+    IRasterNode CreateRaster(int p0, PixelFormat p1, int p2 = 1, bool p3 = true);
+    [Configure]
+    IFloatSource CreateTimer();
+    ResourceBindings CreateBindings();
+    [MemberTag]
+    ColorBuffer ReadColors(int p0 = 0, bool p1 = true);
+    void AddFilter(IFilterRule p0);
+    [MemberTag]
+    void SetViewport(Rect p0);
+    /// <summary>
+    /// The defaults of null, -1 and 0 are applied at the call site when the arguments are omitted.
+    /// </summary>
+    [MemberTag]
+    void DrawGroup(IRenderGroup p0 = null, int p1 = -1, int p2 = 0);
+    [MemberTag]
+    void ApplyBindings(ResourceBindings p0);
+    [MemberTag]
+    void Flush();
+    [MemberTag]
+    void SwapBuffers();
+    [MemberTag]
+    void SetScissor(Rect p0);
+    bool IsReady();
+    bool SupportsSurface(SurfaceFlags p0);
+    bool TryComplete();
+}
+internal interface IStyleKey : IFactory, System.IEquatable<IStyleKey> {
+    int Width { get; set; }
+    int Height { get; set; }
+    bool IsValid { get; }
+    int SampleCount { get; set; }
+    Multisample Multisample { get; set; }
+    string Name { get; }
+    FilePath Path { get; set; }
+    bool VerticalSync { get; set; }
+    [Configure]
+    IElementNode GetGraphicsContext();
+}
+internal interface IDirtyTracker : Disposable, IDisposableResource, System.IDisposable {
+    [MemberTag]
+    void Start();
+    [MemberTag]
+    bool TryComplete(int p0 = 0);
+}
+internal interface IFloatSource : Disposable, IDisposableResource, System.IDisposable, CacheObject {
+    [MemberTag]
+    double GetElapsedTime();
+}
+internal interface IFloatStyle : IThemed {
+    float Value { get; set; }
+}
+internal interface IStyleRef : IComparableKey, System.IEquatable<IComparableKey> {
+    bool IsResolved { get; }
+    [Configure]
+    [Synchronized]
+    ResolvedTexture CreateLoader();
+}
+internal interface IEventSource<out T0> : IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable where T0 : GraphicsObject2 {
+    [Indexed]
+    T0 Source { get; }
+}
+internal interface IItemSource2 : Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable {
+    [Configure]
+    IValueSet<string> Names { get; }
+    int Count { get; }
+    int Capacity { get; }
+    [MemberTag]
+    void Update();
+    bool HasChanged();
+    [MemberTag]
+    bool Select(int p0);
+    bool Contains(int p0);
+}
+internal interface IFilterRule {
+    bool Accepts(IElementNode p0, GraphicsObject2 p1);
+    [Configure]
+    IItemSource2 CreateSource(IElementNode p0, GraphicsObject2 p1);
+}
+internal interface ITableSource : IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable {
+    int SlotCount { get; }
+    void SetBuffer(int p0, int p1, IGridBuffer p2);
+    int AddSlot(LayerKind p0, string p1, int p2 = 0);
+    void SetFloat(int p0, int p1, float p2);
+    [HotPath]
+    int FindSlot(string p0);
+    [HotPath]
+    ShaderBinding GetBinding(int p0);
+    void SetInt(int p0, int p1, int p2);
+    void SetMatrix4(int p0, int p1, Matrix4 p2);
+    void SetAffine(int p0, int p1, AffineMatrix p2);
+    void SetBlend(int p0, int p1, BlendMode p2);
+    void SetBlendAlpha(int p0, int p1, BlendMode p2);
+    void SetTexture(int p0, int p1, IGridSlice p2);
+    void SetTexture(int p0, int p1, IRasterNode p2);
+    void ClearSlot(int p0, int p1);
+    [HotPath]
+    bool IsSet(int p0, int p1);
+    [HotPath]
+    TextRecord[] GetRecords();
+    void SetVector2(int p0, int p1, Vector2f p2);
+    void SetVector3(int p0, int p1, Vector32 p2);
+    void SetVector4(int p0, int p1, FloatVector4 p2);
+}
+internal interface IIntStyle {
+    int Value { get; set; }
+}
+internal interface IContainerNode : IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
+    [Indexed]
+    SurfaceFlags Flags { get; }
+    [Indexed]
+    bool HasColor { get; }
+    [Indexed]
+    bool HasDepth { get; }
+    [Indexed]
+    bool HasStencil { get; }
+    [Indexed]
+    bool IsMultisampled { get; }
+    [Indexed]
+    bool IsShared { get; }
+    [Indexed]
+    Size2 Size { get; }
+    [Indexed]
+    IGridSlice Slice { get; }
+    [MemberTag]
+    void Present();
+}
+internal interface IResourceSet : Disposable, IDisposableResource, System.IDisposable {
+    int Count { get; }
+    int PendingCount { get; }
+    void Clear();
+    ErrorInfo GetError(IComparableKey p0);
+    void Remove(IComparableKey p0);
+    IGridCell TryGetValue(IComparableKey p0);
+    IGridCell GetOrCreate(IComparableKey p0, IComparableKey p1 = null);
+    [Configure]
+    IGridCell Acquire(IComparableKey p0);
+}
+internal interface IEventRegistry {
+    void Store(string p0, IComparableKey p1, [Borrowed] IGridCell p2, ErrorInfo p3);
+}
+[Singleton]
+internal interface IComparableKey : System.IEquatable<IComparableKey> {
+    [Configure]
+    IGridCell Create(RenderContext p0);
+}
+internal interface IRefreshableNode : IContainerNode, IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
+    void Refresh();
+    bool IsReady();
+}
+internal interface IRasterNode : IGridRange, IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
+    [Indexed]
+    int MipLevels { get; }
+    void CopyFace(SampleLevel p0, Orientation p1, int p2 = 0, int p3 = 0);
+}
+internal enum LayerKind {
+    Unknown = 0,
+    Float = 0x000001,
+    Int = 0x000002,
+    Vector2 = 0x000003,
+    Vector3 = 0x000004,
+    Vector4 = 0x000005,
+    Matrix3 = 0x000006,
+    Matrix4 = 0x000007,
+    Texture = 0x000008,
+    Sampler = 0x000009,
+    Buffer = 0x00000a,
+    Structure = 0x00000b,
+}
+[System.Flags]
+internal enum FieldFlags {
+    None = 0,
+    Option01 = 0x000001,
+    Option02 = 0x000002,
+    Option03 = 0x000004,
+    Option04 = 0x000008,
+    Option05 = 0x000010,
+    Option06 = 0x000020,
+    Option07 = 0x000040,
+    Option08 = 0x000080,
+    Option09 = 0x000100,
+    Option10 = 0x000200,
+    /// <summary>
+    /// GroupMask (0x3c0) covers exactly Option07, Option08, Option09 and Option10, so (value &amp;
+    /// GroupMask) isolates those four bits.
+    /// </summary>
+    GroupMask = 0x0003c0,
+    Option11 = 0x000400,
+    Option12 = 0x000800,
+    All = 0x000fff,
+}
+[System.Flags]
+internal enum PaintFlags {
+    None = 0,
+    Color = 0x000001,
+    Depth = 0x000002,
+    Stencil = 0x000004,
+    /// <summary>
+    /// All (0x7) is Color | Depth | Stencil.
+    /// </summary>
+    All = 0x000007,
+}
+[System.Flags]
+internal enum SurfaceFlags {
+    None = 0,
+    Option01 = 0x000001,
+    Option02 = 0x000002,
+    Option03 = 0x000004,
+    Option04 = 0x000008,
+    Option05 = 0x000010,
+    Option06 = 0x000020,
+    Option07 = 0x000040,
+    Option08 = 0x000080,
+    Option09 = 0x000100,
+    Option10 = 0x000200,
+    Option11 = 0x000400,
+    Option12 = 0x000800,
+    Option13 = 0x001000,
+    Mode1 = 0x002000,
+    Sample1 = 0x010000,
+    Sample2 = 0x020000,
+    Sample3 = 0x040000,
+    /// <summary>
+    /// OptionMask (0x1fff) covers exactly Option01 through Option13.
+    /// </summary>
+    OptionMask = 0x001fff,
+    /// <summary>
+    /// ModeMask (0xe000) spans bits 13 to 15, but only Mode1 (bit 13) is named, so masked values
+    /// can hold unnamed bits.
+    /// </summary>
+    ModeMask = 0x00e000,
+    /// <summary>
+    /// SampleMask (0xf0000) spans bits 16 to 19, but only Sample1 to Sample3 are named, and bit 19
+    /// has no member.
+    /// </summary>
+    SampleMask = 0x0f0000,
+    /// <summary>
+    /// All (0xfffff) equals OptionMask | ModeMask | SampleMask.
+    /// </summary>
+    All = 0x0fffff,
+}
+[System.Flags]
+internal enum MaskFlags {
+    None = 0,
+    /// <summary>
+    /// Mask01 (0x4a) is Mask15 | Mask07, and Mask03 (0x4b) adds Mask06 to it.
+    /// </summary>
+    Mask01 = 0x00004a,
+    /// <summary>
+    /// Mask02 (0x92) is Mask21 | Mask07, and Mask04 (0x93) adds Mask06 to it.
+    /// </summary>
+    Mask02 = 0x000092,
+    Mask03 = 0x00004b,
+    Mask04 = 0x000093,
+    /// <summary>
+    /// Mask05 and Mask08 both equal 0x3, which is Mask06 | Mask07. Since they share a value,
+    /// Enum.ToString and Enum.GetName may return either name.
+    /// </summary>
+    Mask05 = 0x000003,
+    Mask06 = 0x000001,
+    Mask07 = 0x000002,
+    Mask08 = 0x000003,
+    /// <summary>
+    /// Mask09 (0xfc) is Mask10 | Mask11, where Mask10 (0x1c) is Mask13 | Mask16 | Mask22 and Mask11
+    /// (0xe0) is Mask14 | Mask17 | Mask23.
+    /// </summary>
+    Mask09 = 0x0000fc,
+    Mask10 = 0x00001c,
+    Mask11 = 0x0000e0,
+    /// <summary>
+    /// Mask12 (0x24) is Mask13 | Mask14, Mask15 (0x48) is Mask16 | Mask17, and Mask18 (0x6c) is
+    /// Mask12 | Mask15.
+    /// </summary>
+    Mask12 = 0x000024,
+    Mask13 = 0x000004,
+    Mask14 = 0x000020,
+    Mask15 = 0x000048,
+    Mask16 = 0x000008,
+    Mask17 = 0x000040,
+    Mask18 = 0x00006c,
+    /// <summary>
+    /// Mask19 (0xc) is Mask13 | Mask16, Mask20 (0x60) is Mask14 | Mask17, and Mask21 (0x90) is
+    /// Mask22 | Mask23.
+    /// </summary>
+    Mask19 = 0x00000c,
+    Mask20 = 0x000060,
+    Mask21 = 0x000090,
+    Mask22 = 0x000010,
+    Mask23 = 0x000080,
+    /// <summary>
+    /// Mask24 and HighBits are both 0xf00, which is Mask25 through Mask28 combined. As with any
+    /// duplicate value, the name returned when formatting is not fixed.
+    /// </summary>
+    Mask24 = 0x000f00,
+    Mask25 = 0x000100,
+    Mask26 = 0x000200,
+    Mask27 = 0x000400,
+    Mask28 = 0x000800,
+    HighBits = 0x000f00,
+    /// <summary>
+    /// All (0xfff) covers every bit used by the members above.
+    /// </summary>
+    All = 0x000fff,
+}
+/// <summary>
+/// As with IFunction, the in and out markers do nothing because all three type parameters are value
+/// types.
+/// </summary>
+internal interface IMapper<in T0, T1, out T2> : IAllocator where T0 : struct where T1 : struct where T2 : struct {
+    int BlockCount { get; }
+    int EncodeRegion(T0 p0);
+    [HotPath]
+    int GetBlockSize(int p0);
+    [HotPath]
+    int GetBlockOffset(int p0);
+    [HotPath]
+    T2 GetRect(int p0);
+    bool Free(int p0);
+    void Reset();
+    [HotPath]
+    int PackCoord(T1 p0);
+    [HotPath]
+    T1 UnpackCoord(int p0);
+}
+internal interface IRenderContext : Disposable, IDisposableResource, System.IDisposable, IRenderEvents {
+    IResourceSet Resources { get; }
+    IElementNode Element { get; }
+    BlendMode3 Blending { get; }
+    GeometryBatch Batch { get; }
+    RenderContext Context { get; }
+    RenderSurfaceManager Surfaces { get; }
+    void Begin();
+    void Prepare();
+    void Activate();
+    void Draw(CascadedShadowMap p0, RenderOptions p1 = null);
+    bool TryDraw(ShadowCascade p0);
+    void Deactivate();
+    [Configure]
+    [Releases]
+    IRenderContext WrapWithListener(IRenderObserver p0);
+    void End();
+    void Reset();
+}
+internal interface IRenderObserver {
+    void OnPrepare(IRenderContext p0);
+    void OnBegin(IRenderContext p0);
+    void OnActivate(IRenderContext p0);
+    void OnElementDrawn(IRenderContext p0, int p1);
+    void OnDeactivate(IRenderContext p0);
+}
+[System.Flags]
+internal enum BlendMode3 {
+    None = 0,
+    Source = 0x000001,
+    Destination = 0x000002,
+    /// <summary>
+    /// Both is exactly Source | Destination.
+    /// </summary>
+    Both = 0x000003,
+}
+internal interface IThemed {
+    Direction3 Direction { get; }
+}
+internal interface ILogSink {
+    void AddConstantBuffer(string p0);
+    void Reset();
+    void AddPass(int p0);
+    void AddShaders(int p0, string p1 = null, string p2 = null, string p3 = null, string p4 = null, string p5 = null);
+    void AddDefine(string p0, bool p1 = false);
+    void AddSampler(string p0, string p1 = null);
+    void AddVertexAttribute(string p0, int p1, Direction2 p2, int p3 = 0, int p4 = 1);
+}
+internal interface IStreamSource : IEventSource<TerrainTechnique>, IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable, ITableSource {
+    Edge2 Edge { get; }
+}
+internal interface IStatePair {
+    Edge2 Current { get; set; }
+    Edge2 Previous { get; }
+    Edge2 Default { get; }
+}
+/// <summary>
+/// This enum is not marked Flags. Forward is 0 and therefore the default value.
+/// </summary>
+internal enum Direction3 {
+    Forward = 0,
+    Backward = 0x000001,
+}
+/// <summary>
+/// These are sequential ordinals, not bits, and Left is 0, which makes it the default value.
+/// </summary>
+internal enum Edge2 {
+    Left = 0,
+    Top = 0x000001,
+    Right = 0x000002,
+    Bottom = 0x000003,
+}
+internal interface IAudioSource {
+    IReadOnlyList<Dimension> Dimensions { get; }
+    IGainReader GetTracker(Dimension p0);
+    bool Contains(Dimension p0);
+    IGainWriter GetStatistic(Dimension p0);
+    Interval GetUnitFactor(Unit p0);
+}
+internal interface IAudioObserver {
+    void SetStatsTarget(IAudioSource p0);
+    void ClearStatsTarget();
+}
+internal interface IGainReader {
+    double GetValue(Unit p0);
+}
+internal interface IGainWriter {
+    void AddValue(double p0, Unit p1);
+}
+/// <summary>
+/// Default is 0 and is what an unset field holds, kept separate from Horizontal and Vertical.
+/// </summary>
+internal enum Orientation2 {
+    Default = 0,
+    Horizontal = 0x000001,
+    Vertical = 0x000002,
+}
+internal interface IHashKey : IAllocator, IComparableKey, System.IEquatable<IComparableKey> {
+    Vector3 Origin { get; set; }
+    bool Matches(object p0);
+    int CombineHash(int p0, object p1);
+}
+internal interface IVectorMath : CacheObject {
+    IVectorMath Combine(IVectorMath p0);
+    [MemberTag]
+    void Resize(int p0, int p1);
+    void ScaleBy(float p0);
+    void Apply(Mesh p0);
+    [MemberTag]
+    void Swap(int p0, int p1);
+}
+internal interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
+    MaterialParameter<Color> Diffuse { get; }
+    MaterialParameter<float> Roughness { get; }
+    MaterialParameter<Color> Emissive { get; }
+    MaterialParameter<float> Metallic { get; }
+    float Opacity { get; }
+    MaterialParameter<float> Normal { get; }
+    MaterialParameter<float> Occlusion { get; }
+    MaterialParameter<float> Height { get; }
+    MaterialParameter<float> Clearcoat { get; }
+    MaterialParameter<Color> Specular { get; }
+    float AlphaCutoff { get; }
+    MaterialParameter<float> Transmission { get; }
+    MaterialParameter<float> Thickness { get; }
+    MaterialParameter<Color> Sheen { get; }
+    MaterialParameter<float> Anisotropy { get; }
+    Material Clone();
+    [HotPath]
+    IStyleSheet Normalize(IDictionaryBase<IComparableKey, IComparableKey> p0 = null);
+}
+internal interface IFrameState : System.IEquatable<IFrameState> {
+    int Index { get; set; }
+    SymbolKinds Symbols { get; set; }
+    IScopeNode Scope { get; set; }
+    void ResetToDefault();
+    [HotPath]
+    bool IsDefault(bool p0 = true, bool p1 = true);
+}

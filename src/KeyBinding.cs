@@ -1,0 +1,101 @@
+/// <summary>
+/// Shortcut made of a key or button plus Shift, Alt and Control. It is empty when it has no key and
+/// no button.
+/// </summary>
+[TestHook]
+[Flag]
+[Inline]
+internal struct KeyBinding
+{
+    public static readonly KeyBinding Empty;
+    public readonly SearchDirection Button;
+    public readonly TokenKind2 Key;
+    public readonly CodeFlags Modifiers;
+    private readonly string text;
+
+    public bool IsEmpty
+    {
+        get { return this.text == null; }
+    }
+
+    public KeyBinding(TokenKind2 a, CodeFlags b = CodeFlags.None)
+    {
+        this.Button = SearchDirection.None;
+        this.Key = a;
+        // Only the three modifier flags are kept; button flags are ignored for matching.
+        this.Modifiers = b & (CodeFlags.Shift | CodeFlags.Alt | CodeFlags.Control);
+        this.text = KeyBinding.Describe(a, SearchDirection.None, b);
+    }
+
+    /// <summary>
+    /// Only Click events match. Modifiers must match exactly, so Control+S does not match a
+    /// Control+Shift+S click.
+    /// </summary>
+    public bool Matches(ShaderOperand a)
+    {
+        if (this.IsEmpty || a.Stage != ProcessingStage.Click)
+        {
+            return false;
+        }
+
+        if (this.Key == TokenKind2.None || a.Register != this.Key)
+        {
+            if (this.Button == SearchDirection.None || a.Slot != this.Button)
+            {
+                return false;
+            }
+        }
+
+        return (int) this.Modifiers == ((int) a.Flags & (int) (CodeFlags.Shift | CodeFlags.Alt | CodeFlags.Control));
+    }
+
+    public override string ToString()
+    {
+        if (this.text != null)
+        {
+            return this.text;
+        }
+
+        return "";
+    }
+
+    private static string Describe(TokenKind2 a, SearchDirection b, CodeFlags x)
+    {
+        if (a == TokenKind2.None && b == SearchDirection.None)
+        {
+            return null;
+        }
+
+        // Modifiers are always written in the order Control, Alt, Shift, each followed by '+'.
+        TextBuilder2 c = new TextBuilder2(32);
+        if ((x & CodeFlags.Control) != 0)
+        {
+            c.Append(InputNames.KeyName(TokenKind2.Control));
+            c.Append('+', 1);
+        }
+
+        if ((x & CodeFlags.Alt) != 0)
+        {
+            c.Append(InputNames.KeyName(TokenKind2.Alt));
+            c.Append('+', 1);
+        }
+
+        if ((x & CodeFlags.Shift) != 0)
+        {
+            c.Append(InputNames.KeyName(TokenKind2.Shift));
+            c.Append('+', 1);
+        }
+
+        if (a != TokenKind2.None)
+        {
+            c.Append(InputNames.KeyName(a));
+        }
+
+        if (b != SearchDirection.None)
+        {
+            c.Append(InputNames.ButtonName(b));
+        }
+
+        return c.ToString();
+    }
+}

@@ -1,0 +1,78 @@
+/// <summary>Represents a <c>list</c> of a documentation comment.</summary>
+internal sealed class ListNode : InlineNode2 {
+	private readonly IIndexedList<DocBlockContent>	items;
+	private readonly bool				isNumbered;
+
+	/// <summary>Gets a value indicating whether this instance is a numbered list.</summary>
+	[Indexed]
+	public bool IsNumbered {
+		get {
+			return isNumbered;
+			}
+		}
+
+	/// <summary>Gets the items of the list.</summary>
+	[Indexed]
+	public IReadOnlyList<DocBlockContent> Items {
+		get {
+			return items;
+			}
+		}
+
+	/// <summary>Constructs a new instance of this class.</summary>
+	public ListNode( ISequence<DocBlockContent> items = null, bool isNumbered = false ) : base() {
+		this.items = SymbolFinder<DocBlockContent>.SubstituteAll( items, this );
+		this.isNumbered = isNumbered;
+		}
+
+	/// <summary>Executes the specified visitor on this syntax node.</summary>
+	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
+		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+		}
+
+	/// <summary>Clones this instance.</summary>
+	public override SymbolNode Clone() {
+		return new ListNode( items, isNumbered );
+		}
+
+	/// <summary>Applies the checking rules to this instance and its descendants.</summary>
+	public override void ApplyRules( ErrorCollector errors ) {
+		base.ApplyRules( errors );
+
+		errors.kuu( "Items", (ExpressionNode)null );
+		for ( int i = 0; i < items.Length; i++ ) {
+			errors.kut( i, items.GetAt( i ) );
+			}
+		errors.kut();
+		}
+
+	/// <summary>Renders this instance using the specified writer.</summary>
+	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
+		writer.lwg();
+		writer.lvy( "<list", "</list>" )
+			.lwb( true )
+			.lvy( "type", false )
+			.lvy( "=", false )
+			.lvz( "\"" )
+			.lvy( isNumbered ? "number" : "bullet", false )
+			.lwd()
+			.lvy( ">", false )
+			.lwa( 1 )
+			.lvz( 1 );
+
+		for ( int i = 0; i < items.Length; i++ ) {
+			writer.lwg();
+			writer.lwa( "item" ).lvz( 1 ).lwa( 1 );
+			SymbolNode.GetWhitespaceItem( settings ).MarkPending();
+			items.GetAt( i ).Emit( writer, settings );
+			writer.lwg().lvy( 1 ).lwd();
+			}
+		writer.lwg().lvy( 1 ).lwd().lwa( 1 );
+		SymbolNode.GetWhitespaceItem( settings ).MarkPending();
+		}
+
+	/// <summary>Checks the content of this instance.</summary>
+	protected override bool CheckContent() {
+		return ChildrenCheck<DocBlockContent>.lsn( items );
+		}
+	}

@@ -1,0 +1,33 @@
+/// <summary>
+/// Array and binary codec for LongVector2; binary layout is two 64-bit ints.
+/// </summary>
+internal sealed class LongVector2Serializer : SerializerBase<LongVector2>, ISerializer<LongVector2>, IDeserializer<LongVector2>, Codec<LongVector2>
+{
+	public LongVector2 Read(ArrayReader a, LongVector2 or = default)
+	{
+		if (a == null || !a.GuardCount(2)) 
+			return or;
+		// Unreadable elements fall back per component to the matching fallback field rather than
+		// rejecting the vector.
+		var x = a.Get(0).OptLong(or.X);
+		var y = a.Get(1).OptLong(or.Y);
+		return new LongVector2(x, y);
+	}
+
+	public ArrayBuilder Baked(LongVector2 a) => new ArrayBuilder().Append(a.X).Append(a.Y);
+
+	public override LongVector2 ReadBinary(BinaryStream2 a) => new LongVector2(a.ReadInt64(), a.ReadInt64());
+
+	public override void WriteBinary(BinaryStream2 a, LongVector2 b)
+	{
+		a.WriteInt64(b.X);
+		a.WriteInt64(b.Y);
+	}
+
+	protected override LongVector2 Add(LongVector2 a, LongVector2 b) => a.Add(b);
+
+	/// <summary>
+	/// Operands are reversed: the result is b minus a.
+	/// </summary>
+	protected override LongVector2 Subtract(LongVector2 a, LongVector2 b) => b.Subtract(a);
+}

@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Mirror bits, where Both = 3 is Horizontal | Vertical; this is the default for Mirror.
+/// </summary>
+[Flags]
+internal enum MirrorMode
+{
+	None = 0, Horizontal = 1, Vertical = 2, Both = 3,
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CodeX.Framework.Tools;
+
+internal sealed class NamingWordLists
+{
+    private pq reservedWordSet;
+    private BuildLock dictionaryWordSet;
+    private readonly KeyBuffer<string> abbreviationWords;
+    private readonly KeyBuffer<string> dictionaryWords;
+    private readonly KeyBuffer<string> reservedWords;
+
+    /// <summary>
+    /// Without a project file all lists stay empty; otherwise every listed word file is loaded
+    /// before the project ids are checked.
+    /// </summary>
+    public NamingWordLists(ProjectFile a = null)
+    {
+        this.dictionaryWords = new KeyBuffer<string>(12);
+        this.abbreviationWords = new KeyBuffer<string>(12);
+        this.reservedWords = new KeyBuffer<string>(12);
+        if (a == null)
+            return;
+        foreach (WordListEntry entry in a.ico)
+            this.LoadWordList(a.ResolvePath(entry.Path.aidf), entry.Kind.aidi);
+        a.VerifyProjectIds();
+        a.ResolveProjects();
+    }
+
+    /// <summary>
+    /// Appends trimmed, non-empty lines to the chosen list and drops the cached set built from it,
+    /// so the next access rebuilds that set. Unknown kinds are ignored.
+    /// </summary>
+    public void LoadWordList(FilePath a, WordListFlavour b)
+    {
+        KeyBuffer<string> words;
+        switch (b)
+        {
+            case WordListFlavour.Reserved:
+                words = this.reservedWords;
+                this.reservedWordSet = null;
+                break;
+            case WordListFlavour.Dictionary:
+                words = this.dictionaryWords;
+                this.dictionaryWordSet = null;
+                break;
+            case WordListFlavour.Abbreviation:
+            // Designation words share the abbreviation list, so both feed the dictionary set.
+            case WordListFlavour.Designation:
+                words = this.abbreviationWords;
+                this.dictionaryWordSet = null;
+                break;
+            default:
+                return;
+        }
+        words.__n721693c4b27aaf0c57b5a4f3(((IEnumerable<string>)DocCommentParser.nne(PathExtensions.ReadAllText(a, TextEncoding.Utf8, false))).Select(line => line.Trim()).Where(line => line.Length > 0));
+    }
+
+    public ProjectBuilder CreateSession(Workspace a)
+    {
+        a.__nc1f2b4b3c8d9f1c2cb5cc969();
+        return new ProjectBuilder(this, a);
+    }
+
+    internal pq ReservedWordSet => this.reservedWordSet ?? (this.reservedWordSet = new pq(this.reservedWords));
+
+    /// <summary>
+    /// Built lazily on first use; both dictionary and abbreviation words are matched without regard
+    /// to case.
+    /// </summary>
+    internal BuildLock DictionaryWordSet => this.dictionaryWordSet ?? (this.dictionaryWordSet = new BuildLock(new CaseInsensitiveSet(this.dictionaryWords, this.abbreviationWords)));
+
+    /// <summary>
+    /// The order of this array is the order in which the checks are applied.
+    /// </summary>
+    internal static readonly Checker<CoreTypeRegistry>[] Rules = new Checker<CoreTypeRegistry>[]
+    {
+        NonPublicConstructorCheck.Instance,
+        AssertionAttributeCheck.Instance,
+        DelegateUsageCheck.Instance,
+        StaticTemplateCheck.Instance,
+        UnknownTypeCheck.Instance,
+        AttributeTargetCheck.Instance,
+        RuntimeGenericTestCheck.Instance,
+        NativeRegionCheck.Instance,
+        ConstantInitializerCheck.Instance,
+        IncludeDependencyCheck.Instance,
+        CreationExpressionCheck.Instance,
+        DebugStatementCheck.Instance,
+        DelegateRules.Instance,
+        ExceptionDocumentation2.Instance,
+        EnumRules.Instance,
+        ExceptionFactoryRules.Instance,
+        ExpressionRules.Instance,
+        SideEffectRules.Instance,
+        MemberNameRules.Instance,
+        ByRefRules.Instance,
+        QualifiedNameRules.Instance,
+        pv.jhm,
+        pw.jhn,
+        pz.jht,
+        qb.jhy,
+        qe.jii,
+        qj.jit,
+        qo.jje,
+        qq.jjh,
+        qu.jjr,
+        qx.jjx,
+        VirtualCallCheck.Instance,
+        ConstructorVirtualCallCheck.Instance,
+        BoxingCheck.Instance,
+        DisposeRules.Instance
+    };
+}

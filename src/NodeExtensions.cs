@@ -1,0 +1,13 @@
+internal static class NodeExtensions
+{
+	/// <summary>
+	/// Runs a fresh collector over the source and builds its signature; nothing is kept between
+	/// calls.
+	/// </summary>
+	public static Signature Collect(this IReferenceSource source)
+	{
+		ChildCollector collector = new ChildCollector(null);
+		source.CollectReferences(collector);
+		return collector.Build();
+	}
+}

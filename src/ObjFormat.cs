@@ -1,0 +1,28 @@
+internal sealed class ObjFormat : FormatBase
+{
+  public override bool HasExtension(string extension, bool strict = false)
+  {
+    return !strict && extension == "obj";
+  }
+
+  public override bool ContainsName(string name)
+  {
+    return HasExtension(name, false);
+  }
+
+  protected override IDisposableSession CreateReader(IFlagged source)
+  {
+    return new ObjReader(source);
+  }
+
+  protected override Drawing CreateWriter(FilePath path, IElementNode2 model)
+  {
+    return new ObjModelWriter(path, model);
+  }
+
+  internal ObjFormat()
+    : base("OBJ", "Wavefront OBJ", "model/obj", false)
+  {
+    AddChild(FormatBase.ModelFormats);
+  }
+}

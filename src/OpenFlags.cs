@@ -1,0 +1,19 @@
+using System;
+
+/// <summary>
+/// ReadWrite and Both are both 3; Standard is 7, and Full sets all four low bits (15).
+/// </summary>
+[Flags]
+internal enum OpenFlags
+{
+	ReadWrite = 0b00_0000_0011, 
+	None = 0b00_0000_0000, 
+	Read = 0b00_0000_0001, 
+	Write = 0b00_0000_0010, 
+	Both = None + Read + Write, 
+	Extended = 0b00_0000_1100, 
+	Append = 0b00_0000_0100, 
+	Truncate = 0b00_0000_1000, 
+	Standard = 0b00_0000_0111, 
+	Full = Read | Standard | Append | Truncate, 
+}

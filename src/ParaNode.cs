@@ -1,0 +1,59 @@
+/// <summary>Represents a <c>para</c> element.</summary>
+internal sealed class ParaNode : SymbolNode {
+	private readonly IIndexedList<InlineNode2>	nodes;
+
+	/// <summary>Gets the inline elements of the paragraph.</summary>
+	[Indexed]
+	public IReadOnlyList<InlineNode2> Nodes {
+		get {
+			return nodes;
+			}
+		}
+
+	/// <summary>Constructs a new instance of this class.</summary>
+	public ParaNode( ISequence<InlineNode2> nodes = null ) : base() {
+		this.nodes = SymbolFinder<InlineNode2>.SubstituteAll( nodes, this );
+		}
+
+	/// <summary>Executes the specified visitor on this syntax node.</summary>
+	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
+		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+		}
+
+	/// <summary>Clones this instance.</summary>
+	public override SymbolNode Clone() {
+		return new ParaNode( nodes );
+		}
+
+	/// <summary>Applies the checking rules to this instance and its descendants.</summary>
+	public override void ApplyRules( ErrorCollector errors ) {
+		base.ApplyRules( errors );
+
+		errors.kuu( "Content", (ExpressionNode)null );
+		for ( int i = 0; i < nodes.Length; i++ ) {
+			errors.kut( i, nodes.GetAt( i ) );
+			}
+		errors.kut();
+		}
+
+	/// <summary>Renders this instance using the specified writer.</summary>
+	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
+		bool inline = settings.GetBool( "xmldoc-para-inline", false );
+		if ( !inline ) {
+			writer.lwa( "para" ).lwa( 1 ).lvz( 1 );
+			}
+
+		for ( int i = 0; i < nodes.Length; i++ ) {
+			nodes.GetAt( i ).Emit( writer, settings );
+			}
+
+		if ( !inline ) {
+			writer.lwg().lvy( 1 ).lwd().lwa( 1 );
+			}
+		}
+
+	/// <summary>Checks the content of this instance.</summary>
+	protected override bool CheckContent() {
+		return ChildrenCheck<InlineNode2>.lsn( nodes );
+		}
+	}

@@ -1,0 +1,500 @@
+/// <summary>
+/// Pyramid stored in a block file. A 64-byte header comes first, then block storage, with the tile
+/// index as a BlockMap keyed by the packed patch key.
+/// </summary>
+internal sealed class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<long, TileEntry2>, IKeyComparer<TileEntry2>
+{
+    [Borrowed]
+    private CachedStream file;
+    long geoReferenceAddress;
+    long metadataAddress;
+    [Borrowed]
+    internal BlockStorage Store;
+    internal BlockMap<long, TileEntry2> index;
+
+    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    {
+        Severity mode = this.IsSparse ? Severity.ReadWrite : Severity.ReadOnly;
+        return PyramidNodeSchema.Instance.GetInstance().DatasetSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
+            .SetPath("path", this.Path)
+            .SetChild("mode", ModeCatalog.Modes.ToValue(mode))
+            .SetLong("size", this.alry)
+            .SetBool("cube", this.alsb.tel == SwitchState.Cube)
+            .SetLong("tile", this.alse)
+            .SetLong("pad", this.alsd)
+            .SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this))
+            .SetConfigured("metadata", (IFactory)this.Metadata)
+            .SetChild("flags", bvw.alsq.ToValue(this.Flags))
+            .Resolve(this);
+    }
+
+    public override bool IsSparse
+    {
+        get
+        {
+            // The base Flush writes only when the store reports unsaved changes.
+            return this.Store.IsModified;
+        }
+    }
+
+    public override FilePath Path
+    {
+        get
+        {
+            return this.file.Path;
+        }
+    }
+
+    public int HeaderSize
+    {
+        get
+        {
+            return 28;
+        }
+    }
+
+    public override void Lock()
+    {
+        this.Store.EnterLock();
+    }
+
+    /// <summary>
+    /// Writes take the store's exclusive access instead of EnterLock. Unlock releases either
+    /// through ExitLock.
+    /// </summary>
+    public override void EnterWrite()
+    {
+        this.Store.EnterExclusive();
+    }
+
+    public override void Unlock()
+    {
+        this.Store.ExitLock();
+    }
+
+    public override void Subscribe(DatasetFileCache cache)
+    {
+        // Only non-writable files are attached to the cache, keyed by Address, which is the id
+        // plus the revision.
+        if (this.file.CanWrite)
+        {
+            return;
+        }
+
+        this.file.Attach(this.Address, cache);
+    }
+
+    public int CompareKey(long key, TileEntry2 entry)
+    {
+        return ArrayUtil.lnt(key, entry.Key);
+    }
+
+    /// <summary>
+    /// Field order must match WriteEntry: key, file offset, width, height, flags.
+    /// </summary>
+    public TileEntry2 __neff8cf1c8c7be4f5905ec17b(BinaryStream stream)
+    {
+        long key = stream.__ne3a5ff210c78771f85561591();
+        long fileOffset = stream.__ne3a5ff210c78771f85561591();
+        int width = stream.__n9404d796e826097d3e131e25();
+        int height = stream.__n9404d796e826097d3e131e25();
+        int flags = stream.__n9404d796e826097d3e131e25();
+        return new TileEntry2(key, fileOffset, width, height, flags);
+    }
+
+    public long __n5989eab3da2adea1147e80bd(TileEntry2 entry)
+    {
+        return entry.Key;
+    }
+
+    public void WriteEntry(BinaryStream stream, TileEntry2 entry)
+    {
+        stream.__nf834c053dcc72d8f7aabd6c4(entry.Key);
+        stream.__nf834c053dcc72d8f7aabd6c4(entry.FileOffset);
+        stream.__n6b7be68753a75091b5bf8b15(entry.Width);
+        stream.__n6b7be68753a75091b5bf8b15(entry.Height);
+        stream.__n6b7be68753a75091b5bf8b15(entry.Flags);
+    }
+
+    protected override void ReleaseTile(PatchKey key)
+    {
+        long tileKey = key.scz();
+        // A missing key yields Empty with offset -1, so no block is handed to apxc.
+        TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
+
+        this.index.Remove(tileKey);
+
+        if (entry.FileOffset >= 0L)
+        {
+            this.Store.apxc(entry.FileOffset);
+        }
+    }
+
+    protected override void FlushTiles()
+    {
+        this.Store.FlushAll();
+    }
+
+    /// <summary>
+    /// Index fields are reused: Flags holds Refs and Height holds Slot. Kind is derived from the
+    /// key and offset. StoreTile writes with the same mapping.
+    /// </summary>
+    protected override TileInfo LookupTile(PatchKey key)
+    {
+        TileEntry2 entry = this.index.Find(key.scz(), TileEntry2.Empty);
+        return new TileInfo(entry.Flags, entry.Kind, entry.Height);
+    }
+
+    protected override ByteBuffer LookupTile(PatchKey key, out TileInfo info)
+    {
+        TileEntry2 entry = this.index.Find(key.scz(), TileEntry2.Empty);
+        ByteBuffer data = this.Store.ReadBlock(entry.FileOffset, null);
+        info = new TileInfo(entry.Flags, entry.Kind, entry.Height);
+        return data;
+    }
+
+    protected override void SaveGeoReference(Raster geoReference)
+    {
+        // The returned address is kept, and the next save passes it back in.
+        this.geoReferenceAddress = ModeCatalog.ResolveLodKey(this.Store, this.geoReferenceAddress, 42L, (ISerializable)geoReference, -1).kzg;
+    }
+
+    protected override void SaveMetadata(DatasetInfo metadata)
+    {
+        this.metadataAddress = ModeCatalog.ResolveLodKey(this.Store, this.metadataAddress, 50L, (ISerializable)metadata, -1).kzg;
+    }
+
+    protected override void StoreTile(PatchKey key, TileInfo info, ByteBuffer data = null)
+    {
+        long tileKey = key.scz();
+        TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
+
+        // Any state other than Something drops the existing block and keeps an entry with offset
+        // -1, which Kind reads back as ReadOnly.
+        if (info.State != Result.Something)
+        {
+            if (entry.FileOffset >= 0L)
+            {
+                this.Store.apxc(entry.FileOffset);
+            }
+
+            entry = new TileEntry2(tileKey, -1L, 0, info.Slot, info.Refs);
+        }
+        else if (data != null)
+        {
+            // The length is taken before the write. The old offset is passed to WriteBlock, and
+            // the entry keeps the offset it returns.
+            int length = data.Remaining;
+            long fileOffset = this.Store.WriteBlock(data.AsByteBuffer(), entry.FileOffset);
+            entry = new TileEntry2(tileKey, fileOffset, length, info.Slot, info.Refs);
+        }
+
+        this.index.Add(entry);
+    }
+
+    protected override void WriteHeader(int revision)
+    {
+        #region Write
+
+        BinaryStream stream = ((BufferedByteStream)this.file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(65536, true);
+        try
+        {
+            // stream.ajpy is set to 14 before the revision is written. It must stay in step with
+            // where Open reads the revision.
+            stream.ajpy = 14L;
+            stream.__n6b7be68753a75091b5bf8b15(revision);
+            stream.__n30c3185ea1a1cf4601c9e0d3();
+        }
+        finally
+        {
+            stream.Dispose();
+        }
+
+        #endregion
+    }
+
+    protected override void ReleaseResources()
+    {
+        if (Logger.moy(PixelPyramidDataset.Log))
+        {
+            Logger.moy(PixelPyramidDataset.Log, TextBuilder.ConcatWithValue("Disposing pyramid dataset: ", this.file.Path));
+        }
+
+        PyramidDatasetLoader loader = PixelPyramidBase.DatasetCache;
+        if (loader != null)
+        {
+            loader.Enter();
+            #region Abort
+
+            try
+            {
+                loader.Remove(this);
+            }
+            finally
+            {
+                loader.Exit();
+            }
+
+            #endregion
+        }
+
+        // Unsaved changes are flushed synchronously unless the file is fixed-size. Flush failures
+        // of type aav are logged rather than thrown, so disposal still completes.
+        bool fixedSize = this.file.IsFixedSize;
+        if (this.Store != null && this.Store.IsModified && !fixedSize)
+        {
+            try
+            {
+                IOUtils.CreateFlushTask(true).__ndda48569bfc6d60795556a5d(this, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+            }
+            catch (aav exception)
+            {
+                if (Logger.moz(PixelPyramidDataset.Log))
+                {
+                    Logger.mox(PixelPyramidDataset.Log, (TinmanException)exception);
+                }
+            }
+        }
+
+        // The store is disposed before the file it reads from.
+        if (this.Store != null)
+        {
+            this.Store.Dispose();
+            this.Store = null;
+        }
+        if (this.file != null)
+        {
+            this.file.Dispose();
+            this.file = null;
+        }
+
+        this.index = null;
+
+        base.ReleaseResources();
+    }
+
+    private PixelPyramidDataset([Borrowed] CachedStream file, SwitchState layout, int size, int tileSize, int padding, Guid128 id, Fit flags, RenderFlags2 options)
+        : base(layout, size, tileSize, padding, id, flags, options)
+    {
+        this.file = file;
+        // -1 means no geo-reference or metadata block has been written yet.
+        this.geoReferenceAddress = -1L;
+        this.metadataAddress = -1L;
+    }
+
+    static ArchiveIoException CreateError(string context, ErrorContext errorContext)
+    {
+        #region Throw
+
+        return ArchiveIoException.ForInvalidFile(context, errorContext.ajng, "PYR", null);
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Reads the header in order. It rejects a wrong magic number, a version other than 1, size or
+    /// tile exponents above 30, and a tile larger than the size. Example: exponents 10 and 8 give a
+    /// size of 1024 and a tile of 256.
+    /// </summary>
+    [Configure]
+    internal static PixelPyramidDataset Open([Borrowed] CachedStream file)
+    {
+        if (Logger.moy(PixelPyramidDataset.Log))
+        {
+            Logger.moy(PixelPyramidDataset.Log, TextBuilder.ConcatWithValue("Opening pyramid dataset: ", file.Path));
+        }
+
+        int size;
+        int tileSize;
+        int padding;
+
+        SwitchState layout;
+        Fit flags;
+        RenderFlags2 options;
+        int revision;
+        sbyte[] id;
+        long geoReferenceOffset;
+        long metadataOffset;
+        BlockStorage storage;
+
+        #region Validate
+
+        BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, false);
+        try
+        {
+            stream.ajpv = ByteOrder.LSB;
+            if (stream.__ne3a5ff210c78771f85561591() != 727905342106194057L)
+            {
+                throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
+            }
+            if (stream.__n4cb65dc9e1c32db99d49f9c6() != 1)
+            {
+                throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
+            }
+
+            if ((size = stream.__n7d30d0b2d6366892018320b2()) > 30)
+            {
+                throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
+            }
+
+            // A shift of 30 is the largest that keeps the int positive.
+            size = 1 << size;
+            if ((tileSize = stream.__n7d30d0b2d6366892018320b2()) > 30)
+            {
+                throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
+            }
+
+            tileSize = 1 << tileSize;
+            if (tileSize > size)
+            {
+                throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
+            }
+
+            // Header flag bits: 1 cube layout, 2 EagerValidate, 4 KeepData, 8 no saturations, 16
+            // depth instead of color, 32 no alpha.
+            int headerFlags = stream.__n96bd982904fa39f8ed43a7d3();
+            layout = (((headerFlags & 1) == 0) ? SwitchState.TwoDimensional : SwitchState.Cube);
+
+            flags = Fit.Nothing;
+            if ((headerFlags & 2) != 0)
+            {
+                flags |= Fit.EagerValidate;
+            }
+            if ((headerFlags & 4) != 0)
+            {
+                flags |= Fit.KeepData;
+            }
+
+            options = RenderFlags2.DefaultColorDistribution;
+            if ((headerFlags & 8) != 0)
+            {
+                options &= ~RenderFlags2.Saturations;
+            }
+            if ((headerFlags & 16) != 0)
+            {
+                options &= ~RenderFlags2.Color;
+                options |= RenderFlags2.Depth;
+            }
+            if ((headerFlags & 32) != 0)
+            {
+                options &= ~RenderFlags2.AlphaAvailable;
+            }
+
+            revision = stream.__n9404d796e826097d3e131e25();
+
+            id = new sbyte[16];
+            stream.__n94bbdb0b4f56e5ce33d4ce92(id, 0, id.Length);
+
+            stream.__nde0e4b48e13062abf29378fc(8L);
+
+            // Any negative offset is normalized to -1, meaning absent.
+            if ((geoReferenceOffset = stream.__ne3a5ff210c78771f85561591()) < 0L)
+            {
+                geoReferenceOffset = -1L;
+            }
+            if ((metadataOffset = stream.__ne3a5ff210c78771f85561591()) < 0L)
+            {
+                metadataOffset = -1L;
+            }
+
+            padding = stream.__n96bd982904fa39f8ed43a7d3();
+
+            stream.__nde0e4b48e13062abf29378fc(4L);
+
+            // Block storage starts after the 64-byte header.
+            storage = BlockStorage.Open(file.__na563f54185f098a16a76fcc3(), 64L);
+        }
+        finally
+        {
+            stream.Dispose();
+        }
+
+        #endregion
+        storage.EnterLock();
+        #region Construct
+
+        try
+        {
+            PixelPyramidDataset dataset = new PixelPyramidDataset(
+                (CachedStream)file.__na563f54185f098a16a76fcc3(),
+                layout,
+                tileSize,
+                size,
+                padding,
+                Guid128.kyu(id, 0),
+                flags,
+                options
+            );
+
+            dataset.Store = storage;
+
+            Raster geoReference = null;
+            #region Geo-Reference
+
+            // An unreadable geo-reference is logged and dropped. The address is reset, so the
+            // dataset still opens, and the next save starts from no address.
+            if ((dataset.geoReferenceAddress = geoReferenceOffset) != -1L)
+            {
+                try
+                {
+                    geoReference = (Raster)ShapeFormat.nbj(storage.ReadBlock(geoReferenceOffset, null));
+                }
+                catch (ArchiveIoException exception)
+                {
+                    if (Logger.mpd(PixelPyramidDataset.Log))
+                    {
+                        Logger.mpd(PixelPyramidDataset.Log, TextBuilder.CreateParser("Cannot deserialize geo-reference:\r\n#").njh(exception.Message, (TextEscaper)null));
+                    }
+
+                    geoReference = null;
+                    dataset.geoReferenceAddress = -1L;
+                }
+            }
+
+            #endregion
+
+            DatasetInfo metadata = null;
+            #region Metadata
+
+            // Unreadable metadata is handled the same way as the geo-reference.
+            if ((dataset.metadataAddress = metadataOffset) != -1L)
+            {
+                try
+                {
+                    metadata = (DatasetInfo)ShapeFormat.nbj(storage.ReadBlock(metadataOffset, null));
+                }
+                catch (ArchiveIoException exception)
+                {
+                    if (Logger.mpd(PixelPyramidDataset.Log))
+                    {
+                        Logger.mpd(PixelPyramidDataset.Log, TextBuilder.CreateParser("Cannot deserialize metadata:\r\n#").njh(exception.Message, (TextEscaper)null));
+                    }
+
+                    metadata = null;
+                    dataset.metadataAddress = -1L;
+                }
+            }
+
+            #endregion
+
+            dataset.Initialize(geoReference, metadata, revision);
+            // The index is loaded after Initialize, still under the storage lock.
+            dataset.index = BlockMap<long, TileEntry2>.Load(
+                dataset.Store,
+                dataset,
+                dataset,
+                BlockPointer.FromAbsolute(34L)
+            );
+
+            return dataset;
+        }
+        finally
+        {
+            storage.ExitLock();
+        }
+
+        #endregion
+    }
+
+    public static readonly LogChannel Log = LogFactory.apub("Tinman.Terrain.Pyramids.PixelPyramid_Dataset");
+}

@@ -1,0 +1,1624 @@
+using System;
+
+[Singleton]
+internal sealed class Palette
+{
+    #region Constructors
+
+    private Palette(long text, long foreground, long background, long highlight)
+    {
+        Text = text;
+        Foreground = foreground;
+        Background = background;
+        Highlight = highlight;
+        // The order matters: BackgroundShade must exist before MutedRaised, and Accent must exist
+        // before SurfaceRaised and Border.
+        BackgroundShade = TestColorConstraint(0.1, Background, Background, 0, 1000);
+        // Picks whichever of the two adjusted variants stands farther from the background.
+        Accent = TestColorConstraint(Background, PackedColor.AdjustChannels(Background, 250, -500), PackedColor.AdjustChannels(Background, -250, -500));
+        SurfaceRaised = TestColorConstraint(0.1, Accent, Accent, 0, 1000);
+        Border = TestColorConstraint(0.3, Background, PackedColor.Average(Text, Accent), -1000, 1000);
+        Overlay = -9187343239835811840L;
+        Muted = TestColorConstraint(0.1, Background, Text, -750, 750);
+        MutedRaised = TestColorConstraint(0.1, BackgroundShade, Text, -750, 750);
+        ForegroundSubtle = TestColorConstraint(0.2, Background, Foreground, 0, 1000);
+        HighlightSubtle = TestColorConstraint(0.2, Background, Highlight, 0, 1000);
+    }
+
+    #endregion
+
+    #region Public Methods
+
+    [Factory]
+    public static Palette Create(long textColor, long foreground, long background, long highlight)
+    {
+        // Each base colour is reduced to 16 bits and the four are packed into one 64-bit key, so
+        // nearby colours that reduce to the same 16 bits share one cached palette.
+        long unitCombo = (long)PackedColor.ToRgb565(textColor, true) << 48 | (long)PackedColor.ToRgb565(foreground, true) << 32 | (long)PackedColor.ToRgb565(background, true) << 16 | PackedColor.ToRgb565(highlight, true);
+        int index = opParams.Fetch(unitCombo);
+        // A negative result means a new slot was claimed; -1 - index maps it back to 0..15 and the
+        // palette must be built there before it is returned.
+        if (index < 0)
+        {
+            // For example a fetch result of -1 maps to slot 0, and -16 maps to slot 15.
+            index = -1 - index;
+            Instances[index] = new Palette(textColor, foreground, background, highlight);
+        }
+        return Instances[index];
+    }
+
+    public static void DrawText(RenderContext ret, FontHandle font, string text, int x, int y, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
+    {
+        ret.abuc(font, text, x, y, baseColor, align, BlendColor(baseColor, highColor));
+    }
+
+    public static void DrawImage(RenderContext ret, Drawable font, Size2 extent, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
+    {
+        DrawFrame(ret, font, extent.miv, extent.miw, baseColor, highColor, align);
+    }
+
+    public static void DrawFrame(RenderContext ret, Drawable font, int x, int y, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
+    {
+        long temp;
+        // A zero blend adds nothing, so the extra draw pass is skipped and only the base colour is
+        // drawn.
+        if ((temp = BlendColor(baseColor, highColor)) != 0L)
+        {
+            ret.abud(font, x, y, align, temp);
+        }
+        ret.abuc(font, x, y, align, baseColor);
+    }
+
+    [HotPath]
+    public static long BlendColor(long a, long b)
+    {
+        // Two 24-bit colours fill 48 bits of the key, so each ordered pair of colours has its own
+        // cache entry.
+        long tempKey = (long)PackedColor.ToRgb24(a, true) << 24 | PackedColor.ToRgb24(b, true);
+        int num;
+        // As in Create, a negative slot means a miss, and the blend is computed once and stored;
+        // hits return the stored value without recomputation.
+        if ((num = opParamsA.Fetch(tempKey)) < 0)
+        {
+            num = -1 - num;
+            opParamsCC[num] = TestColorOverlapMain(a, b);
+        }
+        return opParamsCC[num];
+    }
+
+    #endregion
+
+    #region Private Methods
+
+    /// <summary>
+    /// Returns whichever of the two colours lies perceptually farther from the given colour; on a
+    /// tie it returns otherColor.
+    /// </summary>
+    [HotPath]
+    private static long TestColorConstraint(long color, long referenceColor, long otherColor)
+    {
+        double num = PackedColor.PerceptualDistance(color, referenceColor);
+        double num2 = PackedColor.PerceptualDistance(color, otherColor);
+        if (!(num > num2))
+        {
+            return otherColor;
+        }
+        return referenceColor;
+    }
+
+    [HotPath]
+    private static long TestColorOverlapMain(long baseColor, long highColor)
+    {
+        double num = double.MaxValue;
+        int result = 0;
+        // Steps of 257 walk the 16-bit mix range in 255 equal steps (257 × 255 = 65535), skipping
+        // zero, and keep the step whose distance difference is smallest.
+        for (int i = 257; i < 65536; i += 257)
+        {
+            long num2 = PackedColor.Lerp(highColor, -281474976710656L, i);
+            double num3 = MathUtil.lxf(PackedColor.PerceptualDistance(highColor, num2) -
+                                  PackedColor.PerceptualDistance(baseColor, num2));
+            // Uses "not greater", so on a tie the later, larger step wins.
+            if (!(num3 > num))
+            {
+                num = num3;
+                result = i;
+            }
+        }
+        // The best step, scaled by the remaining error, becomes only the alpha of a black colour;
+        // the other channels are always zero.
+        return PackedColor.FromChannels(0, 0, 0, (int)(result * MathUtil.lxv(num)));
+    }
+
+    /// <summary>
+    /// Tries every channel adjustment from i to j and keeps the candidate whose perceptual distance
+    /// from the reference is closest to the requested amount; this runs up to 2001 candidates per
+    /// call.
+    /// </summary>
+    [HotPath]
+    private static long TestColorConstraint(double amount, long reference, long source, int i = -1000, int j = 1000)
+    {
+        long result = source;
+        double num = double.MaxValue;
+        // Both bounds are inclusive.
+        for (int k = i; k <= j; k++)
+        {
+            long c = PackedColor.AdjustChannels(source, k, 0);
+            double num2 = MathUtil.lxf(amount - PackedColor.PerceptualDistance(reference, c));
+            // Strict less-than keeps the first candidate among equals; if nothing beats MaxValue
+            // the source colour is returned unchanged.
+            if (num2 < num)
+            {
+                num = num2;
+                result = c;
+            }
+        }
+        return result;
+    }
+
+    #endregion
+
+    #region Internals
+
+    /// <summary>
+    /// Releases both caches and clears their backing arrays together, so a later fetch cannot
+    /// return a slot whose stored value came from before the reset.
+    /// </summary>
+    internal static void ResetCaches()
+    {
+        opParamsA.ReleaseAll();
+        for (int i = 0; i < opParamsCC.Length; i++)
+        {
+            opParamsCC[i] = 0L;
+        }
+        opParams.ReleaseAll();
+        for (int j = 0; j < Instances.Length; j++)
+        {
+            Instances[j] = null;
+        }
+    }
+
+    #endregion
+
+    #region Fields
+
+    /// <summary>
+    /// Built directly with the constructor rather than through Create, so it stays outside the
+    /// 16-slot cache and survives ResetCaches.
+    /// </summary>
+    public static readonly Palette Dark = new Palette(-281474976710656L, PackedColor.FromRgb24(16013312, true), -24460211983936L, -281474976645121L);
+    [Singleton]
+    private static readonly LongKeyLruCache opParamsA = new LongKeyLruCache(256, 0L);
+    /// <summary>
+    /// Sized to match opParamsA's 256 slots.
+    /// </summary>
+    private static readonly long[] opParamsCC = new long[256];
+    [Singleton]
+    private static readonly LongKeyLruCache opParams = new LongKeyLruCache(16, 0L);
+    /// <summary>
+    /// Sized to match opParams' 16 slots, so every index it hands back is valid here.
+    /// </summary>
+    private static readonly Palette[] Instances = new Palette[16];
+
+    #region Properties
+
+    public readonly long Text;
+    public readonly long Foreground;
+    public readonly long Background;
+    public readonly long Highlight;
+
+    public readonly long BackgroundShade;
+    public readonly long Accent;
+    public readonly long SurfaceRaised;
+    public readonly long Border;
+    public readonly long Overlay;
+    public readonly long Muted;
+    public readonly long MutedRaised;
+    public readonly long ForegroundSubtle;
+    public readonly long HighlightSubtle;
+
+    #endregion
+
+    #region Public Methods
+
+    [Factory]
+    public static Palette ForWidget(GuiComponent a) => Create(StyleProperties.TextColor.Get(a), StyleProperties.ForegroundColor.Get(a), StyleProperties.BackgroundColor.Get(a), StyleProperties.HighlightColor.Get(a));
+
+    #endregion
+
+    #endregion
+}
+
+[TestHook]
+[Flag]
+[Inline]
+internal struct ShadowSpec
+{
+    #region Constructors
+
+    public ShadowSpec(int offset, int alpha)
+    {
+        this.Offset = offset;
+        this.alpha = alpha;
+    }
+
+    #endregion
+
+    #region Properties
+
+    public readonly int Offset;
+    public readonly int alpha;
+    public long BlurColor => PackedColor.FromBytes(0, 0, 0, alpha);
+
+    #endregion
+
+    #region Fields
+
+    public static readonly ShadowSpec Standard = new ShadowSpec(1, 96);
+
+    public static readonly ShadowSpec Default = default(ShadowSpec);
+
+    #endregion
+}
+
+internal static class StyleProperties
+{
+    #region Fields
+
+    public static readonly StyleKey<long> BackgroundColor = new StyleKey<long>("BackgroundColor", Palette.Dark.Background);
+
+    public static readonly StyleKey<int> Baseline = new StyleKey<int>("Baseline", 0);
+
+    public static readonly StyleKey<BorderSpec> Border = new StyleKey<BorderSpec>("Border", BorderSpec.abaz);
+
+    [DebugOnly]
+    public static readonly StyleKey<bool> DebugShowBaselines = new StyleKey<bool>("DebugShowBaselines", false);
+
+    [DebugOnly]
+    public static readonly StyleKey<bool> DebugShowBounds = new StyleKey<bool>("DebugShowBounds", false);
+
+    [DebugOnly]
+    public static readonly StyleKey<bool> DebugShowFocusable = new StyleKey<bool>("DebugShowFocusable", false);
+
+    public static readonly StyleKey<long> ForegroundColor = new StyleKey<long>("ForegroundColor", Palette.Dark.Foreground);
+
+    public static readonly StyleKey<long> HighlightColor = new StyleKey<long>("HighlightColor", Palette.Dark.Highlight);
+
+    public static readonly StyleKey<IComparableKey> Icon = new StyleKey<IComparableKey>("Icon", null);
+
+    public static readonly StyleKey<string> Label = new StyleKey<string>("Label", null);
+
+    public static readonly StyleKey<int> Padding = new StyleKey<int>("Padding", 0);
+
+    public static readonly StyleKey<ShadowSpec> Shadow = new StyleKey<ShadowSpec>("Shadow", ShadowSpec.Standard);
+
+    public static readonly StyleKey<Size2> Size = new StyleKey<Size2>("Size", Size2.miu);
+
+    public static readonly StyleKey<TextFlags> TextAlign = new StyleKey<TextFlags>("TextAlign", TextFlags.Left | TextFlags.Top);
+
+    public static readonly StyleKey<long> TextColor = new StyleKey<long>("TextColor", Palette.Dark.Text);
+
+    public static readonly StyleKey<IComparableKey> TextFont = new StyleKey<IComparableKey>("TextFont", FontHandle.abvy);
+
+    public static readonly StyleKey<IComparableKey> TextFontHint = new StyleKey<IComparableKey>("TextFontHint", FontHandle.abwa);
+
+    #endregion
+}
+
+[TestHook]
+[Flag]
+[Inline]
+internal struct StyleSelector : IEquatable<StyleSelector>
+{
+    #region Constructors
+
+    public StyleSelector(string a)
+    {
+        Name = a;
+        Variant = null;
+        // The hash is computed once here; GetHashCode returns it without recomputing.
+        hash = CalculateHash(a, null);
+    }
+
+    public StyleSelector(string a, string b)
+    {
+        Name = a;
+        Variant = b;
+        hash = CalculateHash(a, b);
+    }
+
+    #endregion
+
+    #region Methods
+
+    public bool Equals(StyleSelector other) => StringUtil.apmu(Name, other.Name) && StringUtil.apmu(Variant, other.Variant);
+
+    [HotPath]
+    public override int GetHashCode() => hash;
+
+    /// <summary>
+    /// Fallback order is name.variant, then name alone, then Any; Any, whose Name is null, has no
+    /// parent and ends the chain.
+    /// </summary>
+    public bool TryGetParent(out StyleSelector a)
+    {
+        if (Variant != null)
+        {
+            a = new StyleSelector(Name);
+            return true;
+        }
+        if (Name == null)
+        {
+            a = this;
+            return false;
+        }
+        a = Any;
+        return true;
+    }
+
+    public override string ToString()
+    {
+        if (Name == null)
+        {
+            return "*";
+        }
+        if (Variant == null)
+        {
+            return TextBuilder.CreateParser("#.*").njh(Name, null);
+        }
+        return TextBuilder.CreateEncoder("#.#").nji(Name, null).njh(Variant, null);
+    }
+
+    [HotPath]
+    public StyleSelector WithVariant(string a)
+    {
+        // An empty variant is treated as no variant, so it matches the plain-name selector.
+        if (StringUtil.apmq(a))
+        {
+            return new StyleSelector(Name);
+        }
+        return new StyleSelector(Name, a);
+    }
+
+    private static int CalculateHash(string a, string b)
+    {
+        return HashCodeCombiner.CombineString(a, HashCodeCombiner.CombineString(b, 133565902, true), true);
+    }
+
+    #endregion
+
+    #region Fields
+
+    /// <summary>
+    /// The default value, with a null name and variant, is the root of every fallback chain.
+    /// </summary>
+    public static readonly StyleSelector Any;
+
+    #region Properties
+
+    public readonly string Name;
+    public readonly string Variant;
+    private readonly int hash;
+
+    #endregion
+
+    #endregion
+}
+
+[Singleton]
+internal sealed class StyleKey<T> : INamed2
+{
+    #region Constructors
+
+    public StyleKey(string a, T b)
+    {
+        keyName = a;
+        defaultValue = b;
+    }
+
+    #endregion
+
+    #region Indexer
+
+    [HotPath]
+    public T Get(GuiComponent widget) => Cast2<T>.kvl(Lookup(widget, widget.ResolvedStyle), defaultValue);
+
+    [HotPath]
+    public T GetOr(GuiComponent widget, T fallback) => Cast2<T>.kvl(Lookup(widget, widget.ResolvedStyle), fallback);
+
+    [HotPath]
+    public T GetFor(GuiComponent a, T b, StyleSelector x) => Cast2<T>.kvl(Lookup(a, x), b);
+    #endregion
+
+    #region Methods
+
+    public void Set(GuiComponent widget, T value)
+    {
+        SetFor(widget, value, StyleSelector.Any);
+    }
+
+    /// <summary>
+    /// Creates the store lazily and marks layout dirty so the change is picked up on the next
+    /// layout pass.
+    /// </summary>
+    public void SetFor(GuiComponent widget, T value, StyleSelector style)
+    {
+        if (widget.Cursor == null)
+        {
+            widget.Cursor = new StyleStore();
+        }
+        // The value is boxed to object; a null box would delete the entry, because Write treats
+        // null as removal.
+        widget.Cursor.Write(this, Cast2<T>.kvl(value), style);
+        widget.MarkLayoutDirty();
+    }
+
+    /// <summary>
+    /// Does nothing if the widget has never stored a value.
+    /// </summary>
+    public void Clear(GuiComponent widget, StyleSelector style)
+    {
+        if (widget.Cursor == null)
+        {
+            return;
+        }
+        widget.Cursor.Write(this, null, style);
+        widget.MarkLayoutDirty();
+    }
+
+    /// <summary>
+    /// Searches the widget itself first, then each ancestor, and at every level tries the selector
+    /// and then its parents; the first non-null stored value wins, and null means nothing was
+    /// found.
+    /// </summary>
+    private object Lookup(GuiComponent widget, StyleSelector style)
+    {
+        GuiComponent current = widget;
+        do
+        {
+            StyleStore sets;
+            if ((sets = current.Cursor) != null)
+            {
+                StyleSelector spes = style;
+                do
+                {
+                    object obj;
+                    if ((obj = sets.Read(this, spes)) != null)
+                    {
+                        return obj;
+                    }
+                } while (spes.TryGetParent(out spes));
+            }
+            current = current.Parent;
+        } while (current != null);
+        return null;
+    }
+
+    #endregion
+
+    #region Fields
+
+    #region Properties
+
+    private readonly T defaultValue;
+    private readonly string keyName;
+    public string KeyName => keyName;
+
+    #endregion
+
+    #endregion
+}
+
+/// <summary>
+/// Holds local style values, grouped by style selector and key name.
+/// </summary>
+internal sealed class StyleStore
+{
+    #region Fields
+
+    private IDictionaryBase<StyleSelector, IDictionaryBase<string, object>> entries;
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// Gets the local value of a parameter in this widget.
+    /// </summary>
+    public object Read(INamed2 which, StyleSelector style)
+    {
+        if (entries == null)
+        {
+            return null;
+        }
+        IDictionaryBase<string, object> subSets = ((IPairCollection<StyleSelector, IDictionaryBase<string, object>>)entries).GetValueOrDefault(style, null);
+        if (subSets == null)
+        {
+            return null;
+        }
+        return ((IPairCollection<string, object>)subSets).GetValueOrDefault(which.Label, null);
+    }
+
+    /// <summary>
+    /// Sets the local value of a parameter in this widget. A null value removes it.
+    /// </summary>
+    public void Write(INamed2 key, object what, StyleSelector style)
+    {
+        IDictionaryBase<string, object> values;
+        // Removing the last value drops its selector map, and removing the last selector drops the
+        // whole dictionary, so empty widgets keep no storage.
+        if (what == null)
+        {
+            if (entries == null)
+            {
+                return;
+            }
+            values = ((IPairCollection<StyleSelector, IDictionaryBase<string, object>>)entries).GetValueOrDefault(style, null);
+            if (values == null)
+            {
+                return;
+            }
+            values.__ne8e1f3a369195a4364dec018(key.Label, null);
+            if (values.Length == 0)
+            {
+                entries.__ne8e1f3a369195a4364dec018(style, null);
+                if (entries.Length == 0)
+                {
+                    entries = null;
+                }
+            }
+            return;
+        }
+        if (entries == null)
+        {
+            // Selector maps are created on the first write only.
+            entries = new ConfigHashMap<StyleSelector, IDictionaryBase<string, object>>(new Equality<StyleSelector>(DefaultComparers2<StyleSelector>.pgf), 12);
+        }
+        values = ((IPairCollection<StyleSelector, IDictionaryBase<string, object>>)entries).GetValueOrDefault(style, null);
+        if (values == null)
+        {
+            ConfigHashMap<string, object> obj = new ConfigHashMap<string, object>(StringUtil.knz, StringUtil.koa, 12);
+            values = obj;
+            entries.SetValue(style, obj);
+        }
+        values.SetValue(key.Label, what);
+    }
+
+    #endregion
+}
+
+internal sealed class ContentLayout
+{
+    #region Fields
+
+    private int width;
+    private int height;
+    private GuiComponent widget;
+    private bool measureDirty;
+    private bool arrangeDirty;
+    private IComparableKey hintFont;
+    private IComparableKey textFont;
+    private string text;
+    private IComparableKey icon;
+    private bool iconLeading;
+    private int textBaselineOffset;
+    private Size2 textSize;
+    private Size2 iconSize;
+    private int spacing;
+    private Size2 bounds;
+    private int titleBaselineOffset;
+    private Size2 titleSize;
+    private int padding;
+    private Size2 textPosition;
+    private Size2 iconPosition;
+    private Size2 titlePosition;
+    private string title;
+    private TextFlags alignment;
+    private bool reversed;
+
+    #region Properties
+
+    public int Width
+    {
+        set
+        {
+            if (value == width)
+            {
+                return;
+            }
+            width = value;
+            InvalidateArrange();
+        }
+    }
+
+    public int Height
+    {
+        set
+        {
+            if (value == height)
+            {
+                return;
+            }
+            height = value;
+            InvalidateArrange();
+        }
+    }
+
+    public IComparableKey TextFontHint
+    {
+        set
+        {
+            if (EqualityHelper<IComparableKey>.pgg(value, hintFont))
+            {
+                return;
+            }
+            hintFont = value;
+            InvalidateMeasure();
+        }
+    }
+
+    public IComparableKey TextFont
+    {
+        set
+        {
+            if (EqualityHelper<IComparableKey>.pgg(value, textFont))
+            {
+                return;
+            }
+            textFont = value;
+            InvalidateMeasure();
+        }
+    }
+
+    public string Text
+    {
+        get
+        {
+            return text;
+        }
+        set
+        {
+            // Assigning the same value does nothing, so layout is not invalidated needlessly.
+            string a = StringUtil.koe(value, null);
+            if (StringUtil.apmu(a, text))
+            {
+                return;
+            }
+            text = a;
+            InvalidateMeasure();
+        }
+    }
+
+    public IComparableKey Icon
+    {
+        get
+        {
+            return icon;
+        }
+        set
+        {
+            if (EqualityHelper<IComparableKey>.pgg(value, icon))
+            {
+                return;
+            }
+            icon = value;
+            InvalidateMeasure();
+        }
+    }
+
+    public bool IconLeading
+    {
+        set
+        {
+            if (value == iconLeading)
+            {
+                return;
+            }
+            iconLeading = value;
+            InvalidateArrange();
+        }
+    }
+
+    public Size2 LabelBounds
+    {
+        // Reading this property triggers a measure if one is pending.
+        get
+        {
+            Measure();
+            return bounds;
+        }
+    }
+
+    public int Padding
+    {
+        get
+        {
+            return padding;
+        }
+        set
+        {
+            if (value == padding)
+            {
+                return;
+            }
+            padding = value;
+            InvalidateMeasure();
+        }
+    }
+
+    public Size2 IconPosition
+    {
+        get
+        {
+            Arrange();
+            return textPosition;
+        }
+    }
+
+    public Size2 ArrowPosition
+    {
+        get
+        {
+            Arrange();
+            return iconPosition;
+        }
+    }
+
+    public Size2 TextPosition
+    {
+        get
+        {
+            Arrange();
+            return titlePosition;
+        }
+    }
+
+    public string Title
+    {
+        get
+        {
+            return title;
+        }
+        set
+        {
+            string a = StringUtil.koe(value, null);
+            if (StringUtil.apmu(a, title))
+            {
+                return;
+            }
+            title = a;
+            InvalidateMeasure();
+        }
+    }
+
+    public TextFlags Alignment
+    {
+        set
+        {
+            if (value == alignment)
+            {
+                return;
+            }
+            alignment = value;
+            InvalidateArrange();
+        }
+    }
+
+    public bool Reversed
+    {
+        set
+        {
+            if (value == reversed)
+            {
+                return;
+            }
+            reversed = value;
+            InvalidateArrange();
+        }
+    }
+
+    #endregion
+
+    #endregion
+
+    #region Constructors
+
+    public ContentLayout()
+    {
+        textFont = FontHandle.abvy;
+        hintFont = FontHandle.abwa;
+        textSize = Size2.miu;
+        iconSize = Size2.miu;
+        bounds = Size2.miu;
+        titleSize = Size2.miu;
+        textPosition = Size2.miu;
+        iconPosition = Size2.miu;
+        titlePosition = Size2.miu;
+    }
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// Updates the layout properties from the given widget's styles.
+    /// </summary>
+    public void ApplyStyle(GuiComponent a)
+    {
+        // Switching to another widget forces a new measure, because fonts are resolved through
+        // that widget's render context.
+        if (!ReferenceEquals(widget, a))
+        {
+            widget = a;
+            InvalidateMeasure();
+        }
+        Padding = StyleProperties.Padding.Get(a);
+        TextFont = StyleProperties.TextFont.Get(a);
+        TextFontHint = StyleProperties.TextFontHint.Get(a);
+        // Only the horizontal alignment bits are kept.
+        Alignment = StyleProperties.TextAlign.GetOr(a, TextFlags.Center) & (TextFlags.Left | TextFlags.Right);
+    }
+
+    /// <summary>
+    /// Updates layout properties if needed.
+    /// </summary>
+    private void Measure()
+    {
+        if (!measureDirty)
+        {
+            return;
+        }
+        measureDirty = false;
+        RenderContext context = widget.RenderContext;
+        spacing = padding;
+        int total = 0;
+        int maxHeight = 0;
+        int count = 0;
+        FontHandle font;
+        Drawable image;
+        // A title whose font cannot be resolved is measured as empty.
+        if (title != null && (font = (FontHandle)context.aord.__n5e72055f480b72df27fff8a3(textFont, null)) != null)
+        {
+            TextRun run = TextMeasure.abuv((ICharClassifier)font, title, 0, -1);
+            total += run.Advance;
+            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.abuw(font));
+            count++;
+            spacing = MathUtil.lxh(spacing, TextMeasure.abuv((ICharClassifier)font));
+            titleSize = new Size2(run.Advance, TextMeasure.abuw(font));
+            titleBaselineOffset = TextMeasure.abux(font);
+        }
+        else
+        {
+            titleBaselineOffset = 0;
+            titleSize = Size2.miu;
+        }
+        if (text != null && (font = (FontHandle)context.aord.__n5e72055f480b72df27fff8a3(hintFont, null)) != null)
+        {
+            TextRun run = TextMeasure.abuv((ICharClassifier)font, text, 0, -1);
+            total += run.Advance;
+            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.abuw(font));
+            count++;
+            spacing = MathUtil.lxh(spacing, run.aotf);
+            textSize = new Size2(run.Advance, run.Offset + 2 * run.aotf);
+            textBaselineOffset = -run.Extent;
+        }
+        else
+        {
+            textBaselineOffset = 0;
+            textSize = Size2.miu;
+        }
+        if (icon != null && (image = (Drawable)context.aord.__n5e72055f480b72df27fff8a3(icon, null)) != null)
+        {
+            iconSize = image.aoqx;
+            total += iconSize.miv;
+            // The icon's height includes spacing above and below it.
+            maxHeight = MathUtil.lxh(maxHeight, iconSize.miw + 2 * spacing);
+            count++;
+        }
+        else
+        {
+            iconSize = Size2.miu;
+        }
+        // Gaps lie only between the items present: with three items there are two gaps, and with
+        // none the count stays at zero instead of going negative.
+        count = MathUtil.lxh(0, count - 1);
+        // There is one spacing on each outer edge plus one per gap; for example two items with
+        // spacing 4 add (2 + 1) × 4 = 12.
+        total += (2 + count) * spacing;
+        bounds = new Size2(total, maxHeight);
+    }
+
+    private void Arrange()
+    {
+        if (!arrangeDirty)
+        {
+            return;
+        }
+        arrangeDirty = false;
+        Measure();
+        int position, extent;
+        // Slack is the free room left after the measured content, split by alignment; it can be
+        // negative when the content does not fit.
+        int slack = height - bounds.miv;
+        int before;
+        int after;
+        switch (alignment)
+        {
+            case TextFlags.Left:
+                before = 0;
+                after = slack;
+                break;
+            case TextFlags.Right:
+                before = slack;
+                after = 0;
+                break;
+            default:
+                // With odd slack, the extra pixel goes after the content.
+                before = slack / 2;
+                after = slack - before;
+                break;
+        }
+        extent = MathUtil.lxh(width, bounds.miw);
+        position = spacing;
+        // In normal order the leading slack comes before the icon; when reversed, it comes after a
+        // leading icon.
+        if (!reversed)
+        {
+            position += before;
+        }
+        if (iconLeading)
+        {
+            iconPosition = new Size2(position, extent - iconSize.miw >> 1);
+            if (iconSize.miv > 0)
+            {
+                position += iconSize.miv + spacing;
+            }
+        }
+        if (reversed)
+        {
+            position += before;
+        }
+        // The +1 before halving rounds the centring offset up; the leading icon uses no +1.
+        titlePosition = new Size2(position, titleBaselineOffset + (extent - titleSize.miw + 1 >> 1));
+        if (titleSize.miv > 0)
+        {
+            position += titleSize.miv + spacing;
+        }
+        if (reversed)
+        {
+            position += after;
+        }
+        textPosition = new Size2(position, textBaselineOffset + (extent - textSize.miw + 1 >> 1));
+        if (textSize.miv > 0)
+        {
+            position += textSize.miv + spacing;
+        }
+        if (!iconLeading)
+        {
+            iconPosition = new Size2(position, extent - iconSize.miw + 1 >> 1);
+        }
+    }
+
+    /// <summary>
+    /// A measure change always forces a new arrange as well, because positions depend on the sizes.
+    /// </summary>
+    private void InvalidateMeasure()
+    {
+        measureDirty = true;
+        InvalidateArrange();
+    }
+
+    private void InvalidateArrange()
+    {
+        arrangeDirty = true;
+    }
+
+    #endregion
+}
+
+internal sealed class ChoiceBox : GuiComponent
+{
+    #region Private
+
+    protected override int ComputeZOrder()
+    {
+        if (vertical)
+        {
+            return 1 + TextMeasure.abux(primaryBuffer) + primaryBuffer.aosp;
+        }
+        return 2 + dop.abad(choiceRowHeight, choiceRowHeight);
+    }
+
+    protected override Size2 ComputePosition()
+    {
+        Size2 a = base.ComputePosition();
+        int b = 0;
+        for (int x = 0; x < choicesCollection.Length; x++)
+        {
+            b = MathUtil.lxh(b, TextMeasure.aqlt((ICharClassifier)primaryBuffer, choicesCollection.GetAt(x).ResolveText(this), 0, -1));
+        }
+        if (vertical)
+        {
+            b += 2 + 2 * TextMeasure.abuv((ICharClassifier)primaryBuffer);
+            a = new Size2(choicesCollection.Length * b, TextMeasure.abuw(primaryBuffer) + 2);
+        }
+        else
+        {
+            int y = dop.abad(primaryBuffer);
+            choiceRowHeight = y;
+            checkPainter = new CheckboxPainter(renderState, y, choicesCollection.Length * choiceRowHeight);
+            b = MathUtil.lxh(b, y);
+            a = a.mja(checkPainter.Width + b + 10, checkPainter.Height + 4);
+        }
+        return a;
+    }
+
+    protected override bool TryHandleInput(ShaderOperand a)
+    {
+        if (a.adif == ProcessingStage.KeyDown && a.LacksFlags(CodeFlags.Shift | CodeFlags.Control | CodeFlags.Alt))
+        {
+            switch (a.Register)
+            {
+                case TokenKind2.Up:
+                case TokenKind2.Left:
+                    SelectedIndex = choice - 1;
+                    return true;
+                case TokenKind2.Down:
+                case TokenKind2.Right:
+                    SelectedIndex = choice + 1;
+                    return true;
+                case TokenKind2.Home:
+                    SelectedIndex = 0;
+                    return true;
+                case TokenKind2.End:
+                    SelectedIndex = choicesCollection.Length - 1;
+                    return true;
+                // D0 selects the tenth choice (index 9), following the 1-9-0 keyboard row; with
+                // fewer choices the setter clamps it to the last one.
+                case TokenKind2.D0:
+                    SelectedIndex = 9;
+                    return true;
+                case TokenKind2.D1:
+                case TokenKind2.D2:
+                case TokenKind2.D3:
+                case TokenKind2.D4:
+                case TokenKind2.D5:
+                case TokenKind2.D6:
+                case TokenKind2.D7:
+                case TokenKind2.D8:
+                case TokenKind2.D9:
+                    // D1 through D9 are assumed to be consecutive enum values, so D1 selects index
+                    // 0 and D9 selects index 8; the setter clamps indices past the last choice.
+                    SelectedIndex = (int)a.Register - (int)TokenKind2.D1;
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    protected override bool HandleFocusInput(ShaderOperand a)
+    {
+        if (a.IsSlot(SearchDirection.Primary, CodeFlags.None) || a.adif == ProcessingStage.PointerMove && a.adia == CodeFlags.PrimaryButton)
+        {
+            // Open runs before the index is set, so the selection change happens on the opened
+            // state.
+            Open();
+            if (vertical)
+            {
+                // In the vertical mode the choices share the width equally, so the pointer x
+                // scaled by Length/Width gives the column; for example x=150, 3 choices, Width=300
+                // gives index 1.
+                SelectedIndex = a.adib.miv * choicesCollection.Length / Width;
+            }
+            else
+            {
+                // In the other mode each choice is one row of choiceRowHeight, so pointer y
+                // divided by that height gives the row index; the setter clamps overshoot.
+                SelectedIndex = a.adib.miw / choiceRowHeight;
+            }
+            return true;
+        }
+        return base.HandleFocusInput(a);
+    }
+
+    protected override void ReleaseResources()
+    {
+        choicesCollection = null;
+        activeChoice = null;
+        base.ReleaseResources();
+    }
+
+    protected override void __n12d7b97ced2a500daba232d0(RenderContext a)
+    {
+        DrawFrame(vertical, 4);
+        int b = SelectedIndex;
+        if (vertical)
+        {
+            if (choicesCollection.Length > 0)
+            {
+                int x = Width / choicesCollection.Length;
+                long y = SelectBorderColor(true);
+                for (int i = 0; i < choicesCollection.Length; i++)
+                {
+                    int right = (i + 1) * x;
+                    int top = 1 + TextMeasure.abux(primaryBuffer);
+                    string label = choicesCollection.GetAt(i).ResolveText(this);
+                    Palette.DrawText(a, primaryBuffer, label, RenderContext.abuc(TextFlags.Center, right - TextMeasure.aqlt((ICharClassifier)primaryBuffer, label, 0, -1), i * x), top, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
+                    if (i < choicesCollection.Length - 1)
+                    {
+                        a.abud(right, 0, Height, y);
+                    }
+                }
+                return;
+            }
+        }
+        else
+        {
+            int top = 2 + dop.abad(choiceRowHeight, choiceRowHeight) - primaryBuffer.aosp;
+            for (int i = 0; i < choicesCollection.Length; i++)
+            {
+                Palette.DrawText(a, primaryBuffer, choicesCollection.GetAt(i).ResolveText(this), RenderContext.abuc(align, Width - 6, checkPainter.Width + 5), top + i * choiceRowHeight, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
+            }
+            checkPainter.DrawBox(a, 2, 2, false);
+            if (b >= 0)
+            {
+                checkPainter.DrawIcon(a, (IComparableKey)IconId.aavc, 2, 2 + b * choiceRowHeight);
+            }
+        }
+    }
+
+    protected override void BuildRenderTargets()
+    {
+        base.BuildRenderTargets();
+        align = TextFlags.Top | StyleProperties.TextAlign.Get(this) & (TextFlags.Left | TextFlags.Right);
+        for (int a = 0; a < choicesCollection.Length; a++)
+        {
+            // Passing null clears each item's cached text, so it is resolved again on the next
+            // draw.
+            choicesCollection.GetAt(a).ResolveText(null);
+        }
+    }
+
+    #endregion
+
+    #region Fields
+
+    #region Properties
+
+    private bool vertical;
+    private IIndexedList<ChoiceItem> choicesCollection;
+    private int choiceRowHeight;
+
+    private ChoiceItem activeChoice;
+    private int choice = -1;
+    private CheckboxPainter checkPainter;
+    private TextFlags align;
+
+    public int SelectedIndex
+    {
+        get
+        {
+            return choice;
+        }
+        set
+        {
+            // Clamps into -1 .. Length-1, where -1 means no selection; with an empty list every
+            // value collapses to -1.
+            int a = MathUtil.lxf(value, -1, choicesCollection.Length - 1);
+            if (choice == a)
+            {
+                return;
+            }
+            choice = a;
+            // Keeps the chosen item object in step with the index so the two never disagree.
+            activeChoice = choice < 0 ? null : choicesCollection.GetAt(choice);
+            MarkDirty();
+            Register(true);
+        }
+    }
+
+    public override StyleSelector Theme => DefaultStyle;
+
+    #endregion
+
+    #endregion
+
+    public static readonly StyleSelector DefaultStyle = new StyleSelector("Choice");
+}
+
+/// <summary>
+/// A selectable choice in a choice list.
+/// </summary>
+internal sealed class ChoiceItem : ITaggedText
+{
+    #region Fields
+
+    #region Properties
+
+    private IPropertyBag presenter;
+    private string resolvedText;
+    private string text;
+
+    public string Text
+    {
+        get
+        {
+            return text;
+        }
+        set
+        {
+            // Null is stored as the empty string; a change drops the resolved text so it is looked
+            // up again.
+            string a = StringUtil.kof(value, "");
+            if (StringUtil.apmu(text, a))
+            {
+                return;
+            }
+            text = a;
+            resolvedText = null;
+        }
+    }
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// Gets the display text of this item from the given presenter.
+    /// This value is cached, so repeatedly calling this function is cheap.
+    /// </summary>
+    /// <param name="source">The presenter from where this value is obtained.</param>
+    internal string ResolveText(IPropertyBag source)
+    {
+        // The cached text belongs to one source; asking with another source, or with null,
+        // discards it, and a null source yields null text.
+        if (!ReferenceEquals(presenter, source))
+        {
+            presenter = source;
+            resolvedText = null;
+        }
+        if (resolvedText == null && presenter != null)
+        {
+            resolvedText = presenter.__nf9ba08839afef3e08267ea9a(text);
+        }
+        return resolvedText;
+    }
+
+    #endregion
+
+    #endregion
+}
+
+internal sealed class CheckBox : ToggleView, ITaggedText
+{
+    #region Private
+
+    protected override void RegisterForUpdate()
+    {
+        Activate(0);
+    }
+
+    protected override int ComputeZOrder()
+    {
+        if (layout.Title != null)
+        {
+            return 2 + layout.TextPosition.miw + primaryBuffer.aosp;
+        }
+        if (layout.Text != null)
+        {
+            return 2 + layout.IconPosition.miw + secondaryBuffer.aosp;
+        }
+        return base.ComputeZOrder();
+    }
+
+    protected override Size2 ComputePosition()
+    {
+        layout.Title = displayCaption;
+        layout.Text = ((GuiComponent)this).InputFilter.aphp ? null : ((GuiComponent)this).InputFilter.ToString();
+        return base.ComputePosition().mja(layout.LabelBounds.miz(4, 4));
+    }
+
+    protected override bool TryHandleInput(ShaderOperand a)
+    {
+        if ((a.IsRegisterKind(TokenKind2.Space) || a.IsRegisterKind(TokenKind2.Enter)) && Activate(-1))
+        {
+            return true;
+        }
+        if ((a.IsRegisterAlt(TokenKind2.Space) || a.IsRegisterAlt(TokenKind2.Enter)) && Activate(1))
+        {
+            return true;
+        }
+        if ((a.IsRegister(TokenKind2.Space, CodeFlags.None) || a.IsRegister(TokenKind2.Enter, CodeFlags.None)) && Activate(0))
+        {
+            return true;
+        }
+        return false;
+    }
+
+    protected override bool HandleFocusInput(ShaderOperand a)
+    {
+        if (a.IsSlotKind(SearchDirection.Primary) && Activate(-1))
+        {
+            return true;
+        }
+        if ((a.IsSlotAlt(SearchDirection.Primary) || a.adif == ProcessingStage.PointerLeave) && Activate(1))
+        {
+            return true;
+        }
+        if (a.IsSlot(SearchDirection.Primary, CodeFlags.None) && Activate(0))
+        {
+            return true;
+        }
+        return false;
+    }
+
+    protected override void ReleaseResources()
+    {
+        layout = null;
+        displayCaption = null;
+        caption = null;
+        base.ReleaseResources();
+    }
+
+    protected override void __n12d7b97ced2a500daba232d0(RenderContext a)
+    {
+        // The width and height values are assigned across to the layout's height and width here.
+        layout.Height = Width - 4;
+        layout.Width = Height - 4;
+        int b = 2;
+        int x = 2;
+        // When checked, the face is drawn at 0,0 instead of 2,2 and the content shifts right by
+        // one, so the button looks pressed.
+        a.abuc(0, 0, Width, Height, 4, 0L, renderState.SurfaceRaised, BorderFlags.All);
+        if (IsChecked)
+        {
+            a.abuc(0, 0, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
+            a.abuc(0, 0, Width, Height, 4, 0L, PackedColor.Multiply(renderState.ForegroundSubtle, 4629981891913580543L), BorderFlags.All);
+            b++;
+        }
+        else
+        {
+            a.abuc(2, 2, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
+        }
+        a.abuc(0, 0, Width, Height, 4, IsAnimating ? renderState.ForegroundSubtle : renderState.Overlay, 0L, BorderFlags.All);
+        if (layout.Icon != null)
+        {
+            Size2 ab = layout.ArrowPosition;
+            int offset = shadow.Offset;
+            Drawable by = (Drawable)a.aord.__n5e72055f480b72df27fff8a3(layout.Icon, null);
+            // A negative shadow offset means no shadow is drawn.
+            if (offset >= 0)
+            {
+                a.abuc(by, b + ab.miv + offset, x + ab.miw + offset, TextFlags.Left | TextFlags.Top, shadow.BlurColor);
+            }
+            a.abuc(by, b + ab.miv, x + ab.miw, TextFlags.Left | TextFlags.Top, -1L);
+        }
+        if (layout.Title != null)
+        {
+            Size2 titleAt = layout.TextPosition;
+            DrawTextPrimary(layout.Title, b + titleAt.miv, x + titleAt.miw, TextFlags.Left | TextFlags.Top);
+        }
+        if (layout.Text != null)
+        {
+            Size2 textAt = layout.IconPosition;
+            DrawTextSecondary(layout.Text, b + textAt.miv, x + textAt.miw, TextFlags.Left | TextFlags.Top);
+        }
+    }
+
+    protected override void BuildRenderTargets()
+    {
+        base.BuildRenderTargets();
+        shadow = StyleProperties.Shadow.Get(this);
+        layout.ApplyStyle(this);
+        layout.Icon = StyleProperties.Icon.Get(this);
+        // Enforces a minimum padding of 4 whatever the style says.
+        layout.Padding = MathUtil.lxh(4, layout.Padding);
+        baseSize = Margin.aazu;
+        // The caption is resolved after the styles are rebuilt.
+        UpdateCaption();
+    }
+
+    /// <summary>
+    /// Negative means press, positive means release, and zero means activate. A toggle reacts only
+    /// to activate and flips its state; a push button is checked on press and unchecked on release.
+    /// </summary>
+    private bool Activate(int index)
+    {
+        if (isToggle)
+        {
+            if (index == 0)
+            {
+                // Flips the state, then registers the change.
+                IsChecked = !IsChecked;
+                Register(true);
+                return true;
+            }
+            return false;
+        }
+        if (index < 0)
+        {
+            if (IsChecked)
+            {
+                return false;
+            }
+            IsChecked = true;
+            return true;
+        }
+        if (index > 0)
+        {
+            if (!IsChecked)
+            {
+                return false;
+            }
+            IsChecked = false;
+            return true;
+        }
+        Register(true);
+        return true;
+    }
+
+    private void UpdateCaption()
+    {
+        displayCaption = __nf9ba08839afef3e08267ea9a(caption);
+    }
+
+    #endregion
+
+    #region Fields
+
+    #region Properties
+
+    private ContentLayout layout;
+    private string displayCaption;
+    private ShadowSpec shadow;
+    private string caption;
+
+    private bool isToggle;
+
+    public string Caption
+    {
+        get
+        {
+            return caption;
+        }
+        set
+        {
+            string a = StringUtil.kof(value, "");
+            // The stored caption is never null, because null is replaced with the empty string;
+            // equal values raise no change event.
+            if (a.Equals(caption))
+            {
+                return;
+            }
+            caption = a;
+            RaiseChanged(CaseKind.Collapsible);
+            UpdateCaption();
+        }
+    }
+
+    public override StyleSelector Theme => DefaultStyle;
+
+    #endregion
+
+    #region Methods
+
+    public CheckBox(string a = null, IComparableKey b = null) : base(false)
+    {
+        Caption = a;
+        shadow = ShadowSpec.Default;
+        layout = new ContentLayout();
+        layout.IconLeading = true;
+        if (b != null)
+        {
+            StyleProperties.Icon.Set(this, b);
+        }
+    }
+
+    #endregion
+
+    #endregion
+
+    #region Static Fields
+
+    public static readonly StyleSelector DefaultStyle = new StyleSelector("ClickButton");
+
+    #endregion
+}
+
+/// <summary>
+/// A collection that counts its own changes.
+/// </summary>
+internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : GuiComponent
+{
+    #region Fields
+
+    private readonly IMutableList<T> items;
+    private int version;
+
+    public override int Count => items.Length;
+    public int Version => version;
+
+    #endregion
+
+    #region Constructors
+
+    public TrackedList()
+    {
+        items = new KeyBuffer<T>(new Equality<T>(Comparers<T>.phh), new Selector<T>(Comparers<T>.phh), 12);
+    }
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// The version changes only when the contents actually change; a rejected add or remove leaves
+    /// it as it is.
+    /// </summary>
+    public override bool Add(T a)
+    {
+        if (!items.Add(a))
+        {
+            return false;
+        }
+        version++;
+        return true;
+    }
+
+    public override void Clear()
+    {
+        // Clearing an empty list leaves the version unchanged.
+        if (items.Length == 0)
+        {
+            return;
+        }
+        items.Clear();
+        version++;
+    }
+    public override bool Contains(T a)
+    {
+        return items.Contains(a);
+    }
+    public override System.Collections.Generic.IEnumerator<T> GetEnumerator()
+    {
+        return items.GetEnumerator();
+    }
+
+    public override bool __ne8e1f3a369195a4364dec018(T a)
+    {
+        if (!items.__ne8e1f3a369195a4364dec018(a))
+        {
+            return false;
+        }
+        version++;
+        return true;
+    }
+
+    public override T[] CopyTo(T[] a, int b = 0)
+    {
+        return ((ISequence<T>)items).CopyTo(a, b);
+    }
+    #endregion
+}
+
+internal sealed class LayoutEntry
+{
+    #region Fields
+
+    #region Properties
+
+    public readonly int index;
+    public readonly IEnumerableSource node;
+    public readonly Point position;
+
+    public LayoutEntry(IEnumerableSource a, int b, Point x)
+    {
+        index = b;
+        node = a;
+        position = x;
+    }
+
+    #endregion
+
+    #endregion
+}

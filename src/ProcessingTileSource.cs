@@ -1,0 +1,133 @@
+/// <summary>
+/// Wraps a source and passes each rendered tile to a callback, along with its key, state, region
+/// and user state.
+/// </summary>
+sealed class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, btv
+{
+    CommandCallback processor;
+    object userState;
+
+    public CommandCallback Processor
+    {
+        get
+        {
+            return this.processor;
+        }
+        set
+        {
+            // Assigning the same value does nothing. A change notifies scj with a TileVisit over
+            // PatchKey.scq.
+            if (this.processor == value)
+            {
+                return;
+            }
+
+            this.processor = value;
+            this.scj.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.scq));
+        }
+    }
+
+    public object UserState
+    {
+        get
+        {
+            return this.userState;
+        }
+        set
+        {
+            if (this.userState == value)
+            {
+                return;
+            }
+
+            this.userState = value;
+            this.scj.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.scq));
+        }
+    }
+
+    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    {
+        return this.wrapped.__nc52c5cb159fd21bc7eede5ba();
+    }
+
+    /// <summary>
+    /// The same value returns this wrapper. Otherwise a new view is built on the transformed
+    /// wrapped source with the same callback and state, and this wrapper is disposed, so callers
+    /// must use the returned object.
+    /// </summary>
+    public override PyramidSourceData Clip(int value)
+    {
+        if (this.sch == value)
+        {
+            return this;
+        }
+
+        btv result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Clip(value), this.processor, this.userState);
+        this.Dispose();
+        return result;
+    }
+
+    public override PyramidSourceData Rotate(int value)
+    {
+        if (this.sck == value)
+        {
+            return this;
+        }
+
+        btv result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Rotate(value), this.processor, this.userState);
+        this.Dispose();
+        return result;
+    }
+
+    public override PyramidSourceData Scale(int value)
+    {
+        if (this.scl == value)
+        {
+            return this;
+        }
+
+        btv result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Scale(value), this.processor, this.userState);
+        this.Dispose();
+        return result;
+    }
+
+    protected override void ReleaseResources()
+    {
+        this.processor = null;
+        this.userState = null;
+
+        base.ReleaseResources();
+    }
+
+    protected override Result Process(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
+    {
+        CommandCallback callback;
+        Result result = ((IRenderSurface<ColorBuffer>)this.wrapped).RenderAt(face, level, x, y, buffer, offsetX, offsetY);
+
+        // The region is the scl by scl area at the given offset.
+        ColorBuffer region = (ColorBuffer)(object)buffer.__n6e7764f15b5d61d6533bf779(offsetX, offsetY, this.scl, this.scl);
+        // When the wrapped source returns anything but Something, the region is reset before the
+        // callback sees it.
+        if (result != Result.Something)
+        {
+            region.__nc1f2b4b3c8d9f1c2cb5cc969(0, 0, -1, -1, 1);
+        }
+
+        callback = this.processor;
+        // Without a processor, the wrapped result is returned unchanged. Otherwise the callback's
+        // result replaces it.
+        if (callback == null)
+        {
+            return result;
+        }
+
+        return callback.Invoke(new PatchKey(face, level, x, y), result, region, this.userState);
+    }
+
+    internal ProcessingTileSource([Borrowed] PyramidSourceData source, CommandCallback processor, object userState)
+        : base(source)
+    {
+        this.processor = processor;
+        this.userState = userState;
+    }
+}

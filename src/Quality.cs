@@ -1,0 +1,7 @@
+/// <summary>
+/// Quality levels, numbered upward from Low = 0 to Ultra = 3.
+/// </summary>
+internal enum Quality
+{
+	Low = 0, Medium, High, Ultra
+}

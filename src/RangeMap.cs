@@ -1,0 +1,42 @@
+/// <summary>
+/// Range allocator keyed by int. Coordinates pass through unchanged.
+/// </summary>
+internal sealed class RangeMap : FreeRangeAllocator<int, int, Point>
+{
+	/// <inheritdoc/>
+	public override int EncodeRegion( int value )
+	{
+		return Allocate( value );
+	} // EncodeRegion()
+
+
+	/// <inheritdoc/>
+	public override Point GetRect( int value )
+	{
+		int slot;
+		if( ( slot = FindSlot( value ) ) < 0 )
+			return Point.mar;
+
+		int length;
+		if( ( length = runLengths[slot] ) <= 0 )
+			return Point.mar;
+
+		// The start comes from the previous slot's run through lxf, and 0 for the first slot. The
+		// second part is this run's length.
+		return Point.may( slot > 0 ? MathUtil.lxf( runLengths[slot - 1] ) : 0, length );
+	} // GetRect()
+
+
+	/// <inheritdoc/>
+	public override int PackCoord( int value )
+	{
+		return value;
+	} // PackCoord()
+
+
+	/// <inheritdoc/>
+	public override int UnpackCoord( int value )
+	{
+		return value;
+	} // UnpackCoord()
+}

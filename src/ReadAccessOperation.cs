@@ -1,0 +1,25 @@
+internal sealed class ReadAccessOperation : BrushPair {
+
+
+	public override ConfigValue ToConfig() {
+		return BrushSerializer.Instance.GetSettings().appendSchema.CreateRoot().NewInstance().SetConfigured("first", (IFactory)first).SetConfigured("second", (IFactory)second).Resolve(this);
+	}
+
+
+	public override BufferOptions ReadLayers {
+
+		get {
+			// & binds before |, so second's flags lose any bits in first.DefaultFlags before
+			// first's flags are added whole.
+			return (BufferOptions)((int)first.Flags | (int)second.Flags & ~(int)first.DefaultFlags);
+		}
+	}
+
+
+	protected override void ApplyOperation(Painter a, RenderTarget b, BufferOptions x) {
+		first.Paint(a, b, x);
+		second.Paint(a, b, x);
+	}
+	internal ReadAccessOperation([Borrowed] ILayerState a, [Borrowed] ILayerState b) : base(a, b) {
+	}
+}

@@ -1,0 +1,108 @@
+using Tinman.Core;
+
+
+internal abstract partial class ShaderMessagePump : ResourceBase2
+{
+	/// <summary>
+	/// Disposes the shared message buffer first, then drops the per-message arrays so a later
+	/// PollMessages starts over with fresh allocation.
+	/// </summary>
+	protected override void ReleaseResources()
+	{
+		if (agbt != null)
+		{
+			agbt.Dispose();
+			agbt = null;
+		}
+		agbu = null;
+		agbv = null;
+		agbw = null;
+		agbx = null;
+		base.ReleaseResources();
+	}
+
+	protected override void Start(string context, int options)
+	{
+		base.Start(context, options);
+		// Keeps polling until a call returns no messages, so the driver queue is fully drained at
+		// start.
+		do
+		{
+		} while (PollMessages(context));
+	}
+
+	[HotPath]
+	static bool IsReportable(int type, int source, int severity)
+	{
+		// Accepts only types 33356 to 33360; the unsigned cast turns values below the range into
+		// large numbers, so one compare checks both bounds.
+		if ((uint)(type - 33356) > 4u)
+		{
+			return false;
+		}
+		if (source == 33352)
+		{
+			return false;
+		}
+		// Only severities 37190 and 37191 pass; 37190 is logged as an error and 37191 as a
+		// warning.
+		if ((uint)(severity - 37190) > 1u)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	bool PollMessages(string context)
+	{
+		int count;
+		// The first call sizes the buffers; a non-positive capacity leaves an empty array, which
+		// makes every later call return false right away.
+		if (agbu == null)
+		{
+			int capacity;
+			if ((capacity = __na361c60d9d7401366258c7bd()) > 0)
+			{
+				// The text buffer is at least 65536 bytes, or the reported capacity if larger, and
+				// holds up to 12 messages per fetch.
+				agbt = ByteBuffer.Allocate(MathUtil.lxh(65536, capacity));
+				agbu = new int[12];
+				agbv = new int[12];
+				agbw = new int[12];
+				agbx = new int[12];
+			}
+			else
+			{
+				agbu = new int[0];
+			}
+		}
+		if (agbu.Length == 0)
+		{
+			return false;
+		}
+		agbt.Rewind();
+		count = __n8c437a4d1d4c7c7e05b7afc6(agbt, agbu, agbv, agbw, agbx);
+		// With no context the fetched messages are thrown away, but the result still reports
+		// whether anything was drained.
+		if (context == null)
+		{
+			return count > 0;
+		}
+		LogChannel log = __n32705eb54e125f274c79b94d();
+		int offset = 0;
+		for (int i = 0; i < count; i++)
+		{
+			if (IsReportable(agbx[i], agbw[i], agbv[i]))
+			{
+				// Each length includes a trailing terminator, so one byte is dropped from the text
+				// while the offset still advances by the full length.
+				string text = SingleByteEncoding.UsAscii.GetString(agbt.SetWindow(offset, agbu[i] - 1));
+				text = TextBuilder.CreateEncoder("#: #").nji(context, (TextEscaper)null)
+					.njh(text, (TextEscaper)null);
+				log.__n48b2fb1ebbb88bdb96385282((agbv[i] == 37190) ? Tinman.Core.Logging.LogVerbosity.Error : Tinman.Core.Logging.LogVerbosity.Warning, text);
+			}
+			offset += agbu[i];
+		}
+		return count > 0;
+	}
+}

@@ -1,0 +1,50 @@
+/// <summary>Represents a <c>seealso</c> entry of a documentation comment.</summary>
+internal sealed class SeeAlsoNode : SymbolNode {
+	private readonly MemberRefNode	reference;
+
+	/// <summary>Gets the referenced member.</summary>
+	[Indexed]
+	public MemberRefNode Reference {
+		get {
+			return reference;
+			}
+		}
+
+	/// <summary>Constructs a new instance of this class.</summary>
+	public SeeAlsoNode( MemberRefNode reference ) : base() {
+		this.reference = SymbolFinder<MemberRefNode>.SubstituteIn( reference, this );
+		}
+
+	/// <summary>Executes the specified visitor on this syntax node.</summary>
+	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
+		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+		}
+
+	/// <summary>Clones this instance.</summary>
+	public override SymbolNode Clone() {
+		return new SeeAlsoNode( reference );
+		}
+
+	/// <summary>Applies the checking rules to this instance and its descendants.</summary>
+	public override void ApplyRules( ErrorCollector errors ) {
+		base.ApplyRules( errors );
+
+		errors.kuu( "Reference", reference );
+		}
+
+	/// <summary>Renders this instance using the specified writer.</summary>
+	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
+		writer.lwg().lvy( "<seealso", "/>" )
+			.lwb( true )
+			.lvy( "cref", false )
+			.lvy( "=", false )
+			.lvz( "\"" );
+		reference.Emit( writer, settings );
+		writer.lwd().lwd();
+		}
+
+	/// <summary>Checks the content of this instance.</summary>
+	protected override bool CheckContent() {
+		return ExpressionHelper.lsl( reference );
+		}
+	}

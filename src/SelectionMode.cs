@@ -1,0 +1,7 @@
+/// <summary>
+/// Selection mode; Single is 0.
+/// </summary>
+internal enum SelectionMode
+{
+	Single, Multiple
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Severity levels, ordered from Info = 0 upward.
+/// </summary>
+internal enum Severity  
+{ 
+	Info, Warning, Error
+}

@@ -1,0 +1,55 @@
+sealed class SourceSchemas : ConfiguratorObject<IDataSession>
+{
+    internal readonly ClassType HeightmapSchema;
+    internal readonly ClassType PyramidSchema;
+    readonly ClassType baseSchema;
+    internal readonly static SingletonBase<SourceSchemas> Instance = new DefaultSingleton<SourceSchemas>();
+    [Constructor]
+    public SourceSchemas()
+    {
+        // Both source schemas extend this base, which is also what Schema reports.
+        baseSchema = ClassType.NewBuilder("Tinman.Canvas", TerrainCacheConfig.Instance).otg().otg(this).apxh();
+        // "source" must be non-null and "block" must be positive, defaulting to 128. "smooth"
+        // defaults to false.
+        HeightmapSchema = ClassType.NewBuilder("Tinman.Canvas.HeightmapSource", TerrainCacheConfig.Instance).otg(baseSchema).otg("source", BaseLayer.amkg, "# != null").otg("layer", PixelNodeBase.Catalog).otg("smooth", ConfigType.pai, ConfigValue.FalseValue).otg("block", ConfigType.pak, ConfigValue.NewNumber(128), "# > 0").apxh();
+        PyramidSchema = ClassType.NewBuilder("Tinman.Canvas.PyramidSource", TerrainCacheConfig.Instance).otg(baseSchema).otg("source", PixelPyramidBase.SharedCache, "# != null").otg("colorError", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294967296L)).otg("colorVoid", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294901761L)).apxh();
+    }
+    public override ConfigType Schema
+    {
+        get
+        {
+            return baseSchema;
+        }
+    }
+    protected override IDataSession __n1f3fc9ca5ea8221fcac930e2(ConfigValue config)
+    {
+        ConfigType type = config.ValueType;
+        // Dispatch compares the exact schema type. Any other type goes to the base factory.
+        if (type == HeightmapSchema)
+        {
+            // These keys must match the ones HeightmapSource writes when saving its configuration.
+            int block = config.GetInt("block");
+            ILayerCanvas source = BaseLayer.amkg.__n99e813bd89a9a6a8c69fab4b(config, "source");
+            ISelector layer = PixelNodeBase.Catalog.__n99e813bd89a9a6a8c69fab4b(config, "layer");
+            bool smooth = config.GetBool("smooth");
+            return new HeightmapSource(source)
+            {
+                Resolution2 = block,
+                Layer4 = layer,
+                Smooth = smooth
+            };
+        }
+        if (type == PyramidSchema)
+        {
+            long colorError = PackedColor.BaseColors.__n99e813bd89a9a6a8c69fab4b(config, "colorError");
+            long colorVoid = PackedColor.BaseColors.__n99e813bd89a9a6a8c69fab4b(config, "colorVoid");
+            // These keys must match the ones PyramidSource writes when saving its configuration.
+            return new PyramidSource(PixelPyramidBase.SharedCache.__n99e813bd89a9a6a8c69fab4b(config, "source"))
+            {
+                ColorError = colorError,
+                ColorVoid = colorVoid
+            };
+        }
+        return base.__n1f3fc9ca5ea8221fcac930e2(config);
+    }
+}

@@ -1,0 +1,437 @@
+internal sealed class BlockTemplate
+{
+private string beginPrefix;
+
+private string endPrefix;
+
+private readonly IDeque<BlockFrame> frames;
+
+private string placeholderPrefix;
+
+private int position;
+
+private readonly TextBuilder2 output;
+
+private readonly DocCommentParser text;
+
+private string activeBegin;
+
+private string activeEnd;
+
+private string activePlaceholder;
+
+private TextEscaper escaper;
+
+
+/// <summary>
+/// Updates BEGIN prefix.
+/// </summary>
+/// <remarks>
+/// The prefix is used to tell block beginning from anything else.
+/// </remarks>
+public string BeginMarker
+{
+    set
+    {
+        beginPrefix = value;
+    }
+}
+
+/// <summary>
+/// Updates END prefix.
+/// </summary>
+/// <remarks>
+/// The prefix is used to tell block ending from anything else.
+/// </remarks>
+public string EndMarker
+{
+    set
+    {
+        endPrefix = value;
+    }
+}
+
+/// <summary>
+/// Updates DECLARE prefix.
+/// </summary>
+/// <remarks>
+/// The prefix is used to tell value declarations from anything else.
+/// </remarks>
+public string PlaceholderMarker
+{
+    set
+    {
+        placeholderPrefix = value;
+    }
+}
+
+/// <summary>
+/// Constructs new template.
+/// </summary>
+/// <param name="txt">Source text of the template.</param>
+public BlockTemplate(DocCommentParser txt)
+{
+    text = txt;
+    beginPrefix = "// BEGIN:";
+    endPrefix = "// END:";
+    placeholderPrefix = "$#$";
+    frames = new Deque<BlockFrame>(12);
+    output = new TextBuilder2();
+}
+
+/// <summary>
+/// Begins processing the specified block.
+/// </summary>
+/// <param name="blockName">Block name.</param>
+/// <returns>this</returns>
+public BlockTemplate Block(string blockName)
+{
+    ProcessBegin(blockName, false);
+    return this;
+}
+
+/// <summary>
+/// Processes the remainder of the current block.
+/// </summary>
+public void Emit()
+{
+    ProcessEnd(false, false);
+}
+
+/// <summary>
+/// Resets process to the starting state discarding any result obtained.
+/// </summary>
+public void Reset()
+{
+    // Markers changed after construction take effect only when Reset copies them. Until then the
+    // active markers are null.
+    activeBegin = beginPrefix;
+    activeEnd = endPrefix;
+    activePlaceholder = placeholderPrefix;
+    frames.Clear();
+    output.Clear();
+    position = 0;
+}
+
+/// <summary>
+/// Completes the current block and rewinds the processor back
+/// to beginning of the current block.
+/// </summary>
+/// <returns>Block name.</returns>
+public string RewindBlock()
+{
+    if(frames.Length==0)
+    {
+        throw NoEnclosingBlock().__n9cbfda62d4c52c99db7d31c5("Template.Rewind");
+    }
+    var name = frames.__nd50d2feda83fe20b09b1fd1f().Name;
+    ProcessEnd(false, true);
+    return name;
+}
+
+/// <summary>
+/// Completes the current block and begins it again.
+/// </summary>
+public void Repeat()
+{
+    Block(RewindBlock());
+}
+
+/// <summary>
+/// Skips remainder of the current block and continues processing after its end.
+/// </summary>
+public void Skip()
+{
+    if(frames.Length==0)
+    {
+        throw NoEnclosingBlock().__n9cbfda62d4c52c99db7d31c5("Template.Skip");
+    }
+    ProcessEnd(true, false);
+}
+
+public override string ToString()
+{
+    return output.ToString() ?? "";
+}
+
+/// <summary>
+/// Sets value of the specified variable in the current block.
+/// </summary>
+/// <param name="name">Name of the variable.</param>
+/// <param name="value">Value of the variable.</param>
+/// <param name="culture">Optional escaper.</param>
+/// <returns>this</returns>
+public BlockTemplate SetValue(string name, string value, TextEscaper culture=null)
+{
+    if(frames.Length==0)
+    {
+        throw NoEnclosingBlock().__n9cbfda62d4c52c99db7d31c5("Template.Value");
+    }
+    var variables = frames.__nd50d2feda83fe20b09b1fd1f().Values;
+    if(!variables.ContainsKey(name))
+    {
+        throw NoSuchValue(name).__n9cbfda62d4c52c99db7d31c5("Template.Value");
+    }
+    if(culture == null)
+        culture = escaper;
+    var escaped = value;
+    if(culture != null)
+    {
+        escaped = culture.Escape(escaped);
+    }
+    variables.SetValue(name, escaped);
+    return this;
+}
+
+/// <summary>
+/// Writes the result to the specified file.
+/// </summary>
+/// <param name="path">File to write.</param>
+/// <param name="encoding">Optional text encoding.</param>
+public void WriteTo(FilePath path, TextEncoding encoding=null)
+{
+    PathExtensions.WriteAllText(path, ToString(), GetEncoding(encoding), false);
+}
+
+[HotPath]
+private static TextEncoding GetEncoding(TextEncoding encoding)
+{
+    if(encoding == null)
+        return TextEncoding.Utf8;
+    return encoding;
+}
+
+private ConfigMessageFactory BadDeclaration(string why)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) bad block declaration: #").nji((long) position, 0).njh(why, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory MismatchingBegin(string expected, string but)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateFormatter("(#) mismatching block begin: # != #").njj((long) position, 0).nji(expected, (TextEscaper) null).njh(but, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory MismatchingEnd(string expected, string but)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateFormatter("(#) mismatching block end: # != #").njj((long) position, 0).nji(expected, (TextEscaper) null).njh(but, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory MissingBegin(string block)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) missing block begin: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory MissingEnd(string block)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) missing block end: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory MissingValue(string variable)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) missing value: #").nji((long) position, 0).njh(variable, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory NoEnclosingBlock()
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateParser("(#) no enclosing block").njh((long) position, 0), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory NoSuchValue(string variable)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) no such value: #").nji((long) position, 0).njh(variable, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory UnexpectedBegin(string block)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) unexpected block begin: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private ConfigMessageFactory UnexpectedEnd(string block)
+{
+    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) unexpected block end: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+}
+
+private void ProcessBegin(string expected, bool directivesOnly)
+{
+    int line;
+    string source;
+    for(;;)
+    {
+        if(position>=text.ajwe)
+        {
+            throw MissingBegin(expected).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+        }
+        source = text.nne(line = position).Trim();
+        // An END marker before the wanted BEGIN means the blocks are wrongly nested.
+        if(source.StartsWith(activeEnd))
+        {
+            throw UnexpectedEnd(source.Substring(activeEnd.Length).Trim()).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+        }
+        position++;
+        if(source.StartsWith(activeBegin))
+        {
+            break;
+        }
+        if(!directivesOnly)
+        {
+            ProcessLine(line);
+        }
+    }
+    var directive = source.Substring(activeBegin.Length).Trim();
+    int openSite;
+    int closeSite;
+    // A declaration must include parentheses holding the variable list, even an empty one, as in
+    // "// BEGIN: Name()".
+    if((openSite = directive.IndexOf("(")) < 0 || (closeSite = directive.IndexOf(")", openSite)) < 0)
+    {
+        throw BadDeclaration(directive).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+    }
+    var areas = new BlockFrame(directive.Substring(0, openSite), line);
+    if(expected != null && areas.Name != expected)
+    {
+        throw MismatchingBegin(expected, areas.Name).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+    }
+    var cursor = openSite+1;
+    while(cursor<closeSite)
+    {
+        int commaSite;
+        if((commaSite = directive.IndexOf(",", cursor)) < 0)
+            commaSite = closeSite;
+        var variable = directive.Substring(cursor, commaSite-cursor).Trim();
+        if(variable.Length>0)
+        {
+            // Declared variables start as null, and ProcessLine fails on any that is still null,
+            // so each one must be set before its lines are emitted.
+            areas.Values.SetValue(variable, null);
+        }
+        cursor = commaSite+1;
+    }
+    frames.__nda994ae702706699db344975(areas);
+}
+
+private void ProcessEnd(bool skip, bool rewind)
+{
+    if(frames.Length==0)
+    {
+        while(position<text.ajwe)
+        {
+            if(skip)
+            {
+                position++;
+            }
+            else
+            {
+                ProcessLine(position++);
+            }
+        }
+        if(rewind)
+        {
+            position = 0;
+        }
+        return;
+    }
+    var areas = frames.__nd50d2feda83fe20b09b1fd1f();
+    var expected = areas.Name;
+    string source;
+    string directive;
+    int line;
+    for(;;)
+    {
+        if(position>=text.ajwe)
+        {
+            throw MissingEnd(expected).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
+        }
+        source = text.nne(line = position).Trim();
+        if(source.StartsWith(activeBegin))
+        {
+            // A nested block is pushed without emitting anything. When not skipping this is an
+            // error; when skipping, the nested block is skipped whole.
+            ProcessBegin(null, true);
+            if(!skip)
+            {
+                throw UnexpectedBegin(frames.__nd50d2feda83fe20b09b1fd1f().Name).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
+            }
+            ProcessEnd(true, false);
+            continue;
+        }
+        position++;
+        if(source.StartsWith(activeEnd))
+        {
+            break;
+        }
+        if(!skip)
+        {
+            ProcessLine(line);
+        }
+    }
+    directive = source.Substring(activeEnd.Length).Trim();
+    line = 0;
+    // The END name is cut at the first character that apwn accepts, so trailing text after the
+    // name is ignored.
+    while(line<directive.Length && !CharCategories.apwn(directive[line]))
+    {
+        line++;
+    }
+    directive = directive.Substring(0, line);
+    if(directive != expected)
+    {
+        throw MismatchingEnd(expected, directive).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
+    }
+    frames.__n3eed82450cf60153ca904fd6();
+    if(rewind)
+    {
+        // Rewinding returns to the BEGIN line itself, so Block(name) can parse the declaration
+        // again.
+        position = areas.Line;
+    }
+}
+
+private void ProcessLine(int line)
+{
+    var source = text.nne(line);
+    // Values are substituted from the innermost frame outward, so inner blocks override outer
+    // names. A value containing a marker may be replaced again by an outer frame.
+    for(var c = frames.Length-1; c>=0; c--)
+    {
+        foreach(KeyValuePair2<string, string> whatWith in frames.GetAt(c).Values)
+        {
+            if(whatWith.pip == null)
+            {
+                throw MissingValue(whatWith.pio).__n9cbfda62d4c52c99db7d31c5("Template.ProcessLine");
+            }
+            string what = TextBuilder.CreateParser(activePlaceholder).njh(whatWith.pio, (TextEscaper) null);
+            source = StringUtil.kod(source, what, whatWith.pip, 0);
+        }
+    }
+    output.Append(source);
+    output.Append("\n");
+}
+}
+
+internal sealed class BlockFrame
+{
+/// <summary>
+/// Line of the opening directive.
+/// </summary>
+/// <remarks>
+/// Must be restored on rewind.
+/// </remarks>
+public readonly int Line;
+
+/// <summary>
+/// Name of the enclosed block.
+/// </summary>
+public readonly string Name;
+
+/// <summary>
+/// Dictionary of variables.
+/// </summary>
+public readonly IDictionaryBase<string, string> Values;
+
+internal BlockFrame(string name, int mark)
+{
+    Line = mark;
+    Name = name;
+    Values = new RankedTreeMap<string, string>(StringUtil.kny, 12);
+}
+}

@@ -1,0 +1,45 @@
+/// <summary>
+/// Holds the inputs of a terrain and validates that they are present.
+/// </summary>
+sealed class TerrainSource : DisposableBase, IDescribable 
+{
+    private IMathModel model;
+
+    [Borrowed]
+    private ILayerCanvas canvas;
+
+    private IElementSink sink;
+
+    private IVector offset;
+
+    public TerrainSource()
+      : base(default) { offset = VectorFactory.Default; }
+
+
+
+    /// <summary>
+    /// Reports only a missing heightmap when canvas is absent; the geometry check needs the canvas.
+    /// </summary>
+    public void Validate(ErrorCollector a)
+    {
+        if (canvas == null)
+        {
+            a.Add("heightmap", ConfigMessageFactory.Missing(), null);
+            return;
+        }
+
+        if (canvas.Source == null && model == null)
+        {
+            a.Add("geometry", ConfigMessageFactory.Missing(), null);
+        }
+    }
+
+    protected override void ReleaseResources()
+    {
+        if (canvas != null) { canvas.Dispose(); canvas = null; }
+        sink = null;
+        model = null;
+        offset = null;
+        base.ReleaseResources();
+    }
+}

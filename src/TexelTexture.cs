@@ -1,0 +1,47 @@
+using System;
+
+/// <summary>
+/// Texture built from an encoded texel stream held in memory. The stream is decoded again on every
+/// CreateTextureBuffer call.
+/// </summary>
+sealed class TexelTexture : TextureSource {
+	private readonly Guid128 streamId;
+	private readonly PixelFormat format;
+	private readonly Int32 hash;
+	private readonly sbyte[] stream;
+	public override ConfigValue ToConfig() =>
+		TextureSchema.Instance.Types().Texels.CreateConfig().NewInstance().SetChild("source", SampleLevel.FromConfigEmbedded(stream)).Resolve(this);
+	public override PixelFormat Format =>
+		format;
+	public override Int32 GetHashCode() =>
+		hash;
+	public override ColorBuffer Enter() {
+		SampleLevel a = CreateTextureBuffer();
+		try {
+			ColorBuffer b = ColorBuffer.Create(a.Width, a.Height);
+			a.WriteRegion(b, 0, 0);
+			return b;
+		} finally {
+			a.Dispose();
+		}
+	}
+	public override SampleLevel CreateTextureBuffer() =>
+		SampleLevel.Read(MemoryDataStream.FromBytes(stream), true);
+	internal TexelTexture(sbyte[] a) {
+		stream = a;
+		Int32 c;
+		try {
+			format = SampleLevel.ReadInfoStream(MemoryDataStream.FromBytes(a)).Format;
+		} catch (ArchiveIoException x) {
+			TinmanException.ReportImpossible("ModelTexture_Texels.ModelTexture_Texels", x);
+			return;
+		}
+		// Identity comes from a digest of the stream bytes, so two instances with identical bytes
+		// get the same hash.
+		streamId = Guid128.FromBytes(BlockProcessorBase.Create().Copy().UpdateBytes(stream, 0, -1).ToByteArray(null, 0), 0);
+		c = 37401967;
+		c = HashCodeCombiner.CombineLong(streamId.High, c);
+		c = HashCodeCombiner.CombineLong(streamId.Low, c);
+		hash = c;
+	}
+}

@@ -1,0 +1,25 @@
+internal sealed class TintEffect : ChannelEffectBase
+{
+	private readonly Vector3 acceleration;
+
+	/// <summary>
+	/// Adds acceleration * timeStep to every particle's velocity. The change is computed once per
+	/// call.
+	/// </summary>
+	public override void ProcessRange(int start, int count)
+	{
+		Vector32 delta = new Vector32((float)(acceleration.X * (double)timeStep), (float)(acceleration.Y * (double)timeStep), (float)(acceleration.Z * (double)timeStep));
+		int num = start * 3;
+		while (count-- > 0)
+		{
+			forces[num++] += delta.X;
+			forces[num++] += delta.Y;
+			forces[num++] += delta.Z;
+		}
+	}
+
+	protected override void BindOutputs(Mesh mesh)
+	{
+		mesh.Require(ParticleBuffer.VelocityChannel);
+	}
+}

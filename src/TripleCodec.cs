@@ -1,0 +1,35 @@
+internal sealed class TripleCodec<T0, T1, T2> : IKeyComparer< BlockLoadJob<T0, T1, T2> >
+{
+  private readonly IKeyComparer<T0> firstCodec;
+  private readonly IKeyComparer<T1> secondCodec;
+  private readonly IKeyComparer<T2> thirdCodec;
+
+  public int FixedSize
+  {
+    // Size
+    get
+    {
+      // The encoded size is the sum of the three component sizes; for example, 4 + 8 + 4 gives 12.
+      return firstCodec.FixedSize + secondCodec.FixedSize + thirdCodec.FixedSize;
+    }
+  }
+
+  /// <summary>
+  /// Components are read in the same First, Second, Third order that Write emits them, and both
+  /// orders must stay in step.
+  /// </summary>
+  public BlockLoadJob<T0, T1, T2> Read( BinaryStream a )
+  { // Decode
+    T0 first = firstCodec.Read( a );
+    T1 second = secondCodec.Read( a );
+    T2 third = thirdCodec.Read( a );
+    return BlockLoadJob<T0, T1, T2>.Create( first, second, third );
+  }
+
+  public void Write( BinaryStream a, BlockLoadJob<T0, T1, T2> b )
+  {
+    firstCodec.Write( a, b.First );
+    secondCodec.Write( a, b.Second );
+    thirdCodec.Write( a, b.Third );
+  }
+}

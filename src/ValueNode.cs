@@ -1,0 +1,65 @@
+/// <summary>Represents a <c>returns</c> or <c>value</c> entry of a documentation comment.</summary>
+internal sealed class ValueNode : SymbolNode, IHeaderProvider, IMarkerSource {
+	private readonly DocBlockContent	content;
+	private readonly ContractExpression	contract;
+	private readonly bool			isReturns;
+
+	/// <summary>Gets the description of the value.</summary>
+	public DocBlockContent Content {
+		get {
+			return content;
+			}
+		}
+
+	/// <summary>Gets the optional contract of the value.</summary>
+	public ContractExpression Contract {
+		get {
+			return contract;
+			}
+		}
+
+	/// <summary>Constructs a new instance of this class.</summary>
+	public ValueNode( DocBlockContent content, bool isReturns, ContractExpression contract = null ) : base() {
+		this.content = SymbolFinder<DocBlockContent>.SubstituteIn( content, this );
+		this.isReturns = isReturns;
+		this.contract = SymbolFinder<ContractExpression>.SubstituteIn( contract, this );
+		}
+
+	/// <summary>Executes the specified visitor on this syntax node.</summary>
+	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
+		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+		}
+
+	/// <summary>Clones this instance.</summary>
+	public override SymbolNode Clone() {
+		return new ValueNode( content, isReturns, contract );
+		}
+
+	/// <summary>Applies the checking rules to this instance and its descendants.</summary>
+	public override void ApplyRules( ErrorCollector errors ) {
+		base.ApplyRules( errors );
+
+		errors.kuu( "Content", content );
+
+		errors.kuu( "Contract", contract );
+		}
+
+	/// <summary>Renders this instance using the specified writer.</summary>
+	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
+		writer.lwg();
+		writer.lwa( isReturns ? "returns" : "value" ).lwa( 1 ).lvz( 1 );
+		if ( contract != null ) {
+			contract.Emit( writer, settings );
+			writer.lwb( true );
+			SymbolNode.GetWhitespaceItem( settings ).MarkPending();
+			}
+
+		content.Emit( writer, settings );
+		writer.lwg().lvy( 1 ).lwd();
+		}
+
+	/// <summary>Checks the content of this instance.</summary>
+	protected override bool CheckContent() {
+		return ExpressionHelper.lsl( content, contract, null );
+		}
+	}

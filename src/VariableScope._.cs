@@ -1,0 +1,207 @@
+using System;
+
+/// <summary>
+/// Scope holding typed values. A declaration whose type is not yet resolved stays pending until the
+/// name is first looked up; names not found here fall back to the parent.
+/// </summary>
+sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBase
+{
+	public static readonly IResolver Empty = new EmptyScope();
+
+	private IMutableList<string> names;
+	private IDictionaryBase<string, ConfigExpression> pendingDeclarations;
+	private readonly IDictionaryBase<string, ConfigType> types;
+	private readonly IDictionaryBase<string, ConfigValue> values;
+	private int cachedLocalRevision;
+	private readonly IStringNode parent;
+	private int cachedParentRevision;
+	private int revision;
+	
+	
+	/// <summary>
+	/// Count includes the parent's names, because EnsureNames merges them in.
+	/// </summary>
+	public int Count3 {get{EnsureNames(); return names.Length;}}
+	public ISequence<string> Keys {get{EnsureNames(); return names;}}
+	/// <summary>
+	/// The sum of parent and local revisions changes whenever either side changes, which is what
+	/// allows names to be cached.
+	/// </summary>
+	public int TotalCount {get{return (parent == null ? 0 : parent.ajao) + LocalRevision;}}
+	
+	
+	public VariableScope(IStringNode parent = null)
+	{
+		this.parent = parent;
+		
+		values = new ConfigHashMap<string, ConfigValue>(StringUtil.knz, StringUtil.koa, 12);
+		types = new ConfigHashMap<string, ConfigType>(StringUtil.knz, StringUtil.koa, 12);
+	}
+	
+	
+	public void DefineSymbol(string name, ConfigType type)
+	{
+		types.SetValue(name, type);
+		// The value is set to null on purpose: Find later creates the value from the stored type
+		// on first read.
+		values.SetValue(name, null);
+	}
+	
+	public void DefineDeclaration(string name, ConfigExpression expression)
+	{
+		ConfigType v;
+		// An expression whose type is already resolved is defined at once; only unresolved ones
+		// wait in the pending map.
+		if ((v = expression.ResultType).IsResolved)
+		{
+			DefineSymbol(name, v);
+			return;
+		}
+		
+		if (pendingDeclarations == null)
+		{
+			pendingDeclarations = new ConfigHashMap<string, ConfigExpression>(StringUtil.knz, StringUtil.koa, 12);
+		}
+		pendingDeclarations.SetValue(name, expression);
+	}
+	
+	
+	public ConfigValue BindSymbol(string name, ConfigType type)
+	{
+		var v = type.__n4fece3d9314ac69cb1d255c9();
+		types.SetValue(name, type);
+		values.SetValue(name, v);
+		return v;
+	}
+	
+	
+	public bool ContainsField(string name)
+	{
+		EnsureNames();
+		return names.Contains(name);
+	}
+	
+	public IStringNode GetSubset(string name)
+	{
+		if (name == null) {return this;}
+		if (parent == null) {return Empty;}
+		return parent.GetSubset(name);
+	}
+	
+	public VariableDeclaration GetSchema(string name)
+	{
+		if (parent == null) {return null;}
+		return parent.GetSchema(name);
+	}
+	
+	public ConfigType __n876f3919e19ca9bbad33e883(string name)
+	{
+		var v = ((IPairCollection<string, ConfigType>)types).GetValueOrDefault(name, null);
+		if (v == null)
+		{
+			if (pendingDeclarations != null)
+			{
+				// The pending entry is taken out once it is bound, and the map is dropped when
+				// empty, so each declaration is bound a single time.
+				var z = pendingDeclarations.__ne8e1f3a369195a4364dec018(name, null);
+				if (z != null)
+				{
+					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}
+					var x = z.ResultType;
+					types.SetValue(name, x);
+					values.SetValue(name, x.__n4fece3d9314ac69cb1d255c9());
+					return x;
+				}
+			}
+			
+			if (parent != null)
+			{
+				v = parent.__n876f3919e19ca9bbad33e883(name);
+			}
+		}
+		return v;
+	}
+	
+	public ConfigValue Find(string name, ConfigValue[] arguments = null)
+	{
+		// A call with arguments skips the local value and goes on to the pending declarations and
+		// the parent.
+		ConfigValue v = (arguments == null ? ((IPairCollection<string, ConfigValue>)values).GetValueOrDefault(name, null) : null);
+		if (v == null)
+		{
+			// A key that is present with a null value was defined without a value, so a value is
+			// created from its type and stored.
+			if (values.ContainsKey(name))
+			{
+				v = ((IPairCollection<string, ConfigType>)types).GetValueOrDefault(name, null).__n4fece3d9314ac69cb1d255c9();
+				values.SetValue(name, v);
+				return v;
+			}
+			
+			if (pendingDeclarations != null)
+			{
+				var z = pendingDeclarations.__ne8e1f3a369195a4364dec018(name, null);
+				if (z != null)
+				{
+					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}
+					var x = z.ResultType;
+					types.SetValue(name, x);
+					ConfigValue y;
+					values.SetValue(name, y = x.__n4fece3d9314ac69cb1d255c9());
+					return y;
+				}
+			}
+		}
+		
+		if (v == null && parent != null)
+		{
+			v = parent.Find(name, arguments);
+		}
+		
+		return v;
+	}
+	
+	
+	public ConfigType LookupSymbol(string name)
+	{
+		return ConfigType.pax(name, null, null);
+	}
+	
+	public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value)
+	{
+		var v = ConfigResolver2.pee((IStringNode)this, name, (ConfigValue[])null);
+		// An equal value is skipped, so the revision moves only on a real change and the cached
+		// names stay valid.
+		if (v.Equals(value)) {return;}
+		v.CopyFrom(value);
+		revision = ConfigRevision.kzb(this);
+	}
+	
+
+    private int LocalRevision{get{return (revision + ConfigEnumerable<ConfigValue>.laf(values.SecondValues));}}
+    
+    private void EnsureNames()
+    {
+		if (names != null)
+		{
+            int v;
+			// Names are rebuilt whenever the parent's revision or the local revision differs from
+			// the values cached at the last rebuild.
+			if (parent != null && (v = parent.ajao) != cachedParentRevision)
+			{
+				names = null;
+				cachedParentRevision = v;
+			}
+			if ((v = LocalRevision) != cachedLocalRevision)
+			{
+				names = null;
+				cachedLocalRevision = v;
+			}
+		}
+		if (names != null) {return;}
+		
+		names = new KeyBuffer<string>(StringUtil.knz, StringUtil.koa, 12);
+		if (parent != null) {names.AddRange(parent.Names);}
+		names.AddRange(types.FirstKeys);
+    }
+}

@@ -1,0 +1,32 @@
+/// <summary>
+/// Stateless gradient noise, so any two instances compare equal.
+/// </summary>
+internal sealed class GradientFunction : VectorFunction
+{
+    public static readonly ReadContext GradientKind =
+        new ComponentFormatOf<GradientFunction>("VectorFunction_Gradient", 85);
+
+    public override ConfigValue ToConfig()
+    {
+        return VectorFunctionFactory.Instance.GetInstance().GradientType
+            .CreateValue()
+            .NewInstance()
+            .Resolve(this);
+    }
+
+    public override Vector3 ComputeValue(
+        double a, double b, double x)
+    {
+        return CellularMath.Gradient(a, b, x);
+    }
+
+    public override bool Equals(IValueMarker other)
+    {
+        return other is GradientFunction;
+    }
+
+    [Constructor]
+    public GradientFunction() : base(GradientKind)
+    {
+    }
+}

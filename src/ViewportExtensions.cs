@@ -1,0 +1,81 @@
+using System;
+
+internal static class ViewportExtensions
+{
+   [HotPath]
+   public static Vector3 ProjectToGeo(this IOrigin origin, Point2 point)
+   {
+      return origin.Sample(point.X, point.Y);
+   }
+
+   /// <summary>
+   /// Accepts only a scale-and-translate matrix with non-zero scales; the identity matrix is
+   /// rejected too. On false, scale and offset stay zero.
+   /// </summary>
+   public static bool TryGetBounds(this IOrigin origin, bool allowNonUniform, bool allowNegative, out Point2 scale, out Point2 offset)
+   {
+      scale = Point2.Zero;
+      offset = Point2.Zero;
+      Matrix3 matrix = origin.Origin;
+      if (matrix.Equals(Matrix3.Identity) || !MathUtil.AreClose(matrix.M12, 0.0) || !MathUtil.AreClose(matrix.M21, 0.0) || !MathUtil.AreClose(matrix.M31, 0.0) || !MathUtil.AreClose(matrix.M32, 0.0) || !MathUtil.AreClose(matrix.M33, 1.0) || MathUtil.AreClose(matrix.M11, 0.0) || MathUtil.AreClose(matrix.M22, 0.0))
+      {
+         return false;
+      }
+      // Uniform means equal magnitudes, so a flipped axis still passes here and is judged by
+      // allowNegative.
+      if (!allowNonUniform && !MathUtil.AreClose(MathUtil.Abs(matrix.M11), MathUtil.Abs(matrix.M22)))
+      {
+         return false;
+      }
+      if (!allowNegative)
+      {
+         if (matrix.M11 < 0.0 || matrix.M22 < 0.0)
+         {
+            return false;
+         }
+      }
+      scale = new Point2(matrix.M11, matrix.M22);
+      offset = new Point2(matrix.M13, matrix.M23);
+      return true;
+   }
+
+   [HotPath]
+   public static Point2 ToViewCoords(this IOrigin origin, Point2 point)
+   {
+      return origin.Project(point.X, point.Y, 0.0);
+   }
+
+   [HotPath]
+   public static Point2 ProjectToScreen(this IOrigin origin, Vector3 point)
+   {
+      return origin.Project(point.X, point.Y, point.Z);
+   }
+
+   /// <summary>
+   /// Round-trips the center through the transform and shifts the origin when the result is more
+   /// than one full width or height off, such as a wrap across the antimeridian.
+   /// </summary>
+   public static IOrigin FitToBounds(this IOrigin origin, RasterGridPosition size, IRangeValue transform)
+   {
+      if (size.Shape == SwitchState.On)
+      {
+         return origin;
+      }
+      Point2 center = new Point2(size.X, size.Y).Divide(2.0);
+      IOrigin result = origin;
+      Point2 geo = PointExtensions2.ProjectPoint(transform, origin.ToViewCoords(center));
+      // Interpolate takes latitude first, so the geographic Y is passed before X.
+      Vector3 screen = origin.ProjectToGeo(transform.Interpolate(geo.Y, geo.X));
+      double num = screen.X - center.X;
+      if (MathUtil.Abs(num) > size.X)
+      {
+         result = result.Translate(num, 0.0);
+      }
+      num = screen.Y - center.Y;
+      if (MathUtil.Abs(num) > size.Y)
+      {
+         result = result.Translate(0.0, num);
+      }
+      return result;
+   }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Visibility state; Hidden is 0 and so is the default value.
+/// </summary>
+[EnumDescriptor]
+internal enum Visibility
+{
+	Hidden, Visible
+}

@@ -1,0 +1,56 @@
+/// <summary>
+/// Builds a widget application from a settings value that uses the widget schema; other values go
+/// to the base parser.
+/// </summary>
+internal sealed class WidgetConfigParser : ConfiguratorObject<IWorkspace>
+{
+    private readonly ClassType appSchema;
+    internal readonly ClassType widgetSchema;
+
+    public override ConfigType Schema
+    {
+        get { return this.appSchema; }
+    }
+
+    [Constructor]
+    public WidgetConfigParser()
+    {
+        this.appSchema = ClassType.NewBuilder("Solvedex.App", ResourcePackage.Instance).With(this).With().Build();
+        // Widget settings must name a widget; fps defaults to 100 and must be 0 or greater.
+        this.widgetSchema = ClassType.NewBuilder("Solvedex.App.Widget", ResourcePackage.Instance)
+            .With(this.appSchema)
+            .With("widget", WidgetBase.RegisteredWidgets.Name.AsType(), "# != null")
+            .With("fps", ConfigType.Integer, ConfigValue.NewNumber(100.0), "# >= 0").Build();
+    }
+
+    protected override IWorkspace DoFromValue(ConfigValue a)
+    {
+        if (a.ValueType == this.widgetSchema)
+        {
+            int b = a.GetInt("fps");
+            ConfigList c = a.GetChild("widget", false).Elements;
+            WidgetApplication d = new WidgetApplication(b);
+            for (int j = 0; j < c.Count; j++)
+            {
+                try
+                {
+                    d.AddWidget(WidgetBase.RegisteredWidgets.FromValue(
+                        c.GetAt(j)));
+                }
+                catch (GraphicsException e)
+                {
+                    // If any widget fails to build, null is returned rather than a partial
+                    // application.
+                    SolvedexException.ReportImpossible("Application_Config.DoFromValue", e);
+                    return null;
+                }
+            }
+
+            return d;
+        }
+
+        return base.DoFromValue(a);
+    }
+
+    internal static readonly SingletonBase<WidgetConfigParser> Factory = new DefaultSingleton<WidgetConfigParser>();
+}

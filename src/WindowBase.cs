@@ -1,0 +1,848 @@
+using System;
+
+/// <summary>
+/// Base window that turns native messages into posted input events, tracking held keys and buttons,
+/// auto-repeat, clicks and a captured cursor while dragging.
+/// </summary>
+[ApiId("5879B318-B92D-4553-AB25-D039DACF5221")]
+internal abstract class WindowBase : DisposableBase, IDocumentModel, IDocumentSource, IReleasable, Disposable, IDisposableResource, IDisposable, IStringSink, IDispatchVisitor, IStoppable, IAcquirable<IDocumentModel>
+{
+    public Size2 ClientSize
+    {
+        get { return this.CurrentBounds.Size; }
+    }
+
+    public bool IsShown
+    {
+        get { return this.shown; }
+    }
+
+    public bool IsTracking
+    {
+        get { return this.tracking; }
+    }
+
+    public bool IsUpdateLocked
+    {
+        get
+        {
+            StateStore a = this.stateStore;
+
+            return a != null && a.IsLocked;
+        }
+    }
+
+    public LayoutMetrics TimingSettings
+    {
+        get { return this.timing; }
+        set { this.timing = value; }
+    }
+
+    protected WindowBase() : base(false)
+    {
+        this.keyStates = new bool[98];
+        this.keyMap = new ConfigHashMap<int, TokenKind2>(ArrayUtil.IntComparer, ArrayUtil.IntHasher, 12);
+        this.buttonStates = new bool[3];
+        this.events = new TypedChangeNotifier<ShaderOperand>();
+        this.stateStore = new StateStore();
+        this.clickPosition = Size2.Zero;
+        this.savedBounds = Rect.Empty;
+        this.dragOrigin = Size2.Zero;
+        this.currentPosition = Size2.Zero;
+        this.cursorType = ChangeKind.Default;
+        this.timing = LayoutMetrics.Defaults;
+        this.repeatKey = TokenKind2.None;
+        this.dpi = 96;
+    }
+
+    public abstract bool Undo();
+
+
+    public virtual bool IsTopLevel
+    {
+        get { return false; }
+    }
+
+    /// <summary>
+    /// Turning dragging on requires Undo() to return true; if it returns false the flag stays off.
+    /// The window bounds and the cursor offset are saved so that turning it off can put the cursor
+    /// back where it was.
+    /// </summary>
+    public bool IsDragging
+    {
+        get { return this.dragging; }
+        set
+        {
+            if (this.dragging == value)
+            {
+                return;
+            }
+
+            if (value)
+            {
+                if (!this.Undo())
+                {
+                    return;
+                }
+
+                this.dragging = true;
+                this.savedBounds = this.WindowBounds;
+                // dragOrigin holds the cursor position relative to the client area, which
+                // RestoreCursor later adds back to the bounds location.
+                this.dragOrigin = this.WindowPosition.Subtract(this.CurrentBounds.Location);
+                this.CenterCursor();
+            }
+            else
+            {
+                this.dragging = false;
+                this.RestoreCursor();
+            }
+        }
+    }
+
+    public ChangeKind CursorType
+    {
+        get { return this.cursorType; }
+        set
+        {
+            if (this.cursorType == value)
+            {
+                return;
+            }
+
+            this.cursorType = value;
+            if (this.tracking)
+            {
+                this.UpdateCursor(this.cursorType);
+            }
+        }
+    }
+
+    public virtual nint ParentHandle
+    {
+        get { return IntPtr.Zero; }
+    }
+
+    public virtual Mode2 HitTest
+    {
+        get { return Mode2.None; }
+    }
+
+    public ITypedNotifier<ShaderOperand> Events
+    {
+        get { return this.events; }
+    }
+
+    public int Dpi
+    {
+        get { return this.dpi; }
+    }
+
+    [Hook]
+    public virtual Level3 WindowState
+    {
+        get { return Level3.Normal; }
+    }
+
+    [Hook]
+    public virtual string Title
+    {
+        get { return null; }
+        set { }
+    }
+
+    public IDocumentModel AsWindow()
+    {
+        return (IDocumentModel) this.TryAcquire();
+    }
+
+    /// <summary>
+    /// Returns true once after an invalidation and clears the flag. Otherwise it fires one
+    /// auto-repeat of the held key whenever the repeat deadline has passed.
+    /// </summary>
+    public virtual bool Redo()
+    {
+        if (this.invalidated)
+        {
+            this.invalidated = false;
+            return true;
+        }
+
+        if (this.repeatKey != TokenKind2.None)
+        {
+            int currentTime = PlatformInfo.ElapsedMilliseconds;
+            if (currentTime >= this.repeatTime)
+            {
+                // Repeats happen Spacing times per second, so with Spacing 20 the next repeat
+                // comes 1000 / 20 = 50 ms later.
+                this.repeatTime = currentTime + MathUtil.Divide(1000, this.timing.Spacing);
+                this.Post(ShaderOperand.CreateRegisterFinal(this.repeatKey, this.currentPosition, this.repeatFlags));
+            }
+        }
+
+        return false;
+    }
+
+    public bool MatchesRegister(TokenKind2 a)
+    {
+        int n = (int) a;
+        if (n < 0 || n >= this.keyStates.Length)
+        {
+            return false;
+        }
+
+        return this.keyStates[n];
+    }
+
+    public bool MatchesSlot(SearchDirection a)
+    {
+        int n = (int) a;
+        if (n < 0 || n >= this.buttonStates.Length)
+        {
+            return false;
+        }
+
+        return this.buttonStates[n];
+    }
+
+    /// <summary>
+    /// Write only acts after WriteLine has stored text and the new text differs from it. The stored
+    /// text is cleared before the native window is recreated, so a second Write does nothing.
+    /// </summary>
+    public void Write(string a)
+    {
+        if (this.pendingText == null || a == this.pendingText)
+        {
+            return;
+        }
+
+        this.pendingText = null;
+        StateStore b;
+        if ((b = this.stateStore) == null)
+        {
+            return;
+        }
+
+        // The update lock stays held while the window is recreated, so HandleMessage ignores
+        // messages from the old or new handle until EndUpdate.
+        b.BeginUpdate();
+        try
+        {
+            this.RecreateNativeWindow();
+        }
+        finally
+        {
+            b.EndUpdate();
+        }
+    }
+
+    public void WriteLine(string a)
+    {
+        this.pendingText = a;
+    }
+
+    public void Stop()
+    {
+        if (this.events == null)
+        {
+            return;
+        }
+
+        this.events.NotifyTyped(ShaderOperand.CloseRequest);
+    }
+
+    [Hook]
+    public virtual void Resize(Size2 a)
+    {
+    }
+
+    [Hook]
+    public virtual void Save()
+    {
+    }
+
+    private CodeFlags PressedFlags
+    {
+        get
+        {
+            CodeFlags a = PressedStateExtensions.GetPressedFlags(this);
+            if (this.dragging)
+            {
+                a |= CodeFlags.Dragging;
+            }
+
+            return a;
+        }
+    }
+
+    /// <summary>
+    /// Fields are set to null so that later calls see a released window; Post and Stop check events
+    /// for null before using it.
+    /// </summary>
+    protected override void ReleaseResources()
+    {
+        if (this.events != null)
+        {
+            this.events.Dispose();
+            this.events = null;
+        }
+
+        this.keyStates = null;
+        this.keyMap = null;
+        this.buttonStates = null;
+        this.stateStore = null;
+        this.pendingText = null;
+        base.ReleaseResources();
+    }
+
+    protected abstract Rect CurrentBounds { get; }
+
+    protected abstract int StyleFlags { get; }
+
+    protected abstract Rect WindowBounds { get; set; }
+
+    protected abstract Size2 WindowPosition { get; set; }
+
+    protected abstract bool SuppressLayout { set; }
+
+    protected abstract void ApplyCursor(ChangeKind a);
+    protected abstract void OnShown();
+    private void ResetRepeat()
+    {
+        this.repeatKey = TokenKind2.None;
+        this.repeatTime = 0;
+        this.repeatFlags = CodeFlags.None;
+    }
+
+    /// <summary>
+    /// If the cursor has left the client area, the pointer exit is handled first and the button
+    /// change is dropped.
+    /// </summary>
+    protected void SetButton(SearchDirection a, bool b)
+    {
+        if (this.EndTracking())
+        {
+            return;
+        }
+
+        SearchDirection y = a;
+        int x = (int) y;
+        if ((int) y < 0 || x >= this.buttonStates.Length)
+        {
+            return;
+        }
+
+        this.ApplyPendingShow();
+        if (this.buttonStates[x] == b)
+        {
+            return;
+        }
+
+        this.buttonStates[x] = b;
+        if (b)
+        {
+            // A button press while hidden marks the window shown before the press is posted.
+            this.SetShown(true);
+            this.Post(ShaderOperand.CreateSlotAlt(a, this.currentPosition, this.PressedFlags));
+        }
+        else
+        {
+            this.Post(ShaderOperand.CreateSlotWide(a, this.currentPosition, this.PressedFlags));
+        }
+    }
+
+    private void ApplyPendingShow()
+    {
+        if (this.pendingShow)
+        {
+            this.shown = true;
+            this.pendingShow = false;
+            this.CenterCursor();
+        }
+    }
+
+    /// <summary>
+    /// The repositioning flag is set while the cursor is moved, so the resulting move message does
+    /// not end tracking or count as a user move. firstDragMove is set so the next delta can be
+    /// limited against dragOrigin.
+    /// </summary>
+    private void CenterCursor()
+    {
+        Rect a = this.CurrentBounds;
+        this.repositioning = true;
+        this.SuppressLayout = false;
+        this.WindowBounds = a;
+        this.MoveCursorToCenter(a);
+        this.repositioning = false;
+        this.firstDragMove = true;
+    }
+
+    /// <summary>
+    /// The cursor is put back at the point where dragging began. This is skipped while minimized,
+    /// because the client location has no meaning then.
+    /// </summary>
+    private void RestoreCursor()
+    {
+        this.repositioning = true;
+        this.WindowBounds = this.savedBounds;
+        if (this.WindowState != Level3.Minimized)
+        {
+            this.WindowPosition = this.dragOrigin.Add(this.CurrentBounds.Location);
+        }
+
+        this.SuppressLayout = true;
+        this.currentPosition = this.dragOrigin;
+        this.repositioning = false;
+    }
+
+    private void UpdateCursor(ChangeKind a)
+    {
+        if (a == ChangeKind.None)
+        {
+            this.SuppressLayout = false;
+            return;
+        }
+
+        this.SuppressLayout = true;
+        this.ApplyCursor(a);
+    }
+
+    /// <summary>
+    /// When entering from a move, the button state is synced from StyleFlags bits 1, 2 and 4, which
+    /// stand for left, right and middle.
+    /// </summary>
+    private void PostEnter(bool a)
+    {
+        this.Post(ShaderOperand.CreateWithFirst(this.currentPosition));
+        if (!a)
+        {
+            return;
+        }
+
+        int b = this.StyleFlags;
+        this.SetButton(SearchDirection.Left, (b & 1) != 0);
+        this.SetButton(SearchDirection.Right, (b & 2) != 0);
+        this.SetButton(SearchDirection.Middle, (b & 4) != 0);
+    }
+
+    private void MoveCursorToCenter(Rect a)
+    {
+        Size2 b = a.Center;
+        this.WindowPosition = b;
+        this.currentPosition = this.WindowPosition.Subtract(a.Location);
+    }
+
+    /// <summary>
+    /// A release event is posted for every held key, so listeners never see a key left stuck down
+    /// after focus or visibility is lost.
+    /// </summary>
+    private void ReleaseKeys()
+    {
+        this.ResetRepeat();
+        if (this.keyStates != null)
+        {
+            for (int a = 0; a < this.keyStates.Length; a++)
+            {
+                if (this.keyStates[a])
+                {
+                    this.keyStates[a] = false;
+                    this.Post(ShaderOperand.CreateRegisterWide((TokenKind2) a, this.currentPosition, this.PressedFlags));
+                }
+            }
+        }
+
+        this.clickKey = TokenKind2.None;
+    }
+
+    private void ReleaseButtons()
+    {
+        if (this.buttonStates != null)
+        {
+            for (int a = 0; a < this.buttonStates.Length; a++)
+            {
+                if (this.buttonStates[a])
+                {
+                    this.buttonStates[a] = false;
+                    this.Post(ShaderOperand.CreateSlotWide((SearchDirection) a, this.currentPosition, this.PressedFlags));
+                }
+            }
+        }
+
+        this.clickButton = SearchDirection.None;
+    }
+
+    /// <summary>
+    /// Message numbers are Win32 WM_ codes. Position and delta words are read as signed 16-bit
+    /// values. The wheel delta is divided by 120, so one notch gives 1.
+    /// </summary>
+    protected bool HandleMessage(int a, long b, long x)
+    {
+        if (this.IsUpdateLocked)
+        {
+            return false;
+        }
+
+        switch (a)
+        {
+            case 7:
+            // Messages 7 and 8 set focus gained and lost as shown true and false.
+            case 8: this.SetShown(a == 7); break;
+            case 16: this.Post(ShaderOperand.CloseRequest); return true;
+            case 20: this.invalidated = true; break;
+            case 71: this.OnWindowPosChanging(); break;
+            case 256:
+            case 257: this.SetKey((int) b, a == 256); break;
+            case 258: this.PostChar((char) (b & 0xffff)); break;
+            case 260:
+            case 261: this.SetKey((int) b, a == 260); return true;
+            case 512: this.HandleMouseMove((int) (short) x, (int) (short) (x >> 16), 0); break;
+            case 513:
+            case 514: this.SetButton(SearchDirection.Left, a == 513); break;
+            // A double-click message is turned into a press followed by a release, so the normal
+            // click detection applies.
+            case 515: this.SetButton(SearchDirection.Left, true); this.SetButton(SearchDirection.Left, false); break;
+            case 516:
+            case 517: this.SetButton(SearchDirection.Right, a == 516); break;
+            case 518: this.SetButton(SearchDirection.Right, true); this.SetButton(SearchDirection.Right, false); return true;
+            case 519:
+            case 520: this.SetButton(SearchDirection.Middle, a == 519); break;
+            case 521: this.SetButton(SearchDirection.Middle, true); this.SetButton(SearchDirection.Middle, false); break;
+            case 522: this.HandleMouseMove(this.currentPosition.X, this.currentPosition.Y, (short) (b >> 16) / 120); break;
+            case 675:
+                this.EndTracking();
+                break;
+
+            // Both DPI words are averaged; for example 144 and 96 give (144 + 96) >> 1 = 120.
+            case 736:
+                int e = (int) (b & 0xffff);
+                int f = (int) (b >> 16 & 0xffff);
+                this.dpi = (e + f) >> 1;
+                break;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Ends pointer tracking when the cursor is outside the client area. This never happens while
+    /// hidden, repositioning, dragging or not tracking. Returns true only when it posted the exit.
+    /// </summary>
+    protected bool EndTracking()
+    {
+        if (!this.shown || this.repositioning || this.dragging || !this.tracking ||
+            this.CurrentBounds.Contains(this.WindowPosition))
+        {
+            return false;
+        }
+
+        this.tracking = false;
+        this.ReleaseButtons();
+        this.UpdateCursor(ChangeKind.Default);
+        this.Post(ShaderOperand.CreateWithSecond(this.currentPosition));
+        return true;
+    }
+
+    protected void HandleMouseMove(int a, int b, int c)
+    {
+        if (this.EndTracking())
+        {
+            return;
+        }
+
+        Rect e = this.CurrentBounds;
+        Size2 delta;
+        // This is the first move inside the area after being shown: tracking starts here and the
+        // enter event is posted.
+        if (this.shown && !this.tracking && !this.repositioning && !this.dragging)
+        {
+            Size2 f = this.WindowPosition;
+            if (!e.Contains(f))
+            {
+                return;
+            }
+
+            this.currentPosition = f.Subtract(e.Location);
+            this.tracking = true;
+            this.shownPending = false;
+            this.UpdateCursor(this.cursorType);
+            this.OnShown();
+            this.PostEnter(true);
+        }
+
+        this.ApplyPendingShow();
+        if (this.shownPending)
+        {
+            this.shownPending = false;
+            this.OnShown();
+        }
+
+        // Move messages caused by recentering the cursor are swallowed; only their wheel part is
+        // posted.
+        if (this.repositioning)
+        {
+            if (c != 0)
+            {
+                this.Post(ShaderOperand.CreateRange(this.currentPosition, Size2.Zero, c, PressedStateExtensions.GetPressedFlags(this)));
+            }
+
+            return;
+        }
+
+        if (!this.shown)
+        {
+            return;
+        }
+
+        if (a == this.currentPosition.X && b == this.currentPosition.Y && c == 0)
+        {
+            return;
+        }
+
+        // While dragging, the cursor is re-centered after each move, so the delta is measured from
+        // the center. The click position builds up the moves to stand for a virtual cursor.
+        if (this.dragging && this.shown)
+        {
+            delta = new Size2(a - this.currentPosition.X, b - this.currentPosition.Y);
+            // The first move after recentering may still be measured from the pre-drag position.
+            // The smaller of the two deltas is kept until the center-based delta is the smaller
+            // one.
+            if (this.firstDragMove)
+            {
+                Size2 bw = new Size2(a - this.dragOrigin.X, b - this.dragOrigin.Y);
+                if (bw.LengthSquared < delta.LengthSquared)
+                {
+                    delta = bw;
+                }
+                else
+                {
+                    this.firstDragMove = false;
+                }
+            }
+
+            this.repositioning = true;
+            this.MoveCursorToCenter(e);
+            this.repositioning = false;
+            this.clickPosition = this.clickPosition.Add(delta);
+        }
+        else
+        {
+            delta = new Size2(a - this.currentPosition.X, b - this.currentPosition.Y);
+            this.currentPosition = new Size2(a, b);
+        }
+
+        this.Post(ShaderOperand.CreateRange(this.currentPosition, delta, c, this.tracking ? this.PressedFlags : CodeFlags.None));
+    }
+
+    protected virtual void OnWindowPosChanging()
+    {
+        if (this.dragging && this.shown && !this.pendingShow)
+        {
+            this.CenterCursor();
+        }
+
+        this.invalidated = true;
+    }
+
+    /// <summary>
+    /// While dragging, showing is deferred until the next input, and hiding restores the cursor. A
+    /// hide request is ignored while a show is pending.
+    /// </summary>
+    protected void SetShown(bool a)
+    {
+        if (this.shown == a || this.pendingShow && !a)
+        {
+            return;
+        }
+
+        // The flag records whether the enter event must be posted after the shown event.
+        bool c = false;
+        if (this.dragging)
+        {
+            if (a)
+            {
+                this.pendingShow = true;
+                return;
+            }
+
+            this.RestoreCursor();
+        }
+        else
+        {
+            if (!a)
+            {
+                this.ReleaseButtons();
+                this.ReleaseKeys();
+            }
+
+            if (!a && this.tracking)
+            {
+                this.tracking = false;
+                this.UpdateCursor(ChangeKind.Default);
+                this.Post(ShaderOperand.CreateWithSecond(this.currentPosition));
+            }
+
+            if (a && !this.tracking)
+            {
+                Size2 d = this.WindowPosition;
+                if (this.CurrentBounds.Contains(d))
+                {
+                    this.currentPosition = d.Subtract(this.CurrentBounds.Location);
+                    this.tracking = true;
+                    this.shownPending = true;
+                    this.UpdateCursor(this.cursorType);
+                    c = true;
+                }
+            }
+        }
+
+        this.shown = a;
+        this.Post(a ? ShaderOperand.Terminator : ShaderOperand.Separator);
+        if (c)
+        {
+            this.PostEnter(false);
+        }
+    }
+
+    /// <summary>
+    /// Native key codes are mapped through keyMap; codes that are not mapped, or fall outside
+    /// keyStates, are ignored. Duplicate down messages from OS auto-repeat are dropped because the
+    /// state is unchanged.
+    /// </summary>
+    protected void SetKey(int a, bool b)
+    {
+        TokenKind2 c = ((IPairCollection<int, TokenKind2>) this.keyMap).GetValueOrDefault(a, TokenKind2.None);
+        if (c == TokenKind2.None)
+        {
+            return;
+        }
+
+        int d = (int) c;
+        if (d < 0 || d >= this.keyStates.Length)
+        {
+            return;
+        }
+
+        if (this.keyStates[d] == b)
+        {
+            return;
+        }
+
+        this.keyStates[d] = b;
+        CodeFlags e = this.PressedFlags;
+        if (b)
+        {
+            this.Post(ShaderOperand.CreateRegisterAlt(c, this.currentPosition, e));
+            this.repeatKey = c;
+            // The first repeat waits MaxWidth ms; later repeats use the Spacing rate set in Redo.
+            this.repeatTime = PlatformInfo.ElapsedMilliseconds + this.timing.MaxWidth;
+            this.repeatFlags = e;
+        }
+        else
+        {
+            this.ResetRepeat();
+            this.Post(ShaderOperand.CreateRegisterWide(c, this.currentPosition, e));
+        }
+    }
+
+    protected void PostChar(char a)
+    {
+        if (CharCategories.Is(a, CharClassFlags.Control))
+        {
+            return;
+        }
+
+        this.Post(ShaderOperand.CreateSymbol(a, this.currentPosition, this.PressedFlags));
+    }
+
+    /// <summary>
+    /// A press records the click candidate, without the pressed key's or button's own modifier
+    /// flag. A matching release within ClickThreshold ms also posts a Click. For a button, the
+    /// pointer must also have moved no more than Columns.
+    /// </summary>
+    private void Post(ShaderOperand a)
+    {
+        if (a.Stage == ProcessingStage.Pressed)
+        {
+            this.clickKey = a.Register;
+            this.clickButton = a.Slot;
+            this.clickFlags = a.Flags;
+            // While dragging, the pointer is re-centered, so the origin is used instead of the
+            // event position.
+            this.clickPosition = this.dragging ? this.dragOrigin : a.Position;
+            this.clickTime = a.Time;
+            this.clickFlags &= ~InputNames.KeyModifierFlag(a.Register);
+            this.clickFlags &= ~InputNames.MouseButtonFlag(a.Slot);
+        }
+
+        if (this.events == null)
+        {
+            return;
+        }
+
+        this.events.NotifyTyped(a);
+        if (a.Stage == ProcessingStage.Released && a.Register == this.clickKey && a.Slot == this.clickButton &&
+            a.Time - this.clickTime <= this.timing.ClickThreshold)
+        {
+            if (this.clickKey != TokenKind2.None)
+            {
+                this.events.NotifyTyped(ShaderOperand.CreateRegister(this.clickKey, this.clickPosition,
+                    this.clickFlags));
+
+                this.clickKey = TokenKind2.None;
+            }
+
+            if (this.clickButton != SearchDirection.None)
+            {
+                Size2 b = this.dragging ? this.dragOrigin : a.Position;
+                b = b.Subtract(this.clickPosition);
+                if (b.Length <= this.timing.Columns)
+                {
+                    this.events.NotifyTyped(ShaderOperand.CreateSlot(this.clickButton, this.clickPosition,
+                        this.clickFlags));
+                }
+
+                this.clickButton = SearchDirection.None;
+            }
+        }
+    }
+
+    [Hook]
+    protected virtual void RecreateNativeWindow()
+    {
+    }
+
+    protected bool invalidated;
+
+    protected Size2 currentPosition;
+
+    protected int dpi;
+
+    private SearchDirection clickButton;
+    private Size2 clickPosition;
+    private TokenKind2 clickKey;
+    private CodeFlags clickFlags;
+    private int clickTime;
+
+    private bool shown;
+    private LayoutMetrics timing;
+    private IDictionaryBase<int, TokenKind2> keyMap;
+    private bool[] keyStates;
+
+    private TokenKind2 repeatKey;
+    private CodeFlags repeatFlags;
+    private long repeatTime;
+
+    private bool[] buttonStates;
+    private Rect savedBounds;
+    private bool dragging;
+    private bool pendingShow;
+    private bool repositioning;
+    private Size2 dragOrigin;
+    private ChangeKind cursorType;
+    private bool tracking;
+    private bool firstDragMove;
+    private bool shownPending;
+    [Borrowed] private TypedChangeNotifier<ShaderOperand> events;
+    private StateStore stateStore;
+    private string pendingText;
+}
