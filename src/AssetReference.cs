@@ -1,4 +1,3 @@
-using Solvedex.Core.IO.Files;
 
 internal sealed class AssetReference : TextureSource
 {

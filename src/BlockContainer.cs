@@ -1,4 +1,3 @@
-using CodeX.Framework.Psi.CSharp;
 
 internal sealed class BlockContainer : Statement2
 {

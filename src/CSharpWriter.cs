@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using CodeX.Framework.Psi.CSharp;
-using CodeX.Framework.Psi.Xmldoc;
 
 internal sealed partial class CSharpWriter : SourceWriterBase
 {

@@ -1,6 +1,4 @@
 using System;
-using foundationd;
-using platformd;
 
 /// <summary>
 /// Camera parameter block. Flag bits: 1 view matrix, 4 previous view matrix, 8 transform, 16

@@ -1,4 +1,3 @@
-using CxOperator = Solvedex.Core.Cx.Declarations.CxOperator;
 
 internal sealed class CodeUnit : SymbolNode, ICompilationUnit
 {

@@ -1,5 +1,4 @@
 using System;
-using Tinman.Core.IO.Files;
 
 // color buffer
 internal sealed class ColorBuffer : LongSampleBuffer, IScanner, IFactory {

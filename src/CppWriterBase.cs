@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CodeX.Framework.Psi.Xmldoc;
 
 internal abstract partial class CppWriterBase : SourceWriterBase
 {

@@ -1,6 +1,4 @@
 using System;
-using foundationd;
-using platformd;
 
 /// <summary>
 /// Decal parameter block. Flag bits: 1 clip, 2 color, 4 offset, 8 slices, 16 texture, 32 u, 64 v,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CodeX.Framework.Psi.CSharp;
 
 internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBase, System.IEquatable<ContextBase>, IPersistenceListener, IFactory, ArgumentInfo, IAnnotatable, jk
 {

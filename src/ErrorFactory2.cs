@@ -1,4 +1,3 @@
-using CodeX.Framework.Psi.CSharp;
 
 internal static class ErrorFactory2
 {

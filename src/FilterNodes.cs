@@ -1,5 +1,4 @@
 using System.Linq;
-using CodeX.Framework.Psi.Xmldoc;
 
 /// <summary>
 /// Leaf filter carrying one optional text value.

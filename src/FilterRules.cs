@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CodeX.Framework.Psi.Model;
 
 /// <summary>
 /// Rule group over file paths; children are ordered result, excludes, includes.

@@ -1,4 +1,3 @@
-using Tinman.Core.IO.Files;
 
 #region PageLayoutCache
 

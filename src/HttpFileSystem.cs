@@ -1,4 +1,3 @@
-using Tinman.Core.IO.Files;
 
 sealed class HttpFileSystem : FileSystemBase, IDirectoryProvider {
     FilePath ncurrent_directory;

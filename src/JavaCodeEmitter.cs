@@ -1,5 +1,4 @@
 using System.IO;
-using CodeX.Framework.Psi.Xmldoc;
 
 /// <summary>
 /// A code generator which translates a declaration hierarchy to Java.

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using Tinman.Core.IO.Files;
 
 [ ApiId( "C72ED4F5-670E-42C0-8014-ABFE0EAE1F07" ) ]
 internal sealed class LocalFile : FileBase

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Tinman.Core.IO.Files;
 
 [ ApiId( "111859A1-AFE6-403E-972F-C57620D2F975" ) ]
 internal sealed class LocalFileSystem : FileSystemBase

@@ -1,5 +1,4 @@
 using System;
-using Tinman.Core.IO.Files;
 
 /// <summary>
 /// Registry of open dataset files keyed by normalized path. Concurrent opens of one path share a

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tinman.Core.IO.Files;
 
 /// <summary>
 /// A read-only file system over in-memory buffers. All mutating operations throw, and files can

@@ -1,5 +1,4 @@
 using System;
-using Tinman.Core.Cx.Declarations;
 
 /// <summary>
 /// A thin value wrapper around a method name string. The default value wraps null and stands for

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using CodeX.Framework.Psi.Model;
-using CodeX.Framework.Tools;
 
 /// <summary>
 /// Holds one dictionary word list: its kind and its file path. SlotCount must stay equal to the

@@ -1,4 +1,3 @@
-using CodeX.Framework.Psi.CSharp;
 
 internal sealed class NamespaceNode2 : DeferredMember
 {

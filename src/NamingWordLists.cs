@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CodeX.Framework.Tools;
 
 internal sealed class NamingWordLists
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Tinman.Core.Logging;
 
 /// <summary>
 /// Abstract base class for native libraries.

@@ -1,4 +1,3 @@
-using Tinman.Core.IO.Files;
 
 /// <summary>Writes the geometry of a model as Wavefront OBJ text.</summary>
 internal sealed class ObjModelWriter : Operation

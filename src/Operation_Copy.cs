@@ -1,5 +1,4 @@
 using System;
-using Solvedex.Core.IO.Files;
 
 internal sealed class FileCopyOperation
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using CodeX.Framework.Psi.CSharp;
 
 internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAnnotatable, ContextBase, System.IEquatable<ContextBase>, IPersistenceListener, IFactory
 {

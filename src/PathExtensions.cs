@@ -1,4 +1,3 @@
-using Tinman.Core.IO.Files;
 
 /// <summary>
 /// Extension helpers over FilePath; most members reject a void path through EnsureValid, while the

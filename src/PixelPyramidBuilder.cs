@@ -1,4 +1,3 @@
-using Tinman.Core.IO.Files;
 /// <summary>
 /// Each With method changes this instance and returns it, so reusing a builder carries earlier
 /// settings over.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CodeX.Framework.Psi.Model;
 
 /// <summary>
 /// Controller for managing projects

@@ -1,5 +1,3 @@
-using foundationd;
-using platformd;
 
 /// <summary>
 /// Debug-line technique combining a camera block and a device block; its dirty flags fold into bit

@@ -1,4 +1,3 @@
-using Tinman.Core;
 
 
 internal abstract partial class ShaderMessagePump : ResourceBase2

@@ -1,11 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tinman.Core;
-using Tinman.Core.Logging;
-using Tinman.Graphics;
-using Tinman.Graphics.Imaging;
-using Tinman.Graphics.Resources;
-using Tinman.Resources;
 
 #pragma warning disable 1591
 internal abstract partial class GlContextState : GraphicsObject, IHolder2

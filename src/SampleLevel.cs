@@ -1,5 +1,4 @@
 using System;
-using Tinman.Core.IO.Files;
 
 /// <summary>Holds the packed pixel data of one mipmap level and links to the next (lower) level.
 /// The storage layout is determined by the pixel format, see the Format property.</summary>

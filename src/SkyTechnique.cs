@@ -1,5 +1,3 @@
-using foundationd;
-using platformd;
 
 /// <summary>
 /// Sky technique: pass 0 samples an environment map, pass 1 fills with a single color. Bit 2 marks

@@ -1,6 +1,4 @@
 using System;
-using foundationd;
-using platformd;
 
 internal sealed partial class TerrainTechnique : GraphicsObject2
 {

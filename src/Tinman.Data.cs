@@ -1,4 +1,3 @@
-using Tinman.Core.IO.Files;
 
 /// <summary>Base class of sources that provide binary data</summary>
 internal abstract class DataSource : IFlagged, ErrorContext, IDescribable, IFactory, System.IEquatable<IFlagged>

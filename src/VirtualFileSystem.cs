@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Tinman.Core.IO.Files;
 
 /// <summary>
 /// Joins several real folders into one virtual volume. Every lookup walks the mappings in their

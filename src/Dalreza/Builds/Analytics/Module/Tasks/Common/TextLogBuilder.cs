@@ -1,3 +1,4 @@
+global using Dalreza.Builds.Analytics.Module.Tasks.Common;
 using System;
 using System.Linq;
 

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Allocated]</c> annotation.
+/// </summary>
+internal sealed class AllocatedAttribute : Attribute
+{
+}

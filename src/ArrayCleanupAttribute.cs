@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[ArrayCleanup]</c> annotation.
+/// </summary>
+internal sealed class ArrayCleanupAttribute : Attribute
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Factory]</c> annotation.
+/// </summary>
+internal sealed class FactoryAttribute : Attribute
+{
+}

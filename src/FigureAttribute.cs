@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Figure]</c> annotation.
+/// </summary>
+internal sealed class FigureAttribute : Attribute
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Guard]</c> annotation.
+/// </summary>
+internal sealed class GuardAttribute : Attribute
+{
+}

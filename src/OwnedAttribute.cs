@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Owned]</c> annotation.
+/// </summary>
+internal sealed class OwnedAttribute : Attribute
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Owner]</c> annotation.
+/// </summary>
+internal sealed class OwnerAttribute : Attribute
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[ReleaseHook]</c> annotation.
+/// </summary>
+internal sealed class ReleaseHookAttribute : Attribute
+{
+}

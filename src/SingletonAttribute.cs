@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[Singleton]</c> annotation.
+/// </summary>
+internal sealed class SingletonAttribute : Attribute
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+/// <summary>
+/// Marks code with the <c>[ValueContract]</c> annotation.
+/// </summary>
+internal sealed class ValueContractAttribute : Attribute
+{
+}
