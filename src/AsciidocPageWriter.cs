@@ -12,19 +12,19 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     private DeclarationBase Module;
     private CodeWriter Adoc;
 
-    private static readonly CodeX.Framework.Psi.CSharp.Modifiers[] _modifiers =
+    private static readonly Modifiers[] _modifiers =
     [
-      CodeX.Framework.Psi.CSharp.Modifiers.Public,
-      CodeX.Framework.Psi.CSharp.Modifiers.Protected,
-      CodeX.Framework.Psi.CSharp.Modifiers.Internal,
-      CodeX.Framework.Psi.CSharp.Modifiers.New,
-      CodeX.Framework.Psi.CSharp.Modifiers.Abstract,
-      CodeX.Framework.Psi.CSharp.Modifiers.Virtual,
-      CodeX.Framework.Psi.CSharp.Modifiers.Override,
-      CodeX.Framework.Psi.CSharp.Modifiers.Sealed,
-      CodeX.Framework.Psi.CSharp.Modifiers.Static,
-      CodeX.Framework.Psi.CSharp.Modifiers.Readonly,
-      CodeX.Framework.Psi.CSharp.Modifiers.Volatile,
+      Modifiers.Public,
+      Modifiers.Protected,
+      Modifiers.Internal,
+      Modifiers.New,
+      Modifiers.Abstract,
+      Modifiers.Virtual,
+      Modifiers.Override,
+      Modifiers.Sealed,
+      Modifiers.Static,
+      Modifiers.Readonly,
+      Modifiers.Volatile,
     ];
 
     /// <summary>
@@ -427,16 +427,16 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       EmphasisKind emphasis;
       switch (node.Style.Data)
       {
-        case CodeX.Framework.Psi.Xmldoc.TextStyle.Bold:
+        case TextStyle.Bold:
           emphasis = EmphasisKind.Bold;
           break;
-        case CodeX.Framework.Psi.Xmldoc.TextStyle.Italic:
+        case TextStyle.Italic:
           emphasis = EmphasisKind.Italic;
           break;
-        case CodeX.Framework.Psi.Xmldoc.TextStyle.Monospaced:
+        case TextStyle.Monospaced:
           emphasis = EmphasisKind.Monospace;
           break;
-        case CodeX.Framework.Psi.Xmldoc.TextStyle.Underline:
+        case TextStyle.Underline:
           emphasis = EmphasisKind.Underline;
           break;
         default:
@@ -1479,7 +1479,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
           first = false;
           baseType.Accept(this, Link);
           Adoc.Space(true);
-          PrintModifiers(baseType.Reference.Target.Modifiers.Data & (CodeX.Framework.Psi.CSharp.Modifiers.Abstract | CodeX.Framework.Psi.CSharp.Modifiers.Sealed), "^");
+          PrintModifiers(baseType.Reference.Target.Modifiers.Data & (Modifiers.Abstract | Modifiers.Sealed), "^");
         }
       }
       if (!first)
@@ -1528,7 +1528,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
           first = false;
           nested.Accept(this, Link);
           Adoc.Space(true);
-          PrintModifiers(nested.Modifiers.Data & (CodeX.Framework.Psi.CSharp.Modifiers.Abstract | CodeX.Framework.Psi.CSharp.Modifiers.Sealed), "^");
+          PrintModifiers(nested.Modifiers.Data & (Modifiers.Abstract | Modifiers.Sealed), "^");
         }
       }
       if (!first)
@@ -1544,7 +1544,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       Adoc.Write("== Description", false).NewLine(2);
       Adoc.Write("****", false).NewLine(2);
       PrintAttributes(type.Attributes);
-      PrintModifiers(type.Modifiers.Data & (CodeX.Framework.Psi.CSharp.Modifiers.Abstract | CodeX.Framework.Psi.CSharp.Modifiers.Sealed | CodeX.Framework.Psi.CSharp.Modifiers.Static), "`");
+      PrintModifiers(type.Modifiers.Data & (Modifiers.Abstract | Modifiers.Sealed | Modifiers.Static), "`");
       Adoc.Open("`");
       if (type is OverloadSet2)
       {
@@ -1714,21 +1714,21 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
 
     private void PrintMemberModifiers(Symbol member)
     {
-      CodeX.Framework.Psi.CSharp.Modifiers modifiers = member.Modifiers.Data;
+      Modifiers modifiers = member.Modifiers.Data;
       // Top-level members and enum values are always shown as public, even when their modifiers do
       // not carry the flag.
       if (member.IsTopLevel || member is ConstantExpression)
       {
-        modifiers |= CodeX.Framework.Psi.CSharp.Modifiers.Public;
+        modifiers |= Modifiers.Public;
       }
-      PrintModifiers(modifiers & (CodeX.Framework.Psi.CSharp.Modifiers.Public | CodeX.Framework.Psi.CSharp.Modifiers.Protected | CodeX.Framework.Psi.CSharp.Modifiers.Abstract | CodeX.Framework.Psi.CSharp.Modifiers.Virtual | CodeX.Framework.Psi.CSharp.Modifiers.Override | CodeX.Framework.Psi.CSharp.Modifiers.Sealed | CodeX.Framework.Psi.CSharp.Modifiers.Static | CodeX.Framework.Psi.CSharp.Modifiers.Readonly), "`");
+      PrintModifiers(modifiers & (Modifiers.Public | Modifiers.Protected | Modifiers.Abstract | Modifiers.Virtual | Modifiers.Override | Modifiers.Sealed | Modifiers.Static | Modifiers.Readonly), "`");
     }
 
-    private void PrintModifiers(CodeX.Framework.Psi.CSharp.Modifiers modifiers, string delimiter = "`")
+    private void PrintModifiers(Modifiers modifiers, string delimiter = "`")
     {
       // Modifiers are printed in the fixed order of _modifiers, not in flag order, so "public
       // static" always comes before "readonly".
-      foreach (CodeX.Framework.Psi.CSharp.Modifiers modifier in _modifiers)
+      foreach (Modifiers modifier in _modifiers)
       {
         if ((modifiers & modifier) != 0)
         {

@@ -39,7 +39,7 @@ internal sealed class BmpWriter : ImageWriterBase
 
 			resources.Add(image);
 			BinaryStream stream;
-			resources.Add(stream = PathExtensions.OpenStream(mPath, Tinman.Core.IO.Files.FileFlags.Create, 64 * 1024));
+			resources.Add(stream = PathExtensions.OpenStream(mPath, FileFlags.Create, 64 * 1024));
 			AudioChunk source = AudioChunk.Create(image);
 
 			stream.WriteByte((sbyte)'B');

@@ -7,7 +7,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 {
     public readonly ItemList<AttributedSymbol>.ChildListSlot Attributes;
     public readonly ReferenceNode.SingleReference<FilterGroupNode>.NonCreatingSingleReference ImplementsList;
-    public readonly ReferenceNode.EnumReference<CodeX.Framework.Psi.CSharp.Modifiers> Modifiers;
+    public readonly ReferenceNode.EnumReference<Modifiers> Modifiers;
     public readonly ReferenceNode.ClassReference<string>.SetClassReference Name;
     public readonly ItemList<NamespaceNode2>.ChildListSlot ChildNodes;
 
@@ -108,7 +108,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsAbstract
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Abstract); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Abstract); }
     }
 
     public override bool IsExported
@@ -182,7 +182,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsInternal
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Internal); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Internal); }
     }
 
     public bool IsSerialized
@@ -200,47 +200,47 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsHiding
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.New); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.New); }
     }
 
     public bool IsOverride
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Override); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Override); }
     }
 
     public bool IsProtected
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Protected); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Protected); }
     }
 
     public bool IsPublic
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Public); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Public); }
     }
 
     public bool IsReadOnly
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Readonly); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Readonly); }
     }
 
     public bool IsSealed
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Sealed); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Sealed); }
     }
 
     public bool IsStatic
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Static); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Static); }
     }
 
     public bool IsVirtual
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Virtual); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Virtual); }
     }
 
     public bool IsVolatile
     {
-        get { return Modifiers.StoredValue.HasFlag(CodeX.Framework.Psi.CSharp.Modifiers.Volatile); }
+        get { return Modifiers.StoredValue.HasFlag(Modifiers.Volatile); }
     }
 
     [Export]
@@ -413,7 +413,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
     protected DeclarationBase()
     {
         Attributes = new ItemList<AttributedSymbol>.ChildListSlot(this);
-        Modifiers = new ReferenceNode.EnumReference<CodeX.Framework.Psi.CSharp.Modifiers>(this);
+        Modifiers = new ReferenceNode.EnumReference<Modifiers>(this);
         ImplementsList = new ReferenceNode.SingleReference<FilterGroupNode>.NonCreatingSingleReference(this);
         Name = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
         ChildNodes = new ItemList<NamespaceNode2>.ChildListSlot(this);

@@ -1453,7 +1453,7 @@ internal static class ErrorFactory2
             // is what gets the scope and is returned.
             if (textNode.IsCref)
             {
-                var styled = new TextStyleNode { Style = { Value = CodeX.Framework.Psi.Xmldoc.TextStyle.Monospaced } };
+                var styled = new TextStyleNode { Style = { Value = TextStyle.Monospaced } };
                 styled.Child.Add(node);
                 node = styled;
             }

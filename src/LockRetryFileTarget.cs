@@ -46,7 +46,7 @@ internal sealed partial class LockRetryFileTarget : LogTargetBase
     /// </summary>
     protected override void Write(
         string message,
-        Solvedex.Core.Logging.LogVerbosity verbosity)
+        LogVerbosity verbosity)
     {
         try
         {
@@ -92,7 +92,7 @@ internal sealed partial class LockRetryFileTarget : LogTargetBase
                         {
                             file = PathExtensions.CreateFile(
                                 filePath,
-                                Solvedex.Core.IO.Files.FileFlags.Update);
+                                FileFlags.Update);
                         }
                         catch (ArchiveIoException error) when (error.ErrorKind == FileErrorCode.SharingViolation)
                         {

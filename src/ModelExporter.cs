@@ -1,5 +1,4 @@
 using System ;
-using Tinman . Core . IO . Files ;
 
 sealed class ModelExporter : Operation
 {

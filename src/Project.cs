@@ -315,7 +315,7 @@ internal sealed partial class Workspace : ContextHolder
 		return path;
 	}
 
-	public BuildTarget FindTarget(CodeX.Framework.Psi.Model.Language language, string name)
+	public BuildTarget FindTarget(Language language, string name)
 	{
 		// A target matches only when its key is set and both language and variant match; a null
 		// name matches only an unset variant.
@@ -541,9 +541,9 @@ internal sealed class BuildTarget : ContextHolder, GenerationContext
 				return null;
 			switch (Key.Target.Language.StoredValue)
 			{
-				case CodeX.Framework.Psi.Model.Language.Cpp: return CppGenerator.Instance.GetGenerator();
-				case CodeX.Framework.Psi.Model.Language.Cs: return CSharpGenerator.Instance.GetGenerator();
-				case CodeX.Framework.Psi.Model.Language.Java: return JavaGenerator.Instance.GetGenerator();
+				case Language.Cpp: return CppGenerator.Instance.GetGenerator();
+				case Language.Cs: return CSharpGenerator.Instance.GetGenerator();
+				case Language.Java: return JavaGenerator.Instance.GetGenerator();
 				// Languages other than C++, C# and Java have no generator.
 				default: return null;
 			}
@@ -564,10 +564,10 @@ internal sealed class BuildTarget : ContextHolder, GenerationContext
 
 internal sealed class LanguageKey : ContextHolder, System.IEquatable<LanguageKey>
 {
-	public readonly ReferenceNode.EnumReference<CodeX.Framework.Psi.Model.Language> Language;
+	public readonly ReferenceNode.EnumReference<Language> Language;
 	public readonly ReferenceNode.ClassReference<string>.AlwaysSetClassReference Variant;
 	public override int SlotCount { get { return 2; } }
-	public LanguageKey() { Language = new ReferenceNode.EnumReference<CodeX.Framework.Psi.Model.Language>(this); Variant = new ReferenceNode.ClassReference<string>.AlwaysSetClassReference(this); }
+	public LanguageKey() { Language = new ReferenceNode.EnumReference<Language>(this); Variant = new ReferenceNode.ClassReference<string>.AlwaysSetClassReference(this); }
 	/// <summary>
 	/// Prints the upper-cased language, adding "&lt;variant&gt;" when one is set, for example
 	/// "CS&lt;core&gt;".

@@ -98,7 +98,7 @@ internal abstract partial class ShaderMessagePump : ResourceBase2
 				string text = SingleByteEncoding.UsAscii.GetString(agbt.SetWindow(offset, agbu[i] - 1));
 				text = TextBuilder.CreateEncoder("#: #").nji(context, (TextEscaper)null)
 					.njh(text, (TextEscaper)null);
-				log.__n48b2fb1ebbb88bdb96385282((agbv[i] == 37190) ? Tinman.Core.Logging.LogVerbosity.Error : Tinman.Core.Logging.LogVerbosity.Warning, text);
+				log.__n48b2fb1ebbb88bdb96385282((agbv[i] == 37190) ? LogVerbosity.Error : LogVerbosity.Warning, text);
 			}
 			offset += agbu[i];
 		}

@@ -374,7 +374,7 @@ internal sealed class ShapefileReader : ShapeBase4
 				FilePath path = basePath.Append(".shx");
 				bool indexExists = PathExtensions.IsDirectory(path);
 				if ((indexExists)) {
-					BinaryStream stream = PathExtensions.OpenStream(path, Tinman.Core.IO.Files.FileFlags.Read, 65536);
+					BinaryStream stream = PathExtensions.OpenStream(path, FileFlags.Read, 65536);
 					try {
 						index = ReadIndex(stream);
 					}
@@ -400,7 +400,7 @@ internal sealed class ShapefileReader : ShapeBase4
 					path = basePath.Append(".dbf");
 					bool metadataExists = PathExtensions.IsDirectory(path);
 					if ((metadataExists)) {
-						dbfStream = PathExtensions.OpenStream(path, Tinman.Core.IO.Files.FileFlags.Read, 65536);
+						dbfStream = PathExtensions.OpenStream(path, FileFlags.Read, 65536);
 						ReadMetadataHeader(dbfStream);
 					} 
 				} 

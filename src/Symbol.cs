@@ -14,7 +14,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 
 	public readonly ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference Scope4;
 
-	public readonly ReferenceNode.EnumReference<CodeX.Framework.Psi.CSharp.Modifiers> Modifiers;
+	public readonly ReferenceNode.EnumReference<Modifiers> Modifiers;
 
 	public readonly ReferenceNode.ClassReference<string>.SetClassReference Name;
 
@@ -88,7 +88,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 	/// <summary>
 	/// Top-level symbols count as abstract even without the abstract modifier.
 	/// </summary>
-	public virtual bool IsAbstract => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Abstract) != 0 || IsTopLevel;
+	public virtual bool IsAbstract => (Modifiers.StoredValue & Modifiers.Abstract) != 0 || IsTopLevel;
 
 	public override bool IsVisibleOutside => IsPublic || IsProtected;
 
@@ -110,7 +110,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 
 	public bool IsNested => Owner is StructDeclaration;
 
-	public virtual bool IsInternal => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Internal) != 0;
+	public virtual bool IsInternal => (Modifiers.StoredValue & Modifiers.Internal) != 0;
 
 	/// <summary>
 	/// Static members are never exported; virtual, override and abstract ones are unless nested;
@@ -162,11 +162,11 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		}
 	}
 
-	public virtual bool IsHiding => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.New) != 0;
+	public virtual bool IsHiding => (Modifiers.StoredValue & Modifiers.New) != 0;
 
-	public virtual bool IsOverride => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Override) != 0;
+	public virtual bool IsOverride => (Modifiers.StoredValue & Modifiers.Override) != 0;
 
-	public virtual bool IsProtected => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Protected) != 0;
+	public virtual bool IsProtected => (Modifiers.StoredValue & Modifiers.Protected) != 0;
 
 	public virtual bool IsPublic
 	{
@@ -180,17 +180,17 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		}
 	}
 
-	public virtual bool IsReadonly => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Readonly) != 0;
+	public virtual bool IsReadonly => (Modifiers.StoredValue & Modifiers.Readonly) != 0;
 
 	public bool IsRoot => Root == this;
 
-	public virtual bool IsSealed => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Sealed) != 0;
+	public virtual bool IsSealed => (Modifiers.StoredValue & Modifiers.Sealed) != 0;
 
-	public virtual bool IsStatic => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Static) != 0;
+	public virtual bool IsStatic => (Modifiers.StoredValue & Modifiers.Static) != 0;
 
-	public virtual bool IsVirtual => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Virtual) != 0;
+	public virtual bool IsVirtual => (Modifiers.StoredValue & Modifiers.Virtual) != 0;
 
-	public virtual bool IsVolatile => (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Volatile) != 0;
+	public virtual bool IsVolatile => (Modifiers.StoredValue & Modifiers.Volatile) != 0;
 
 	[Export]
 	public Symbol Root
@@ -225,7 +225,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		Attributes = new ItemList<AttributedSymbol>.ChildListSlot(this);
 		Declarations = new ReferenceNode.SingleReference<FilterGroupNode>.NonCreatingSingleReference(this);
 		Scope4 = new ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference(this, new ReferenceSelector<LookupResult, DeclarationBase>(FilterQueries.EnumerateItems));
-		Modifiers = new ReferenceNode.EnumReference<CodeX.Framework.Psi.CSharp.Modifiers>(this);
+		Modifiers = new ReferenceNode.EnumReference<Modifiers>(this);
 		Name = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
 	}
 
@@ -296,7 +296,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		// An unset modifier field is normalized to None so flag tests see a stored value.
 		if (Modifiers.IsDefault)
 		{
-			Modifiers.StoredValue = CodeX.Framework.Psi.CSharp.Modifiers.None;
+			Modifiers.StoredValue = Modifiers.None;
 		}
 		return base.Normalize();
 	}
@@ -386,7 +386,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 
 	private bool ComputeIsPublic()
 	{
-		return (Modifiers.StoredValue & CodeX.Framework.Psi.CSharp.Modifiers.Public) != 0 || IsTopLevel;
+		return (Modifiers.StoredValue & Modifiers.Public) != 0 || IsTopLevel;
 	}
 
 	private Symbol FindRoot()

@@ -27,7 +27,7 @@ internal sealed class TgaWriter : ImageWriterBase
 
 			resources.Add(image);
 			BinaryStream stream;
-			resources.Add(stream = PathExtensions.OpenStream(mPath, Tinman.Core.IO.Files.FileFlags.Create, 64 * 1024));
+			resources.Add(stream = PathExtensions.OpenStream(mPath, FileFlags.Create, 64 * 1024));
 			stream.ByteOrder = ByteOrder.LittleEndian;
 
 			stream.WriteByte(0);

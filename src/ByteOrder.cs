@@ -1,0 +1,6 @@
+internal enum ByteOrder
+{
+    LittleEndian = 0,
+    LSB = LittleEndian,
+    BigEndian = 1
+}

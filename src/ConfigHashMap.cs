@@ -1,0 +1,3 @@
+internal sealed class ConfigHashMap<TKey, TValue>
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The languages that the generators write.
+/// </summary>
+internal enum Language
+{
+    Cpp,
+    Cs,
+    Java
+}

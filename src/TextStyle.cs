@@ -1,0 +1,10 @@
+/// <summary>
+/// The inline styles of documentation text.
+/// </summary>
+internal enum TextStyle
+{
+    Bold,
+    Italic,
+    Monospaced,
+    Underline
+}

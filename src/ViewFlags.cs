@@ -1,0 +1,5 @@
+[System.Flags]
+internal enum ViewFlags
+{
+    None = 0,
+}

@@ -1,0 +1,7 @@
+internal enum WriteMode
+{
+    Default,
+    Verbatim,
+    Identifier,
+    MethodBodyStart
+}
