@@ -1,7 +1,7 @@
 using System;
 
 [ApiId("FFABF195-65FC-465F-B172-AB9DDCA43A16")]
-internal sealed class ArchiveIoException : SolvedexException
+internal sealed class ArchiveIoException : TinmanException
 {
 /// <summary>
 /// Private constructor, so every instance goes through a factory. This keeps each message paired
@@ -46,7 +46,7 @@ public static ArchiveIoException ForFileError(string source, string message) => 
         StringUtil.koe(message) ? "File error" :
         TextBuilder.Concat("File error: ", message), null);
 
-[Factory] public static ArchiveIoException FromLastError(string source, FilePath path) => FromErrorCode(source, path, SolvedexException.GetLastError());
+[Factory] public static ArchiveIoException FromLastError(string source, FilePath path) => FromErrorCode(source, path, TinmanException.GetLastError());
 [Factory]
 public static ArchiveIoException FromErrorCode(string source, FilePath path, int code)
 {

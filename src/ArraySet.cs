@@ -3,7 +3,7 @@ sealed class ArraySet<T> : ReadOnlyIndexedListBase<T>, IReadOnlyArray<T> {
  T[] A;
  
  public override int Count => Q;
- public T[] Items => A;
+ public T[] Array => A;
  
  public override T GetAt(int i) => A[i];
  public override System.Collections.Generic.IEnumerator<T> GetEnumerator() => new CircularArrayEnumerator<T>(A, 0, Q);
@@ -13,7 +13,7 @@ sealed class ArraySet<T> : ReadOnlyIndexedListBase<T>, IReadOnlyArray<T> {
  /// </summary>
  public override int IndexOf(T i){
   for (int n = 0; n < Q; n++){
-   if (AreEqual( A[n], i)) return n;
+   if (ItemEquals( A[n], i)) return n;
   }
   return -1;
  }

@@ -4,7 +4,7 @@
 internal static class AttachExtensions
 {
     /// <summary>
-    /// Returns false and detaches when Attach throws SolvedexException; any other exception
+    /// Returns false and detaches when Attach throws TinmanException; any other exception
     /// propagates.
     /// </summary>
     public static bool TryAttach(
@@ -17,7 +17,7 @@ internal static class AttachExtensions
             return true;
         }
 
-        catch (SolvedexException)
+        catch (TinmanException)
         {
             a.Detach();
             return default;

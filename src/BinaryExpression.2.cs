@@ -2,7 +2,7 @@
 /// Binary operators. A single operator covers several value kinds: numbers, strings, paths, lists
 /// and sets. Which meaning applies is decided by the operand types.
 /// </summary>
-internal sealed class BinaryExpression : ConfigExpression
+internal sealed class ConfigBinaryExpression : ConfigExpression
 {
     private readonly ConfigExpression left;
     private readonly Stage operation;
@@ -262,7 +262,7 @@ internal sealed class BinaryExpression : ConfigExpression
             case Stage.Subtract:
                 if (ConfigContextExtensions.IsSetType(leftValue.ValueType) || ConfigContextExtensions.IsSetType(rightValue.ValueType))
                 {
-                    BinaryExpression.CombineSets(leftValue, rightValue, target, 3);
+                    ConfigBinaryExpression.CombineSets(leftValue, rightValue, target, 3);
                 }
                 else if (leftValue.ValueType.IsPath)
                 {
@@ -314,7 +314,7 @@ internal sealed class BinaryExpression : ConfigExpression
             case Stage.And:
                 if (ConfigContextExtensions.IsSetType(leftValue.ValueType) || ConfigContextExtensions.IsSetType(rightValue.ValueType))
                 {
-                    BinaryExpression.CombineSets(leftValue, rightValue, target, 0);
+                    ConfigBinaryExpression.CombineSets(leftValue, rightValue, target, 0);
                 }
                 else if (leftValue.ValueType.IsInteger || rightValue.ValueType.IsInteger)
                 {
@@ -330,7 +330,7 @@ internal sealed class BinaryExpression : ConfigExpression
             case Stage.Or:
                 if (ConfigContextExtensions.IsSetType(leftValue.ValueType) || ConfigContextExtensions.IsSetType(rightValue.ValueType))
                 {
-                    BinaryExpression.CombineSets(leftValue, rightValue, target, 1);
+                    ConfigBinaryExpression.CombineSets(leftValue, rightValue, target, 1);
                 }
                 else if (leftValue.ValueType.IsInteger || rightValue.ValueType.IsInteger)
                 {
@@ -344,7 +344,7 @@ internal sealed class BinaryExpression : ConfigExpression
             case Stage.XOr:
                 if (ConfigContextExtensions.IsSetType(leftValue.ValueType) || ConfigContextExtensions.IsSetType(rightValue.ValueType))
                 {
-                    BinaryExpression.CombineSets(leftValue, rightValue, target, 2);
+                    ConfigBinaryExpression.CombineSets(leftValue, rightValue, target, 2);
                 }
                 else if (leftValue.ValueType.IsInteger || rightValue.ValueType.IsInteger)
                 {
@@ -494,7 +494,7 @@ internal sealed class BinaryExpression : ConfigExpression
         }
     }
 
-    internal BinaryExpression(ConfigExpression left, Stage operation, ConfigExpression right)
+    internal ConfigBinaryExpression(ConfigExpression left, Stage operation, ConfigExpression right)
     {
         this.left = left;
         this.operation = operation;
@@ -530,26 +530,26 @@ internal sealed class BinaryExpression : ConfigExpression
     {
         if (leftValue.IsNull)
         {
-            BinaryExpression.CombineSets(target.ValueType.CreateValue().NewInstance(), rightValue, target, mode);
+            ConfigBinaryExpression.CombineSets(target.ValueType.CreateValue().NewInstance(), rightValue, target, mode);
             return;
         }
         if (rightValue.IsNull)
         {
-            BinaryExpression.CombineSets(leftValue, target.ValueType.CreateValue().NewInstance(), target, mode);
+            ConfigBinaryExpression.CombineSets(leftValue, target.ValueType.CreateValue().NewInstance(), target, mode);
             return;
         }
         if (!leftValue.ValueType.IsComposite)
         {
             ConfigValue wrapped = target.ValueType.CreateValue().NewInstance();
             wrapped.Elements.AddNew().CopyFrom(leftValue);
-            BinaryExpression.CombineSets(wrapped, rightValue, target, mode);
+            ConfigBinaryExpression.CombineSets(wrapped, rightValue, target, mode);
             return;
         }
         if (!rightValue.ValueType.IsComposite)
         {
             ConfigValue wrapped = target.ValueType.CreateValue().NewInstance();
             wrapped.Elements.AddNew().CopyFrom(rightValue);
-            BinaryExpression.CombineSets(leftValue, wrapped, target, mode);
+            ConfigBinaryExpression.CombineSets(leftValue, wrapped, target, mode);
             return;
         }
         ConfigList leftElements = leftValue.Elements;
@@ -560,18 +560,18 @@ internal sealed class BinaryExpression : ConfigExpression
         switch (mode)
         {
             case 0:
-                BinaryExpression.CombineSets(leftElements, targetElements, rightElements, true);
+                ConfigBinaryExpression.CombineSets(leftElements, targetElements, rightElements, true);
                 return;
             case 1:
-                BinaryExpression.CombineSets(leftElements, targetElements, null, false);
-                BinaryExpression.CombineSets(rightElements, targetElements, null, false);
+                ConfigBinaryExpression.CombineSets(leftElements, targetElements, null, false);
+                ConfigBinaryExpression.CombineSets(rightElements, targetElements, null, false);
                 return;
             case 2:
-                BinaryExpression.CombineSets(leftElements, targetElements, rightElements);
-                BinaryExpression.CombineSets(rightElements, targetElements, leftElements);
+                ConfigBinaryExpression.CombineSets(leftElements, targetElements, rightElements);
+                ConfigBinaryExpression.CombineSets(rightElements, targetElements, leftElements);
                 return;
             case 3:
-                BinaryExpression.CombineSets(leftElements, targetElements, rightElements, false);
+                ConfigBinaryExpression.CombineSets(leftElements, targetElements, rightElements, false);
                 return;
             default:
                 return;

@@ -148,7 +148,7 @@ internal partial class BlockMap<T0, T1>: BlockMapBase
 			try {
 				slots.UnregisterSource(slotIndex, false);
 			} catch(ArchiveIoException ex) {
-				if(Logger.IsEnabled(DisposableBase.TypeTag))  Logger.LogError(DisposableBase.TypeTag, (SolvedexException)ex);
+				if(Logger.IsEnabled(DisposableBase.TypeTag))  Logger.LogError(DisposableBase.TypeTag, (TinmanException)ex);
 			} finally {  slots.ExitLock();  }
 			slots = null;
 		}

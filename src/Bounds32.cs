@@ -10,7 +10,7 @@ using static Box;
 /// </summary>
 [Tag]
 [Inline]
-internal readonly struct Bounds32 : IEquatable<Bounds32>
+internal readonly partial struct Bounds32 : IEquatable<Bounds32>
 {
 	public readonly double MinX;
 	public readonly double MaxX;

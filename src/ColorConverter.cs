@@ -83,10 +83,10 @@ internal sealed class ColorConverter : DescriptorBase<long>
         } catch (ParseException ex) {
             // Failing to name the color is reported as an impossible state, and the method then
             // returns null instead of a value.
-            SolvedexException.ReportImpossible("Colors_Config.ToValue", ex);
+            TinmanException.ReportImpossible("Colors_Config.ToValue", ex);
             return null;
         } catch (ArchiveIoException ex) {
-            SolvedexException.ReportImpossible("Colors_Config.ToValue", ex);
+            TinmanException.ReportImpossible("Colors_Config.ToValue", ex);
             return null;
         }
 

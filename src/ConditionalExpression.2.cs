@@ -2,7 +2,7 @@
 /// The conditional operator has the lowest precedence, 1, so it is wrapped in parentheses whenever
 /// it appears inside another operator.
 /// </summary>
-internal sealed class ConditionalExpression : ConfigExpression
+internal sealed class ConfigConditionalExpression : ConfigExpression
 {
     private readonly ConfigExpression condition;
     private readonly ConfigExpression whenFalse;
@@ -72,7 +72,7 @@ internal sealed class ConditionalExpression : ConfigExpression
         writer.Space(true).Colon().Space(true);
         writer.Write(this.whenFalse, settings);
     }
-    internal ConditionalExpression(ConfigExpression condition, ConfigExpression whenTrue, ConfigExpression whenFalse)
+    internal ConfigConditionalExpression(ConfigExpression condition, ConfigExpression whenTrue, ConfigExpression whenFalse)
     {
         this.condition = condition;
         this.whenTrue = whenTrue;

@@ -1,3 +1,129 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A hash map whose keys are compared by the given equality and hash delegates (or the defaults).
+/// </summary>
 internal sealed class ConfigHashMap<TKey, TValue>
 {
+    private sealed class KeyComparer : IEqualityComparer<TKey>
+    {
+        private readonly Selector<TKey> hash;
+        private readonly Equality<TKey> equality;
+
+        public KeyComparer(Selector<TKey> hash, Equality<TKey> equality)
+        {
+            this.hash = hash;
+            this.equality = equality;
+        }
+
+        public bool Equals(TKey x, TKey y)
+        {
+            return equality != null ? equality(x, y) : EqualityComparer<TKey>.Default.Equals(x, y);
+        }
+
+        public int GetHashCode(TKey key)
+        {
+            return hash != null ? hash(key) : EqualityComparer<TKey>.Default.GetHashCode(key);
+        }
+    }
+
+    private readonly Dictionary<TKey, TValue> map;
+
+    public ConfigHashMap(int capacity)
+    {
+        map = new Dictionary<TKey, TValue>(capacity);
+    }
+
+    public ConfigHashMap(Equality<TKey> equality, int capacity)
+        : this(null, equality, capacity)
+    {
+    }
+
+    public ConfigHashMap(Equality<TKey> equality, Selector<TKey> hash, int capacity)
+        : this(hash, equality, capacity)
+    {
+    }
+
+    public ConfigHashMap(Selector<TKey> hash, Equality<TKey> equality, int capacity)
+    {
+        map = new Dictionary<TKey, TValue>(capacity, new KeyComparer(hash, equality));
+    }
+
+    public int Count
+    {
+        get { return map.Count; }
+    }
+
+    /// <summary>A snapshot of the keys, so the map may change while they are visited.</summary>
+    public List<TKey> Keys
+    {
+        get { return new List<TKey>(map.Keys); }
+    }
+
+    public bool ContainsKey(TKey key)
+    {
+        return map.ContainsKey(key);
+    }
+
+    public TValue Get(TKey key)
+    {
+        return map[key];
+    }
+
+    public TValue GetOrDefault(TKey key, TValue defaultValue)
+    {
+        TValue value;
+        return map.TryGetValue(key, out value) ? value : defaultValue;
+    }
+
+    public TValue GetValueOrDefault(TKey key, TValue defaultValue)
+    {
+        return GetOrDefault(key, defaultValue);
+    }
+
+    public void Set(TKey key, TValue value)
+    {
+        map[key] = value;
+    }
+
+    /// <summary>Stores the value and returns the one it replaced, or the default value.</summary>
+    public TValue SetValue(TKey key, TValue value)
+    {
+        TValue old;
+        map.TryGetValue(key, out old);
+        map[key] = value;
+        return old;
+    }
+
+    public TValue Put(TKey key, TValue value)
+    {
+        return SetValue(key, value);
+    }
+
+    public bool Remove(TKey key)
+    {
+        return map.Remove(key);
+    }
+
+    /// <summary>Removes the key and returns its value, or the default value when it was absent.</summary>
+    public TValue Remove(TKey key, TValue defaultValue)
+    {
+        TValue value;
+        return map.Remove(key, out value) ? value : defaultValue;
+    }
+
+    public TValue Take(TKey key, TValue defaultValue)
+    {
+        return Remove(key, defaultValue);
+    }
+
+    public void Clear()
+    {
+        map.Clear();
+    }
+
+    public void Reset()
+    {
+        map.Clear();
+    }
 }

@@ -1,3 +1,31 @@
-internal class ConfigList
+using System.Collections.Generic;
+
+/// <summary>The elements of a config array value; new elements are created with the element type.</summary>
+internal sealed class ConfigList
 {
+    private readonly ConfigType elementType;
+    private readonly List<ConfigValue> items = new List<ConfigValue>();
+
+    public ConfigList(ConfigType elementType)
+    {
+        this.elementType = elementType;
+    }
+
+    public int Count
+    {
+        get { return items.Count; }
+    }
+
+    public ConfigValue GetAt(int index)
+    {
+        return items[index];
+    }
+
+    /// <summary>Appends a new value of the element type and returns it, to be filled by the caller.</summary>
+    public ConfigValue AddNew()
+    {
+        ConfigValue value = elementType.CreateValue();
+        items.Add(value);
+        return value;
+    }
 }

@@ -1,3 +1,41 @@
+/// <summary>
+/// A message about a config value (an error or a warning), with the static factories that make one.
+/// </summary>
 internal class ConfigMessageFactory
 {
+    public readonly string Text;
+    public readonly ConfigMessageKind Kind;
+
+    public ConfigMessageFactory(string text, ConfigMessageKind kind)
+    {
+        Text = text;
+        Kind = kind;
+    }
+
+    public static ConfigMessageFactory Create(string text, ConfigMessageKind kind)
+    {
+        return new ConfigMessageFactory(text, kind);
+    }
+
+    /// <summary>The message for a size or count that was left at zero.</summary>
+    public static ConfigMessageFactory Create()
+    {
+        return new ConfigMessageFactory("Value must be greater than zero.", ConfigMessageKind.Invalid);
+    }
+
+    /// <summary>The message for a value that must be given but was not.</summary>
+    public static ConfigMessageFactory Required()
+    {
+        return new ConfigMessageFactory("Value is required.", ConfigMessageKind.Error);
+    }
+
+    public static ConfigMessageFactory kth(string text, ConfigMessageKind kind)
+    {
+        return new ConfigMessageFactory(text, kind);
+    }
+
+    public override string ToString()
+    {
+        return (Kind == ConfigMessageKind.Warning ? "Warning: " : "Error: ") + Text;
+    }
 }

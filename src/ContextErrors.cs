@@ -1,4 +1,4 @@
-internal sealed class ContextErrors : System.Exception
+internal sealed partial class ContextErrors : System.Exception
 {
     public static ContextErrors ForNodeTypeMismatch(System.Type expected, System.Type actual)
     {

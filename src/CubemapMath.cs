@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Cubemap faces metadata and interactions.
 /// </summary>
-static class CubemapMath
+static partial class CubemapMath
 {
     /// <summary>
     /// Default edge length of the cube in integer units, 2^30. Doubling it overflows int, which is
@@ -213,7 +213,7 @@ static class CubemapMath
             default:
                 // Unknown face values are reported and a default coordinate is returned; its face
                 // is whatever the zero value of Orientation is, not necessarily None.
-                SolvedexException.ReportUnknownItem("Cubemap.CubeToFace", "CubemapFace", (int)face);
+                TinmanException.ReportUnknownItem("Cubemap.CubeToFace", "CubemapFace", (int)face);
                 return default(CubeCoord);
         }
     }
@@ -272,7 +272,7 @@ static class CubemapMath
             case Orientation.None:
                 return PointToCubeFace(x, y, z, size);
             default:
-                SolvedexException.ReportUnknownItem("Cubemap.CubeToFace", "CubemapFace", (int)face);
+                TinmanException.ReportUnknownItem("Cubemap.CubeToFace", "CubemapFace", (int)face);
                 return default(CubeDirection);
         }
     }
@@ -533,7 +533,7 @@ static class CubemapMath
             case Orientation.NegZ:
                 return CubeBounds.Create(0, 0, 0, size, size, 0);
             default:
-                SolvedexException.ReportUnknownItem("Cubemap.GetFaceBounds", "CubemapFace", (int)face);
+                TinmanException.ReportUnknownItem("Cubemap.GetFaceBounds", "CubemapFace", (int)face);
                 return default(CubeBounds);
         }
     }
@@ -563,7 +563,7 @@ static class CubemapMath
             case Orientation.All:
                 return "All";
             default:
-                SolvedexException.ReportUnknownItem("Cubemap.GetFaceName", "CubemapFace", (int)face);
+                TinmanException.ReportUnknownItem("Cubemap.GetFaceName", "CubemapFace", (int)face);
                 // Unknown values report and return null, so callers formatting a face must handle
                 // null.
                 return null;
@@ -789,7 +789,7 @@ static class CubemapMath
                 offset = new Size2(0, 0);
                 return;
             default:
-                SolvedexException.ReportUnknownItem("Cubemap.ToFaceDecompose", "CubemapFace", (int)face);
+                TinmanException.ReportUnknownItem("Cubemap.ToFaceDecompose", "CubemapFace", (int)face);
                 axisU = default(Edge);
                 axisV = default(Edge);
                 offset = default(Size2);

@@ -563,7 +563,7 @@ internal sealed class SingleEntryCache
 	{	
 	}
 }
-internal sealed class ClassType : ConfigType
+internal sealed partial class ClassType : ConfigType
 {	static ClassType()
 	{	ClassType.ObjectType = new ClassType("Object", null, null, false, null);
 	}
@@ -954,7 +954,7 @@ internal sealed class ClassType : ConfigType
 		return expression;
 	}
 }
-internal sealed class ClassTypeBuilder
+internal sealed partial class ClassTypeBuilder
 {	private IResolverFactory configurator;
 	
 	private IIndexedList<VariableDeclaration> fields;

@@ -75,7 +75,7 @@ internal sealed class DiagnosticsModule : TinmanModule
         CopyOperation.CopyTypeInfo.Initialize();
         DeleteOperation.Logger.Initialize();
         TaskItemVoid.VoidResultType.Initialize();
-        Job.Log.Initialize();
+        Job.LogChannel.Initialize();
         ErrorDump.Descriptor.Initialize();
         TinmanModule.Logger.Initialize();
         PackedColor.BaseColors.Initialize();

@@ -7,7 +7,7 @@ using System.ComponentModel;
 /// </summary>
 [SecondMarker]
 [TypeConverter(typeof(DoubleVector4Converter))]
-internal struct DoubleVector4 : IEquatable<DoubleVector4>
+internal partial struct DoubleVector4 : IEquatable<DoubleVector4>
 {
 	public readonly double X;
 	public readonly double Y;

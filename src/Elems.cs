@@ -41,7 +41,7 @@ internal static class ChildrenCheck<T> where T:class, ConfigNode{
    }
 }
 
-internal abstract class PatternNode:GrammarRule, System.IEquatable<GrammarRule>{
+internal abstract partial class PatternNode:GrammarRule, System.IEquatable<GrammarRule>{
    private RuleAnalysis analysis;
    private bool analyzed;
 
@@ -90,7 +90,7 @@ internal abstract class PatternNode:GrammarRule, System.IEquatable<GrammarRule>{
    }
 
    public static GrammarRule Text(string text, bool caseSensitive = true)
-      => new TextNode(text, caseSensitive);
+      => new TextRuleNode(text, caseSensitive);
 
    public static GrammarRule Char(char c)
       => new CharRangeNode(c, c);
@@ -125,7 +125,7 @@ internal abstract class PatternNode:GrammarRule, System.IEquatable<GrammarRule>{
    public virtual GrammarRule UnionWith(GrammarRule predicate, string name)
       => new UnionNode(this, predicate, name);
 
-   public virtual GrammarRule DifferenceWith(GrammarRule predicate, string name)
+   public virtual GrammarRule SuffixWith(GrammarRule predicate, string name)
       => new DifferenceNode(this, predicate, name);
 
    [Hook]

@@ -1,7 +1,7 @@
 using System;
 using C = System.Char;
 
-internal sealed class Grammar : DisposableBase
+internal sealed partial class Grammar : DisposableBase
 {
     internal ObjectIndex2<Grammar> Dependents;
     internal string StartRuleName;
@@ -106,7 +106,7 @@ internal sealed class Grammar : DisposableBase
         this.Names = new ObjectIndex2<string>(StringUtil.EqualsOrdinal, StringUtil.HashOrdinal);
         this.Dependents.Add(this, true);
     }
-    private static string[] CollectLayers([Borrowed] GrammarCallback<string> a)
+    private static string[] CollectLayers([Borrowed] DirectedGraph<string> a)
     {
         IIndexedList<string> list = new ArrayList<string>(12);
         while (a.Cycles.Length > 0)
@@ -143,7 +143,7 @@ internal sealed class Grammar : DisposableBase
         a.Dispose();
         return ((ISequence<string>)list).ToArray();
     }
-    private static string[] CollectOrder([Borrowed] GrammarCallback<string> a)
+    private static string[] CollectOrder([Borrowed] DirectedGraph<string> a)
     {
         IIndexedList<string> list = new ArrayList<string>(12);
         while (a.Roots.Length > 0)
@@ -155,7 +155,7 @@ internal sealed class Grammar : DisposableBase
                 list.Add(item);
             }
         }
-        Comparison2<SymbolNode<string>> f = new Comparison2<SymbolNode<string>>(Grammar.CompareScopes);
+        Comparison2<GraphNode<string>> f = new Comparison2<GraphNode<string>>(Grammar.CompareScopes);
         while (a.Leaves.Length > 0)
         {
             string[] items = a.TakeLeaves(f);
@@ -198,10 +198,10 @@ internal sealed class Grammar : DisposableBase
     {
         Grammar result = new Grammar();
         result.BuildMetaGrammar();
-        result.LinkRules();
+        result.Seal();
         return result;
     }
-    private static int CompareScopes(SymbolNode<string> a, SymbolNode<string> b)
+    private static int CompareScopes(GraphNode<string> a, GraphNode<string> b)
     {
         int ultimateA = a.Incoming.Length - a.Outgoing.Length;
         int ultimateB = b.Incoming.Length - b.Outgoing.Length;
@@ -387,7 +387,7 @@ internal sealed class Grammar : DisposableBase
         }
     }
     [Configure]
-    private GrammarRule ConsumeExpression(TokenReader context, NameSyntax cstRule, string ruleName, IDictionaryBase<string, RuleReference> implicitRules, GrammarCallback<string> symbolTable)
+    private GrammarRule ConsumeExpression(TokenReader context, NameSyntax cstRule, string ruleName, IDictionaryBase<string, RuleReference> implicitRules, DirectedGraph<string> symbolTable)
     {
         string t = cstRule.Kind;
         if (t == "CHAR_ONE")
@@ -578,7 +578,7 @@ internal sealed class Grammar : DisposableBase
             throw ParseFailure.UnexpectedNode(cstRule, null).WithContext("Grammar.ConsumeAstExpr", context);
         }
     }
-    internal void ConsumeGrammar(TokenReader context, NameSyntax cstGrammar, GrammarCallback<string> symbolTable)
+    internal void ConsumeGrammar(TokenReader context, NameSyntax cstGrammar, DirectedGraph<string> symbolTable)
     {
         {
             if (cstGrammar.Kind != "GRAMMAR")
@@ -644,17 +644,17 @@ internal sealed class Grammar : DisposableBase
                 modified = false;
                 foreach (GrammarSymbol rule in this.RuleMap.SecondValues)
                 {
-                    SymbolNode<string> scope = symbolTable.GetNode(rule.Name);
+                    GraphNode<string> scope = symbolTable.GetNode(rule.Name);
                     if (scope.Value != this.StartRuleName && scope.Value != "#")
                     {
                         NamedRule rulef = (NamedRule)((IPairCollection<string, GrammarSymbol>)this.RuleMap).GetValueOrDefault(scope.Value, null);
                         if ((rulef.Flags & RuleFlags2.Terminal) == 0)
                         {
-                            IReadOnlyList<SymbolLink<string>> children = scope.Outgoing;
+                            IReadOnlyList<GraphEdge<string>> children = scope.Outgoing;
                             bool hasRef = false;
                             for (int i = 0; i < children.Length; i++)
                             {
-                                SymbolNode<string> s = children.GetAt(i).Target;
+                                GraphNode<string> s = children.GetAt(i).To;
                                 GrammarSymbol subRule = ((IPairCollection<string, GrammarSymbol>)this.RuleMap).GetValueOrDefault(s.Value, null);
                                 if ((subRule.RuleFlags & RuleFlags2.Terminal) == 0)
                                 {
@@ -696,7 +696,7 @@ internal sealed class Grammar : DisposableBase
         GrammarRule oparen = PatternNode.Char('(');
         GrammarRule cparen = PatternNode.Char(')');
         GrammarRule semicolon = PatternNode.Char(';');
-        GrammarRule char0 = PatternNode.CharClassFromString("").Or(PatternNode.Char('x').Sequence(hexdigit.Repeat(1, 4), false), false);
+        GrammarRule char0 = PatternNode.CharClassFromString("\\'rnt0[]").Or(PatternNode.Char('x').Sequence(hexdigit.Repeat(1, 4), false), false);
         GrammarRule esc = this.DefineRule("char-esc", rulesnd.Sequence(char0, false).Named("CHAR_ESC"), RuleFlags2.None);
         GrammarRule number = this.DefineRule("number", decdigit.OneOrMore().Named("NUMBER"), RuleFlags2.None);
         GrammarRule ident = this.DefineRule("identifier", u.Sequence(u.Or(decdigit, false).ZeroOrMore(), false), RuleFlags2.None);

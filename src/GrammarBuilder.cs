@@ -37,15 +37,15 @@ internal sealed class GrammarBuilder : DisposableBase {
                             // allowed, a different object under a taken name throws.
                             if ((existing = ((IPairCollection<string, GrammarSymbol>)_grammar.RuleMap).GetValueOrDefault(rule.RuleName, null)) == null) {
                                 _grammar.RuleMap.SetValue(rule.RuleName, rule);
-                                _grammar.Grammars.IndexOf(rule.ParentGrammar, true);
+                                _grammar.Dependents.IndexOf(rule.ParentGrammar, true);
                             } else if (!ReferenceEquals(existing, rule)) {
-                                throw ExpressionHelper.DuplicateRule("GrammarBuilder.Build", rule.RuleName);
+                                throw ExpressionHelper.RequireNewRule("GrammarBuilder.Build", rule.RuleName);
                             }
 
                             // Fresh per rule so that edges are added only for the references of
                             // this rule.
                             IMutableList<GrammarSymbol> list = new KeyBuffer<GrammarSymbol>(new Equality<GrammarSymbol>(Comparers<GrammarSymbol>.Identity), 12);
-                            ((GrammarRule)rule).CollectReferences(list, false);
+                            ((GrammarRule)rule).CollectTerminals(list, false);
                             foreach (GrammarSymbol node in list) {
                                 references.AddEdge(rule.RuleName, node.RuleName);
                                 // Only unregistered rules are queued, so each rule is expanded at
@@ -61,13 +61,13 @@ internal sealed class GrammarBuilder : DisposableBase {
                 // The rule text is parsed with the meta grammar, and the reference graph built
                 // above is passed to Load along with it.
                 TokenReader reader = TokenReader.Create(_text);
-                GrammarSymbol metaStart = Grammar.Meta.GetInstance().GetStartSymbol();
+                GrammarSymbol metaStart = Grammar.LazyInstance.GetInstance().GetStartSymbol();
                 _grammar.Load(reader, ParserExtensions.ParseToTree(metaStart, reader), references);
 
                 // A start rule that was named but never registered is rejected here; a null start
                 // rule is accepted.
-                if (_grammar.StartSymbol != null && !_grammar.RuleMap.ContainsKey(_grammar.StartSymbol)) {
-                    throw ExpressionHelper.UnknownStartRule("GrammarBuilder.Build", _grammar.StartSymbol);
+                if (_grammar.StartRuleName != null && !_grammar.RuleMap.ContainsKey(_grammar.StartRuleName)) {
+                    throw ExpressionHelper.RequireRule("GrammarBuilder.Build", _grammar.StartRuleName);
                 }
 
                 // The result is taken before Seal; the builder disposes its own reference in the
@@ -80,8 +80,8 @@ internal sealed class GrammarBuilder : DisposableBase {
                     foreach (GraphEdge<string> edge in references.Edges) {
                         GraphNode<string> from = edge.From;
                         GraphNode<string> to = edge.To;
-                        GrammarSymbol rule = _grammar.FindSymbol(from.Value);
-                        GrammarSymbol node = _grammar.FindSymbol(to.Value);
+                        GrammarSymbol rule = _grammar.FindRule(from.Value);
+                        GrammarSymbol node = _grammar.FindRule(to.Value);
                         mapping.AddEdge(rule, node);
                     }
                 }
@@ -103,7 +103,7 @@ internal sealed class GrammarBuilder : DisposableBase {
     /// <param name="name">The name of the rule.</param>
     [Releases, Configure]
     public GrammarBuilder SetStartSymbol(string name) {
-        _grammar.StartSymbol = name;
+        _grammar.StartRuleName = name;
         return this;
     }
     /// <summary>

@@ -292,7 +292,7 @@ internal sealed class HeightmapDataset :
 
 		if (entry.IsEmpty)
 		{
-			SolvedexException.Report ("Heightmap_Dataset.CacheWritePage", (string) null);
+			TinmanException.Report ("Heightmap_Dataset.CacheWritePage", (string) null);
 			return;
 		}
 
@@ -738,7 +738,7 @@ internal sealed class HeightmapDataset :
 
 		if (slot < 0)
 		{
-			SolvedexException.Report ("Heightmap_Dataset.BlockEnd", (string) null);
+			TinmanException.Report ("Heightmap_Dataset.BlockEnd", (string) null);
 			return;
 		}
 
@@ -807,7 +807,7 @@ internal sealed class HeightmapDataset :
 			catch (OperationFailedException e)
 			{
 				if (Logger.CanWarn (Log))
-					Logger.Warn (Log, (SolvedexException) e);
+					Logger.Warn (Log, (TinmanException) e);
 			}
 		}
 
@@ -821,7 +821,7 @@ internal sealed class HeightmapDataset :
 			catch (ArchiveIoException e)
 			{
 				if (Logger.CanWarn (Log))
-					Logger.Warn (Log, (SolvedexException) e);
+					Logger.Warn (Log, (TinmanException) e);
 			}
 			finally
 			{

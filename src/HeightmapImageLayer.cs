@@ -113,7 +113,7 @@ internal sealed class HeightmapImageLayer : ChannelNode {
                 mapping = IntRaster.ValueRange;
                 break;
             default:
-                SolvedexException.ReportUnknownItem("Heightmap_ImageReader.Heightmap_ImageReader", "HeightmapLayer", (Int32)this.EdgeMode);
+                TinmanException.ReportUnknownItem("Heightmap_ImageReader.Heightmap_ImageReader", "HeightmapLayer", (Int32)this.EdgeMode);
                 mapping = default(ColorMapping);
                 break;
         }

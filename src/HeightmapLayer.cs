@@ -27,7 +27,7 @@ sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
     /// Callable from any thread, so the list is guarded by dirtyLock. Once ReleaseResources has
     /// cleared the lock, further changes are dropped silently.
     /// </summary>
-    public void AddDirtyRegion(RegionChange change) {
+    public void NotifyTyped(RegionChange change) {
         ThreadLock mutex;
         if ((mutex = dirtyLock) == null) {
             return;

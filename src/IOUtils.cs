@@ -21,7 +21,7 @@ using (BinaryStream encoder = Base85Codec.nab(stream.Clone(), 0, FormatOptions.C
 // The encoder is disposed before reading so it can flush its final partial group into the text
 // stream. Reading any earlier would lose the tail.
 return stream.SwitchToRead().ReadToEnd(); } }
-catch (ArchiveIoException exception) { SolvedexException.ReportImpossible("IOUtils.ToBase85", exception); return null; } }
+catch (ArchiveIoException exception) { TinmanException.ReportImpossible("IOUtils.ToBase85", exception); return null; } }
 
 private static void Flush(FlushTarget target) => target.__nc9438e1adc54fa320145363e();
 

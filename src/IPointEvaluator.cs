@@ -42,4 +42,16 @@ internal enum SwitchState
 	Off,
 
 	On,
+	Cube = 2,
+	Cubemap = 3,
+	Cubic = 4,
+	Flat = 5,
+	OneD = 6,
+	Position = 7,
+	PowerOfTwo = 8,
+	Rect = 9,
+	Rectangle = 10,
+	Rectangular = 11,
+	TwoD = 12,
+	TwoDimensional = 13,
 }

@@ -41,7 +41,7 @@ sealed class ImageStreamSource:IItemSink<ColorBuffer>
           }
         }
       }
-      catch (SolvedexException ex) {
+      catch (TinmanException ex) {
         // A failed render is logged if enabled, and the slot is emptied instead of the error being
         // passed on.
         if (Logger.moz(LogKey)) {

@@ -122,7 +122,7 @@ sealed class RawImageReader:ChannelNode
 		else {
 			// Only 8 and 16 bits per sample are accepted. Any other depth is reported as an
 			// unknown item.
-			SolvedexException.ReportUnknownItem("Image_Raw_Reader.Image_Raw_Reader", "BitDepth", layout.amjk);
+			TinmanException.ReportUnknownItem("Image_Raw_Reader.Image_Raw_Reader", "BitDepth", layout.amjk);
 		}
 		// Buffers and channel indices are only set up when rows will actually be produced.
 		if (!NeedsBuffer) {

@@ -158,7 +158,7 @@ internal sealed class Job : DisposableBase, IStartable2, Disposable, IDisposable
   /// Launches a multiple worker threads.
   /// </summary>
   [ArrayCleanup]
-  public static void PrepareAll( [Borrowed] IEnumerable<Job> jobs )
+  public static void StopAll( [Borrowed] IEnumerable<Job> jobs )
   {
     Job[] array = ArrayUtil2<Job>.FromEnumerable( jobs );
 
@@ -177,7 +177,7 @@ internal sealed class Job : DisposableBase, IStartable2, Disposable, IDisposable
   /// Note: Passing 0 will relinquish the time slot without suspending execution.
   /// </summary>
   /// <param name="milliseconds">The requested amount of time to suspend execution</param>
-  public static void Pause( int milliseconds = 0 )
+  public static void Sleep( int milliseconds = 0 )
   {
     Thread.Sleep( milliseconds );
   }

@@ -80,9 +80,9 @@ internal abstract class JobFactory<T> : NamedSubject, JobQueue<T>, ILinkable
     {
     }
 
-    public abstract void Execute(
+    public abstract void Evaluate(
         T input);
-    internal static void Recycle(
+    internal static void Release(
         VoidTask<T> item)
     {
         // The item is reset before the pool check, so it is cleared even when it is then dropped.

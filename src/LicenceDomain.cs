@@ -138,7 +138,7 @@ catch (ArchiveIoException exception)
 {
 // Decode faults on embedded data are reported as impossible and turned into a null result. Licence
 // failures still propagate as LicenceException.
-SolvedexException.ReportImpossible("LicenceDomain.UnlockInt32s", exception);
+TinmanException.ReportImpossible("LicenceDomain.UnlockInt32s", exception);
 return null;
 }
 } finally { ThreadLock.lau(); } }
@@ -160,7 +160,7 @@ return DecodeInt8s(key);
 }
 catch (ArchiveIoException exception)
 {
-SolvedexException.ReportImpossible("LicenceDomain.UnlockInt8s", exception);
+TinmanException.ReportImpossible("LicenceDomain.UnlockInt8s", exception);
 return null;
 }
 } finally { ThreadLock.lau(); } }
@@ -182,7 +182,7 @@ return DecodeString(key);
 }
 catch (ArchiveIoException exception)
 {
-SolvedexException.ReportImpossible("LicenceDomain.UnlockString", exception);
+TinmanException.ReportImpossible("LicenceDomain.UnlockString", exception);
 return null;
 }
 } finally { ThreadLock.lau(); } }

@@ -1,7 +1,7 @@
 internal sealed class MemoEntry {
     private int _priority;
     private int _recall;
-    private readonly IDeque<int> _layout;
+    private readonly Deque<int> _layout;
     /// <summary>
     /// Undoes one Update: the previous position is restored, or once the stack is empty the peak
     /// nesting depth is returned and reset.

@@ -299,7 +299,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 		}
 	}
 
-	public void HandleRegionChanged(RegionChange change)
+	public void NotifyTyped(RegionChange change)
 	{
 		object source = change.Source;
 		ILayerCanvas layerCanvas = this.canvas;

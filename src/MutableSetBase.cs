@@ -22,7 +22,7 @@ abstract class MutableSetBase<T> : CollectionView<T>, IMutableList<T>, IMatchTes
   return result;
  }
  
- public bool ExceptWith(System.Collections.Generic.IEnumerable<T> p0){
+ public bool RemoveRange(System.Collections.Generic.IEnumerable<T> p0){
   // An empty set skips walking p0 entirely.
   if (Count == 0) return false;
   bool r = false;
@@ -42,7 +42,7 @@ abstract class MutableSetBase<T> : CollectionView<T>, IMutableList<T>, IMatchTes
   foreach (var item in this)
    if (p0(item))
     r.Add(item);
-  return ExceptWith(r);
+  return RemoveRange(r);
  }
  
  protected MutableSetBase(){}

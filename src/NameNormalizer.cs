@@ -492,7 +492,7 @@ internal sealed class NameNormalizer : SyntaxNode
 				throw ParseFailure.UnexpectedNode(node.Child(i), null).Raise("ConfigScript.Consume_EXPR_BINARY", source);
 			}
 			ConfigExpression right = (ConfigExpression)node.Child(i + 1).Consume(source, settings);
-			left = new BinaryExpression(left, op, right);
+			left = new ConfigBinaryExpression(left, op, right);
 		}
 		return left;
 	}
@@ -533,7 +533,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		ConfigContextExtensions.SetExpectedType(settings, expected);
 		ConfigExpression whenFalse = (ConfigExpression)node.Third.Consume(source, settings);
 		settings.Pop();
-		return new ConditionalExpression(condition, whenTrue, whenFalse);
+		return new ConfigConditionalExpression(condition, whenTrue, whenFalse);
 	}
 
 	private static object Consume_EXPR_DOMAIN(SourceText source, NameSyntax node, ScopedSettings settings)

@@ -8,7 +8,7 @@ internal abstract class NamedSubject : ILinkable
   /// <summary>
   /// Execution context.
   /// </summary>
-  public JobPriority Scope
+  public JobPriority Priority
   {
     get
     {
@@ -47,7 +47,7 @@ internal abstract class NamedSubject : ILinkable
     }
   }
 
-  public string FullName
+  public string Name
   {
     get
     {

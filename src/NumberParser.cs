@@ -6,7 +6,7 @@ internal sealed class NumberParser {
     [Configure]
     private static Grammar CreateGrammar() {
         // Built once, lazily, through the singleton on first access of NumberGrammar.
-        return Grammar.CreateBuilder("digit      := '0'..'9' ;\ninfinity   := @'Inf' ;\nnotanumber := @'NaN' ;\nsign       := '-' | '+' ;\ndecimal    := digit+ ('.' digit*)? | '.' digit+ ;\nexponent   := @'E' sign? digit+ ;\n!integer-10:= sign? digit+ ;\n!integer-16:= (digit | 'a'..'f' | 'A'..'F')+ ;\n!float     := sign? (decimal exponent? | infinity) | notanumber ;")
+        return Grammar.CreateRef("digit      := '0'..'9' ;\ninfinity   := @'Inf' ;\nnotanumber := @'NaN' ;\nsign       := '-' | '+' ;\ndecimal    := digit+ ('.' digit*)? | '.' digit+ ;\nexponent   := @'E' sign? digit+ ;\n!integer-10:= sign? digit+ ;\n!integer-16:= (digit | 'a'..'f' | 'A'..'F')+ ;\n!float     := sign? (decimal exponent? | infinity) | notanumber ;")
             .Build();
     }
     private int _pos;

@@ -269,7 +269,7 @@ internal sealed class FlushOperation : Operation
 		{
 			this.flushTask.Finish(false);
 		}
-		catch (TaskItemException ex)
+		catch (TaskFailedException ex)
 		{
 			a.ReportError(ex.Info);
 		}
@@ -611,7 +611,7 @@ internal sealed class SubOperationTask : DisposableBase, IWorkItem, Disposable, 
 		this.Progress = progress2;
 	}
 
-	public void Stop()
+	public void Begin()
 	{
 		Drawing core;
 
@@ -621,12 +621,12 @@ internal sealed class SubOperationTask : DisposableBase, IWorkItem, Disposable, 
 		}
 	}
 
-	public void Run(RunContext a)
+	public void Execute(RunContext a)
 	{
 		this.Work.Execute(OperationRepeatExtensions.Repeat(this.Progress, Operation.ToPercent(this.Work.Weight)));
 	}
 
-	public void Release()
+	public void Prepare()
 	{
 	}
 
@@ -716,7 +716,7 @@ internal sealed class ParallelScheduler : DisposableBase
 
 					if ((taskError = task.Error) != null)
 					{
-						((SubOperationTask)task.WorkItem).Progress.ReportError(taskError);
+						((SubOperationTask)task.Work).Progress.ReportError(taskError);
 					}
 				}
 				else
@@ -760,7 +760,7 @@ internal sealed class ParallelScheduler : DisposableBase
 
 					// Jobs that belong to the caller are joined outside the lock, so other callers
 					// can keep enqueueing meanwhile. The loop repeats until none of them remain.
-					if (((SubOperationTask)task.WorkItem).Progress == operation)
+					if (((SubOperationTask)task.Work).Progress == operation)
 					{
 						finishing.AddLast(task);
 					}

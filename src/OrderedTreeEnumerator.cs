@@ -37,7 +37,7 @@ internal sealed class OrderedTreeEnumerator<T0> : EnumeratorBase<T0>
         get { return values[current]; }
     }
 
-    protected override void ReleaseState()
+    protected override void Release()
     {
         left = null;
         right = null;

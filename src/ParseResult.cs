@@ -1,4 +1,4 @@
-internal sealed class ParseResult {
+internal sealed partial class ParseResult {
     public readonly NameSyntax root;
     public readonly int errorPosition;
     public readonly long startOffset;

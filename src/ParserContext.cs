@@ -1,4 +1,4 @@
-internal sealed class ParserContext : DisposableBase {
+internal sealed partial class ParserContext : DisposableBase {
     /// <summary>
     /// Counts of token types, rules and grammars, used to pack a node id into one int in _outs.
     /// </summary>
@@ -182,9 +182,9 @@ internal sealed class ParserContext : DisposableBase {
             _tokenTypes = null;
             _idSizes = Edge.Empty;
         } else {
-            _grammars = g.Grammars;
-            _rules = g.Rules;
-            _tokenTypes = g.TokenTypes;
+            _grammars = g.Dependents;
+            _rules = g.Expressions;
+            _tokenTypes = g.Names;
             // The memo table is created only once per context and only when the grammar has
             // memoized rules; after that it is cleared and kept.
             if (_memos == null && g.MemoizedRules.Length > 0) _memos = new CountSet<GrammarRule, MemoEntry>(64);

@@ -614,11 +614,11 @@ internal sealed class BackgroundReaderImage : ChannelNode , IWorkItem, Disposabl
         return this;
     }
 
-    public void OnStart()
+    public void Prepare()
     {
     }
 
-    public void RunWorker(RunContext context)
+    public void Execute(RunContext context)
     {
         // Keeps prefetching rows until the source reports it is done or the job is cancelled; each
         // pass fills exactly one of the 32 queue slots.
@@ -656,7 +656,7 @@ internal sealed class BackgroundReaderImage : ChannelNode , IWorkItem, Disposabl
         }
     }
 
-    public void OnStop()
+    public void Begin()
     {
     }
 

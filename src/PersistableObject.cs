@@ -15,7 +15,7 @@ internal abstract class PersistableObject : Child, IEquatable<Child>, IPersisten
 
     public abstract bool IsDefault { get; }
 
-    public abstract bool __n54f6c2c8befae0d0c8ac7725();
+    public abstract bool IsValid();
 
     public abstract bool Equals(Child other);
 
@@ -60,7 +60,7 @@ internal abstract class PersistableObject : Child, IEquatable<Child>, IPersisten
     }
 
     [Hook]
-    public virtual void __nbc07fdc0d074166add6118ab(BinaryReader reader, bool decodeString)
+    public virtual void ReadFrom(BinaryReader reader, bool decodeString)
     {
     }
 

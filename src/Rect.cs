@@ -9,7 +9,7 @@ using static MathUtil;
 /// </summary>
 [Tag]
 [Inline]
-internal readonly struct Rect : IEquatable<Rect>
+internal readonly partial struct Rect : IEquatable<Rect>
 {
 	public readonly int MinX;
 	public readonly int MaxX;

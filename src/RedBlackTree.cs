@@ -865,7 +865,7 @@ internal sealed class TreeEnumerator<TKey, TValue> : EnumeratorBase<KeyValuePair
   #endregion
 
   #region Member functions
-  protected override void Dispose() {
+  protected override void Release() {
     this.keys = null;
     this.left = null;
     this.right = null;

@@ -21,7 +21,7 @@ sealed partial class RefinementThread : Callback
             if ((buffer.DebugFlags & 1) != 0)
             {
                 throw
-                    SolvedexException.Create(
+                    TinmanException.Create(
                         "MeshBuffer_RefinementThread.Run",
                         "Fake error in refinement thread.",
                         null);

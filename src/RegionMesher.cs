@@ -115,7 +115,7 @@ internal sealed class RegionMesher : BatchedElementBase<MeshJob>, IFloatScalar, 
 	/// This can be called from another thread, so pendingChanges is only touched while inside the
 	/// storage lock.
 	/// </summary>
-	public void HandleRegionChange(RegionChange a)
+	public void NotifyTyped(RegionChange a)
 	{
 		if (this.storage == null)
 		{

@@ -1,3 +1,15 @@
+/// <summary>The state a frame is drawn with: the resources (fonts, textures, buffers) of the device.</summary>
 internal class RenderContext
 {
+    private readonly IResourceSet resources;
+
+    public RenderContext(IResourceSet resources)
+    {
+        this.resources = resources;
+    }
+
+    public IResourceSet Resources
+    {
+        get { return resources; }
+    }
 }

@@ -2,7 +2,7 @@ using System;
 
 internal sealed class RenderWorker : DisposableBase, IWorkItem, Disposable, IDisposableResource, IDisposable
 {
-	public void OnStart()
+	public void Prepare()
 	{
 	}
 
@@ -10,7 +10,7 @@ internal sealed class RenderWorker : DisposableBase, IWorkItem, Disposable, IDis
 	/// Bookkeeping happens under the lock. WriteWrapped runs outside it so waiting threads are not
 	/// held up during a step.
 	/// </summary>
-	public void RunLoop(RunContext context)
+	public void Execute(RunContext context)
 	{
 		ParticleBuffer buffer = (ParticleBuffer)context.State;
 		ThreadLock sync = buffer.SyncLock;
@@ -68,7 +68,7 @@ internal sealed class RenderWorker : DisposableBase, IWorkItem, Disposable, IDis
 		}
 	}
 
-	public void OnStop()
+	public void Begin()
 	{
 	}
 

@@ -5,7 +5,7 @@
 [ApiId("7F62BAD7-7F02-4BAE-AF21-2319B2FE3F53")]
 internal sealed class ResourcePackage : TinmanModule
 {
-	public override ModuleVersion Catalog => EngineInfo.Instance;
+	public override ModuleVersion ModuleInfo => EngineInfo.Instance;
 
 	/// <summary>
 	/// The constructor is private so that the static Instance field is the only package object; the
@@ -353,7 +353,7 @@ internal sealed class ResourcePackage : TinmanModule
 	/// Fills the six mask tables from licence entries 154 to 159, one entry per table in order A to
 	/// F.
 	/// </summary>
-	protected override void OnUnlock()
+	protected override void Start()
 	{
 		LevelAllocator.MaskTableA = LicenceDomain.Instance.UnlockInt32s(154);
 		LevelAllocator.MaskTableB = LicenceDomain.Instance.UnlockInt32s(155);

@@ -227,7 +227,7 @@ internal abstract class SpatialTreeBase<TItem, TBounds, TPoint, TSource, TAggreg
         TBounds grown = aggregator.Negate(RootBounds);
         if (!MathUtil.IsFinite(aggregator.GetExtent(grown)))
         {
-            SolvedexException.Report("SpatialTree.BoundsGrow", "Bounds cannot grow any more; is BoundsIntersect() implemented correctly?");
+            TinmanException.Report("SpatialTree.BoundsGrow", "Bounds cannot grow any more; is BoundsIntersect() implemented correctly?");
             return;
         }
 

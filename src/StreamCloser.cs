@@ -30,7 +30,7 @@ internal sealed partial class StreamCloser : DisposableBase, FlushTarget
         {
             if (Logger.IsErrorEnabled(TypeTag))
             {
-                Logger.Error(TypeTag, (SolvedexException) error);
+                Logger.Error(TypeTag, (TinmanException) error);
             }
         }
 

@@ -433,7 +433,7 @@ internal sealed class VoidTask<T0> : TaskItemVoid
 			return;
 		}
 
-		throw ExceptionUtilities.CreateException("TaskResultVoid_Input.Finish", old);
+		throw TaskFailedException.Create("TaskResultVoid_Input.Finish", old);
 	}
 
 	internal override void Complete()
@@ -558,7 +558,7 @@ internal sealed class ResultTask<T0, T1> : TaskItemResult<T1>
 			// Same rule as the void case: a cancellation is silent only when throwing is false.
 			if (throwing || (object)old != (object)CancelledResult)
 			{
-				throw ExceptionUtilities.CreateException("TaskResult_Input.Finish", old);
+				throw TaskFailedException.Create("TaskResult_Input.Finish", old);
 			}
 		}
 		return result;

@@ -435,8 +435,8 @@ internal sealed class TaskPool : DisposableBase
 				job = new Job();
 				job.Name = TextBuilder.CreateParser("TaskThread-#").Arg(UniqueId.Next().Value & 0xFFFFFFFFL, NumberStyle.HexPadded);
 				job.Work = worker;
-				job.Owner = this;
-				job.Flags = _runFlags;
+				job.State2 = this;
+				job.Priority = _runFlags;
 				job.Start();
 			}
 

@@ -20,7 +20,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
     public static WebClient CreateDefault() => new WebClient(null, ImageDefaults.Default, TextEncoding.Fallback);
 
     ///<inheritdoc />
-    public override ModuleVersion Format => TerrainModuleInfo.Instance;
+    public override ModuleVersion ModuleInfo => TerrainModuleInfo.Instance;
 
     /// <summary>
     /// The fixed GUID identifies this module to the base class, so it must not change between
@@ -355,7 +355,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
     }
 
     /// <inheritdoc />
-    protected override void Startup() {
+    protected override void Start() {
         // Fills the shared value table that Shutdown later sets to null, so Shutdown must run
         // after Startup.
         AudioChunk.UnlockedValues = LicenceDomain.Instance.UnlockInt32s(160);

@@ -115,11 +115,11 @@ internal sealed partial class TerrainChunk : DisposableBase, IComparableKey, IEq
             {
                 indices.AddChild(counter);
             }
-            catch (SolvedexException ex)
+            catch (TinmanException ex)
             {
                 // A failed index add is reported and ends the method, so the vertex stream is
                 // skipped too.
-                SolvedexException.ReportImpossible("TerrainBuffer.TerrainBufferResource_Add", ex);
+                TinmanException.ReportImpossible("TerrainBuffer.TerrainBufferResource_Add", ex);
                 return;
             }
         }
@@ -140,9 +140,9 @@ internal sealed partial class TerrainChunk : DisposableBase, IComparableKey, IEq
             {
                 vertices.AddChild(writer);
             }
-            catch (SolvedexException ex)
+            catch (TinmanException ex)
             {
-                SolvedexException.ReportImpossible("TerrainBuffer.TerrainBufferResource_Add", ex);
+                TinmanException.ReportImpossible("TerrainBuffer.TerrainBufferResource_Add", ex);
             }
         }
     }

@@ -85,7 +85,7 @@ internal sealed class TextNode : ContentNode, ISpacingSource, InlineNode, IConte
 			case EmphasisKind.Underline: open = "<u>"; close = "</u>";  break;
 			case EmphasisKind.Normal: open=null; close=null;  break;
 			// An unknown style is reported and nothing is written, not even the text.
-			default: SolvedexException.ReportUnknownItem("TextNode.WriteSourceCode", "TextStyle", (int)style);  return;
+			default: TinmanException.ReportUnknownItem("TextNode.WriteSourceCode", "TextStyle", (int)style);  return;
 		}
 		if(open != null)  writer.Write(open, false);
 		// Trimmed edge spaces are written back inside the emphasis tags, matching where they were

@@ -8,6 +8,8 @@ internal abstract class DataSource : IFlagged, ErrorContext, IDescribable, IFact
 
     public abstract FilePath Location { get; }
 
+    public FilePath Path => Location;
+
     public abstract bool Equals(IFlagged other);
 
     public abstract BinaryStream OpenStream();

@@ -4,5 +4,6 @@
 [EnumDescriptor]
 internal enum Visibility
 {
-	Hidden, Visible
+	Hidden, Visible,
+	Area, Clipped, Contained, Default, Full, None, Partial, PixelIsArea, PixelIsPoint, Point
 }

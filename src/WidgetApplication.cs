@@ -408,7 +408,7 @@ internal sealed class WidgetApplication : WidgetBase2
             {
                 m_AdaptToSurface.LoadState(ArrayBuilder.nke(path));
             }
-            catch (SolvedexException e)
+            catch (TinmanException e)
             {
                 if (global::Logger.mpd(logger))
                 {
@@ -442,7 +442,7 @@ internal sealed class WidgetApplication : WidgetBase2
                 m_AdaptToSurface.SaveState(saver);
                 saver.__ncb3fcfc27d041694646bf388(path);
             }
-            catch (SolvedexException e)
+            catch (TinmanException e)
             {
                 if (global::Logger.mpd(logger))
                 {

@@ -456,7 +456,7 @@ internal abstract class WidgetBase : DisposableBase, IDocumentNode, Disposable, 
     {
         try
         {
-            // Only SolvedexException is caught and logged. Any other exception reaches the caller.
+            // Only TinmanException is caught and logged. Any other exception reaches the caller.
             FilePath settingsPath = SettingsExtensions.LoadSettings(this, path);
             if (settingsPath != null)
             {
@@ -467,7 +467,7 @@ internal abstract class WidgetBase : DisposableBase, IDocumentNode, Disposable, 
                 return true;
             }
         }
-        catch (SolvedexException e)
+        catch (TinmanException e)
         {
             if (global::Logger.moz(Logger))
             {

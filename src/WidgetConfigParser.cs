@@ -41,7 +41,7 @@ internal sealed class WidgetConfigParser : ConfiguratorObject<IWorkspace>
                 {
                     // If any widget fails to build, null is returned rather than a partial
                     // application.
-                    SolvedexException.ReportImpossible("Application_Config.DoFromValue", e);
+                    TinmanException.ReportImpossible("Application_Config.DoFromValue", e);
                     return null;
                 }
             }

@@ -69,7 +69,7 @@ internal abstract class WorkFactory<T0, T1> : NamedSubject, IWorkBuilder<T0, T1>
 	protected WorkFactory(string name, JobPriority priority) : base(name, priority) {
 	}
 
-	internal static void Recycle(ResultTask<T0, T1> task) {
+	internal static void Release(ResultTask<T0, T1> task) {
 		// Reset runs before the pool check, so the task is cleared even when it cannot be pooled
 		// again.
 		task.Reset();

@@ -229,7 +229,7 @@ internal sealed class ConfigScope : IResolver, IStringNode, IStringContainer, Co
 /// Base of all script value types. Names are registered once in a shared registry guarded by
 /// ThreadLock; built-in singletons are matched before the registry.
 /// </summary>
-internal abstract class ConfigType : SyntaxNode, System.IEquatable<ConfigType> {
+internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<ConfigType> {
     [Allocated]
     private static IDictionaryBase<string, ConfigType> registry;
     [Allocated]

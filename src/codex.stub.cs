@@ -332,6 +332,28 @@ internal enum Alignment : int
 	Stretch = 4,
 	Baseline = 5,
 	Spread = 6,
+	Cube = 7,
+	Cubemap = 8,
+	Faces = 9,
+	Graph = 10,
+	Group = 11,
+	Implicit = 12,
+	Inverse = 13,
+	Lines = 14,
+	Mesh = 15,
+	Mixed = 16,
+	None = 17,
+	PerFace = 18,
+	Points = 19,
+	Polygon = 20,
+	Polygons = 21,
+	Polylines = 22,
+	Segments = 23,
+	Signed = 24,
+	Solid = 25,
+	Triangles = 26,
+	Unknown = 27,
+	Unsigned = 28,
 }
 
 [System.Flags]
@@ -604,6 +626,18 @@ internal enum Direction2 : int
 	West = 3,
 	Up = 4,
 	Down = 5,
+	Color = 6,
+	Custom = 7,
+	Float2 = 8,
+	Float3 = 9,
+	Float4 = 10,
+	None = 11,
+	Normal = 12,
+	Position = 13,
+	Short4N = 14,
+	Tangent = 15,
+	TexCoord = 16,
+	UByte4N = 17,
 }
 
 [System.Flags]
@@ -766,6 +800,7 @@ internal interface INumericValue<TValue> : IValueMarker, ISerializable, IFactory
 	TValue Value { get; }
 	TValue From(Vector3 vector);
 	TValue From(double x, double y, double z);
+	TValue Evaluate(double x, double y, double z);
 	bool IsEqualTo(TValue other);
 	[HotPath]
 	INumericValue<TValue> Combine(TValue left, TValue right);
@@ -1039,6 +1074,32 @@ internal enum Orientation : int
 	Up = 4,
 	Down = 5,
 	Inward = 6,
+	PositiveX = 0,
+	NegativeX = 1,
+	PositiveY = 2,
+	NegativeY = 3,
+	PositiveZ = 4,
+	NegativeZ = 5,
+	PosX = 0,
+	NegX = 1,
+	PosY = 2,
+	NegY = 3,
+	PosZ = 4,
+	NegZ = 5,
+	None = 7,
+	All = 8,
+	Any = 9,
+	Auto = 10,
+	Flat = 11,
+	Planar = 12,
+	Both = 13,
+	Front = 14,
+	Back = 15,
+	Top = 16,
+	Identity = 17,
+	Default = 18,
+	Invalid = 19,
+	Unspecified = 20,
 }
 
 internal interface IRenderLayer : Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory

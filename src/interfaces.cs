@@ -315,6 +315,7 @@ internal interface IBinder<T0> : INamed, IDirectoryProvider
     ConfigValue SerializeArray(T0[] values);
     ConfigValue SerializeSequence(System.Collections.Generic.IEnumerable<T0> values);
     ConfigValue SerializeList(IReadOnlyList<T0> values);
+    ConfigValue ToValue(T0 value) => Serialize(value);
 }
 
 internal interface INamed : IDirectoryProvider
@@ -513,9 +514,9 @@ internal interface IIndexedList<T0> : IMutableList<T0>, ISequence<T0>, System.Co
     void SetAt(int index, T0 item);
     T0 RemoveAt(int index);
     /// <summary>
-    /// RemoveSpan removes count elements starting at index.
+    /// RemoveRange removes count elements starting at index.
     /// </summary>
-    void RemoveSpan(int index, int count);
+    void RemoveRange(int index, int count);
     T0 ReplaceAt(int index, T0 item);
 }
 
@@ -768,6 +769,7 @@ internal interface IFlagged : ErrorContext, IDescribable, IFactory, System.IEqua
     /// The entry defaults to null.
     /// </summary>
     IFlagged InZipEntry(string entry = null);
+    FilePath Path { get; }
 }
 
 internal interface IStringLike : IDirectoryProvider

@@ -9,7 +9,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// exactly one append per level before Render. A LevelN chain fills N slots in a fixed order:
     /// N-1 appends, then Render.
     /// </summary>
-    class TextLogBuilder : TextBuilder
+    partial class TextLogBuilder : TextBuilder
     {
         /// <summary>
         /// source is handed unchanged to TextBuilder.
@@ -71,7 +71,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// Append returns this, typed as TextLogBuilder. The instance stays the same, but callers can
     /// then only reach Render.
     /// </summary>
-    class TextLogBuilderLevel2 : TextLogBuilder
+    partial class TextLogBuilderLevel2 : TextLogBuilder
     {
         public TextLogBuilderLevel2(string source) : base(source) { }
         
@@ -115,7 +115,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// method names differ per level, so the next call is always the one for the level just
     /// returned.
     /// </summary>
-    class TextLogBuilderLevel3 : TextLogBuilderLevel2
+    partial class TextLogBuilderLevel3 : TextLogBuilderLevel2
     {
         public TextLogBuilderLevel3(string source) : base(source) { }
         
@@ -150,7 +150,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
             return this;
         }
     }
-    class TextLogBuilderLevel4 : TextLogBuilderLevel3
+    partial class TextLogBuilderLevel4 : TextLogBuilderLevel3
     {
         public TextLogBuilderLevel4(string source) : base(source) { }
         
@@ -189,7 +189,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// This level offers no Object overload. Objects can only be passed once the chain reaches
     /// Level4 or below.
     /// </summary>
-    class TextLogBuilderLevel5 : TextLogBuilderLevel4
+    partial class TextLogBuilderLevel5 : TextLogBuilderLevel4
     {
         public TextLogBuilderLevel5(string source) : base(source) { }
         
@@ -223,7 +223,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// Only number and string values are accepted at this level. Char and Object values become
     /// available from Level5 down.
     /// </summary>
-    class TextLogBuilderLevel6 : TextLogBuilderLevel5
+    partial class TextLogBuilderLevel6 : TextLogBuilderLevel5
     {
         public TextLogBuilderLevel6(string source) : base(source) { }
         
@@ -250,7 +250,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// Levels 7 to 9 accept only long values. A chain that starts at Level9 must therefore begin
     /// with three numbers.
     /// </summary>
-    class TextLogBuilderLevel7 : TextLogBuilderLevel6
+    partial class TextLogBuilderLevel7 : TextLogBuilderLevel6
     {
         public TextLogBuilderLevel7(string source) : base(source) { }
         
@@ -260,7 +260,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
             return this;
         }
     }
-    class TextLogBuilderLevel8 : TextLogBuilderLevel7
+    partial class TextLogBuilderLevel8 : TextLogBuilderLevel7
     {
         public TextLogBuilderLevel8(string source) : base(source) { }
         
@@ -273,7 +273,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     /// <summary>
     /// Sealed, so nine slots is the deepest chain this family offers.
     /// </summary>
-    sealed class TextLogBuilderLevel9 : TextLogBuilderLevel8
+    sealed partial class TextLogBuilderLevel9 : TextLogBuilderLevel8
     {
         public TextLogBuilderLevel9(string source) : base(source) { }
         

@@ -1,0 +1,5 @@
+internal enum DiagnosticKind
+{
+    Error,
+    Warning
+}

@@ -1,0 +1,1 @@
+internal delegate T FactoryMethod<T>();

@@ -1,0 +1,22 @@
+using System;
+
+/// <summary>Lengths and distances of vectors given by components.</summary>
+internal static class GeometryUtil
+{
+    public static double LengthSquared(double x, double y) => x * x + y * y;
+    public static double LengthSquared(double x, double y, double z) => x * x + y * y + z * z;
+    public static double Length(double x, double y) => Math.Sqrt(x * x + y * y);
+    public static double Length(double x, double y, double z) => Math.Sqrt(x * x + y * y + z * z);
+
+    /// <summary>sqrt(x² + y²) without intermediate overflow.</summary>
+    public static double Hypot(double x, double y)
+    {
+        x = Math.Abs(x);
+        y = Math.Abs(y);
+        double max = Math.Max(x, y), min = Math.Min(x, y);
+        if (max == 0.0 || double.IsInfinity(max))
+            return max;
+        double r = min / max;
+        return max * Math.Sqrt(1.0 + r * r);
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>An open model reader; Acquire hands out one more reference to the same session.</summary>
+internal interface IDisposableSession : Disposable
+{
+    new IDisposableSession Acquire();
+
+    IElementNode2 GetRoot();
+}

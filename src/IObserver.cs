@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the values a change notifier sends.
+/// </summary>
+internal interface IObserver
+{
+    void Notify(object value);
+}

@@ -1,0 +1,1 @@
+internal delegate void JobCompleteHandler<T>(T job);

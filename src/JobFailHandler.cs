@@ -1,0 +1,1 @@
+internal delegate void JobFailHandler<T>(T job, ErrorInfo error);

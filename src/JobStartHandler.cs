@@ -1,0 +1,1 @@
+internal delegate void JobStartHandler<T>(T job);

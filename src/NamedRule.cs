@@ -1,0 +1,7 @@
+/// <summary>
+/// A grammar symbol whose rule flags can be changed while its grammar is built.
+/// </summary>
+internal interface NamedRule : GrammarSymbol, GrammarRule
+{
+    RuleFlags2 Flags { get; set; }
+}

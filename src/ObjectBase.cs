@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Base of the persisted model objects: an object keeps its links in numbered slots, knows the
+/// slot that holds it, and writes and reads itself slot by slot.
+/// </summary>
+internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPersistenceListener
+{
+    /// <summary>
+    /// The slot of the parent object that holds this one; null for a root.
+    /// </summary>
+    public Child Container { get; set; }
+
+    public ContextBase Parent => Container?.Parent;
+
+    public virtual bool IsPersistent => true;
+
+    public virtual int SlotCount => 0;
+
+    public virtual int ChildCount => SlotCount;
+
+    /// <summary>
+    /// The project file this object belongs to, found up the parent chain; null when detached.
+    /// </summary>
+    public ProjectFile ProjectFileOrNull
+    {
+        get
+        {
+            for (ContextBase node = this; node != null; node = node.Parent)
+            {
+                if (node is ProjectFile file)
+                    return file;
+            }
+            return null;
+        }
+    }
+
+    public virtual Child GetSlot(int i)
+    {
+        return null;
+    }
+
+    public virtual Child GetChild(int index)
+    {
+        return GetSlot(index);
+    }
+
+    public virtual bool IsComplete()
+    {
+        return true;
+    }
+
+    public virtual void ResetState()
+    {
+    }
+
+    public virtual void ResetCache()
+    {
+        ResetState();
+    }
+
+    /// <summary>
+    /// Drops what this object and every object below it has cached.
+    /// </summary>
+    public virtual void Invalidate()
+    {
+        ResetCache();
+        for (int i = 0; i < ChildCount; i++)
+        {
+            if (GetChild(i) is PersistableObject slot)
+            {
+                for (int k = 0; slot.GetChildAt(k) is ObjectBase child; k++)
+                    child.Invalidate();
+            }
+        }
+    }
+
+    public virtual string ToSourceText()
+    {
+        return ToString();
+    }
+
+    public virtual void OnAfterLoad()
+    {
+        for (int i = 0; i < ChildCount; i++)
+            (GetChild(i) as PersistableObject)?.OnAfterLoad();
+    }
+
+    /// <summary>
+    /// Picks the slots that take part in a merge; null skips the slot.
+    /// </summary>
+    protected virtual Child ResolveChild(Child child, ref int changed)
+    {
+        return child;
+    }
+
+    /// <summary>
+    /// Writes the type name, then each slot in order; mode 1 writes everything, mode 2 (API files)
+    /// leaves out children that are not persistent.
+    /// </summary>
+    public virtual void WriteTo(BinaryWriter writer, int mode)
+    {
+        writer.Write(GetType().FullName);
+        for (int i = 0; i < ChildCount; i++)
+            ((PersistableObject)GetChild(i)).WriteTo(writer, mode);
+    }
+
+    /// <summary>
+    /// Reads an object that WriteTo wrote: creates the named type and fills its slots in order.
+    /// </summary>
+    public static T0 ReadObject<T0>(BinaryReader reader, bool full) where T0 : class
+    {
+        string typeName = reader.ReadString();
+        Type type = typeof(ObjectBase).Assembly.GetType(typeName);
+        if (type == null || !typeof(T0).IsAssignableFrom(type))
+            throw ContextErrors.FileFormatError("unknown node type " + typeName);
+        var item = (ObjectBase)Activator.CreateInstance(type, true);
+        for (int i = 0; i < item.ChildCount; i++)
+            ((PersistableObject)item.GetChild(i)).ReadFrom(reader, full);
+        return (T0)(object)item;
+    }
+
+    /// <summary>
+    /// Reads a whole model rooted at a <typeparamref name="T0"/> and lets it finish loading.
+    /// </summary>
+    public static T0 Deserialize<T0>(BinaryReader reader, bool full) where T0 : ObjectBase
+    {
+        T0 root = ReadObject<T0>(reader, full);
+        root.OnAfterLoad();
+        return root;
+    }
+
+    public virtual bool Equals(ContextBase other)
+    {
+        return ReferenceEquals(this, other);
+    }
+}

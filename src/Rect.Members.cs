@@ -1,0 +1,10 @@
+using System;
+
+internal readonly partial struct Rect
+{
+    public int Left => MinX;
+    public int Top => MinY;
+
+    /// <summary>The rectangle at (x, y) with the given width and height.</summary>
+    public static Rect Create(int x, int y, int width, int height) => new Rect(x, y, x + width - 1, y + height - 1);
+}

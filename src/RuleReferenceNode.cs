@@ -1,0 +1,144 @@
+/// <summary>
+/// A named rule of a grammar. It may be created before its definition is bound, so rules can
+/// refer to each other; matching it enters the symbol in the parser context.
+/// </summary>
+internal sealed class RuleReferenceNode : PatternNode, RuleReference
+{
+    private GrammarRule expression;
+    private readonly string name;
+    private Grammar grammar;
+    private RuleFlags2 flags;
+    // Guards the walks that follow references against cycles between rules.
+    private bool visiting;
+
+    public string Name => name;
+    public string RuleName => name;
+    public GrammarRule Expression => expression;
+    public GrammarRule ParentRule => expression;
+    public Grammar ParentGrammar => grammar;
+    public Grammar Owner => grammar;
+    public RuleFlags2 RuleFlags => flags;
+
+    public RuleFlags2 Flags
+    {
+        get { return flags; }
+        set { flags = value; }
+    }
+
+    /// <summary>
+    /// Atomic rules are reported in place of what failed inside them; all but transparent rules
+    /// name the context of a failure.
+    /// </summary>
+    public RuleType NodeType
+    {
+        get
+        {
+            if ((flags & RuleFlags2.Atomic) != 0) return RuleType.TopLevel;
+            return (flags & RuleFlags2.Transparent) != 0 ? RuleType.None : RuleType.Add;
+        }
+    }
+
+    /// <summary>
+    /// Non-terminal rules are tracked per input position, which stops left recursion.
+    /// </summary>
+    public bool HasNode => (flags & RuleFlags2.Terminal) == 0;
+
+    public override Precedence Precedence => Precedence.Atom;
+
+    public override bool CanMatchEmpty => Follow(() => expression.MatchesEmpty, false);
+
+    public void Bind(GrammarRule expression, RuleFlags2 flags)
+    {
+        this.expression = expression;
+        this.flags = flags;
+        if (expression == null)
+        {
+            grammar = null;
+        }
+    }
+
+    public override bool Equals(GrammarRule other) => ReferenceEquals(other, this);
+
+    /// <summary>
+    /// True when the symbol is this rule or starts the rules this one starts with.
+    /// </summary>
+    public override bool FindStart(GrammarSymbol symbol, IMutableList<GrammarSymbol> breadcrumb)
+    {
+        if (ReferenceEquals(symbol, this))
+        {
+            return true;
+        }
+        if (breadcrumb.Contains(this) || expression == null)
+        {
+            return false;
+        }
+        breadcrumb.Add(this);
+        bool found = expression.FindStart(symbol, breadcrumb);
+        breadcrumb.Remove(this);
+        return found;
+    }
+
+    /// <summary>
+    /// Called on the rule itself (deep false) it collects the rules its definition refers to;
+    /// met inside a definition it adds only itself.
+    /// </summary>
+    public override void CollectTerminals(IMatchTest<GrammarSymbol> terminals, bool deep = true)
+    {
+        if (deep)
+        {
+            terminals.Add(this);
+        }
+        else if (expression != null)
+        {
+            expression.CollectTerminals(terminals, true);
+        }
+    }
+
+    public override bool StartsWith(char c) => Follow(() => expression.StartsWith(c), false);
+
+    public override GrammarRule FirstSet() => this;
+
+    protected override bool TryMatch(ParserContext context)
+    {
+        if (expression == null)
+        {
+            return false;
+        }
+        bool matched = context.EnterSymbol(this) && expression.Match(context, true);
+        context.ExitSymbol();
+        return matched;
+    }
+
+    protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
+        => expression == null ? RuleAnalysis.None : expression.Analyze(breadcrumb);
+
+    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    {
+        s.Append(name);
+    }
+
+    private bool Follow(System.Func<bool> walk, bool onCycle)
+    {
+        if (visiting || expression == null)
+        {
+            return onCycle;
+        }
+        visiting = true;
+        try
+        {
+            return walk();
+        }
+        finally
+        {
+            visiting = false;
+        }
+    }
+
+    internal RuleReferenceNode(GrammarRule expression, string name, Grammar grammar, RuleFlags2 flags)
+    {
+        this.expression = expression;
+        this.name = name;
+        this.grammar = grammar;
+        this.flags = flags;
+    }
+}

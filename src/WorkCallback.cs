@@ -1,0 +1,1 @@
+internal delegate TResult WorkCallback<T, TResult>(T input);

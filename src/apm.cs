@@ -1,0 +1,16 @@
+/// <summary>
+/// A text translation rule of a <see cref="TextEscaper"/>.
+/// </summary>
+internal interface apm
+{
+    /// <summary>
+    /// Writes the translation of the text at startIndex to output and returns the position after
+    /// it, or returns startIndex unchanged when the rule does not apply there.
+    /// </summary>
+    int Match(string source, int startIndex, TextBuilder2 output);
+
+    /// <summary>
+    /// The rule that undoes this one, or null when it can't be undone.
+    /// </summary>
+    apm Inverse();
+}
