@@ -1,5 +1,5 @@
 using System;
 
-internal struct AffineMatrix
+internal partial struct AffineMatrix
 {
 }

@@ -14,6 +14,13 @@ internal sealed class ArrayList<T> : IndexedListBase<T>
         items = new T[Math.Max(capacity, 0)];
     }
 
+    /// <summary>Wraps the first count items of an array without copying; -1 takes the whole array.</summary>
+    internal ArrayList(T[] items, int count, Equality<T> equality) : base(equality)
+    {
+        this.items = items ?? new T[0];
+        this.count = count < 0 ? this.items.Length : count;
+    }
+
     public ArrayList(int capacity) : this(null, capacity)
     {
     }

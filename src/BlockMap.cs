@@ -228,7 +228,7 @@ internal partial class BlockMap<T0, T1>: BlockMapBase
 	}
 }
 
-internal abstract class BlockMapBase: DisposableBase, IDataStream, IFileSeekable, ErrorContext
+internal abstract partial class BlockMapBase: DisposableBase, IDataStream, IFileSeekable, ErrorContext
 {
 	[Borrowed]  protected ObjectPool<MemoryDataStream> blockPool;
 	internal BlockStorage storage;
@@ -269,7 +269,7 @@ internal sealed class NodeArray : DataCache
 		nodes[page]=null;
 		if(node.BlockCache==null)  return;
 		node.Detach();
-		node.Release();
+		node.ClearNode();
 	}
 	protected override void ReleaseResources()
 		{nodes=null;  base.ReleaseResources();}

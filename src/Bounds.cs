@@ -1,5 +1,5 @@
 using System;
 
-internal struct Bounds
+internal partial struct Bounds
 {
 }

@@ -31,7 +31,7 @@ sealed partial class CachedFile : FileBase, IBitWriter {
         return false;
     }
 
-    public void SavePage(int unit, int position, long file_position, bool fetch) {
+    public void StorePage(int unit, int position, long file_position, bool fetch) {
         if (file_position > nlast_stored_page) {
             nlast_stored_page = file_position;
         }

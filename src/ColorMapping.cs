@@ -1,5 +1,5 @@
 using System;
 
-internal struct ColorMapping
+internal partial struct ColorMapping
 {
 }

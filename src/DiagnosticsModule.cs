@@ -122,8 +122,8 @@ internal sealed class DiagnosticsModule : TinmanModule
         MemoryTracker.Reset();
         // Debug tracing switches are turned off so they do not carry over into the next start.
         DisposableBase.LeakTrackingEnabled = false;
-        ThreadLock.TraceEnabled = false;
-        ThreadLock.CheckEnabled = false;
+        ThreadLock.ProfilingEnabled = false;
+        ThreadLock.TimingEnabled = false;
     }
 
     /// <summary>

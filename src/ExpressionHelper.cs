@@ -1,4 +1,4 @@
-internal static class ExpressionHelper{
+internal static partial class ExpressionHelper{
    public static ParseException RequireRule(string context, string ruleName)
    {
       return ConfigMessageFactory.Create(

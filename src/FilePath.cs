@@ -3,7 +3,7 @@ using System.Linq;
 
 [ApiId("443513EC-2520-4211-A93B-635245998681")]
 [Singleton]
-internal sealed class FilePath : SerializableBase, IEquatable<FilePath>, IComparable<FilePath>
+internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>, IComparable<FilePath>
 {
     public static readonly ReadContext TypeDescriptor = new ComponentFormatOf<FilePath>("Path", "917D8722-BC9A-4A72-B469-C715EF4D2B25");
 

@@ -12,7 +12,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     [Synchronized]
     public static FileSystemBase FindFileSystem(FilePath path)
     {
-        ThreadLock.Enter();
+        ThreadLock.EnterStatic();
         try {
             if (nhandler_registry != null) {
                 for (int i = 0; i < nhandler_registry.Length; ++i) {
@@ -28,7 +28,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     }
 
     internal static void RegisterFileSystem(FileSystemBase a) {
-        ThreadLock.Enter();
+        ThreadLock.EnterStatic();
         try {
             if (nhandler_registry == null) {
                 nhandler_registry = new ArrayList<FileSystemBase>(12);
@@ -45,7 +45,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
         nhandler_registry = null;
     }
 
-    public virtual long SizeInBytes(FilePath a)
+    public virtual long GetFreeSpace(FilePath a)
     {
         return 0L;
     }
@@ -71,7 +71,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     }
 
     protected override void ReleaseResources() {
-        ThreadLock.Enter();
+        ThreadLock.EnterStatic();
         try {
             if (nhandler_registry != null) {
                 nhandler_registry.Remove(this);

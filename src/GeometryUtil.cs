@@ -7,6 +7,8 @@ internal static class GeometryUtil
     public static double LengthSquared(double x, double y, double z) => x * x + y * y + z * z;
     public static double Length(double x, double y) => Math.Sqrt(x * x + y * y);
     public static double Length(double x, double y, double z) => Math.Sqrt(x * x + y * y + z * z);
+    public static float Length(float x, float y) => MathF.Sqrt(x * x + y * y);
+    public static float Length(float x, float y, float z) => MathF.Sqrt(x * x + y * y + z * z);
 
     /// <summary>sqrt(x² + y²) without intermediate overflow.</summary>
     public static double Hypot(double x, double y)

@@ -16,6 +16,7 @@ internal enum RenderFlags3 {
     Fifth = 0x000010,
     Sixth = 0x000020,
     All = 0x00003f,
+    Updatable = 64,
 }
 internal interface ISceneNode2 : ConfigBase, IPathHolder {
     bool IsEmpty { get; }
@@ -143,6 +144,11 @@ internal enum ValueFlags {
     /// </summary>
     Reference = 0x40000000,
     All = 0x40001fff,
+    Any = 8192,
+    Entity = 16384,
+    Screen = 32768,
+    Surface = 65536,
+    View = 131072,
 }
 internal interface IPositioned {
     GeoPosition Position { get; set; }
@@ -217,6 +223,9 @@ internal enum Alignment3 {
     Start = 0,
     Center = 0x000001,
     End = 0x000002,
+    Angle = 3,
+    Latitude = 4,
+    Linear = 5,
 }
 [TestHook]
 [Flag]
@@ -241,6 +250,10 @@ internal enum SlotKind {
     Pitch = 0x000006,
     Roll = 0x000007,
     Speed = 0x000008,
+    AltitudeAgl = 9,
+    AltitudeMsl = 10,
+    Height = 11,
+    Key = 12,
 }
 internal interface IVectorValue<T0> : IBoundedReference, IReadOnlyReference, IMatchTest<T0> where T0 : struct {
     IVectorValue<T0> AppendAll(ISequence<T0> p0);
@@ -672,6 +685,19 @@ internal enum LayerKind {
     Sampler = 0x000009,
     Buffer = 0x00000a,
     Structure = 0x00000b,
+    Affine = 12,
+    Float2 = 13,
+    Float2x2 = 14,
+    Float3 = 15,
+    Float3x3 = 16,
+    Float3x4 = 17,
+    Float4 = 18,
+    Float4x4 = 19,
+    Matrix = 20,
+    Matrix3x4 = 21,
+    Texture2D = 22,
+    Texture3D = 23,
+    TextureCube = 24,
 }
 [System.Flags]
 internal enum FieldFlags {
@@ -694,6 +720,18 @@ internal enum FieldFlags {
     Option11 = 0x000400,
     Option12 = 0x000800,
     All = 0x000fff,
+    AlphaBlend = 4096,
+    ColorWrite = 8192,
+    CullBack = 16384,
+    CullNone = 32768,
+    DepthLessEqual = 65536,
+    DepthTest = 131072,
+    DepthWrite = 262144,
+    FilterMag = 524288,
+    FilterMin = 1048576,
+    NoDepthWrite = 2097152,
+    Transparent = 4194304,
+    Wireframe = 8388608,
 }
 [System.Flags]
 internal enum PaintFlags {
@@ -707,7 +745,7 @@ internal enum PaintFlags {
     All = 0x000007,
 }
 [System.Flags]
-internal enum SurfaceFlags {
+internal enum SurfaceFlags : long {
     None = 0,
     Option01 = 0x000001,
     Option02 = 0x000002,
@@ -744,6 +782,18 @@ internal enum SurfaceFlags {
     /// All (0xfffff) equals OptionMask | ModeMask | SampleMask.
     /// </summary>
     All = 0x0fffff,
+    ColorTarget = 1048576,
+    CpuReadable = 2097152,
+    DepthFormat = 4194304,
+    DepthStencilMask = 8388608,
+    DepthTarget = 16777216,
+    Float16 = 33554432,
+    Float32 = 67108864,
+    Multisampled = 134217728,
+    RenderTarget = 268435456,
+    ShaderVisibleMask = 536870912,
+    ShadowCompare = 1073741824,
+    Staged = 2147483648,
 }
 [System.Flags]
 internal enum MaskFlags {
@@ -807,6 +857,16 @@ internal enum MaskFlags {
     /// All (0xfff) covers every bit used by the members above.
     /// </summary>
     All = 0x000fff,
+    AnisotropicClamp = 4096,
+    AnisotropicWrap = 8192,
+    ClampU = 16384,
+    ClampV = 32768,
+    Linear = 65536,
+    LinearClamp = 131072,
+    LinearWrap = 262144,
+    Mipmap = 524288,
+    WrapU = 1048576,
+    WrapV = 2097152,
 }
 /// <summary>
 /// As with IFunction, the in and out markers do nothing because all three type parameters are value
@@ -863,6 +923,8 @@ internal enum BlendMode3 {
     /// Both is exactly Source | Destination.
     /// </summary>
     Both = 0x000003,
+    Composite = 4,
+    Shadows = 8,
 }
 internal interface IThemed {
     Direction3 Direction { get; }
@@ -890,6 +952,12 @@ internal interface IStatePair {
 internal enum Direction3 {
     Forward = 0,
     Backward = 0x000001,
+    Direct3D10 = 2,
+    Direct3D9 = 3,
+    Dx10 = 4,
+    Dx9 = 5,
+    None = 6,
+    Scaled = 7,
 }
 /// <summary>
 /// These are sequential ordinals, not bits, and Left is 0, which makes it the default value.
@@ -899,6 +967,13 @@ internal enum Edge2 {
     Top = 0x000001,
     Right = 0x000002,
     Bottom = 0x000003,
+    Basic = 4,
+    Compute = 5,
+    Geometry = 6,
+    High = 7,
+    Highest = 8,
+    Low = 9,
+    Tessellation = 10,
 }
 internal interface IAudioSource {
     IReadOnlyList<Dimension> Dimensions { get; }
@@ -924,6 +999,7 @@ internal enum Orientation2 {
     Default = 0,
     Horizontal = 0x000001,
     Vertical = 0x000002,
+    Normal = 3,
 }
 internal interface IHashKey : IAllocator, IComparableKey, System.IEquatable<IComparableKey> {
     Vector3 Origin { get; set; }

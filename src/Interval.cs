@@ -33,6 +33,7 @@ internal partial struct Interval : IEquatable<Interval>
     public static Interval FromBounds(double min, double max) => new Interval(min, max);
     public static Interval FromRange(double min, double max) => new Interval(min, max);
     public static Interval Of(double value) => new Interval(value, value);
+    public static Interval Of(double a, double b) => Between(a, b);
 
     /// <summary>The interval spanning both values, in either order.</summary>
     public static Interval Between(double a, double b) => a <= b ? new Interval(a, b) : new Interval(b, a);

@@ -1,5 +1,5 @@
 using System;
 
-internal struct Matrix4
+internal partial struct Matrix4
 {
 }

@@ -36,6 +36,22 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
         }
     }
 
+    /// <summary>
+    /// The workspace this object belongs to, found up the parent chain; null when detached.
+    /// </summary>
+    public Workspace OwnerWorkspace
+    {
+        get
+        {
+            for (ContextBase node = this; node != null; node = node.Parent)
+            {
+                if (node is Workspace workspace)
+                    return workspace;
+            }
+            return null;
+        }
+    }
+
     public virtual Child GetSlot(int i)
     {
         return null;
@@ -74,6 +90,28 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
                     child.Invalidate();
             }
         }
+    }
+
+    public virtual bool IsConsistent()
+    {
+        return true;
+    }
+
+    /// <summary>
+    /// Brings this object and the objects below it into canonical form; returns the object that
+    /// stands for it afterwards.
+    /// </summary>
+    public virtual ContextBase Normalize()
+    {
+        for (int i = 0; i < ChildCount; i++)
+        {
+            if (GetChild(i) is PersistableObject slot)
+            {
+                for (int k = 0; slot.GetChildAt(k) is ObjectBase child; k++)
+                    child.Normalize();
+            }
+        }
+        return this;
     }
 
     public virtual string ToSourceText()

@@ -1,5 +1,5 @@
 using System;
 
-internal struct PatchKey
+internal partial struct PatchKey
 {
 }

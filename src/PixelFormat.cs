@@ -1,5 +1,5 @@
 using System;
 
-internal sealed class PixelFormat
+internal sealed partial class PixelFormat
 {
 }

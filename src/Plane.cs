@@ -1,5 +1,5 @@
 using System;
 
-internal struct Plane
+internal partial struct Plane
 {
 }

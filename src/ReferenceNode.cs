@@ -5,7 +5,7 @@ using System.IO;
 /// Base for the typed links an ObjectBase owner keeps; each subclass decides what counts as valid,
 /// how to copy and compare, and its binary form.
 /// </summary>
-internal abstract class ReferenceNode : PersistableObject {
+internal abstract partial class ReferenceNode : PersistableObject {
   protected ReferenceNode(ObjectBase owner) : base(owner) {}
 
   private static T0[] ToArray<T0>(object resolved) where T0 : class {
@@ -45,7 +45,7 @@ internal abstract class ReferenceNode : PersistableObject {
     }
   }
 
-  public abstract class ClassReference<T0> : ObjectReference<T0> where T0 : class, IEquatable<T0> {
+  public abstract partial class ClassReference<T0> : ObjectReference<T0> where T0 : class, IEquatable<T0> {
     /// <summary>
     /// Format is a presence flag followed by the serialized value only when the flag is true;
     /// WriteTo below writes the same shape.
@@ -93,7 +93,7 @@ internal abstract class ReferenceNode : PersistableObject {
   /// Caches what the selector finds as one of three shapes: NoItems, a single T1 or a T1 array, and
   /// counts each found item in the shared ReferenceTracker.
   /// </summary>
-  public abstract class MultiReference<T0, T1> : ClassReference<T0>, IReferenceCollection<T1>, IReferenceHolder, Child, IEquatable<Child>, IPersistenceListener where T0 : class, IEquatable<T0> where T1 : class, ContextBase {
+  public abstract partial class MultiReference<T0, T1> : ClassReference<T0>, IReferenceCollection<T1>, IReferenceHolder, Child, IEquatable<Child>, IPersistenceListener where T0 : class, IEquatable<T0> where T1 : class, ContextBase {
     private object resolved;
     private readonly ReferenceSelector<T0, T1> selector;
 
@@ -367,7 +367,7 @@ internal abstract class ReferenceNode : PersistableObject {
   /// Resolves to one item only when the selector yields exactly one; zero or several both count as
   /// nothing found.
   /// </summary>
-  public abstract class ChildCollectionReference<T0, T1> : SingleReference<T0>, IReferenceCollection<T1>, IReferenceHolder, Child, IEquatable<Child>, IPersistenceListener where T0 : class, ContextBase where T1 : class, ContextBase {
+  public abstract partial class ChildCollectionReference<T0, T1> : SingleReference<T0>, IReferenceCollection<T1>, IReferenceHolder, Child, IEquatable<Child>, IPersistenceListener where T0 : class, ContextBase where T1 : class, ContextBase {
     private object resolved;
     private readonly ReferenceSelector<T0, T1> selector;
 
@@ -440,7 +440,7 @@ internal abstract class ReferenceNode : PersistableObject {
     }
   }
 
-  public abstract class ObjectReference<T0> : ReferenceNode where T0 : class {
+  public abstract partial class ObjectReference<T0> : ReferenceNode where T0 : class {
     protected T0 Value;
 
     protected ObjectReference(ObjectBase owner) : base(owner) {}
@@ -488,7 +488,7 @@ internal abstract class ReferenceNode : PersistableObject {
     }
   }
 
-  public abstract class ValueReference<T0> : ReferenceNode where T0 : struct {
+  public abstract partial class ValueReference<T0> : ReferenceNode where T0 : struct {
     protected T0 Value;
 
     protected ValueReference(ObjectBase owner) : base(owner) {}

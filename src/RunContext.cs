@@ -1,5 +1,5 @@
 // ThreadTag
-internal sealed class RunContext
+internal sealed partial class RunContext
 {
   public readonly Job Owner;
   public readonly object State;

@@ -21,7 +21,7 @@ internal abstract class SingletonBase<T> : SingletonRegistry, IDirectoryProvider
       return result;
     }
 
-    ThreadLock.EnterGlobal();
+    ThreadLock.Enter();
     try
     {
       if (instance == null)
@@ -42,7 +42,7 @@ internal abstract class SingletonBase<T> : SingletonRegistry, IDirectoryProvider
     }
     finally
     {
-      ThreadLock.ExitGlobal();
+      ThreadLock.Exit();
     }
   }
 
@@ -95,7 +95,7 @@ internal abstract class SingletonRegistry
   /// </summary>
   protected SingletonRegistry()
   {
-    ThreadLock.EnterGlobal();
+    ThreadLock.Enter();
     try
     {
       // Pushes onto a global list; instances are never removed, so ResetAll also reaches every
@@ -105,7 +105,7 @@ internal abstract class SingletonRegistry
     }
     finally
     {
-      ThreadLock.ExitGlobal();
+      ThreadLock.Exit();
     }
   }
 

@@ -287,7 +287,7 @@ internal abstract class TaskItem
 		try
 		{
 			isDone = true;
-			@lock.Signal();
+			@lock.PulseAll();
 
 			if (!isPersistent)
 			{

@@ -332,7 +332,7 @@ internal sealed class TaskPool : DisposableBase
 				}
 			}
 
-			SyncLock.Signal();
+			SyncLock.PulseAll();
 		}
 		finally
 		{
@@ -450,7 +450,7 @@ internal sealed class TaskPool : DisposableBase
 			return;
 		}
 
-		SyncLock.Signal();
+		SyncLock.PulseAll();
 	}
 
 	internal void ReturnThread(Job job)

@@ -5,7 +5,7 @@ using System.Threading;
 
 // MonitorData
 [ApiId( "6BEEBBA3-48FE-4CF2-A713-36D33D9C32D1" )]
-internal sealed class ThreadLock : DisposableBase, IPagedStorage, CacheObject
+internal sealed partial class ThreadLock : DisposableBase, IPagedStorage, CacheObject
 {
   /// <summary>
   /// Counts Enter calls per calling method and prints a periodic report.
@@ -38,7 +38,7 @@ internal sealed class ThreadLock : DisposableBase, IPagedStorage, CacheObject
   {
   }
 
-  public static void EnterStatic()
+  public static void Enter( bool global = true )
   {
     if( ProfilingEnabled )
     {
@@ -50,7 +50,7 @@ internal sealed class ThreadLock : DisposableBase, IPagedStorage, CacheObject
     Monitor.Enter( staticLock );
   }
 
-  public static void ExitStatic()
+  public static void Exit( bool global = true )
   {
     Monitor.Exit( staticLock );
   }

@@ -140,14 +140,14 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
     /// <summary>
     /// Returns 0, not an error, when no writable mapping covers the path.
     /// </summary>
-    public override long GetFileSize(FilePath path)
+    public override long GetFreeSpace(FilePath path)
     {
         foreach(VirtualPathMapping mapping in mappings)
         {
             FilePath target;
             if ((target = mapping.MapPath(path, volume)) != null && mapping.Usage != VirtualPathUsage.Read)
             {
-                return target.GetFileSystem().GetFileSize(target);
+                return target.GetFileSystem().GetFreeSpace(target);
             }
         }
         return 0;

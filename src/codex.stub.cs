@@ -119,6 +119,7 @@ internal enum ErrorCode : int
 	/// Unset is zero, so a default-initialised ErrorCode reads as Unset rather than any real state.
 	/// </summary>
 	Unset = 0,
+	None = Unset,
 	Pending = 1,
 	Ready = 2,
 	Busy = 3,
@@ -145,6 +146,10 @@ internal enum AccessFlags : int
 	/// too or All stops covering it.
 	/// </summary>
 	All = 7,
+	Blocks = 8,
+	Layout = 16,
+	Modified = 32,
+	Regions = 64,
 }
 
 internal interface ISequenced
@@ -309,6 +314,20 @@ internal enum RouteKind : int
 	Deferred = 8,
 	Cached = 16,
 	All = 31,
+	Cleanup = 32,
+	Elevation = 64,
+	Geographic = 128,
+	Georef = 256,
+	Merge = 512,
+	MergePolygons = 1024,
+	MergeRecords = 2048,
+	Metadata = 4096,
+	Properties = 8192,
+	ReadMetadata = 16384,
+	ReadProjection = 32768,
+	ReadWeights = 65536,
+	Validate = 131072,
+	Values = 262144,
 }
 
 [System.Flags]
@@ -321,6 +340,10 @@ internal enum RouteOption : int
 	/// only other defined value.
 	/// </summary>
 	Persistent = 8,
+	CancelOpposite = 1,
+	Cleanup = 2,
+	Reverse = 4,
+	Validate = 16,
 }
 
 internal enum Alignment : int
@@ -367,6 +390,13 @@ internal enum StyleFlags2 : int
 	/// and HasFlag(Italic) true, and the three cannot be combined independently.
 	/// </summary>
 	Underline = 3,
+	All = 255,
+	Custom = 4,
+	Elevation = 8,
+	Measure = 16,
+	Vertical = 32,
+	W = 64,
+	Z = 128,
 }
 
 [System.Flags]
@@ -382,12 +412,24 @@ internal enum ShapeFlags : int
 	/// All is the union of the five single-bit flags (1 + 2 + 4 + 8 + 16 = 31).
 	/// </summary>
 	All = 31,
+	Append = 32,
+	Counter = 64,
+	Default = 0,
+	Dynamic = 128,
+	Raw = 256,
 }
 
 internal enum Anchor : int
 {
 	Top = 0,
 	Bottom = 1,
+	Begin = 2,
+	Discard = 3,
+	End = 4,
+	NoOverwrite = 5,
+	None = 6,
+	Start = 7,
+	UnsignedShort = 8,
 }
 
 internal interface IGridSource
@@ -577,6 +619,13 @@ internal enum LayoutMode : int
 	Fluid = 2,
 	Grid = 3,
 	Custom = 4,
+	LineList = 5,
+	LineStrip = 6,
+	PointList = 7,
+	Points = 8,
+	TriangleList = 9,
+	TriangleStrip = 10,
+	Triangles = 11,
 }
 
 internal enum ValueKind : int
@@ -584,6 +633,12 @@ internal enum ValueKind : int
 	None = 0,
 	Number = 1,
 	Text = 2,
+	Pending = 3,
+	Ready = 4,
+	Resource = 5,
+	Static = 6,
+	Texture = 7,
+	Unavailable = 8,
 }
 
 [System.Flags]
@@ -612,6 +667,16 @@ internal enum ColorIndex : int
 	Seven = 7,
 	Eight = 8,
 	Nine = 9,
+	Byte = 10,
+	First = 11,
+	Float = 12,
+	Int = 13,
+	Int10 = 14,
+	SByte = 15,
+	Short = 16,
+	UInt = 17,
+	UInt10 = 18,
+	UShort = 19,
 }
 
 internal enum Direction2 : int
@@ -654,12 +719,17 @@ internal enum DrawFlags : int
 	/// All is the union of the six single-bit flags (1 + 2 + 4 + 8 + 16 + 32 = 63).
 	/// </summary>
 	All = 63,
+	Buffers = 64,
+	Caches = 128,
 }
 
 internal enum Toggle : int
 {
 	Off = 0,
 	On = 1,
+	Intersect = 2,
+	Intersection = 3,
+	Union = 4,
 }
 
 /// <summary>
@@ -761,6 +831,15 @@ internal enum Fit : int
 	/// Stretch and HasFlag(Contain) is true for Stretch.
 	/// </summary>
 	Stretch = 3,
+	Alpha = 4,
+	EagerValidate = 8,
+	KeepData = 16,
+	Nothing = 0,
+	Opaque = 32,
+	Transparent = 64,
+	overlay = 128,
+	pyramid = 256,
+	terrain = 512,
 }
 
 internal enum Result : int
@@ -773,6 +852,21 @@ internal enum Result : int
 	Ok = 0,
 	Partial = 1,
 	Complete = 2,
+	Aborted = 3,
+	Blank = 4,
+	Empty = 5,
+	Error = 6,
+	Failed = 7,
+	Filled = 8,
+	Missing = 9,
+	None = 10,
+	Nothing = 11,
+	Pending = 12,
+	ReadOnly = 13,
+	Something = 14,
+	Success = 15,
+	Transparent = 16,
+	Void = 17,
 }
 
 internal enum Priority2 : int
@@ -780,6 +874,9 @@ internal enum Priority2 : int
 	Low = 0,
 	Normal = 1,
 	High = 2,
+	BoundingBox = 3,
+	Tiled = 4,
+	TiledFromLevelOne = 5,
 }
 
 [Singleton]
@@ -897,6 +994,34 @@ internal enum Level2 : int
 	Level12 = 12,
 	Level13 = 13,
 	Level14 = 14,
+	Abs = 15,
+	Acos = 16,
+	Add = 17,
+	Atan = 18,
+	Cos = 19,
+	Div = 20,
+	Divide = 21,
+	Floor = 22,
+	Inv = 23,
+	Log = 24,
+	Max = 25,
+	Min = 26,
+	Mul = 27,
+	Multiply = 28,
+	Neg = 29,
+	Negate = 30,
+	Pow = 31,
+	Power = 32,
+	Recip = 33,
+	Reciprocal = 34,
+	Remainder = 35,
+	Round = 36,
+	Sign = 37,
+	Sin = 38,
+	Sqr = 39,
+	Sqrt = 40,
+	Sub = 41,
+	Truncate = 42,
 }
 
 [EnumInfo]
@@ -906,6 +1031,17 @@ internal enum Mode : int
 	Running = 1,
 	Paused = 2,
 	Stopped = 3,
+	Add = 4,
+	Divide = 5,
+	Invert = 6,
+	Mul = 7,
+	Norm = 8,
+	Sub = 9,
+	Union = 10,
+	difference = 11,
+	intersection = 12,
+	symmetric_difference = 13,
+	union = 14,
 }
 
 internal delegate bool IndexedPredicate<in TItem>(TItem item, int index);
@@ -1039,6 +1175,14 @@ internal enum Flags3 : int
 	/// above 64 falls outside it.
 	/// </summary>
 	Mask = 127,
+	All = 16383,
+	Direction = 128,
+	Group = 256,
+	Indices = 512,
+	Normal = 1024,
+	Position = 2048,
+	Scale = 4096,
+	Weight = 8192,
 }
 
 internal delegate void VisitorAction(ICursor cursor, MarchingTetrahedra algorithm);
@@ -1057,6 +1201,12 @@ internal enum Capabilities : int
 	/// All is the union of the six capabilities (63 = 2^6 - 1).
 	/// </summary>
 	All = 63,
+	Bottom = 64,
+	Far = 128,
+	Left = 256,
+	Near = 512,
+	Right = 1024,
+	Top = 2048,
 }
 
 [EnumInfo]

@@ -38,6 +38,18 @@ internal enum AccessMask : int
     Flag16384 = 16384,
     Flag32768 = 32768,
     AllLowBits = 65535,
+    BlockStatement = 65536,
+    CaseStatement = 131072,
+    CatchBody = 262144,
+    DebugStatement = 524288,
+    DoWhileBody = 1048576,
+    FinallyBody = 2097152,
+    ForBody = 4194304,
+    ForEachBody = 8388608,
+    IfFalse = 16777216,
+    IfTrue = 33554432,
+    TryBody = 67108864,
+    WhileBody = 134217728,
 }
 
 /// <summary>
@@ -75,6 +87,11 @@ internal enum StyleFlags : int
     /// </summary>
     LowNibbles = 4095,
     LowTwentyBits = 1048575,
+    CSharp = 1048576,
+    Cpp = 2097152,
+    Glsl = 4194304,
+    Hlsl = 8388608,
+    LanguageMask = 16777216,
 }
 
 [System.Flags]
@@ -87,6 +104,8 @@ internal enum OptionFlags : int
     /// Options1And2 3 is Option1|Option2.
     /// </summary>
     Options1And2 = 3,
+    Failed = 4,
+    NotApplicable = 8,
 }
 
 internal enum Level : int
@@ -122,6 +141,54 @@ internal enum Level : int
     Level28 = 28,
     Level29 = 29,
     Level30 = 30,
+    Add = 31,
+    AddAssign = 32,
+    AndAssign = 33,
+    As = 34,
+    Assign = 35,
+    BitwiseAnd = 36,
+    BitwiseOr = 37,
+    BitwiseXor = 38,
+    ConditionalAnd = 39,
+    ConditionalOr = 40,
+    Divide = 41,
+    DivideAssign = 42,
+    Equal = 43,
+    ExclusiveOr = 44,
+    ExclusiveOrAssign = 45,
+    Greater = 46,
+    GreaterEqual = 47,
+    GreaterOrEqual = 48,
+    GreaterThan = 49,
+    GreaterThanOrEqual = 50,
+    Is = 51,
+    LeftShift = 52,
+    LeftShiftAssign = 53,
+    Less = 54,
+    LessEqual = 55,
+    LessGreater = 56,
+    LessOrEqual = 57,
+    LessThan = 58,
+    LessThanOrEqual = 59,
+    LogicalAnd = 60,
+    LogicalOr = 61,
+    LogicalXOr = 62,
+    Modulo = 63,
+    ModuloAssign = 64,
+    Multiply = 65,
+    MultiplyAssign = 66,
+    NotEqual = 67,
+    OrAssign = 68,
+    RightShift = 69,
+    RightShiftAssign = 70,
+    ShiftLeft = 71,
+    ShiftLeftAssign = 72,
+    ShiftRight = 73,
+    ShiftRightAssign = 74,
+    Subtract = 75,
+    SubtractAssign = 76,
+    XOrAssign = 77,
+    XorAssign = 78,
 }
 
 /// <summary>
@@ -129,7 +196,7 @@ internal enum Level : int
 /// only when all of its bits are set.
 /// </summary>
 [System.Flags]
-internal enum RuleFlags : int
+internal enum RuleFlags : long
 {
     None = 0,
     Rule1 = 1,
@@ -187,6 +254,35 @@ internal enum RuleFlags : int
     /// EveryRule 1073741823 is 2^30 - 1, bits 0 through 29, so it includes Rule536870912.
     /// </summary>
     EveryRule = 1073741823,
+    Argument = 1073741824,
+    ArrayArgument = 2147483648,
+    ArrayLength = 4294967296,
+    BinaryLeft = 8589934592,
+    BinaryRight = 17179869184,
+    CaseValue = 34359738368,
+    CastOperand = 68719476736,
+    Conditional = 137438953472,
+    ConditionalCondition = 274877906944,
+    ConditionalFalse = 549755813888,
+    ConditionalTrue = 1099511627776,
+    ConstantValue = 2199023255552,
+    DoWhileCondition = 4398046511104,
+    ExpressionStatement = 8796093022208,
+    ForCondition = 17592186044416,
+    ForEachExpression = 35184372088832,
+    ForIncrement = 70368744177664,
+    Generic = 140737488355328,
+    IfCondition = 281474976710656,
+    IndexIndex = 562949953421312,
+    IndexTarget = 1125899906842624,
+    InvocationTarget = 2251799813685248,
+    MemberName = 4503599627370496,
+    MemberTarget = 9007199254740992,
+    ReturnValue = 18014398509481984,
+    SwitchExpression = 36028797018963968,
+    ThrowValue = 72057594037927936,
+    UnaryOperand = 144115188075855872,
+    WhileCondition = 288230376151711744,
 }
 
 internal enum Priority : int
@@ -199,6 +295,24 @@ internal enum Priority : int
     High = 5,
     Higher = 6,
     Highest = 7,
+    BitwiseNot = 8,
+    Complement = 9,
+    DecrementPost = 10,
+    DecrementPre = 11,
+    IncrementPost = 12,
+    IncrementPre = 13,
+    Invert = 14,
+    LogicalNot = 15,
+    Minus = 16,
+    Negate = 17,
+    Negation = 18,
+    Not = 19,
+    Plus = 20,
+    PostDecrement = 21,
+    PostIncrement = 22,
+    PreDecrement = 23,
+    PreIncrement = 24,
+    UnaryPlus = 25,
 }
 
 /// <summary>
@@ -253,6 +367,21 @@ internal enum RenderFlags : int
     /// AllRenderBits 4095 is 2^12 - 1: all twelve single-bit members from Visible to Locked.
     /// </summary>
     AllRenderBits = 4095,
+    Abstract = 4096,
+    Const = 8192,
+    Internal = 16384,
+    New = 32768,
+    Override = 65536,
+    Partial = 131072,
+    Private = 262144,
+    Protected = 524288,
+    Public = 1048576,
+    ReadOnly = 2097152,
+    Readonly = 4194304,
+    Sealed = 8388608,
+    Static = 16777216,
+    Virtual = 33554432,
+    Volatile = 67108864,
 }
 
 /// <summary>
@@ -273,6 +402,7 @@ internal enum ModeFlags : int
 internal enum EmptyKind : int
 {
     Empty = 0,
+    Subtract = 1,
 }
 
 internal enum Stage : int
@@ -297,12 +427,49 @@ internal enum Stage : int
     Stage17 = 17,
     Stage18 = 18,
     Stage19 = 19,
+    Add = 20,
+    And = 21,
+    ConditionalAnd = 22,
+    ConditionalOr = 23,
+    Divide = 24,
+    Equal = 25,
+    Greater = 26,
+    GreaterOrEqual = 27,
+    GreaterThan = 28,
+    GreaterThanOrEqual = 29,
+    Inequal = 30,
+    LeftShift = 31,
+    Less = 32,
+    LessOrEqual = 33,
+    LessThan = 34,
+    LessThanOrEqual = 35,
+    LogicAnd = 36,
+    LogicOr = 37,
+    LogicXor = 38,
+    LogicalAnd = 39,
+    LogicalOr = 40,
+    Modulo = 41,
+    Multiply = 42,
+    NotEquals = 43,
+    Or = 44,
+    Power = 45,
+    Remainder = 46,
+    RightShift = 47,
+    Root = 48,
+    ShiftLeft = 49,
+    ShiftRight = 50,
+    Subtract = 51,
+    XOr = 52,
 }
 
 internal enum ToggleState : int
 {
     Off = 0,
     On = 1,
+    InsertEach = 2,
+    Select = 3,
+    SelectEach = 4,
+    Where = 5,
 }
 
 internal enum Direction : int
@@ -311,6 +478,13 @@ internal enum Direction : int
     East = 1,
     South = 2,
     West = 3,
+    Inv = 4,
+    Minus = 5,
+    Negative = 6,
+    Not = 7,
+    Ones = 8,
+    Plus = 9,
+    Positive = 10,
 }
 
 /// <summary>
@@ -322,12 +496,18 @@ internal enum Behavior : int
     None = 0,
     Mode2 = 2,
     ModeAlias2 = 2,
+    Default = 0,
+    Interned = 1,
 }
 
 internal enum PayloadKind : int
 {
     Raw = 0,
     Compressed = 1,
+    Decode = 2,
+    Decrypt = 3,
+    Encode = 4,
+    Encrypt = 5,
 }
 
 internal enum WriteMode2 : int
@@ -335,12 +515,25 @@ internal enum WriteMode2 : int
     None = 0,
     Append = 1,
     Overwrite = 2,
+    Read = 3,
+    Write = 4,
+    Create = 5,
+    ReadWrite = 6,
+    Load = 7,
+    Lookup = 8,
+    MayLock = 9,
+    MustLock = 10,
+    Probe = 11,
 }
 
 internal enum Choice : int
 {
     First = 0,
     Second = 1,
+    Horizontal = 2,
+    Vertical = 3,
+    ownProjection = 4,
+    sharedProjection = 5,
 }
 
 internal enum Channel : int
@@ -349,6 +542,10 @@ internal enum Channel : int
     Y = 1,
     Z = 2,
     W = 3,
+    Alpha = 4,
+    Blue = 5,
+    Green = 6,
+    Red = 7,
 }
 
 internal enum Format : int
@@ -357,6 +554,9 @@ internal enum Format : int
     Single = 1,
     Int32 = 2,
     Int64 = 3,
+    Color = 4,
+    Float32 = 5,
+    Float64 = 6,
 }
 
 internal enum Kind : int
@@ -364,5 +564,11 @@ internal enum Kind : int
     Constant = 0,
     Linear = 1,
     Cubic = 2,
+    CatmullRom = 3,
+    Curvature = 4,
+    Position = 5,
+    Smooth = 6,
+    Tangent = 7,
+    UniformBSpline = 8,
 }
 #endregion

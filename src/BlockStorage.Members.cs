@@ -1,0 +1,79 @@
+/// <summary>
+/// Block allocation. OffsetIndex holds every extent by start offset, used ones (IsPositive false)
+/// and free ones (IsPositive true); ExtentIndex holds the free ones by length, then start. The
+/// free extent that runs to long.MaxValue is the tail past the end of the data.
+/// </summary>
+internal sealed partial class BlockStorage
+{
+    public bool ajnc => IsWritable;
+
+    public bool ajnd => IsModified;
+
+    public FilePath ajng => Context;
+
+    internal long AllocateBlock(long length) => ntr(length);
+
+    /// <summary>
+    /// Allocates a block of length bytes from the best-fitting free extent and returns its offset.
+    /// </summary>
+    internal long ntr(long length)
+    {
+        Extent free = ExtentIndex.Ceiling(new Extent(0L, length, false), default(Extent));
+        if (free.Length < length)
+        {
+            throw ArchiveIoException.ForFileError("BlockStorage.Allocate", "No free extent is large enough.");
+        }
+        ExtentIndex.Remove(free);
+        OffsetIndex.Remove(free.Start);
+        OffsetIndex.Add(free.WithLength(length));
+        if (free.Length > length)
+        {
+            Extent rest = free.TrimStart(length);
+            OffsetIndex.Add(rest);
+            ExtentIndex.Add(rest);
+            if (rest.IsUnbounded)
+            {
+                pendingSeek = rest.Start;
+            }
+        }
+        return free.Start;
+    }
+
+    /// <summary>
+    /// Frees the block at the given offset, merging it with free neighbours on either side.
+    /// </summary>
+    internal void apxc(long block)
+    {
+        Extent used = OffsetIndex.Find(block, default(Extent));
+        if (!used.HasLength || used.IsPositive)
+        {
+            return;
+        }
+        long start = used.Start, end = used.EndOffset;
+        OffsetIndex.Remove(start);
+        Extent next = OffsetIndex.Find(end, default(Extent));
+        if (next.HasLength && next.IsPositive)
+        {
+            ExtentIndex.Remove(next);
+            OffsetIndex.Remove(next.Start);
+            end = next.EndOffset;
+        }
+        if (start > 0L)
+        {
+            Extent prev = OffsetIndex.Lookup(start - 1L, default(Extent));
+            if (prev.HasLength && prev.IsPositive && prev.EndOffset == start)
+            {
+                ExtentIndex.Remove(prev);
+                OffsetIndex.Remove(prev.Start);
+                start = prev.Start;
+            }
+        }
+        Extent merged = new Extent(start, end - start, true);
+        OffsetIndex.Add(merged);
+        ExtentIndex.Add(merged);
+        if (merged.IsUnbounded)
+        {
+            pendingSeek = merged.Start;
+        }
+    }
+}

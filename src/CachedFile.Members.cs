@@ -1,0 +1,4 @@
+sealed partial class CachedFile
+{
+    [Borrowed] FixedSizeBuffer ncache;
+}

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Linq;
+
+internal sealed partial class CoreTypeRegistry
+{
+    /// <summary>
+    /// The partial declarations, which EnumeratePartials matches against their primary part.
+    /// </summary>
+    internal DeclarationBase[] aieh => StaticMembers;
+
+    /// <summary>
+    /// True when a type <paramref name="name"/> is declared in namespace <paramref name="ns"/>.
+    /// </summary>
+    public bool ContainsType(string ns, string name)
+    {
+        return GetMembersOf((Context)(ns + "." + name)).Any();
+    }
+
+    /// <summary>
+    /// The declaration with the given full name: the one Register indexed, else the first that a
+    /// name set lists. A missing required declaration throws; otherwise null is returned.
+    /// </summary>
+    public DeclarationBase Resolve(Context name, bool required)
+    {
+        DeclarationBase declaration;
+        if (!byName.TryGetValue(name.ToKey(), out declaration))
+            declaration = GetMembersOf(name).FirstOrDefault();
+        if (declaration == null && required)
+            throw ContextErrors.Error("Missing core type: " + name);
+        return declaration;
+    }
+
+    public DeclarationBase GetMembersOf(Context name, bool required)
+    {
+        return Resolve(name, required);
+    }
+
+    internal IEnumerable<DeclarationBase> hyt(Context name)
+    {
+        return GetMembersOf(name);
+    }
+
+    /// <summary>
+    /// Seeds the built-in System declarations that the parsed sources do not bring.
+    /// </summary>
+    internal void __n71394a12a41de5bfdcc1a7e6()
+    {
+        LoadCoreTypes();
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+
+/// <summary>
+/// The names under which the file systems, path helpers and streams use a FilePath. A path's
+/// volume (also its scheme, such as "http:") is its root part, which ends in a colon.
+/// </summary>
+internal sealed partial class FilePath
+{
+    /// <summary>The bare root separator.</summary>
+    public static FilePath Root => SeparatorPath;
+
+    public static FilePath CurrentFolder => CurrentDirectory;
+
+    public static FilePath ParentFolder => ParentDirectory;
+
+    public static bool Matches(string pattern, string name, bool ignoreCase = true) => MatchesPattern(pattern, name, ignoreCase);
+
+    public FilePath Canonical => Normalized;
+
+    public FilePath Absolute => Normalized;
+
+    public FilePath Normalize(bool rebase = true) => rebase || isAbsolute ? Normalized : this;
+
+    public FilePath MakeAbsolute(FilePath directory) => isAbsolute || directory == null ? this : directory.Append(this);
+
+    public FilePath Parent() => GetParent();
+
+    /// <summary>A path that names nothing: empty text or the unresolved marker.</summary>
+    public bool IsVoid => string.IsNullOrEmpty(Text) || IsUnresolved;
+
+    public bool ajnu => IsVoid;
+
+    /// <summary>A path whose last segment names a file rather than a folder.</summary>
+    public bool IsFilePath => !TrailingSeparator && lastSegmentStart < BodyEnd && LastSegment != "." && LastSegment != "..";
+
+    /// <summary>The folder of this path: the path itself when it names a folder, else its parent.</summary>
+    public FilePath Folder => IsFilePath ? (GetParent() ?? CurrentDirectory) : this;
+
+    public string PathName => LastSegment;
+
+    public int PathLength => Text.Length;
+
+    public int LengthOfBase => rootLength;
+
+    public int PrefixLength => rootLength;
+
+    public string Volume => RootPart;
+
+    public string Scheme => RootPart;
+
+    public string NameOfBase => RootPart;
+
+    public FilePath WithVolume(string volume) => WithRoot(volume);
+
+    public FilePath WithoutVolume() => RemoveRoot();
+
+    public FilePath WithName(string name) => GetParent() is FilePath parent ? parent.PathChild(name) : new FilePath(name);
+
+    public FilePath PathChild(string name) => Append(new FilePath(name, false));
+
+    public FilePath apuo(string name) => PathChild(name);
+
+    public FilePath GetRelativePath(FilePath basePath, FilePath fallback = null, bool ignoreCase = true) => GetRelative(basePath, fallback, ignoreCase);
+
+    public IFileSystem GetService() => ResolveSource();
+
+    /// <summary>The path as URI text: every separator is a forward slash.</summary>
+    public string ToUriString() => Text.Replace('\\', '/');
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A model node that can be called.
+/// </summary>
+internal interface ICallableNode
+{
+}

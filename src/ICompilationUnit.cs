@@ -1,0 +1,6 @@
+/// <summary>
+/// One parsed source file.
+/// </summary>
+internal interface ICompilationUnit
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An element of the CX namespace tree.
+/// </summary>
+internal interface ICxNamespaceElem
+{
+}

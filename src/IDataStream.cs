@@ -1,0 +1,14 @@
+/// <summary>
+/// A store of bytes that says whether it can be read and written, and where it lives.
+/// </summary>
+internal interface IDataStream
+{
+    /// <summary>Whether the store can be read.</summary>
+    bool ajnc { get; }
+
+    /// <summary>Whether the store can be written.</summary>
+    bool ajnd { get; }
+
+    /// <summary>The path of the store.</summary>
+    FilePath ajng { get; }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A named symbol of the persisted model.
+/// </summary>
+internal interface ISymbolNode
+{
+}

@@ -1,0 +1,8 @@
+internal sealed partial class Job
+{
+    /// <summary>The error the work failed with, or null.</summary>
+    public ErrorInfo Error => Fault;
+
+    /// <summary>True once a stop was requested, that is from work done (state 3) on.</summary>
+    internal bool IsStopRequested => state >= 3;
+}

@@ -1,0 +1,100 @@
+/// <summary>
+/// A byte stream with a settable byte order for its multi-byte reads and writes; the callers know
+/// it as <see cref="BinaryStream"/> and as ReadAheadStream2. <see cref="DataStreamBase"/> holds
+/// the implementation; the short names are aliases used by callers.
+/// </summary>
+internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStream
+{
+    bool CanRead { get; }
+    bool CanSeek { get; }
+    bool CanWrite { get; }
+    long Length { get; }
+    FilePath Name { get; }
+    long Position { get; set; }
+    ByteOrder Endianness { get; set; }
+    bool IsFinished { get; }
+
+    BinaryStream ToDataStream();
+    BinaryStream CreateReadAhead(int bufferSize = 65536, int bufferCount = 16);
+    BinaryStream CreateBuffered(int bufferSize = 65536);
+    void CopyFrom(BinaryStream source);
+    void CopyTo(BinaryStream target);
+    void Finish();
+    void FlushOutput();
+    void PopPosition();
+    void PushPosition();
+    float ReadSingle();
+    void ReadSingles(float[] values, int offset, int count);
+    double ReadDouble();
+    void ReadDoubles(double[] values, int offset, int count);
+    short ReadInt16();
+    void ReadInt16Array(short[] values, int offset, int count);
+    void ReadInt32Array(int[] values, int offset, int count);
+    void ReadInt64Array(long[] values, int offset, int count);
+    void ReadSByteArray(sbyte[] values, int offset, int count);
+    ByteBuffer ToBuffer();
+    int ReadUInt16();
+    long ReadUInt32();
+    void Skip(long count);
+    FileHandle CopyToStore(bool deleteOnClose = true);
+    FileHandle ToByteStream(bool deleteOnClose = true) => CopyToStore(deleteOnClose);
+    BinaryStream ReadAhead(int bufferSize = 65536, int bufferCount = 16) => CreateReadAhead(bufferSize, bufferCount);
+    BinaryStream Buffered(int bufferSize, int bufferCount) => CreateReadAhead(bufferSize, bufferCount);
+    Base85Encoding CreateTextReader(TextEncoding encoding);
+    void WriteSingle(float value);
+    void WriteSingles(float[] values, int offset, int count);
+    void WriteDouble(double value);
+    void WriteDoubles(double[] values, int offset, int count);
+    void WriteInt16(short value);
+    void WriteInt16Array(short[] values, int offset, int count);
+    void WriteInt32(int value);
+    void WriteInt32Array(int[] values, int offset, int count);
+    void WriteInt64Array(long[] values, int offset, int count);
+    void WriteSBytes(sbyte[] values, int offset, int count);
+
+    ByteOrder Order { get => Endianness; set => Endianness = value; }
+    ByteOrder ajpv { get => Endianness; set => Endianness = value; }
+    bool ajnc => CanRead;
+    bool ajpu => CanSeek;
+    bool IsSeekable => CanSeek;
+    bool ajnd => CanWrite;
+    bool ajpw => IsFinished;
+    long ajpx => Length;
+    long ajpy { get => Position; set => Position = value; }
+    long StreamPosition { get => Position; set => Position = value; }
+    FilePath ajng => Name;
+    FilePath SourcePath => Name;
+    FilePath Path => Name;
+    BinaryStream AsStream() => this;
+    Base85Encoding AsText(TextEncoding encoding) => CreateTextReader(encoding);
+    void Flush() => FlushOutput();
+    void StreamFlush() => FlushOutput();
+    void Commit() => Finish();
+    sbyte ReadInt8() => ReadSByte();
+    void WriteInt8(sbyte value) => WriteByte(value);
+    double ReadFloat64() => ReadDouble();
+    void WriteFloat(float value) => WriteSingle(value);
+    void WriteFloats(float[] values, int offset, int count) => WriteSingles(values, offset, count);
+    ByteOrder ByteOrder { get => Endianness; set => Endianness = value; }
+    long StreamLength => Length;
+    BinaryStream GetBaseStream() => this;
+    BinaryStream Share() => ToDataStream();
+    Base85Encoding CreateWriter(TextEncoding encoding) => CreateTextReader(encoding);
+    Base85Encoding ToReader(TextEncoding encoding) => CreateTextReader(encoding);
+    void ReadBytes(ByteBuffer buffer) => ReadAll(buffer);
+    void StreamCopyTo(BinaryStream target) => CopyTo(target);
+    void WriteInt32s(int[] values, int offset, int count) => WriteInt32Array(values, offset, count);
+    void WriteIndices(int[] values, int offset, int count) => WriteInt32Array(values, offset, count);
+    int __n7d30d0b2d6366892018320b2() => ReadUInt8();
+    int __nacfed174ab0c127d2c66675f() => ReadUInt8();
+    int __n96bd982904fa39f8ed43a7d3() => ReadUInt16();
+    short __n4cb65dc9e1c32db99d49f9c6() => ReadInt16();
+    int __n9404d796e826097d3e131e25() => ReadInt32();
+    long __ne3a5ff210c78771f85561591() => ReadInt64();
+    float __n2512008ae09f4e91d58efa1c() => ReadSingle();
+    void __n94bbdb0b4f56e5ce33d4ce92(sbyte[] values, int offset, int count) => ReadSByteArray(values, offset, count);
+    void __nde0e4b48e13062abf29378fc(long count) => Skip(count);
+    void __n6b7be68753a75091b5bf8b15(int value) => WriteInt32(value);
+    void __nf834c053dcc72d8f7aabd6c4(long value) => WriteInt64(value);
+    void __n30c3185ea1a1cf4601c9e0d3() => Finish();
+}

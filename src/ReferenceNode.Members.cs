@@ -1,0 +1,61 @@
+internal abstract partial class ReferenceNode
+{
+    public abstract partial class ObjectReference<T0>
+    {
+        /// <summary>
+        /// The linked object; same as <see cref="Target"/>.
+        /// </summary>
+        public T0 aidf
+        {
+            get { return Target; }
+            set { Target = value; }
+        }
+    }
+
+    public abstract partial class ValueReference<T0>
+    {
+        /// <summary>
+        /// The stored value; same as <see cref="StoredValue"/>.
+        /// </summary>
+        public T0 aidi
+        {
+            get { return Value; }
+            set { Value = value; }
+        }
+    }
+
+    public abstract partial class ClassReference<T0>
+    {
+        /// <summary>
+        /// True when the link is set and its value equals <paramref name="other"/>.
+        /// </summary>
+        public bool Matches(T0 other)
+        {
+            return Value != null && other != null && Value.Equals(other);
+        }
+
+        /// <summary>
+        /// True when the stored value equals <paramref name="other"/>; an empty link equals only null.
+        /// </summary>
+        public bool __n7251274eafa01bbf49e54d46(T0 other)
+        {
+            return ValueEquals(other);
+        }
+    }
+
+    public abstract partial class MultiReference<T0, T1>
+    {
+        /// <summary>
+        /// The one object the key resolves to; null when it resolves to none or to several.
+        /// </summary>
+        public T1 ResolvedTarget => OptionalItem;
+    }
+
+    public abstract partial class ChildCollectionReference<T0, T1>
+    {
+        /// <summary>
+        /// Same as <see cref="OptionalItem"/>.
+        /// </summary>
+        public T1 aidd => OptionalItem;
+    }
+}

@@ -1,0 +1,17 @@
+internal sealed partial class StreamCloser
+{
+    private BinaryStream stream;
+
+    public StreamCloser(BinaryStream stream)
+    {
+        this.stream = stream;
+    }
+
+    /// <summary>
+    /// Flushes the wrapped stream's pending output.
+    /// </summary>
+    public void Flush()
+    {
+        stream.FlushOutput();
+    }
+}

@@ -1,0 +1,47 @@
+using System.Linq;
+
+internal sealed partial class Workspace
+{
+    /// <summary>
+    /// Makes a path absolute: a relative path is taken from the workspace base path, which itself
+    /// is taken from the folder of the workspace file; null gives the base path.
+    /// </summary>
+    public FilePath GetFullPath(FilePath path)
+    {
+        FilePath root = null;
+        if (FilePath.IsNotDefault)
+            root = FilePath.Target.GetParent();
+        if (BasePath.IsNotDefault)
+            root = BasePath.Target.IsAbsolute ? BasePath.Target : global::FilePath.Combine(root, BasePath.Target);
+        if (path == null)
+            return root;
+        return path.IsAbsolute ? path : global::FilePath.Combine(root, path);
+    }
+
+    /// <summary>
+    /// Same as <see cref="GetFullPath"/>.
+    /// </summary>
+    internal FilePath ibc(FilePath path)
+    {
+        return GetFullPath(path);
+    }
+
+    /// <summary>
+    /// Finishes a workspace read from a file: drops what was cached while reading and brings the
+    /// model into canonical form.
+    /// </summary>
+    internal void CompleteLoad()
+    {
+        Invalidate();
+        Normalize();
+    }
+
+    /// <summary>
+    /// Drops the cached item lists of every project, so that generation sees the current model.
+    /// </summary>
+    internal void __n5caa7590fe6c77b43b244ca8()
+    {
+        foreach (Project project in Projects.ToArray())
+            project.ResetCache();
+    }
+}
