@@ -4,7 +4,7 @@ using System.Globalization;
 /// A character stream (the callers' name for it). <see cref="TextStreamBase"/> holds the
 /// implementation.
 /// </summary>
-internal interface Base85Encoding : Disposable
+internal interface Base85Encoding : Disposable, IDataStream
 {
     bool CanRead { get; }
     bool CanWrite { get; }
@@ -27,6 +27,9 @@ internal interface Base85Encoding : Disposable
     void Pipe(Base85Encoding target);
 
     FilePath Name => Kind;
+    bool IDataStream.ajnc => CanRead;
+    bool IDataStream.ajnd => CanWrite;
+    FilePath IDataStream.ajng => Kind;
     void StreamFlush() => Flush();
     string ReadAll() => ReadToEnd();
     void Write(int value) => Write(value.ToString(CultureInfo.InvariantCulture));

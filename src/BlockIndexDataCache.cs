@@ -46,7 +46,7 @@ internal sealed class BlockIndexDataCache<TKey, TValue> : IBitWriter
 		return false;
 	}
 
-	public void WritePage(int slot, int sourceId, long offset, bool release)
+	public void StorePage(int slot, int sourceId, long offset, bool release)
 	{
 		MemoryDataStream stream = streamPool.TakeLocked();
 		CacheNodeBase node = slots.nodes[slot];

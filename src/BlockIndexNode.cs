@@ -301,7 +301,7 @@ internal sealed class BlockIndexNode<TKey, TValue> : CacheNodeBase
 		}
 		for (int j = EntryCount; j < Values.Length; j++)
 		{
-			stream.Skip(Tree.valueSerializer.FixedSize);
+			stream.Skip(Tree.valueSerializer.Size);
 			Values[j] = default(TValue);
 		}
 		for (int k = 0; k < Tree.capacity + 1; k++)
@@ -335,7 +335,7 @@ internal sealed class BlockIndexNode<TKey, TValue> : CacheNodeBase
 		}
 		for (int j = count; j < Values.Length; j++)
 		{
-			for (int k = 0; k < Tree.valueSerializer.FixedSize; k++)
+			for (int k = 0; k < Tree.valueSerializer.Size; k++)
 			{
 				stream.WriteByte(0);
 			}

@@ -243,7 +243,7 @@ internal abstract partial class BlockMapBase: DisposableBase, IDataStream, IFile
 	protected BlockMapBase(BlockStorage blockStorage): base(false)
 	{
 		storage = blockStorage;
-		blockPool = (ObjectPool<MemoryDataStream>)StorageDefaults.PoolLazy.GetValue().TryAcquire();
+		blockPool = (ObjectPool<MemoryDataStream>)StorageDefaults.PoolLazy.GetInstance().TryAcquire();
 	}
 
 	protected override void ReleaseResources()

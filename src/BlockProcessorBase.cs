@@ -1,4 +1,4 @@
-internal abstract class BlockProcessorBase : IByteStream
+internal abstract partial class BlockProcessorBase : IByteStream
 {
     protected BlockProcessorBase()
     {

@@ -11,6 +11,12 @@ internal sealed partial class BlockStorage
 
     public FilePath ajng => Context;
 
+    public void Flush() => FlushAll();
+
+    public void Enter() => EnterLock();
+
+    public void Exit() => ExitLock();
+
     internal long AllocateBlock(long length) => ntr(length);
 
     /// <summary>

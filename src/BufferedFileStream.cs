@@ -56,7 +56,7 @@ internal sealed class BufferedFileStream : DataStreamBase
 
     public override int ReadInto(ByteBuffer target)
     {
-        ArchiveIoException.ThrowIfCannotRead(file);
+        ArchiveIoException.ThrowIfCannotRead(this);
         if (!Fill())
             return 0;
         int count = MathUtil.Min(buffer.Remaining, target.Remaining);
@@ -67,7 +67,7 @@ internal sealed class BufferedFileStream : DataStreamBase
 
     public override int ReadByte()
     {
-        ArchiveIoException.ThrowIfCannotRead(file);
+        ArchiveIoException.ThrowIfCannotRead(this);
         if (!Fill())
             return -1;
         position++;
@@ -76,7 +76,7 @@ internal sealed class BufferedFileStream : DataStreamBase
 
     public override void WriteBuffer(ByteBuffer source)
     {
-        ArchiveIoException.ThrowIfCannotWrite(file);
+        ArchiveIoException.ThrowIfCannotWrite(this);
         while (source.HasRemaining)
         {
             BeginWrite();
@@ -88,7 +88,7 @@ internal sealed class BufferedFileStream : DataStreamBase
 
     public override void WriteByte(sbyte value)
     {
-        ArchiveIoException.ThrowIfCannotWrite(file);
+        ArchiveIoException.ThrowIfCannotWrite(this);
         BeginWrite();
         buffer.PutByte(value);
         position++;

@@ -44,7 +44,7 @@ internal abstract partial class CallableSymbol : DeferredMember, ISignatureSourc
 
     public abstract int Arity { get; }
 
-    public abstract void CollectChildren(ChildCollector collector);
+    public abstract override void CollectChildren(ChildCollector collector);
 
     [Export]
     public LookupResult ReturnType

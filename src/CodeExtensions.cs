@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal static class CodeExtensions {
+internal static partial class CodeExtensions {
     /// <summary>
     /// Anything neither public nor protected maps to Private, including internal members.
     /// </summary>

@@ -1,5 +1,5 @@
 
-internal sealed class CodeUnit : SymbolNode, ICompilationUnit
+internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 {
 	private readonly DocCommentParser comment;
 
@@ -49,7 +49,7 @@ internal sealed class CodeUnit : SymbolNode, ICompilationUnit
 	{
 		// Parses text against the grammar's "root" symbol; the result is cast to CodeUnit, so the
 		// root rule must resolve to Consume_CODE_UNIT.
-		return (CodeUnit)ParserExtensions.ParseToObject(CodeUnit.Grammar.GetInstance().GetSymbol("root"), text);
+		return (CodeUnit)ParserExtensions.ParseToObject(CodeUnit.Grammar.GetInstance().GetRule("root"), text);
 	}
 
 	public CodeUnit(DocCommentParser comment, QualifiedName namespaceName, SymbolModifier declaration, ISequence<QualifiedName> usings = null)
@@ -1259,7 +1259,7 @@ internal sealed class CodeUnit : SymbolNode, ICompilationUnit
 		try
 		{
 			global::Grammar grammar = DocComment.Grammar.GetInstance();
-			return (DocComment)ParserExtensions.ParseToObjectWithContext(grammar.GetRoot(), context.WithSource(grammar, (SourceText)TokenReader.FromString(text.ToString())));
+			return (DocComment)ParserExtensions.ParseToObjectWithContext(grammar.GetStartSymbol(), context.WithSource(grammar, (SourceText)TokenReader.FromString(text.ToString())));
 		}
 		finally
 		{

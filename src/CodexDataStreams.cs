@@ -189,7 +189,7 @@ internal sealed class MemoryDataStream : DataStreamBase, IBufferProvider<ByteBuf
 		return this;
 	}
 
-	public override BinaryStream Preallocate(int newSize = 65536)
+	public override BinaryStream CreateBuffered(int newSize = 65536)
 	{
 		return this;
 	}
@@ -270,7 +270,7 @@ internal sealed class MemoryDataStream : DataStreamBase, IBufferProvider<ByteBuf
 		return m_buffer.ReadLong(Endianness);
 	}
 
-	public override sbyte ReadInt8()
+	public override sbyte ReadSByte()
 	{
 		if (!m_readonly)
 		{

@@ -29,6 +29,18 @@ internal class ConfigMessageFactory
         return new ConfigMessageFactory("Value is required.", ConfigMessageKind.Error);
     }
 
+    /// <summary>The message for a value whose use failed, with the failure's text.</summary>
+    public static ConfigMessageFactory Failure(string text = "Value is invalid.", ConfigMessageKind kind = ConfigMessageKind.Error)
+    {
+        return new ConfigMessageFactory(text, kind);
+    }
+
+    /// <summary>The message for a path that names no existing file.</summary>
+    public static ConfigMessageFactory FileNotFound(FilePath path, ConfigMessageKind kind)
+    {
+        return new ConfigMessageFactory("File not found: " + path, kind);
+    }
+
     public static ConfigMessageFactory kth(string text, ConfigMessageKind kind)
     {
         return new ConfigMessageFactory(text, kind);

@@ -23,7 +23,7 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 	{
 		if (b)
 		{
-			if (a is TypeArgument || a is LocalSymbol || a is LazyEvaluatedExpression)
+			if (a is TypeArgument || a is ThisExpression || a is LazyEvaluatedExpression)
 			{
 				return true;
 			}

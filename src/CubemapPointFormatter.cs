@@ -4,7 +4,7 @@ sealed class CubemapPointFormatter : SerializerBase<CubeCoord>, ISerializer<Cube
     /// Returns the fallback unless the array holds at least three items, read as x, y and face in
     /// that order.
     /// </summary>
-    public CubeCoord ParsePoint(ArrayReader reader, CubeCoord fallback)
+    public CubeCoord Read(ArrayReader reader, CubeCoord fallback)
     {
         if (reader is null || !reader.HasCount(3))
         {
@@ -16,7 +16,7 @@ sealed class CubemapPointFormatter : SerializerBase<CubeCoord>, ISerializer<Cube
         Orientation face = (Orientation)reader.GetItem(2).ToInt32(0);
         return new CubeCoord(x, y, face);
     }
-    public ArrayBuilder FormatPoint(CubeCoord point)
+    public ArrayBuilder Baked(CubeCoord point)
     {
         return new ArrayBuilder().Append(point.X).Append(point.Y).Append((int)point.Face);
     }

@@ -5,7 +5,7 @@ using System;
 /// implement a multi-thread-safe cache of pages that are read from
 /// and written back to registered data sources.
 /// </summary>
-internal abstract class DataCache :
+internal abstract partial class DataCache :
 DisposableBase,
 ISlot<long>,
 IPagedStorage,

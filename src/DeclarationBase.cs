@@ -108,7 +108,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsAbstract
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Abstract); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Abstract); }
     }
 
     public override bool IsExported
@@ -182,7 +182,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsInternal
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Internal); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Internal); }
     }
 
     public bool IsSerialized
@@ -200,47 +200,47 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsHiding
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.New); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.New); }
     }
 
     public bool IsOverride
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Override); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Override); }
     }
 
     public bool IsProtected
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Protected); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Protected); }
     }
 
     public bool IsPublic
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Public); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Public); }
     }
 
     public bool IsReadOnly
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Readonly); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Readonly); }
     }
 
     public bool IsSealed
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Sealed); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Sealed); }
     }
 
     public bool IsStatic
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Static); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Static); }
     }
 
     public bool IsVirtual
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Virtual); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Virtual); }
     }
 
     public bool IsVolatile
     {
-        get { return Modifiers.StoredValue.HasFlag(Modifiers.Volatile); }
+        get { return Modifiers.StoredValue.HasFlag(global::Modifiers.Volatile); }
     }
 
     [Export]

@@ -10,6 +10,32 @@ internal abstract partial class DeferredMember
     public virtual int KindCode => NodeKind;
 
     /// <summary>
+    /// The place of the node among its kind when members are ordered; 0 unless a node type says
+    /// otherwise.
+    /// </summary>
+    public virtual int Rank => 0;
+
+    /// <summary>
+    /// True for a node that is seen outside its module.
+    /// </summary>
+    public virtual bool IsExported => false;
+
+    /// <summary>
+    /// True for a secondary part of a partial declaration.
+    /// </summary>
+    public virtual bool IsPartial => false;
+
+    /// <summary>
+    /// True for a node that lives inside a partial declaration.
+    /// </summary>
+    public virtual bool IsContained => false;
+
+    /// <summary>
+    /// True for a node that code outside its owner can see.
+    /// </summary>
+    public virtual bool IsVisibleOutside => false;
+
+    /// <summary>
     /// True for the nodes of the built-in System library.
     /// </summary>
     public virtual bool IsBuiltIn()
@@ -50,5 +76,56 @@ internal abstract partial class DeferredMember
     private DeclarationBase FindOwner()
     {
         return FindAncestor<DeclarationBase>();
+    }
+
+    /// <summary>
+    /// Reports what this node depends on beyond its children; nothing by default.
+    /// </summary>
+    public virtual void CollectDependencies(ChildCollector collector)
+    {
+    }
+
+    /// <summary>
+    /// Walks the nodes held in this node's slots.
+    /// </summary>
+    public virtual void CollectChildren(ChildCollector collector)
+    {
+        for (int i = 0; i < ChildCount; i++)
+        {
+            if (GetChild(i) is PersistableObject slot)
+            {
+                for (int k = 0; slot.GetChildAt(k) != null; k++)
+                    collector.Collect(slot.GetChildAt(k));
+            }
+        }
+    }
+
+    /// <summary>
+    /// Reports what the nodes in this node's slots refer to.
+    /// </summary>
+    public virtual void CollectReferences(ChildCollector collector)
+    {
+        for (int i = 0; i < ChildCount; i++)
+        {
+            if (GetChild(i) is PersistableObject slot)
+            {
+                for (int k = 0; slot.GetChildAt(k) != null; k++)
+                    (slot.GetChildAt(k) as DeferredMember)?.CollectReferences(collector);
+            }
+        }
+    }
+
+    /// <summary>
+    /// True when <paramref name="member"/> can be used from this node: it is public or internal,
+    /// or it belongs to the declaration that this node is or belongs to.
+    /// </summary>
+    internal bool ihk(Symbol member)
+    {
+        if (member == null)
+            return false;
+        if (member.IsPublic || member.IsInternal)
+            return true;
+        DeclarationBase home = this as DeclarationBase ?? Owner;
+        return home != null && ReferenceEquals(member.Owner, home);
     }
 }

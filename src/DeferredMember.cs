@@ -1048,12 +1048,12 @@ internal sealed class TypeSymbol3 : DeclarationBase, IContainer, ArgumentInfo, I
     /// <summary>
     /// A delegate has no members to look up, so every search returns an empty array.
     /// </summary>
-    public override Symbol[] FindMembers(Context name = null, bool inherited = false)
+    public override Symbol[] FindMethods(Context name = null, bool inherited = false)
     {
         return new Symbol[0];
     }
 
-    protected override IEnumerable<Symbol> EnumerateMembers()
+    protected override IEnumerable<Symbol> EnumerateMethods()
     {
         yield break;
     }
@@ -1305,7 +1305,7 @@ internal sealed class OverloadSet2 : DeclarationBase
         return Overloads.FirstOrDefault(overload => overload.Name.Matches((string)name));
     }
 
-    public override Symbol[] FindMembers(Context name = null, bool inherited = false)
+    public override Symbol[] FindMethods(Context name = null, bool inherited = false)
     {
         // Member names with more than one segment never match an enum member, so the search
         // returns empty at once. A null name returns every member.
@@ -1331,7 +1331,7 @@ internal sealed class OverloadSet2 : DeclarationBase
         return base.PropagateDefaults();
     }
 
-    protected override IEnumerable<Symbol> EnumerateMembers()
+    protected override IEnumerable<Symbol> EnumerateMethods()
     {
         return Overloads;
     }

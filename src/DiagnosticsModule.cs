@@ -95,8 +95,8 @@ internal sealed class DiagnosticsModule : TinmanModule
         writer.WriteLine(TextBuilder.CreateParser("LowLevel.MemoryUsed  : # MB").Format(PlatformInfo.WorkingSetBytes >> 20, NumberStyle.Default));
         writer.WriteLine(TextBuilder.CreateParser("LowLevel.Platform    : #").Format(PlatformInfo.RuntimeName, default(TextEscaper)));
         writer.WriteLine(TextBuilder.CreateParser("LowLevel.Processors  : #").Format((long)PlatformInfo.ProcessorCount, NumberStyle.Default));
-        writer.WriteLine(TextBuilder.CreateParser("Path.Home            : #").Format(FilePath.Home.ToString(), default(TextEscaper)));
-        writer.WriteLine(TextBuilder.CreateParser("Path.Temp            : #").Format(FilePath.Temp.ToString(), default(TextEscaper)));
+        writer.WriteLine(TextBuilder.CreateParser("Path.Home            : #").Format(FilePath.UserHome.ToString(), default(TextEscaper)));
+        writer.WriteLine(TextBuilder.CreateParser("Path.Temp            : #").Format(FilePath.TempDirectory.ToString(), default(TextEscaper)));
     }
 
     protected override void Start()

@@ -1,7 +1,7 @@
 /// <summary>
 /// ハッシュ値取得アルゴリズムの抽象クラスです
 /// </summary>
-internal abstract class DigestBase : IByteRegion {
+internal abstract partial class DigestBase : IByteRegion {
 
   /// <summary>
   /// Block size in bytes processed per compression step.

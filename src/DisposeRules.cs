@@ -58,7 +58,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
     if (i == statements.Count) return;
     if (i + 1 == statements.Count)
     {
-      var tryCatch = statements[i] as TryCatchStatement;
+      var tryCatch = statements[i] as TryNode;
       // Accepted shape: the catch variable is of the exception type, and the handler has exactly
       // two statements, the first a call into a member whose declaring class carries
       // NonSerializedName. The try body must be able to throw, otherwise the block is unneeded.
@@ -273,7 +273,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
 
   static ClassSymbol3 FindOwnerClass(ClassSymbol2 node)
   {
-    return node.GetAncestors(null, false).FirstOrDefault(x => x is ClassSymbol3 && AnnotationExtensions.HasAnnotation((IAnnotatable)x.Root, WellKnownNames.InternalsName)) as ClassSymbol3;
+    return node.FindMethods(null, false).FirstOrDefault(x => x is ClassSymbol3 && AnnotationExtensions.HasAnnotation((IAnnotatable)x.Root, WellKnownNames.InternalsName)) as ClassSymbol3;
   }
 
   static IEnumerable<string> ClearedFields(ClassSymbol3 node)

@@ -7,6 +7,17 @@ internal abstract class DomItem : ConfigNode
     private bool? pure;
     private bool? simple;
     private bool? resolved;
+    private Point location;
+
+    /// <summary>
+    /// Where the node stands in its source text; empty for a node that was not parsed.
+    /// </summary>
+    public Point Location => location;
+
+    /// <summary>
+    /// Same as <see cref="Location"/>: the source range the node covers.
+    /// </summary>
+    public Point Span => location;
 
     /// <summary>
     /// True when evaluating the node has no side effects.
@@ -57,6 +68,16 @@ internal abstract class DomItem : ConfigNode
     /// </summary>
     protected virtual void EnsureComputed()
     {
+    }
+
+    internal void SetLocation(Point value)
+    {
+        location = value;
+    }
+
+    protected void SetSpan(Point value)
+    {
+        location = value;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal sealed partial class ExceptionDocumentation2 : Checker<CoreTypeRegistry
 
     // Undocumented types.
     [MethodImpl(MethodImplOptions.NoInlining)]
-    [Rule("E321371A-8F95-4AE7-AFDF-4047C1295A6F", "Type has no documentation.", RuleCategory.Documentation)]
+    [Rule("E321371A-8F95-4AE7-AFDF-4047C1295A6F", "Type has no documentation.", RuleLevel.Documentation)]
     private static void ReportUndocumented(DiagnosticCollector a, DeclarationBase b)
     {
         // Partial types, and types whose implements list is present but not set, are never

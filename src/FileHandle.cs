@@ -2,7 +2,7 @@
 /// An open file with random access by position. <see cref="FileBase"/> holds the implementation;
 /// the short names are aliases used by callers.
 /// </summary>
-internal interface FileHandle : Disposable, BufferedByteStream, FlushTarget
+internal interface FileHandle : Disposable, BufferedByteStream, FlushTarget, IDataStream
 {
     bool IsMemoryBacked { get; }
     bool CanRead { get; }
@@ -23,8 +23,9 @@ internal interface FileHandle : Disposable, BufferedByteStream, FlushTarget
     FileHandle AsReadOnly();
     BinaryStream OpenBuffered(string character_set = null);
 
-    bool ajnd => CanWrite;
-    FilePath ajng => Path;
+    bool IDataStream.ajnc => CanRead;
+    bool IDataStream.ajnd => CanWrite;
+    FilePath IDataStream.ajng => Path;
     FilePath Location => Path;
     int ReadInto(long position, ByteBuffer buffer, int offset = -1, int count = -1) => Read(position, buffer, offset, count);
     void WriteBuffer(long position, ByteBuffer buffer, int offset = -1, int count = -1) => Write(position, buffer, offset, count);

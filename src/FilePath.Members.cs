@@ -66,4 +66,31 @@ internal sealed partial class FilePath
 
     /// <summary>The path as URI text: every separator is a forward slash.</summary>
     public string ToUriString() => Text.Replace('\\', '/');
+
+    /// <summary>
+    /// Resolves text against this path: an absolute path stands for itself, a bare root such as
+    /// "mem:" moves this path to that root, and a relative path is appended.
+    /// </summary>
+    public FilePath Resolve(string text)
+    {
+        FilePath other = Parse(text);
+        if (string.IsNullOrEmpty(Text) || other.isAbsolute)
+            return other;
+        if (other.HasRoot)
+            return other.BodyStart == other.BodyEnd ? WithRoot(other.RootPart) : other;
+        return Append(other);
+    }
+
+    /// <summary>The directory name under this path (this path itself for an empty name), with a trailing separator.</summary>
+    public FilePath MakeDirectory(string name) => (string.IsNullOrEmpty(name) ? this : PathChild(name)).WithTrailingSeparator(true);
+
+    /// <summary>Appends text to the last segment, as in "a/b" with ".tmp" giving "a/b.tmp".</summary>
+    public FilePath Append(string text) => AppendText(text);
+
+    public FilePath Append(char separator, string text) => AppendWithSeparator(separator, text);
+
+    public FilePath Combine(FilePath other) => Combine(this, other);
+
+    /// <summary>This path relative to basePath, or fallback when it does not lie under basePath.</summary>
+    public FilePath MakeRelative(FilePath basePath, FilePath fallback, bool ignoreCase) => GetRelative(basePath, fallback, ignoreCase);
 }

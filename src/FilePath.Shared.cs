@@ -1,8 +1,10 @@
 /// <summary>The FilePath members that files of many areas use.</summary>
 internal sealed partial class FilePath
 {
+    private static FilePath empty;
+
     /// <summary>The path with no text, as carried by streams that have no file.</summary>
-    public static readonly FilePath Empty = new FilePath(string.Empty, false);
+    public static FilePath Empty => empty ?? (empty = new FilePath(string.Empty, false));
 
     /// <summary>No path: the unresolved marker.</summary>
     public static FilePath None => Unresolved;
@@ -16,17 +18,34 @@ internal sealed partial class FilePath
     /// <summary>The path without the extension that starts at the last marker of its last segment.</summary>
     public FilePath RemoveExtension(char marker = '.') => GetDirectoryName(marker);
 
+    public FilePath ajnn => Normalized;
+
     public FilePath Child(string name) => Append(new FilePath(name, false));
 
     public IFileSystem GetFileSystem() => ResolveSource();
 
-    public static FilePath mtf(ReadAheadStream2 stream) => stream == null ? Unresolved : stream.Name;
+    public static FilePath mtf(IDataStream stream) => stream == null ? Unresolved : stream.ajng;
 
     public static FilePath mtf(ErrorContext context) => FromSource(context);
 
     public static FilePath mtf(string text) => Parse(text);
 
+    /// <summary>The path of an archive entry name; null for a null or empty name.</summary>
+    public static FilePath mtg(string name) => TryParse(name);
+
     public static FilePath mtf(FilePath first, FilePath second) => Coalesce(first, second);
 
     public static FilePath mtf(object value, FilePath fallback) => value != null && FromObject(value) is FilePath path && !path.IsUnresolved ? path : fallback;
+
+    /// <summary>This path with other appended.</summary>
+    public FilePath mtf(FilePath other) => Append(other);
+
+    public FilePath mtf(bool trailingSeparator) => WithTrailingSeparator(trailingSeparator);
+
+    /// <summary>The extension after the last marker of the last segment.</summary>
+    public string mtf(char marker) => GetExtension(marker);
+
+    public FilePath mtf(char separator, string text) => AppendWithSeparator(separator, text);
+
+    public bool mtf(string suffix, bool ignoreCase) => EndsWith(suffix, ignoreCase);
 }

@@ -117,7 +117,7 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
                 else
                     st.Push(i);
             }
-            while (st.Count > 0)
+            while (st.Length > 0)
             {
                 r.Append(b, 1);
                 r.Append(st.Pop());

@@ -12,7 +12,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     [Synchronized]
     public static FileSystemBase FindFileSystem(FilePath path)
     {
-        ThreadLock.EnterStatic();
+        ThreadLock.Enter(true);
         try {
             if (nhandler_registry != null) {
                 for (int i = 0; i < nhandler_registry.Length; ++i) {
@@ -28,7 +28,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     }
 
     internal static void RegisterFileSystem(FileSystemBase a) {
-        ThreadLock.EnterStatic();
+        ThreadLock.Enter(true);
         try {
             if (nhandler_registry == null) {
                 nhandler_registry = new ArrayList<FileSystemBase>(12);
@@ -71,7 +71,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     }
 
     protected override void ReleaseResources() {
-        ThreadLock.EnterStatic();
+        ThreadLock.Enter(true);
         try {
             if (nhandler_registry != null) {
                 nhandler_registry.Remove(this);
@@ -100,7 +100,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
         for (int i = path.LengthOfBase; i < s.Length; ++i) {
             if ((s[i] != '/') && (s[i] != '\\') && blocked_char_scan.Contains(s[i])) { return false; }
         }
-        if (path.IsDirectory) {
+        if (!path.IsFilePath) {
             if (path.PathLength > MaxDirectoryPathLength) { return false; }
         }
         else {

@@ -2,7 +2,7 @@
 /// A file-type node; composite nodes only delegate matching to the child chain, leaf nodes match by
 /// name or by leading bytes.
 /// </summary>
-internal abstract class FileNode : IStringLike, IDirectoryProvider	{
+internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	private readonly string					key;
 	private readonly bool					isComposite;
 	private readonly string					url;
@@ -248,15 +248,15 @@ internal static class TransformExtensions
 	}
 	public static IVectorLike Apply(this IVectorLike a, Point2 b, Point2 x)
 	{
-		return a.AddRange(b.mhn, x.mhn, b.mho, x.mho);
+		return a.Append(b.mhn, x.mhn, b.mho, x.mho);
 	}
 	public static IVectorLike Apply(this IVectorLike a, Vector3 b, Vector3 x)
 	{
-		return a.AddRange(b.mkd, x.mkd, b.mke, x.mke, b.mkf, x.mkf);
+		return a.Append(b.mkd, x.mkd, b.mke, x.mke, b.mkf, x.mkf);
 	}
 	public static IVectorLike Apply(this IVectorLike a, DoubleVector4 b, DoubleVector4 x)
 	{
-		return a.AddRange(b.X, x.X, b.Y, x.Y, b.Z, x.Z, b.W, x.W);
+		return a.Append(b.X, x.X, b.Y, x.Y, b.Z, x.Z, b.W, x.W);
 	}
 
 }

@@ -12,6 +12,7 @@ internal sealed class ForEachStatement : Statement, IDescriptorSource, IConverte
 	public Statement Statement3 => statement;
 
 	public ConstantSymbol Variable => variable;
+	ConstantSymbol IDescriptorSource.Descriptor => variable;
 
 	/// <summary>
 	/// The variable's value is stripped because a foreach variable gets its value from the

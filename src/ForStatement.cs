@@ -19,6 +19,7 @@ internal sealed class ForStatement : Statement, IDescriptorSource, IConverter<Co
 	public Statement Statement2 => statement;
 
 	public ConstantSymbol Variable => variable;
+	ConstantSymbol IDescriptorSource.Descriptor => variable;
 
 	/// <summary>
 	/// The variable and increments are optional; a null variable leaves the initializer empty, as

@@ -37,7 +37,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 
 	public int TotalLength => totalLength;
 
-	public int MaxSlots => maxSlots;
+	public int BlockCount => maxSlots;
 
 	/// <summary>Gets the size of the used block that contains the offset, or 0.</summary>
 	public int GetBlockSize(int offset)

@@ -6,7 +6,7 @@ internal sealed class IContext : DisposableBase
   [Borrowed]
   private ThreadLock syncMonitor;
   private string name;
-  internal long Version;
+  internal long ThreadTime;
 
   /// <summary>
   /// Domain access handle.

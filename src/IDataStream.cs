@@ -1,7 +1,7 @@
 /// <summary>
 /// A store of bytes that says whether it can be read and written, and where it lives.
 /// </summary>
-internal interface IDataStream
+internal interface IDataStream : ErrorContext
 {
     /// <summary>Whether the store can be read.</summary>
     bool ajnc { get; }

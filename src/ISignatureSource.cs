@@ -1,6 +1,7 @@
 /// <summary>
-/// A model node from which a call signature is built.
+/// A model node whose signature (the exception types it may throw) is built from the nodes it
+/// refers to.
 /// </summary>
-internal interface ISignatureSource
+internal interface ISignatureSource : IReferenceSource
 {
 }

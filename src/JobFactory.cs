@@ -2,7 +2,7 @@
 /// Every factory of the same T shares one static pool of items, and that pool is only touched under
 /// the task pool's lock.
 /// </summary>
-internal abstract class JobFactory<T> : NamedSubject, JobQueue<T>, ILinkable
+internal abstract partial class JobFactory<T> : NamedSubject, JobQueue<T>, ILinkable
 {
     [Factory]
     public static JobQueue<T> Create(

@@ -25,6 +25,15 @@ internal sealed class LicenceStore
     }
 
     /// <summary>
+    /// Gives the sealed key of a licensed resource id, or null for an id the store does not hold;
+    /// this store holds none.
+    /// </summary>
+    internal string __n3842b5e9ccf3a37a47b03d94(int id)
+    {
+        return null;
+    }
+
+    /// <summary>
     /// Opens sealed data into output and returns its negated size (null output asks for the size).
     /// Without an accepted key nothing opens, so the size is always zero.
     /// </summary>

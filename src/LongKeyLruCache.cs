@@ -2,7 +2,7 @@
 /// The same LRU hash cache for long keys, without locking or callbacks, so every slot can always be
 /// evicted.
 /// </summary>
-internal sealed class LongKeyLruCache : ISink<long>
+internal sealed partial class LongKeyLruCache : ISink<long>
 {
     /// <summary> There are mEntityCount entries in the cache memory </summary>
     private readonly int mEntityCount;

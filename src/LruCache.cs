@@ -3,7 +3,7 @@
 /// mFirstLru is the next slot to reuse; locked slots leave the chain until their lock count drops
 /// back to zero.
 /// </summary>
-internal sealed class LruCache<TData> : IIndexedSink<TData>, ISink<TData>
+internal sealed partial class LruCache<TData> : IIndexedSink<TData>, ISink<TData>
 {
     private const int EndOfChainMarker = -1;
 

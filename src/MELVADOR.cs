@@ -452,7 +452,7 @@ internal sealed class CachedStream : FileBase
 /// Block-storage cache of dataset reads. Entries map read keys to stored blocks, and Index orders
 /// keys by timestamp.
 /// </summary>
-internal sealed class DatasetFileCache : DisposableBase, FlushTarget
+internal sealed partial class DatasetFileCache : DisposableBase, FlushTarget
 {
     internal BlockMap<CacheKey, CacheEntry> Entries;
     internal OrderedIndex<CacheIndexEntry> Index;
@@ -684,7 +684,7 @@ internal struct CacheEntry
 }
 
 [Singleton]
-internal sealed class CacheEntrySerializer : IKeyComparer<CacheEntry>, IEntrySerializer<CacheKey, CacheEntry>
+internal sealed partial class CacheEntrySerializer : IKeyComparer<CacheEntry>, IEntrySerializer<CacheKey, CacheEntry>
 {
     public int EntrySize
     {
@@ -747,7 +747,7 @@ internal partial struct CacheKey : IComparable<CacheKey>
 }
 
 [Singleton]
-internal sealed class CacheKeySerializer : IKeyComparer<CacheKey>
+internal sealed partial class CacheKeySerializer : IKeyComparer<CacheKey>
 {
     public int KeySize
     {
@@ -800,7 +800,7 @@ internal partial struct CacheIndexEntry : IComparable<CacheIndexEntry>
 }
 
 [Singleton]
-internal sealed class CacheIndexSerializer : IKeyComparer<CacheIndexEntry>
+internal sealed partial class CacheIndexSerializer : IKeyComparer<CacheIndexEntry>
 {
     public int EntrySize
     {

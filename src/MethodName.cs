@@ -164,7 +164,7 @@ internal struct MethodName : System.IEquatable<MethodName>, System.IComparable<M
     public static MethodName FromName(string text) { 
         // The text must pass the grammar's "id" rule, or Check stops here before a name is built.
         // Operator spellings contain a space, so they come from FromOperator instead.
-        ParserExtensions.Parse((CodeUnit.Grammar.Build().Rule("id")), text).Check(); 
+        ParserExtensions.Parse((CodeUnit.Grammar.GetInstance().GetRule("id")), text).Check(); 
         return (new MethodName(text)); 
     }
     

@@ -38,7 +38,7 @@ sealed class WordListEntry : ContextHolder
 /// Root of a project definition loaded from XML. The seven slots and their order in GetSlot must
 /// match SlotCount.
 /// </summary>
-sealed class ProjectFile : ContextHolder, IProjectSource, ContextBase, IEquatable <ContextBase>, IPersistenceListener, IFactory
+sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, IEquatable <ContextBase>, IPersistenceListener, IFactory
 {
     public readonly ReferenceNode.ClassReference <FilePath>.AlwaysSetClassReference    BasePath;
     public readonly ItemList <WordListEntry>.ChildListSlot                             WordLists;

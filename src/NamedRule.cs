@@ -1,7 +1,7 @@
 /// <summary>
 /// A grammar symbol whose rule flags can be changed while its grammar is built.
 /// </summary>
-internal interface NamedRule : GrammarSymbol, GrammarRule
+internal interface NamedRule
 {
     RuleFlags2 Flags { get; set; }
 }

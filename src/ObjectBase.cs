@@ -5,7 +5,7 @@ using System.IO;
 /// Base of the persisted model objects: an object keeps its links in numbered slots, knows the
 /// slot that holds it, and writes and reads itself slot by slot.
 /// </summary>
-internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPersistenceListener
+internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPersistenceListener, IFactory
 {
     /// <summary>
     /// The slot of the parent object that holds this one; null for a root.
@@ -52,6 +52,11 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
         }
     }
 
+    /// <summary>
+    /// Same as <see cref="OwnerWorkspace"/>.
+    /// </summary>
+    public Workspace aiei => OwnerWorkspace;
+
     public virtual Child GetSlot(int i)
     {
         return null;
@@ -90,6 +95,19 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
                     child.Invalidate();
             }
         }
+    }
+
+    /// <summary>
+    /// True when every slot holds a valid link.
+    /// </summary>
+    public virtual bool IsValid()
+    {
+        for (int i = 0; i < ChildCount; i++)
+        {
+            if (GetChild(i) is PersistableObject slot && !slot.IsValid())
+                return false;
+        }
+        return true;
     }
 
     public virtual bool IsConsistent()
@@ -169,7 +187,23 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
         return root;
     }
 
-    public virtual bool Equals(ContextBase other)
+    /// <summary>
+    /// A model node has no configuration form of its own.
+    /// </summary>
+    public virtual ConfigValue ToConfig()
+    {
+        return ConfigValue.NullValue;
+    }
+
+    public bool Equals(ContextBase other)
+    {
+        return EqualsObject(other);
+    }
+
+    /// <summary>
+    /// Model objects are equal only to themselves unless a type compares its values.
+    /// </summary>
+    protected virtual bool EqualsObject(ContextBase other)
     {
         return ReferenceEquals(this, other);
     }

@@ -514,7 +514,7 @@ internal abstract class TypeSymbol2 : DeclarationBase
 		}
 		return false;
 	}
-	protected override IEnumerable<Symbol> EnumerateAttributes()
+	protected override IEnumerable<Symbol> EnumerateMethods()
 	{
 		return AttributeLists.SelectMany(section => section.Attributes);
 	}

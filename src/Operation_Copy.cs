@@ -35,7 +35,7 @@ internal sealed class FileCopyOperation
 	{
 		// Copying a file onto itself only credits its length as done, so the progress total from
 		// Measure is still reached.
-		if (this.source.FullName.Equals(this.target.FullName) == true)
+		if (this.source.Normalized.Equals(this.target.Normalized) == true)
 		{
 			using (FileHandle fileContent = PathExtensions.CreateFile(this.source, FileFlags.Read))
 			{
@@ -91,7 +91,7 @@ internal sealed class FileCopyOperation
 
 						// The abort check comes after the read, so an aborted copy leaves a
 						// partial target that a later resume can continue from.
-						if (num == 0L || a.IsAborted == true)
+						if (num == 0L || a.IsCancelled == true)
 						{
 							break;
 						}
@@ -140,9 +140,9 @@ internal sealed class DeleteOperation : Operation
 		this.path = path;
 	}
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
-		return OperationFactory.Instance.GetInstance().DeleteType.GetDefault().NewInstance().SetPath("file", this.path).Resolve(this);
+		return OperationFactory.Instance.GetInstance().DeleteType.GetPrototype().NewInstance().SetPath("file", this.path).Resolve(this);
 	}
 
 	public override String Name => "Delete";
@@ -226,7 +226,7 @@ internal sealed class FlushOperation : Operation
 
 	private TaskItemVoid flushTask;
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
 		return ConfigValue.EmptyValue;
 	}
@@ -263,7 +263,7 @@ internal sealed class FlushOperation : Operation
 	{
 		a.AddTotal(1L);
 
-		this.flushTask = IOUtils.CreateFlushTask(true).Start(this.target, null, null, null);
+		this.flushTask = IOUtils.CreateFlushTask(true).Schedule(this.target, null, null, null);
 
 		try
 		{
@@ -289,9 +289,9 @@ internal sealed class Md5Operation : Operation
 		this.path = path;
 	}
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
-		return OperationFactory.Instance.GetInstance().ChecksumType.GetDefault().NewInstance().SetPath("file", this.path).Resolve(this);
+		return OperationFactory.Instance.GetInstance().ChecksumType.GetPrototype().NewInstance().SetPath("file", this.path).Resolve(this);
 	}
 
 	public override String Name => "MD5";
@@ -387,7 +387,7 @@ internal sealed class Md5Operation : Operation
 				byteList.Append(" *");
 				byteList.Append(this.path.Name);
 
-				PathExtensions.WriteAllText(this.path.TrimExtension('.').AppendExtension(".md5"), byteList.ToString(), SingleByteEncoding.Windows1252, false);
+				PathExtensions.WriteAllText(this.path.RemoveExtension('.').AppendText(".md5"), byteList.ToString(), SingleByteEncoding.Windows1252, false);
 
 				a.AddDone(1L);
 			}
@@ -412,9 +412,9 @@ internal sealed class ParallelOperation : Operation
 		this.Operations = new ArrayList<Drawing>(12);
 	}
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
-		return OperationFactory.Instance.GetInstance().ParallelType.GetDefault().NewInstance().SetChild("operations", Operation.Registry.ToConfig(this.Operations)).SetString("name", this.name).Resolve(this);
+		return OperationFactory.Instance.GetInstance().ParallelType.GetPrototype().NewInstance().SetChild("operations", Operation.Registry.ToConfig(this.Operations)).SetString("name", this.name).Resolve(this);
 	}
 
 	public override String Name => this.name;
@@ -482,7 +482,7 @@ internal sealed class ParallelOperation : Operation
 		// cannot jump back down as later children add their share.
 		for (Int32 i = 0; i < this.Operations.Length; ++i)
 		{
-			operation.AddTotal(Operation.ToPercent(this.Operations.GetAt(i).Weight));
+			operation.AddTotal(Operation.ToPercent(this.Operations.GetAt(i).Priority));
 		}
 
 		for (Int32 j = 0; j < this.Operations.Length; ++j)
@@ -623,7 +623,7 @@ internal sealed class SubOperationTask : DisposableBase, IWorkItem, Disposable, 
 
 	public void Execute(RunContext a)
 	{
-		this.Work.Execute(OperationRepeatExtensions.Repeat(this.Progress, Operation.ToPercent(this.Work.Weight)));
+		this.Work.Execute(OperationRepeatExtensions.Repeat(this.Progress, Operation.ToPercent(this.Work.Priority)));
 	}
 
 	public void Prepare()
@@ -828,7 +828,7 @@ internal sealed class ParallelScheduler : DisposableBase
 
 			SubOperationTask data = new SubOperationTask(core, progress2);
 
-			parallelTask = Job.Create(TextBuilder.Concat("Operation_Parallel/", core.DisplayName), data, this, RunFlags.Continues);
+			parallelTask = Job.Create(TextBuilder.Concat("Operation_Parallel/", core.Name), data, this, RunFlags.Continues);
 			this.jobs.Add(parallelTask);
 		}
 		finally
@@ -855,9 +855,9 @@ internal sealed class SequentialOperation : Operation
 		this.Operations = new ArrayList<Drawing>(12);
 	}
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
-		return OperationFactory.Instance.GetInstance().SequentialType.GetDefault().NewInstance().SetChild("operations", Operation.Registry.ToConfig(this.Operations)).SetString("name", this.name).Resolve(this);
+		return OperationFactory.Instance.GetInstance().SequentialType.GetPrototype().NewInstance().SetChild("operations", Operation.Registry.ToConfig(this.Operations)).SetString("name", this.name).Resolve(this);
 	}
 
 	public override String Name => this.name;
@@ -919,7 +919,7 @@ internal sealed class SequentialOperation : Operation
 	{
 		for (Int32 i = 0; i < this.Operations.Length; ++i)
 		{
-			a.AddTotal(Operation.ToPercent(this.Operations.GetAt(i).Weight));
+			a.AddTotal(Operation.ToPercent(this.Operations.GetAt(i).Priority));
 		}
 
 		for (Int32 j = 0; j < this.Operations.Length; ++j)
@@ -935,7 +935,7 @@ internal sealed class SequentialOperation : Operation
 
 			try
 			{
-				core.Execute(OperationRepeatExtensions.Repeat(a, Operation.ToPercent(core.Weight)));
+				core.Execute(OperationRepeatExtensions.Repeat(a, Operation.ToPercent(core.Priority)));
 			}
 			finally
 			{
@@ -1194,7 +1194,7 @@ internal sealed class OperationMonitor : DisposableBase, IOperationStatus
 
 		this.startTime = PlatformInfo.ElapsedMilliseconds;
 
-		this.job = Job.Create(TextBuilder.Concat("RunningOperation/", operation.DisplayName), heartbeatTask, this, RunFlags.Continues);
+		this.job = Job.Create(TextBuilder.Concat("RunningOperation/", operation.Name), heartbeatTask, this, RunFlags.Continues);
 
 		this.job.Start();
 	}
@@ -1306,14 +1306,14 @@ internal sealed class OperationMonitor : DisposableBase, IOperationStatus
 						// A new sample is taken only when fewer than two exist or at least 250 ms
 						// have passed since the last one, so rapid polls do not crowd the window
 						// with near-identical points.
-						if (this.samples.Length < 2 || now - this.samples.PeekLast().Item1 > threshold)
+						if (this.samples.Length < 2 || now - this.samples.PeekLast().First > threshold)
 						{
 							this.samples.AddLast(BlockLoadJob<Int32, Int64, Int64>.Create(now, completeSize, totalSize));
 						}
 
 						// At least two samples are always kept, so the rate loop below has a pair
 						// to compare even after a long stall.
-						while (this.samples.Length > 2 && now - this.samples.PeekFirst().Item1 > 5000)
+						while (this.samples.Length > 2 && now - this.samples.PeekFirst().First > 5000)
 						{
 							// Track progress data up to 5 seconds from the past.
 
@@ -1330,7 +1330,7 @@ internal sealed class OperationMonitor : DisposableBase, IOperationStatus
 							BlockLoadJob<Int32, Int64, Int64> previous = this.samples.GetAt(k - 1);
 							BlockLoadJob<Int32, Int64, Int64> current = this.samples.GetAt(k);
 
-							Int64 size = (current.Item2 - previous.Item2);
+							Int64 size = (current.Second - previous.Second);
 
 							// Pairs with no progress are skipped, which also keeps a zero divisor
 							// out of the projection.
@@ -1340,7 +1340,7 @@ internal sealed class OperationMonitor : DisposableBase, IOperationStatus
 								// per unit of progress times the total size. For example, 500
 								// units done in 250 ms against a total of 10000 projects 0.25 /
 								// 500 * 10000 = 5 seconds.
-								this.estimate += (current.Item1 - previous.Item1) / 1000d / size * current.Item3;
+								this.estimate += (current.First - previous.First) / 1000d / size * current.Third;
 
 								count++;
 							}
@@ -1409,7 +1409,7 @@ internal sealed class MonitorCallback : Callback
 	{
 	}
 
-	public override void Run(RunContext ears)
+	public override void Execute(RunContext ears)
 	{
 		OperationMonitor instance = (OperationMonitor)ears.State;
 

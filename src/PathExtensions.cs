@@ -292,7 +292,7 @@ static class PathExtensions
     {
         // The stream is not disposed here.
         var stream = path.OpenStream (FileFlags.Sequential);
-        return stream.ReadAll ();
+        return stream.ToBuffer ();
     }
 
     /// <summary>

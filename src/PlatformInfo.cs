@@ -524,7 +524,7 @@ internal static class PlatformInfo
       // Requires Windows NT version 6.1 or later; older NT versions are treated as having no
       // Windows API support.
       return Environment.OSVersion.Platform == PlatformID.Win32NT
-        && Environment.OSVersion.Version.CompareTo(new Version(6, 1)) >= 0;
+        && Environment.OSVersion.Version.CompareTo(new System.Version(6, 1)) >= 0;
     }
     catch (Exception)
     {

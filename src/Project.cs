@@ -541,9 +541,9 @@ internal sealed class BuildTarget : ContextHolder, GenerationContext
 				return null;
 			switch (Key.Target.Language.StoredValue)
 			{
-				case Language.Cpp: return CppGenerator.Instance.GetGenerator();
-				case Language.Cs: return CSharpGenerator.Instance.GetGenerator();
-				case Language.Java: return JavaGenerator.Instance.GetGenerator();
+				case Language.Cpp: return CppGenerator.Instance.GetInstance();
+				case Language.Cs: return CSharpGenerator.Instance.GetInstance();
+				case Language.Java: return JavaGenerator.Instance.GetInstance();
 				// Languages other than C++, C# and Java have no generator.
 				default: return null;
 			}

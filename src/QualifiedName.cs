@@ -42,7 +42,7 @@ internal struct QualifiedName : IEquatable<QualifiedName>, IComparable<Qualified
     public static QualifiedName Parse(string qname)
     {
         var source = TokenReader.FromString(qname);
-        var syntax = ParserExtensions.ParseToTree(CodeUnit.Grammar.GetParser().GetRule("name"), source);
+        var syntax = ParserExtensions.ParseToTree(CodeUnit.Grammar.GetInstance().GetRule("name"), source);
         return new QualifiedName(source, syntax);
     }
 

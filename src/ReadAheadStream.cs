@@ -66,11 +66,11 @@ internal sealed class ReadAheadStream
         return count;
     }
 
-    public void StartWorker()
+    public void Prepare()
     {
     }
 
-    public void RunBackground(
+    public void Execute(
         RunContext context)
     {
         while (true)
@@ -130,7 +130,7 @@ internal sealed class ReadAheadStream
         return current.ReadByte() & 0xFF;
     }
 
-    public void StopWorker()
+    public void Begin()
     {
     }
 

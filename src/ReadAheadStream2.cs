@@ -3,7 +3,7 @@
 /// it as <see cref="BinaryStream"/> and as ReadAheadStream2. <see cref="DataStreamBase"/> holds
 /// the implementation; the short names are aliases used by callers.
 /// </summary>
-internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStream
+internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStream, IDataStream
 {
     bool CanRead { get; }
     bool CanSeek { get; }
@@ -54,18 +54,18 @@ internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStrea
 
     ByteOrder Order { get => Endianness; set => Endianness = value; }
     ByteOrder ajpv { get => Endianness; set => Endianness = value; }
-    bool ajnc => CanRead;
+    bool IDataStream.ajnc => CanRead;
     bool ajpu => CanSeek;
     bool IsSeekable => CanSeek;
-    bool ajnd => CanWrite;
+    bool IDataStream.ajnd => CanWrite;
     bool ajpw => IsFinished;
     long ajpx => Length;
     long ajpy { get => Position; set => Position = value; }
     long StreamPosition { get => Position; set => Position = value; }
-    FilePath ajng => Name;
+    FilePath IDataStream.ajng => Name;
     FilePath SourcePath => Name;
     FilePath Path => Name;
-    BinaryStream AsStream() => this;
+    BinaryStream AsStream() => (BinaryStream)this;
     Base85Encoding AsText(TextEncoding encoding) => CreateTextReader(encoding);
     void Flush() => FlushOutput();
     void StreamFlush() => FlushOutput();
@@ -77,7 +77,7 @@ internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStrea
     void WriteFloats(float[] values, int offset, int count) => WriteSingles(values, offset, count);
     ByteOrder ByteOrder { get => Endianness; set => Endianness = value; }
     long StreamLength => Length;
-    BinaryStream GetBaseStream() => this;
+    BinaryStream GetBaseStream() => ToDataStream();
     BinaryStream Share() => ToDataStream();
     Base85Encoding CreateWriter(TextEncoding encoding) => CreateTextReader(encoding);
     Base85Encoding ToReader(TextEncoding encoding) => CreateTextReader(encoding);

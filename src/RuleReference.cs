@@ -1,8 +1,8 @@
 /// <summary>
 /// A named rule whose definition can be bound after it is first referenced.
 /// </summary>
-internal interface RuleReference : NamedRule
+internal abstract class RuleReference : GrammarSymbol
 {
-    Grammar Owner { get; }
-    void Bind(GrammarRule expression, RuleFlags2 flags);
+    public abstract Grammar Owner { get; }
+    public abstract void Bind(GrammarRule expression, RuleFlags2 flags);
 }

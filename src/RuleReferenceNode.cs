@@ -2,7 +2,7 @@
 /// A named rule of a grammar. It may be created before its definition is bound, so rules can
 /// refer to each other; matching it enters the symbol in the parser context.
 /// </summary>
-internal sealed class RuleReferenceNode : PatternNode, RuleReference
+internal sealed class RuleReferenceNode : RuleReference, NamedRule
 {
     private GrammarRule expression;
     private readonly string name;
@@ -11,13 +11,12 @@ internal sealed class RuleReferenceNode : PatternNode, RuleReference
     // Guards the walks that follow references against cycles between rules.
     private bool visiting;
 
-    public string Name => name;
-    public string RuleName => name;
-    public GrammarRule Expression => expression;
-    public GrammarRule ParentRule => expression;
-    public Grammar ParentGrammar => grammar;
-    public Grammar Owner => grammar;
-    public RuleFlags2 RuleFlags => flags;
+    public override string Name => name;
+    public override GrammarRule Expression => expression;
+    public override GrammarRule ParentRule => expression;
+    public override Grammar ParentGrammar => grammar;
+    public override Grammar Owner => grammar;
+    public override RuleFlags2 RuleFlags => flags;
 
     public RuleFlags2 Flags
     {
@@ -29,7 +28,7 @@ internal sealed class RuleReferenceNode : PatternNode, RuleReference
     /// Atomic rules are reported in place of what failed inside them; all but transparent rules
     /// name the context of a failure.
     /// </summary>
-    public RuleType NodeType
+    public override RuleType NodeType
     {
         get
         {
@@ -41,13 +40,13 @@ internal sealed class RuleReferenceNode : PatternNode, RuleReference
     /// <summary>
     /// Non-terminal rules are tracked per input position, which stops left recursion.
     /// </summary>
-    public bool HasNode => (flags & RuleFlags2.Terminal) == 0;
+    public override bool HasNode => (flags & RuleFlags2.Terminal) == 0;
 
     public override Precedence Precedence => Precedence.Atom;
 
     public override bool CanMatchEmpty => Follow(() => expression.MatchesEmpty, false);
 
-    public void Bind(GrammarRule expression, RuleFlags2 flags)
+    public override void Bind(GrammarRule expression, RuleFlags2 flags)
     {
         this.expression = expression;
         this.flags = flags;

@@ -17,7 +17,7 @@ internal abstract class Statement : SymbolNode, IValueHolder<AccessMask>
 	public AccessMask Flags => flags != AccessMask.None ? flags : Parent is IStatementFlags owner ? owner.GetFlags(this) : AccessMask.None;
 
 	[Factory]
-	public static Statement Create(string text) => (Statement)ParserExtensions.ParseToObject(CodeUnit.Grammar.Build().ForRule("stat"), text);
+	public static Statement Create(string text) => (Statement)ParserExtensions.ParseToObject(CodeUnit.Grammar.GetInstance().GetRule("stat"), text);
 
 	public virtual Block ToBlock() => new Block(ArrayUtil2<Statement>.Wrap(this));
 

@@ -12,6 +12,6 @@ internal static partial class StringUtil
             first++;
         while (last > first && char.IsWhiteSpace(line[last - 1]))
             last--;
-        return first == last ? Point.Empty : Point.Create(first, last - 1);
+        return first == last ? Point.Empty : Point.Create(first, last);
     }
 }

@@ -88,7 +88,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 	/// <summary>
 	/// Top-level symbols count as abstract even without the abstract modifier.
 	/// </summary>
-	public virtual bool IsAbstract => (Modifiers.StoredValue & Modifiers.Abstract) != 0 || IsTopLevel;
+	public virtual bool IsAbstract => (Modifiers.StoredValue & global::Modifiers.Abstract) != 0 || IsTopLevel;
 
 	public override bool IsVisibleOutside => IsPublic || IsProtected;
 
@@ -110,7 +110,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 
 	public bool IsNested => Owner is StructDeclaration;
 
-	public virtual bool IsInternal => (Modifiers.StoredValue & Modifiers.Internal) != 0;
+	public virtual bool IsInternal => (Modifiers.StoredValue & global::Modifiers.Internal) != 0;
 
 	/// <summary>
 	/// Static members are never exported; virtual, override and abstract ones are unless nested;
@@ -162,11 +162,11 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		}
 	}
 
-	public virtual bool IsHiding => (Modifiers.StoredValue & Modifiers.New) != 0;
+	public virtual bool IsHiding => (Modifiers.StoredValue & global::Modifiers.New) != 0;
 
-	public virtual bool IsOverride => (Modifiers.StoredValue & Modifiers.Override) != 0;
+	public virtual bool IsOverride => (Modifiers.StoredValue & global::Modifiers.Override) != 0;
 
-	public virtual bool IsProtected => (Modifiers.StoredValue & Modifiers.Protected) != 0;
+	public virtual bool IsProtected => (Modifiers.StoredValue & global::Modifiers.Protected) != 0;
 
 	public virtual bool IsPublic
 	{
@@ -180,17 +180,17 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		}
 	}
 
-	public virtual bool IsReadonly => (Modifiers.StoredValue & Modifiers.Readonly) != 0;
+	public virtual bool IsReadonly => (Modifiers.StoredValue & global::Modifiers.Readonly) != 0;
 
 	public bool IsRoot => Root == this;
 
-	public virtual bool IsSealed => (Modifiers.StoredValue & Modifiers.Sealed) != 0;
+	public virtual bool IsSealed => (Modifiers.StoredValue & global::Modifiers.Sealed) != 0;
 
-	public virtual bool IsStatic => (Modifiers.StoredValue & Modifiers.Static) != 0;
+	public virtual bool IsStatic => (Modifiers.StoredValue & global::Modifiers.Static) != 0;
 
-	public virtual bool IsVirtual => (Modifiers.StoredValue & Modifiers.Virtual) != 0;
+	public virtual bool IsVirtual => (Modifiers.StoredValue & global::Modifiers.Virtual) != 0;
 
-	public virtual bool IsVolatile => (Modifiers.StoredValue & Modifiers.Volatile) != 0;
+	public virtual bool IsVolatile => (Modifiers.StoredValue & global::Modifiers.Volatile) != 0;
 
 	[Export]
 	public Symbol Root
@@ -256,7 +256,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		return ((IEnumerable<AttributedSymbol>)Attributes).FirstOrDefault(attribute => attribute.AttributeTable.Contains(name));
 	}
 
-	public virtual void CollectReferences(ChildCollector collector)
+	public override void CollectReferences(ChildCollector collector)
 	{
 		// Exposure is checked once: an exposed symbol collects only its own level, others walk the
 		// whole override chain.
@@ -296,7 +296,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 		// An unset modifier field is normalized to None so flag tests see a stored value.
 		if (Modifiers.IsDefault)
 		{
-			Modifiers.StoredValue = Modifiers.None;
+			Modifiers.StoredValue = global::Modifiers.None;
 		}
 		return base.Normalize();
 	}
@@ -386,7 +386,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 
 	private bool ComputeIsPublic()
 	{
-		return (Modifiers.StoredValue & Modifiers.Public) != 0 || IsTopLevel;
+		return (Modifiers.StoredValue & global::Modifiers.Public) != 0 || IsTopLevel;
 	}
 
 	private Symbol FindRoot()

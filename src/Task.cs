@@ -655,7 +655,7 @@ internal sealed class WorkerThread : Callback
 	{
 		TaskPool.IsWorkerThread = true;
 
-		var lck = ((TaskPool)unit.Owner).SyncLock;
+		var lck = ((TaskPool)unit.State).SyncLock;
 		// An idle worker exits after 30 s without work. The deadline is pushed back after each
 		// item it runs.
 		var exitTime = PlatformInfo.ElapsedMilliseconds + 30000;
@@ -686,7 +686,7 @@ internal sealed class WorkerThread : Callback
 			}
 			TaskPool pool;
 
-			if ((pool = (TaskPool)unit.Owner) == null)
+			if ((pool = (TaskPool)unit.State) == null)
 			{
 				return;
 			}
@@ -699,11 +699,11 @@ internal sealed class WorkerThread : Callback
 		}
 	}
 
-	protected override void Dispose()
+	protected override void ReleaseResources()
 	{
 		Current = null;
 		Group = null;
-		base.Dispose();
+		base.ReleaseResources();
 	}
 	#endregion Methods
 
@@ -1090,7 +1090,7 @@ internal sealed class CopyOperation : Operation
 	#region Methods
 	public override ConfigValue ToConfig()
 	{
-		return OperationFactory.Instance.GetInstance().CopyType.GetDefault().NewInstance().SetPath("file", _file).SetPath("target", _target)
+		return OperationFactory.Instance.GetInstance().CopyType.GetPrototype().NewInstance().SetPath("file", _file).SetPath("target", _target)
 				.SetBool("resume", _resume).SetBool("timestamp", _timestamp).SetBool("many", _multiFile).Resolve(this);
 	}
 
@@ -1108,7 +1108,7 @@ internal sealed class CopyOperation : Operation
 
 		// The wildcard is only expanded in multi-file mode. It is matched against the parent of
 		// _file, recursively.
-		if (_multiFile && _file.HasWildcard)
+		if (_multiFile && _file.HasWildcards)
 		{
 			var file = _file.GetParent();
 

@@ -414,7 +414,7 @@ internal sealed class TaskPool : DisposableBase
 			{
 				var idle = IdleThreads.RemoveFirst();
 
-				if (idle.IsAlive)
+				if (idle.IsActive6)
 				{
 					if (job == null)
 					{

@@ -15,4 +15,20 @@ internal sealed partial class ThreadLock
     {
         Exit(true);
     }
+
+    /// <summary>
+    /// Takes this lock (the same as Enter).
+    /// </summary>
+    public void Lock()
+    {
+        Enter();
+    }
+
+    /// <summary>
+    /// Releases this lock (the same as Exit).
+    /// </summary>
+    public void Unlock()
+    {
+        Exit();
+    }
 }

@@ -1,6 +1,6 @@
 
 /// <summary>Base class of sources that provide binary data</summary>
-internal abstract class DataSource : IFlagged, ErrorContext, IDescribable, IFactory, System.IEquatable<IFlagged>
+internal abstract partial class DataSource : IFlagged, ErrorContext, IDescribable, IFactory, System.IEquatable<IFlagged>
 {
     public abstract ConfigValue ToConfigValue();
 

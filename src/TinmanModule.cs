@@ -294,7 +294,7 @@ internal abstract partial class TinmanModule : IDirectoryProvider, IComparable<T
         {
             FilePath folder;
             try {
-                folder = FilePath.FromNative(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData));
+                folder = FilePath.Parse(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData));
             }
             catch (System.PlatformNotSupportedException) {
                 folder = null;
@@ -304,7 +304,7 @@ internal abstract partial class TinmanModule : IDirectoryProvider, IComparable<T
                 throw ArchiveIoException.ForFileError("TinmanModule.SettingsInternal", "Failed to get settings directory.");
             }
 
-            return folder.Child("Tinman3D").Child(this.ModuleInfo.ModuleName).AsDirectory;
+            return folder.Child("Tinman3D").Child(this.ModuleInfo.ModuleName).WithTrailingSeparator(true);
         }
     }
 
@@ -442,7 +442,7 @@ internal abstract partial class TinmanModule : IDirectoryProvider, IComparable<T
     /// </summary>
     public FilePath GetResourcePath(FilePath path)
     {
-        return FilePath.Root.WithScheme("res:").Child(this.ModuleInfo.ModuleName).Combine(path.ToRelative().WithoutScheme());
+        return FilePath.Root.WithRoot("res:").Child(this.ModuleInfo.ModuleName).Combine(path.RemoveLeadingSeparator().RemoveRoot());
     }
 
     public override string ToString()
@@ -482,7 +482,7 @@ internal abstract partial class TinmanModule : IDirectoryProvider, IComparable<T
     protected bool LoadResource(string path, bool archive = false)
     {
         FilePath resourcePath = this.GetResourcePath(path);
-        string resourceName = resourcePath.WithoutScheme().ToRelative().ToString().Replace('/', '.').Replace('\\', '.');
+        string resourceName = resourcePath.RemoveRoot().RemoveLeadingSeparator().ToString().Replace('/', '.').Replace('\\', '.');
         ByteBuffer data;
         try {
             data = ByteBuffer.TryFromStream(this.GetType().Assembly.GetManifestResourceStream(resourceName));
@@ -513,7 +513,7 @@ internal abstract partial class TinmanModule : IDirectoryProvider, IComparable<T
                 stream.PopPosition();
                 for (int index = 0; index < entries.Length; index++) {
                     string entry = entries.GetAt(index);
-                    FilePath target = folder.Combine(FilePath.FromNative(entry));
+                    FilePath target = folder.Combine(FilePath.Parse(entry));
                     BinaryStream view = stream.ToDataStream();
                     view.Position = 0L;
                     resources.AddFile(target, BufferedStreamFactory.OpenEntry(view, entry).ToBuffer());

@@ -4,13 +4,13 @@ internal sealed class TripleCodec<T0, T1, T2> : IKeyComparer< BlockLoadJob<T0, T
   private readonly IKeyComparer<T1> secondCodec;
   private readonly IKeyComparer<T2> thirdCodec;
 
-  public int FixedSize
+  public int Size
   {
     // Size
     get
     {
       // The encoded size is the sum of the three component sizes; for example, 4 + 8 + 4 gives 12.
-      return firstCodec.FixedSize + secondCodec.FixedSize + thirdCodec.FixedSize;
+      return firstCodec.Size + secondCodec.Size + thirdCodec.Size;
     }
   }
 

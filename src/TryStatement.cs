@@ -23,6 +23,7 @@ internal sealed class TryStatement : Statement, IDescriptorSource, IConverter<Co
 	public Block TryBody => tryBody;
 
 	public ConstantSymbol CatchVariable => catchVariable;
+	ConstantSymbol IDescriptorSource.Descriptor => catchVariable;
 
 	/// <summary>
 	/// A catch is kept only when both variable and block are given; if either is null, both are

@@ -6,6 +6,7 @@ internal sealed class VariableStatement : Statement, IDescriptorSource, IConvert
 	private readonly ConstantSymbol variable;
 
 	public ConstantSymbol Variable => variable;
+	ConstantSymbol IDescriptorSource.Descriptor => variable;
 
 	/// <summary>
 	/// Emit writes the variable's own declaration text followed by a semicolon.

@@ -69,7 +69,7 @@ internal sealed class VirtualPathMapping : IDescribable, IFactory, IEquatable<Vi
             return;
         }
         if (missing) {
-            errors.Report( "FileSystem", ConfigMessageFactory.Create( Path, ConfigMessageKind.Error), null);
+            errors.Report( "FileSystem", ConfigMessageFactory.FileNotFound( Path, ConfigMessageKind.Error), null);
         }
     }
 

@@ -45,3 +45,14 @@ internal sealed partial class Workspace
             project.ResetCache();
     }
 }
+
+internal sealed partial class Workspace
+{
+    /// <summary>
+    /// Readies the workspace for a new translator session: drops what earlier runs cached.
+    /// </summary>
+    internal void __nc1f2b4b3c8d9f1c2cb5cc969()
+    {
+        __n5caa7590fe6c77b43b244ca8();
+    }
+}

@@ -115,7 +115,7 @@ internal sealed class UnaryExpression3 : Expression2 {
         return child;
     }
 }
-internal abstract class Statement3 : DeferredMember {
+internal abstract partial class Statement3 : DeferredMember {
     public override void Accept(INodeVisitor2 visitor, object state = null) {
         visitor.Visit(this, state);
     }
@@ -130,7 +130,7 @@ internal abstract class Statement3 : DeferredMember {
         return this.IsSameKindAs(other);
     }
 }
-internal abstract class Expression2 : DeferredMember {
+internal abstract partial class Expression2 : DeferredMember {
     public override void Accept(INodeVisitor2 visitor, object state = null) {
         visitor.Visit(this, state);
     }
@@ -388,7 +388,7 @@ internal static partial class AssertionUtil {
     }
 }
 internal sealed partial class NonPublicConstructorCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         NonPublicConstructorVisitor visitor = new NonPublicConstructorVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.VisitType));
@@ -419,7 +419,7 @@ internal sealed partial class NonPublicConstructorCheck : Checker<CoreTypeRegist
     }
 }
 internal sealed partial class AssertionAttributeCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         AssertionAttributeVisitor visitor = new AssertionAttributeVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<ClassSymbol3>(registry, false, new Action<ClassSymbol3>(visitor.CheckAttributeUsage));
@@ -461,7 +461,7 @@ internal sealed partial class AssertionAttributeCheck : Checker<CoreTypeRegistry
             if (method.Attributes2.IsDefault) {
                 return;
             }
-            foreach (Statement2 statement in method.Attributes2.Target.Statements) {
+            foreach (Statement2 statement in method.Attributes2.Target.Children) {
                 // PairNode3 statements are always accepted; every other statement must pass
                 // IsValidAssertionStatement.
                 if (!(statement is PairNode3) && !AssertionUtil.IsValidAssertionStatement(statement)) {
@@ -472,7 +472,7 @@ internal sealed partial class AssertionAttributeCheck : Checker<CoreTypeRegistry
     }
 }
 internal sealed partial class DelegateUsageCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         DelegateUsageVisitor visitor = new DelegateUsageVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<MaxSizeExpression>(registry, false, new Action<MaxSizeExpression>(visitor.CheckDelegateUsage));
@@ -485,7 +485,7 @@ internal sealed partial class DelegateUsageCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed class StaticTemplateCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         StaticTemplateVisitor visitor = new StaticTemplateVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<ClassSymbol2>(registry, false, new Action<ClassSymbol2>(visitor.CheckInterfaceImplementation));
@@ -555,10 +555,10 @@ internal sealed class StaticTemplateCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed partial class UnknownTypeCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         UnknownTypeVisitor visitor = new UnknownTypeVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<TypeNode>(registry, false, new Action<TypeNode>(visitor.CheckTypeNode));
+        ObjectFactory2.Traverse<TypeReference>(registry, false, new Action<TypeReference>(visitor.CheckTypeNode));
     }
     private UnknownTypeCheck() {
     }
@@ -568,7 +568,7 @@ internal sealed partial class UnknownTypeCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed partial class AttributeTargetCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         AttributeTargetVisitor visitor = new AttributeTargetVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<BinaryExpression2>(registry, false, new Action<BinaryExpression2>(visitor.CheckAttributeTarget));
@@ -581,7 +581,7 @@ internal sealed partial class AttributeTargetCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed class RuntimeGenericTestCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         RuntimeGenericTestVisitor visitor = new RuntimeGenericTestVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<WrappedExpression>(registry, false, new Action<WrappedExpression>(visitor.CheckTypeTest));
@@ -634,7 +634,7 @@ internal sealed class RuntimeGenericTestCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed class NativeRegionCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         NativeRegionVisitor visitor = new NativeRegionVisitor();
         visitor.Reporter = diagnostics;
         // One dictionary is shared by both passes, so a region GUID that equals a type GUID counts
@@ -701,7 +701,7 @@ internal sealed class NativeRegionCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         ConstantInitializerVisitor visitor = new ConstantInitializerVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<OwnerScope>(registry, false, new Action<OwnerScope>(visitor.CheckFieldInitializer));
@@ -769,7 +769,7 @@ internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed class IncludeDependencyCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         DependencyGraph<DeclarationBase> graph = new DependencyGraph<DeclarationBase>(null);
         foreach (DeclarationBase type in registry.InstanceMembers) {
             // Only types that pass the element filter take part in the graph; a cycle through an
@@ -815,7 +815,7 @@ internal sealed class IncludeDependencyCheck : Checker<CoreTypeRegistry> {
     }
 }
 internal sealed partial class CreationExpressionCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         CreationExpressionVisitor visitor = new CreationExpressionVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<OverloadSet3>(registry, false, new Action<OverloadSet3>(visitor.CheckCreation));
@@ -874,7 +874,7 @@ internal sealed partial class CreationExpressionCheck : Checker<CoreTypeRegistry
     }
 }
 internal sealed class DebugStatementCheck : Checker<CoreTypeRegistry> {
-    public void Check(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
+    public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         DebugStatementVisitor visitor = new DebugStatementVisitor();
         visitor.Reporter = diagnostics;
         ObjectFactory2.Traverse<ListNode3>(registry, false, new Action<ListNode3>(visitor.CheckDebugStatement));

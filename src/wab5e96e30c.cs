@@ -372,7 +372,7 @@ internal sealed class TypeArgument : CallableSymbol {
     public override Expression2 GetFallback() {
         return new ChildSequence(this.Argument.Target);
     }
-    protected override IOwner GetOwner() {
+    protected override IOwner ComputeOwner() {
         return this.Argument.OptionalItem as IOwner;
     }
     protected override System.Collections.Generic.IEnumerable<IContainer> EnumerateOverloads() {

@@ -1,0 +1,4 @@
+internal abstract partial class BlockProcessorBase
+{
+    int IByteStream.Position => Length;
+}

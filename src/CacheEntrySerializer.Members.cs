@@ -1,0 +1,4 @@
+internal sealed partial class CacheEntrySerializer
+{
+    int IKeyComparer<CacheEntry>.Size => EntrySize;
+}

@@ -1,0 +1,4 @@
+internal sealed partial class CacheIndexSerializer
+{
+    int IKeyComparer<CacheIndexEntry>.Size => EntrySize;
+}

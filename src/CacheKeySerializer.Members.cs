@@ -1,0 +1,4 @@
+internal sealed partial class CacheKeySerializer
+{
+    int IKeyComparer<CacheKey>.Size => KeySize;
+}

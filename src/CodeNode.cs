@@ -1,0 +1,4 @@
+/// <summary>A node that can be written back as source code.</summary>
+internal interface CodeNode
+{
+}

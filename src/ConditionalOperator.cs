@@ -1,0 +1,6 @@
+/// <summary>
+/// The separator of a conditional expression.
+/// </summary>
+internal enum ConditionalOperator
+{
+}

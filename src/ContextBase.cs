@@ -1,0 +1,4 @@
+/// <summary>A node of the translator's semantic model that can stand as a context (parent, reference target).</summary>
+internal interface ContextBase
+{
+}

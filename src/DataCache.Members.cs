@@ -1,0 +1,6 @@
+internal abstract partial class DataCache
+{
+    public void Enter() => EnterLock();
+
+    public void Exit() => ExitLock();
+}

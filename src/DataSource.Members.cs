@@ -1,0 +1,4 @@
+internal abstract partial class DataSource
+{
+    bool IFlagged.IsFlagged => IsFileBacked;
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+internal abstract partial class DeclarationBase
+{
+    /// <summary>
+    /// The namespace that lists this declaration: the nearest one up the parent chain, else the
+    /// name set of the registry whose items hold it; null for none.
+    /// </summary>
+    private NameSet airt
+    {
+        get
+        {
+            for (ContextBase node = Parent; node != null; node = node.Parent)
+            {
+                if (node is NameSet set)
+                    return set;
+            }
+            CoreTypeRegistry registry = Body;
+            return registry == null ? null : registry.Types.FirstOrDefault(set => set.Items.Contains(this));
+        }
+    }
+
+    /// <summary>
+    /// The naming style of the project that holds this declaration.
+    /// </summary>
+    private NameProvider aple()
+    {
+        Workspace workspace = OwnerWorkspace;
+        return workspace == null ? null : workspace.GetNamingStyle(this);
+    }
+
+    /// <summary>
+    /// A stable id made from the full name, so the same declaration gets the same id in every run.
+    /// </summary>
+    private Guid aplf()
+    {
+        byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(FullName.ToString()));
+        return new Guid(hash);
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+
+internal sealed partial class Diagnostic
+{
+    /// <summary>
+    /// A finding on a model node: Name is the node's source file, Section the full name of the
+    /// declaration that holds it, Description the message and Body the source or location text.
+    /// </summary>
+    internal Diagnostic(ContextBase node, DiagnosticSeverity severity, string message, string body)
+    {
+        DeferredMember member = node as DeferredMember;
+        HeaderNode header = member?.Header;
+        DeclarationBase owner = node as DeclarationBase ?? member?.Owner;
+        this.Name = header != null && header.Signature.Target != null ? header.Signature.Target.ToString() : "";
+        this.Section = owner != null ? owner.FullName.ToString() : "";
+        this.Description = message ?? "";
+        this.Source = member != null ? member.Scope : default(Point);
+        this.Category = severity;
+        this.Body = body;
+    }
+
+    public DiagnosticSeverity Severity => this.Category;
+
+    public DiagnosticSeverity Kind => this.Category;
+
+    public string Code => this.Section;
+
+    public string Message => this.Description;
+
+    public void Print(System.Text.StringBuilder builder, Diagnostic previous)
+    {
+        AppendTo(builder, previous);
+    }
+
+    public bool Equals(Diagnostic other)
+    {
+        if ((object)other == this) return true;
+        if (other == null) return false;
+        return this.Category == other.Category && this.Section == other.Section && this.Name == other.Name
+            && this.Description == other.Description && this.Body == other.Body && this.Source.Equals(other.Source);
+    }
+
+    public override int GetHashCode()
+    {
+        return HashCode.Combine(this.Category, this.Section, this.Name, this.Description, this.Body);
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>An object whose file can be named in error messages.</summary>
+internal interface ErrorContext
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>An example block of documentation content.</summary>
+internal sealed partial class ExampleNode
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>A node that stands at a place in parsed source.</summary>
+internal interface ExpressionNode
+{
+}

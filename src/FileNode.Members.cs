@@ -1,0 +1,18 @@
+/// <summary>
+/// A file-type node read as a chain of strings: its title, key and URL, the next node of the
+/// chain, the bytes it needs to match, and its content type.
+/// </summary>
+internal abstract partial class FileNode
+{
+    string IStringLike.Text => Title;
+
+    string IStringLike.Prefix => Key;
+
+    string IStringLike.Suffix => Url;
+
+    IStringLike IStringLike.Empty => child;
+
+    int IStringLike.Length => MaxDepth;
+
+    string IStringLike.Separator => ContentType;
+}

@@ -1,0 +1,4 @@
+/// <summary>A declaration that can carry attributes.</summary>
+internal interface IAnnotatable
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>A node of documentation content.</summary>
+internal interface IContentNode
+{
+}

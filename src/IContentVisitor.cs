@@ -1,0 +1,5 @@
+/// <summary>Visitor of documentation content nodes.</summary>
+internal interface IContentVisitor
+{
+    void VisitText(TextNode text, object state);
+}

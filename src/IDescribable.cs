@@ -1,0 +1,4 @@
+/// <summary>An object that can describe itself in diagnostics.</summary>
+internal interface IDescribable
+{
+}

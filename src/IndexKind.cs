@@ -1,0 +1,6 @@
+/// <summary>
+/// The kind of index of an indexed expression.
+/// </summary>
+internal enum IndexKind
+{
+}

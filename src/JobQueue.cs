@@ -1,0 +1,21 @@
+/// <summary>A job definition that queues inputs on the task pool (see <see cref="JobFactory{T}"/>).</summary>
+internal interface JobQueue<T>
+{
+    /// <summary>Queues the input and returns its task item.</summary>
+    TaskItemVoid Schedule(T input, IContext context = null, JobCompleteHandler<T> onComplete = null, JobFailHandler<T> onFail = null);
+
+    /// <summary>Queues the input; nobody waits for the item.</summary>
+    void Start(T input, IContext context = null, JobCompleteHandler<T> onComplete = null, JobFailHandler<T> onFail = null);
+
+    TaskItemVoid Enqueue(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
+        Schedule(input, context, onComplete, onFail);
+
+    TaskItemVoid Run(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
+        Schedule(input, context, onComplete, onFail);
+
+    TaskItemVoid __ndda48569bfc6d60795556a5d(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
+        Schedule(input, context, onComplete, onFail);
+
+    void __necb7ef2d00d0848b170e06e6(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
+        Start(input, context, onComplete, onFail);
+}

@@ -1,0 +1,62 @@
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// What a member may throw: the exception types that a <see cref="ChildCollector"/> found, each
+/// with the strongest severity it was reported with, in the order they were first found.
+/// </summary>
+internal sealed class Signature : IEnumerable<DeclarationBase>
+{
+    private readonly DeclarationBase[] types;
+    private readonly Dictionary<DeclarationBase, Severity2> levels;
+
+    public Signature(DeclarationBase[] types, Dictionary<DeclarationBase, Severity2> levels)
+    {
+        this.types = types;
+        this.levels = levels;
+    }
+
+    public DeclarationBase[] Types => types;
+
+    public DeclarationBase[] Targets => types;
+
+    public DeclarationBase[] aiqf => types;
+
+    /// <summary>
+    /// The strongest severity of all types; None when there are none.
+    /// </summary>
+    public Severity2 OverallSeverity
+    {
+        get
+        {
+            Severity2 result = Severity2.None;
+            foreach (Severity2 level in levels.Values)
+            {
+                if (level > result)
+                    result = level;
+            }
+            return result;
+        }
+    }
+
+    public Severity2 ThrowLevel => OverallSeverity;
+
+    /// <summary>
+    /// The severity of one type; None for a type that is not in the signature.
+    /// </summary>
+    public Severity2 iwf(DeclarationBase type)
+    {
+        Severity2 level;
+        return type != null && levels.TryGetValue(type, out level) ? level : Severity2.None;
+    }
+
+    public IEnumerator<DeclarationBase> GetEnumerator()
+    {
+        return ((IEnumerable<DeclarationBase>)types).GetEnumerator();
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+        return GetEnumerator();
+    }
+}

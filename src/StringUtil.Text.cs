@@ -1,0 +1,6 @@
+/// <summary>StringUtil members that the text builders call.</summary>
+internal static partial class StringUtil
+{
+    /// <summary>The string of count chars of chars from offset on.</summary>
+    public static string koe(char[] chars, int offset, int count) => NewString(chars, offset, count);
+}

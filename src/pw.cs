@@ -1,0 +1,16 @@
+/// <summary>
+/// One of the rules of NamingWordLists.Rules. What it checks is not part of these sources, so it
+/// reports nothing.
+/// </summary>
+internal sealed class pw : Checker<CoreTypeRegistry>
+{
+    internal static readonly Checker<CoreTypeRegistry> jhn = new pw();
+
+    private pw()
+    {
+    }
+
+    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    {
+    }
+}

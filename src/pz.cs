@@ -1,0 +1,16 @@
+/// <summary>
+/// One of the rules of NamingWordLists.Rules. What it checks is not part of these sources, so it
+/// reports nothing.
+/// </summary>
+internal sealed class pz : Checker<CoreTypeRegistry>
+{
+    internal static readonly Checker<CoreTypeRegistry> jht = new pz();
+
+    private pz()
+    {
+    }
+
+    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    {
+    }
+}

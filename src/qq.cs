@@ -1,0 +1,16 @@
+/// <summary>
+/// One of the rules of NamingWordLists.Rules. What it checks is not part of these sources, so it
+/// reports nothing.
+/// </summary>
+internal sealed class qq : Checker<CoreTypeRegistry>
+{
+    internal static readonly Checker<CoreTypeRegistry> jjh = new qq();
+
+    private qq()
+    {
+    }
+
+    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    {
+    }
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// One of the rules of NamingWordLists.Rules. What it checks is not part of these sources, so it
+/// reports nothing.
+/// </summary>
+internal sealed class qu : Checker<CoreTypeRegistry>
+{
+    internal static readonly Checker<CoreTypeRegistry> jjr = new qu();
+
+    private qu()
+    {
+    }
+
+    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    {
+    }
+}
