@@ -5,6 +5,7 @@
 internal sealed class Argument : SymbolNode, IIndexed, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
     private readonly Expression expression;
+    Expression IRuleSource.Rule => expression;
 
     private int direction;
 

@@ -11,6 +11,7 @@ internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, ICo
     [ExpressionAttribute]
     private SymbolNode node;
     private readonly TypeSymbol type;
+    TypeSymbol IKeyedSource.Key => type;
 
     [Indexed]
     public IReadOnlyList<Expression> Arguments

@@ -10,6 +10,7 @@ using System;
 internal sealed class Block : Statement, IMaskedSource, IStatementFlags, IConverter<Statement, AccessMask>
 {
 	private readonly IIndexedList<Statement> statements;
+	IReadOnlyList<Statement> IMaskedSource.Masks => statements;
 
 	public IReadOnlyList<Statement> Statements => statements;
 

@@ -1,7 +1,9 @@
 internal sealed class CastExpression : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, Flags2>, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
     private readonly Expression expression;
+    Expression IRuleSource.Rule => expression;
     private readonly TypeSymbol type;
+    TypeSymbol IKeyedSource.Key => type;
 
     public Expression Expression2
     {

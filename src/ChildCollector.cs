@@ -64,7 +64,7 @@ internal sealed class ChildCollector
     }
 
     /// <summary>
-    /// Walks one node: what it depends on, then its children.
+    /// Walks one node: what it depends on, its children, then what it throws itself.
     /// </summary>
     public void Collect(ContextBase node)
     {
@@ -73,6 +73,7 @@ internal sealed class ChildCollector
             return;
         member.CollectDependencies(this);
         member.CollectChildren(this);
+        (member as CallableSymbol)?.CollectExceptions(this);
     }
 
     public void Collect(DeclarationBase declaration, Severity2 severity)

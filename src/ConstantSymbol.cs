@@ -6,7 +6,9 @@ internal sealed class ConstantSymbol : SymbolNode, PrimitiveType, IKeyedSource, 
 {
     private readonly MethodName name;
     private readonly TypeSymbol type;
+    TypeSymbol IKeyedSource.Key => type;
     private ResolutionState state;
+    ResolutionState IValueHolder<ResolutionState>.Value => State;
     private readonly Expression value;
 
     public MethodName Name
@@ -132,7 +134,7 @@ internal sealed class ConstantSymbol : SymbolNode, PrimitiveType, IKeyedSource, 
         errors.Require ("Value", value);
     }
 
-    protected override bool ComputeHash()
+    protected override bool IsTrivial()
     {
         return ExpressionHelper.AreTrivial (type, value, null);
     }

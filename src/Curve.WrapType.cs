@@ -61,7 +61,7 @@ internal sealed class StreamSource : DataSource
         // A stream that is no longer started is reported as a failure at the root.
         if (!StateExtensions.IsStarted(this.stream))
         {
-            a.ReportRoot(ConfigMessageFactory.Failure());
+            a.Report(ConfigMessageFactory.Failure());
         }
     }
 

@@ -9,6 +9,7 @@ using System;
 internal sealed class DebugBlock : Statement, IMaskedSource, IStatementFlags, IConverter<Statement, AccessMask>
 {
 	private readonly IIndexedList<Statement> statements;
+	IReadOnlyList<Statement> IMaskedSource.Masks => statements;
 
 	public IReadOnlyList<Statement> Statements => statements;
 

@@ -40,4 +40,20 @@ internal abstract partial class DeclarationBase
         byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(FullName.ToString()));
         return new Guid(hash);
     }
+
+    /// <summary>
+    /// Fills in what the declarations below this one leave unset; returns this declaration.
+    /// </summary>
+    public virtual ContextBase PropagateDefaults()
+    {
+        for (int i = 0; i < ChildCount; i++)
+        {
+            if (GetChild(i) is PersistableObject slot)
+            {
+                for (int k = 0; slot.GetChildAt(k) != null; k++)
+                    (slot.GetChildAt(k) as DeclarationBase)?.PropagateDefaults();
+            }
+        }
+        return this;
+    }
 }

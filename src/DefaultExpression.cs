@@ -1,6 +1,7 @@
 internal sealed class DefaultExpression : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, Flags2>
 {
     private readonly TypeSymbol type;
+    TypeSymbol IKeyedSource.Key => type;
 
     public override int Precedence
     {

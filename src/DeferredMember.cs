@@ -179,7 +179,7 @@ internal sealed class IdentifiedNode : Statement2
     }
 }
 
-internal sealed class NamedNode : Statement2
+internal sealed partial class NamedNode : Statement2
 {
     public readonly ReferenceNode.ClassReference<string>.SetClassReference Name;
 

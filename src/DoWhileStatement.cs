@@ -5,6 +5,7 @@ internal sealed class DoWhileStatement : Statement, IRuleSource, IExpressionFlag
 {
 	private readonly Block body;
 	private readonly Expression condition;
+	Expression IRuleSource.Rule => condition;
 
 	[Indexed]
 	public Block Body => body;

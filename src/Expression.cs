@@ -7,6 +7,7 @@ internal abstract class Expression : SymbolNode, IValueHolder<RuleFlags>, IRootP
     private TypeSymbol resultType;
 
     private RuleFlags role;
+    RuleFlags IValueHolder<RuleFlags>.Value => Role;
 
     /// <summary>
     /// Gets the precedence of this expression. Larger numbers have higher precedence, ensuring the correct order of operations in expressions which do not use parenthesis for grouping.

@@ -4,6 +4,7 @@
 internal sealed class ExpressionStatement : Statement, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
 	private readonly Expression expression;
+	Expression IRuleSource.Rule => expression;
 
 	public Expression Expression => expression;
 

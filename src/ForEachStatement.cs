@@ -4,7 +4,9 @@
 internal sealed class ForEachStatement : Statement, IDescriptorSource, IConverter<ConstantSymbol, ResolutionState>, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>, IMaskedValue, IStatementFlags, IConverter<Statement, AccessMask>
 {
 	private readonly Expression expression;
+	Expression IRuleSource.Rule => expression;
 	private readonly Statement statement;
+	Statement IMaskedValue.Mask => statement;
 	private readonly ConstantSymbol variable;
 
 	public Expression Expression => expression;

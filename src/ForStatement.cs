@@ -8,6 +8,7 @@ internal sealed class ForStatement : Statement, IDescriptorSource, IConverter<Co
 	private readonly Expression condition;
 	private readonly IIndexedList<Expression> increments;
 	private readonly Statement statement;
+	Statement IMaskedValue.Mask => statement;
 	private readonly ConstantSymbol variable;
 
 	[Indexed]

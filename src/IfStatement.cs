@@ -7,6 +7,7 @@
 internal sealed class IfStatement : Statement, IStatementFlags, IConverter<Statement, AccessMask>, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
 	private readonly Expression condition;
+	Expression IRuleSource.Rule => condition;
 	private readonly Statement falseStatement;
 	private readonly Statement trueStatement;
 

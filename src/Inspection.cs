@@ -194,7 +194,7 @@ internal sealed class RuleRunner<T> where T : class, ContextBase
   }
 }
 
-internal sealed class Precondition : IEquatable<Precondition>
+internal sealed partial class Precondition : IEquatable<Precondition>
 {
   readonly Statement3 constraint;
   readonly string contraint;

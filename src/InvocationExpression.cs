@@ -6,6 +6,7 @@ internal sealed class InvocationExpression : Expression, IRuleSource, IExpressio
 {
     private readonly IIndexedList<Argument> arguments;
     private readonly Expression target;
+    Expression IRuleSource.Rule => target;
 
     [ExpressionAttribute]
     private SymbolNode node;

@@ -152,14 +152,29 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
     }
 
     /// <summary>
-    /// Writes the type name, then each slot in order; mode 1 writes everything, mode 2 (API files)
-    /// leaves out children that are not persistent.
+    /// Writes the type name, then each slot in order behind a presence flag; mode 1 writes the
+    /// normal file, mode 2 an API file, which leaves out what FilterChild drops.
     /// </summary>
     public virtual void WriteTo(BinaryWriter writer, int mode)
     {
         writer.Write(GetType().FullName);
         for (int i = 0; i < ChildCount; i++)
-            ((PersistableObject)GetChild(i)).WriteTo(writer, mode);
+        {
+            int pass = mode;
+            Child slot = FilterChild(GetChild(i), ref pass);
+            writer.Write(slot != null);
+            if (slot != null)
+                ((PersistableObject)slot).WriteTo(writer, pass);
+        }
+    }
+
+    /// <summary>
+    /// Picks the slots that WriteTo writes in pass <paramref name="pass"/>; null leaves the slot
+    /// out (pass 2 writes API files).
+    /// </summary>
+    protected virtual Child FilterChild(Child child, ref int pass)
+    {
+        return child;
     }
 
     /// <summary>
@@ -173,7 +188,10 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
             throw ContextErrors.FileFormatError("unknown node type " + typeName);
         var item = (ObjectBase)Activator.CreateInstance(type, true);
         for (int i = 0; i < item.ChildCount; i++)
-            ((PersistableObject)item.GetChild(i)).ReadFrom(reader, full);
+        {
+            if (reader.ReadBoolean())
+                ((PersistableObject)item.GetChild(i)).ReadFrom(reader, full);
+        }
         return (T0)(object)item;
     }
 
@@ -204,6 +222,11 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
     /// Model objects are equal only to themselves unless a type compares its values.
     /// </summary>
     protected virtual bool EqualsObject(ContextBase other)
+    {
+        return IsEqualTo(other);
+    }
+
+    protected virtual bool IsEqualTo(ContextBase other)
     {
         return ReferenceEquals(this, other);
     }

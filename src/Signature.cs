@@ -22,6 +22,8 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
 
     public DeclarationBase[] aiqf => types;
 
+    public DeclarationBase[] ThrownTypes => types;
+
     /// <summary>
     /// The strongest severity of all types; None when there are none.
     /// </summary>
@@ -48,6 +50,11 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
     {
         Severity2 level;
         return type != null && levels.TryGetValue(type, out level) ? level : Severity2.None;
+    }
+
+    public Severity2 GetSeverity(DeclarationBase type)
+    {
+        return iwf(type);
     }
 
     public IEnumerator<DeclarationBase> GetEnumerator()

@@ -9,6 +9,7 @@ using System;
 internal abstract class Statement : SymbolNode, IValueHolder<AccessMask>
 {
 	private AccessMask flags;
+	AccessMask IValueHolder<AccessMask>.Value => Flags;
 
 	/// <summary>
 	/// Flags set by Attach win; otherwise the parent is asked, so a statement moved to another

@@ -9,6 +9,7 @@ using System;
 internal sealed class SwitchCase : SymbolNode, IMaskedSource, IStatementFlags, IConverter<Statement, AccessMask>, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
 	private readonly IIndexedList<Statement> statements;
+	IReadOnlyList<Statement> IMaskedSource.Masks => statements;
 	private readonly Expression value;
 
 	public IReadOnlyList<Statement> Statements => statements;

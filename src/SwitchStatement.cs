@@ -5,6 +5,7 @@ internal sealed class SwitchStatement : Statement, IRuleSource, IExpressionFlags
 {
 	private readonly IIndexedList<SwitchCase> cases;
 	private readonly Expression expression;
+	Expression IRuleSource.Rule => expression;
 
 	[Indexed]
 	public IReadOnlyList<SwitchCase> Cases => cases;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Base symbol node with one parent link that is set once. Moving a parented node works on a copy.
 /// </summary>
-internal abstract class SymbolNode : DomItem, CodeNode, ICxCollectable<SymbolNode>
+internal abstract partial class SymbolNode : DomItem, CodeNode, ICxCollectable<SymbolNode>
 {
     [Expression]
     private SymbolNode parent;

@@ -6,6 +6,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     partial class TextLogBuilder
     {
         public string Append(bool value) => Render(value);
+        public string Append(char value, int count = 1) => Render(value, count);
         public string Append(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Append(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Append(object value) => Render(value);
@@ -16,11 +17,13 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public string AppendLast(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string AppendLast(string value, TextEscaper escaper = null) => Render(value, escaper);
         public string AppendNumber(bool value) => Render(value);
+        public string AppendNumber(char value, int count = 1) => Render(value, count);
         public string AppendNumber(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string AppendNumber(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string AppendNumber(object value) => Render(value);
         public string AppendNumber(string value, TextEscaper escaper = null) => Render(value, escaper);
         public string Arg(bool value) => Render(value);
+        public string Arg(char value, int count = 1) => Render(value, count);
         public string Arg(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Arg(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Arg(object value) => Render(value);
@@ -37,26 +40,31 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public string ArgLast(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Argument(object value) => Render(value);
         public string End(bool value) => Render(value);
+        public string End(char value, int count = 1) => Render(value, count);
         public string End(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string End(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string End(object value) => Render(value);
         public string End(string value, TextEscaper escaper = null) => Render(value, escaper);
         public string Fill(bool value) => Render(value);
+        public string Fill(char value, int count = 1) => Render(value, count);
         public string Fill(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Fill(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Fill(object value) => Render(value);
         public string Fill(string value, TextEscaper escaper = null) => Render(value, escaper);
         public string Fill1(bool value) => Render(value);
+        public string Fill1(char value, int count = 1) => Render(value, count);
         public string Fill1(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Fill1(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Fill1(object value) => Render(value);
         public string Fill1(string value, TextEscaper escaper = null) => Render(value, escaper);
         public string FillLast(bool value) => Render(value);
+        public string FillLast(char value, int count = 1) => Render(value, count);
         public string FillLast(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string FillLast(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string FillLast(object value) => Render(value);
         public string FillLast(string value, TextEscaper escaper = null) => Render(value, escaper);
         public string Finish(bool value) => Render(value);
+        public string Finish(char value, int count = 1) => Render(value, count);
         public string Finish(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Finish(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Finish(object value) => Render(value);
@@ -101,7 +109,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public new TextLogBuilder AppendNumber(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder AppendNumber(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder AppendText(string value, TextEscaper escaper = null) => Append(value, escaper);
-        public TextLogBuilder Arg(char value, int count = 1) => Append(value, count);
+        public new TextLogBuilder Arg(char value, int count = 1) => Append(value, count);
         public new TextLogBuilder Arg(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder Arg(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder Arg(object value) => Append(value);
@@ -116,22 +124,27 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public TextLogBuilder Arg5(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Arg5(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Bind(string value, TextEscaper escaper = null) => Append(value, escaper);
+        public new TextLogBuilder Fill(char value, int count = 1) => Append(value, count);
         public new TextLogBuilder Fill(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder Fill(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder Fill(object value) => Append(value);
         public new TextLogBuilder Fill(string value, TextEscaper escaper = null) => Append(value, escaper);
+        public TextLogBuilder Fill2(char value, int count = 1) => Append(value, count);
         public TextLogBuilder Fill2(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Fill2(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Fill2(object value) => Append(value);
         public TextLogBuilder Fill2(string value, TextEscaper escaper = null) => Append(value, escaper);
+        public TextLogBuilder FillNext(char value, int count = 1) => Append(value, count);
         public TextLogBuilder FillNext(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder FillNext(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder FillNext(object value) => Append(value);
         public TextLogBuilder FillNext(string value, TextEscaper escaper = null) => Append(value, escaper);
+        public TextLogBuilder Insert(char value, int count = 1) => Append(value, count);
         public new TextLogBuilder Insert(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder Insert(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Insert(object value) => Append(value);
         public TextLogBuilder Insert(string value, TextEscaper escaper = null) => Append(value, escaper);
+        public TextLogBuilder Next(char value, int count = 1) => Append(value, count);
         public TextLogBuilder Next(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Next(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Next(object value) => Append(value);
@@ -162,6 +175,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public TextLogBuilderLevel2 AddText(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
         public TextLogBuilderLevel2 AppendCode(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
         public new TextLogBuilderLevel2 AppendText(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
+        public new TextLogBuilderLevel2 Arg(char value, int count = 1) => AppendValue(value, count);
         public new TextLogBuilderLevel2 Arg(long value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public new TextLogBuilderLevel2 Arg(double value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public new TextLogBuilderLevel2 Arg(object value) => AppendValue(value);
@@ -187,6 +201,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public TextLogBuilderLevel2 Put(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
         public TextLogBuilderLevel2 Second(long value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public TextLogBuilderLevel2 Second(double value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
+        public TextLogBuilderLevel2 Start(char value, int count = 1) => AppendValue(value, count);
         public TextLogBuilderLevel2 Start(long value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public TextLogBuilderLevel2 Start(double value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public TextLogBuilderLevel2 Start(object value) => AppendValue(value);
@@ -227,11 +242,13 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
     partial class TextLogBuilderLevel5
     {
         public new TextLogBuilderLevel4 Arg(string value, TextEscaper escaper = null) => AppendPart(value, escaper);
+        public new TextLogBuilderLevel4 Arg2(char value, int count = 1) => AppendPart(value, count);
         public new TextLogBuilderLevel4 Arg2(long value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public new TextLogBuilderLevel4 Arg2(double value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public new TextLogBuilderLevel4 Arg2(string value, TextEscaper escaper = null) => AppendPart(value, escaper);
         public new TextLogBuilderLevel4 Arg4(long value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public new TextLogBuilderLevel4 Arg4(double value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
+        public TextLogBuilderLevel4 Arg5(char value, int count = 1) => AppendPart(value, count);
         public new TextLogBuilderLevel4 Arg5(long value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public new TextLogBuilderLevel4 Arg5(double value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public TextLogBuilderLevel4 Arg5(string value, TextEscaper escaper = null) => AppendPart(value, escaper);

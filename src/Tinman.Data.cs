@@ -238,7 +238,7 @@ internal sealed class DataSourceSchema : ConfiguratorObject<IFlagged>
 
         if (b == this.ZipType)
         {
-            IFlagged y = this.GetValue(a.RequireNonNull(), "zip");
+            IFlagged y = this.BindMember(a.RequireNonNull(), "zip");
             // The entry name is normalized before use, so equivalent spellings give the same
             // entry.
             string x = StringUtil.Normalize(a.GetString("entry", false), null, true);

@@ -4,6 +4,7 @@
 internal sealed class UnaryExpression : Expression, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
     private readonly Expression operand;
+    Expression IRuleSource.Rule => operand;
     private Priority operatorKind;
 
     public Expression Operand

@@ -11,7 +11,7 @@ internal sealed class VirtualFileSystemFactory : ConfiguratorObject<VirtualFileS
         {
             string root = value.GetString("root", false);
             // Mappings are read in configured order, and that order becomes the lookup priority.
-            IIndexedList<VirtualPathMapping> paths = VirtualPathMapping.Factory.FromValues( value.GetChild("paths", false));
+            IIndexedList<VirtualPathMapping> paths = VirtualPathMapping.Factory.BindList( value.GetChild("paths", false));
             return new VirtualFileSystem(root, paths);
         }
         return base.FromValue( value);

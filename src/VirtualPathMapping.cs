@@ -75,10 +75,10 @@ internal sealed class VirtualPathMapping : IDescribable, IFactory, IEquatable<Vi
 
     private static IBinder<VirtualPathUsage> CreateUsageFactory() {
         IBuilder<VirtualPathUsage> builder = EnumFactory<VirtualPathUsage>.Create( "Tinman.Filesystem.Usage", DiagnosticsModule.Instance, null, null, false);
-        builder.DefaultAdd("Read", VirtualPathUsage.Read, null);
-        builder.ValueAdd("Write", VirtualPathUsage.Write, null);
-        builder.ValueAdd("Create", VirtualPathUsage.Create, null);
-        return builder.Build(false, false);
+        builder.RegisterDefault("Read", VirtualPathUsage.Read, null);
+        builder.Register("Write", VirtualPathUsage.Write, null);
+        builder.Register("Create", VirtualPathUsage.Create, null);
+        return builder.WithOptions(false, false);
     }
 
     /// <summary>

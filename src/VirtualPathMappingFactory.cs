@@ -5,7 +5,7 @@ internal sealed class VirtualPathMappingFactory : ConfiguratorObject<VirtualPath
         if (value.ValueType == schemaDescriptor) {
             FilePath path = value.GetChild( "path", false).AsPath;
             FilePath mapped = value.GetChild( "mapped", false).AsPath;
-            VirtualPathUsage usage = VirtualPathMapping.UsageFactory.ReadMember( value, "usage");
+            VirtualPathUsage usage = VirtualPathMapping.UsageFactory.BindMember( value, "usage");
             return new VirtualPathMapping(path, mapped, usage);
         }
         return base.FromValue( value);

@@ -4,7 +4,9 @@
 internal sealed class WhileStatement : Statement, IMaskedValue, IStatementFlags, IConverter<Statement, AccessMask>, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
 	private readonly Expression expression;
+	Expression IRuleSource.Rule => expression;
 	private readonly Statement statement;
+	Statement IMaskedValue.Mask => statement;
 
 	public Expression Expression => expression;
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// A syntax element that declares a name.
+/// </summary>
+internal interface NamedElement
+{
+    QualifiedName FullName { get; }
+}

@@ -1,0 +1,8 @@
+internal abstract partial class SymbolNode
+{
+    /// <summary>
+    /// A reference (an <see cref="IRootProvider"/>) is resolved once it has found its root symbol;
+    /// any other node counts as resolved.
+    /// </summary>
+    public bool IsResolved => !(this is IRootProvider provider) || provider.Root != null;
+}
