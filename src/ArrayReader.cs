@@ -83,6 +83,14 @@ internal class ArrayReader : IEquatable<ArrayReader>
 
     public double OptDouble(double fallback) => AsDouble(fallback);
 
+    public float OptFloat(float fallback) => kind == ValueKind.Number ? (float)(double)scalar : fallback;
+
+    public int OptInt(int fallback) => ToInt32(fallback);
+
+    public long OptLong(long fallback) => kind == ValueKind.Number ? (long)Math.Round((double)scalar) : fallback;
+
+    public string __n3347701ac0437756b274e854(string fallback) => AsString(fallback);
+
     public bool AsBoolean(bool fallback) => kind == ValueKind.Boolean ? (bool)scalar : fallback;
 
     public bool AsBool(bool fallback) => AsBoolean(fallback);

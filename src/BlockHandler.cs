@@ -1,0 +1,7 @@
+using System;
+
+/// <summary>
+/// Receives a native code block found in generated sources: the file, the line, the block id, its
+/// kind and its text.
+/// </summary>
+internal delegate void BlockHandler(string fileName, int line, Guid tokenID, BlockKind2 kind, string documentation);

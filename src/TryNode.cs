@@ -1,0 +1,39 @@
+/// <summary>
+/// A try statement of the code model: the try body, the catch variable and body, and the finally
+/// body, in that slot order.
+/// </summary>
+internal sealed class TryNode : Statement2
+{
+    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference TryBody;
+    public readonly ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference CatchVariable;
+    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference CatchBody;
+    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference FinallyBody;
+
+    public override int ChildCount => 4;
+
+    public TryNode()
+    {
+        TryBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);
+        CatchVariable = new ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference(this);
+        CatchBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);
+        FinallyBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);
+    }
+
+    public override void Accept(INodeVisitor2 visitor, object state = null)
+    {
+        base.Accept(visitor, state);
+        visitor.Visit(this, state);
+    }
+
+    public override Child GetChild(int index)
+    {
+        return index switch
+        {
+            0 => TryBody,
+            1 => CatchVariable,
+            2 => CatchBody,
+            3 => FinallyBody,
+            _ => null,
+        };
+    }
+}
