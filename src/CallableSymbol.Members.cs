@@ -46,12 +46,4 @@ internal abstract partial class CallableSymbol
         }
         return true;
     }
-
-    /// <summary>
-    /// Reports the exceptions that evaluating this node may throw beyond those of its children;
-    /// none by default.
-    /// </summary>
-    public virtual void CollectExceptions(ChildCollector collector)
-    {
-    }
 }

@@ -73,7 +73,7 @@ internal sealed class ChildCollector
             return;
         member.CollectDependencies(this);
         member.CollectChildren(this);
-        (member as CallableSymbol)?.CollectExceptions(this);
+        member.CollectExceptions(this);
     }
 
     public void Collect(DeclarationBase declaration, Severity2 severity)

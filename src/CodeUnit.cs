@@ -66,7 +66,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 
 	public override void Accept(IVisitor visitor, object context = null)
 	{
-		visitor.VisitCodeUnit(this, context);
+		visitor.Visit(this, context);
 	}
 
 	public override SymbolNode Clone()

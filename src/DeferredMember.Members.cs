@@ -128,4 +128,12 @@ internal abstract partial class DeferredMember
         DeclarationBase home = this as DeclarationBase ?? Owner;
         return home != null && ReferenceEquals(member.Owner, home);
     }
+
+    /// <summary>
+    /// Reports the exceptions that evaluating this node may throw beyond those of its children;
+    /// none by default.
+    /// </summary>
+    public virtual void CollectExceptions(ChildCollector collector)
+    {
+    }
 }

@@ -150,7 +150,7 @@ internal sealed class IdentifiedNode : Statement2
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitRegionDirective(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -204,7 +204,7 @@ internal sealed partial class NamedNode : Statement2
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitNamedNode(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -269,7 +269,7 @@ internal sealed class HeaderNode : DeferredMember
 
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
-        visitor.VisitComment(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -367,7 +367,7 @@ internal sealed class TernaryOperation : CallableSymbol
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitTernary(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -464,7 +464,7 @@ internal sealed class EmptyMember : Symbol
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitConstant(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -580,8 +580,8 @@ internal sealed class ConstructorInitializer : ClassSymbol3
 
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
-        visitor.VisitSymbol(this, state);
-        visitor.VisitConstructor(this, state);
+        visitor.Visit((ClassSymbol3)this, state);
+        visitor.Visit(this, state);
     }
 
     public override void ResetState()
@@ -752,7 +752,7 @@ internal sealed class EmptyNode3 : Statement2
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitEmptyNode(this, state);
+        visitor.Visit(this, state);
     }
 
     public override void CollectDependencies(ChildCollector collector)
@@ -780,7 +780,7 @@ internal sealed class ListNode3 : Statement2
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitList(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -859,7 +859,7 @@ internal sealed class LeafNode : CallableSymbol
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitDefaultExpression(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -996,7 +996,7 @@ internal sealed class TypeSymbol3 : DeclarationBase, IContainer, ArgumentInfo, I
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitDelegate(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -1087,7 +1087,7 @@ internal sealed class PairNode2 : Statement2
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitPair(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -1188,7 +1188,7 @@ internal sealed class BinaryOperation : CallableSymbol
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitBinary(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)
@@ -1255,7 +1255,7 @@ internal sealed class OverloadSet2 : DeclarationBase
     public override void Accept(INodeVisitor2 visitor, object state = null)
     {
         base.Accept(visitor, state);
-        visitor.VisitEnum(this, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)

@@ -9,7 +9,7 @@ internal sealed partial class DelegateUsageCheck
         internal void CheckDelegateUsage(MaxSizeExpression assignment)
         {
             CallableSymbol target = assignment.Rank.Target;
-            if (target == null || assignment.Sizes.StoredValue.Equals(default(SizeKind)))
+            if (target == null || assignment.Sizes.ValueEquals(default))
                 return;
             if (target.ReturnType.SatisfiesConstraint(SymbolKind.Delegate))
                 Reporter.Report(assignment, true, DiagnosticSeverity.Error, "Delegates must not be combined!");

@@ -38,6 +38,14 @@ internal abstract class DomItem : ConfigNode
 
     internal bool Contentful => HasContent();
 
+    /// <summary>
+    /// Reports what is wrong with this node to <paramref name="errors"/>; node types add their
+    /// own checks on top of the base ones.
+    /// </summary>
+    public virtual void ApplyRules(ErrorCollector errors)
+    {
+    }
+
     protected virtual bool IsPure()
     {
         return false;

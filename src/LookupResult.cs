@@ -5,4 +5,18 @@ internal abstract partial class LookupResult : DeferredMember, ContextBase
     public DeclarationBase Declaration => GetDeclaredType();
 
     protected virtual DeclarationBase GetDeclaredType() => null;
+
+    /// <summary>True when both references resolve to the same type.</summary>
+    public virtual bool MatchesType(LookupResult other)
+    {
+        DeclarationBase mine = Declaration, theirs = other?.Declaration;
+        return mine != null && theirs != null && mine.IsSameTypeAs(theirs);
+    }
+
+    /// <summary>True when this type derives from the type of <paramref name="other"/>.</summary>
+    public bool IsSubtypeOf(LookupResult other)
+    {
+        DeclarationBase mine = Declaration, theirs = other?.Declaration;
+        return mine != null && theirs != null && mine.IsDerivedFrom(theirs.FullName);
+    }
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Visitor that ignores every node kind. Subclasses override only the kinds they handle.
 /// </summary>
-internal class NodeVisitor : IVisitor
+internal partial class NodeVisitor : IVisitor
 {
     [Hook]
     public virtual void Visit(Argument node, object context) { }

@@ -174,6 +174,15 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
     /// </summary>
     protected virtual Child FilterChild(Child child, ref int pass)
     {
+        return Rewrite(child, ref pass);
+    }
+
+    /// <summary>
+    /// The child that stands for <paramref name="child"/> in pass <paramref name="mode"/>: the
+    /// child itself, a replacement, or null to leave it out.
+    /// </summary>
+    protected virtual Child Rewrite(Child child, ref int mode)
+    {
         return child;
     }
 

@@ -5,5 +5,10 @@ internal interface ProjectGeneratorBase
 {
     string Name { get; }
 
+    /// <summary>
+    /// The language name under the name the project updaters use.
+    /// </summary>
+    string aibb => Name;
+
     FileContext BuildProjectModel(Project a, BuildTarget b, bool x = false);
 }
