@@ -8,14 +8,14 @@ internal sealed class SampleDescriptor : DescriptorBase<Sample>
     /// <summary>
     /// Gets the configuration type of samples.
     /// </summary>
-    public override ConfigType Definition => _type;
+    public override ConfigType Schema => _type;
 
     /// <summary>
     /// Converts the specified sample to a configuration value.
     /// </summary>
     /// <param name="value">The value.</param>
     /// <returns>The configuration value.</returns>
-    public override ConfigValue ToDocument(Sample value)
+    public override ConfigValue Serialize(Sample value)
     {
         // Integer channels are written as fractions of 1073741823, clamped to the ranges declared
         // for the fields: coverage 0..1, elevation and displacement -1..1.
@@ -27,7 +27,7 @@ internal sealed class SampleDescriptor : DescriptorBase<Sample>
     /// </summary>
     /// <param name="value">The value.</param>
     /// <returns>The sample.</returns>
-    protected override Sample FromDocument(ConfigValue value)
+    protected override Sample Deserialize(ConfigValue value)
     {
         // Only values of this exact sample type are parsed here; any other type goes to the base
         // conversion.
@@ -43,7 +43,7 @@ internal sealed class SampleDescriptor : DescriptorBase<Sample>
             return new Sample(elevation, texture, material, coverage, displacement);
         }
 
-        return base.FromDocument(value);
+        return base.Deserialize(value);
     }
 
     /// <summary>

@@ -108,7 +108,7 @@ internal sealed class AsciidocWriter2
     public void WriteCrossReference(string id, string text, BlockKind flags)
     {
         StartBlock(flags);
-        writer.lvy("<<", ">>").lvy(id, false).lvz().lvy(text, false).lwd();
+        writer.lvy("<<", ">>").lvy(id, false).lvz(false).lvy(text, false).lwd();
     }
 
     /// <summary>

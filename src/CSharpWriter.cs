@@ -20,7 +20,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     #region Serialization
 
-    public override void VisitAttribute(AttributedSymbol _node, object data)
+    public override void Visit(AttributedSymbol _node, object data)
     {
         var type = _node.AttributeTable.Resolved;
         var name = type == null ? _node.AttributeTable.Target : Style.GetName(type, false);
@@ -37,7 +37,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         }
     }
 
-    public override void VisitClass(ClassSymbol2 _node, object data)
+    public override void Visit(ClassSymbol2 _node, object data)
     {
         if (data == VisitedToken)
         {
@@ -70,7 +70,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         currentScope = null;
     }
 
-    public override void VisitComment(HeaderNode _node, object data)
+    public override void Visit(HeaderNode _node, object data)
     {
         headerWritten = true;
         WriteHeaderComment(Writer2, "// ");
@@ -78,7 +78,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         EmitOptional<NameSet>(_node.Modifiers, null);
     }
 
-    public override void VisitConstant(EmptyMember _node, object data)
+    public override void Visit(EmptyMember _node, object data)
     {
         startNewLine(_node);
 
@@ -93,7 +93,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         endLine();
     }
 
-    public override void VisitConstructor(ConstructorInitializer _node, object data)
+    public override void Visit(ConstructorInitializer _node, object data)
     {
         startNewLine(_node);
         var owner = _node.Owner;
@@ -134,7 +134,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         endLine();
     }
 
-    public override void VisitDelegate(TypeSymbol3 _node, object data)
+    public override void Visit(TypeSymbol3 _node, object data)
     {
         if (data == VisitedToken)
         {
@@ -161,7 +161,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         currentScope = null;
     }
 
-    public override void VisitEnum(OverloadSet2 _node, object data)
+    public override void Visit(OverloadSet2 _node, object data)
     {
         if (data == VisitedToken)
         {
@@ -186,7 +186,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         currentScope = null;
     }
 
-    public override void VisitEnumMember(ConstantExpression _node, object data)
+    public override void Visit(ConstantExpression _node, object data)
     {
         startNewLine(_node);
 
@@ -199,7 +199,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         endLine();
     }
 
-    public override void VisitField(OwnerScope _node, object data)
+    public override void Visit(OwnerScope _node, object data)
     {
         startNewLine(_node);
 
@@ -217,7 +217,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         endLine();
     }
 
-    public override void VisitInterface(AnnotatedNode _node, object data)
+    public override void Visit(AnnotatedNode _node, object data)
     {
         if (data == VisitedToken)
         {
@@ -246,7 +246,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         currentScope = null;
     }
 
-    public override void VisitMethod(ClassSymbol3 _node, object data)
+    public override void Visit(ClassSymbol3 _node, object data)
     {
         startNewLine(_node);
 
@@ -275,7 +275,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         endLine();
     }
 
-    public override void VisitNamespace(NameSet _node, object data)
+    public override void Visit(NameSet _node, object data)
     {
         Writer2.EndLine();
         Writer2.Write("namespace ");
@@ -295,7 +295,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Close();
     }
 
-    public override void VisitProperty(ValueNode2 _node, object data)
+    public override void Visit(ValueNode2 _node, object data)
     {
         startNewLine(_node);
 
@@ -400,7 +400,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append("#endregion");
     }
 
-    public override void VisitStruct(StructDeclaration _node, object data)
+    public override void Visit(StructDeclaration _node, object data)
     {
         if (data == VisitedToken)
         {
@@ -427,7 +427,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Close();
     }
 
-    public override void VisitTypeParameter(NamespaceNode2 _node, object data)
+    public override void Visit(NamespaceNode2 _node, object data)
     {
         switch (_node.Entries.Value)
         {
@@ -440,7 +440,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Write(_node.Label.Target);
     }
 
-    public override void VisitUsing(TypeOperand _node, object data)
+    public override void Visit(TypeOperand _node, object data)
     {
         Writer2.Write("using");
         Writer2.Space();
@@ -448,7 +448,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append(";");
     }
 
-    public override void VisitParameter(ParameterDeclaration _node, object data)
+    public override void Visit(ParameterDeclaration _node, object data)
     {
         writeAttributes(_node.Attributes, true);
 
@@ -475,19 +475,19 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         }
     }
 
-    public override void VisitBaseExpression(LazyEvaluatedExpression _node, object data)
+    public override void Visit(LazyEvaluatedExpression _node, object data)
     {
         Writer2.Write("base");
     }
 
-    public override void VisitAsExpression(WrappedExpression _node, object data)
+    public override void Visit(WrappedExpression _node, object data)
     {
         EmitOptional<CallableSymbol>(_node.Inner, null);
         Writer2.Write(" as ");
         EmitOptional<LookupResult>(_node.Reference, null);
     }
 
-    public override void VisitDefaultExpression(LeafNode _node, object data)
+    public override void Visit(LeafNode _node, object data)
     {
         BeginNoWrap();
         Writer2.Write("default(");
@@ -496,7 +496,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         EndNoWrap();
     }
 
-    public override void VisitArgument(CallableSymbol _node, object data)
+    public override void Visit(CallableSymbol _node, object data)
     {
         if (data == ParameterContext)
         {
@@ -514,14 +514,14 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         base.Visit(_node, data);
     }
 
-    public override void VisitIsExpression(ForwardingSymbol _node, object data)
+    public override void Visit(ForwardingSymbol _node, object data)
     {
         EmitOptional<CallableSymbol>(_node.Inner, null);
         Writer2.Write(" is ");
         EmitOptional<LookupResult>(_node.TypeMap, null);
     }
 
-    public override void VisitMemberAccess(NamedReference _node, object data)
+    public override void Visit(NamedReference _node, object data)
     {
         if (_node.Qualifier.Target is ThisExpression && !(data is TypeSymbol3))
         {
@@ -553,7 +553,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Write(NameFormatting.Format<Symbol>(Style, _node.namedMembers));
     }
 
-    public override void VisitReference(TypeArgument _node, object data)
+    public override void Visit(TypeArgument _node, object data)
     {
         if (data is ContextBase scope && !(scope is TypeSymbol3))
         {
@@ -571,7 +571,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Write(NameFormatting.Format<DeferredMember>(Style, _node.Argument));
     }
 
-    public override void VisitRegionDirective(IdentifiedNode _node, object data)
+    public override void Visit(IdentifiedNode _node, object data)
     {
         EmitGuidTag(
             _node,
@@ -580,7 +580,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
             "// TODO: Implement!");
     }
 
-    public override void VisitForeach(CompositeNode _node, object data)
+    public override void Visit(CompositeNode _node, object data)
     {
         Writer2.Append("foreach ", true);
         Writer2.Write("(");
@@ -591,7 +591,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         EmitEmbeddedStatement(_node.Body.Target, null);
     }
 
-    public override void VisitTypeReference(TypeReference _node, object data)
+    public override void Visit(TypeReference _node, object data)
     {
         if (_node.IsRaw)
         {
@@ -627,7 +627,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         }
     }
 
-    public override void VisitPrimitiveType(Defaults _node, object data)
+    public override void Visit(Defaults _node, object data)
     {
         switch (_node.Kind.Value)
         {
@@ -648,12 +648,12 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     #region XmlDoc
 
-    public override void VisitCode(TextFilterNode _node, object data)
+    public override void Visit(TextFilterNode _node, object data)
     {
         EmitTaggedDoc(_node, "code");
     }
 
-    public override void VisitXmlDoc(FilterGroupNode _node, object data)
+    public override void Visit(FilterGroupNode _node, object data)
     {
         if (!_node.IsUnset)
         {
@@ -690,7 +690,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         }
     }
 
-    public override void VisitExceptionTag(MemberSourceNode _node, object data)
+    public override void Visit(MemberSourceNode _node, object data)
     {
         Writer2.NewLine();
         BeginNoWrap();
@@ -702,7 +702,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append("</exception>");
     }
 
-    public override void VisitTextStyle(TextStyleNode _node, object data)
+    public override void Visit(TextStyleNode _node, object data)
     {
         string tag;
         switch (_node.Style.Value)
@@ -717,12 +717,12 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         EmitAttributes(_node.Child, tag);
     }
 
-    public override void VisitEmptyText(EmptyNode _node, object data)
+    public override void Visit(EmptyNode _node, object data)
     {
         Writer2.Append("");
     }
 
-    public override void VisitListItem(ContextNode _node, object data)
+    public override void Visit(ContextNode _node, object data)
     {
         Writer2.NewLine();
         Writer2.Write("<item>");
@@ -732,7 +732,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append("</item>");
     }
 
-    public override void VisitList(ScopeNode _node, object data)
+    public override void Visit(ScopeNode _node, object data)
     {
         string type;
         switch (_node.ContextValue.Value)
@@ -751,7 +751,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append("</list>");
     }
 
-    public override void VisitPara(SingleChildNode _node, object data)
+    public override void Visit(SingleChildNode _node, object data)
     {
         if (ObjectFactory2.IsFirst(_node) && ObjectFactory2.IsLast(_node, null))
         {
@@ -768,12 +768,12 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append("</para>");
     }
 
-    public override void VisitParamRef(NameLookupNode _node, object data)
+    public override void Visit(NameLookupNode _node, object data)
     {
         Writer2.Write("<paramref name=\"" + NameFormatting.Format<ParameterDeclaration>(Style, _node.Lookup) + "\"/>");
     }
 
-    public override void VisitReturns(PairNode _node, object data)
+    public override void Visit(PairNode _node, object data)
     {
         Writer2.NewLine();
         Writer2.Write("<returns>");
@@ -784,7 +784,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Append("</returns>");
     }
 
-    public override void VisitSeeAlso(TypeLookupNode _node, object data)
+    public override void Visit(TypeLookupNode _node, object data)
     {
         Writer2.NewLine();
         BeginNoWrap();
@@ -794,7 +794,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         EndNoWrap();
     }
 
-    public override void VisitSee(TypeFilterNode _node, object data)
+    public override void Visit(TypeFilterNode _node, object data)
     {
         BeginNoWrap();
         Writer2.Write("<see cref=\"");

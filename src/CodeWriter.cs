@@ -18,6 +18,7 @@ internal partial class CodeWriter : IDisposable
     private int indent;
     private int column;
     private bool atLineStart = true;
+    private bool pendingSpace;
 
     public CodeWriter(Base85Encoding output, int maxWidth, string indentUnit, FormatOptions options)
     {
@@ -50,16 +51,20 @@ internal partial class CodeWriter : IDisposable
     }
 
     /// <summary>
-    /// Writes <paramref name="text"/> on the current line. When <paramref name="breakable"/> and the
-    /// text would pass the maximum width, a new line is started first.
+    /// Writes <paramref name="text"/> on the current line. When it would pass the maximum width and
+    /// follows a breakable space (or is <paramref name="breakable"/> itself), a new line is started first.
     /// </summary>
     public CodeWriter Write(string text, bool breakable)
     {
         if (string.IsNullOrEmpty(text))
             return this;
-        if (breakable && !atLineStart && maxWidth > 0 && column + text.Length > maxWidth)
+        int width = text.Length + (pendingSpace ? 1 : 0);
+        if ((breakable || pendingSpace) && !atLineStart && maxWidth > 0 && column + width > maxWidth)
             NewLine(1);
         StartLine();
+        if (pendingSpace)
+            Put(" ");
+        pendingSpace = false;
         Put(text);
         return this;
     }
@@ -78,6 +83,7 @@ internal partial class CodeWriter : IDisposable
             output.Write(separator, 0, separator.Length);
             column = 0;
             atLineStart = true;
+            pendingSpace = false;
         }
         return this;
     }
@@ -85,14 +91,23 @@ internal partial class CodeWriter : IDisposable
     /// <summary>Starts a new line unless the current one is empty.</summary>
     public CodeWriter EnsureNewLine() => atLineStart ? this : NewLine(1);
 
-    /// <summary>Writes a space (nothing at the start of a line); a breakable one starts a new line at the maximum width.</summary>
+    /// <summary>Begins a line of its own (same as <see cref="EnsureNewLine"/>).</summary>
+    public CodeWriter BeginLine() => EnsureNewLine();
+
+    /// <summary>
+    /// Writes a space before the next token (nothing at the start of a line); at a breakable space
+    /// the next token starts a new line when it would pass the maximum width.
+    /// </summary>
     public CodeWriter Space(bool breakable)
     {
         if (atLineStart)
             return this;
-        if (breakable && maxWidth > 0 && column >= maxWidth)
-            return NewLine(1);
-        Put(" ");
+        if (!breakable)
+        {
+            Put(" ");
+            return this;
+        }
+        pendingSpace = true;
         return this;
     }
 

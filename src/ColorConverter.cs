@@ -60,13 +60,13 @@ internal sealed class ColorConverter : DescriptorBase<long>
     /// <summary>
     /// Returns the root object schema for the <see cref="T:System.Int64"/> type.
     /// </summary>
-    public override ConfigType RootSchema {
+    public override ConfigType Schema {
         get {
             return colorType;
         }
     }
 
-    public override ConfigValue ToValue(long color) {
+    public override ConfigValue Serialize(long color) {
         var red = default(int);
         var green = default(int);
         var blue = default(int);
@@ -120,7 +120,7 @@ internal sealed class ColorConverter : DescriptorBase<long>
         return rgb16Type.DefaultValue().NewInstance().SetLong("red", red).SetLong("green", green).SetLong("blue", blue).SetLong("alpha", alpha);
     }
 
-    protected override long FromValueCore(ConfigValue config) {
+    protected override long Deserialize(ConfigValue config) {
         ConfigType type = config.ValueType;
 
         if (ReferenceEquals(type, rgbType)) {
@@ -186,7 +186,7 @@ internal sealed class ColorConverter : DescriptorBase<long>
         }
 
         // Types not matched by reference fall through to the base converter.
-        return base.FromValueCore(config);
+        return base.Deserialize(config);
     }
 
     [Constructor]

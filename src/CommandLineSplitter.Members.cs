@@ -30,6 +30,8 @@ internal sealed partial class CommandLineSplitter
 
     private readonly char commentChar;
 
+    FilePath ErrorContext.ajng => Source;
+
     /// <summary>
     /// Splits the rows of text read from source; the splitter owns text and disposes it.
     /// </summary>

@@ -1,7 +1,7 @@
 /// <summary>
 /// A message about a config value (an error or a warning), with the static factories that make one.
 /// </summary>
-internal class ConfigMessageFactory
+internal class ConfigMessageFactory : Diagnostic2
 {
     public readonly string Text;
     public readonly ConfigMessageKind Kind;
@@ -44,6 +44,24 @@ internal class ConfigMessageFactory
     public static ConfigMessageFactory kth(string text, ConfigMessageKind kind)
     {
         return new ConfigMessageFactory(text, kind);
+    }
+
+    /// <summary>The message for a path that names no existing file.</summary>
+    public static ConfigMessageFactory kth(FilePath path, ConfigMessageKind kind)
+    {
+        return FileNotFound(path, kind);
+    }
+
+    /// <summary>The message for a value that must be given but was not.</summary>
+    public static ConfigMessageFactory kti()
+    {
+        return Required();
+    }
+
+    /// <summary>The message for a path that names no existing directory.</summary>
+    public static ConfigMessageFactory kti(FilePath path, ConfigMessageKind kind)
+    {
+        return new ConfigMessageFactory("Directory not found: " + path, kind);
     }
 
     public override string ToString()

@@ -64,13 +64,13 @@ internal sealed class ContourRangeSerializer : DescriptorBase<ContourRange>
 {
   private readonly ClassType schema;
   public override ConfigType Schema => schema;
-  public override ConfigValue ToRecord(ContourRange contour)
+  public override ConfigValue Serialize(ContourRange contour)
   {
     return
       schema.Prototype().NewInstance().SetNumber("from", contour.range.Min).SetNumber
       ("to", contour.range.Max).SetNumber("step", contour.step);
   }
-  protected override ContourRange FromRecord(ConfigValue value)
+  protected override ContourRange Deserialize(ConfigValue value)
   {
     if ((object)value.ValueType == (object)schema)
     {
@@ -79,7 +79,7 @@ internal sealed class ContourRangeSerializer : DescriptorBase<ContourRange>
       double step = value.GetNumber("step");
       return new ContourRange(Interval.Create(from, to), step);
     }
-    return base.FromRecord(value);
+    return base.Deserialize(value);
   }
   [Constructor]
   public ContourRangeSerializer()

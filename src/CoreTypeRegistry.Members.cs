@@ -35,6 +35,11 @@ internal sealed partial class CoreTypeRegistry
         return Resolve(name, required);
     }
 
+    public DeclarationBase FindByName(Context name, bool required)
+    {
+        return Resolve(name, required);
+    }
+
     internal IEnumerable<DeclarationBase> hyt(Context name)
     {
         return GetMembersOf(name);

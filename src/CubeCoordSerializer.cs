@@ -25,7 +25,7 @@ sealed class CubeCoordSerializer : DescriptorBase<CubeCoord>
     /// <summary>
     /// Gets the configuration type of serialized <see cref="CubeCoord"/> values.
     /// </summary>
-    public override ConfigType Descriptor => classType;
+    public override ConfigType Schema => classType;
 
     /// <summary>
     /// Converts the given coordinate to a configuration value.

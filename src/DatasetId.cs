@@ -30,7 +30,7 @@ internal sealed class DatasetIdSerializer : DescriptorBase<DatasetId>
     private readonly ClassType _nodeType;
     public override ConfigType Schema { get { return _nodeType; } }
 
-    protected override DatasetId DoDeserialize(ConfigValue a)
+    protected override DatasetId Deserialize(ConfigValue a)
     {
         if (ReferenceEquals(a.ValueType, _nodeType))
         {
@@ -49,7 +49,7 @@ internal sealed class DatasetIdSerializer : DescriptorBase<DatasetId>
             return new DatasetId(guid, version);
         }
         // Nodes of any other type are left to the base descriptor.
-        return base.DoDeserialize(a);
+        return base.Deserialize(a);
     }
 
     [Constructor]

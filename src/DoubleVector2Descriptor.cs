@@ -5,7 +5,7 @@ internal sealed class DoubleVector2Descriptor : DescriptorBase<Point2>
 {
 	private readonly ClassType type;
 
-	public override ConfigType Descriptor => type;
+	public override ConfigType Schema => type;
 
 	[Constructor]
 	public DoubleVector2Descriptor()

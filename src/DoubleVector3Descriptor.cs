@@ -5,7 +5,7 @@ internal sealed class DoubleVector3Descriptor : DescriptorBase<Vector3>
 {
 	private readonly ClassType typ;
 
-	public override ConfigType Descriptor => typ;
+	public override ConfigType Schema => typ;
 
 	[Constructor]
 	public DoubleVector3Descriptor()

@@ -5,7 +5,7 @@ internal sealed class DoubleVector4Descriptor : DescriptorBase<DoubleVector4>
 {
 	private readonly ClassType typ;
 
-	public override ConfigType Descriptor => typ;
+	public override ConfigType Schema => typ;
 
 	[Constructor]
 	public DoubleVector4Descriptor()

@@ -1,4 +1,4 @@
-internal static class ChildrenCheck<T> where T:class, ConfigNode{
+internal static partial class ChildrenCheck<T> where T:ConfigNode{
    /// <summary>
    /// Non-short-circuit &amp;= checks every element even after a false result. A null list counts
    /// as all valid.

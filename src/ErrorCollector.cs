@@ -43,7 +43,7 @@ internal partial class ErrorCollector
                 Collect(null, diagnostic);
     }
 
-    public void kut(Diagnostic2 diagnostic) => Collect(null, diagnostic);
+    public void kut(Diagnostic2 diagnostic) => Collect(CurrentPath, diagnostic);
 
     public void Report(Diagnostic2 diagnostic) => Collect(null, diagnostic);
 

@@ -1,5 +1,5 @@
 /// <summary>Represents an <c>exception</c> entry of a documentation comment.</summary>
-internal sealed class ExceptionNode : SymbolNode, asw {
+internal sealed partial class ExceptionNode : SymbolNode, asw {
 	private readonly DocBlockContent	content;
 	private readonly QualifiedName	cref;
 
@@ -25,8 +25,8 @@ internal sealed class ExceptionNode : SymbolNode, asw {
 		}
 
 	/// <summary>Executes the specified visitor on this syntax node.</summary>
-	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
-		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+	public override void Accept( IVisitor visitor, object state = null ) {
+		visitor.Visit( this, state );
 		}
 
 	/// <summary>Clones this instance.</summary>
@@ -42,7 +42,7 @@ internal sealed class ExceptionNode : SymbolNode, asw {
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
-	protected override bool CheckContent() {
+	protected override bool ResolveSelf() {
 		return ExpressionHelper.lsl( content );
 		}
 	}

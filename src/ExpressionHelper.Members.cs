@@ -36,4 +36,18 @@ internal static partial class ExpressionHelper
     {
         return IsTrivial(a) & IsTrivial(b) & IsTrivial(c);
     }
+
+    /// <summary>
+    /// Resolves each given node; true when every one that is present and a translator node
+    /// resolved (every node is asked, non-short-circuit &amp;).
+    /// </summary>
+    public static bool lsl(ConfigNode a, ConfigNode b = null, ConfigNode c = null)
+    {
+        return IsResolved(a) & IsResolved(b) & IsResolved(c);
+    }
+
+    private static bool IsResolved(ConfigNode a)
+    {
+        return !(a is DomItem item) || item.Resolved;
+    }
 }

@@ -33,6 +33,9 @@ internal sealed partial class FilePath
     /// <summary>The path of an archive entry name; null for a null or empty name.</summary>
     public static FilePath mtg(string name) => TryParse(name);
 
+    /// <summary>This path, made absolute against the folder of <paramref name="basePath"/> when it is relative.</summary>
+    public FilePath mtg(FilePath basePath) => MakeAbsolute(basePath?.Folder);
+
     public static FilePath mtf(FilePath first, FilePath second) => Coalesce(first, second);
 
     public static FilePath mtf(object value, FilePath fallback) => value != null && FromObject(value) is FilePath path && !path.IsUnresolved ? path : fallback;

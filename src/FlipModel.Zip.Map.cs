@@ -16,13 +16,13 @@ internal sealed class MaterialKeySerializer : DescriptorBase<MaterialKey>
 					.apxh();
 	}
 	
-	public override ConfigValue			Write(MaterialKey a)
+	public override ConfigValue			Serialize(MaterialKey a)
 	{
 		return schema.NewValue().NewInstance().SetLong("material", (long)a.Material).SetChild("color", PackedColor.BaseColors.ToValue(a.Color))
 					.SetNumber("distance", a.Distance).SetNumber("weight", a.Weight).SetNumber("clamp", a.Clamp);
 	}
 	
-	protected override MaterialKey		ReadValue(ConfigValue a)
+	protected override MaterialKey		Deserialize(ConfigValue a)
 	{
 		if (a.ValueType == schema)
 		{
@@ -35,7 +35,7 @@ internal sealed class MaterialKeySerializer : DescriptorBase<MaterialKey>
 			// key.
 			return new MaterialKey(b, c, x, y, z);
 		}
-		return base.ReadValue(a);
+		return base.Deserialize(a);
 	}
 	
 	internal	static readonly		SingletonBase<MaterialKeySerializer>	Instance		= new DefaultSingleton<MaterialKeySerializer>();

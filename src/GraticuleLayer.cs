@@ -256,7 +256,7 @@ internal sealed class VerticalRangeSerializer : DescriptorBase<VerticalRange>
 
   public override ConfigType Schema => schema;
 
-  public override ConfigValue ToRecord(VerticalRange range)
+  public override ConfigValue Serialize(VerticalRange range)
   {
     // Empty is stored as a null config value, and a null value of this schema reads back as Empty.
     if (range.Equals(VerticalRange.Empty))
@@ -266,7 +266,7 @@ internal sealed class VerticalRangeSerializer : DescriptorBase<VerticalRange>
     return schema.Prototype().NewInstance().SetNumber("minimum", range.Min).
       SetNumber("maximum", range.Max);
   }
-  protected override VerticalRange FromRecord(ConfigValue value)
+  protected override VerticalRange Deserialize(ConfigValue value)
   {
     if ((object)value.ValueType == (object)schema)
     {
@@ -278,7 +278,7 @@ internal sealed class VerticalRangeSerializer : DescriptorBase<VerticalRange>
       double maximum = value.GetNumber("maximum");
       return new VerticalRange(minimum, maximum);
     }
-    return base.FromRecord(value);
+    return base.Deserialize(value);
   }
   [Constructor]
   public VerticalRangeSerializer()

@@ -3,4 +3,9 @@
 /// </summary>
 internal interface IOwner
 {
+    /// <summary>
+    /// True when code outside the owner may reach its members; owners are, unless one says
+    /// otherwise.
+    /// </summary>
+    bool IsAccessible => true;
 }

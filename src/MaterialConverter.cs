@@ -17,7 +17,7 @@ internal sealed class MaterialConverter : DescriptorBase<long> {
   }
 
   /// <inheritdoc />
-  public override ConfigValue ToNode(long value) {
+  public override ConfigValue Serialize(long value) {
     IIndexedList<ConfigValue> nodes = new ArrayList<ConfigValue>(4);
     ConfigValue mix;
     // Slots are read from last to first so the node order matches ascending identifiers.
@@ -35,7 +35,7 @@ internal sealed class MaterialConverter : DescriptorBase<long> {
         nodes.Add(node);
       }
     }
-    // The empty material maps to a null node, which FromNode maps back to 0.
+    // The empty material maps to a null node, which Deserialize maps back to 0.
     if (nodes.Length == 0) return ConfigValue.NullValue;
     if (nodes.Length == 1) return nodes.GetAt(0);
     mix = mixType.GetPrototype().NewInstance().SetChild("a", nodes.GetAt(0)).SetChild("b", nodes.GetAt(1));
@@ -45,7 +45,7 @@ internal sealed class MaterialConverter : DescriptorBase<long> {
   }
 
   /// <inheritdoc />
-  protected override long FromNode(ConfigValue node) {
+  protected override long Deserialize(ConfigValue node) {
     if (node.IsNull) return 0L;
     ConfigType type = node.ValueType;
     if ((object)type == (object)tokenType) {
@@ -68,7 +68,7 @@ internal sealed class MaterialConverter : DescriptorBase<long> {
       // at 255.
       return MaterialMath.BlendFour(a, b, c, d, 255, 255, 255, 255);
     }
-    return base.FromNode(node);
+    return base.Deserialize(node);
   }
 
   /// <summary>Declares the material configuration types.</summary>

@@ -1,5 +1,5 @@
 /// <summary>Represents a reference to a type or member in a <c>cref</c> attribute.</summary>
-internal sealed class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>, asw {
+internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>, asw {
 	private readonly int			index;
 	private readonly bool			hasSignature;
 	private readonly QualifiedName	member;
@@ -55,8 +55,8 @@ internal sealed class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource
 		}
 
 	/// <summary>Executes the specified visitor on this syntax node.</summary>
-	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
-		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+	public override void Accept( IVisitor visitor, object state = null ) {
+		visitor.Visit( this, state );
 		}
 
 	/// <summary>Clones this instance.</summary>

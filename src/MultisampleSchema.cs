@@ -7,19 +7,19 @@ internal sealed class MultisampleSchema : DescriptorBase<Multisample>
     /// <summary>
     /// Stores the count as a long field named "count" in a new config instance.
     /// </summary>
-    public override ConfigValue Describe(Multisample value) =>
+    public override ConfigValue Serialize(Multisample value) =>
         _multisampleCountProperty
             .CreateValue()
             .NewInstance()
             .SetLong("count", (long)value.count);
 
-    protected override Multisample ConvertValue(ConfigValue value)
+    protected override Multisample Deserialize(ConfigValue value)
     {
         // Only values of this schema's own type are read here; anything else goes to the base
         // converter. The Multisample constructor clamps the count that is read.
         if ((object)value.ValueType == _multisampleCountProperty)
             return new Multisample(value.GetInt("count"));
-        return base.ConvertValue(value);
+        return base.Deserialize(value);
     }
 
     /// <summary>

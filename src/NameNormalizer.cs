@@ -518,7 +518,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		{
 			arguments[i] = (ConfigExpression)node.Second.Child(i).Consume(source, settings);
 		}
-		return new CallExpression(ConfigContextExtensions.GetScope(settings), prefix, name, node.First.Range, arguments);
+		return new FunctionCallExpression(ConfigContextExtensions.GetScope(settings), prefix, name, node.First.Range, arguments);
 	}
 
 	private static object Consume_EXPR_CONDITIONAL(SourceText source, NameSyntax node, ScopedSettings settings)

@@ -5,7 +5,7 @@ using System.IO;
 /// <summary>
 /// Base class for persistable model nodes, provides serialization hooks and child lookup.
 /// </summary>
-internal abstract class PersistableObject : Child, IEquatable<Child>, IPersistenceListener
+internal abstract partial class PersistableObject : Child, IEquatable<Child>, IPersistenceListener
 {
     protected static readonly ContextBase[] EmptyChildren;
 

@@ -17,8 +17,8 @@ internal sealed class SeeNode : InlineNode2 {
 		}
 
 	/// <summary>Executes the specified visitor on this syntax node.</summary>
-	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
-		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+	public override void Accept( IVisitor visitor, object state = null ) {
+		visitor.Visit( this, state );
 		}
 
 	/// <summary>Clones this instance.</summary>
@@ -46,7 +46,7 @@ internal sealed class SeeNode : InlineNode2 {
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
-	protected override bool CheckContent() {
+	protected override bool ResolveSelf() {
 		return ExpressionHelper.lsl( reference );
 		}
 	}

@@ -5,7 +5,7 @@ using System.IO;
 /// <summary>
 /// A utility class for writing indented and wrapped source text.
 /// </summary>
-internal sealed class SourceWriter : IDisposable
+internal sealed partial class SourceWriter : IDisposable
 {
 	/// <summary>
 	/// Counts consecutive line ends with no text between them, so WriteBlankLines can top up to the

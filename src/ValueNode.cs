@@ -1,5 +1,5 @@
 /// <summary>Represents a <c>returns</c> or <c>value</c> entry of a documentation comment.</summary>
-internal sealed class ValueNode : SymbolNode, IHeaderProvider, IMarkerSource {
+internal sealed partial class ValueNode : SymbolNode, IHeaderProvider, IMarkerSource {
 	private readonly DocBlockContent	content;
 	private readonly ContractExpression	contract;
 	private readonly bool			isReturns;
@@ -26,8 +26,8 @@ internal sealed class ValueNode : SymbolNode, IHeaderProvider, IMarkerSource {
 		}
 
 	/// <summary>Executes the specified visitor on this syntax node.</summary>
-	public override void __nff8c0dca41cfb35f2bafe21d( IVisitor visitor, object state = null ) {
-		visitor.__nfab1b845b43430d5b3727e2c( this, state );
+	public override void Accept( IVisitor visitor, object state = null ) {
+		visitor.Visit( this, state );
 		}
 
 	/// <summary>Clones this instance.</summary>
@@ -59,7 +59,7 @@ internal sealed class ValueNode : SymbolNode, IHeaderProvider, IMarkerSource {
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
-	protected override bool CheckContent() {
+	protected override bool ResolveSelf() {
 		return ExpressionHelper.lsl( content, contract, null );
 		}
 	}

@@ -1097,14 +1097,14 @@ internal abstract class ConfiguratorObject<T> : DescriptorBase<T>, IResolverFact
             }
         }
         if ((object)result == null) {
-            source.Resolve((object)(result = CreateFromValue(source)));
+            source.Resolve((object)(result = Deserialize(source)));
         }
         return result;
     }
     public IFactory BuildConfig(ConfigValue value) {
         return (IFactory)FromValue(value);
     }
-    public sealed override ConfigValue ToValue(T instance) {
+    public sealed override ConfigValue Serialize(T instance) {
         if ((object)instance == null) {
             return ConfigValue.NullValue;
         }
@@ -1117,7 +1117,7 @@ internal abstract class ConfiguratorObject<T> : DescriptorBase<T>, IResolverFact
     [Hook]
     public virtual void Apply(ConfigValue value, ErrorCollector errors) {
     }
-    protected override T CreateFromValue(ConfigValue value) {
+    protected override T Deserialize(ConfigValue value) {
         ClassType classType = TargetType.TryAsClass();
         if (classType == null) {
             throw ConfigException.NoSuchType("ConfiguratorObject.DoFromValue", value.ValueType.GetShortName(null, null));

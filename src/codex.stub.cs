@@ -69,7 +69,7 @@ internal interface IBlockProcessor<TItem, TKey, in TContext, in TValue> where TI
 	[HotPath]
 	int ProcessRange(TItem first, TItem last, TContext context, TValue first2, TValue second, TValue third);
 	[HotPath]
-	int ProcessWithContext(bool reverse, TItem item, BlockTable<TItem, TKey> table, int index, TContext context, TValue first, TValue second, TValue third);
+	int ProcessWithContext(bool reverse, TItem item, Coder<TItem, TKey> table, int index, TContext context, TValue first, TValue second, TValue third);
 }
 
 [ValueContract]

@@ -233,7 +233,7 @@ sealed partial class HeaderDependencyWriter
     }
 }
 
-sealed class WriterCache
+sealed partial class WriterCache
 {
     readonly ConfigHashMap<Context, HeaderDependencyWriter> writers;
     readonly string basePath;

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.IO;
+
+/// <summary>
+/// Base of the per-language source generators: the generation model of one project (its
+/// declarations, output directory and scope) plus the file handling every generator shares.
+/// A generator is its own default <see cref="NameProvider"/>.
+/// </summary>
+internal abstract class GeneratorBase : FileContext, NameProvider
+{
+    /// <summary>
+    /// Files found by <see cref="CleanOutput"/> and not written since; <see cref="FinishOutput"/>
+    /// deletes them.
+    /// </summary>
+    private readonly HashSet<string> staleFiles = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>
+    /// The kinds of native code block this generator's output can hold.
+    /// </summary>
+    public abstract BlockKind2[] ReferencedTypes { get; }
+
+    /// <summary>
+    /// False for an existing file that the generator does not own.
+    /// </summary>
+    public abstract bool IsNameAllowed(string fileName);
+
+    /// <summary>
+    /// Reports the native code blocks found in the generated files.
+    /// </summary>
+    public abstract void EmitUnit(BlockHandler writer, ReportHandler p);
+
+    public abstract void Generate(GenerationContext c);
+
+    public abstract string GetFieldName(Symbol a);
+
+    public abstract string GetMemberName(ParameterDeclaration a);
+
+    public abstract string GetClassName(DeclarationBase a, bool useQualifiers = false);
+
+    /// <summary>
+    /// Applies the generator arguments once they are all set.
+    /// </summary>
+    public abstract void ValidateSettings();
+
+    /// <summary>
+    /// The directory generated files go to.
+    /// </summary>
+    protected string ExecutionDirectory => aivo;
+
+    /// <summary>
+    /// The declarations of the project.
+    /// </summary>
+    protected IEnumerable<DeclarationBase> Types => aivt;
+
+    protected Scope Scope => aivp;
+
+    /// <summary>
+    /// Marks every file matching the pattern below the given subfolder of the output directory as
+    /// stale; files not written again before <see cref="FinishOutput"/> are deleted.
+    /// </summary>
+    protected void CleanOutput(string pattern, string[] subPath)
+    {
+        string folder = LocalPath(Path.Combine(ExecutionDirectory, Path.Combine(subPath)));
+        if (!Directory.Exists(folder))
+            return;
+        foreach (string file in Directory.GetFiles(folder, pattern, SearchOption.AllDirectories))
+            staleFiles.Add(Path.GetFullPath(file));
+    }
+
+    /// <summary>
+    /// Sets the options every emitter of this generator shares: with internals split off,
+    /// non-public declarations are written minified.
+    /// </summary>
+    protected void ConfigureEmitter(SourceWriterBase emitter)
+    {
+        emitter.HasStyle = aivq;
+    }
+
+    /// <summary>
+    /// Writes a generated file; a file whose content is unchanged is left untouched, which keeps
+    /// its timestamp.
+    /// </summary>
+    protected void WriteOutput(string fileName, string text)
+    {
+        fileName = LocalPath(fileName);
+        staleFiles.Remove(Path.GetFullPath(fileName));
+        if (File.Exists(fileName) && File.ReadAllText(fileName) == text)
+            return;
+        File.WriteAllText(fileName, text);
+    }
+
+    /// <summary>
+    /// Deletes the stale files left from an earlier run.
+    /// </summary>
+    protected void FinishOutput()
+    {
+        foreach (string file in staleFiles)
+            File.Delete(file);
+        staleFiles.Clear();
+    }
+
+    /// <summary>
+    /// Creates the folder that is to hold the given file.
+    /// </summary>
+    protected static void EnsureDirectory(string fileName)
+    {
+        string folder = Path.GetDirectoryName(Path.GetFullPath(LocalPath(fileName)));
+        if (!string.IsNullOrEmpty(folder))
+            Directory.CreateDirectory(folder);
+    }
+
+    /// <summary>
+    /// Generators build paths with backslashes; elsewhere than on Windows they become the local
+    /// separator.
+    /// </summary>
+    private static string LocalPath(string path)
+    {
+        return Path.DirectorySeparatorChar == '\\' ? path : path.Replace('\\', Path.DirectorySeparatorChar);
+    }
+}

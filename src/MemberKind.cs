@@ -1,0 +1,8 @@
+/// <summary>
+/// What a member of a type is in generated code.
+/// </summary>
+internal enum MemberKind
+{
+    Field,
+    Method
+}

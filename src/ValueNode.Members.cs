@@ -1,0 +1,6 @@
+internal sealed partial class ValueNode
+{
+    ContractExpression IHeaderProvider.Header => contract;
+
+    DocBlockContent IMarkerSource.Marker => content;
+}
