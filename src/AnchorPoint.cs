@@ -4,5 +4,7 @@
 [EnumDescriptor]
 internal enum AnchorPoint
 {
-	Top, Middle, Bottom
+	Top, Middle, Bottom,
+	// Unit types of UnitOfMeasure.
+	Length, Angle, Scale, Linear = Length, Angular = Angle
 }

@@ -112,6 +112,17 @@ internal static class ArrayUtil
     /// <summary>Bytes held by the items of an array; 0 for null.</summary>
     public static long SizeOf<T>(T[] array) => array == null ? 0L : (long)array.Length * Unsafe.SizeOf<T>();
 
+    /// <summary>Bytes held by the buffers of an object that is a buffer view; 0 for any other.</summary>
+    public static long SizeOf(object item) => item is IBufferView view ? view.ByteSize : 0L;
+
+    public static long ByteSize(IBufferView view) => SizeOf(view);
+
+    public static long GetByteCount(IBufferView view) => SizeOf(view);
+
+    public static long GetMemorySize(IBufferView view) => SizeOf(view);
+
+    public static long lnt(IBufferView view) => SizeOf(view);
+
     /// <summary>
     /// The capacity after growing current by numerator/denominator, at least required and at most
     /// int.MaxValue.

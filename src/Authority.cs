@@ -35,7 +35,7 @@ internal sealed class Authority : SerializableBase, IEquatable<Authority>
 		return new Authority(text);
 	}
 
-	public override ISerializable __nbc07fdc0d074166add6118ab(int version, BinaryStream2 stream)
+	public override ISerializable Decode(int version, BinaryStream2 stream)
 	{
 		code = stream.__n2a9efabce05585f10f158f39();
 		return this;

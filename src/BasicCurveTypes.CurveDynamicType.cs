@@ -21,7 +21,7 @@ internal sealed class CurveSchemaBuilder : ConfiguratorObject<IVectorLike>
     /// Reads a curve from a configuration value; P types carry points and a continuity, T types
     /// carry points with explicit tangents.
     /// </summary>
-    protected override IVectorLike FromValueCore(ConfigValue a)
+    protected override IVectorLike Deserialize(ConfigValue a)
     {
         var b = a.ValueType;
 
@@ -121,7 +121,7 @@ internal sealed class CurveSchemaBuilder : ConfiguratorObject<IVectorLike>
         }
 
         // Any other value type is left to the base configurator.
-        return base.FromValueCore(a);
+        return base.Deserialize(a);
     }
 
     /// <summary>

@@ -337,7 +337,7 @@ internal sealed class BrushSerializer : ConfiguratorObject<ILayerState>
   /// Types are matched by reference, since each schema is a single instance made in the
   /// constructor.
   /// </summary>
-  protected override ILayerState FromRecord(ConfigValue value)
+  protected override ILayerState Deserialize(ConfigValue value)
   {
     ConfigType type = value.ValueType;
     if ((object)type == (object)appendSchema)
@@ -367,7 +367,7 @@ internal sealed class BrushSerializer : ConfiguratorObject<ILayerState>
       BufferOptions layers = LayerSet.Descriptor.ReadField(value, "layers");
       return Brush.CreateUniform(sample, layers);
     }
-    return base.FromRecord(value);
+    return base.Deserialize(value);
   }
   [Constructor]
   public BrushSerializer()

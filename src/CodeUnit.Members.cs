@@ -1,7 +1,5 @@
 internal sealed partial class CodeUnit
 {
-    private bool frozen;
-
     /// <summary>
     /// The namespace of the unit followed by the name of its declaration, e.g. System.String.
     /// </summary>
@@ -11,16 +9,6 @@ internal sealed partial class CodeUnit
     /// Same as <see cref="FullName"/>.
     /// </summary>
     internal QualifiedName ajyh => FullName;
-
-    /// <summary>
-    /// True once a library holds the unit; from then on it is not changed.
-    /// </summary>
-    public bool IsFrozen => frozen;
-
-    internal void Freeze()
-    {
-        frozen = true;
-    }
 
     /// <summary>
     /// Writes the unit as C# source: its usings, then its declaration inside a namespace block.

@@ -91,4 +91,20 @@ internal partial class CodeWriter
     public CodeWriter lwd() => Close();
 
     public CodeWriter lwg() => EnsureNewLine();
+
+    /// <summary>True when nothing has been written on the current line yet.</summary>
+    public bool AtLineBreak => atLineStart;
+
+    /// <summary>Whether breakable spaces and tokens may start a new line at the maximum width.</summary>
+    public bool AutoWrap
+    {
+        get => !verbatim;
+        set => verbatim = !value;
+    }
+
+    /// <summary>Starts a new line unless the current one is empty.</summary>
+    public CodeWriter EnsureLineStart() => EnsureNewLine();
+
+    /// <summary>Writes the separator between a value and its type.</summary>
+    public CodeWriter TypeSeparator() => Write(":", false);
 }

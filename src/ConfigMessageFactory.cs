@@ -68,4 +68,10 @@ internal class ConfigMessageFactory : Diagnostic2
     {
         return (Kind == ConfigMessageKind.Warning ? "Warning: " : "Error: ") + Text;
     }
+
+    /// <summary>An exception from the given component carrying this message's text.</summary>
+    public TinmanException ToException(string source)
+    {
+        return TinmanException.Create(source, Text);
+    }
 }

@@ -59,6 +59,59 @@ internal sealed partial class Context : IEquatable<Context>
     }
 
     /// <summary>
+    /// True for the empty name, which stands for the global namespace itself.
+    /// </summary>
+    public bool IsRoot => Depth == 0;
+
+    /// <summary>
+    /// The number of dotted parts: "::System.IO" has 2.
+    /// </summary>
+    public int Depth => Parts().Length;
+
+    /// <summary>
+    /// The name without its last part, keeping the global marker: "::System.IO.File" gives
+    /// "::System.IO"; a one-part name gives the root.
+    /// </summary>
+    public Context Qualifier
+    {
+        get
+        {
+            string[] parts = Parts();
+            string prefix = text.StartsWith(GlobalPrefix, StringComparison.Ordinal) ? GlobalPrefix : "";
+            return new Context(prefix + string.Join(".", parts, 0, Math.Max(0, parts.Length - 1)));
+        }
+    }
+
+    /// <summary>
+    /// The dotted parts after the global marker; dots inside type arguments ("&lt;...&gt;") do
+    /// not split.
+    /// </summary>
+    private string[] Parts()
+    {
+        string name = ToKey().text;
+        if (name.Length == 0)
+            return Array.Empty<string>();
+        var parts = new System.Collections.Generic.List<string>();
+        int nesting = 0, start = 0;
+        for (int i = 0; i < name.Length; i++)
+        {
+            char c = name[i];
+            if (c == '<')
+                nesting++;
+            else if (c == '>')
+                nesting--;
+            else if (c == '.' && nesting == 0)
+            {
+                parts.Add(name.Substring(start, i - start));
+                start = i + 1;
+            }
+        }
+
+        parts.Add(name.Substring(start));
+        return parts.ToArray();
+    }
+
+    /// <summary>
     /// The name without its global marker, so that "::A.B" and "A.B" give the same key.
     /// </summary>
     public Context ToKey()

@@ -33,7 +33,7 @@ internal sealed class CoordinateOperation : GeoObject, IBindingLookup, IMeasurer
 		}
 	}
 
-	public override ConfigValue ToConfig()
+	public override ConfigValue ToConfigValue()
 	{
 		ConfigValue config = CoordinateOperationXmlSerializer.Instance.GetInstance().OperationSchema.CreateValue().NewInstance().SetConfigured("id", GeoObjectRef.FromObject((INamedItem)this)).SetString("name", this.DisplayName).SetConfigured("method", method);
 
@@ -189,9 +189,9 @@ internal sealed class CoordinateOperation : GeoObject, IBindingLookup, IMeasurer
 		return !(MathUtil.IsNaN(value) || MathUtil.IsInfinity(value));
 	}
 
-	public override void Write(int version, BinaryStream2 stream)
+	public override void Encode(int version, BinaryStream2 stream)
 	{
-		base.Write(version, stream);
+		base.Encode(version, stream);
 
 		stream.WriteObject(method);
 		ArrayCodec<UnitOfMeasure>.WriteArray(stream, units);

@@ -39,7 +39,7 @@ internal abstract class CoordinateOperationMethod : GeoObject
 		}
 	}
 
-	public override ConfigValue ToConfig()
+	public override ConfigValue ToConfigValue()
 	{
 		return Registry.ToValue(this);
 	}

@@ -306,11 +306,11 @@ internal sealed class CoordinateSystem : GeoObject
     /// <summary>
     /// Reads state from a binary stream.
     /// </summary>
-    public override ISerializable ReadState( int what, BinaryStream2 archive )
+    public override ISerializable Decode( int what, BinaryStream2 archive )
     {
         // Fields must be read in exactly the order WriteState writes them; changing either side
         // breaks existing stored data.
-        base.ReadState( what, archive );
+        base.Decode( what, archive );
 
         geographic = (Datum)archive.ReadObject();
         geographicUnit = (UnitOfMeasure)archive.ReadObject();
@@ -351,9 +351,9 @@ internal sealed class CoordinateSystem : GeoObject
     /// <summary>
     /// Writes state to a binary stream.
     /// </summary>
-    public override void WriteState( int what, BinaryStream2 archive )
+    public override void Encode( int what, BinaryStream2 archive )
     {
-        base.WriteState( what, archive );
+        base.Encode( what, archive );
 
         archive.WriteObject( geographic );
         archive.WriteObject( geographicUnit );
@@ -444,9 +444,9 @@ internal sealed class CoordinateSystem : GeoObject
     /// <summary>
     /// Must mix in the same fields that Equals compares, so equal systems hash alike.
     /// </summary>
-    protected override int ComputeHashCode( int hash )
+    protected override int ComputeHash( int hash )
     {
-        hash = base.ComputeHashCode( hash );
+        hash = base.ComputeHash( hash );
         hash = HashCodeCombiner.MixInt( (int)flags, hash );
         hash = HashCodeCombiner.CombineObject( (object)geographic, hash );
         hash = HashCodeCombiner.CombineObject( (object)geographicUnit, hash );

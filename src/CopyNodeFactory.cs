@@ -13,7 +13,7 @@ internal sealed class CopyNodeFactory : ConfiguratorObject<Drawing>
     /// Builds a copy task. The source and target read here are disposed after CreateMosaic, so the
     /// task has to hold its own references to them.
     /// </summary>
-    protected override Drawing FromValue(ConfigValue v)
+    protected override Drawing Deserialize(ConfigValue v)
     {
         if (v.ValueType == CopySchema)
         {
@@ -44,7 +44,7 @@ internal sealed class CopyNodeFactory : ConfiguratorObject<Drawing>
             }
         }
 
-        return base.FromValue(v);
+        return base.Deserialize(v);
     }
 
     [Constructor]

@@ -195,7 +195,7 @@ internal sealed class DatasetInfoSerializer : ConfiguratorObject<INameLookup>
     private readonly ClassType _nodeType;
     public override ConfigType Schema { get { return _nodeType; } }
 
-    protected override INameLookup DoDeserialize(ConfigValue a)
+    protected override INameLookup Deserialize(ConfigValue a)
     {
         if (ReferenceEquals(a.ValueType, _nodeType))
         {
@@ -222,7 +222,7 @@ internal sealed class DatasetInfoSerializer : ConfiguratorObject<INameLookup>
             }
             return dset;
         }
-        return base.DoDeserialize(a);
+        return base.Deserialize(a);
     }
 
     protected override ConfigValue ToValueCore(INameLookup d)

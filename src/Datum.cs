@@ -11,7 +11,7 @@ internal sealed class Datum : GeoObject
 
 	public static IBinder<Datum> Definition => DatumConfigurator.Factory.GetInstance();
 
-	public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+	public override ConfigValue ToConfigValue()
 	{
 		// Values equal to the defaults (WGS84 and Greenwich) are written as null, and reading them
 		// back restores the same defaults.
@@ -60,9 +60,9 @@ internal sealed class Datum : GeoObject
 		meridian = resolvedMeridian;
 	}
 
-	public override ISerializable __nbc07fdc0d074166add6118ab(int version, BinaryStream2 stream)
+	public override ISerializable Decode(int version, BinaryStream2 stream)
 	{
-		base.__nbc07fdc0d074166add6118ab(version, stream);
+		base.Decode(version, stream);
 		// The read order must match the order of Serialize: the ellipsoid first, then the
 		// meridian.
 		ellipsoid = (Ellipsoid)stream.__n2f47e6470f6c3df72bd3d9b7();
@@ -85,9 +85,9 @@ internal sealed class Datum : GeoObject
 		return false;
 	}
 
-	public override void Serialize(int version, BinaryStream2 stream)
+	public override void Encode(int version, BinaryStream2 stream)
 	{
-		base.Serialize(version, stream);
+		base.Encode(version, stream);
 		stream.__n1604354d30595b108c61ee26(ellipsoid);
 		stream.__n1604354d30595b108c61ee26(meridian);
 	}
@@ -105,9 +105,9 @@ internal sealed class Datum : GeoObject
 		return new Datum(ellipsoid, meridian);
 	}
 
-	protected override int HashInto(int hash)
+	protected override int ComputeHash(int hash)
 	{
-		hash = base.HashInto(hash);
+		hash = base.ComputeHash(hash);
 		hash = HashCodeCombiner.CombineObject(ellipsoid, hash);
 		hash = HashCodeCombiner.CombineObject(meridian, hash);
 		return hash;

@@ -1,6 +1,16 @@
 internal abstract partial class DeferredMember
 {
     /// <summary>
+    /// Visits the node at its most general levels; node types call this through base.Accept and
+    /// then visit their own level.
+    /// </summary>
+    public override void Accept(INodeVisitor2 visitor, object state = null)
+    {
+        visitor.Visit((VisitableNode)this, state);
+        visitor.Visit(this, state);
+    }
+
+    /// <summary>
     /// A number that tells the node types apart.
     /// </summary>
     public virtual int NodeKind => 0;

@@ -8,6 +8,13 @@ internal abstract class DomItem : ConfigNode
     private bool? simple;
     private bool? resolved;
     private Point location;
+    private bool frozen;
+
+    /// <summary>
+    /// True once the node is complete and handed over (a unit held by a library, a library with
+    /// its built-ins); it is not changed after that.
+    /// </summary>
+    public bool IsFrozen => frozen;
 
     /// <summary>
     /// Where the node stands in its source text; empty for a node that was not parsed.
@@ -76,6 +83,11 @@ internal abstract class DomItem : ConfigNode
     /// </summary>
     protected virtual void EnsureComputed()
     {
+    }
+
+    internal void Freeze()
+    {
+        frozen = true;
     }
 
     internal void SetLocation(Point value)

@@ -13,7 +13,7 @@ sealed class DownsampleFactory : ConfiguratorObject<Drawing>
         }
     }
 
-    protected override Drawing __n1f3fc9ca5ea8221fcac930e2(ConfigValue config)
+    protected override Drawing Deserialize(ConfigValue config)
     {
         Drawing result;
         if (object.ReferenceEquals(config.ValueType, this.schemaObject))
@@ -49,7 +49,7 @@ sealed class DownsampleFactory : ConfiguratorObject<Drawing>
         }
         else
         {
-            return base.__n1f3fc9ca5ea8221fcac930e2(config);
+            return base.Deserialize(config);
         }
 
         return result;

@@ -48,10 +48,10 @@ internal sealed class Ellipsoid :
     /// Only the unit is mixed in, not the axes; Equals compares axes with a tolerance, so hashing
     /// them could give different hashes to instances that compare equal.
     /// </summary>
-    protected override int ComputeHashCode(
+    protected override int ComputeHash(
          int hash)
     {
-        hash = base.ComputeHashCode(hash);
+        hash = base.ComputeHash(hash);
         hash = HashCodeCombiner.CombineObject(wUnit, hash);
         return hash;
     }
@@ -60,11 +60,11 @@ internal sealed class Ellipsoid :
     /// Fields must be read in the same order WriteFields writes them: major axis, minor axis,
     /// inverse flattening, unit.
     /// </summary>
-    public override ISerializable ReadFields(
+    public override ISerializable Decode(
         int                 version,
         BinaryStream2       reader)
     {
-        base.ReadFields(version, reader);
+        base.Decode(version, reader);
         
         wSemiMajorAxis    = reader.ReadDouble();
         wSemiMinorAxis    = reader.ReadDouble();
@@ -73,11 +73,11 @@ internal sealed class Ellipsoid :
         return this;
     }
 
-    public override void WriteFields(
+    public override void Encode(
         int                 version,
         BinaryStream2       writer)
     {
-        base.WriteFields(version, writer);
+        base.Encode(version, writer);
 
         writer.WriteDouble(wSemiMajorAxis);
         writer.WriteDouble(wSemiMinorAxis);
@@ -89,7 +89,7 @@ internal sealed class Ellipsoid :
 
     #region Public methods
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         var value = EllipsoidSchema.Holder.GetInstance().geoSchema.GetPrototype().NewInstance().
                     SetConfigured("id", GeoObjectRef.Create(this)).

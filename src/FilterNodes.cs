@@ -241,7 +241,7 @@ internal sealed class ContextNode : DeferredMember
     /// Throws when the parent is not a ScopeNode, so this node must only be read while attached
     /// under a scope.
     /// </summary>
-    public ContextKind Context
+    public ListStyle Context
     {
         get
         {
@@ -274,13 +274,13 @@ internal sealed class ContextNode : DeferredMember
 internal sealed class ScopeNode : FilterNodeBase
 {
     public readonly ItemList<ContextNode>.ChildSlot Contexts;
-    public readonly ReferenceNode.EnumReference<ContextKind> ContextValue;
+    public readonly ReferenceNode.EnumReference<ListStyle> ContextValue;
 
     public override int ChildCount => 2;
 
     public ScopeNode()
     {
-        ContextValue = new ReferenceNode.EnumReference<ContextKind>(this);
+        ContextValue = new ReferenceNode.EnumReference<ListStyle>(this);
         Contexts = new ItemList<ContextNode>.ChildSlot(this);
     }
 

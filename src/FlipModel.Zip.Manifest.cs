@@ -14,7 +14,7 @@ internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPal
 					.apxh();
 	}
 	
-	protected override MaterialPalette ReadValue(ConfigValue a)
+	protected override MaterialPalette Deserialize(ConfigValue a)
 	{
 		if (a.ValueType == schema)
 		{
@@ -33,7 +33,7 @@ internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPal
 			}
 			return z;
 		}
-		return base.ReadValue(a);
+		return base.Deserialize(a);
 	}
 
 	internal	static readonly		SingletonBase<MaterialPaletteSerializer>	Instance	= new DefaultSingleton<MaterialPaletteSerializer>();

@@ -7,4 +7,6 @@ using System;
 internal interface GenerationContext
 {
     string GetConditionText(Guid id, BlockKind2 mode);
+
+    string Resolve(Guid id, BlockKind2 mode) => GetConditionText(id, mode);
 }

@@ -21,14 +21,14 @@ internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
 		}
 	}
 
-	protected override GeoObjectRef __n1f3fc9ca5ea8221fcac930e2(ConfigValue value)
+	protected override GeoObjectRef Deserialize(ConfigValue value)
 	{
 		if (value.ValueType == idSchema)
 		{
 			// A missing or invalid id resolves to whatever wri returns for that string.
 			return GeoObjectRef.wri(value.GetString("id", false));
 		}
-		return base.__n1f3fc9ca5ea8221fcac930e2(value);
+		return base.Deserialize(value);
 	}
 
 	[Constructor]

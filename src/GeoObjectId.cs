@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>Base logic for managing <see cref="GeoObject">GeoObjects</see>.</summary>
-abstract class GeoObject : SerializableBase, INamedItem, ISerializable, IFactory, IEquatable<INamedItem>
+abstract partial class GeoObject : SerializableBase, INamedItem, ISerializable, IFactory, IEquatable<INamedItem>
 {
 	readonly bool mIncludeString;
 	int mHashCode;
@@ -225,7 +225,7 @@ abstract class GeoObject : SerializableBase, INamedItem, ISerializable, IFactory
 }
 
 /// <summary>Pack a namespace, an ID string and a type.</summary>
-sealed class GeoObjectRef : SerializableBase, IEquatable<GeoObjectRef>, IComparable<GeoObjectRef>, IFactory
+sealed partial class GeoObjectRef : SerializableBase, IEquatable<GeoObjectRef>, IComparable<GeoObjectRef>, IFactory
 {
 	Authority mNamespace;
 	string mObjectString;
@@ -234,13 +234,13 @@ sealed class GeoObjectRef : SerializableBase, IEquatable<GeoObjectRef>, ICompara
 
 	/// <summary>The binder for this type.</summary>
 	public static IBinder<GeoObjectRef> Repository {
-		get { return GeoIdConfigurator.Factory.Get (); }
+		get { return GeoIdConfigurator.Factory.GetInstance (); }
 	}
 
 	/// <inheritdoc />
 	public ConfigValue ToConfigValue ()
 	{
-		return GeoIdConfigurator.Factory.Get ().idSchema.Template ().NewInstance ().SetString ("id", ToString ()).Resolve (this);
+		return GeoIdConfigurator.Factory.GetInstance ().idSchema.Template ().NewInstance ().SetString ("id", ToString ()).Resolve (this);
 	}
 
 	/// <summary>The namespace.</summary>

@@ -28,7 +28,7 @@ internal abstract class GeometryBase : ITypeRef, IComparableKey, IEquatable<ICom
 	public virtual IComparableKey Owner => null;
 
 	/// <summary>Gets the number of bytes required to encode this geometry.</summary>
-	public long VertexByteSize
+	public long ByteSize
 	{
 		get
 		{

@@ -3,7 +3,7 @@
 /// matches.
 /// </summary>
 internal sealed class GeorefLoader : GeoObjectConfigurator<Raster> {
-    protected override Raster FromValue(ConfigValue value) {
+    protected override Raster Deserialize(ConfigValue value) {
         if ((object)value.ValueType == (object)geoSchema) {
             Raster existing;
             // An existing registered object wins over building a new one from the fields.
@@ -19,7 +19,7 @@ internal sealed class GeorefLoader : GeoObjectConfigurator<Raster> {
             string name = value.GetString("name", false);
             return new Raster(coordSys, raster, name);
         }
-        return base.FromValue(value);
+        return base.Deserialize(value);
     }
     [Constructor]
     public GeorefLoader() {

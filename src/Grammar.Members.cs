@@ -77,3 +77,16 @@ internal sealed partial class Grammar
         this.LinkRules();
     }
 }
+
+/// <summary>The short-named Grammar calls of the documentation and label grammars.</summary>
+internal sealed partial class Grammar
+{
+    /// <summary>Same as <see cref="Create(int)"/>.</summary>
+    public static GrammarBuilder lpp(int text) => Create(text);
+
+    /// <summary>Same as <see cref="GetStartSymbol"/>.</summary>
+    public GrammarSymbol lpp() => GetStartSymbol();
+
+    /// <summary>The rule named <paramref name="name"/>, for use in another grammar.</summary>
+    public GrammarSymbol appz(string name) => FindRule(name);
+}

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Represents a grammar builder.
 /// </summary>
-internal sealed class GrammarBuilder : DisposableBase {
+internal sealed partial class GrammarBuilder : DisposableBase {
     private IMutableList<GrammarSymbol> _rules;
     [Borrowed]
     private Grammar _grammar;

@@ -2,7 +2,7 @@ internal sealed class CopySamplesFactory : ConfiguratorObject<Drawing>
 {
     internal readonly ClassType definition;
 
-    public override ConfigType Definition
+    public override ConfigType Schema
     {
         get
         {
@@ -10,7 +10,7 @@ internal sealed class CopySamplesFactory : ConfiguratorObject<Drawing>
         }
     }
 
-    protected override Drawing onTypeDecode(ConfigValue record)
+    protected override Drawing Deserialize(ConfigValue record)
     {
         // The match is a reference check on the type. Records of other types fall through to the
         // base decoder.
@@ -28,7 +28,7 @@ internal sealed class CopySamplesFactory : ConfiguratorObject<Drawing>
             return CellInfoFactory.CopySamples(source, target, info, op, options, create);
         }
 
-        return base.onTypeDecode(record);
+        return base.Deserialize(record);
     }
 
     [Constructor]

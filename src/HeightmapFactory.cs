@@ -32,7 +32,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
 
     private readonly ClassType heightmapType;
 
-    public override ConfigType Definition
+    public override ConfigType Schema
     {
         get { return heightmapType; }
     }
@@ -62,7 +62,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         }
     }
 
-    protected override ILayerCanvas DoFromValue(ConfigValue value)
+    protected override ILayerCanvas Deserialize(ConfigValue value)
     {
         ConfigType type = value.ValueType;
         if (type == BorderOp)
@@ -265,7 +265,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             bool mode = value.GetBool("mode");
             return heightmap.Crop(first, second, mode);
         }
-        return base.DoFromValue(value);
+        return base.Deserialize(value);
     }
 
     [Constructor]

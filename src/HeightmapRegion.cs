@@ -67,7 +67,7 @@ internal sealed class HeightmapRegion : IBoundedLayout, IBufferView, IBufferInfo
     public bool IsDirty => isDirty;
     public BufferOptions Layers => layers;
     public LongColorRaster PackedGrid => Packed;
-    public long MemoryBytes => ArrayUtil.GetMemorySize(HeightLayer) + ArrayUtil.GetMemorySize(Tints) + ArrayUtil.GetMemorySize(Masks) + ArrayUtil.GetMemorySize(Packed);
+    public long ByteSize => ArrayUtil.GetMemorySize(HeightLayer) + ArrayUtil.GetMemorySize(Tints) + ArrayUtil.GetMemorySize(Masks) + ArrayUtil.GetMemorySize(Packed);
     public int OffsetX => offsetX;
     public AspectRatio Size => new AspectRatio((float)scale, (float)curveMap.Quantum);
     public int Stride => stride;

@@ -12,7 +12,7 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
         }
     }
 
-    protected override Drawing FromValue(ConfigValue value) {
+    protected override Drawing Deserialize(ConfigValue value) {
         if (value.ValueType == schema) {
             IUnitValue image = UnitValues.Type.Get(value, "image");
             ILayerCanvas dataset;
@@ -38,7 +38,7 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
                 dataset.Dispose();
             }
         } else {
-            return base.FromValue(value);
+            return base.Deserialize(value);
         }
     }
 

@@ -40,7 +40,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 	internal readonly ClassType ValuesOp;
 	readonly ClassType VerticalOp;
 
-	public override ConfigType Descriptor=>ImageType;
+	public override ConfigType Schema=>ImageType;
 
 	/// <summary>
 	/// Checks the expression in a Function definition before any image is built, so a bad
@@ -67,7 +67,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 		}
 	}
 
-	protected override IUnitValue Convert(ConfigValue Element)
+	protected override IUnitValue Deserialize(ConfigValue Element)
 	{
 		var kind=Element.ValueType;
 		if(kind==AdjustOp)
@@ -350,7 +350,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 		{
 			return CreateProcedural(Element,(IValueMarker)VectorFunction.Registry.Get(Element,"function"));
 		}
-		return base.Convert(Element);
+		return base.Deserialize(Element);
 	}
 
 	[Constructor]

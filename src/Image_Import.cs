@@ -353,7 +353,7 @@ internal sealed class ImageImportDefinition : ConfiguratorObject<Drawing>
 {
 	private readonly ClassType _Signature;
 
-	public override ConfigType Signature
+	public override ConfigType Schema
 	{
 		get
 		{
@@ -361,7 +361,7 @@ internal sealed class ImageImportDefinition : ConfiguratorObject<Drawing>
 		}
 	}
 
-	protected override Drawing CreateFromConfig(ConfigValue value)
+	protected override Drawing Deserialize(ConfigValue value)
 	{
 		if (ReferenceEquals(value.ValueType, _Signature))
 		{
@@ -369,7 +369,7 @@ internal sealed class ImageImportDefinition : ConfiguratorObject<Drawing>
 			FilePath output = value.GetPath("output", false);
 			return ImageNodeExtensions.Import(input, output);
 		}
-		return base.CreateFromConfig(value);
+		return base.Deserialize(value);
 	}
 
 	[Constructor]
@@ -1281,7 +1281,7 @@ internal sealed class ImageProjectDefinition : ConfiguratorObject<Drawing>
 {
 	private readonly ClassType _Signature;
 
-	public override ConfigType Signature
+	public override ConfigType Schema
 	{
 		get
 		{
@@ -1289,7 +1289,7 @@ internal sealed class ImageProjectDefinition : ConfiguratorObject<Drawing>
 		}
 	}
 
-	protected override Drawing CreateFromConfig(ConfigValue value)
+	protected override Drawing Deserialize(ConfigValue value)
 	{
 		if (ReferenceEquals(value.ValueType, _Signature))
 		{
@@ -1299,7 +1299,7 @@ internal sealed class ImageProjectDefinition : ConfiguratorObject<Drawing>
 			ICopyable datum = ProjectionFactory.Descriptor.ReadArgument(value, "datum");
 			return ImageNodeExtensions.Project(input, output).WithSource(projection).WithMatrix(datum);
 		}
-		return base.CreateFromConfig(value);
+		return base.Deserialize(value);
 	}
 
 	[Constructor]

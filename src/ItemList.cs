@@ -96,7 +96,7 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
 
     public bool Remove(T item)
     {
-        int index = items.IndexOf(item);
+        int index = IndexOf(item);
         if (index < 0)
             return false;
         RemoveAt(index);
@@ -119,15 +119,24 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
 
     public bool Contains(T item)
     {
-        return items.Contains(item);
+        return IndexOf(item) >= 0;
     }
 
+    /// <summary>
+    /// The position of this very item (not of an equal one); -1 when the list does not hold it.
+    /// </summary>
     public int IndexOf(T item)
     {
-        return items.IndexOf(item);
+        for (int i = 0; i < items.Count; i++)
+        {
+            if (ReferenceEquals(items[i], item))
+                return i;
+        }
+
+        return -1;
     }
 
-    public int apjw(T item) => items.IndexOf(item);
+    public int apjw(T item) => IndexOf(item);
 
     public T[] ToArray()
     {
@@ -189,12 +198,12 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
 
     public override bool ContainsChild(ContextBase node)
     {
-        return node is T item && items.Contains(item);
+        return node is T item && IndexOf(item) >= 0;
     }
 
     public override int IndexOfChild(ContextBase node)
     {
-        return node is T item ? items.IndexOf(item) : -1;
+        return node is T item ? IndexOf(item) : -1;
     }
 
     public override bool HasRef(ContextBase node)

@@ -44,7 +44,7 @@ sealed class LruSlotPool :
     /// <summary>
     /// Gets the amount of memory, in bytes, stored in the container.
     /// </summary>
-    public long MemoryUsage => ArrayUtil.SizeOf(previous) + ArrayUtil.SizeOf(next);
+    public long ByteSize => ArrayUtil.SizeOf(previous) + ArrayUtil.SizeOf(next);
 
 
 

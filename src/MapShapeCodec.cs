@@ -11,7 +11,7 @@ internal sealed class MapShapeCodec : ConfiguratorObject<MapShape>
     public override ConfigType Schema => type;
 
     /// <inheritdoc/>
-    protected override MapShape FromValue(ConfigValue value)
+    protected override MapShape Deserialize(ConfigValue value)
     {
         if (value.ValueType == type)
         {
@@ -30,7 +30,7 @@ internal sealed class MapShapeCodec : ConfiguratorObject<MapShape>
             return new MapShape(shape, layer, Point.Of(from, to), gsd, route, operation);
         }
         // Values of any other type are passed to the base codec.
-        return base.FromValue(value);
+        return base.Deserialize(value);
     }
 
     /// <summary>

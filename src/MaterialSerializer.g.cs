@@ -8,7 +8,7 @@ internal sealed class MaterialSerializer : ConfiguratorObject<IStyleSheet>
 
 	public override ConfigType Schema => _materialSchema;
 
-	protected override IStyleSheet Construct(ConfigValue value)
+	protected override IStyleSheet Deserialize(ConfigValue value)
 	{
 		if (ReferenceEquals(value.ValueType, _materialSchema))
 		{
@@ -43,7 +43,7 @@ internal sealed class MaterialSerializer : ConfiguratorObject<IStyleSheet>
 			ReadTexture(value.GetChild("transmissionMap", false), material.Transmission);
 			return material;
 		}
-		return base.Construct(value);
+		return base.Deserialize(value);
 	}
 
 	[Constructor]

@@ -21,7 +21,7 @@ internal sealed class MemoryFileSystem : FileSystemBase, IBufferView
 		set => currentDirectory = ResolvePath( value );
 	}
 
-	public long TotalSize
+	public long ByteSize
 	{
 		get
 		{

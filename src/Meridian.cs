@@ -33,7 +33,7 @@ internal sealed class Meridian : GeoObject
 
     public static IBinder<Meridian> Catalog => MeridianRepository.Instance.GetInstance();
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         // Writes id, name and longitude. The unit is written only when it is not degrees, because
         // reading treats a missing unit as degrees.
@@ -86,9 +86,9 @@ internal sealed class Meridian : GeoObject
     /// <summary>
     /// The read order must mirror WriteFields: base fields, longitude, then unit.
     /// </summary>
-    public override ISerializable ReadFields(int version, BinaryStream2 stream)
+    public override ISerializable Decode(int version, BinaryStream2 stream)
     {
-        base.ReadFields(version, stream);
+        base.Decode(version, stream);
 
         longitude = stream.ReadDouble();
         unit = (UnitOfMeasure)stream.ReadObject();
@@ -101,16 +101,16 @@ internal sealed class Meridian : GeoObject
     /// </summary>
     public override bool Equals(INamedItem other) => other is Meridian meridian && MathUtil.NearlyEqual(longitude, meridian.longitude) && unit.Equals((INamedItem)meridian.unit) && base.Equals(other);
 
-    public override void WriteFields(int version, BinaryStream2 stream)
+    public override void Encode(int version, BinaryStream2 stream)
     {
-        base.WriteFields(version, stream);
+        base.Encode(version, stream);
         stream.WriteDouble(longitude);
         stream.WriteObject(unit);
     }
 
-    protected override int CombineHash(int hash)
+    protected override int ComputeHash(int hash)
     {
-        hash = base.CombineHash(hash);
+        hash = base.ComputeHash(hash);
         // Longitude is left out of the hash, so meridians that are nearly equal still hash the
         // same.
         hash = HashCodeCombiner.CombineObject(unit, hash);

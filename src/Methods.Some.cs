@@ -407,9 +407,9 @@ internal sealed class ObliqueMercatorMethod : CoordinateOperationMethod
 	/// Must read the same fields in the same order as WriteState: base state first, then the
 	/// variant as one signed byte.
 	/// </summary>
-	public override ISerializable ReadState( int what, BinaryStream2 r )
+	public override ISerializable Decode( int what, BinaryStream2 r )
 	{
-		base.ReadState( what, r );
+		base.Decode( what, r );
 		this._type = r.ReadSByte();
 		return this;
 	}
@@ -425,18 +425,18 @@ internal sealed class ObliqueMercatorMethod : CoordinateOperationMethod
 		return _type == rhs._type && base.Equals( other );
 	}
 
-	public override void WriteState( int what, BinaryStream2 w )
+	public override void Encode( int what, BinaryStream2 w )
 	{
-		base.WriteState( what, w );
+		base.Encode( what, w );
 		w.WriteSByte( (sbyte)_type );
 	}
 
 	/// <summary>
 	/// The variant is mixed into the hash to keep hashing consistent with Equals.
 	/// </summary>
-	protected override int ComputeHashCode( int hash )
+	protected override int ComputeHash( int hash )
 	{
-		hash = base.ComputeHashCode( hash );
+		hash = base.ComputeHash( hash );
 		hash = HashCodeCombiner.MixInt( _type, hash );
 		return hash;
 	}
@@ -698,9 +698,9 @@ internal sealed class TransverseMercatorMethod : CoordinateOperationMethod
 	/// <summary>
 	/// Order must match WriteState: base state, then the hemisphere flag as a boolean.
 	/// </summary>
-	public override ISerializable ReadState( int what, BinaryStream2 r )
+	public override ISerializable Decode( int what, BinaryStream2 r )
 	{
-		base.ReadState( what, r );
+		base.Decode( what, r );
 		this.southern_hemisphere = r.ReadBoolean();
 		return this;
 	}
@@ -716,18 +716,18 @@ internal sealed class TransverseMercatorMethod : CoordinateOperationMethod
 		return southern_hemisphere == rhs.southern_hemisphere && base.Equals( other );
 	}
 
-	public override void WriteState( int what, BinaryStream2 w )
+	public override void Encode( int what, BinaryStream2 w )
 	{
-		base.WriteState( what, w );
+		base.Encode( what, w );
 		w.WriteBoolean( southern_hemisphere );
 	}
 
 	/// <summary>
 	/// The flag is mixed in as 1 or 0 so hashing matches Equals.
 	/// </summary>
-	protected override int ComputeHashCode( int hash )
+	protected override int ComputeHash( int hash )
 	{
-		hash = base.ComputeHashCode( hash );
+		hash = base.ComputeHash( hash );
 		hash = HashCodeCombiner.MixInt( southern_hemisphere ? 1 : 0, hash );
 		return hash;
 	}

@@ -4,13 +4,13 @@ sealed class ModelImportProvider : ConfiguratorObject < Drawing >
 {
 private readonly ClassType _Type ;
 
-     public override ConfigType ImportContext { get { return _Type ; } }
+     public override ConfigType Schema { get { return _Type ; } }
  
      /// <summary>
      /// Only a config of this provider's own type builds an exporter. Any other type goes to the
      /// base class.
      /// </summary>
-     protected override Drawing Create ( ConfigValue config ) { if ( ReferenceEquals ( config . ValueType , _Type ) ) { IDisposableSession model = ModelTypes . Model . GetValue ( config , "model" ) ; FilePath path = config . GetPath ( "path" , false ) ; return ModelExports . Create ( model , path ) ; } return base . Create ( config ) ; }
+     protected override Drawing Deserialize ( ConfigValue config ) { if ( ReferenceEquals ( config . ValueType , _Type ) ) { IDisposableSession model = ModelTypes . Model . GetValue ( config , "model" ) ; FilePath path = config . GetPath ( "path" , false ) ; return ModelExports . Create ( model , path ) ; } return base . Deserialize ( config ) ; }
  
      /// <summary>
      /// Both "model" and "path" are declared non-null, and Create relies on that.

@@ -164,7 +164,7 @@ internal sealed class ScanModelFactory : ConfiguratorObject<Drawing>
     /// </summary>
     /// <param name="config">The configuration value.</param>
     /// <returns>The scan operation.</returns>
-    protected override Drawing Create(ConfigValue config)
+    protected override Drawing Deserialize(ConfigValue config)
     {
         if (ReferenceEquals(config.ValueType, schema))
         {
@@ -187,7 +187,7 @@ internal sealed class ScanModelFactory : ConfiguratorObject<Drawing>
         }
 
         // Configuration values of any other type go to the base factory.
-        return base.Create(config);
+        return base.Deserialize(config);
     }
 
     /// <summary>

@@ -256,7 +256,7 @@ internal sealed class ImageWriterFactory : ConfiguratorObject<IApplicable> {
         get { return this.writerSchema; }
     }
 
-    protected override IApplicable CreateFromConfig(ConfigValue config)
+    protected override IApplicable Deserialize(ConfigValue config)
     {
         ImageDefaults format;
         FilePath path = config.GetPath("path", false);
@@ -279,7 +279,7 @@ internal sealed class ImageWriterFactory : ConfiguratorObject<IApplicable> {
             }
         }
         if (format == null) {
-            return base.CreateFromConfig(config);
+            return base.Deserialize(config);
         }
         IApplicable writer = format.CreateWriter(path);
         // The integer "srgb" field, zero by default, is stored as the writer priority.
@@ -359,14 +359,14 @@ internal sealed class ImageWriteFactory : ConfiguratorObject<Drawing> {
         get { return this.schema; }
     }
 
-    protected override Drawing CreateFromConfig(ConfigValue config)
+    protected override Drawing Deserialize(ConfigValue config)
     {
         if (object.ReferenceEquals(config.ValueType, this.schema)) {
             IUnitValue image = ImageValue.Registry.Bind(config, "image");
             IApplicable writer = ImageWriterBase.Registry.Bind(config, "writer");
             return image.Convert(writer, true);
         }
-        return base.CreateFromConfig(config);
+        return base.Deserialize(config);
     }
 
     [Constructor]

@@ -31,7 +31,7 @@ internal sealed class PixelImageModel : ConfiguratorObject<ColorBuffer>
     /// <summary>Reads a pixel image from the given configuration value.</summary>
     /// <param name="value">The configuration value.</param>
     /// <returns>The pixel image.</returns>
-    protected override ColorBuffer FromValueCore(ConfigValue value)
+    protected override ColorBuffer Deserialize(ConfigValue value)
     {
         // Only values built from this schema carry the data text; any other value type is left to
         // the base reader.
@@ -40,7 +40,7 @@ internal sealed class PixelImageModel : ConfiguratorObject<ColorBuffer>
             return ColorBuffer.FromBase85(value.GetString("data", true));
         }
 
-        return base.FromValueCore(value);
+        return base.Deserialize(value);
     }
 
     /// <summary>Writes the given pixel image into a configuration value.</summary>

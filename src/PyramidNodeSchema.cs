@@ -79,7 +79,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
     /// Builds the source for the entry's concrete schema type; types not handled here fall through
     /// to the base implementation.
     /// </summary>
-    protected override PyramidSourceData FromValue(ConfigValue value)
+    protected override PyramidSourceData Deserialize(ConfigValue value)
     {
         var t = value.ValueType;
 
@@ -312,7 +312,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
             return new TileLayer2(uri, tile, levels, mode, flags, geo, null, true);
         }
 
-        return base.FromValue(value);
+        return base.Deserialize(value);
     }
 
     [Constructor]

@@ -20,7 +20,7 @@ internal sealed class Raster : GeoObject
 		/// WGS84 for the coordinate system and a cube of size 1073741824 in degrees for the
 		/// transform.
 		/// </summary>
-		public override ConfigValue ToConfig()
+		public override ConfigValue ToConfigValue()
 		{
 			CoordinateSystem obj = coordSys;
 			if (CoordinateSystem.WGS84.Equals(obj))
@@ -201,9 +201,9 @@ internal sealed class Raster : GeoObject
 		{
 			return new RasterProjectionFactory(this, a, b);
 		}
-		public override void WriteTo(int a, BinaryStream2 b)
+		public override void Encode(int a, BinaryStream2 b)
 		{
-			base.WriteTo(a, b);
+			base.Encode(a, b);
 			b.WriteObject(this.coordSys);
 			b.WriteObject(this.transform);
 		}

@@ -23,7 +23,7 @@ internal sealed class RasterProjectionFactoryConfig : ConfiguratorObject<ITransf
             errors.Add((Diagnostic2)ConfigMessageFactory.Create(e.Message, ConfigMessageKind.Error));
         }
     }
-    protected override ITransformSource FromValue(ConfigValue value) {
+    protected override ITransformSource Deserialize(ConfigValue value) {
         Raster source, target;
         ICopyable transform;
         ITransformSource factory;
@@ -39,7 +39,7 @@ internal sealed class RasterProjectionFactoryConfig : ConfiguratorObject<ITransf
                 throw ConfigMessageFactory.Create(e.Message, ConfigMessageKind.InvalidValue).WithSource("Raster_MapProjectionFactory_Config.DoFromValue");
             }
         } else {
-            return base.FromValue(value);
+            return base.Deserialize(value);
         }
         return factory;
     }

@@ -14,14 +14,14 @@ internal sealed class RasterSchemaRegistry : ConfiguratorObject<IOrigin>
 		internal readonly ClassType TiepointScaleType;
 		private readonly ClassType rasterType;
 
-		public override ConfigType Descriptor
+		public override ConfigType Schema
 		{
 			get
 			{
 				return this.rasterType;
 			}
 		}
-		protected override IOrigin FromConfig(ConfigValue a)
+		protected override IOrigin Deserialize(ConfigValue a)
 		{
 			ConfigType valueType = a.ValueType;
 			if (valueType == this.TiepointScaleType)
@@ -90,7 +90,7 @@ internal sealed class RasterSchemaRegistry : ConfiguratorObject<IOrigin>
 				result.SetMatrix(map);
 				return result;
 			}
-			return base.FromConfig(a);
+			return base.Deserialize(a);
 		}
 		[Constructor]
 		public RasterSchemaRegistry()

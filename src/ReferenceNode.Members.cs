@@ -58,4 +58,25 @@ internal abstract partial class ReferenceNode
         /// </summary>
         public T1 aidd => OptionalItem;
     }
+
+    public abstract partial class ValueReference<T0>
+    {
+        /// <summary>Same as <see cref="StoredValue"/>.</summary>
+        public T0 Data => Value;
+    }
+
+    public abstract partial class SingleReference<T0>
+    {
+        /// <summary>True when a child is stored; unlike <see cref="Target"/>, asking creates none.</summary>
+        public bool HasValue => Value != null;
+
+        /// <summary>The stored child, or null; unlike <see cref="Target"/>, asking creates none.</summary>
+        public T0 ValueOrNull => Value;
+    }
+
+    public abstract partial class MultiReference<T0, T1>
+    {
+        /// <summary>Same as <see cref="ResolvedTarget"/>: the one object the key resolves to, or null.</summary>
+        public T1 TargetOrNull => OptionalItem;
+    }
 }

@@ -210,7 +210,7 @@ internal abstract partial class ReferenceNode : PersistableObject {
   /// Owns a single child object: setting it detaches the new child from its old parent and makes
   /// this link its container.
   /// </summary>
-  public abstract class SingleReference<T0> : ObjectReference<T0> where T0 : class, ContextBase {
+  public abstract partial class SingleReference<T0> : ObjectReference<T0> where T0 : class, ContextBase {
     public sealed override bool IsUnset {
       // Always reports unset, whatever is stored.
       get { return true; }

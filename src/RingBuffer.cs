@@ -23,7 +23,7 @@ internal sealed class RingBuffer :
     /// <summary>
     /// Gets the capacity of the underlying queue, in bytes.
     /// </summary>
-    public long ByteCapacity => capacity * sizeof(int);
+    public long ByteSize => capacity * sizeof(int);
 
     /// <summary>
     /// Gets the number of elements available for reading.

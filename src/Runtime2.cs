@@ -28,13 +28,13 @@ internal sealed class Runtime2 : ConfiguratorObject<IScalarFunction>
 
     private readonly ClassType _baseType;
 
-    public override ConfigType BaseKey => _baseType;
+    public override ConfigType Schema => _baseType;
 
     /// <summary>
     /// Dispatches on the exact configuration type. Types not listed here fall through to the base
     /// resolver.
     /// </summary>
-    protected override IScalarFunction FromValueCore(ConfigValue value)
+    protected override IScalarFunction Deserialize(ConfigValue value)
     {
         var type = value.ValueType;
         if (type == CellularType)
@@ -139,7 +139,7 @@ internal sealed class Runtime2 : ConfiguratorObject<IScalarFunction>
             return noise.Transform(other);
         }
 
-        return base.FromValueCore(value);
+        return base.Deserialize(value);
     }
 
     /// <summary>

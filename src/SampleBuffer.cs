@@ -881,7 +881,7 @@ internal abstract class SampleBuffer<T> : IGridLayout2, IBoundedLayout, IBufferV
 		get { return dirty; }
 	}
 
-	public long ByteCount
+	public long ByteSize
 	{
 		get { return ArrayMath<T>.ByteLength(Storage, ElementSize); }
 	}

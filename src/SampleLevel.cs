@@ -47,7 +47,7 @@ internal abstract class SampleLevel : DisposableBase, IBufferView, IEquatable<Sa
 	public int PaddedHeight { get { return PaddedHeight2; } }
 
 	/// <summary>Raw texel buffer size, in bytes. Includes all lower mipmaps recursively.</summary>
-	public long LongByteSize { get { return (PaddedWidth2 * PaddedHeight2 * texelBits >> 3) + ArrayUtil.SizeOf(_mipmap); } }
+	long IBufferView.ByteSize { get { return (PaddedWidth2 * PaddedHeight2 * texelBits >> 3) + ArrayUtil.SizeOf(_mipmap); } }
 
 	/// <summary>Next (lower) mipmap level in the list. May be null if no next level exists.</summary>
 	public SampleLevel NextLevel { get { return _mipmap; } }

@@ -41,7 +41,7 @@ internal sealed class ShapeCodec : ConfiguratorObject<IVectorShape>
   public override ConfigType Schema => RootShape;
 
 
-  protected override IVectorShape Construct(ConfigValue config)
+  protected override IVectorShape Deserialize(ConfigValue config)
   {
     ConfigType type = config.ValueType;
     if (type == AbsoluteShape)
@@ -178,7 +178,7 @@ internal sealed class ShapeCodec : ConfiguratorObject<IVectorShape>
       double offset = config.GetNumber("offset");
       return shape.Scaled(offset);
     }
-    return base.Construct(config);
+    return base.Deserialize(config);
   }
 
 

@@ -21,7 +21,7 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
             return baseSchema;
         }
     }
-    protected override IDataSession __n1f3fc9ca5ea8221fcac930e2(ConfigValue config)
+    protected override IDataSession Deserialize(ConfigValue config)
     {
         ConfigType type = config.ValueType;
         // Dispatch compares the exact schema type. Any other type goes to the base factory.
@@ -50,6 +50,6 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
                 ColorVoid = colorVoid
             };
         }
-        return base.__n1f3fc9ca5ea8221fcac930e2(config);
+        return base.Deserialize(config);
     }
 }

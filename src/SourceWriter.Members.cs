@@ -64,6 +64,14 @@ internal sealed partial class SourceWriter
         WriteLine(text, false);
     }
 
+    /// <summary>
+    /// Marks a position at which the line may be broken, with the given strength.
+    /// </summary>
+    public void Append(int level)
+    {
+        MarkBreak(level);
+    }
+
     public void WriteSpace()
     {
         Space();

@@ -324,7 +324,7 @@ internal sealed partial class SourceWriter : IDisposable
 			this.blankLines = 0;
 		}
 
-		this.NewLine();
+		this.WriteNewLine();
 		this.isContinued = false;
 		this.lastGroup = null;
 	}
@@ -454,7 +454,7 @@ internal sealed partial class SourceWriter : IDisposable
 			this.writer.Write(ch);
 		}
 
-		this.NewLine();
+		this.WriteNewLine();
 	}
 
 	/// <summary>
@@ -679,7 +679,7 @@ internal sealed partial class SourceWriter : IDisposable
 	/// <summary>
 	/// Creates a new break.
 	/// </summary>
-	private void NewLine()
+	private void WriteNewLine()
 	{
 		this.writer.WriteLine();
 		this.lineIndex = 0;
@@ -815,7 +815,7 @@ internal sealed partial class SourceWriter : IDisposable
 					this.segments.PopFront();
 				}
 
-				this.NewLine();
+				this.WriteNewLine();
 
 				this.isContinued = true;
 

@@ -29,9 +29,9 @@ internal abstract class SourceWriterBase : NodeVisitor2
     protected SourceWriter Writer2 => writer;
 
     /// <summary>
-    /// The build target the code is written for; it holds the native code blocks.
+    /// The build target the code is written for; it resolves the native code blocks.
     /// </summary>
-    protected GenerationContext Target => context;
+    protected GenerationContext NameResolver => context;
 
     /// <summary>
     /// Gives the names of declarations, fields and members in the written code.
@@ -151,6 +151,53 @@ internal abstract class SourceWriterBase : NodeVisitor2
         writer.EndLine();
         writer.PopPrefix();
         ResumeMinify();
+    }
+
+    /// <summary>
+    /// Writes the documentation comment of a member; the hint tells which part of the member the
+    /// comment is for (a getter, a setter), or null for the whole.
+    /// </summary>
+    protected void EmitUnwrapped(Symbol node, object hint)
+    {
+        EmitOptional(node.Declarations, hint);
+    }
+
+    /// <summary>
+    /// Writes statements one after another, each on its own line.
+    /// </summary>
+    protected void EmitStatements(IEnumerable<Statement2> statements, object state)
+    {
+        foreach (Statement2 statement in statements)
+        {
+            writer.FlushPending();
+            statement.Accept(this, state);
+        }
+        writer.FlushPending();
+    }
+
+    /// <summary>
+    /// Writes the body of a loop or branch: a block as it stands, a single statement indented on
+    /// the next line.
+    /// </summary>
+    protected void EmitEmbeddedStatement(Statement2 body, object state)
+    {
+        if (body is ExceptionDocumentation)
+        {
+            body.Accept(this, state);
+            return;
+        }
+        writer.Indent();
+        body.Accept(this, state);
+        writer.Outdent();
+    }
+
+    /// <summary>
+    /// Writes the native code region a statement stands for, between its begin and end marker
+    /// lines.
+    /// </summary>
+    protected void EmitGuidTag(IdentifiedNode node, string beginFormat, string endFormat, string fallback)
+    {
+        EmitGuidElement(node.Identifier.StoredValue, BlockKind2.Default, beginFormat, endFormat, fallback);
     }
 
     protected void EmitAll<T>(IEnumerable<T> items) where T : VisitableNode

@@ -930,7 +930,7 @@ internal sealed class OperationFactory : ConfiguratorObject<Drawing>
 
 	#region Properties
 
-	public override ConfigType ResultType
+	public override ConfigType Schema
 	{
 		get
 		{
@@ -942,7 +942,7 @@ internal sealed class OperationFactory : ConfiguratorObject<Drawing>
 
 	#region Methods
 
-	protected override Drawing Construct(ConfigValue value)
+	protected override Drawing Deserialize(ConfigValue value)
 	{
 		var type = value.ValueType;
 
@@ -1023,7 +1023,7 @@ internal sealed class OperationFactory : ConfiguratorObject<Drawing>
 			return Operation.CreateCopy(file, target, resume, timestamp, many);
 		}
 
-		return base.Construct(value);
+		return base.Deserialize(value);
 	}
 
 	#endregion Methods

@@ -103,7 +103,7 @@ internal sealed class TextNode : ContentNode, ISpacingSource, InlineNode, IConte
 /// Splits text into words and also decides whether a space is needed between adjacent runs, so that
 /// a space is written only once.
 /// </summary>
-internal sealed class WordTokenizer
+internal sealed partial class WordTokenizer
 {
 	private BlockKind flags;
 	private bool pending;

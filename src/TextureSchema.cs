@@ -34,14 +34,14 @@ internal sealed class TextureSchema : ConfiguratorObject<IScopeNode>
 
   public
   override
-  ConfigType                                          BaseSchema
+  ConfigType                                          Schema
   {
     get { return  m_symbol; }
   }
 
   protected
   override
-  IScopeNode                                          FromConfig (ConfigValue code)
+  IScopeNode                                          Deserialize (ConfigValue code)
   {
     ConfigType                                        argk = code.ValueType;
 
@@ -138,7 +138,7 @@ internal sealed class TextureSchema : ConfiguratorObject<IScopeNode>
     }
 
 
-    return  base.FromConfig(code);
+    return  base.Deserialize(code);
   }
 
   [Constructor]

@@ -228,7 +228,7 @@ internal sealed class DataSourceSchema : ConfiguratorObject<IFlagged>
         }
     }
 
-    protected override IFlagged FromValueCore(ConfigValue a)
+    protected override IFlagged Deserialize(ConfigValue a)
     {
         var b = a.ValueType;
         if (b == this.PathType)
@@ -250,7 +250,7 @@ internal sealed class DataSourceSchema : ConfiguratorObject<IFlagged>
             return DataSource.FromBytes(IOUtils.FromBase85(a.GetString("data", true)));
         }
 
-        return base.FromValueCore(a);
+        return base.Deserialize(a);
     }
 
     [Constructor]

@@ -225,8 +225,8 @@ sealed class CombineNode: PixelNodeBase
 sealed class PixelSchema:
     ConfiguratorObject<ISelector>
 {
-    public override ConfigType BaseSchema => this.baseSchema;
-    protected override ISelector Instantiate(ConfigValue value)
+    public override ConfigType Schema => this.baseSchema;
+    protected override ISelector Deserialize(ConfigValue value)
     {
         ConfigType type = value.ValueType;
         // Schema types are matched by reference, so a value must have been built from these exact
@@ -346,7 +346,7 @@ sealed class PixelSchema:
         }
         else
         {
-            return base.Instantiate(value);
+            return base.Deserialize(value);
         }
     }
     [Constructor]

@@ -89,8 +89,8 @@ internal sealed class UnitOfMeasure : GeoObject {
     public double ConvertFrom(double value, UnitOfMeasure unit = null) {
         return (unit == null ? value : value * unit.factor) / factor;
     }
-    public override void WriteTo(int version, BinaryStream2 stream) {
-        base.WriteTo(version, stream);
+    public override void Encode(int version, BinaryStream2 stream) {
+        base.Encode(version, stream);
         stream.WriteDouble(factor);
         stream.WriteInt32((int)unitType);
     }

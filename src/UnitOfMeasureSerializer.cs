@@ -3,7 +3,7 @@
 /// to 1.
 /// </summary>
 internal sealed class UnitOfMeasureSerializer : GeoObjectConfigurator<UnitOfMeasure> {
-    protected override UnitOfMeasure FromValue(ConfigValue value) {
+    protected override UnitOfMeasure Deserialize(ConfigValue value) {
         if ((object)value.ValueType == (object)geoSchema) {
             UnitOfMeasure existing;
             // An existing registered unit is returned before a new one is built.
@@ -15,7 +15,7 @@ internal sealed class UnitOfMeasureSerializer : GeoObjectConfigurator<UnitOfMeas
             AnchorPoint unitType = UnitOfMeasure.UnitTypeDescriptor.ReadChild(value, "type");
             return new UnitOfMeasure(factor, unitType, name);
         }
-        return base.FromValue(value);
+        return base.Deserialize(value);
     }
     [Constructor]
     public UnitOfMeasureSerializer() {

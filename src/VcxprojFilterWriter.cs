@@ -87,7 +87,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 // left out of the project.
                 if (!x || item.IsPublic)
                 {
-                    di path = item.ContainingType.irs.aidf;
+                    Context path = item.ContainingType.irs.aidf;
                     path = path.hsm(start, path.aicl - start);
                     str2 = path.apjy("\\");
                 }

@@ -14,12 +14,12 @@ internal sealed class VectorFunctionFactory : ConfiguratorObject<IVectorFunction
     private readonly ClassType vectorType;
     internal readonly ClassType WhirlType;
 
-    public override ConfigType VectorType
+    public override ConfigType Schema
     {
         get { return vectorType; }
     }
 
-    protected override IVectorFunction Construct(ConfigValue value)
+    protected override IVectorFunction Deserialize(ConfigValue value)
     {
         ConfigType type = value.ValueType;
 
@@ -70,7 +70,7 @@ internal sealed class VectorFunctionFactory : ConfiguratorObject<IVectorFunction
             return NoiseFunctionExtensions.ToVector(ScalarNodeBase.NodeRegistry.GetValue(value, "noise"));
 
         // Types not matched above fall to the base handling.
-        return base.Construct(value);
+        return base.Deserialize(value);
     }
 
     [Constructor]

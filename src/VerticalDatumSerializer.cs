@@ -2,7 +2,7 @@
 /// Builds vertical datums from config, returning an already registered one when it matches.
 /// </summary>
 internal sealed class VerticalDatumSerializer : GeoObjectConfigurator<VerticalDatum> {
-    protected override VerticalDatum FromValue(ConfigValue value) {
+    protected override VerticalDatum Deserialize(ConfigValue value) {
         if ((object)value.ValueType == (object)geoSchema) {
             VerticalDatum existing;
             if ((existing = GeoObjectConfigurator<VerticalDatum>.ReadObject(value, (ErrorCollector)null)) != null) {
@@ -11,7 +11,7 @@ internal sealed class VerticalDatumSerializer : GeoObjectConfigurator<VerticalDa
             // With no match, a new datum carries only the name.
             return new VerticalDatum(value.GetString("name", false));
         }
-        return base.FromValue(value);
+        return base.Deserialize(value);
     }
     [Constructor]
     public VerticalDatumSerializer() {

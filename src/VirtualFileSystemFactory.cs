@@ -5,7 +5,7 @@ internal sealed class VirtualFileSystemFactory : ConfiguratorObject<VirtualFileS
     /// <summary>
     /// Values of another schema are left to the base class.
     /// </summary>
-    protected override VirtualFileSystem FromValue( ConfigValue value)
+    protected override VirtualFileSystem Deserialize( ConfigValue value)
     {
         if (value.ValueType == SchemaDescriptor)
         {
@@ -14,7 +14,7 @@ internal sealed class VirtualFileSystemFactory : ConfiguratorObject<VirtualFileS
             IIndexedList<VirtualPathMapping> paths = VirtualPathMapping.Factory.BindList( value.GetChild("paths", false));
             return new VirtualFileSystem(root, paths);
         }
-        return base.FromValue( value);
+        return base.Deserialize( value);
     }
 
     [Constructor]

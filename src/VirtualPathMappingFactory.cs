@@ -1,14 +1,14 @@
 internal sealed class VirtualPathMappingFactory : ConfiguratorObject<VirtualPathMapping> {
     private readonly ClassType schemaDescriptor;
     public override ConfigType Schema => schemaDescriptor;
-    protected override VirtualPathMapping FromValue( ConfigValue value) {
+    protected override VirtualPathMapping Deserialize( ConfigValue value) {
         if (value.ValueType == schemaDescriptor) {
             FilePath path = value.GetChild( "path", false).AsPath;
             FilePath mapped = value.GetChild( "mapped", false).AsPath;
             VirtualPathUsage usage = VirtualPathMapping.UsageFactory.BindMember( value, "usage");
             return new VirtualPathMapping(path, mapped, usage);
         }
-        return base.FromValue( value);
+        return base.Deserialize( value);
     }
 
     [Constructor]

@@ -23,7 +23,7 @@ internal sealed class WidgetConfigParser : ConfiguratorObject<IWorkspace>
             .With("fps", ConfigType.Integer, ConfigValue.NewNumber(100.0), "# >= 0").Build();
     }
 
-    protected override IWorkspace DoFromValue(ConfigValue a)
+    protected override IWorkspace Deserialize(ConfigValue a)
     {
         if (a.ValueType == this.widgetSchema)
         {
@@ -49,7 +49,7 @@ internal sealed class WidgetConfigParser : ConfiguratorObject<IWorkspace>
             return d;
         }
 
-        return base.DoFromValue(a);
+        return base.Deserialize(a);
     }
 
     internal static readonly SingletonBase<WidgetConfigParser> Factory = new DefaultSingleton<WidgetConfigParser>();

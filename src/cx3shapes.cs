@@ -578,12 +578,12 @@ internal sealed class FilterGrammar : ConfiguratorObject<IRouteChecker>
     internal readonly ClassType SkipPattern;
     private readonly ClassType _filterPattern;
 
-    public override ConfigType RootPattern => _filterPattern;
+    public override ConfigType Schema => _filterPattern;
 
     #region Protected
 
     /// <inheritdoc />
-    protected override IRouteChecker FromConfig(ConfigValue value)
+    protected override IRouteChecker Deserialize(ConfigValue value)
     {
         var type = value.ValueType;
 
@@ -595,7 +595,7 @@ internal sealed class FilterGrammar : ConfiguratorObject<IRouteChecker>
         if (ReferenceEquals(type, SkipPattern))
             return ReadSkipFilter.SkipFilter;
 
-        return base.FromConfig(value);
+        return base.Deserialize(value);
     }
 
     #endregion
@@ -806,12 +806,12 @@ internal sealed class ModifierGrammar : ConfiguratorObject<IRouteKey>
     internal readonly ClassType SetPattern;
     internal readonly ClassType ModifyPattern;
 
-    public override ConfigType RootPattern => ModifyPattern;
+    public override ConfigType Schema => ModifyPattern;
 
     #region Protected
 
     /// <inheritdoc />
-    protected override IRouteKey FromConfig(ConfigValue value)
+    protected override IRouteKey Deserialize(ConfigValue value)
     {
         var type = value.ValueType;
 
@@ -856,7 +856,7 @@ internal sealed class ModifierGrammar : ConfiguratorObject<IRouteKey>
 
             return modifier;
         }
-        return base.FromConfig(value);
+        return base.Deserialize(value);
     }
 
     /// <inheritdoc />

@@ -14,8 +14,8 @@ internal sealed class ColorFunctionSchema : ConfiguratorObject<IColorFunction>
 		// when this schema is built.
 		TransformType = ClassType.NewBuilder("Tinman.Noise.Color.Transform", TerrainCacheConfig.Instance).Extends(BaseType).Field("noise", (ConfigType)BaseType, null).Field("other", ConfigType.CreateDeferred("Tinman.Noise.Vector"), null).Build();
 	}
-	public override ConfigType SchemaType => BaseType;
-	protected override IColorFunction CreateFromConfig(ConfigValue d)
+	public override ConfigType Schema => BaseType;
+	protected override IColorFunction Deserialize(ConfigValue d)
 	{
 		ConfigType a = d.ValueType;
 		// Value types are matched by reference against the types built in the constructor. Any
@@ -45,7 +45,7 @@ internal sealed class ColorFunctionSchema : ConfiguratorObject<IColorFunction>
 			IVectorFunction b3 = VectorFunction.Registry.ReadChild(d, "other");
 			return a2.Transform(b3);
 		}
-		return base.CreateFromConfig(d);
+		return base.Deserialize(d);
 	}
 	internal readonly ClassType ColorRampType, ConstantType, OpType, TransformType;
 	private readonly ClassType BaseType;

@@ -53,7 +53,7 @@ internal sealed class ChannelIndex : IAllocator, IBufferView, IOptionSetter, IOp
     /// <summary>
     /// Gets the memory used by the channel arrays, in bytes.
     /// </summary>
-    public long MemoryBytes => ArrayUtil.SizeOf(Coverages) + ArrayUtil.SizeOf(Elevations) + ArrayUtil.SizeOf(Textures) + ArrayUtil.SizeOf(Materials);
+    public long ByteSize => ArrayUtil.SizeOf(Coverages) + ArrayUtil.SizeOf(Elevations) + ArrayUtil.SizeOf(Textures) + ArrayUtil.SizeOf(Materials);
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ChannelIndex" /> class.
