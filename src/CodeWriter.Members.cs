@@ -107,4 +107,7 @@ internal partial class CodeWriter
 
     /// <summary>Writes the separator between a value and its type.</summary>
     public CodeWriter TypeSeparator() => Write(":", false);
+
+    /// <summary>Same as <see cref="lvy(string, WriteMode)"/>.</summary>
+    public CodeWriter Write(string text, WriteMode mode) => lvy(text, mode);
 }

@@ -376,7 +376,7 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	}
 	public ConfigValue SetConfigured(string name, IFactory factory)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).CopyFrom(factory == null ? NullValue : factory.ToConfigValue());
+		ConfigResolver2.Lookup(Fields, name, null).CopyFrom(factory == null ? NullValue : factory.ToConfig());
 		return this;
 	}
 	public ConfigValue SetBool(string name, bool flag)

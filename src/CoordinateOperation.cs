@@ -35,7 +35,7 @@ internal sealed class CoordinateOperation : GeoObject, IBindingLookup, IMeasurer
 
 	public override ConfigValue ToConfigValue()
 	{
-		ConfigValue config = CoordinateOperationXmlSerializer.Instance.GetInstance().OperationSchema.CreateValue().NewInstance().SetConfigured("id", GeoObjectRef.FromObject((INamedItem)this)).SetString("name", this.DisplayName).SetConfigured("method", method);
+		ConfigValue config = CoordinateOperationXmlSerializer.Instance.GetInstance().OperationSchema.CreateValue().NewInstance().SetConfigured("id", GeoObjectRef.FromObject((INamedItem)this)).SetString("name", this.Name).SetConfigured("method", method);
 
 		// Only slots holding a finite value are written; a unit equal to the slot's default is
 		// left out as null.

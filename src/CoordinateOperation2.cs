@@ -106,7 +106,7 @@ internal sealed class CoordinateOperation2 : IHasOpenState, IVectorFactory
         // directions, so inverting it again needs no recomputation.
         if (this.transform != null)
             if (this.inverseTransform == null)
-                this.inverseTransform = this.transform.GetInverse();
+                this.inverseTransform = this.transform.Inverse();
 
         return new CoordinateOperation2(this.inverseTransform, this.transform, this.targetCrs, this.targetFrame, this.sourceCrs, this.sourceFrame);
     }

@@ -46,7 +46,7 @@ internal abstract class CoordinateOperationMethod : GeoObject
 
 	public abstract IRangeValue CreateTransform(Ellipsoid ellipsoid, IMeasurer measurer);
 	[Hook]
-	public virtual void Prepare(CoordinateOperation operation)
+	public virtual void ApplyDefaults(CoordinateOperation operation)
 	{
 	}
 

@@ -82,6 +82,14 @@ internal abstract partial class CppWriterBase
         WriteTemplateHeader(parameters);
     }
 
+    /// <summary>
+    /// Writes the copy constructor and copy assignment operator of a struct.
+    /// </summary>
+    protected void EmitStructOperators(StructDeclaration type)
+    {
+        WriteCopyMembers(type);
+    }
+
     protected List<TypeReference> GetBaseTypes(TypeSymbol2 type)
     {
         return GetEmittedBaseTypes(type);

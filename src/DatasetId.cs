@@ -25,7 +25,7 @@ internal partial struct DatasetId : IEquatable<DatasetId>, IComparable<DatasetId
     }
 }
 
-internal sealed class DatasetIdSerializer : DescriptorBase<DatasetId>
+internal sealed partial class DatasetIdSerializer : DescriptorBase<DatasetId>
 {
     private readonly ClassType _nodeType;
     public override ConfigType Schema { get { return _nodeType; } }

@@ -76,4 +76,10 @@ internal partial class ErrorCollector
         if (scope.Count > FrameStart)
             scope.RemoveAt(scope.Count - 1);
     }
+
+    /// <summary>Reports <paramref name="diagnostic"/> under the part <paramref name="name"/> of the node being checked.</summary>
+    public void Add(string name, Diagnostic2 diagnostic, ExpressionNode at)
+    {
+        Collect(scope.Count == 0 ? name : CurrentPath + "/" + name, diagnostic);
+    }
 }

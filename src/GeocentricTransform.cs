@@ -211,7 +211,7 @@ internal sealed partial class GeocentricTransform
 				// the hot path without throwing.
 				try
 				{
-					sample = CellInfoFactory.vnk(primaryGrid, position);
+					sample = CellInfoFactory.SampleAt(primaryGrid, position);
 				}
 				catch (ArchiveIoException)
 				{
@@ -230,7 +230,7 @@ internal sealed partial class GeocentricTransform
 			Sample sample2;
 			try
 			{
-				sample2 = CellInfoFactory.vnk(secondaryGrid, position2);
+				sample2 = CellInfoFactory.SampleAt(secondaryGrid, position2);
 			}
 			catch (ArchiveIoException)
 			{

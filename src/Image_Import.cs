@@ -252,7 +252,7 @@ internal sealed class ImageImportOperation : Operation
 
 	public override ConfigValue ToConfigValue()
 	{
-		return ImageImportDefinition.Provider.GetInstance().Signature.CreateValue().NewInstance().SetConfigured("input", (IFactory)Input).SetPath("output", Output).Resolve(this);
+		return ImageImportDefinition.Provider.GetInstance().Schema.CreateValue().NewInstance().SetConfigured("input", (IFactory)Input).SetPath("output", Output).Resolve(this);
 	}
 
 	public override string Name
@@ -1113,7 +1113,7 @@ internal sealed class ImageProjectOperation : Operation, IRenderOptions
 
 	public override ConfigValue ToConfigValue()
 	{
-		return ImageProjectDefinition.Provider.GetInstance().Signature.CreateValue().NewInstance().SetConfigured("input", (IFactory)Input).SetConfigured("output", (IFactory)Output).SetConfigured("projection", (IFactory)Projection).SetConfigured("datum", (IFactory)Datum).Resolve(this);
+		return ImageProjectDefinition.Provider.GetInstance().Schema.CreateValue().NewInstance().SetConfigured("input", (IFactory)Input).SetConfigured("output", (IFactory)Output).SetConfigured("projection", (IFactory)Projection).SetConfigured("datum", (IFactory)Datum).Resolve(this);
 	}
 
 	public override string Name

@@ -27,4 +27,10 @@ internal static class NameFormatting
         T target = reference.Resolved;
         return target == null ? reference.Target : Format(style, target);
     }
+
+    public static string Format<T>(NameProvider style, ReferenceNode.MultiReference<Context, T> reference) where T : class, ContextBase
+    {
+        T target = reference.Resolved;
+        return target == null ? reference.Target.ToString() : Format(style, target);
+    }
 }

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Internal representation of a projection method.
 /// </summary>
-internal abstract class ProjectionBase2 : IRangeValue, IHasOpenState
+internal abstract partial class ProjectionBase2 : IRangeValue, IHasOpenState
 {
    /// <summary>
    /// Forward mapping from latitude and longitude in radians to an east/north map point.

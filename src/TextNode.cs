@@ -6,7 +6,7 @@ using System;
 /// Holds one run of inline text, stored with inner whitespace collapsed to single spaces plus flags
 /// recording whether spaces were trimmed at either end.
 /// </summary>
-internal sealed class TextNode : ContentNode, ISpacingSource, InlineNode, IContentNode, ISerializable, IDescribable, CodeNode
+internal sealed partial class TextNode : ContentNode, ISpacingSource, InlineNode, IContentNode, ISerializable, IDescribable, CodeNode
 {
 	private BlockKind flags;
 	private EmphasisKind style;

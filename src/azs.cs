@@ -1112,7 +1112,7 @@ internal abstract class ConfiguratorObject<T> : DescriptorBase<T>, IResolverFact
         if ((value = ToValueCore(instance)) != null) {
             return value.Resolve((object)instance);
         }
-        return instance.ToConfigValue();
+        return instance.ToConfig();
     }
     [Hook]
     public virtual void Apply(ConfigValue value, ErrorCollector errors) {

@@ -1,0 +1,5 @@
+internal sealed partial class TextNode
+{
+    /// <summary>Same as <see cref="Flags"/>: the spaces trimmed at either end of the run.</summary>
+    BlockKind ISpacingSource.Spacing => flags;
+}

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Text;
+
+/// <summary>
+/// The C# generator: writes one .cs file per type through <see cref="CSharpWriter"/>, in a folder
+/// per unit, and reads the native regions ("#region Native {guid}") back out of the written files.
+/// </summary>
+internal sealed class ta : GeneratorBase
+{
+    private readonly NameProvider names = new DefaultNameProvider();
+
+    public override BlockKind2[] ReferencedTypes
+    {
+        get { return new BlockKind2[] { BlockKind2.Default }; }
+    }
+
+    public override bool IsNameAllowed(string fileName)
+    {
+        return fileName.EndsWith(".cs", StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>
+    /// Reports every native region of the generated files with its first line and its text.
+    /// </summary>
+    public override void EmitUnit(BlockHandler writer, ReportHandler p)
+    {
+        string root = ExecutionDirectory.Replace('\\', Path.DirectorySeparatorChar);
+        if (!Directory.Exists(root))
+            return;
+        foreach (string file in Directory.GetFiles(root, "*.cs", SearchOption.AllDirectories))
+        {
+            NativeRegionParser parser = new NativeRegionParser();
+            StringBuilder text = new StringBuilder();
+            int lineNumber = 0;
+            int startLine = 0;
+            foreach (string line in File.ReadLines(file))
+            {
+                lineNumber++;
+                switch (parser.ParseLine(line))
+                {
+                    case LineState.Begin:
+                        text.Clear();
+                        startLine = lineNumber;
+                        break;
+                    case LineState.Inside:
+                        text.AppendLine(line);
+                        break;
+                    case LineState.End:
+                        writer(file, startLine, parser.NativeGuid, BlockKind2.Default, text.ToString());
+                        break;
+                }
+            }
+        }
+    }
+
+    public override void Generate(GenerationContext c)
+    {
+        CleanOutput("*.cs", new string[0]);
+
+        foreach (DeclarationBase e in Types)
+        {
+            // The parts of a partial type are written with their primary declaration.
+            if (e.IsPartial)
+                continue;
+
+            string subPath = e.ContainingType.Unit.Name.GetFullName().ToString();
+            string fileName = $"{ExecutionDirectory}\\{subPath.Replace(".", "\\")}\\{GetClassName(e, false)}.cs";
+            EnsureDirectory(fileName);
+
+            string text;
+            using (StringWriter writer = new StringWriter())
+            {
+                using (SourceWriterBase markup = new CSharpWriter(writer, c))
+                {
+                    ConfigureEmitter(markup);
+                    markup.Scope = Scope;
+                    markup.Header = Scope.CreateHeader(Path.GetFileName(fileName));
+                    markup.Style = this;
+                    e.Accept(markup, null);
+                }
+                text = writer.ToString();
+            }
+
+            WriteOutput(fileName, text);
+        }
+
+        FinishOutput();
+    }
+
+    public override string GetFieldName(Symbol a)
+    {
+        return names.GetFieldName(a);
+    }
+
+    public override string GetMemberName(ParameterDeclaration a)
+    {
+        return names.GetMemberName(a);
+    }
+
+    public override string GetClassName(DeclarationBase a, bool useQualifiers = false)
+    {
+        return names.GetClassName(a, useQualifiers);
+    }
+
+    /// <summary>
+    /// C# output takes the names of the project's naming style as they are; there is nothing to
+    /// check.
+    /// </summary>
+    public override void ValidateSettings()
+    {
+    }
+}
