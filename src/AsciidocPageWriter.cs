@@ -115,19 +115,19 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       Adoc.Space(true);
       switch (node.Operator.Data)
       {
-        case BinaryOperatorKind.BitwiseAnd:
+        case BinaryOperator.BitwiseAnd:
           Adoc.Write("&", false);
           break;
-        case BinaryOperatorKind.Divide:
+        case BinaryOperator.Divide:
           Adoc.Write("/", false);
           break;
-        case BinaryOperatorKind.BitwiseOr:
+        case BinaryOperator.BitwiseOr:
           Adoc.Write("|", false);
           break;
-        case BinaryOperatorKind.ShiftLeft:
+        case BinaryOperator.ShiftLeft:
           Adoc.Write("<<", false);
           break;
-        case BinaryOperatorKind.Subtract:
+        case BinaryOperator.Subtract:
           Adoc.Write("-", false);
           break;
         default:
@@ -151,16 +151,16 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     {
       switch (node.Operator.Data)
       {
-        case ComparisonOperator.Greater:
+        case BinaryOperator.GreaterThan:
           Adoc.Write(">", false);
           break;
-        case ComparisonOperator.GreaterOrEqual:
+        case BinaryOperator.GreaterThanOrEqual:
           Adoc.Write(">=", false);
           break;
-        case ComparisonOperator.Less:
+        case BinaryOperator.LessThan:
           Adoc.Write("<", false);
           break;
-        case ComparisonOperator.LessOrEqual:
+        case BinaryOperator.LessThanOrEqual:
           Adoc.Write("<=", false);
           break;
         default:

@@ -3,5 +3,8 @@
 /// </summary>
 internal enum BlendMode2
 {
-	Normal = 0, Additive = 1
+	Normal = 0, Additive = 1,
+
+	// Scalar operations: add (the default) or subtract.
+	Default = Normal, Add = Normal, Sub = Additive, Subtract = Additive
 }

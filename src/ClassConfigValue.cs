@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A config value that represents an instance of a class type with named fields.
 /// </summary>
-internal sealed class ClassConfigValue : ConfigValue, IStringNode, IStringContainer, ConfigBase
+internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStringContainer, ConfigBase
 {
     /// <summary>
     /// Fixed at construction; a null here makes DeclaredType fall back to ClassType.ObjectType.
@@ -31,7 +31,7 @@ internal sealed class ClassConfigValue : ConfigValue, IStringNode, IStringContai
         get => !this.IsNull;
         set => throw ConfigException.NoConversion("ConfigValue_Class.Bool", ConfigType.Boolean, this.ValueType);
     }
-    public int Count6 => this.table.TotalCount;
+    public int Count => this.table.Count;
     public override IStringNode Fields
     {
         get
@@ -43,7 +43,7 @@ internal sealed class ClassConfigValue : ConfigValue, IStringNode, IStringContai
         }
     }
     public override bool IsNull => this.table == null;
-    public ISequence<string> FieldNames => this.table.Keys;
+    public ISequence<string> Keys => this.table.Keys;
     public override ConfigType ValueType
     {
         get
@@ -63,7 +63,7 @@ internal sealed class ClassConfigValue : ConfigValue, IStringNode, IStringContai
         get
         {
             if (this.table != null)
-                return this.table.DeepSize;
+                return this.table.ajao;
 
             return 0;
         }
@@ -100,7 +100,7 @@ internal sealed class ClassConfigValue : ConfigValue, IStringNode, IStringContai
         return VariableScope.Empty;
     }
     public VariableDeclaration GetSchema(string name) => null;
-    public ConfigType GetFieldType(string name)
+    public ConfigType __n876f3919e19ca9bbad33e883(string name)
     {
         VariableDeclaration field = this.actualType.FindField(name, true);
         if (field == null)
@@ -498,7 +498,7 @@ internal sealed class ClassConfigValue : ConfigValue, IStringNode, IStringContai
         if (this.Fields == null || other == null)
             return false;
 
-        if (this.table.TotalCount != other.Count)
+        if (this.table.Count != other.Count)
             return false;
 
         foreach (string name in this.table.Keys)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Support methods for observable objects.
 /// </summary>
 // ObservableObjectEx
-internal static class ConfigEnumerable<T0> where T0 : class, ConfigBase
+internal static partial class ConfigEnumerable<T0> where T0 : class, ConfigBase
 {
   // GetListRevision
   public static int Sum( IEnumerable<T0> items )

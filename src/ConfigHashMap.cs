@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// A hash map whose keys are compared by the given equality and hash delegates (or the defaults).
 /// </summary>
-internal sealed class ConfigHashMap<TKey, TValue>
+internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2<TKey, TValue>>, IDictionaryBase<TKey, TValue>
 {
     private sealed class KeyComparer : IEqualityComparer<TKey>
     {
@@ -49,9 +49,19 @@ internal sealed class ConfigHashMap<TKey, TValue>
         map = new Dictionary<TKey, TValue>(capacity, new KeyComparer(hash, equality));
     }
 
-    public int Count
+    public override int Count
     {
         get { return map.Count; }
+    }
+
+    public ISequence<TKey> FirstKeys
+    {
+        get { return new ArrayList<TKey>(new List<TKey>(map.Keys).ToArray(), -1, null); }
+    }
+
+    public ISequence<TValue> SecondValues
+    {
+        get { return new ArrayList<TValue>(new List<TValue>(map.Values).ToArray(), -1, null); }
     }
 
     /// <summary>A snapshot of the keys, so the map may change while they are visited.</summary>
@@ -125,5 +135,13 @@ internal sealed class ConfigHashMap<TKey, TValue>
     public void Reset()
     {
         map.Clear();
+    }
+
+    public override IEnumerator<KeyValuePair2<TKey, TValue>> GetEnumerator()
+    {
+        foreach (KeyValuePair<TKey, TValue> pair in map)
+        {
+            yield return new KeyValuePair2<TKey, TValue>(pair.Key, pair.Value);
+        }
     }
 }

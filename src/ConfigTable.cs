@@ -12,7 +12,7 @@ internal sealed class ConfigTable : IStringNode, IStringContainer, ConfigBase
 	private readonly IStringNode parent;
 	private int revision;
 
-	public int TotalCount
+	public int Count
 	{
 		// The parent count is added without removing shadowed names, so a name present in both is
 		// counted twice.
@@ -27,15 +27,15 @@ internal sealed class ConfigTable : IStringNode, IStringContainer, ConfigBase
 				// The key buffer merges local and parent names, so each name appears once.
 				KeyBuffer<string> keys = new KeyBuffer<string>(StringUtil.Comparer, StringUtil.Hasher, 12);
 				keys.AddRange(entries.FirstKeys);
-				keys.AddRange(parent.Names);
+				keys.AddRange(parent.Keys);
 				return keys;
 			}
 			return entries.FirstKeys;
 		}
 	}
-	public int DeepSize
+	public int ajao
 	{
-		get { return revision + ConfigEnumerable<ConfigValue>.SumRevisions(entries.SecondValues) + (parent == null ? 0 : parent.Revision); }
+		get { return revision + ConfigEnumerable<ConfigValue>.SumRevisions(entries.SecondValues) + (parent == null ? 0 : parent.ajao); }
 	}
 
 	public ConfigTable(IStringNode parentNode = null)
@@ -63,7 +63,7 @@ internal sealed class ConfigTable : IStringNode, IStringContainer, ConfigBase
 	{
 		return null;
 	}
-	public ConfigType GetFieldType(string name)
+	public ConfigType __n876f3919e19ca9bbad33e883(string name)
 	{
 		ConfigValue value;
 		if ((value = Find(name)) == null)

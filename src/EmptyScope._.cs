@@ -8,11 +8,11 @@ sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
 	private static readonly ISequence<string> NoKeys = new bbh<string>();
 	
 	
-	public int Count4 {get{return 0;}}
+	public int Count {get{return 0;}}
 	public ISequence<string> Keys {get{return NoKeys;}}
 	
 	
-	public int TotalCount
+	public int ajao
 	{
 		get
 		{

@@ -7,4 +7,9 @@ using System;
 internal enum MirrorMode
 {
 	None = 0, Horizontal = 1, Vertical = 2, Both = 3,
+
+	// Coverage classes: Covered and Uncovered bits, Mixed when both were seen.
+	Covered = Horizontal, Uncovered = Vertical, Mixed = Both,
+	Full = Covered, Complete = Covered, Inside = Covered, Present = Covered,
+	Empty = Uncovered, Outside = Uncovered, Partial = Mixed, ModifySample = Mixed,
 }

@@ -8,9 +8,9 @@ sealed class ScopeProxy : IResolver, IStringNode, IStringContainer, ConfigBase
     internal ScopeProxy(IResolver inner){this.inner = inner;}
 	
 	
-	public int Count5 {get{return inner.Count;}}
-	public ISequence<string> Keys {get{return inner.Names;}}
-	public int TotalCount {get{return inner.ajao;}}
+	public int Count {get{return inner.Count;}}
+	public ISequence<string> Keys {get{return inner.Keys;}}
+	public int ajao {get{return inner.ajao;}}
 	
 	public bool ContainsField(string name)
 	{

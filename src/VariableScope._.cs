@@ -21,13 +21,13 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	/// <summary>
 	/// Count includes the parent's names, because EnsureNames merges them in.
 	/// </summary>
-	public int Count3 {get{EnsureNames(); return names.Length;}}
+	public int Count {get{EnsureNames(); return names.Length;}}
 	public ISequence<string> Keys {get{EnsureNames(); return names;}}
 	/// <summary>
 	/// The sum of parent and local revisions changes whenever either side changes, which is what
 	/// allows names to be cached.
 	/// </summary>
-	public int TotalCount {get{return (parent == null ? 0 : parent.ajao) + LocalRevision;}}
+	public int ajao {get{return (parent == null ? 0 : parent.ajao) + LocalRevision;}}
 	
 	
 	public VariableScope(IStringNode parent = null)
@@ -103,7 +103,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 			{
 				// The pending entry is taken out once it is bound, and the map is dropped when
 				// empty, so each declaration is bound a single time.
-				var z = pendingDeclarations.__ne8e1f3a369195a4364dec018(name, null);
+				var z = pendingDeclarations.Remove(name, null);
 				if (z != null)
 				{
 					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}
@@ -140,7 +140,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 			
 			if (pendingDeclarations != null)
 			{
-				var z = pendingDeclarations.__ne8e1f3a369195a4364dec018(name, null);
+				var z = pendingDeclarations.Remove(name, null);
 				if (z != null)
 				{
 					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}

@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class ConfigScope : IResolver, IStringNode, IStringContainer, ConfigBase {
+internal sealed partial class ConfigScope : IResolver, IStringNode, IStringContainer, ConfigBase {
     [Expression]
     internal readonly FieldSet Script;
     internal readonly IDictionaryBase<string, Producer> Functions;
@@ -11,19 +11,19 @@ internal sealed class ConfigScope : IResolver, IStringNode, IStringContainer, Co
     private readonly IIndexedList<string> imports;
     internal readonly ConfigTable Values;
     internal int ScopeOffset;
-    public int DeclarationCount {
+    public int Count {
         get {
             return Declarations.Length;
         }
     }
-    public ISequence<string> DeclaredNames {
+    public ISequence<string> Keys {
         get {
             return DeclarationsByName.FirstKeys;
         }
     }
     public int NextIndex {
         get {
-            return ScopeOffset + Values.DeepSize;
+            return ScopeOffset + Values.ajao;
         }
     }
     /// <summary>
@@ -78,7 +78,7 @@ internal sealed class ConfigScope : IResolver, IStringNode, IStringContainer, Co
         }
         return null;
     }
-    public ConfigType GetSymbolType(string name) {
+    public ConfigType __n876f3919e19ca9bbad33e883(string name) {
         VariableDeclaration declaration;
         if ((declaration = GetSchema(name)) == null) {
             return null;
@@ -198,7 +198,7 @@ internal sealed class ConfigScope : IResolver, IStringNode, IStringContainer, Co
     /// Assigns into an existing value. A name with no value yet is only accepted if declared here
     /// (imports are not searched) and IsDirectReference holds.
     /// </summary>
-    public void SetVariable(string name, ConfigValue value) {
+    public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value) {
         ConfigValue current;
         if ((current = Values.Find(name, null)) == null) {
             VariableDeclaration declaration = ((IPairCollection<string, VariableDeclaration>)DeclarationsByName).GetValueOrDefault(name, null);

@@ -265,21 +265,23 @@ internal interface IHeaderProvider
 internal interface IResolver : IStringNode, IStringContainer, ConfigBase
 {
     ConfigType LookupSymbol(string name);
-    void Define(string name, ConfigValue value);
+    void __n44eb6066f6a64165dbebab16(string name, ConfigValue value);
 }
 
 internal interface IStringContainer : ConfigBase
 {
     int Count { get; }
-    ISequence<string> Names { get; }
+    ISequence<string> Keys { get; }
     bool ContainsField(string name);
     IStringNode GetSubset(string name);
-    ConfigType GetFieldType(string name);
+    ConfigType __n876f3919e19ca9bbad33e883(string name);
 }
 
 internal interface IStringNode : IStringContainer, ConfigBase
 {
     VariableDeclaration GetSchema(string name);
+    /// <summary>Changes whenever a value in this node or its parents changes.</summary>
+    int ajao { get; }
     /// <summary>
     /// The arguments default to null, so a lookup without arguments passes null rather than an
     /// empty array.

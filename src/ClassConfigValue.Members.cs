@@ -1,0 +1,8 @@
+internal sealed partial class ClassConfigValue
+{
+    /// <summary>The revision of the field table, the same number as <see cref="Version"/>.</summary>
+    public int ajao
+    {
+        get { return Version; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+internal static partial class ConfigEnumerable<T0>
+{
+    /// <summary>The sum of the items' revisions; null items add nothing.</summary>
+    public static int SumRevisions(IEnumerable<T0> items)
+    {
+        return Sum(items);
+    }
+
+    public static int laf(IEnumerable<T0> items)
+    {
+        return Sum(items);
+    }
+}

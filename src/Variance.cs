@@ -1,0 +1,9 @@
+/// <summary>
+/// The variance of a generic parameter: <c>out</c> (covariant) or <c>in</c> (contravariant).
+/// </summary>
+internal enum Variance
+{
+    Invariant,
+    Covariant,
+    Contravariant
+}
