@@ -46,25 +46,6 @@ internal static class ArrayUtil
 
     public static int lnt(int left, int right) => left.CompareTo(right);
 
-    /// <summary>Compares item by item; a shorter prefix orders first, null before any array.</summary>
-    public static int lnt(int[] left, int[] right)
-    {
-        if (left == null || right == null)
-        {
-            return left == null ? (right == null ? 0 : -1) : 1;
-        }
-        int count = Math.Min(left.Length, right.Length);
-        for (int i = 0; i < count; i++)
-        {
-            int result = left[i].CompareTo(right[i]);
-            if (result != 0)
-            {
-                return result;
-            }
-        }
-        return left.Length.CompareTo(right.Length);
-    }
-
     /// <summary>The sign of end - start: 1 forward, -1 backward, 0 for none.</summary>
     public static double Direction(double start, double end) => Math.Sign(end - start);
 
@@ -122,6 +103,20 @@ internal static class ArrayUtil
     public static long GetMemorySize(IBufferView view) => SizeOf(view);
 
     public static long lnt(IBufferView view) => SizeOf(view);
+
+    /// <summary>True where both are null or hold equal items.</summary>
+    public static bool lnt<T>(T[] left, T[] right) => AreEqual(left, right);
+
+    /// <summary>Sets the first count items to value; a negative count sets them all.</summary>
+    public static void lnt(int[] array, int value, int count) => Array.Fill(array, value, 0, count < 0 ? array.Length : count);
+
+    public static void lnt(short[] array, short value, int count) => Array.Fill(array, value, 0, count < 0 ? array.Length : count);
+
+    public static void lnt<T>(T[] source, int sourceIndex, T[] target, int targetIndex, int count) =>
+        Array.Copy(source, sourceIndex, target, targetIndex, count);
+
+    public static int lnt(long current, long required, int numerator, int denominator) =>
+        Grow(current, required, numerator, denominator);
 
     /// <summary>
     /// The capacity after growing current by numerator/denominator, at least required and at most

@@ -56,6 +56,19 @@ internal static class ArrayUtil2<T>
 
     public static T[] Concat(T first, T second) => new[] { first, second };
 
+    public static T[] Concat(T first, T[] rest) => Concat(new[] { first }, rest);
+
+    public static T[] Concat(T[] items, T last) => Concat(items, new[] { last });
+
+    /// <summary>A new array with the items of first followed by those of second.</summary>
+    public static T[] Concat(T[] first, T[] second)
+    {
+        var result = new T[first.Length + second.Length];
+        Array.Copy(first, result, first.Length);
+        Array.Copy(second, 0, result, first.Length, second.Length);
+        return result;
+    }
+
     /// <summary>A list over the first count items (-1: all) of the array, sharing it; null for null.</summary>
     public static ArrayList<T> Wrap(T[] array, int count, Equality<T> equality) =>
         array == null ? null : new ArrayList<T>(array, count, equality);

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Base of all brushes; Width and Height of zero mean the brush has no fixed area.
 /// </summary>
-internal abstract class Brush : DisposableBase, ILayerState, IAcquirable<ILayerState>, Disposable, IDisposableResource, IDisposable, IFactory, IOptioned
+internal abstract partial class Brush : DisposableBase, ILayerState, IAcquirable<ILayerState>, Disposable, IDisposableResource, IDisposable, IFactory, IOptioned
 {
   private readonly int height;
   private readonly int width;
@@ -44,7 +44,7 @@ internal abstract class Brush : DisposableBase, ILayerState, IAcquirable<ILayerS
   }
   public ILayerState Merge(ILayerState other)
   {
-    return new AppendBrush(this, other);
+    return new ReadAccessOperation(this, other);
   }
   public virtual ILayerState Normalize()
   {
@@ -91,11 +91,11 @@ internal abstract class Brush : DisposableBase, ILayerState, IAcquirable<ILayerS
   }
   public ILayerState Invert(ILayerState other)
   {
-    return new InvertBrush(this, other);
+    return new ReadWriteAccessOperation(this, other);
   }
   public virtual ILayerState Overlay(ILayerState other)
   {
-    return new OverlayBrush(this, other);
+    return new WriteAccessOperation(this, other);
   }
   public ILayerState Wrap
     (ILayerCanvas canvas, BufferOptions options = BufferOptions.All, int limit = 1073741823)
@@ -113,7 +113,7 @@ internal abstract class Brush : DisposableBase, ILayerState, IAcquirable<ILayerS
   public ILayerState Subtract(ILayerState other)
   {
     // The operands are reversed compared with Merge, so the other brush is painted first.
-    return new AppendBrush(other, this);
+    return new ReadAccessOperation(other, this);
   }
 
   protected Brush(int width = 0, int height = 0) : base(false)

@@ -249,4 +249,35 @@ internal sealed partial class ClassTypeBuilder
     {
         return this.AddVirtualField(name, type.Name, handler, value);
     }
+
+    public ClassTypeBuilder ChildAdd(IResolverFactory configurator)
+    {
+        return this.WithConfigurator(configurator);
+    }
+
+    public ClassTypeBuilder ChildAdd(string name, ConfigType type, string constraint)
+    {
+        return this.With(name, type, constraint);
+    }
+
+    public ClassTypeBuilder ChildAdd(string name, ConfigType type, ConfigValue value, string constraint = null)
+    {
+        return this.With(name, type, value, constraint);
+    }
+
+    public ClassTypeBuilder ChildAdd(string name, INamed type, ConfigValue value, string constraint = null)
+    {
+        return this.With(name, type, value, constraint);
+    }
+
+    /// <summary>Names the configurator that builds objects from values of the type.</summary>
+    public ClassTypeBuilder ResolvedBy(IResolverFactory configurator)
+    {
+        return this.WithConfigurator(configurator);
+    }
+
+    public ClassType Done()
+    {
+        return this.Build();
+    }
 }

@@ -211,7 +211,7 @@ internal sealed class ConfigArray : ConfigValue
 	}
 	protected override void SerializeContent(ErrorCollector errors)
 	{
-		arrayType.DescribeChildren(errors);
+		arrayType.ReportTo(errors);
 		if (elements == null)
 		{
 			return;

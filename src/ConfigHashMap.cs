@@ -44,6 +44,23 @@ internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2
     {
     }
 
+    /// <summary>Keys are equal when the comparison gives 0.</summary>
+    public ConfigHashMap(Selector<TKey> hash, Comparison2<TKey> comparison, int capacity)
+        : this(hash, (left, right) => comparison(left, right) == 0, capacity)
+    {
+    }
+
+    public ConfigHashMap(Comparison2<TKey> comparison, Selector<TKey> hash, int capacity)
+        : this(hash, comparison, capacity)
+    {
+    }
+
+    /// <summary>Keys compare by the key equality; the map's operations need no value equality.</summary>
+    public ConfigHashMap(Equality<TKey> keyEquality, Equality<TValue> valueEquality, int capacity)
+        : this((Selector<TKey>)null, keyEquality, capacity)
+    {
+    }
+
     public ConfigHashMap(Selector<TKey> hash, Equality<TKey> equality, int capacity)
     {
         map = new Dictionary<TKey, TValue>(capacity, new KeyComparer(hash, equality));

@@ -6,6 +6,9 @@ internal class ConfigMessageFactory : Diagnostic2
     public readonly string Text;
     public readonly ConfigMessageKind Kind;
 
+    /// <summary>The text the message is about, when known; a parse failure uses it to name the line.</summary>
+    public SourceText Input;
+
     public ConfigMessageFactory(string text, ConfigMessageKind kind)
     {
         Text = text;
@@ -62,6 +65,29 @@ internal class ConfigMessageFactory : Diagnostic2
     public static ConfigMessageFactory kti(FilePath path, ConfigMessageKind kind)
     {
         return new ConfigMessageFactory("Directory not found: " + path, kind);
+    }
+
+    /// <summary>The message for a rule that a grammar uses but never defines.</summary>
+    public static ConfigMessageFactory UnresolvedRule()
+    {
+        return new ConfigMessageFactory("Rule is used but not defined.", ConfigMessageKind.Error);
+    }
+
+    /// <summary>
+    /// The exception for this message found by <paramref name="prefix"/> ("prefix: text"), with the
+    /// line and column when this is a parse failure and the input is known.
+    /// </summary>
+    public ParseException WithPrefix(string prefix)
+    {
+        string where = "";
+        ParseDiagnosticBase parse = this as ParseDiagnosticBase;
+        if (parse != null && Input != null)
+        {
+            int line, column;
+            Input.GetPosition(parse.Source.Start, out line, out column);
+            where = " at " + (line + 1) + ":" + (column + 1);
+        }
+        return new ParseException(prefix + ": " + Text + where);
     }
 
     public override string ToString()

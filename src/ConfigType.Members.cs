@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 internal abstract partial class ConfigType
 {
     public static ConfigType Boolean
@@ -14,5 +16,160 @@ internal abstract partial class ConfigType
     public static ConfigType String
     {
         get { return Text; }
+    }
+
+    public static ConfigType BoolType
+    {
+        get { return Bool; }
+    }
+
+    public static ConfigType NumberType
+    {
+        get { return Number; }
+    }
+
+    public static ConfigType Int
+    {
+        get { return Number; }
+    }
+
+    public static ConfigType Real
+    {
+        get { return Number; }
+    }
+
+    public static ConfigType PathType
+    {
+        get { return Path; }
+    }
+
+    public static ConfigType StringType
+    {
+        get { return Text; }
+    }
+
+    public static ConfigType UnknownType
+    {
+        get { return Unknown; }
+    }
+
+    /// <summary>The type of a value that failed to evaluate: the unresolved placeholder.</summary>
+    public static ConfigType Invalid
+    {
+        get { return Unknown; }
+    }
+
+    /// <summary>True for types whose values bit operators treat as whole numbers.</summary>
+    public bool IsInteger
+    {
+        get { return IsNumber || IsValueEnum; }
+    }
+
+    public static ConfigType pax(string name, IReadOnlyList<string> imports, ClassType baseType)
+    {
+        return TryGet(name, imports, baseType);
+    }
+
+    public static ConfigType FindNamed(string name, IReadOnlyList<string> imports, ClassType baseType)
+    {
+        return TryGet(name, imports, baseType);
+    }
+
+    public ConfigValue __n4fece3d9314ac69cb1d255c9()
+    {
+        return CreateValue();
+    }
+
+    public ConfigValue CreateDefaultValue()
+    {
+        return CreateValue();
+    }
+
+    /// <summary>The value a field of this type starts with; enums start at their default member.</summary>
+    public ConfigValue Default()
+    {
+        return CreateValue();
+    }
+
+    public ConfigValue GetDefault()
+    {
+        return Default();
+    }
+
+    public ClassType AsClassType()
+    {
+        return TryAsClass();
+    }
+
+    public ArrayType3 GetArrayType()
+    {
+        return AsArray2();
+    }
+
+    public ArrayType3 MakeArrayType()
+    {
+        return MakeArray();
+    }
+
+    public ArrayType3 ArrayOf()
+    {
+        return MakeArray();
+    }
+
+    public ArrayType3 ToArray()
+    {
+        return MakeArray();
+    }
+
+    public ArrayType3 ToArrayType()
+    {
+        return MakeArray();
+    }
+
+    /// <summary>The array type of this type, as the type of a list field.</summary>
+    public ConfigType GetValue()
+    {
+        return MakeArray();
+    }
+
+    public string GetDisplayName(IReadOnlyList<string> imports = null, ClassType baseType = null)
+    {
+        return GetShortName(imports, baseType);
+    }
+
+    public string ToSourceString(IReadOnlyList<string> imports, ClassType baseType)
+    {
+        return GetShortName(imports, baseType);
+    }
+
+    /// <summary>The expression converted to this type; an expression that does not convert is returned as is.</summary>
+    public ConfigExpression Coerce(ConfigExpression expression)
+    {
+        return Convert(expression);
+    }
+
+    internal ConfigExpression Coerce(ConfigExpression expression, TypeVisitSet visited)
+    {
+        return Convert(expression, visited);
+    }
+
+    /// <summary>True when a value of this type can stand for the value, as it is or converted.</summary>
+    public bool Accepts(ConfigValue value, ConfigType requiredType)
+    {
+        return value.ValueType.IsSameOrSubtype(this) || CanConvert(value, requiredType);
+    }
+
+    /// <summary>
+    /// True when this expected type turns the bare value into an instance of the given type, so the
+    /// instance may be written as that value alone.
+    /// </summary>
+    public bool AcceptsShortForm(ConfigValue value, ConfigType type)
+    {
+        return !value.ValueType.IsSameOrSubtype(this) && CanConvert(value, type);
+    }
+
+    /// <summary>Reports what is wrong with the type; built-in types have nothing to report.</summary>
+    public virtual void ReportTo(ErrorCollector errors)
+    {
     }
 }

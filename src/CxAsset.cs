@@ -457,11 +457,11 @@ internal sealed class ArrayType3 : ConfigType
 		return simplified.ToArray();
 	}
 	
-	public override string GetDisplayName(IReadOnlyList<string> usings = null, ClassType context = null)
+	public override string GetShortName(IReadOnlyList<string> usings = null, ClassType context = null)
 	{	return TextBuilder.Concat(this.element.GetDisplayName(usings, context), "[]");
 	}
 	
-	public override ConfigValue CreateDefaultValue()
+	public override ConfigValue CreateValue()
 	{	return new ConfigArray(this);
 	}
 	
@@ -721,7 +721,7 @@ internal sealed partial class ClassType : ConfigType
 		this.hasHiddenFields = layout.Fields.Length > layout.VisibleFieldCount;
 	}
 	
-	public override ClassType AsClassType()
+	public override ClassType TryAsClass()
 	{	return this;
 	}
 	
@@ -822,7 +822,7 @@ internal sealed partial class ClassType : ConfigType
 		return false;
 	}
 	
-	public override void DescribeChildren(ErrorCollector collector)
+	public override void ReportTo(ErrorCollector collector)
 	{	if (this.fields == null){
 			return;
 		}
@@ -831,7 +831,7 @@ internal sealed partial class ClassType : ConfigType
 		}
 	}
 	
-	public override ConfigValue CreateDefaultValue()
+	public override ConfigValue CreateValue()
 	{	return new ClassConfigValue(this);
 	}
 	

@@ -7,24 +7,11 @@ internal abstract class DomItem : ConfigNode
     private bool? pure;
     private bool? simple;
     private bool? resolved;
-    private Point location;
-    private bool frozen;
-
-    /// <summary>
-    /// True once the node is complete and handed over (a unit held by a library, a library with
-    /// its built-ins); it is not changed after that.
-    /// </summary>
-    public bool IsFrozen => frozen;
 
     /// <summary>
     /// Where the node stands in its source text; empty for a node that was not parsed.
     /// </summary>
-    public Point Location => location;
-
-    /// <summary>
-    /// Same as <see cref="Location"/>: the source range the node covers.
-    /// </summary>
-    public Point Span => location;
+    public Point Location => Span;
 
     /// <summary>
     /// True when evaluating the node has no side effects.
@@ -85,19 +72,9 @@ internal abstract class DomItem : ConfigNode
     {
     }
 
-    internal void Freeze()
-    {
-        frozen = true;
-    }
-
     internal void SetLocation(Point value)
     {
-        location = value;
-    }
-
-    protected void SetSpan(Point value)
-    {
-        location = value;
+        SetSpan(value);
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ internal sealed class EnumType : ConfigType
 
         return false;
     }
-    public override ConfigValue Default()
+    public override ConfigValue CreateValue()
     {
         return new EnumConfigValue(this, this._defaultIndex);
     }

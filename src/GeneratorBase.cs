@@ -43,6 +43,30 @@ internal abstract class GeneratorBase : FileContext, NameProvider
     public abstract void ValidateSettings();
 
     /// <summary>
+    /// Non-public declarations are split off in the second pass, unless the output is for an IDE.
+    /// </summary>
+    internal sealed override void __nddb2ee5d167e3970d20fedf3()
+    {
+        aivq = aivn && !aivr.Has(BuildFlags.jus);
+        ValidateSettings();
+    }
+
+    internal sealed override void __n5cc8e732b5631df299ce9016(BuildTarget target)
+    {
+        Generate(target);
+    }
+
+    internal sealed override void __n975e9af3745c3aacf3f48ae9(BlockHandler writer, ReportHandler p)
+    {
+        EmitUnit(writer, p);
+    }
+
+    /// <summary>
+    /// The generator settings.
+    /// </summary>
+    protected BuildFlags.Values Arguments => aivr;
+
+    /// <summary>
     /// The directory generated files go to.
     /// </summary>
     protected string ExecutionDirectory => aivo;

@@ -173,7 +173,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
                 return Result.Blank;
             }
             target = targetPool.TakeLocked();
-            target.Canvas.Fill(new Sample(-1073741823L, 0L, 0L, 1073741823L, 0), 0, 0, -1, -1, 1);
+            target.Canvas.FillWith(new Sample(-1073741823, 0L, 0L, 1073741823, 0), 0, 0, -1, -1, 1);
             canvas.Clone(region, BufferOptions.Everywhere | BufferOptions.Elevation | BufferOptions.Color | BufferOptions.Normals | BufferOptions.Weights, step, target.Canvas, 0, 0, true);
         }
         catch (ArchiveIoException exception)
@@ -201,13 +201,13 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         target.Filter = elementSink;
         target.Palette = region.Offset(0, 0, 1);
         // From here on, each return gives the target back to the pool.
-        if ((selector.BufferFlags & BufferOptions.Everywhere) == 0 && target.Canvas.Classify(0, 0, -1, -1, 1, false) == MirrorMode.Empty)
+        if ((selector.BufferFlags & BufferOptions.Everywhere) == 0 && target.Canvas.MeasureCoverage(0, 0, -1, -1, 1, false) == MirrorMode.Empty)
         {
             targetPool.ReturnLocked(target);
             return Result.Blank;
         }
         target.Canvas.Scale = canvasScale;
-        target.Canvas.VerticalRange = verticalRange;
+        target.Canvas.CurveMap = verticalRange;
         target.Scale = step;
         ColorBuffer heights = ColorBuffer.Create(target.Width, target.Height);
         selector.Update(target, heights);

@@ -2,7 +2,7 @@
 /// Layered terrain region over a rectangle of a shared backing array. Each layer is allocated
 /// lazily and may be null; a null height layer means every cell counts as fully covered.
 /// </summary>
-internal sealed class HeightmapRegion : IBoundedLayout, IBufferView, IBufferInfo, IOptionSetter, IOptioned
+internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBufferInfo, IOptionSetter, IOptioned
 {
     /// <summary>
     /// Coverage value meaning a cell is fully covered; it is 2^30 - 1. Scaling divides by it, so a

@@ -36,6 +36,10 @@ internal sealed class KeyBuffer<T> : MutableSetBase<T>
     {
     }
 
+    public KeyBuffer(Comparison2<T> comparison, Selector<T> hash, int capacity) : this(hash, comparison, capacity)
+    {
+    }
+
     public KeyBuffer(Selector<T> hash, Comparison2<T> comparison, int capacity)
         : this((left, right) => comparison(left, right) == 0, hash, capacity)
     {

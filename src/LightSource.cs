@@ -40,6 +40,6 @@ internal sealed partial class LightSource : Brush
     {
         source.CopyLayers(target.Canvas, source.PrimaryLayer, source.SecondaryLayer, options, 0, 0, 0, 0, 1, 1, ErrorCode.None);
         target.Canvas.Scale = source.Scale;
-        target.Canvas.CellInfo = source.CellInfo;
+        target.Canvas.CurveMap = source.CellInfo;
     }
 }

@@ -43,8 +43,8 @@ internal sealed partial class MaskSource : Brush
     /// </summary>
     protected override void ApplyLayers(Painter painter, RenderTarget target, BufferOptions options)
     {
-        painter.Paint(canvas, target.Canvas, options);
+        painter.Draw(canvas, target.Canvas, options);
         target.Canvas.Scale = canvas.Scale;
-        target.Canvas.CellInfo = CellInfoFactory.FromCanvas(canvas);
+        target.Canvas.CurveMap = CellInfoFactory.FromCanvas(canvas);
     }
 }

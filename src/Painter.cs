@@ -6,7 +6,7 @@ internal abstract class Painter
 	public readonly int Width;
 	public readonly int Height;
 
-	public abstract void Paint(ILayerCanvas canvas, HeightmapRegion region, BufferOptions options);
+	public abstract void Draw(ILayerCanvas canvas, HeightmapRegion region, BufferOptions options);
 
 	public abstract void Erase(ILayerCanvas canvas, HeightmapRegion region, BufferOptions options);
 }

@@ -2,7 +2,7 @@ internal sealed class ReadAccessOperation : BrushPair {
 
 
 	public override ConfigValue ToConfig() {
-		return BrushSerializer.Instance.GetSettings().appendSchema.CreateRoot().NewInstance().SetConfigured("first", (IFactory)first).SetConfigured("second", (IFactory)second).Resolve(this);
+		return BrushSerializer.Instance.GetInstance().appendSchema.Prototype().NewInstance().SetConfigured("first", (IFactory)first).SetConfigured("second", (IFactory)second).Resolve(this);
 	}
 
 
@@ -16,7 +16,7 @@ internal sealed class ReadAccessOperation : BrushPair {
 	}
 
 
-	protected override void ApplyOperation(Painter a, RenderTarget b, BufferOptions x) {
+	protected override void ApplyLayers(Painter a, RenderTarget b, BufferOptions x) {
 		first.Paint(a, b, x);
 		second.Paint(a, b, x);
 	}

@@ -9,16 +9,16 @@ internal sealed class ReadWriteAccessOperation : BrushPair {
 	}
 
 
-	protected override void ApplyOperation(Painter a, RenderTarget b, BufferOptions x) {
+	protected override void ApplyLayers(Painter a, RenderTarget b, BufferOptions x) {
 		RenderTarget y = b.Derive(second, (BufferOptions)1073741824);
 		first.Paint(a, b, x);
 		second.Paint(a, y, (BufferOptions)1073741824);
 		IntRaster raster;
 		// When y has no raster, nothing is copied back and b keeps only first's painting.
-		if ((raster = y.Canvas.Raster) == null) {
+		if ((raster = y.Canvas.HeightsIfAllocated) == null) {
 			return;
 		}
-		b.Canvas.CopyFrom(raster, x);
+		b.Canvas.MultiplyBy(raster, x);
 	}
 	internal ReadWriteAccessOperation([Borrowed] ILayerState a, [Borrowed] ILayerState b) : base(a, b) {
 	}

@@ -61,6 +61,16 @@ internal static partial class StringUtil
 
     public static int CompareOrdinal(string left, string right) => string.CompareOrdinal(left, right);
 
+    public static int Compare(char left, char right, bool ignoreCase) =>
+        ignoreCase ? char.ToUpperInvariant(left).CompareTo(char.ToUpperInvariant(right)) : left.CompareTo(right);
+
+    /// <summary>Compares count characters of left from leftIndex with at most rightCount of right from rightIndex.</summary>
+    public static int Compare(string left, int leftIndex, int leftCount, string right, int rightIndex, int rightCount, bool ignoreCase)
+    {
+        int result = string.Compare(left, leftIndex, right, rightIndex, Math.Min(leftCount, rightCount), ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+        return result != 0 ? result : leftCount.CompareTo(rightCount);
+    }
+
     public static int CompareStrings(string left, string right) => string.CompareOrdinal(left, right);
 
     public static int Comparer(string left, string right) => string.CompareOrdinal(left, right);

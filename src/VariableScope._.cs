@@ -201,7 +201,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 		if (names != null) {return;}
 		
 		names = new KeyBuffer<string>(StringUtil.knz, StringUtil.koa, 12);
-		if (parent != null) {names.AddRange(parent.Names);}
+		if (parent != null) {names.AddRange(parent.Keys);}
 		names.AddRange(types.FirstKeys);
     }
 }

@@ -1,7 +1,7 @@
 internal sealed class WriteAccessOperation : BrushPair {
 
 
-	protected override void ApplyOperation(Painter a, RenderTarget b, BufferOptions x) {
+	protected override void ApplyLayers(Painter a, RenderTarget b, BufferOptions x) {
 		RenderTarget y = b.Derive(second, (BufferOptions)1073741839);
 		first.Paint(a, y, x);
 		second.Paint(a, b, x);

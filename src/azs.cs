@@ -1131,7 +1131,7 @@ internal abstract class ConfiguratorObject<T> : DescriptorBase<T>, IResolverFact
     protected ConfiguratorObject() {
     }
 }
-internal static class ConfigContextExtensions {
+internal static partial class ConfigContextExtensions {
     public static ConfigType TakeExpectedType(ScopedSettings settings) {
         // Reads and then clears the expected type so it applies to one node only.
         ConfigType type = settings.Find("expected-type") as ConfigType;

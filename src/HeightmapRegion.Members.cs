@@ -1,0 +1,15 @@
+/// <summary>The <see cref="IBoundedLayout"/> view of a region: its place in the shared backing array.</summary>
+internal sealed partial class HeightmapRegion
+{
+    public int Width => width;
+
+    public int Height => height;
+
+    public int Left => stride == 0 ? 0 : offsetX % stride;
+
+    public int Top => stride == 0 ? 0 : offsetX / stride;
+
+    public bool IsSquare => width == height;
+
+    public bool IsEmpty => width <= 0 || height <= 0;
+}
