@@ -171,7 +171,7 @@ internal sealed class ShapeWriter : IItemSink<SampleLevel>
     }
 }
 
-internal static class ResolutionUtil
+internal static partial class ResolutionUtil
 {
     public static IBinder<ErrorCode> Registry => registryHolder.GetInstance();
 

@@ -1,7 +1,7 @@
 using System;
 [Tag]
 [Flag]
-struct BlockKey : IEquatable<BlockKey>
+partial struct BlockKey : IEquatable<BlockKey>
 {
     public readonly static BlockKey Empty;
     public readonly ErrorCode Face;

@@ -4,7 +4,7 @@ using System;
 [SecondMarker]
 [Flag]
 [ApiId( "E05EE871-E217-4BF0-8DE7-88C0CBFFE89B" )]
-internal struct BlockLoadJob<T0, T1, T2> : System.IEquatable< BlockLoadJob<T0, T1, T2> >
+internal partial struct BlockLoadJob<T0, T1, T2> : System.IEquatable< BlockLoadJob<T0, T1, T2> >
 {
   public readonly T0 First;
   public readonly T1 Second;

@@ -39,7 +39,7 @@ internal sealed class CachedView : DelegatingLayer<PyramidSourceData>
         }
     }
 
-    public override void Dispatch(ChangeEvent change)
+    public override void Dispatch(TileVisit change)
     {
         // The cache is invalidated before listeners are notified, so a listener that reads the
         // patch again cannot get stale cached data.

@@ -6,7 +6,7 @@ internal struct CameraPoseAccessor : IGridLayout3<CameraPose>
 {
     public int ComponentCount => 5;
 
-    public SlotKind ComponentKind => SlotKind.Height;
+    public SlotKind Kind => SlotKind.Height;
 
     /// <summary>
     /// Latitude has its own alignment; longitude and heading are angles; height and pitch are

@@ -106,7 +106,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         updateQueue = JobFactory<TileCoverage>.lfi(new JobStartHandler<TileCoverage>(ApplyRegions), "RegionsUpdate", JobPriority.High, CanvasContext, null, null);
     }
     [Synchronized]
-    protected abstract ColorBuffer __n5095d8c3855e6a04badc3786(CubemapRect rect, int level, ErrorCode transform);
+    protected abstract ColorBuffer RenderTile(CubemapRect rect, int level, ErrorCode transform);
     [Synchronized]
     protected abstract void GetTilesFor(IMatchTest<CubemapRect> collector, CubemapRect rect, int step);
     /// <summary>
@@ -477,7 +477,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         CubemapRect rect = job.kzx;
         int level = job.kzy.Level;
         ErrorCode transform = job.kzy.Face;
-        ColorBuffer buffer = this.__n5095d8c3855e6a04badc3786(rect, level, transform);
+        ColorBuffer buffer = this.RenderTile(rect, level, transform);
         // Only the flat layout clips tiles that reach past the grid's right or bottom edge.
         if (gridPosition.Shape == SwitchState.Off)
         {

@@ -1,4 +1,4 @@
-abstract class CanvasSource : DisposableBase, IDataSession, Disposable, IDisposableResource, System.IDisposable, ISequenced, ISourced, ILayerInfo, IFactory
+abstract partial class CanvasSource : DisposableBase, IDataSession, Disposable, IDisposableResource, System.IDisposable, ISequenced, ISourced, ILayerInfo, IFactory
 {
 	int resolution;
 	public abstract ConfigValue __nc52c5cb159fd21bc7eede5ba();

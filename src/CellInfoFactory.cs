@@ -1,4 +1,4 @@
-static class CellInfoFactory
+static partial class CellInfoFactory
 {
     /// <summary>
     /// Takes over the canvas; target defaults to RenderTargets.Default.

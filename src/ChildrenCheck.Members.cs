@@ -16,4 +16,48 @@ internal static partial class ChildrenCheck<T>
         }
         return ret;
     }
+
+    public static bool AllResolved(IReadOnlyList<T> a) => lsn(a);
+
+    /// <summary>True when every element is absent or simple; every element is asked, a null list counts as simple.</summary>
+    public static bool AllSimple(IReadOnlyList<T> a)
+    {
+        bool ret = true;
+        if (a != null)
+        {
+            for (int i = 0; i < a.Length; i++)
+            {
+                ret &= !(a.GetAt(i) is DomItem item) || item.Simple;
+            }
+        }
+        return ret;
+    }
+
+    /// <summary>True when every element is absent or pure; every element is asked, a null list counts as pure.</summary>
+    public static bool AllPure(IReadOnlyList<T> a)
+    {
+        bool ret = true;
+        if (a != null)
+        {
+            for (int i = 0; i < a.Length; i++)
+            {
+                ret &= !(a.GetAt(i) is DomItem item) || item.Pure;
+            }
+        }
+        return ret;
+    }
+
+    /// <summary>True when one of the elements has content.</summary>
+    public static bool HasAny(System.Collections.Generic.IEnumerable<T> a)
+    {
+        if (a != null)
+        {
+            foreach (T x in a)
+            {
+                if (x is DomItem item && item.Contentful)
+                    return true;
+            }
+        }
+        return false;
+    }
 }

@@ -1,4 +1,4 @@
 /// <summary>A node that can be written back as source code.</summary>
-internal interface CodeNode
+internal partial interface CodeNode
 {
 }

@@ -110,4 +110,13 @@ internal partial class CodeWriter
 
     /// <summary>Same as <see cref="lvy(string, WriteMode)"/>.</summary>
     public CodeWriter Write(string text, WriteMode mode) => lvy(text, mode);
+
+    /// <summary>Starts strong (emphasised) text, ended by <see cref="End"/>; plain text has no marks for it.</summary>
+    public CodeWriter BeginStrong() => Open("", "");
+
+    /// <summary>Starts a block, ended by <see cref="End"/>; plain text has no marks for it.</summary>
+    public CodeWriter BeginBlock() => Open("", "");
+
+    /// <summary>Ends the innermost span begun by BeginStrong, BeginBlock or Open.</summary>
+    public CodeWriter End() => Close();
 }

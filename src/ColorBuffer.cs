@@ -1,7 +1,7 @@
 using System;
 
 // color buffer
-internal sealed class ColorBuffer : LongSampleBuffer, IScanner, IFactory {
+internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory {
 	internal RenderFlags2 CachedFlags;
 
 	public static IBinder<ColorBuffer> Cache { get {

@@ -64,3 +64,17 @@ internal static partial class ConfigContextExtensions
         return WriteType(writer, type, expectedType, settings);
     }
 }
+
+/// <summary>SetContext for the scope and the resolver path a parsed expression binds to.</summary>
+internal static partial class ConfigContextExtensions
+{
+    public static void SetContext(ScopedSettings settings, IResolver scope)
+    {
+        SetScope(settings, scope);
+    }
+
+    public static void SetContext(ScopedSettings settings, FilePath resolver)
+    {
+        SetResolver(settings, resolver);
+    }
+}

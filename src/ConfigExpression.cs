@@ -102,7 +102,7 @@ internal abstract class ConfigExpression : SyntaxNode
     public static ConfigExpression ParseExpressionWithScope(string source, IResolver resolver, ConfigType typeExpected, FilePath locationDefault)
     {
         SourceText sourceI = TokenReader.FromString(source);
-        NameSyntax resultx = ParserExtensions.ParseToTree(NameNormalizer.ConfigGrammar.GetRules().Find("expr"), sourceI);
+        NameSyntax resultx = ParserExtensions.ParseToTree(NameNormalizer.ConfigGrammar.GetInstance().GetRule("expr"), sourceI);
         return ConfigExpression.BindExpression(sourceI, resultx, resolver, typeExpected, locationDefault);
     }
     [Factory]

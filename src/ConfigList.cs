@@ -28,4 +28,22 @@ internal sealed class ConfigList
         items.Add(value);
         return value;
     }
+
+    /// <summary>True when an element equals the value.</summary>
+    public bool Contains(ConfigValue value)
+    {
+        foreach (ConfigValue item in items)
+        {
+            if (item.Equals(value))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    public void Clear()
+    {
+        items.Clear();
+    }
 }

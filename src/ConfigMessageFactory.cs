@@ -90,6 +90,9 @@ internal class ConfigMessageFactory : Diagnostic2
         return new ParseException(prefix + ": " + Text + where);
     }
 
+    /// <summary>Same as <see cref="WithPrefix"/>.</summary>
+    public ParseException WithContext(string context) => WithPrefix(context);
+
     public override string ToString()
     {
         return (Kind == ConfigMessageKind.Warning ? "Warning: " : "Error: ") + Text;
@@ -99,5 +102,11 @@ internal class ConfigMessageFactory : Diagnostic2
     public TinmanException ToException(string source)
     {
         return TinmanException.Create(source, Text);
+    }
+
+    /// <summary>The message of a value that failed to evaluate.</summary>
+    public static ConfigMessageFactory InvalidValue()
+    {
+        return new ConfigMessageFactory("Value is invalid.", ConfigMessageKind.Error);
     }
 }

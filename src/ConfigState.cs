@@ -22,6 +22,12 @@ internal struct ConfigState
         get { return Success; }
     }
 
+    /// <summary>The messages of the state; none for an unknown state.</summary>
+    public Diagnostic2[] Diagnostics
+    {
+        get { return diagnostics ?? new Diagnostic2[0]; }
+    }
+
     public bool IsSuccess
     {
         get { return diagnostics != null && diagnostics.Length == 0; }

@@ -172,4 +172,44 @@ internal abstract partial class ConfigType
     public virtual void ReportTo(ErrorCollector errors)
     {
     }
+
+    /// <summary>The type of a value left open: the placeholder type, to which arrays and classes convert.</summary>
+    public static ConfigType Any
+    {
+        get { return Unknown; }
+    }
+
+    public bool IsAny
+    {
+        get { return (object)this == (object)Unknown; }
+    }
+
+    /// <summary>True for a type resolved later, which any value may turn out to match.</summary>
+    public bool IsVariant
+    {
+        get { return this is DeferredType; }
+    }
+
+    /// <summary>The type a constraint's result must convert to: bool.</summary>
+    public static ConfigType pai
+    {
+        get { return Bool; }
+    }
+
+    /// <summary>The type of a declaration with neither a type nor an initializer: the placeholder.</summary>
+    public static ConfigType paj
+    {
+        get { return Unknown; }
+    }
+
+    public ClassType __n445d762989e4e473dabaee6c()
+    {
+        return TryAsClass();
+    }
+
+    /// <summary>The expression converted to this type, as <see cref="Coerce(ConfigExpression)"/>.</summary>
+    public ConfigExpression pax(ConfigExpression expression)
+    {
+        return Convert(expression);
+    }
 }

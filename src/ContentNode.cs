@@ -38,6 +38,9 @@ internal abstract class ContentNode : IContentNode, ISerializable
     /// <summary>Writes this node as documentation source.</summary>
     public abstract void EmitSource(CodeWriter writer, ScopedSettings settings);
 
+    /// <summary>Same as <see cref="EmitSource"/> (the <see cref="CodeNode"/> name).</summary>
+    public void WriteTo(CodeWriter writer, ScopedSettings settings) => EmitSource(writer, settings);
+
     ISerializable ISerializable.Decode(int version, BinaryStream2 stream) => Read(version, stream);
 
     void ISerializable.Encode(int version, BinaryStream2 stream) => Write(version, stream);

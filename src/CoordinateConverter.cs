@@ -70,7 +70,7 @@ where TInput : struct where TInputLayout : struct, IGridLayout3<TInput> where TO
     public IVectorValue<TOutput> Convert(IVectorValue<TInput> points) {
         // The result is tagged with the source datum, even when the target differs.
         IVectorValue<TOutput> result = new InterpolatedTrajectory<TOutput, TOutputLayout>(sourceTransform.GeoReference.Geographic);
-        for (int i = 0; i < points.Count; i++) result.Add(ConvertPoint(points.GetValueAtIndex(i)));
+        for (int i = 0; i < points.PointCount; i++) result.Add(ConvertPoint(points.GetValueAtIndex(i)));
         return result;
     }
 

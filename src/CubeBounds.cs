@@ -9,7 +9,7 @@ using static MathUtil;
 /// </summary>
 [Tag]
 [Inline]
-internal readonly struct CubeBounds : IEquatable<CubeBounds>
+internal readonly partial struct CubeBounds : IEquatable<CubeBounds>
 {
 	public readonly int MinX;
 	public readonly int MaxX;

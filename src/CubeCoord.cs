@@ -5,7 +5,7 @@ using System;
 /// </summary>
 [Tag]
 [Inline]
-struct CubeCoord : IEquatable<CubeCoord>
+partial struct CubeCoord : IEquatable<CubeCoord>
 {
     /// <summary>
     /// Gets a mapper of the <see cref="CubeCoord"/> type.

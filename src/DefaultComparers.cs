@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>The natural order of values (IComparable), and sorting by it.</summary>
-internal static class DefaultComparers<T>
+internal static partial class DefaultComparers<T>
 {
     public static int Compare(T left, T right) => Comparer<T>.Default.Compare(left, right);
 

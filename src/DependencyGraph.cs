@@ -197,6 +197,24 @@ internal sealed class DependencyGraph<T> : DisposableBase
         return cycle;
     }
 
+    /// <summary>Takes out the nodes that depend on nothing left (no outgoing edges): one round of a dependency order.</summary>
+    public T[] TakeIndependent(Comparison2<T> comparison) => RemoveSinks(comparison);
+
+    /// <summary>The nodes not taken out yet; after the last round these form cycles.</summary>
+    public ArrayList<Node> Pending => Remaining;
+
+    /// <summary>The values of the nodes not taken out yet, sorted by the comparison (else in insertion order); the graph keeps them.</summary>
+    public T[] GetRemaining(Comparison2<T> comparison)
+    {
+        var rest = new List<Node>(nodes);
+        rest.Sort((x, y) =>
+        {
+            int result = comparison != null ? comparison(x.Value, y.Value) : 0;
+            return result != 0 ? result : x.Order.CompareTo(y.Order);
+        });
+        return rest.ConvertAll(node => node.Value).ToArray();
+    }
+
     protected override void ReleaseResources()
     {
         nodes.Clear();

@@ -5,7 +5,7 @@
 [Singleton]
 sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
 {
-	private static readonly ISequence<string> NoKeys = new bbh<string>();
+	private static readonly ISequence<string> NoKeys = new EmptyList<string>();
 	
 	
 	public int Count {get{return 0;}}

@@ -67,7 +67,7 @@ internal sealed class EnumConfigValue : ConfigValue
     }
     public override void WriteTo(CodeWriter w, ScopedSettings opts)
     {
-        ConfigType currentScope = ConfigContextExtensions.GetScope(opts);
+        ConfigType currentScope = ConfigContextExtensions.GetCurrentType(opts);
         // The type prefix is left off only when the scope is this enum type.
         if (currentScope == null || !currentScope.Equals(this._ConfigType))
             w.Write(this._ConfigType, opts).Write('.', 1);

@@ -26,7 +26,7 @@ internal sealed class EnumMember : NamedMember, IEquatable<EnumMember>, ICompara
     }
     public override void WriteTo(CodeWriter w, ScopedSettings opts)
     {
-        ConfigType currentScope = ConfigContextExtensions.GetScope(opts);
+        ConfigType currentScope = ConfigContextExtensions.GetCurrentType(opts);
 
         // A reference comparison: the type prefix is left off only when the scope is the owning
         // type object itself.

@@ -73,7 +73,7 @@ internal sealed class EnumType : ConfigType
     {
         NameNormalizer normalizer = ConfigContextExtensions.GetScript(opts);
 
-        w.Write(this.GetQualifiedName(normalizer == null ? null : normalizer.usings, null), false);
+        w.Write(this.GetShortName(normalizer == null ? null : normalizer.usings, null), false);
     }
 
     internal EnumType(string name, EnumMember[] strings, int defaultIndex, bool bitmapped)
@@ -95,7 +95,7 @@ internal sealed class EnumType : ConfigType
 
         // Only constant expressions go on to the base conversion; a non-constant of another type
         // gets no conversion.
-        if (!expression.IsConstant(null))
+        if (!expression.IsConstant)
             return null;
 
         return base.MatchConversion(expression, strict, visited);

@@ -9,7 +9,7 @@ using static MathUtil;
 /// </summary>
 [Tag]
 [Inline]
-internal readonly struct FaceBounds : IEquatable<FaceBounds>
+internal readonly partial struct FaceBounds : IEquatable<FaceBounds>
 {
 	public readonly long MinX;
 	public readonly long MaxX;

@@ -93,4 +93,22 @@ internal sealed partial class FilePath
 
     /// <summary>This path relative to basePath, or fallback when it does not lie under basePath.</summary>
     public FilePath MakeRelative(FilePath basePath, FilePath fallback, bool ignoreCase) => GetRelative(basePath, fallback, ignoreCase);
+
+    /// <summary>The folder a recursive scan starts from when none is given: the root itself.</summary>
+    public static FilePath msj => CurrentDirectory;
+
+    /// <summary>This path resolved against basePath: an absolute path stays as it is, a relative one is appended.</summary>
+    public FilePath ResolveAgainst(FilePath basePath) => isAbsolute ? this : basePath.Append(this);
+
+    /// <summary>The directory of this path (its parent), or null when it has none.</summary>
+    public FilePath GetDirectory() => GetParent();
+
+    /// <summary>A folder path as the file scans give it: with a trailing separator.</summary>
+    public bool IsDirectory => TrailingSeparator;
+
+    /// <summary>True when one of the two paths, read as a wildcard pattern, matches the other.</summary>
+    public bool Covers(FilePath other, bool ignoreCase) => MatchesPattern(Text, other.Text, ignoreCase) || MatchesPattern(other.Text, Text, ignoreCase);
+
+    /// <summary>True when the name pattern matches the last segment of this path.</summary>
+    public bool Covers(string name, bool ignoreCase) => MatchesPattern(name, LastSegment, ignoreCase);
 }

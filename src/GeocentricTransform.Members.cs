@@ -24,6 +24,13 @@ internal sealed partial class GeocentricTransform
         return ToGeocentric(latitude, longitude, 0.0);
     }
 
+    /// <summary>A geodetic position; its height is lifted to the ellipsoid from its vertical reference.</summary>
+    [HotPath]
+    public Vector3 ToGeocentric(GeoPosition position)
+    {
+        return ToGeocentric(position.Coordinates, position.Height, position.Vertical);
+    }
+
     /// <summary>
     /// Geocentric coordinates to a vector of longitude (X, radians), latitude (Y, radians) and
     /// height above the ellipsoid (Z).

@@ -21,4 +21,7 @@ internal static class GeometryUtil
         double r = min / max;
         return max * Math.Sqrt(1.0 + r * r);
     }
+
+    /// <summary>The z component of the cross product of (x1, y1) and (x2, y2).</summary>
+    public static double Cross(double x1, double y1, double x2, double y2) => x1 * y2 - y1 * x2;
 }

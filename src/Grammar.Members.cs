@@ -90,3 +90,25 @@ internal sealed partial class Grammar
     /// <summary>The rule named <paramref name="name"/>, for use in another grammar.</summary>
     public GrammarSymbol appz(string name) => FindRule(name);
 }
+
+/// <summary>The Grammar calls of the C#, contract, version, WKT and config grammars.</summary>
+internal sealed partial class Grammar
+{
+    /// <summary>Same as <see cref="Create(int)"/>.</summary>
+    public static GrammarBuilder Begin(int text) => Create(text);
+
+    /// <summary>Same as <see cref="Create(int)"/>.</summary>
+    public static GrammarBuilder Of(int text) => Create(text);
+
+    /// <summary>The rules by name.</summary>
+    public IDictionaryBase<string, GrammarSymbol> Symbols => RuleMap;
+
+    /// <summary>The rule named <paramref name="name"/>; throws when the grammar has none.</summary>
+    public GrammarSymbol GetSymbol(string name) => GetRule(name);
+
+    /// <summary>Same as <see cref="GetSymbol"/>, for use in another grammar.</summary>
+    public GrammarSymbol Named(string name) => GetRule(name);
+
+    /// <summary>Same as <see cref="GetSymbol"/>, for use in another grammar.</summary>
+    public GrammarSymbol WithName(string name) => GetRule(name);
+}

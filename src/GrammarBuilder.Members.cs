@@ -8,13 +8,16 @@ internal sealed partial class GrammarBuilder
     public GrammarBuilder lpu(GrammarSymbol rule) => AddRule(rule);
 
     /// <summary>Binds <paramref name="creator"/> to the syntax nodes of the kind <paramref name="name"/> (see Grammar.CreatePsi).</summary>
-    public GrammarBuilder lpu(string name, afb creator)
+    public GrammarBuilder lpu(string name, afb creator) => Add(name, new GrammarAction(creator));
+
+    /// <summary>Binds <paramref name="creator"/> to the syntax nodes of the kind <paramref name="name"/> (see Grammar.CreatePsi).</summary>
+    public GrammarBuilder Add(string name, GrammarAction creator)
     {
         if (_grammar.PsiCreators == null)
         {
             _grammar.PsiCreators = new ConfigHashMap<string, GrammarAction>(StringUtil.AreEqual, StringUtil.GetHash, 12);
         }
-        _grammar.PsiCreators.SetValue(name, new GrammarAction(creator));
+        _grammar.PsiCreators.SetValue(name, creator);
         return this;
     }
 
@@ -43,4 +46,31 @@ internal sealed partial class GrammarBuilder
             graph.Dispose();
         }
     }
+}
+
+/// <summary>
+/// The builder calls of the C#, contract, version and WKT grammars: a string names the start rule,
+/// a symbol adds a rule of another grammar, and the last call (given the graph that receives the
+/// references between rules, or null) builds the grammar.
+/// </summary>
+internal sealed partial class GrammarBuilder
+{
+    public GrammarBuilder Add(string name) => SetStartSymbol(name);
+
+    public GrammarBuilder Add(GrammarSymbol rule) => AddRule(rule);
+
+    /// <summary>Builds the grammar; the references between rules go to <paramref name="mapping"/> when it is a <see cref="bbo{T}"/>.</summary>
+    public Grammar Add<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+
+    public GrammarBuilder With(string name) => SetStartSymbol(name);
+
+    public GrammarBuilder With(GrammarSymbol rule) => AddRule(rule);
+
+    public Grammar With<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+
+    public GrammarBuilder PutData(string name) => SetStartSymbol(name);
+
+    public GrammarBuilder PutData(GrammarSymbol rule) => AddRule(rule);
+
+    public Grammar PutData<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
 }

@@ -11,6 +11,7 @@ internal interface GrammarRule : IEquatable<GrammarRule>
     bool Capture { get; }
     bool Match(ParserContext context, bool allowEmpty = true);
     bool Match(char c);
+    bool MatchesChar(char c);
     bool StartsWith(char c);
     bool FindStart(GrammarSymbol symbol, IMutableList<GrammarSymbol> breadcrumb);
     void CollectNames(ObjectIndex2<GrammarRule> rules, ObjectIndex2<string> names);

@@ -69,7 +69,7 @@ internal sealed class GroupFormat : HeightmapFormat
 
 		if (((object)group) == null) return false;
 
-		return EqualityHelper<ISurface>.AreEqual(formats, group.formats);
+		return EqualityHelper<ISurface>.SequenceEqual(formats, group.formats);
 	}
 
 	public override void RenderReversed(HeightmapRegion region, ByteBuffer buffer, VerticalRange range)

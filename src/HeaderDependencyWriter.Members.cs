@@ -8,7 +8,7 @@ sealed partial class HeaderDependencyWriter
     /// </summary>
     string GetIncludeDirectory(DeclarationBase target)
     {
-        string folder = string.Join("/", target.ContainingType.Namespace.Value.GetSegments());
+        string folder = target.ContainingType.irs.aidf.GetSegments().JoinWith("/");
         return string.IsNullOrEmpty(basePath) ? folder : basePath + "/" + folder;
     }
 

@@ -772,7 +772,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         target.SetLong("size", (long)canvas.Count);
         target.SetChild("layers", LayerSet.Descriptor.ToValue(canvas.Options));
         target.SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView((ISourced)canvas));
-        target.SetChild("range", VerticalRange.Descriptor.ToValue(CellInfoFactory.GetRange(canvas)));
+        target.SetChild("range", VerticalRange.Descriptor.ToValue(CellInfoFactory.FromCanvas(canvas)));
         target.SetBool("rectangular", canvas.Layer.Shape == SwitchState.Off);
         target.SetChild("coverage", ErrorFactory.Descriptor.ToValue(canvas.Layer.Kind));
         // Resolution is sampled at the grid centre, at X/2 and Y/2. It is written only when a

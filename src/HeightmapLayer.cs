@@ -147,7 +147,7 @@ sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
         RenderTarget target = targetPool.TakeLocked();
         HeightmapRegion region = canvas.Clone(padded, selector.Options, scale, target.Canvas, 0, 0, copyData);
         region.Scale = canvas.Scale;
-        region.CurveMap = CellInfoFactory.Create(canvas);
+        region.CurveMap = CellInfoFactory.FromCanvas(canvas);
         region.RestrictTo(canvas, padded, scale);
         region.ApplyTransform(0, 0, region.Width3, region.Height3, code);
         target.Scale = scale;

@@ -12,4 +12,7 @@ internal sealed partial class HeightmapRegion
     public bool IsSquare => width == height;
 
     public bool IsEmpty => width <= 0 || height <= 0;
+
+    /// <summary>The layers the region holds.</summary>
+    public BufferOptions Options => layers;
 }

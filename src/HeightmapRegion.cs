@@ -1313,14 +1313,14 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         {
             for (int row = 0; row < rows; row++)
             {
-                Sample.MixWeightedInts(other.SlopeValues, other.Offset(otherX, otherY + row), HeightValues, SlopeValues, Offset(x, y + row), columns, blend);
+                Sample.BlendInts(other.SlopeValues, other.Offset(otherX, otherY + row), HeightValues, SlopeValues, Offset(x, y + row), columns, blend);
             }
         }
         if ((options & BufferOptions.Tint) != 0)
         {
             for (int row = 0; row < rows; row++)
             {
-                Sample.MixWeightedInts(other.TintValues, other.Offset(otherX, otherY + row), HeightValues, TintValues, Offset(x, y + row), columns, blend);
+                Sample.BlendInts(other.TintValues, other.Offset(otherX, otherY + row), HeightValues, TintValues, Offset(x, y + row), columns, blend);
             }
         }
         if ((options & BufferOptions.Mask) != 0)

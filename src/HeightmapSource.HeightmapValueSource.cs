@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Reusable buffers for sampling mesh vertices of a scaled heightmap.
 /// </summary>
-internal sealed class HeightmapMeshBuffers : SampleBufferPool {
+internal sealed class HeightmapMeshBuffers : ChannelBufferCache {
     public readonly ArrayList<Edge> vertices;
     public readonly ArrayList<Int32> indices;
     public readonly LongIntHashTable lookup;

@@ -35,7 +35,7 @@ sealed class HeightmapSource : CanvasSource
 	{
 		get
 		{
-			return source.ampj;
+			return source.Options;
 		}
 	}
 	public override VerticalRange Behavior

@@ -31,9 +31,9 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
                 // An invalid topLeft, which is the schema default, selects the overload that has
                 // no placement or transform.
                 if (topLeft.IsInvalid) {
-                    return CellInfoFactory.Create(dataset, image, validate, materials);
+                    return CellInfoFactory.Import(dataset, image, validate, materials);
                 }
-                return CellInfoFactory.Create(dataset, image, validate, topLeft, transform, materials);
+                return CellInfoFactory.Import(dataset, image, validate, topLeft, transform, materials);
             } finally {
                 dataset.Dispose();
             }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Domain
 /// </summary>
-internal sealed class IContext : DisposableBase
+internal sealed partial class IContext : DisposableBase
 {
   [Borrowed]
   private ThreadLock syncMonitor;

@@ -10,5 +10,7 @@ internal interface IDataStream : ErrorContext
     bool ajnd { get; }
 
     /// <summary>The path of the store.</summary>
-    FilePath ajng { get; }
+    new FilePath ajng { get; }
+
+    FilePath ErrorContext.ajng => ajng;
 }

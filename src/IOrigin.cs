@@ -4,10 +4,10 @@
 /// </summary>
 internal interface IOrigin : ISerializable, System.IEquatable<IOrigin>, IFactory
 {
-	Matrix3 Origin { get; }
+	Matrix3 Matrix { get; }
 
 	[Indexed]
-	int Index { get; }
+	int Size { get; }
 
 	[HotPath]
 	Vector3 Sample(double x, double y);
@@ -18,7 +18,7 @@ internal interface IOrigin : ISerializable, System.IEquatable<IOrigin>, IFactory
 
 	IOrigin Offset(double x, double y);
 
-	IOrigin WithIndex(int index);
+	IOrigin WithSize(int index);
 
 	[HotPath]
 	Point2 Project(double x, double y, double z = 0d);

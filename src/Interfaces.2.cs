@@ -200,7 +200,7 @@ internal interface IReferenced {
     Interval Reference { get; set; }
 }
 internal interface IReadOnlyReference {
-    Interval Extent { get; }
+    Interval TimeRange { get; }
 }
 internal interface IWeighted {
     double Weight { get; set; }
@@ -264,15 +264,15 @@ internal interface IVectorValue<T0> : IBoundedReference, IReadOnlyReference, IMa
     [HotPath]
     T0 GetValueAt(double p0);
     [HotPath]
-    IVectorValue<T0> Rescale(SlotKind p0, double p1, double p2);
+    IVectorValue<T0> Transform(SlotKind p0, double p1, double p2);
     [HotPath]
-    IVectorValue<T0> Rescale(int p0, double p1, double p2);
+    IVectorValue<T0> Transform(int p0, double p1, double p2);
 }
 internal interface IBoundedReference : IReadOnlyReference {
-    int Count { get; }
+    int PointCount { get; }
     Datum Datum { get; }
     int ChannelCount { get; }
-    SlotKind PrimaryKind { get; }
+    SlotKind Kind { get; }
     [HotPath]
     IBoundedReference Resample(GeocentricTransform p0, Interval p1, Interval p2, double p3, bool p4 = true, bool p5 = true);
     [HotPath]
@@ -338,7 +338,7 @@ internal interface IBufferSource<T0> : IIndexedSource2, Disposable, IDisposableR
 }
 internal interface IIndexedSource2 : Disposable, IDisposableResource, System.IDisposable {
     [HotPath]
-    int GetChannelIndex(SlotKind p0);
+    int IndexOfComponent(SlotKind p0);
 }
 /// <summary>
 /// The in and out variance markers have no effect here, because variance applies only to reference
@@ -435,10 +435,10 @@ internal interface IRangeSource<T0> : ICountedSource, IIndexedSource2, Disposabl
     /// <summary>
     /// When omitted, the target range defaults to 0 through 1.
     /// </summary>
-    IRangeSource<T0> Rescale(int p0, double p1 = 0, double p2 = 1);
+    IRangeSource<T0> SetTransform(int p0, double p1 = 0, double p2 = 1);
 }
 internal interface ICountedSource : IIndexedSource2, Disposable, IDisposableResource, System.IDisposable {
-    int RowCount { get; }
+    int ValueCount { get; }
     int ColumnCount { get; }
     int FindColumn(string p0);
     string GetColumnName(int p0);

@@ -49,7 +49,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
     /// <summary>
     /// Datum of the trajectory
     /// </summary>
-    public Datum Frame { get { return datum ?? Datum.Wgs84; } }
+    public Datum Datum { get { return datum ?? Datum.Wgs84; } }
 
     /// <summary>
     /// Time range covered by the points
@@ -67,7 +67,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
     public SlotKind Kind { get { return default(TLayout).Kind; } }
 
     /// <summary>
-    /// A null datum is kept as given; Frame then reports WGS84.
+    /// A null datum is kept as given; Datum then reports WGS84.
     /// </summary>
     public InterpolatedTrajectory(Datum datum = null) {
         this.datum = datum;
@@ -98,7 +98,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
             var previous = lastIndex - 1;
             // Unwrapping needs the previous stored value, so the first point is stored raw.
             for (var component = 0; component < layout.ComponentCount; component++)
-                columns[component][lastIndex] = Interpolator.Unwrap(columns[component][previous], columns[component][lastIndex], layout.GetComponentDomain(component));
+                columns[component][lastIndex] = Interpolator.Unwrap(columns[component][previous], columns[component][lastIndex], layout.GetAlignment(component));
         }
 
         // Always returns true; no point is ever rejected.
@@ -199,7 +199,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
 			var geocentric = transform.ToGeocentric(position);
 
 			// Speed since the previous point
-			double speed = index > 0 ? transform.Unit.Convert(previousPosition.Subtract(geocentric).Length * 1000 / (time - GetKnot(index - 1)), null) : 0;
+			double speed = index > 0 ? transform.Unit.ConvertTo(previousPosition.Subtract(geocentric).Length * 1000 / (time - GetKnot(index - 1)), null) : 0;
 			// Holds this point's position for the next point's speed.
 			previousPosition = geocentric;
 
@@ -443,7 +443,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
         if (component < 0 || component >= columns.Length) return MathUtil.Undefined;
         var result = columns[component][index];
         // Stored values are unwrapped, so they are wrapped back into the component's domain.
-        return Interpolator.Wrap(result, default(TLayout).GetComponentDomain(component));
+        return Interpolator.Wrap(result, default(TLayout).GetAlignment(component));
     }
 
     /// <summary>
@@ -470,7 +470,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
 
         // The component index is not range-checked here, unlike GetChannelValueAtIndex.
         var value = Interpolate(columns[component], index, GetInterpolationWeights(index, time));
-        return Interpolator.Wrap(value, default(TLayout).GetComponentDomain(component));
+        return Interpolator.Wrap(value, default(TLayout).GetAlignment(component));
     }
 
 	/// <summary>

@@ -2,7 +2,7 @@ internal sealed class LasFormat : FormatBase
 {
   public override int MaxDepth => 4;
 
-  public override bool HasExtension(string extension, bool strict = false)
+  public override bool Matches(string extension, bool strict = false)
   {
     return !strict && extension == "las";
   }

@@ -20,4 +20,16 @@ internal sealed partial class LruCache<TData>
     {
         get { return EvictionCandidate; }
     }
+
+    /// <summary>The number of slots; <see cref="KeyAt"/> takes 0 to Count - 1.</summary>
+    public int Count
+    {
+        get { return mEntityCount; }
+    }
+
+    /// <summary>Releases one lock of a slot (see <see cref="Unlock"/>).</summary>
+    public void __nfebe80285d9374d28bd037a9(int entryIndex)
+    {
+        Unlock(entryIndex);
+    }
 }

@@ -4,6 +4,11 @@ using System;
 internal partial struct Matrix3 : IEquatable<Matrix3>
 {
     public static readonly Matrix3 Identity = new Matrix3(1.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 1.0);
+    /// <summary>A matrix of NaNs: no mapping known.</summary>
+    public static readonly Matrix3 Undefined = new Matrix3(double.NaN, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN, double.NaN);
+
+    /// <summary>The diagonal matrix scaling each axis by its factor.</summary>
+    public static Matrix3 Scaling(double x, double y, double z) => new Matrix3(x, 0.0, 0.0, 0.0, y, 0.0, 0.0, 0.0, z);
 
     public double M00, M01, M02;
     public double M10, M11, M12;

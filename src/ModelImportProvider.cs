@@ -25,11 +25,11 @@ private readonly ClassType _Type ;
 /// <summary>
 /// The binary format is read-only, so it never claims an extension for writing.
 /// </summary>
-public override Boolean SupportsExtension ( String extension , Boolean forWriting = false ) { return ! forWriting && "glb" == extension ; }
+public override Boolean Matches ( String extension , Boolean forWriting = false ) { return ! forWriting && "glb" == extension ; }
 
      protected override IDisposableSession CreateReader ( IFlagged input ) { return new GlbReader ( input ) ; }
  
-     internal GlbFormat ( ) : base ( "GLB" , "GL Transmission Format Version 2.0 (binary)" , "model/gltf-binary" , false ) { AddChild ( FormatBase . ModelGroup ) ; }
+     internal GlbFormat ( ) : base ( "GLB" , "GL Transmission Format Version 2.0 (binary)" , "model/gltf-binary" , false ) { AddChild ( FormatBase . ModelFormats ) ; }
  }
 
  sealed class GlbReader : ModelReaderBase
@@ -54,11 +54,11 @@ public override ConfigValue Describe ( ) { return ConfigValue . EmptyValue ; }
 /// <summary>
 /// The JSON format is read-only as well.
 /// </summary>
-public override Boolean SupportsExtension ( String extension , Boolean forWriting = false ) { return ! forWriting && "gltf" == extension ; }
+public override Boolean Matches ( String extension , Boolean forWriting = false ) { return ! forWriting && "gltf" == extension ; }
 
      protected override IDisposableSession CreateReader ( IFlagged input ) { return new GltfModelReader ( input ) ; }
  
-     internal GltfFormat ( ) : base ( "GLTF" , "GL Transmission Format Version 2.0 (JSON)" , "model/gltf+json" , false ) { AddChild ( FormatBase . ModelGroup ) ; }
+     internal GltfFormat ( ) : base ( "GLTF" , "GL Transmission Format Version 2.0 (JSON)" , "model/gltf+json" , false ) { AddChild ( FormatBase . ModelFormats ) ; }
  
      /// <summary>
      /// The binary flag picks "GLB" or "GLTF" as the format name in the message.

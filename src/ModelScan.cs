@@ -238,7 +238,7 @@ internal sealed class ScanOperation : Operation
                 jobProgress.ReportIncrement(1);
 
                 // Pass one blurs the elevation channel of the heightmap with the vertical radius.
-                using (Drawing drawing = CellInfoFactory.Create(heights.Acquire(), heightmap, null, BlurKernel.Create(blurY, BufferOptions.Elevation), RenderFlags2.Statistics | RenderFlags2.Pyramid | RenderFlags2.Compressed, false))
+                using (Drawing drawing = CellInfoFactory.Export(heights.Acquire(), heightmap, null, BlurKernel.Create(blurY, BufferOptions.Elevation), RenderFlags2.Statistics | RenderFlags2.Pyramid | RenderFlags2.Compressed, false))
                     drawing.Execute(jobProgress);
             }
 
@@ -299,7 +299,7 @@ internal sealed class ScanOperation : Operation
                 jobProgress.ReportIncrement(1);
 
                 // Pass two blurs the displacement channel with the horizontal radius.
-                using (Drawing drawing = CellInfoFactory.Create(displacements.Acquire(), heightmap, null, BlurKernel.Create(blurX, BufferOptions.Displacement), RenderFlags2.Statistics | RenderFlags2.Pyramid | RenderFlags2.Compressed, false))
+                using (Drawing drawing = CellInfoFactory.Export(displacements.Acquire(), heightmap, null, BlurKernel.Create(blurX, BufferOptions.Displacement), RenderFlags2.Statistics | RenderFlags2.Pyramid | RenderFlags2.Compressed, false))
                     drawing.Execute(jobProgress);
             }
 

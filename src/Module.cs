@@ -537,7 +537,7 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
         target.Key.Target    = key;
         target.Suffix.Target = ReadString (element, "path-suffix", "");
         target.Prefix.Target = ReadString (element, "full-source", "");
-        ReadInput (element, target.Properties);
+        ReadOptions (element, target.Properties);
     }
 
     static void ReadModule (XmlElement element, Workspace project)

@@ -111,7 +111,7 @@ internal sealed class NameNormalizer : SyntaxNode
 	public static string ToIdentifier(string value)
 	{
 		// Null or empty input maps to "_" so the result is always a valid identifier.
-		if (TextUtil.IsEmpty(value))
+		if (StringUtil.IsEmpty(value))
 		{
 			return "_";
 		}
@@ -662,7 +662,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		// the script has no path. The delimiters at both ends are removed.
 		if (path == null)
 		{
-			path = FilePath.Current.Directory;
+			path = FilePath.CurrentDirectory;
 		}
 		return new HeaderNameExpression(source.GetText(Point.FromTo(range.Start + 1, range.End - 1)), path);
 	}

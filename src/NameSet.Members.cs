@@ -7,6 +7,9 @@ internal sealed partial class NameSet
     /// </summary>
     internal ItemList<DeclarationBase>.ReferenceSlot irt => Items;
 
+    /// <summary>The declarations of this namespace, as a header's member list reads them.</summary>
+    internal IEnumerable<DeclarationBase> Members => Items;
+
     /// <summary>
     /// The namespace name followed by the names of the namespaces that enclose it, innermost
     /// first: "A.B.C", "A.B", "A".

@@ -31,7 +31,7 @@ internal sealed class OcclusionNode : PixelNodeBase
     {
         var heights = target.Canvas.TintGrid;
         // A range of 0 makes the search radius squared the squared target diagonal.
-        var map = new OcclusionMap(heights, target.Canvas.Size.Scale(target.Scale, 1f).X, range == 0 ? target.Width * target.Width + target.Height * target.Height : range * range);
+        var map = new OcclusionMap(heights, target.Canvas.Size.Multiply(target.Scale, 1f).Numerator, range == 0 ? target.Width * target.Width + target.Height * target.Height : range * range);
 
         buffer.Resize(0, 0, -1, -1, 1);
         for (var y = 0; y < heights.Height4; y++)

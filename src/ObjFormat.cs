@@ -1,13 +1,13 @@
 internal sealed class ObjFormat : FormatBase
 {
-  public override bool HasExtension(string extension, bool strict = false)
+  public override bool Matches(string extension, bool strict = false)
   {
     return !strict && extension == "obj";
   }
 
   public override bool ContainsName(string name)
   {
-    return HasExtension(name, false);
+    return Matches(name, false);
   }
 
   protected override IDisposableSession CreateReader(IFlagged source)

@@ -72,4 +72,10 @@ internal sealed partial class ParserContext
 
     /// <summary>Same as <see cref="Reset"/>: prepares the context to parse <paramref name="input"/> with <paramref name="grammar"/>.</summary>
     public ParserContext lrk(Grammar grammar, SourceText input) => Reset(grammar, input);
+
+    /// <summary>Same as <see cref="FromSettings"/>.</summary>
+    internal static ParserContext Create(ScopedSettings settings) => FromSettings(settings);
+
+    /// <summary>Same as <see cref="Reset"/>: the context, ready to parse <paramref name="input"/> with <paramref name="grammar"/>.</summary>
+    public ParserContext WithSource(Grammar grammar, SourceText input) => Reset(grammar, input);
 }

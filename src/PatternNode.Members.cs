@@ -15,4 +15,7 @@ internal abstract partial class PatternNode
     /// Whether the rule accepts the single character c.
     /// </summary>
     public bool Match(char c) => StartsWith(c);
+
+    /// <summary>Same as <see cref="Match(char)"/>.</summary>
+    public bool MatchesChar(char c) => StartsWith(c);
 }

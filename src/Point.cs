@@ -8,6 +8,8 @@ internal partial struct Point : IEquatable<Point>
     public static readonly Point Zero = Empty;
     public static readonly Point Full = new Point(0, int.MaxValue);
     public static readonly Point All = Full;
+    /// <summary>The location of a node whose source range is not known.</summary>
+    public static readonly Point Unknown = Empty;
 
     public int Start;
     public int End;

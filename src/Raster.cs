@@ -54,7 +54,7 @@ internal sealed class Raster : GeoObject
 			{
 				// Only the cube transform reports a nonzero Size, so On means the raster is a cube
 				// map.
-				if (transform.Index != 0)
+				if (transform.Size != 0)
 				{
 					return SwitchState.On;
 				}

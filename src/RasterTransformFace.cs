@@ -6,7 +6,7 @@ internal sealed class RasterTransformFace : RasterTransform {
     private Orientation face;
     private int index;
     private IOrigin raster;
-    public override ConfigValue ToConfigValue() {
+    public override ConfigValue ToConfig() {
         return RasterSchemaRegistry.Instance.GetInstance().CubeFaceType.CreateValue().NewInstance().SetConfigured("raster", (IFactory)raster).SetChild("face", CubemapMath.FaceEnum.ToValue(face)).Resolve(this);
     }
     /// <summary>

@@ -6,7 +6,7 @@ internal sealed class RasterTransformOffset : RasterTransform {
     private double offsetX;
     private double offsetY;
     private IOrigin raster;
-    public override ConfigValue ToConfigValue() {
+    public override ConfigValue ToConfig() {
         return RasterSchemaRegistry.Instance.GetInstance().OffsetType.CreateValue().NewInstance().SetChild("raster", RasterTransform.Registry.ToValue(raster)).SetChild("offset", Converter.Point2Type.ToValue(new Point2(offsetX, offsetY))).Resolve(this);
     }
     /// <summary>

@@ -8,7 +8,7 @@ internal sealed class RasterTransformScale : RasterTransform {
     private double scaleX;
     private double scaleY;
     private IOrigin raster;
-    public override ConfigValue ToConfigValue() {
+    public override ConfigValue ToConfig() {
         return RasterSchemaRegistry.Instance.GetInstance().ScaleType.CreateValue().NewInstance().SetChild("raster", RasterTransform.Registry.ToValue(raster)).SetChild("scale", Converter.Point2Type.ToValue(new Point2(scaleX, scaleY))).Resolve(this);
     }
     public override Matrix3 Matrix {

@@ -104,7 +104,7 @@ internal sealed class RegionPoolOwner : BufferPool
     /// </summary>
     /// <param name="instance">The instance.</param>
     /// <returns>The layers.</returns>
-    protected override int DecideGenerationFlags(IBoundedLayout instance)
+    protected override int GetKind(IBoundedLayout instance)
     {
         // The layer bits are the pool key, so a region is only handed back to callers asking for
         // the same set of layers.

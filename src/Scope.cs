@@ -2,7 +2,7 @@
 /// What a code generator is told about the workspace and project it generates: who owns it, what
 /// it is, its root namespace, its version and the workspace's source text.
 /// </summary>
-internal sealed class Scope
+internal sealed partial class Scope
 {
     public readonly string Owner;
     public readonly string Description;

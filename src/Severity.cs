@@ -3,5 +3,8 @@
 /// </summary>
 internal enum Severity  
 { 
-	Info, Warning, Error
+	Info, Warning, Error,
+
+	// Dataset modes: a saved dataset that was modified is described as Update, otherwise Open.
+	None = Info, Open = Info, Create = Warning, Update = Error
 }

@@ -1,4 +1,4 @@
-internal sealed class SortBuffer : ChannelBuffer, IAllocator
+internal sealed class SortBuffer : ChannelBufferCache, IAllocator
 {
 	public readonly Size2[] Bounds;
 

@@ -7,7 +7,7 @@ internal struct StateVectorAccessor : IGridLayout3<AircraftState>
     /// </summary>
     public int ComponentCount => 7;
 
-    public SlotKind ComponentKind => SlotKind.Altitude;
+    public SlotKind Kind => SlotKind.Altitude;
 
     /// <summary>
     /// Latitude gets its own alignment; pitch, roll and heading are angles; altitude and time are

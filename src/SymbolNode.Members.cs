@@ -5,4 +5,7 @@ internal abstract partial class SymbolNode
     /// any other node counts as resolved.
     /// </summary>
     public bool IsResolved => !(this is IRootProvider provider) || provider.Root != null;
+
+    /// <summary>Writes the node as source code, as <see cref="Emit"/> does.</summary>
+    public virtual void WriteTo(CodeWriter writer, ScopedSettings settings) => Emit(writer, settings);
 }

@@ -17,7 +17,7 @@ internal sealed class TileStateTable : SlotTable<ColorBuffer>
         base.ReleaseResources();
     }
 
-    protected override void DisposeItem(ColorBuffer obj)
+    protected override void OnItemReleased(ColorBuffer obj)
     {
         obj.MarkDirty();
     }

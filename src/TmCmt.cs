@@ -60,7 +60,7 @@ sealed class RenderTarget
                 {
                     // The grid spacing is scaled by Scale on the horizontal axes only, so changing
                     // Scale alters slopes without touching the stored heights.
-                    this.normals.ComputeSecondDerivative(this.Canvas.TintGrid, this.Canvas.Size.Scaled(this.scale, 1f));
+                    this.normals.ComputeSecondDerivative(this.Canvas.TintGrid, this.Canvas.Size.Multiply(this.scale, 1f));
                 }
                 else
                 {
@@ -92,7 +92,7 @@ sealed class RenderTarget
                 this.edgesDirty = false;
                 if ((this.Canvas.Layers & BufferOptions.Elevation) != 0)
                 {
-                    this.edges.ComputeOrientation(this.Canvas.TintGrid, this.Canvas.Size.Scaled(this.scale, 1f));
+                    this.edges.ComputeOrientation(this.Canvas.TintGrid, this.Canvas.Size.Multiply(this.scale, 1f));
                 }
                 else
                 {

@@ -18,7 +18,7 @@ abstract class PixelNodeBase: ISelector, ISelectorSource, IOptioned, IFactory
     public static ISelector Preview(ILayerCanvas canvas, bool shade = true, BufferOptions options = BufferOptions.All)
     {
         BufferOptions flags = canvas.Options & options;
-        VerticalRange range = CellInfoFactory.GetRange(canvas);
+        VerticalRange range = CellInfoFactory.FromCanvas(canvas);
         ISelector node;
         if ((flags & BufferOptions.Texture) != 0)
         {

@@ -8,6 +8,6 @@ internal static class TypeNames
     /// </summary>
     public static Context GetQualifiedName(NameProvider names, DeclarationBase declaration)
     {
-        return declaration.ContainingType.Namespace.Value.Append(names.GetTypeName(declaration, false)).ToContext();
+        return declaration.ContainingType.irs.aidf.Append(names.GetTypeName(declaration, false));
     }
 }

@@ -201,7 +201,7 @@ sealed class VariableDeclaration : NamedMember
 	
 	
 	private static readonly IReadOnlyList<VariableDeclaration> EmptyChildren =
-		new bbi<VariableDeclaration>();
+		new EmptyList<VariableDeclaration>();
 	
 	
 	

@@ -16,7 +16,7 @@ internal static class ViewportExtensions
    {
       scale = Point2.Zero;
       offset = Point2.Zero;
-      Matrix3 matrix = origin.Origin;
+      Matrix3 matrix = origin.Matrix;
       if (matrix.Equals(Matrix3.Identity) || !MathUtil.AreClose(matrix.M12, 0.0) || !MathUtil.AreClose(matrix.M21, 0.0) || !MathUtil.AreClose(matrix.M31, 0.0) || !MathUtil.AreClose(matrix.M32, 0.0) || !MathUtil.AreClose(matrix.M33, 1.0) || MathUtil.AreClose(matrix.M11, 0.0) || MathUtil.AreClose(matrix.M22, 0.0))
       {
          return false;

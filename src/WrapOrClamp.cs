@@ -4,7 +4,7 @@
 [Tag]
 [Flag]
 [Inline]
-internal struct WrapOrClamp
+internal partial struct WrapOrClamp
 {
     private readonly bool clampHigh;
     private readonly bool clampLow;

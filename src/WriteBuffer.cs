@@ -107,7 +107,7 @@ internal sealed class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWrit
             this.table.EnterLock();
             try
             {
-                this.table.MarkDirty(sourceId, new ChangeEvent(this, PatchKey.All));
+                this.table.MarkDirty(sourceId, new TileVisit(this, PatchKey.All));
             }
             catch (ArchiveIoException ex)
             {
@@ -123,7 +123,7 @@ internal sealed class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWrit
         }
     }
 
-    public override void Dispatch(ChangeEvent change)
+    public override void Dispatch(TileVisit change)
     {
         this.table.EnterLock();
         try

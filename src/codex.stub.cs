@@ -127,6 +127,13 @@ internal enum ErrorCode : int
 	Failed = 5,
 	Aborted = 6,
 	Closed = 7,
+	/// <summary>
+	/// As a pixel transform the codes 1..3 are the quarter turns: Rotate90 maps (x, y) to
+	/// (h - 1 - y, x), Rotate270 is its inverse and Rotate180 the half turn.
+	/// </summary>
+	Rotate90 = 1,
+	Rotate270 = 2,
+	Rotate180 = 3,
 }
 
 [System.Flags]

@@ -337,6 +337,17 @@ internal interface IBuilder<T0> : IBinder<T0>, INamed, IDirectoryProvider
     /// </summary>
     IBinder<T0> WithMerger(IMerger<T0> merger);
     void RegisterDefault(string name, T0 value, string description = null);
+    /// <summary>Orders the registered values by the comparer.</summary>
+    IBuilder<T0> WithComparer(System.Collections.Generic.IComparer<T0> comparer);
+    void Add(string name, T0 value, string description = null) => Register(name, value, description);
+    void AddItem(string name, T0 value, string description = null) => Register(name, value, description);
+    void __n420da12aa88e2e25483af6dd(string name, T0 value, string description = null) => Register(name, value, description);
+    void AddDefault(string name, T0 value, string description = null) => RegisterDefault(name, value, description);
+    IBuilder<T0> Build(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
+    IBuilder<T0> Finish(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
+    IBuilder<T0> Prepare(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
+    IBuilder<T0> __n30c3185ea1a1cf4601c9e0d3(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
+    IBuilder<T0> __n58f7625200e238e260a70b56(System.Collections.Generic.IComparer<T0> comparer) => WithComparer(comparer);
 }
 
 internal interface IResolverFactory : INamed, IDirectoryProvider

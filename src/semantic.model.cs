@@ -1,7 +1,7 @@
 /// <summary>
 /// Heightmap samples stored as one array per channel.
 /// </summary>
-internal sealed class ChannelIndex : IAllocator, IBufferView, IOptionSetter, IOptioned
+internal sealed partial class ChannelIndex : IAllocator, IBufferView, IOptionSetter, IOptioned
 {
     /// <summary>
     /// The coverages.

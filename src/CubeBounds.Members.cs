@@ -1,0 +1,9 @@
+using System;
+
+internal readonly partial struct CubeBounds
+{
+    /// <summary>The box between two corners given in any order.</summary>
+    public static CubeBounds Create(int x1, int y1, int z1, int x2, int y2, int z2) => FromCorners(x1, y1, z1, x2, y2, z2);
+
+    public static CubeBounds Create(Edge corner1, Edge corner2) => FromCorners(corner1, corner2);
+}

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+/// <summary>
+/// The C++ generator. Every declaration gets a header (<see cref="CodexHeaderWriter"/>, ".h");
+/// classes, structs and interfaces also get a definitions file (<see cref="CppHeaderWriter"/>),
+/// ".hpp" for a generic type, ".cpp" otherwise. Files go to one folder per namespace part below the
+/// project's target namespace; with internals split off, non-public declarations go to an
+/// "__internals__" subfolder. Hand-written files may sit beside the generated ones: they are
+/// never deleted, and <see cref="IsNameAllowed"/> tells them apart.
+/// </summary>
+internal sealed class ElementFilter : GeneratorBase, NameProvider
+{
+    private const string InternalsFolder = "__internals__";
+
+    private readonly NameProvider names = new DefaultNameProvider();
+
+    public override BlockKind2[] ReferencedTypes
+    {
+        get { return new BlockKind2[] { BlockKind2.Default, BlockKind2.Declaration, BlockKind2.ClassBody, BlockKind2.FilePrologue }; }
+    }
+
+    /// <summary>
+    /// With internals split off, headers of non-public types are included from the internals folder.
+    /// </summary>
+    public bool UsesInternalsFolder => aivq;
+
+    /// <summary>
+    /// True for a declaration that gets generated files: not the secondary part of a partial type
+    /// and not a static class holding extension methods only.
+    /// </summary>
+    public static bool kbd(DeclarationBase item)
+    {
+        return !item.IsPartial && !item.AllMethodsFlagged;
+    }
+
+    /// <summary>
+    /// True for a declaration that also gets a definitions file: a class (but not one marked
+    /// special, which gets a header only), a struct or an interface.
+    /// </summary>
+    public static bool kbc(DeclarationBase item)
+    {
+        return kbd(item) && (item is ClassSymbol2 && !item.IsMarkedSpecial || item is StructDeclaration || item is AnnotatedNode);
+    }
+
+    /// <summary>
+    /// True for a type whose header takes part in the include graph.
+    /// </summary>
+    public static bool IsIncluded(DeclarationBase type) => kbd(type);
+
+    /// <summary>
+    /// True for a type that has a definitions file; for a generic type that is its template header.
+    /// </summary>
+    public static bool Matches(DeclarationBase type) => kbc(type);
+
+    /// <summary>
+    /// True for a member that the definitions file defines: not an extension method (written with
+    /// its type), not abstract (nothing to define), and not a generic method of a non-generic
+    /// owner (its body stays inline in the header).
+    /// </summary>
+    public static bool IsEmittable(Symbol symbol)
+    {
+        if (symbol.IsDelegated || symbol.IsAbstract)
+            return false;
+        ClassSymbol3 method = symbol as ClassSymbol3;
+        return method == null || !method.HasTypeParameters || method.RequiredOwner.HasChildren;
+    }
+
+    /// <summary>
+    /// The header of a declaration; relative to the output folder when <paramref name="relative"/>
+    /// is set, else full.
+    /// </summary>
+    public FilePath kbc(DeclarationBase item, bool relative)
+    {
+        return GetPath(item, ".h", relative);
+    }
+
+    /// <summary>
+    /// The definitions file of a declaration; relative to the output folder when
+    /// <paramref name="relative"/> is set, else full.
+    /// </summary>
+    public FilePath kbd(DeclarationBase item, bool relative)
+    {
+        return GetPath(item, item.HasChildren ? ".hpp" : ".cpp", relative);
+    }
+
+    /// <summary>
+    /// Same as <see cref="IsNameAllowed"/>.
+    /// </summary>
+    public bool __n994cd444ab4e4fb9fbddbc30(string fileName) => IsNameAllowed(fileName);
+
+    /// <summary>
+    /// True for a file this generator writes; a relative name is taken from the output folder.
+    /// </summary>
+    public override bool IsNameAllowed(string fileName)
+    {
+        string full = FullPath(fileName);
+        foreach (DeclarationBase item in Types)
+        {
+            if (!kbd(item))
+                continue;
+            if (PathEquals(FullPath(kbc(item, true).ToString()), full))
+                return true;
+            if (kbc(item) && PathEquals(FullPath(kbd(item, true).ToString()), full))
+                return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Reports the native blocks of the generated files: NATIVE_REGION blocks as Default and
+    /// NATIVE_INCLUDE blocks as Include; NATIVE_BLOCK blocks are Declaration blocks in a definitions
+    /// file, and in a header the file prologue for the first block of an id, class body after it.
+    /// </summary>
+    public override void EmitUnit(BlockHandler writer, ReportHandler p)
+    {
+        string root = FullPath("");
+        if (!Directory.Exists(root))
+            return;
+        foreach (string file in Directory.GetFiles(root, "*.*", SearchOption.AllDirectories))
+        {
+            bool header = file.EndsWith(".h", StringComparison.OrdinalIgnoreCase);
+            if (!header && !file.EndsWith(".hpp", StringComparison.OrdinalIgnoreCase) && !file.EndsWith(".cpp", StringComparison.OrdinalIgnoreCase))
+                continue;
+            HashSet<Guid> seen = new HashSet<Guid>();
+            StringBuilder text = new StringBuilder();
+            string endMarker = null;
+            BlockKind2 kind = BlockKind2.Default;
+            Guid id = Guid.Empty;
+            int lineNumber = 0, startLine = 0;
+            foreach (string line in File.ReadLines(file))
+            {
+                lineNumber++;
+                string trimmed = line.Trim();
+                if (endMarker == null)
+                {
+                    string name;
+                    if (!TryParseMarker(trimmed, "_BEGIN", out name, out id))
+                        continue;
+                    if (name == "NATIVE_REGION")
+                        kind = BlockKind2.Default;
+                    else if (name == "NATIVE_INCLUDE")
+                        kind = BlockKind2.Include;
+                    else if (name == "NATIVE_BLOCK")
+                        kind = !header ? BlockKind2.Declaration : seen.Add(id) ? BlockKind2.FilePrologue : BlockKind2.ClassBody;
+                    else
+                        continue;
+                    endMarker = name + "_END";
+                    startLine = lineNumber;
+                    text.Clear();
+                }
+                else
+                {
+                    string name;
+                    Guid endId;
+                    if (TryParseMarker(trimmed, "_END", out name, out endId) && name + "_END" == endMarker && endId == id)
+                    {
+                        writer(file, startLine, id, kind, text.ToString());
+                        endMarker = null;
+                    }
+                    else
+                        text.AppendLine(line);
+                }
+            }
+        }
+    }
+
+    public override void Generate(GenerationContext c)
+    {
+        WriterCache cache = new WriterCache(null, this);
+        string includeName = aivv == null ? Scope.ProjectName : aivv.JoinWith("/");
+        foreach (DeclarationBase e in Types)
+        {
+            if (!kbd(e))
+                continue;
+            WriteFile(kbc(e, false).ToString(), c, includeName, false, e, cache);
+            if (kbc(e))
+                WriteFile(kbd(e, false).ToString(), c, includeName, true, e, cache);
+        }
+        FinishOutput();
+    }
+
+    public override string GetFieldName(Symbol a)
+    {
+        return names.GetFieldName(a);
+    }
+
+    public override string GetMemberName(ParameterDeclaration a)
+    {
+        return names.GetMemberName(a);
+    }
+
+    public override string GetClassName(DeclarationBase a, bool useQualifiers = false)
+    {
+        return names.GetClassName(a, useQualifiers);
+    }
+
+    /// <summary>
+    /// C++ output takes the names of the project's naming style as they are; there is nothing to
+    /// check.
+    /// </summary>
+    public override void ValidateSettings()
+    {
+    }
+
+    /// <summary>
+    /// Writes the header or, with <paramref name="definitions"/> set, the definitions file of a
+    /// declaration.
+    /// </summary>
+    private void WriteFile(string fileName, GenerationContext c, string includeName, bool definitions, DeclarationBase e, WriterCache cache)
+    {
+        EnsureDirectory(fileName);
+        StringWriter writer = new StringWriter();
+        using (CppWriterBase markup = definitions ? (CppWriterBase)new CppHeaderWriter(writer, c, includeName) : new CodexHeaderWriter(writer, c, includeName))
+        {
+            ConfigureEmitter(markup);
+            markup.Scope = Scope;
+            markup.Header = Scope.CreateHeader(Path.GetFileName(fileName.Replace('\\', '/')));
+            markup.Style = this;
+            markup.CurrentScope = cache;
+            markup.EmitApiMacro = true;
+            // The writer is disposed before ToString, so its pending text is flushed.
+            e.Accept(markup, null);
+        }
+        WriteOutput(fileName, writer.ToString());
+    }
+
+    /// <summary>
+    /// The file of a declaration: one folder per namespace part below the target namespace, the
+    /// internals folder for a split-off non-public type, then the type name and extension.
+    /// </summary>
+    private FilePath GetPath(DeclarationBase item, string extension, bool relative)
+    {
+        Context space = item.ContainingType.irs.aidf;
+        int start = aivv == null || !space.Includes(aivv) ? 0 : aivv.aicl;
+        StringBuilder path = new StringBuilder();
+        if (space.aicl > start)
+            path.Append(space.hsm(start, space.aicl - start).apjy("/")).Append('/');
+        if (UsesInternalsFolder && InternalsHelper.IsInternal(item))
+            path.Append(InternalsFolder).Append('/');
+        path.Append(GetTypeName(item)).Append(extension);
+        FilePath file = FilePath.mtf(path.ToString());
+        return relative ? file : FilePath.mtf(aivo).mtf(file);
+    }
+
+    private string GetTypeName(DeclarationBase item) => ((NameProvider)this).GetTypeName(item, false);
+
+    private string FullPath(string fileName)
+    {
+        return Path.GetFullPath(Path.Combine(aivo.Replace('\\', '/'), fileName.Replace('\\', '/')));
+    }
+
+    private static bool PathEquals(string a, string b)
+    {
+        return string.Equals(a, b, Path.DirectorySeparatorChar == '\\' ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+    }
+
+    /// <summary>
+    /// Reads a marker line such as NATIVE_BLOCK_BEGIN ("guid"): the marker name before the suffix
+    /// and the id.
+    /// </summary>
+    private static bool TryParseMarker(string line, string suffix, out string name, out Guid id)
+    {
+        name = null;
+        id = Guid.Empty;
+        int open = line.IndexOf("(\"", StringComparison.Ordinal);
+        int close = line.LastIndexOf("\")", StringComparison.Ordinal);
+        if (open < 0 || close <= open)
+            return false;
+        string head = line.Substring(0, open).TrimEnd();
+        if (!head.StartsWith("NATIVE_", StringComparison.Ordinal) || !head.EndsWith(suffix, StringComparison.Ordinal))
+            return false;
+        name = head.Substring(0, head.Length - suffix.Length);
+        return Guid.TryParse(line.Substring(open + 2, close - open - 2), out id);
+    }
+}

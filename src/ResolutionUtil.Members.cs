@@ -1,0 +1,25 @@
+using System;
+
+internal static partial class ResolutionUtil
+{
+    /// <summary>
+    /// Turns the point (x, y) about the centre (centerX, centerY) by the quarter turns of the
+    /// transform; Rotate90 sends the x axis to the y axis. Other codes leave the point unchanged.
+    /// </summary>
+    public static Size2 Rotate(int x, int y, ErrorCode transform, int centerX, int centerY)
+    {
+        int dx = x - centerX;
+        int dy = y - centerY;
+        switch (transform)
+        {
+            case ErrorCode.Rotate90:
+                return new Size2(centerX - dy, centerY + dx);
+            case ErrorCode.Rotate270:
+                return new Size2(centerX + dy, centerY - dx);
+            case ErrorCode.Rotate180:
+                return new Size2(centerX - dx, centerY - dy);
+            default:
+                return new Size2(x, y);
+        }
+    }
+}

@@ -1,0 +1,4 @@
+internal partial struct Vector32
+{
+    public Vector32 Subtract(float x, float y, float z) => new Vector32(X - x, Y - y, Z - z);
+}
