@@ -28,7 +28,7 @@ internal sealed class AnyShapeFormat : ShapeFormat2
             format = (ShapeFormat2)format.FirstChild)
         {
             // The suffix is lowercased first, so "GeoJSON" and "geojson" both match.
-            if (format.IsFlagged(pathName, isDir))
+            if (format.Matches(pathName, isDir))
             {
                 try
                 {

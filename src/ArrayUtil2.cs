@@ -73,6 +73,9 @@ internal static class ArrayUtil2<T>
     public static ArrayList<T> Wrap(T[] array, int count, Equality<T> equality) =>
         array == null ? null : new ArrayList<T>(array, count, equality);
 
+    /// <summary>A list of the given items.</summary>
+    public static ArrayList<T> Wrap(params T[] items) => Wrap(items, -1, null);
+
     public static ArrayList<T> AsSequence(T[] array, int count, Equality<T> equality) => Wrap(array, count, equality);
 
     public static ArrayList<T> pgb(T[] array, int count, Equality<T> equality) => Wrap(array, count, equality);

@@ -64,10 +64,10 @@ internal sealed class ConfigBinaryExpression : ConfigExpression
         this.right.CollectNodes(point, nodes);
     }
 
-    public override void ReportTo(ErrorCollector errors)
+    public override void Validate(ErrorCollector errors)
     {
-        this.left.ReportTo(errors);
-        this.right.ReportTo(errors);
+        this.left.Validate(errors);
+        this.right.Validate(errors);
         // A read-only result type means an operand type is unknown. Those operands have already
         // reported their own errors, so the conversion checks are skipped.
         ConfigType resultType = base.ResultType;

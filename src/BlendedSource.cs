@@ -130,7 +130,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
         base.ReleaseResources();
     }
 
-    protected override Result Evaluate(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
+    protected override Result FillTile(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
     {
         var result = ((IRenderSurface<ColorBuffer>)this.second).RenderAt(orientation, level, x, y, buffer, offsetX, offsetY);
 
@@ -200,7 +200,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
         ((IRenderTarget)second).Snapshot(coverage);
     }
 
-    protected override bool Render(Orientation orientation, int level, int x, int y)
+    protected override bool HasTile(Orientation orientation, int level, int x, int y)
     {
         // Coverage mirrors Evaluate: a hit in the second is enough for a union, and a miss in the
         // second is enough to exclude a tile from an intersection.
@@ -219,7 +219,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
         return ((IRenderTarget)wrapped).Contains(orientation, level, x, y);
     }
 
-    internal BlendedSource([Borrowed] PyramidSourceData first, [Borrowed] PyramidSourceData second, BlendMode4 mode, Toggle toggle, int scale) : base(first, first.Layer.Kind, first.Top, first.Width, first.Left)
+    internal BlendedSource([Borrowed] PyramidSourceData first, [Borrowed] PyramidSourceData second, BlendMode4 mode, Toggle toggle, int scale) : base(first, first.Layer.Shape, first.Top, first.Width, first.Left)
     {
         this.second = second;
         this.mode = mode;

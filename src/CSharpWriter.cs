@@ -373,7 +373,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         endLine();
     }
 
-    public override void VisitRegion(RegionNode _node, object data)
+    public override void Visit(AttributeSection _node, object data)
     {
         if (Writer2.SuppressFormatting)
         {
@@ -431,9 +431,9 @@ internal sealed partial class CSharpWriter : SourceWriterBase
     {
         switch (_node.Entries.Value)
         {
-            case ParameterKind.In: Writer2.Write("in "); break;
-            case ParameterKind.Out: Writer2.Write("out "); break;
-            case ParameterKind.None: break;
+            case ms.In: Writer2.Write("in "); break;
+            case ms.Out: Writer2.Write("out "); break;
+            case ms.None: break;
             default: throw ContextErrors.Unmatched(_node.Entries.Value);
         }
 
@@ -452,13 +452,13 @@ internal sealed partial class CSharpWriter : SourceWriterBase
     {
         writeAttributes(_node.Attributes, true);
 
-        switch (_node.Kind.Value)
+        switch (_node.ParameterKind.Value)
         {
-            case ArgumentKind.Out: Writer2.Write("out "); break;
-            case ArgumentKind.Ref: Writer2.Write("ref "); break;
-            case ArgumentKind.Self: Writer2.Write("this "); break;
-            case ArgumentKind.Value: break;
-            default: throw ContextErrors.Unmatched(_node.Kind.Value);
+            case lg.Out: Writer2.Write("out "); break;
+            case lg.Ref: Writer2.Write("ref "); break;
+            case lg.This: Writer2.Write("this "); break;
+            case lg.Value: break;
+            default: throw ContextErrors.Unmatched(_node.ParameterKind.Value);
         }
 
         EmitOptional<LookupResult>(_node.Type, null);
@@ -503,10 +503,10 @@ internal sealed partial class CSharpWriter : SourceWriterBase
             var parameter = _node.Parameter;
             if (parameter != null)
             {
-                switch (parameter.Kind.Value)
+                switch (parameter.ParameterKind.Value)
                 {
-                    case ArgumentKind.Out: Writer2.Write("out "); break;
-                    case ArgumentKind.Ref: Writer2.Write("ref "); break;
+                    case lg.Out: Writer2.Write("out "); break;
+                    case lg.Ref: Writer2.Write("ref "); break;
                 }
             }
         }
@@ -737,8 +737,8 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         string type;
         switch (_node.ContextValue.Value)
         {
-            case ListType.Numbered: type = "number"; break;
-            case ListType.Bullets: type = "bullet"; break;
+            case ListStyle.Numbered: type = "number"; break;
+            case ListStyle.Bullet: type = "bullet"; break;
             default: throw ContextErrors.Unmatched(_node.ContextValue.Value);
         }
 
@@ -975,9 +975,9 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Space();
     }
 
-    void writeRegions(ItemList<RegionNode> list)
+    void writeRegions(ItemList<AttributeSection> list)
     {
-        EmitAll<RegionNode>(list);
+        EmitAll<AttributeSection>(list);
 
         if (Writer2.SuppressFormatting) return;
 

@@ -72,7 +72,7 @@ internal sealed class CachedTilePyramid : PixelPyramidBase {
             sourceLock.Unlock();
         }
         // Sent after the lock is released, so handlers never run while sourceLock is held.
-        observers.Dispatch(new TileVisit(this, PatchKey.All));
+        observers.NotifyTyped(new TileVisit(this, PatchKey.All));
     }
     protected override void ReleaseResources() {
         if (sourceLock != null) {
@@ -86,7 +86,7 @@ internal sealed class CachedTilePyramid : PixelPyramidBase {
         sourceArray = null;
         base.ReleaseResources();
     }
-    protected override Result DrawTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY) {
+    protected override Result FillTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY) {
         TileEntry[] entries = this.GetSources();
         bool empty = true;
         foreach (TileEntry entry in entries) {
@@ -106,7 +106,7 @@ internal sealed class CachedTilePyramid : PixelPyramidBase {
         }
         return Result.Empty;
     }
-    protected override bool Intersects(Orientation face, int level, int x, int y) {
+    protected override bool HasTile(Orientation face, int level, int x, int y) {
         foreach (TileEntry entry in this.GetSources()) {
             int size = 1073741824 >> level;
             int depth = ProjectionMath.ComputeLevel(entry.source.Count - 1);

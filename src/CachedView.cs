@@ -71,12 +71,12 @@ internal sealed class CachedView : DelegatingLayer<PyramidSourceData>
         base.ReleaseResources();
     }
 
-    protected override Result Evaluate(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
+    protected override Result FillTile(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
     {
         return CacheEvaluator<ColorBuffer>.Evaluate(this.cache, this.wrapped, id, orientation, level, x, y, buffer, offsetX, offsetY);
     }
 
-    protected override bool Render(Orientation orientation, int level, int x, int y)
+    protected override bool HasTile(Orientation orientation, int level, int x, int y)
     {
         return CacheUtil.Contains(this.cache, (IRenderTarget)this.wrapped, id, orientation, level, x, y);
     }

@@ -3,4 +3,7 @@ internal interface Child
 {
     /// <summary>The node that owns this slot.</summary>
     ContextBase Parent { get; }
+
+    /// <summary>The name of the field that holds this slot.</summary>
+    string Name { get; }
 }

@@ -132,7 +132,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
 
         // The cache entry is cleared before the configurator runs, so a failure partway leaves no
         // stale value behind.
-        this.virtualCache.Put(field.Name, default(Pair<int, ConfigValue>));
+        this.virtualCache.SetValue(field.Name, default(Pair<int, ConfigValue>));
         value = field.ResolvedType.Default();
 
         IResolverFactory configurator = this.actualType.Configurator;
@@ -256,9 +256,9 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
         this.cache = other.cache;
         return base.CopyFrom(that);
     }
-    public override void ValidateFlush()
+    public override void ClearState()
     {
-        base.ValidateFlush();
+        base.ClearState();
 
         if (this.table == null)
             return;
@@ -277,7 +277,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             }
 
             if (value != null)
-                value.ValidateFlush();
+                value.ClearState();
         }
     }
     /// <summary>
@@ -293,7 +293,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             return;
         }
 
-        ConfigType scope = ConfigContextExtensions.GetScope(opts);
+        ConfigType scope = ConfigContextExtensions.GetExpectedType(opts);
         int significant = this.CountSignificantFields();
         if (this.TryWriteShortForm(w, opts, scope, this.actualType, significant))
             return;
@@ -445,9 +445,9 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             int named = 0;
             for (int i = 0; i < this.actualType.InheritedFieldCount; i++)
             {
-                VariableDeclaration field = this.actualType.GetFieldAt(i);
-                ConfigValue value = this.Find(field.Name, null);
-                ConfigValue initial = field.Initializer == null ? null : field.Initializer.Evaluate(null, null);
+                VariableDeclaration @field = this.actualType.GetFieldAt(i);
+                ConfigValue value = this.Find(@field.Name, null);
+                ConfigValue initial = @field.Initializer == null ? null : @field.Initializer.Evaluate(null, null);
                 int fieldSize;
                 if (value == null || initial != null && value.Equals(initial))
                 {
@@ -466,7 +466,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
                     if (fieldSize < 0)
                         return -1;
 
-                    named += fieldSize + field.Name.Length + 1;
+                    named += fieldSize + @field.Name.Length + 1;
                     total += fieldSize;
                     // size is updated only at non-default fields, so defaults after the last
                     // non-default field do not count.
@@ -697,7 +697,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             // Each argument is written with its field's type as the scope, and the scope is popped
             // again afterwards.
             opts.ResetScope();
-            ConfigContextExtensions.SetScope(opts, field.ResolvedType);
+            ConfigContextExtensions.SetExpectedType(opts, field.ResolvedType);
             w.Write(value, opts);
             opts.Pop();
         }

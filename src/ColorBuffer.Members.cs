@@ -10,4 +10,13 @@ internal sealed partial class ColorBuffer
     {
         Resize(x, y, width, height, step);
     }
+
+    /// <summary>The width by height part of the buffer at (x, y) (see Crop).</summary>
+    public IGridLayout2 __n6e7764f15b5d61d6533bf779(int x, int y, int width, int height) => Crop(x, y, width, height);
+
+    /// <summary>True when every sample equals the value (see IsUniform).</summary>
+    public bool xic(long value) => IsUniform(value);
+
+    /// <summary>Reads back samples written by Scan, placing them at (x, y) (see Decode).</summary>
+    public void __ncaf12c721fcd3d71db3293f7(ByteBuffer data, int x, int y) => Decode(data, x, y);
 }

@@ -8,7 +8,7 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 		return PixelImageModel.Factory.GetInstance();
 	} }
 
-	public ConfigValue ToConfigValue() {
+	public ConfigValue ToConfig() {
 		return Cache.ToValue(this);
 	}
 

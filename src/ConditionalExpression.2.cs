@@ -18,11 +18,11 @@ internal sealed class ConfigConditionalExpression : ConfigExpression
         this.whenTrue.CollectNodes(point, nodes);
         this.whenFalse.CollectNodes(point, nodes);
     }
-    public override void ReportTo(ErrorCollector errors)
+    public override void Validate(ErrorCollector errors)
     {
-        this.condition.ReportTo(errors);
-        this.whenTrue.ReportTo(errors);
-        this.whenFalse.ReportTo(errors);
+        this.condition.Validate(errors);
+        this.whenTrue.Validate(errors);
+        this.whenFalse.Validate(errors);
     }
     protected override ConfigType ComputeResultType
     {

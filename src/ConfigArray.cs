@@ -211,7 +211,7 @@ internal sealed class ConfigArray : ConfigValue
 	}
 	protected override void SerializeContent(ErrorCollector errors)
 	{
-		arrayType.ReportTo(errors);
+		arrayType.Validate(errors);
 		if (elements == null)
 		{
 			return;

@@ -77,13 +77,13 @@ internal abstract class ConfigExpression : SyntaxNode
             // The first call with null only asks whether the node is a name. The second call fills
             // the list, so a node whose parts cannot be taken yields null rather than an empty
             // string.
-            if (!this.TryGetNameParts(null))
+            if (!this.TryGetIdentifier(null))
             {
                 return null;
             }
             ArrayList<string> arr = new ArrayList<string>(12);
             IIndexedList<string> values = arr;
-            this.TryGetNameParts(arr);
+            this.TryGetIdentifier(arr);
             TextBuilder2 str = new TextBuilder2(32);
             for (int i = 0; i < values.Length; i++)
             {
@@ -123,7 +123,7 @@ internal abstract class ConfigExpression : SyntaxNode
         }
         return (ConfigExpression)result.Build(source, userInfo);
     }
-    public virtual bool TryGetNameParts(IMatchTest<string> fields = null) => false;
+    public virtual bool TryGetIdentifier(IMatchTest<string> fields = null) => false;
     public ConfigValue Evaluate(IStringNode scope = null, ConfigValue target = null)
     {
         // The result type is read first: a read-only type with no target short-circuits to

@@ -168,11 +168,6 @@ internal abstract partial class ConfigType
         return !value.ValueType.IsSameOrSubtype(this) && CanConvert(value, type);
     }
 
-    /// <summary>Reports what is wrong with the type; built-in types have nothing to report.</summary>
-    public virtual void ReportTo(ErrorCollector errors)
-    {
-    }
-
     /// <summary>The type of a value left open: the placeholder type, to which arrays and classes convert.</summary>
     public static ConfigType Any
     {

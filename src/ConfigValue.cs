@@ -101,7 +101,7 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 		get { throw ConfigException.NoConversion("ConfigValue.Path", ValueType, ConfigType.PathType); }
 		set { throw ConfigException.NoConversion("ConfigValue.Path", ConfigType.PathType, ValueType); }
 	}
-	public Point OriginKind
+	public Point Location
 	{
 		get { return Origin == null ? Point.Unknown : Origin.Location; }
 	}

@@ -24,7 +24,7 @@ internal sealed class ConstantPyramid : PixelPyramidBase
 						  .Resolve(this);
     }
 
-    public override Fit StorageKind
+    public override Fit PixelFormat
     {
         get
         {
@@ -41,7 +41,7 @@ internal sealed class ConstantPyramid : PixelPyramidBase
         }
     }
     
-    public override Raster GeoReference
+    public override Raster Georeference
     {
         get { return geoRef; }
     }

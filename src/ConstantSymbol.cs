@@ -1,7 +1,7 @@
 /// <summary>
 /// Constant symbol is a named, typed symbol with an optional value.
 /// </summary>
-internal sealed class ConstantSymbol : SymbolNode, PrimitiveType, IKeyedSource, Describable,
+internal sealed partial class ConstantSymbol : SymbolNode, PrimitiveType, IKeyedSource, Describable,
     IConverter <TypeSymbol, Flags2>, IValueHolder <ResolutionState>, IExpressionFlags, IConverter <Expression, RuleFlags>
 {
     private readonly MethodName name;

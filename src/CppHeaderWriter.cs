@@ -19,7 +19,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         if (HasStyle) BeginMinify();
 
         WriteFileHeader(declaringNode);
-        this.EmitAll<MemberDeclaration>(declaringNode.AttributeLists);
+        this.EmitAll<AttributeSection>(declaringNode.AttributeLists);
         this.WriteDeferredMembers();
         WriteExtensionMethods(declaringNode);
         WriteStaticInitializers(declaringNode);
@@ -211,7 +211,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         if (HasStyle) BeginMinify();
 
         WriteFileHeader(declaringNode);
-        this.EmitAll<MemberDeclaration>(declaringNode.MemberLists);
+        this.EmitAll<AttributeSection>(declaringNode.MemberLists);
         this.WriteDeferredMembers();
         WriteExtensionMethods(declaringNode);
         WriteStaticInitializers(declaringNode);

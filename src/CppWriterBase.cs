@@ -90,7 +90,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         Writer2.Write(node.Label.Value);
     }
 
-    public sealed override void Visit(Section section, object options)
+    public sealed override void Visit(AttributeSection section, object options)
     {
         EmitAll<Symbol>(section.Members);
     }
@@ -100,7 +100,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         if(!ShouldEmit(symbol))
             return;
 
-        var section = symbol.Parent as Section;
+        var section = symbol.Parent as AttributeSection;
         if(section == null)
             return;
 

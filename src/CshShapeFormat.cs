@@ -22,7 +22,7 @@ internal sealed class CshShapeFormat : ShapeFormat2
 
     // Methods
 
-    public override bool IsFlagged(string pathName, bool isDir = false)
+    public override bool Matches(string pathName, bool isDir = false)
     {
         // The extension alone decides; directories never match.
         return !isDir && pathName == "csh";

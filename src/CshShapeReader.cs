@@ -53,7 +53,7 @@ internal sealed class CshShapeReader : ShapeBase4
         return (this.IsEmpty) ? StyleFlags2.None : this.LoadShape().Style;
     }
 
-    public override IVectorShape ToShape()
+    public override IVectorShape GetShape()
     {
         IVectorShape outputShape;
 

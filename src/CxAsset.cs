@@ -822,7 +822,7 @@ internal sealed partial class ClassType : ConfigType
 		return false;
 	}
 	
-	public override void ReportTo(ErrorCollector collector)
+	public override void Validate(ErrorCollector collector)
 	{	if (this.fields == null){
 			return;
 		}
@@ -1189,7 +1189,7 @@ internal sealed class FieldSet : SizedObject, IDescribable
 				collector.Add(name, member);
 			}
 			else {
-				member.Serialize(collector);
+				member.Validate(collector);
 			}
 			index++;
 		}

@@ -78,7 +78,7 @@ CacheObject {
     protected DataCache(int capacity) : base(false) {
         this.capacity = capacity;
         _index = new LruCache<long>(capacity, this, -1L,
-        ArrayUtil.LongHash, ArrayUtil.LongEquals);
+        ArrayUtil.LongEquals, ArrayUtil.LongHash);
         // 1024 entries match the 10-bit source ID in a key. Entry 0 is never handed out by
         // RegisterSource.
         _source_param = new IBitWriter[1024];

@@ -146,4 +146,7 @@ internal abstract partial class DeferredMember
     public virtual void CollectExceptions(ChildCollector collector)
     {
     }
+
+    /// <summary>The source range the member was converted from, as <see cref="Scope"/>.</summary>
+    public Point Location => Scope;
 }

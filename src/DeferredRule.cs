@@ -3,7 +3,7 @@ internal abstract class DeferredRule:ConfigNode, IDescribable, ExpressionNode{
    private int state;
 
    public bool IsActive => state > 0;
-   public Point Scope => scope;
+   public Point Location => scope;
 
    /// <summary>
    /// The state is -1 while validity is being computed, 0 when unchecked or failed, and 1 when

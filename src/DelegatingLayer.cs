@@ -3,7 +3,7 @@ using System;
 /// Forwards format, geo-reference, flushing and tile queries to the wrapped target. The target's
 /// tile visits are passed on to observers with this layer as their source.
 /// </summary>
-internal abstract class DelegatingLayer<TTarget> : PixelPyramidBase, IHandler2<TileVisit> where TTarget : class, IRenderTarget {
+internal abstract partial class DelegatingLayer<TTarget> : PixelPyramidBase, IHandler2<TileVisit> where TTarget : class, IRenderTarget {
     [Borrowed]
     protected TTarget wrapped;
     public override Fit PixelFormat {
@@ -20,7 +20,7 @@ internal abstract class DelegatingLayer<TTarget> : PixelPyramidBase, IHandler2<T
         wrapped.Flush(flags);
     }
     public virtual void Dispatch(TileVisit visit) {
-        observers.Dispatch(visit.WithSource(this));
+        observers.NotifyTyped(visit.WithSource(this));
     }
     protected DelegatingLayer([Borrowed] TTarget target) : base(target) {
         wrapped = target;
@@ -44,7 +44,7 @@ internal abstract class DelegatingLayer<TTarget> : PixelPyramidBase, IHandler2<T
     protected override void Render(TileCoverage coverage) {
         wrapped.Snapshot(coverage);
     }
-    protected override bool Render(Orientation face, int level, int x, int y) {
+    protected override bool HasTile(Orientation face, int level, int x, int y) {
         return wrapped.Contains(face, level, x, y);
     }
 }

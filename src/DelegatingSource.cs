@@ -3,7 +3,7 @@ using System;
 /// Same wrapping as the layer variant, but over a converting source built with a pixel format and a
 /// level limit.
 /// </summary>
-internal abstract class DelegatingSource<TTarget> : ConvertingSourceBase, IHandler2<TileVisit> where TTarget : class, IRenderTarget {
+internal abstract partial class DelegatingSource<TTarget> : ConvertingSourceBase, IHandler2<TileVisit> where TTarget : class, IRenderTarget {
     [Borrowed]
     protected TTarget wrapped;
     public override Fit PixelFormat {
@@ -20,7 +20,7 @@ internal abstract class DelegatingSource<TTarget> : ConvertingSourceBase, IHandl
         wrapped.Flush(flags);
     }
     public virtual void Dispatch(TileVisit visit) {
-        observers.Dispatch(visit.WithSource(this));
+        observers.NotifyTyped(visit.WithSource(this));
     }
     protected DelegatingSource([Borrowed] TTarget target, PixelFormat format, int maxLevels) : base((IRenderTarget)target, format, maxLevels) {
         wrapped = target;

@@ -110,6 +110,9 @@ internal sealed class DependencyGraph<T> : DisposableBase
 
     public T[] RemoveRoots(Comparison2<T> comparison) => RemoveSinks(comparison);
 
+    /// <summary>Takes out the nodes nothing depends on (no incoming edges): dependents before their dependencies.</summary>
+    public T[] RemoveLeaves(Comparison2<T> comparison) => RemoveSources(comparison);
+
     public T[] TakeReady(Comparison2<T> comparison) => RemoveSources(comparison);
 
     public T[] TakeRemaining(Comparison2<T> comparison) => Take(new List<Node>(nodes), comparison);

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class DownsampleTileSource : DelegatingLayer<PyramidSourceData> {
     private readonly int levelDelta;
-    public override ConfigValue Describe() {
+    public override ConfigValue ToConfig() {
         return PyramidNodeSchema.Instance.Get().TileSchema.CreateConfig().NewInstance().SetConfigured("source", (IFactory)wrapped).SetLong("tile", (long)tileSize).Resolve(this);
     }
     public override PyramidSourceData Scale(int value) {
@@ -93,7 +93,7 @@ internal sealed class DownsampleTileSource : DelegatingLayer<PyramidSourceData> 
     /// <summary>
     /// Uses the same level mapping as FillTile, and must stay consistent with it.
     /// </summary>
-    protected override bool Render(Orientation face, int level, int x, int y) {
+    protected override bool HasTile(Orientation face, int level, int x, int y) {
         if (levelDelta >= 0) {
             x <<= levelDelta;
             y <<= levelDelta;

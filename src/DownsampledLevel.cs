@@ -6,7 +6,7 @@ internal sealed class DownsampledLevel : DelegatingLayer<PyramidSourceData>
 {
     private readonly int baseLevel;
 
-    public override ConfigValue Describe()
+    public override ConfigValue ToConfig()
     {
         return PyramidNodeSchema.Instance.Get().SizeSchema.CreateConfig().NewInstance().SetConfigured("source", (IFactory)base.wrapped)
             .SetLong("size", size)
@@ -43,7 +43,7 @@ internal sealed class DownsampledLevel : DelegatingLayer<PyramidSourceData>
     /// Example with shift 2: mask 3, half 2 and fraction 8192, so each base tile yields a 4x4 block
     /// of output tiles.
     /// </summary>
-    protected override Result BuildTile(Orientation span, int level, int tx, int ty, ColorBuffer data, int destx, int desty)
+    protected override Result FillTile(Orientation span, int level, int tx, int ty, ColorBuffer data, int destx, int desty)
     {
         if (level <= baseLevel)
         {
@@ -203,7 +203,7 @@ internal sealed class DownsampledLevel : DelegatingLayer<PyramidSourceData>
     /// <summary>
     /// Above baseLevel, tile coordinates are shifted down to the covering base tile.
     /// </summary>
-    protected override bool Render(Orientation span, int level, int tx, int ty)
+    protected override bool HasTile(Orientation span, int level, int tx, int ty)
     {
         if (level <= baseLevel)
         {

@@ -51,4 +51,31 @@ internal partial class ErrorCollector
 
     /// <summary>Checks <paramref name="node"/> under the item <paramref name="index"/>.</summary>
     public void Report(int index, object node) => kut(index, node);
+
+    /// <summary>Checks <paramref name="node"/> under the part <paramref name="name"/>.</summary>
+    public void Report(string name, object node) => kut(name, node);
+}
+
+/// <summary>ErrorCollector members for the fields of config objects.</summary>
+internal partial class ErrorCollector
+{
+    /// <summary>Reports <paramref name="diagnostic"/> under the field <paramref name="name"/>.</summary>
+    public void AddFieldError(string name, Diagnostic2 diagnostic, ExpressionNode at) => Add(name, diagnostic, at);
+
+    /// <summary>Reports <paramref name="diagnostic"/> under the part <paramref name="name"/> of <paramref name="at"/>.</summary>
+    public void AddFor(string name, Diagnostic2 diagnostic, ExpressionNode at) => Add(name, diagnostic, at);
+
+    /// <summary>Reports what follows under the field <paramref name="name"/> until <see cref="PopField"/>.</summary>
+    public void PushField(string name, ConfigValue value) => Begin(name, value);
+
+    public void PopField() => End();
+
+    /// <summary>Checks <paramref name="node"/> under the part <paramref name="name"/>.</summary>
+    public void Add(string name, object node)
+    {
+        if (node is Diagnostic2 diagnostic)
+            Add(name, diagnostic, null);
+        else
+            kuu(name, node);
+    }
 }

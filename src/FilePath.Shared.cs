@@ -48,6 +48,9 @@ internal sealed partial class FilePath
     /// <summary>The extension after the last marker of the last segment.</summary>
     public string mtf(char marker) => GetExtension(marker);
 
+    /// <summary>Same as <see cref="GetExtension"/>.</summary>
+    public string GetSuffix(char marker) => GetExtension(marker);
+
     public FilePath mtf(char separator, string text) => AppendWithSeparator(separator, text);
 
     public bool mtf(string suffix, bool ignoreCase) => EndsWith(suffix, ignoreCase);

@@ -39,7 +39,7 @@ internal sealed class FunctionCallExpression : ConfigExpression
             argument.CollectNodes(point, nodes);
         }
     }
-    public override void ReportTo(ErrorCollector errors)
+    public override void Validate(ErrorCollector errors)
     {
         VariableDeclaration function = this.ResolveFunction();
         if (function == null)

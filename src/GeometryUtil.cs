@@ -10,6 +10,13 @@ internal static class GeometryUtil
     public static float Length(float x, float y) => MathF.Sqrt(x * x + y * y);
     public static float Length(float x, float y, float z) => MathF.Sqrt(x * x + y * y + z * z);
 
+    /// <summary>One over the length, so a vector times it has unit length; 0 for the zero vector.</summary>
+    public static float InverseLength(float x, float y, float z)
+    {
+        float squared = x * x + y * y + z * z;
+        return squared > 0f ? 1f / MathF.Sqrt(squared) : 0f;
+    }
+
     /// <summary>sqrt(x² + y²) without intermediate overflow.</summary>
     public static double Hypot(double x, double y)
     {

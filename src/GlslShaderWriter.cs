@@ -582,7 +582,7 @@ float gxFace(bool frontFacing)
         return (path);
     }
 
-    protected override void EmitEntryPoint(ComputeStage a, OverloadCandidate b)
+    protected override void WriteStage(ComputeStage a, OverloadCandidate b)
     {
         EmitFunction(b);
 
@@ -627,7 +627,7 @@ float gxFace(bool frontFacing)
         Writer.Close().Semicolon(true).NewLine(1).Unindent(1).Close().NewLine(2);
     }
 
-    protected override void EmitEntryPoint(GeometryStage a, OverloadCandidate b)
+    protected override void WriteStage(GeometryStage a, OverloadCandidate b)
     {
         // The geometry entry point must take an array of input vertices first and a generic stream
         // second. Its type argument becomes the output vertex type.
@@ -711,7 +711,7 @@ float gxFace(bool frontFacing)
         Writer.Unindent(1).Close().NewLine(2);
     }
 
-    protected override void EmitEntryPoint(FragmentStage a, OverloadCandidate b)
+    protected override void WriteStage(FragmentStage a, OverloadCandidate b)
     {
         EmitFunction(b);
 
@@ -791,7 +791,7 @@ float gxFace(bool frontFacing)
         EndMain();
     }
 
-    protected override void EmitEntryPoint(TessControlStage a, OverloadCandidate b)
+    protected override void WriteStage(TessControlStage a, OverloadCandidate b)
     {
         var type = ((ArrayType)b.Parameters.GetAt(0).ParameterType).ElementType;
         TypeSymbol type2 = b.Parameters.GetAt(1).ParameterType;
@@ -901,7 +901,7 @@ float gxFace(bool frontFacing)
         Writer.Unindent(1).Close().NewLine(2);
     }
 
-    protected override void EmitEntryPoint(TessEvalStage a, OverloadCandidate b)
+    protected override void WriteStage(TessEvalStage a, OverloadCandidate b)
     {
         TypeSymbol type;
 
@@ -1005,7 +1005,7 @@ float gxFace(bool frontFacing)
         Writer.Unindent(1).Close().NewLine(2);
     }
 
-    protected override void EmitEntryPoint(VertexStage a, OverloadCandidate b)
+    protected override void WriteStage(VertexStage a, OverloadCandidate b)
     {
         EmitFunction(b);
 
@@ -1142,7 +1142,7 @@ float gxFace(bool frontFacing)
         throw CreateNotSupportedWithDetail("", "Unsupported target");
     }
 
-    protected override void EmitResource(StructField a, string b, string x, string y)
+    protected override void WriteResourceField(StructField a, string b, string x, string y)
     {
         switch (x)
         {

@@ -4,7 +4,7 @@ using System;
 /// Style fields are filled lazily from DefaultState on first access. Z order, resolved size and
 /// position are cached behind dirty flags that are cleared on read.
 /// </summary>
-abstract class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRenderEvents, IMarker, ICounterSet, ILifecycle, INamedItem2, IPropertyBag {
+abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRenderEvents, IMarker, ICounterSet, ILifecycle, INamedItem2, IPropertyBag {
 	protected Palette renderState;
 	protected RenderContext renderContext;
 	protected Margin baseSize;

@@ -12,6 +12,13 @@ internal partial struct Guid128
         return new Guid128(BitConverter.ToInt64(bytes, 0), BitConverter.ToInt64(bytes, 8));
     }
 
+    /// <summary>Orders as the hex text of <see cref="ToString"/> does: high half first, each unsigned.</summary>
+    public int CompareTo(Guid128 other)
+    {
+        int result = ((ulong)High).CompareTo((ulong)other.High);
+        return result != 0 ? result : ((ulong)Low).CompareTo((ulong)other.Low);
+    }
+
     /// <summary>Reads the 32 hex digits that <see cref="ToString"/> writes (high half first).</summary>
     public static Guid128 Parse(string text)
     {

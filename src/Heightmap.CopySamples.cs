@@ -59,7 +59,7 @@ internal sealed class CopySamplesOperation : Operation
         {
             samples.Flush();
         }
-        catch (QueueException e)
+        catch (TaskFailedException e)
         {
             if (Logger.IsAssertOn(DisposableBase.TypeTag))
                 Logger.AssertFailed(DisposableBase.TypeTag, (TinmanException) e);

@@ -804,7 +804,7 @@ internal sealed class HeightmapDataset :
 					.Run (this, null, null, null)
 					.Wait (true);
 			}
-			catch (OperationFailedException e)
+			catch (TaskFailedException e)
 			{
 				if (Logger.CanWarn (Log))
 					Logger.Warn (Log, (TinmanException) e);

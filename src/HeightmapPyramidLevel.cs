@@ -32,7 +32,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
 
     public static readonly LogChannel PyramidLogger = LogFactory.GetChannel("Tinman.Terrain.Pyramids.PixelPyramid_Heightmap");
 
-    public override ConfigValue Describe()
+    public override ConfigValue ToConfig()
     {
         return PyramidNodeSchema.Instance.Get().WrapSchema.CreateConfig().NewInstance()
             .SetConfigured("source", (IFactory)canvas)
@@ -44,9 +44,9 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
             .Resolve(this);
     }
 
-    public override Fit Options => fit;
+    public override Fit PixelFormat => fit;
 
-    public override Raster Extent => georeference;
+    public override Raster Georeference => georeference;
 
     public override PyramidSourceData Save()
     {
@@ -57,11 +57,11 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
     /// Forwards margin along with the region, because each tile reads margin extra pixels around
     /// itself.
     /// </summary>
-    public void Notify(RegionChange change)
+    public void NotifyTyped(RegionChange change)
     {
         if (listener != null)
         {
-            listener.Dispatch(new PyramidNotice(this, change.Region, margin));
+            listener.NotifyTyped(new PyramidNotice(this, change.Region, margin));
         }
     }
 
@@ -152,7 +152,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         base.ReleaseResources();
     }
 
-    protected override Result BuildTile(Orientation face, int level, int x, int y, ColorBuffer map, int destX, int destY)
+    protected override Result FillTile(Orientation face, int level, int x, int y, ColorBuffer map, int destX, int destY)
     {
         // step is finest-level samples per pixel at this level, and 1 at the last level. Example:
         // tileSize 256, margin 2, step 2 and x 1 give a region from 508 to 1028.
@@ -162,7 +162,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         try
         {
             // The empty-canvas shortcut is skipped when the selector asks for output everywhere.
-            if ((selector.BufferFlags & BufferOptions.Everywhere) == 0 && canvas.Test(region, MirrorMode.Present) == MirrorMode.Empty)
+            if ((selector.Options & BufferOptions.Everywhere) == 0 && canvas.Mirror(region, MirrorMode.Present) == MirrorMode.Empty)
             {
                 return Result.None;
             }
@@ -201,7 +201,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         target.Filter = elementSink;
         target.Palette = region.Offset(0, 0, 1);
         // From here on, each return gives the target back to the pool.
-        if ((selector.BufferFlags & BufferOptions.Everywhere) == 0 && target.Canvas.MeasureCoverage(0, 0, -1, -1, 1, false) == MirrorMode.Empty)
+        if ((selector.Options & BufferOptions.Everywhere) == 0 && target.Canvas.MeasureCoverage(0, 0, -1, -1, 1, false) == MirrorMode.Empty)
         {
             targetPool.ReturnLocked(target);
             return Result.Blank;
@@ -227,15 +227,15 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
     /// <summary>
     /// Uses the same padded region as BuildTile. With Everywhere set, every tile reports data.
     /// </summary>
-    protected override bool HasTileData(Orientation face, int level, int x, int y)
+    protected override bool HasTile(Orientation face, int level, int x, int y)
     {
-        if ((selector.BufferFlags & BufferOptions.Everywhere) != 0)
+        if ((selector.Options & BufferOptions.Everywhere) != 0)
         {
             return true;
         }
         int step = 1 << (LevelCount - 1 - level);
         CubemapRect region = CubemapRect.FromCorners((x * tileSize - margin) * step, (y * tileSize - margin) * step, ((x + 1) * tileSize + margin) * step, ((y + 1) * tileSize + margin) * step, face);
-        return (canvas.Test(region, MirrorMode.Present) & MirrorMode.Present) != 0;
+        return (canvas.Mirror(region, MirrorMode.Present) & MirrorMode.Present) != 0;
     }
 
     internal HeightmapPyramidLevel([Borrowed] ILayerCanvas sourceCanvas, int tile, int pad, int levels, ISelector layer, Fit fitFlags, IMathModel blend, IElementSink sink)
@@ -267,12 +267,12 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         transform = matrix.Multiply(AffineMatrix.Translation(0.5f, 0.5f));
         margin = border + (int)MathUtil.Ceil(scaledPadding);
         // The canvas must supply every buffer the selector, the sink and the blend weights need.
-        BufferOptions options = selector.BufferFlags;
+        BufferOptions options = selector.Options;
         if (sink != null)
         {
-            options |= sink.BufferFlags;
+            options |= sink.Options;
         }
-        if (blend != null && (sourceCanvas.BufferFlags & BufferOptions.Weights) != 0)
+        if (blend != null && (sourceCanvas.Options & BufferOptions.Weights) != 0)
         {
             options |= BufferOptions.Weights;
         }

@@ -44,7 +44,7 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
 
     [Constructor]
     public HeightmapImportFactory() {
-        schema = ClassType.NewBuilder("Solvedex.Heightmap.Import", (SolvedexModule)TerrainCacheConfig.Instance)
+        schema = ClassType.NewBuilder("Solvedex.Heightmap.Import", (TinmanModule)TerrainCacheConfig.Instance)
             .Add((IResolverFactory)this)
             .Add((INamed)Operation.Registry)
             .Add("image", (INamed)UnitValues.Type, "# != null")

@@ -52,7 +52,7 @@ internal abstract class HttpTilePyramid : PixelPyramidBase {
         georeference = null;
         base.ReleaseResources();
     }
-    protected override Result DrawTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY) {
+    protected override Result FillTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY) {
         string url;
         // A null URL means there is no tile, not a failure.
         if ((url = BuildUrl(level, x, y)) == null) {

@@ -4,7 +4,7 @@
 /// </summary>
 internal interface IItemCatalog : ISerializable
 {
-	string Path { get; }
+	string Name { get; }
 
 	INamedItem Find(TokenKind kind, string name, Authority authority);
 

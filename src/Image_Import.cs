@@ -1327,7 +1327,7 @@ internal sealed class ImageProjectDefinition : ConfiguratorObject<Drawing>
 			projection = GeorefUtil.CreateProjection((ISourced)operation.Input.GetInfo(Axes.Coordinates), (ISourced)operation.Output, operation.Datum);
 		}
 		// Assigning the matrix to itself sets it explicitly, so ToConfigValue writes it out.
-		projection.Matrix = projection.Matrix;
+		projection.Metadata = projection.Metadata;
 		target.CopyFrom(projection.ToConfigValue());
 	}
 

@@ -56,7 +56,7 @@ internal sealed class ImportPixelsOperation : Operation {
             // The queue is completed before the context and target are disposed, because queued
             // updates still paint into the target.
             report.Complete();
-        } catch (WorkException e) {
+        } catch (TaskFailedException e) {
             if (Logger.IsError(Log)) {
                 Logger.Error(Log, e);
             }

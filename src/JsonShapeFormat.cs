@@ -12,7 +12,7 @@ internal sealed class JsonShapeFormat : ShapeFormat2
 
     // Methods
 
-    public override bool IsFlagged(string pathName, bool isDir = false)
+    public override bool Matches(string pathName, bool isDir = false)
     {
         // Both the plain .json and the .geojson extensions are accepted.
         return !isDir && (pathName == "json" || pathName == "geojson");

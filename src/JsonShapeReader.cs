@@ -129,7 +129,7 @@ internal sealed class JsonShapeReader : ShapeBase4
             this.__shapeGraph.PeekFirst().CoordinateFlags);
     }
 
-    public override IVectorShape ToShape()
+    public override IVectorShape GetShape()
     {
         if (this.IsEmpty)
         {

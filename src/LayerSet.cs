@@ -13,11 +13,44 @@ internal static class LayerSet
     {
         IBuilder<BufferOptions> options = EnumFactory<BufferOptions>.Create("Tinman.Heightmap.Layers", (TinmanModule)TerrainCacheConfig.Instance, (Equality<BufferOptions>)null, (ItemAction<BufferOptions>)null, false);
         options.Add("None", BufferOptions.None, null);
-        options.Add("Cached", BufferOptions.Cached, null);
-        options.Add("Dirty", BufferOptions.Dirty, null);
-        options.Add("Locked", BufferOptions.Locked, null);
-        options.Add("Hidden", BufferOptions.Hidden, null);
-        options.Add("Default", BufferOptions.Default, null);
+        options.Add("Elevation", BufferOptions.Elevation, null);
+        options.Add("Texture", BufferOptions.Texture, null);
+        options.Add("Material", BufferOptions.Material, null);
+        options.Add("Displacement", BufferOptions.Displacement, null);
+        options.Add("Coverage", BufferOptions.Coverage, null);
+        options.Add("All", BufferOptions.All, null);
         return options.Build(false, false);
+    }
+
+    public static IBinder<BufferOptions> Serializer
+    {
+        get { return Descriptor; }
+    }
+
+    public static IBinder<BufferOptions> Configurator
+    {
+        get { return Descriptor; }
+    }
+
+    public static IBinder<BufferOptions> OptionsConfig
+    {
+        get { return Descriptor; }
+    }
+
+    /// <summary>
+    /// The channel after kind in the order Elevation, Texture, Material, Displacement, Coverage;
+    /// None after Coverage.
+    /// </summary>
+    public static BufferOptions Next(BufferOptions kind)
+    {
+        switch (kind)
+        {
+            case BufferOptions.Displacement:
+                return BufferOptions.Coverage;
+            case BufferOptions.Coverage:
+                return BufferOptions.None;
+            default:
+                return (BufferOptions)((int)kind << 1);
+        }
     }
 }

@@ -4,7 +4,7 @@ using System;
 /// Holds a map view's projection, zoom band, active coordinate system and bound tree level. Any
 /// change sets dirty.
 /// </summary>
-sealed class MapView : IGridView, IFlagB {
+sealed partial class MapView : IGridView, IFlagB {
     public static readonly LogChannel MapViewId = LogFactory.GetChannel("Tinman.Terrain.Tools.MapView");
     private readonly ArrayList<TileIndex> visibleTiles;
     private Size2 viewSize;

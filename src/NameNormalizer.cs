@@ -210,7 +210,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		return null;
 	}
 
-	public override void Serialize(ErrorCollector collector)
+	public override void Validate(ErrorCollector collector)
 	{
 		collector.Begin(source);
 		try
@@ -335,7 +335,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		settings.Pop();
 	}
 
-	protected override bool HasAnyFunction()
+	protected override bool Resolve()
 	{
 		return ChildrenCheck<VariableDeclaration>.Check(scope.Declarations);
 	}

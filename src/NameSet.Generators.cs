@@ -15,4 +15,11 @@ internal sealed partial class NameSet
     /// The namespace name, or null when none is set.
     /// </summary>
     internal Context Name => Names.RawValue;
+
+    /// <summary>
+    /// The namespace name as the C++ writers read it; same as <see cref="Names"/>.
+    /// </summary>
+    internal ReferenceNode.ClassReference<Context>.SetClassReference Namespace => Names;
+
+    internal ReferenceNode.ClassReference<Context>.SetClassReference NamespacePath => Names;
 }

@@ -13,6 +13,9 @@ internal partial class NameSyntax
     /// <summary>The kind of the node, as the grammar names it.</summary>
     public string Name => Kind;
 
+    /// <summary>The kind of token or rule the node was read as, such as "GT" or "SUB".</summary>
+    public string Token => Kind;
+
     public int StartOffset => Range.Start;
 
     public int EndOffset => Range.End;

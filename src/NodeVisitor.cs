@@ -68,9 +68,9 @@ internal partial class NodeVisitor : IVisitor
     [Hook]
     public virtual void Visit(LiteralValues node, object context) { }
     [Hook]
-    public virtual void Visit(BoolLiteral node, object context) { }
+    public virtual void Visit(IntegerLiteral node, object context) { }
     [Hook]
-    public virtual void Visit(FieldSymbol node, object context) { }
+    public virtual void Visit(ConstantMember node, object context) { }
     [Hook]
     public virtual void Visit(MethodSymbol node, object context) { }
     [Hook]

@@ -21,15 +21,15 @@ internal sealed class PixelPyramid : PixelPyramidBase {
     /// <summary>
     /// A levels value of 0 in the config stands for automatic levels.
     /// </summary>
-    public override ConfigValue Describe() {
+    public override ConfigValue ToConfig() {
         return PyramidNodeSchema.Instance.Get().UnprojectSchema.CreateConfig().NewInstance().SetConfigured("source", (IFactory)source).SetLong("tile", (long)tileSize).SetLong("pad", (long)pad).SetBool("minify", minify).SetBool("magnify", magnify).SetLong("levels", (long)(autoLevels ? 0 : levels)).Resolve(this);
     }
-    public override Fit Kind {
+    public override Fit PixelFormat {
         get {
             return source.Surface;
         }
     }
-    public override Raster Crs {
+    public override Raster Georeference {
         get {
             return crs;
         }
@@ -128,7 +128,7 @@ internal sealed class PixelPyramid : PixelPyramidBase {
         contexts.ReturnLocked(context);
         return result;
     }
-    protected override bool HasShapeAt(Orientation face, int level, int x, int y) {
+    protected override bool HasTile(Orientation face, int level, int x, int y) {
         return true;
     }
     /// <summary>

@@ -45,7 +45,7 @@ internal abstract class PixelPyramidBase : TiledSourceBase<ColorBuffer>, Pyramid
             return this;
         }
     }
-    public virtual PyramidSourceData SaveWith(CachePolicy policy, int size) {
+    public virtual PyramidSourceData SaveWith(PyramidCache policy, int size) {
         return new CachedView(this, size, policy);
     }
     public Interval GetDistortion(int level, int x, int y) {

@@ -2,7 +2,7 @@
 /// Each With method changes this instance and returns it, so reusing a builder carries earlier
 /// settings over.
 /// </summary>
-internal sealed class PixelPyramidBuilder : ILayerInfo {
+internal sealed partial class PixelPyramidBuilder : ILayerInfo {
     private RenderFlags2 flags;
     private int extent;
     private Raster georef;

@@ -12,7 +12,7 @@ internal sealed class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<l
     internal BlockStorage Store;
     internal BlockMap<long, TileEntry2> index;
 
-    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    public override ConfigValue ToConfig()
     {
         Severity mode = this.IsSparse ? Severity.ReadWrite : Severity.ReadOnly;
         return PyramidNodeSchema.Instance.GetInstance().DatasetSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
@@ -24,7 +24,7 @@ internal sealed class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<l
             .SetLong("pad", this.alsd)
             .SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this))
             .SetConfigured("metadata", (IFactory)this.Metadata)
-            .SetChild("flags", bvw.alsq.ToValue(this.Flags))
+            .SetChild("flags", bvw.alsq.ToValue(this.PixelFormat))
             .Resolve(this);
     }
 

@@ -17,7 +17,7 @@ sealed class PixelPyramidDownsample : Operation
         }
     }
 
-    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    public override ConfigValue ToConfig()
     {
         string filterName = (this.filter == PlanTier.Maximum) ? "maximum" : ((this.filter == PlanTier.Minimum) ? "minimum" : "average");
         return DownsampleFactory.Factory.GetInstance().Schema.__n4fece3d9314ac69cb1d255c9().NewInstance()

@@ -4,5 +4,7 @@
 [EnumDescriptor]
 internal enum PlanTier
 {
-	Basic = 0, Standard = 1, Premium = 2
+	Basic = 0, Standard = 1, Premium = 2,
+	// As a downsampling filter: the mean, minimum or maximum of each 2x2 block.
+	Average = 0, Minimum = 1, Maximum = 2, Default = Average
 }

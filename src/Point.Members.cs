@@ -14,12 +14,23 @@ internal partial struct Point
     /// <summary>Same as <see cref="End"/>.</summary>
     public int ajjf => End;
 
-    /// <summary>The location of something not read from a source: the empty range.</summary>
-    public static readonly Point Unknown = Empty;
-
     /// <summary>The position of the last int in the range.</summary>
     public int Last => End - 1;
 
     /// <summary>The range from first to last, both included.</summary>
     public static Point Spanning(int first, int last) => new Point(first, last + 1);
+
+    /// <summary>True when both ranges are the same.</summary>
+    public bool Matches(Point other) => Equals(other);
+
+    /// <summary>True when the level lies in the inclusive range X..Y.</summary>
+    public bool Matches(int value) => value >= Start && value <= End;
+
+    public bool IsSameAs(Point other) => Equals(other);
+
+    /// <summary>
+    /// This range of levels taken relative to the inner range's first level: the level shift of a
+    /// wrapper over a wrapper.
+    /// </summary>
+    public Point Combine(Point inner) => new Point(inner.Start + Start, inner.Start + End);
 }

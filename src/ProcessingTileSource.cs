@@ -2,7 +2,7 @@
 /// Wraps a source and passes each rendered tile to a callback, along with its key, state, region
 /// and user state.
 /// </summary>
-sealed class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, btv
+sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, btv
 {
     CommandCallback processor;
     object userState;
@@ -45,7 +45,7 @@ sealed class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, btv
         }
     }
 
-    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    public override ConfigValue ToConfig()
     {
         return this.wrapped.__nc52c5cb159fd21bc7eede5ba();
     }
@@ -99,7 +99,7 @@ sealed class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, btv
         base.ReleaseResources();
     }
 
-    protected override Result Process(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
+    protected override Result FillTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
     {
         CommandCallback callback;
         Result result = ((IRenderSurface<ColorBuffer>)this.wrapped).RenderAt(face, level, x, y, buffer, offsetX, offsetY);

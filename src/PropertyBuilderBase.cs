@@ -32,6 +32,15 @@ internal abstract class PropertyBuilderBase<T> : ExpandableObjectConverter
         return new PropertyDescriptorCollection(result);
     }
 
+    /// <summary>Parses the text form of a value (as typed into a property grid).</summary>
+    protected abstract T ConvertFromString(string text);
+
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) =>
+        sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+
+    public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) =>
+        value is string text ? ConvertFromString(text) : base.ConvertFrom(context, culture, value);
+
     public override bool GetCreateInstanceSupported(ITypeDescriptorContext context) => !readOnly;
 
     /// <summary>Rebuilds the value from the edited parts, starting from the default value.</summary>

@@ -3,7 +3,7 @@
 /// until Flush writes them. Subclasses provide storage through the abstract tile methods, which are
 /// called here only between Lock or EnterWrite and Unlock.
 /// </summary>
-internal abstract class PyramidLayerBase : PixelPyramidBase, btu, PyramidSourceData, IDictionaryStore
+internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDataset, PyramidSourceData, IDictionaryStore
 {
     readonly Fit flags;
     readonly Guid128 id;
@@ -70,7 +70,7 @@ internal abstract class PyramidLayerBase : PixelPyramidBase, btu, PyramidSourceD
         }
     }
 
-    public sealed override Fit Flags
+    public sealed override Fit PixelFormat
     {
         get
         {
@@ -86,7 +86,7 @@ internal abstract class PyramidLayerBase : PixelPyramidBase, btu, PyramidSourceD
         }
     }
 
-    public sealed override Raster GeoReference
+    public sealed override Raster Georeference
     {
         get
         {
@@ -371,7 +371,7 @@ internal abstract class PyramidLayerBase : PixelPyramidBase, btu, PyramidSourceD
         base.ReleaseResources();
     }
 
-    protected sealed override Result FetchTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
+    protected sealed override Result FillTile(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
     {
         PatchKey key = new PatchKey(face, level, x, y);
         // The lock covers only the index lookup and block read. Copying into the buffer happens

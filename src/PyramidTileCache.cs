@@ -12,14 +12,14 @@ internal sealed class PyramidTileCache : PyramidLayerBase
     [Borrowed]
     private ThreadLock threadLock;
 
-    public override ConfigValue Describe()
+    public override ConfigValue ToConfig()
     {
         return PyramidNodeSchema.Instance.Get().MemorySchema.CreateConfig().NewInstance()
             .SetLong("size", Size)
             .SetLong("tile", TileSize)
             .SetLong("pad", Padding)
             .SetBool("cube", Layout.Mode == SwitchState.On)
-            .SetString("flags", FitFormat.Descriptor.ToText(Flags))
+            .SetString("flags", FitFormat.Descriptor.ToText(PixelFormat))
             .SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this))
             .Resolve(this);
     }

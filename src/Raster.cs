@@ -108,7 +108,7 @@ internal sealed class Raster : GeoObject
 			}
 			// A cube transform needs geographic coordinates, so any projection is stripped and a
 			// result that is still not geographic is replaced by WGS84.
-			if (obj2.Index > 0)
+			if (obj2.Size > 0)
 			{
 				obj = obj.WithoutProjection();
 				if (!obj.IsGeographic)

@@ -1,7 +1,7 @@
 using System;
 
 [Tag, Flag, Inline]
-struct RasterGridPosition : IEquatable<RasterGridPosition>
+partial struct RasterGridPosition : IEquatable<RasterGridPosition>
 {
     public readonly Visibility Kind;
     public readonly int Y;

@@ -10,4 +10,27 @@ internal readonly partial struct Rect
 
     /// <summary>The empty rectangle with Min above Max on both axes.</summary>
     public static readonly Rect None = Inverted;
+
+    /// <summary>The edge past the last column (Left + Width).</summary>
+    public int Right => MaxX + 1;
+
+    /// <summary>The edge past the last row (Top + Height).</summary>
+    public int Bottom => MaxY + 1;
+
+    public int LeftEdge => Left;
+    public int TopEdge => Top;
+    public int RightEdge => Right;
+    public int BottomEdge => Bottom;
+
+    /// <summary>The top-left corner.</summary>
+    public Size2 Location => new Size2(MinX, MinY);
+
+    /// <summary>The rectangle from the edges (right and bottom exclusive).</summary>
+    public static Rect FromEdges(int left, int top, int right, int bottom) => new Rect(left, top, right - 1, bottom - 1);
+
+    /// <summary>Grown outwards by the given amounts on each side (negative amounts shrink it).</summary>
+    public Rect Inflate(int left, int top, int right, int bottom) => new Rect(MinX - left, MinY - top, MaxX + right, MaxY + bottom);
+
+    /// <summary>Contains every point.</summary>
+    public static Rect Infinite => Everything;
 }

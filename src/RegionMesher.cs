@@ -239,7 +239,7 @@ internal sealed class RegionMesher : BatchedElementBase<MeshJob>, IFloatScalar, 
 			{
 				result = this.checkQueue.Take();
 			}
-			catch (WorkException exception)
+			catch (TaskFailedException exception)
 			{
 				if (global::Logger.IsError(RegionMesher.Logger))
 				{

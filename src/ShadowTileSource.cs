@@ -7,7 +7,7 @@ using System;
 internal sealed class ShadowTileSource : DelegatingLayer<PyramidSourceData> {
     private readonly int border;
     private readonly AffineMatrix warp;
-    public override ConfigValue Describe() {
+    public override ConfigValue ToConfig() {
         return PyramidNodeSchema.Instance.Get().PadSchema.CreateConfig().NewInstance().SetConfigured("source", (IFactory)wrapped).SetLong("pad", (long)pad).Resolve(this);
     }
     public override PyramidSourceData Clip(int value) {

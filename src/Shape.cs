@@ -1,7 +1,7 @@
 /// <summary>
 /// A heightmap brush shape that applies one sample or a set of samples.
 /// </summary>
-internal sealed class Shape : SerializableBase, IItemFactory<Shape>, IColumnItem, IFactory
+internal sealed partial class Shape : SerializableBase, IItemFactory<Shape>, IColumnItem, IFactory
 {
     /// <summary>
     /// Falloff is never negative; the constructor clamps it to at least 0.

@@ -32,7 +32,7 @@ internal sealed class ShapeFeature:ILayoutInfo, IFactory
 		}
 	}
 
-	public ConfigValue ToConfigValue() {
+	public ConfigValue ToConfig() {
 		return ShapeInfoDescriptor.Instance.Get().ShapeInfo.GetConfig().NewInstance().SetConfigured("shape", (IFactory) shape).Resolve(this);
 	}
 

@@ -19,7 +19,7 @@ internal sealed class ShpShapeFormat : ShapeFormat2
 
     // Methods
 
-    public override bool IsFlagged(string pathName, bool isDir = false)
+    public override bool Matches(string pathName, bool isDir = false)
     {
         return !isDir && pathName == "shp";
     }

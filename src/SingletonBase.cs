@@ -1,5 +1,5 @@
 [Singleton]
-internal abstract class SingletonBase<T> : SingletonRegistry, IDirectoryProvider
+internal abstract partial class SingletonBase<T> : SingletonRegistry, IDirectoryProvider
   where T : class
 {
   private bool isCreated;

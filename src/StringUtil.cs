@@ -132,6 +132,8 @@ internal static partial class StringUtil
     #region Case
     public static string ToLower(string value) => value?.ToLowerInvariant();
 
+    public static char ToLower(char value) => char.ToLowerInvariant(value);
+
     public static string ToLowerCase(string value) => value?.ToLowerInvariant();
 
     public static string apms(string value) => value?.ToLowerInvariant();

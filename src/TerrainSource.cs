@@ -24,13 +24,13 @@ sealed class TerrainSource : DisposableBase, IDescribable
     {
         if (canvas == null)
         {
-            a.Add("heightmap", ConfigMessageFactory.Missing(), null);
+            a.Add("heightmap", ConfigMessageFactory.Required(), null);
             return;
         }
 
         if (canvas.Source == null && model == null)
         {
-            a.Add("geometry", ConfigMessageFactory.Missing(), null);
+            a.Add("geometry", ConfigMessageFactory.Required(), null);
         }
     }
 

@@ -1,4 +1,4 @@
-internal sealed class TextResolver : IPropertyBag
+internal sealed partial class TextResolver : IPropertyBag
 {
 	public int CacheCount
 	{

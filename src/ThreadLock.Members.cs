@@ -31,4 +31,16 @@ internal sealed partial class ThreadLock
     {
         Exit();
     }
+
+    /// <summary>Takes this lock for an access (the same as Enter).</summary>
+    public void BeginAccess()
+    {
+        Enter();
+    }
+
+    /// <summary>Ends an access (the same as Exit).</summary>
+    public void EndAccess()
+    {
+        Exit();
+    }
 }

@@ -4,7 +4,7 @@ using System;
 /// Cache of vector shapes that are rendered into raster tiles; shapes are kept in insertion order
 /// and a sorted snapshot with per-shape transform tables is rebuilt lazily after any change.
 /// </summary>
-internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourceData, IRenderSurface<ColorBuffer>, IRenderTarget, IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, IAcquirable<PyramidSourceData>, IItemCache<MapShape> {
+internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, PyramidSourceData, IRenderSurface<ColorBuffer>, IRenderTarget, IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, IAcquirable<PyramidSourceData>, IItemCache<MapShape> {
     private Raster crs;
     private readonly bool isCube;
     private int maxLevel;
@@ -23,15 +23,15 @@ internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourc
     private MapShape[] sortedShapes;
     private TransformTable[] transforms;
     private CandidateSearch<PatchKey> search;
-    public override ConfigValue Describe() {
+    public override ConfigValue ToConfig() {
         return PyramidNodeSchema.Instance.Get().MapShapesSchema.CreateConfig().NewInstance().SetLong("size", (long)Size).SetLong("tile", (long)TileSize).SetLong("pad", (long)Pad).SetBool("cube", Layout.State == SwitchState.Cube).SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView((ISourced)this)).SetNumber("accuracy", accuracy).SetChild("shapes", MapShape.Instance.Serialize(this.Snapshot().First)).Resolve(this);
     }
-    public override Fit Kind {
+    public override Fit PixelFormat {
         get {
             return Fit.Transparent;
         }
     }
-    public override Raster Crs {
+    public override Raster Georeference {
         get {
             return crs;
         }
@@ -194,7 +194,7 @@ internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourc
         scale = 1073741824 >> level;
         Interval range;
         Rect2d bounds = Rect2d.FromOriginAndSize((x - margin) * scale, (y - margin) * scale, scale / fraction, scale / fraction);
-        range = GetLevelRange(level, x, y);
+        range = GetDistortion(level, x, y);
         ColorBuffer scratch = null;
         bool empty, untouched;
         empty = untouched = true;
@@ -284,7 +284,7 @@ internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourc
     /// Adds the cover of every shape's candidate patches to the coverage. Each patch becomes a
     /// square of 2^30 &gt;&gt; level units on its face.
     /// </summary>
-    protected override void CollectShapes(TileCoverage coverage) {
+    protected override void Render(TileCoverage coverage) {
         Pair<MapShape[], TransformTable[]> snapshot = this.Snapshot();
         for (int i = 0; i < snapshot.First.Length; i++) {
             TransformTable table;
@@ -303,7 +303,7 @@ internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourc
     /// Makes the same decisions as FillTile without painting, and must stay in step with it.
     /// Returns true only where FillTile could return Ok.
     /// </summary>
-    protected override bool HasShapeAt(Orientation face, int level, int x, int y) {
+    protected override bool HasTile(Orientation face, int level, int x, int y) {
         sync.Enter();
         Pair<MapShape[], TransformTable[]> snapshot;
         try {
@@ -321,7 +321,7 @@ internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourc
         scale = 1073741824 >> level;
         Interval range;
         Rect2d bounds = Rect2d.FromOriginAndSize((x - margin) * scale, (y - margin) * scale, scale / fraction, scale / fraction);
-        range = GetLevelRange(level, x, y);
+        range = GetDistortion(level, x, y);
         bool empty, untouched;
         empty = untouched = true;
         {
@@ -448,7 +448,7 @@ internal sealed class TileCache : PixelPyramidBase, IPyramidSource, PyramidSourc
             return;
         }
         foreach (PatchKey patch in patches) {
-            changes.Dispatch(new PatchChangedEvent(this, patch));
+            changes.NotifyTyped(new TileVisit(this, patch));
         }
     }
 }

@@ -2,7 +2,7 @@
 /// Base for tile coverages of a given size. With the shape PowerOfTwo both sides equal the
 /// larger of the requested sizes; with Rectangle they are kept as requested.
 /// </summary>
-internal abstract class TileCoverageBase : Region, ILayerInfo
+internal abstract partial class TileCoverageBase : Region, ILayerInfo
 {
     /// <summary>
     /// The value of <see cref="Height"/>.

@@ -7,7 +7,7 @@ internal sealed class TileLayer2 : HttpTilePyramid
 	private TextTemplate urlTemplate;
 	private string[] levelNames;
 
-	public override ConfigValue ToConfigValue()
+	public override ConfigValue ToConfig()
 	{
 		return PyramidNodeSchema.Instance.GetInstance().UrlSchema.CreateValue().NewInstance()
 			.SetString("url", urlTemplate.ToString())
@@ -71,13 +71,13 @@ internal sealed class TileLayer2 : HttpTilePyramid
 	/// For TiledFromLevelOne, level 0 is built from the server's level 0 tiles, and every other
 	/// level n is fetched as server level n-1.
 	/// </summary>
-	protected override Result DrawTile(Orientation orientation, int level, int x, int y, ColorBuffer target, int offsetX, int offsetY)
+	protected override Result FillTile(Orientation orientation, int level, int x, int y, ColorBuffer target, int offsetX, int offsetY)
 	{
 		switch (mode)
 		{
 			case Priority2.Tiled:
 			case Priority2.BoundingBox:
-				return base.DrawTile(orientation, level, x, y, target, offsetX, offsetY);
+				return base.FillTile(orientation, level, x, y, target, offsetX, offsetY);
 			case Priority2.TiledFromLevelOne:
 				if (level == 0)
 				{
@@ -92,7 +92,7 @@ internal sealed class TileLayer2 : HttpTilePyramid
 						// (0,0),(1,0),(0,1),(1,1).
 						int column = i & 1;
 						int row = i >> 1;
-						Result result = base.DrawTile(Orientation.Default, 0, column, row, buffer, column * TileSize, row * TileSize);
+						Result result = base.FillTile(Orientation.Default, 0, column, row, buffer, column * TileSize, row * TileSize);
 						loaded |= result == Result.Success;
 						pending |= result == Result.Pending;
 					}
@@ -110,7 +110,7 @@ internal sealed class TileLayer2 : HttpTilePyramid
 						return Result.Failure;
 					return Result.Pending;
 				}
-				return base.DrawTile(orientation, level - 1, x, y, target, offsetX, offsetY);
+				return base.FillTile(orientation, level - 1, x, y, target, offsetX, offsetY);
 			default:
 				return Result.Failure;
 		}

@@ -1,7 +1,7 @@
 /// <summary>
 /// slotStates runs parallel to the slots, and an evicted page resets its slot state to None.
 /// </summary>
-internal sealed class TileStateTable : SlotTable<ColorBuffer>
+internal sealed partial class TileStateTable : SlotTable<ColorBuffer>
 {
     internal Result[] slotStates;
 

@@ -20,4 +20,6 @@ internal class TileVisit
 
     /// <summary>The same visit as seen from another source, for forwarding to its observers.</summary>
     public virtual TileVisit WithSource(IRenderTarget source) => new TileVisit(source, Key);
+
+    public TileVisit WithSender(IRenderTarget source) => WithSource(source);
 }

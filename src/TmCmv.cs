@@ -8,7 +8,7 @@ using System;
 /// effect of requesting the source(s), transforming the results in whatever manner
 /// the transform implements, and returning the result to the caller.
 /// </remarks>
-abstract class PixelNodeBase: ISelector, ISelectorSource, IOptioned, IFactory
+abstract partial class PixelNodeBase: ISelector, ISelectorSource, IOptioned, IFactory
 {
     public static IBinder<ISelector> Catalog => PixelSchema.Instance.GetInstance();
     [Factory]
@@ -509,7 +509,7 @@ sealed class LitNode: PixelNodeBase
         }
         for (int i = 0; i < this.lights.Count; i++)
         {
-            Pair<Vector32, Color> light = this.lights.Fetch(i);
+            Pair<Vector32, Color> light = this.lights.GetAt(i);
             config = PixelSchema.Instance.GetInstance().DirectionalSchema.Prototype().NewInstance()
                 .SetChild("source", config)
                 .SetChild("color", light.Second.ToConfig())

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Build.Framework;
-internal sealed class ValueNode2 : Symbol, IOwner, IAnnotatable, ContextBase, System.IEquatable<ContextBase>, IPersistenceListener, IFactory
+internal sealed partial class ValueNode2 : Symbol, IOwner, IAnnotatable, ContextBase, System.IEquatable<ContextBase>, IPersistenceListener, IFactory
 {
   public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference LeftBinding;
   public readonly ReferenceNode.SingleReference<ParameterDeclaration>.NonCreatingSingleReference ValueBinding;

@@ -15,7 +15,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
     private string volume;
 
     public static IBinder<VirtualFileSystem> Factory => VirtualFileSystemFactory.FactoryProvider.GetInstance();
-    public ConfigValue ToConfigValue() => Factory.Name.CreateValue().NewInstance().SetString( "root", volume).SetChild( "paths", VirtualPathMapping.Factory.SerializeArray( mappings)).Resolve( this);
+    public ConfigValue ToConfig() => Factory.Name.CreateValue().NewInstance().SetString( "root", volume).SetChild( "paths", VirtualPathMapping.Factory.SerializeArray( mappings)).Resolve( this);
     public override FilePath CurrentDirectory { get { return currentDirectory; } set { currentDirectory = value.WithVolume(volume).Normalize(); } }
     public override FilePath[] Roots { get { return roots; } }
 

@@ -10,7 +10,7 @@ internal sealed class VirtualPathMapping : IDescribable, IFactory, IEquatable<Vi
     public readonly VirtualPathUsage Usage;
     public static IBinder<VirtualPathMapping> Factory => VirtualPathMappingFactory.MappingFactoryProvider.GetInstance();
     public static IBinder<VirtualPathUsage> UsageFactory => UsageFactoryInstance.GetInstance();
-    public ConfigValue ToConfigValue() => Factory.Name.CreateValue().NewInstance().SetPath("path", Path).SetPath("mapped", Mapped).SetChild("usage", UsageFactory.ToValue( Usage)).Resolve(this);
+    public ConfigValue ToConfig() => Factory.Name.CreateValue().NewInstance().SetPath("path", Path).SetPath("mapped", Mapped).SetChild("usage", UsageFactory.ToValue( Usage)).Resolve(this);
     public VirtualPathMapping( FilePath path, FilePath mapped = null, VirtualPathUsage usage = VirtualPathUsage.Read) {
         Path = path.Normalized;
         // With no mapped value, the mapping sits at the virtual root. The volume is stripped so

@@ -368,7 +368,7 @@ internal abstract class WidgetBase : DisposableBase, IDocumentNode, Disposable, 
         if (m_ObjectResolver == null)
         {
             // The resolver is created on first use and falls back to the current Host.
-            m_ObjectResolver = new dow(Host);
+            m_ObjectResolver = new TextResolver(Host);
         }
 
         // Add an override in the resolver.
@@ -791,7 +791,7 @@ internal abstract class WidgetBase : DisposableBase, IDocumentNode, Disposable, 
     private bool m_FullscreenInterestContext;
     private bool m_RepaintRequestedOnUpdate;
     private StateStore m_Sealed;
-    private dow m_ObjectResolver;
+    private TextResolver m_ObjectResolver;
     private ItemFilter m_InputForwarder;
     private bool m_HasAttention;
     private bool m_HasFocus;

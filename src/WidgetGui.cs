@@ -11,7 +11,7 @@ using System;
 /// Hosts the docked side slots, a toolbar and a single dialog panel over one root panel, and
 /// persists which slots and panels are collapsed.
 /// </summary>
-internal sealed class WidgetGui : DisposableBase, IPanel, Disposable, IDisposableResource, IDisposable, StateBase, IHitTest, IDispatcher, IRenderEvents, IMarker, IContentHolder, IPropertyBag
+internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, IDisposableResource, IDisposable, StateBase, IHitTest, IDispatcher, IRenderEvents, IMarker, IContentHolder, IPropertyBag
 {
     #region Fields
 

@@ -4,7 +4,7 @@ using System;
 /// Holds tiles of the wrapped source in page slots of a shared TileStateTable; this source is
 /// registered under sourceId.
 /// </summary>
-internal sealed class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWriter
+internal sealed partial class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWriter
 {
     [Borrowed]
     private TileStateTable table;
@@ -92,7 +92,7 @@ internal sealed class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWrit
     }
 
     /// <inheritdoc/>
-    public void SavePage(int slot, int source, long key, bool dirty)
+    public void StorePage(int slot, int source, long key, bool dirty)
     {
     }
 
@@ -177,7 +177,7 @@ internal sealed class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWrit
         base.ReleaseResources();
     }
 
-    protected override Result Evaluate(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
+    protected override Result FillTile(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
     {
         long key = PatchKey.Of(orientation, level, x, y);
         table.EnterLock();
@@ -208,7 +208,7 @@ internal sealed class WriteBuffer : DelegatingLayer<PyramidSourceData>, IBitWrit
         return result;
     }
 
-    protected override bool Render(Orientation orientation, int level, int x, int y)
+    protected override bool HasTile(Orientation orientation, int level, int x, int y)
     {
         var key = PatchKey.Of(orientation, level, x, y);
         table.EnterLock();

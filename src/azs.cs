@@ -883,8 +883,8 @@ internal sealed class DeferredType : ConfigType {
     public override string ToString() {
         return Target.ToString();
     }
-    public override void ReportTo(ErrorCollector errors) {
-        Target.ReportTo(errors);
+    public override void Validate(ErrorCollector errors) {
+        Target.Validate(errors);
     }
     public override ConfigValue CreateValue() {
         return Target.CreateValue();

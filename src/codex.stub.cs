@@ -441,7 +441,7 @@ internal enum Anchor : int
 
 internal interface IGridSource
 {
-	bool IsEmpty { get; }
+	bool SupportsStructured { get; }
 	[Configure]
 	IndexBuffer GetGrid(int count, ShapeFlags flags);
 	[Configure]
@@ -752,8 +752,12 @@ internal interface PyramidSourceData : IRenderSurface<ColorBuffer>, IRenderTarge
 	PyramidSourceData Save();
 	[Releases]
 	[Configure]
-	PyramidSourceData SaveWith(SaveFormat format, int quality);
-	Interval GetInterval(int x, int y, int level);
+	PyramidSourceData SaveWith(PyramidCache cache, int id);
+	/// <summary>An acquired reference to this pyramid that the caller must dispose.</summary>
+	PyramidSourceData AsPyramid();
+	PyramidSourceData __na563f54185f098a16a76fcc3() => AsPyramid();
+	ConfigValue __nc52c5cb159fd21bc7eede5ba() => ToConfig();
+	Interval GetDistortion(int level, int x, int y);
 	[Synchronized]
 	void Draw(Orientation orientation, int x, int y, int level, ColorBuffer buffer, int offsetX = 0, int offsetY = 0);
 	[Releases]
@@ -799,7 +803,7 @@ internal interface IRenderTarget : IRenderLayer, Disposable, IDisposableResource
 	[Indexed]
 	int Height { get; }
 	[Indexed]
-	ITypedNotifier<SurfaceChange> Items2 { get; }
+	ITypedNotifier<TileVisit> Items2 { get; }
 	[Indexed]
 	int Left { get; }
 	[Indexed]
@@ -1287,7 +1291,7 @@ internal interface ITransformPair
 
 internal interface ITransformSource : IFactory
 {
-	ICopyable Matrix { get; set; }
+	ICopyable Metadata { get; set; }
 	/// <summary>
 	/// inverse and strict both default to false; Blend takes the same parameters.
 	/// </summary>

@@ -15,7 +15,7 @@ internal interface IVisitor
     void Visit(ContractName node, object state);
     void Visit(ContractInterval node, object state);
     void Visit(ContractSimple node, object state);
-    void Visit(ModifierList node, object state);
+    void Visit(DelegateSymbol node, object state);
     void Visit(ParameterList node, object state);
     void Visit(ClassSymbol node, object state);
     void Visit(BinaryExpression node, object state);
@@ -35,12 +35,12 @@ internal interface IVisitor
     void Visit(RealLiteral node, object state);
     void Visit(StringLiteral node, object state);
     void Visit(LiteralValues node, object state);
-    void Visit(NullLiteral node, object state);
+    void Visit(IntegerLiteral node, object state);
     void Visit(PropertySymbol node, object state);
     void Visit(MethodSymbol node, object state);
     void Visit(StructField node, object state);
     void Visit(OverloadCandidate node, object state);
-    void Visit(OverloadGroup node, object state);
+    void Visit(ConstantMember node, object state);
     void Visit(ParameterInfo node, object state);
     void Visit(MemberGroup node, object state);
     void Visit(Block node, object state);
@@ -783,6 +783,8 @@ internal interface IFlagged : ErrorContext, IDescribable, IFactory, System.IEqua
     /// </summary>
     IFlagged InZipEntry(string entry = null);
     FilePath Path { get; }
+    /// <summary>Same as <see cref="Path"/>.</summary>
+    FilePath DataPath => Path;
 }
 
 internal interface IStringLike : IDirectoryProvider

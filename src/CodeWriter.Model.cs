@@ -1,0 +1,65 @@
+/// <summary>
+/// The CodeWriter calls of the Cx code model's nodes (types, expressions, literals, comments and
+/// declarations): tokens, lists, groups and sections in which no line break is made.
+/// </summary>
+internal partial class CodeWriter
+{
+    /// <summary>Writes <paramref name="text"/>; see <see cref="Write(string, bool)"/>.</summary>
+    public CodeWriter WriteCode(string text, bool breakable) => Write(text, breakable);
+
+    /// <summary>Starts a section written as it is (see <see cref="lvy(bool)"/>); <see cref="WriteSeparator()"/> ends it.</summary>
+    public CodeWriter WriteCode(bool isVerbatim) => lvy(isVerbatim);
+
+    public CodeWriter WriteCode(int levels) => Unindent(levels);
+
+    /// <summary>Opens a type parameter list: "&lt;", closed by <see cref="EndList"/>.</summary>
+    public CodeWriter WriteCode() => OpenAngle();
+
+    /// <summary>Ends the section that the last <see cref="WriteCode(bool)"/> started.</summary>
+    public CodeWriter WriteSeparator() => lvz();
+
+    public CodeWriter WriteSeparator(bool breakable) => Comma(breakable);
+
+    public CodeWriter WriteSeparator(int levels) => Indent(levels);
+
+    public CodeWriter WriteSpace(bool breakable) => Space(breakable);
+
+    /// <summary>Opens a parameter list: "(", closed by <see cref="EndList"/>.</summary>
+    public CodeWriter WriteSpace() => OpenParen();
+
+    public CodeWriter WriteNewLine(int count) => NewLine(count);
+
+    public CodeWriter WriteComma(bool breakable) => Comma(breakable);
+
+    /// <summary>Opens an attribute list: "[", closed by <see cref="EndList"/>.</summary>
+    public CodeWriter BeginList() => OpenBracket();
+
+    public CodeWriter EndList() => Close();
+
+    /// <summary>Ends the lines of a comment: the next output starts on a line of its own.</summary>
+    public CodeWriter EndComment() => EnsureNewLine();
+
+    public CodeWriter OpenParenthesis() => OpenParen();
+
+    public CodeWriter OpenQuote(string quote) => Open(quote);
+
+    /// <summary>Closes the bracket, parenthesis, brace or quote opened last.</summary>
+    public CodeWriter CloseGroup() => Close();
+
+    public CodeWriter Dot() => Write(".", false);
+
+    /// <summary>Starts text that is kept on one line, such as a name with its type arguments; <see cref="EndGroup"/> ends it.</summary>
+    public CodeWriter BeginGroup(bool isVerbatim) => lvy(isVerbatim);
+
+    public CodeWriter EndGroup() => lvz();
+
+    /// <summary>Starts one token, such as a quoted literal, that no line break splits; <see cref="EndToken"/> ends it.</summary>
+    public CodeWriter BeginToken(bool isVerbatim) => lvy(isVerbatim);
+
+    public CodeWriter EndToken() => lvz();
+
+    /// <summary>Starts text written as it is, such as comment lines; <see cref="EndVerbatim"/> ends it.</summary>
+    public CodeWriter BeginVerbatim(bool isVerbatim) => lvy(isVerbatim);
+
+    public CodeWriter EndVerbatim() => lvz();
+}

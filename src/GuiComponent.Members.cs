@@ -1,0 +1,36 @@
+/// <summary>Texts asked through <see cref="IPropertyBag"/> are localized; a component scrolls its content as an <see cref="ICounterSet"/>.</summary>
+abstract partial class GuiComponent
+{
+    string IPropertyBag.__nf9ba08839afef3e08267ea9a(string path) => Localize(path);
+
+    int ICounterSet.Current
+    {
+        get
+        {
+            return ScrollX;
+        }
+        set
+        {
+            ScrollX = value;
+        }
+    }
+
+    int ICounterSet.Maximum
+    {
+        get
+        {
+            return ScrollY;
+        }
+        set
+        {
+            ScrollY = value;
+        }
+    }
+
+    int ICounterSet.ViewWidth => Width;
+
+    int ICounterSet.ViewHeight => Height;
+
+    /// <summary>One line of the primary font, as the arrow keys scroll.</summary>
+    int ICounterSet.ScrollStep => primaryBuffer.LineHeight;
+}

@@ -1,0 +1,4 @@
+/// <summary>A document window.</summary>
+internal interface IDocumentModel
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>Takes flags.</summary>
+internal interface IFlagSetter
+{
+}

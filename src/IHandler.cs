@@ -1,0 +1,4 @@
+/// <summary>Handles requests.</summary>
+internal interface IHandler
+{
+}

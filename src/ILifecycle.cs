@@ -1,0 +1,4 @@
+/// <summary>Has a lifetime of its own.</summary>
+internal interface ILifecycle
+{
+}

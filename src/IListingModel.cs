@@ -1,0 +1,4 @@
+/// <summary>A request passed to a widget.</summary>
+internal interface IListingModel
+{
+}

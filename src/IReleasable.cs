@@ -1,0 +1,4 @@
+/// <summary>Holds resources it releases.</summary>
+internal interface IReleasable
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>Can be stopped.</summary>
+internal interface IStoppable
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>A widget or item that shows a text.</summary>
+internal interface ITaggedText
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Flags]
+internal enum LineFlags
+{
+    None = 0,
+    NoFilter = 1
+}

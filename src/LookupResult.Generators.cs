@@ -1,0 +1,39 @@
+/// <summary>
+/// What the generators ask of a type reference: its declaration, whether it names a type
+/// parameter, and how a value of it is passed where it stands.
+/// </summary>
+internal abstract partial class LookupResult
+{
+    public bool HasDeclaration => Declaration != null;
+
+    /// <summary>
+    /// The declaration of the referenced type; same as <see cref="Declaration"/>.
+    /// </summary>
+    public DeclarationBase TypeDeclaration => Declaration;
+
+    /// <summary>
+    /// True for a reference to a type parameter of an enclosing declaration or method.
+    /// </summary>
+    public bool IsGenericParameter => TypeParameter != null;
+
+    /// <summary>
+    /// How a value of this type is passed: the type of a parameter follows the parameter's kind
+    /// (a plain parameter is passed as a constant reference, In); any other type is held by value.
+    /// </summary>
+    public PassingMode Mode
+    {
+        get
+        {
+            ParameterDeclaration parameter = Parent as ParameterDeclaration;
+            if (parameter == null)
+                return PassingMode.Value;
+            switch (parameter.ParameterKind.StoredValue)
+            {
+                case lg.Ref: return PassingMode.Ref;
+                case lg.Out: return PassingMode.Out;
+                case lg.This: return PassingMode.Self;
+                default: return PassingMode.In;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+internal sealed partial class PixelPyramidBuilder
+{
+    RasterGridPosition ILayerInfo.Layer => Bounds;
+}

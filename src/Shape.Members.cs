@@ -1,0 +1,7 @@
+/// <summary>The <see cref="IColumnItem"/> view of a shape.</summary>
+internal sealed partial class Shape
+{
+    int IColumnItem.Index => Layer;
+
+    IVectorShape IColumnItem.Shape4 => Shape2;
+}

@@ -1,0 +1,8 @@
+internal abstract partial class SingletonBase<T>
+{
+    /// <summary>The instance, created on first use (see <see cref="GetInstance"/>).</summary>
+    public T Get()
+    {
+        return GetInstance();
+    }
+}
