@@ -56,7 +56,7 @@ internal abstract class ContractExpression : SymbolNode
 			.With("CONTRACT-EXPR-NAME", new ConsumeCallback(ConsumeName))
 			.With("CONTRACT-INTERVAL", new ConsumeCallback(ConsumeInterval))
 			.With("CONTRACT-SIMPLE", new ConsumeCallback(ConsumeSimple))
-			.With((IIterable<GrammarSymbol>)null);
+			.With((bbo<GrammarSymbol>)null);
 	}
 	
 	internal static readonly SingletonBase<Grammar> Parser = new FactorySingleton<Grammar>(new FactoryMethod<Grammar>(CreateGrammar));
@@ -226,7 +226,7 @@ internal sealed class ContractLiteral : ContractOperand
 	{	writer.Write(TextBuilder.FormatLong(this.value, NumberStyle.Decimal), false);
 	}
 }
-internal sealed class ContractName : ContractOperand, IRootProvider, IResolvable
+internal sealed partial class ContractName : ContractOperand, IRootProvider, IResolvable
 {	private readonly QualifiedName source;
 	
 	[Expression] private SymbolNode resolved;

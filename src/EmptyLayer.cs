@@ -23,7 +23,7 @@ internal sealed class EmptyLayer : Attachment, ISceneNode2, ConfigBase, IPathHol
         }
     }
 
-    public Affine3d Bounds
+    public Affine3d Transform
     {
         get
         {

@@ -40,7 +40,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
             .SetLong("tile", tileSize)
             .SetLong("pad", padding)
             .SetLong("levels", (sourceLevels == LevelCount) ? 0 : sourceLevels)
-            .SetString("flags", FitFormat.Descriptor.ToText(fit))
+            .SetString("flags", PyramidOptions.Flags.ToText(fit))
             .Resolve(this);
     }
 

@@ -36,9 +36,9 @@ internal sealed class InputRouter : Panel
 		if (input.Stage == ProcessingStage.PointerDown)
 		{
 			bool flag = true;
-			for (int i = 0; i < Children2.Count; i++)
+			for (int i = 0; i < Children2.Length; i++)
 			{
-				if (Children2.Get(i).Bounds.Contains(input.Position))
+				if (Children2.GetAt(i).Bounds.Contains(input.Position))
 				{
 					flag = false;
 					break;

@@ -961,7 +961,7 @@ internal sealed class HeaderNameExpression : ConfigExpression
 			// extension flag carried over from the combined path.
 			if (mySettings.IsRooted)
 			{
-				bool ext = mySettings.HasExtension;
+				bool ext = mySettings.EndsWithSeparator;
 				mySettings = mySettings.ParentDir.ExtendWith(ext);
 			}
 		}

@@ -32,8 +32,8 @@ internal abstract class PropertyBuilderBase<T> : ExpandableObjectConverter
         return new PropertyDescriptorCollection(result);
     }
 
-    /// <summary>Parses the text form of a value (as typed into a property grid).</summary>
-    protected abstract T ConvertFromString(string text);
+    /// <summary>Parses the text form of a value (as typed into a property grid); without an override, text is not convertible.</summary>
+    protected virtual T ConvertFromString(string text) => (T)base.ConvertFrom(null, null, text);
 
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) =>
         sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);

@@ -1,7 +1,7 @@
 /// <summary>
 /// Owns its list: disposal disposes every pyramid in it, then drops the list.
 /// </summary>
-internal sealed class PyramidCache : DisposableBase {
+internal sealed partial class PyramidCache : DisposableBase {
     [Borrowed]
     private IIndexedList<PyramidSourceData> pyramids;
     public PyramidCache() : base(false) {

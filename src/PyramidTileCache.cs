@@ -19,7 +19,7 @@ internal sealed class PyramidTileCache : PyramidLayerBase
             .SetLong("tile", TileSize)
             .SetLong("pad", Padding)
             .SetBool("cube", Layout.Mode == SwitchState.On)
-            .SetString("flags", FitFormat.Descriptor.ToText(PixelFormat))
+            .SetString("flags", PyramidOptions.Flags.ToText(PixelFormat))
             .SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this))
             .Resolve(this);
     }

@@ -13,8 +13,8 @@ internal sealed class TileLayer2 : HttpTilePyramid
 			.SetString("url", urlTemplate.ToString())
 			.SetLong("tile", TileSize)
 			.SetLong("levels", LevelCount)
-			.SetChild("mode", TilePyramidTypes.ModeType.ToValue(mode))
-			.SetChild("flags", TilePyramidTypes.FlagsType.ToValue(PixelFormat))
+			.SetChild("mode", PyramidOptions.Modes.ToValue(mode))
+			.SetChild("flags", PyramidOptions.Flags.ToValue(PixelFormat))
 			.SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this))
 			.Resolve(this);
 	}

@@ -138,7 +138,7 @@ internal sealed class TreeItem
         // The root itself is not a segment; a root item returns null below.
         for (TreeItem scan = this; scan.parent != null; scan = scan.parent)
         {
-            chain.PushFront(scan);
+            chain.PushFirst(scan);
         }
 
         if (chain.Length == 0)
@@ -150,7 +150,7 @@ internal sealed class TreeItem
 
         do
         {
-            TreeItem item = chain.PopFront();
+            TreeItem item = chain.PopFirst();
             int index = item.parent.children.IndexOf(item);
             path = new TreePath(path, cursor.Model, index);
 

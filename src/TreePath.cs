@@ -86,7 +86,7 @@ internal sealed class TreePath : IEquatable<TreePath>
         var scan = this;
         do
         {
-            pathList.PushFront(scan);
+            pathList.PushFirst(scan);
             scan = scan.Parent;
         }
         while (scan != null);
@@ -104,13 +104,13 @@ internal sealed class TreePath : IEquatable<TreePath>
 
         for (TreePath scan = this; scan != null; scan = scan.parent)
         {
-            pathList.PushFront(scan.index);
+            pathList.PushFirst(scan.index);
         }
 
         var result = new ArrayBuilder();
         while (pathList.Length > 0)
         {
-            result.AddItem().SetValue(pathList.PopFront());
+            result.AddItem().SetValue(pathList.PopFirst());
         }
 
         return result;

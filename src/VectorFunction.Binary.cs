@@ -12,7 +12,7 @@ internal abstract class BinaryVectorFunction<T1, T2> : VectorFunction where T1 :
         get { return (first == null || first.IsNumeric) && (second == null || second.IsNumeric); }
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
         // The children are read in the same order that Encode writes them: first, then second.
         first = (T1)reader.ReadObject();

@@ -1,5 +1,5 @@
 /// <summary>
-/// This is the base for single-child vector nodes. Read and Encode carry only the child and no base
+/// This is the base for single-child vector nodes. Decode and Encode carry only the child and no base
 /// fields, so the two must stay symmetric.
 /// </summary>
 internal abstract class UnaryVectorFunction<T> : VectorFunction where T : class, IValueMarker
@@ -12,7 +12,7 @@ internal abstract class UnaryVectorFunction<T> : VectorFunction where T : class,
         get { return child == null || child.IsNumeric; }
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
         child = (T)reader.ReadObject();
         return this;

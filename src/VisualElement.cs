@@ -2,7 +2,7 @@
 /// Base of the screen element tree. Visit methods return null unless a subclass holds a matching
 /// node.
 /// </summary>
-internal abstract class VisualElement : NotifyingBase, IVisitable2, INode, ConfigBase
+internal abstract partial class VisualElement : NotifyingBase, IVisitable2, INode, ConfigBase
 {
     public virtual bool IsAnimated
     {

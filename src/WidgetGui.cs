@@ -305,7 +305,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
                     slot.IsOn = true;
                     for (int i = 0; i < slot.Children2.Length; i++)
                     {
-                        Panel2 child = slot.Children2.Get(i) as Panel2;
+                        Panel2 child = slot.Children2.GetAt(i) as Panel2;
                         if (child != null)
                             child.IsOn = true;
                     }
@@ -333,7 +333,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
                             bool collapsed = panelState.Get("collapsed").AsBool(true);
                             for (int childIndex = 0; childIndex < slot.Children2.Length; childIndex++)
                             {
-                                Panel2 child = slot.Children2.Get(childIndex) as Panel2;
+                                Panel2 child = slot.Children2.GetAt(childIndex) as Panel2;
                                 if (child != null && caption == child.Caption)
                                     child.IsOn = collapsed;
                             }
@@ -363,7 +363,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
                 panels = slotState.Add("panels", (string) null);
                 for (int i = 0; i < slot.Children2.Length; i++)
                 {
-                    Panel2 child = slot.Children2.Get(i) as Panel2;
+                    Panel2 child = slot.Children2.GetAt(i) as Panel2;
                     if (child != null)
                     {
                         ArrayBuilder panelState;
@@ -471,7 +471,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
             {
                 for (int childIndex = 0; childIndex < slot.Children2.Length; childIndex++)
                 {
-                    GuiComponent child = slot.Children2.Get(childIndex);
+                    GuiComponent child = slot.Children2.GetAt(childIndex);
                     if (object.ReferenceEquals(child, panel))
                     {
                         slot.RemoveChild(child);

@@ -405,6 +405,10 @@ internal enum EmptyKind : int
     Subtract = 1,
 }
 
+/// <summary>
+/// The operator names of the config expressions' parser and of their evaluation share values:
+/// Equals is Equal, LessThan is Less, Remainder is Modulo, LogicalAnd is ConditionalAnd, and so on.
+/// </summary>
 internal enum Stage : int
 {
     Stage0 = 0,
@@ -428,38 +432,39 @@ internal enum Stage : int
     Stage18 = 18,
     Stage19 = 19,
     Add = 20,
-    And = 21,
+    And = LogicAnd,
     ConditionalAnd = 22,
     ConditionalOr = 23,
     Divide = 24,
     Equal = 25,
+    Equals = Equal,
     Greater = 26,
     GreaterOrEqual = 27,
-    GreaterThan = 28,
-    GreaterThanOrEqual = 29,
+    GreaterThan = Greater,
+    GreaterThanOrEqual = GreaterOrEqual,
     Inequal = 30,
-    LeftShift = 31,
+    LeftShift = ShiftLeft,
     Less = 32,
     LessOrEqual = 33,
-    LessThan = 34,
-    LessThanOrEqual = 35,
+    LessThan = Less,
+    LessThanOrEqual = LessOrEqual,
     LogicAnd = 36,
     LogicOr = 37,
     LogicXor = 38,
-    LogicalAnd = 39,
-    LogicalOr = 40,
+    LogicalAnd = ConditionalAnd,
+    LogicalOr = ConditionalOr,
     Modulo = 41,
     Multiply = 42,
-    NotEquals = 43,
-    Or = 44,
+    NotEquals = Inequal,
+    Or = LogicOr,
     Power = 45,
-    Remainder = 46,
-    RightShift = 47,
+    Remainder = Modulo,
+    RightShift = ShiftRight,
     Root = 48,
     ShiftLeft = 49,
     ShiftRight = 50,
     Subtract = 51,
-    XOr = 52,
+    XOr = LogicXor,
 }
 
 internal enum ToggleState : int

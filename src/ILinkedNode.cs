@@ -1,0 +1,4 @@
+/// <summary>A padded element (found by IVisitable2.VisitFirst).</summary>
+internal interface ILinkedNode
+{
+}

@@ -1,0 +1,5 @@
+/// <summary>A node with a name (a text element, a symbol).</summary>
+internal interface INamedNode
+{
+    string Name { get; }
+}

@@ -1,0 +1,4 @@
+/// <summary>A node that names something that is looked up when the tree is resolved.</summary>
+internal interface IResolvable
+{
+}
