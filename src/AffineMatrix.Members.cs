@@ -36,3 +36,12 @@ internal partial struct AffineMatrix
             M20 * o.M00 + M21 * o.M10 + M22 * o.M20, M20 * o.M01 + M21 * o.M11 + M22 * o.M21, M20 * o.M02 + M21 * o.M12 + M22 * o.M22);
     }
 }
+
+internal partial struct AffineMatrix
+{
+    /// <summary>The translation by the given offset.</summary>
+    public static AffineMatrix Translate(Vector2f offset) => Translation(offset.X, offset.Y);
+
+    /// <summary>This matrix times other: points go through other first, then this.</summary>
+    public AffineMatrix Transform(AffineMatrix other) => Multiply(other);
+}

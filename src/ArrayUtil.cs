@@ -45,6 +45,7 @@ internal static class ArrayUtil
     public static int Compare<T>(T left, T right) => Comparer<T>.Default.Compare(left, right);
 
     public static int lnt(int left, int right) => left.CompareTo(right);
+    public static int lnt(long left, long right) => left.CompareTo(right);
 
     /// <summary>The sign of end - start: 1 forward, -1 backward, 0 for none.</summary>
     public static double Direction(double start, double end) => Math.Sign(end - start);

@@ -3,7 +3,7 @@ using System;
 [Tag]
 [Flag]
 [Inline]
-internal struct Boundaries<T0> where T0 : struct
+internal partial struct Boundaries<T0> where T0 : struct
 {
     public readonly T0 Value;
 
@@ -135,10 +135,10 @@ internal abstract class Alphabet<T> : CodeTable where T : struct
 internal abstract class Coder<T0, T1> : Alphabet<T0> where T0 : struct where T1 : struct
 {
     [HotPath]
-    public abstract double Estimate(int index, T1 value, double bias = double.MaxValue);
+    public abstract double Cost(int index, T1 value, double bias = double.MaxValue);
 
     [HotPath]
-    public abstract double Estimate(int index, T1 value, out Edge edge, out Vector3 center, double bias = double.MaxValue);
+    public abstract double Cost(int index, T1 value, out Edge edge, out Vector3 center, double bias = double.MaxValue);
 
     protected Coder(int size, T0 nilValue) : base(size, nilValue)
     {
@@ -158,7 +158,7 @@ internal sealed class ShapeWriter : IItemSink<SampleLevel>
 {
     private readonly IItemSink<ColorBuffer> buffers;
 
-    public int Total => buffers.Capacity;
+    public int Capacity => buffers.Capacity;
 
     public void Insert(SampleLevel level, int index)
     {

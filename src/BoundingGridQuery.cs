@@ -171,7 +171,7 @@ internal abstract class BoundingGridQuery<TItem, TComparer, TEvaluator> : Spatia
 [Inline]
 internal struct RectBoxOps : IScalarArithmetic<Point2, Rect2d>
 {
-    public Rect2d EmptyBounds
+    public Rect2d Identity
     {
         get
         {
@@ -216,7 +216,7 @@ internal struct RectBoxOps : IScalarArithmetic<Point2, Rect2d>
     }
 
     [HotPath]
-    public double Extent(Rect2d a)
+    public double Norm(Rect2d a)
     {
         return a.Width;
     }

@@ -298,7 +298,7 @@ internal abstract class BoundingTreeQuery<TItem, TComparer, TEvaluator, TRayCast
 [Inline]
 internal struct BoxBoundsOps : IScalarArithmetic<Vector3, Bounds32>
 {
-    public Bounds32 EmptyBounds
+    public Bounds32 Identity
     {
         get
         {
@@ -348,7 +348,7 @@ internal struct BoxBoundsOps : IScalarArithmetic<Vector3, Bounds32>
     }
 
     [HotPath]
-    public double Extent(Bounds32 a)
+    public double Norm(Bounds32 a)
     {
         return a.Width;
     }

@@ -8,4 +8,33 @@ internal readonly partial struct Bounds32
         => new Bounds32(Min(point.X, MinX), Min(point.Y, MinY), Min(point.Z, MinZ), Max(point.X, MaxX), Max(point.Y, MaxY), Max(point.Z, MaxZ));
 
     public Bounds32 Include(Vector3 point) => Expand(point);
+
+    /// <summary>-1 when disjoint, 1 when this lies inside other, 0 otherwise.</summary>
+    public int Classify(Bounds32 other) => Relate(other);
+
+    /// <summary>The smallest box holding both boxes; Inverted is the neutral start value.</summary>
+    public Bounds32 Union(Bounds32 other)
+        => new Bounds32(Min(other.MinX, MinX), Min(other.MinY, MinY), Min(other.MinZ, MinZ), Max(other.MaxX, MaxX), Max(other.MaxY, MaxY), Max(other.MaxZ, MaxZ));
+
+    public static readonly IDeserializer<Bounds32> Serializer = new Bounds32Serializer();
+}
+
+/// <summary>Reads and writes Bounds32 as six doubles: the min corner, then the max corner.</summary>
+internal sealed class Bounds32Serializer : SerializerBase<Bounds32>
+{
+    public override Bounds32 ReadValue(BinaryStream2 stream)
+    {
+        double minX = stream.ReadDouble(), minY = stream.ReadDouble(), minZ = stream.ReadDouble();
+        return new Bounds32(minX, minY, minZ, stream.ReadDouble(), stream.ReadDouble(), stream.ReadDouble());
+    }
+
+    public override void WriteValue(BinaryStream2 stream, Bounds32 value)
+    {
+        stream.WriteDouble(value.MinX);
+        stream.WriteDouble(value.MinY);
+        stream.WriteDouble(value.MinZ);
+        stream.WriteDouble(value.MaxX);
+        stream.WriteDouble(value.MaxY);
+        stream.WriteDouble(value.MaxZ);
+    }
 }

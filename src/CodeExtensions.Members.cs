@@ -55,4 +55,13 @@ internal static partial class CodeExtensions
     {
         return EnumerateStaticMembers(owner, included);
     }
+
+    /// <summary>
+    /// Orders declarations that are not managed types before managed ones; the comparison the
+    /// header dependency order sorts each ready group by.
+    /// </summary>
+    public static int IsManagedType(DeclarationBase a, DeclarationBase b)
+    {
+        return IsManagedType(a).CompareTo(IsManagedType(b));
+    }
 }

@@ -39,15 +39,17 @@ internal partial class CodeWriter : IDisposable
         column += text.Length;
     }
 
-    private void StartLine()
+    /// <summary>At the start of a line, writes the indentation and the line prefix.</summary>
+    public CodeWriter StartLine()
     {
         if (!atLineStart)
-            return;
+            return this;
         atLineStart = false;
         for (int i = 0; i < indent; i++)
             Put(indentUnit);
         if (linePrefix != null)
             Put(linePrefix);
+        return this;
     }
 
     /// <summary>

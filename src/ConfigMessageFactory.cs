@@ -1,7 +1,7 @@
 /// <summary>
 /// A message about a config value (an error or a warning), with the static factories that make one.
 /// </summary>
-internal class ConfigMessageFactory : Diagnostic2
+internal partial class ConfigMessageFactory : Diagnostic2
 {
     public readonly string Text;
     public readonly ConfigMessageKind Kind;

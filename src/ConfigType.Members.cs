@@ -207,4 +207,10 @@ internal abstract partial class ConfigType
     {
         return Convert(expression);
     }
+
+    /// <summary>A new value of this type, as <see cref="CreateValue"/> makes it.</summary>
+    public ConfigValue NewValue()
+    {
+        return CreateValue();
+    }
 }

@@ -78,4 +78,16 @@ internal sealed partial class Context
     public string JoinWith(string separator) => string.Join(separator, Parts());
 
     public string apjy(string separator) => JoinWith(separator);
+
+    public string Join(string separator) => JoinWith(separator);
+
+    /// <summary>
+    /// True when the text of the name starts with <paramref name="prefix"/>, global marker included.
+    /// </summary>
+    public bool StartsWith(string prefix) => text.StartsWith(prefix, StringComparison.Ordinal);
+
+    /// <summary>
+    /// Orders names by their text, ordinally.
+    /// </summary>
+    public int CompareTo(Context other) => other is null ? 1 : string.CompareOrdinal(text, other.text);
 }

@@ -157,4 +157,21 @@ internal abstract partial class CppWriterBase
             Writer2.WriteLine(FormatToken(line, true));
         Writer2.WriteLine(end);
     }
+
+    /// <summary>
+    /// Writes an integer literal. A 64-bit value gets the long suffix. The most negative value has
+    /// no positive literal of its width: a 64-bit one is written as the negated unsigned literal
+    /// (wrapping to the same bits), a 32-bit one as one more than it, minus one.
+    /// </summary>
+    protected void EmitIntegerWithSuffix(ModifierNode node, string minValueSuffix, string longSuffix, bool isMinValue, bool isLong)
+    {
+        long value = node.Timestamp.StoredValue;
+        string text = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        if (isMinValue && isLong)
+            Writer2.Write(text + minValueSuffix);
+        else if (isMinValue)
+            Writer2.Write("(" + (value + 1).ToString(System.Globalization.CultureInfo.InvariantCulture) + " - 1)");
+        else
+            Writer2.Write(isLong ? text + longSuffix : text);
+    }
 }

@@ -119,8 +119,8 @@ internal sealed class ContractCompare : ContractExpression
 		writer.Close();
 	}
 	
-	protected override bool HasConstantOperands()
-	{	return ExpressionHelper.AreConstant(this.operand);
+	protected override bool IsTrivial()
+	{	return ExpressionHelper.AreTrivial(this.operand);
 	}
 }
 internal abstract class ContractOperand : SymbolNode
@@ -186,8 +186,8 @@ internal sealed class ContractBinary : ContractOperand
 		this.right.Emit(writer, settings);
 	}
 	
-	protected override bool HasConstantOperands()
-	{	return ExpressionHelper.AreConstant(this.left, this.right, null);
+	protected override bool IsTrivial()
+	{	return ExpressionHelper.AreTrivial(this.left, this.right, null);
 	}
 }
 internal sealed class ContractLiteral : ContractOperand
@@ -300,8 +300,8 @@ internal sealed class ContractInterval : ContractExpression
 		writer.Close();
 	}
 	
-	protected override bool HasConstantOperands()
-	{	return ExpressionHelper.AreConstant(this.maximum, this.minimum, null);
+	protected override bool IsTrivial()
+	{	return ExpressionHelper.AreTrivial(this.maximum, this.minimum, null);
 	}
 }
 internal sealed class ContractSimple : ContractExpression

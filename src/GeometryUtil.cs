@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>Lengths and distances of vectors given by components.</summary>
-internal static class GeometryUtil
+internal static partial class GeometryUtil
 {
     public static double LengthSquared(double x, double y) => x * x + y * y;
     public static double LengthSquared(double x, double y, double z) => x * x + y * y + z * z;

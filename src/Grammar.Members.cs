@@ -100,6 +100,9 @@ internal sealed partial class Grammar
     /// <summary>Same as <see cref="Create(int)"/>.</summary>
     public static GrammarBuilder Of(int text) => Create(text);
 
+    /// <summary>Same as <see cref="Create(string)"/>.</summary>
+    public static GrammarBuilder Parse(string text) => CreateRef(text);
+
     /// <summary>The rules by name.</summary>
     public IDictionaryBase<string, GrammarSymbol> Symbols => RuleMap;
 

@@ -49,7 +49,7 @@ internal sealed partial class GrammarBuilder
 }
 
 /// <summary>
-/// The builder calls of the C#, contract, version and WKT grammars: a string names the start rule,
+/// The builder calls of the C#, contract, version, path, shader and WKT grammars: a string names the start rule,
 /// a symbol adds a rule of another grammar, and the last call (given the graph that receives the
 /// references between rules, or null) builds the grammar.
 /// </summary>
@@ -67,6 +67,16 @@ internal sealed partial class GrammarBuilder
     public GrammarBuilder With(GrammarSymbol rule) => AddRule(rule);
 
     public Grammar With<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+
+    public GrammarBuilder Bind(string name) => SetStartSymbol(name);
+
+    public GrammarBuilder Bind(string name, GrammarAction creator) => Add(name, creator);
+
+    public Grammar Bind<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+
+    public GrammarBuilder Select(string name) => SetStartSymbol(name);
+
+    public Grammar Select<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
 
     public GrammarBuilder PutData(string name) => SetStartSymbol(name);
 

@@ -6,4 +6,7 @@ internal interface IContainer
 
     /// <summary>True when <see cref="Parameters"/> starts with an implicit parameter.</summary>
     bool HasImplicitParameter { get; }
+
+    /// <summary>True for an extension method, whose receiver is the implicit first parameter.</summary>
+    bool IsExtension => HasImplicitParameter;
 }

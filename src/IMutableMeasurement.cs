@@ -22,4 +22,15 @@ internal interface IMutableMeasurement : IFactory2<IMutableMeasurement>, IMeasur
 	Interval Measure();
 
 	void Resize(int size);
+
+	/// <summary>The file the image comes from.</summary>
+	FilePath Name => ajng;
+
+	FilePath SourcePath => ajng;
+
+	/// <summary>Another hold on this image.</summary>
+	IMutableMeasurement Materialize();
+
+	[Releases]
+	IMutableMeasurement Prepare() => CreateBlank();
 }

@@ -465,7 +465,7 @@ internal interface IRenderGroup : IGridCell, IAcquirable<IGridCell>, Disposable,
 }
 internal interface IRenderEvents {
     void Begin(RenderContext p0);
-    void Finish();
+    void End();
     void TrySetSize(Size2 p0);
     void Reserve(int p0);
 }

@@ -1,6 +1,6 @@
 [Flag]
 [Inline]
-internal struct LayoutMetrics
+internal partial struct LayoutMetrics
 {
     public readonly int Columns;
     public readonly int MinWidth;

@@ -36,4 +36,10 @@ internal abstract partial class LookupResult
             }
         }
     }
+
+    /// <summary>
+    /// True when the type can stand where <paramref name="kind"/> is required; same as
+    /// <see cref="SatisfiesConstraint"/>.
+    /// </summary>
+    public bool Is(SymbolKind kind) => SatisfiesConstraint(kind);
 }

@@ -63,7 +63,7 @@ internal sealed class AttributedSymbol : DeferredMember
 /// Call-like expression: an optional receiver plus an argument list, with the resolved target held
 /// in Result.
 /// </summary>
-internal sealed class CompositeExpression : CallableSymbol
+internal sealed partial class CompositeExpression : CallableSymbol
 {
 	public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference Receiver;
 	public readonly ItemList<CallableSymbol>.ChildListSlot Arguments;

@@ -1,4 +1,4 @@
-internal abstract class ParseDiagnosticBase : ConfigMessageFactory, ExpressionNode {
+internal abstract partial class ParseDiagnosticBase : ConfigMessageFactory, ExpressionNode {
     public readonly DiagnosticKind kind;
     private readonly Point _source;
     public Point Source {

@@ -1,8 +1,8 @@
-internal abstract class ImageNodeBase : DisposableBase, IMutableMeasurement, IFactory2<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable {
+internal abstract partial class ImageNodeBase : DisposableBase, IMutableMeasurement, IFactory2<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable {
     protected readonly Axes flags;
     public abstract Visibility Coverage { get; }
     public abstract double Scale2 { get; }
-    public abstract Raster Transform { get; }
+    public abstract Raster Transform { get; set; }
     public abstract bool HasAlpha { get; }
     public abstract int Height { get; }
     public abstract ImageDefaults Format { get; }

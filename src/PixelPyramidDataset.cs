@@ -2,7 +2,7 @@
 /// Pyramid stored in a block file. A 64-byte header comes first, then block storage, with the tile
 /// index as a BlockMap keyed by the packed patch key.
 /// </summary>
-internal sealed class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<long, TileEntry2>, IKeyComparer<TileEntry2>
+internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<long, TileEntry2>, IKeyComparer<TileEntry2>
 {
     [Borrowed]
     private CachedStream file;

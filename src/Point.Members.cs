@@ -33,4 +33,10 @@ internal partial struct Point
     /// wrapper over a wrapper.
     /// </summary>
     public Point Combine(Point inner) => new Point(inner.Start + Start, inner.Start + End);
+
+    /// <summary>The range of every non-negative int.</summary>
+    public static Point Maximum => Full;
+
+    /// <summary>True when both the width and the height of <paramref name="size"/> lie in the range.</summary>
+    public bool Contains(Size2 size) => Contains(size.X) && Contains(size.Y);
 }

@@ -550,7 +550,7 @@ internal sealed class MemberAccessExpression2 : ConfigExpression
 		{
 			try
 			{
-				objectValue = objectValue.Configure().Build();
+				objectValue = objectValue.Configure().ToConfig();
 			}
 			catch (ParseException ex)
 			{

@@ -16,4 +16,10 @@ internal abstract partial class PyramidLayerBase
             Flush();
         }
     }
+
+    /// <summary>A stored pyramid can be written while it is open.</summary>
+    public override bool IsVisible => State == DisposeState.Active;
+
+    /// <summary>Merges the metadata into the dataset's (see Register).</summary>
+    public void UpdateMetadata(INameLookup lookup) => Register(lookup);
 }

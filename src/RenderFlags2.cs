@@ -8,5 +8,13 @@ using System;
 [EnumDescriptor]
 internal enum RenderFlags2
 {
-	None = 0, Outline = 1, Fill = 2, Stroke = 4, Shadow = 8, Glow = 24, Decorated = 14, All = 31
+	None = 0, Outline = 1, Fill = 2, Stroke = 4, Shadow = 8, Glow = 24, Decorated = 14, All = 31,
+	// Image traits: Gray = 1, Rgb = 2, Alpha = 4 (readers cast these bits), Wide for more than 8 bits a channel.
+	Gray = 1, Grayscale = 1, ttv = 1, Rgb = 2, Color = 2, tty = 2, Alpha = 4, HasAlpha = 4, Translucent = 4, ttx = 4, ttu = 0,
+	Standard = 6, Rgba = 6, Wide = 8, Filtered = 16, Adjusted = 32, Cached = 64, Buffered = 128, HighDynamicRange = 256,
+	FloatingPoint = 512, Scalar = 1024, Gray32 = 2048, Rgba8 = 4096, BlockCompressed = 8192, Vector3Float = 16384,
+	Elevation = 32768, Normals = 65536, Colors = 131072,
+	// Pyramid tile channels: Depth is a gray tile, Saturations the wide channels.
+	Depth = Gray, AlphaAvailable = Alpha, Saturations = Wide, DefaultColorDistribution = Rgb | Alpha | Wide,
+	Default = DefaultColorDistribution, Unknown = None
 }

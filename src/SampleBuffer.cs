@@ -936,8 +936,8 @@ internal abstract class SampleBuffer<T> : IGridLayout2, IBoundedLayout, IBufferV
 	protected readonly int StartOffset;
 	protected readonly Point2 HalfStep;
 	protected readonly T[] Storage;
-	protected Point2 MapScale;
-	protected Point2 MapOffset;
+	protected LinearMap MapScale;
+	protected LinearMap MapOffset;
 	protected readonly int StrideBytes;
 	protected readonly int ChannelCount;
 	protected readonly int ColumnCount;

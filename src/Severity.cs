@@ -6,5 +6,6 @@ internal enum Severity
 	Info, Warning, Error,
 
 	// Dataset modes: a saved dataset that was modified is described as Update, otherwise Open.
-	None = Info, Open = Info, Create = Warning, Update = Error
+	None = Info, Open = Info, Create = Warning, Update = Error,
+	ReadOnly = Open, ReadWrite = Update
 }

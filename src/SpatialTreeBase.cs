@@ -25,7 +25,7 @@ internal abstract class SpatialTreeBase<TItem, TBounds, TPoint, TSource, TAggreg
             GrowBounds();
 
         TPoint center = aggregator.ToSource(RootBounds);
-        InsertIntoNode(0, 0, center, aggregator.GetExtent(RootBounds), item, false);
+        InsertIntoNode(0, 0, center, aggregator.Norm(RootBounds), item, false);
     }
 
     public void Remove(TBounds bounds)
@@ -225,7 +225,7 @@ internal abstract class SpatialTreeBase<TItem, TBounds, TPoint, TSource, TAggreg
     private void GrowBounds()
     {
         TBounds grown = aggregator.Negate(RootBounds);
-        if (!MathUtil.IsFinite(aggregator.GetExtent(grown)))
+        if (!MathUtil.IsFinite(aggregator.Norm(grown)))
         {
             TinmanException.Report("SpatialTree.BoundsGrow", "Bounds cannot grow any more; is BoundsIntersect() implemented correctly?");
             return;

@@ -82,7 +82,8 @@ internal abstract class TiledSourceBase<TBuffer> : DisposableBase, IRenderSurfac
     public int Height => LevelCount;
     public int Left => padding;
     public int Top => tileSize;
-    public bool IsVisible => State == DisposeState.Active;
+    /// <summary>True when tiles may be written (IMapEntity.CanUpdate); computed pyramids are read-only.</summary>
+    public virtual bool IsVisible => false;
     public ITypedNotifier<TileVisit> Items2 => observers;
 
     public abstract ConfigValue ToConfig();

@@ -5,7 +5,7 @@ internal sealed class ToneCurve : ChannelNode
 	private IMutableMeasurement mImage;
 	private int[] mProfile;
 
-	public override IMutableMeasurement Prepare()
+	public override IMutableMeasurement CreateBlank()
 	{
 		mImage = mImage.Prepare();
 		return this;

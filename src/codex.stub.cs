@@ -134,6 +134,16 @@ internal enum ErrorCode : int
 	Rotate90 = 1,
 	Rotate270 = 2,
 	Rotate180 = 3,
+	/// <summary>
+	/// As a 2D transform (Transforms in ResolutionUtil) the eight symmetries of the square, 0..7.
+	/// </summary>
+	Rotate = 1,
+	RotateInv = 2,
+	Center = 3,
+	Vertical = 4,
+	Horizontal = 5,
+	Diagonal = 6,
+	DiagonalInv = 7,
 }
 
 [System.Flags]

@@ -298,7 +298,7 @@ internal interface IFactory
 /// Each Bind method reads a value from configuration, and each Serialize method goes the other way.
 /// The Serialize overloads cover a single value, an array, a lazy sequence and an indexed list.
 /// </summary>
-internal interface IBinder<T0> : INamed, IDirectoryProvider
+internal partial interface IBinder<T0> : INamed, IDirectoryProvider
 {
     [Configure]
     T0 BindMember(ConfigValue config, string member);
