@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Growable array list. Items compare with the given equality, or with the default one.
 /// </summary>
-internal sealed class ArrayList<T> : IndexedListBase<T>
+internal sealed class ArrayList<T> : IndexedListBase<T>, IReadOnlyArray<T>
 {
     private T[] items;
     private int count;
@@ -59,6 +59,8 @@ internal sealed class ArrayList<T> : IndexedListBase<T>
     public T[] Buffer => items;
 
     public T[] aksf => items;
+
+    T[] IReadOnlyArray<T>.Array => items;
 
     public T Get(int index) => GetAt(index);
 

@@ -25,14 +25,14 @@ internal sealed class AudioChunk
     }
 
     /// <summary>A row as wide as the given image, with its traits and mapping.</summary>
-    public static AudioChunk Create([Borrowed] IMutableMeasurement image)
+    public static AudioChunk Create([Borrowed] IMeasurement image)
     {
         AudioChunk chunk = new AudioChunk(image.Count, image.Render);
         chunk.Mapping = image.Mode;
         return chunk;
     }
 
-    public static AudioChunk uxh([Borrowed] IMutableMeasurement image) => Create(image);
+    public static AudioChunk uxh([Borrowed] IMeasurement image) => Create(image);
 
     public int[] Data => Values;
     public int[] Pixels => Values;

@@ -21,7 +21,7 @@ internal sealed class BmpFileReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void FillRow(int row, AudioChunk output)
+	protected override void ReadRows(int row, AudioChunk output)
 	{
 		if (bottomUp)
 		{
@@ -81,7 +81,7 @@ internal sealed class BmpFileReader : ChannelNode
 		}
 	}
 
-	protected override void SkipRow(int row)
+	protected override void DiscardRows(int row)
 	{
 	}
 

@@ -25,22 +25,22 @@ internal sealed class BufferForwarder : ChannelNode
 
 	#region Methods
 
-	protected override void Reset()
+	protected override void ReleaseResources()
 	{
 		target = null;
-		base.Reset();
+		base.ReleaseResources();
 	}
 
 	/// <summary>
 	/// The chunk must be written into the target before it is published.
 	/// </summary>
-	protected override void ProcessChunk(int index, AudioChunk chunk)
+	protected override void ReadRows(int index, AudioChunk chunk)
 	{
 		target.ReplaceItem(index, chunk);
 		this.Publish(chunk);
 	}
 
-	protected override void SkipBlock(int index)
+	protected override void DiscardRows(int index)
 	{
 	}
 

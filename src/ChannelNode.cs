@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// An image read row by row: a reader or filter sets its size, traits, mapping and metadata, and
-/// fills one row at a time in <see cref="FillRow"/>; <see cref="SkipRow"/> passes over rows.
+/// fills one row at a time in <see cref="ReadRows"/>; <see cref="DiscardRows"/> passes over rows.
 /// </summary>
 internal abstract class ChannelNode : ImageNodeBase
 {
@@ -30,10 +30,10 @@ internal abstract class ChannelNode : ImageNodeBase
     }
 
     /// <summary>Fills <paramref name="output"/> with the pixels of row <paramref name="row"/>.</summary>
-    protected abstract void FillRow(int row, AudioChunk output);
+    protected abstract void ReadRows(int row, AudioChunk output);
 
     /// <summary>Passes over the next <paramref name="count"/> rows without reading them.</summary>
-    protected abstract void SkipRow(int count);
+    protected abstract void DiscardRows(int count);
 
     public override Visibility Coverage => coverage;
     public override double Scale2 => scale;
@@ -175,6 +175,12 @@ internal abstract class ChannelNode : ImageNodeBase
     }
 
     protected void SetupEncoding(IMeasurement first, IMeasurement second) => InheritMetadata(first, second);
+    protected void tyz(IMeasurement first, IMeasurement second) => InheritGeometry(first, second);
+    protected void tza(IMeasurement first, IMeasurement second) => InheritColor(first, second);
+    protected void tzb(IMeasurement first, IMeasurement second) => InheritMetadata(first, second);
+    protected void Publish(ColorMapping value) => SetColorMapping(value);
+    protected void Publish(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);
+    protected void Publish(AudioChunk row) => EmitRow(row);
     protected void Setup(IMeasurement source) => InheritLayer(source);
 
     /// <summary>An 8-bit (or mapped) colour value as a linear 24-bit channel; -1 when it is no number.</summary>
@@ -246,7 +252,7 @@ internal abstract class ChannelNode : ImageNodeBase
         if (IsValid)
             return -1;
         int row = nextRow++;
-        FillRow(row, chunk);
+        ReadRows(row, chunk);
         return row;
     }
 
@@ -256,7 +262,7 @@ internal abstract class ChannelNode : ImageNodeBase
         rows = Math.Min(rows, rowCount - nextRow);
         if (rows <= 0)
             return;
-        SkipRow(rows);
+        DiscardRows(rows);
         nextRow += rows;
     }
 
@@ -363,13 +369,13 @@ internal abstract class ChannelNode : ImageNodeBase
             return this;
         }
 
-        protected override void FillRow(int row, AudioChunk output)
+        protected override void ReadRows(int row, AudioChunk output)
         {
             source.IndexOf(output);
             EmitRow(output);
         }
 
-        protected override void SkipRow(int count) => source.Resize(count);
+        protected override void DiscardRows(int count) => source.Resize(count);
 
         public override void Execute(ErrorCollector errors) => source.Execute(errors);
 

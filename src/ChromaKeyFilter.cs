@@ -23,7 +23,7 @@ internal sealed class ChromaKeyFilter : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void FillRow(int row, AudioChunk output)
+	protected override void ReadRows(int row, AudioChunk output)
 	{
 		source.IndexOf(output);
 		int left = -1;
@@ -95,7 +95,7 @@ internal sealed class ChromaKeyFilter : ChannelNode
 		EmitRow(output);
 	}
 
-	protected override void SkipRow(int row)
+	protected override void DiscardRows(int row)
 	{
 		source.Resize(row);
 	}

@@ -61,8 +61,10 @@ internal partial class CodeWriter : IDisposable
         if (string.IsNullOrEmpty(text))
             return this;
         int width = text.Length + (pendingSpace ? 1 : 0);
-        if ((breakable || pendingSpace) && !atLineStart && maxWidth > 0 && column + width > maxWidth)
-            NewLine(1);
+        if ((breakable || pendingSpace || breakAllowed) && !NoBreak && !atLineStart && maxWidth > 0 && column + width > maxWidth)
+            WrapLine();
+        breakAllowed &= NoBreak;
+        NoBreak = false;
         StartLine();
         if (pendingSpace)
             Put(" ");
@@ -87,6 +89,8 @@ internal partial class CodeWriter : IDisposable
             atLineStart = true;
             pendingSpace = false;
         }
+        IsWrapping = false;
+        wrapIndent = 0;
         return this;
     }
 

@@ -39,7 +39,8 @@ internal static class Converter
     /// <summary>The X, Y and Z of <paramref name="v"/>; W is dropped.</summary>
     public static Vector3 ToVector3(DoubleVector4 v) => new Vector3(v.X, v.Y, v.Z);
 
-    public static Vector3 ToVector3(Edge e) => new Vector3(e.X, e.Y, e.Z);
+    /// <summary>A grid step in single precision, such as a face axis scaled to a cell size.</summary>
+    public static Vector32 ToVector3(Edge e) => new Vector32(e.X, e.Y, e.Z);
 
     public static Vector3 ToVector3(Vector32 v) => new Vector3(v.X, v.Y, v.Z);
 

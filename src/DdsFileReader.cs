@@ -24,7 +24,7 @@ internal sealed class DdsFileReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void FillRow(int row, AudioChunk output)
+	protected override void ReadRows(int row, AudioChunk output)
 	{
 		if (decoded == null)
 		{
@@ -35,7 +35,7 @@ internal sealed class DdsFileReader : ChannelNode
 		EmitRow(output);
 	}
 
-	protected override void SkipRow(int row)
+	protected override void DiscardRows(int row)
 	{
 	}
 

@@ -31,7 +31,7 @@ internal sealed class DownsampleFilter : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void FillRow(int row, AudioChunk output)
+	protected override void ReadRows(int row, AudioChunk output)
 	{
 		int last = ScanlineLength - 1;
 		int upper = MathUtil.Clamp(row - 1, 0, source.Precision - 1);
@@ -180,7 +180,7 @@ internal sealed class DownsampleFilter : ChannelNode
 		EmitRow(output);
 	}
 
-	protected override void SkipRow(int row)
+	protected override void DiscardRows(int row)
 	{
 	}
 

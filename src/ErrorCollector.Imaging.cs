@@ -6,8 +6,6 @@ internal partial class ErrorCollector
     /// <summary>Reports <paramref name="diagnostic"/> under the part now selected.</summary>
     public void Warn(Diagnostic2 diagnostic) => Collect(CurrentPath, diagnostic);
 
-    public void kut(Diagnostic2 diagnostic) => Warn(diagnostic);
-
     /// <summary>Reports every diagnostic of <paramref name="other"/> under the part now selected.</summary>
     public void Append(ErrorCollector other)
     {

@@ -28,4 +28,15 @@ internal sealed partial class FilePath
     /// The file of the given name inside this folder.
     /// </summary>
     public FilePath GetFile(string name) => Child(name);
+
+    /// <summary>
+    /// The entry of the given name inside this folder; same as <see cref="Child"/>.
+    /// </summary>
+    public FilePath Combine(string name) => Child(name);
+
+    /// <summary>
+    /// The path with the separator and text appended to its last part: "a/b", '.' and "x" give
+    /// "a/b.x".
+    /// </summary>
+    public FilePath Combine(char separator, string text) => Append(separator, text);
 }

@@ -122,4 +122,32 @@ internal static partial class GeometryUtil
         weights = new Vector3(1.0 - u - v, u, v);
         return e2.Dot(q) * inverse;
     }
+
+    /// <summary>Distance from the point p to the triangle a, b, c in space (nearest point by region).</summary>
+    public static double TriangleDistance(Vector3 p, Vector3 a, Vector3 b, Vector3 c)
+    {
+        Vector3 ab = b.Subtract(a), ac = c.Subtract(a), ap = p.Subtract(a);
+        double d1 = ab.Dot(ap), d2 = ac.Dot(ap);
+        if (d1 <= 0.0 && d2 <= 0.0)
+            return ap.Length;
+        Vector3 bp = p.Subtract(b);
+        double d3 = ab.Dot(bp), d4 = ac.Dot(bp);
+        if (d3 >= 0.0 && d4 <= d3)
+            return bp.Length;
+        double vc = d1 * d4 - d3 * d2;
+        if (vc <= 0.0 && d1 >= 0.0 && d3 <= 0.0)
+            return ap.Subtract(ab.Multiply(d1 / (d1 - d3))).Length;
+        Vector3 cp = p.Subtract(c);
+        double d5 = ab.Dot(cp), d6 = ac.Dot(cp);
+        if (d6 >= 0.0 && d5 <= d6)
+            return cp.Length;
+        double vb = d5 * d2 - d1 * d6;
+        if (vb <= 0.0 && d2 >= 0.0 && d6 <= 0.0)
+            return ap.Subtract(ac.Multiply(d2 / (d2 - d6))).Length;
+        double va = d3 * d6 - d5 * d4;
+        if (va <= 0.0 && d4 - d3 >= 0.0 && d5 - d6 >= 0.0)
+            return bp.Subtract(c.Subtract(b).Multiply((d4 - d3) / ((d4 - d3) + (d5 - d6)))).Length;
+        double denominator = 1.0 / (va + vb + vc);
+        return ap.Subtract(ab.Multiply(vb * denominator)).Subtract(ac.Multiply(vc * denominator)).Length;
+    }
 }

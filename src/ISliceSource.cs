@@ -1,9 +1,9 @@
 /// <summary>
 /// Source that can be sliced into rectangles.
 /// </summary>
-internal interface ISliceSource : ConfigBase
+internal partial interface ISliceSource : ConfigBase
 {
-	Rect GetBounds(int x, int y);
+	Rect __n4643cfadde2003194a84ce2b(int width, int height);
 
 	ISliceSource Slice(int x, int y, int width, int height);
 }

@@ -82,7 +82,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
     /// </summary>
     /// <param name="row">Row number.</param>
     /// <param name="chunk">Pixel interleave array.</param>
-    protected override void ReadPixels(int row, AudioChunk chunk)
+    protected override void ReadRows(int row, AudioChunk chunk)
     {
         int[] pixels = chunk.uwz;
         for (int start = 0; start < tyh; start += chunkWidth)
@@ -268,7 +268,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
     /// Actual image data read to dump implementation.
     /// </summary>
     /// <param name="rowCount">Number of rows to skip.</param>
-    protected override void SkipPixels(int rowCount)
+    protected override void DiscardRows(int rowCount)
     {
         for (int index = 0; index < rowCount; index++)
         {

@@ -35,7 +35,7 @@ internal sealed class TileCacheReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void ReadScanline(int y, AudioChunk row)
+	protected override void ReadRows(int y, AudioChunk row)
 	{
 		// Map the absolute scanline to the current lock block being accessed.
 		int lockBlock = y / (_BlockHeight - _Overlap);
@@ -104,7 +104,7 @@ internal sealed class TileCacheReader : ChannelNode
 		this.CompleteScanline(row);
 	}
 
-	protected override void Skip(int count)
+	protected override void DiscardRows(int count)
 	{
 		int y = Channels;
 		while (count-- > 0)
@@ -544,7 +544,7 @@ internal sealed class InvertChannelsReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void ReadScanline(int y, AudioChunk row)
+	protected override void ReadRows(int y, AudioChunk row)
 	{
 		_Source.IndexOf(row);
 		if (_InvertRed || _InvertGreen || _InvertBlue || _InvertAlpha)
@@ -592,7 +592,7 @@ internal sealed class InvertChannelsReader : ChannelNode
 		this.CompleteScanline(row);
 	}
 
-	protected override void Skip(int count)
+	protected override void DiscardRows(int count)
 	{
 		_Source.Resize(count);
 	}
@@ -687,7 +687,7 @@ internal sealed class BlendReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void ReadScanline(int y, AudioChunk row)
+	protected override void ReadRows(int y, AudioChunk row)
 	{
 		_First.IndexOf(_Buffer);
 		_Second.IndexOf(row);
@@ -811,7 +811,7 @@ internal sealed class BlendReader : ChannelNode
 		this.CompleteScanline(row);
 	}
 
-	protected override void Skip(int count)
+	protected override void DiscardRows(int count)
 	{
 		_First.Resize(count);
 		_Second.Resize(count);
@@ -963,7 +963,7 @@ internal sealed class PadReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void ReadScanline(int y, AudioChunk row)
+	protected override void ReadRows(int y, AudioChunk row)
 	{
 		// Rows above and below the source repeat its first and last row, and the clamp gives that
 		// edge extension.
@@ -991,7 +991,7 @@ internal sealed class PadReader : ChannelNode
 		this.CompleteScanline(row);
 	}
 
-	protected override void Skip(int count)
+	protected override void DiscardRows(int count)
 	{
 	}
 
@@ -1075,7 +1075,7 @@ internal sealed class TileReader : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void Skip(int count)
+	protected override void DiscardRows(int count)
 	{
 	}
 
@@ -1375,7 +1375,7 @@ internal sealed class DitherReader : ChannelNode
 	private int _State;
 	private readonly int _VoidThreshold;
 
-	protected override void ReadScanline(int y, AudioChunk row)
+	protected override void ReadRows(int y, AudioChunk row)
 	{
 		// The state mixes in the row and then every column, so the output of a row depends on
 		// every row read before it. Skip must advance the state the same way, or rows read after a
@@ -1398,7 +1398,7 @@ internal sealed class DitherReader : ChannelNode
 		this.CompleteScanline(row);
 	}
 
-	protected override void Skip(int count)
+	protected override void DiscardRows(int count)
 	{
 		int y = Channels;
 		while (count-- > 0)

@@ -71,7 +71,7 @@ sealed class RawImageReader:ChannelNode
 	/// Reads one row. It takes layout.uwh samples per pixel and maps them to red, green, blue and
 	/// alpha by the layout's indices.
 	/// </summary>
-	protected override void ProcessRows(int row, AudioChunk output) {
+	protected override void ReadRows(int row, AudioChunk output) {
 		// Padding lies between rows, so it is skipped before every row except the first. Without
 		// this, later rows would begin inside the padding.
 		if (rowPadding > 0 && row > 0) {
@@ -97,7 +97,7 @@ sealed class RawImageReader:ChannelNode
 	/// Skips whole rows, padding included. For example, width 100, 3 samples of 2 bytes and stride
 	/// 640 give 40 bytes of padding and 640 bytes per skipped row.
 	/// </summary>
-	protected override void SeekRows(int rows)
+	protected override void DiscardRows(int rows)
 	{
 		stream.__nde0e4b48e13062abf29378fc((long)rows * (tyh * samples.Length * bytesPerSample + rowPadding));
 	}
@@ -236,7 +236,7 @@ sealed class ErrorDiffusionFilter:ImageFilterBase
 	/// Resamples one row horizontally. A 4-sample window slides along the source row, and the
 	/// output position is tracked as phase/period.
 	/// </summary>
-	protected override void ProcessRows(int row, AudioChunk output) {
+	protected override void ReadRows(int row, AudioChunk output) {
 		input.IndexOf(buffer);
 		int limit = buffer.uxa - 1;
 		// In mode 1 the end samples line up exactly, so the window starts at sample 0. Otherwise
@@ -352,7 +352,7 @@ sealed class ErrorDiffusionFilter:ImageFilterBase
 		}
 		tyz(output);
 	}
-	protected override void SeekRows(int rows) => input.Resize(rows);
+	protected override void DiscardRows(int rows) => input.Resize(rows);
 	internal ErrorDiffusionFilter(Axes axes, [Borrowed] IMutableMeasurement source, int width, Alignment2 alignment): base(axes, source)
 	{
 		this.alignment = alignment;
@@ -383,7 +383,7 @@ sealed class BoxBlurFilter:ImageFilterBase
 	/// Shrinks a row by area averaging. In units of 1/tyh of a source sample, each output column
 	/// covers count units.
 	/// </summary>
-	protected override void ProcessRows(int row, AudioChunk output) {
+	protected override void ReadRows(int row, AudioChunk output) {
 		int count = input.Count;
 		input.IndexOf(buffer);
 		long sumRed = 0L;
@@ -446,7 +446,7 @@ sealed class BoxBlurFilter:ImageFilterBase
 		}
 		tyz(output);
 	}
-	protected override void SeekRows(int rows) => input.Resize(rows);
+	protected override void DiscardRows(int rows) => input.Resize(rows);
 	internal BoxBlurFilter(Axes axes, [Borrowed] IMutableMeasurement source, int width): base(axes, source)
 	{
 		tyz(input, null);
@@ -481,7 +481,7 @@ sealed class CubicResampleFilter:ImageFilterBase
 	/// Resamples vertically. Four source rows are kept in a ring, and ringStart points to the
 	/// oldest.
 	/// </summary>
-	protected override void ProcessRows(int row, AudioChunk output) {
+	protected override void ReadRows(int row, AudioChunk output) {
 		if (row == 0) {
 			FillRing();
 		}
@@ -550,7 +550,7 @@ sealed class CubicResampleFilter:ImageFilterBase
 	/// <summary>
 	/// Moves the ring and phase forward exactly as ProcessRows does, so later rows line up.
 	/// </summary>
-	protected override void SeekRows(int rows) {
+	protected override void DiscardRows(int rows) {
 		// The ring is filled first when no rows have been read yet.
 		if (Channels == 0) FillRing();
 		for (;rows-- > 0; ) {
@@ -668,7 +668,7 @@ sealed class AverageShrinkFilter:ImageFilterBase
 	/// Averages source rows into one output row. The weighting is the same as in BoxBlurFilter, but
 	/// tyd is the unit and input.Precision is the total.
 	/// </summary>
-	protected override void ProcessRows(int row, AudioChunk output) {
+	protected override void ReadRows(int row, AudioChunk output) {
 		while (remaining > 0) {
 			input.IndexOf(buffer);
 			long weight = remaining > tyd ? tyd : remaining;
@@ -719,7 +719,7 @@ sealed class AverageShrinkFilter:ImageFilterBase
 	/// Consumes source rows in the same way without writing anything, so the carried sums stay
 	/// correct.
 	/// </summary>
-	protected override void SeekRows(int rows) {
+	protected override void DiscardRows(int rows) {
 		for (;rows-- > 0; ) {
 			while (remaining > 0) {
 				input.IndexOf(buffer);
@@ -851,7 +851,7 @@ sealed class SharpenCombineSource:ChannelNode
 	/// Sharpens by changing only the brightness (low 16 bits of the HSV value). Hue, saturation and
 	/// alpha come from the original.
 	/// </summary>
-	protected override void ProcessRows(int row, AudioChunk output) {
+	protected override void ReadRows(int row, AudioChunk output) {
 		originalSource.IndexOf(originalRow);
 		detailSource.IndexOf(detailRow);
 		blurredSource.IndexOf(blurredRow);
@@ -876,7 +876,7 @@ sealed class SharpenCombineSource:ChannelNode
 		}
 		tyz(output);
 	}
-	protected override void SeekRows(int rows) {
+	protected override void DiscardRows(int rows) {
 		originalSource.Resize(rows);
 		detailSource.Resize(rows);
 		blurredSource.Resize(rows);

@@ -1,7 +1,7 @@
 using System;
 
 internal sealed class JpegImageReader : ChannelNode {
- protected override void DisposeManaged() {
+ protected override void ReleaseResources() {
   if (inputStream != null) {
    inputStream.Dispose();
    inputStream = null;
@@ -29,7 +29,7 @@ internal sealed class JpegImageReader : ChannelNode {
   colorConverter=null;
   rowBuffer=null;
   mcuWriter=null;
-  base.DisposeManaged();
+  base.ReleaseResources();
  }
 
 
@@ -80,7 +80,7 @@ internal sealed class JpegImageReader : ChannelNode {
  private McuWriter mcuWriter;
  internal int mcuWidth;
 
- protected override void WritePixels(int row,  AudioChunk chunk) {
+ protected override void ReadRows(int row,  AudioChunk chunk) {
   ReadRow();
   if (colorMode == 5) {
    for (int d = 0; d < pixelCount; d++) {
@@ -98,7 +98,7 @@ internal sealed class JpegImageReader : ChannelNode {
  }
 
 
- protected override void SkipRows(int count) {
+ protected override void DiscardRows(int count) {
   while ( count-- > 0) {
    ReadRow();
   }

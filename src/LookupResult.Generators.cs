@@ -17,6 +17,11 @@ internal abstract partial class LookupResult
     public bool IsGenericParameter => TypeParameter != null;
 
     /// <summary>
+    /// The type parameter this reference names, or null; same as <see cref="TypeParameter"/>.
+    /// </summary>
+    public NamespaceNode2 GenericParameter => TypeParameter;
+
+    /// <summary>
     /// How a value of this type is passed: the type of a parameter follows the parameter's kind
     /// (a plain parameter is passed as a constant reference, In); any other type is held by value.
     /// </summary>

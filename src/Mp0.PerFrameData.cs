@@ -2,7 +2,7 @@
 /// Fans each call out to whichever child lists are set; a null list is treated as having no
 /// handlers, so every call on it is a no-op.
 /// </summary>
-internal sealed class CompositeHandler : IHitTest, IStartable, IChangeSource, IDispatcher, IRenderEvents
+internal sealed partial class CompositeHandler : IHitTest, IStartable, IChangeSource, IDispatcher, IRenderEvents
 {
     private RenderContext context;
 

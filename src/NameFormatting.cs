@@ -33,4 +33,12 @@ internal static class NameFormatting
         T target = reference.Resolved;
         return target == null ? reference.Target.ToString() : Format(style, target);
     }
+
+    /// <summary>
+    /// The name behind the global-namespace separator, as written after "global".
+    /// </summary>
+    public static string Qualify(this string name)
+    {
+        return "::" + name;
+    }
 }

@@ -34,7 +34,7 @@ internal sealed class NormalMapFilter : ChannelNode
 		base.ReleaseResources();
 	}
 
-	protected override void FillRow(int row, AudioChunk output)
+	protected override void ReadRows(int row, AudioChunk output)
 	{
 		normal.IndexOf(scratch);
 		for (int i = 0; i < ScanlineLength; i++)
@@ -75,7 +75,7 @@ internal sealed class NormalMapFilter : ChannelNode
 		}
 	}
 
-	protected override void SkipRow(int row)
+	protected override void DiscardRows(int row)
 	{
 		normal.Resize(row);
 		if (map != null)

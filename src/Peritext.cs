@@ -225,7 +225,7 @@ internal sealed class ConstantImageNode : ChannelNode {
     }
 }
 
-internal abstract class ImageWriterBase : DisposableBase, IApplicable, Disposable, IDisposableResource, System.IDisposable, IFactory {
+internal abstract partial class ImageWriterBase : DisposableBase, IApplicable, Disposable, IDisposableResource, System.IDisposable, IFactory {
     public abstract ConfigValue ToConfig();
     public abstract bool IsFinished { get; }
     public abstract void Apply(IMutableMeasurement image, IProgress progress = null);

@@ -17,3 +17,9 @@ internal partial struct Point2
     /// <summary>Both coordinates rounded up.</summary>
     public Point2 mhr() => new Point2(Math.Ceiling(X), Math.Ceiling(Y));
 }
+
+internal partial struct Point2
+{
+    /// <summary>True when the two points coincide within rounding, as endpoints of one segment.</summary>
+    public bool IntersectsLinear(Point2 p) => IsCoincident(p);
+}

@@ -136,7 +136,7 @@ sealed class SemanticInfo<T0> where T0 : SymbolNode
 				{
 					stage = ShaderRole.GpuCode;
 				}
-				else if ( source is ConstSymbol constant && (constant.Modifiers & ~RenderFlags.Public) == 0 && constant.Initializer.Value is LiteralExpression )
+				else if ( source is ConstantMember constant && (constant.Modifiers & ~RenderFlags.Public) == 0 && constant.Initializer.Value is LiteralExpression )
 				{
 					stage = ShaderRole.Constant;
 				}

@@ -378,7 +378,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 		if (member != null || overloads != null) {
 			AddInclude(((SymbolNode)node).AsAlias.QualifiedName, symbol.AsAlias.QualifiedName, extension);
 		}
-		if (member != null && (member is ConstantField || (member.Flags & RenderFlags.Const) != 0) || overloads != null) {
+		if (member != null && (member is ConstantMember || (member.Flags & RenderFlags.Const) != 0) || overloads != null) {
 			Writer.Write(GetReferenceName(symbol), false);
 		} else {
 			node.Target.Accept(this, null);
@@ -492,7 +492,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 		throw CreateNotSupported(node);
 	}
 
-	public sealed override void Visit(ConstantField node, object state)
+	public sealed override void Visit(ConstantMember node, object state)
 	{
 		Writer.Write(VariableKeyword, false).Space(true);
 		node.Type.Accept(this, null);

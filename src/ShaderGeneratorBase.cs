@@ -100,7 +100,7 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 	{
 		throw CreateNotSupported(node);
 	}
-	public sealed override void Visit(AttributeList node, Object state)
+	public sealed override void Visit(DelegateSymbol node, Object state)
 	{
 		throw CreateNotSupported(node);
 	}
@@ -120,7 +120,7 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 	{
 		throw CreateNotSupported(node);
 	}
-	public sealed override void Visit(RealLiteral node, Object state)
+	public sealed override void Visit(StringLiteral node, Object state)
 	{
 		throw CreateNotSupported(node);
 	}
@@ -128,7 +128,7 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 	{
 		throw CreateNotSupported(node);
 	}
-	public sealed override void Visit(OperatorSymbol node, Object state)
+	public sealed override void Visit(PropertySymbol node, Object state)
 	{
 		throw CreateNotSupported(node);
 	}

@@ -6,3 +6,15 @@ internal partial struct Size2
     /// <summary>As the place of an item among its siblings: the number of siblings, Y.</summary>
     public int Count => Y;
 }
+
+internal partial struct Size2
+{
+    /// <summary>As an edge: the start vertex, X.</summary>
+    public int From => X;
+
+    /// <summary>As an edge: the end vertex, Y.</summary>
+    public int To => Y;
+
+    /// <summary>True when the pair is (x, y).</summary>
+    public bool Matches(int x, int y) => X == x && Y == y;
+}

@@ -264,6 +264,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public new TextLogBuilderLevel5 Arg1(string value, TextEscaper escaper = null) => AppendField(value, escaper);
         public new TextLogBuilderLevel5 Arg5(long value, NumberStyle style = NumberStyle.Default) => AppendField(value, style);
         public new TextLogBuilderLevel5 Arg5(double value, NumberStyle style = NumberStyle.Default) => AppendField(value, style);
+        public new TextLogBuilderLevel5 Arg6(double value, NumberStyle style = NumberStyle.Default) => AppendField(value, style);
     }
 
     partial class TextLogBuilderLevel7

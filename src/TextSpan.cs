@@ -1,7 +1,7 @@
 [TestHook]
 [Flag]
 [Inline]
-internal struct TextSpan
+internal partial struct TextSpan
 {
 	public readonly string Text;
 

@@ -190,7 +190,7 @@ internal sealed class TgaImageReader : ChannelNode
     base.ReleaseResources();
   }
 
-  protected override void __n68845085402809784ffcb274( int row, AudioChunk chunk )
+  protected override void ReadRows( int row, AudioChunk chunk )
   {
     if ( isRunLengthEncoded ) { DecodeRunLength(); isRunLengthEncoded = false; }
     long position = isBottomUp ? dataOffset + ( tyd - 1 - row ) * rowStride : dataOffset + row * rowStride;
@@ -201,5 +201,5 @@ internal sealed class TgaImageReader : ChannelNode
     tyz( chunk );
   }
 
-  protected override void __n3f2f3bd1486eaa9847a60ed4( int index ) {}
+  protected override void DiscardRows( int index ) {}
 }

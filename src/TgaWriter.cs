@@ -2,7 +2,7 @@ internal sealed class TgaWriter : ImageWriterBase
 {
 	private FilePath mPath;
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
 		return ImageWriterFactory.Instance.Get().TgaSchema.CreateValue().NewInstance().SetPath("path", mPath).SetLong("srgb", Priority2).Resolve(this);
 	}

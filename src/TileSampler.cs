@@ -37,7 +37,7 @@ internal sealed class TileSampler : ChannelNode
     /// row changes, and loadedRow -1 forces the first load. Example: tileSize 256 and left 300 give
     /// firstColumn 1 and columnOffset 44.
     /// </summary>
-    protected override void FillTile(int row, AudioChunk output)
+    protected override void ReadRows(int row, AudioChunk output)
     {
         int tileRow = (top + row) / tileSize;
         if (tileRow != loadedRow)
@@ -64,7 +64,7 @@ internal sealed class TileSampler : ChannelNode
         Submit(output);
     }
 
-    protected override void SkipRow(int row)
+    protected override void DiscardRows(int row)
     {
     }
 

@@ -27,7 +27,7 @@ internal sealed class ToneCurve : ChannelNode
 	/// Runs each pixel of the chosen channel through the profile. A negative result makes the pixel
 	/// transparent.
 	/// </summary>
-	protected override void ApplyLookup(int row, AudioChunk source)
+	protected override void ReadRows(int row, AudioChunk source)
 	{
 		mImage.IndexOf(source);
 
@@ -65,7 +65,7 @@ internal sealed class ToneCurve : ChannelNode
 		}
 	}
 
-	protected override void SkipRows(int count)
+	protected override void DiscardRows(int count)
 	{
 		mImage.Resize(count);
 	}

@@ -16,7 +16,7 @@ internal abstract class TypedRasterizer<T0> : RasterizerBase where T0 : class, I
             return Rect2f.Inverted;
         }
         Rect2f bounds;
-        Rect2f stored = bounds = source.Bounds;
+        Rect2f stored = bounds = source.Size;
         if (stored.IsWithinLimits)
         {
             bounds = this.MeasureSource((T0)source);

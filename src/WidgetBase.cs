@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-internal abstract class WidgetBase : DisposableBase, IDocumentNode, Disposable, IDisposableResource, IDisposable, IHitTest, IRenderEvents, IRunnable, IStartable, IMarker, IChangeSource, IDispatcher, StateBase, IFactory, IBindable, IFlagSetter, IHandler, IAudioObserver, IContentHolder, INamedItem2, IPropertyBag
+internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disposable, IDisposableResource, IDisposable, IHitTest, IRenderEvents, IRunnable, IStartable, IMarker, IChangeSource, IDispatcher, StateBase, IFactory, IBindable, IFlagSetter, IHandler, IAudioObserver, IContentHolder, INamedItem2, IPropertyBag
 {
     protected CompositeHandler Pipeline;
     protected IElementNode Display;

@@ -45,7 +45,7 @@ sealed class ConstantColorRaster:ChannelNode
 	/// <summary>
 	/// Each row is identical, so nothing is kept between rows and Advance has nothing to skip.
 	/// </summary>
-	protected override void FillRows(int row,AudioChunk chunk)
+	protected override void ReadRows(int row,AudioChunk chunk)
 	{
 		for(int x=0;x<Width;x++)
 		{
@@ -53,7 +53,7 @@ sealed class ConstantColorRaster:ChannelNode
 		}
 		Output(chunk);
 	}
-	protected override void Advance(int rows)
+	protected override void DiscardRows(int rows)
 	{
 	}
 	internal ConstantColorRaster(Axes axes,int width,int height,long Color):base(axes)
@@ -134,7 +134,7 @@ sealed class AveragingTile:ChannelNode
 		rows=null;
 		base.ReleaseResources();
 	}
-	protected override void FillRows(int row,AudioChunk chunk)
+	protected override void ReadRows(int row,AudioChunk chunk)
 	{
 		// After a skip both rows must be read fresh; otherwise the old bottom row is reused as the
 		// new top by swapping the buffer indices.
@@ -198,7 +198,7 @@ sealed class AveragingTile:ChannelNode
 		}
 		Output(chunk);
 	}
-	protected override void Advance(int count)
+	protected override void DiscardRows(int count)
 	{
 		if(count==0)
 		{

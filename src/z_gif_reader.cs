@@ -15,7 +15,7 @@ internal sealed class GifImageReader : ChannelNode
         interlacedPixels = null;
         base.ReleaseResources();
     }
-    protected override void DecodeRows(int row, AudioChunk target)
+    protected override void ReadRows(int row, AudioChunk target)
     {
         int width = Width;
         if (interlacedPixels != null)
@@ -54,7 +54,7 @@ internal sealed class GifImageReader : ChannelNode
         }
         this.CompleteRow(target);
     }
-    protected override void SkipBlock(int count)
+    protected override void DiscardRows(int count)
     {
         pixelStream.Skip(count);
     }
@@ -535,7 +535,7 @@ internal sealed class HdrImageReader : ChannelNode
         exponentTable = null;
         base.ReleaseResources();
     }
-    protected override void DecodeScanlines(int row, AudioChunk target)
+    protected override void ReadRows(int row, AudioChunk target)
     {
         int[] values;
         if (pixels == null)
@@ -639,7 +639,7 @@ internal sealed class HdrImageReader : ChannelNode
             values[i << 2 | 3] = 16777215;
         }
     }
-    protected override void SkipRows(int count)
+    protected override void DiscardRows(int count)
     {
     }
     internal HdrImageReader(IFlagged source, Axes axes) : base(axes)

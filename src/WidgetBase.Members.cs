@@ -1,0 +1,42 @@
+/// <summary>The document-node view of a widget: its region, viewport, alignment and settings path.</summary>
+internal abstract partial class WidgetBase
+{
+    Rect IDocumentNode.Data => Region;
+
+    ISliceSource IDocumentNode.Binding
+    {
+        get
+        {
+            return Viewport;
+        }
+        set
+        {
+            Viewport = value;
+        }
+    }
+
+    ChangeKind IDocumentNode.Resources => Alignment;
+
+    FilePath IDocumentNode.Location
+    {
+        get
+        {
+            return SettingsPath;
+        }
+        set
+        {
+            SettingsPath = value;
+        }
+    }
+
+    Rect IContentHolder.Content => EffectiveRegion;
+
+    void IRenderEvents.End() => __n5faafe70f8c43d0d5bb5dee1();
+
+    ConfigValue IFactory.ToConfig() => __nc52c5cb159fd21bc7eede5ba();
+
+    /// <summary>True while a handler of the widget's pipeline still has a change pending (the widget keeps the input).</summary>
+    public bool IsPending => Pipeline != null && Pipeline.HasActiveHandlers;
+
+    void IChangeSource.Connect(IDispatchVisitor visitor) => __neea83af843232727497c7534(visitor);
+}
