@@ -2,7 +2,7 @@
 /// Rasterizes a distance field into a tile by recursive subdivision: cells provably outside or
 /// inside are flat-filled, and only cells near the boundary are sampled per pixel.
 /// </summary>
-internal abstract class AdaptiveRasterizer<T> : IRouteQueue<T> where T : class, IBoundedLayout
+internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T : class, IBoundedLayout
 {
     /* member declarations */
     protected readonly IVectorShape Field;

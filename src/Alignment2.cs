@@ -4,4 +4,6 @@
 internal enum Alignment2
 {
 	Start = 0, Center = 1, End = 2, Justify = 3,
+	// Resampling modes of images: Default and None keep the first mode.
+	Default = 0, None = 0,
 }

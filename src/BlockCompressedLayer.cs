@@ -14,7 +14,7 @@ internal sealed class BlockCompressedLayer : FloatSampleBuffer {
         Pool.GetInstance().Return(this);
     }
 
-    public override void LoadRow(int y, AudioChunk chunk) {
+    public override void AssignRow(int y, AudioChunk chunk) {
         // Each packed column holds 4 values; k is how many trailing values are skipped when
         // ChannelCount is below 4.
         var k = 4 - ChannelCount;

@@ -14,8 +14,8 @@ internal abstract class ChannelNode : ImageNodeBase
     private int rowCount;
     private int nextRow;
     private Visibility coverage = Visibility.Area;
-    private double scale = 1.0;
     private double gamma = 1.0;
+    private double noData = double.NaN;
     private double sourceGamma = 1.0;
     private ColorMapping mapping = ColorMapping.Identity;
     private ColorMapping remapFrom;
@@ -36,14 +36,16 @@ internal abstract class ChannelNode : ImageNodeBase
     protected abstract void DiscardRows(int count);
 
     public override Visibility Coverage => coverage;
-    public override double Scale2 => scale;
+    /// <summary>The gamma the pixels are meant for; negative for sRGB, such as -2.2.</summary>
+    public override double Scale2 => gamma;
     public override Raster Transform { get => transform; set => transform = value; }
     public override bool HasAlpha => (traits & RenderFlags2.Alpha) != 0;
     public override int Height => rowCount;
     public override ImageDefaults Format => format;
     public override BufferOptions EdgeMode => options;
     public override RasterGridPosition ColorModel => layer;
-    public override double Offset => gamma;
+    /// <summary>The value that marks missing data; NaN for none.</summary>
+    public override double Offset => noData;
     public override FilePath Region => region;
     public override RenderFlags2 Traits => traits;
     public override ColorMapping Encoding => mapping;
@@ -67,6 +69,9 @@ internal abstract class ChannelNode : ImageNodeBase
     /// <summary>The messages of the reader, such as unsupported features of a file.</summary>
     public ErrorCollector Diagnostics => diagnostics ?? (diagnostics = new ErrorCollector());
     public ErrorCollector tyg => Diagnostics;
+    public ErrorCollector Metadata => Diagnostics;
+    public ErrorCollector Messages => Diagnostics;
+    public ErrorCollector Messages => Diagnostics;
 
     public int RowCount => rowCount;
     public int tyd => rowCount;
@@ -109,15 +114,14 @@ internal abstract class ChannelNode : ImageNodeBase
     protected void Setup(ColorMapping value) => SetColorMapping(value);
     protected void tyz(ColorMapping value) => SetColorMapping(value);
 
-    /// <summary>The gamma the pixels are meant for; negative for sRGB, such as -2.2.</summary>
     protected void SetGamma(double value) => gamma = value;
     protected void tza(double value) => SetGamma(value);
 
     /// <summary>The gamma of the rows that the reader fills; <see cref="EmitRow"/> linearises them.</summary>
     protected void SetSourceGamma(double value) => sourceGamma = value;
 
-    protected void SetScale(double value) => scale = value;
-    protected void SetupScale(double value) => scale = value;
+    protected void SetScale(double value) => gamma = value;
+    protected void SetupScale(double value) => gamma = value;
     protected void SetCoverage(Visibility value) => coverage = value;
     protected void SetVisibility(Visibility value) => coverage = value;
 
@@ -148,11 +152,11 @@ internal abstract class ChannelNode : ImageNodeBase
     protected void InheritGeoref(IMeasurement first, IMeasurement second) => InheritGeometry(first, second);
     protected void Setup(IMeasurement first, IMeasurement second) => InheritGeometry(first, second);
 
-    /// <summary>Gamma, scale and value range.</summary>
+    /// <summary>Gamma, no-data value and value list.</summary>
     protected void InheritColor(IMeasurement first, IMeasurement second)
     {
-        gamma = first.Scale;
-        scale = first.Magnitude;
+        gamma = first.Magnitude;
+        noData = first.Scale;
         lookup = first.Kind;
     }
 
@@ -204,6 +208,9 @@ internal abstract class ChannelNode : ImageNodeBase
         double range = mapping.Maximum - mapping.Minimum;
         return range == 0.0 ? double.NaN : (value - mapping.Minimum) / range;
     }
+
+    /// <summary>A value of the 0..1 mapping as a channel (above 16777215 for high dynamic range); -1 for NaN.</summary>
+    protected static int ToFixed(double value) => double.IsNaN(value) ? -1 : (int)Math.Clamp(value * AudioChunk.MaxChannel + 0.5, 0.0, int.MaxValue);
 
     private static int ToChannel(double v) => (int)(Math.Clamp(v, 0.0, 1.0) * AudioChunk.MaxChannel + 0.5);
 
@@ -319,9 +326,9 @@ internal abstract class ChannelNode : ImageNodeBase
     }
 
     public override IMutableMeasurement CreateTagged(Visibility visibility) => new Retagged(this) { coverage = visibility };
-    public override IMutableMeasurement CreateFromScale(double value) => new Retagged(this) { scale = value };
+    public override IMutableMeasurement CreateFromScale(double value) => new Retagged(this) { gamma = value };
     public override IMutableMeasurement CreateFromSource(Raster raster) => new Retagged(this) { transform = raster };
-    public override IMutableMeasurement CreateFromRatio(double value) => new Retagged(this) { gamma = value };
+    public override IMutableMeasurement CreateFromRatio(double value) => new Retagged(this) { noData = value };
     public override IMutableMeasurement CreateFromUnit(Interval interval) => new Retagged(this) { lookup = interval };
 
     public override IMutableMeasurement CreateWithFlags(BufferOptions value, RenderFlags2 flags = RenderFlags2.None)
@@ -355,8 +362,8 @@ internal abstract class ChannelNode : ImageNodeBase
             rowCount = source.rowCount;
             nextRow = source.nextRow;
             coverage = source.coverage;
-            scale = source.scale;
             gamma = source.gamma;
+            noData = source.noData;
             mapping = source.mapping;
             options = source.options;
             lookup = source.lookup;

@@ -19,4 +19,16 @@ internal sealed partial class ColorBuffer
 
     /// <summary>Reads back samples written by Scan, placing them at (x, y) (see Decode).</summary>
     public void __ncaf12c721fcd3d71db3293f7(ByteBuffer data, int x, int y) => Decode(data, x, y);
+
+    /// <summary>Number of levels that a scan covers; a colour buffer has no mipmaps.</summary>
+    int IScanner.Count => 1;
+
+    /// <summary>Reads back samples written by Scan, placing them at (x, y).</summary>
+    void IScanner.Prepare(ByteBuffer buffer, int x, int y) => Decode(buffer, x, y);
+
+    /// <summary>Stores a row of pixels (see AssignRow).</summary>
+    public void __ncef64f69f5962cd606721406(int row, AudioChunk chunk) => AssignRow(row, chunk);
+
+    /// <summary>Writes the buffer as a PXB file (see WriteFile).</summary>
+    public void WriteTo(FilePath path) => WriteFile(path);
 }

@@ -761,7 +761,7 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 		}
 	}
 
-	public override void StoreItem(int row, AudioChunk chunk) {
+	public override void AssignRow(int row, AudioChunk chunk) {
 		int index = Offset(row);
 		if(ColorMap.Equals(ColorBuffer.DefaultRange)) {
 			for(int column = 0; column < ColumnCount; column++) {
@@ -897,7 +897,7 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 		return !spline ? InterpolationFilters.CubicInterpolate(p0, p1, p2, p3, fraction) : InterpolationFilters.SplineInterpolate(p0, p1, p2, p3, fraction);
 	}
 
-	protected internal override long InterpolateAt(int index, int fractionX, int fractionY, bool spline) {
+	protected internal override long FilterSample(int index, int fractionX, int fractionY, bool spline) {
 		return !spline ? InterpolationFilters.CubicInterpolate(Storage, index, 1, StrideBytes, fractionX, fractionY) : InterpolationFilters.SplineInterpolate(Storage, index, 1, StrideBytes, fractionX, fractionY);
 	}
 

@@ -32,7 +32,7 @@ internal sealed class ColorRampConfig
     }
     #endregion
     #region ZMethods
-    protected override INumber DoFromValue(
+    protected override INumber Deserialize(
         ConfigValue configuration) {
         ConfigType state = configuration.ValueType;
 
@@ -120,7 +120,7 @@ internal sealed class ColorRampConfig
             return ramp.Tint(color);
         }
 
-        return base.DoFromValue(configuration);
+        return base.Deserialize(configuration);
     }
     #endregion
 

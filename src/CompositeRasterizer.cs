@@ -1,7 +1,7 @@
 /// <summary>
 /// Cube composite: one rasterizer per face, chosen by orientation when routing.
 /// </summary>
-internal sealed class CompositeRasterizer<T> :  IRouteQueue<T> where T : class, IBoundedLayout
+internal sealed partial class CompositeRasterizer<T> :  IRouteQueue<T> where T : class, IBoundedLayout
 {
     /* member declarations */
     private readonly IRouteQueue<T>[] faces;

@@ -89,7 +89,7 @@ internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2
 
     public bool ContainsKey(TKey key)
     {
-        return map.ContainsKey(key);
+        return key != null && map.ContainsKey(key);
     }
 
     public TValue Get(TKey key)
@@ -100,7 +100,8 @@ internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2
     public TValue GetOrDefault(TKey key, TValue defaultValue)
     {
         TValue value;
-        return map.TryGetValue(key, out value) ? value : defaultValue;
+        // The map holds no null key, so looking one up (such as an unset name) finds nothing.
+        return key != null && map.TryGetValue(key, out value) ? value : defaultValue;
     }
 
     public TValue GetValueOrDefault(TKey key, TValue defaultValue)

@@ -46,4 +46,20 @@ internal sealed class ConfigList
     {
         items.Clear();
     }
+
+    /// <summary>The number of elements (the same as <see cref="Count"/>).</summary>
+    public int aksi => Count;
+
+    public ConfigValue Get(int index) => GetAt(index);
+
+    public ConfigValue GetItem(int index) => GetAt(index);
+
+    // Other names under which callers append a new element to fill.
+    public ConfigValue Add() => AddNew();
+
+    public ConfigValue AddItem() => AddNew();
+
+    public ConfigValue Append() => AddNew();
+
+    public ConfigValue pej() => AddNew();
 }

@@ -20,6 +20,9 @@ internal abstract class ConfigNode
         span = value;
     }
 
+    /// <summary>True when the node is complete; a rule overrides this with its own check.</summary>
+    public virtual bool IsValid() => true;
+
     public void Freeze()
     {
         frozen = true;

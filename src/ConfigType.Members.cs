@@ -111,6 +111,16 @@ internal abstract partial class ConfigType
         return MakeArray();
     }
 
+    public ArrayType3 AsType()
+    {
+        return MakeArray();
+    }
+
+    public ArrayType3 ToListType()
+    {
+        return MakeArray();
+    }
+
     public ArrayType3 ArrayOf()
     {
         return MakeArray();
@@ -191,6 +201,23 @@ internal abstract partial class ConfigType
         get { return Bool; }
     }
 
+    /// <summary>The type of counts and indices: number.</summary>
+    public static ConfigType pak
+    {
+        get { return Number; }
+    }
+
+    /// <summary>The type of names and identifiers: string.</summary>
+    public static ConfigType pam
+    {
+        get { return Text; }
+    }
+
+    public string __n484a6faa015631815fedf69a(IReadOnlyList<string> imports, ClassType baseType)
+    {
+        return GetDisplayName(imports, baseType);
+    }
+
     /// <summary>The type of a declaration with neither a type nor an initializer: the placeholder.</summary>
     public static ConfigType paj
     {
@@ -213,4 +240,17 @@ internal abstract partial class ConfigType
     {
         return CreateValue();
     }
+
+    // Other names under which callers make a new value of the type (then usually call NewInstance on it).
+    public ConfigValue Prototype() => CreateValue();
+    public ConfigValue AsConfigValue() => CreateValue();
+    public ConfigValue AsValue() => CreateValue();
+    public ConfigValue CreateNode() => CreateValue();
+    public ConfigValue CreateTemplate() => CreateValue();
+    public ConfigValue GetTemplate() => CreateValue();
+    public ConfigValue Template() => CreateValue();
+    public ConfigValue GetPrototype() => CreateValue();
+    public ConfigValue NewConfig() => CreateValue();
+    public ConfigValue GetDefaults() => CreateValue();
+    public ConfigValue EmptyValue() => CreateValue();
 }

@@ -363,7 +363,7 @@ internal sealed class ContractSimple : ContractExpression
 		this.text = text;
 	}
 }
-internal sealed class ArrayType3 : ConfigType
+internal sealed partial class ArrayType3 : ConfigType
 {	private ConfigType element;
 	
 	public override bool IsReference

@@ -10,9 +10,9 @@ internal abstract class CyclicRingBase :  TopologyBase
     public sealed override int EdgeCount {get{return VertexCount;}}
 
     /* public methods */
-    public override ISerializable __nbc07fdc0d074166add6118ab(int version, BinaryStream2 stream)
+    public override ISerializable Decode(int version, BinaryStream2 stream)
     {
-        base.__nbc07fdc0d074166add6118ab(version, stream);
+        base.Decode(version, stream);
         // Restores the cursor to the last vertex after deserializing, matching the constructor.
         CurrentIndex = VertexCount - 1;
         

@@ -898,6 +898,8 @@ internal sealed class TypeSymbol3 : DeclarationBase, IContainer, ArgumentInfo, I
     public readonly ItemList<ParameterDeclaration>.ChildListSlot modifiers;
 
     public readonly ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference lookup;
+    ItemList<ParameterDeclaration> IContainer.Parameters => modifiers;
+    bool IContainer.HasImplicitParameter => false;
 
     public IContainer Container
     {

@@ -11,7 +11,7 @@ internal abstract class DeferredRule:ConfigNode, IDescribable, ExpressionNode{
    /// cycles. A failed result goes back to 0, so it is recomputed on the next call. OnValidated
    /// runs only on the first successful check.
    /// </summary>
-   public bool IsValid()
+   public override bool IsValid()
    {
       if(state < 0)
          return true;

@@ -5,4 +5,15 @@ internal partial struct Edge
     public int TokenCount => X;
     public int RuleCount => Y;
     public int GrammarCount => Z;
+
+    // A widget anchor keeps its left and width in X and Y, and its content width in Z.
+    public int Length => Z;
+}
+
+internal partial struct Edge
+{
+    // A distance hit keeps its vertices or segment ends in X, Y and Z.
+    public int mlv => X;
+    public int mlw => Y;
+    public int mlx => Z;
 }

@@ -6,6 +6,9 @@ internal partial class ErrorCollector
     /// <summary>Reports <paramref name="diagnostic"/> under the part now selected.</summary>
     public void Warn(Diagnostic2 diagnostic) => Collect(CurrentPath, diagnostic);
 
+    /// <summary>Selects the part for the file format being read, such as "GIF".</summary>
+    public void SetFormat(string name, object node) => kuu(name, node);
+
     /// <summary>Reports every diagnostic of <paramref name="other"/> under the part now selected.</summary>
     public void Append(ErrorCollector other)
     {

@@ -8,6 +8,7 @@ internal abstract class Expression : SymbolNode, IValueHolder<RuleFlags>, IRootP
 
     private RuleFlags role;
     RuleFlags IValueHolder<RuleFlags>.Value => Role;
+    SymbolNode IRootProvider.Root => Node;
 
     /// <summary>
     /// Gets the precedence of this expression. Larger numbers have higher precedence, ensuring the correct order of operations in expressions which do not use parenthesis for grouping.

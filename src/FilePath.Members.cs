@@ -111,4 +111,7 @@ internal sealed partial class FilePath
 
     /// <summary>True when the name pattern matches the last segment of this path.</summary>
     public bool Covers(string name, bool ignoreCase) => MatchesPattern(name, LastSegment, ignoreCase);
+
+    /// <summary>The path text, as shown in messages.</summary>
+    public string ajnw => Text;
 }

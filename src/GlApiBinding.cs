@@ -62,7 +62,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// <summary>
 	/// Pulls pending debug messages into the caller's buffer.
 	/// </summary>
-	protected override int RunBufferOperation(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
+	protected override int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
 	{
 		// The message count is taken from lengths.Length, so lengths must be at least as long as
 		// sources, types and severities. Ids are not requested and are passed as null. The byte
@@ -75,7 +75,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// where the flags are assigned, these are the 4.3 core block, GL_ARB_debug_output and
 	/// GL_KHR_debug. If none is set, the query is skipped and 0 is returned.
 	/// </summary>
-	protected override int GetSupportedFlag()
+	protected override int __na361c60d9d7401366258c7bd()
 	{
 		// All three flags keep their default of false unless LoadEntryPoints set them, so this
 		// check only means something after loading has run.
@@ -92,7 +92,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// <summary>
 	/// Every instance returns the same static channel created in the static constructor.
 	/// </summary>
-	protected override LogChannel GetLibraryHandle()
+	protected override LogChannel __n32705eb54e125f274c79b94d()
 	{
 		return GlApiBinding.aegx;
 	}
@@ -2114,7 +2114,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// <summary>
 	/// Only this single library name is registered.
 	/// </summary>
-	protected override void RegisterLibraryNames(IMatchTest<string> names)
+	protected override void AddSearchPaths(IMatchTest<string> names)
 	{
 		names.Add("Opengl32.dll");
 	}
@@ -2140,7 +2140,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// the agbr() check after that query passes. Unsupported queries are expected to fail that
 	/// check and are skipped.
 	/// </summary>
-	protected override int GetVideoMemoryMegabytes()
+	protected override int __n0fc02daebede9f816429b90e()
 	{
 		this.agbr("GL.VideoMemory");
 		int[] array;

@@ -21,28 +21,28 @@ internal sealed partial class GlesApi : ShaderMessagePump {
     /// Always returns 0 and leaves the buffer and all four arrays exactly as the caller passed
     /// them. Callers cannot tell from the arrays whether anything was queried.
     /// </summary>
-    protected override int QueryPrecision(ByteBuffer buffer, int[] first, int[] second, int[] third, int[] fourth) {
+    protected override int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] first, int[] second, int[] third, int[] fourth) {
         return 0;
     }
 
     /// <summary>
     /// Always 0, whatever the driver supports.
     /// </summary>
-    protected override int GetMaxSampleCount() {
+    protected override int __na361c60d9d7401366258c7bd() {
         return 0;
     }
 
     /// <summary>
     /// Every instance returns the same channel, created once in the static constructor.
     /// </summary>
-    protected override LogChannel GetApiInfo() {
+    protected override LogChannel __n32705eb54e125f274c79b94d() {
         return log;
     }
 
     /// <summary>
     /// Goes through GetError, so it clears the error it reports.
     /// </summary>
-    protected override int GetErrorCode() {
+    protected override int GetLastError() {
         return GetError();
     }
 
@@ -174,7 +174,7 @@ internal sealed partial class GlesApi : ShaderMessagePump {
     /// <summary>
     /// Only this one name is registered, so no other library name is added here.
     /// </summary>
-    protected override void AddLibraryNames(IMatchTest<string> names) {
+    protected override void AddSearchPaths(IMatchTest<string> names) {
         names.Add("Opengl32.dll");
     }
 
@@ -183,7 +183,7 @@ internal sealed partial class GlesApi : ShaderMessagePump {
     /// index, including a negative one, returns null, so a caller walking upward from 0 gets the
     /// text once and then null.
     /// </summary>
-    protected override string GetExtensions(int index) {
+    protected override string GetExtensionName(int index) {
         if (index != 0) {
             return null;
         }
@@ -191,7 +191,7 @@ internal sealed partial class GlesApi : ShaderMessagePump {
         return GetString(7939);
     }
 
-    protected override string GetVersion() {
+    protected override string GetVersionString() {
         // This is null when the driver returns no string, for the same reason as in GetExtensions.
         return GetString(7938);
     }

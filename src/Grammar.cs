@@ -108,7 +108,7 @@ internal sealed partial class Grammar : DisposableBase
     }
     private static string[] CollectLayers([Borrowed] DirectedGraph<string> a)
     {
-        IIndexedList<string> list = new ArrayList<string>(12);
+        ArrayList<string> list = new ArrayList<string>(12);
         while (a.Cycles.Length > 0)
         {
             string[] items;
@@ -124,20 +124,20 @@ internal sealed partial class Grammar : DisposableBase
         {
             string[] items;
             ArrayUtil2<string>.Sort(items = a.TakeRoots((Comparison2<string>)null), StringUtil.CompareOrdinal);
-            list.SetAt(fi, null);
+            list.Insert(fi, null);
             for (int i = items.Length - 1; i >= 0; i--)
             {
-                list.SetAt(fi, items[i]);
+                list.Insert(fi, items[i]);
             }
         }
         if (a.Leaves.Length > 0)
         {
             string[] items;
             ArrayUtil2<string>.Sort(items = a.TakeLeaves((Comparison2<string>)null), StringUtil.CompareOrdinal);
-            list.SetAt(fi, null);
+            list.Insert(fi, null);
             for (int i = items.Length - 1; i >= 0; i--)
             {
-                list.SetAt(fi, items[i]);
+                list.Insert(fi, items[i]);
             }
         }
         a.Dispose();

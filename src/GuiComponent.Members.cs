@@ -3,6 +3,9 @@ abstract partial class GuiComponent
 {
     string IPropertyBag.__nf9ba08839afef3e08267ea9a(string path) => Localize(path);
 
+    /// <summary>Ends rendering: the render context and the fonts built for it are released.</summary>
+    public void End() => DetachRenderContext();
+
     int ICounterSet.Current
     {
         get

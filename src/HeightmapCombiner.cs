@@ -143,12 +143,12 @@ abstract class HeightmapCombiner : ShapeBase2 {
         return right.Weight(index - count, flags);
     }
 
-    public override Point2 PositionAt(int index) {
+    public override Point2 VertexAt(int index) {
         int count = left.Rank;
         if (index < count) {
-            return left.PositionAt(index);
+            return left.VertexAt(index);
         }
-        return right.PositionAt(index - count);
+        return right.VertexAt(index - count);
     }
 
     protected HeightmapCombiner(ReadContext context, IVectorShape left = null, IVectorShape right = null) : base(context) {

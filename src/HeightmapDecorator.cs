@@ -144,8 +144,8 @@ abstract class HeightmapDecorator : ShapeBase2 {
         return inner.Weight(index, flags);
     }
 
-    public override Point2 PositionAt(int index) {
-        return inner.PositionAt(index);
+    public override Point2 VertexAt(int index) {
+        return inner.VertexAt(index);
     }
 
     protected HeightmapDecorator(ReadContext context, IVectorShape inner = null) : base(context) {

@@ -51,6 +51,11 @@ internal partial interface IBinder<T0>
     /// <summary>The value written as config source text.</summary>
     string ToText(T0 value) => Serialize(value)?.ToString();
 
+    /// <summary>The name of <paramref name="value"/>, such as the member name of an enumeration value.</summary>
+    string GetName(T0 value) => Serialize(value)?.AsString;
+
+    string Format(T0 value) => GetName(value);
+
     /// <summary>The config type of the values this binder reads and writes.</summary>
     ConfigType NodeType => Name;
 

@@ -9,4 +9,7 @@ internal interface IContainer
 
     /// <summary>True for an extension method, whose receiver is the implicit first parameter.</summary>
     bool IsExtension => HasImplicitParameter;
+
+    /// <summary>The declared parameter list, as a child list of the container.</summary>
+    ItemList<ParameterDeclaration> aikf => Parameters;
 }

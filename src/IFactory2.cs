@@ -96,4 +96,16 @@ internal interface IFactory2<TSelf> where TSelf : class
 	/// </summary>
 	[Configure, Releases]
 	TSelf CreateTaggedOrDefault(Visibility visibility, bool fallback = false);
+
+	/// <summary>Same as <see cref="CreateVariant(ElementKind)"/>: the intensity of this goes into the channel.</summary>
+	TSelf IntensityTo(ElementKind kind) => CreateVariant(kind);
+
+	/// <summary>Same as <see cref="CreateVariant(ElementKind, TSelf)"/>.</summary>
+	TSelf IntensityTo(ElementKind kind, TSelf template) => CreateVariant(kind, template);
+
+	/// <summary>Same as <see cref="CreateOfKind"/>: the intensity comes from the channel.</summary>
+	TSelf IntensityFrom(ElementKind kind) => CreateOfKind(kind);
+
+	/// <summary>Same as <see cref="CreateFromMapping"/>.</summary>
+	TSelf WithRange(ColorMapping mapping, bool reinterpret) => CreateFromMapping(mapping, reinterpret);
 }

@@ -26,7 +26,10 @@ internal interface IGridLayout2 : IBoundedLayout, IBufferView, IBufferInfo, Syst
 	/// </summary>
 	void Move(double x, double y = 0d);
 
-	void InsertItem(int index, AudioChunk chunk);
+	void AssignRow(int index, AudioChunk chunk);
+
+	/// <summary>Same as <see cref="AssignRow"/>: stores the row at the index.</summary>
+	void ReadFrom(int index, AudioChunk chunk) => AssignRow(index, chunk);
 
 	void ReplaceItem(int index, AudioChunk chunk);
 

@@ -205,7 +205,7 @@ internal sealed class LongColorRaster : LongSampleBuffer
     /// <param name="targetPixel">The weight applied to the combined rows.</param>
     /// <param name="wasPremultThenUnpremult">Whether to use the rounding mix.</param>
     /// <returns>The pixel resulting from the operation.</returns>
-    protected internal override long CoverFour(int sourceOffset, int coefficient, int targetPixel, bool wasPremultThenUnpremult)
+    protected internal override long FilterSample(int sourceOffset, int coefficient, int targetPixel, bool wasPremultThenUnpremult)
     {
         // Four rows are each mixed horizontally, then the four row results are mixed vertically,
         // with the same rounding mode in both passes.

@@ -41,12 +41,12 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 	/// ids slot is always passed as null, so message ids are never read back. buffer.Capacity is
 	/// passed as the byte limit, so the driver cannot write past the buffer's end.
 	/// </summary>
-	protected override int ExecuteIndexedDraw(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
+	protected override int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
 	{
 		return InvokeWithBuffers(lengths.Length, buffer.Capacity, sources, types, null, severities, lengths, buffer.Address);
 	}
 
-	protected override int ReadIntState()
+	protected override int __na361c60d9d7401366258c7bd()
 	{
 		// The queried state is read only when agei or aghm was set in LoadEntryPoints. Both flags
 		// are set only when their gate passed and all of their entry points loaded. Otherwise this
@@ -62,7 +62,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		return 0;
 	}
 
-	protected override LogChannel GetApiHandle()
+	protected override LogChannel __n32705eb54e125f274c79b94d()
 	{
 		return agkh;
 	}
@@ -71,7 +71,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 	/// The base class uses this to poll driver errors. Each call reads and clears one error through
 	/// glGetError.
 	/// </summary>
-	protected override int GetErrorCode()
+	protected override int GetLastError()
 	{
 		return GetError();
 	}
@@ -1391,7 +1391,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 	/// <summary>
 	/// Only this one library name is offered to the loader.
 	/// </summary>
-	protected override void AddLibraryNames(IMatchTest<string> names)
+	protected override void AddSearchPaths(IMatchTest<string> names)
 	{
 		names.Add("Opengl32.dll");
 	}

@@ -2,4 +2,6 @@ internal partial class ParseException
 {
     /// <summary>The failure this exception carries, or an error with its message when none is known.</summary>
     public Diagnostic2 kuf => (Diagnostic2)Diagnostic ?? ConfigMessageFactory.kth(Message, ConfigMessageKind.Error);
+
+    public Diagnostic2 Details => kuf;
 }

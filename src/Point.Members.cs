@@ -39,4 +39,10 @@ internal partial struct Point
 
     /// <summary>True when both the width and the height of <paramref name="size"/> lie in the range.</summary>
     public bool Contains(Size2 size) => Contains(size.X) && Contains(size.Y);
+
+    /// <summary>The empty range a dirty range is reset to.</summary>
+    public static Point man => Empty;
+
+    /// <summary>Same as <see cref="Length"/>.</summary>
+    public int ajjh => Length;
 }

@@ -1,7 +1,7 @@
 using System;
 
 [Singleton]
-internal sealed class Palette
+internal sealed partial class Palette
 {
     #region Constructors
 
@@ -261,7 +261,7 @@ internal struct ShadowSpec
     #endregion
 }
 
-internal static class StyleProperties
+internal static partial class StyleProperties
 {
     #region Fields
 
@@ -406,7 +406,7 @@ internal struct StyleSelector : IEquatable<StyleSelector>
 }
 
 [Singleton]
-internal sealed class StyleKey<T> : INamed2
+internal sealed partial class StyleKey<T> : INamed2
 {
     #region Constructors
 

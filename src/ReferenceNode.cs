@@ -441,7 +441,7 @@ internal abstract partial class ReferenceNode : PersistableObject {
   }
 
   public abstract partial class ObjectReference<T0> : ReferenceNode where T0 : class {
-    protected T0 Value;
+    public T0 Value;
 
     protected ObjectReference(ObjectBase owner) : base(owner) {}
     public abstract bool ValueEquals(T0 other);
@@ -489,7 +489,7 @@ internal abstract partial class ReferenceNode : PersistableObject {
   }
 
   public abstract partial class ValueReference<T0> : ReferenceNode where T0 : struct {
-    protected T0 Value;
+    public T0 Value;
 
     protected ValueReference(ObjectBase owner) : base(owner) {}
     public abstract bool ValueEquals(T0 other);

@@ -6,7 +6,7 @@ using System;
 /// elements, not bytes, and may exceed ColumnCount * ChannelCount when the grid is a view into a
 /// larger array.
 /// </summary>
-internal abstract class SampleBuffer<T> : IGridLayout2, IBoundedLayout, IBufferView, IBufferInfo,
+internal abstract partial class SampleBuffer<T> : IGridLayout2, IBoundedLayout, IBufferView, IBufferInfo,
 	IEquatable<IGridLayout2>
 	where T : struct
 {
@@ -14,7 +14,7 @@ internal abstract class SampleBuffer<T> : IGridLayout2, IBoundedLayout, IBufferV
 
 	public abstract void Move(double alpha, double beta = 0);
 
-	public abstract void InsertItem(int index, AudioChunk chunk);
+	public abstract void AssignRow(int index, AudioChunk chunk);
 
 	public abstract void ReplaceItem(int index, AudioChunk chunk);
 

@@ -4,7 +4,7 @@ abstract class ShapeBase : ShapeBase2
 {
 	public static IBinder<IVectorShape> AllShapes {
 		get {
-			return ShapeCodec.Holder.GetBinder();
+			return ShapeCodec.Holder.Get();
 		}
 	}
 

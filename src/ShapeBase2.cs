@@ -1,7 +1,7 @@
 #nullable disable
 using System;
 
-abstract class ShapeBase2: SerializableBase, IVectorShape, ILayoutInfo, IFactory, IVectorTransforms, ISerializable
+abstract partial class ShapeBase2: SerializableBase, IVectorShape, ILayoutInfo, IFactory, IVectorTransforms, ISerializable
 {
 	private static readonly int[] EmptyIndices = new int[0];
 
@@ -12,7 +12,7 @@ abstract class ShapeBase2: SerializableBase, IVectorShape, ILayoutInfo, IFactory
 	{
 	}
 
-	public abstract ConfigValue GetConfig();
+	public abstract ConfigValue ToConfig();
 
 	public abstract Rect2d Bounds { get; }
 
@@ -161,7 +161,7 @@ abstract class ShapeBase2: SerializableBase, IVectorShape, ILayoutInfo, IFactory
 	}
 
 	[Hook]
-	public virtual IVectorShape Unwrap()
+	public virtual IVectorShape Normalize()
 	{
 		return this;
 	}

@@ -10,7 +10,7 @@ internal abstract class ShapeBase3 : ShapeBase
 	private int orientation;
 	private StyleFlags2 valueFlags;
 
-	public sealed override ConfigValue ToConfigValue() {
+	public sealed override ConfigValue ToConfig() {
 		return ShapeCodec.Holder.Get().WriteShapeNode(this);
 	}
 

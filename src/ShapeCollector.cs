@@ -14,7 +14,7 @@ static class ShapeCollector
 					session.IsValid();
 				} else {
 					IVectorShape shape;
-					if ((shape = session.ReadShape()) != null) {
+					if ((shape = session.GetShape()) != null) {
 						if (result == null) {
 							// The first shape read seeds the result with its anchor, and every
 							// shape is then unioned into it.
@@ -25,7 +25,7 @@ static class ShapeCollector
 				}
 			}
 			// Returns null when no shape was read.
-			return result?.Normalized();
+			return result?.Normalize();
 		}
 	}
 }

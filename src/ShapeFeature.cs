@@ -1,4 +1,4 @@
-internal sealed class ShapeFeature:ILayoutInfo, IFactory
+internal sealed partial class ShapeFeature:ILayoutInfo, IFactory
 {
 	private readonly int recordNumber;
 	private readonly int partCount;

@@ -14,7 +14,7 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
     /* getters and setters */
     public override ConfigType Schema {get{return ShapeInfo;}}
 
-    protected override ShapeFeature __n1f3fc9ca5ea8221fcac930e2(ConfigValue value)
+    protected override ShapeFeature Deserialize(ConfigValue value)
     {
         // Reference comparison on purpose: only a value built against this exact class type takes
         // the shape path, and everything else falls through to the base conversion.
@@ -24,7 +24,7 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
             return new ShapeFeature(ShapeBase.AllShapes.__n99e813bd89a9a6a8c69fab4b(value, "shape"));
         }
         
-        return base.__n1f3fc9ca5ea8221fcac930e2(value);
+        return base.Deserialize(value);
     }
 
     /* constructors */

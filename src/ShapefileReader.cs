@@ -45,7 +45,7 @@ internal sealed class ShapefileReader : ShapeBase4
 			return null;
 		} 
 		if ((coordinateSystem == null)) {
-			coordinateSystem = GetModifierOrDefault().ModifyCoordinateSystem(recordNumber, ((projection == null) ? CoordinateSystem.Empty : projection));
+			coordinateSystem = GetModifierOrDefault().Replace(recordNumber, ((projection == null) ? CoordinateSystem.Empty : projection));
 		} 
 		return coordinateSystem;
 	}
@@ -66,7 +66,7 @@ internal sealed class ShapefileReader : ShapeBase4
 		if (((metadata == null) || (metadataRecord != recordNumber))) {
 			metadataRecord = recordNumber;
 			if (((dbfStream == null) || (recordNumber >= dbfRecordCount))) {
-				metadata = GetModifierOrDefault().ModifyMetadata(recordNumber, ArrayBuilder.Empty);
+				metadata = GetModifierOrDefault().ReplaceAlign(recordNumber, ArrayBuilder.Empty);
 				return metadata;
 			} 
 			dbfStream.Position = (dbfHeaderLength + (dbfRecordLength * recordNumber));
@@ -102,10 +102,10 @@ internal sealed class ShapefileReader : ShapeBase4
 					}
 				}
 
-				metadata = GetModifierOrDefault().ModifyMetadata(recordNumber, metadata);
+				metadata = GetModifierOrDefault().ReplaceAlign(recordNumber, metadata);
 				break;
 			case 42:
-				metadata = GetModifierOrDefault().ModifyMetadata(recordNumber, ArrayBuilder.Empty);
+				metadata = GetModifierOrDefault().ReplaceAlign(recordNumber, ArrayBuilder.Empty);
 				break;
 			default:
 				throw ArchiveIoException.ForInvalidFile("ShapeFormat_Shp_Reader.PeekMetadata", dbfStream.Path, "DBF", "bad metadata record");
@@ -141,7 +141,7 @@ internal sealed class ShapefileReader : ShapeBase4
 		return 0;
 	}
 
-	public override StyleFlags2 GetValueFlags() {
+	public override StyleFlags2 GetStyle() {
 		bool empty = IsEmpty;
 		if ((empty)) {
 			return 0;
@@ -169,10 +169,10 @@ internal sealed class ShapefileReader : ShapeBase4
 			flags |= StyleFlags2.Elevation;
 			break;
 		}
-		return GetModifierOrDefault().ModifyValueFlags(recordNumber, flags);
+		return GetModifierOrDefault().ReplaceStyle(recordNumber, flags);
 	}
 
-	public override IVectorShape ReadShape() {
+	public override IVectorShape GetShape() {
 		bool empty = IsEmpty;
 		if ((empty)) {
 			return null;
@@ -388,7 +388,7 @@ internal sealed class ShapefileReader : ShapeBase4
 					bool projectionExists = PathExtensions.IsDirectory(path);
 					if ((projectionExists)) {
 						try {
-							projection = CoordinateSystem.CreateCoordinateOperation(PathExtensions.ReadAllText(path, null, false), null, null).Value;
+							projection = CoordinateSystem.CreateCoordinateOperation(PathExtensions.ReadAllText(path, null, false), null, null).Crs;
 						}
 						catch (ParseException ex) {
 							Items.Add(ex.Details);
@@ -746,7 +746,7 @@ internal sealed class ShapefileReader : ShapeBase4
 				ReadValues(StyleFlags2.Measure, first, pointCount, 16);
 			} 
 		} 
-		Point2[] points = triangulator.Points.Elements;
+		Point2[] points = triangulator.Points.Array;
 		double area = 0;
 		for (int i = 0; (i < partCount); i++) {
 			area += GeometryUtil.PolygonArea(points, (first + partStarts[i]), ((first + partStarts[(i + 1)]) - 1));

@@ -17,4 +17,7 @@ internal partial struct Size2
 
     /// <summary>True when the pair is (x, y).</summary>
     public bool Matches(int x, int y) => X == x && Y == y;
+
+    /// <summary>Dot product with (x, y).</summary>
+    public int Dot(int x, int y) => X * x + Y * y;
 }

@@ -16,9 +16,9 @@ internal abstract class TopologyBase :  ShapeBase3
         return -1;}}
 
     /* public methods */
-    public override ISerializable __nbc07fdc0d074166add6118ab(int version, BinaryStream2 stream)
+    public override ISerializable Decode(int version, BinaryStream2 stream)
     {
-        base.__nbc07fdc0d074166add6118ab(version, stream);
+        base.Decode(version, stream);
         // Inverted is read after the base fields, so it must be written in the same order by
         // Encode.
         Inverted = stream.__n3c31a7d4844bd147f47dc6fc();

@@ -527,7 +527,7 @@ internal sealed class EventForwarder : IHandler2<GuiComponent>
     /// <summary>
     /// Posts the widget event based on the event signal.
     /// </summary>
-    public void Forward(GuiComponent @object)
+    public void NotifyTyped(GuiComponent @object)
     {
         m_EmitterBase.Emit(m_Signal, m_Value);
     }

@@ -753,7 +753,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
         return swapIntervalExt(interval);
     }
     /// <inheritdoc/>
-    protected override int GetRequiredLibraryVersion()
+    protected override int GetLastError()
     {
         return TinmanException.GetLastError();
     }
@@ -1042,7 +1042,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
     }
 
     /// <inheritdoc/>
-    protected override string GetExtensionsString(int index)
+    protected override string GetExtensionName(int index)
     {
         // Nothing can be queried before the library is loaded, so null is returned and callers see
         // no extensions.

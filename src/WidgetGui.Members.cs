@@ -4,6 +4,25 @@
 /// </summary>
 internal sealed partial class WidgetGui
 {
+    /// <summary>
+    /// The root holds a three-column grid: the Editor slot on the left, the Controls slot on the
+    /// right, and in the middle the toolbar (with the hidden help button) above the dialog panel.
+    /// </summary>
+    public WidgetGui() : base(false)
+    {
+        root = new RootPanel();
+        toolbar = new Panel();
+        root.AddChild(toolbar, Constraint.Create(1, 0, 1, 1));
+        helpButton = new CheckBox("Help", (IComparableKey)IconId.Help);
+        helpButton.Visibility = ResultKind.Collapsed;
+        Attach(helpButton);
+        dialogPanel = new Panel2(null, false);
+        dialogPanel.Visibility = ResultKind.Collapsed;
+        root.AddChild(dialogPanel, Constraint.Create(1, 1, 1, 1));
+        slots = new Panel2[2];
+        slotCollapsed = new bool[2];
+    }
+
     string IPropertyBag.__nf9ba08839afef3e08267ea9a(string path) => Property(path);
 
     Rect IContentHolder.Content => ContentBounds;

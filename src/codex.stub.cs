@@ -144,6 +144,11 @@ internal enum ErrorCode : int
 	Horizontal = 5,
 	Diagonal = 6,
 	DiagonalInv = 7,
+	/// <summary>Pixel transform names of the mirror symmetries (same values as Vertical..DiagonalInv).</summary>
+	FlipVertical = 4,
+	FlipHorizontal = 5,
+	Transpose = 6,
+	Transverse = 7,
 }
 
 [System.Flags]
@@ -222,6 +227,7 @@ internal interface IVectorShape : ILayoutInfo, IFactory, IVectorTransforms, ISer
 	Edge FrameAt(int index);
 	double Weight(int index, StyleFlags2 style);
 	Point2 VertexAt(int index);
+	Point2 __n44ad2bcf0abed7199ad028f0(int index);
 }
 
 internal interface ILayoutInfo : IFactory
@@ -239,7 +245,7 @@ internal interface ILayoutInfo : IFactory
 
 internal interface IVectorTransforms
 {
-	IVectorShape Reverse();
+	IVectorShape ToAbsolute();
 	IVectorShape Normalize();
 	IVectorShape Resample(Alignment alignment, double spacing = 0d);
 	IVectorShape Flatten();
@@ -284,6 +290,7 @@ internal interface IRouteSession : IAcquirable<IRouteSession>, Disposable, IDisp
 	[Configure]
 	[Releases]
 	IRouteSession Derive(IRouteKey key);
+	IRouteSession AsShape();
 	IVectorShape GetShape();
 	bool IsValid();
 }

@@ -438,7 +438,7 @@ internal sealed class ColorRampRenderer : AdaptiveRasterizer<HeightmapRegion>
         MaterialMath.BlendFour(first, second, third, 0L, (int)(weights.X * 255.0), (int)(weights.Y * 255.0), (int)(weights.Z * 255.0), 0);
 }
 
-internal abstract class ShapeBase4 : DisposableBase, IRouteSession, IAcquirable<IRouteSession>, Disposable, IDisposableResource, IDisposable, IRouteInfo, IDescribable
+internal abstract partial class ShapeBase4 : DisposableBase, IRouteSession, IAcquirable<IRouteSession>, Disposable, IDisposableResource, IDisposable, IRouteInfo, IDescribable
 {
     protected ErrorCollector Items;
     private readonly RouteKind _kind;
@@ -674,7 +674,7 @@ internal abstract class ModifierBase : ShapeModifier
 /// <summary>
 /// Represents a shape modification.
 /// </summary>
-internal abstract class ShapeModifier : IRouteKey, IFactory, IEquatable<IRouteKey>
+internal abstract partial class ShapeModifier : IRouteKey, IFactory, IEquatable<IRouteKey>
 {
     #region Abstract implementation
 
@@ -860,7 +860,7 @@ internal sealed class ModifierGrammar : ConfiguratorObject<IRouteKey>
     }
 
     /// <inheritdoc />
-    protected override IRouteKey CreateDefault() =>
+    protected override IRouteKey NullInstance() =>
         ModifierBase.Identity;
     #endregion
 

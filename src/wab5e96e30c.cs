@@ -5,6 +5,8 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
     public readonly ItemList<NamespaceNode2>.ChildListSlot TypeParameters2;
     private ResettableSlot<Size2> rangeSlot;
     private ResettableSlot<bool> hasOverrideSlot;
+    ItemList<ParameterDeclaration> IContainer.Parameters => MemberSet;
+    bool IContainer.HasImplicitParameter => IsDelegated;
     public IContainer BaseType {
         get {
             return this.OverriddenMember as IContainer;

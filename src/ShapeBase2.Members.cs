@@ -1,0 +1,39 @@
+/// <summary>The interface names of the shape members.</summary>
+abstract partial class ShapeBase2
+{
+    Rect2d IVectorShape.Origin => Bounds;
+
+    bool IVectorShape.IsClosed => IsEmpty;
+
+    bool IVectorShape.IsFilled => IsComplex;
+
+    Boundaries<Rect2d> IVectorShape.Segments => Boundaries;
+
+    Rect2d IVectorShape.Pivot => DefaultBounds;
+
+    IVectorShape IVectorShape.Take(int index) => ChildAt(index);
+
+    public Point2 __n44ad2bcf0abed7199ad028f0(int index) => VertexAt(index);
+
+    int ILayoutInfo.Width => EdgeCount;
+
+    int ILayoutInfo.Height => WindingSign;
+
+    CoordinateSystem ILayoutInfo.Anchor => Space;
+
+    ArrayReader ILayoutInfo.Alignment => Filter;
+
+    int ILayoutInfo.Depth => ChildCount2;
+
+    int ILayoutInfo.Layer => TriangleCount;
+
+    Alignment ILayoutInfo.Mode => Kind;
+
+    StyleFlags2 ILayoutInfo.Style => FlagSet;
+
+    int ILayoutInfo.Rank => VertexCount;
+
+    protected static void Write(BinaryStream2 stream, CoordinateSystem space) => WriteSpace(stream, space);
+
+    protected static void Write(BinaryStream2 stream, ArrayReader filter) => WriteFilter(stream, filter);
+}
