@@ -39,7 +39,7 @@ internal static partial class CodeExtensions {
                 continue;
             }
             // A declaration whose kind Id is 0 is also yielded.
-            if (lookup.HasDeclaration && lookup.Declaration.Kind.Id == 0) {
+            if (lookup.HasDeclaration && lookup.Declaration.Kind == 0) {
                 yield return field;
                 continue;
             }

@@ -52,6 +52,8 @@ internal partial struct ColorMapping
     /// <summary>The value of a channel.</summary>
     public double Map(double channel) => High == Low ? Minimum : Minimum + (channel - Low) * (Maximum - Minimum) / (High - Low);
 
+    public double MapValue(double channel) => Map(channel);
+
     /// <summary>The channel of a value.</summary>
     public double Unmap(double value) => Maximum == Minimum ? Low : Low + (value - Minimum) * (High - Low) / (Maximum - Minimum);
 }

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Provides the ability to build <see cref="EnumType"/> instances.
 /// </summary>
-internal sealed class EnumBuilder
+internal sealed partial class EnumBuilder
 {
     private bool _bitmapped;
     private readonly IIndexedList<EnumMember> _strings;

@@ -25,4 +25,12 @@ internal interface IUnitValue : IFactory2<IUnitValue>, IFactory, System.IEquatab
 	/// </summary>
 	[Configure]
 	Drawing Convert([Borrowed] IApplicable applicable, bool apply = true);
+
+	/// <summary>The configuration that builds this image.</summary>
+	ConfigValue ToConfigValue() => ToConfig();
+
+	ConfigValue Describe() => ToConfig();
+
+	/// <summary>The size, traits and georeference of the image read with the given axes.</summary>
+	IMeasurement GetInfo(Axes axes) => AsMeasurement(axes);
 }

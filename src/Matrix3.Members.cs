@@ -56,4 +56,11 @@ internal partial struct Matrix3
 
     /// <summary>This map after the other: points go through other first.</summary>
     public Matrix3 apsn(Matrix3 other) => Multiply(other);
+
+    /// <summary>The point with weight w through the map.</summary>
+    public Point2 Apply(Point2 point, double w) => TransformPoint(point.X, point.Y, w);
+
+    public Point2 Transform(double x, double y, double w) => TransformPoint(x, y, w);
+
+    public Point2 Transform(Point2 point, double w) => TransformPoint(point.X, point.Y, w);
 }

@@ -364,7 +364,7 @@ internal sealed class Panel2 : Panel, ITaggedText
 			revealPending = false;
 			if (parent != null)
 			{
-				FocusManager.EnsureVisible((ICounterSet)parent, Bounds);
+				FocusManager.Offset((ICounterSet)parent, Bounds);
 			}
 		}
 	}

@@ -237,7 +237,7 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
 
         ICursor2 owner = Clone();
         // The path chains up through the parents, so the root yields a path with a null parent.
-        return new TreePath(owner != null ? PaneTreeExtensions.GetPath(owner, this) : null, model, row);
+        return new TreePath(owner != null ? PaneTreeExtensions.LocateChild(owner, this) : null, model, row);
     }
 
     protected override bool HandleFocusInput(ShaderOperand input)

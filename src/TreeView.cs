@@ -60,7 +60,7 @@ internal sealed class TreeView : Panel
 
             // Reveal expands the ancestors of the path; setting Position2 then routes through
             // RowIndex to SetCursorNode.
-            ICursor2 target = PaneTreeExtensions.Reveal(rootNode, value, true);
+            ICursor2 target = PaneTreeExtensions.WalkObjectModelPath(rootNode, value, true);
             if (target != null)
             {
                 target.Position2 = value.Index;
@@ -116,7 +116,7 @@ internal sealed class TreeView : Panel
         {
             if (hasRow)
             {
-                PaneTreeExtensions.SelectNext(cursorNode, -1, true);
+                PaneTreeExtensions.FocusNext(cursorNode, -1, true);
             }
             else
             {
@@ -130,7 +130,7 @@ internal sealed class TreeView : Panel
         {
             if (hasRow)
             {
-                PaneTreeExtensions.SelectPrevious(cursorNode, -1);
+                PaneTreeExtensions.FocusPrevious(cursorNode, -1);
             }
             else
             {
@@ -147,7 +147,7 @@ internal sealed class TreeView : Panel
                 // Right moves into an expanded row and expands a collapsed one.
                 if (cursorNode.TryPeek(-1))
                 {
-                    PaneTreeExtensions.SelectNext(cursorNode, -1, true);
+                    PaneTreeExtensions.FocusNext(cursorNode, -1, true);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ internal sealed class TreeView : Panel
                 }
                 else
                 {
-                    PaneTreeExtensions.SelectParent(cursorNode);
+                    PaneTreeExtensions.PromoteToParent(cursorNode);
                 }
             }
             else
@@ -192,7 +192,7 @@ internal sealed class TreeView : Panel
 
         if (input.IsRegister(TokenKind2.End, CodeFlags.None))
         {
-            PaneTreeExtensions.SelectRow(Root, Root.Length - 1);
+            PaneTreeExtensions.FocusLastDescendant(Root, Root.Length - 1);
             return true;
         }
 
@@ -288,7 +288,7 @@ internal sealed class TreeView : Panel
 
         if (cursorNode != null && cursorNode.RowIndex >= 0 && HasRenderTarget)
         {
-            FocusManager.ScrollIntoView(this, TransformToRoot(cursorNode, cursorNode.GetRowRect(cursorNode.RowIndex)));
+            FocusManager.Offset(this, TransformToRoot(cursorNode, cursorNode.GetRowRect(cursorNode.RowIndex)));
             scrollPending = false;
             return true;
         }

@@ -424,14 +424,14 @@ internal sealed class Triangulator
         {
             for (int i = 0; i < shape.Rank; i++)
             {
-                InsertPoint(shape.PointAt(i));
+                InsertPoint(shape.VertexAt(i));
             }
         }
         else
         {
             for (int i = 0; i < shape.Rank; i++)
             {
-                InsertPoint(transform.Transform(shape.PointAt(i), 1d));
+                InsertPoint(transform.Transform(shape.VertexAt(i), 1d));
             }
         }
 

@@ -313,7 +313,7 @@ internal interface IRouteInfo
 
 internal interface IRouteKey : IFactory, System.IEquatable<IRouteKey>
 {
-	IRouteKey Merge(IRouteKey other);
+	IRouteKey Combine(IRouteKey other);
 	IRouteKey WithName(string name = null);
 	CoordinateSystem Replace(int index, CoordinateSystem system);
 	ArrayReader ReplaceAlign(int index, ArrayReader reader);

@@ -531,7 +531,7 @@ internal abstract partial class ShapeBase4 : DisposableBase, IRouteSession, IAcq
 /// <summary>
 /// Represents a filter.
 /// </summary>
-internal abstract class ReadSkipFilter : IRouteChecker, IFactory
+internal abstract partial class ReadSkipFilter : IRouteChecker, IFactory
 {
     #region Abstract implementation
 

@@ -1,0 +1,4 @@
+internal abstract partial class ReadSkipFilter
+{
+    ConfigValue IFactory.ToConfig() => ToConfigValue();
+}
