@@ -2,19 +2,17 @@ using System;
 
 /// <summary>
 /// An image whose reader applies one step of the reader's own factory to the source's reader:
-/// a chroma key, or changed coverage, gamma, georeference, layer, no-data value, range or values.
+/// changed coverage, gamma, georeference, layer, no-data value, range or values.
 /// </summary>
 internal sealed class ImageStep : ImageValueDecorator
 {
     internal enum Kind
     {
-        ChromaKey, Coverage, Gamma, Georef, Layer, NoData, Range, Values
+        Coverage, Gamma, Georef, Layer, NoData, Range, Values
     }
 
     private readonly Kind kind;
 
-    internal long Color;
-    internal int Amount;
     internal Visibility Coverage;
     internal double Number;
     internal Raster Georef;
@@ -34,8 +32,6 @@ internal sealed class ImageStep : ImageValueDecorator
         IMutableMeasurement image = source.Normalize(axes);
         switch (kind)
         {
-            case Kind.ChromaKey:
-                return image.CreateFromTicks(Color, Amount);
             case Kind.Coverage:
                 return image.CreateTagged(Coverage);
             case Kind.Gamma:
@@ -58,8 +54,6 @@ internal sealed class ImageStep : ImageValueDecorator
         ImageOperations operations = ImageOperations.Factory.GetInstance();
         switch (kind)
         {
-            case Kind.ChromaKey:
-                return operations.CropOp.CreateValue().NewInstance().SetConfigured("image", (IFactory)source).SetChild("color", PackedColor.BaseColors.ToValue(Color)).SetLong("width", Amount);
             case Kind.Coverage:
                 return operations.CoverageOp.CreateValue().NewInstance().SetConfigured("image", (IFactory)source).SetChild("coverage", ErrorFactory.CoverageType.ToValue(Coverage)).SetLong("op", 0);
             case Kind.Gamma:
@@ -80,7 +74,7 @@ internal sealed class ImageStep : ImageValueDecorator
     protected override bool IsSameAs(ImageValue other)
     {
         ImageStep step = (ImageStep)other;
-        return base.IsSameAs(other) && kind == step.kind && Color == step.Color && Amount == step.Amount && Coverage == step.Coverage
+        return base.IsSameAs(other) && kind == step.kind && Coverage == step.Coverage
             && Number.Equals(step.Number) && EqualityHelper<Raster>.AreEqual(Georef, step.Georef) && Layer == step.Layer && Format == step.Format
             && Mapping.Equals(step.Mapping) && Reinterpret == step.Reinterpret && Values.Equals(step.Values);
     }

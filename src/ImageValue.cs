@@ -68,7 +68,7 @@ internal abstract class ImageValue : IUnitValue
 
     public virtual IUnitValue CreateRect(int x, int y, int width, int height) => new CropRegion(this, x, y, width, height);
 
-    public virtual IUnitValue CreateFromTicks(long color = -281474976710656L, int step = 1) => new ImageStep(this, ImageStep.Kind.ChromaKey) { Color = color, Amount = step };
+    public virtual IUnitValue CreateFromTicks(long color = -281474976710656L, int step = 1) => new ColorWidthKey(this, color, step);
 
     public virtual IUnitValue CreateFromName(string name, ElementKind kind = ElementKind.Unknown) => kind == ElementKind.Void ? this : new ChannelFunctionNode(this, name, kind);
 

@@ -1,23 +1,14 @@
-using System;
-using System.Runtime.CompilerServices;
-
-[TestHook]
-[Flag]
-[Inline]
-internal struct SourceKey : IEquatable<SourceKey>
+/// <summary>A key of an image made from another image, <see cref="Source"/>.</summary>
+internal abstract class SourceKey : ResourceKey
 {
-    public readonly float Scale;
-    public readonly IVersionStamp Source;
-    private readonly int hash;
+    protected readonly IUnitValue Source;
 
-    public bool Equals(SourceKey other)
+    protected SourceKey(IUnitValue source)
     {
-        // Sources are compared by reference; the scale is compared exactly as a float.
-        return this.Scale == other.Scale && this.Source == other.Source;
+        Source = source;
     }
 
-    public override int GetHashCode()
-    {
-        return hash;
-    }
+    protected override bool EqualsCore(ResourceKey other) => base.EqualsCore(other) && EqualityHelper<IUnitValue>.AreEqual(Source, ((SourceKey)other).Source);
+
+    public override int GetHashCode() => HashCodeCombiner.MixInt(Source == null ? 0 : Source.GetHashCode(), base.GetHashCode());
 }

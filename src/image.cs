@@ -119,9 +119,9 @@ sealed class AveragingTile:ChannelNode
 	[Borrowed]
 	IMutableMeasurement source;
 	AudioChunk[] rows;
-	public override IMutableMeasurement Resolve()
+	public override IMutableMeasurement CreateBlank()
 	{
-		source=source.Resolve();
+		source=source.CreateBlank();
 		return this;
 	}
 	protected override void ReleaseResources()
