@@ -8,6 +8,7 @@ internal sealed class Argument : SymbolNode, IIndexed, IRuleSource, IExpressionF
     Expression IRuleSource.Rule => expression;
 
     private int direction;
+    int IIndexed.Index { get => Direction; set => Direction = value; }
 
     public Expression Expression
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds the sources of an attached job.
 /// </summary>
-class Attachment : IPathHolder
+partial class Attachment : IPathHolder
 {
     protected Orientation sourceA, sourceB;
 

@@ -101,6 +101,7 @@ internal sealed class AudioChunk
     }
 
     public long GetPixel(int index, long empty) => GetSample(index, empty);
+    public long uxh(int index, long empty) => GetSample(index, empty);
     public long GetColor(int index, long empty) => GetSample(index, empty);
 
     public int GetRed(int index) => Values[index << 2];

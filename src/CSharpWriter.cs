@@ -431,9 +431,9 @@ internal sealed partial class CSharpWriter : SourceWriterBase
     {
         switch (_node.Entries.Value)
         {
-            case ms.In: Writer2.Write("in "); break;
-            case ms.Out: Writer2.Write("out "); break;
-            case ms.None: break;
+            case Variance.In: Writer2.Write("in "); break;
+            case Variance.Out: Writer2.Write("out "); break;
+            case Variance.None: break;
             default: throw ContextErrors.Unmatched(_node.Entries.Value);
         }
 

@@ -24,6 +24,7 @@ internal abstract class ChannelNode : ImageNodeBase
     private Interval lookup;
     private RasterGridPosition layer;
     private ErrorCollector diagnostics;
+    private int sampleMode = 1;
 
     protected ChannelNode(Axes axes) : base(axes)
     {
@@ -71,7 +72,6 @@ internal abstract class ChannelNode : ImageNodeBase
     public ErrorCollector tyg => Diagnostics;
     public ErrorCollector Metadata => Diagnostics;
     public ErrorCollector Messages => Diagnostics;
-    public ErrorCollector Messages => Diagnostics;
 
     public int RowCount => rowCount;
     public int tyd => rowCount;
@@ -116,6 +116,41 @@ internal abstract class ChannelNode : ImageNodeBase
 
     protected void SetGamma(double value) => gamma = value;
     protected void tza(double value) => SetGamma(value);
+    protected void tyz(double value) => SetGamma(value);
+
+    /// <summary>The value that marks missing data.</summary>
+    protected void tzb(double value) => noData = value;
+
+    protected void tyz(Interval values) => lookup = values;
+    protected void tyz(Visibility value) => coverage = value;
+    public Raster tyc { get => transform; set => transform = value; }
+
+    /// <summary>
+    /// How <see cref="tyz(ReadAheadStream2)"/> reads samples: 1 and 2 for unsigned 8- and 16-bit
+    /// integers, -1 and -2 for signed ones, 0 for 32-bit floats.
+    /// </summary>
+    protected void tyz(int mode) => sampleMode = mode;
+
+    private double ReadSample(ReadAheadStream2 stream)
+    {
+        switch (sampleMode)
+        {
+            case 1: return stream.ReadUInt8();
+            case -1: return stream.ReadSByte();
+            case 2: return stream.ReadUInt16();
+            case -2: return stream.ReadInt16();
+            default: return stream.ReadSingle();
+        }
+    }
+
+    /// <summary>Reads a colour sample as a linear 24-bit channel; -1 when it is no number.</summary>
+    protected int tyz(ReadAheadStream2 stream) => ConvertColor(ReadSample(stream));
+
+    /// <summary>Reads an alpha sample as a 24-bit channel.</summary>
+    protected int tza(ReadAheadStream2 stream) => ConvertAlpha(ReadSample(stream));
+
+    /// <summary>Passes over one sample.</summary>
+    protected void aqfk(ReadAheadStream2 stream) => ReadSample(stream);
 
     /// <summary>The gamma of the rows that the reader fills; <see cref="EmitRow"/> linearises them.</summary>
     protected void SetSourceGamma(double value) => sourceGamma = value;

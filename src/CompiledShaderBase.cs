@@ -10,7 +10,7 @@ internal abstract partial class CompiledShaderBase<T0, T1, T2, T3, T4> : ShaderE
         get { return ".cso"; }
     }
 
-    protected override void SetShaderName(string id)
+    protected override void SetResourceName(string id)
     {
         shaderInfo.SetName(id);
     }
@@ -29,7 +29,7 @@ internal abstract partial class CompiledShaderBase<T0, T1, T2, T3, T4> : ShaderE
         shaderInfo.SetPassFlags(flags, index);
     }
 
-    protected sealed override void SetResourceMask(string name, MaskFlags flags, string resource)
+    protected sealed override void SetSampler(string name, MaskFlags flags, string resource)
     {
         // MaskFlags.None removes the name rather than storing an empty mask.
         if (flags == MaskFlags.None)
@@ -38,7 +38,7 @@ internal abstract partial class CompiledShaderBase<T0, T1, T2, T3, T4> : ShaderE
             shaderInfo.Include(name, flags, resource);
     }
 
-    protected sealed override void DeclareBuffer(string name, int index, Direction2 direction, int stride, int size)
+    protected sealed override void DeclareVertexAttribute(string name, int index, Direction2 direction, int stride, int size)
     {
     }
 }

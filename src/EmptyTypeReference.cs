@@ -1,5 +1,5 @@
 
-internal sealed class EmptyTypeReference : LookupResult
+internal sealed partial class EmptyTypeReference : LookupResult
 {
     /// <summary>
     /// This stands for the absence of a type: it matches nothing, has no members, and resolves to

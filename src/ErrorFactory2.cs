@@ -1297,7 +1297,7 @@ internal static class ErrorFactory2
         result.IsFlagged.Value = constraint.HasConstructor;
         // A negative Variance maps to In, a positive one to Out, and zero to None. RefKind at line
         // 963 follows the same sign rule, with negative for Out and positive for Ref.
-        result.Entries.Value = constraint.Variance < 0 ? TypeVariance.In : constraint.Variance > 0 ? TypeVariance.Out : TypeVariance.None;
+        result.Entries.Value = constraint.Variance < 0 ? Variance.In : constraint.Variance > 0 ? Variance.Out : Variance.None;
         result.SetScope(constraint);
         return result;
     }

@@ -25,7 +25,7 @@ internal abstract class GraphicsObject2
 
 
 	[Hook]
-	public virtual void AttachTable( ITableSource table, bool exclusive = false ) {	}
+	public virtual void Upload( ITableSource table, bool exclusive = false ) {	}
 
 
 	[Hook]
@@ -33,7 +33,7 @@ internal abstract class GraphicsObject2
 
 
 	[Hook]
-	public virtual void AttachLogSink( ILogSink sink, int slot = 0 ) {	}
+	public virtual void DescribeShaders( ILogSink sink, int slot = 0 ) {	}
 
 
 	public void SetFlag( long flag )

@@ -31,6 +31,9 @@ internal interface IUnitValue : IFactory2<IUnitValue>, IFactory, System.IEquatab
 
 	ConfigValue Describe() => ToConfig();
 
+	/// <summary>Same as <see cref="AsMeasurement()"/>.</summary>
+	IMeasurement Measure() => AsMeasurement();
+
 	/// <summary>The size, traits and georeference of the image read with the given axes.</summary>
 	IMeasurement GetInfo(Axes axes) => AsMeasurement(axes);
 }

@@ -38,16 +38,9 @@ internal abstract class ImageValue : IUnitValue
     public virtual SampleLevel Compute(Orientation orientation = Orientation.Auto, PixelFormat format = null, int level = 0, bool clamp = true)
     {
         ColorBuffer pixels = Realize(Axes.Buffered | Axes.Sequential).Resolve();
-        try
-        {
-            SampleLevel result = (format ?? PixelFormat.FromFormat(pixels.Format)).CreateImage(pixels.Width4, pixels.Height4, level);
-            result.ReadRegion(pixels, 0, 0);
-            return result;
-        }
-        finally
-        {
-            pixels.Dispose();
-        }
+        SampleLevel result = (format ?? PixelFormat.FromFormat(pixels.Format)).CreateImage(pixels.Width4, pixels.Height4, level);
+        result.ReadRegion(pixels, 0, 0);
+        return result;
     }
 
     /// <summary>A task that writes this image with the writer; <paramref name="apply"/> lets it read rows in order.</summary>

@@ -596,7 +596,7 @@ internal interface IFilterRule {
     [Configure]
     IItemSource2 CreateSource(IElementNode p0, GraphicsObject2 p1);
 }
-internal interface ITableSource : IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable {
+internal partial interface ITableSource : IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable {
     int SlotCount { get; }
     void SetBuffer(int p0, int p1, IGridBuffer p2);
     int AddSlot(LayerKind p0, string p1, int p2 = 0);

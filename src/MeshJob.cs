@@ -3,7 +3,7 @@ using System;
 [Tag]
 [Flag]
 [Inline]
-internal struct MeshJob : IOrderedSink<MeshJob>, IOrderedValue<MeshJob>, IComparable<MeshJob>, IEquatable<MeshJob>
+internal partial struct MeshJob : IOrderedSink<MeshJob>, IOrderedValue<MeshJob>, IComparable<MeshJob>, IEquatable<MeshJob>
 {
 	public static readonly MeshJob Empty;
 

@@ -2,10 +2,10 @@
 internal sealed class NamespaceNode2 : DeferredMember
 {
     public readonly ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.RequiredChildReference Dictionary;
-    public readonly ReferenceNode.EnumReference<mj> Kind;
+    public readonly ReferenceNode.EnumReference<ConstraintKind> Kind;
     public readonly ReferenceNode.ClassReference<string>.SetClassReference Label;
     public readonly ReferenceNode.EquatableValueReference<bool> IsFlagged;
-    public readonly ReferenceNode.EnumReference<ms> Entries;
+    public readonly ReferenceNode.EnumReference<Variance> Entries;
 
     /// <summary>
     /// ChildCount must match the cases in GetChild, which returns null for any other index.
@@ -52,11 +52,11 @@ internal sealed class NamespaceNode2 : DeferredMember
     public NamespaceNode2()
     {
         Dictionary = new ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.RequiredChildReference(this, new ReferenceSelector<LookupResult, DeclarationBase>(FilterQueries.EnumerateItems));
-        Kind = new ReferenceNode.EnumReference<mj>(this);
+        Kind = new ReferenceNode.EnumReference<ConstraintKind>(this);
         Label = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
         IsFlagged = new ReferenceNode.EquatableValueReference<bool>(this);
-        Entries = new ReferenceNode.EnumReference<ms>(this);
-        Kind.StoredValue = default(mj);
+        Entries = new ReferenceNode.EnumReference<Variance>(this);
+        Kind.StoredValue = default(ConstraintKind);
         IsFlagged.StoredValue = false;
     }
 

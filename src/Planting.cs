@@ -735,7 +735,7 @@ internal sealed partial class SectorPlanter : IndexedElementBase<PendingSector>,
 [Tag]
 [Flag]
 [Inline]
-internal struct PendingSector : IOrderedValue<PendingSector>, IComparable<PendingSector>, IEquatable<PendingSector>
+internal partial struct PendingSector : IOrderedValue<PendingSector>, IComparable<PendingSector>, IEquatable<PendingSector>
 {
 	public static readonly PendingSector Empty;
 

@@ -11,3 +11,11 @@ partial struct RasterGridPosition
 
     public SwitchState tel => Shape;
 }
+
+partial struct RasterGridPosition
+{
+    /// <summary>The first and second faces of the grid's layer pair.</summary>
+    public Orientation First => PrimaryFace;
+
+    public Orientation Second => SecondaryFace;
+}

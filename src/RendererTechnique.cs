@@ -39,7 +39,7 @@ internal sealed class RendererTechnique : GraphicsObject2
         Camera.BindBuffer(table, 1);
         Program.BindBuffer(table, 0);
     }
-    public override void DefineShaders(ILogSink builder, int options = 0)
+    public override void DescribeShaders(ILogSink builder, int options = 0)
     {
         string geometryShader = "GS | Renderer.GS | Tinman";
         string vertexShader = "VS | Renderer.VS | Tinman";

@@ -98,7 +98,7 @@ internal sealed class GraphicsEffect : GraphicsObject2
   /// Textures are re-sent on force even when clean; the other values are sent only when their bit
   /// is set.
   /// </summary>
-  public override void Update(ITableSource target, bool force = false)
+  public override void Upload(ITableSource target, bool force = false)
   {
     long pending = GetFlags();
 
@@ -143,7 +143,7 @@ internal sealed class GraphicsEffect : GraphicsObject2
     {
       target.SetInt(_gslice, 0, _gSlice);
     }
-    Device.Update(target, force);
+    Device.Upload(target, force);
   }
 
   /// <summary>

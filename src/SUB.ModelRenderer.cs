@@ -149,11 +149,11 @@ internal sealed class ModelRenderer : GraphicsObject2
   /// <summary>
   /// Components and local values are written in the same order BindBuffer resolves them.
   /// </summary>
-  public override void Update(ITableSource target, bool force = false)
+  public override void Upload(ITableSource target, bool force = false)
   {
     long pending = GetFlags();
 
-    Camera.Update(target, force);
+    Camera.Upload(target, force);
 
     // The center is split into low and high packed parts and written to elements 0 and 1 of
     // g_modelCenter, which is bound with a count of 2.
@@ -170,9 +170,9 @@ internal sealed class ModelRenderer : GraphicsObject2
       target.SetFloat(_gdepthBias, 0, _gDepthBias);
     }
 
-    Lighting.Update(target, force);
-    Device.Update(target, force);
-    Material.Update(target, force);
+    Lighting.Upload(target, force);
+    Device.Upload(target, force);
+    Material.Upload(target, force);
     if ((pending & 8) != 0)
     {
       target.SetVector(_gmodelFade, 0, _gModelFade);
@@ -185,7 +185,7 @@ internal sealed class ModelRenderer : GraphicsObject2
     {
       target.SetTransform(_gmodelMatrixIT, 0, _gModelMatrixIT);
     }
-    Shadow.Update(target, force);
+    Shadow.Upload(target, force);
     if ((pending & 1024) != 0)
     {
       target.SetPackedVector(_gtangentMask, 0, _gTangentMask);

@@ -34,7 +34,7 @@ internal sealed class ProcessEffect : GraphicsObject2
     _goffset = -1;
   }
 
-  public override void Update(ITableSource target, bool force = false)
+  public override void Upload(ITableSource target, bool force = false)
   {
     long pending = GetFlags();
 

@@ -37,6 +37,6 @@ internal sealed class ShpShapeFormat : ShapeFormat2
         IFlagged data,
         RouteKind options)
     {
-        return new ShpShapeReader(data, options);
+        return new ShapefileReader(data, options);
     }
 }

@@ -5,4 +5,7 @@ internal abstract partial class SingletonBase<T>
     {
         return GetInstance();
     }
+
+    /// <summary>Same as <see cref="GetInstance"/>.</summary>
+    public T lms() => GetInstance();
 }

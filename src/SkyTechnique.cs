@@ -63,7 +63,7 @@ internal sealed class SkyTechnique : GraphicsObject2
         Camera.BindBuffer(table, 3);
         Environment.BindBuffer(table, 1);
     }
-    public override void DefineShaders(ILogSink builder, int options = 0)
+    public override void DescribeShaders(ILogSink builder, int options = 0)
     {
         string mapShader = "  PS | Sky.PS_Map   | Tinman";
         string colorShader = "PS | Sky.PS_Color | Tinman";

@@ -217,7 +217,7 @@ internal sealed class TerrainMaterial : GraphicsObject2
     /// Order matters only in that the slot loop reads slotsChanged, which must be computed first;
     /// force rebinds textures but not the plain vector values, which still need their dirty bits.
     /// </summary>
-    public override void Apply(ITableSource table, bool force = false)
+    public override void Upload(ITableSource table, bool force = false)
     {
         var flags = GetFlags();
         // Origin goes out as two Vector3 entries because the converter splits it into a first and

@@ -192,7 +192,7 @@ internal sealed partial class TerrainTechnique : GraphicsObject2
         Material2.BindBuffer(table, 0);
         Highlight.BindBuffer(table, basic ? 1 : 0);
     }
-    public override void DefineShaders(ILogSink builder, int options = 0)
+    public override void DescribeShaders(ILogSink builder, int options = 0)
     {
         string sectorList = "      CS | Triangulate.CS_SectorList       | Tinman";
         string triangleTerminal = "CS | Triangulate.CS_TriangleTerminal | Tinman";

@@ -45,13 +45,13 @@ internal sealed class TerrainTexture : GraphicsObject2
     {
     }
 
-    public override void Apply(ITableSource table, bool force = false)
+    public override void Upload(ITableSource table, bool force = false)
     {
         var flags = GetFlags();
         // Batches apply on every call; each decides for itself from its own flags what to write.
         for (var i = 0; i < Batches.Count; i++)
         {
-            Batches.GetItem(i).Apply(table, force);
+            Batches.GetItem(i).Upload(table, force);
         }
 
         if ((flags & 2) != 0L)

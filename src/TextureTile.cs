@@ -60,7 +60,7 @@ internal sealed class TextureTile : GraphicsObject2
     /// Only the texture honors force; the numeric values are written only when their dirty bit is
     /// set.
     /// </summary>
-    public override void Apply(ITableSource table, bool force = false)
+    public override void Upload(ITableSource table, bool force = false)
     {
         var flags = GetFlags();
         if ((flags & 1) != 0L)

@@ -27,17 +27,17 @@ internal sealed class TexturingBatch : GraphicsObject2
 	{
 	}
 
-	public override void Apply(ITableSource table, bool force = false)
+	public override void Upload(ITableSource table, bool force = false)
 	{
 		long flags = GetFlags();
 		// force reaches into both tiles so their textures are rebound even when nothing changed.
 		if (force || (flags & 1L) != 0L)
 		{
-			PrimaryTile.Apply(table, force);
+			PrimaryTile.Upload(table, force);
 		}
 		if (force || (flags & 2L) != 0L)
 		{
-			SecondaryTile.Apply(table, force);
+			SecondaryTile.Upload(table, force);
 		}
 		if ((flags & 4L) != 0L)
 		{

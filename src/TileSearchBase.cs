@@ -2,7 +2,7 @@
 /// Base for walks over the cube-face mesh tree: Select visits a linked cell, and Move handles a
 /// neighbour marked -2.
 /// </summary>
-internal abstract class TileSearchBase : Attachment, IScatterTarget, IProgressReporter, IPathHolder
+internal abstract partial class TileSearchBase : Attachment, IScatterTarget, IProgressReporter, IPathHolder
 {
     protected Orientation currentEdge;
 

@@ -5,5 +5,8 @@ internal enum Variance
 {
     Invariant,
     Covariant,
-    Contravariant
+    Contravariant,
+    None = Invariant,
+    Out = Covariant,
+    In = Contravariant
 }

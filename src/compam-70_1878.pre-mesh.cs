@@ -3,7 +3,7 @@
 /// Signed distance along the surface normal from a point to where a ray through its surface
 /// projection meets the mesh.
 /// </summary>
-internal sealed class DistanceField : Attachment, IProgressReporter, IPathHolder {
+internal sealed partial class DistanceField : Attachment, IProgressReporter, IPathHolder {
     private IMathModel model;
     private readonly RayIntersector intersector;
     public MeshMarks Sampler {

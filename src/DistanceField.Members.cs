@@ -1,0 +1,9 @@
+using System;
+
+internal sealed partial class DistanceField
+{
+    MeshMarks IProgressReporter.Target
+    {
+        set { this.Sampler = value; }
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>The owner a shader effect description is built for.</summary>
+internal class EffectHost
+{
+}

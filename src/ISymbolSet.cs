@@ -1,0 +1,4 @@
+/// <summary>A set of grammar symbols, handed to a grammar builder as the graph of its rules.</summary>
+internal interface ISymbolSet<T> : bbo<T>
+{
+}

@@ -1,0 +1,24 @@
+using System;
+
+internal partial struct PendingSector
+{
+    Orientation IOrderedValue<PendingSector>.Kind
+    {
+        get { return this.Kind2; }
+    }
+
+    bool IOrderedValue<PendingSector>.IsPositive
+    {
+        get { return this.IsNull; }
+    }
+
+    int IOrderedValue<PendingSector>.Rank
+    {
+        get { return this.Depth; }
+    }
+
+    int IOrderedValue<PendingSector>.Precision
+    {
+        get { return this.Priority; }
+    }
+}

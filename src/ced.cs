@@ -1,0 +1,19 @@
+/// <summary>
+/// An image described by its reader (<see cref="CreateReader"/>), its configuration
+/// (<see cref="__n51644bbefd24ffb89a9e3ae5"/>) and equality (<see cref="__n83fea13a858bd74a10e8e737"/>).
+/// </summary>
+internal abstract class ced : ImageValue
+{
+    protected abstract IMutableMeasurement CreateReader(Axes axes);
+
+    protected abstract ConfigValue __n51644bbefd24ffb89a9e3ae5();
+
+    /// <summary>True when <paramref name="other"/> describes the same image; the base compares types.</summary>
+    protected virtual bool __n83fea13a858bd74a10e8e737(ced other) => other.GetType() == GetType();
+
+    protected sealed override IMutableMeasurement Realize(Axes axes) => CreateReader(axes);
+
+    protected sealed override ConfigValue BuildConfig() => __n51644bbefd24ffb89a9e3ae5();
+
+    protected sealed override bool IsSameAs(ImageValue other) => other is ced value && __n83fea13a858bd74a10e8e737(value);
+}
