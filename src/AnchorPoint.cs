@@ -6,5 +6,7 @@ internal enum AnchorPoint
 {
 	Top, Middle, Bottom,
 	// Unit types of UnitOfMeasure.
-	Length, Angle, Scale, Linear = Length, Angular = Angle
+	Length, Angle, Scale, Linear = Length, Angular = Angle,
+	// Unit types of the GeoTIFF keys: xat linear, xar angular.
+	xat = Length, xar = Angle
 }

@@ -181,7 +181,7 @@ internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, ICo
             return valid;
         }
         // A negative index means no constructor fits the arguments.
-        var index = SymbolLookup.SelectBestOverload(classSymbol.Constructors, arguments);
+        var index = SymbolLookup.SelectBestMethod(classSymbol.Constructors, arguments);
         if (index >= 0)
         {
             node = classSymbol.Constructors.GetAt(index);

@@ -2,7 +2,7 @@
 /// Base for nodes with two children. The node is constant only when both children are absent or
 /// numeric.
 /// </summary>
-internal abstract class BinaryFunctionBase<TFirst, TSecond> : ScalarNodeBase where TFirst : class, IValueMarker where TSecond : class, IValueMarker
+internal abstract partial class BinaryFunctionBase<TFirst, TSecond> : ScalarNodeBase where TFirst : class, IValueMarker where TSecond : class, IValueMarker
 {
     protected TFirst First;
     protected TSecond Second;

@@ -44,7 +44,7 @@ internal abstract partial class CallableSymbol : DeferredMember, ISignatureSourc
 
     public abstract int Arity { get; }
 
-    public abstract override void CollectChildren(ChildCollector collector);
+    public override void CollectChildren(ChildCollector collector) => base.CollectChildren(collector);
 
     [Export]
     public LookupResult ReturnType
@@ -136,8 +136,8 @@ internal abstract partial class CallableSymbol : DeferredMember, ISignatureSourc
     public bool IsNested => this.Parent is GroupNode2 && ((GroupNode2)Parent).Items.IsSame(this);
     public bool IsLocalOf => this.Parent is NamedReference && ((NamedReference)Parent).Qualifier.IsSame(this);
     public virtual bool IsVariadic => false;
-    public bool IsDelegateSite => this.Parent is DelegateNode;
-    public bool IsConversion => this.Parent is ConversionNode;
+    public bool IsDelegateSite => this.Parent is ParameterDeclaration;
+    public bool IsConversion => this.Parent is ReferenceExpression;
     public virtual ExprKind Visibility => default;
 
     public override void Accept(INodeVisitor2 visitor, object state = null)

@@ -151,7 +151,7 @@ internal sealed class CameraState2 : StateBase, IEquatable<CameraState2>, Config
         return true;
     }
 
-    public void ReadState(ArrayReader reader)
+    public void LoadState(ArrayReader reader)
     {
         // Position is set first because the forward vector read next is relative to it and
         // SetOrientation works from the new position.
@@ -163,7 +163,7 @@ internal sealed class CameraState2 : StateBase, IEquatable<CameraState2>, Config
         this.SetOrientation(Position.Add(direction), upVector);
         Zoom = reader.Child("zoom").AsDouble(Zoom);
     }
-    public void WriteState(ArrayBuilder builder)
+    public void SaveState(ArrayBuilder builder)
     {
         builder.Add("position", (ArrayReader)Vector3.Codec.Serialize(position), (string)null).Add("forward", (ArrayReader)Vector3.Codec.Serialize(forward), (string)null).Add("up", (ArrayReader)Vector3.Codec.Serialize(up), (string)null).Add("zoom", zoom, (string)null);
     }

@@ -49,6 +49,8 @@ internal abstract class ChannelNode : ImageNodeBase
     public override double Offset => noData;
     public override FilePath Region => region;
     public override RenderFlags2 Traits => traits;
+    protected RenderFlags2 RenderValue { get => traits; set => traits = value; }
+    protected RenderFlags2 ChannelFlags { get => traits; set => traits = value; }
     public override ColorMapping Encoding => mapping;
     public override Interval Lookup => lookup;
     public override int Width => rowWidth;
@@ -85,11 +87,13 @@ internal abstract class ChannelNode : ImageNodeBase
     public static Diagnostic2 UnsupportedFeature(string feature) => ConfigMessageFactory.kth("Unsupported feature: " + feature, ConfigMessageKind.Warning);
     public static Diagnostic2 tyz(string feature) => UnsupportedFeature(feature);
 
+    /// <summary>Sets the size, and the traits unless <paramref name="flags"/> is None (then those set before stay).</summary>
     protected void SetSize(int width, int height, RenderFlags2 flags)
     {
         rowWidth = width;
         rowCount = height;
-        traits = flags;
+        if (flags != RenderFlags2.None)
+            traits = flags;
     }
 
     protected void SetDimensions(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);

@@ -6,7 +6,7 @@ internal sealed class ClampNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     private double _maximum;
     private double _minimum;
 
-    public override ConfigValue ToConfig() => Runtime2.Holder.GetInstance().ClampType.AsConfigValue().NewInstance()
+    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().ClampType.AsConfigValue().NewInstance()
         .SetConfigured("noise", (IFactory)Noise).SetNumber("minimum", _minimum).SetNumber("maximum", _maximum)
         .Resolve(this);
 
@@ -14,7 +14,7 @@ internal sealed class ClampNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     /// The minimum is tested first. With minimum 2 and maximum 1, an input of 1.5 gives 2 and an
     /// input of 3 gives 1. NaN fails both comparisons and passes through.
     /// </summary>
-    public override double ExecuteFunction(double x, double y, double z)
+    public override double Evaluate(double x, double y, double z)
     {
         var num = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
         if (num < _minimum) return _minimum;

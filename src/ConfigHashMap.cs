@@ -82,9 +82,9 @@ internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2
     }
 
     /// <summary>A snapshot of the keys, so the map may change while they are visited.</summary>
-    public List<TKey> Keys
+    public ArrayList<TKey> Keys
     {
-        get { return new List<TKey>(map.Keys); }
+        get { return new ArrayList<TKey>(new List<TKey>(map.Keys).ToArray(), -1, null); }
     }
 
     public bool ContainsKey(TKey key)

@@ -27,6 +27,8 @@ internal sealed class CoordinateOperation2 : IHasOpenState, IVectorFactory
         }
     }
 
+    bool IHasOpenState.IsOpen => IsFlipped;
+
     public bool IsIdentity
     {
         get

@@ -7,3 +7,12 @@ internal readonly partial struct CubeBounds
 
     public static CubeBounds Create(Edge corner1, Edge corner2) => FromCorners(corner1, corner2);
 }
+
+internal readonly partial struct CubeBounds
+{
+    /// <summary>The box with the given inclusive minimum and maximum on each axis.</summary>
+    public static CubeBounds FromMinMax(int minX, int minY, int minZ, int maxX, int maxY, int maxZ) => new CubeBounds(minX, minY, minZ, maxX, maxY, maxZ);
+
+    /// <summary>The smallest box holding both points.</summary>
+    public static CubeBounds Span(Edge first, Edge second) => FromCorners(first, second);
+}

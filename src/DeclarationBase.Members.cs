@@ -42,6 +42,14 @@ internal abstract partial class DeclarationBase
     }
 
     /// <summary>
+    /// The declaration of that full name as seen from this declaration (see <see cref="IsDerivedFrom"/>).
+    /// </summary>
+    private DeclarationBase apla(Context name)
+    {
+        return FilterQueries.SingleOrNull(FilterQueries.EnumerateMembers(this, name));
+    }
+
+    /// <summary>
     /// Fills in what the declarations below this one leave unset; returns this declaration.
     /// </summary>
     public virtual ContextBase PropagateDefaults()

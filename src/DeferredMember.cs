@@ -313,7 +313,7 @@ internal sealed class HeaderNode : DeferredMember
     }
 }
 
-internal sealed class TernaryOperation : CallableSymbol
+internal sealed partial class TernaryOperation : CallableSymbol
 {
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Condition;
 
@@ -1120,7 +1120,7 @@ internal sealed class PairNode2 : Statement2
     }
 }
 
-internal sealed class BinaryOperation : CallableSymbol
+internal sealed partial class BinaryOperation : CallableSymbol
 {
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference LeftOperand;
 

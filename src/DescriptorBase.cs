@@ -56,6 +56,10 @@ internal abstract class DescriptorBase<T> : IBinder<T>, INamed, IDirectoryProvid
         return default(T);
     }
 
+    public T ReadChild(ConfigValue config, string name) => FromChild(config, name);
+
+    public T[] FromArray(ConfigValue config) => BindArray(config);
+
     public T FromChild(ConfigValue config, string name)
     {
         return FromValue(config.GetChild(name));

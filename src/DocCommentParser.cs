@@ -15,6 +15,8 @@ internal partial class DocCommentParser : IEnumerable<string>
 
     public static DocCommentParser FromText(string text) => new DocCommentParser(text);
 
+    public static DocCommentParser Parse(string text) => new DocCommentParser(text);
+
     public static DocCommentParser nne(string text) => new DocCommentParser(text);
 
     public int LineCount => lines.Length;

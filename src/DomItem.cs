@@ -2,7 +2,7 @@
 /// Base of the translator's syntax nodes: the checks that nodes answer from their children
 /// (purity, simplicity, triviality, content, resolution), cached until <see cref="Touch"/>.
 /// </summary>
-internal abstract class DomItem : ConfigNode
+internal abstract class DomItem : ConfigNode, ExpressionNode
 {
     private bool? pure;
     private bool? simple;

@@ -19,4 +19,11 @@ internal partial class ErrorCollector
             Collect(prefix.Length == 0 ? path : path.Length == 0 ? prefix : prefix + "/" + path, other.items[i]);
         }
     }
+
+    /// <summary>Reports every diagnostic under the part now selected.</summary>
+    public void kut(System.Collections.Generic.IEnumerable<Diagnostic2> diagnostics)
+    {
+        foreach (Diagnostic2 diagnostic in diagnostics)
+            Warn(diagnostic);
+    }
 }

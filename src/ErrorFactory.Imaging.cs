@@ -12,4 +12,10 @@ internal static partial class ErrorFactory
         int channels = ((format & RenderFlags2.Rgb) != 0 ? 3 : 1) + ((format & RenderFlags2.Alpha) != 0 ? 1 : 0);
         return (format & RenderFlags2.Wide) != 0 ? channels * 2 : channels;
     }
+
+    /// <summary>Traits of an image combining two: the channels and flags of both.</summary>
+    public static RenderFlags2 Combine(RenderFlags2 first, RenderFlags2 second) => first | second;
+
+    /// <summary>Number of channels of the traits: one for gray or three for RGB, plus one for alpha.</summary>
+    public static int uuf(RenderFlags2 format) => ((format & RenderFlags2.Rgb) != 0 ? 3 : 1) + ((format & RenderFlags2.Alpha) != 0 ? 1 : 0);
 }

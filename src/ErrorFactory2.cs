@@ -301,7 +301,7 @@ internal static class ErrorFactory2
 
             if (property.Initializer != null)
             {
-                value.ValueBinding.Target = ConvertType(property.Initializer);
+                value.ValueBinding.Target = Convert(property.Initializer);
             }
         }
         else

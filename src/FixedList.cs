@@ -1,7 +1,7 @@
 /// <summary>
 /// A fixed-length array with one default-constructed element per slot.
 /// </summary>
-internal sealed class FixedList<T0> : GraphicsObject2 where T0 : GraphicsObject2, new()
+internal sealed partial class FixedList<T0> : GraphicsObject2 where T0 : GraphicsObject2, new()
 {
     readonly T0[] _dataArray;
 

@@ -13,4 +13,6 @@ abstract partial class GeoObject
 
     /// <inheritdoc />
     public ConfigValue ToConfig() => ToConfigValue();
+
+    public ConfigValue __nc52c5cb159fd21bc7eede5ba() => ToConfigValue();
 }

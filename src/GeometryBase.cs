@@ -508,7 +508,7 @@ internal abstract class GeometryBase : ITypeRef, IComparableKey, IEquatable<ICom
 		return this;
 	}
 
-	public virtual ITypeRef Transform(Matrix42 matrix)
+	public virtual ITypeRef WithTransform(Matrix42 matrix)
 	{
 		if (matrix.Equals(Matrix42.Identity))
 		{

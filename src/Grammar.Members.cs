@@ -84,6 +84,9 @@ internal sealed partial class Grammar
     /// <summary>Same as <see cref="Create(int)"/>.</summary>
     public static GrammarBuilder lpp(int text) => Create(text);
 
+    /// <summary>Same as <see cref="Create(string)"/>.</summary>
+    public static GrammarBuilder lpp(string text) => Create(text);
+
     /// <summary>Same as <see cref="GetStartSymbol"/>.</summary>
     public GrammarSymbol lpp() => GetStartSymbol();
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Fills float rasters with values sampled from a field.
 /// </summary>
-internal sealed class GridSampler : AdaptiveRasterizer<FloatRaster>
+internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
 {
     #region Base overrides
     #region Properties

@@ -6,7 +6,7 @@ using System.Collections;
 /// plus one side plane per edge of the 2D hull, all mapped back through the inverse of the anchor
 /// transform.
 /// </summary>
-internal sealed class HullBuilder : ICursor
+internal sealed partial class HullBuilder : ICursor
 {
     private readonly Deque<Point2> hull;
 

@@ -11,4 +11,9 @@ internal interface IBufferedCounter : ICountable2, Disposable, IDisposableResour
 	void Flush();
 
 	long ReadTotal();
+
+	/// <summary>Brackets one write pass (AcquireLock/ReleaseLock).</summary>
+	void Enter() => AcquireLock();
+
+	void Exit() => ReleaseLock();
 }

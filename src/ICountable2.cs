@@ -4,4 +4,9 @@
 internal interface ICountable2 : Disposable, IDisposableResource, System.IDisposable, CacheObject
 {
 	int ReadCount();
+
+	/// <summary>Begins a write pass; each call needs a matching ReleaseLock.</summary>
+	void AcquireLock();
+
+	void ReleaseLock();
 }

@@ -11,4 +11,7 @@ internal interface IDictionaryStore : IRenderLayer, Disposable, IDisposableResou
 	void Register(INameLookup lookup);
 
 	void Subscribe(DatasetFileCache cache);
+
+	/// <summary>True while no changes wait to be flushed (see ResourceCache.WaitFor).</summary>
+	bool IsIdle { get; }
 }

@@ -5,4 +5,9 @@ internal interface IIndexedWriter : ICountable2, Disposable, IDisposableResource
 {
 	[MemberTag]
 	void WriteIndices(int[] indices, int count);
+
+	/// <summary>Brackets one write pass (AcquireLock/ReleaseLock).</summary>
+	void Enter() => AcquireLock();
+
+	void Exit() => ReleaseLock();
 }

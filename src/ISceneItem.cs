@@ -24,7 +24,7 @@ internal interface ISceneItem : Disposable, IDisposableResource, System.IDisposa
 
 	void Subscribe(Box bounds, IValueMatcher matcher);
 
-	EmitResult Emit(double time, IValueMatcher matcher);
+	HitResult Emit(double time, IValueMatcher matcher);
 
 	void Flush();
 }

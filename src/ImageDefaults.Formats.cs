@@ -111,23 +111,55 @@ internal partial class ImageDefaults
         ImageDefaults format = this;
         if (reader == null)
         {
-            byte[] header = new byte[4];
-            int length = 0;
-            BinaryStream probe = data.OpenStream();
-            try
-            {
-                int value;
-                while (length < header.Length && (value = probe.ReadByte()) >= 0)
-                    header[length++] = (byte)value;
-            }
-            finally
-            {
-                probe.Dispose();
-            }
-            format = FromHeader(header, length) ?? FromExtension(data.Path);
+            format = Detect(data);
             if (format == null || format.reader == null)
                 throw new ArgumentException("Unknown image format: " + data.Path);
         }
         return format.reader(axes, data.OpenStream());
+    }
+
+    /// <summary>
+    /// The texels stored in the data for the face, for formats that store texels (DDS); null for
+    /// the others, whose images are read pixel by pixel.
+    /// </summary>
+    public SampleLevel FindImage(IFlagged data, Orientation orientation)
+    {
+        ImageDefaults format = this;
+        if (reader == null)
+        {
+            format = Detect(data);
+        }
+        if (format != Dds)
+            return null;
+        DdsFileReader texels = new DdsFileReader(Axes.Buffered, orientation, data.OpenStream());
+        try
+        {
+            SampleLevel level = texels.image;
+            texels.image = null;
+            return level;
+        }
+        finally
+        {
+            texels.Dispose();
+        }
+    }
+
+    /// <summary>The format of the data by its first bytes, else by the extension of its path; null when unknown.</summary>
+    private static ImageDefaults Detect(IFlagged data)
+    {
+        byte[] header = new byte[4];
+        int length = 0;
+        BinaryStream probe = data.OpenStream();
+        try
+        {
+            int value;
+            while (length < header.Length && (value = probe.ReadByte()) >= 0)
+                header[length++] = (byte)value;
+        }
+        finally
+        {
+            probe.Dispose();
+        }
+        return FromHeader(header, length) ?? FromExtension(data.Path);
     }
 }

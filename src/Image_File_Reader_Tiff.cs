@@ -816,7 +816,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
             }
 
             /* Create the chunk readers. */
-            if (!((ImageNodeBase)this).NeedsBuffer)
+            if (!this.NeedsBuffer)
             {
                 return;
             }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds the colour ramp and dash pattern used by the rasterizers it creates.
 /// </summary>
-internal sealed class ImplicitRasterizerFactory :  RasterSourceBase<ColorBuffer>
+internal sealed partial class ImplicitRasterizerFactory :  RasterSourceBase<ColorBuffer>
 {
     /* member declarations */
     private readonly INumber ramp;

@@ -469,7 +469,7 @@ internal interface IRenderEvents {
     void TrySetSize(Size2 p0);
     void Reserve(int p0);
 }
-internal interface IElementNode : CacheObject, IResourceHandle, Disposable, IDisposableResource, System.IDisposable {
+internal partial interface IElementNode : CacheObject, IResourceHandle, Disposable, IDisposableResource, System.IDisposable {
     [Indexed]
     IGridSource GridSource { get; }
     [Indexed]
@@ -1002,9 +1002,9 @@ internal enum Orientation2 {
     Normal = 3,
 }
 internal interface IHashKey : IAllocator, IComparableKey, System.IEquatable<IComparableKey> {
-    Vector3 Origin { get; set; }
-    bool Matches(object p0);
-    int CombineHash(int p0, object p1);
+    Vector3 Anchor { get; set; }
+    bool IsSupportedSource(object p0);
+    int Sample(int p0, object p1);
 }
 internal interface IVectorMath : CacheObject {
     IVectorMath Combine(IVectorMath p0);

@@ -3,5 +3,7 @@
 /// </summary>
 internal enum LineStyle
 {
-	Solid, Dashed, Dotted
+	Solid, Dashed, Dotted,
+	// The same values as the refinement state of a mesh: none, stable (converged) or complete.
+	None = Solid, Stable = Dashed, Complete = Dotted
 }

@@ -11,7 +11,7 @@ internal sealed class LinearNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     /// (skipped when the scale is 1), then in an Add or Sub op (skipped when the value is 0).
     /// Example: scale 2, value -3 gives Op(Op(noise, Mul, 2), Sub, 3).
     /// </summary>
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         var runtime = Runtime2.Holder.GetInstance();
         ConfigValue config;
@@ -44,7 +44,7 @@ internal sealed class LinearNoise : ScalarFunctionBaseGeneric<IScalarFunction>
         return base.Add(other);
     }
 
-    public override double ExecuteFunction(double x, double y, double z)
+    public override double Evaluate(double x, double y, double z)
     {
         // When the scale is 0 the child is null and is never touched.
         if (_scale != 0.0) return ((INumericValue<double>)Noise).ExecuteFunction(x, y, z) * _scale + _value;

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Describes a vector map shape that is drawn into pyramid tiles, optionally coloured by a ramp.
 /// </summary>
-internal sealed class MapShape : IItemFactory<MapShape>, IColumnItem, IFactory
+internal sealed partial class MapShape : IItemFactory<MapShape>, IColumnItem, IFactory
 {
     /// <summary>
     /// The gsd field is exposed as Gradient and written and read under the "gsd" key.
@@ -73,7 +73,7 @@ internal sealed class MapShape : IItemFactory<MapShape>, IColumnItem, IFactory
         }
         // The ramp's router is bound again to the new shape so the colours follow the new
         // geometry; with no ramp, the copy has none either.
-        var bound = ramp?.Router.BindTo(newShape);
+        var bound = ramp?.Router.CreateQueue(newShape);
         return new(newShape, layer, range, gsd, bound, operation);
     }
 
@@ -88,7 +88,7 @@ internal sealed class MapShape : IItemFactory<MapShape>, IColumnItem, IFactory
     {
         // The values are rescaled from [min, max] before the colour is applied, then bound to the
         // current shape; the mode passed in replaces the current operation.
-        return new(shape, layer, range, gsd, ShapeBase.Create(values.Rescale(min, max).WithColor(color), pattern).BindTo(shape), mode);
+        return new(shape, layer, range, gsd, ShapeBase.Create(values.Scale(min, max).WithOffset(color), pattern).CreateQueue(shape), mode);
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ internal sealed class MapShapeCodec : ConfiguratorObject<MapShape>
             var gsd = IntervalUtil.IntervalOperations.ReadField(value, "gsd");
             // A ramp read from configuration is bound to the shape read alongside it, which
             // matches CreateFrom and CreateRampedWithMode.
-            var route = ramp == null ? null : ShapeBase.Create(ramp).BindTo(shape);
+            var route = ramp == null ? null : ShapeBase.Create(ramp).CreateQueue(shape);
             return new MapShape(shape, layer, Point.Of(from, to), gsd, route, operation);
         }
         // Values of any other type are passed to the base codec.

@@ -55,4 +55,10 @@ internal partial struct Matrix42
                 (-M30 * s3 + M31 * s1 - M32 * s0) * inv, (M20 * s3 - M21 * s1 + M22 * s0) * inv);
         }
     }
+
+    public Matrix42 Inverse => Inverted;
+
+    /// <summary>The point (x, y, z) with weight w through the matrix, without the perspective divide.</summary>
+    public Vector3 Transform(Vector3 p, double w)
+        => new Vector3(M00 * p.X + M01 * p.Y + M02 * p.Z + M03 * w, M10 * p.X + M11 * p.Y + M12 * p.Z + M13 * w, M20 * p.X + M21 * p.Y + M22 * p.Z + M23 * w);
 }

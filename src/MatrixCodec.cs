@@ -3,6 +3,9 @@ using System;
 /// <summary>Conversions between the matrix types.</summary>
 internal static class MatrixCodec
 {
+    /// <summary>The config form of a Matrix3.</summary>
+    public static readonly Matrix3Descriptor Default = new Matrix3Descriptor();
+
     /// <summary>The matrix in single precision.</summary>
     public static BlendMode Encode(Matrix42 m)
     {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Vertex data stored per attribute: one array per attribute holding VertexCount * Components values.
 /// </summary>
-internal sealed class Mesh
+internal sealed partial class Mesh
 {
     private readonly Dictionary<VertexAttribute, Array> arrays = new Dictionary<VertexAttribute, Array>();
     private readonly int vertexCount;

@@ -148,6 +148,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 		{
 			return this.version;
 		}
+		set { this.version = value; }
 	}
 
 	public Mesh Materials
@@ -417,7 +418,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 	/// Hands over the accumulated dirty coverage and clears it, so each region is processed once;
 	/// nothing is handed out before the mesh is ready.
 	/// </summary>
-	internal virtual TileCoverage TakeCoverage()
+	internal virtual TileCoverage GetCoverage()
 	{
 		TileCoverage result;
 		if (this.isReady && this.dirtyCoverage != null)
@@ -456,7 +457,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 			this.nextUpdateTime = PlatformInfo.ElapsedMicroseconds + 100000L;
 			return false;
 		}
-		bool converged = !this.HasPendingWork();
+		bool converged = !this.ProcessPending();
 		this.testedCount = 0;
 		this.failedCount = 0;
 		this.skippedCount = 0;
@@ -548,5 +549,5 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 		MeshBase.logName = LogFactory.GetName("Tinman.Terrain.Kernel.Mesh_Base");
 	}
 
-	private static readonly string logName;
+	private static readonly LogChannel logName;
 }

@@ -46,3 +46,12 @@ internal partial struct Point
     /// <summary>Same as <see cref="Length"/>.</summary>
     public int ajjh => Length;
 }
+
+internal partial struct Point
+{
+    /// <summary>As a range of pyramid levels: the first, Start.</summary>
+    public int From => Start;
+
+    /// <summary>As a range of pyramid levels: the end, End.</summary>
+    public int To => End;
+}

@@ -20,6 +20,9 @@ internal abstract partial class PyramidLayerBase
     /// <summary>A stored pyramid can be written while it is open.</summary>
     public override bool IsVisible => State == DisposeState.Active;
 
+    /// <summary>No tiles were written since the last flush.</summary>
+    public bool IsIdle => pendingRevision <= revision;
+
     /// <summary>Merges the metadata into the dataset's (see Register).</summary>
     public void UpdateMetadata(INameLookup lookup) => Register(lookup);
 }

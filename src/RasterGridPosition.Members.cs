@@ -19,3 +19,11 @@ partial struct RasterGridPosition
 
     public Orientation Second => SecondaryFace;
 }
+
+partial struct RasterGridPosition
+{
+    /// <summary>The inclusive range of faces the grid covers.</summary>
+    public Orientation MinFace => PrimaryFace;
+
+    public Orientation MaxFace => SecondaryFace;
+}

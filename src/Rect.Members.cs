@@ -50,4 +50,7 @@ internal readonly partial struct Rect
     public bool aqai(Size2 point) => Contains(point);
     public static Rect pzx(Size2 corner1, Size2 corner2) => FromCorners(corner1, corner2);
     public static Rect pzy(int x, int y, int width, int height) => FromSize(x, y, width, height);
+
+    /// <summary>The rectangle at (x, y) reaching to the client extent (width, height) of a window.</summary>
+    public static Rect FromBounds(int x, int y, int width, int height) => FromSize(x, y, width, height);
 }

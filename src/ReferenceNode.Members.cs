@@ -41,6 +41,9 @@ internal abstract partial class ReferenceNode
         {
             return ValueEquals(other);
         }
+
+        /// <summary>Same as <see cref="__n7251274eafa01bbf49e54d46"/> (an attribute's name table asked for a name).</summary>
+        public bool Contains(T0 other) => ValueEquals(other);
     }
 
     public abstract partial class MultiReference<T0, T1>
@@ -78,5 +81,11 @@ internal abstract partial class ReferenceNode
     {
         /// <summary>Same as <see cref="ResolvedTarget"/>: the one object the key resolves to, or null.</summary>
         public T1 TargetOrNull => OptionalItem;
+    }
+
+    public abstract partial class ChildCollectionReference<T0, T1>
+    {
+        /// <summary>The one object the link resolves to, or null; same as <see cref="OptionalItem"/>.</summary>
+        public T1 Resolved => OptionalItem;
     }
 }

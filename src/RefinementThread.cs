@@ -7,7 +7,7 @@ sealed partial class RefinementThread : Callback
     /// Loops until cancelled or the buffer is stopping. Shared state is read and changed only under
     /// buffer.Sync, and the refinement work runs outside the lock so other threads are not blocked.
     /// </summary>
-    public override void Run(
+    public override void Execute(
       RunContext a)
     {
         buffer = (MeshBuffer)a.Argument;
@@ -171,7 +171,7 @@ sealed partial class RefinementThread : Callback
         }
     }
 
-    public override void OnExit()
+    public void OnExit()
     {
         // Runs a final update only if the buffer still has trees.
         if (buffer.Trees != null) { buffer.Update(true); }
@@ -179,9 +179,9 @@ sealed partial class RefinementThread : Callback
 
 
 
-    protected override void DisposeResources()
+    protected override void ReleaseResources()
     {
         buffer = null;
-        base.DisposeResources();
+        base.ReleaseResources();
     }
 }

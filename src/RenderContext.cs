@@ -1,5 +1,5 @@
 /// <summary>The state a frame is drawn with: the resources (fonts, textures, buffers) of the device.</summary>
-internal class RenderContext
+internal partial class RenderContext
 {
     private readonly IResourceSet resources;
 

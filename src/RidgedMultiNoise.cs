@@ -7,12 +7,12 @@ internal sealed class RidgedMultiNoise : OctaveNoiseBase
     private double _gain;
     private double _offset;
 
-    public override ConfigValue ToConfig() => Runtime2.Holder.GetInstance().MultiRidgedType.AsConfigValue()
+    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().MultiRidgedType.AsConfigValue()
         .NewInstance().SetConfigured("noise", (IFactory)Noise).SetLong("octaves", Octaves)
         .SetNumber("amplitude", Amplitude).SetNumber("frequency", Frequency).SetNumber("offset", _offset)
         .SetNumber("gain", _gain).Resolve(this);
 
-    public override double ExecuteFunction(double x, double y, double z)
+    public override double Evaluate(double x, double y, double z)
     {
         // The first octave has weight 1 and is added at full amplitude.
         var num = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);

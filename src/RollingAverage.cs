@@ -2,7 +2,7 @@
 /// Averages the most recent samples, dropping samples beyond a maximum
 /// count or older than a maximum age in milliseconds.
 /// </summary>
-internal sealed class RollingAverage
+internal sealed partial class RollingAverage
 {
     private double fallback;
     private int maxAge;

@@ -11,7 +11,7 @@ internal sealed class NanFunction : ScalarFunctionBaseGeneric<IScalarFunction>
     private double _neg;
     private double _pos;
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return Runtime2.Holder.GetInstance().NanType
             .CreateValue()
@@ -23,7 +23,7 @@ internal sealed class NanFunction : ScalarFunctionBaseGeneric<IScalarFunction>
             .Resolve(this);
     }
 
-    public override double ComputeValue(
+    public override double Evaluate(
         double a, double b, double x)
     {
         double t = ((INumericValue<double>)Noise).ComputeValue(a, b, x);
@@ -39,9 +39,9 @@ internal sealed class NanFunction : ScalarFunctionBaseGeneric<IScalarFunction>
         return t;
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
-        base.Read(version, reader);
+        base.Decode(version, reader);
         // The field order here must match Encode: nan, then neg, then pos, each after the base
         // fields.
         _nan = reader.ReadDouble();

@@ -8,7 +8,7 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
 
     private Level2 _op;
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return Runtime2.Holder.GetInstance().OpType
             .CreateValue()
@@ -29,7 +29,7 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
         return base.Negate();
     }
 
-    public override double ComputeValue(
+    public override double Evaluate(
         double a, double b, double x)
     {
         double q;
@@ -97,9 +97,9 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
         return 0.0;
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
-        base.Read(version, reader);
+        base.Decode(version, reader);
         // The op code is stored as a raw Int32 after the base fields and cast back without range
         // checking. Unknown values surface only at evaluation.
         _op = (Level2)reader.ReadInt32();

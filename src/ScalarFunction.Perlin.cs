@@ -7,7 +7,7 @@ internal sealed class PerlinFunction : ScalarNodeBase
     public static readonly ReadContext PerlinKind =
         new ComponentFormatOf<PerlinFunction>("ScalarFunction_Perlin", 81);
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return Runtime2.Holder.GetInstance().PerlinType
             .CreateValue()
@@ -15,12 +15,12 @@ internal sealed class PerlinFunction : ScalarNodeBase
             .Resolve(this);
     }
 
-    public override double ComputeValue(double a, double b, double x)
+    public override double Evaluate(double a, double b, double x)
     {
         return CellularMath.Perlin(a, b, x);
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
         return ScalarNodeBase.Variable;
     }

@@ -11,7 +11,7 @@ internal sealed class SelectFunction : ScalarNodeBase
     private int _length;
     private IScalarFunction[] _noise;
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         var t = Runtime2.Holder.GetInstance().SelectType
             .CreateValue()
@@ -25,7 +25,7 @@ internal sealed class SelectFunction : ScalarNodeBase
         return t.Resolve(this);
     }
 
-    public override double ComputeValue(double a, double b, double x)
+    public override double Evaluate(double a, double b, double x)
     {
         double p = ((INumericValue<double>)_index).ComputeValue(a, b, x);
         // The rounded index y selects the central entry. d = p - y lies in [-0.5, 0.5].
@@ -57,9 +57,9 @@ internal sealed class SelectFunction : ScalarNodeBase
         return MathUtil.CubicInterpolate(q0, q1, q2, q3, d);
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
-        base.Read(version, reader);
+        base.Decode(version, reader);
         _index = (IScalarFunction)reader.ReadObject();
         _noise = ArrayCodec<IScalarFunction>.ReadArray(reader);
         // _length is the last valid index, one less than the count. An empty array gives -1.

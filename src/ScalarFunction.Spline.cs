@@ -12,7 +12,7 @@ internal sealed class SplineFunction : ScalarFunctionBaseGeneric<IScalarFunction
     private double _min;
     private double _normal;
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return Runtime2.Holder.GetInstance().SplineType
             .CreateValue()
@@ -24,7 +24,7 @@ internal sealed class SplineFunction : ScalarFunctionBaseGeneric<IScalarFunction
             .Resolve(this);
     }
 
-    public override double ComputeValue(double a, double b, double x)
+    public override double Evaluate(double a, double b, double x)
     {
         double noise = ((INumericValue<double>)Noise).ComputeValue(a, b, x);
 
@@ -36,9 +36,9 @@ internal sealed class SplineFunction : ScalarFunctionBaseGeneric<IScalarFunction
         return _curve.Evaluate(noise);
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
-        base.Read(version, reader);
+        base.Decode(version, reader);
         _curve = (IVectorLike)reader.ReadObject();
         _min = reader.ReadDouble();
         _max = reader.ReadDouble();

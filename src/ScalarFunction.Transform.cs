@@ -6,7 +6,7 @@ internal sealed class TransformFunction : BinaryFunctionBase<IScalarFunction, IV
     public static readonly ReadContext TransformKind =
         new ComponentFormatOf<TransformFunction>("ScalarFunction_Transform", 84);
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return Runtime2.Holder.GetInstance().TransformType
             .CreateValue()
@@ -22,7 +22,7 @@ internal sealed class TransformFunction : BinaryFunctionBase<IScalarFunction, IV
         get { return (Noise.IsNumeric || Other.IsNumeric); }
     }
 
-    public override double ComputeValue(double a, double b, double x)
+    public override double Evaluate(double a, double b, double x)
     {
         return ((INumericValue<double>)Noise).ComputeValue(((INumericValue<Vector3>)Other).ComputeValue(a, b, x));
     }

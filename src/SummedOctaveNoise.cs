@@ -4,11 +4,11 @@
 /// </summary>
 internal sealed class SummedOctaveNoise : OctaveNoiseBase
 {
-    public override ConfigValue ToConfig() => Runtime2.Holder.GetInstance().MultiSumType.AsConfigValue()
+    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().MultiSumType.AsConfigValue()
         .NewInstance().SetConfigured("noise", (IFactory)Noise).SetLong("octaves", Octaves)
         .SetNumber("amplitude", Amplitude).SetNumber("frequency", Frequency).Resolve(this);
 
-    public override double ExecuteFunction(double x, double y, double z)
+    public override double Evaluate(double x, double y, double z)
     {
         var num = 0.0;
         double num2 = 1;

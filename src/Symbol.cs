@@ -330,7 +330,7 @@ internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, 
 			pending.Clear();
 			foreach (TypeSymbol2 type in types)
 			{
-				foreach (Symbol member in type.GetMembers((Context)Name.Target, false))
+				foreach (Symbol member in type.FindMethods((Context)Name.Target, false))
 				{
 					if (!member.IsStatic && (member.IsTopLevel || member.IsAbstract || member.IsVirtual || member.IsOverride) && member != this && MatchesName(member))
 					{

@@ -103,7 +103,7 @@ internal static partial class SymbolLookup
 
             if (statement == null)
             {
-                container = SymbolFinder <NamespaceSymbol>.FindAncestor (scope, true);
+                container = SymbolFinder <SymbolModifier>.FindAncestor (scope, true);
             }
 
             SymbolNode found;

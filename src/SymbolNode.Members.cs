@@ -1,4 +1,4 @@
-internal abstract partial class SymbolNode
+internal abstract partial class SymbolNode : IDescribable
 {
     /// <summary>
     /// A reference (an <see cref="IRootProvider"/>) is resolved once it has found its root symbol;

@@ -44,3 +44,9 @@ internal sealed partial class ThreadLock
         Exit();
     }
 }
+
+internal sealed partial class ThreadLock
+{
+    /// <summary>Wakes the threads waiting on this lock (PulseAll); the caller holds the lock.</summary>
+    public void Signal() => PulseAll();
+}

@@ -18,7 +18,7 @@ sealed class TransformShape : HeightmapDecorator
 
     public override ConfigValue ToConfig()
     {
-        return ShapeCodec.Holder.Get().MatrixShape.Create().NewInstance().SetConfigured("shape", (IFactory)inner).SetChild("matrix", Converter.Instance.ToValue(matrix)).Resolve(this);
+        return ShapeCodec.Holder.Get().MatrixShape.Create().NewInstance().SetConfigured("shape", (IFactory)inner).SetChild("matrix", MatrixCodec.Default.ToValue(matrix)).Resolve(this);
     }
 
     public override Rect2d Bounds

@@ -31,7 +31,7 @@ internal abstract class TypedRasterizer<T0> : RasterizerBase where T0 : class, I
             return;
         }
         // Regions not fully inside the target are skipped without drawing.
-        if (!Rect.Create(0, 0, target.Width4, target.Height4).Contains(region))
+        if (!Rect.Create(0, 0, target.Width4, target.Height4).ContainsRect(region))
         {
             return;
         }

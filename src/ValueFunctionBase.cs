@@ -4,7 +4,7 @@ using System;
 /// Base for functions that are evaluated per sample point and can be simplified algebraically using
 /// identity values.
 /// </summary>
-internal abstract class ValueFunctionBase<T0> : SerializableBase, INumericValue<T0> where T0 : struct, IEquatable<T0>
+internal abstract partial class ValueFunctionBase<T0> : SerializableBase, INumericValue<T0> where T0 : struct, IEquatable<T0>
 {
 	/// <summary>
 	/// A constant function is evaluated once at the origin. A non-constant function returns the

@@ -6,7 +6,7 @@ internal sealed class GradientFunction : VectorFunction
     public static readonly ReadContext GradientKind =
         new ComponentFormatOf<GradientFunction>("VectorFunction_Gradient", 85);
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return VectorFunctionFactory.Instance.GetInstance().GradientType
             .CreateValue()
@@ -14,7 +14,7 @@ internal sealed class GradientFunction : VectorFunction
             .Resolve(this);
     }
 
-    public override Vector3 ComputeValue(
+    public override Vector3 Evaluate(
         double a, double b, double x)
     {
         return CellularMath.Gradient(a, b, x);

@@ -10,7 +10,7 @@ internal sealed class InputFunction : VectorFunction
     private Vector3 _offset;
     private double _scale;
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return VectorFunctionFactory.Instance.GetInstance().InputType
             .CreateValue()
@@ -26,7 +26,7 @@ internal sealed class InputFunction : VectorFunction
         get { return _scale == 0.0; }
     }
 
-    public override Vector3 ComputeValue(
+    public override Vector3 Evaluate(
         double a, double b, double x)
     {
         if (_scale == 0.0)
@@ -38,7 +38,7 @@ internal sealed class InputFunction : VectorFunction
             x * _scale + _offset.Z);
     }
 
-    public override ISerializable Read(int version, BinaryStream2 reader)
+    public override ISerializable Decode(int version, BinaryStream2 reader)
     {
         // The offset is read before the scale, matching the order Encode writes them. No base
         // fields are read or written.

@@ -1,5 +1,5 @@
 /// <summary>A named per-vertex channel of a mesh: component count, storage format and semantic.</summary>
-internal sealed class VertexAttribute
+internal sealed partial class VertexAttribute
 {
     public static readonly VertexAttribute Position = new VertexAttribute("Position", 3, Format.Double, Direction2.Position);
 

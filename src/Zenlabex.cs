@@ -770,7 +770,7 @@ internal partial struct CubeNode : IEquatable<CubeNode>
     public static readonly CubeNode Empty = new CubeNode(-1, -1, -1, -1, -1, -1, -1, -1, AccessFlags2.None, new Edge(-1, -1, -1));
 }
 
-internal sealed class BufferWriter : DisposableBase, IIndexedWriter, ICountable2, Disposable, IDisposableResource, IDisposable, CacheObject
+internal sealed partial class BufferWriter : DisposableBase, IIndexedWriter, ICountable2, Disposable, IDisposableResource, IDisposable, CacheObject
 {
     private bool locked;
     private bool dirty;

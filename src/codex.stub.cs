@@ -528,10 +528,10 @@ internal interface IGridState
 	void Reset();
 }
 
-internal interface IGridCell : IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView
+internal partial interface IGridCell : IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView
 {
-	ValueKind Value { get; }
-	string Label { get; set; }
+	ValueKind Usage { get; }
+	string Label2 { get; set; }
 	bool Validate();
 	void ValidateAt(int index);
 }
@@ -931,6 +931,10 @@ internal interface INumericValue<TValue> : IValueMarker, ISerializable, IFactory
 	INumericValue<TValue> Combine(TValue left, TValue right);
 	[HotPath]
 	INumericValue<TValue> Zero();
+	/// <summary>Same as <see cref="Evaluate"/>.</summary>
+	TValue ComputeValue(double x, double y, double z) => Evaluate(x, y, z);
+	/// <summary>Same as <see cref="Evaluate"/>.</summary>
+	TValue ExecuteFunction(double x, double y, double z) => Evaluate(x, y, z);
 }
 
 internal interface IValueMarker : ISerializable, IFactory, System.IEquatable<IValueMarker>

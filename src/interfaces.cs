@@ -346,6 +346,7 @@ internal interface IBuilder<T0> : IBinder<T0>, INamed, IDirectoryProvider
     IBuilder<T0> Build(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> Finish(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> Prepare(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
+    IBuilder<T0> Complete(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> __n30c3185ea1a1cf4601c9e0d3(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> __n58f7625200e238e260a70b56(System.Collections.Generic.IComparer<T0> comparer) => WithComparer(comparer);
 }
@@ -397,6 +398,7 @@ internal interface IMutableList<T0> : ISequence<T0>, System.Collections.Generic.
 internal interface ISequence<T0> : System.Collections.Generic.IEnumerable<T0>, System.Collections.IEnumerable
 {
     int Length { get; }
+    int akta => Length;
     [HotPath]
     bool Contains(T0 item);
     bool ContainsAll(System.Collections.Generic.IEnumerable<T0> items);

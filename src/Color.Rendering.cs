@@ -1,0 +1,5 @@
+internal partial struct Color
+{
+    /// <summary>The colour as a float4 (r, g, b, a), as shaders take it.</summary>
+    public FloatVector4 Vector => new FloatVector4(R, G, B, A);
+}

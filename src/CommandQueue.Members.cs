@@ -1,0 +1,4 @@
+sealed partial class CommandQueue
+{
+    private NodeTreeBase[] trees;
+}

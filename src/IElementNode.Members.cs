@@ -1,0 +1,33 @@
+/// <summary>The names the render passes and effects use for the members of a graphics device.</summary>
+internal partial interface IElementNode
+{
+    /// <summary>Whether clip-space depth runs from 0 to 1 (Direct3D) rather than from -1 to 1 (OpenGL).</summary>
+    bool DepthZeroToOne { get; }
+
+    /// <summary>Whether cube maps are filtered across their faces.</summary>
+    bool HasSeamlessCubemaps { get; }
+
+    /// <summary>The shader model level the device offers.</summary>
+    int ShaderLevel { get; }
+
+    /// <summary>Saves the current targets and states, to be restored by <see cref="PopState"/>.</summary>
+    void PushState();
+
+    void PopState();
+
+    void ResetState();
+
+    void ResetTargets();
+
+    ResourceCache2 Resources => Cache;
+
+    bool IsSupported(GraphicsObject2 technique) => Supports(technique);
+
+    bool Supports(SurfaceFlags flags) => SupportsSurface(flags);
+
+    IItemSource2 CreateEffect(GraphicsObject2 technique) => CreateItemSource(technique);
+
+    IContainerNode CreateTarget(int width, int height, SurfaceFlags flags, long color = 0, float depth = 1, int stencil = 0) => CreateContainer(width, height, flags, color, depth, stencil);
+
+    void BindResources(ResourceBindings bindings) => ApplyBindings(bindings);
+}

@@ -1,0 +1,8 @@
+internal partial interface IGridCell
+{
+    /// <summary>The resource acquired for binding, or null when it is gone.</summary>
+    IGridCell AsBinding();
+
+    /// <summary>Same as <see cref="IBufferView.ByteSize"/>.</summary>
+    long ajee => ByteSize;
+}

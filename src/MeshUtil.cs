@@ -1,0 +1,102 @@
+using System;
+
+/// <summary>Helpers for the vertex data of model geometry.</summary>
+internal static class MeshUtil
+{
+    /// <summary>A mesh of vertexCount vertices with a position attribute plus one attribute per flag of the format.</summary>
+    public static Mesh CreateMesh(NameFlags format, int vertexCount)
+    {
+        Mesh mesh = new Mesh(vertexCount);
+        mesh.AddAttribute(VertexAttribute.Position);
+        if ((format & NameFlags.Normal) != 0)
+        {
+            mesh.AddAttribute(VertexAttribute.Normals);
+        }
+        if ((format & NameFlags.Tangent) != 0)
+        {
+            mesh.AddAttribute(VertexAttribute.Tangent);
+        }
+        if ((format & NameFlags.Bitangents) != 0)
+        {
+            mesh.AddAttribute(VertexAttribute.Bitangent);
+        }
+        if ((format & NameFlags.Color) != 0)
+        {
+            mesh.AddAttribute(VertexAttribute.Color);
+        }
+        if ((format & NameFlags.TexCoords) != 0)
+        {
+            mesh.AddAttribute(VertexAttribute.TexCoord);
+        }
+        if ((format & NameFlags.TexCoords2) != 0)
+        {
+            mesh.AddAttribute(VertexAttribute.TexCoords2);
+        }
+        return mesh;
+    }
+
+    /// <summary>The format flags of the attributes a mesh holds; clockwise winding adds Inverted.</summary>
+    public static NameFlags GetVertexFlags(Mesh mesh, bool counterClockwise)
+    {
+        NameFlags flags = counterClockwise ? NameFlags.None : NameFlags.Inverted;
+        if (mesh.HasAttribute(VertexAttribute.Normals))
+        {
+            flags |= NameFlags.Normal;
+        }
+        if (mesh.HasAttribute(VertexAttribute.Tangent))
+        {
+            flags |= NameFlags.Tangent;
+        }
+        if (mesh.HasAttribute(VertexAttribute.Bitangent))
+        {
+            flags |= NameFlags.Bitangents;
+        }
+        if (mesh.HasAttribute(VertexAttribute.Color))
+        {
+            flags |= NameFlags.Color;
+        }
+        if (mesh.HasAttribute(VertexAttribute.TexCoord))
+        {
+            flags |= NameFlags.TexCoords;
+        }
+        if (mesh.HasAttribute(VertexAttribute.TexCoords2))
+        {
+            flags |= NameFlags.TexCoords2;
+        }
+        return flags;
+    }
+
+    /// <summary>
+    /// Transforms the positions of count vertices from start (count -1: to the end) by the matrix, and
+    /// their normals, tangents and bitangents by its inverse transpose.
+    /// </summary>
+    public static void TransformMesh(Mesh mesh, Matrix42 transform, int start, int count)
+    {
+        int end = count < 0 ? mesh.VertexCount : Math.Min(mesh.VertexCount, start + count);
+        DoubleVec3 positions = (DoubleVec3)mesh.GetDoubleAttribute(VertexAttribute.Position);
+        if (positions != null)
+        {
+            for (int i = start; i < end; i++)
+            {
+                positions.SetVector(i, transform.Transform(positions.GetVector(i), 1d));
+            }
+        }
+        Matrix42 normalTransform = transform.Inverted.Transposed;
+        TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Normals) as FloatVec3, normalTransform, start, end);
+        TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Tangent) as FloatVec3, transform, start, end);
+        TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Bitangent) as FloatVec3, transform, start, end);
+    }
+
+    private static void TransformDirections(FloatVec3 directions, Matrix42 transform, int start, int end)
+    {
+        if (directions == null)
+        {
+            return;
+        }
+        for (int i = start; i < end; i++)
+        {
+            Vector3 direction = transform.Transform(Converter.ToVector3(directions.GetVec3(i)), 0d);
+            directions.SetVec3(i, Converter.ToVector32(direction).Normalize());
+        }
+    }
+}

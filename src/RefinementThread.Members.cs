@@ -1,0 +1,4 @@
+sealed partial class RefinementThread
+{
+    private MeshBuffer buffer;
+}
