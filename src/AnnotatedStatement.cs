@@ -1,7 +1,7 @@
 /// <summary>
 /// Holds named annotations for a statement together with the id of its origin.
 /// </summary>
-internal sealed class AnnotatedStatement : Statement
+internal sealed partial class AnnotatedStatement : Statement
 {
 	private readonly IPairDeque<string, string> annotations;
 	private readonly Guid128 origin;

@@ -113,7 +113,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
     /// <summary>
     /// Writes the specified image and copies its file to the output directory.
     /// </summary>
-    public void VisitImage(ImageNode image, object argument)
+    public void VisitImage(ImageContentNode image, object argument)
     {
         writer.BeginBlock(BlockKind.None);
 
@@ -267,13 +267,13 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
             // it.
             if (InlineText.GetText((InlineContainer<InlineNode>)paragraph).Trim().Length == 0)
             {
-                ImageNode singleImage = null;
+                ImageContentNode singleImage = null;
 
                 for (var index = 0; index < ((InlineContainer<InlineNode>)paragraph).Items.Length; index++)
                 {
                     var item = ((InlineContainer<InlineNode>)paragraph).Items.Get(index);
 
-                    if (item is ImageNode)
+                    if (item is ImageContentNode)
                     {
                         if (singleImage != null)
                         {
@@ -281,7 +281,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
                             break;
                         }
 
-                        singleImage = (ImageNode)item;
+                        singleImage = (ImageContentNode)item;
                     }
                     else if (item is TextNode)
                     {

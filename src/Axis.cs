@@ -4,5 +4,9 @@
 [EnumDescriptor]
 internal enum Axis
 {
-	Horizontal, Vertical
+	Horizontal, Vertical,
+	// The model's handedness: Positive is the unmirrored default.
+	Default = Horizontal,
+	Positive = Horizontal,
+	Negative = Vertical,
 }

@@ -21,4 +21,7 @@ internal enum BinaryOperator
     BitwiseOr,
     LogicalAnd,
     LogicalOr,
+    ExclusiveOr = BitwiseXor,
+    LeftShift = ShiftLeft,
+    RightShift = ShiftRight,
 }

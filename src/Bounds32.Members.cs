@@ -16,25 +16,5 @@ internal readonly partial struct Bounds32
     public Bounds32 Union(Bounds32 other)
         => new Bounds32(Min(other.MinX, MinX), Min(other.MinY, MinY), Min(other.MinZ, MinZ), Max(other.MaxX, MaxX), Max(other.MaxY, MaxY), Max(other.MaxZ, MaxZ));
 
-    public static readonly IDeserializer<Bounds32> Serializer = new Bounds32Serializer();
-}
-
-/// <summary>Reads and writes Bounds32 as six doubles: the min corner, then the max corner.</summary>
-internal sealed class Bounds32Serializer : SerializerBase<Bounds32>
-{
-    public override Bounds32 ReadValue(BinaryStream2 stream)
-    {
-        double minX = stream.ReadDouble(), minY = stream.ReadDouble(), minZ = stream.ReadDouble();
-        return new Bounds32(minX, minY, minZ, stream.ReadDouble(), stream.ReadDouble(), stream.ReadDouble());
-    }
-
-    public override void WriteValue(BinaryStream2 stream, Bounds32 value)
-    {
-        stream.WriteDouble(value.MinX);
-        stream.WriteDouble(value.MinY);
-        stream.WriteDouble(value.MinZ);
-        stream.WriteDouble(value.MaxX);
-        stream.WriteDouble(value.MaxY);
-        stream.WriteDouble(value.MaxZ);
-    }
+    public static readonly IDeserializer<Bounds32> Serializer = new DoubleBox3Formatter();
 }

@@ -82,7 +82,7 @@ sealed class BoxShape : ShapeBase
         // Version 1 data has no flag or weight, so those keep the defaults set above.
         if (version > 1)
         {
-            flag = ShapeBase3.FlagFromIndex((int)ArrayUtil.ReadPacked((ByteReader)stream));
+            flag = ShapeBase3.FlagFromIndex((int)ArrayUtil.ReadPacked((ByteReader)stream.Stream));
             // A weight is stored only when a flag is set; this must match the write order in
             // Encode.
             if (flag != StyleFlags2.None) weight = stream.ReadDouble();
@@ -300,7 +300,7 @@ sealed class BoxShape : ShapeBase
         Rect2d.Serializer.Write(stream, box);
         // A packed index is always written, even when it is None, so Decode can read it back in
         // the same order.
-        ArrayUtil.WritePacked((ISerializableStream)stream, (long)ShapeBase3.IndexFromFlag(flag));
+        ArrayUtil.WritePacked((ISerializableStream)stream.Stream, (long)ShapeBase3.IndexFromFlag(flag));
         if (flag != StyleFlags2.None) stream.WriteDouble(weight);
     }
 

@@ -23,6 +23,9 @@ internal partial class CodeWriter
 
     public CodeWriter WriteNewLine() => NewLine(1);
 
+    /// <summary>Writes the text, then ends the line.</summary>
+    public CodeWriter WriteLine(string text) => Write(text, false).NewLine(1);
+
     /// <summary>Starts <paramref name="count"/> new lines, indented to the current level.</summary>
     public CodeWriter WriteIndent(int count) => NewLine(count);
 

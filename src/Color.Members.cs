@@ -2,6 +2,13 @@ using System;
 
 internal partial struct Color
 {
+    /// <summary>Builds the colour tables (sine and gamma) ahead of use.</summary>
+    public static void Initialize()
+    {
+        GammaToLinear(0);
+        _ = SineTable.Length;
+    }
+
     public float Red => R;
 
     public float Green => G;

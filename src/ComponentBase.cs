@@ -38,7 +38,7 @@ internal abstract class ComponentBase : LayerBase, ISceneNode, ISceneItem, Dispo
         return null;
     }
 
-    public long EntityId
+    public long Ticks
     {
         get
         {

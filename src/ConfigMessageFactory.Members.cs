@@ -2,6 +2,9 @@ internal partial class ConfigMessageFactory
 {
     private static ConfigMessageFactory instance;
 
+    /// <summary>The element the message is about (a model node for the translator's rules), when known.</summary>
+    public object Source;
+
     /// <summary>The shared invalid-data message.</summary>
     public static ConfigMessageFactory GetInstance() => instance ??= new ConfigMessageFactory("Invalid data.", ConfigMessageKind.Error);
 

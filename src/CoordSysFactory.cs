@@ -4,7 +4,7 @@ internal sealed class CoordSysFactory : GeoObjectConfigurator<CoordinateSystem>
    /// Rebuilds a coordinate system from a stored value. Values of any other type go to the base
    /// configurator.
    /// </summary>
-   protected override CoordinateSystem Restore(ConfigValue f)
+   protected override CoordinateSystem Deserialize(ConfigValue f)
    {
       if(ReferenceEquals(f.ValueType, geoSchema))
       {
@@ -24,7 +24,7 @@ internal sealed class CoordSysFactory : GeoObjectConfigurator<CoordinateSystem>
          var name = f.GetString("name", false);
          return new CoordinateSystem(g, p, v, gu, pu, vu, lu, flags, name);
       }
-      else return base.Restore(f);
+      else return base.Deserialize(f);
    }
 
 

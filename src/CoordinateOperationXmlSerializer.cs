@@ -42,7 +42,7 @@ internal sealed class CoordinateOperationXmlSerializer : GeoObjectConfigurator<I
 		OperationSchema = builder.Build();
 	}
 
-	protected override IBindingLookup ReadValue( ConfigValue value )
+	protected override IBindingLookup Deserialize( ConfigValue value )
 	{
 		// Reference comparison of the schema: only values built with this exact operation schema
 		// are read here, all others fall to the base reader.
@@ -76,7 +76,7 @@ internal sealed class CoordinateOperationXmlSerializer : GeoObjectConfigurator<I
 			return operation;
 		}
 
-		return base.ReadValue( value );
+		return base.Deserialize( value );
 	}
 
 	/// <summary>

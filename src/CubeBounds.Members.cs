@@ -16,3 +16,9 @@ internal readonly partial struct CubeBounds
     /// <summary>The smallest box holding both points.</summary>
     public static CubeBounds Span(Edge first, Edge second) => FromCorners(first, second);
 }
+
+internal readonly partial struct CubeBounds
+{
+    /// <summary>-1 when the boxes are apart, 1 when this box lies within other, otherwise 0 (Relate).</summary>
+    public int Compare(CubeBounds other) => Relate(other);
+}

@@ -23,3 +23,10 @@ static partial class CubemapMath
 
     public static Edge FaceToVector(int u, int v, Orientation face, int size) => FaceToCube(u, v, face, size);
 }
+
+static partial class CubemapMath
+{
+    /// <summary>The cube-space box covered by a face rectangle (Right and Bottom inclusive).</summary>
+    public static CubeBounds RectBounds(CubemapRect rect, int size = DefaultSize)
+        => CubeBounds.FromCorners(FaceToCube(rect.Left, rect.Top, rect.Face, size), FaceToCube(rect.Right, rect.Bottom, rect.Face, size));
+}

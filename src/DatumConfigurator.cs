@@ -2,7 +2,7 @@ internal sealed class DatumConfigurator : GeoObjectConfigurator<Datum>
 {
 	internal static readonly SingletonBase<DatumConfigurator> Factory = new DefaultSingleton<DatumConfigurator>();
 
-	protected override Datum __n1f3fc9ca5ea8221fcac930e2(ConfigValue value)
+	protected override Datum Deserialize(ConfigValue value)
 	{
 		// A registered id takes precedence. Only when no id resolves is the datum built from its
 		// fields, with missing fields defaulting to WGS84 and Greenwich.
@@ -26,7 +26,7 @@ internal sealed class DatumConfigurator : GeoObjectConfigurator<Datum>
 			}
 			return new Datum(ellipsoid, meridian, name);
 		}
-		return base.__n1f3fc9ca5ea8221fcac930e2(value);
+		return base.Deserialize(value);
 	}
 
 	[Constructor]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -39,6 +40,29 @@ internal abstract partial class DeclarationBase
     {
         byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(FullName.ToString()));
         return new Guid(hash);
+    }
+
+    /// <summary>
+    /// This declaration with its type parameters bound to <paramref name="arguments"/>: the type
+    /// arguments stay with the reference that names them (see <see cref="TypeReference.FindMember"/>),
+    /// so the declaration itself stands for every instance; null when the number of arguments does
+    /// not match the number of type parameters.
+    /// </summary>
+    public virtual DeclarationBase Instantiate(CoreTypeRegistry registry, IEnumerable<LookupResult> arguments)
+    {
+        return arguments.Count() == ChildNodes.aicg ? this : null;
+    }
+
+    /// <summary>The outermost declaration that this one is nested in; itself for a top-level declaration.</summary>
+    public DeclarationBase Root
+    {
+        get
+        {
+            DeclarationBase root = this;
+            while (root.Owner != null)
+                root = root.Owner;
+            return root;
+        }
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-internal abstract partial class DeferredMember
+internal abstract partial class DeferredMember : IDependencySource
 {
     /// <summary>
     /// Visits the node at its most general levels; node types call this through base.Accept and

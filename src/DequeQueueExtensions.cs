@@ -11,6 +11,8 @@ internal static class DequeQueueExtensions
     /// </summary>
     public static T __n8c2822fbe1e89967aa334ea5<T>(this IDeque<T> deque) => deque.PopFirst();
 
+    public static T Dequeue<T>(this IDeque<T> deque) => deque.PopFirst();
+
     public static void Push<T>(this IDeque<T> deque, T item) => deque.PushLast(item);
 
     public static T Pop<T>(this IDeque<T> deque) => deque.PopLast();

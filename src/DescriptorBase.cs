@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <see cref="Serialize"/> and read exact schema values in <see cref="Deserialize"/>, handing any other
 /// value type to the base, which converts it to the schema type first.
 /// </summary>
-internal abstract class DescriptorBase<T> : IBinder<T>, INamed, IDirectoryProvider
+internal abstract partial class DescriptorBase<T> : IBinder<T>, INamed, IDirectoryProvider
 {
     public abstract ConfigType Schema { get; }
 

@@ -38,7 +38,7 @@ internal sealed class DiagnosticsModule : TinmanModule
         ExampleNode.Descriptor.Initialize();
         LiteralNode.Descriptor.Initialize();
         SeparatorNode.Descriptor.Initialize();
-        ImageNode.Descriptor.Initialize();
+        ImageContentNode.Descriptor.Initialize();
         LinkNode.Descriptor.Initialize();
         SectionNode.Descriptor.Initialize();
         ListItemNode.Descriptor.Initialize();

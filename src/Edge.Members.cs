@@ -17,3 +17,8 @@ internal partial struct Edge
     public int mlw => Y;
     public int mlx => Z;
 }
+
+internal partial struct Edge
+{
+    public Edge Add(int x, int y, int z) => new Edge(X + x, Y + y, Z + z);
+}

@@ -14,8 +14,8 @@ internal sealed class EdgeMeshSmoother : NodeTreeBase
 		for (int i = 0; i < 6; i++)
 		{
 			int node = this.faceRoots[i * 5] << 2;
-			this.SubdivideNodeWithLimit(depth, this.childNodes[node | 2], node, this.nodeLimits[node | 1]);
-			this.SubdivideNodeWithLimit(depth, this.childNodes[node], node, this.nodeLimits[node]);
+			this.SubdivideNodeWithLimit(depth, this.edgeChildren[node | 2], node, this.edgeLinks[node | 1]);
+			this.SubdivideNodeWithLimit(depth, this.edgeChildren[node], node, this.edgeLinks[node]);
 		}
 	}
 

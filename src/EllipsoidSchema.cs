@@ -39,11 +39,11 @@ internal sealed class EllipsoidSchema :
         }
     }
 
-    protected override Ellipsoid CreateObject(
+    protected override Ellipsoid Deserialize(
         ConfigValue         node)
     {
         if (!ReferenceEquals(node.ValueType, geoSchema))
-            return base.CreateObject(node);
+            return base.Deserialize(node);
 
         {
             // A node that resolves to an existing instance is reused; a new ellipsoid is built

@@ -2,7 +2,7 @@
 /// Callable that forwards definiteness and arity to its inner symbol; both throw or fail if Inner
 /// has no target.
 /// </summary>
-internal sealed class ForwardingSymbol : CallableSymbol
+internal sealed partial class ForwardingSymbol : CallableSymbol
 {
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Inner;
     public readonly ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference TypeMap;

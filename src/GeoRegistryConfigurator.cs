@@ -8,7 +8,7 @@ internal sealed class GeoRegistryConfigurator : IResolverFactory, INamed, IDirec
 
    private readonly string typeName;
 
-   public ConfigType ConfigType
+   public ConfigType Name
    {
       get
       {

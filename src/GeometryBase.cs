@@ -77,7 +77,7 @@ internal abstract class GeometryBase : ITypeRef, IComparableKey, IEquatable<ICom
 		}
 	}
 
-	public abstract bool Equals(IComparableKey other);
+	public virtual bool Equals(IComparableKey other) => (object)other == this;
 
 	public abstract int[] GetIndices();
 

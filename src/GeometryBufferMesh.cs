@@ -858,7 +858,7 @@ MeshBuffer
                 {
                     completed = mQueueTasks.Dequeue().GetResult(true);
                 }
-                catch(TaskFaultException exception)
+                catch(TaskFailedException exception)
                 {
                     if(Logger.IsEnabled(DisposableBase.TypeTag))
                     {

@@ -1,4 +1,4 @@
-internal sealed class GeorefBinding : ISourced, ILayerInfo
+internal sealed partial class GeorefBinding : ISourced, ILayerInfo
 {
 	private readonly Raster raster;
 

@@ -6,20 +6,20 @@ internal sealed class GraticuleLayer : BaseLayer
   {
     return
       HeightmapFactory.Serializer.GetInstance().TestOp.Prototype().NewInstance().SetBool
-      ("rectangular", Config.State == SwitchState.Rectangular).
+      ("rectangular", Topology == SwitchState.Rectangular).
       Resolve(this);
   }
-  public override BufferOptions Kind => BufferOptions.Texture;
+  public override BufferOptions Flags => BufferOptions.Texture;
 
   public GraticuleLayer(SwitchState state)
   {
     if (state == SwitchState.Cubic)
     {
-      this.Setup(SwitchState.Cubic, 513, 0, 0);
+      this.Initialize(SwitchState.Cubic, 513, 0, 0);
     }
     else
     {
-      this.Setup(SwitchState.Rectangular, 0, 513, 513);
+      this.Initialize(SwitchState.Rectangular, 0, 513, 513);
     }
     faces = new ColorBuffer[6];
     for (Orientation face = Orientation.NegativeX; face <= Orientation.PositiveZ; face++)
@@ -41,11 +41,11 @@ internal sealed class GraticuleLayer : BaseLayer
           {
             // Take the direction through the cell centre, 32 pixels back from the corner, so the
             // tint and labels describe that cell.
-            Edge vector = CubemapMath.FaceCoordToVector(left - 32, top - 32, face, FaceSize);
+            Edge vector = CubemapMath.FaceCoordToVector(left - 32, top - 32, face, CubeSize);
             // Each component is scaled by 255 over FaceSize to fit a byte; with FaceSize 512 a
             // component of 256 gives 127.
-            long color = PackedColor.FromBytes(vector.X * 255 / FaceSize, vector.Y * 255 / FaceSize,
-              vector.Z * 255 / FaceSize, 255);
+            long color = PackedColor.FromBytes(vector.X * 255 / CubeSize, vector.Y * 255 / CubeSize,
+              vector.Z * 255 / CubeSize, 255);
             // Fill 63 by 63 from one past the previous grid line, leaving the line pixels for the
             // corner markers.
             buffer.FillRect(left - 63, top - 63, 63, 63, color);
@@ -74,12 +74,12 @@ internal sealed class GraticuleLayer : BaseLayer
       }
     }
   }
-  protected override void Release()
+  protected override void ReleaseResources()
   {
     faces = null;
-    base.Release();
+    base.ReleaseResources();
   }
-  protected override void RenderTile(CubemapRect rect, int level, HeightmapRegion region,
+  protected override void DrawTileInto(CubemapRect rect, int level, HeightmapRegion region,
     int x, int y, int width, int height, BufferOptions options, bool flag)
   {
     // Each tile is read straight from the precomputed face buffer for its level; nothing is drawn
@@ -87,14 +87,14 @@ internal sealed class GraticuleLayer : BaseLayer
     faces[(int)rect.Face].CopyTo((SampleBuffer<long>)region.MaskGrid, x, y, width, height, rect.Left, rect.Top,
       level, 1, ErrorCode.None);
   }
-  protected override Sample GetTile(int x, int y, int z)
+  protected override Sample SampleCell(int x, int y, int z)
   {
-    CubeCoord coord = CubemapMath.IntPointToCubeCoord(x, y, z, FaceSize);
+    CubeCoord coord = CubemapMath.IntPointToCubeCoord(x, y, z, CubeSize);
     // One point is looked up by mapping the integer vector onto a face and pixel; only the texture
     // field comes from the buffer.
     return new Sample(0, faces[(int)coord.Face].GetPixel(coord.X, coord.Y), 0L, 1073741823, 0);
   }
-  protected override MirrorMode GetResult(CubemapRect rect, MirrorMode mode)
+  protected override MirrorMode GetRegionMode(CubemapRect rect, MirrorMode mode)
   {
     // All faces are fully drawn in the constructor, so every rectangle is reported complete.
     return MirrorMode.Complete;

@@ -90,7 +90,7 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
             for (var j = 0; j < y; j++)
             {
                 // Each sample is the field value times r.
-                samples[index + j] = (float)((double)(Field.Offset(fi, fe, scale) * (double)r));
+                samples[index + j] = (float)((double)(Field.Evaluate(fi, fe, scale) * (double)r));
 
                 fi += sx;
             }

@@ -19,6 +19,11 @@ internal partial struct Guid128
         return result != 0 ? result : ((ulong)Low).CompareTo((ulong)other.Low);
     }
 
+    /// <summary>Called at shutdown; identifiers come from <see cref="Guid.NewGuid"/>, so no state is cached.</summary>
+    public static void ResetCache()
+    {
+    }
+
     /// <summary>Reads the 32 hex digits that <see cref="ToString"/> writes (high half first).</summary>
     public static Guid128 Parse(string text)
     {

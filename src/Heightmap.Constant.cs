@@ -18,11 +18,11 @@ internal sealed class ConstantHeightmap : BaseLayer
         switch (type)
         {
         case SwitchState.TwoD:
-            this.size(SwitchState.TwoD, 0, width, height);
+            this.Initialize(SwitchState.TwoD, 0, width, height);
             break;
 
         case SwitchState.OneD:
-            this.size(SwitchState.OneD, width, 0, 0);
+            this.Initialize(SwitchState.OneD, width, 0, 0);
             break;
 
         default:
@@ -39,22 +39,22 @@ internal sealed class ConstantHeightmap : BaseLayer
         base.ReleaseResources();
     }
 
-    public override ConfigValue toAnonymous()
+    public override ConfigValue ToConfig()
     {
         ConfigValue anonymous;
 
         // A 1-D map stores a single "size" entry. A 2-D map stores width, height and the coverage
         // derived from fillZero.
-        if (MapType == SwitchState.OneD)
+        if (Topology == SwitchState.OneD)
         {
             anonymous = HeightmapFactory.Serializer.GetInstance().ConstantOp.AsValue().NewInstance()
-                .SetLong("size", SizeAlong);
+                .SetLong("size", Size);
         }
         else
         {
             anonymous = HeightmapFactory.Serializer.GetInstance().ConstantOp.AsValue().NewInstance()
-                .SetLong("width", SizeX)
-                .SetLong("height", SizeY)
+                .SetLong("width", Width)
+                .SetLong("height", Height)
                 .SetChild("coverage",
                     ErrorFactory.VisibilityType.ToValue(fillZero ? Visibility.Contained : Visibility.Partial));
         }
@@ -66,13 +66,13 @@ internal sealed class ConstantHeightmap : BaseLayer
 
         // The range is written only when the blended mask bit is set in the layers, so decoding
         // must treat "range" as optional.
-        if ((Layers & BufferOptions.MaskBlended) != 0)
+        if ((Flags & BufferOptions.MaskBlended) != 0)
             anonymous.SetChild("range", VerticalRange.Descriptor.ToValue(Range));
 
         return anonymous.Resolve(this);
     }
 
-    public override Raster Surface
+    public override Raster Georeference
     {
         get
         {
@@ -80,7 +80,7 @@ internal sealed class ConstantHeightmap : BaseLayer
         }
     }
 
-    public override BufferOptions Layers
+    public override BufferOptions Flags
     {
         get
         {
@@ -88,16 +88,16 @@ internal sealed class ConstantHeightmap : BaseLayer
         }
     }
 
-    public override RasterGridPosition Extent
+    public override RasterGridPosition Layer
     {
         get
         {
             // With fillZero the region spans the full size. Otherwise the shape uses size minus
             // one on each axis, e.g. a 513 by 513 grid gives 512 by 512.
             if (fillZero)
-                return RasterGridPosition.CreateRegion(sizeX_, sizeY_, Visibility.Contained);
+                return RasterGridPosition.CreateRegion(Width, Height, Visibility.Contained);
 
-            return RasterGridPosition.CreateShaped(mapType_, sizeX_ - 1, sizeY_ - 1, Visibility.Partial);
+            return RasterGridPosition.CreateShaped(Topology, Width - 1, Height - 1, Visibility.Partial);
         }
     }
 
@@ -109,21 +109,21 @@ internal sealed class ConstantHeightmap : BaseLayer
         }
     }
 
-    public override ILayerCanvas Resize(int length)
+    public override ILayerCanvas Repeat(int length)
     {
         // The new length is never below 257, so any smaller request resizes to 257.
         length = MathUtil.Max(257, length);
 
-        if (length == SizeAlong)
+        if (length == Size)
             return this;
 
-        if (MapType == SwitchState.TwoD)
+        if (Topology == SwitchState.TwoD)
         {
             // Both axes scale by (length-1)/(SizeAlong-1) in long arithmetic so the product cannot
             // overflow int. For example, 513 wide at SizeAlong 513 resized to 257 gives
             // (512*256/512)+1 = 257.
-            int sizeX = (int) ((long) (SizeX - 1) * (long) (length - 1) / (SizeAlong - 1) + 1);
-            int sizeY = (int) ((long) (SizeY - 1) * (long) (length - 1) / (SizeAlong - 1) + 1);
+            int sizeX = (int) ((long) (Width - 1) * (long) (length - 1) / (Size - 1) + 1);
+            int sizeY = (int) ((long) (Height - 1) * (long) (length - 1) / (Size - 1) + 1);
 
             // The sizes are computed before disposing, because Dispose releases this instance and
             // its members must not be read afterwards.
@@ -137,32 +137,32 @@ internal sealed class ConstantHeightmap : BaseLayer
         return create(length).resample(sample, layers_);
     }
 
-    public override ILayerCanvas Adjust(int x, int y, bool zero)
+    public override ILayerCanvas Crop(int x, int y, bool zero)
     {
         // When the layer settings check reports nothing to change, the same instance is returned
         // and no allocation happens.
-        if (SourceBase.layerSettings(x, y, Layers))
+        if (SourceBase.IsCompatible(x, y, Flags))
             return this;
 
-        int[] subdivide = SourceBase.anyArray();
+        int[] subdivide = SourceBase.CreateIdentity();
 
         if (zero)
-            SourceBase.anySubdivideZero(subdivide, x, y);
+            SourceBase.Swap(subdivide, x, y);
         else
-            SourceBase.anySubdivide(subdivide, x, y);
+            SourceBase.Replace(subdivide, x, y);
 
-        BufferOptions layers = SourceBase.anyCombine(this.layers_, SourceBase.anyCombine(subdivide));
-        Sample sample = SourceBase.anyCombine(subdivide, this.sample);
+        BufferOptions layers = this.layers_ | SourceBase.GetAddedFlags(this.layers_, SourceBase.ComputeMode(subdivide));
+        Sample sample = SourceBase.Remap(subdivide, this.sample);
 
         // If the combined sample matches the current one on the resulting layers, this instance is
         // kept instead of building an equal copy.
         if (sample.MatchesOn(this.sample, layers))
             return this;
 
-        return new ConstantHeightmap(sample, layers, sizeX_, sizeY_, mapType_, surface_, range_, fillZero);
+        return new ConstantHeightmap(sample, layers, Width, Height, Topology, surface_, range_, fillZero);
     }
 
-    protected override void FillRegion(
+    protected override void DrawTileInto(
         CubemapRect form, int section, HeightmapRegion ids, int xp, int yp, int nx, int ny,
         BufferOptions partition, bool required
     )
@@ -176,19 +176,19 @@ internal sealed class ConstantHeightmap : BaseLayer
                 // Each cell gets the constant sample when its area lies inside the contained
                 // extent, and the empty sample otherwise.
                 ids.Assign(index++,
-                    isContainedArea(form.ToPoints(ix * section, iy * section, cellShift_, 1), false)
+                    isContainedArea(form.ToPoints(ix * section, iy * section, CubeSize, 1), false)
                         ? sample : Sample.Empty,
                     partition);
             }
         }
     }
 
-    protected override Sample SampleAt(int x, int y, int status)
+    protected override Sample SampleCell(int x, int y, int status)
     {
         return sample;
     }
 
-    protected override void FillPoints(Edge[] forms, int section, ChannelIndex idBuffer, BufferOptions layers)
+    protected override void PrepareNodes(Edge[] forms, int section, ChannelIndex idBuffer, BufferOptions layers)
     {
         for (int i = 0; i < section; i++)
         {
@@ -198,15 +198,15 @@ internal sealed class ConstantHeightmap : BaseLayer
         }
     }
 
-    protected override MirrorMode ResolveKind(CubemapRect formSample, MirrorMode change)
+    protected override MirrorMode GetRegionMode(CubemapRect formSample, MirrorMode change)
     {
         // Every region reports the sample as modified, whatever mode is passed in.
         return MirrorMode.ModifySample;
     }
 
-    protected override ILayerCanvas WithCoverage(BufferOptions layers)
+    protected override ILayerCanvas WithOptions(BufferOptions layers)
     {
-        ConstantHeightmap it = new ConstantHeightmap(sample, layers, sizeX_, sizeY_, MapType, surface_, range_, fillZero);
+        ConstantHeightmap it = new ConstantHeightmap(sample, layers, Width, Height, Topology, surface_, range_, fillZero);
 
         // The replacement is built first and this instance is disposed afterwards, so the caller
         // must use only the returned canvas.

@@ -67,7 +67,7 @@ internal sealed class HeightmapDataset :
 
 
 	public override ConfigValue
-		Describe ()
+		ToConfig ()
 	{
 		ConfigValue config;
 		Severity mode = IsOpen ? Severity.Error : Severity.None;
@@ -89,7 +89,7 @@ internal sealed class HeightmapDataset :
 			  .SetConfigured ("georef", (IFactory) ZoomLevelExtensions.GetFullResolutionView ((ISourced) this))
 			  .SetChild ("metadata", DatasetInfo.Serializer.ToValue (metadata));
 
-		if ((Layout & BufferOptions.HasRange) != 0)
+		if ((Flags & BufferOptions.HasRange) != 0)
 			config.SetChild ("range", VerticalRange.Descriptor.ToValue (Range));
 
 		return config.Resolve (this);
@@ -112,20 +112,20 @@ internal sealed class HeightmapDataset :
 			=>	metadata;
 
 	public override BufferOptions
-		Layout
+		Flags
 		=>	format.Options;
 
 	public override RasterGridPosition
-		TileRect
+		Layer
 	{
 		get
 		{
 			// A partial layout covers exactly samplesX × samplesY cells, while a full layout
 			// counts cell spans, one fewer than the samples each way.
 			if (Management.Layout == Visibility.Partial)
-				return RasterGridPosition.CreateRegion (samplesX, samplesY, Visibility.Partial);
+				return RasterGridPosition.CreateRegion (Width, Height, Visibility.Partial);
 
-			return RasterGridPosition.CreateShaped (topology, samplesX - 1, samplesY - 1, Visibility.Full);
+			return RasterGridPosition.CreateShaped (Topology, Width - 1, Height - 1, Visibility.Full);
 		}
 	}
 
@@ -143,7 +143,7 @@ internal sealed class HeightmapDataset :
 
 	public override VerticalRange
 		Range
-			=>	(Layout & BufferOptions.HasRange) == 0
+			=>	(Flags & BufferOptions.HasRange) == 0
 					?	VerticalRange.Empty
 					:	Management.Range;
 
@@ -199,7 +199,7 @@ internal sealed class HeightmapDataset :
 			}
 
 			if ((region = Blocks.buffers [slot]) == null)
-				Blocks.buffers [slot] = region = HeightmapRegion.Create (256, 256, Layout, false);
+				Blocks.buffers [slot] = region = HeightmapRegion.Create (256, 256, Flags, false);
 
 			// Blocks larger than the pooled size get a one-off buffer, which must be disposed
 			// rather than returned to the pool.
@@ -273,7 +273,7 @@ internal sealed class HeightmapDataset :
 
 		// A region may be released only if it still has the page shape and layer set this dataset
 		// expects.
-		return region.Width3 == 256 && region.Height3 == 256 && region.Layers == Layout;
+		return region.Width3 == 256 && region.Height3 == 256 && region.Layers == Flags;
 	}
 
 	/// <summary>
@@ -531,7 +531,7 @@ internal sealed class HeightmapDataset :
 		Attach
 			(Raster	raster)
 	{
-		Raster transformed = Raster.TransformFor (raster, TileRect);
+		Raster transformed = Raster.TransformFor (raster, Layer);
 
 		if (EqualityHelper<INamedItem>.AreEqual ((INamedItem) transformed, (INamedItem) georeference))
 			return;
@@ -661,7 +661,7 @@ internal sealed class HeightmapDataset :
 				=>	Blocks.Wait (count);
 
 	protected override void
-		PrefetchBlock
+		ReadBlockBegin
 			(long	key)
 	{
 		// Only one prefetch per key may be pending; -1 marks it as claimed until the slot is
@@ -730,7 +730,7 @@ internal sealed class HeightmapDataset :
 	}
 
 	protected override void
-		FinishBlock
+		ReadBlockFinish
 			(long	key)
 	{
 		// A missing or still-claimed key yields a negative slot and is reported, not discarded.
@@ -746,12 +746,12 @@ internal sealed class HeightmapDataset :
 	}
 
 	protected override HeightmapRegion
-		Block
+		GetBlock
 			(long	key)
 				=>	Blocks.buffers [Blocks.AcquirePage (CacheId, key, WriteMode2.Load)];
 
 	protected override void
-		Block
+		SetBlock
 			(long				key,
 			 HeightmapRegion	value)
 	{
@@ -771,7 +771,7 @@ internal sealed class HeightmapDataset :
 	}
 
 	protected override void
-		ClearState ()
+		ReleaseResources ()
 	{
 		if (Logger.Debug (Log))
 			Logger.Debug (Log, TextBuilder.ConcatWithValue ("Disposing heightmap dataset: ", (object) file.Path));
@@ -859,7 +859,7 @@ internal sealed class HeightmapDataset :
 		metadata = null;
 		pendingBlocks = null;
 
-		base.ClearState ();
+		base.ReleaseResources ();
 	}
 
 	internal HeightmapDataset

@@ -70,7 +70,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             ILayerCanvas heightmap = BaseLayer.CanvasSerializer.GetValue(value, "heightmap");
             Sample sample = Sample.Serializer.GetValue(value, "sample");
             int falloff = value.GetInt("falloff");
-            return heightmap.Border(sample, falloff);
+            return heightmap.Fill(sample, falloff);
         }
         if (type == ClipOp)
         {
@@ -125,7 +125,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         {
             ILayerCanvas heightmap = GetValue(value, "heightmap");
             MaterialPalette material = MaterialPalette.Descriptor.GetValue(value, "material");
-            return CellInfoFactory.WithMaterial(heightmap, material);
+            return CellInfoFactory.WithPalette(heightmap, material);
         }
         if (type == MemoryOp)
         {
@@ -212,9 +212,9 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             // selects the width by height grid.
             if (height > 0)
             {
-                return new RandomHeightmap(width, height, layers);
+                return new NoiseLayer(width, height, layers);
             }
-            return new RandomHeightmap(width, layers);
+            return new NoiseLayer(width, layers);
         }
         if (type == RangeOp)
         {
@@ -222,7 +222,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             VerticalRange range = VerticalRange.Descriptor.GetValue(value, "range");
             UnitOfMeasure unit = UnitOfMeasure.Descriptor.GetValue(value, "unit");
             bool reinterpret = value.GetBool("reinterpret");
-            return ((ICanvasOps)heightmap).WithRange(range, unit, reinterpret);
+            return ((ICanvasOps)heightmap).Restrict(range, unit, reinterpret);
         }
         if (type == ScaleOp)
         {
@@ -247,7 +247,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         {
             ILayerCanvas heightmap = FromValue(value.GetChild("heightmap", false));
             BufferOptions layers = LayerSet.Descriptor.GetValue(value, "layers");
-            return heightmap.Split(layers);
+            return heightmap.WithOptions(layers);
         }
         if (type == TestOp)
         {

@@ -28,12 +28,12 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	protected abstract void SetBlock(long lodBlockKey, HeightmapRegion value);
 
 	[Hook]
-	public virtual void BeginAccess()
+	public override void BeginAccess()
 	{
 	}
 
 	[Hook]
-	public virtual void EndAccess()
+	public override void EndAccess()
 	{
 	}
 
@@ -77,7 +77,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	/// Returns a 4x4 neighbourhood, rows y-1..y+2 and columns x-1..x+2, filled row by row; y is
 	/// moved in place, so each group of four depends on the increments above it.
 	/// </summary>
-	public sealed override void GetColumnCoords(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3, out Sample coords4, out Sample coords5, out Sample coords6, out Sample coords7, out Sample coords8, out Sample coords9, out Sample coords10, out Sample coords11, out Sample coords12, out Sample coords13, out Sample coords14, out Sample coords15)
+	public sealed override void SampleBlock(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3, out Sample coords4, out Sample coords5, out Sample coords6, out Sample coords7, out Sample coords8, out Sample coords9, out Sample coords10, out Sample coords11, out Sample coords12, out Sample coords13, out Sample coords14, out Sample coords15)
 	{
 		BeginAccess();
 		try
@@ -145,16 +145,16 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		return LodCodec.CellSize(num) >> TileShift == 2;
 	}
 
-	protected override void ClearState()
+	protected override void ReleaseResources()
 	{
 		slotBlocks = null;
 		contextCoveragesCache = null;
 		readLockedBlocks = null;
 		partListPool = null;
-		base.ClearState();
+		base.ReleaseResources();
 	}
 
-	protected sealed override void RenderBlocks(CubemapRect rect, int level, HeightmapRegion target, int offsetX, int offsetY, int width, int height, BufferOptions options, bool intersect)
+	protected sealed override void DrawTileInto(CubemapRect rect, int level, HeightmapRegion target, int offsetX, int offsetY, int width, int height, BufferOptions options, bool intersect)
 	{
 		BeginAccess();
 		try
@@ -280,7 +280,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		}
 	}
 
-	protected sealed override MirrorMode ComputeMaskAt(CubemapRect rect, MirrorMode mode)
+	protected sealed override MirrorMode GetRegionMode(CubemapRect rect, MirrorMode mode)
 	{
 		if (mode == MirrorMode.None)
 		{

@@ -15,10 +15,10 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 
 	private VerticalRange range;
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
 		ConfigValue config;
-		if (MapKind == SwitchState.Cube)
+		if (Topology == SwitchState.Cube)
 		{
 			config = HeightmapFactory.Serializer.Get().MemoryOp.GetDescriptor().NewInstance().SetLong("size", Size);
 		}
@@ -34,22 +34,22 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		return config.Resolve(this);
 	}
 
-	public override bool IsReady => true;
+	public override bool IsOpen => true;
 
-	public override Raster SpatialRef => spatialRef;
+	public override Raster Georeference => spatialRef;
 
 	public override BufferOptions Flags => flags;
 
-	public override RasterGridPosition Extent
+	public override RasterGridPosition Layer
 	{
 		get
 		{
 			if (fullCoverage)
 			{
-				return RasterGridPosition.CreateRegion(GridColumns, GridRows, Visibility.Full);
+				return RasterGridPosition.CreateRegion(Width, Height, Visibility.Full);
 			}
 			// Clipped maps report one column and one row fewer than the grid.
-			return RasterGridPosition.CreateShaped(MapShape, GridColumns - 1, GridRows - 1, Visibility.Clipped);
+			return RasterGridPosition.CreateShaped(Topology, Width - 1, Height - 1, Visibility.Clipped);
 		}
 	}
 
@@ -65,12 +65,12 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		accessLock.EndAccess();
 	}
 
-	public override void SetSpatialRef(Raster value)
+	public override void Attach(Raster value)
 	{
-		spatialRef = Raster.TransformFor(value, Extent);
+		spatialRef = Raster.TransformFor(value, Layer);
 	}
 
-	public override void SetRange(VerticalRange value)
+	public override void SetLayer(VerticalRange value)
 	{
 		range = value;
 	}
@@ -141,7 +141,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		}
 	}
 
-	protected override void ClearState()
+	protected override void ReleaseResources()
 	{
 		if (accessLock != null)
 		{
@@ -151,7 +151,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		blocks = null;
 		blockCounts = null;
 		spatialRef = null;
-		base.ClearState();
+		base.ReleaseResources();
 	}
 
 	internal HeightmapMemory(int sizeOrWidth, int height, SwitchState mapType, BufferOptions options, Raster spatialRef, VerticalRange range, bool fullCoverage)
@@ -166,10 +166,10 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		switch (mapType)
 		{
 		case SwitchState.Flat:
-			SetupLayout(SwitchState.Flat, 0, sizeOrWidth, height);
+			Initialize(SwitchState.Flat, 0, sizeOrWidth, height);
 			break;
 		case SwitchState.Cube:
-			SetupLayout(SwitchState.Cube, sizeOrWidth, 0, 0);
+			Initialize(SwitchState.Cube, sizeOrWidth, 0, 0);
 			break;
 		default:
 			TinmanException.ReportUnknownItem("Heightmap_Memory.Heightmap_Memory", "MapType", (int)mapType);

@@ -1,4 +1,6 @@
 /// <summary>A declaration that can carry attributes.</summary>
 internal interface IAnnotatable
 {
+    /// <summary>The attribute of that name; null when the declaration has none.</summary>
+    AttributedSymbol FindAttribute(string name);
 }

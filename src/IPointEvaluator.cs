@@ -29,7 +29,7 @@ internal interface IPointEvaluator : IRangeValue, IHasOpenState
 
 	CubeDirection SampleGradient(double x, double y);
 
-	Vector3 SampleNormal(double x, double y);
+	Vector3 Unproject(double x, double y);
 
 	CubeDirection SampleTangent(double x, double y);
 }

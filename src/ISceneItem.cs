@@ -4,23 +4,23 @@
 internal interface ISceneItem : Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest
 {
 	[Indexed]
-	RenderFlags3 Registry { get; }
+	RenderFlags3 Layer { get; }
 
-	bool IsEnabled { get; set; }
+	bool IsActive4 { get; set; }
 
-	bool IsReady { get; }
+	bool NeedsUpdate { get; }
 
 	[Indexed]
-	int Priority { get; }
+	int Order { get; }
 
-	long Timestamp { get; set; }
+	long Flags { get; set; }
 
-	object Tag { get; set; }
+	object Tag2 { get; set; }
 
 	/// <summary>
 	/// limit defaults to double.MaxValue.
 	/// </summary>
-	double DistanceTo(long stamp, Vector3 point, double limit = double.MaxValue);
+	double HitDistance(long stamp, Vector3 point, double limit = double.MaxValue);
 
 	void Subscribe(Box bounds, IValueMatcher matcher);
 

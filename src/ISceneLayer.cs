@@ -4,9 +4,9 @@
 internal interface ISceneLayer : ISceneItem, Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest, IRenderEvents, IDispatcher, IStartable, IMarker
 {
 	[Indexed]
-	ISceneNode Parent { get; }
+	ISceneNode ParentView { get; }
 
-	bool IsActive5 { get; set; }
+	bool Enabled { get; set; }
 
 	void Bind(Size2 size, IValueMatcher matcher);
 
@@ -14,7 +14,7 @@ internal interface ISceneLayer : ISceneItem, Disposable, IDisposableResource, Sy
 
 	void Unregister(IElementNode node);
 
-	void Clear();
+	void Stop();
 
 	void Add(ISceneGraphNode node);
 

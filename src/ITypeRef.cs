@@ -26,4 +26,10 @@ internal interface ITypeRef : IComparableKey, System.IEquatable<IComparableKey>,
     ITypeRef WithTransform(Matrix42 matrix);
 
     IMutableTypeRef ToBuffer();
+
+    int IndexCount => ComponentCount;
+
+    int VertexCount => ComponentSize;
+
+    NameFlags Format => VertexFormat;
 }

@@ -96,9 +96,9 @@ internal interface IValueMatcher : CacheObject {
     Interval Range { get; }
     [MemberTag]
     void Add(INamedValue p0);
-    bool Matches(long p0);
-    bool Matches(Interval p0);
-    bool Matches(ValueFlags p0);
+    bool Accepts(long p0);
+    bool Accepts(Interval p0);
+    bool Accepts(ValueFlags p0);
 }
 /// <summary>
 /// Overload resolution uses the static type of the argument. An argument typed as INamedValue
@@ -569,8 +569,8 @@ internal interface IFloatSource : Disposable, IDisposableResource, System.IDispo
 internal interface IFloatStyle : IThemed {
     float Value { get; set; }
 }
-internal interface IStyleRef : IComparableKey, System.IEquatable<IComparableKey> {
-    bool IsResolved { get; }
+internal partial interface IStyleRef : IComparableKey, System.IEquatable<IComparableKey> {
+    bool IsStreamed { get; }
     [Configure]
     [Synchronized]
     ResolvedTexture CreateLoader();
@@ -1007,13 +1007,15 @@ internal interface IHashKey : IAllocator, IComparableKey, System.IEquatable<ICom
     int Sample(int p0, object p1);
 }
 internal interface IVectorMath : CacheObject {
-    IVectorMath Combine(IVectorMath p0);
+    IVectorMath Chain(IVectorMath p0);
+    void Begin();
+    void End();
     [MemberTag]
-    void Resize(int p0, int p1);
-    void ScaleBy(float p0);
-    void Apply(Mesh p0);
+    void Step(int p0, int p1);
+    void SetTimeStep(float p0);
+    void Bind(Mesh p0);
     [MemberTag]
-    void Swap(int p0, int p1);
+    void ProcessRange(int p0, int p1);
 }
 internal interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
     MaterialParameter<Color> Diffuse { get; }

@@ -165,7 +165,7 @@ internal abstract class LayerBase : DisposableBase, ISceneItem, Disposable, IDis
     }
 
     [Hook]
-    public virtual double ComputeDistance(long mask, Vector3 point, double limit = double.MaxValue)
+    public virtual double HitDistance(long mask, Vector3 point, double limit = double.MaxValue)
     {
         return limit;
     }

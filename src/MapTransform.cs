@@ -1,4 +1,4 @@
-internal sealed class MapTransform : ProjectionBase2, IPointEvaluator, IRangeValue, IHasOpenState
+internal sealed partial class MapTransform : ProjectionBase2, IPointEvaluator, IRangeValue, IHasOpenState
 {
     protected readonly GeorefBinding DatasetSpace;
     protected readonly Rect2d Outline;
@@ -27,7 +27,7 @@ internal sealed class MapTransform : ProjectionBase2, IPointEvaluator, IRangeVal
 
         // A binding without a projection over an On layer with a geographic map gets a synthetic
         // cube raster in the map's system.
-        if (binding != null && binding.Projection == null && dataset.Layer.Kind == SwitchState.On && map.IsGeographic)
+        if (binding != null && binding.Projection == null && dataset.Layer.Shape == SwitchState.On && map.IsGeographic)
             binding = new(new Raster(map, RasterTransform.CreateCube(dataset.Layer.Size, null), null), dataset.Layer);
 
         this.DatasetSpace = binding;
@@ -39,7 +39,7 @@ internal sealed class MapTransform : ProjectionBase2, IPointEvaluator, IRangeVal
         if (MapSpace == null)
             throw GeorefException.Create("MapTransform.MapTransform", "no map space");
 
-        if (raster.Dimension != DatasetSpace.Transform.Kind)
+        if (raster.Dimension != DatasetSpace.Transform.Shape)
             throw GeorefException.Create("MapTransform.MapTransform", "inconsistent map type");
 
         CoordinateOperation2 toMap, fromMap;

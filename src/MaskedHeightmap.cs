@@ -5,12 +5,12 @@ internal sealed class MaskedHeightmap : HeightmapBase
 {
 	private readonly BufferOptions Layers_Base_Base;
 
-	public override ConfigValue To_Info()
+	public override ConfigValue ToConfig()
 	{
 		return HeightmapFactory.Serializer.Get().SplitOp.Describe().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetChild("layers", LayerSet.Configurator.ToValue(Layers_Base_Base)).Resolve(this);
 	}
 
-	public override BufferOptions Layers
+	public override BufferOptions Flags
 	{
 		get
 		{
@@ -18,7 +18,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 		}
 	}
 
-	public override void SampleCorners(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4)
+	public override void SampleRow(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4)
 	{
 		Source.SampleRow(x, y, level_of_detail, out n1, out n2, out n3, out n4);
 
@@ -31,7 +31,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 		n4 = Force_Info_Flags(n4);
 	}
 
-	public override void SampleNeighbors(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4)
+	public override void SampleColumn(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4)
 	{
 		Source.SampleColumn(x, y, level_of_detail, out n1, out n2, out n3, out n4);
 
@@ -44,9 +44,9 @@ internal sealed class MaskedHeightmap : HeightmapBase
 		n4 = Force_Info_Flags(n4);
 	}
 
-	public override void SampleGrid(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4, out Sample n5, out Sample n6, out Sample n7, out Sample n8, out Sample n9, out Sample n10, out Sample n11, out Sample n12, out Sample n13, out Sample n14, out Sample n15, out Sample n16)
+	public override void SampleBlock(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4, out Sample n5, out Sample n6, out Sample n7, out Sample n8, out Sample n9, out Sample n10, out Sample n11, out Sample n12, out Sample n13, out Sample n14, out Sample n15, out Sample n16)
 	{
-		Source.SampleGrid(x, y, level_of_detail, out n1, out n2, out n3, out n4, out n5, out n6, out n7, out n8, out n9, out n10, out n11, out n12, out n13, out n14, out n15, out n16);
+		Source.SampleBlock(x, y, level_of_detail, out n1, out n2, out n3, out n4, out n5, out n6, out n7, out n8, out n9, out n10, out n11, out n12, out n13, out n14, out n15, out n16);
 
 		n1 = Force_Info_Flags(n1);
 
@@ -85,7 +85,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 	/// Sizes below 257 are raised to 257. A different size rebuilds the wrapper on a resized source
 	/// and disposes this one.
 	/// </summary>
-	public override ILayerCanvas WithLevel(int a)
+	public override ILayerCanvas Repeat(int a)
 	{
 		a = MathUtil.Max(257, a);
 
@@ -98,7 +98,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 
 		Dispose();
 
-		return canvas.Repeat(a).Masked(Layers_Base_Base);
+		return canvas.Repeat(a).WithOptions(Layers_Base_Base);
 	}
 
 	protected override void DrawTileInto(CubemapRect bounds, int level_of_detail, HeightmapRegion arr, int x, int y, int child_x, int child_y, BufferOptions layers, bool prefetch)
@@ -106,7 +106,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 		Source.Clone(bounds, layers, level_of_detail, arr, x, y, prefetch);
 	}
 
-	protected override Sample SampleTile(int tile_x, int tile_y, int tile_z)
+	protected override Sample SampleCell(int tile_x, int tile_y, int tile_z)
 	{
 		return Force_Info_Flags(Source.GetAt(tile_x, tile_y, tile_z));
 	}
@@ -114,16 +114,16 @@ internal sealed class MaskedHeightmap : HeightmapBase
 	/// <summary>
 	/// Batched writes go straight to the source without the channel mask.
 	/// </summary>
-	protected override void SampleTiles(Edge[] points, int count, ChannelIndex channels, BufferOptions layers)
+	protected override void PrepareNodes(Edge[] points, int count, ChannelIndex channels, BufferOptions layers)
 	{
 		Source.SetFromArray(points, count, channels, layers);
 	}
 
-	protected override ILayerCanvas WithLayers(BufferOptions a)
+	protected override ILayerCanvas WithOptions(BufferOptions a)
 	{
 		// The masks are combined with a bitwise AND, so a channel stays unmasked only when neither
 		// mask names it.
-		ILayerCanvas canvas = Source.Acquire().Masked(Layers_Base_Base & a);
+		ILayerCanvas canvas = Source.Acquire().WithOptions(Layers_Base_Base & a);
 
 		Dispose();
 
@@ -135,7 +135,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 	{
 		Layers_Base_Base = c;
 
-		Observe(a);
+		Link(a);
 	}
 
 	/// <summary>

@@ -2,7 +2,7 @@ internal sealed class MaterialHeightmap : HeightmapBase
 {
 	private MaterialPalette material;
 
-	public override ConfigValue Describe()
+	public override ConfigValue ToConfig()
 	{
 		return HeightmapFactory.Serializer.Get().MaterialOp.GetDescriptor().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetConfigured("material", (IFactory)material).Resolve(this);
 	}
@@ -30,9 +30,9 @@ internal sealed class MaterialHeightmap : HeightmapBase
 		coords3 = GetMaterial(coords3);
 	}
 
-	public override void GetColumnCoords(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3, out Sample coords4, out Sample coords5, out Sample coords6, out Sample coords7, out Sample coords8, out Sample coords9, out Sample coords10, out Sample coords11, out Sample coords12, out Sample coords13, out Sample coords14, out Sample coords15)
+	public override void SampleBlock(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3, out Sample coords4, out Sample coords5, out Sample coords6, out Sample coords7, out Sample coords8, out Sample coords9, out Sample coords10, out Sample coords11, out Sample coords12, out Sample coords13, out Sample coords14, out Sample coords15)
 	{
-		Source.GetColumnCoords(x, y, lod, out coords0, out coords1, out coords2, out coords3, out coords4, out coords5, out coords6, out coords7, out coords8, out coords9, out coords10, out coords11, out coords12, out coords13, out coords14, out coords15);
+		Source.SampleBlock(x, y, lod, out coords0, out coords1, out coords2, out coords3, out coords4, out coords5, out coords6, out coords7, out coords8, out coords9, out coords10, out coords11, out coords12, out coords13, out coords14, out coords15);
 		coords0 = GetMaterial(coords0);
 		coords1 = GetMaterial(coords1);
 		coords2 = GetMaterial(coords2);
@@ -51,10 +51,10 @@ internal sealed class MaterialHeightmap : HeightmapBase
 		coords15 = GetMaterial(coords15);
 	}
 
-	protected override void ClearState()
+	protected override void ReleaseResources()
 	{
 		material = null;
-		base.ClearState();
+		base.ReleaseResources();
 	}
 
 	protected override Sample SampleCell(int x, int y, int z)
@@ -68,7 +68,7 @@ internal sealed class MaterialHeightmap : HeightmapBase
 	/// </summary>
 	protected override void PrepareNodes(Edge[] nodes, int nodeCount, ChannelIndex channels, BufferOptions options)
 	{
-		Source.SetFromArray(nodes, nodeCount, channels, SourceMask & options);
+		Source.SetFromArray(nodes, nodeCount, channels, InnerFlags & options);
 		if ((options & BufferOptions.Material) == 0)
 		{
 			return;

@@ -1,10 +1,17 @@
 using System;
 
 /// <summary>Conversions between the matrix types.</summary>
-internal static class MatrixCodec
+internal static partial class MatrixCodec
 {
     /// <summary>The config form of a Matrix3.</summary>
     public static readonly Matrix3Descriptor Default = new Matrix3Descriptor();
+
+    public static IBinder<Matrix3> Descriptor => Default;
+
+    /// <summary>The config form of a Matrix42 (4x4, double precision).</summary>
+    public static readonly IBinder<Matrix42> ArrayDescriptor = new Matrix42Descriptor();
+
+    public static readonly LogChannel Log = LogFactory.GetChannel("Tinman.Core.Math.Matrix");
 
     /// <summary>The matrix in single precision.</summary>
     public static BlendMode Encode(Matrix42 m)

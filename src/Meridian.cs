@@ -121,7 +121,7 @@ internal sealed class Meridian : GeoObject
 
 internal sealed class MeridianRepository : GeoObjectConfigurator<Meridian>
 {
-    protected override Meridian CreateFromConfig(ConfigValue config)
+    protected override Meridian Deserialize(ConfigValue config)
     {
         if (ReferenceEquals(config.ValueType, this.geoSchema))
         {
@@ -137,7 +137,7 @@ internal sealed class MeridianRepository : GeoObjectConfigurator<Meridian>
             return new(longitude, unit, name);
         }
 
-        return base.CreateFromConfig(config);
+        return base.Deserialize(config);
     }
 
     [Constructor]

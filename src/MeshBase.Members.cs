@@ -6,7 +6,7 @@ internal abstract partial class MeshBase
 
     private MeshBuffer context;
 
-    private IMathModel model;
+    protected IMathModel model;
 
     private ILayerCanvas canvas;
 
@@ -28,7 +28,7 @@ internal abstract partial class MeshBase
 
     private int version;
 
-    private int changeCount;
+    protected int changeCount;
 
     private IVector geometry;
 
@@ -40,7 +40,7 @@ internal abstract partial class MeshBase
 
     private TileCoverage dirtyCoverage;
 
-    private int faceSize;
+    protected int faceSize;
 
     private bool isQueued;
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Flags and a timestamp stored as value slots.
 /// </summary>
-internal sealed class ModifierNode : ReferenceBase
+internal sealed partial class ModifierNode : ReferenceBase
 {
     public readonly ReferenceNode.EquatableValueReference<bool> IsReadOnly;
     public readonly ReferenceNode.EquatableValueReference<bool> IsStatic;

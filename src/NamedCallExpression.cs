@@ -10,6 +10,7 @@ internal sealed class NamedCallExpression : Expression, PrimitiveType, IBuffered
     private SymbolNode node;
 
     private readonly IIndexedList<TypeSymbol> arguments;
+    IReadOnlyList<TypeSymbol> IBufferedSource.Buffer => arguments;
 
     public MethodName SymbolName
     {

@@ -1167,7 +1167,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
 
     internal override bool TryInitialize()
     {
-        baseEdges = BuildBaseEdges(GetCubeTable());
+        baseEdges = BuildBaseEdges(CreateStateSet());
 
         if (baseEdges == null)
         {

@@ -26,7 +26,7 @@ sealed class NoiseLayer :
     public override ConfigValue ToConfig()
     {
         return HeightmapFactory.Serializer.Get().RandomOp.GetConfig().NewInstance().SetLong("width",
-        (long)this.SizeX).SetLong("height", (long)((int)this.Geometry.Kind == 0 ? this.SizeY : 0)).SetChild(
+        (long)this.Width).SetLong("height", (long)((int)this.Topology == 0 ? this.Height : 0)).SetChild(
         "layers", LayerSet.OptionsConfig.ToValue(this.Flags)).Resolve(this);
     }
 
@@ -74,10 +74,10 @@ sealed class NoiseLayer :
     {
         NoiseLayer copy;
         if ((int)this.Topology == 0) {
-            copy = new NoiseLayer(this.PlaneWidth, this.PlaneHeight, options);
+            copy = new NoiseLayer(this.Width, this.Height, options);
         }
         else {
-            copy = new NoiseLayer(CubeSize, options);
+            copy = new NoiseLayer(Size, options);
         }
         copy.fade = this.fade;
         this.Dispose();

@@ -247,7 +247,7 @@ internal sealed class ArrayTypeReference : LookupResult
 internal sealed class MaxSizeExpression : CallableSymbol
 {
 	public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Rank;
-	public readonly ReferenceNode.EnumReference<SizeKind> Sizes;
+	public readonly ReferenceNode.EnumReference<AssignOperator> Sizes;
 	public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Bound;
 	public override int ChildCount
 	{
@@ -298,7 +298,7 @@ internal sealed class MaxSizeExpression : CallableSymbol
 	public MaxSizeExpression()
 	{
 		Rank = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
-		Sizes = new ReferenceNode.EnumReference<SizeKind>(this);
+		Sizes = new ReferenceNode.EnumReference<AssignOperator>(this);
 		Bound = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
 	}
 	public override void Accept(INodeVisitor2 visitor, object state = null)
@@ -348,7 +348,7 @@ internal sealed class MaxSizeExpression : CallableSymbol
 /// Expression whose visibility depends only on whether the owner's root carries the export
 /// annotation; it has no children and raises nothing.
 /// </summary>
-internal sealed class LazyEvaluatedExpression : CallableSymbol
+internal sealed partial class LazyEvaluatedExpression : CallableSymbol
 {
 	private ResettableSlot<ExprKind> visibility;
 	public override bool IsDefinite
@@ -416,7 +416,7 @@ internal sealed class LazyEvaluatedExpression : CallableSymbol
 	}
 }
 
-internal sealed class BinaryExpression2 : CallableSymbol
+internal sealed partial class BinaryExpression2 : CallableSymbol
 {
 	public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Left;
 	public readonly ReferenceNode.EnumReference<BinaryOperator> Operator;
@@ -575,7 +575,7 @@ internal sealed class BinaryExpression2 : CallableSymbol
 /// Statement holding child statements whose rewrite turns collected exception information into
 /// "THROWS:" lines.
 /// </summary>
-internal sealed class ExceptionDocumentation : Statement2
+internal sealed partial class ExceptionDocumentation : Statement2
 {
 	public readonly ReferenceNode.EquatableValueReference<bool> IsDocumented;
 	public readonly ItemList<Statement2>.ChildListSlot Children;

@@ -4,7 +4,7 @@ using System.Linq;
 /// <summary>
 /// Node carrying a single boolean value slot.
 /// </summary>
-internal sealed class BoolFlagNode : ReferenceBase
+internal sealed partial class BoolFlagNode : ReferenceBase
 {
 	public readonly ReferenceNode.EquatableValueReference<bool> Enabled;
 	public override int ChildCount
@@ -230,7 +230,7 @@ internal sealed class WrappedExpression : CallableSymbol
 /// <summary>
 /// Node carrying a single set of names.
 /// </summary>
-internal sealed class NameHolder : ReferenceBase
+internal sealed partial class NameHolder : ReferenceBase
 {
 	public readonly ReferenceNode.ClassReference<string>.SetClassReference Names;
 	public override int ChildCount

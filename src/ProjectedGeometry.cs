@@ -1,7 +1,7 @@
 /// <summary>
 /// Base geometry model. The grid bounds store the maximum index, one less than the sample count.
 /// </summary>
-internal abstract class ProjectedGeometry : IMathModel, ILayerInfo {
+internal abstract partial class ProjectedGeometry : IMathModel, ILayerInfo {
     private readonly RasterGridPosition bounds;
     public abstract Axis Kind {
         get;

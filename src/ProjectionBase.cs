@@ -1,4 +1,4 @@
-abstract class ProjectionBase : ITransformPair
+abstract partial class ProjectionBase : ITransformPair
 {
     protected readonly RasterGridPosition SourceGrid;
     protected readonly RasterGridPosition TargetGrid;

@@ -17,7 +17,7 @@ internal sealed class ProjectionPair : ITransformPair
     /// The primary extent and bounds come from the first projection and the secondary ones from the
     /// second.
     /// </summary>
-    public RasterGridPosition PrimaryExtent
+    public RasterGridPosition Left
     {
         get
         {
@@ -25,7 +25,7 @@ internal sealed class ProjectionPair : ITransformPair
         }
     }
 
-    public WrapOrClamp PrimaryMin
+    public WrapOrClamp LeftBound
     {
         get
         {
@@ -33,7 +33,7 @@ internal sealed class ProjectionPair : ITransformPair
         }
     }
 
-    public WrapOrClamp PrimaryMax
+    public WrapOrClamp RightBound
     {
         get
         {
@@ -41,7 +41,7 @@ internal sealed class ProjectionPair : ITransformPair
         }
     }
 
-    public RasterGridPosition SecondaryExtent
+    public RasterGridPosition Right
     {
         get
         {
@@ -49,7 +49,7 @@ internal sealed class ProjectionPair : ITransformPair
         }
     }
 
-    public WrapOrClamp SecondaryMin
+    public WrapOrClamp UpperBound
     {
         get
         {
@@ -57,7 +57,7 @@ internal sealed class ProjectionPair : ITransformPair
         }
     }
 
-    public WrapOrClamp SecondaryMax
+    public WrapOrClamp LowerBound
     {
         get
         {

@@ -13,7 +13,7 @@ internal sealed class RasterProjectionFactory : MapProjectionBase {
             return RasterProjectionFactoryConfig.Factory.GetInstance();
         }
     }
-    public override ConfigValue ToConfigValue() {
+    public override ConfigValue ToConfig() {
         return RasterProjectionFactoryConfig.Factory.GetInstance().Schema.CreateValue().NewInstance().SetConfigured("source", (IFactory)source).SetConfigured("target", (IFactory)target).SetConfigured("transform", (IFactory)transform).Resolve(this);
     }
     /// <summary>

@@ -16,7 +16,7 @@ internal sealed class RasterTransformFace : RasterTransform {
     public override ISerializable Decode(int version, BinaryStream2 stream) {
         raster = (IOrigin)stream.ReadObject();
         face = (Orientation)stream.ReadInt32();
-        index = raster.Index;
+        index = raster.Size;
         return this;
     }
     public override Vector3 Sample(double x, double y) {
@@ -51,7 +51,7 @@ internal sealed class RasterTransformFace : RasterTransform {
     internal RasterTransformFace(IOrigin raster, Orientation face) : base(TypeKey) {
         this.raster = raster;
         this.face = face;
-        index = this.raster.Index;
+        index = this.raster.Size;
     }
     public static readonly ReadContext TypeKey = new ComponentFormatOf<RasterTransformFace>("RasterTransform_Face", 146);
 }

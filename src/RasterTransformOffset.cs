@@ -15,7 +15,7 @@ internal sealed class RasterTransformOffset : RasterTransform {
     /// </summary>
     public override Matrix3 Matrix {
         get {
-            return raster.Origin.Multiply(Matrix3.Translation(offsetX, offsetY));
+            return raster.Matrix.Multiply(Matrix3.Translation(offsetX, offsetY));
         }
     }
     public override ISerializable Decode(int version, BinaryStream2 stream) {

@@ -13,7 +13,7 @@ internal sealed class RasterTransformScale : RasterTransform {
     }
     public override Matrix3 Matrix {
         get {
-            return raster.Origin.Multiply(Matrix3.Scaling(scaleX, scaleY, 1d));
+            return raster.Matrix.Multiply(Matrix3.Scaling(scaleX, scaleY, 1d));
         }
     }
     public override ISerializable Decode(int version, BinaryStream2 stream) {

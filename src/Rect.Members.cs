@@ -53,4 +53,7 @@ internal readonly partial struct Rect
 
     /// <summary>The rectangle at (x, y) reaching to the client extent (width, height) of a window.</summary>
     public static Rect FromBounds(int x, int y, int width, int height) => FromSize(x, y, width, height);
+
+    /// <summary>Same as <see cref="Location"/>.</summary>
+    public Size2 Origin => Location;
 }

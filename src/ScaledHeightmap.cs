@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Heightmap layer that upsamples another heightmap layer by a power of two.
 /// </summary>
-public sealed class ScaledHeightmap : HeightmapBase {
+internal sealed class ScaledHeightmap : HeightmapBase {
     private readonly Int32 fractionShiftLeft;
     private readonly Int32 fractionShiftRight;
     private readonly Int32 fractionMask;
@@ -15,23 +15,23 @@ public sealed class ScaledHeightmap : HeightmapBase {
     /// Obtains the configuration value that describes this layer.
     /// </summary>
     /// <returns>The configuration value.</returns>
-    public override ConfigValue OperationName() {
-        return HeightmapFactory.Serializer.GetInstance().ScaleOp.Prototype().NewInstance().SetChild("heightmap", heightmap.OperationName()).SetLong("size", (Int64)Size).Resolve(this);
+    public override ConfigValue ToConfig() {
+        return HeightmapFactory.Serializer.GetInstance().ScaleOp.Prototype().NewInstance().SetChild("heightmap", Source.ToConfig()).SetLong("size", (Int64)Size).Resolve(this);
     }
 
     /// <summary>
     /// Obtains the georeference of the scaled layer.
     /// </summary>
     /// <value>The georeference.</value>
-    public override Raster ScaledSource {
+    public override Raster Georeference {
         get {
             Raster foo;
-            if ((foo = heightmap.Source) == null) {
+            if ((foo = Source.Source) == null) {
                 return null;
             }
             // The georeference is shrunk by 2^levelShift; with levelShift 2, one source cell spans
             // four scaled cells.
-            return foo.ScaleUniform(1.0 / (1 << levelShift)).WithResolution(Resolution);
+            return foo.ScaleUniform(1.0 / (1 << levelShift)).WithResolution(CubeSize);
         }
     }
 
@@ -39,7 +39,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
     /// Indicates whether the layer is fixed.
     /// </summary>
     /// <value>Always <c>true</c>.</value>
-    public override Boolean IsFixed {
+    public override Boolean IsOpen {
         get {
             return true;
         }
@@ -54,41 +54,41 @@ public sealed class ScaledHeightmap : HeightmapBase {
         // The request is widened by 2 cells before and 1 after, matching the 4-tap cubic kernel,
         // then scaled into source coordinates.
         rect = new CubemapRect(rect.Left - 2, rect.Top - 2, rect.Width + 3, rect.Height + 3, rect.Face).ScaleByPowerOfTwo(levelShift);
-        if (Shape == SwitchState.Flat) {
-            rect = rect.Clip(SizeX, SizeY);
+        if (Topology == SwitchState.Flat) {
+            rect = rect.Clip(Width, Height);
         }
-        Observer.RequestTiles(new RegionChange(this, rect));
+        base.RequestTiles(new RegionChange(this, rect));
     }
 
-    public override ILayerCanvas WithLod(Int32 lod) {
+    public override ILayerCanvas Repeat(Int32 lod) {
         // The level of detail is never below 257.
         lod = MathUtil.Max(257, lod);
-        if (lod == Lod) {
+        if (lod == Size) {
             return this;
         }
-        ILayerCanvas layer = heightmap.Materialize();
+        ILayerCanvas layer = Source.Acquire();
         // This instance is disposed once the materialized source takes its place, so callers must
         // use only the returned layer.
         Dispose();
-        return layer.WithLod(lod);
+        return layer.Repeat(lod);
     }
 
-    public override ILayerCanvas GetSubregion(Int32 x, Int32 y, Boolean flag) {
-        if (SourceBase.IsFullCrop(x, y, Extent)) {
+    public override ILayerCanvas Crop(Int32 x, Int32 y, Boolean flag) {
+        if (SourceBase.IsCompatible(x, y, Flags)) {
             return this;
         }
         try {
-            return heightmap.Materialize().GetSubregion(x, y, flag).WithLod(Lod);
+            return Source.Acquire().Crop(x, y, flag).Repeat(Size);
         } finally {
             Dispose();
         }
     }
 
-    protected override void CopyTiles(CubemapRect rect, Int32 scale, HeightmapRegion target, Int32 targetX, Int32 targetY, Int32 width, Int32 height, BufferOptions mode, Boolean flag) {
+    protected override void DrawTileInto(CubemapRect rect, Int32 scale, HeightmapRegion target, Int32 targetX, Int32 targetY, Int32 width, Int32 height, BufferOptions mode, Boolean flag) {
         // When the requested step covers whole source cells, the copy goes straight to the source
         // with no interpolation.
         if (scale >> levelShift >= 1) {
-            heightmap.Clone(rect.ScaleByPowerOfTwo(-levelShift), mode, scale >> levelShift, target, targetX, targetY, flag);
+            Source.Clone(rect.ScaleByPowerOfTwo(-levelShift), mode, scale >> levelShift, target, targetX, targetY, flag);
             return;
         }
         Int32 step = fractionMask + 1;
@@ -97,9 +97,9 @@ public sealed class ScaledHeightmap : HeightmapBase {
         // The source block has one cell of margin before and two after the span, which gives every
         // cubic tap its four neighbours.
         CubemapRect sourceRect = CubemapRect.FromCorners(left - 1, top - 1, MathUtil.FloorDiv(rect.Right, step) + 2, MathUtil.FloorDiv(rect.Bottom, step) + 2, rect.Face);
-        HeightmapRegion region = heightmap.Clone(sourceRect, mode, 1, null, 0, 0, false);
+        HeightmapRegion region = Source.Clone(sourceRect, mode, 1, null, 0, 0, false);
         // The borrowed region is restricted to the real extent of the source.
-        region.RestrictTo(heightmap, sourceRect, 1);
+        region.RestrictTo(Source, sourceRect, 1);
         left <<= levelShift;
         top <<= levelShift;
         // count is the number of output cells per source cell at this scale; with levelShift 3 and
@@ -133,7 +133,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
         region.Recycle();
     }
 
-    protected override Sample GetTileData(Int32 x, Int32 y, Int32 z) {
+    protected override Sample SampleCell(Int32 x, Int32 y, Int32 z) {
         CubeCoord coord = ToCubeCoord(x, y, z);
         // The fraction is scaled to 16 bits: with factor 4 (shift 2) the mask is 3 and a remainder
         // of 1 becomes 1<<14, a quarter step.
@@ -141,7 +141,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
         Int32 fy = (coord.Y & fractionMask) << fractionShiftLeft >> fractionShiftRight;
         // Points on the coarse grid take the source sample directly, with no filtering.
         if (fx == 0 && fy == 0) {
-            return heightmap.GetAt(x >> levelShift, y >> levelShift, z >> levelShift);
+            return Source.GetAt(x >> levelShift, y >> levelShift, z >> levelShift);
         }
         Int32 cx = coord.X >> levelShift;
         Int32 cy = coord.Y >> levelShift;
@@ -150,7 +150,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
         Int64 texture, material;
         if (fx != 0 && fy != 0) {
             Sample s10, s11, s12, s13, s20, s21, s22, s23, s30, s31, s32, s33;
-            heightmap.SampleBlock(cx, cy, coord.Face, out s00, out s01, out s02, out s03, out s10, out s11, out s12, out s13, out s20, out s21, out s22, out s23, out s30, out s31, out s32, out s33);
+            Source.SampleBlock(cx, cy, coord.Face, out s00, out s01, out s02, out s03, out s10, out s11, out s12, out s13, out s20, out s21, out s22, out s23, out s30, out s31, out s32, out s33);
             coverage = InterpolationFilters.CubicInterpolate(
                 InterpolationFilters.CubicInterpolate(s00.Coverage, s01.Coverage, s02.Coverage, s03.Coverage, fx),
                 InterpolationFilters.CubicInterpolate(s10.Coverage, s11.Coverage, s12.Coverage, s13.Coverage, fx),
@@ -181,12 +181,12 @@ public sealed class ScaledHeightmap : HeightmapBase {
                 MaterialMath.MixFour(s30.Material, s31.Material, s32.Material, s33.Material, fx), fy);
         } else {
             if (fx == 0) {
-                heightmap.SampleColumn(cx, cy, coord.Face, out s00, out s01, out s02, out s03);
+                Source.SampleColumn(cx, cy, coord.Face, out s00, out s01, out s02, out s03);
                 // For a vertical-only fraction, the column samples are used and fy is reused as
                 // the one interpolation weight.
                 fx = fy;
             } else {
-                heightmap.SampleRow(cx, cy, coord.Face, out s00, out s01, out s02, out s03);
+                Source.SampleRow(cx, cy, coord.Face, out s00, out s01, out s02, out s03);
             }
             coverage = InterpolationFilters.CubicInterpolate(s00.Coverage, s01.Coverage, s02.Coverage, s03.Coverage, fx);
             displacement = Sample.ScaleBound(coverage, InterpolationFilters.CubicInterpolate(s00.Displacement, s01.Displacement, s02.Displacement, s03.Displacement, fx));
@@ -198,7 +198,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
         return new Sample(elevation, texture, material, coverage, displacement);
     }
 
-    protected override void BuildMesh(Edge[] vertices, Int32 count, ChannelIndex index, BufferOptions mode) {
+    protected override void PrepareNodes(Edge[] vertices, Int32 count, ChannelIndex index, BufferOptions mode) {
         HeightmapMeshBuffers buffers;
         if ((buffers = index.Pool as HeightmapMeshBuffers) == null) {
             index.Pool = buffers = new HeightmapMeshBuffers();
@@ -208,9 +208,9 @@ public sealed class ScaledHeightmap : HeightmapBase {
         buffers.lookup.Clear();
         // Vertex coordinates carry VertexShift extra bits, so source edges are shifted back by
         // both shifts together.
-        Int32 shift = levelShift + VertexShift;
+        Int32 shift = levelShift + TileShift;
         for (Int32 i = 0; i < count; i++) {
-            CubeCoord coord = ToCubeCoord(vertices[i].X >> VertexShift, vertices[i].Y >> VertexShift, vertices[i].Z >> VertexShift);
+            CubeCoord coord = ToCubeCoord(vertices[i].X >> TileShift, vertices[i].Y >> TileShift, vertices[i].Z >> TileShift);
             Int32 cx = coord.X >> levelShift;
             Int32 cy = coord.Y >> levelShift;
             Int32 fx = (coord.X & fractionMask) << fractionShiftLeft >> fractionShiftRight;
@@ -249,7 +249,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
             }
         }
         ChannelIndex samples = buffers.GetBuffer(buffers.vertices.Count, mode);
-        heightmap.SetFromArray(buffers.vertices.Items, buffers.vertices.Count, samples, mode);
+        Source.SetFromArray(buffers.vertices.Items, buffers.vertices.Count, samples, mode);
         Int32[] codes = buffers.indices.Items;
         Int32 position = 0;
         for (Int32 i = 0; i < count; i++) {
@@ -272,7 +272,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
         }
     }
 
-    protected override MirrorMode ComputeCoverage(CubemapRect rect, MirrorMode mode) {
+    protected override MirrorMode GetRegionMode(CubemapRect rect, MirrorMode mode) {
         // Dividing by 2^levelShift rounds the start down and the end up, so partial source cells
         // count toward coverage.
         Int32 round = (1 << levelShift) - 1;
@@ -284,11 +284,11 @@ public sealed class ScaledHeightmap : HeightmapBase {
             return MirrorMode.Empty;
         }
         CubemapRect scaled = CubemapRect.FromCorners(left, top, right, bottom, rect.Face);
-        return heightmap.GetCoverage(scaled, mode);
+        return Source.Mirror(scaled, mode);
     }
 
-    protected override ILayerCanvas CloneForMode(BufferOptions mode) {
-        ScaledHeightmap result = new ScaledHeightmap(Size, heightmap.Materialize().ForMode(mode));
+    protected override ILayerCanvas WithOptions(BufferOptions mode) {
+        ScaledHeightmap result = new ScaledHeightmap(Size, Source.Acquire().WithOptions(mode));
         Dispose();
         return result;
     }
@@ -324,7 +324,7 @@ public sealed class ScaledHeightmap : HeightmapBase {
         if (!IsCubemap) {
             return new CubeCoord(x, y, Orientation.None);
         }
-        return CubemapMath.IntPointToCubeCoord(x, y, z, Resolution);
+        return CubemapMath.IntPointToCubeCoord(x, y, z, CubeSize);
     }
 
     private Edge ToEdge(Int32 x, Int32 y, Orientation face) {

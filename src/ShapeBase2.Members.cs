@@ -36,4 +36,7 @@ abstract partial class ShapeBase2
     protected static void Write(BinaryStream2 stream, CoordinateSystem space) => WriteSpace(stream, space);
 
     protected static void Write(BinaryStream2 stream, ArrayReader filter) => WriteFilter(stream, filter);
+
+    /// <summary>The signed distance at (x, y) through the map, e.g. from value to raster channel.</summary>
+    public double Evaluate(double x, double y, LinearMap map) => Offset(x, y) * map.Scale + map.Offset;
 }

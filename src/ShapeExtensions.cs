@@ -1,6 +1,6 @@
 using System;
 
-static class ShapeExtensions
+static partial class ShapeExtensions
 {
 	public static int[][] GetAllRuns(this IVectorShape shape)
 	{

@@ -6,11 +6,11 @@ using System;
 /// </summary>
 internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IRenderLayer, Disposable, IDisposableResource, IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, ICanvasOps, IOptioned, IAcquirable<ILayerCanvas>, IItemCache<Shape>, IBitWriter
 {
-	public override ConfigValue To_Info()
+	public override ConfigValue ToConfig()
 	{
 		ConfigValue info = HeightmapFactory.Serializer.Get().MapShapesOp.Describe().NewInstance();
 
-		if (SizeMode == SwitchState.On)
+		if (Topology == SwitchState.On)
 		{
 			info.SetLong("size", Size);
 		}
@@ -23,19 +23,19 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			.SetChild("shapes", Shape.Type.ToValueArray(Shape_Infos_Init().First));
 
 		// The vertical range is written only when an elevation or displacement channel is present.
-		if ((Layers & (BufferOptions.Elevation | BufferOptions.Displacement)) != 0)
+		if ((Flags & (BufferOptions.Elevation | BufferOptions.Displacement)) != 0)
 		{
-			info.SetChild("range", VerticalRange.Descriptor.ToValue(ValueRange));
+			info.SetChild("range", VerticalRange.Descriptor.ToValue(Range));
 		}
 
 		return info.Resolve(this);
 	}
 
-	public override Raster Viewport => Spatial_Base_Base;
+	public override Raster Georeference => Spatial_Base_Base;
 
-	public override BufferOptions Layers => Layers_Base_Base;
+	public override BufferOptions Flags => Layers_Base_Base;
 
-	public override VerticalRange ValueRange => Height_Range_Base;
+	public override VerticalRange Range => Height_Range_Base;
 
 	private static int Shape_Sort(Shape a, Shape b) => ArrayUtil.Compare(a.Layer, b.Layer);
 
@@ -90,7 +90,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	{
 		Orientation face = LodCodec.LevelOf(tile_id);
 
-		TileLayout2 tile_bounds_on_lod = LodCodec.DecodeTile(LodCodec.StripLevel(tile_id), SampleWidth, SampleHeight);
+		TileLayout2 tile_bounds_on_lod = LodCodec.DecodeTile(LodCodec.StripLevel(tile_id), LimitX, LimitY);
 
 		HeightmapRegion height_Load_Info;
 
@@ -98,7 +98,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		// subregion sized to the tile.
 		if ((height_Load_Info = Height_Infos.buffers[index]) == null)
 		{
-			Height_Infos.buffers[index] = height_Load_Info = HeightmapRegion.Create(256, 256, Layers, false);
+			Height_Infos.buffers[index] = height_Load_Info = HeightmapRegion.Create(256, 256, Flags, false);
 
 			height_Load_Info.ResetLayers(true, height_Load_Info.Width3, height_Load_Info.Height3, BufferOptions.Elevation | BufferOptions.Texture | BufferOptions.Color | BufferOptions.Displacement | BufferOptions.Coverage, 0, 0, 1);
 		}
@@ -187,7 +187,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			return false;
 		}
 
-		return height_Load_Info.Width3 == 256 && height_Load_Info.Height3 == 256 && height_Load_Info.Layers == Layers;
+		return height_Load_Info.Width3 == 256 && height_Load_Info.Height3 == 256 && height_Load_Info.Layers == Flags;
 	}
 
 	public void On_Not_Evicted(int index_initial, int index_final, long tile_id, bool success)
@@ -298,7 +298,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		Bounds_Of_Shapes_Loaded(array);
 	}
 
-	protected override void DisposeResources()
+	protected override void ReleaseResources()
 	{
 		if (Height_Infos != null)
 		{
@@ -339,7 +339,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		Hzmps_Shapes_Active_Map = null;
 
-		base.DisposeResources();
+		base.ReleaseResources();
 	}
 
 	protected override void DrawTileInto(CubemapRect bounds, int level_of_detail, HeightmapRegion arr, int x, int y, int child_x, int child_y, BufferOptions layers, bool prefetch)
@@ -380,7 +380,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		}
 	}
 
-	protected override Sample SampleTile(int tile_x, int tile_y, int tile_z)
+	protected override Sample SampleCell(int tile_x, int tile_y, int tile_z)
 	{
 		MortonCell cell;
 
@@ -408,7 +408,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	/// <summary>
 	/// Points are sorted by page key, so each page is acquired once per run of equal keys.
 	/// </summary>
-	protected override void SampleTiles(Edge[] points, int count, ChannelIndex channels, BufferOptions layers)
+	protected override void PrepareNodes(Edge[] points, int count, ChannelIndex channels, BufferOptions layers)
 	{
 		SortBuffer buffer = channels.Pool as SortBuffer;
 
@@ -485,7 +485,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	/// falloff, gives Partial. Full is returned only when an empty shape wholly contains it. No
 	/// touching shape gives None.
 	/// </summary>
-	protected override MirrorMode HitTest(CubemapRect bounds, MirrorMode given)
+	protected override MirrorMode GetRegionMode(CubemapRect bounds, MirrorMode given)
 	{
 		Pair<Shape[], TransformTable[]> sorted = Shape_Infos_Init();
 
@@ -578,11 +578,11 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 				storage_index_pool.ExitLock();
 			}
 
-			InitializeLayout(warp, 0, x_bounds, y_bounds);
+			Initialize(warp, 0, x_bounds, y_bounds);
 
 			Shape_Infos = new ArrayList<Shape>(12);
 
-			Hzmps_Shapes_Active_Map = new TileQuadtree(warp, (x_bounds - 1 << TileShift) + 1, (y_bounds - 1 << TileShift) + 1, 256 * SampleScale);
+			Hzmps_Shapes_Active_Map = new TileQuadtree(warp, (x_bounds - 1 << TileShift) + 1, (y_bounds - 1 << TileShift) + 1, 256 << TileShift);
 
 			// Flat grids on an ellipsoid measure falloff in radius units. Cubemaps and plain grids
 			// use 1.
@@ -754,7 +754,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		foreach (CubemapRect rect in array)
 		{
 			// Rects are scaled back from sample to tile units before they are announced.
-			ChangeQueue.Schedule(new RegionChange(this, rect.ScaleByPowerOfTwo(-TileShift)));
+			RequestTiles(new RegionChange(this, rect.ScaleByPowerOfTwo(-TileShift)));
 		}
 	}
 }

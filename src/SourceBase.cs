@@ -14,7 +14,7 @@ internal sealed class SourceBase :
     /// </summary>
     public override ConfigValue ToConfig()
     {
-        ConfigValue config = Inner.ToConfig();
+        ConfigValue config = Source.ToConfig();
         // Marks slots already emitted as part of a swap so a cycle found again from another member
         // is not written twice.
         bool[] visited = new bool[257];
@@ -54,7 +54,7 @@ internal sealed class SourceBase :
     internal SourceBase([Borrowed] ILayerCanvas source)
         : base(source)
     {
-        AttachSource(source);
+        Link(source);
         this.mapping = CreateIdentity();
         for (int i = 0; i < this.mapping.Length; i++) this.mapping[i] = i;
     }
@@ -79,7 +79,7 @@ internal sealed class SourceBase :
         ILayerCanvas result;
         if (IsIdentity(this.mapping)) {
             try {
-                result = Inner.Acquire();
+                result = Source.Acquire();
             }
             finally {
                 this.Dispose();
@@ -99,22 +99,22 @@ internal sealed class SourceBase :
         return result;
     }
 
-    protected override void ClearState()
+    protected override void ReleaseResources()
     {
         this.mapping = null;
-        base.ClearState();
+        base.ReleaseResources();
     }
 
     /// <summary>
     /// Renders the inner region, remaps every material slot per cell and rescales the
     /// coverage-dependent channels so they stay consistent with the new coverage.
     /// </summary>
-    protected override void RenderRegion(CubemapRect region, int level, HeightmapRegion target, int targetX, int targetY, int width, int height, BufferOptions options, bool strict)
+    protected override void DrawTileInto(CubemapRect region, int level, HeightmapRegion target, int targetX, int targetY, int width, int height, BufferOptions options, bool strict)
     {
         // Pure relabelling with no material request needs nothing from this layer, so the inner
         // canvas renders straight into the target.
         if (this.mode == 0 && (options & BufferOptions.Material) == 0) {
-            Inner.Clone(region, options, level, target, targetX, targetY, strict);
+            Source.Clone(region, options, level, target, targetX, targetY, strict);
             return;
         }
         HeightmapRegion buffer;
@@ -131,7 +131,7 @@ internal sealed class SourceBase :
             bufferX = targetX;
             bufferY = targetY;
         }
-        Inner.Clone(region, options | this.extraFlags, level, buffer, bufferX, bufferY, strict);
+        Source.Clone(region, options | this.extraFlags, level, buffer, bufferX, bufferY, strict);
         // Clears channels the inner canvas does not supply, so they read as empty rather than
         // stale data.
         buffer.ResetLayers(false, width, height, this.extraFlags & ~InnerFlags, bufferX, bufferY, 1);
@@ -310,7 +310,7 @@ internal sealed class SourceBase :
     /// </summary>
     protected override Sample SampleCell(int x, int y, int z)
     {
-        return Remap(this.mapping, Inner.GetAt(x, y, z).Select(this.extraFlags & ~InnerFlags));
+        return Remap(this.mapping, Source.GetAt(x, y, z).Select(this.extraFlags & ~InnerFlags));
     }
 
     /// <summary>
@@ -320,19 +320,19 @@ internal sealed class SourceBase :
     protected override void PrepareNodes(Edge[] nodes, int count, ChannelIndex target, BufferOptions options)
     {
         if (this.mode == 0 && (options & BufferOptions.Material) == 0) {
-            Inner.SetFromArray(nodes, count, target, options);
+            Source.SetFromArray(nodes, count, target, options);
             return;
         }
         ChannelIndex buffer;
         if ((options & this.requiredFlags) != this.requiredFlags) {
             if (target.Pool == null)
-                target.Pool = new ChannelPool();
+                target.Pool = new ChannelBufferCache();
             buffer = target.Pool.GetBuffer(count, options | this.requiredFlags);
         }
         else {
             buffer = target;
         }
-        Inner.SetFromArray(nodes, count, buffer, options | this.extraFlags);
+        Source.SetFromArray(nodes, count, buffer, options | this.extraFlags);
         buffer.Fill(false, 0, count, this.extraFlags & ~InnerFlags);
         int background = this.mapping[256];
         if (buffer.IsEmpty(count)) {
@@ -350,7 +350,7 @@ internal sealed class SourceBase :
             ChannelIndex saved;
             if (background < 256) {
                 if (buffer.Pool == null)
-                    buffer.Pool = new ChannelPool();
+                    buffer.Pool = new ChannelBufferCache();
                 saved = buffer.Pool.GetBuffer(count, BufferOptions.Coverage);
             }
             else {

@@ -12,7 +12,7 @@ internal sealed class TextureArray : IStyleRef, IComparableKey, IEquatable<IComp
 
 
   public
-  bool                                                IsComposite
+  bool                                                IsStreamed
   {
     get { return  true; }
   }

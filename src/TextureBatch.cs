@@ -21,7 +21,7 @@ internal sealed class TextureBatch : DisposableBase, IScopeBlock, IScopeNode, IS
   }
 
   public
-  bool                                                IsSingle
+  bool                                                IsStreamed
   {
     get { return  false; }
   }

@@ -57,7 +57,7 @@ internal abstract class TextureSource : IScopeNode, IStyleRef, IComparableKey, I
   }
 
   public
-  bool                                                IsLeaf
+  bool                                                IsStreamed
   {
     get { return  true; }
   }

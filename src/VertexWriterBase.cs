@@ -10,7 +10,7 @@ internal abstract class VertexWriterBase : IUpdatable2, IVisitable, IBoundsProvi
     private int stride;
     private IGridBuffer grid;
 
-    public abstract VertexLayout Layout { get; }
+    public abstract VertexLayout Bounds { get; }
 
     protected abstract void WriteVertex(int index);
 
@@ -22,10 +22,10 @@ internal abstract class VertexWriterBase : IUpdatable2, IVisitable, IBoundsProvi
         Writer = buffer;
         grid = gridBuffer;
         startPosition = buffer.Position;
-        stride = Layout.Stride;
+        stride = Bounds.Stride;
         // The layout's bytes beyond its attribute data; for stride 32 and size 20 that is 12
         // bytes.
-        padding = stride - Layout.Size;
+        padding = stride - Bounds.Size;
     }
 
     public virtual void End()

@@ -4,7 +4,7 @@ using System.Linq;
 
 internal sealed class ConditionalExpression2 : Expression2 {
     public readonly ReferenceNode.SingleReference<Expression2>.NullableSingleReference Condition;
-    public readonly ReferenceNode.EnumReference<ConditionalOperator> Separator;
+    public readonly ReferenceNode.EnumReference<ArithmeticOperator> Separator;
     public readonly ReferenceNode.SingleReference<Expression2>.NullableSingleReference Alternative;
     public override int ChildCount {
         get {
@@ -13,10 +13,10 @@ internal sealed class ConditionalExpression2 : Expression2 {
     }
     public ConditionalExpression2() {
         Condition = new ReferenceNode.SingleReference<Expression2>.NullableSingleReference(this);
-        Separator = new ReferenceNode.EnumReference<ConditionalOperator>(this);
+        Separator = new ReferenceNode.EnumReference<ArithmeticOperator>(this);
         Alternative = new ReferenceNode.SingleReference<Expression2>.NullableSingleReference(this);
     }
-    public ConditionalExpression2(Expression2 condition, ConditionalOperator separator, Expression2 alternative) : this() {
+    public ConditionalExpression2(Expression2 condition, ArithmeticOperator separator, Expression2 alternative) : this() {
         Condition.Target = condition;
         Separator.StoredValue = separator;
         Alternative.Target = alternative;

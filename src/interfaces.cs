@@ -325,7 +325,7 @@ internal interface INamed : IDirectoryProvider
     ConfigType Name { get; }
 }
 
-internal interface IBuilder<T0> : IBinder<T0>, INamed, IDirectoryProvider
+internal partial interface IBuilder<T0> : IBinder<T0>, INamed, IDirectoryProvider
 {
     void Register(string name, T0 value, string description = null);
     /// <summary>

@@ -36,7 +36,7 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         get {
             // Static, with a first member whose modifier is This. MemberSet is checked for
             // IsNotDefault first so an empty list is never indexed at 0.
-            return this.IsStatic && this.MemberSet.IsNotDefault && this.MemberSet[0].Modifier.Value == ParameterMode.This;
+            return this.IsStatic && this.MemberSet.IsNotDefault && this.MemberSet[0].ParameterKind.Value == lg.This;
         }
     }
     public bool HasTypeParameters {
@@ -318,7 +318,7 @@ internal sealed class TypeReference : LookupResult {
         }
     }
 }
-internal sealed class TypeArgument : CallableSymbol {
+internal sealed partial class TypeArgument : CallableSymbol {
     public readonly ReferenceNode.MultiReference<Context, DeferredMember>.MultiReferenceBase.CountedMultiReference Argument;
     public override int Kind {
         get {
@@ -528,7 +528,7 @@ internal sealed partial class NameSet : DeferredMember, ITextSource, ContextBase
         }
     }
 }
-internal sealed class EmptyNode4 : ReferenceBase {
+internal sealed partial class EmptyNode4 : ReferenceBase {
     public override void Accept(INodeVisitor2 visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

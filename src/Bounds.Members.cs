@@ -1,0 +1,17 @@
+/// <summary>An oriented box, kept as the matrix that maps the unit cube centred on the origin to it.</summary>
+internal partial struct Bounds
+{
+    /// <summary>A box of zero size at the origin (the zero matrix).</summary>
+    public static readonly Bounds Empty = default(Bounds);
+
+    public readonly Matrix42 Matrix;
+
+    private Bounds(Matrix42 matrix)
+    {
+        Matrix = matrix;
+    }
+
+    public static Bounds FromMatrix(Matrix42 matrix) => new Bounds(matrix);
+
+    public Vector3 Center => Matrix.Transform(Vector3.Zero, 1d);
+}

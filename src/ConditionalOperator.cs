@@ -1,6 +1,0 @@
-/// <summary>
-/// The separator of a conditional expression.
-/// </summary>
-internal enum ConditionalOperator
-{
-}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the emitted sample of each mesh vertex.
+/// </summary>
+internal interface IVertexSink
+{
+    void Store(int vertex, Sample sample);
+}

@@ -1,0 +1,20 @@
+/// <summary>
+/// The binary form of a point: X then Y as doubles.
+/// </summary>
+internal partial struct Point2
+{
+    internal static class Codec
+    {
+        public static Point2 Read(BinaryStream2 stream)
+        {
+            double x = stream.ReadDouble();
+            return new Point2(x, stream.ReadDouble());
+        }
+
+        public static void Write(BinaryStream2 stream, Point2 value)
+        {
+            stream.WriteDouble(value.X);
+            stream.WriteDouble(value.Y);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// The model's axis, frame, unit, position and grid under the names of <see cref="IMathModel"/>.
+/// </summary>
+internal abstract partial class ProjectedGeometry
+{
+    public Axis Axis => Kind;
+
+    public GeocentricTransform Frame => Projection;
+
+    public UnitOfMeasure Options => Unit;
+
+    public RasterGridPosition Layer => Bounds;
+
+    public Vector3 Unproject(double x, double y, double z) => ComputePosition(x, y, z);
+}

@@ -1,0 +1,5 @@
+internal partial struct Vector3
+{
+    /// <summary>Each component scaled by its own factor.</summary>
+    public Vector3 Multiply(double x, double y, double z) => new Vector3(X * x, Y * y, Z * z);
+}
