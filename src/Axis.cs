@@ -9,4 +9,6 @@ internal enum Axis
 	Default = Horizontal,
 	Positive = Horizontal,
 	Negative = Vertical,
+	// A camera's handedness: left-handed is the mirrored one.
+	Left = Negative,
 }

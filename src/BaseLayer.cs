@@ -101,6 +101,17 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
     /// </summary>
     protected virtual void DrawTileInto(CubemapRect rect, int scale, HeightmapRegion target, int targetX, int targetY, int width, int height, BufferOptions options, bool flip)
     {
+        DrawCells(rect, scale, target, targetX, targetY, width, height, options);
+    }
+
+    protected virtual void PrepareNodes(Edge[] nodes, int count, ChannelIndex channels, BufferOptions options)
+    {
+        SampleNodes(nodes, count, channels, options);
+    }
+
+    /// <summary>Fills the cells of target one SampleCell at a time.</summary>
+    protected void DrawCells(CubemapRect rect, int scale, HeightmapRegion target, int targetX, int targetY, int width, int height, BufferOptions options)
+    {
         for (int iy = 0; iy < height; iy++)
         {
             int index = target.Offset(targetX, targetY + iy);
@@ -112,7 +123,7 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
         }
     }
 
-    protected virtual void PrepareNodes(Edge[] nodes, int count, ChannelIndex channels, BufferOptions options)
+    protected void SampleNodes(Edge[] nodes, int count, ChannelIndex channels, BufferOptions options)
     {
         for (int i = 0; i < count; i++)
             channels.Assign(i, SampleCell(nodes[i].X, nodes[i].Y, nodes[i].Z), options);

@@ -48,7 +48,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 			return center;
 		}
 	}
-	public IReadOnlyArray<int> Indices2
+	public IReadOnlyArray<int> Indices
 	{
 		get
 		{

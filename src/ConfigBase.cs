@@ -1,4 +1,4 @@
-internal interface ConfigBase
+internal partial interface ConfigBase
 {
     /// <summary>
     /// Moves whenever the object's content changes: a config value's Version, a scope's or field

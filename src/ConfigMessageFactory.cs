@@ -44,6 +44,11 @@ internal partial class ConfigMessageFactory : Diagnostic2
         return new ConfigMessageFactory("File not found: " + path, kind);
     }
 
+    public static ConfigMessageFactory FromMessage(string text, ConfigMessageKind kind) => new ConfigMessageFactory(text, kind);
+
+    /// <summary>The message for a path that names no existing file.</summary>
+    public static ConfigMessageFactory FromPath(FilePath path, ConfigMessageKind kind) => FileNotFound(path, kind);
+
     public static ConfigMessageFactory kth(string text, ConfigMessageKind kind)
     {
         return new ConfigMessageFactory(text, kind);

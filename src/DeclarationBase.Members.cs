@@ -14,11 +14,9 @@ internal abstract partial class DeclarationBase
     {
         get
         {
-            for (ContextBase node = Parent; node != null; node = node.Parent)
-            {
-                if (node is NameSet set)
-                    return set;
-            }
+            NameSet found = FindAncestor<NameSet>();
+            if (found != null)
+                return found;
             CoreTypeRegistry registry = Body;
             return registry == null ? null : registry.Types.FirstOrDefault(set => set.Items.Contains(this));
         }

@@ -63,7 +63,7 @@ internal abstract partial class DeferredMember : IDependencySource
     /// </summary>
     protected Child aicq => Container;
 
-    private T0 FindAncestor<T0>() where T0 : class
+    protected T0 FindAncestor<T0>() where T0 : class
     {
         for (ContextBase node = Parent; node != null; node = node.Parent)
         {

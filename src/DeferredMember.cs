@@ -900,6 +900,7 @@ internal sealed class TypeSymbol3 : DeclarationBase, IContainer, ArgumentInfo, I
     public readonly ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference lookup;
     ItemList<ParameterDeclaration> IContainer.Parameters => modifiers;
     bool IContainer.HasImplicitParameter => false;
+    ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase> IContainer.ResultType => lookup;
 
     public IContainer Container
     {

@@ -52,7 +52,7 @@ internal sealed class DoubleScalar : DoubleAttribute
     }
 }
 
-internal sealed class DoubleVec2 : DoubleAttribute
+internal sealed partial class DoubleVec2 : DoubleAttribute
 {
     public DoubleVec2(int count) : base(count, 2)
     {
@@ -76,7 +76,7 @@ internal sealed class DoubleVec2 : DoubleAttribute
     }
 }
 
-internal sealed class DoubleVec3 : DoubleAttribute
+internal sealed partial class DoubleVec3 : DoubleAttribute
 {
     public DoubleVec3(int count) : base(count, 3)
     {

@@ -4,4 +4,13 @@ using System;
 internal interface Drawing : Disposable, IDisposableResource, IDisposable, IFactory
 {
     void Execute(IProgress progress);
+
+    string Name { get; }
+
+    /// <summary>Operations of higher priority run first.</summary>
+    int Priority { get; }
+
+    bool IsCancelled { get; }
+
+    void Cancel();
 }

@@ -22,3 +22,9 @@ internal partial struct Edge
 {
     public Edge Add(int x, int y, int z) => new Edge(X + x, Y + y, Z + z);
 }
+
+internal partial struct Edge
+{
+    /// <summary>The point as a vector with each coordinate multiplied by scale.</summary>
+    public Vector3 ToVector(double scale) => new Vector3(X * scale, Y * scale, Z * scale);
+}

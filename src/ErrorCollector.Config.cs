@@ -24,6 +24,20 @@ internal partial class ErrorCollector
         }
     }
 
+    /// <summary>Reports the problems of an element (such as one operation of a group) under its index.</summary>
+    public void Add(int index, IDescribable element)
+    {
+        scope.Add(index.ToString());
+        try
+        {
+            element.Accept(this);
+        }
+        finally
+        {
+            scope.RemoveAt(scope.Count - 1);
+        }
+    }
+
     private readonly System.Collections.Generic.Stack<int> begun = new System.Collections.Generic.Stack<int>();
 
     /// <summary>Starts a check of the script read from <paramref name="source"/>; <see cref="End"/> finishes it.</summary>

@@ -100,7 +100,7 @@ internal sealed class HeightmapDataset :
 		=>	FileStore.IsModified;
 
 	public DatasetId
-		Extent
+		Document
 			=> new DatasetId (Management.Extent, Revision);
 
 	public override Raster
@@ -134,7 +134,7 @@ internal sealed class HeightmapDataset :
 			=>	file.Path;
 
 	public ISurface
-		Format
+		Surface
 			=>	format;
 
 	public int
@@ -282,7 +282,7 @@ internal sealed class HeightmapDataset :
 	/// re-encoded.
 	/// </summary>
 	public void
-		SavePage
+		StorePage
 			(int	slot,
 			 int	page,
 			 long	key,
@@ -579,11 +579,11 @@ internal sealed class HeightmapDataset :
 		if (file.CanWrite)
 			return;
 
-		file.Attach (Extent, cache);
+		file.Attach (Document, cache);
 	}
 
 	public int
-		CompareKey
+		Compare
 			(long			key,
 			 BlockEntry		value)
 			=>	ArrayUtil.Compare (key, value.Key);
@@ -593,7 +593,7 @@ internal sealed class HeightmapDataset :
 	/// 22-bit Packed value; the +1/-1 shifts let -1 be stored as zero.
 	/// </summary>
 	public BlockEntry
-		ReadEntry
+		Read
 			(BinaryStream	stream)
 	{
 		long	key			= stream.ReadInt64 ();
@@ -634,7 +634,7 @@ internal sealed class HeightmapDataset :
 				=>	entry.Key;
 
 	public void
-		WriteEntry
+		Write
 			(BinaryStream	stream,
 			 BlockEntry		entry)
 	{
@@ -763,7 +763,7 @@ internal sealed class HeightmapDataset :
 		if (Blocks.entries [slot].IsEmpty)
 			Blocks.entries [slot] = new BlockEntry (key, -1L, 0, 0, 0);
 
-		// Packed below zero marks the page as modified, so SavePage re-encodes it.
+		// Packed below zero marks the page as modified, so StorePage re-encodes it.
 		Blocks.entries [slot] = Blocks.entries [slot].WithPacked (-1);
 		Blocks.SetReady (slot, true);
 

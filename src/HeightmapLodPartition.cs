@@ -357,7 +357,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 						// the heights layer if it exists.
 						if ((options & BufferOptions.Coverage) == 0 && block.HeightsIfAllocated != null)
 						{
-							block.HeightsIfAllocated.Fill(1073741823, part.X, part.Width, part.Flags, part.Level, part.Y);
+							block.HeightsIfAllocated.FillValue(1073741823, part.X, part.Width, part.Flags, part.Level, part.Y);
 						}
 						if (blockMode != MirrorMode.Full || sourceMode != MirrorMode.Full)
 						{
@@ -476,7 +476,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		BeginAccess();
 		try
 		{
-			readLockedBlocks.Discard(region);
+			readLockedBlocks.Remove(region);
 			NotifyChanged();
 		}
 		finally
@@ -775,7 +775,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		}
 		for (int i = 0; i < readLockedBlocks.Length; i++)
 		{
-			if (readLockedBlocks.GetAt(i).Overlap(region) != -1)
+			if (readLockedBlocks.GetAt(i).Relate(region) != -1)
 			{
 				return true;
 			}

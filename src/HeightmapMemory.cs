@@ -104,8 +104,8 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		count += deltaCount;
 		if (count == 0)
 		{
-			blocks.Discard(lodBlockKey, null);
-			blockCounts.Discard(lodBlockKey, 0);
+			blocks.Remove(lodBlockKey, null);
+			blockCounts.Remove(lodBlockKey, 0);
 		}
 		else
 		{
@@ -131,7 +131,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 	{
 		if (value == null)
 		{
-			blocks.Discard(lodBlockKey, null);
+			blocks.Remove(lodBlockKey, null);
 			return;
 		}
 		blocks.SetValue(lodBlockKey, value);

@@ -1,5 +1,5 @@
 /// <summary>A member of the semantic model that owns parameters (method, property, delegate).</summary>
-internal interface IContainer
+internal interface IContainer : ContextBase
 {
     /// <summary>The parameters, including an implicit leading one (such as the receiver of an extension method).</summary>
     ItemList<ParameterDeclaration> Parameters { get; }
@@ -12,4 +12,24 @@ internal interface IContainer
 
     /// <summary>The declared parameter list, as a child list of the container.</summary>
     ItemList<ParameterDeclaration> aikf => Parameters;
+
+    /// <summary>The type of the result (a method's return type, a delegate's result type).</summary>
+    ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase> ResultType { get; }
+
+    /// <summary>The container as the declaration that carries the attributes.</summary>
+    IAnnotatable Declaration => this as IAnnotatable;
+
+    /// <summary>The nearest container that encloses this one; null at the top.</summary>
+    new IContainer Parent
+    {
+        get
+        {
+            for (ContextBase node = ((ContextBase)this).Parent; node != null; node = node.Parent)
+            {
+                if (node is IContainer container)
+                    return container;
+            }
+            return null;
+        }
+    }
 }

@@ -11,5 +11,17 @@ internal interface IElementNode2
 
     IElementNode2 GetChild(int index);
 
+    /// <summary>The placement of a child node in this node's space.</summary>
+    Affine3d GetChildTransform(int index);
+
     ScanFlags Options { get; }
+
+    /// <summary>The unit of the node's coordinates, or null.</summary>
+    UnitOfMeasure Metadata { get; }
+
+    IMemberSymbol GetMesh(int index) => GetPart(index);
+
+    IElementNode2 GetElement(int index) => GetChild(index);
+
+    Affine3d GetTransform(int index) => GetChildTransform(index);
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Base scene item with flags, priority, timestamp and tag.
 /// </summary>
-internal interface ISceneItem : Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest
+internal partial interface ISceneItem : Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest
 {
 	[Indexed]
 	RenderFlags3 Layer { get; }

@@ -64,7 +64,7 @@ internal sealed class IntVec2 : IntAttribute
     }
 }
 
-internal sealed class IntVec3 : IntAttribute
+internal sealed partial class IntVec3 : IntAttribute
 {
     public IntVec3(int count) : base(count, 3)
     {

@@ -547,12 +547,12 @@ internal partial interface IElementNode : CacheObject, IResourceHandle, Disposab
 internal interface IStyleKey : IFactory, System.IEquatable<IStyleKey> {
     int Width { get; set; }
     int Height { get; set; }
-    bool IsValid { get; }
-    int SampleCount { get; set; }
+    bool IsAvailable { get; }
+    int Depth { get; set; }
     Multisample Multisample { get; set; }
-    string Name { get; }
-    FilePath Path { get; set; }
-    bool VerticalSync { get; set; }
+    string Key { get; }
+    FilePath Label { get; set; }
+    bool IsEnabled { get; set; }
     [Configure]
     IElementNode GetGraphicsContext();
 }
@@ -888,13 +888,14 @@ internal interface IMapper<in T0, T1, out T2> : IAllocator where T0 : struct whe
     [HotPath]
     T1 UnpackCoord(int p0);
 }
-internal interface IRenderContext : Disposable, IDisposableResource, System.IDisposable, IRenderEvents {
-    IResourceSet Resources { get; }
-    IElementNode Element { get; }
-    BlendMode3 Blending { get; }
+internal partial interface IRenderContext : Disposable, IDisposableResource, System.IDisposable, IRenderEvents {
+    IResourceSet RenderTarget { get; }
+    IElementNode Device { get; }
+    BlendMode3 Flags { get; }
     GeometryBatch Batch { get; }
-    RenderContext Context { get; }
-    RenderSurfaceManager Surfaces { get; }
+    RenderContext Scene { get; }
+    RenderSurfaceManager RenderSurface { get; }
+    void Shutdown();
     void Begin();
     void Prepare();
     void Activate();

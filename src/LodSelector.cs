@@ -2,7 +2,7 @@
 /// Selects tree patches per chunk by blending weights that come from the edge error against
 /// distance, and queues any missing tiles by priority.
 /// </summary>
-internal sealed class LodSelector : BatchedElementBase<RegionPatch>, IHasTertiary, IGridView, IFlagB, RangeTarget, IHasPrimary
+internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHasTertiary, IGridView, IFlagB, RangeTarget, IHasPrimary
 {
 	private ViewFrame viewSource;
 

@@ -10,7 +10,7 @@ internal static class MeshUtil
         mesh.AddAttribute(VertexAttribute.Position);
         if ((format & NameFlags.Normal) != 0)
         {
-            mesh.AddAttribute(VertexAttribute.Normals);
+            mesh.AddAttribute(VertexAttribute.Normal);
         }
         if ((format & NameFlags.Tangent) != 0)
         {
@@ -39,7 +39,7 @@ internal static class MeshUtil
     public static NameFlags GetVertexFlags(Mesh mesh, bool counterClockwise)
     {
         NameFlags flags = counterClockwise ? NameFlags.None : NameFlags.Inverted;
-        if (mesh.HasAttribute(VertexAttribute.Normals))
+        if (mesh.HasAttribute(VertexAttribute.Normal))
         {
             flags |= NameFlags.Normal;
         }
@@ -82,7 +82,7 @@ internal static class MeshUtil
             }
         }
         Matrix42 normalTransform = transform.Inverted.Transposed;
-        TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Normals) as FloatVec3, normalTransform, start, end);
+        TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Normal) as FloatVec3, normalTransform, start, end);
         TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Tangent) as FloatVec3, transform, start, end);
         TransformDirections(mesh.GetFloatAttribute(VertexAttribute.Bitangent) as FloatVec3, transform, start, end);
     }

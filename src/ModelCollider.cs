@@ -38,7 +38,7 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 			return center;
 		}
 	}
-	public IReadOnlyArray<int> Indices3
+	public IReadOnlyArray<int> Indices
 	{
 		get
 		{

@@ -49,13 +49,7 @@ internal partial class NameSyntax
     public NameSyntax lox(int index) => children[index];
 
     /// <summary>The first child of the kind <paramref name="kind"/>, or null when there is none.</summary>
-    public NameSyntax lox(string kind)
-    {
-        foreach (NameSyntax child in children)
-            if (child.Kind == kind)
-                return child;
-        return null;
-    }
+    public NameSyntax lox(string kind) => Operand(kind);
 
     /// <summary>The text this node matched in <paramref name="source"/>.</summary>
     public string lox(SourceText source) => GetText(source);

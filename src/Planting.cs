@@ -1190,7 +1190,7 @@ internal sealed class PlantTransform
 	}
 }
 
-internal sealed class ScatterFilter : TileSearchBase, IFilter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary
+internal sealed partial class ScatterFilter : TileSearchBase, IFilter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary
 {
 	private float[] extents;
 
@@ -1331,7 +1331,7 @@ internal sealed class ScatterFilter : TileSearchBase, IFilter, IPathHolder, IFlo
 	}
 }
 
-internal sealed class CanopyFilter : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFilter
+internal sealed partial class CanopyFilter : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFilter
 {
 	private float minWeight;
 

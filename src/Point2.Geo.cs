@@ -3,6 +3,9 @@
 /// </summary>
 internal partial struct Point2
 {
+    /// <summary>The point moved by (<paramref name="x"/>, <paramref name="y"/>).</summary>
+    public Point2 Translate(double x, double y) => Add(x, y);
+
     internal static class Codec
     {
         public static Point2 Read(BinaryStream2 stream)

@@ -26,21 +26,5 @@ internal partial struct Point2
 
 internal partial struct Point2
 {
-    public static readonly IDeserializer<Point2> Serializer = new Point2Serializer();
-}
-
-/// <summary>Reads and writes Point2 as two doubles, X then Y.</summary>
-internal sealed class Point2Serializer : SerializerBase<Point2>
-{
-    public override Point2 ReadValue(BinaryStream2 stream)
-    {
-        double x = stream.ReadDouble();
-        return new Point2(x, stream.ReadDouble());
-    }
-
-    public override void WriteValue(BinaryStream2 stream, Point2 value)
-    {
-        stream.WriteDouble(value.X);
-        stream.WriteDouble(value.Y);
-    }
+    public static readonly IDeserializer<Point2> Serializer = new DoubleVector2Serializer();
 }

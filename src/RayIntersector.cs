@@ -4,7 +4,7 @@ using System;
 /// Finds surface points on the cube-face tree, either by walking down to a face coordinate or by
 /// casting a ray through bounding spheres.
 /// </summary>
-internal sealed class RayIntersector : TileSearchBase, IFilter, IPathHolder
+internal sealed partial class RayIntersector : TileSearchBase, IFilter, IPathHolder
 {
     private double directionLengthSquared;
 

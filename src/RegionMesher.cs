@@ -3,7 +3,7 @@
 /// chunk's cube-map region so that fully empty regions are skipped and fully covered ones are
 /// emitted whole.
 /// </summary>
-internal sealed class RegionMesher : BatchedElementBase<MeshJob>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, IHandler2<RegionChange>
+internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, IHandler2<RegionChange>
 {
 	private float[] errors;
 

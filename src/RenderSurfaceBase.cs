@@ -1,7 +1,7 @@
 /// <summary>
 /// Base class for mesh refinement rules that read per-sample attributes of a <see cref="Mesh"/>.
 /// </summary>
-internal abstract class RenderSurfaceBase : MeshRefinerBase, IHasSecondary {
+internal abstract partial class RenderSurfaceBase : MeshRefinerBase, IHasSecondary {
     /// <summary>Per-sample values, or <c>null</c> if disabled.</summary>
     protected float[] reflectionMap;
 

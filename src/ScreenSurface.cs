@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Decides mesh refinement from view-dependent error terms.
 /// </summary>
-internal sealed class ScreenSurface : RenderSurfaceBase, IHasPrimary, IHasTertiary {
+internal sealed partial class ScreenSurface : RenderSurfaceBase, IHasPrimary, IHasTertiary {
     /// <summary>Per-sample edge length ratios.</summary>
     private float[] edgeRatios;
 

@@ -64,7 +64,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 	private CandidateSearch<CubemapRect> Hzmps_Shapes_Active_Map;
 
-	public double Accuracy
+	public double Weight
 	{
 		get
 		{
@@ -76,7 +76,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		}
 	}
 
-	public IReadOnlyList<Shape> Shapes => Shape_Infos;
+	public IReadOnlyList<Shape> Items => Shape_Infos;
 
 	public void DetachPage(int index, bool value)
 	{
@@ -190,7 +190,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		return height_Load_Info.Width3 == 256 && height_Load_Info.Height3 == 256 && height_Load_Info.Layers == Flags;
 	}
 
-	public void On_Not_Evicted(int index_initial, int index_final, long tile_id, bool success)
+	public void StorePage(int index_initial, int index_final, long tile_id, bool success)
 	{
 	}
 
@@ -256,7 +256,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			}
 			else
 			{
-				double num = a.Shape2.Anchor.LinearUnit.MetersPerUnit / Spatial_Base_Base.CoordSystem.LinearUnit.MetersPerUnit;
+				double num = a.Shape2.Anchor.PrimaryUnit.Factor / Spatial_Base_Base.CoordSystem.PrimaryUnit.Factor;
 
 				shape_Info_Base = a.CreateAt(Spatial_Base_Base.CoordSystem, Shape_Accuracy_Base).WithFalloff(a.Falloff * num);
 			}
@@ -586,7 +586,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 			// Flat grids on an ellipsoid measure falloff in radius units. Cubemaps and plain grids
 			// use 1.
-			World_Scale = (warp != SwitchState.Off || !spatial.CoordSystem.HasEllipsoid) ? 1.0 : spatial.CoordSystem.EquatorialRadius;
+			World_Scale = (warp != SwitchState.Off || !spatial.CoordSystem.IsGeographic) ? 1.0 : spatial.CoordSystem.Geographic.Ellipsoid.SemiMajorAxisValue;
 		}
 		catch (Exception)
 		{

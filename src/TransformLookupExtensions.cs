@@ -30,7 +30,7 @@ internal static class TransformLookupExtensions
             {
                return null;
             }
-            geoTransform = operation.Transform.Invert();
+            geoTransform = operation.Transform.Inverse();
          }
          if (GeorefUtil.ProjectedEqual(source, operation.SourceCrs) && GeorefUtil.ProjectedEqual(target, operation.TargetCrs))
          {
@@ -46,7 +46,7 @@ internal static class TransformLookupExtensions
             {
                return null;
             }
-            projTransform = operation.Transform.Invert();
+            projTransform = operation.Transform.Inverse();
          }
       }
       if (geoTransform != null)

@@ -452,7 +452,7 @@ internal struct IndexRange
 
     public static readonly IndexRange Empty = new IndexRange(0, 0, LayoutMode.LineStrip, false);
 }
-internal sealed class ViewFrustum : FixedArray, IFlagA
+internal sealed partial class ViewFrustum : FixedArray, IFlagA
 {
     bool m_bOptimalAcc;
     public bool Enabled

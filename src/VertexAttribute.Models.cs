@@ -9,19 +9,20 @@ internal sealed partial class VertexAttribute
     public static readonly VertexAttribute TexCoord1 = new VertexAttribute("TexCoord1", 3, Format.Single, Direction2.TexCoord);
     public static readonly VertexAttribute Weights0 = new VertexAttribute("Weights0", 2, Format.Single, Direction2.Custom);
     public static readonly VertexAttribute Weights1 = new VertexAttribute("Weights1", 2, Format.Single, Direction2.Custom);
-    public static readonly VertexAttribute Normals = new VertexAttribute("Normals", 3, Format.Single, Direction2.Normal);
-    public static readonly VertexAttribute Tangents = new VertexAttribute("Tangents", 3, Format.Single, Direction2.Tangent);
-    public static readonly VertexAttribute Bitangents = new VertexAttribute("Bitangents", 3, Format.Single, Direction2.Tangent);
-    public static readonly VertexAttribute Colors = new VertexAttribute("Colors", 1, Format.Int32, Direction2.Color);
-    public static readonly VertexAttribute TexCoords = new VertexAttribute("TexCoords", 2, Format.Single, Direction2.TexCoord);
     public static readonly VertexAttribute TexCoords2 = new VertexAttribute("TexCoords2", 2, Format.Single, Direction2.TexCoord);
+
+    public static VertexAttribute Normals => Normal;
+    public static VertexAttribute Tangents => Tangent;
+    public static VertexAttribute Bitangents => Bitangent;
+    public static VertexAttribute Colors => Color;
+    public static VertexAttribute TexCoords => TexCoord;
 
     /// <summary>The model attributes, in a new array on each call.</summary>
     public static VertexAttribute[] All
     {
         get
         {
-            return new VertexAttribute[] { Position, Color, TexCoord, Tangent, Bitangent, BlendIndices, TexCoord0, TexCoord1, Weights0, Weights1, Normals, Tangents, Bitangents, Colors, TexCoords, TexCoords2 };
+            return new VertexAttribute[] { Position, Color, TexCoord, Tangent, Bitangent, BlendIndices, TexCoord0, TexCoord1, Weights0, Weights1, Normal, TexCoords2 };
         }
     }
 }

@@ -2,7 +2,7 @@
 /// Builds bounding volumes around the visible terrain chunks by emitting an extruded prism per
 /// chunk, or per unloaded quadrant, into the mesher.
 /// </summary>
-internal sealed class VertexUpdater : TileSearchBase, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, IFilter
+internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, IFilter
 {
 	private float[] errors;
 

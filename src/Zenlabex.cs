@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed class MeshTree
+internal sealed partial class MeshTree
 {
     internal readonly IntHashTable Culling;
     private readonly IntHashTable flagTable;

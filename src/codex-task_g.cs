@@ -383,7 +383,7 @@ internal abstract class IndexedElementBase<T0> : TileSearchBase, IIndexedSource<
     private readonly IntHashTable ranks;
 }
 
-internal sealed class ProximityCollector : BatchedElementBase<MeshJob>, RangeTarget, IHasPrimary
+internal sealed partial class ProximityCollector : BatchedElementBase<MeshJob>, RangeTarget, IHasPrimary
 {
     public ViewFrame Volume
     {
@@ -501,7 +501,7 @@ internal abstract class BatchedElementBase<T0> : IndexedElementBase<T0>, IBatchS
     }
 }
 
-internal sealed class RayTracedSampler : BatchedElementBase<SampleEntry>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, RangeTarget
+internal sealed partial class RayTracedSampler : BatchedElementBase<SampleEntry>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, RangeTarget
 {
     public RayTracedSampler()
     {
@@ -820,7 +820,7 @@ internal partial struct SampleEntry : IOrderedSink<SampleEntry>, IOrderedValue<S
     public static readonly SampleEntry Empty;
 }
 
-internal sealed class ShadowSampler : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary, IFilter
+internal sealed partial class ShadowSampler : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary, IFilter
 {
     private float[] errors;
 
@@ -1029,7 +1029,7 @@ internal sealed class ShadowSampler : TileSearchBase, IResettable, IScatterTarge
     }
 }
 
-internal sealed class ThresholdCollector : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder
+internal sealed partial class ThresholdCollector : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder
 {
     private int[] states;
 

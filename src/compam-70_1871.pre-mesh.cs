@@ -2,7 +2,7 @@
 /// Refines cube-face mesh tiles against each registered overlay geometry and queues a CellEntry for
 /// every tile whose overlay mapping is close enough on screen to draw as one piece.
 /// </summary>
-internal sealed class GeometryCache : BatchedElementBase<CellEntry>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary {
+internal sealed partial class GeometryCache : BatchedElementBase<CellEntry>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary {
     /// <summary>
     /// Face coordinates are integers in [0, 2^30), so shifting a cube coordinate right by a level
     /// lands in the same grid as rect bounds.

@@ -2,7 +2,7 @@
 /// Marks tiles for culling when they lie beyond a cutoff distance from the view, and refines only
 /// where the error is above tolerance.
 /// </summary>
-internal sealed class SmoothRefiner : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary {
+internal sealed partial class SmoothRefiner : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary {
     private float[] errorMetrics;
     private ViewFrame frame;
     private double cutoff;

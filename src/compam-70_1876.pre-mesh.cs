@@ -1,7 +1,7 @@
 /// <summary>
 /// Fixed-length array of planes, used as the clip cursor for ThresholdRefiner.
 /// </summary>
-internal class FixedArray : ICursor {
+internal partial class FixedArray : ICursor {
     private readonly int length;
     private readonly Plane[] items;
     public int Length {

@@ -3,7 +3,7 @@
 /// Culls tiles against the clip planes of the cursor and refines by screen error where frame and
 /// camera are set.
 /// </summary>
-internal sealed class ThresholdRefiner : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary, IFilter {
+internal sealed partial class ThresholdRefiner : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary, IFilter {
     private float[] errorMetrics;
     private ViewFrame frame;
     private ICursor cursor;

@@ -3,7 +3,7 @@
 /// Occlusion culling: tiles are swept near to far into a 1024-bucket horizon around the eye, and
 /// tiles wholly under it are culled.
 /// </summary>
-internal sealed class HorizonSweeper : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary, IFilter {
+internal sealed partial class HorizonSweeper : TileSearchBase, IResettable, IScatterTarget, IProgressReporter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary, IFilter {
     private float[] errorMetrics;
     private Vector3 eye;
     private ViewFrame frame;

@@ -78,7 +78,7 @@ internal sealed class FloatVec2 : FloatAttribute
     }
 }
 
-internal sealed class FloatVec3 : FloatAttribute
+internal sealed partial class FloatVec3 : FloatAttribute
 {
     public FloatVec3(int count) : base(count, 3)
     {

@@ -376,6 +376,9 @@ internal interface IMerger<T0>
 internal interface IReadOnlyArray<T0> : IReadOnlyList<T0>, ISequence<T0>, System.Collections.Generic.IEnumerable<T0>, System.Collections.IEnumerable, System.IEquatable<IReadOnlyList<T0>>
 {
     T0[] Array { get; }
+    int Count => Length;
+    T0[] Items => Array;
+    T0 Get(int index) => GetAt(index);
 }
 
 internal interface IMutableList<T0> : ISequence<T0>, System.Collections.Generic.IEnumerable<T0>, System.Collections.IEnumerable, IMatchTest<T0>

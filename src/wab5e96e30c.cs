@@ -7,6 +7,7 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
     private ResettableSlot<bool> hasOverrideSlot;
     ItemList<ParameterDeclaration> IContainer.Parameters => MemberSet;
     bool IContainer.HasImplicitParameter => IsDelegated;
+    ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase> IContainer.ResultType => Scope4;
     public IContainer BaseType {
         get {
             return this.OverriddenMember as IContainer;

@@ -1,0 +1,5 @@
+internal partial interface ConfigBase
+{
+    /// <summary>Same as <see cref="Revision"/>.</summary>
+    int Version => Revision;
+}

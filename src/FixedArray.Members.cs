@@ -1,0 +1,9 @@
+using System;
+
+internal partial class FixedArray
+{
+    int ICursor.Position
+    {
+        get { return this.Length; }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+internal sealed partial class GeometryCache
+{
+    ViewFrame IHasPrimary.Primary
+    {
+        get { return this.Projection; }
+        set { this.Projection = value; }
+    }
+
+    CameraSettings IHasTertiary.Tertiary
+    {
+        get { return this.DistanceMetric; }
+        set { this.DistanceMetric = value; }
+    }
+
+    float IFloatScalar.Ratio
+    {
+        get { return this.Tolerance; }
+        set { this.Tolerance = value; }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+
+/// <summary>
+/// A node of a model read from a file: a name, scan flags, the drawn parts, and child nodes each
+/// placed by a transform.
+/// </summary>
+internal sealed class ModelNode : IElementNode2
+{
+    private readonly ArrayList<IMemberSymbol> parts = new ArrayList<IMemberSymbol>(4);
+    private readonly ArrayList<IElementNode2> children = new ArrayList<IElementNode2>(4);
+    private readonly ArrayList<Affine3d> transforms = new ArrayList<Affine3d>(4);
+
+    public ModelNode()
+    {
+    }
+
+    public ModelNode(string name, ScanFlags flags)
+    {
+        Name = name;
+        Flags = flags;
+    }
+
+    public string Name { get; set; }
+
+    /// <summary>The name shown for the model, such as its file name.</summary>
+    public string DisplayName { get; set; }
+
+    public ScanFlags Flags { get; set; }
+
+    public UnitOfMeasure Unit { get; set; }
+
+    public UnitMap SourceUnits { get; set; }
+
+    public UnitMap TargetUnits { get; set; }
+
+    ScanFlags IElementNode2.Options => Flags;
+
+    UnitOfMeasure IElementNode2.Metadata => Unit;
+
+    int IElementNode2.Flags => parts.Count;
+
+    public int Index => children.Count;
+
+    public IMemberSymbol GetPart(int index) => parts.GetAt(index);
+
+    public IElementNode2 GetChild(int index) => children.GetAt(index);
+
+    public Affine3d GetChildTransform(int index) => transforms.GetAt(index);
+
+    public void Add(IMemberSymbol part)
+    {
+        parts.Add(part);
+    }
+
+    /// <summary>Adds a drawn part and returns this node.</summary>
+    public ModelNode AddDrawCall(IMemberSymbol drawCall)
+    {
+        parts.Add(drawCall);
+        return this;
+    }
+
+    public void Add(IElementNode2 child, Affine3d transform)
+    {
+        children.Add(child);
+        transforms.Add(transform);
+    }
+
+    public override string ToString() => DisplayName ?? Name;
+}

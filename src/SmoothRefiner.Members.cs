@@ -1,0 +1,27 @@
+using System;
+
+internal sealed partial class SmoothRefiner
+{
+    ViewFrame IHasPrimary.Primary
+    {
+        get { return this.Projection; }
+        set { this.Projection = value; }
+    }
+
+    CameraSettings IHasTertiary.Tertiary
+    {
+        get { return this.DistanceMetric; }
+        set { this.DistanceMetric = value; }
+    }
+
+    float IFloatScalar.Ratio
+    {
+        get { return this.Tolerance; }
+        set { this.Tolerance = value; }
+    }
+
+    bool IResettable.IsAtEnd
+    {
+        get { return this.IsReady; }
+    }
+}
