@@ -15,3 +15,10 @@ internal partial struct Bounds
 
     public Vector3 Center => Matrix.Transform(Vector3.Zero, 1d);
 }
+
+internal partial struct Bounds
+{
+    /// <summary>Corner i of the box: bits 0, 1 and 2 of i pick the +X, +Y and +Z side of the unit cube.</summary>
+    public Vector3 GetCorner(int i)
+        => Matrix.Transform(new Vector3((i & 1) != 0 ? 0.5 : -0.5, (i & 2) != 0 ? 0.5 : -0.5, (i & 4) != 0 ? 0.5 : -0.5), 1d);
+}

@@ -18,3 +18,9 @@ internal readonly partial struct Bounds32
 
     public static readonly IDeserializer<Bounds32> Serializer = new DoubleBox3Formatter();
 }
+
+internal readonly partial struct Bounds32
+{
+    /// <summary>The empty box, the mesher's default clip setting (same as Empty).</summary>
+    public static readonly Bounds32 Default = default(Bounds32);
+}

@@ -1,3 +1,5 @@
+using System.Runtime.CompilerServices;
+
 /// <summary>
 /// Builder names the geo schemas chain: a field typed by a binder, a class superclass and the
 /// configurator.
@@ -9,9 +11,16 @@ internal sealed partial class ClassTypeBuilder
         return this.AddField(name, type.Name, value, constraint);
     }
 
+    [OverloadResolutionPriority(-1)]
     public ClassTypeBuilder AddField(string name, INamed type, string constraint)
     {
         return this.AddField(name, type.Name, null, constraint);
+    }
+
+    [OverloadResolutionPriority(-1)]
+    public ClassTypeBuilder AddField(string name, ConfigType type, string constraint)
+    {
+        return this.AddField(name, type, null, constraint);
     }
 
     public ClassTypeBuilder Extend(ClassType superClass) => this.SetSuperClass(superClass);

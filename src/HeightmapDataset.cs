@@ -638,7 +638,7 @@ internal sealed class HeightmapDataset :
 			(BinaryStream	stream,
 			 BlockEntry		entry)
 	{
-		// Inverse of ReadEntry: the 22 bits of Packed are spread as 10 into the key, 14 into the
+		// Inverse of Read: the 22 bits of Packed are spread as 10 into the key, 14 into the
 		// location, 4 into the length and 4 into the flag byte.
 		int		packed		= entry.Packed;
 

@@ -26,7 +26,7 @@ internal interface IMathModel : ILayerInfo
 	LatLon Build(double x, double y, double z);
 
 	[HotPath]
-	Vector3 Unproject(double x, double y, double z);
+	Vector3 NorthDirection(double x, double y, double z);
 
 	/// <summary>
 	/// Splits the input into two vectors returned through out parameters.

@@ -1,5 +1,5 @@
 /// <summary>Shared config descriptors for the layer options of heightmaps.</summary>
-internal static class LayerSet
+internal static partial class LayerSet
 {
     private static readonly SingletonBase<IBinder<BufferOptions>> descriptorInstance = new FactorySingleton<IBinder<BufferOptions>>(new FactoryMethod<IBinder<BufferOptions>>(LayerSet.CreateDescriptor));
 

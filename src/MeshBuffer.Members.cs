@@ -79,6 +79,13 @@ internal sealed partial class MeshBuffer
 
     private CommandQueue mCurrentQueue;
 
+    /// <summary>The submitted command queues, oldest first.</summary>
+    private Deque<TaskItemResult<CommandQueue>> mQueueTasks;
+
+    private IWorkBuilder<CommandQueue, CommandQueue> mExecutor;
+
+    private TaskItem mPendingTask;
+
     private SimplePool<CommandQueue> mQueuePool;
 
     private Deque<MeshBase> mQueue;

@@ -11,4 +11,30 @@ internal sealed partial class MeshTree
         int key = shadowDown[node << 2 | slot];
         return key < 0 ? key : key >> 2;
     }
+
+    /// <summary>Child i of a node: -1 when it is culled, -2 when there is none (FindVisibleNeighbor).</summary>
+    public int ChildAt(int node, int i)
+    {
+        return FindVisibleNeighbor(node, i);
+    }
+
+    /// <summary>The four children of a node (GetNeighborRaw for slots 0 to 3).</summary>
+    public IntVector4 GetChildren(int node)
+    {
+        return new IntVector4(GetNeighborRaw(node, 0), GetNeighborRaw(node, 1), GetNeighborRaw(node, 2), GetNeighborRaw(node, 3));
+    }
+
+    /// <summary>True when no slot of the node links a child.</summary>
+    public bool IsLeaf(int node)
+    {
+        int key = node << 2;
+        return shadowDown[key] < 0 && shadowDown[key | 1] < 0 && shadowDown[key | 2] < 0 && shadowDown[key | 3] < 0;
+    }
+
+    /// <summary>Sets the culled-direction bits 3..6 of a node to the low four bits of mask; 15 culls it fully.</summary>
+    public void SetCulledMask(int node, int mask)
+    {
+        int bits = Culling.Get(node, 0);
+        Culling.Put(node, (bits & ~120) | (mask & 15) << 3);
+    }
 }

@@ -21,3 +21,16 @@ internal partial struct Plane
             A * n.M02 + B * n.M12 + C * n.M22 + D * n.M32, A * n.M03 + B * n.M13 + C * n.M23 + D * n.M33);
     }
 }
+
+internal partial struct Plane
+{
+    /// <summary>The plane A x + B y + C z + D = 0 scaled to a unit normal, so DistanceTo gives true distances.</summary>
+    public static Plane Create(double a, double b, double c, double d)
+    {
+        double length = MathUtil.Sqrt(a * a + b * b + c * c);
+        return length > 0.0 ? new Plane(a / length, b / length, c / length, d / length) : new Plane(a, b, c, d);
+    }
+
+    /// <summary>The signed distance of the point (positive on the normal's side).</summary>
+    public double DistanceTo(Vector3 point) => Distance(point);
+}

@@ -1,5 +1,5 @@
 /// <summary>
-/// The model's axis, frame, unit, position and grid under the names of <see cref="IMathModel"/>.
+/// The model's axis, frame, unit and grid under the names of <see cref="IMathModel"/>.
 /// </summary>
 internal abstract partial class ProjectedGeometry
 {
@@ -10,6 +10,4 @@ internal abstract partial class ProjectedGeometry
     public UnitOfMeasure Options => Unit;
 
     public RasterGridPosition Layer => Bounds;
-
-    public Vector3 Unproject(double x, double y, double z) => ComputePosition(x, y, z);
 }

@@ -7,7 +7,7 @@ internal abstract partial class ProjectedGeometry : IMathModel, ILayerInfo {
         get;
     }
     public abstract double Solve(double x, double y, double z, out Vector3 result);
-    public abstract Vector3 ComputePosition(double x, double y, double z);
+    public abstract Vector3 NorthDirection(double x, double y, double z);
     public abstract void Split(double x, double y, double z, double height, out Vector3 first, out Vector3 second);
     protected abstract IMathModel CreateWithDepth(int depth);
     public RasterGridPosition Bounds {

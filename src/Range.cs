@@ -4,7 +4,7 @@ using System;
 /// A closed range [Min, Max] of floats. Empty has Min above Max, so adding values to it gathers the
 /// extent of a set of samples.
 /// </summary>
-internal readonly struct Range : IEquatable<Range>
+internal readonly partial struct Range : IEquatable<Range>
 {
     public static readonly Range Empty = new Range(float.PositiveInfinity, float.NegativeInfinity);
     public static readonly Range Unit = new Range(0f, 1f);

@@ -57,3 +57,9 @@ internal readonly partial struct Rect
     /// <summary>Same as <see cref="Location"/>.</summary>
     public Size2 Origin => Location;
 }
+
+internal readonly partial struct Rect
+{
+    /// <summary>The rectangle spanned by two corner points given in any order.</summary>
+    public static Rect FromPoints(int x1, int y1, int x2, int y2) => FromCorners(x1, y1, x2, y2);
+}

@@ -2,7 +2,7 @@ using System;
 
 /// <summary>Holds the packed pixel data of one mipmap level and links to the next (lower) level.
 /// The storage layout is determined by the pixel format, see the Format property.</summary>
-internal abstract class SampleLevel : DisposableBase, IBufferView, IEquatable<SampleLevel>, IScanner, IGridLayout, IToggleable, IAcquirable<SampleLevel>, Disposable, IDisposableResource, IDisposable, IFactory
+internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEquatable<SampleLevel>, IScanner, IGridLayout, IToggleable, IAcquirable<SampleLevel>, Disposable, IDisposableResource, IDisposable, IFactory
 {
 	protected readonly int texelBits;      // bits per texel
 	protected PixelFormat Format2;         // texel encoding format
@@ -75,7 +75,7 @@ internal abstract class SampleLevel : DisposableBase, IBufferView, IEquatable<Sa
 	int IGridLayout.Columns { get { return Height2; } }
 	int IGridLayout.Rows { get { return LevelCount; } }
 	int IGridLayout.Spacing { get { return Width2; } }
-	bool IToggleable.IsEnabled { get { return flag; } }
+	bool IToggleable.IsEnabled { get { return flag; } set { Flag = value; } }
 
 	#endregion
 

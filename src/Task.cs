@@ -140,7 +140,7 @@ internal sealed class ResultQueue<T0, T1> : WorkQueue<T0, T1>
 	#endregion Constructors
 }
 
-internal abstract class TaskItemResult<T0> : TaskItem
+internal abstract partial class TaskItemResult<T0> : TaskItem
 {
 	#region Methods
 
@@ -157,7 +157,7 @@ internal abstract class TaskItemResult<T0> : TaskItem
 	#endregion Constructors
 }
 
-internal abstract class TaskItem
+internal abstract partial class TaskItem
 {
 	#region Static Fields
 

@@ -5,7 +5,7 @@ using System;
 /// and shadowUpG, and decodes that data back into plain triangle lists. One instance serves one
 /// buffer at a time, between Begin and Finish.
 /// </summary>
-internal sealed class Triangulator3
+internal sealed partial class Triangulator3
 {
     private int[] indices;
 

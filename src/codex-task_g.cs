@@ -2,7 +2,7 @@ using System;
 
 internal sealed class LinearVectorFunction : UnaryVectorFunction<IVectorFunction>
 {
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         ConfigValue config;
         if (this.scale.IsExactly(0.0, 0.0, 0.0))
@@ -96,7 +96,7 @@ internal sealed class LinearVectorFunction : UnaryVectorFunction<IVectorFunction
 
 internal sealed class MultiSumVectorFunction : UnaryVectorFunction<IVectorFunction>
 {
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return VectorFunctionFactory.Instance.Get().MultiSumType.GetConfig().NewInstance().SetConfigured("noise", (IFactory)this.child).SetLong("octaves", this.octaves).SetNumber("amplitude", this.amplitude).SetNumber("frequency", this.frequency).Resolve(this);
     }
@@ -159,7 +159,7 @@ internal sealed class OpVectorFunction : BinaryVectorFunction<IVectorFunction, I
 {
     private Mode mode;
 
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetConfigured("noise", (IFactory)this.first).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(this.mode)).SetConfigured("other", (IFactory)this.second).Resolve(this);
     }
@@ -249,7 +249,7 @@ internal sealed class OpVectorFunction : BinaryVectorFunction<IVectorFunction, I
 
 internal sealed class TransformVectorFunction : BinaryVectorFunction<IVectorFunction, IVectorFunction>
 {
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return VectorFunctionFactory.Instance.Get().TransformType.GetConfig().NewInstance().SetChild("noise", this.first.ToConfig()).SetChild("other", this.second.ToConfig()).Resolve(this);
     }
@@ -280,7 +280,7 @@ internal sealed class TransformVectorFunction : BinaryVectorFunction<IVectorFunc
 
 internal sealed class WhirlVectorFunction : UnaryVectorFunction<IScalarFunction>
 {
-    public override ConfigValue ToConfig()
+    public override ConfigValue ToConfigValue()
     {
         return VectorFunctionFactory.Instance.Get().WhirlType.GetConfig().NewInstance().SetChild("noise", this.child.ToConfig()).Resolve(this);
     }
@@ -309,7 +309,7 @@ internal sealed class WhirlVectorFunction : UnaryVectorFunction<IScalarFunction>
     public static readonly ReadContext WhirlTypeId = new ComponentFormatOf<WhirlVectorFunction>("VectorFunction_Whirl", 91);
 }
 
-internal abstract class IndexedElementBase<T0> : TileSearchBase, IIndexedSource<T0>, ICountable, IScatterTarget, IProgressReporter, IPathHolder where T0 : struct, IOrderedValue<T0>
+internal abstract partial class IndexedElementBase<T0> : TileSearchBase, IIndexedSource<T0>, ICountable, IScatterTarget, IProgressReporter, IPathHolder where T0 : struct, IOrderedValue<T0>
 {
     protected IndexedElementBase()
     {

@@ -1,0 +1,7 @@
+internal abstract partial class IndexedElementBase<T0>
+{
+    int ICountable.Count
+    {
+        get { return this.Count7; }
+    }
+}

@@ -1,0 +1,4 @@
+internal readonly partial struct Range
+{
+    public static Range FromMinMax(float min, float max) => new Range(min, max);
+}
