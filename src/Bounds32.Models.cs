@@ -1,5 +1,8 @@
 internal readonly partial struct Bounds32
 {
+    /// <summary>The binary form: six doubles, the min corner then the max corner.</summary>
+    public static IDeserializer<Bounds32> Format => Serializer;
+
     /// <summary>All zeros, like Empty.</summary>
     public static readonly Bounds32 Zero = default(Bounds32);
 

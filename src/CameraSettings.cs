@@ -1,3 +1,3 @@
-internal class CameraSettings
+internal partial class CameraSettings
 {
 }

@@ -277,7 +277,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 		bounds = Bounds32.Empty;
 		center = Vector3.Zero;
 		extent = Bounds3.Empty;
-		enabled = (node.Flags & ScanFlags.NoCollide) == 0;
+		enabled = (node.Options & ScanFlags.NoCollide) == 0;
 		if (node.Index > 0)
 		{
 			// node.Index is used here as the child count.

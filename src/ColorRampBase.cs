@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Representation of a colormap.
 /// </summary>
-internal abstract class ColorRampBase
+internal abstract partial class ColorRampBase
     : SerializableBase,
         INumber,
         ISerializable,
@@ -11,7 +11,7 @@ internal abstract class ColorRampBase
         IEquatable<INumber> {
     #region ZSource
     #region Visitable
-    public abstract ConfigValue ToConfigValue();
+    public virtual ConfigValue ToConfigValue() => ToConfig();
 
     public abstract Interval Domain {
         get;

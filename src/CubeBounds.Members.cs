@@ -22,3 +22,18 @@ internal readonly partial struct CubeBounds
     /// <summary>-1 when the boxes are apart, 1 when this box lies within other, otherwise 0 (Relate).</summary>
     public int Compare(CubeBounds other) => Relate(other);
 }
+
+internal readonly partial struct CubeBounds
+{
+    /// <summary>The smallest box holding this box and the point; an empty box becomes the point.</summary>
+    public CubeBounds Include(Edge point)
+    {
+        if (IsEmpty)
+            return new CubeBounds(point.X, point.Y, point.Z, point.X, point.Y, point.Z);
+        return new CubeBounds(Math.Min(MinX, point.X), Math.Min(MinY, point.Y), Math.Min(MinZ, point.Z),
+            Math.Max(MaxX, point.X), Math.Max(MaxY, point.Y), Math.Max(MaxZ, point.Z));
+    }
+
+    /// <summary>-1 apart, 1 inside other, 0 overlapping (Relate).</summary>
+    public int Classify(CubeBounds other) => Relate(other);
+}

@@ -1,7 +1,7 @@
 using System;
 
 [Tag, Flag, Inline]
-struct CubemapRect : IEquatable<CubemapRect>
+partial struct CubemapRect : IEquatable<CubemapRect>
 {
     public readonly Orientation Face;
     public readonly int Height;

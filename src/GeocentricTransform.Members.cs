@@ -99,4 +99,17 @@ internal sealed partial class GeocentricTransform
     {
         return Transform(position, corner);
     }
+
+    /// <summary>
+    /// The unit ellipsoid normal (the up direction) at the geodetic latitude and longitude (radians),
+    /// in geocentric coordinates, through the transform matrix if any.
+    /// </summary>
+    [HotPath]
+    public Vector3 GetVerticalShift(double latitude, double longitude)
+    {
+        double cosLat = Math.Cos(latitude);
+        double lon = longitude + meridianLongitude;
+        Vector3 normal = new Vector3(cosLat * Math.Cos(lon), cosLat * Math.Sin(lon), Math.Sin(latitude));
+        return hasTransform ? secondDerivedTransform.Transform(normal, 0.0).Normalize() : normal;
+    }
 }

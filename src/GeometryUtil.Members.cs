@@ -151,3 +151,11 @@ internal static partial class GeometryUtil
         return ap.Subtract(ab.Multiply(vb * denominator)).Subtract(ac.Multiply(vc * denominator)).Length;
     }
 }
+
+internal static partial class GeometryUtil
+{
+    /// <summary>The point at fraction t of the way from a to b.</summary>
+    public static Point2 Lerp(Point2 a, Point2 b, double t) => new Point2(a.X + (b.X - a.X) * t, a.Y + (b.Y - a.Y) * t);
+
+    public static Vector3 Lerp(Vector3 a, Vector3 b, double t) => a.Add(b.Subtract(a).Multiply(t));
+}

@@ -122,8 +122,8 @@ internal sealed class HeightmapDataset :
 		{
 			// A partial layout covers exactly samplesX × samplesY cells, while a full layout
 			// counts cell spans, one fewer than the samples each way.
-			if (Management.Layout == Visibility.Partial)
-				return RasterGridPosition.CreateRegion (Width, Height, Visibility.Partial);
+			if (Management.Layout == Visibility.Area)
+				return RasterGridPosition.CreateRegion (Width, Height, Visibility.Area);
 
 			return RasterGridPosition.CreateShaped (Topology, Width - 1, Height - 1, Visibility.Full);
 		}

@@ -24,7 +24,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		}
 		else
 		{
-			config = HeightmapFactory.Serializer.Get().MemoryOp.GetDescriptor().NewInstance().SetLong("width", Width).SetLong("height", Height).SetChild("coverage", ErrorFactory.Configurator.ToValue(fullCoverage ? Visibility.Full : Visibility.Clipped));
+			config = HeightmapFactory.Serializer.Get().MemoryOp.GetDescriptor().NewInstance().SetLong("width", Width).SetLong("height", Height).SetChild("coverage", ErrorFactory.Configurator.ToValue(fullCoverage ? Visibility.Area : Visibility.Clipped));
 		}
 		config.SetChild("layers", LayerSet.Configurator.ToValue(flags)).SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView((ISourced)this));
 		if ((Flags & (BufferOptions.Elevation | BufferOptions.Displacement)) != 0)
@@ -46,7 +46,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		{
 			if (fullCoverage)
 			{
-				return RasterGridPosition.CreateRegion(Width, Height, Visibility.Full);
+				return RasterGridPosition.CreateRegion(Width, Height, Visibility.Area);
 			}
 			// Clipped maps report one column and one row fewer than the grid.
 			return RasterGridPosition.CreateShaped(Topology, Width - 1, Height - 1, Visibility.Clipped);

@@ -3,7 +3,7 @@
 /// queries. Primary, Secondary, Bounds, Entries, Items and GetPositions are the names some callers
 /// use for Transform, Center, Extent, Triangles, Segments and GetPoints.
 /// </summary>
-internal interface IContainerNode2
+internal interface IContainerNode2 : IMeasureCalculator, IMeasureSource
 {
     Bounds32 Transform { get; }
 
@@ -18,8 +18,6 @@ internal interface IContainerNode2
     IReadOnlyArray<Size2> Segments { get; }
 
     IReadOnlyArray<int> Indices { get; }
-
-    double GetRange(Box box, out Interval range);
 
     ISerializable Source();
 

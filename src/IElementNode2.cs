@@ -19,6 +19,9 @@ internal interface IElementNode2
     /// <summary>The unit of the node's coordinates, or null.</summary>
     UnitOfMeasure Metadata { get; }
 
+    /// <summary>The collision shape of the node, or null.</summary>
+    IContainerNode2 Container { get; }
+
     IMemberSymbol GetMesh(int index) => GetPart(index);
 
     IElementNode2 GetElement(int index) => GetChild(index);

@@ -157,7 +157,7 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 
 	public void Bind(ITree a, int b = 0)
 	{
-		LevelInfo level;
+		TreeLevel level;
 		if (a == null || (level = a.GetLevel(b)) == null)
 		{
 			this.tree = null;

@@ -491,7 +491,7 @@ internal sealed class GridProjection : ProjectedGeometryFactory
 /// Wraps another model with an affine matrix. Geometry-dependent results come through the base
 /// class, while lookups by coordinate go directly to the wrapped model.
 /// </summary>
-internal sealed class CompositeProjection : ProjectedGeometry
+internal sealed partial class CompositeProjection : ProjectedGeometry
 {
     private readonly bool _mirrored;
     private readonly GeocentricTransform _transform;

@@ -64,3 +64,14 @@ internal partial struct Matrix3
 
     public Point2 Transform(Point2 point, double w) => TransformPoint(point.X, point.Y, w);
 }
+
+internal partial struct Matrix3
+{
+    /// <summary>The zero matrix, used as "no map set".</summary>
+    public static readonly Matrix3 Empty = default(Matrix3);
+
+    /// <summary>The projective map of the unit square onto the quad p00, p10, p11, p01 (men).</summary>
+    public static Matrix3 FromCorners(Point2 p00, Point2 p10, Point2 p11, Point2 p01) => men(p00, p10, p11, p01);
+
+    public Point2 Map(double x, double y, double w) => TransformPoint(x, y, w);
+}

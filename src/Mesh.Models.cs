@@ -40,6 +40,9 @@ internal sealed partial class Mesh : IPatch
         return patch;
     }
 
+    /// <summary>The number of vertices.</summary>
+    public int Count => vertexCount;
+
     public bool HasAttribute(VertexAttribute attribute)
     {
         return arrays.ContainsKey(attribute);

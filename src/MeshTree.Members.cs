@@ -31,10 +31,14 @@ internal sealed partial class MeshTree
         return shadowDown[key] < 0 && shadowDown[key | 1] < 0 && shadowDown[key | 2] < 0 && shadowDown[key | 3] < 0;
     }
 
-    /// <summary>Sets the culled-direction bits 3..6 of a node to the low four bits of mask; 15 culls it fully.</summary>
-    public void SetCulledMask(int node, int mask)
-    {
-        int bits = Culling.Get(node, 0);
-        Culling.Put(node, (bits & ~120) | (mask & 15) << 3);
-    }
+    /// <summary>Flags the culled directions of a node in the flag table (SetFlags); 15 flags it fully.</summary>
+    public void SetCulledMask(int node, int mask) => SetFlags(node, mask);
+
+    /// <summary>Flags the given edge directions of a node (SetFlags).</summary>
+    public void MarkEdges(int node, int mask) => SetFlags(node, mask);
+
+    /// <summary>Marks a node as emitted in the flag table (SetMarks).</summary>
+    public void Mark(int node) => SetMarks(node);
+
+    public void MarkPending(int node) => SetMarks(node);
 }

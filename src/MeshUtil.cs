@@ -99,4 +99,16 @@ internal static class MeshUtil
             directions.SetVec3(i, Converter.ToVector32(direction).Normalize());
         }
     }
+
+    /// <summary>
+    /// The distance from a point to a shape placed by transform (shape space into the point's), when
+    /// below maxDistance; otherwise maxDistance. The result is not below minDistance.
+    /// </summary>
+    public static double SphereSweepHit(Vector3 point, double maxDistance, double minDistance, IMeasureCalculator shape, Affine3d transform)
+    {
+        double localMin = transform.UnscaleLength(minDistance);
+        double localMax = maxDistance == double.MaxValue ? double.MaxValue : transform.UnscaleLength(maxDistance);
+        double hit = shape.SweepDistance(transform.InverseTransformPoint(point), localMax, localMin);
+        return hit >= localMax ? maxDistance : MathUtil.Max(minDistance, transform.ScaleLength(hit));
+    }
 }

@@ -29,6 +29,9 @@ internal sealed class ModelNode : IElementNode2
 
     public UnitOfMeasure Unit { get; set; }
 
+    /// <summary>The collision shape of the node, or null.</summary>
+    public IContainerNode2 Container { get; set; }
+
     public UnitMap SourceUnits { get; set; }
 
     public UnitMap TargetUnits { get; set; }

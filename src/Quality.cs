@@ -3,7 +3,7 @@
 /// </summary>
 internal enum Quality
 {
-	Low = 0, Medium, High, Ultra,
+	Low = 0, Medium, High, Ultra, Highest = Ultra,
 	// The same four values read as the triangle modes of an index buffer.
 	Strip = Low, List = Medium, Sector = High, Packed = Ultra
 }

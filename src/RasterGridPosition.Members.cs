@@ -27,3 +27,9 @@ partial struct RasterGridPosition
 
     public Orientation MaxFace => SecondaryFace;
 }
+
+partial struct RasterGridPosition
+{
+    /// <summary>The power-of-two size bound of the grid, from which the zoom level is computed.</summary>
+    public int ZoomIndex => Extent;
+}

@@ -4,7 +4,7 @@ using System;
 /// Base for every scalar noise node. Each combinator wraps the receiver in a new node and passes it
 /// through Unit(), so subclasses that override Zero() can simplify the result.
 /// </summary>
-internal abstract class ScalarNodeBase : ValueFunctionBase<double>, IScalarFunction, IGenericArithmetic<double, IScalarFunction>, INumericValue<double>, IValueMarker, ISerializable, IFactory, IEquatable<IValueMarker>
+internal abstract partial class ScalarNodeBase : ValueFunctionBase<double>, IScalarFunction, IGenericArithmetic<double, IScalarFunction>, INumericValue<double>, IValueMarker, ISerializable, IFactory, IEquatable<IValueMarker>
 {
     public static IBinder<IScalarFunction> NodeRegistry => Runtime2.Holder.GetInstance();
 
@@ -75,7 +75,7 @@ internal abstract class ScalarNodeBase : ValueFunctionBase<double>, IScalarFunct
         return new ScalarOpFunction(this, Level2.Log, null).Unit();
     }
 
-    public virtual IScalarFunction Maximum(IScalarFunction other)
+    public virtual IScalarFunction Subtract(IScalarFunction other)
     {
         return new ScalarOpFunction(this, Level2.Max, other).Unit();
     }
@@ -161,7 +161,7 @@ internal abstract class ScalarNodeBase : ValueFunctionBase<double>, IScalarFunct
         return MathUtil.NearlyEqual(a, b);
     }
 
-    protected sealed override double NegateValue(double value)
+    protected sealed override double Inverse(double value)
     {
         return -value;
     }

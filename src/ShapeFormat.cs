@@ -7,6 +7,15 @@ internal static class ShapeFormat
     /// <summary>Writes the object with its type name and schema version.</summary>
     public static void Write(ISerializable value, BinaryStream stream) => new BinaryStream2(stream).WriteObject(value);
 
+    /// <summary>The binary form of an int: four bytes.</summary>
+    public static readonly IDeserializer<int> Int = new Int32Serializer();
+
+    /// <summary>An object reader over the stream.</summary>
+    public static BinaryStream2 CreateValueReader(BinaryStream stream) => new BinaryStream2(stream);
+
+    /// <summary>An object writer over the stream.</summary>
+    public static BinaryStream2 CreateWriter(BinaryStream stream) => new BinaryStream2(stream);
+
     /// <summary>An object writer over the stream.</summary>
     public static BinaryStream2 OpenWriter(BinaryStream stream) => new BinaryStream2(stream);
 
@@ -32,4 +41,11 @@ internal static class ShapeFormat
             file.Dispose();
         }
     }
+}
+
+internal sealed class Int32Serializer : SerializerBase<int>
+{
+    public override int ReadValue(BinaryStream2 stream) => stream.ReadInt32();
+
+    public override void WriteValue(BinaryStream2 stream, int value) => stream.WriteInt32(value);
 }

@@ -12,7 +12,8 @@ internal sealed class TexelBufferTypes : DescriptorBase<SampleLevel>
     /// <summary>The configuration type of texel buffer values.</summary>
     public ConfigType Type { get { return schema; } }
 
-    public IBinder<SampleLevel> Binder() { return this; }
+    /// <summary>The binder of texel buffer values: this descriptor.</summary>
+    public TexelBufferTypes Binder() { return this; }
 
     public override ConfigValue Serialize(SampleLevel value)
     {

@@ -5,3 +5,9 @@ internal partial struct Vector3
 
     public Vector3 ScaleBy(double factor) => Scale(factor);
 }
+
+internal partial struct Vector3
+{
+    /// <summary>The barycentric blend of three values with X, Y and Z as their weights.</summary>
+    public double Interpolate(double a, double b, double c) => X * a + Y * b + Z * c;
+}

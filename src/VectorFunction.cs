@@ -4,7 +4,7 @@ using System;
 /// This is the base for vector-valued noise. Arithmetic builds operator nodes and immediately
 /// simplifies them through Unit.
 /// </summary>
-internal abstract class VectorFunction : ValueFunctionBase<Vector3>, IVectorFunction, IGenericArithmetic<Vector3, IVectorFunction>, INumericValue<Vector3>, IValueMarker, ISerializable, IFactory, IEquatable<IValueMarker>
+internal abstract partial class VectorFunction : ValueFunctionBase<Vector3>, IVectorFunction, IGenericArithmetic<Vector3, IVectorFunction>, INumericValue<Vector3>, IValueMarker, ISerializable, IFactory, IEquatable<IValueMarker>
 {
     static public IBinder<IVectorFunction> Registry
     {
@@ -80,7 +80,7 @@ internal abstract class VectorFunction : ValueFunctionBase<Vector3>, IVectorFunc
         return a.Equals(b);
     }
 
-    protected sealed override Vector3 Negative(Vector3 a)
+    protected sealed override Vector3 Inverse(Vector3 a)
     {
         return a.Scale(-1.0);
     }

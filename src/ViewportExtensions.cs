@@ -17,25 +17,25 @@ internal static class ViewportExtensions
       scale = Point2.Zero;
       offset = Point2.Zero;
       Matrix3 matrix = origin.Matrix;
-      if (matrix.Equals(Matrix3.Identity) || !MathUtil.AreClose(matrix.M12, 0.0) || !MathUtil.AreClose(matrix.M21, 0.0) || !MathUtil.AreClose(matrix.M31, 0.0) || !MathUtil.AreClose(matrix.M32, 0.0) || !MathUtil.AreClose(matrix.M33, 1.0) || MathUtil.AreClose(matrix.M11, 0.0) || MathUtil.AreClose(matrix.M22, 0.0))
+      if (matrix.Equals(Matrix3.Identity) || !MathUtil.AreClose(matrix.M01, 0.0) || !MathUtil.AreClose(matrix.M10, 0.0) || !MathUtil.AreClose(matrix.M20, 0.0) || !MathUtil.AreClose(matrix.M21, 0.0) || !MathUtil.AreClose(matrix.M22, 1.0) || MathUtil.AreClose(matrix.M00, 0.0) || MathUtil.AreClose(matrix.M11, 0.0))
       {
          return false;
       }
       // Uniform means equal magnitudes, so a flipped axis still passes here and is judged by
       // allowNegative.
-      if (!allowNonUniform && !MathUtil.AreClose(MathUtil.Abs(matrix.M11), MathUtil.Abs(matrix.M22)))
+      if (!allowNonUniform && !MathUtil.AreClose(MathUtil.Abs(matrix.M00), MathUtil.Abs(matrix.M11)))
       {
          return false;
       }
       if (!allowNegative)
       {
-         if (matrix.M11 < 0.0 || matrix.M22 < 0.0)
+         if (matrix.M00 < 0.0 || matrix.M11 < 0.0)
          {
             return false;
          }
       }
-      scale = new Point2(matrix.M11, matrix.M22);
-      offset = new Point2(matrix.M13, matrix.M23);
+      scale = new Point2(matrix.M00, matrix.M11);
+      offset = new Point2(matrix.M02, matrix.M12);
       return true;
    }
 

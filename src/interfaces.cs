@@ -665,6 +665,8 @@ internal interface IVector : IVisitable
     void Normalize();
     [HotPath]
     IVector Remove(IVector other);
+    /// <summary>Brings derived data up to date after the vector changed.</summary>
+    void Update();
 }
 
 internal interface IScalar
@@ -723,7 +725,7 @@ internal interface IUpdatable2 : IVisitable, IBoundsProvider
     void WriteVertices(int start, int count, int[] indices = null);
 }
 
-internal interface INumber : ISerializable, IFactory, System.IEquatable<INumber>
+internal partial interface INumber : ISerializable, IFactory, System.IEquatable<INumber>
 {
     Interval Unit { get; }
     long ColorAt(double position);

@@ -1,0 +1,5 @@
+partial struct CubemapRect
+{
+    /// <summary>The rectangle on the face (AsRectangle).</summary>
+    public Rect Bounds => AsRectangle;
+}
