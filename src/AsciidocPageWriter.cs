@@ -936,14 +936,14 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     {
     }
 
-    public void Visit(RealLiteral node, object context)
+    public void Visit(RealLiteralNode node, object context)
     {
       // Single-precision values are written in invariant format; double-precision values also use
       // round-trip formatting.
-      Adoc.Write(TextBuilder.FormatDouble(node.Number.Data, node.IsSingle.Data ? NumberStyle.Invariant : NumberStyle.Invariant | NumberStyle.RoundTrip), false);
+      Adoc.Write(TextBuilder.FormatDouble(node.Value.Data, !node.IsDouble.Data ? NumberStyle.Invariant : NumberStyle.Invariant | NumberStyle.RoundTrip), false);
     }
 
-    public void Visit(ListLiteral node, object context)
+    public void Visit(SwitchSection node, object context)
     {
       throw NotExpected();
     }
@@ -953,7 +953,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       throw NotExpected();
     }
 
-    public void Visit(TupleNode node, object context)
+    public void Visit(SwitchNode node, object context)
     {
       throw NotExpected();
     }
@@ -1013,7 +1013,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       throw NotExpected();
     }
 
-    public void Visit(StringLiteral node, object context)
+    public void Visit(StringLiteralNode node, object context)
     {
       string text = node.Text.Value;
       if (text.Contains("+++"))
@@ -1042,7 +1042,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       throw NotExpected();
     }
 
-    public void Visit(ParenthesizedNode node, object context)
+    public void Visit(lv node, object context)
     {
       throw NotExpected();
     }
@@ -1061,22 +1061,22 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     {
     }
 
-    public void Visit(RecordNode node, object context)
+    public void Visit(TryNode node, object context)
     {
       throw NotExpected();
     }
 
-    public void Visit(JumpNode node, object context)
+    public void Visit(ReturnNode node, object context)
     {
       throw NotExpected();
     }
 
-    public void Visit(LabelNode node, object context)
+    public void Visit(CaseLabel node, object context)
     {
       throw NotExpected();
     }
 
-    public void Visit(ExtensionNode node, object context)
+    public void Visit(AttributeSection node, object context)
     {
       throw NotExpected();
     }
@@ -1177,10 +1177,10 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     {
       switch (node.AccessorKind.Data)
       {
-        case UnaryOperatorKind.Negate:
+        case UnaryOperator.Negate:
           Adoc.Write("-", false);
           break;
-        case UnaryOperatorKind.BitwiseNot:
+        case UnaryOperator.BitwiseNot:
           Adoc.Write("~", false);
           break;
         default:

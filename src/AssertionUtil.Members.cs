@@ -6,7 +6,7 @@ internal static partial class AssertionUtil
     /// </summary>
     public static bool IsValidAssertionStatement(Statement2 statement)
     {
-        if (statement is ThrowNode || IsAssertCall(statement))
+        if (statement is lv || IsAssertCall(statement))
             return true;
         ConditionNode condition = statement as ConditionNode;
         if (condition == null)

@@ -6,7 +6,7 @@ using System.Text;
 /// order, length-prefixed arrays and strings (a length of -1 stands for null), and
 /// <see cref="ISerializable"/> objects stored as their type name, schema version and encoded state.
 /// </summary>
-internal sealed class BinaryStream2
+internal sealed partial class BinaryStream2
 {
     private readonly BinaryStream stream;
 

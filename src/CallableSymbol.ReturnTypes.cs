@@ -77,3 +77,12 @@ internal sealed partial class CompositeExpression
         return type;
     }
 }
+
+internal sealed partial class PropertyAccessor
+{
+    /// <summary>A unary operation has the type of its operand.</summary>
+    protected override LookupResult ComputeReturnType()
+    {
+        return Value.Target.ReturnType;
+    }
+}

@@ -4,7 +4,7 @@ using System;
 /// Base of the integer vertex component writers: Emit puts components into the attached buffer,
 /// EmitTo writes them to the attached stream. Float components are quantized to the component type.
 /// </summary>
-internal abstract class CoordWriterBase : IVertexElementWriter
+internal abstract class CoordWriterBase : IVertexElementWriter, IDrawable
 {
     protected ByteBuffer buffer;
     protected BinaryStream stream;
@@ -35,6 +35,32 @@ internal abstract class CoordWriterBase : IVertexElementWriter
     {
         buffer = null;
         stream = null;
+    }
+
+    /// <summary>Writes float components to the attached stream, or else to the attached buffer.</summary>
+    public void SetColor(float red, float green = 0f, float blue = 0f, float alpha = 0f)
+    {
+        if (stream != null)
+        {
+            EmitTo(red, green, blue, alpha);
+        }
+        else
+        {
+            Emit(red, green, blue, alpha);
+        }
+    }
+
+    /// <summary>Writes int components to the attached stream, or else to the attached buffer.</summary>
+    public void SetPosition(int x, int y = 0, int z = 0, int w = 0)
+    {
+        if (stream != null)
+        {
+            EmitTo(x, y, z, w);
+        }
+        else
+        {
+            Emit(x, y, z, w);
+        }
     }
 
     public abstract void Emit(int x, int y = 0, int z = 0, int w = 0);

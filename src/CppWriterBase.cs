@@ -968,7 +968,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         if(statement is ListNode3)
             return true;
 
-        var tryStatement = statement as TryStatement;
+        var tryStatement = statement as TryNode;
         if(tryStatement != null)
             return CollectFieldInitializers((Statement2)tryStatement.Body.Value, skipped, initializers);
 
@@ -1575,12 +1575,12 @@ internal abstract partial class CppWriterBase : SourceWriterBase
             Writer2.CloseBracket();
     }
 
-    public override void Visit(DoubleLiteral node, object options)
+    public override void Visit(RealLiteralNode node, object options)
     {
         EmitDoubleWithSuffix(node, "f", null, true);
     }
 
-    public sealed override void Visit(StringLiteral node, object options)
+    public sealed override void Visit(StringLiteralNode node, object options)
     {
         string text = MaybeObfuscateName(node.Text.Value);
         bool narrow = true;
@@ -1644,7 +1644,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         EmitEmbeddedStatement(node.Body.Value, null);
     }
 
-    public sealed override void Visit(ReturnStatement node, object options)
+    public sealed override void Visit(ReturnNode node, object options)
     {
         Writer2.Write("return");
         if(node.Expression.HasValue)
@@ -1655,7 +1655,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         Writer2.WriteLine(";");
     }
 
-    public sealed override void Visit(TryStatement node, object options)
+    public sealed override void Visit(TryNode node, object options)
     {
         BlockContext placement = node.Placement;
         // Any placement other than Block gets its own braces and a prologue.

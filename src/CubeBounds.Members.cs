@@ -36,4 +36,7 @@ internal readonly partial struct CubeBounds
 
     /// <summary>-1 apart, 1 inside other, 0 overlapping (Relate).</summary>
     public int Classify(CubeBounds other) => Relate(other);
+
+    /// <summary>-1 when the boxes share no point; otherwise 0 or 1 as Relate gives.</summary>
+    public int FindIntersection(CubeBounds other) => Relate(other);
 }

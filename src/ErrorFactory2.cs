@@ -20,7 +20,7 @@ internal static class ErrorFactory2
 
     public static ItemListNode ConvertExpression(this ContractExpression expression)
     {
-        ContractNode node;
+        Statement3 node;
         if (expression is ContractCompare compare)
         {
             var binary = new BinaryExpression3();
@@ -28,11 +28,11 @@ internal static class ErrorFactory2
             binary.Operand.Target = Convert(compare.Operand);
             if (compare.IsGreater)
             {
-                binary.Operator.Value = compare.IsOrEqual ? CompareOperator.GreaterOrEqual : CompareOperator.Greater;
+                binary.Operator.Value = compare.IsOrEqual ? BinaryOperator.GreaterThanOrEqual : BinaryOperator.GreaterThan;
             }
             else
             {
-                binary.Operator.Value = compare.IsOrEqual ? CompareOperator.LessOrEqual : CompareOperator.Less;
+                binary.Operator.Value = compare.IsOrEqual ? BinaryOperator.LessThanOrEqual : BinaryOperator.LessThan;
             }
         }
         else if (expression is ContractInterval interval)
@@ -126,7 +126,7 @@ internal static class ErrorFactory2
             }
             else
             {
-                var typeSymbol = classSymbol.Kind == 0 ? (TypeSymbol2)new ClassSymbol2() : new InterfaceSymbol();
+                var typeSymbol = classSymbol.Kind == 0 ? (TypeSymbol2)new ClassSymbol2() : new AnnotatedNode();
                 declaration = typeSymbol;
                 foreach (var baseType in classSymbol.BaseTypes)
                 {
@@ -533,7 +533,7 @@ internal static class ErrorFactory2
             // express; any other operator is rejected.
             if (binary.Operator == 0)
             {
-                conditional.Separator.Value = ContractOperator.Add;
+                conditional.Separator.Value = ArithmeticOperator.Add;
             }
             else
             {
@@ -572,7 +572,7 @@ internal static class ErrorFactory2
             for (var i = 1; i < name.Source.PartCount; i++)
             {
                 var part = name.Source.GetPart(i);
-                result = new QualifiedExpression(result, (Context)part.ToString());
+                result = new TypedExpression(result, (Context)part.ToString());
             }
 
             result.SetScope(operand);
@@ -769,10 +769,10 @@ internal static class ErrorFactory2
             result.Result.Target = ConvertName(arrayType.ElementType);
             if (creation.Arguments == null)
             {
-                // Example: for a rank-2 creation with no initializer, Position is 1 and Length
+                // Example: for a rank-2 creation with no initializer, Position is 1 and Receiver
                 // holds the one length expression.
                 result.Position.Value = arrayType.Rank - 1;
-                result.Length.Target = ConvertType(creation.Length);
+                result.Receiver.Target = ConvertType(creation.Length);
             }
             else
             {
@@ -991,11 +991,11 @@ internal static class ErrorFactory2
         // The this modifier takes priority, so RefKind is ignored for extension receivers.
         if (parameter.IsThis)
         {
-            result.Direction.Value = ParameterDirection.This;
+            result.ParameterKind.Value = lg.This;
         }
         else
         {
-            result.Direction.Value = parameter.RefKind < 0 ? ParameterDirection.Out : parameter.RefKind > 0 ? ParameterDirection.Ref : ParameterDirection.None;
+            result.ParameterKind.Value = parameter.RefKind < 0 ? lg.Out : parameter.RefKind > 0 ? lg.Ref : lg.Value;
         }
 
         result.Type.Target = ConvertName(parameter.Type);
@@ -1003,9 +1003,9 @@ internal static class ErrorFactory2
         return result;
     }
 
-    private static MemberGroupNode Convert(this MemberGroup group)
+    private static AttributeSection Convert(this MemberGroup group)
     {
-        var result = new MemberGroupNode();
+        var result = new AttributeSection();
         foreach (var member in group.Members)
         {
             result.Members.Add(ConvertMemberDeclaration(member));
@@ -1155,7 +1155,7 @@ internal static class ErrorFactory2
     private static SwitchNode Convert(this SwitchStatement statement)
     {
         var result = new SwitchNode();
-        result.Expression.Target = ConvertType(statement.Expression);
+        result.Selector.Target = ConvertType(statement.Expression);
         // Case labels that have no statements are collected and fall through into the next case
         // that has statements; together they form one section with several labels.
         var pending = new System.Collections.Generic.List<SwitchCase>();
@@ -1191,9 +1191,9 @@ internal static class ErrorFactory2
         return result;
     }
 
-    private static ThrowNode Convert(this ThrowStatement statement)
+    private static lv Convert(this ThrowStatement statement)
     {
-        var result = new ThrowNode();
+        var result = new lv();
         result.Value.Target = statement.Value4?.ConvertType();
         result.SetScope(statement);
         return result;

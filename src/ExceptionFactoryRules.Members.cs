@@ -15,7 +15,7 @@ internal sealed partial class ExceptionFactoryRules
             if ((c = method.Scope4.Value.Declaration) == null || !c.IsDerivedFrom(WellKnownNames.ExceptionType))
                 return;
 
-            if (!(x.Parent is ThrowNode))
+            if (!(x.Parent is lv))
                 Reporter.Report(x, true, DiagnosticSeverity.Suggestion, "Result of exception factory method must be thrown!");
         }
     }

@@ -48,6 +48,8 @@ internal partial interface IBinder<T0>
 
     ConfigValue ToDocumentArray(T0[] values) => SerializeArray(values);
 
+    ConfigValue Serialize(T0[] values) => SerializeArray(values);
+
     /// <summary>The value written as config source text.</summary>
     string ToText(T0 value) => Serialize(value)?.ToString();
 

@@ -4,6 +4,7 @@ internal interface INodeVisitor2
     void Visit(AnnotatedNode node, object state);
     void Visit(ArrayTypeReference node, object state);
     void Visit(AttributedSymbol node, object state);
+    void Visit(AttributeSection node, object state);
     void Visit(BinaryExpression2 node, object state);
     void Visit(BinaryExpression3 node, object state);
     void Visit(BinaryOperation node, object state);
@@ -12,6 +13,7 @@ internal interface INodeVisitor2
     void Visit(BranchNode node, object state);
     void Visit(BreakStatement node, object state);
     void Visit(CallableSymbol node, object state);
+    void Visit(CaseLabel node, object state);
     void Visit(ChildSequence node, object state);
     void Visit(ClassSymbol2 node, object state);
     void Visit(ClassSymbol3 node, object state);
@@ -50,6 +52,7 @@ internal interface INodeVisitor2
     void Visit(LeafNode node, object state);
     void Visit(ListNode3 node, object state);
     void Visit(LookupResult node, object state);
+    void Visit(lv node, object state);
     void Visit(LoopStatement node, object state);
     void Visit(MaxSizeExpression node, object state);
     void Visit(MemberGroup2 node, object state);
@@ -75,8 +78,10 @@ internal interface INodeVisitor2
     void Visit(QualifiedName node, object state);
     void Visit(ReferenceBase node, object state);
     void Visit(ReferenceExpression node, object state);
+    void Visit(RealLiteralNode node, object state);
     void Visit(ReferenceLeaf node, object state);
     void Visit(ReferenceNode2 node, object state);
+    void Visit(ReturnNode node, object state);
     void Visit(ReturnStatement2 node, object state);
     void Visit(ScopeNode node, object state);
     void Visit(Sequence node, object state);
@@ -85,7 +90,10 @@ internal interface INodeVisitor2
     void Visit(Statement2 node, object state);
     void Visit(Statement3 node, object state);
     void Visit(StructDeclaration node, object state);
+    void Visit(StringLiteralNode node, object state);
     void Visit(Symbol node, object state);
+    void Visit(SwitchNode node, object state);
+    void Visit(SwitchSection node, object state);
     void Visit(TernaryOperation node, object state);
     void Visit(TextFilterNode node, object state);
     void Visit(TextNode3 node, object state);
@@ -95,6 +103,7 @@ internal interface INodeVisitor2
     void Visit(TypeFilterNode node, object state);
     void Visit(TypeLookupNode node, object state);
     void Visit(TypeOperand node, object state);
+    void Visit(TryNode node, object state);
     void Visit(TypeReference node, object state);
     void Visit(TypeSymbol2 node, object state);
     void Visit(TypeSymbol3 node, object state);

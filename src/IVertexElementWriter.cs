@@ -13,4 +13,8 @@ internal interface IVertexElementWriter
     void Emit(int x, int y = 0, int z = 0, int w = 0);
 
     void Emit(float x, float y = 0f, float z = 0f, float w = 0f);
+
+    void Attach(BinaryStream stream) => SetLine(stream);
+
+    void Detach() => Draw();
 }

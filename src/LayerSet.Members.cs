@@ -1,5 +1,21 @@
 internal static partial class LayerSet
 {
-    /// <summary>The base-two logarithm of a layer's cell count (a power of two).</summary>
+    /// <summary>The level n of a layer with count samples per edge (2^n + 1): the floor of log2(count).</summary>
     public static int Log2(int count) => MathUtil.Log2((long)count);
+
+    /// <summary>
+    /// The cube units per cell of a layer with count samples per edge (2^n + 1): faces span 2^30
+    /// units, so 2^(30 - n).
+    /// </summary>
+    public static int ScaleForCount(int count) => 1 << (30 - MathUtil.Log2((long)(count - 1)));
+
+    /// <summary>
+    /// The samples along the edge of the square that holds a width by height grid: a power of two
+    /// plus one, e.g. 513 for 513 by 300 or for a size of 400 (height 0).
+    /// </summary>
+    public static int CountCells(int width, int height)
+    {
+        int samples = MathUtil.Max(width, height);
+        return samples <= 1 ? samples : MathUtil.NextPowerOfTwo(samples - 1) + 1;
+    }
 }

@@ -1,6 +1,6 @@
 /// <summary>
 /// The category of a callable node: the operator precedence class of an operation, from Primary
-/// (binds tightest) to Assignment, or how an accessor reaches its property.
+/// (binds tightest) to Assignment.
 /// </summary>
 internal enum LiteralKind
 {
@@ -19,7 +19,8 @@ internal enum LiteralKind
     LogicalOr,
     Conditional,
     Assignment,
-    Read,
-    Write,
-    Forwarded,
+    // Names other nodes give these classes: a prefix unary operation, a postfix one, an 'is' test.
+    Read = Unary,
+    Write = Primary,
+    Forwarded = Relational,
 }

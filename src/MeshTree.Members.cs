@@ -41,4 +41,15 @@ internal sealed partial class MeshTree
     public void Mark(int node) => SetMarks(node);
 
     public void MarkPending(int node) => SetMarks(node);
+
+    /// <summary>The node in slot e of a node (GetNeighborRaw).</summary>
+    public int GetEdgeVertex(int node, int e) => GetNeighborRaw(node, e);
+
+    /// <summary>The node in slot j of an edge node (GetNeighborRaw); -1 when there is none.</summary>
+    public int GetVertexChild(int node, int j) => GetNeighborRaw(node, j);
+
+    public int GetLeaf(int node, int j) => GetNeighborRaw(node, j);
+
+    /// <summary>The child across edge e: -1 when it is culled, -2 when there is none (FindNeighbor).</summary>
+    public int GetEdgeChild(int node, int e) => FindNeighbor(node, e);
 }

@@ -88,25 +88,25 @@ abstract class NodeVisitor2 : DisposableBase, INodeVisitor2
     public virtual void Visit (ReturnStatement2 node, object state) { }
     public virtual void Visit (ThrowStatement2 node, object state) { }
     public virtual void Visit (ValueNode2 node, object state) { }
-    public virtual void Visit (LocalDeclaration node, object state) { }
-    public virtual void Visit (LabelStatement node, object state) { }
+    public virtual void Visit (lv node, object state) { }
+    public virtual void Visit (CaseLabel node, object state) { }
     public virtual void Visit (PairNode node, object state) { }
     public virtual void Visit (LoopStatement node, object state) { }
     public virtual void Visit (TypeLookupNode node, object state) { }
     public virtual void Visit (TypeFilterNode node, object state) { }
     public virtual void Visit (Defaults node, object state) { }
     public virtual void Visit (Statement2 node, object state) { }
-    public virtual void Visit (LockStatement node, object state) { }
+    public virtual void Visit (TryNode node, object state) { }
     public virtual void Visit (StructDeclaration node, object state) { }
-    public virtual void Visit (ObjectCreation node, object state) { }
-    public virtual void Visit (ParenthesizedExpression node, object state) { }
+    public virtual void Visit (SwitchNode node, object state) { }
+    public virtual void Visit (SwitchSection node, object state) { }
     public virtual void Visit (QualifiedName node, object state) { }
     public virtual void Visit (SingleTextNode node, object state) { }
     public virtual void Visit (FilterNodeBase node, object state) { }
-    public virtual void Visit (RangeExpression node, object state) { }
-    public virtual void Visit (ReferenceList node, object state) { }
-    public virtual void Visit (VariableDeclaration node, object state) { }
-    public virtual void Visit (ExpressionStatement node, object state) { }
+    public virtual void Visit (RealLiteralNode node, object state) { }
+    public virtual void Visit (AttributeSection node, object state) { }
+    public virtual void Visit (StringLiteralNode node, object state) { }
+    public virtual void Visit (ReturnNode node, object state) { }
     public virtual void Visit (LookupResult node, object state) { }
     public virtual void Visit (DeclarationBase node, object state) { }
     public virtual void Visit (NamespaceNode2 node, object state) { }

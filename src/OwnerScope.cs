@@ -242,11 +242,11 @@ internal sealed class OwnerScope : Symbol, IOwner, IAnnotatable, ContextBase, IE
         /// <summary>
         /// A delegate whose initializer gives no result still counts as Mixed.
         /// </summary>
-        public override void Visit(DelegateNode node, object state)
+        public override void Visit(ParameterDeclaration node, object state)
         {
-            if (node.Initializer.IsNotDefault)
+            if (node.Modifiers.IsNotDefault)
             {
-                node.Initializer.Target.Accept(this, state);
+                node.Modifiers.Target.Accept(this, state);
             }
 
             if (result == default)
@@ -268,7 +268,7 @@ internal sealed class OwnerScope : Symbol, IOwner, IAnnotatable, ContextBase, IE
                 return;
             }
 
-            foreach (SwitchOption option in node.Options)
+            foreach (SwitchSection option in node.Sections)
             {
                 foreach (Statement2 statement in option.Statements)
                 {
@@ -286,11 +286,11 @@ internal sealed class OwnerScope : Symbol, IOwner, IAnnotatable, ContextBase, IE
             }
         }
 
-        public override void Visit(ConversionNode node, object state)
+        public override void Visit(ReferenceExpression node, object state)
         {
-            if (node.Operand.IsNotDefault)
+            if (node.Inner.IsNotDefault)
             {
-                node.Operand.Target.Accept(this, state);
+                node.Inner.Target.Accept(this, state);
             }
         }
 

@@ -12,7 +12,7 @@ internal sealed partial class Precondition
         Statement2 body = check.Expression.Target;
         if (body is ExceptionDocumentation block && block.Children.Count == 1)
             body = block.Children[0];
-        if (!(body is ThrowNode))
+        if (!(body is lv))
             return null;
         DeclarationBase owner = check.Owner;
         return new Precondition(check.Receiver.Target.ToSourceText(), new NoopStatement(), body.ToSourceText(), owner != null ? owner.Name.Target : null);

@@ -1,8 +1,8 @@
 
-internal sealed class PropertyAccessor : CallableSymbol
+internal sealed partial class PropertyAccessor : CallableSymbol
 {
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Value;
-    public readonly ReferenceNode.EnumReference<ml> AccessorKind;
+    public readonly ReferenceNode.EnumReference<UnaryOperator> AccessorKind;
 
     public override int ChildCount
     {
@@ -20,8 +20,8 @@ internal sealed class PropertyAccessor : CallableSymbol
         get
         {
             var kind = AccessorKind.StoredValue;
-            // Init is grouped with Set so both report as write accessors.
-            return kind == ml.Set || kind == ml.Init;
+            // Post-increment and post-decrement rank as primary expressions.
+            return kind == UnaryOperator.PostIncrement || kind == UnaryOperator.PostDecrement;
         }
     }
 
@@ -31,15 +31,15 @@ internal sealed class PropertyAccessor : CallableSymbol
         {
             switch (AccessorKind.StoredValue)
             {
-                case ml.Get:
-                case ml.ExpressionGet:
-                case ml.RefGet:
-                case ml.ReadonlyGet:
-                case ml.Add:
-                case ml.Remove:
+                case UnaryOperator.Plus:
+                case UnaryOperator.Negate:
+                case UnaryOperator.Not:
+                case UnaryOperator.Complement:
+                case UnaryOperator.PreIncrement:
+                case UnaryOperator.PreDecrement:
                     return LiteralKind.Read;
-                case ml.Set:
-                case ml.Init:
+                case UnaryOperator.PostIncrement:
+                case UnaryOperator.PostDecrement:
                     return LiteralKind.Write;
             }
 
@@ -55,9 +55,9 @@ internal sealed class PropertyAccessor : CallableSymbol
         {
             var arity = 0;
             var kind = AccessorKind.StoredValue;
-            // Add, Remove, Set and Init take one implicit value parameter on top of the inner
-            // callable's arity; for example, a Set over a callable of arity 1 gives 2.
-            if (kind == ml.Add || kind == ml.Remove || kind == ml.Set || kind == ml.Init)
+            // Increments and decrements take one implicit value parameter on top of the inner
+            // callable's arity; for example, a post-increment over a callable of arity 1 gives 2.
+            if (kind == UnaryOperator.PreIncrement || kind == UnaryOperator.PreDecrement || kind == UnaryOperator.PostIncrement || kind == UnaryOperator.PostDecrement)
             {
                 arity++;
             }
@@ -69,7 +69,7 @@ internal sealed class PropertyAccessor : CallableSymbol
 
     public PropertyAccessor()
     {
-        AccessorKind = new ReferenceNode.EnumReference<ml>(this);
+        AccessorKind = new ReferenceNode.EnumReference<UnaryOperator>(this);
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
 
@@ -99,11 +99,11 @@ internal sealed class PropertyAccessor : CallableSymbol
 
     public override Expression2 GetFallback()
     {
-        nn kind;
-        // Only expression-bodied getters supply a fallback; every other kind returns null.
-        if (AccessorKind.StoredValue == ml.ExpressionGet)
+        IndexKind kind;
+        // Only negation supplies a fallback (a negated contract value); every other kind returns null.
+        if (AccessorKind.StoredValue == UnaryOperator.Negate)
         {
-            kind = default(nn);
+            kind = default(IndexKind);
         }
         else
         {

@@ -2,6 +2,9 @@ using System;
 
 internal static partial class ResolutionUtil
 {
+    /// <summary>Same as <see cref="Classify"/>: the transform of an axis-aligned scale, or -1.</summary>
+    public static int FromScale(double sdx, double rdx, double sdy, double rdy) => Classify(sdx, rdx, sdy, rdy);
+
     /// <summary>
     /// Turns the point (x, y) about the centre (centerX, centerY) by the quarter turns of the
     /// transform; Rotate90 sends the x axis to the y axis. Other codes leave the point unchanged.

@@ -176,11 +176,11 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         // The scalar node registry precedes the scalar function kinds, and the vector function
         // registry likewise precedes the vector functions.
         ScalarNodeBase.NodeRegistry.Initialize();
-        CellularFunction.CellularTypeInfo.Initialize();
-        ClampFunction.ClampTypeInfo.Initialize();
-        LinearFunction.LinearTypeInfo.Initialize();
-        MultiRidgedFunction.MultiRidgedTypeInfo.Initialize();
-        MultiSumFunction.MultiSumTypeInfo.Initialize();
+        CellularNoise.CellularTypeInfo.Initialize();
+        ClampNoise.ClampTypeInfo.Initialize();
+        LinearNoise.LinearTypeInfo.Initialize();
+        RidgedMultiNoise.MultiRidgedTypeInfo.Initialize();
+        SummedOctaveNoise.MultiSumTypeInfo.Initialize();
         NanFunction.NanKind.Initialize();
         ScalarOpFunction.OpKind.Initialize();
         PerlinFunction.PerlinKind.Initialize();

@@ -11,6 +11,13 @@ internal sealed class TryNode : Statement2
 
     public override int ChildCount => 4;
 
+    // The writers and the dependency walk name the slots so.
+    public ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference Body => TryBody;
+    public ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference Handler => CatchBody;
+    public ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference Cleanup => FinallyBody;
+    public ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference Variable => CatchVariable;
+    public ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference CatchParameter => CatchVariable;
+
     public TryNode()
     {
         TryBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);

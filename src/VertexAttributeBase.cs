@@ -16,6 +16,8 @@ internal abstract class VertexAttributeBase<T> : IPatch
         Format = format;
     }
 
+    public T[] Values => Data;
+
     /// <summary>The number of elements.</summary>
     public int Count
     {

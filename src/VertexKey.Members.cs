@@ -41,4 +41,36 @@ internal sealed partial class VertexKey
         }
         return _edge.Z.CompareTo(other._edge.Z);
     }
+
+    /// <summary>The number of vertices the key covers: one per position.</summary>
+    public int VertexCount => positionIndex.Count;
+
+    /// <summary>
+    /// Reads the key's vertex data from the images into the mesh from vertex firstVertex on: positions,
+    /// and the normals, tangents, texture coordinates (aux: the second set) and colours the mesh holds.
+    /// </summary>
+    public void WriteVertices(ImageCache images, Mesh mesh, int firstVertex)
+    {
+        positionIndex.ReadInto(images, mesh.GetDoubles(VertexAttribute.Position), firstVertex * 3);
+        if (!normalIndex.IsEmpty && mesh.HasAttribute(VertexAttribute.Normal))
+        {
+            normalIndex.ReadInto(images, mesh.GetFloats(VertexAttribute.Normal), firstVertex * 3);
+        }
+        if (!tangentIndex.IsEmpty && mesh.HasAttribute(VertexAttribute.Tangent))
+        {
+            tangentIndex.ReadInto(images, mesh.GetFloats(VertexAttribute.Tangent), firstVertex * 3);
+        }
+        if (!texCoordIndex.IsEmpty && mesh.HasAttribute(VertexAttribute.TexCoord))
+        {
+            texCoordIndex.ReadInto(images, mesh.GetFloats(VertexAttribute.TexCoord), firstVertex * 2);
+        }
+        if (!auxIndex.IsEmpty && mesh.HasAttribute(VertexAttribute.TexCoords2))
+        {
+            auxIndex.ReadInto(images, mesh.GetFloats(VertexAttribute.TexCoords2), firstVertex * 2);
+        }
+        if (!colorIndex.IsEmpty && mesh.HasAttribute(VertexAttribute.Color))
+        {
+            colorIndex.ReadInto(images, mesh.GetColors(VertexAttribute.Color), firstVertex);
+        }
+    }
 }

@@ -8,6 +8,7 @@ internal partial class VertexLayout
 
     private readonly VertexElement[] elements;
     private readonly int stride;
+    private CoordWriterBase[] writers;
 
     private VertexLayout(VertexElement[] elements, int stride)
     {
@@ -34,7 +35,50 @@ internal partial class VertexLayout
         }
     }
 
+    /// <summary>The bytes the elements take without the padding.</summary>
+    public int PackedSize => Size;
+
     public VertexElement GetElement(int index) => elements[index];
+
+    /// <summary>
+    /// The writer of an element's components, made on first use and kept, so a writer attached to a
+    /// stream stays attached across calls. Colour and the N usages are normalized.
+    /// </summary>
+    public IVertexElementWriter GetWriter(int index)
+    {
+        if (writers == null)
+        {
+            writers = new CoordWriterBase[elements.Length];
+        }
+        if (writers[index] == null)
+        {
+            VertexElement e = elements[index];
+            bool normalized = e.Usage == Direction2.Color || e.Usage == Direction2.Short4N || e.Usage == Direction2.UByte4N;
+            switch (e.Type)
+            {
+                case ColorIndex.Byte:
+                case ColorIndex.SByte:
+                    writers[index] = new Int8Writer(e.Type == ColorIndex.SByte, e.Count, normalized, false);
+                    break;
+                case ColorIndex.Short:
+                case ColorIndex.UShort:
+                    writers[index] = new Int16Writer(e.Type == ColorIndex.Short, e.Count, normalized, false);
+                    break;
+                case ColorIndex.Int:
+                case ColorIndex.UInt:
+                    writers[index] = new Int32Writer(e.Type == ColorIndex.Int, e.Count);
+                    break;
+                case ColorIndex.Int10:
+                case ColorIndex.UInt10:
+                    writers[index] = new Packed10BitWriter(e.Type == ColorIndex.Int10, normalized, false);
+                    break;
+                default:
+                    writers[index] = new FloatWriter(e.Count);
+                    break;
+            }
+        }
+        return writers[index];
+    }
 
     /// <summary>Appends the element at the end of the vertex.</summary>
     public VertexLayout Add(VertexElement element)

@@ -190,7 +190,7 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 			double height = this.ranges[offset | 1] - this.heights[a];
 			offset += a;
 			Vector3 up = this.model.Evaluate(this.corners.Data[offset] >> this.shift, this.corners.Data[offset + 1] >> this.shift, this.corners.Data[offset + 2] >> this.shift);
-			b = ClipMaskExtensions.ComputeSphereMask(this.cursor, position, (double)radius, up.Multiply(height), b);
+			b = ClipMaskExtensions.ComputeMask(this.cursor, position, (double)radius, up.Multiply(height), b);
 		}
 		// A negative mask means the bounding sphere lies fully outside the cursor's clip region.
 		if (b < 0)

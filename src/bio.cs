@@ -462,7 +462,7 @@ internal static class ChannelScale
 /// hasTangents is set. A channel array stays null while every value in it is zero, and a null array
 /// reads as zeros everywhere.
 /// </summary>
-internal abstract class CurveBase : SerializableBase, IVectorLike, System.IEquatable<IVectorLike>, ISerializable, IFactory, ConfigBase
+internal abstract partial class CurveBase : SerializableBase, IVectorLike, System.IEquatable<IVectorLike>, ISerializable, IFactory, ConfigBase
 {
     protected int pointCount;
     /// <summary>

@@ -484,6 +484,8 @@ internal interface IGridBuffer : IAllocator, IBufferOwner, Disposable, IDisposab
 	/// A count of -1 is the default.
 	/// </summary>
 	ByteBuffer ReadRange(Anchor anchor, int count = -1);
+	/// <summary>Locks a range for writing (ReadRange): the returned buffer maps the range.</summary>
+	ByteBuffer Lock(Anchor anchor, int count = -1) => ReadRange(anchor, count);
 	/// <summary>
 	/// With the defaults (start 0, count -1) the call is meant to cover the whole buffer.
 	/// </summary>
@@ -527,6 +529,10 @@ internal interface IGridState
 	void InsertRange(int start, int count, int value = 0);
 	void RemoveRange(int start, int count);
 	void Reset();
+	/// <summary>Draws count vertices from start (SetRange).</summary>
+	void AssignVertices(int start, int count) => SetRange(start, count);
+	/// <summary>Draws count indices from start (InsertRange).</summary>
+	void AssignIndices(int start, int count, int value = 0) => InsertRange(start, count, value);
 }
 
 internal partial interface IGridCell : IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView

@@ -544,6 +544,8 @@ internal interface IReadOnlyList<T0> : ISequence<T0>, System.Collections.Generic
     T0 GetAt(int index);
     [HotPath]
     int IndexOf(T0 item);
+    int Count => Length;
+    T0 ItemAt(int index) => GetAt(index);
 }
 #endregion
 
@@ -737,7 +739,7 @@ internal partial interface INumber : ISerializable, IFactory, System.IEquatable<
     INumber Scale(double factor, double weight = 1d);
 }
 
-internal interface IVectorLike : System.IEquatable<IVectorLike>, ISerializable, IFactory, ConfigBase
+internal partial interface IVectorLike : System.IEquatable<IVectorLike>, ISerializable, IFactory, ConfigBase
 {
     [Indexed]
     Kind Category { get; }

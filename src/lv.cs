@@ -1,6 +1,6 @@
 /// <summary>
-/// An entry of a documentation list that names a type: the type reference, held as an expression
-/// (as the exception list of a declaration's documentation does).
+/// A throw statement of the code model, with the thrown value; a declaration's default signature
+/// holds one per documented exception type, throwing a reference to that type.
 /// </summary>
 internal sealed class lv : Statement2
 {
@@ -8,9 +8,18 @@ internal sealed class lv : Statement2
 
     public override int ChildCount => 1;
 
+    /// <summary>The thrown value, as the converter and the visitors name it.</summary>
+    public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Value => iwk;
+
     public lv()
     {
         iwk = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
+    }
+
+    public override void Accept(INodeVisitor2 visitor, object state = null)
+    {
+        base.Accept(visitor, state);
+        visitor.Visit(this, state);
     }
 
     public override Child GetChild(int index)

@@ -620,7 +620,7 @@ sealed partial class DependencyCollector : NodeVisitor2
         this.VisitOptional<ExceptionDocumentation>(node.RightBinding, state);
     }
 
-    public override void Visit(ExpressionStatement node, object state)
+    public override void Visit(ReturnNode node, object state)
     {
         this.VisitOptional<CallableSymbol>(node.Expression, state);
     }
@@ -630,24 +630,24 @@ sealed partial class DependencyCollector : NodeVisitor2
         this.VisitOptional<CallableSymbol>(node.Value, state);
     }
 
-    public override void Visit(CaseSection node, object state)
+    public override void Visit(SwitchSection node, object state)
     {
         this.VisitAll<Statement2>(node.Statements, state);
         this.VisitAll<CaseLabel>(node.Labels, state);
     }
 
-    public override void Visit(SwitchStatement node, object state)
+    public override void Visit(SwitchNode node, object state)
     {
         this.VisitOptional<CallableSymbol>(node.Selector, state);
-        this.VisitAll<CaseSection>(node.Sections, state);
+        this.VisitAll<SwitchSection>(node.Sections, state);
     }
 
-    public override void Visit(ValueStatement node, object state)
+    public override void Visit(lv node, object state)
     {
         this.VisitOptional<CallableSymbol>(node.Value, state);
     }
 
-    public override void Visit(ProtectedBlock node, object state)
+    public override void Visit(TryNode node, object state)
     {
         this.VisitOptional<ExceptionDocumentation>(node.Body, state);
         this.VisitOptional<ExceptionDocumentation>(node.Handler, state);

@@ -1,0 +1,28 @@
+/// <summary>
+/// A return statement of the code model, with its optional value.
+/// </summary>
+internal sealed class ReturnNode : Statement2
+{
+    public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Value;
+
+    public override int ChildCount => 1;
+
+    /// <summary>The returned value, as the writers name it.</summary>
+    public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Expression => Value;
+
+    public ReturnNode()
+    {
+        Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
+    }
+
+    public override void Accept(INodeVisitor2 visitor, object state = null)
+    {
+        base.Accept(visitor, state);
+        visitor.Visit(this, state);
+    }
+
+    public override Child GetChild(int index)
+    {
+        return index == 0 ? Value : null;
+    }
+}

@@ -1,0 +1,27 @@
+/// <summary>
+/// A string literal of the code model, holding its escaped text.
+/// </summary>
+internal sealed class StringLiteralNode : ReferenceBase
+{
+    public readonly ReferenceNode.ClassReference<string>.SetClassReference Text;
+
+    public override int ChildCount => 1;
+
+    public override LookupResult Target => new TypeReference(WellKnownNames.StringName);
+
+    public StringLiteralNode()
+    {
+        Text = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
+    }
+
+    public override void Accept(INodeVisitor2 visitor, object state = null)
+    {
+        base.Accept(visitor, state);
+        visitor.Visit(this, state);
+    }
+
+    public override Child GetChild(int index)
+    {
+        return index == 0 ? Text : null;
+    }
+}
