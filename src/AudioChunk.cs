@@ -8,6 +8,9 @@ internal sealed class AudioChunk
 {
     public const int MaxChannel = 16777215;
 
+    /// <summary>The licensed value table; filled when the terrain module starts, dropped at shutdown.</summary>
+    internal static int[] UnlockedValues;
+
     public readonly int[] Values;
 
     public readonly int Width;

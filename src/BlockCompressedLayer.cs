@@ -97,7 +97,7 @@ internal sealed class BlockLayerPool : BufferPool {
         return new BlockCompressedLayer(width, height, 0, width * channels, channels, arr);
     }
 
-    protected override int GetChannelCount(IBoundedLayout item) =>
+    protected override int GetKind(IBoundedLayout item) =>
         ((BlockCompressedLayer) item).Channels;
 
     [Constructor]

@@ -19,6 +19,10 @@ internal sealed partial class BlockStorage
 
     internal long AllocateBlock(long length) => ntr(length);
 
+    internal long Allocate(long length) => ntr(length);
+
+    internal void Free(long block) => apxc(block);
+
     /// <summary>
     /// Allocates a block of length bytes from the best-fitting free extent and returns its offset.
     /// </summary>

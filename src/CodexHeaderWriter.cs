@@ -905,7 +905,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         TypeReference[] baseTypes = node.BaseTypes.Where(baseType =>
         {
             DeclarationBase declaration = baseType.Reference.Declaration;
-            if (!CodeExtensions.EnumerateStaticMembers(declaration))
+            if (!CodeExtensions.EnumerateStaticMembers(declaration).Any())
             {
                 return true;
             }

@@ -9,6 +9,24 @@ internal abstract partial class CppWriterBase
     /// </summary>
     protected static readonly object DeclarationContext = new object();
 
+    private readonly Stack<NameProvider> renamingStyles = new Stack<NameProvider>();
+
+    /// <summary>
+    /// Turns renaming off: names come from the naming style of their own project
+    /// (<see cref="DefaultNameProvider"/>) until the matching <see cref="ExitNoRename"/>. Calls nest.
+    /// </summary>
+    protected void EnterNoRename()
+    {
+        renamingStyles.Push(Style);
+        Style = new DefaultNameProvider();
+    }
+
+    protected void ExitNoRename()
+    {
+        if (renamingStyles.Count > 0)
+            Style = renamingStyles.Pop();
+    }
+
     /// <summary>
     /// The documentation of a getter describes its return value, that of a setter its parameter.
     /// </summary>

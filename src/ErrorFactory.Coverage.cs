@@ -1,8 +1,9 @@
 using System;
 
-/// <summary>The coverage binder ("area" / "point") under the names the heightmap files use.</summary>
+/// <summary>The image binders under the names the heightmap files use.</summary>
 internal static partial class ErrorFactory
 {
+    /// <summary>Coverage: "area" or "point".</summary>
     public static IBinder<Visibility> VisibilityType => CoverageType;
 
     public static IBinder<Visibility> Configurator => CoverageType;
@@ -10,4 +11,7 @@ internal static partial class ErrorFactory
     public static IBinder<Visibility> Coverage => CoverageType;
 
     public static IBinder<Visibility> Descriptor => CoverageType;
+
+    /// <summary>The pixel format of a copy's target.</summary>
+    public static IBinder<RenderFlags2> RenderFlagsType => FormatType;
 }

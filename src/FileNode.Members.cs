@@ -15,4 +15,13 @@ internal abstract partial class FileNode
     int IStringLike.Length => MaxDepth;
 
     string IStringLike.Separator => ContentType;
+
+    /// <summary>Called on a static format field so that the format, and the chain it joins, is set up.</summary>
+    public void Initialize()
+    {
+    }
+
+    public void Touch()
+    {
+    }
 }

@@ -5,7 +5,7 @@ using System;
 /// georeference and metadata blocks, and 256×256 layer blocks indexed by a block map whose root
 /// pointer sits at byte 32.
 /// </summary>
-internal sealed class HeightmapDataset :
+internal sealed partial class HeightmapDataset :
 
 	HeightmapLodPartition, ISurfaceCanvas, ILayerCanvas, IRenderLayer, Disposable, IDisposableResource, IDisposable,
 	ISourced, ILayerInfo, FlushTarget, IFactory, ICanvasOps, IOptioned, IAcquirable<ILayerCanvas>, IDictionaryStore,
@@ -108,7 +108,7 @@ internal sealed class HeightmapDataset :
 		=>	georeference;
 
 	public INameLookup
-		Metadata
+		Registry
 			=>	metadata;
 
 	public override BufferOptions
@@ -369,7 +369,7 @@ internal sealed class HeightmapDataset :
 			BlockMap.Add (entry);
 			Blocks.entries [slot] = entry;
 
-			FileStore.MarkModified ();
+			FileStore.BeginLock ();
 			FileStore.WriteAt (entry.Location, 0L, encoded, -1, -1);
 
 			if (pooled)
@@ -551,7 +551,7 @@ internal sealed class HeightmapDataset :
 
 		MapEntityExtensions.EnsureCanUpdate (this, "Heightmap_Dataset.UpdateInfo");
 
-		metadata = DatasetInfo.FromLookup ((INameLookup) metadata).Merge (lookup);
+		metadata = DatasetInfo.From ((INameLookup) metadata).Merge (lookup);
 
 		// One less than the new count, so the next Save sees a difference and writes the metadata.
 		metadataChangeCount =
@@ -904,7 +904,7 @@ internal sealed class HeightmapDataset :
 
 			bufferPool = AcquirePool (pooledBufferSize);
 
-			pendingBlocks = new ConfigHashMap<long, int> (ArrayUtil.LongComparer, ArrayUtil.IntComparer, 12);
+			pendingBlocks = new ConfigHashMap<long, int> (ArrayUtil.LongEquality, ArrayUtil.IntEquality, 12);
 		}
 		catch (Exception)
 		{

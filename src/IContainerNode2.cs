@@ -36,4 +36,6 @@ internal interface IContainerNode2 : IMeasureCalculator, IMeasureSource
     IReadOnlyArray<Size2> Items => Segments;
 
     IReadOnlyArray<Vector3> GetPositions(int kind) => GetPoints(kind);
+
+    ISerializable GetData() => Source();
 }

@@ -16,6 +16,9 @@ internal interface IElementNode2
 
     ScanFlags Options { get; }
 
+    /// <summary>The name of the node, or null.</summary>
+    string Text { get; }
+
     /// <summary>The unit of the node's coordinates, or null.</summary>
     UnitOfMeasure Metadata { get; }
 

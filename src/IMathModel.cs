@@ -19,6 +19,9 @@ internal interface IMathModel : ILayerInfo
 	[HotPath]
 	double Solve(double x, double y, double z, out Vector3 result);
 
+	/// <summary>The model-local point of a world point (Solve).</summary>
+	double ToLocal(double x, double y, double z, out Vector3 result) => Solve(x, y, z, out result);
+
 	[HotPath]
 	Vector3 Solve(LatLon location);
 

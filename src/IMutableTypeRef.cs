@@ -8,4 +8,7 @@ internal interface IMutableTypeRef : ITypeRef
     void RemoveListener(IRangeSink listener);
 
     void ApplyDirtyRanges(Point vertexRange, Point indexRange);
+
+    /// <summary>The vertex positions, changed in place.</summary>
+    DoubleVec3 GetVertices() => (DoubleVec3)GetVertexData().GetAttribute(VertexAttribute.Position);
 }

@@ -10,7 +10,7 @@ sealed class ImageStreamSource:IItemSink<ColorBuffer>
   /// Gets the image height.
   /// </summary>
   /// <value> An <see cref="int"/> storing the image height. </value>
-  public int Index => height;
+  public int Capacity => height;
 
   /// <summary>
   /// Store the specified scans.

@@ -2,6 +2,9 @@ using System;
 
 internal abstract partial class MeshBase
 {
+    /// <summary>The channel of the mesh kernel ("Mesh_Base").</summary>
+    public static LogChannel Log => logName;
+
     private bool isEnabled;
 
     private MeshBuffer context;

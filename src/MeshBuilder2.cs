@@ -45,7 +45,7 @@ sealed class MeshBuilder2 : ModelBuilderBase {
 			DrawCall existing;
 			// On reuse the buffer is not refilled. The node is kept only if it has exactly one
 			// DrawCall whose vertex count still matches the buffer's point count.
-			if (a.Count == 1 && (existing = a.GetChild(0) as DrawCall) != null) {
+			if (a.Count == 1 && (existing = a.GetPart(0) as DrawCall) != null) {
 				IMutableTypeRef existingGeometry = existing.Geometry as IMutableTypeRef;
 				if (existingGeometry != null && existingGeometry.VertexCount == buffer.Points.Count) {
 					call = existing;

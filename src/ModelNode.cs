@@ -20,7 +20,28 @@ internal sealed class ModelNode : IElementNode2
         Flags = flags;
     }
 
+    /// <summary>A node in the given unit, named after it.</summary>
+    public ModelNode(UnitOfMeasure unit, ScanFlags flags)
+    {
+        Unit = unit;
+        Name = unit == null ? null : unit.Name;
+        Flags = flags;
+    }
+
     public string Name { get; set; }
+
+    string IElementNode2.Text => Name;
+
+    /// <summary>The number of drawn parts.</summary>
+    public int Count => parts.Count;
+
+    /// <summary>The bounds stored with the node, when Flags has HasBounds.</summary>
+    public Bounds32 Bounds { get; private set; }
+
+    public void SetBounds(Bounds32 bounds)
+    {
+        Bounds = bounds;
+    }
 
     /// <summary>The name shown for the model, such as its file name.</summary>
     public string DisplayName { get; set; }

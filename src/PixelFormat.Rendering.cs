@@ -26,6 +26,9 @@ internal sealed partial class PixelFormat
     /// <summary>The smallest level edge a texture of this format has: one block.</summary>
     public int PixelSize => BlockSize;
 
+    /// <summary>A requested width or height as a texture of this format takes it.</summary>
+    public int Map(int size) => ActualWidth(size);
+
     public int alot => BitsPerPixel;
     public int alou => BlockSize;
 

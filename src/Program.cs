@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// The program's start: <c>translate PROJECT-FILE</c> parses, checks and generates every workspace
-/// of a project file.
+/// of a project file; <c>run SCRIPT MEMBER</c> starts the modules and runs a member of a config script.
 /// </summary>
 internal static class Program
 {
@@ -10,7 +10,23 @@ internal static class Program
     {
         if (args.Length == 2 && args[0] == "translate")
             return Translate(args[1]);
-        Console.Error.WriteLine("usage: translate PROJECT-FILE");
+        if (args.Length == 3 && args[0] == "run")
+        {
+            // The top module registers the others through its dependencies; StartAll requires the
+            // licence key and throws the licence's own error without one.
+            TinmanModule top = ResourcePackage.Instance;
+            try
+            {
+                TinmanModule.StartAll();
+            }
+            catch (LicenceException e)
+            {
+                Console.Error.WriteLine(e);
+                return 1;
+            }
+            return Run(args[1], args[2]);
+        }
+        Console.Error.WriteLine("usage: translate PROJECT-FILE | run SCRIPT MEMBER");
         return 2;
     }
 
@@ -38,5 +54,36 @@ internal static class Program
                 session.Generate(target);
         }
         return exitCode;
+    }
+
+    /// <summary>
+    /// Evaluates a member of a config script (modules started) and builds its object through the
+    /// configurator of its class type; an operation is executed and its progress and error printed,
+    /// any other value is printed. 1 where the operation reports an error.
+    /// </summary>
+    internal static int Run(string scriptPath, string member)
+    {
+        FilePath path = FilePath.Parse(System.IO.Path.GetFullPath(scriptPath));
+        NameNormalizer script = NameNormalizer.LoadText(path.ReadAllText(), path);
+        ConfigValue value = script.GetMember(member).ResolvedValue;
+        ClassType type = value.ValueType.AsClassType();
+        Drawing operation = type != null && type.Configurator != null ? value.Configure() as Drawing : null;
+        if (operation == null)
+        {
+            Console.WriteLine(value.ToString());
+            return 0;
+        }
+        using (operation)
+        using (var progress = new ProgressCounter())
+        {
+            operation.Execute(progress);
+            Pair<long, long> counts = progress.Counts;
+            Console.WriteLine(operation.Name + ": " + counts.First + " / " + counts.Second);
+            ErrorInfo error = progress.TakeError();
+            if (error == null)
+                return 0;
+            Console.Error.WriteLine(error.ToString());
+            return 1;
+        }
     }
 }

@@ -4,4 +4,8 @@ internal class ReadContext
     public void Initialize()
     {
     }
+
+    public void Touch()
+    {
+    }
 }

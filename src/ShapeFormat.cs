@@ -10,6 +10,28 @@ internal static class ShapeFormat
     /// <summary>The binary form of an int: four bytes.</summary>
     public static readonly IDeserializer<int> Int = new Int32Serializer();
 
+    /// <summary>Reads a box as six doubles: the min corner, then the max corner.</summary>
+    public static Bounds32 ReadBounds(BinaryStream stream) => Bounds32.Serializer.Read(new BinaryStream2(stream));
+
+    /// <summary>Writes a collision shape's data object (its type name, schema version and state).</summary>
+    public static void WriteContainer(ISerializable data, BinaryStream stream) => Write(data, stream);
+
+    /// <summary>The object as Write stores it, in a buffer of its own (as block storage takes it).</summary>
+    public static ByteBuffer ToBuffer(ISerializable value)
+    {
+        MemoryDataStream stream = new MemoryDataStream(4096);
+        Write(value, stream);
+        stream.SwitchToRead();
+        return stream.ToBuffer();
+    }
+
+    /// <summary>Reads one object from a buffer written by ToBuffer.</summary>
+    public static ISerializable FromBuffer(ByteBuffer buffer) => Read(MemoryDataStream.FromBuffer(buffer));
+
+    public static ISerializable nbj(ByteBuffer buffer) => FromBuffer(buffer);
+
+    public static ByteBuffer Of(ISerializable value) => ToBuffer(value);
+
     /// <summary>An object reader over the stream.</summary>
     public static BinaryStream2 CreateValueReader(BinaryStream stream) => new BinaryStream2(stream);
 

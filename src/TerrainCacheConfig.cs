@@ -72,14 +72,14 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         ToWgs84Transform.Descriptor.Initialize();
         ProjectionFactory.Registry.Initialize();
         CompoundTransform.Descriptor.Initialize();
-        InverseTransform.Descriptor.Initialize();
+        HelmertTransform.Descriptor.Initialize();
         IdentityTransform.Descriptor.Initialize();
         Ellipsoid.Provider.Initialize();
         Ellipsoid.EllipsoidTypeDescriptor.Initialize();
         Authority.AuthorityDescriptor.Initialize();
         Datum.Definition.Initialize();
         Datum.DatumDescriptor.Initialize();
-        GeoObjectRef.Serializer.Initialize();
+        GeoObjectRef.Repository.Initialize();
         GeoObjectRef.Descriptor.Initialize();
         GeoRegistry.Descriptor.Initialize();
         Meridian.Catalog.Initialize();
@@ -132,7 +132,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         ContourRange.EnumDescriptor.Initialize();
         PixelNodeBase.Catalog.Initialize();
         VerticalRange.Descriptor.Initialize();
-        ImageFormatBase.Registry.Initialize();
+        ImageValue.Registry.Initialize();
         ImageImportOperation.Provider.Initialize();
         ImageProjectOperation.Provider.Initialize();
         ImageStreamSource.LogKey.Initialize();
@@ -154,10 +154,10 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         ImageReaderBase.Registry.Initialize();
         ImageWriterBase.Registry.Initialize();
         ImageWriteTask.Factory.Initialize();
-        ErrorFactory.Kind1.Initialize();
-        ErrorFactory.Kind2.Initialize();
-        ErrorFactory.Kind3.Initialize();
-        ErrorFactory.Kind4.Initialize();
+        ErrorFactory.ChannelType.Initialize();
+        ErrorFactory.CoverageType.Initialize();
+        ErrorFactory.FormatType.Initialize();
+        ErrorFactory.ScaleModeType.Initialize();
         ColorMapping.Descriptor.Initialize();
         ColorSpace.Descriptor.Initialize();
         ColorSpace.Registry.Initialize();
@@ -210,7 +210,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         PyramidWriter.Factory.Initialize();
         PyramidCache.Serializer.Initialize();
         PyramidCache.Factory.Initialize();
-        PyramidCache.Log.Initialize();
+        CacheUtil.LogSource.Initialize();
         PyramidCacheEntry.Descriptor.Initialize();
         ResourceBase.ResourceTypeName.Initialize();
         SampleLevel.Factory.Initialize();
@@ -281,7 +281,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         ReadSkipFilter.Instances.Initialize();
         ModifierBase.ModifierInstances.Initialize();
         CanvasBase.Logger.Initialize();
-        CanvasSource.Descriptor.Initialize();
+        CanvasSource.SchemaRegistry.Initialize();
         MapView.MapViewId.Initialize();
         ColorRamp.Descriptor.Initialize();
         ColorRamp.TypeInfo.Initialize();
@@ -298,7 +298,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         MaterialKey.Descriptor.Initialize();
         MaterialPalette.Descriptor.Initialize();
         MaterialMath.Materials.Initialize();
-        ResolutionUtil.Descriptor.Initialize();
+        ResolutionUtil.Registry.Initialize();
     }
 
     ///<inheritdoc />

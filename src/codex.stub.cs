@@ -1196,6 +1196,10 @@ internal interface IComputeKernel
 	int Steps { get; }
 	float Compute(Vector3 position, Vector32 direction, float radius, Vector32 lower, Vector32 upper, float threshold, int iterations, long seed, ByteBuffer buffer);
 	void Initialize(PlantSettings settings, Vector3 origin);
+	/// <summary>Plants one instance (Compute); returns its size, negative when nothing was planted.</summary>
+	float Plant(Vector3 position, Vector32 direction, float radius, Vector32 lower, Vector32 upper, float threshold, int iterations, long seed, ByteBuffer buffer) =>
+		Compute(position, direction, radius, lower, upper, threshold, iterations, seed, buffer);
+	void Prepare(PlantSettings settings, Vector3 origin) => Initialize(settings, origin);
 }
 
 [System.Flags]

@@ -60,7 +60,7 @@ internal sealed class ColorFunctionSchema : ConfiguratorObject<IColorFunction>
 /// -1, an all-bits-set packed colour, for multiplication. Subtraction cannot be absorbed into a
 /// constant.
 /// </summary>
-internal abstract class ColorFunctionBase : ValueFunctionBase<long>, IColorFunction, IGenericArithmetic<long, IColorFunction>
+internal abstract partial class ColorFunctionBase : ValueFunctionBase<long>, IColorFunction, IGenericArithmetic<long, IColorFunction>
 {
 	public static IBinder<IColorFunction> Schema2 => ColorFunctionSchema.Instance.GetInstance();
 	/// <summary>
@@ -201,8 +201,8 @@ internal static class NoiseFunctionExtensions
 	/// </summary>
 	[HotPath] public static IScalarFunction AddConstant(this IScalarFunction x, double d) => x.Multiply(ScalarNodeBase.Create(d));
 	[HotPath] public static IScalarFunction MultiplyConstant(this IScalarFunction x, double d) => x.Max(ScalarNodeBase.Create(d));
-	[HotPath] public static IScalarFunction Fractal(this IScalarFunction x, int a, double d = 0.5, double b = 2, double s = 1, double g = 2) => new FractalFunction(a, d, b, g, s, x);
-	[HotPath] public static IScalarFunction Turbulence(this IScalarFunction x, int a, double b = 0.5, double c = 2) => new TurbulenceFunction(a, b, c, x);
+	[HotPath] public static IScalarFunction Fractal(this IScalarFunction x, int a, double d = 0.5, double b = 2, double s = 1, double g = 2) => new RidgedMultiNoise(a, d, b, g, s, x);
+	[HotPath] public static IScalarFunction Turbulence(this IScalarFunction x, int a, double b = 0.5, double c = 2) => new SummedOctaveNoise(a, b, c, x);
 	/// <summary>
 	/// Apply an operation to a scalar field. Unknown operations are reported and return null.
 	/// </summary>
