@@ -19,6 +19,18 @@ internal interface IElementNode2
     /// <summary>The name of the node, or null.</summary>
     string Text { get; }
 
+    /// <summary>The range over which the node fades in; Impossible for none.</summary>
+    UnitMap FadeIn { get; }
+
+    /// <summary>The range over which the node fades out; Everything for none.</summary>
+    UnitMap FadeOut { get; }
+
+    UnitMap Mask => FadeIn;
+
+    UnitMap Filter => FadeOut;
+
+    ScanFlags Features => Options;
+
     /// <summary>The unit of the node's coordinates, or null.</summary>
     UnitOfMeasure Metadata { get; }
 

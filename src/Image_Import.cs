@@ -1062,7 +1062,7 @@ internal sealed class TileLayout : ImageNode
 
 internal sealed class TileReader : ChannelNode
 {
-	private IRasterFunction _Raster;
+	private IColorFunction _Raster;
 	private IScalarFunction _Scalar;
 	private readonly Matrix3 _Transform;
 	private IVectorFunction _Vector;
@@ -1083,7 +1083,7 @@ internal sealed class TileReader : ChannelNode
 		: base(axes)
 	{
 		_Transform = transform;
-		_Raster = function as IRasterFunction;
+		_Raster = function as IColorFunction;
 		_Scalar = function as IScalarFunction;
 		_Vector = function as IVectorFunction;
 		this.SetVisibility(Visibility.Visible);

@@ -53,9 +53,15 @@ internal sealed class ModelNode : IElementNode2
     /// <summary>The collision shape of the node, or null.</summary>
     public IContainerNode2 Container { get; set; }
 
-    public UnitMap SourceUnits { get; set; }
+    /// <summary>The fade-in range; Impossible (the default) for none.</summary>
+    public UnitMap SourceUnits { get; set; } = UnitMap.Impossible;
 
-    public UnitMap TargetUnits { get; set; }
+    /// <summary>The fade-out range; Everything (the default) for none.</summary>
+    public UnitMap TargetUnits { get; set; } = UnitMap.Everything;
+
+    UnitMap IElementNode2.FadeIn => SourceUnits;
+
+    UnitMap IElementNode2.FadeOut => TargetUnits;
 
     ScanFlags IElementNode2.Options => Flags;
 

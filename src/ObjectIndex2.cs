@@ -31,6 +31,12 @@ internal sealed class ObjectIndex2<T>
         return id;
     }
 
+    /// <summary>The id of the item, as IndexOf; with add false (the default) an unknown item gives 0.</summary>
+    public int GetId(T item, bool add = false) => IndexOf(item, add);
+
+    /// <summary>The indexed items in id order.</summary>
+    public T[] Items => items.ToArray();
+
     /// <summary>
     /// Adds the item and returns whether it was new; with unique false an equal item already
     /// indexed keeps its id but the new one is not added either.

@@ -75,7 +75,7 @@ internal abstract partial class ScalarNodeBase : ValueFunctionBase<double>, ISca
         return new ScalarOpFunction(this, Level2.Log, null).Unit();
     }
 
-    public virtual IScalarFunction Subtract(IScalarFunction other)
+    public virtual IScalarFunction Power(IScalarFunction other)
     {
         return new ScalarOpFunction(this, Level2.Max, other).Unit();
     }

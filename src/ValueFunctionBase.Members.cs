@@ -3,8 +3,6 @@ internal abstract partial class ValueFunctionBase<T0>
 {
     T0 INumericValue<T0>.Value => ConstantValue;
 
-    T0 INumericValue<T0>.From(Vector3 vector) => Evaluate(vector);
-
     T0 INumericValue<T0>.From(double x, double y, double z) => Evaluate(x, y, z);
 
     /// <summary>A constant function stands for a plain number.</summary>

@@ -210,7 +210,7 @@ internal sealed class OpVectorFunction : BinaryVectorFunction<IVectorFunction, I
             {
                 if (mode == Mode.intersection)
                 {
-                    result = (OpVectorFunction.SimplifyMultiply(this.first, this.second) as IVectorFunction);
+                    result = (SimplifyMultiply(this.first, this.second) as IVectorFunction);
                     if (result != null)
                     {
                         return result;
@@ -219,7 +219,7 @@ internal sealed class OpVectorFunction : BinaryVectorFunction<IVectorFunction, I
             }
             else
             {
-                result = (OpVectorFunction.SimplifyMin(this.first, this.second) as IVectorFunction);
+                result = (SimplifyMin(this.first, this.second) as IVectorFunction);
                 if (result != null)
                 {
                     return result;
@@ -228,7 +228,7 @@ internal sealed class OpVectorFunction : BinaryVectorFunction<IVectorFunction, I
         }
         else
         {
-            result = (OpVectorFunction.SimplifyAdd(this.first, this.second) as IVectorFunction);
+            result = (SimplifyAdd(this.first, this.second) as IVectorFunction);
             if (result != null)
             {
                 return result;
@@ -264,9 +264,9 @@ internal sealed class TransformVectorFunction : BinaryVectorFunction<IVectorFunc
     {
         return this.first.Evaluate(this.second.Evaluate(x, y, z));
     }
-    public override IVectorFunction Substitute(IVectorFunction other)
+    public override IVectorFunction Transform(IVectorFunction other)
     {
-        return this.first.Substitute(this.second.Substitute(other)).Unit();
+        return this.first.Transform(this.second.Transform(other)).Unit();
     }
     [Constructor]
     public TransformVectorFunction() : base(TransformVectorFunction.TransformTypeId)
@@ -295,9 +295,9 @@ internal sealed class WhirlVectorFunction : UnaryVectorFunction<IScalarFunction>
     {
         return other is WhirlVectorFunction && base.Equals(other);
     }
-    public override IVectorFunction Substitute(IVectorFunction other)
+    public override IVectorFunction Transform(IVectorFunction other)
     {
-        return NoiseFunctionExtensions.ToVector(this.child.Substitute(other));
+        return NoiseFunctionExtensions.ToVector(this.child.Transform(other));
     }
     [Constructor]
     public WhirlVectorFunction() : base(WhirlVectorFunction.WhirlTypeId)

@@ -915,24 +915,25 @@ internal enum Priority2 : int
 }
 
 [Singleton]
-internal interface ILongValue : IGenericArithmetic<long, ILongValue>, INumericValue<long>, IValueMarker, ISerializable, IFactory, System.IEquatable<IValueMarker>
+internal interface IColorFunction : IGenericArithmetic<long, IColorFunction>, INumericValue<long>, IValueMarker, ISerializable, IFactory, System.IEquatable<IValueMarker>
 {
 	[HotPath]
-	ILongValue Add(ILongValue other);
+	IColorFunction Add(IColorFunction other);
 	[HotPath]
-	ILongValue Subtract(ILongValue other);
+	IColorFunction Subtract(IColorFunction other);
 	[HotPath]
-	ILongValue Multiply(ILongValue other);
+	IColorFunction Multiply(IColorFunction other);
 	[HotPath]
-	ILongValue Divide(ILongValue other);
+	IColorFunction Divide(IColorFunction other);
 }
 
 internal interface INumericValue<TValue> : IValueMarker, ISerializable, IFactory, System.IEquatable<IValueMarker> where TValue : struct, System.IEquatable<TValue>
 {
 	TValue Value { get; }
-	TValue From(Vector3 vector);
+	TValue Evaluate(Vector3 vector);
 	TValue From(double x, double y, double z);
 	TValue Evaluate(double x, double y, double z);
+	ConfigValue ToConfigValue();
 	bool IsEqualTo(TValue other);
 	[HotPath]
 	INumericValue<TValue> Combine(TValue left, TValue right);
@@ -942,6 +943,8 @@ internal interface INumericValue<TValue> : IValueMarker, ISerializable, IFactory
 	TValue ComputeValue(double x, double y, double z) => Evaluate(x, y, z);
 	/// <summary>Same as <see cref="Evaluate"/>.</summary>
 	TValue ExecuteFunction(double x, double y, double z) => Evaluate(x, y, z);
+	/// <summary>Same as <see cref="Evaluate(Vector3)"/>.</summary>
+	TValue ComputeValue(Vector3 vector) => Evaluate(vector);
 }
 
 internal interface IValueMarker : ISerializable, IFactory, System.IEquatable<IValueMarker>
@@ -956,7 +959,7 @@ internal interface IGenericArithmetic<TValue, out TSelf> : INumericValue<TValue>
 	[HotPath]
 	TSelf Unit();
 	[HotPath]
-	TSelf FromVector(IVectorFunction vector);
+	TSelf Transform(IVectorFunction vector);
 }
 
 [Singleton]
@@ -975,7 +978,7 @@ internal interface IScalarFunction : IGenericArithmetic<double, IScalarFunction>
 	[HotPath]
 	IScalarFunction Abs();
 	[HotPath]
-	IScalarFunction Subtract(IScalarFunction other);
+	IScalarFunction Power(IScalarFunction other);
 	[HotPath]
 	IScalarFunction Min(IScalarFunction other);
 	[HotPath]
