@@ -18,4 +18,13 @@ internal sealed partial class AsciidocPageWriter
     {
       AdocHelper.WriteFormattedText(node.Lookup.RawValue, EmphasisKind.Monospace, BlockKind.Inline);
     }
+
+    /// <summary>
+    /// The title of the region (the named member section of its type) that declares
+    /// <paramref name="member"/>, as the titles in <see cref="_sections"/>; null outside one.
+    /// </summary>
+    private static string GetRegion(Symbol member)
+    {
+      return (member.Parent as AttributeSection)?.Name.Value;
+    }
 }

@@ -341,7 +341,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
             // on its own line and not inside the text before it.
             AdocHelper.CloseBlock();
             Adoc.Write("//", false).NewLine(1);
-            member.Members.Target.Accept(this, Link);
+            member.Members.Definition.Accept(this, Link);
             Adoc.Write(":: ", false).NewLine(1);
             AdocHelper.CurrentBlock.Clear();
             VisitAll<FilterNodeBase>(member.Nested, Link);
@@ -355,7 +355,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
           Adoc.Write("See also::", false).NewLine(1);
           foreach (TypeLookupNode type in node.Types)
           {
-            type.Lookup.Target.Accept(this, Link);
+            type.Lookup.Definition.Accept(this, Link);
             if (!ObjectFactory2.IsLast(type, null))
             {
               Adoc.Write(" +", false).NewLine(1);
@@ -476,7 +476,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
 
     public void Visit(ChildSequence node, object context)
     {
-      node.Items.Target.Accept(this, Link);
+      node.Items.Definition.Accept(this, Link);
     }
 
     public void Visit(ConditionNode node, object context)
@@ -592,7 +592,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     public void Visit(NamedReference node, object context)
     {
       node.Qualifier.Value.Accept(this, null);
-      node.namedMembers.Target.Accept(this, Link);
+      node.namedMembers.Definition.Accept(this, Link);
     }
 
     public void Visit(TypedExpression node, object context)
@@ -793,7 +793,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         }
         // A property's value slot is shown as out when its setter is visible, as in when only the
         // getter is visible, and as ref otherwise.
-        PrintParameter(docs, property.ValueSlot.Value, property.RightBinding.IsVisible ? ParameterSemantics.Out : property.LeftBinding.IsVisible ? ParameterSemantics.In : ParameterSemantics.Ref);
+        PrintParameter(docs, property.ValueSlot.Value, property.RightBinding.HasValue ? ParameterSemantics.Out : property.LeftBinding.HasValue ? ParameterSemantics.In : ParameterSemantics.Ref);
       }
       if (constructor != null)
       {
@@ -829,7 +829,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         PrintBuiltinLink("string");
         return;
       }
-      if (node.IsUnresolved)
+      if (node.IsError)
       {
         Adoc.Write((string)node.Reference.Value, false);
         return;
@@ -841,7 +841,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       }
       if (node.Elements.HasValue)
       {
-        PrintTypeLinkStart(node.Reference.Target.Primary);
+        PrintTypeLinkStart(node.Reference.Definition.Primary);
         Adoc.Close();
         Adoc.OpenAngle();
         foreach (LookupResult element in node.Elements)
@@ -856,7 +856,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         return;
       }
       {
-        DeclarationBase target = node.Reference.Target;
+        DeclarationBase target = node.Reference.Definition;
         PrintTypeLinkStart(target);
         PrintTypeLabel(target);
         Adoc.Close();
@@ -869,7 +869,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       {
         return;
       }
-      node.Argument.Target.Accept(this, Link);
+      node.Argument.Definition.Accept(this, Link);
     }
 
     public void Visit(NameSet node, object context)
@@ -962,14 +962,14 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     {
       AdocHelper.CloseBlock();
       Adoc.Write("See also::", false).NewLine(1);
-      PrintSeeAlsoTarget(node.Lookup.Target, node.RequiredOwner);
+      PrintSeeAlsoTarget(node.Lookup.Definition, node.RequiredOwner);
       AdocHelper.EndListItem(ObjectFactory2.IsLast(node, null));
     }
 
     public void Visit(TypeFilterNode node, object context)
     {
       AdocHelper.StartBlock(BlockKind.Inline);
-      PrintSeeAlsoTarget(node.TypeFilter.Target, node.RequiredOwner);
+      PrintSeeAlsoTarget(node.TypeFilter.Definition, node.RequiredOwner);
     }
 
     public void Visit(Defaults node, object context)
@@ -1314,7 +1314,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       {
         return false;
       }
-      return property.LeftBinding.IsVisible != root.LeftBinding.IsVisible || property.RightBinding.IsVisible != root.RightBinding.IsVisible;
+      return property.LeftBinding.HasValue != root.LeftBinding.HasValue || property.RightBinding.HasValue != root.RightBinding.HasValue;
     }
 
     private static bool IsDefaultNode(ContextBase node)
@@ -1345,7 +1345,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         }
         list.Add(field);
       }
-      foreach (Symbol member in type.GetMembers(null, true))
+      foreach (Symbol member in type.FindMethods(null, true))
       {
         if (!ArgumentExtensions.IsPlainArgument(member) && !member.IsContained)
         {
@@ -1479,7 +1479,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
           first = false;
           baseType.Accept(this, Link);
           Adoc.Space(true);
-          PrintModifiers(baseType.Reference.Target.Modifiers.Data & (Modifiers.Abstract | Modifiers.Sealed), "^");
+          PrintModifiers(baseType.Reference.Definition.Modifiers.Data & (Modifiers.Abstract | Modifiers.Sealed), "^");
         }
       }
       if (!first)
@@ -1639,7 +1639,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       for (int i = 0; i < _sections.Length; i++)
       {
         string section = _sections[i];
-        IIndexedList<Symbol> members = regions.Take(section, null);
+        IIndexedList<Symbol> members = regions.Remove(section, null);
         if (members != null)
         {
           if (section != lastSection)
@@ -1740,7 +1740,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     private void PrintParameter(FilterGroupNode docs, ParameterDeclaration parameter, ParameterSemantics? semantics = null)
     {
       // Hidden parameters are left out of both the signature list and the parameter docs.
-      if (parameter.Semantics.Data == ParameterSemantics.Hidden)
+      if (parameter.ParameterKind.Data == lg.This)
       {
         return;
       }
@@ -1790,7 +1790,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     private void PrintReturnDocs(FilterGroupNode docs, LookupResult returnType)
     {
       // Void returns produce no "returns" entry.
-      if (!returnType.Is(PrimitiveKind.Void))
+      if (!returnType.IsPrimitive(PrimitiveKind.Void))
       {
         Adoc.Write("returns", false).Space(true).Write("->", false).Space(true);
         returnType.Accept(this, Link);
@@ -1842,7 +1842,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         Adoc.Write("^opt^", false);
         return;
       }
-      PrintSemantics(parameter.Semantics.Data);
+      PrintSemantics((ParameterSemantics)parameter.ParameterKind.Data);
     }
 
     #endregion

@@ -5,5 +5,11 @@
 internal enum BlockContext
 {
     Block,
-    Method
+    Method,
+
+    /// <summary>
+    /// A try statement with a finally body: it gets its own braces, whose prologue has the finally
+    /// body run when they are left (C++ has no finally).
+    /// </summary>
+    Finally
 }

@@ -593,7 +593,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     public override void Visit(TypeReference _node, object data)
     {
-        if (_node.IsRaw)
+        if (_node.IsError)
         {
             Writer2.Write(_node.Reference.Target.ToString());
             return;

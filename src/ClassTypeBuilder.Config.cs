@@ -27,6 +27,14 @@ internal sealed partial class ClassTypeBuilder
 
     public ClassTypeBuilder Attribute(string name, INamed type, ConfigValue value, string constraint) => this.With(name, type, value, constraint);
 
+    public ClassTypeBuilder WithField(string name, ConfigType type, string constraint) => this.Field(name, type, constraint);
+
+    public ClassTypeBuilder WithField(string name, INamed type, string constraint) => this.Field(name, type, constraint);
+
+    public ClassTypeBuilder WithField(string name, ConfigType type, ConfigValue value, string constraint) => this.Field(name, type, value, constraint);
+
+    public ClassTypeBuilder WithField(string name, INamed type, ConfigValue value, string constraint) => this.Field(name, type, value, constraint);
+
     public ClassTypeBuilder MakeAbstract() => this.Abstract();
 
     public ClassTypeBuilder Derive() => this.Abstract();

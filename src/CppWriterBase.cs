@@ -148,7 +148,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         // chooses the passing form per type argument; value mode uses the bare name.
         if(((LookupResult)type).IsGenericParameter)
         {
-            string name = (string)type.Reference.Value.Identifier;
+            string name = (string)type.Reference.Value.LastPart;
             switch(mode)
             {
                 case PassingMode.In:
@@ -1023,7 +1023,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
         // Parameter types are added only for overloaded methods, so that the reference names one
         // overload without ambiguity.
-        if(!(symbol is ClassSymbol3) || symbol.RequiredOwner.FindMembers((Context)symbol.Name.Value, false).Length <= 1)
+        if(!(symbol is ClassSymbol3) || symbol.RequiredOwner.FindMethods((Context)symbol.Name.Value, false).Length <= 1)
             return;
 
         var method = (ClassSymbol3)symbol;

@@ -88,7 +88,7 @@ internal sealed class DatasetSerializer : ConfiguratorObject<IDictionaryStore>
             n.CopyFrom(ConfigValue.NullValue);
             return;
         }
-        n.CopyFrom(georef.ToSerializable());
+        n.CopyFrom(georef.ToConfig());
     }
 
     private static void PutId(IFactory obj, string fieldName, ConfigValue n)

@@ -11,7 +11,7 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
         get { return DatasetInfoSerializer.Instance.GetInstance(); }
     }
 
-    public ConfigValue ToSerializable()
+    public ConfigValue ToConfig()
     {
         return Serializer.ToValue(this);
     }

@@ -58,6 +58,8 @@ internal abstract partial class DescriptorBase<T> : IBinder<T>, INamed, IDirecto
 
     public T ReadChild(ConfigValue config, string name) => FromChild(config, name);
 
+    public T GetValue(ConfigValue config, string name) => FromChild(config, name);
+
     public T[] FromArray(ConfigValue config) => BindArray(config);
 
     public T FromChild(ConfigValue config, string name)

@@ -802,7 +802,7 @@ internal sealed partial class HeightmapDataset :
 			{
 				IOUtils.CreateFlushTask (true)
 					.Run (this, null, null, null)
-					.Wait (true);
+					.Finish (true);
 			}
 			catch (TaskFailedException e)
 			{

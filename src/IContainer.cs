@@ -16,6 +16,22 @@ internal interface IContainer : ContextBase
     /// <summary>The type of the result (a method's return type, a delegate's result type).</summary>
     ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase> ResultType { get; }
 
+    /// <summary>The type that declares the member.</summary>
+    DeclarationBase Owner { get; }
+
+    /// <summary>Same as <see cref="Owner"/>.</summary>
+    DeclarationBase DeclaringType => Owner;
+
+    /// <summary>The type of the value the member gives, as the dependency walk names <see cref="ResultType"/>.</summary>
+    ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase> ElementType => ResultType;
+
+    bool IsVirtual { get; }
+
+    bool IsSealed { get; }
+
+    /// <summary>True for a sealed member, which no further override can replace.</summary>
+    bool IsFinal => IsSealed;
+
     /// <summary>The container as the declaration that carries the attributes.</summary>
     IAnnotatable Declaration => this as IAnnotatable;
 

@@ -26,7 +26,7 @@ private FilePath _Path ;
  
      public static IBinder < Drawing > ModelFactory { get { return ModelImportProvider . Factory . GetInstance ( ) ; } }
  
-     public override ConfigValue Describe ( ) { return ModelImportProvider . Factory . GetInstance ( ) . Schema . GetDefaults ( ) . NewInstance ( ) . SetConfigured ( "model" , ( IFactory ) _Model ) . SetPath ( "path" , _Path ) . Resolve ( this ) ; }
+     public override ConfigValue ToConfig ( ) { return ModelImportProvider . Factory . GetInstance ( ) . Schema . GetDefaults ( ) . NewInstance ( ) . SetConfigured ( "model" , ( IFactory ) _Model ) . SetPath ( "path" , _Path ) . Resolve ( this ) ; }
  
      public override String Name { get { return "Model.CMH" ; } }
  

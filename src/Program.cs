@@ -21,7 +21,7 @@ internal static class Program
             }
             catch (LicenceException e)
             {
-                Console.Error.WriteLine(e);
+                Console.Error.WriteLine(e.Message);
                 return 1;
             }
             return Run(args[1], args[2]);

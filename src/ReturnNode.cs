@@ -10,6 +10,12 @@ internal sealed class ReturnNode : Statement2
     /// <summary>The returned value, as the writers name it.</summary>
     public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Expression => Value;
 
+    /// <summary>The returned value, as the owner-reference walk names it.</summary>
+    public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Result => Value;
+
+    /// <summary>The member whose body holds the statement: its type is the type of the returned value.</summary>
+    public Symbol Method => FindAncestor<Symbol>();
+
     public ReturnNode()
     {
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);

@@ -18,6 +18,9 @@ internal sealed class TryNode : Statement2
     public ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference Variable => CatchVariable;
     public ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference CatchParameter => CatchVariable;
 
+    /// <summary>Where the C++ writer places the statement: a try with a finally body stands in braces of its own.</summary>
+    public BlockContext Placement => FinallyBody.IsNotDefault ? BlockContext.Finally : BlockContext.Block;
+
     public TryNode()
     {
         TryBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);

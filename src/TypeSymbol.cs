@@ -1,6 +1,10 @@
 /// <summary>A type reference of the Cx code model (predefined, named, generic or array type).</summary>
 internal abstract partial class TypeSymbol : SymbolNode
 {
+    /// <summary>Parses a type from its source text with the grammar's "type" rule.</summary>
+    [Factory]
+    public static TypeSymbol Parse(string text) => (TypeSymbol)ParserExtensions.ParseToObject(CodeUnit.Grammar.GetInstance().GetRule("type"), text);
+
     /// <summary>True for a generic type with type arguments.</summary>
     public virtual bool IsConstructed => false;
 

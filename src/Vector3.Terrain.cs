@@ -3,6 +3,8 @@ internal partial struct Vector3
     /// <summary>The binary codec of a vector: X, Y and Z as doubles.</summary>
     public static readonly IDeserializer<Vector3> Format = new DoubleVector3Serializer();
 
+    public static IDeserializer<Vector3> Codec => Format;
+
     public Vector3 ScaleBy(double factor) => Scale(factor);
 }
 

@@ -570,7 +570,7 @@ sealed partial class DependencyCollector : NodeVisitor2
         // elements are indexed in step with the target's child nodes.
         for (var index = 0; index < target.ChildNodes.Count; ++index)
         {
-            if (target.ChildNodes[index].Constraints.IsSet)
+            if (target.ChildNodes[index].Dictionary.IsSet)
             {
                 ScanOwnerScopes(node.Elements[index].ResolvedType);
             }

@@ -1,0 +1,11 @@
+/// <summary>Unpacks the header flags that CmhEncoding packs.</summary>
+internal static class CmhFlags
+{
+    public static ScanFlags ToScanFlags(int bits) => (ScanFlags)(bits & 0xFF);
+
+    public static ViewFlags ToViewFlags(int bits) => (ViewFlags)(bits >> CmhEncoding.ViewShift & 0x3FF);
+
+    public static int ToLayer(int bits) => (bits >> CmhEncoding.LayerShift & 0x3FF) - CmhEncoding.LayerBias;
+
+    public static NameFlags ToNameFlags(int bits) => (NameFlags)bits;
+}
