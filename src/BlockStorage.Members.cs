@@ -23,6 +23,9 @@ internal sealed partial class BlockStorage
 
     internal void Free(long block) => apxc(block);
 
+    /// <summary>Writes the buffer as the data of a block (a new one unless block fits) and returns its offset.</summary>
+    internal long Create(ByteBuffer buffer, long block) => WriteBlock(buffer, block);
+
     /// <summary>
     /// Allocates a block of length bytes from the best-fitting free extent and returns its offset.
     /// </summary>

@@ -22,3 +22,9 @@ internal partial struct Bounds
     public Vector3 GetCorner(int i)
         => Matrix.Transform(new Vector3((i & 1) != 0 ? 0.5 : -0.5, (i & 2) != 0 ? 0.5 : -0.5, (i & 4) != 0 ? 0.5 : -0.5), 1d);
 }
+
+internal partial struct Bounds
+{
+    /// <summary>The box moved by the matrix: m applied after the box's own matrix.</summary>
+    public Bounds Transform(Matrix42 m) => new Bounds(m.Multiply(Matrix));
+}

@@ -192,4 +192,74 @@ internal abstract partial class CppWriterBase
         else
             Writer2.Write(isLong ? text + longSuffix : text);
     }
+
+    /// <summary>
+    /// Writes a real literal in invariant round-trip form: a float with <paramref name="floatSuffix"/>,
+    /// a double with <paramref name="doubleSuffix"/> (null for none). With <paramref name="needsPoint"/>,
+    /// a whole number gets ".0", as C++ reads 1f as no number.
+    /// </summary>
+    protected void EmitDoubleWithSuffix(RealLiteralNode node, string floatSuffix, string doubleSuffix, bool needsPoint)
+    {
+        bool isDouble = node.IsDouble.StoredValue;
+        double value = node.Value.StoredValue;
+        string text = isDouble ? value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)
+                               : ((float)value).ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        if (needsPoint && text.IndexOfAny(new[] { '.', 'E', 'e', 'N', 'I' }) < 0)
+            text += ".0";
+        Writer2.Write(text + (isDouble ? doubleSuffix : floatSuffix));
+    }
+
+    /// <summary>
+    /// The text of a string literal as it is written. The model carries no setting that hides
+    /// literal text, so the escaped text is written as it stands.
+    /// </summary>
+    protected string MaybeObfuscateName(string text)
+    {
+        return text;
+    }
+
+    /// <summary>
+    /// Writes a value passed where <paramref name="type"/> is expected (an argument, a returned
+    /// value). A primitive value of another primitive type is converted with static_cast, as the
+    /// writer does for sizes and indexes; <paramref name="forceCast"/> casts to any target type.
+    /// </summary>
+    protected void WriteOperand(CallableSymbol value, LookupResult type, bool parenthesize, bool forceCast)
+    {
+        LookupResult actual = value.ReturnType;
+        bool cast = type != null && (forceCast || type is Defaults && actual is Defaults && !actual.Matches(type));
+        if (parenthesize)
+            Writer2.OpenParen();
+        if (cast)
+        {
+            Writer2.Write("static_cast");
+            Writer2.OpenAngle(true);
+            type.Accept(this, PassingMode.Value);
+            Writer2.CloseBracket();
+            Writer2.OpenParen();
+        }
+        value.Accept(this, null);
+        if (cast)
+            Writer2.CloseBracket();
+        if (parenthesize)
+            Writer2.CloseBracket();
+    }
+
+    /// <summary>
+    /// Writes what opens the braces of a try statement placed in a block of its own. For a finally
+    /// body (C++ has none) that is a guard holding the body in a lambda, which runs it when the
+    /// braces are left, normally or by an exception.
+    /// </summary>
+    protected void WriteBlockPrologue(BlockContext placement, TryNode node)
+    {
+        if (placement != BlockContext.Finally)
+            return;
+        Writer2.Write("auto finally = ");
+        Writer2.Write(MapRuntimeTypeName("finally"));
+        Writer2.WriteLine("([&]()");
+        Writer2.WriteLine("{");
+        Writer2.Indent();
+        EmitStatements(node.Cleanup.Value.Children.Where(IsEmittable), null);
+        Writer2.Unindent();
+        Writer2.WriteLine("});");
+    }
 }

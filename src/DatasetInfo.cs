@@ -16,7 +16,7 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
         return Serializer.ToValue(this);
     }
 
-    public IReadOnlyList<string> Names
+    public IReadOnlyList<string> Keys
     {
         get { return _customKeys; }
     }
@@ -111,7 +111,7 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
     /// </summary>
     public override void Encode(int catalogVersion, BinaryStream2 s)
     {
-        s.Put(_dictionary.Count);
+        s.Put(_dictionary.Length);
         foreach (string key in _dictionary.FirstKeys)
         {
             s.Put(key);
@@ -130,7 +130,7 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
         if (value != null)
         {
             // SetValue hands back the previous value, so null here means the key is new. The names
-            // list is then re-sorted ordinally to keep Names in order.
+            // list is then re-sorted ordinally to keep Keys in order.
             string prev = _dictionary.SetValue(key, value);
             if (prev == null)
             {

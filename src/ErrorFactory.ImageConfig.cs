@@ -7,6 +7,7 @@ internal static partial class ErrorFactory
     public static IBinder<ElementKind> ChannelType => channelType.GetInstance();
     public static IBinder<ElementKind> ChannelNames => ChannelType;
     public static IBinder<ElementKind> Instance => ChannelType;
+    public static IBinder<ElementKind> KindConfig => ChannelType;
 
     /// <summary>Pixel coverage: area (a pixel covers a cell) or point (a pixel is a sample).</summary>
     public static IBinder<Visibility> CoverageType => coverageType.GetInstance();

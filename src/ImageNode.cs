@@ -4,6 +4,9 @@
 /// </summary>
 internal abstract class ImageNode : ImageValue
 {
+    /// <summary>Configuration binder of all images (the same as <see cref="ImageValue.Registry"/>).</summary>
+    public static IBinder<IUnitValue> Descriptor => Registry;
+
     protected abstract IMutableMeasurement CreateReader(Axes axes);
 
     /// <summary>The configuration of the image; none (the null value) for images built by code only.</summary>

@@ -250,7 +250,7 @@ internal sealed class ImageImportOperation : Operation
 		}
 	}
 
-	public override ConfigValue ToConfigValue()
+	public override ConfigValue ToConfig()
 	{
 		return ImageImportDefinition.Provider.GetInstance().Schema.CreateValue().NewInstance().SetConfigured("input", (IFactory)Input).SetPath("output", Output).Resolve(this);
 	}
@@ -1075,6 +1075,36 @@ internal sealed class TileReader : ChannelNode
 		base.ReleaseResources();
 	}
 
+	/// <summary>
+	/// Evaluates the function at each pixel of the row, the pixel mapped through the transform:
+	/// colours as they are, scalars as gray, vectors from -1..1 to 0..1 in red, green and blue.
+	/// </summary>
+	protected override void ReadRows(int row, AudioChunk output)
+	{
+		for (int x = 0; x < PixelWidth; x++)
+		{
+			Point2 p = _Transform.TransformPoint(x, row, 1d);
+			if (_Raster != null)
+			{
+				output.Set(x, _Raster.Evaluate(p.X, p.Y, 0d));
+			}
+			else if (_Scalar != null)
+			{
+				output.SetValue(x, ToFixed(_Scalar.Evaluate(p.X, p.Y, 0d)));
+			}
+			else if (_Vector != null)
+			{
+				Vector3 v = _Vector.Evaluate(p.X, p.Y, 0d);
+				output.SetPixel(x, ToFixed(v.X * 0.5 + 0.5), ToFixed(v.Y * 0.5 + 0.5), ToFixed(v.Z * 0.5 + 0.5), AudioChunk.MaxChannel);
+			}
+			else
+			{
+				output.Clear(x);
+			}
+		}
+		EmitRow(output);
+	}
+
 	protected override void DiscardRows(int count)
 	{
 	}
@@ -1111,7 +1141,7 @@ internal sealed class ImageProjectOperation : Operation, IRenderOptions
 		}
 	}
 
-	public override ConfigValue ToConfigValue()
+	public override ConfigValue ToConfig()
 	{
 		return ImageProjectDefinition.Provider.GetInstance().Schema.CreateValue().NewInstance().SetConfigured("input", (IFactory)Input).SetConfigured("output", (IFactory)Output).SetConfigured("projection", (IFactory)Projection).SetConfigured("datum", (IFactory)Datum).Resolve(this);
 	}
@@ -1328,7 +1358,7 @@ internal sealed class ImageProjectDefinition : ConfiguratorObject<Drawing>
 		}
 		// Assigning the matrix to itself sets it explicitly, so ToConfigValue writes it out.
 		projection.Metadata = projection.Metadata;
-		target.CopyFrom(projection.ToConfigValue());
+		target.CopyFrom(projection.ToConfig());
 	}
 
 	internal static readonly SingletonBase<ImageProjectDefinition> Provider = new DefaultSingleton<ImageProjectDefinition>();

@@ -1,3 +1,3 @@
-internal class IndexBuffer
+internal partial class IndexBuffer
 {
 }

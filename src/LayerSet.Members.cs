@@ -19,3 +19,12 @@ internal static partial class LayerSet
         return samples <= 1 ? samples : MathUtil.NextPowerOfTwo(samples - 1) + 1;
     }
 }
+
+internal static partial class LayerSet
+{
+    /// <summary>
+    /// The shift from cube units (faces span 2^30) to the samples of a layer with count samples per
+    /// edge (2^n + 1): 30 - n, the log2 of <see cref="ScaleForCount"/>.
+    /// </summary>
+    public static int ToShift(int count) => 30 - MathUtil.Log2((long)(count - 1));
+}

@@ -21,6 +21,9 @@ internal abstract partial class LookupResult
     /// </summary>
     public NamespaceNode2 GenericParameter => TypeParameter;
 
+    /// <summary>True when the type is written for a value of its own, not for a parameter.</summary>
+    public bool IsByValue => Mode == PassingMode.Value;
+
     /// <summary>
     /// How a value of this type is passed: the type of a parameter follows the parameter's kind
     /// (a plain parameter is passed as a constant reference, In); any other type is held by value.

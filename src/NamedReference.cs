@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Member access by name on a qualifier, with optional type arguments applied to the qualifier's
 /// type before lookup.
 /// </summary>
-internal sealed class NamedReference : CallableSymbol
+internal sealed partial class NamedReference : CallableSymbol
 {
 	public readonly ReferenceNode.MultiReference<string, Symbol>.MultiReferenceBase.CountedMultiReference namedMembers;
 
@@ -150,7 +150,7 @@ internal sealed class NamedReference : CallableSymbol
 				yield break;
 			}
 		}
-		foreach (Symbol member in declaration.GetMembers((Context)namedMembers.Target, false))
+		foreach (Symbol member in declaration.FindMethods((Context)namedMembers.Target, false))
 		{
 			yield return member;
 		}

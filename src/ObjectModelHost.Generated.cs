@@ -322,7 +322,7 @@ internal sealed class ClassSymbol2 : TypeSymbol2
 	}
 }
 
-internal abstract class TypeSymbol2 : DeclarationBase
+internal abstract partial class TypeSymbol2 : DeclarationBase
 {
 	public readonly ItemList<TypeReference>.ChildListSlot BaseTypes;
 	public readonly ItemList<AttributeSection>.ChildListSlot AttributeLists;

@@ -140,7 +140,7 @@ internal sealed partial class SectorPlanter : IndexedElementBase<PendingSector>,
 	public override void Attach(IDataSource source)
 	{
 		base.Attach(source);
-		coordShift = LayerSet.ToShift(source.Layout.Size);
+		coordShift = LayerSet.ToShift(source.Layout.Count);
 		positions = source.Cache.GetDoubles(VertexAttribute.Position);
 		gridCoords = source.Cache.GetInts(VertexAttribute.GridPosition);
 		radii = source.Cache.GetFloats(VertexAttribute.Radius);

@@ -77,6 +77,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public string Format(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Format(object value) => Render(value);
         public string Format(string value, TextEscaper escaper = null) => Render(value, escaper);
+        public string FormatLast(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Fourth(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Fourth(double value, NumberStyle style = NumberStyle.Default) => Render(value, style);
         public string Insert(long value, NumberStyle style = NumberStyle.Default) => Render(value, style);
@@ -129,6 +130,7 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public new TextLogBuilder Fill(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public new TextLogBuilder Fill(object value) => Append(value);
         public new TextLogBuilder Fill(string value, TextEscaper escaper = null) => Append(value, escaper);
+        public new TextLogBuilder Format(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Fill2(char value, int count = 1) => Append(value, count);
         public TextLogBuilder Fill2(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder Fill2(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);

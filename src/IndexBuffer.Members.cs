@@ -1,0 +1,5 @@
+internal partial class IndexBuffer
+{
+    /// <summary>The number of indices the buffer holds: the rows of its grid buffer.</summary>
+    public int Length => ((IGridBuffer)this).RowCount;
+}
