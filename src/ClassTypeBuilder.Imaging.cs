@@ -14,4 +14,6 @@ internal sealed partial class ClassTypeBuilder
 
     /// <summary>A field whose value the handler writes when the configuration is made.</summary>
     public ClassTypeBuilder Computed(string name, ConfigType type, Handler handler, ConfigValue value) => this.With(name, type, handler, value);
+
+    public ClassTypeBuilder Property(string name, ConfigType type, Handler handler, ConfigValue value) => this.With(name, type, handler, value);
 }

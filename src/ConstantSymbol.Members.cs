@@ -1,5 +1,7 @@
 internal sealed partial class ConstantSymbol
 {
+    MethodName PrimitiveType.ReferenceName => name;
+
     /// <summary>As declared: "int count = 0", or "int count" without a value.</summary>
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {

@@ -46,6 +46,8 @@ internal static class Converter
 
     public static Vector3 ToVector(Edge e) => new Vector3(e.X, e.Y, e.Z);
 
+    public static IntVector4 ToVector(Edge e, int w) => new IntVector4(e.X, e.Y, e.Z, w);
+
     public static Vector2f ToVector(Size2 s) => new Vector2f(s.X, s.Y);
 
     public static Vector3 ToWorldNormal(Vector32 normal) => new Vector3(normal.X, normal.Y, normal.Z);

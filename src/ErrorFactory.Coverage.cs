@@ -14,4 +14,6 @@ internal static partial class ErrorFactory
 
     /// <summary>The pixel format of a copy's target.</summary>
     public static IBinder<RenderFlags2> RenderFlagsType => FormatType;
+
+    public static IBinder<RenderFlags2> Formats => FormatType;
 }

@@ -5,6 +5,9 @@ using System;
 /// </summary>
 internal abstract partial class ImageNodeBase
 {
+    /// <summary>Configuration binder of image reader descriptions.</summary>
+    public static IBinder<IMeasurement> Registry => ImageNodeConfigurator.Default;
+
     /// <summary>True once every row has been read.</summary>
     public abstract bool IsValid { get; }
 

@@ -359,7 +359,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 		//	Base type of all image operations.
 		ImageType=ClassType.NewBuilder("Tinman.Image",TerrainCacheConfig.Instance)
 			.MakeAbstract()
-			.Property("info",ImageMetadata.Descriptor.Name,new Handler(WriteInfo),(ConfigValue)null)
+			.Property("info",ImageNodeBase.Registry.Name,new Handler(WriteInfo),(ConfigValue)null)
 			.Resolver(this)
 			.Build();
 		AdjustOp=ClassType.NewBuilder("Tinman.Image.Adjust",TerrainCacheConfig.Instance)
@@ -610,7 +610,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 		{
 			info=((IUnitValue)Obj).GetInfo();
 		}
-		Value.CopyFrom(ImageMetadata.Descriptor.ToValue(info));
+		Value.CopyFrom(ImageNodeBase.Registry.ToValue(info));
 	}
 
 	internal static readonly SingletonBase<ImageOperations> Factory=new DefaultSingleton<ImageOperations>();

@@ -1039,9 +1039,9 @@ internal interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
     IStyleSheet Normalize(IDictionaryBase<IComparableKey, IComparableKey> p0 = null);
 }
 internal interface IFrameState : System.IEquatable<IFrameState> {
-    int Index { get; set; }
-    SymbolKinds Symbols { get; set; }
-    IScopeNode Scope { get; set; }
+    int Mode { get; set; }
+    SymbolKinds Flags { get; set; }
+    IScopeNode Texture { get; set; }
     void ResetToDefault();
     [HotPath]
     bool IsDefault(bool p0 = true, bool p1 = true);

@@ -23,6 +23,12 @@ internal static partial class MatrixCodec
             (float)m.M30, (float)m.M31, (float)m.M32, (float)m.M33);
     }
 
+    /// <summary>The 3x3 matrix in single precision.</summary>
+    public static AffineMatrix Encode(Matrix3 m)
+    {
+        return new AffineMatrix((float)m.M00, (float)m.M01, (float)m.M02, (float)m.M10, (float)m.M11, (float)m.M12, (float)m.M20, (float)m.M21, (float)m.M22);
+    }
+
     public static Matrix42 Decode(BlendMode m)
     {
         return new Matrix42(m.M11, m.M12, m.M13, m.M14, m.M21, m.M22, m.M23, m.M24, m.M31, m.M32, m.M33, m.M34, m.M41, m.M42, m.M43, m.M44);

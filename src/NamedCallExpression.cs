@@ -2,7 +2,7 @@
 /// A name, optionally with type arguments. When it is the name part of a member access, the parent
 /// does the resolving.
 /// </summary>
-internal sealed class NamedCallExpression : Expression, PrimitiveType, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>
+internal sealed partial class NamedCallExpression : Expression, PrimitiveType, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>
 {
     private MethodName symbolName;
 

@@ -1,5 +1,8 @@
 internal sealed partial class NamespaceNode
 {
+    /// <summary>The last part of the namespace name.</summary>
+    MethodName PrimitiveType.ReferenceName => name.LastPart;
+
     /// <summary>
     /// The name that ToString shows: the full namespace name.
     /// </summary>

@@ -23,7 +23,7 @@ internal sealed class ObjReader : MeshReaderBase
 
   protected override IElementNode2 DoReadModel()
   {
-    var smoothUngrouped = (Options & TokenFlags.SmoothUngrouped) != 0;
+    var smoothUngrouped = (Options & ParseOptions.SmoothUngrouped) != 0;
 
     _positions = new ArrayList<Vector3>(1024);
     _normals = new ArrayList<Vector32>(1024);

@@ -1,5 +1,7 @@
 internal sealed partial class ParamNode
 {
+    MethodName PrimitiveType.ReferenceName => name;
+
     ContractExpression IHeaderProvider.Header => contract;
 
     DocBlockContent IMarkerSource.Marker => content;

@@ -5,4 +5,6 @@ using System;
 internal enum ParseOptions : int
 {
     None = 0,
+    /// <summary>OBJ: faces outside any smoothing group share normals instead of being faceted.</summary>
+    SmoothUngrouped = 1,
 }

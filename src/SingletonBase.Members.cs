@@ -8,4 +8,7 @@ internal abstract partial class SingletonBase<T>
 
     /// <summary>Same as <see cref="GetInstance"/>.</summary>
     public T lms() => GetInstance();
+
+    /// <summary>Same as <see cref="GetInstance"/>.</summary>
+    public T Types() => GetInstance();
 }

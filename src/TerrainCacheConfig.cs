@@ -151,7 +151,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         ImageDefaults.Format10.Initialize();
         ImageSettings.Descriptor.Initialize();
         ImageCodec.Descriptor.Initialize();
-        ImageReaderBase.Registry.Initialize();
+        ImageNodeBase.Registry.Initialize();
         ImageWriterBase.Registry.Initialize();
         ImageWriteTask.Factory.Initialize();
         ErrorFactory.ChannelType.Initialize();

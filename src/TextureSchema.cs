@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Maps each configuration class to a texture kind and back.
 /// </summary>
-internal sealed class TextureSchema : ConfiguratorObject<IScopeNode>
+internal sealed partial class TextureSchema : ConfiguratorObject<IScopeNode>
 {
   internal readonly
   ClassType                                           ReferenceSchema;

@@ -1,5 +1,7 @@
 internal sealed partial class TypeParamNode
 {
+    MethodName PrimitiveType.ReferenceName => name;
+
     DocBlockContent IMarkerSource.Marker => content;
 
     /// <summary>Renders this instance as a <c>typeparam</c> element.</summary>

@@ -614,9 +614,9 @@ internal interface ColorTarget : IDrawable
 {
 	void SetPoint(ByteBuffer buffer);
 	[MemberTag]
-	void Offset(int x, int y = 0, int z = 0, int w = 0);
+	void Emit(int x, int y = 0, int z = 0, int w = 0);
 	[MemberTag]
-	void OffsetF(float x, float y = 0f, float z = 0f, float w = 0f);
+	void Emit(float x, float y = 0f, float z = 0f, float w = 0f);
 }
 
 internal interface LineTarget : IDrawable

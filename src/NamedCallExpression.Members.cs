@@ -1,0 +1,4 @@
+internal sealed partial class NamedCallExpression
+{
+    MethodName PrimitiveType.ReferenceName => symbolName;
+}
