@@ -1,7 +1,7 @@
 using System;
 
 
-internal sealed class BufferArray : DisposableBase, ResolvedTexture, Disposable, IDisposableResource, IDisposable, IComparableKey, IEquatable<IComparableKey>
+internal sealed partial class BufferArray : DisposableBase, ResolvedTexture, Disposable, IDisposableResource, IDisposable, IComparableKey, IEquatable<IComparableKey>
 {
 	[Factory]
 	[Configure]

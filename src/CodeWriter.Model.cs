@@ -62,4 +62,10 @@ internal partial class CodeWriter
     public CodeWriter BeginVerbatim(bool isVerbatim) => lvy(isVerbatim);
 
     public CodeWriter EndVerbatim() => lvz();
+
+    /// <summary>Ends an open line (same as <see cref="EnsureNewLine"/>).</summary>
+    public CodeWriter FinishLine() => EnsureNewLine();
+
+    /// <summary>Closes the brace opened by <see cref="OpenBrace"/>.</summary>
+    public CodeWriter CloseBrace() => Close();
 }

@@ -2,4 +2,7 @@ internal partial struct Color
 {
     /// <summary>The colour as a float4 (r, g, b, a), as shaders take it.</summary>
     public FloatVector4 Vector => new FloatVector4(R, G, B, A);
+
+    /// <summary>The colour rounded to the precision its packed value keeps, so it compares equal after a round trip.</summary>
+    public Color Quantize() => FromPacked(ToPacked());
 }

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A drawing target with no clip region by default.
 /// </summary>
-internal abstract class DrawTarget : DisposableBase, ISessionHandle, Disposable, IDisposableResource, IDisposable, ErrorContext
+internal abstract partial class DrawTarget : DisposableBase, ISessionHandle, Disposable, IDisposableResource, IDisposable, ErrorContext
 {
     public virtual FilePath ClipRegion
     {

@@ -7,6 +7,9 @@ internal sealed partial class IContext
         TryUnregister();
     }
 
+    /// <summary>Ends this domain's work (see <see cref="Cancel"/>) before the domain is disposed.</summary>
+    public void lde(bool force) => Unregister(force);
+
     /// <summary>Drops this domain's pending items; with force, running ones too.</summary>
     public void Cancel(bool force)
     {

@@ -13,7 +13,7 @@ internal interface IDocumentSession : IDocumentStore, Disposable, IDisposableRes
 	GeocentricTransform Frame { get; }
 
 	[Indexed]
-	Statistics Metrics { get; }
+	RenderBatch Metrics { get; }
 
 	[Indexed]
 	VerticalRange Layer { get; }
@@ -28,7 +28,7 @@ internal interface IDocumentSession : IDocumentStore, Disposable, IDisposableRes
 	IPointEvaluator Evaluator { get; }
 
 	[Indexed]
-	Statistics Stats { get; }
+	RenderBatch Stats { get; }
 
 	[Indexed]
 	ICalculator Palette { get; }
@@ -66,5 +66,5 @@ internal interface IDocumentSession : IDocumentStore, Disposable, IDisposableRes
 	/// height defaults to 0 and normalize to true.
 	/// </summary>
 	[HotPath]
-	Affine3d Project(LatLon location, ProjectionOptions options, double height = 0d, bool normalize = true);
+	Affine3d Project(LatLon location, IPlacement options, double height = 0d, bool normalize = true);
 }

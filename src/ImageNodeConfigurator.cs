@@ -42,7 +42,7 @@ internal sealed class ImageNodeConfigurator : ConfiguratorObject<IMeasurement>
             .Field("traits", (INamed)ErrorFactory.FormatType, (string)null)
             .Field("format", ConfigType.String, ConfigValue.NewString(ImageDefaults.Default.Key), null)
             .Field("path", ConfigType.Path, (string)null)
-            .Field("mapping", (INamed)ColorMapping.Descriptor, (string)null)
+            .Field("mapping", (INamed)ColorMapping.Descriptor, ColorMapping.Descriptor.ToValue(ColorMapping.Identity), null)
             .Field("gamma", ConfigType.Number, ConfigValue.OneValue, null)
             .Build();
     }

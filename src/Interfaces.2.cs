@@ -624,7 +624,7 @@ internal partial interface ITableSource : IItemSource2, Disposable, IDisposableR
 internal interface IIntStyle {
     int Value { get; set; }
 }
-internal interface IContainerNode : IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
+internal partial interface IContainerNode : IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
     [Indexed]
     SurfaceFlags Flags { get; }
     [Indexed]
@@ -645,9 +645,9 @@ internal interface IContainerNode : IResourceHandle, Disposable, IDisposableReso
     void Present();
 }
 internal interface IResourceSet : Disposable, IDisposableResource, System.IDisposable {
-    int Count { get; }
-    int PendingCount { get; }
-    void Clear();
+    int UsedMegabytes { get; }
+    int TotalMegabytes { get; }
+    void Flush();
     ErrorInfo GetError(IComparableKey p0);
     void Remove(IComparableKey p0);
     IGridCell TryGetValue(IComparableKey p0);
@@ -1019,21 +1019,21 @@ internal interface IVectorMath : CacheObject {
     void ProcessRange(int p0, int p1);
 }
 internal interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
-    MaterialParameter<Color> Diffuse { get; }
+    MaterialParameter<Color> BaseColor { get; }
     MaterialParameter<float> Roughness { get; }
     MaterialParameter<Color> Emissive { get; }
-    MaterialParameter<float> Metallic { get; }
-    float Opacity { get; }
+    MaterialParameter<float> Metalness { get; }
+    float LineThickness { get; }
     MaterialParameter<float> Normal { get; }
     MaterialParameter<float> Occlusion { get; }
-    MaterialParameter<float> Height { get; }
-    MaterialParameter<float> Clearcoat { get; }
-    MaterialParameter<Color> Specular { get; }
-    float AlphaCutoff { get; }
+    MaterialParameter<float> Displacement { get; }
+    MaterialParameter<float> Glossiness { get; }
+    MaterialParameter<Color> Reflectivity { get; }
+    float Refraction { get; }
     MaterialParameter<float> Transmission { get; }
-    MaterialParameter<float> Thickness { get; }
-    MaterialParameter<Color> Sheen { get; }
-    MaterialParameter<float> Anisotropy { get; }
+    MaterialParameter<float> Specularity { get; }
+    MaterialParameter<Color> Translucency { get; }
+    MaterialParameter<float> Opacity { get; }
     Material Clone();
     [HotPath]
     IStyleSheet Normalize(IDictionaryBase<IComparableKey, IComparableKey> p0 = null);

@@ -38,6 +38,8 @@ internal static class MathUtil
     public static long Clamp(long value, long min, long max) => value < min ? min : value > max ? max : value;
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
     public static double Clamp(double value, double min, double max) => value < min ? min : value > max ? max : value;
+    /// <summary>A bias or direction clamped to -1, 0 or 1, so that only its sign remains.</summary>
+    public static int Clamp(int value) => Clamp(value, -1, 1);
     public static float Clamp(float value) => Clamp(value, 0f, 1f);
     public static double Clamp(double value) => Clamp(value, 0.0, 1.0);
     public static float Clamp(float value, float min) => Max(value, min);

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Splits the view depth into three cascades and smooths each split over time.
 /// </summary>
-internal sealed class CascadedShadowMap : Attachment, IFlagA, IComparableKey, IEquatable<IComparableKey>, IFilter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary
+internal sealed partial class CascadedShadowMap : Attachment, IFlagA, IComparableKey, IEquatable<IComparableKey>, IFilter, IPathHolder, IFloatScalar, IHasPrimary, IHasTertiary
 {
     private ViewFrame target;
 

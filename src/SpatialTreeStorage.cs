@@ -3,7 +3,7 @@
 /// parent and children; per item its value, next link and flag. The names here are views of the
 /// coder tables underneath, so the table helpers (Depth, Cost, IsMarked) read the same arrays.
 /// </summary>
-internal abstract class SpatialTreeStorage<TBounds, TPoint, TItem> : BufferedCoder<TBounds, TPoint, TItem>, ICountedTree
+internal abstract class SpatialTreeStorage<TBounds, TPoint, TItem> : BufferedCoder<TBounds, TPoint, TItem>, ICountedTree, IBoundaryProvider<TBounds>
     where TBounds : struct
     where TPoint : struct
     where TItem : struct
@@ -14,6 +14,9 @@ internal abstract class SpatialTreeStorage<TBounds, TPoint, TItem> : BufferedCod
     }
 
     public int ChildCount => Radix;
+
+    /// <summary>The root node of the tree.</summary>
+    public Boundaries<TBounds> TreeBounds => Root;
 
     protected int ChildShift => ShiftBits;
 

@@ -4,7 +4,7 @@ using System;
 /// Texture built from an encoded texel stream held in memory. The stream is decoded again on every
 /// CreateTextureBuffer call.
 /// </summary>
-sealed class TexelTexture : TextureSource {
+sealed partial class TexelTexture : TextureSource {
 	private readonly Guid128 streamId;
 	private readonly PixelFormat format;
 	private readonly Int32 hash;
@@ -31,7 +31,7 @@ sealed class TexelTexture : TextureSource {
 		stream = a;
 		Int32 c;
 		try {
-			format = SampleLevel.ReadInfoStream(MemoryDataStream.FromBytes(a)).Format;
+			format = SampleLevel.ReadInfoStream(MemoryDataStream.FromBytes(a)).Frame;
 		} catch (ArchiveIoException x) {
 			TinmanException.ReportImpossible("ModelTexture_Texels.ModelTexture_Texels", x);
 			return;

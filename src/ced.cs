@@ -4,6 +4,9 @@
 /// </summary>
 internal abstract class ced : ImageValue
 {
+    /// <summary>Same as <see cref="ImageLoader.Load"/>.</summary>
+    public static IUnitValue tws(FilePath path, ImageDefaults format, bool absolute) => ImageLoader.Load(path, format, absolute);
+
     protected abstract IMutableMeasurement CreateReader(Axes axes);
 
     protected abstract ConfigValue __n51644bbefd24ffb89a9e3ae5();

@@ -583,7 +583,7 @@ internal interface IGridView
 	void Bind(ITree tree, int index = 0);
 }
 
-internal interface IGridFactory
+internal partial interface IGridFactory
 {
 	[Indexed]
 	long Total { get; }

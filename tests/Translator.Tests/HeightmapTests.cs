@@ -36,4 +36,20 @@ public class HeightmapTests
         Assert.Equal(Severity.Update, Severity.Error);
         Assert.NotEqual(Severity.Create, Severity.Open);
     }
+
+    [Fact]
+    public void Visibility_CoverageNamesAreTheTwoFirstCommitStates()
+    {
+        // Image_Raw_Reader tests (Visibility)1 for point coverage; TileCoverage builds Hidden grids
+        // as width by height cells and Visible ones as corner samples.
+        Assert.Equal(Visibility.Point, (Visibility)1);
+        Assert.Equal(Visibility.Visible, Visibility.Point);
+        Assert.Equal(Visibility.Hidden, Visibility.Area);
+        Assert.Equal(Visibility.Hidden, default(Visibility));
+        // A dataset stores its layout only when it differs from Full, the default point coverage.
+        Assert.Equal(Visibility.Point, Visibility.Full);
+        // Constant maps that fill to zero report Contained (cells), memory maps without full coverage Clipped (samples).
+        Assert.Equal(Visibility.Area, Visibility.Contained);
+        Assert.Equal(Visibility.Point, Visibility.Clipped);
+    }
 }

@@ -1,0 +1,13 @@
+/// <summary>The device and the background loader of a render context, under the names the resource keys call.</summary>
+internal partial class RenderContext
+{
+    private ResourceLoader loader;
+
+    /// <summary>The device this context draws with.</summary>
+    public IElementNode aorf => device;
+
+    public IElementNode Graphics => device;
+
+    /// <summary>The loader that creates streamed resources in the background; made on first use.</summary>
+    public ResourceLoader aorj => loader ??= new ResourceLoader(this);
+}
