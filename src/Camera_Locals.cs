@@ -1150,7 +1150,7 @@ internal sealed class ColorSettings
 		alpha = (blue = (green = (red = 1.0)));
 	}
 }
-internal sealed class HorizonTracker : Attachment, IProgressReporter, IPathHolder, ICalculator
+internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IPathHolder, ICalculator
 {
 	private readonly MinDistanceQuery distanceQuery;
 

@@ -32,6 +32,8 @@ internal partial class ConfigMessageFactory : Diagnostic2
         return new ConfigMessageFactory("Value is required.", ConfigMessageKind.Error);
     }
 
+    public static ConfigMessageFactory Missing() => Required();
+
     /// <summary>The message for a value whose use failed, with the failure's text.</summary>
     public static ConfigMessageFactory Failure(string text = "Value is invalid.", ConfigMessageKind kind = ConfigMessageKind.Error)
     {

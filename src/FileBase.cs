@@ -58,8 +58,6 @@ abstract class FileBase : DisposableBase, FileHandle {
         return new BufferedFileStream(this, capacity, shareable);
     }
 
-    public BinaryStream OpenStream(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
-
     protected FileBase() : base(false) {
         // Empty.
     }

@@ -6,7 +6,7 @@ internal sealed class GltfTexture : TextureSource
   private readonly ImageBytes _location;
   private readonly PixelFormat _pixelFormat;
 
-  public override ConfigValue GetConfigValue() => ConfigValue.EmptyValue;
+  public override ConfigValue ToConfig() => ConfigValue.EmptyValue;
 
   public override PixelFormat Format => _pixelFormat;
 

@@ -1020,7 +1020,7 @@ internal sealed partial class HeightmapDataset :
 		if (Logger.Debug (Log))
 			Logger.Debug (Log, TextBuilder.ConcatWithValue ("Opening heightmap dataset: ", (object) file.Path));
 
-		BinaryStream header = file.OpenStream (64, false);
+		BinaryStream header = ((BufferedByteStream) file).OpenStream (64, false);
 
 		int				width,
 						height;

@@ -2,4 +2,6 @@
 internal partial interface IElementNode
 {
     IGridFactory anrb => Factory;
+
+    IGridFactory BufferFactory => Factory;
 }

@@ -5,4 +5,9 @@ internal partial interface IGridFactory
     long alma => Total;
 
     IGridSlice __nb1eff2d308c610b0e37aebe0(SampleLevel[] levels, bool clear) => CreateFrom(levels, clear);
+
+    Size2 GetTileSize(int width, int height) => GetSize(width, height);
+
+    /// <summary>An array texture of <paramref name="layers"/> layers of one size, format and level count; <paramref name="linear"/> as SampleLevel.Flag.</summary>
+    IGridSlice AllocateArray(int width, int height, PixelFormat format, int levels, bool linear, int layers);
 }

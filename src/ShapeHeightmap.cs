@@ -136,7 +136,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 						double num3 = transform.ScaleValue(World_Scale, false);
 
-						if (vector_Shape.Measure(other, -shape_Info_Base.Falloff / num3, transform.Simplify()) != -1 && shape_Info_Base.Tiles.Rasterize(height_Load_Info2, other, num3, Visibility.Visible, face, transform.Simplify()))
+						if (vector_Shape.Measure(other, -shape_Info_Base.Falloff / num3, transform.Simplify()) != -1 && shape_Info_Base.Tiles.TryRoute(height_Load_Info2, other, num3, Visibility.Visible, face, transform.Simplify()))
 						{
 							height_Load_Info2.ApplyTransform(0, 0, height_Load_Info2.Width3, height_Load_Info2.Height3, transform.Matrix);
 

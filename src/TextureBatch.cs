@@ -3,7 +3,7 @@ using System;
 
 /// <summary>Array of texture images.</summary>
 /// <remarks>The entire array must have the same dimensions.</remarks>
-internal sealed class TextureBatch : DisposableBase, IScopeBlock, IScopeNode, IStyleRef, IComparableKey, IEquatable<IComparableKey>, IFactory, IGridLayout, IToggleable, Disposable, IDisposableResource, IDisposable
+internal sealed partial class TextureBatch : DisposableBase, IScopeBlock, IScopeNode, IStyleRef, IComparableKey, IEquatable<IComparableKey>, IFactory, IGridLayout, IToggleable, Disposable, IDisposableResource, IDisposable
 {
   /// <summary>
   /// The array is borrowed from the caller, yet ReleaseResources disposes every level in it.

@@ -4,7 +4,7 @@ internal sealed class TextureBatchAccessor : IItemSource<SampleLevel>
 
 
   public
-  int                                                 Length2
+  int                                                 Length
   {
     get { return  m_block.Depth; }
   }

@@ -1,0 +1,8 @@
+internal sealed partial class FeatureSampler
+{
+    Bounds3 ICalculator.Bounds => Heightmap;
+
+    bool ICalculator.HasBounds => HasSnapshot;
+
+    bool ICalculator.TryRaycast(Box ray, out Vector3 position, out Vector3 normal, out Vector3 surfaceNormal) => Intersect(ray, out position, out normal, out surfaceNormal);
+}

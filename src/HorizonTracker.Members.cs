@@ -1,0 +1,7 @@
+internal sealed partial class HorizonTracker
+{
+    Bounds3 ICalculator.Bounds => Horizon;
+
+    /// <summary>A capped model's horizon is the sphere around its body.</summary>
+    bool ICalculator.HasBounds => IsCapped;
+}
