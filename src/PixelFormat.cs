@@ -137,5 +137,10 @@ internal sealed partial class PixelFormat
         {
             return format;
         }
+
+        /// <summary>Called at module start on a format's key; reading the format's static field has already registered it.</summary>
+        public void Initialize()
+        {
+        }
     }
 }
