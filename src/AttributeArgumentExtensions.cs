@@ -64,7 +64,7 @@ internal static class AttributeArgumentExtensions
 
 			if (constant != null)
 			{
-				return constant.Value;
+				return (int)constant.Value;
 			}
 		}
 

@@ -11,4 +11,6 @@ internal enum Axis
 	Negative = Vertical,
 	// A camera's handedness: left-handed is the mirrored one.
 	Left = Negative,
+	// The up axis of a model's normals: the unmirrored one.
+	Up = Positive,
 }

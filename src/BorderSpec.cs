@@ -1,6 +1,6 @@
 [Flag]
 [Inline]
-internal struct BorderSpec
+internal partial struct BorderSpec
 {
 	public readonly int Offset;
 

@@ -13,7 +13,7 @@ internal sealed class BoxingCheck : Checker<CoreTypeRegistry>
 		BoxingContext context = new BoxingContext();
 		context.Reporter = b;
 		ObjectFactory2.VisitAll<MaxSizeExpression>(a, false, context.CheckBoxing);
-		ObjectFactory2.VisitAll<Assignment>(a, false, context.CheckBoxing);
+		ObjectFactory2.VisitAll<ReturnNode>(a, false, context.CheckBoxing);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -42,7 +42,7 @@ internal sealed class BoxingCheck : Checker<CoreTypeRegistry>
 			}
 		}
 
-		internal void CheckBoxing(Assignment a)
+		internal void CheckBoxing(ReturnNode a)
 		{
 			// Assignments without an operand are skipped, since there is no source value to test.
 			if (a.Operand.HasValue && a.Target.Scope4.Value.IsKind(SymbolKind.Object))

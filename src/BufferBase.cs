@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-internal abstract class BufferBase : ResourceBase, IGridBuffer, IAllocator, INativeResource
+internal abstract partial class BufferBase : ResourceBase, IGridBuffer, IAllocator, INativeHandleOwner
 {
 	private ValueKind usage;
 

@@ -1,6 +1,6 @@
 using System;
 
-internal sealed class SkyViewport : IMathOpsExt, IMathOps, IFlagA
+internal sealed partial class SkyViewport : IMathOpsExt, IMathOps, IFlagA
 {
 	private readonly CameraState2 camera;
 

@@ -18,3 +18,12 @@ static partial class CellInfoFactory
         return canvas.SampleAt(node);
     }
 }
+
+static partial class CellInfoFactory
+{
+    /// <summary>The sample of the canvas at a cube vector (see <see cref="SampleAt(ILayerCanvas, Edge)"/>).</summary>
+    public static Sample Create(ILayerCanvas canvas, Edge node)
+    {
+        return canvas.SampleAt(node);
+    }
+}

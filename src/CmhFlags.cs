@@ -8,4 +8,7 @@ internal static class CmhFlags
     public static int ToLayer(int bits) => (bits >> CmhEncoding.LayerShift & 0x3FF) - CmhEncoding.LayerBias;
 
     public static NameFlags ToNameFlags(int bits) => (NameFlags)bits;
+
+    /// <summary>The parameter mode that CmhEncoding.Encode(int) packs.</summary>
+    public static int ToMapping(int bits) => bits & 0xFF;
 }

@@ -5,4 +5,10 @@ internal partial struct Color
 
     /// <summary>The colour rounded to the precision its packed value keeps, so it compares equal after a round trip.</summary>
     public Color Quantize() => FromPacked(ToPacked());
+
+    /// <summary>The colour with every channel, alpha included, multiplied by the factor.</summary>
+    public Color apnb(float factor) => new Color(R * factor, G * factor, B * factor, A * factor);
+
+    /// <summary>The packed value of the colour (ToPacked).</summary>
+    public long apnd() => ToPacked();
 }

@@ -91,7 +91,7 @@ sealed partial class CommandQueue
                 {
                     // 1536 matches the command capacity: 9216 / 6 gives 1536 commands.
                     edges[i] = new Edge[1536];
-                    strides[i] = LayerSet.GetStride(src_i.Canvas.Count);
+                    strides[i] = LayerSet.ScaleForCount(src_i.Canvas.Count);
                     samples[i] = new ChannelIndex(1536, src_i.Canvas.Options);
                 }
             }

@@ -97,6 +97,9 @@ internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2
         return map[key];
     }
 
+    /// <summary>Same as <see cref="GetOrDefault"/>.</summary>
+    public TValue Get(TKey key, TValue defaultValue) => GetOrDefault(key, defaultValue);
+
     public TValue GetOrDefault(TKey key, TValue defaultValue)
     {
         TValue value;

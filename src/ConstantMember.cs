@@ -12,6 +12,12 @@ internal sealed class ConstantMember : MemberEntry
     /// <summary>The name, type and value of the constant.</summary>
     public ConstantSymbol Constant => constant;
 
+    /// <summary>Same as <see cref="Constant"/>.</summary>
+    public ConstantSymbol Variable => constant;
+
+    /// <summary>The constant; its Value is the initializer.</summary>
+    public ConstantSymbol Initializer => constant;
+
     public override MethodName Name => constant.Name;
 
     public override TypeSymbol Type => constant.Type;

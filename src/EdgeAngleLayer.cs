@@ -50,7 +50,7 @@ internal sealed class EdgeAngleLayer : FloatSampleBuffer {
         ScaleClamped(scale, offset, 0f, 90f);
     }
 
-    public override void LoadRow(int y, AudioChunk chunk) {
+    public override void AssignRow(int y, AudioChunk chunk) {
         var dstI = Offset(y);
         for (var x = 0; x < ColumnCount; ++x) {
             var a = chunk.GetValue(x);

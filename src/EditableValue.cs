@@ -96,7 +96,7 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
         base.SelectRange(start, end);
     }
 
-    protected override bool HandleKeyInput(ShaderOperand input)
+    protected override bool TryHandleInput(ShaderOperand input)
     {
         if (input.IsRegister(TokenKind2.Enter, CodeFlags.Primary))
         {
@@ -127,7 +127,7 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
             }
         }
 
-        return base.HandleKeyInput(input);
+        return base.TryHandleInput(input);
     }
 
     protected override void ReleaseResources()
@@ -157,9 +157,9 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
         }
     }
 
-    protected internal override void ResetScroll()
+    protected internal override void OnAttached()
     {
-        base.ResetScroll();
+        base.OnAttached();
 
         // Leaving focus commits or reverts the text; an invalid entry falls back to the last
         // formatted value.
@@ -177,9 +177,9 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
         }
     }
 
-    protected override void ClampSelection()
+    protected override void OnTextChanged()
     {
-        base.ClampSelection();
+        base.OnTextChanged();
         string text = EditText;
 
         // Parses the text on every change; the current value is updated only when parsing

@@ -60,7 +60,7 @@ internal sealed class ItemListNode : FilterNodeBase
 /// Groups every filter part of one member; all six slots are exposed as children in the order given
 /// by GetChild.
 /// </summary>
-internal sealed class FilterGroupNode : DeferredMember
+internal sealed partial class FilterGroupNode : DeferredMember
 {
     public readonly ItemList<MemberSourceNode>.ChildListSlot Members;
     public readonly ItemList<NamedItemNode>.ChildListSlot NamedItems;

@@ -38,7 +38,7 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
         var b = new Integrator(scene, material.CurveMap);
         // The centre cell is evaluated first; its total becomes the reference subtracted from
         // every sample, which keeps the coordinates small.
-        var c = CubemapMath.IntPointToCubeCoord(transform.X + ColumnCount / 2 * scale, transform.Y + RowCount / 2 * scale, transform.Face, scene.Layer.Resolution);
+        var c = CubemapMath.FaceToCube(transform.X + ColumnCount / 2 * scale, transform.Y + RowCount / 2 * scale, transform.Face, scene.Layer.Extent);
         b.Evaluate(c, material.GetCellAt(ColumnCount / 2, RowCount / 2));
 
         if (properties != null)
@@ -75,7 +75,7 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
 
             for (var m = 0; m < ColumnCount; m++)
             {
-                c = CubemapMath.IntPointToCubeCoord(transform.X + m*scale, transform.Y + j*scale, transform.Face, scene.Layer.Resolution);
+                c = CubemapMath.FaceToCube(transform.X + m*scale, transform.Y + j*scale, transform.Face, scene.Layer.Extent);
                 b.Evaluate(c, material.GetCellAt(m, j));
 
                 if (properties != null)

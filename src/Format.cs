@@ -4,7 +4,7 @@ using System;
 /// Base for tile layer formats; Render reads a layer from a byte buffer into a region and
 /// RenderReversed writes it back in the same layout.
 /// </summary>
-internal abstract class HeightmapFormat : SerializableBase, ISurface, IOptioned, ISerializable, IEquatable<ISurface>, IFactory
+internal abstract partial class HeightmapFormat : SerializableBase, ISurface, IOptioned, ISerializable, IEquatable<ISurface>, IFactory
 {
     public abstract int ChannelCount { get; }
 

@@ -11,6 +11,20 @@ internal abstract class FormatBase : FileNode
 
     public static readonly FormatBase LasNode = new LasFormat();
 
+    public static readonly FormatBase GlbNode = new GlbFormat();
+
+    public static readonly FormatBase GltfNode = new GltfFormat();
+
+    public static readonly FormatBase CmhNode = new CmhFormat();
+
+    /// <summary>The group, then the formats in the order they joined it; WriteDiagnostics walks the chain from Format1.</summary>
+    public static FileNode Format1 => ModelFormats;
+    public static FormatBase Format2 => ObjNode;
+    public static FormatBase Format3 => LasNode;
+    public static FormatBase Format4 => GlbNode;
+    public static FormatBase Format5 => GltfNode;
+    public static FormatBase Format6 => CmhNode;
+
     protected FormatBase(string key, string title, string contentType, bool composite)
         : base(title, key, contentType, key, composite)
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// Four-vertex quad covering clip space, drawn as a triangle strip for full-screen passes.
 /// </summary>
-internal sealed class FullScreenQuad : ResourceBase, IRunnable, IStartable
+internal sealed partial class FullScreenQuad : ResourceBase, IRunnable, IStartable
 {
     public static readonly IComparableKey Factory = new FullScreenQuadFactory();
 

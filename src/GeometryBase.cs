@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>Represents the geometric data of a model.</summary>
-internal abstract class GeometryBase : ITypeRef, IComparableKey, IEquatable<IComparableKey>, IBufferView
+internal abstract partial class GeometryBase : ITypeRef, IComparableKey, IEquatable<IComparableKey>, IBufferView
 {
 	private const double PhiOrder = 1.6180339887;
 	private const double Pi = 3.141592653589793;

@@ -4,7 +4,7 @@ using System;
 /// Groups borrowed vertex, index and normal buffers; the index and normal buffers may be null, but
 /// the vertex buffer must be set.
 /// </summary>
-internal abstract class GeometryBuffer : ResourceBase, IRenderGroup, IGridCell, IAcquirable<IGridCell>, Disposable, IDisposableResource, IDisposable, IBufferView
+internal abstract partial class GeometryBuffer : ResourceBase, IRenderGroup, IGridCell, IAcquirable<IGridCell>, Disposable, IDisposableResource, IDisposable, IBufferView
 {
     [Borrowed]
     protected IndexBuffer normalBuffer;

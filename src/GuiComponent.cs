@@ -495,7 +495,7 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		// Content is drawn in scrolled coordinates. The translation is undone before the disabled
 		// overlay, so the overlay covers the unscrolled frame.
 		a.Translate(-x, -y);
-		DrawContent(a);
+		Draw(a);
 		if (layoutCallbacks != null) {
 			Rect c = Rect.Create(0, 0, ContentWidth, ContentHeight);
 			for (Int32 d = 0; d < layoutCallbacks.Count; ++d)
@@ -679,7 +679,7 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		base.ReleaseResources();
 	}
 	[Hook]
-	protected virtual void DrawContent(RenderContext a) {
+	protected virtual void Draw(RenderContext a) {
 	}
 	protected virtual void BuildRenderTargets() {
 		// Old handles are disposed before being replaced. This requires renderContext, which

@@ -780,7 +780,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         if (canvas.Source != null)
         {
             double resolution;
-            if (MathUtil.IsFinite(resolution = canvas.Source.ToExtent().ResolutionAt(new Point2((double)canvas.Layer.X / 2.0, (double)canvas.Layer.Y / 2.0), null).Value))
+            if (MathUtil.IsFinite(resolution = canvas.Source.ToExtent().CalculateDistortion(new Point2((double)canvas.Layer.X / 2.0, (double)canvas.Layer.Y / 2.0), null).Scale))
             {
                 target.SetNumber("resolution", resolution);
             }

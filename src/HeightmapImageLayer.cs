@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Image node that reads the rows of a heightmap region as pixels.
 /// </summary>
-internal sealed class HeightmapImageLayer : ChannelNode {
+internal sealed partial class HeightmapImageLayer : ChannelNode {
     [Borrowed]
     private ILayerCanvas view;
     private readonly CubemapRect sub;
@@ -25,7 +25,7 @@ internal sealed class HeightmapImageLayer : ChannelNode {
     /// <summary>
     /// Fills one row of pixels from the heightmap region.
     /// </summary>
-    protected override void FillTileRows(int row, AudioChunk buffer) {
+    protected override void ReadRows(int row, AudioChunk buffer) {
         // Each output row covers depth source rows, so row n starts depth*n rows below the region
         // top and is read at that step as a single row.
         view.Clone(new CubemapRect(sub.Left, sub.Top + depth * row, sub.Width, 1, sub.Face), sample.Layers, depth, sample, 0, 0, true);
@@ -72,7 +72,7 @@ internal sealed class HeightmapImageLayer : ChannelNode {
     /// <summary>
     /// Called when a row has been consumed.
     /// </summary>
-    protected override void OnTileReady(Int32 row) {
+    protected override void DiscardRows(Int32 row) {
     }
 
     internal HeightmapImageLayer(Axes requirements, [Borrowed] ILayerCanvas view_0, BufferOptions format, CubemapRect bounds, Int32 depth_1)
@@ -80,7 +80,7 @@ internal sealed class HeightmapImageLayer : ChannelNode {
         this.view = view_0;
         this.sub = bounds;
         this.depth = depth_1;
-        this.SetTopology(view_0.Layer.Topology);
+        this.SetTopology(view_0.Layer.Shape);
         if ((requirements & Axes.Spatial) != 0) {
             if ((this.matrix = view_0.Source) != null) {
                 this.matrix = this.matrix.WithFace(bounds.Face).Translate(bounds.Left, bounds.Top).ScaleUniform(depth_1);
@@ -89,7 +89,7 @@ internal sealed class HeightmapImageLayer : ChannelNode {
         // The coverage flag is removed from every other format, so coverage is only read as its
         // own channel and applied to alpha in FillTileRows.
         this.SetFormat(format == BufferOptions.Coverage ? format : format & ~BufferOptions.Coverage, RenderFlags2.None);
-        this.path = FilePath.From(view_0 as ErrorContext);
+        this.path = FilePath.FromSource(view_0 as ErrorContext);
         ColorMapping mapping;
         switch (this.EdgeMode) {
             case BufferOptions.Displacement:

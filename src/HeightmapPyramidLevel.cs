@@ -93,7 +93,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         if (levels < 1)
         {
             sourceCanvas.Dispose();
-            return PixelPyramidBase.Create(null).WithSize(newSize).WithTileSize(tileSize)
+            return PixelPyramidBase.Create(null).WithExtent(newSize).WithTileSize(tileSize)
                 .WithPadding(padding)
                 .WithValue(0L);
         }
@@ -247,12 +247,12 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         fit = fitFlags;
         if (blend != null)
         {
-            blendModel = blend.WithIndex(sourceCanvas.Layer.Index);
+            blendModel = blend.WithIndex(sourceCanvas.Layer.Extent);
         }
         elementSink = sink;
         if ((georeference = sourceCanvas.Source) != null)
         {
-            georeference = georeference.ScaleUniform(1.0 / LayerSet.LevelScale(sourceCanvas.Count)).WithResolution(sourceCanvas.Count - 1);
+            georeference = georeference.ScaleUniform(1.0 / LayerSet.ScaleForCount(sourceCanvas.Count)).WithResolution(sourceCanvas.Count - 1);
         }
         // Example: tile 256 and pad 2 give a ratio of 256/252, about 1.016, and scaledPadding of
         // about 2.03. With border 1, margin is 4 and pool targets are 265 samples square.

@@ -15,4 +15,7 @@ internal sealed partial class HeightmapRegion
 
     /// <summary>The layers the region holds.</summary>
     public BufferOptions Options => layers;
+
+    /// <summary>The color (texture) layer.</summary>
+    public ColorBuffer Pixels => Masks;
 }

@@ -19,4 +19,13 @@ internal interface ICharClassifier
     int Leading { get; }
 
     int MaxAdvance { get; }
+
+    /// <summary>The height of a run of text: the line height.</summary>
+    int RunWidth => LineHeight2;
+
+    /// <summary>Where a run's baseline sits below its top: the ascent.</summary>
+    int RunOffset => Ascent2;
+
+    /// <summary>How far a run's descenders reach below the baseline.</summary>
+    int RunStep => Descent2;
 }

@@ -5,4 +5,7 @@ internal partial interface IGridCell
 
     /// <summary>Same as <see cref="IBufferView.ByteSize"/>.</summary>
     long ajee => ByteSize;
+
+    /// <summary>Another hold on the resource (Acquire).</summary>
+    IGridCell Clone() => ((IAcquirable<IGridCell>)this).Acquire();
 }

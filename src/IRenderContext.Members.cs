@@ -10,4 +10,10 @@ internal partial interface IRenderContext
     RenderContext Context => Scene;
 
     RenderSurfaceManager Surfaces => RenderSurface;
+
+    GeometryBatch Geometry => Batch;
+
+    BlendMode3 Features => Flags;
+
+    void Unload() => End();
 }

@@ -6,4 +6,6 @@ internal interface ISelector : ISelectorSource, IOptioned, IFactory
 	int Index { get; }
 
 	void Update(RenderTarget target, ColorBuffer buffer);
+
+	void Render(RenderTarget target, ColorBuffer buffer) => Update(target, buffer);
 }

@@ -3,7 +3,7 @@
 /// initialised. Failures in opening or loading the resource surface as a type-initialisation error
 /// on every later access.
 /// </summary>
-internal sealed class IconId : IconSet
+internal sealed partial class IconId : IconSet
 {
 	/// <summary>
 	/// Private, so the Instance field below is the only object of this type.

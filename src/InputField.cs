@@ -4,7 +4,7 @@ using System;
 /// Single-line text box. The caret and the selection bounds are character indices into Text, kept
 /// within 0..Text.Length, with selectionStart &lt;= selectionEnd.
 /// </summary>
-internal class InputField : TextWidget
+internal partial class InputField : TextWidget
 {
 	private int caretIndex;
 

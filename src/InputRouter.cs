@@ -1,4 +1,4 @@
-internal sealed class InputRouter : Panel
+internal sealed partial class InputRouter : Panel
 {
 	public void Reposition(Rect movePos)
 	{

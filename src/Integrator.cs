@@ -1,4 +1,4 @@
-internal sealed class Integrator
+internal sealed partial class Integrator
 {
     public double alpha, trend, lastSample;
     public long startTick;

@@ -645,6 +645,7 @@ internal partial interface IContainerNode : IResourceHandle, Disposable, IDispos
     void Present();
 }
 internal interface IResourceSet : Disposable, IDisposableResource, System.IDisposable {
+    IGridSource Buffers { get; }
     int UsedMegabytes { get; }
     int TotalMegabytes { get; }
     void Flush();
@@ -1017,8 +1018,12 @@ internal interface IVectorMath : CacheObject {
     void Bind(Mesh p0);
     [MemberTag]
     void ProcessRange(int p0, int p1);
+    /// <summary>Sets up newly written particles (Step).</summary>
+    void Initialize(int start, int count) => Step(start, count);
+    /// <summary>Advances live particles (ProcessRange).</summary>
+    void Update(int start, int count) => ProcessRange(start, count);
 }
-internal interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
+internal partial interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
     MaterialParameter<Color> BaseColor { get; }
     MaterialParameter<float> Roughness { get; }
     MaterialParameter<Color> Emissive { get; }
@@ -1038,7 +1043,7 @@ internal interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactory {
     [HotPath]
     IStyleSheet Normalize(IDictionaryBase<IComparableKey, IComparableKey> p0 = null);
 }
-internal interface IFrameState : System.IEquatable<IFrameState> {
+internal partial interface IFrameState : System.IEquatable<IFrameState> {
     int Mode { get; set; }
     SymbolKinds Flags { get; set; }
     IScopeNode Texture { get; set; }

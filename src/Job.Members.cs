@@ -5,4 +5,7 @@ internal sealed partial class Job
 
     /// <summary>True once a stop was requested, that is from work done (state 3) on.</summary>
     internal bool IsStopRequested => state >= 3;
+
+    /// <summary>Requests the job to stop; with wait, blocks until it is done (see Join).</summary>
+    public bool Stop(bool wait) => Join(wait);
 }

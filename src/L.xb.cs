@@ -1,7 +1,7 @@
 [TestHook]
 [Flag]
 [Inline]
-internal struct Constraint
+internal partial struct Constraint
 {
 	/// <summary>
 	/// Only the bounds bit is marked. Alignment and the uniform padding are filled in but stay

@@ -28,3 +28,9 @@ internal static partial class LayerSet
     /// </summary>
     public static int ToShift(int count) => 30 - MathUtil.Log2((long)(count - 1));
 }
+
+internal static partial class LayerSet
+{
+    /// <summary>The memory budget of the heightmap cache in megabytes.</summary>
+    public static int CacheSizeMb => TerrainCacheConfig.GetCacheSizeMb();
+}

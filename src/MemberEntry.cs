@@ -20,6 +20,12 @@ internal abstract class MemberEntry : SymbolNode
 
     public DocComment Documentation => documentation;
 
+    /// <summary>Same as <see cref="Documentation"/>.</summary>
+    public DocComment Doc => documentation;
+
+    /// <summary>Same as <see cref="Modifiers"/>.</summary>
+    public RenderFlags Flags => modifiers;
+
     public IReadOnlyList<AttributeSymbol> Attributes => attributes;
 
     public abstract MethodName Name { get; }

@@ -5,7 +5,7 @@ using System;
 /// "no name".
 /// </summary>
 [SecondMarker][Flag][Inline]
-internal struct MethodName : System.IEquatable<MethodName>, System.IComparable<MethodName> { 
+internal partial struct MethodName : System.IEquatable<MethodName>, System.IComparable<MethodName> { 
     /// <summary>
     /// Empty wraps null, so its IsNull is true and its DisplayText is "?".
     /// </summary>

@@ -10,6 +10,9 @@ internal sealed class ModelNode : IElementNode2
     private readonly ArrayList<IElementNode2> children = new ArrayList<IElementNode2>(4);
     private readonly ArrayList<Affine3d> transforms = new ArrayList<Affine3d>(4);
 
+    /// <summary>The type descriptor that the resource package sets up at start.</summary>
+    public static readonly ReadContext TypeInfo = new ReadContext();
+
     public ModelNode()
     {
     }

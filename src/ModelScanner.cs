@@ -119,10 +119,10 @@ internal sealed class ModelScanBuilder : DisposableBase, IDescribable
         // Both checks run, so a configuration missing both inputs reports two errors rather than
         // stopping at the first.
         if (heightMap == null)
-            errors.Report("Heightmap", ConfigMessageFactory.MissingValue(), null);
+            errors.Report("Heightmap", ConfigMessageFactory.Required(), null);
 
         if (model == null)
-            errors.Report("ModelReader", ConfigMessageFactory.MissingValue(), null);
+            errors.Report("ModelReader", ConfigMessageFactory.Required(), null);
     }
 
     /// <summary>
@@ -168,7 +168,7 @@ internal sealed class ScanModelFactory : ConfiguratorObject<Drawing>
     {
         if (ReferenceEquals(config.ValueType, schema))
         {
-            IDisposableSession model = ModelConverter.Instance.Read(config, "model");
+            IDisposableSession model = ModelTypes.Model.Read(config, "model");
             FilePath heightmap = config.GetPath("heightmap", false);
             int size = config.GetInt("size");
             Point2 blur = Converter.Point2.Read(config, "blur");
@@ -177,7 +177,7 @@ internal sealed class ScanModelFactory : ConfiguratorObject<Drawing>
             builder.HeightMap = heightmap;
             // The size is normalized by the layer set before the builder clamps it to 257 through
             // 2^30 + 1.
-            builder.Size = LayerSet.NormalizeSize(size, 0);
+            builder.Size = LayerSet.CountCells(size, 0);
             // Blur X in the configuration feeds the vertical radius and blur Y feeds the
             // horizontal one. Both are rounded and kept at least 1, so 0.4 becomes 1 and 4.6
             // becomes 5.
@@ -199,7 +199,7 @@ internal sealed class ScanModelFactory : ConfiguratorObject<Drawing>
         schema = ClassType.NewBuilder("Tinman.Model.Scan", ResourcePackage.Instance)
             .Implement(this)
             .Extend(Operation.Registry)
-            .Field("model", ModelConverter.Instance, "# != null")
+            .Field("model", ModelTypes.Model, "# != null")
             .Field("heightmap", ConfigType.Path, "# != null")
             .Field("size", ConfigType.Number, ConfigValue.NewNumber(257d), null)
             .Field("blur", Converter.Point2, Converter.Point2.ToValue(new Point2(50d, 5d)), null)

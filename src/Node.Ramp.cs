@@ -46,7 +46,7 @@ internal sealed class RampNode : PixelNodeBase
         {
             // adjust stretches the ramp's unit span over the range's lower..upper span.
             var scale = colors.Unit.Length / (range.Upper - range.Lower);
-            colors = colors.Remap(colors.Unit.Start - range.Lower * scale, scale);
+            colors = colors.Transform(colors.Unit.Start - range.Lower * scale, scale);
         }
 
         var width = target.Width;

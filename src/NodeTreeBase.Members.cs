@@ -82,3 +82,9 @@ internal abstract partial class NodeTreeBase
         }
     }
 }
+
+internal abstract partial class NodeTreeBase
+{
+    /// <summary>The canvas the vertex samples are read from.</summary>
+    private ILayerCanvas sampleContext => Canvas;
+}

@@ -414,7 +414,7 @@ internal class Panel : GuiComponent
         base.ReleaseResources();
     }
 
-    protected override void RenderGeometry(RenderContext painter)
+    protected override void Draw(RenderContext painter)
     {
         ProcessPendingUpdates();
         for (int i = 0; i < children.Count; i++)

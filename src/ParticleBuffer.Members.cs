@@ -13,6 +13,10 @@ internal sealed partial class ParticleBuffer
     private int firstSequence;
     private int activeCount;
     private int headSlot;
+    /// <summary>The effect chain that initializes new particles and advances live ones.</summary>
+    private IVectorMath writer;
+    /// <summary>The worker that steps the particles in the background.</summary>
+    private RenderWorker generator;
 
     public static VertexAttribute AccelerationChannel => accelerationAttribute;
     public static VertexAttribute AgeChannel => ageAttribute;

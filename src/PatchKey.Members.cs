@@ -112,3 +112,13 @@ internal partial struct PatchKey : IEquatable<PatchKey>
 
     public override string ToString() => CubemapMath.FaceName(Face) + "/" + Level + "/" + X + "/" + Y;
 }
+
+internal partial struct PatchKey
+{
+    /// <summary>The key of the sample at an integer cube point, on a cube of size samples per edge (2^n + 1): level n.</summary>
+    public static PatchKey Create(Edge point, int size)
+    {
+        CubeCoord at = CubemapMath.IntVectorToCubeCoord(point, size);
+        return new PatchKey(at.Face, MathUtil.Log2((long)(size - 1)), at.X, at.Y);
+    }
+}

@@ -3,4 +3,10 @@ internal interface PrimitiveType
 {
     /// <summary>The name the node is referred to by; null (IsNull) when it has none.</summary>
     MethodName ReferenceName { get; }
+
+    /// <summary>Same as <see cref="ReferenceName"/>.</summary>
+    MethodName Name => ReferenceName;
+
+    /// <summary>Same as <see cref="ReferenceName"/>.</summary>
+    MethodName Identifier => ReferenceName;
 }

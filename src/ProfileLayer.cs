@@ -50,7 +50,7 @@ internal sealed class ProfileLayer : PoseLayer<CameraPose>
         // altitude.
         shift = frame.GetVerticalShift(location, groundRelative ? Corner.BottomLeft : Corner.BottomRight);
         position.Altitude = pose.Height + shift + this.heightOffset;
-        position.Position = point.Scale((double) LayerSet.Factor(InputSource.Layout.Count));
+        position.Position = point.Scale((double) LayerSet.ScaleForCount(InputSource.Layout.Count));
         orientation.Heading = pose.Heading;
         // Without a tilt model, pitch and roll stay level.
         if (tilt == null)

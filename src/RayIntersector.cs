@@ -67,7 +67,7 @@ internal sealed partial class RayIntersector : TileSearchBase, IFilter, IPathHol
         this.normals = (FloatVec3)this.materialSource.FindChannel(VertexAttribute.Normal);
         // A nonzero model winding swaps the last two triangle indices, which flips the reported
         // orientation.
-        this.flipWinding = (source.Model.Winding != 0);
+        this.flipWinding = (source.Model.Axis != 0);
     }
 
     public override void Detach()
@@ -242,7 +242,7 @@ internal sealed partial class RayIntersector : TileSearchBase, IFilter, IPathHol
     {
         this.job.Model.ToLocal(x, y, z, out Vector3 local);
         // The local point is scaled by the layer scale before the face lookup.
-        return this.Intersect(local.Multiply((double)LayerSet.ScaleOf(this.job.Layout.Layers)), flags);
+        return this.Intersect(local.Multiply((double)LayerSet.ScaleForCount(this.job.Layout.Count)), flags);
     }
 
     public PlantTransform Raycast(Box ray, Flags3 flags = Flags3.All)

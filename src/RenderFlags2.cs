@@ -16,5 +16,12 @@ internal enum RenderFlags2
 	Elevation = 32768, Normals = 65536, Colors = 131072,
 	// Pyramid tile channels: Depth is a gray tile, Saturations the wide channels.
 	Depth = Gray, AlphaAvailable = Alpha, Saturations = Wide, DefaultColorDistribution = Rgb | Alpha | Wide,
-	Default = DefaultColorDistribution, Unknown = None
+	Default = DefaultColorDistribution, Unknown = None,
+	// Heightmap formats: Truecolor and Bits16 are the colour and wide bits; Bits24 counts only with Bits16.
+	Truecolor = Rgb, Bits16 = Wide, Bits24 = 262144,
+	// Export options: compressed files, with statistics and a pyramid.
+	Compressed = 524288, Statistics = 1048576, Pyramid = 2097152,
+	// Layer contents and pixel formats.
+	Texture = 4194304, Material = 8388608, Displacement = 16777216, Normal = Normals, EdgeAngle = 33554432,
+	Signed16 = 67108864, Rgba16 = 134217728
 }

@@ -7,7 +7,7 @@ using System;
 [TestHook]
 [Flag]
 [Inline]
-internal struct ResourceBindings : IEquatable<ResourceBindings>
+internal partial struct ResourceBindings : IEquatable<ResourceBindings>
 {
 	[Factory]
 	public static ResourceBindings FromNode( IContainerNode node )

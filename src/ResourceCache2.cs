@@ -5,7 +5,7 @@ using System;
 /// Budgeted cache of GPU resources. Parallel arrays indexed by LruCache slot hold each entry's
 /// resource, its loaded state, its byte size and its last error.
 /// </summary>
-internal sealed class ResourceCache2 : DisposableBase, IResourceSet, Disposable, IDisposableResource, IDisposable, IEventRegistry, ConfigBase
+internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Disposable, IDisposableResource, IDisposable, IEventRegistry, ConfigBase
 {
 	public int UsedMegabytes
 	{

@@ -16,6 +16,11 @@ internal sealed class ReturnNode : Statement2
     /// <summary>The member whose body holds the statement: its type is the type of the returned value.</summary>
     public Symbol Method => FindAncestor<Symbol>();
 
+    /// <summary>A return assigns its value (the operand) to the result of the member (the target).</summary>
+    public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Operand => Value;
+
+    public Symbol Target => Method;
+
     public ReturnNode()
     {
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);

@@ -15,7 +15,7 @@ internal sealed class SampleLayer : PoseLayer<AircraftState>
         point = ((PresentationLayer) (this)).Model.Solve(new LatLon(state.latitude, state.longitude));
         position.Altitude = state.altitude;
         // Scales by a factor taken from the input layout count.
-        position.Position = point.Scale((double) LayerSet.Factor(InputSource.Layout.Count));
+        position.Position = point.Scale((double) LayerSet.ScaleForCount(InputSource.Layout.Count));
         orientation.Heading = state.heading;
         orientation.Pitch = state.pitch;
         orientation.Roll = state.roll;

@@ -1,4 +1,4 @@
-internal abstract class SamplerBase : IGridState
+internal abstract partial class SamplerBase : IGridState
 {
 	private bool textureChanged;
 

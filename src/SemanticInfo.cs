@@ -199,7 +199,7 @@ sealed class SemanticInfo<T0> where T0 : SymbolNode
 		// Only an integer literal in the last argument is accepted; any other expression throws.
 		if ( attribute.Arguments.GetAt(attribute.Arguments.Length - 1) is LiteralExpression literal && literal.Literal is IntegerLiteral number )
 		{
-			return number.Value;
+			return (int)number.Value;
 		}
 		throw ShaderGeneratorBase.CreateNotSupported(attribute);
 	}

@@ -12,6 +12,9 @@ internal sealed partial class StructField : MemberEntry
     /// <summary>The name, type and initial value of the field.</summary>
     public ConstantSymbol Variable => variable;
 
+    /// <summary>The field's variable; its Value is the initializer, null when there is none.</summary>
+    public ConstantSymbol Initializer => variable;
+
     public override MethodName Name => variable.Name;
 
     public override TypeSymbol Type => variable.Type;

@@ -6,7 +6,7 @@ using System.Linq;
 /// Base for named declarations; derived facts are cached in resettable slots and cleared together
 /// in ResetState.
 /// </summary>
-internal abstract class Symbol : DeferredMember, IReferenceSource, ContextBase, IEquatable<ContextBase>, IPersistenceListener, IFactory, INamedNode, ArgumentInfo, IAnnotatable, ISymbolNode
+internal abstract partial class Symbol : DeferredMember, IReferenceSource, ContextBase, IEquatable<ContextBase>, IPersistenceListener, IFactory, INamedNode, ArgumentInfo, IAnnotatable, ISymbolNode
 {
 	public readonly ItemList<AttributedSymbol>.ChildListSlot Attributes;
 

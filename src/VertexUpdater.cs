@@ -103,7 +103,7 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		// Only the cursor entries up to Position are built.
 		for (int i = 0; i < this.cursor.Position; i++)
 		{
-			this.mesher.BuildFromCube(this.cursor.Seek(i));
+			this.mesher.Subdivide(this.cursor.Seek(i));
 		}
 	}
 

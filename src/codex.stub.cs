@@ -474,6 +474,9 @@ internal interface IGridSource
 	VertexArray GetViewWith(VertexLayout layout, ByteBuffer buffer);
 	bool HasFlag(int rows, int columns, ShapeFlags flags);
 	bool Contains(VertexElement element);
+	/// <summary>A vertex array of count vertices in the layout (GetView).</summary>
+	VertexArray CreateCell(VertexLayout layout, int count, ShapeFlags flags) => GetView(layout, count, flags);
+	VertexArray __n847689c6482491a0f6d50587(VertexLayout layout, int count, ShapeFlags flags) => GetView(layout, count, flags);
 }
 
 internal interface IGridBuffer : IAllocator, IBufferOwner, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView
@@ -486,6 +489,7 @@ internal interface IGridBuffer : IAllocator, IBufferOwner, Disposable, IDisposab
 	ByteBuffer ReadRange(Anchor anchor, int count = -1);
 	/// <summary>Locks a range for writing (ReadRange): the returned buffer maps the range.</summary>
 	ByteBuffer Lock(Anchor anchor, int count = -1) => ReadRange(anchor, count);
+	ByteBuffer Map(Anchor anchor, int count = -1) => ReadRange(anchor, count);
 	/// <summary>
 	/// With the defaults (start 0, count -1) the call is meant to cover the whole buffer.
 	/// </summary>
@@ -533,6 +537,8 @@ internal interface IGridState
 	void AssignVertices(int start, int count) => SetRange(start, count);
 	/// <summary>Draws count indices from start (InsertRange).</summary>
 	void AssignIndices(int start, int count, int value = 0) => InsertRange(start, count, value);
+	void __naff1a9371d73361247787105(int start, int count, int baseVertex) => InsertRange(start, count, baseVertex);
+	void __ndeaa7981a3cce96012ce9acb(int start, int count) => SetRange(start, count);
 }
 
 internal partial interface IGridCell : IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView

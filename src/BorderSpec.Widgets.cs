@@ -1,0 +1,10 @@
+/// <summary>The names panels use for the parts of a border: its width is the thickness, its offset the corner radius.</summary>
+internal partial struct BorderSpec
+{
+    public int Thickness => Width;
+
+    public int Radius => Offset;
+
+    /// <summary>A one pixel border with square corners.</summary>
+    public static BorderSpec Single => Thin;
+}

@@ -1,0 +1,8 @@
+internal partial class ConfigMessageFactory
+{
+    /// <summary>The message for a file path that gives no usable data, of the given kind.</summary>
+    public static ConfigMessageFactory CreateInvalid(FilePath path, ConfigMessageKind kind) => FileNotFound(path, kind);
+
+    /// <summary>The message for a field value that is not valid.</summary>
+    public static ConfigMessageFactory CreateInvalid() => InvalidValue();
+}

@@ -1,0 +1,4 @@
+/// <summary>Marks a camera mode: a node that moves the camera geometry of a view.</summary>
+internal interface IGeometryNode
+{
+}

@@ -1,0 +1,5 @@
+/// <summary>The type descriptor that the resource package sets up at start.</summary>
+internal static class SceneImporter
+{
+    public static readonly ReadContext TypeInfo = new ReadContext();
+}
