@@ -204,7 +204,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
         {
             target = PathExtensions.MakeRelative(
                 target.Combine(documentSourceBase).Canonical, documentRoot, false, true)
-                .TrimExtension('.').AppendExtension(".adoc");
+                .TrimExtension('.').AppendText(".adoc");
 
             output
                 .Append("xref:doc/", false)

@@ -11,6 +11,9 @@ internal enum Axis
 	Negative = Vertical,
 	// A camera's handedness: left-handed is the mirrored one.
 	Left = Negative,
+	// A model's up axis: Z-up is the unmirrored default, Y-up the mirrored one.
+	ZUp = Positive,
+	YUp = Negative,
 	// The up axis of a model's normals: the unmirrored one.
 	Up = Positive,
 }

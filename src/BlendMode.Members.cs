@@ -1,5 +1,8 @@
 internal partial struct BlendMode
 {
+    /// <summary>The untransformed state (Identity), the default of a tile entry.</summary>
+    public static BlendMode Normal => Identity;
+
     // Element names used by the GL effect parameters (row-major).
     public float mgi => M11;
     public float mgj => M12;

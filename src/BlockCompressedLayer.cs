@@ -1,4 +1,4 @@
-internal sealed class BlockCompressedLayer : FloatSampleBuffer {
+internal sealed partial class BlockCompressedLayer : FloatSampleBuffer {
     public override RenderFlags2 Format => RenderFlags2.BlockCompressed;
 
     [Factory]

@@ -7,4 +7,13 @@ internal partial struct BorderSpec
 
     /// <summary>A one pixel border with square corners.</summary>
     public static BorderSpec Single => Thin;
+
+    /// <summary>The corner style passed to DrawBorder: the corner radius.</summary>
+    public int Style => Offset;
+
+    /// <summary>No border, as components start.</summary>
+    public static BorderSpec Default => None;
+
+    /// <summary>The default of the Border style property: no border.</summary>
+    public static BorderSpec abaz => None;
 }

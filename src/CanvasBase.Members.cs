@@ -19,6 +19,23 @@ abstract partial class CanvasBase
         blockVersions[block]++;
     }
 
+    /// <summary>
+    /// Traces a 10-degree latitude/longitude grid into the canvas grid. A projection that cannot
+    /// be built throws <see cref="GeorefException"/>.
+    /// </summary>
+    void UpdateGridLines()
+    {
+        Raster projection = Projection;
+        if (projection == null)
+        {
+            gridLines = null;
+            return;
+        }
+        Raster graticule = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateFromExtent(-180.0, 90.0, 180.0, -90.0, 36, 18));
+        ITransformPair transform = graticule.Bind(projection).Compose(RasterGridPosition.CreateRegion(36, 18), gridPosition);
+        gridLines = new GridLineBuilder(transform, Matrix3.Identity).Lines;
+    }
+
     /// <summary>Reports changed blocks on the next <see cref="Refresh"/>.</summary>
     protected void Invalidate()
     {

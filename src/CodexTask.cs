@@ -60,7 +60,7 @@ internal static class SettingsExtensions
 		// parent of the settings path.
 		var widget = ArrayBuilder.Parse(PathExtensions.ReadAllText(x, null, false));
 		a.LoadState(widget);
-	    return x.Parent;
+	    return x.Parent();
 	}
 	
 	/// <summary>
@@ -78,7 +78,7 @@ internal static class SettingsExtensions
 		
 	    x = x.Combine(StringUtil.IfEmpty(b, "Settings.json", true));
 	    PathExtensions.WriteAllText(PathExtensions.CreateParentDirectory(x), widget.ToString(), null, false);
-	    return x.Parent;
+	    return x.Parent();
 	}
 	
 	#endregion

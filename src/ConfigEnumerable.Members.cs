@@ -12,4 +12,10 @@ internal static partial class ConfigEnumerable<T0>
     {
         return Sum(items);
     }
+
+    /// <summary>The sum of the array items' revisions (Sum).</summary>
+    public static int Count(T0[] items)
+    {
+        return Sum(items);
+    }
 }

@@ -207,6 +207,12 @@ internal abstract partial class ConfigType
         get { return Number; }
     }
 
+    /// <summary>The type of file and folder paths.</summary>
+    public static ConfigType pal
+    {
+        get { return Path; }
+    }
+
     /// <summary>The type of names and identifiers: string.</summary>
     public static ConfigType pam
     {

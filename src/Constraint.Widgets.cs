@@ -88,4 +88,26 @@ internal partial struct Constraint
     public Constraint abar(BindMode width) => WithWidth(width);
 
     public Constraint aqle(int top, int left, int bottom, int right) => WithPaddingSides(top, left, bottom, right);
+
+    /// <summary>The constraint a component starts from: padding 1, margin 2.</summary>
+    public static Constraint Default => Standard;
+
+    /// <summary>Names GuiComponent's style uses: inner padding as its padding.</summary>
+    public BindMode Width => WidthMode;
+
+    public BindMode Height => HeightMode;
+
+    public Margin Padding => InnerPadding;
+}
+
+/// <summary>
+/// The bounds under the name GuiComponent's margin rectangle uses. An extension, so that inside Constraint
+/// the simple name Margin still means the Margin type.
+/// </summary>
+internal static class ConstraintGuiExtensions
+{
+    extension(Constraint constraint)
+    {
+        public Rect Margin => constraint.Bounds;
+    }
 }

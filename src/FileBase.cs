@@ -1,4 +1,4 @@
-abstract class FileBase : DisposableBase, FileHandle {
+abstract partial class FileBase : DisposableBase, FileHandle {
 
     public abstract bool IsMemoryBacked { get; }
 

@@ -97,6 +97,9 @@ internal sealed partial class FilePath
     /// <summary>The folder a recursive scan starts from when none is given: the root itself.</summary>
     public static FilePath msj => CurrentDirectory;
 
+    /// <summary>The current directory, where a screenshot goes when no settings folder is set.</summary>
+    public static FilePath ajnl => CurrentDirectory;
+
     /// <summary>This path resolved against basePath: an absolute path stays as it is, a relative one is appended.</summary>
     public FilePath ResolveAgainst(FilePath basePath) => isAbsolute ? this : basePath.Append(this);
 

@@ -1087,7 +1087,7 @@ internal sealed class ImageView : GuiComponent
 		base.ReleaseResources();
 	}
 
-	protected override void Paint(RenderContext context)
+	protected override void Draw(RenderContext context)
 	{
 		context.Translate(baseSize.Top, baseSize.Left);
 		int cxBorder = m_border.Width;

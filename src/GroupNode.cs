@@ -187,11 +187,11 @@ internal sealed partial class GroupNode : ComponentBase, IDocumentStore, Disposa
     /// Duplicates are ignored. Terrain registration and invalidation happen only while the node is
     /// attached; Attach registers the rest later.
     /// </summary>
-    public void RegisterDelegate(Primitive primitive)
+    public void RegisterDelegate(TerrainPrimitive primitive)
     {
         if (primitives == null)
         {
-            primitives = new PathCollection<Primitive>(12);
+            primitives = new PathCollection<TerrainPrimitive>(12);
         }
 
         if (!primitives.Add(primitive))
@@ -206,7 +206,7 @@ internal sealed partial class GroupNode : ComponentBase, IDocumentStore, Disposa
         }
     }
 
-    public void UnregisterDelegate(Primitive primitive)
+    public void UnregisterDelegate(TerrainPrimitive primitive)
     {
         if (primitives == null || !primitives.Remove(primitive))
         {
@@ -225,11 +225,11 @@ internal sealed partial class GroupNode : ComponentBase, IDocumentStore, Disposa
         }
     }
 
-    public void RegisterTarget(SceneObject target)
+    public void RegisterTarget(TerrainObject target)
     {
         if (targets == null)
         {
-            targets = new PathCollection<SceneObject>(12);
+            targets = new PathCollection<TerrainObject>(12);
         }
 
         if (!targets.Add(target))
@@ -244,7 +244,7 @@ internal sealed partial class GroupNode : ComponentBase, IDocumentStore, Disposa
         }
     }
 
-    public void UnregisterTarget(SceneObject target)
+    public void UnregisterTarget(TerrainObject target)
     {
         if (targets == null || !targets.Remove(target))
         {

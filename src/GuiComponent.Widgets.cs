@@ -6,4 +6,7 @@ abstract partial class GuiComponent
 
     /// <summary>Stops rendering: the render context and the fonts built for it are released.</summary>
     public virtual void Deactivate() => DetachRenderContext();
+
+    /// <summary>Drops cached sizes and asks for a new layout and paint; components holding cached content drop it first.</summary>
+    public virtual void Invalidate() => RaiseChanged(CaseKind.Layout);
 }

@@ -95,7 +95,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
             sourceCanvas.Dispose();
             return PixelPyramidBase.Create(null).WithExtent(newSize).WithTileSize(tileSize)
                 .WithPadding(padding)
-                .WithValue(0L);
+                .BuildTile(0L);
         }
         return ((ICanvasOps)sourceCanvas.Repeat(newSize + 1)).Build(tileSize, padding, levels, layer, fit, blend, sink);
     }

@@ -19,3 +19,9 @@ internal sealed partial class HeightmapRegion
     /// <summary>The color (texture) layer.</summary>
     public ColorBuffer Pixels => Masks;
 }
+
+internal sealed partial class HeightmapRegion
+{
+    /// <summary>Disposes the pool of recycled regions; the next rent makes a new, empty pool.</summary>
+    internal static void ClearPool() => regionPool.Reset();
+}

@@ -1,7 +1,7 @@
 /// <summary>
 /// Document node combining many interfaces, with binding, location and name matching.
 /// </summary>
-internal interface IDocumentNode : Disposable, IDisposableResource, System.IDisposable, IHitTest, IRenderEvents, IRunnable, IStartable, IMarker, IChangeSource, IDispatcher, StateBase, IFactory, IBindable, IFlagSetter, IHandler, IAudioObserver, IContentHolder, INamedItem2, IPropertyBag
+internal partial interface IDocumentNode : Disposable, IDisposableResource, System.IDisposable, IHitTest, IRenderEvents, IRunnable, IStartable, IMarker, IChangeSource, IDispatcher, StateBase, IFactory, IBindable, IFlagSetter, IHandler, IAudioObserver, IContentHolder, INamedItem2, IPropertyBag
 {
 	Rect Data { get; }
 

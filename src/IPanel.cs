@@ -2,7 +2,7 @@
 /// Panel that has both Content2 and the inherited Content, and opens, shows, inserts and selects
 /// panels.
 /// </summary>
-internal interface IPanel : Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest, IDispatcher, IRenderEvents, IMarker, IContentHolder, IPropertyBag
+internal partial interface IPanel : Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest, IDispatcher, IRenderEvents, IMarker, IContentHolder, IPropertyBag
 {
 	Rect Content2 { get; }
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Graph node holding layers, a single resource child and a render queue.
 /// </summary>
-internal interface ISceneGraphNode : Disposable, IDisposableResource, System.IDisposable, ITicked, ISampler
+internal partial interface ISceneGraphNode : Disposable, IDisposableResource, System.IDisposable, ITicked, ISampler
 {
 	Rect Content { get; set; }
 

@@ -1,7 +1,7 @@
 /// <summary>
 /// Scene node that creates layers and attaches to a session.
 /// </summary>
-internal interface ISceneNode : ISceneItem, Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest, ITicked
+internal partial interface ISceneNode : ISceneItem, Disposable, IDisposableResource, System.IDisposable, StateBase, IHitTest, ITicked
 {
 	[Configure]
 	ISceneLayer Create(ISceneGraphNode node);

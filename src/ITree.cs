@@ -19,6 +19,9 @@ internal interface ITree : IDisposableResource
     /// <summary>Asks for the tile of the key on a level; returns its slot, or a negative value while it is not loaded.</summary>
     int Request(int level, PatchKey key, bool wait);
 
+    /// <summary>Drops the loaded tiles so they are requested again.</summary>
+    void Invalidate();
+
     /// <summary>The tree descriptor that the terrain module sets up at start.</summary>
     static readonly ReadContext Descriptor = new ReadContext();
 }

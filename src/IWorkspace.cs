@@ -1,4 +1,4 @@
 /// <summary>An application built from a settings value, such as a widget application.</summary>
-internal interface IWorkspace
+internal interface IWorkspace : IFactory
 {
 }

@@ -3,7 +3,7 @@ using System.Text;
 /// <summary>
 /// Text of inline documentation content as it is written in documentation source.
 /// </summary>
-internal static class InlineText
+internal static partial class InlineText
 {
     /// <summary>
     /// Escapes the characters that XML documentation source gives a meaning: &amp;, &lt; and &gt;,

@@ -1,8 +1,8 @@
 internal interface IDrawSession : Disposable, IDisposableResource, System.IDisposable {
-    void RegisterDelegate(DrawDelegate p0);
-    void UnregisterDelegate(DrawDelegate p0);
-    void RegisterTarget(DrawTarget p0);
-    void UnregisterTarget(DrawTarget p0);
+    void RegisterDelegate(TerrainPrimitive p0);
+    void UnregisterDelegate(TerrainPrimitive p0);
+    void RegisterTarget(TerrainObject p0);
+    void UnregisterTarget(TerrainObject p0);
     void NotifyChanged();
 }
 internal delegate void SampleHandler(RenderContext p0, Rect p1, double p2);
@@ -18,7 +18,7 @@ internal enum RenderFlags3 {
     All = 0x00003f,
     Updatable = 64,
 }
-internal interface ISceneNode2 : ConfigBase, IPathHolder {
+internal partial interface ISceneNode2 : ConfigBase, IPathHolder {
     bool IsEmpty { get; }
     Affine3d Transform { get; }
     ISceneNode2 Combine(ISceneNode2 p0);

@@ -33,4 +33,7 @@ internal static partial class LayerSet
 {
     /// <summary>The memory budget of the heightmap cache in megabytes.</summary>
     public static int CacheSizeMb => TerrainCacheConfig.GetCacheSizeMb();
+
+    /// <summary>Drops the heightmap regions pooled for reuse (pooled by their layer set); later rents allocate anew.</summary>
+    public static void ClearCache() => HeightmapRegion.ClearPool();
 }

@@ -6,4 +6,10 @@ internal static class LayoutMath
     {
         return (extent - size) / 2;
     }
+
+    /// <summary>The height of one line of the font.</summary>
+    public static int LineHeight(FontHandle font)
+    {
+        return TextMeasure.MeasureLineHeight(font);
+    }
 }

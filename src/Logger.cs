@@ -75,6 +75,7 @@ internal static class Logger
     public static bool CanWarn(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
     public static bool moy(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
     public static void moy(LogChannel channel, object message) => WriteLevel(channel, LevelWarning, message);
+    public static void moy(LogChannel channel, object message, Exception error) => WriteLevel(channel, LevelWarning, error == null ? message : message + Environment.NewLine + error);
     public static bool moz(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
     public static void moz(LogChannel channel, object message) => WriteLevel(channel, LevelWarning, message);
 

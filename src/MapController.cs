@@ -54,7 +54,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     {
         get
         {
-            return scene.Bounds.Canvas.Layer3;
+            return scene.Bounds.Layout.Layer3;
         }
     }
 
@@ -70,7 +70,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     {
         get
         {
-            return scene.Bounds.Canvas;
+            return scene.Bounds.Layout;
         }
     }
 
@@ -156,7 +156,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
 
     public double Measure(Vector3 point)
     {
-        return scene.Heightmap.DistanceTo(point);
+        return scene.Heightmap.Query(point);
     }
 
     /// <summary>
@@ -283,7 +283,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
         IMathModel model = scene.Bounds.Model;
         Vector3 projected;
         ProjectionExtensions2.ProjectPoint(model, from, out projected);
-        Matrix3 rotation = ProjectionExtensions2.Frame(model, projected).Rotation;
+        Matrix3 rotation = ProjectionExtensions2.Frame(model, projected).Inverse;
         Vector3 direction = rotation.Transform(to).Normalize();
         double east = model.Axis == Axis.ZUp ? direction.X : -direction.X;
         double north = direction.Z;
@@ -323,7 +323,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     /// </summary>
     public double HitDistance(Vector3 point, double maxDistance = 1.7976931348623157e+308, long mask = -1L)
     {
-        double groundDistance = scene.Heightmap.DistanceTo(point);
+        double groundDistance = scene.Heightmap.Query(point);
         if (groundDistance != 0d)
         {
             maxDistance = MathUtil.Min(maxDistance, groundDistance);
@@ -342,22 +342,22 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
         return maxDistance;
     }
 
-    public void RegisterDelegate(Primitive primitive)
+    public void RegisterDelegate(TerrainPrimitive primitive)
     {
         drawSession.RegisterDelegate(primitive);
     }
 
-    public void UnregisterDelegate(Primitive primitive)
+    public void UnregisterDelegate(TerrainPrimitive primitive)
     {
         drawSession.UnregisterDelegate(primitive);
     }
 
-    public void RegisterTarget(SceneObject target)
+    public void RegisterTarget(TerrainObject target)
     {
         drawSession.RegisterTarget(target);
     }
 
-    public void UnregisterTarget(SceneObject target)
+    public void UnregisterTarget(TerrainObject target)
     {
         drawSession.UnregisterTarget(target);
     }
@@ -372,7 +372,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     {
         Vector3 origin = Compositor.ToGeocentric(position);
         IMathModel model = scene.Bounds.Model;
-        Matrix3 rotation = ProjectionExtensions2.DirectionAt(model, model.Solve(position.Coordinates));
+        Matrix3 rotation = ProjectionExtensions2.Frame(model, model.Solve(position.Coordinates));
         rotation = rotation.Multiply(RotationUtil.FromEuler(orientation, model.Axis == Axis.YUp));
         return new Affine3d(origin, rotation);
     }
@@ -383,7 +383,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
         // The clamp flag picks the corner passed to the geocentric conversion.
         Vector3 origin = transform.ToGeocentric(location, 0d, clampToGround ? Corner.BottomLeft : Corner.BottomRight);
         IMathModel model = scene.Bounds.Model;
-        Matrix3 rotation = ProjectionExtensions2.DirectionAt(model, model.Solve(location));
+        Matrix3 rotation = ProjectionExtensions2.Frame(model, model.Solve(location));
         Vector3 orientation = placement.ComputeOrientation(transform, new Affine3d(origin, rotation), height, clampToGround);
         return new Affine3d(origin, rotation.Multiply(RotationUtil.FromEuler(orientation, model.Axis == Axis.YUp)));
     }

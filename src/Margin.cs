@@ -3,7 +3,7 @@ using System;
 [TestHook]
 [Flag]
 [Inline]
-internal struct Margin : IEquatable<Margin>
+internal partial struct Margin : IEquatable<Margin>
 {
 	public int Horizontal
 	{

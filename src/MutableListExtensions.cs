@@ -9,4 +9,10 @@ internal static class MutableListExtensions
     {
         return list.ToArray();
     }
+
+    /// <summary>The item at the index (see <see cref="IReadOnlyList{T0}.GetAt"/>).</summary>
+    public static T Get<T>(this IIndexedList<T> list, int index)
+    {
+        return list.GetAt(index);
+    }
 }

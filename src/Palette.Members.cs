@@ -22,4 +22,10 @@ internal sealed partial class Palette
 
     /// <summary>Colour of frame icons (a panel's arrow).</summary>
     public long Frame => Muted;
+
+    /// <summary>Fill of a selected row or text, as of an active widget.</summary>
+    public long Selection => Accent;
+
+    /// <summary>A shade of the background, as behind the text being edited.</summary>
+    public long Shade => BackgroundShade;
 }

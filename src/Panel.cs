@@ -1,5 +1,5 @@
 //Compositional part of a container class: manage relation-ship with children, hierarchy assignments, etc
-internal class Panel : GuiComponent
+internal partial class Panel : GuiComponent
 {
     protected StateStore layoutState;
     private Margin borders;

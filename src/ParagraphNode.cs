@@ -1,5 +1,5 @@
 /// <summary>A paragraph of inline documentation content, or a heading of the given level.</summary>
-internal sealed class ParagraphNode : ContainerNode
+internal sealed class ParagraphNode : ContainerNode, InlineContainer<InlineNode>
 {
     private HeadingLevel level;
 
@@ -12,6 +12,21 @@ internal sealed class ParagraphNode : ContainerNode
     {
         get { return level; }
         set { level = value; }
+    }
+
+    /// <summary>The inline children of the paragraph, in order.</summary>
+    public IReadOnlyArray<InlineNode> Items
+    {
+        get
+        {
+            ArrayList<InlineNode> items = new ArrayList<InlineNode>(Children.Count);
+            foreach (ContentNode child in Children)
+            {
+                if (child is InlineNode inline)
+                    items.Add(inline);
+            }
+            return items;
+        }
     }
 
     protected override string OpenTag => level == HeadingLevel.Paragraph ? "<para>" : "<h" + (int)level + ">";

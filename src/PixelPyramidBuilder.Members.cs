@@ -23,5 +23,5 @@ internal sealed partial class PixelPyramidBuilder
 
     public IShapeTileSource MapShapes() => BuildView();
 
-    public IPyramidDataset CreateDataset(FilePath path, Fit format, int timeout) => BuildFromDataset(path, format, timeout);
+    public PixelPyramidDataset CreateDataset(FilePath path, Fit format, int timeout) => (PixelPyramidDataset)BuildFromDataset(path, format, timeout);
 }

@@ -232,7 +232,7 @@ internal sealed partial class Palette
 [TestHook]
 [Flag]
 [Inline]
-internal struct ShadowSpec
+internal partial struct ShadowSpec
 {
     #region Constructors
 
@@ -1128,7 +1128,7 @@ internal sealed class ChoiceBox : GuiComponent
         base.ReleaseResources();
     }
 
-    protected override void __n12d7b97ced2a500daba232d0(RenderContext a)
+    protected override void Draw(RenderContext a)
     {
         DrawFrame(vertical, 4);
         int b = SelectedIndex;
@@ -1360,7 +1360,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         base.ReleaseResources();
     }
 
-    protected override void __n12d7b97ced2a500daba232d0(RenderContext a)
+    protected override void Draw(RenderContext a)
     {
         // The width and height values are assigned across to the layout's height and width here.
         layout.Height = Width - 4;

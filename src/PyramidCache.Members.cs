@@ -50,4 +50,26 @@ internal sealed partial class PyramidCache
         }
         store.Dispose();
     }
+
+    /// <summary>Drops what is cached for every id; the stores are refilled on demand.</summary>
+    public void Invalidate()
+    {
+        PyramidSourceData[] stores;
+        lock (this)
+        {
+            stores = new PyramidSourceData[pyramids.Length];
+            for (int id = 0; id < stores.Length; id++)
+            {
+                stores[id] = pyramids.GetAt(id);
+                pyramids.SetAt(id, null);
+            }
+        }
+        foreach (PyramidSourceData store in stores)
+        {
+            if (store != null)
+            {
+                store.Dispose();
+            }
+        }
+    }
 }

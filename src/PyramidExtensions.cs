@@ -1,4 +1,4 @@
-internal static class PyramidExtensions {
+internal static partial class PyramidExtensions {
     [Configure]
     [Releases]
     public static PyramidSourceData Blend(this PyramidSourceData first, [Borrowed] PyramidSourceData second, BlendMode4 mode = BlendMode4.Alpha, Toggle toggle = Toggle.Off, int bias = 0) {

@@ -529,7 +529,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
             {
                 // The dataset is opened for reading in Open mode and whenever validating, so
                 // validation never writes to a dataset.
-                dataset = PixelPyramidBase.DatasetCache.Open(path, mode == Severity.Open || validate, null);
+                dataset = (PixelPyramidDataset)PixelPyramidBase.DatasetCache.Open(path, mode == Severity.Open || validate, null);
                 changed = true;
             }
             catch (ArchiveIoException e)

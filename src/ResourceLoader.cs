@@ -1,4 +1,4 @@
-internal sealed class ResourceLoader : DisposableBase
+internal sealed partial class ResourceLoader : DisposableBase
 {
 	/// <summary>
 	///   Gets a value indicating whether resource loading is still in process.

@@ -34,6 +34,14 @@ internal sealed partial class ShaderOperand
 
     public ShaderOperand Offset(int dx, int dy) => WithPosition(dx, dy);
 
+    /// <summary>A copy carrying flags instead of the current ones.</summary>
+    public ShaderOperand WithFlags(CodeFlags flags)
+    {
+        if (flags == Flags)
+            return this;
+        return new ShaderOperand(Slot, Symbol, Register, First, Second, Count, Time, Stage, flags);
+    }
+
     public bool Equals(ShaderOperand other)
     {
         return other is object && Slot == other.Slot && Symbol == other.Symbol && Register == other.Register && Flags == other.Flags

@@ -1,4 +1,4 @@
-internal sealed class SplashScreen : WidgetBase2
+internal sealed class SplashScreen : WidgetBase
 {
     /// <summary>
     /// Loaded once when the class is first used; a missing resource file fails at that moment, not

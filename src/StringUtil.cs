@@ -36,7 +36,7 @@ internal static partial class StringUtil
     private static bool IsMissing(string value, bool blank) => blank ? string.IsNullOrWhiteSpace(value) : string.IsNullOrEmpty(value);
 
     /// <summary>Returns <paramref name="defaultValue"/> when <paramref name="value"/> is empty (or blank, if <paramref name="blank"/>).</summary>
-    public static string OrDefault(string value, string defaultValue, bool blank) => IsMissing(value, blank) ? defaultValue : value;
+    public static string OrDefault(string value, string defaultValue, bool blank = false) => IsMissing(value, blank) ? defaultValue : value;
 
     public static string IfEmpty(string value, string defaultValue, bool blank) => OrDefault(value, defaultValue, blank);
 

@@ -362,7 +362,7 @@ internal abstract partial class TaskItem
 	#endregion Constructors
 }
 
-internal abstract class TaskItemVoid : TaskItem
+internal abstract partial class TaskItemVoid : TaskItem
 {
 	#region Static Fields
 

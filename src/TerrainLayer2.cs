@@ -290,7 +290,7 @@ internal sealed partial class TerrainLayer2 : DisposableBase
                 {
                     if (node.Layer.Textures.Slot(slot).HasTexture)
                     {
-                        total += node.Samples[slot].Weight;
+                        total += node.Samples[slot].Progress;
                         count++;
                     }
                 }

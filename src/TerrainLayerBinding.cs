@@ -16,7 +16,7 @@ internal sealed partial class TerrainLayerBinding : DisposableBase
         }
     }
 
-    public bua Texture
+    public PyramidSourceData Texture
     {
         get
         {

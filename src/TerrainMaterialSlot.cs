@@ -6,17 +6,17 @@ using System;
 /// </summary>
 internal sealed class TerrainMaterialSlot : GraphicsObject2
 {
-	private Color4 tint = Color4.White;
+	private Color tint = Color.White;
 
-	private Color4 secondaryTint = Color4.White;
+	private Color secondaryTint = Color.White;
 
 	private int index;
 
 	private Vector2f uvScale = Vector2f.One;
 
-	public Color4 Tint => tint;
+	public Color Tint => tint;
 
-	public Color4 SecondaryTint => secondaryTint;
+	public Color SecondaryTint => secondaryTint;
 
 	public int Index => index;
 

@@ -86,7 +86,7 @@ internal sealed class TerrainMaterialTexture : GraphicsObject2
 		NormalMap = null;
 	}
 
-	public void SetTexture(ExportEntry entry, TextureDefinition definition, Vector2f scale, IResourceSet resources, float factor)
+	public void SetTexture(ExportEntry entry, TextureReference definition, Vector2f scale, IResourceSet resources, float factor)
 	{
 		// A null definition zeroes everything so the material stops sampling this entry.
 		if (definition == null)
@@ -98,8 +98,8 @@ internal sealed class TerrainMaterialTexture : GraphicsObject2
 		}
 		else
 		{
-			AlbedoMap = resources.GetOrCreate(definition.AlbedoKey, entry.DefaultKey);
-			NormalMap = resources.GetOrCreate(definition.NormalKey, TextureSource.TintHigh);
+			AlbedoMap = (IGridSlice)resources.GetOrCreate(definition.AlbedoKey, entry.DefaultKey);
+			NormalMap = (IGridSlice)resources.GetOrCreate(definition.NormalKey, TextureSource.TintHigh);
 			// Stored as a reciprocal: tile size 4, scale.X 2 and factor 0.5 give 1 / 4 = 0.25. A
 			// zero product yields infinity.
 			TileSize = 1f / (definition.TileSize * scale.X * factor);

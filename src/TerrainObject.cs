@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A model placed on a terrain tile, drawn by the terrain view in the passes its flags allow.
 /// </summary>
-internal sealed class TerrainObject : Attachment
+internal sealed partial class TerrainObject : Attachment
 {
     private DrawFlags2 flags = DrawFlags2.MainPass | DrawFlags2.ShadowPass | DrawFlags2.Shaded;
     private long passMask = -1L;

@@ -235,7 +235,7 @@ internal sealed partial class TerrainTile : DisposableBase
         if (layers != null)
         {
             // Layers leave the chunk's list before being disposed, since the chunk shares them.
-            chunk.layers.RemoveAll(layers);
+            chunk.layers.RemoveRange(layers);
             DisposableHelper<TerrainLayer2>.DisposeList(layers);
             layers = null;
         }
@@ -290,7 +290,7 @@ internal sealed partial class TerrainTile : DisposableBase
         {
             searchVersion = version;
             search.EndLayer.CopyFrom(null);
-            search.Update();
+            search.Apply();
         }
 
         marks.CopyFrom(search.EndLayer);

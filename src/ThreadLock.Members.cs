@@ -1,3 +1,5 @@
+using System.Threading;
+
 internal sealed partial class ThreadLock
 {
     /// <summary>
@@ -49,4 +51,7 @@ internal sealed partial class ThreadLock
 {
     /// <summary>Wakes the threads waiting on this lock (PulseAll); the caller holds the lock.</summary>
     public void Signal() => PulseAll();
+
+    /// <summary>Whether the calling thread holds this lock.</summary>
+    public bool IsHeld => Monitor.IsEntered(this);
 }

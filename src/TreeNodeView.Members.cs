@@ -1,6 +1,9 @@
 /// <summary>The change notice a tree node receives for rows of its model.</summary>
 internal sealed partial class TreeNodeView
 {
+    /// <summary>The palette the selection and hover boxes take their colours from.</summary>
+    private Palette ColorKey => renderState;
+
     /// <summary>The rows from position.X up to position.Y changed: their cells are refilled and the layout measured again.</summary>
     public void NotifyTyped(LayoutEntry entry)
     {

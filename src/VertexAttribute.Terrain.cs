@@ -39,3 +39,12 @@ internal sealed partial class VertexAttribute
     /// <summary>The screen-space error metric per vertex (Error).</summary>
     public static VertexAttribute ErrorMetric => Error;
 }
+
+internal sealed partial class VertexAttribute
+{
+    /// <summary>
+    /// Drops the pooled float layers that per-vertex values (such as the three-component normals
+    /// of a raster) are computed in; later rents allocate anew.
+    /// </summary>
+    public static void ClearCache() => BlockCompressedLayer.ClearPool();
+}

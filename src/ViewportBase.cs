@@ -280,7 +280,7 @@ internal sealed class WidgetDefinition : ConfiguratorObject<IDocumentNode>
     [Constructor]
     public WidgetDefinition()
     {
-        m_Schema = ClassType.NewBuilder("Solvedex.Widget", (SolvedexModule)ResourcePackage.Instance)
+        m_Schema = ClassType.NewBuilder("Solvedex.Widget", (TinmanModule)ResourcePackage.Instance)
             .otg()
             .otg((IResolverFactory)this)
             .otg("settings", ConfigType.pal, (string)null)

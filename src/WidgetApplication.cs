@@ -4,7 +4,7 @@ using System;
 /// Renders a set of widgets on a surface and forwards user input to them.
 /// The widget under the pointer receives the input.
 /// </summary>
-internal sealed class WidgetApplication : WidgetBase2
+internal sealed partial class WidgetApplication : WidgetBase
 {
 
     public static readonly LogChannel logger = LogFactory.apub("Solvedex.Engine.Widgets.WidgetApplication");

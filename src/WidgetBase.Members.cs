@@ -39,4 +39,11 @@ internal abstract partial class WidgetBase
     public bool IsPending => Pipeline != null && Pipeline.HasActiveHandlers;
 
     void IChangeSource.Connect(IDispatchVisitor visitor) => __neea83af843232727497c7534(visitor);
+
+    /// <summary>The repaint request as an input filter (Escape hands the input back to it): asks for a repaint and takes the buffer.</summary>
+    private bool MarkDirty(ColorBuffer buffer)
+    {
+        MarkDirty();
+        return true;
+    }
 }

@@ -5,7 +5,7 @@ using System;
 /// auto-repeat, clicks and a captured cursor while dragging.
 /// </summary>
 [ApiId("5879B318-B92D-4553-AB25-D039DACF5221")]
-internal abstract class WindowBase : DisposableBase, IDocumentModel, IDocumentSource, IReleasable, Disposable, IDisposableResource, IDisposable, IStringSink, IDispatchVisitor, IStoppable, IAcquirable<IDocumentModel>
+internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDocumentSource, IReleasable, Disposable, IDisposableResource, IDisposable, IStringSink, IDispatchVisitor, IStoppable, IAcquirable<IDocumentModel>
 {
     public Size2 ClientSize
     {

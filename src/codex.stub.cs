@@ -786,6 +786,8 @@ internal interface PyramidSourceData : IRenderSurface<ColorBuffer>, IRenderTarge
 	/// <summary>An acquired reference to this pyramid that the caller must dispose.</summary>
 	PyramidSourceData AsPyramid();
 	PyramidSourceData __na563f54185f098a16a76fcc3() => AsPyramid();
+	/// <summary>The tile padding (Left), as passed on when resampling.</summary>
+	int RenderTarget => Left;
 	ConfigValue __nc52c5cb159fd21bc7eede5ba() => ToConfig();
 	Interval GetDistortion(int level, int x, int y);
 	[Synchronized]

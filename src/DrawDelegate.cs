@@ -1,1 +1,0 @@
-internal delegate void DrawDelegate(RenderContext context);

@@ -1,0 +1,75 @@
+internal sealed partial class MapController
+{
+    private ResourceTracker pageRegistry;
+
+    private DatasetFileCache surface;
+
+    /// <summary>The nodes, sorted ascending by priority.</summary>
+    private ArrayList<ISceneNode> layers;
+
+    /// <summary>Held while the update loop walks the layers; removals are queued meanwhile.</summary>
+    private ThreadLock layerLock;
+
+    /// <summary>The nodes whose removal waits for the update loop to release the layer lock.</summary>
+    private Deque<ISceneNode> pendingSaves;
+
+    private ArrayList<MapBehavior> behaviors;
+
+    private ThreadLock behaviorLock;
+
+    private TerrainTile scene;
+
+    private VisualCache renderCache;
+
+    private RenderBatch overlay;
+
+    private IPointEvaluator input;
+
+    private FeatureSampler clock;
+
+    private IDrawSession drawSession;
+
+    private IDictionaryBase<string, int> indexByName;
+
+    private IDictionaryBase<string, int> indexByKey;
+
+    /// <summary>The time advanced by update steps so far.</summary>
+    private double elapsedTime;
+
+    private int updateCount;
+
+    private int updateLimit;
+
+    /// <summary>Whether the last update step reported a change.</summary>
+    private bool wasChanged;
+
+    DatasetFileCache IDocumentSession.Callback => Surface;
+
+    IReadOnlyArray<ISceneNode> IDocumentSession.Children => Layers;
+
+    GeocentricTransform IDocumentSession.Frame => Compositor;
+
+    RenderBatch IDocumentSession.Metrics => Overlay;
+
+    VerticalRange IDocumentSession.Layer => Camera;
+
+    IMathModel IDocumentSession.Model => Projection;
+
+    ILayerCanvas IDocumentSession.Canvas => Viewport;
+
+    IPointEvaluator IDocumentSession.Evaluator => Input;
+
+    RenderBatch IDocumentSession.Stats => Renderer;
+
+    ICalculator IDocumentSession.Palette => Clock;
+
+    long IDocumentSession.Revision
+    {
+        get => ElapsedTicks;
+        set => ElapsedTicks = value;
+    }
+
+    Affine3d IDocumentSession.Transform(GeoPosition position, Vector3 offset) => GetFrame(position, offset);
+
+    double ISampler.DistanceTo(Vector3 point, double limit, long stamp) => HitDistance(point, limit, stamp);
+}

@@ -1,0 +1,14 @@
+internal sealed partial class TerrainLayerBindings
+{
+    internal TerrainLayerBinding[] slots;
+
+    private TileOrientation blend;
+
+    private float threshold;
+
+    /// <summary>Same as <see cref="Slot"/>.</summary>
+    public TerrainLayerBinding Get(int index)
+    {
+        return Slot(index);
+    }
+}

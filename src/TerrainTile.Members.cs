@@ -1,0 +1,64 @@
+internal sealed partial class TerrainTile
+{
+    private TerrainChunk chunk;
+
+    private MinDistanceQuery heightmap;
+
+    private GeocentricTransform physics;
+
+    private IPlaybackSource bounds;
+
+    private RayIntersector occluder;
+
+    private HorizonTracker decals;
+
+    private TileSearchBase search;
+
+    private int searchVersion;
+
+    /// <summary>The layers, sorted lazily by <see cref="SortLayers"/>.</summary>
+    private ArrayList<TerrainLayer2> layers;
+
+    private bool layersDirty;
+
+    /// <summary>The sort orders of all layers together; blending stops once they are covered.</summary>
+    private int fullLayerMask;
+
+    private TerrainLayer2 activeLayer;
+
+    private PathCollection<TerrainObject> objects;
+
+    private ObjectIndex<TerrainObject> objectIndex;
+
+    private PathCollection<TerrainPrimitive> primitives;
+
+    private ObjectIndex<TerrainPrimitive> primitiveIndex;
+
+    /// <summary>Moves on every real add or remove of a primitive.</summary>
+    private int primitiveVersion;
+
+    private PathCollection<TerrainAttachment> attachments;
+
+    private ObjectIndex<TerrainAttachment> attachmentIndex;
+
+    private IGridBuffer materialBuffer;
+
+    private IGridBuffer shadowBuffer;
+
+    public IReadOnlyList<TerrainPrimitive> Primitives
+    {
+        get
+        {
+            return primitives;
+        }
+    }
+
+    /// <summary>The primitive version: changes whenever a primitive is added or removed.</summary>
+    public int ChangeStamp
+    {
+        get
+        {
+            return primitiveVersion;
+        }
+    }
+}

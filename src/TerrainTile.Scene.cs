@@ -1,0 +1,11 @@
+internal sealed partial class TerrainTile
+{
+    /// <summary>The source the tile's primitives and objects attach to: its bounds.</summary>
+    public IDataSource DataSource
+    {
+        get
+        {
+            return bounds;
+        }
+    }
+}
