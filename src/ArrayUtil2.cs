@@ -151,6 +151,30 @@ internal static class ArrayUtil2<T>
 
     public static bool SequenceEquals(T[] left, T[] right) => SequenceEqual(left, right, null);
 
+    /// <summary>True when both sequences hold equal items in the same order (or are both null).</summary>
+    public static bool SequenceEquals(ISequence<T> left, ISequence<T> right)
+    {
+        if (ReferenceEquals(left, right))
+        {
+            return true;
+        }
+        if (left == null || right == null || left.Length != right.Length)
+        {
+            return false;
+        }
+        using (IEnumerator<T> a = left.GetEnumerator(), b = right.GetEnumerator())
+        {
+            while (a.MoveNext() && b.MoveNext())
+            {
+                if (!AreEqual(a.Current, b.Current, null))
+                {
+                    return false;
+                }
+            }
+        }
+        return true;
+    }
+
     /// <summary>The argument at index (0..3).</summary>
     public static T Pick(int index, T a0, T a1, T a2, T a3)
     {

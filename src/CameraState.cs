@@ -4,7 +4,7 @@ using System;
 /// Camera parameter block. Flag bits: 1 view matrix, 4 previous view matrix, 8 transform, 16
 /// previous transform, 32 brightness, 64 viewport bounds, 128 viewport extent.
 /// </summary>
-internal sealed class CameraState : GraphicsObject2
+internal sealed partial class CameraState : GraphicsObject2
 {
     private Vector32 viewMatrix;
     private Vector32 previousViewMatrix;

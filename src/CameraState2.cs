@@ -4,7 +4,7 @@ using System;
 /// Holds the camera basis, position, zoom and projection data; every mutation that changes a value
 /// bumps Version so observers can detect change by comparing a single integer.
 /// </summary>
-internal sealed class CameraState2 : StateBase, IEquatable<CameraState2>, ConfigBase, ICameraState
+internal sealed partial class CameraState2 : StateBase, IEquatable<CameraState2>, ConfigBase, ICameraState
 {
     private Vector3 forward;
     private double distance;

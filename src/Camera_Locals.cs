@@ -1260,7 +1260,7 @@ internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IP
 			{
 				direction = hit.Direction;
 				normal = Converter.ToWorldNormal(hit.Normal);
-				up = ProjectionExtensions2.Normal(job.Model, hit.Position.Add((double)LayerSet.GetElevation(job.Layout.Count)));
+				up = ProjectionExtensions2.Normal(job.Model, hit.Position.Multiply((double)LayerSet.GetElevation(job.Layout.Count)));
 				return true;
 			}
 		}
@@ -1275,7 +1275,7 @@ internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IP
 		PlantTransform hit = intersector.IntersectWorld(point, Flags3.All);
 		if (hit != null)
 		{
-			up = ProjectionExtensions2.Normal(job.Model, hit.Position.Add((double)LayerSet.GetElevation(job.Layout.Count)));
+			up = ProjectionExtensions2.Normal(job.Model, hit.Position.Multiply((double)LayerSet.GetElevation(job.Layout.Count)));
 			return true;
 		}
 		up = Vector3.NaN;

@@ -31,3 +31,35 @@ internal sealed partial class CascadedShadowMap
         set { Stabilized = value; }
     }
 }
+
+/// <summary>The names the terrain view uses for the shadow map's settings.</summary>
+internal sealed partial class CascadedShadowMap
+{
+    public int Count => CascadeCount;
+
+    /// <summary>The padding around shadow casters (ShadowBias).</summary>
+    public float Margin
+    {
+        get { return ShadowBias; }
+        set { ShadowBias = value; }
+    }
+
+    /// <summary>The planes of the view the cascades cover.</summary>
+    public ICursor Frustum => Target.Frustum;
+
+    /// <summary>The marks of the terrain nodes the cascades cover (Camera).</summary>
+    public MeshMarks Culling => Camera;
+
+    public Vector3 LightDirection
+    {
+        set { LightRotation = value; }
+    }
+
+    /// <summary>The depth range the splits are placed in (CullRange).</summary>
+    public Interval Range
+    {
+        set { CullRange = value; }
+    }
+
+    public Interval RangeOf(int index) => GetSplitRange(index);
+}

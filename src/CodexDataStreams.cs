@@ -81,7 +81,7 @@ internal static class DataStreamExtensions
 /// Byte stream over one growable buffer that runs in two modes: writing, where Position marks the
 /// end of data, and reading after SwitchToRead, where Limit marks the end.
 /// </summary>
-internal sealed class MemoryDataStream : DataStreamBase, IBufferProvider<ByteBuffer>
+internal sealed partial class MemoryDataStream : DataStreamBase, IBufferProvider<ByteBuffer>
 {
 	[Borrowed]
 	private ByteBuffer m_buffer;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// A hash map whose keys are compared by the given equality and hash delegates (or the defaults).
 /// </summary>
-internal sealed class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2<TKey, TValue>>, IDictionaryBase<TKey, TValue>
+internal sealed partial class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2<TKey, TValue>>, IDictionaryBase<TKey, TValue>
 {
     private sealed class KeyComparer : IEqualityComparer<TKey>
     {

@@ -4,7 +4,7 @@ using System;
 /// Decal parameter block. Flag bits: 1 clip, 2 color, 4 offset, 8 slices, 16 texture, 32 u, 64 v,
 /// 128 warp, 256 weights.
 /// </summary>
-internal sealed class DecalState : GraphicsObject2
+internal sealed partial class DecalState : GraphicsObject2
 {
     private FloatVector4 clip;
     private long color;

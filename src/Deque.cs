@@ -157,6 +157,8 @@ internal sealed class Deque<T> : ReadOnlyIndexedListBase<T>, IDeque<T>
     public T PopBack() => PopLast();
     public T RemoveFirst() => PopFirst();
     public T RemoveLast() => PopLast();
+    public void Enqueue(T item) => PushLast(item);
+    public T Dequeue() => PopFirst();
 
     public override IEnumerator<T> GetEnumerator()
     {

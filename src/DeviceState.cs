@@ -2,7 +2,7 @@
 /// The device block shared by the effects: it carries the graphics API profile the effect was built
 /// for, which picks the passes an effect declares.
 /// </summary>
-internal sealed class DeviceState : GraphicsObject2
+internal sealed partial class DeviceState : GraphicsObject2
 {
     private readonly Direction3 profile;
 

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Hash table with open addressing that uses an integer as the key and an integer as the value.
 /// </summary>
-internal sealed class IntHashTable
+internal sealed partial class IntHashTable
 {
     /// <summary>
     /// Slots hold the caller's key plus one, so 0 marks an empty slot; a key of -1 is stored as 0

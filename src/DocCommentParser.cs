@@ -27,6 +27,9 @@ internal partial class DocCommentParser : IEnumerable<string>
 
     public string GetLine(int index) => lines[index];
 
+    /// <summary>The text the lines were read from, with its line breaks as \n.</summary>
+    public string Source => string.Join("\n", lines);
+
     public string nne(int index) => lines[index];
 
     public int MaxLineLength

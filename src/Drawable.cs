@@ -44,6 +44,8 @@ internal class Drawable : ResourceBase
 
     public Size2 Size => size;
 
+    public Size2 aoqx => size;
+
     public int Width => size.Width;
 
     public int Height => size.Height;

@@ -126,7 +126,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 	protected virtual int RoundSize(int size) => size;
 
 	/// <summary>Searches for the first free range that can hold the specified size.</summary>
-	protected int Allocate(int size)
+	public int Allocate(int size)
 	{
 		if (size < 1 || size > freeLength)
 			return -1;

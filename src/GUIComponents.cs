@@ -631,7 +631,7 @@ internal sealed class FileSystemDataView
 		return pView;
 	}
 
-	protected override void PopulateCell (FileSystemDataModel item, FilePath value, int ix, int iSection, GuiComponent view)
+	protected override void FillCell (FileSystemDataModel item, FilePath value, int ix, int iSection, GuiComponent view)
 	{
 		try
 		{

@@ -2,7 +2,7 @@
 /// Batches colored vertices into one dynamic buffer of 1048576 vertices and records per-command
 /// draw mode and vertex count, drawing them in order on flush.
 /// </summary>
-internal sealed class GeometryBatch : DisposableBase, CacheObject, IFloatStyle, IThemed
+internal sealed partial class GeometryBatch : DisposableBase, CacheObject, IFloatStyle, IThemed
 {
     /// <summary>
     /// Each vertex is a position (three floats relative to origin) followed by a packed 32-bit

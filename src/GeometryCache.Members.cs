@@ -20,3 +20,12 @@ internal sealed partial class GeometryCache
         set { this.Tolerance = value; }
     }
 }
+
+internal sealed partial class GeometryCache
+{
+    /// <summary>Same as <see cref="AddGeometry"/>.</summary>
+    public void Add(IColumnSpec geometry) => AddGeometry(geometry);
+
+    /// <summary>Same as <see cref="ClearGeometries"/>.</summary>
+    public void Clear() => ClearGeometries();
+}

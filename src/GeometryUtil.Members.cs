@@ -159,3 +159,19 @@ internal static partial class GeometryUtil
 
     public static Vector3 Lerp(Vector3 a, Vector3 b, double t) => a.Add(b.Subtract(a).Multiply(t));
 }
+
+internal static partial class GeometryUtil
+{
+    /// <summary>
+    /// The width of the view between the left and right planes (0 and 1) at the distance: the angle
+    /// between their inward normals is pi minus the field of view.
+    /// </summary>
+    public static double ComputeExtent(ICursor frustum, double distance)
+    {
+        Vector3 left = frustum.Seek(0).Normal.Normalize();
+        Vector3 right = frustum.Seek(1).Normal.Normalize();
+        double halfFov = (Math.PI - Math.Acos(Math.Max(-1d, Math.Min(1d, left.Dot(right))))) / 2d;
+
+        return 2d * distance * Math.Tan(halfFov);
+    }
+}

@@ -4,4 +4,10 @@ internal sealed partial class HorizonTracker
 
     /// <summary>A capped model's horizon is the sphere around its body.</summary>
     bool ICalculator.HasBounds => IsCapped;
+
+    /// <summary>The marks the tracker's queries start from (Location).</summary>
+    MeshMarks IProgressReporter.Target
+    {
+        set { Location = value; }
+    }
 }

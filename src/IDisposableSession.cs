@@ -1,5 +1,5 @@
 /// <summary>An open model reader; Acquire hands out one more reference to the same session.</summary>
-internal interface IDisposableSession : Disposable
+internal interface IDisposableSession : Disposable, IFactory
 {
     new IDisposableSession Acquire();
 

@@ -45,3 +45,18 @@ internal partial interface IElementNode
     /// <summary>Draws count primitives of the group from start (DrawGroup).</summary>
     void BindAt(IRenderGroup group, int count, int start) => DrawGroup(group, count, start);
 }
+
+/// <summary>The names the terrain view uses for a device's buffer factory, bindings and compute queue.</summary>
+internal partial interface IElementNode
+{
+    IGridSource Buffers => GridSource;
+
+    /// <summary>A render group of the vertex array with optional index buffer and instances (CreateGroup).</summary>
+    IRenderGroup CreateBinding(VertexArray vertices, IndexBuffer indices = null, VertexArray instances = null) => CreateGroup(vertices, indices, instances);
+
+    /// <summary>The controller that dispatches compute work on the device.</summary>
+    IGridController CommandQueue => Controller;
+
+    /// <summary>Binds a render group, or unbinds with null (DrawGroup).</summary>
+    void Bind(IRenderGroup group, int count, int start) => DrawGroup(group, count, start);
+}

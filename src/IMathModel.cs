@@ -2,7 +2,7 @@
 /// Mathematical model; the solve, project and transform members are marked HotPath, and the With
 /// methods and Transform return models.
 /// </summary>
-internal interface IMathModel : ILayerInfo
+internal partial interface IMathModel : ILayerInfo
 {
 	[Indexed]
 	Axis Axis { get; }

@@ -2,7 +2,7 @@
 /// Data source with playback state; the members marked Synchronized are the ones declared for
 /// concurrent access.
 /// </summary>
-internal interface IPlaybackSource : IDataSource, Disposable, IDisposableResource, System.IDisposable, ConfigBase
+internal partial interface IPlaybackSource : IDataSource, Disposable, IDisposableResource, System.IDisposable, ConfigBase
 {
 	bool IsPlaying { get; set; }
 

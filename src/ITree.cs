@@ -1,5 +1,5 @@
 /// <summary>A tree of tiles or regions, organized by level.</summary>
-internal interface ITree : IDisposableResource
+internal partial interface ITree : IDisposableResource
 {
     /// <summary>The number of levels of the tree.</summary>
     int LevelCount { get; }

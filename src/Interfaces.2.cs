@@ -455,7 +455,7 @@ internal enum DocumentFlags {
     Name = 0x000040,
     All = 0x00007f,
 }
-internal interface IRenderGroup : IGridCell, IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView {
+internal partial interface IRenderGroup : IGridCell, IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView {
     [Indexed]
     IndexBuffer Indices { get; }
     [Indexed]
@@ -644,7 +644,7 @@ internal partial interface IContainerNode : IResourceHandle, Disposable, IDispos
     [MemberTag]
     void Present();
 }
-internal interface IResourceSet : Disposable, IDisposableResource, System.IDisposable {
+internal partial interface IResourceSet : Disposable, IDisposableResource, System.IDisposable {
     IGridSource Buffers { get; }
     int UsedMegabytes { get; }
     int TotalMegabytes { get; }
@@ -668,7 +668,7 @@ internal interface IRefreshableNode : IContainerNode, IResourceHandle, Disposabl
     void Refresh();
     bool IsReady();
 }
-internal interface IRasterNode : IGridRange, IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
+internal partial interface IRasterNode : IGridRange, IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
     [Indexed]
     int MipLevels { get; }
     void CopyFace(SampleLevel p0, Orientation p1, int p2 = 0, int p3 = 0);
@@ -940,7 +940,7 @@ internal interface ILogSink {
     void AddSampler(string p0, string p1 = null);
     void AddVertexAttribute(string p0, int p1, Direction2 p2, int p3 = 0, int p4 = 1);
 }
-internal interface IStreamSource : IEventSource<TerrainTechnique>, IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable, ITableSource {
+internal partial interface IStreamSource : IEventSource<TerrainTechnique>, IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable, ITableSource {
     Edge2 Edge { get; }
 }
 internal interface IStatePair {

@@ -8,7 +8,7 @@ internal abstract partial class ItemRendererBase<TItem, TView> : CellFactoryBase
     /// <summary>
     /// Only the row selects the item; the column is ignored.
     /// </summary>
-    protected sealed override void BindCell(ListModel<TItem> model, IReadOnlyList<TItem> items, int column, int row, GuiComponent view)
+    protected sealed override void FillCell(ListModel<TItem> model, IReadOnlyList<TItem> items, int row, int column, GuiComponent view)
     {
         Fill(row, (TView)view, items.GetAt(row));
     }

@@ -5,7 +5,7 @@
 [TestHook]
 [Flag]
 [Inline]
-internal struct KeyBinding
+internal partial struct KeyBinding
 {
     public static readonly KeyBinding Empty;
     public readonly SearchDirection Button;

@@ -37,3 +37,12 @@ internal static partial class LayerSet
     /// <summary>Drops the heightmap regions pooled for reuse (pooled by their layer set); later rents allocate anew.</summary>
     public static void ClearCache() => HeightmapRegion.ClearPool();
 }
+
+internal static partial class LayerSet
+{
+    /// <summary>
+    /// The inverse of <see cref="ScaleForCount"/>: the factor that takes a point in cube units of a
+    /// layer with count samples per edge back to model units.
+    /// </summary>
+    public static float GetElevation(int count) => 1f / ScaleForCount(count);
+}

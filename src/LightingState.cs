@@ -4,7 +4,7 @@
 /// value has its own dirty flag (1, 2, 4, ... 512 in declaration order). BindBuffer option bit 0
 /// binds the environment values only.
 /// </summary>
-internal sealed class LightingState : GraphicsObject2
+internal sealed partial class LightingState : GraphicsObject2
 {
     private IRasterNode environmentTexture;
 

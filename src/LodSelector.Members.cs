@@ -36,3 +36,15 @@ internal sealed partial class LodSelector
         get { return this.LodLevel; }
     }
 }
+
+internal sealed partial class LodSelector
+{
+    private int vertexSize = 4;
+
+    /// <summary>The components per terrain vertex the patches are written for: 3 or 4.</summary>
+    public int VertexSize
+    {
+        get { return this.vertexSize; }
+        set { this.vertexSize = value; }
+    }
+}

@@ -81,6 +81,7 @@ internal static class Logger
 
     public static bool Error(LogChannel channel) => IsLevelEnabled(channel, LevelError);
     public static void Error(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);
+    public static void Error(LogChannel channel, object message, Exception error) => WriteLevel(channel, LevelError, error == null ? message : message + Environment.NewLine + error);
     public static bool IsError(LogChannel channel) => IsLevelEnabled(channel, LevelError);
     public static bool IsErrorEnabled(LogChannel channel) => IsLevelEnabled(channel, LevelError);
     public static void LogError(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);

@@ -75,3 +75,9 @@ internal partial struct Matrix3
 
     public Point2 Map(double x, double y, double w) => TransformPoint(x, y, w);
 }
+
+internal partial struct Matrix3
+{
+    /// <summary>The matrix itself, for callers that read a built basis as a plain matrix.</summary>
+    public Matrix3 Matrix => this;
+}

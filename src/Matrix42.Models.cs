@@ -7,4 +7,8 @@ internal partial struct Matrix42
     /// <summary>This matrix with its upper-left 3x3 part taken from linear.</summary>
     public Matrix42 WithLinear(Matrix42 linear)
         => new Matrix42(linear.M00, linear.M01, linear.M02, M03, linear.M10, linear.M11, linear.M12, M13, linear.M20, linear.M21, linear.M22, M23, M30, M31, M32, M33);
+
+    /// <summary>This matrix with its upper-left 3x3 part taken from linear.</summary>
+    public Matrix42 WithLinear(AffineMatrix linear)
+        => new Matrix42(linear.M00, linear.M01, linear.M02, M03, linear.M10, linear.M11, linear.M12, M13, linear.M20, linear.M21, linear.M22, M23, M30, M31, M32, M33);
 }

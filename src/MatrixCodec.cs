@@ -40,8 +40,11 @@ internal static partial class MatrixCodec
     /// <summary>The linear map as a 4x4 matrix without translation.</summary>
     public static Matrix42 ToMatrix42(Matrix3 m) => new Matrix42(m.M00, m.M01, m.M02, 0.0, m.M10, m.M11, m.M12, 0.0, m.M20, m.M21, m.M22, 0.0, 0.0, 0.0, 0.0, 1.0);
 
-    /// <summary>Same as <see cref="ToMatrix42"/>: the linear map as an affine 4x4 matrix.</summary>
-    public static Matrix42 ToAffine(Matrix3 m) => ToMatrix42(m);
+    /// <summary>Same as <see cref="Encode(Matrix3)"/>: the linear map in single precision.</summary>
+    public static AffineMatrix ToAffine(Matrix3 m) => Encode(m);
+
+    /// <summary>Same as <see cref="Encode(Matrix42)"/>: the viewport bounds in single precision.</summary>
+    public static BlendMode FromBounds(Matrix42 m) => Encode(m);
 
     /// <summary>The 2x2 linear map as a 2D affine matrix without translation.</summary>
     public static AffineMatrix ToTransform2d(Matrix4 m) => new AffineMatrix(m.M00, m.M01, 0f, m.M10, m.M11, 0f, 0f, 0f, 1f);

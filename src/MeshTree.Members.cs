@@ -53,3 +53,12 @@ internal sealed partial class MeshTree
     /// <summary>The child across edge e: -1 when it is culled, -2 when there is none (FindNeighbor).</summary>
     public int GetEdgeChild(int node, int e) => FindNeighbor(node, e);
 }
+
+internal sealed partial class MeshTree
+{
+    /// <summary>Adds the nodes a view marked visible to the culling table (MarkVisible).</summary>
+    public void AddView(MeshMarks view) => MarkVisible(view);
+
+    /// <summary>Writes the tree's culling into the filter marks, face by face (MarkFaces).</summary>
+    public void AddFilter(MeshMarks filter) => MarkFaces(filter);
+}

@@ -17,6 +17,9 @@ internal sealed class PathCollection<T> : IndexedListBase<T>
 
     public override int Count => items.Count;
 
+    /// <summary>A copy of the items in order, Count long.</summary>
+    public T[] Items => items.ToArray();
+
     /// <summary>Appends the item unless it is already present; false when it was.</summary>
     public override bool Add(T item)
     {

@@ -1413,7 +1413,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         layout.Icon = StyleProperties.Icon.Get(this);
         // Enforces a minimum padding of 4 whatever the style says.
         layout.Padding = MathUtil.lxh(4, layout.Padding);
-        baseSize = Margin.aazu;
+        baseSize = global::Margin.aazu;
         // The caption is resolved after the styles are rebuilt.
         UpdateCaption();
     }
@@ -1584,7 +1584,7 @@ internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : G
         return items.GetEnumerator();
     }
 
-    public override bool __ne8e1f3a369195a4364dec018(T a)
+    public override bool Remove(T a)
     {
         if (!items.__ne8e1f3a369195a4364dec018(a))
         {

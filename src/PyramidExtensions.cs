@@ -65,7 +65,7 @@ internal static partial class PyramidExtensions {
                 throw GeorefException.Create("IPixelPyramidExtensions.Unproject", "no geo-reference");
             }
             // The target is the geographic form of the source coordinate system.
-            Raster geographic = new Raster(pyramid.Source.CoordSystem.ToGeographic(), (IOrigin)null, (string)null);
+            Raster geographic = new Raster(pyramid.Source.CoordSystem.WithoutProjection(), (IOrigin)null, (string)null);
             bool autoLevels;
             if (levels == 0) {
                 autoLevels = true;

@@ -664,7 +664,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
 
             // The extent is measured at the point 2^29,2^29, and resolution is added only when
             // that size is a valid number.
-            if (MathUtil.IsValid(size = pyramid.Source.ToExtent().Transform(new Point2(536870912.0, 536870912.0), null).Size))
+            if (MathUtil.IsValid(size = pyramid.Source.ToExtent().CalculateDistortion(new Point2(536870912.0, 536870912.0), null).Scale))
             {
                 resolution.NewInstance();
 

@@ -4,7 +4,7 @@ using System;
 /// Read methods are abstract. The Save methods default to throwing on read-only data and otherwise
 /// doing nothing, so writable subclasses must override them.
 /// </summary>
-internal abstract class SceneDataWriter : DisposableBase, IDocumentNode2, Disposable, IDisposableResource, IDisposable, IAcquirable<SceneDataWriter>
+internal abstract partial class SceneDataWriter : DisposableBase, IDocumentNode2, Disposable, IDisposableResource, IDisposable, IAcquirable<SceneDataWriter>
 {
     public abstract Bounds3 Scene { get; }
     public abstract GeoBox Geometry { get; }

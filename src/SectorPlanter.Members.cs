@@ -62,3 +62,18 @@ internal sealed partial class SectorPlanter
             AddToBounds(position, size);
     }
 }
+
+internal sealed partial class SectorPlanter
+{
+    /// <summary>The stream the planted instances are written to before they are split into grid blocks.</summary>
+    public MemoryDataStream Stream
+    {
+        get { return buffer; }
+        set { buffer = value; }
+    }
+
+    /// <summary>True when a pass reused stale sectors, so another pass is due (IsActive3).</summary>
+    public bool HasChanges => IsActive3;
+
+    public void SetPlant(PlantSettings value) => Configure(value);
+}

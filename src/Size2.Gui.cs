@@ -6,4 +6,7 @@ internal partial struct Size2
 
     /// <summary>The size widened to at least x by y.</summary>
     public Size2 Expand(int x, int y) => mja(x, y);
+
+    /// <summary>The size widened to at least the other size.</summary>
+    public Size2 mja(Size2 other) => mja(other.X, other.Y);
 }

@@ -1,4 +1,4 @@
-internal class StampedBase : NotifyingBase
+internal partial class StampedBase : NotifyingBase
 {
     public long Stamp
     {

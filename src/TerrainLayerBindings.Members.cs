@@ -12,3 +12,9 @@ internal sealed partial class TerrainLayerBindings
         return Slot(index);
     }
 }
+
+internal sealed partial class TerrainLayerBindings
+{
+    /// <summary>The layout the bound textures blend with (Blend).</summary>
+    public TileOrientation HighlightColor => Blend;
+}

@@ -4,7 +4,7 @@ using System;
 /// Holds three texturing batches plus one shared layout; bit 1 folds in any batch change, and bit 2
 /// marks a layout change.
 /// </summary>
-internal sealed class TerrainTexture : GraphicsObject2
+internal sealed partial class TerrainTexture : GraphicsObject2
 {
     public readonly FixedList<TexturingBatch> Batches = new(3);
 

@@ -61,4 +61,13 @@ internal sealed partial class TerrainTile
             return primitiveVersion;
         }
     }
+
+    /// <summary>The view time the tile's data has been brought up to.</summary>
+    public double UpdatedTime { get; set; }
+
+    /// <summary>The view time the tile's data is asked to reach.</summary>
+    public double RequestedTime { get; set; }
+
+    /// <summary>Whether the last streaming step changed the tile's data.</summary>
+    public bool HasUpdates { get; set; }
 }

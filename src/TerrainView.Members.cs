@@ -80,8 +80,8 @@ internal sealed partial class TerrainView
 
     private IStreamSource effect;
     private TerrainTechnique technique;
-    private IGridCell binding;
-    private IGridCell uploadBinding;
+    private IRenderGroup binding;
+    private IRenderGroup uploadBinding;
     private VertexArray vertexArray;
     private IndexBuffer indexBuffer;
     private ChunkUploader uploader;
@@ -98,21 +98,21 @@ internal sealed partial class TerrainView
     private SkyViewport skyViewport;
     private ViewFrustum viewState;
     private ViewFrustum previousView;
-    private ViewFrustum frustumCuller;
+    private MeshMarks frustumCuller;
     private TileGeometry tileGeometry;
 
     private ObjectCuller objectCuller;
     private ObjectCuller objectSearch;
     private ObjectCuller attachmentSearch;
     private DistanceLimiter distanceLimiter;
-    private PrimitiveBatch primitiveBatch;
+    private GeometryCache primitiveBatch;
     private LayerFilter layerFilter;
     private CascadedShadowMap shadowCascades;
     private SectorPlanter attachmentQuery;
     private VisitorAction shadowVisitor;
 
     private IndexedPredicate<RegionPatch> surfaceBinding;
-    private IndexedPredicate<RegionPatch> primitiveBinding;
+    private IndexedPredicate<CellEntry> primitiveBinding;
     private IndexedPredicate<RegionPatch> imageryBinding;
 
     private Triangulator2 tileSearch;
@@ -167,19 +167,24 @@ internal sealed partial class TerrainView
         this.skySettings    = new SkySettings();
         this.skyViewport    = new SkyViewport();
         this.viewState      = new ViewFrustum();
-        this.frustumCuller  = new ViewFrustum();
+        this.frustumCuller  = new MeshMarks();
         this.tileGeometry   = new TileGeometry();
 
         this.objectCuller     = new ObjectCuller();
         this.objectSearch     = new ObjectCuller();
         this.attachmentSearch = new ObjectCuller();
         this.distanceLimiter  = new DistanceLimiter();
-        this.primitiveBatch   = new PrimitiveBatch();
+        this.primitiveBatch   = new GeometryCache();
         this.shadowCascades   = new CascadedShadowMap();
         this.tileSearch       = new Triangulator2();
         this.indexGenerator   = new IndexBuffer2();
         this.layerNodes       = new ConfigHashMap<TerrainLayer2, DrawCommand>(16);
         this.usedNodes        = new IntHashTable(256);
+
+        this.primitiveBatch.Projection     = this.viewCamera;
+        this.primitiveBatch.DistanceMetric = this.cameraSettings;
+        this.shadowCascades.Target         = this.viewCamera;
+        this.shadowCascades.ProjectionInfo = this.cameraSettings;
 
         this.layerFilter = new LayerFilter();
         this.shadowVisitor = this.VisitShadowCaster;
@@ -261,12 +266,14 @@ internal sealed partial class TerrainView
     }
 
     /// <summary>
-    /// Places the view camera and the frustum filter for the tile search from the current camera.
+    /// Places the view camera at the current camera and takes its clip planes from the sky viewport;
+    /// the view culls with the marks the tile search fills.
     /// </summary>
     private void UpdateView()
     {
         this.camera.WriteToBasis(this.viewCamera);
-        this.tileSearch.Result.AddView(this.skyViewport.Context);
+        this.skyViewport.ApplyState(this.viewCamera.Frustum, false);
+        this.viewCamera.Culling = this.frustumCuller;
     }
 
     /// <summary>
@@ -293,7 +300,7 @@ internal sealed partial class TerrainView
     /// <summary>
     /// Submits the planted attachments whose sectors fall within the distance range.
     /// </summary>
-    private bool DrawAttachments(ICursor cursor, ViewFrustum frustum, MeshMarks culling, Interval range)
+    private bool DrawAttachments(ICursor cursor, ICursor frustum, MeshMarks culling, Interval range)
     {
         RenderSurfaceManager surfaces = this.renderer.Surfaces;
 

@@ -58,7 +58,7 @@ sealed class TileBuilder<T> where T : IColumnItem
                         origin = Point2.Zero;
 
                         viewport = source.Transform;
-                        range = layer.Source.ToExtent().ProjectPoint(
+                        range = layer.Source.ToExtent().CalculateDistortion(
                             new Point2(layer.Layer.X / 2.0, layer.Layer.Y / 2.0),
                             layer.Source.CoordSystem.PrimaryUnit).Z;
                     }

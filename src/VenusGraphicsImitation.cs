@@ -1,4 +1,4 @@
-internal sealed class Triangulator2 : TileSearchBase
+internal sealed partial class Triangulator2 : TileSearchBase
 {
     int m_iNumberOfTriangles;
     int m_uniqueIdCount;
@@ -415,7 +415,7 @@ internal sealed class Triangulator2 : TileSearchBase
 [Tag]
 [Flag]
 [Inline]
-internal struct IndexRange
+internal partial struct IndexRange
 {
     public readonly int startIndex;
     public readonly bool isSpan;

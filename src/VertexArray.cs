@@ -1,5 +1,5 @@
 /// <summary>A GPU buffer of vertices in one <see cref="VertexLayout"/>.</summary>
-internal abstract class VertexArray : BufferBase
+internal abstract partial class VertexArray : BufferBase
 {
     private readonly VertexLayout layout;
 

@@ -1,7 +1,7 @@
 // ReSharper disable ExceptionNotDocumented
 // ReSharper disable ExceptionNotDocumentedOptional
 
-internal sealed class VertexBatch : GeometryBase
+internal sealed partial class VertexBatch : GeometryBase
 {
   private RankedTreeMap<int, ImageBytes> _imageBytes;
 

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A reference frame made of a center point and three axes.
 /// </summary>
-internal sealed class ViewFrame {
+internal sealed partial class ViewFrame {
     /// <summary>
     /// All four vectors start as zero. The axes are not valid until they are assigned, and ToWorld
     /// returns the zero vector until then.

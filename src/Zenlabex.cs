@@ -861,7 +861,7 @@ internal sealed partial class BufferWriter : DisposableBase, IIndexedWriter, ICo
     }
 }
 
-internal sealed class IndexBuffer2 : IAllocator
+internal sealed partial class IndexBuffer2 : IAllocator
 {
     private int size;
     private int[] data;

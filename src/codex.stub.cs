@@ -457,7 +457,7 @@ internal enum Anchor : int
 	UnsignedShort = 8,
 }
 
-internal interface IGridSource
+internal partial interface IGridSource
 {
 	bool SupportsStructured { get; }
 	[Configure]
@@ -535,6 +535,8 @@ internal interface IGridState
 	void Reset();
 	/// <summary>Draws count vertices from start (SetRange).</summary>
 	void AssignVertices(int start, int count) => SetRange(start, count);
+	/// <summary>Draws count vertices from start in the current mode (SetRange).</summary>
+	void Draw(int start, int count) => SetRange(start, count);
 	/// <summary>Draws count indices from start (InsertRange).</summary>
 	void AssignIndices(int start, int count, int value = 0) => InsertRange(start, count, value);
 	void __naff1a9371d73361247787105(int start, int count, int baseVertex) => InsertRange(start, count, baseVertex);

@@ -1,0 +1,8 @@
+internal sealed partial class HorizonTracker
+{
+    /// <summary>The horizon sphere (Horizon).</summary>
+    public Bounds3 Bounds => Horizon;
+
+    /// <summary>The diameter of the horizon sphere.</summary>
+    public double Size => Horizon.Radius * 2d;
+}

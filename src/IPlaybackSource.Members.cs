@@ -1,0 +1,5 @@
+internal partial interface IPlaybackSource
+{
+    /// <summary>The source's mathematical model (Model).</summary>
+    IMathModel MathModel => Model;
+}

@@ -1,0 +1,5 @@
+internal partial interface IRasterNode
+{
+    /// <summary>The edge size of each face, in texels.</summary>
+    int Resolution { get; }
+}

@@ -1,0 +1,4 @@
+internal abstract partial class TextureCubeBase
+{
+    int IRasterNode.Resolution => Size;
+}
