@@ -119,6 +119,9 @@ internal sealed class AudioChunk
     /// <summary>The first channel, which holds the value of a gray or scalar image; negative when void.</summary>
     public int GetValue(int index) => Values[index << 2];
 
+    /// <summary>One channel: X to W by position, Red to Alpha by colour.</summary>
+    public int GetValue(int index, Channel channel) => Values[(index << 2) + (channel >= Channel.Alpha ? Channel.Red - channel : (int)channel)];
+
     /// <summary>Luminance of red, green and blue (Rec. 709 weights); -1 for a void pixel.</summary>
     public int GetIntensity(int index)
     {

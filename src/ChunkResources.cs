@@ -84,10 +84,13 @@ internal sealed class ChunkResources : ResourceBase
     }
 
     /// <summary>
-    /// Binds a texture slot's tree to a selector; the tree is kept for the usage statistics.
+    /// Binds the tree of a texture slot's binding to a selector; the tree is kept for the usage
+    /// statistics. A slot without a tree leaves the selector as it is.
     /// </summary>
-    public void Bind(ITree tree, LodSelector selector)
+    public void Bind(TerrainLayerBinding binding, LodSelector selector)
     {
+        ITree tree = binding.Texture as ITree;
+
         if(tree == null)
         {
             return;

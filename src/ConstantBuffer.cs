@@ -1,7 +1,7 @@
 /// <summary>
 /// Variables are expected in ascending offset order, because TotalSize reads only the last one.
 /// </summary>
-internal sealed class ConstantBuffer : ICloneable<ConstantBuffer>
+internal sealed partial class ConstantBuffer : ICloneable<ConstantBuffer>
 {
     public int BindingPoint;
     public readonly string Name;

@@ -183,21 +183,21 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		{
 			if (rowMajorParameters.Get(id))
 			{
+				buffer.PutFloat(parameter.M00);
+				buffer.PutFloat(parameter.M01);
+				buffer.PutFloat(0f);
+				buffer.PutFloat(0f);
+				buffer.PutFloat(parameter.M10);
 				buffer.PutFloat(parameter.M11);
-				buffer.PutFloat(parameter.M12);
-				buffer.PutFloat(0f);
-				buffer.PutFloat(0f);
-				buffer.PutFloat(parameter.M21);
-				buffer.PutFloat(parameter.M22);
 			}
 			else
 			{
+				buffer.PutFloat(parameter.M00);
+				buffer.PutFloat(parameter.M10);
+				buffer.PutFloat(0f);
+				buffer.PutFloat(0f);
+				buffer.PutFloat(parameter.M01);
 				buffer.PutFloat(parameter.M11);
-				buffer.PutFloat(parameter.M21);
-				buffer.PutFloat(0f);
-				buffer.PutFloat(0f);
-				buffer.PutFloat(parameter.M12);
-				buffer.PutFloat(parameter.M22);
 			}
 		}
 	}
@@ -214,31 +214,31 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		{
 			if (rowMajorParameters.Get(id))
 			{
+				buffer.PutFloat(parameter.M00);
+				buffer.PutFloat(parameter.M01);
+				buffer.PutFloat(parameter.M02);
+				buffer.PutFloat(0f);
+				buffer.PutFloat(parameter.M10);
 				buffer.PutFloat(parameter.M11);
 				buffer.PutFloat(parameter.M12);
-				buffer.PutFloat(parameter.M13);
 				buffer.PutFloat(0f);
+				buffer.PutFloat(parameter.M20);
 				buffer.PutFloat(parameter.M21);
 				buffer.PutFloat(parameter.M22);
-				buffer.PutFloat(parameter.M23);
-				buffer.PutFloat(0f);
-				buffer.PutFloat(parameter.M31);
-				buffer.PutFloat(parameter.M32);
-				buffer.PutFloat(parameter.M33);
 			}
 			else
 			{
+				buffer.PutFloat(parameter.M00);
+				buffer.PutFloat(parameter.M10);
+				buffer.PutFloat(parameter.M20);
+				buffer.PutFloat(0f);
+				buffer.PutFloat(parameter.M01);
 				buffer.PutFloat(parameter.M11);
 				buffer.PutFloat(parameter.M21);
-				buffer.PutFloat(parameter.M31);
 				buffer.PutFloat(0f);
+				buffer.PutFloat(parameter.M02);
 				buffer.PutFloat(parameter.M12);
 				buffer.PutFloat(parameter.M22);
-				buffer.PutFloat(parameter.M32);
-				buffer.PutFloat(0f);
-				buffer.PutFloat(parameter.M13);
-				buffer.PutFloat(parameter.M23);
-				buffer.PutFloat(parameter.M33);
 			}
 		}
 	}
@@ -834,13 +834,13 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		base.ReleaseResources();
 	}
 
-	protected sealed override void Refresh()
+	protected sealed override void __n0c6d0618c10afde4230be6f1()
 	{
 		UpdateDirtyState(false);
 		UploadDirtyBuffers();
 	}
 
-	protected sealed override void Abort()
+	protected sealed override void EndPass()
 	{
 		resetPending = false;
 	}
@@ -855,7 +855,7 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 	{
 	}
 
-	protected sealed override void Flush()
+	protected sealed override void OnDeactivate()
 	{
 		// Commit arms the reset, Abort disarms it, and Flush performs it once.
 		if (resetPending)
@@ -996,7 +996,7 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		throw GraphicsException.Create("DirectXEffect.DoParameterDeclare", "Unresolvable parameter name: " + name);
 	}
 
-	protected sealed override void Commit()
+	protected sealed override void BeginPass()
 	{
 		resetPending = true;
 		// Constant buffers and samplers are applied per shader type only up to that type's slot
@@ -1021,7 +1021,7 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		UploadDirtyBuffers();
 	}
 
-	protected sealed override void OnRelease()
+	protected sealed override void __nced0eddfddd8c448cba5ec77()
 	{
 	}
 

@@ -5,4 +5,15 @@ internal sealed partial class FilterGroupNode
 
     /// <summary>The member sources of the group (an implements list names its types here).</summary>
     public ItemList<MemberSourceNode>.ChildListSlot Items => Members;
+
+    /// <summary>The named entry whose name is <paramref name="name"/>, or null.</summary>
+    public NamedItemNode Find(string name)
+    {
+        foreach (NamedItemNode item in NamedItems)
+        {
+            if (item.NameLookup.ValueEquals(name))
+                return item;
+        }
+        return null;
+    }
 }

@@ -36,7 +36,7 @@ internal sealed class GltfTexture : TextureSource
       var imageFormat = FindImageFormat((ErrorContext) stream);
       try
       {
-        var image = ImageDecoder.Decode(DataSource.FromStream(stream), imageFormat)
+        var image = ImageSource.FromFile(DataSource.FromStream(stream), imageFormat)
           .CreateFromScale(_colorSpaceSrgb ? -2.2 : 1d).ToMutable();
 
         if (_pixelFormat != null)

@@ -7,7 +7,7 @@ internal static class GraphicsContextExtensions
     [Configure]
     public static IRasterNode CreateTexture(this IElementNode context, FilePath path)
     {
-        var source = ImageFiles.Open(path, (ImageDefaults)null, true);
+        var source = ImageLoader.Load(path, (ImageDefaults)null, true);
         IRasterNode texture;
         PixelFormat format;
 

@@ -2,7 +2,7 @@
 /// Base for named graphics objects. It holds a debug name and a 64-bit flag mask, and the Hook
 /// members do nothing unless a subclass overrides them.
 /// </summary>
-internal abstract class GraphicsObject2
+internal abstract partial class GraphicsObject2
 {
 	protected GraphicsObject2( string debugName )
 	{

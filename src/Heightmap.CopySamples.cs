@@ -8,7 +8,7 @@ internal sealed class CopySamplesOperation : Operation
         }
     }
 
-    public override ConfigValue toAnonymous()
+    public override ConfigValue ToConfig()
     {
         ConfigValue op;
 

@@ -35,6 +35,9 @@ internal interface IContainer : ContextBase
     /// <summary>The container as the declaration that carries the attributes.</summary>
     IAnnotatable Declaration => this as IAnnotatable;
 
+    /// <summary>The container as the member symbol that declares it (a method); null for a type.</summary>
+    Symbol DeclaringSymbol => this as Symbol;
+
     /// <summary>The nearest container that encloses this one; null at the top.</summary>
     new IContainer Parent
     {

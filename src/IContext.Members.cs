@@ -16,3 +16,24 @@ internal sealed partial class IContext
         Unregister(force);
     }
 }
+
+internal sealed partial class IContext
+{
+    /// <summary>The lock that guards the domain's paged data.</summary>
+    public IPagedStorage Storage => SyncMonitor;
+
+    /// <summary>
+    /// Settles the domain's work before its owner goes on: queued items are taken off the pool so
+    /// none of them starts later; with force, running ones are taken off too.
+    /// </summary>
+    public void Wait(bool force) => Unregister(force);
+
+    /// <summary>An inactive domain takes no more work: deactivating drops its queued items.</summary>
+    public void SetActive(bool active)
+    {
+        if (!active)
+        {
+            Unregister(false);
+        }
+    }
+}

@@ -7,7 +7,7 @@ internal partial interface IElementNode
     IElementNode Target => this;
 
     /// <summary>The effect of the technique (CreateItemSource).</summary>
-    IItemSource2 CreateRenderer(RendererTechnique technique) => CreateItemSource(technique);
+    IItemSource2 CreateRenderer(GraphicsObject2 technique) => CreateItemSource(technique);
 
     /// <summary>Binds a render group for the following draws, or unbinds with null (DrawGroup).</summary>
     void BindGroup(IRenderGroup group, int count, int start) => DrawGroup(group, count, start);

@@ -60,3 +60,22 @@ internal partial interface IElementNode
     /// <summary>Binds a render group, or unbinds with null (DrawGroup).</summary>
     void Bind(IRenderGroup group, int count, int start) => DrawGroup(group, count, start);
 }
+
+/// <summary>The names texture loaders and model buffers use for the device and its factories.</summary>
+internal partial interface IElementNode
+{
+    IElementNode Device => this;
+
+    /// <summary>The format the device uses for the wanted one (IGridFactory.Transform).</summary>
+    PixelFormat ChooseFormat(PixelFormat format, bool linear, PixelFormat fallback = null) => Factory.Transform(format, linear, fallback);
+
+    IndexBuffer CreateIndexBuffer(int count, ShapeFlags flags) => GridSource.GetGrid(count, flags);
+
+    IndexBuffer CreateIndexBuffer(int[] indices, int offset = 0, int count = 0) => GridSource.GetGridFromIndices(indices, offset, count);
+
+    VertexArray CreateVertexArray(VertexLayout layout, int count, ShapeFlags flags) => GridSource.GetView(layout, count, flags);
+
+    VertexArray CreateVertexArray(VertexLayout layout, ByteBuffer data) => GridSource.GetViewWith(layout, data);
+
+    void Apply(ResourceBindings bindings) => ApplyBindings(bindings);
+}

@@ -2,7 +2,7 @@
 /// Layer canvas with sampling, cloning, painting and mirroring; the members marked Synchronized are
 /// those declared for concurrent access.
 /// </summary>
-internal interface ILayerCanvas : IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, ICanvasOps, IOptioned, IAcquirable<ILayerCanvas>
+internal partial interface ILayerCanvas : IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, ICanvasOps, IOptioned, IAcquirable<ILayerCanvas>
 {
 	int Width { get; }
 

@@ -8,4 +8,10 @@ internal interface IOwner
     /// otherwise.
     /// </summary>
     bool IsAccessible => true;
+
+    /// <summary>
+    /// True when the owner holds what it refers to and so may dispose it; a local value owns
+    /// nothing by its declaration.
+    /// </summary>
+    bool IsOwning => false;
 }

@@ -96,7 +96,7 @@ internal sealed class ImageTexture : TextureSource
       PixelFormat                                     rgb = Format;
 
       // Without an explicit format, the format is taken from the image's own description.
-      if  (rgb == null)  rgb = PixelFormat.FromFormat(m_image.Describe().Render);
+      if  (rgb == null)  rgb = PixelFormat.FromFormat(m_image.Measure().Render);
 
 
       return  m_image.Compute(Orientation.Any, rgb, 0, m_srgb);

@@ -116,6 +116,14 @@ internal sealed class LayerBuilder
 
     public ISurfaceCanvas WithFile(FilePath path, ISurface format, int timeout = 0) => Dataset(path, format, timeout);
 
+    /// <summary>Builds the dataset at the path of a reserved file; the reservation is closed first.</summary>
+    public ISurfaceCanvas WithFile(FileHandle file, ISurface format, int timeout = 0)
+    {
+        FilePath path = file.Path;
+        file.Dispose();
+        return Dataset(path, format, timeout);
+    }
+
     public ISurfaceCanvas Create(FilePath path, ISurface format, int timeout = 0) => Dataset(path, format, timeout);
 
     public ISurfaceCanvas resample(FilePath path, ISurface format, int timeout = 0) => Dataset(path, format, timeout);

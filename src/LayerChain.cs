@@ -14,6 +14,7 @@ internal sealed class LayerChain : Operation, IChainable
     private ICopyable matrix;
     private DatasetId dataset;
     private readonly bool ownsNext;
+    private CubemapRect clip = CubemapRect.Empty;
 
     internal LayerChain(ILayerCanvas source, [Borrowed] ILayerCanvas next, bool ownsNext = false)
     {
@@ -57,6 +58,26 @@ internal sealed class LayerChain : Operation, IChainable
         return this;
     }
 
+    /// <summary>Runs the copy at once, counting progress privately.</summary>
+    public void Draw()
+    {
+        using (ProgressCounter counter = new ProgressCounter())
+        {
+            Execute(counter);
+        }
+    }
+
+    /// <summary>A chain copies the source channels as they are, so it takes no colour.</summary>
+    void IDrawable.SetColor(float red, float green, float blue, float alpha)
+    {
+    }
+
+    /// <summary>Limits the copy to the target cells x, y to z, w (left, top, right, bottom).</summary>
+    public void SetPosition(int x, int y = 0, int z = 0, int w = 0)
+    {
+        clip = CubemapRect.FromCorners(x, y, z, w);
+    }
+
     protected override void RunCore(IProgress progress)
     {
         ITransformSource transforms = projection;
@@ -76,6 +97,7 @@ internal sealed class LayerChain : Operation, IChainable
         }
         using (LayerTransform transform = new LayerTransform(((IAcquirable<ILayerCanvas>)source).Acquire(), transforms.Compose(source.Layer, next.Layer, false, false), next))
         {
+            transform.Clip = clip;
             transform.Execute(progress);
         }
     }
@@ -92,11 +114,24 @@ internal sealed class LayerChain : Operation, IChainable
                 {
                     return;
                 }
-                transfer.Execute(rect);
+                CubemapRect part = clip.IsEmpty ? rect : Intersect(rect, clip);
+                if (!part.IsEmpty)
+                {
+                    transfer.Execute(part);
+                }
                 progress.Advance((long)rect.Width * rect.Height);
             }
         }
         next.Flush();
+    }
+
+    internal static CubemapRect Intersect(CubemapRect rect, CubemapRect clip)
+    {
+        int left = MathUtil.Max(rect.Left, clip.Left);
+        int top = MathUtil.Max(rect.Top, clip.Top);
+        int right = MathUtil.Min(rect.Right, clip.Right);
+        int bottom = MathUtil.Min(rect.Bottom, clip.Bottom);
+        return left > right || top > bottom ? CubemapRect.Empty : CubemapRect.FromCorners(left, top, right, bottom, rect.Face);
     }
 
     protected override void ReleaseResources()

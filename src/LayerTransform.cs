@@ -10,6 +10,8 @@ internal sealed class LayerTransform : Operation
     private ITransformPair projection;
     [Borrowed]
     private ILayerCanvas target;
+    /// <summary>When not empty, only these target cells are written.</summary>
+    internal CubemapRect Clip = CubemapRect.Empty;
 
     internal LayerTransform(ILayerCanvas source, ITransformPair projection, [Borrowed] ILayerCanvas target)
     {
@@ -53,7 +55,7 @@ internal sealed class LayerTransform : Operation
                     for (int x = 0; x < rect.Width && !IsCancelled; x += 512)
                     {
                         CubemapRect tile = new CubemapRect(rect.Left + x, rect.Top + y, MathUtil.Min(512, rect.Width - x), MathUtil.Min(512, rect.Height - y), rect.Face);
-                        transfer.Execute(tile);
+                        transfer.Execute(Clip.IsEmpty ? tile : LayerChain.Intersect(tile, Clip));
                         progress.Advance((long)tile.Width * tile.Height);
                     }
                 }

@@ -4,6 +4,9 @@ internal sealed partial class MeshBuffer
 {
     private FaceAllocator mFaceAllocator;
 
+    /// <summary>Undo steps since the last applied update; dropped when the buffer faults.</summary>
+    private RollbackLog mRollbackLog = new RollbackLog();
+
     /// <summary>The vertex slots; one slot per face record written to the vertex stream.</summary>
     private FaceAllocator mVertexTable;
 

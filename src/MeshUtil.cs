@@ -35,6 +35,45 @@ internal static class MeshUtil
         return mesh;
     }
 
+    /// <summary>
+    /// The vertex writer of a format: the position (with DoublePrecision, then the float remainders of
+    /// the position), then normal, tangent, bitangent, colour and the two texture coordinates present.
+    /// </summary>
+    public static IUpdatable2 BuildVertexFormat(NameFlags format)
+    {
+        VertexLayoutBuilder builder = new VertexLayoutBuilder();
+        builder.Add(new MeshAttributeWriter(VertexAttribute.Position, Direction2.Position, ColorIndex.Float));
+        if ((format & NameFlags.DoublePrecision) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.Position, Direction2.Position, ColorIndex.Float, true));
+        }
+        if ((format & NameFlags.Normal) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.Normal, Direction2.Normal, ColorIndex.Float));
+        }
+        if ((format & NameFlags.Tangent) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.Tangent, Direction2.Tangent, ColorIndex.Float));
+        }
+        if ((format & NameFlags.Bitangents) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.Bitangent, Direction2.Tangent, ColorIndex.Float));
+        }
+        if ((format & NameFlags.Color) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.Color, Direction2.Color, ColorIndex.Byte));
+        }
+        if ((format & NameFlags.TexCoords) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.TexCoord, Direction2.TexCoord, ColorIndex.Float));
+        }
+        if ((format & NameFlags.TexCoords2) != 0)
+        {
+            builder.Add(new MeshAttributeWriter(VertexAttribute.TexCoords2, Direction2.TexCoord, ColorIndex.Float));
+        }
+        return builder.Build();
+    }
+
     /// <summary>The format flags of the attributes a mesh holds; clockwise winding adds Inverted.</summary>
     public static NameFlags GetVertexFlags(Mesh mesh, bool counterClockwise)
     {

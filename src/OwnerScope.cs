@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Symbol naming a callable; it can work out whether a member's body refers only to this owner.
 /// </summary>
-internal sealed class OwnerScope : Symbol, IOwner, IAnnotatable, ContextBase, IEquatable<ContextBase>, IPersistenceListener, IFactory
+internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, ContextBase, IEquatable<ContextBase>, IPersistenceListener, IFactory
 {
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference CallableRef;
     public bool IsAnnotated => this.HasAnnotation(WellKnownNames.ImportName);

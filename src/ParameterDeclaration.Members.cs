@@ -12,4 +12,10 @@ internal sealed partial class ParameterDeclaration
     {
         return HasRawAttributeValue;
     }
+
+    /// <summary>How the parameter is passed (see <see cref="ParameterKind"/>).</summary>
+    public ReferenceNode.EnumReference<lg> Mode => ParameterKind;
+
+    /// <summary>A parameter marked Raw takes ownership of its argument.</summary>
+    public bool IsOwning => HasRawAttribute;
 }

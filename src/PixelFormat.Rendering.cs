@@ -10,6 +10,12 @@ internal sealed partial class PixelFormat
     public static PixelFormat Rgba => Rgba8888;
     public static PixelFormat Default => Rgba8888;
 
+    /// <summary>The block-compressed format of textures without transparency.</summary>
+    public static PixelFormat Opaque => Dxt1;
+
+    /// <summary>Uncompressed, eight bits a channel packed in 32-bit texels.</summary>
+    public static PixelFormat Packed => Rgba8888;
+
     /// <summary>Sixteen bits a channel.</summary>
     public static PixelFormat Rgba16 => Rgba64;
 

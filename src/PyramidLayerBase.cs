@@ -305,7 +305,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
     /// </summary>
     public sealed override void Attach(Raster raster)
     {
-        Raster bound = Raster.Bind(raster, this.alsb);
+        Raster bound = Raster.TransformFor(raster, this.alsb);
         if (EqualityHelper<INamedItem>.pgg(bound, this.geoReference))
         {
             return;

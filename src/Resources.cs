@@ -172,7 +172,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 {
 	public int ParameterCount => agcz.anty;
 
-	public override sealed void SetTextureBinding(int parameter, int index, IGridBuffer value)
+	public override sealed void SetReferenceParameter(int parameter, int index, IGridBuffer value)
 	{
 		int pass;
 		// A pass value of 0 or less means there is no active program, so the binding is ignored.
@@ -213,7 +213,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 	}
 
-	public override sealed void SetVector2Parameter(int parameter, int index, Matrix4 value)
+	public override sealed void SetMatrix3x2Parameter(int parameter, int index, Matrix4 value)
 	{
 		if ((parameter = agdm.yxi(parameter, 0)) < 0)
 		{
@@ -250,7 +250,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 	}
 
-	public override sealed void SetVector3Parameter(int parameter, int index, AffineMatrix value)
+	public override sealed void SetMatrix3x3Parameter(int parameter, int index, AffineMatrix value)
 	{
 		if ((parameter = agdm.yxi(parameter, 0)) < 0)
 		{
@@ -434,7 +434,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 	}
 
-	public override sealed void SetResourceParameter(int parameter, int index, IGridSlice value)
+	public override sealed void SetObjectParameter(int parameter, int index, IGridSlice value)
 	{
 		IReadable readable;
 		if ((readable = value as IReadable) == null)
@@ -447,7 +447,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 	}
 
-	public override sealed void SetResourceViewParameter(int parameter, int index, IRasterNode value)
+	public override sealed void SetObjectParameter(int parameter, int index, IRasterNode value)
 	{
 		IReadable readable;
 		if ((readable = value as IReadable) == null)
@@ -465,7 +465,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		BindResource(parameter, index, 0, 0);
 	}
 
-	public override sealed bool HasParameter(int parameter, int passIndex)
+	public override sealed bool IsResourceUsed(int parameter, int passIndex)
 	{
 		int pass;
 		if ((pass = agcv.yxa(passIndex)) == 0)
@@ -491,7 +491,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		return false;
 	}
 
-	public override sealed void SetSizeParameter(int parameter, int index, Vector2f value)
+	public override sealed void SetVector2Parameter(int parameter, int index, Vector2f value)
 	{
 		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
 		{
@@ -504,7 +504,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 	}
 
-	public override sealed void SetColorParameter(int parameter, int index, Vector32 value)
+	public override sealed void SetVector3Parameter(int parameter, int index, Vector32 value)
 	{
 		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
 		{
@@ -889,7 +889,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	{
 	}
 
-	protected sealed override void DeclareShader(int stage, int shader, FilePath path)
+	protected sealed override void CreateShader(int stage, int shader, FilePath path)
 	{
 		int type;
 		if ((type = __nbf581319326c8d5ee91c21ea(stage)) == 0)

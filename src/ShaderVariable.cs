@@ -1,4 +1,4 @@
-internal sealed class ShaderVariable
+internal sealed partial class ShaderVariable
 {
     public readonly int ArrayLength;
     public readonly string Name;

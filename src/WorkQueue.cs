@@ -27,4 +27,6 @@ internal interface WorkQueue<T0, T1>
     bool HasResults => HasReadyItem;
     bool IsIdle => IsEmpty;
     bool IsBusy => IsFull;
+    /// <summary>The settings of the function behind the queue, such as the domain its work runs in.</summary>
+    WorkOptions Options => new WorkOptions((NamedSubject)Factory);
 }

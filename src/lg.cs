@@ -5,6 +5,7 @@
 internal enum lg
 {
     Value = 0,
+    ByValue = 0,
     Ref = 1,
     Out = 2,
     This = 3,

@@ -1,0 +1,5 @@
+internal sealed partial class ShaderVariable
+{
+    /// <summary>True when the matrix variable is stored row by row.</summary>
+    public bool IsRowMajor => RowMajor;
+}
