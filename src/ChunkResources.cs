@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Threading;
 
 /// <summary>
-/// The device resources of one terrain chunk: its vertices, the fences that order index, object
-/// and upload work between frames, the attachment stream and the trees whose textures it binds.
+/// The device resources of one terrain chunk, made by <see cref="TerrainChunk.Create"/>: its
+/// vertices, the fences that order index, object and upload work between frames, the attachment
+/// stream, the trees whose textures it binds, and the index and vertex sinks that join the chunk's
+/// mesh buffer while the resources live.
 /// </summary>
 internal sealed class ChunkResources : ResourceBase
 {
@@ -41,20 +43,35 @@ internal sealed class ChunkResources : ResourceBase
         }
     }
 
+    /// <summary>One vertex slot of the chunk's mesh buffer: four packed integers.</summary>
+    private static readonly VertexLayout SlotLayout = new VertexLayout(Direction2.Position, ColorIndex.Int, 4, Permission.None);
+
     private readonly List<ITree> trees = new List<ITree>();
     private readonly Dictionary<LodSelector, ITree> bound = new Dictionary<LodSelector, ITree>();
-    private readonly long byteSize;
+    private readonly ArrayList<TerrainLayerBinding> bindings = new ArrayList<TerrainLayerBinding>(12);
+
+    private TerrainChunk chunk;
+    private IndexComposite indexSource;
+    private ChildBroadcaster vertexSource;
 
     public readonly Fence TerrainFence = new Fence();
     public readonly Fence ObjectFence = new Fence();
     public readonly Fence UploadFence = new Fence();
 
-    public ChunkResources(ResourceBase vertices, VertexLayout layout, MemoryDataStream attachmentStream, long byteSize)
+    /// <summary>
+    /// Makes the chunk's resources on a device: a vertex array with a slot for every vertex the
+    /// mesh buffer can hand out, the attachment stream, and the index and vertex sinks, which join
+    /// the chunk's mesh buffer streams.
+    /// </summary>
+    internal ChunkResources(TerrainChunk owner, IElementNode target)
     {
-        this.Vertices = vertices;
-        this.Layout = layout;
-        this.AttachmentStream = attachmentStream;
-        this.byteSize = byteSize;
+        this.chunk = owner;
+        this.Layout = SlotLayout;
+        this.Vertices = target.CreateVertexArray(SlotLayout, owner.Buffer.MaxVertices, ShapeFlags.Dynamic);
+        this.AttachmentStream = new MemoryDataStream();
+        this.indexSource = new IndexComposite();
+        this.vertexSource = new ChildBroadcaster();
+        owner.AddInstance(this);
     }
 
     public ResourceBase Vertices { get; private set; }
@@ -62,6 +79,16 @@ internal sealed class ChunkResources : ResourceBase
     public VertexLayout Layout { get; private set; }
 
     public MemoryDataStream AttachmentStream { get; private set; }
+
+    public IBufferedCounter IndexSource
+    {
+        get { return this.indexSource; }
+    }
+
+    public IIndexedWriter VertexSource
+    {
+        get { return this.vertexSource; }
+    }
 
     public IEnumerable<ITree> Trees
     {
@@ -73,9 +100,10 @@ internal sealed class ChunkResources : ResourceBase
         get { return ValueKind.Ready; }
     }
 
+    /// <summary>The vertex array's bytes; textures count in their own resources.</summary>
     public override long ByteSize
     {
-        get { return this.byteSize; }
+        get { return this.Vertices != null ? this.Vertices.ByteSize : 0L; }
     }
 
     protected override string DebugName
@@ -105,23 +133,89 @@ internal sealed class ChunkResources : ResourceBase
         selector.Bind(tree, 0);
     }
 
+    /// <summary>Adds a binding once; the tree of its texture is sampled from then on.</summary>
+    public void AddBinding(TerrainLayerBinding binding)
+    {
+        if(this.bindings.Contains(binding))
+        {
+            return;
+        }
+
+        this.bindings.Add(binding);
+
+        if(binding.Texture is ITree tree && !this.trees.Contains(tree))
+        {
+            this.trees.Add(tree);
+        }
+    }
+
+    public void RemoveBinding(TerrainLayerBinding binding)
+    {
+        if(!this.bindings.Remove(binding))
+        {
+            return;
+        }
+
+        if(binding.Texture is ITree tree)
+        {
+            this.trees.Remove(tree);
+        }
+    }
+
     /// <summary>
-    /// Drops the trees no selector uses any more; true when something changed.
+    /// Drops the trees no selector or binding uses any more; true when something changed.
     /// </summary>
     public bool Update()
     {
         int count = this.trees.Count;
 
-        this.trees.RemoveAll(tree => !this.bound.ContainsValue(tree));
+        this.trees.RemoveAll(tree => !this.bound.ContainsValue(tree) && !this.IsBound(tree));
 
         return count != this.trees.Count;
     }
 
+    private bool IsBound(ITree tree)
+    {
+        for(int index = 0; index < this.bindings.Count; ++index)
+        {
+            if((object)this.bindings.GetAt(index).Texture == tree)
+            {
+                return true;
+            }
+        }
+
+        return false;
+    }
+
     protected override void ReleaseResources()
     {
+        if(this.chunk != null)
+        {
+            this.chunk.RemoveInstance(this);
+            this.chunk = null;
+        }
+
+        if(this.indexSource != null)
+        {
+            this.indexSource.Dispose();
+            this.indexSource = null;
+        }
+
+        if(this.vertexSource != null)
+        {
+            this.vertexSource.Dispose();
+            this.vertexSource = null;
+        }
+
+        if(this.Vertices != null)
+        {
+            this.Vertices.Dispose();
+            this.Vertices = null;
+        }
+
+        this.bindings.Clear();
         this.trees.Clear();
         this.bound.Clear();
-        this.Vertices = null;
         base.ReleaseResources();
     }
 }

@@ -10,4 +10,7 @@ internal sealed partial class ExceptionDocumentation
             return collector.Build();
         }
     }
+
+    /// <summary>How the statements of this block may end by throwing (see <see cref="Signature.Outcome"/>).</summary>
+    public Signature ControlFlow => DefaultSignature;
 }

@@ -4,4 +4,7 @@ internal interface IDisposableSession : Disposable, IFactory
     new IDisposableSession Acquire();
 
     IElementNode2 GetRoot();
+
+    /// <summary>The model's root node (GetRoot).</summary>
+    IElementNode2 GetValue() => GetRoot();
 }

@@ -37,6 +37,9 @@ internal interface IElementNode2
     /// <summary>The collision shape of the node, or null.</summary>
     IContainerNode2 Container { get; }
 
+    /// <summary>The collision shape of the node and its children (Container).</summary>
+    IContainerNode2 Root => Container;
+
     IMemberSymbol GetMesh(int index) => GetPart(index);
 
     IElementNode2 GetElement(int index) => GetChild(index);

@@ -1,14 +1,8 @@
 /// <summary>A source of sky colors sampled by direction, versioned so that renderers rebuild on change.</summary>
-internal interface IScalar2
+internal interface IScalar2 : IRectangle, IComparableKey
 {
     /// <summary>Moves whenever the source's settings change.</summary>
     int Version { get; }
-
-    /// <summary>Elevation of the source's direction in degrees.</summary>
-    double Left { get; }
-
-    /// <summary>Azimuth of the source's direction in degrees.</summary>
-    double Top { get; }
 
     double Fov { get; }
 

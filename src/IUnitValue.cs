@@ -31,6 +31,9 @@ internal interface IUnitValue : IFactory2<IUnitValue>, IFactory, System.IEquatab
 
 	ConfigValue Describe() => ToConfig();
 
+	/// <summary>Same as <see cref="Normalize()"/>: a reader of the image.</summary>
+	IMutableMeasurement ToMutable() => Normalize();
+
 	/// <summary>Same as <see cref="AsMeasurement()"/>.</summary>
 	IMeasurement Measure() => AsMeasurement();
 

@@ -12,4 +12,7 @@ internal sealed partial class MeshBuffer
 
     /// <summary>The vertex slots handed out so far, used or free.</summary>
     public int Capacity => mVertexTable.Count;
+
+    /// <summary>The vertex slots the buffer can hand out at most (16 bytes a slot in the table).</summary>
+    public int MaxVertices => (int)(mVertexTable.ByteSize / 16);
 }

@@ -16,6 +16,7 @@ internal partial class RenderSurfaceManager
         public ModelAttributes Attributes;
         public ICursor Cursor;
         public Range Limits;
+        public UnitOfMeasure Units;
     }
 
     private readonly List<Submission> submissions = new List<Submission>();
@@ -34,6 +35,9 @@ internal partial class RenderSurfaceManager
     public AtmosphereInfo Atmosphere { get; set; }
 
     public Range Limits { get; set; }
+
+    /// <summary>The unit the submitted models are measured in.</summary>
+    public UnitOfMeasure Units { get; set; }
 
     public CheckFlags CheckFlags { get; set; }
 
@@ -77,6 +81,7 @@ internal partial class RenderSurfaceManager
             Attributes = this.Attributes,
             Cursor = this.Cursor,
             Limits = this.Limits,
+            Units = this.Units,
         });
     }
 

@@ -43,6 +43,9 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
 
     public Severity2 ThrowLevel => OverallSeverity;
 
+    /// <summary>Same as <see cref="OverallSeverity"/>: Throws when the code certainly throws.</summary>
+    public Severity2 Outcome => OverallSeverity;
+
     /// <summary>
     /// The severity of one type; None for a type that is not in the signature.
     /// </summary>

@@ -17,7 +17,7 @@ internal sealed partial class TerrainChunk
 
     internal PyramidCache textureCache;
 
-    internal ArrayList<TerrainChunkInstance> instances;
+    internal ArrayList<ChunkResources> instances;
 
     internal SourceEntry[] sources;
 

@@ -6,4 +6,7 @@ internal sealed partial class TerrainChunk
 
     /// <summary>The mesh buffer that applies the streamed data updates.</summary>
     public MeshBuffer Streamer => buffer;
+
+    /// <summary>The attachments planted on the chunk.</summary>
+    public ChunkAttachments Attachments { get; } = new ChunkAttachments();
 }

@@ -45,7 +45,7 @@ internal sealed partial class TerrainChunk : DisposableBase, IComparableKey, IEq
 
     public IGridCell Create(RenderContext context)
     {
-        return new TerrainChunkInstance(this, context.Device);
+        return new ChunkResources(this, context.Device);
     }
 
     public bool Equals(IComparableKey other)
@@ -86,7 +86,7 @@ internal sealed partial class TerrainChunk : DisposableBase, IComparableKey, IEq
     /// A new instance gets three texture bindings from every texture layer, then joins the shared
     /// index and vertex streams.
     /// </summary>
-    internal void AddInstance(TerrainChunkInstance instance)
+    internal void AddInstance(ChunkResources instance)
     {
         instances.Add(instance);
         IndexComposite indices;
@@ -147,7 +147,7 @@ internal sealed partial class TerrainChunk : DisposableBase, IComparableKey, IEq
         }
     }
 
-    internal void RemoveInstance(TerrainChunkInstance instance)
+    internal void RemoveInstance(ChunkResources instance)
     {
         instances.Remove(instance);
 

@@ -130,7 +130,7 @@ internal sealed partial class TerrainView
         RenderSurfaceManager surfaces = this.renderer.Surfaces;
 
         surfaces.Reset();
-        surfaces.Options = this.tile.Bounds.MathModel.Options;
+        surfaces.Units = this.tile.Bounds.MathModel.Options;
 
         bool attachments = (this.layoutFlags & LayoutFlags2.Attachments) != 0
                 && this.tile.AttachmentCount > 0
