@@ -54,7 +54,7 @@ internal sealed partial class FeatureSampler : ICalculator
         set
         {
             sampleStep = value;
-            query = query.WithFlags(sampleStep);
+            query = query.AtTime(sampleStep);
         }
     }
 

@@ -14,10 +14,10 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
 
     protected override Drawing Deserialize(ConfigValue value) {
         if (value.ValueType == schema) {
-            IUnitValue image = UnitValues.Type.Get(value, "image");
+            IUnitValue image = ImageValue.Registry.Get(value, "image");
             ILayerCanvas dataset;
             CubeCoord topLeft = CubeCoord.CoordsType.Get(value, "topLeft");
-            ErrorCode transform = ResolutionUtil.TransformType.Get(value, "transform");
+            ErrorCode transform = ResolutionUtil.Registry.Get(value, "transform");
             Boolean validate = value.GetBool("validate");
             IntVector4 materials;
             IntVector4 raw = Converter.ToIntVector4(Converter.Vector4Type.Get(value, "materials"));
@@ -47,11 +47,11 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
         schema = ClassType.NewBuilder("Solvedex.Heightmap.Import", (TinmanModule)TerrainCacheConfig.Instance)
             .Add((IResolverFactory)this)
             .Add((INamed)Operation.Registry)
-            .Add("image", (INamed)UnitValues.Type, "# != null")
+            .Add("image", (INamed)ImageValue.Registry, "# != null")
             .Add("dataset", (INamed)BaseLayer.LayerType, "# != null")
             .Add("validate", ConfigType.BoolType, ConfigValue.TrueValue, null)
             .Add("topLeft", (INamed)CubeCoord.CoordsType, CubeCoord.CoordsType.ToValue(CubeCoord.Invalid), null)
-            .Add("transform", (INamed)ResolutionUtil.TransformType, null, null)
+            .Add("transform", (INamed)ResolutionUtil.Registry, null, null)
             .Add("materials", (INamed)Converter.Vector4Type, Converter.Vector4Type.ToValue(new DoubleVector4(0.0, 1.0, 2.0, 3.0)), null)
             .Build();
     }

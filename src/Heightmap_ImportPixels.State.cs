@@ -56,7 +56,7 @@ internal sealed class HeightmapRegionUpdate {
                 heightBuffer.ResetLayers(false, heightBuffer.Width3, heightBuffer.Height3, BufferOptions.Coverage, 0, 0, 1);
             }
             else {
-                heightBuffer.Heights.ReadFrom(0, buffer);
+                heightBuffer.Heights.AssignRow(0, buffer);
             }
         }
         heightBuffer.CopyLayersFrom(outputBuffer, heightBuffer.Width3, heightBuffer.Height3, BufferOptions.All, 0, 0, 0, 0, 1, 1, transform);

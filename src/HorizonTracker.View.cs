@@ -5,4 +5,10 @@ internal sealed partial class HorizonTracker
 
     /// <summary>The diameter of the horizon sphere.</summary>
     public double Size => Horizon.Radius * 2d;
+
+    /// <summary>Whether the horizon encloses a whole body (IsCapped).</summary>
+    public bool HasSnapshot => IsCapped;
+
+    /// <summary>The unit of the tracked ground (Frame).</summary>
+    public UnitOfMeasure Unit => Frame;
 }

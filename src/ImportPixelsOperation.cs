@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Operation that imports pixel data into a heightmap dataset.
 /// </summary>
-internal sealed class ImportPixelsOperation : Operation {
+internal sealed partial class ImportPixelsOperation : Operation {
     [Borrowed]
     private ILayerCanvas target;
     private FilePath path;
@@ -185,7 +185,7 @@ internal sealed class ImportPixelsOperation : Operation {
         Vector3 vector = right.Subtract(offset);
         Vector3 vector_0 = down.Subtract(offset);
         Int32 code;
-        if ((code = ResolutionUtil.FindTransform(vector.X, vector.Y, vector_0.X, vector_0.Y)) < 0) {
+        if ((code = ResolutionUtil.Classify(vector.X, vector.Y, vector_0.X, vector_0.Y)) < 0) {
             return ErrorCode.None;
         }
         // The offset is rounded to the nearest cell after subtracting the sampled position. This

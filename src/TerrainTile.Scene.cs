@@ -8,4 +8,7 @@ internal sealed partial class TerrainTile
             return bounds;
         }
     }
+
+    /// <summary>The ground the tile is sampled on: its horizon tracker (Decals).</summary>
+    public HorizonTracker Terrain => Decals;
 }
