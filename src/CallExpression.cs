@@ -4,4 +4,9 @@
 /// </summary>
 internal abstract partial class CallExpression : CallableSymbol
 {
+    /// <summary>
+    /// The link to the invoked method: its value is the callee with the arguments, and it resolves to
+    /// the overload the call picked.
+    /// </summary>
+    public abstract ReferenceNode.ChildCollectionReference<GroupNode2, IContainer> Method { get; }
 }

@@ -17,4 +17,17 @@ internal abstract partial class CallableSymbol
             return null;
         }
     }
+
+    /// <summary>
+    /// The comment that stands right before the statement holding this expression (the last of a
+    /// run of comment lines); null when the statement has no comment before it.
+    /// </summary>
+    public NamedNode Trivia
+    {
+        get
+        {
+            Statement2 statement = FindAncestor<Statement2>();
+            return statement == null ? null : ObjectFactory2.PreviousSibling(statement) as NamedNode;
+        }
+    }
 }

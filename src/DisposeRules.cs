@@ -28,7 +28,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
     context.TransferredObjects = new KeyBuffer<CallableSymbol>(12);
     ObjectFactory2.ForEach<CallableSymbol>(registry, false, context.VisitOwnershipExpression);
     ObjectFactory2.ForEach<MaxSizeExpression>(registry, false, context.VisitOwnershipAssignment);
-    ObjectFactory2.ForEach<ArgumentExpression>(registry, false, context.VisitArgument);
+    ObjectFactory2.ForEach<ReturnNode>(registry, false, context.VisitArgument);
     ObjectFactory2.ForEach<MemberGroup2>(registry, false, context.VisitDisposeTransfer);
     ObjectFactory2.ForEach<OverloadSet3>(registry, false, context.VisitArrayCreation);
     ObjectFactory2.ForEach<ConstructorInitializer>(registry, false, context.VisitInitializer);
@@ -360,7 +360,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
       AssignmentInspectionImpl(Results, TransferredObjects, node, value, value.Visibility, node.Rank.Value.Visibility);
     }
 
-    internal void VisitArgument(ArgumentExpression node)
+    internal void VisitArgument(ReturnNode node)
     {
       if (node.ValueRef.IsEmpty)
         return;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Group with a candidate list and a single items reference. Accept does not call the base method.
 /// </summary>
-internal sealed class GroupNode2 : DeferredMember
+internal sealed partial class GroupNode2 : DeferredMember
 {
     public readonly ItemList<CallableSymbol>.ChildListSlot Candidates;
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Items;

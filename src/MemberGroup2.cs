@@ -5,7 +5,7 @@ using System.Linq;
 /// Member group over overload candidates; its single child slot Scope5 holds the best overload
 /// picked by SelectCandidates.
 /// </summary>
-internal sealed class MemberGroup2 : CallableSymbol
+internal sealed partial class MemberGroup2 : CallExpression
 {
 	public readonly ReferenceNode.ChildCollectionReference<GroupNode2, IContainer>.PresentChildReference Scope5;
 

@@ -5,4 +5,18 @@ internal sealed partial class NamedNode
     /// when it names none.
     /// </summary>
     public TypeReference ThrowsType => DeclaredType;
+
+    /// <summary>
+    /// True when this comment line, or one of the comment lines right before it, holds
+    /// <paramref name="marker"/>.
+    /// </summary>
+    public bool HasMarker(string marker)
+    {
+        for (NamedNode comment = this; comment != null; comment = ObjectFactory2.PreviousSibling(comment) as NamedNode)
+        {
+            if (comment.Name.Target != null && comment.Name.Target.Contains(marker))
+                return true;
+        }
+        return false;
+    }
 }

@@ -21,6 +21,12 @@ internal sealed class ReturnNode : Statement2
 
     public Symbol Target => Method;
 
+    /// <summary>The returned value, as the ownership rules name it.</summary>
+    public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference ValueRef => Value;
+
+    /// <summary>The member that receives the returned value: its root's attributes say whether it takes ownership.</summary>
+    public Symbol Parameter => Method;
+
     public ReturnNode()
     {
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
