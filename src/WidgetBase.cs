@@ -161,7 +161,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     /// <summary>
     /// Handles input or passes it to the child widgets.
     /// </summary>
-    public bool Dispatch(ShaderOperand input)
+    public virtual bool Dispatch(ShaderOperand input)
     {
         // Translate the input to the bounds of the underlying surface.
         Rect surfaceBounds = Region;
