@@ -20,7 +20,7 @@ internal sealed class AnyShapeFormat : ShapeFormat2
     {
         FilePath path = data.DataPath;
         string pathName = StringUtil.ToLower(path.GetSuffix('.'));
-        bool isDir = PathExtensions.IsFile(path);
+        bool isDir = PathExtensions.IsDirectory(path);
 
         // Walks the registered formats in child order and uses the first one whose IsFlagged
         // accepts the suffix.

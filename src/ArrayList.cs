@@ -29,14 +29,14 @@ internal sealed class ArrayList<T> : IndexedListBase<T>, IReadOnlyArray<T>
     {
     }
 
-    /// <summary>A copy of the items, or null for a null source.</summary>
+    /// <summary>A copy of the items; empty for a null source (a code unit without usings).</summary>
     public static ArrayList<T> CopyOf(IEnumerable<T> source, Equality<T> equality)
     {
+        var list = new ArrayList<T>(equality, 12);
         if (source == null)
         {
-            return null;
+            return list;
         }
-        var list = new ArrayList<T>(equality, 12);
         foreach (T item in source)
         {
             list.Add(item);
@@ -45,7 +45,7 @@ internal sealed class ArrayList<T> : IndexedListBase<T>, IReadOnlyArray<T>
     }
 
     public static ArrayList<T> Create(IEnumerable<T> source, Equality<T> equality) =>
-        CopyOf(source, equality) ?? new ArrayList<T>(equality, 12);
+        CopyOf(source, equality);
 
     public override int Count => count;
 
@@ -116,9 +116,14 @@ internal sealed class ArrayList<T> : IndexedListBase<T>, IReadOnlyArray<T>
         count++;
     }
 
+    /// <summary>
+    /// Empties the list. Only slots holding references are cleared (for the collector): callers
+    /// such as Triangulator keep reading a value-type list's Items after clearing it.
+    /// </summary>
     public override void Clear()
     {
-        Array.Clear(items, 0, count);
+        if (System.Runtime.CompilerServices.RuntimeHelpers.IsReferenceOrContainsReferences<T>())
+            Array.Clear(items, 0, count);
         count = 0;
     }
 

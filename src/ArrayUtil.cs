@@ -82,13 +82,10 @@ internal static class ArrayUtil
 
     public static void Clear<T>(T[] array, int index, int count) => Array.Clear(array, index, count);
 
-    /// <summary>Sets every slot from start to the end of the array to value.</summary>
-    public static void Fill<T>(T[] array, int start, T value)
+    /// <summary>Sets the first count slots to value; a negative count fills the whole array.</summary>
+    public static void Fill<T>(T[] array, T value, int count)
     {
-        for (int i = start; i < array.Length; i++)
-        {
-            array[i] = value;
-        }
+        Array.Fill(array, value, 0, count < 0 ? array.Length : count);
     }
 
     /// <summary>Bytes held by the items of an array; 0 for null.</summary>

@@ -7,7 +7,8 @@ using System;
 internal enum Axes
 {
 	None = 0, X = 1, Y = 2, Z = 4, All = 7,
-	// Image reading: Vertical reads rows in file order, Buffered and Sequential ask readers for buffered
-	// and in-order rows, the rest select the metadata that image sources resolve.
-	Vertical = 2, Buffered = 8, Sequential = 16, Georeference = 32, Coordinates = 64, Data = 128, Spatial = 256
+	// Image reading: Buffered (X, as JpegImageReader and BufferForwarder test it) and Sequential ask readers
+	// for buffered and in-order rows, Vertical reads rows in file order, the rest select the metadata that
+	// image sources resolve.
+	Vertical = 2, Buffered = X, Sequential = 16, Georeference = 32, Coordinates = 64, Data = 128, Spatial = 256
 }

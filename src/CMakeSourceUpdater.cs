@@ -137,7 +137,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 FilePath path = GetRelativeSourcePath(a, b, filter, item, true, x);
                 // Every generated file must already exist, so generation has to run before this
                 // update.
-                if (!PathExtensions.IsDirectory(path))
+                if (!PathExtensions.IsFile(path))
                     throw new Exception("File not found: " + path?.ToString());
 
                 // Paths are made relative to the workspace root's parent and use forward slashes
@@ -146,7 +146,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 if (ElementFilter.kbc(item))
                 {
                     path = GetRelativeSourcePath(a, b, filter, item, false, x);
-                    if (!PathExtensions.IsDirectory(path))
+                    if (!PathExtensions.IsFile(path))
                         throw new Exception("File not found: " + path?.ToString());
 
                     list.Add(PathExtensions.MakeRelative(path, root, false, true).ToString().Replace('\\', '/'));

@@ -27,7 +27,6 @@ sealed partial class CommandQueue
     /// </summary>
     internal void Dispatch()
     {
-        // Cursors start at -1, and the post-increment hands out -1 first for each tree.
         ArrayUtil.Fill(cursors, 0, -1);
 
         int i = 0; bool fill; int index, u, v; Sample src; NodeTreeBase dst;

@@ -11,7 +11,7 @@ internal sealed class CompoundTransform : CopyableTransform
     public override Vector3 Transform(double x, double y, double z)
     {
         Vector3 p = first.Transform(x, y, z);
-        return second.Transform(p.X, p.Y, p.Z);
+        return second.Transform(p.Y, p.X, p.Z);
     }
 
     /// <summary>The inverses of both parts, in reverse order.</summary>

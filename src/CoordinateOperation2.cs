@@ -127,10 +127,10 @@ internal sealed class CoordinateOperation2 : IHasOpenState, IVectorFactory
 
                 // A point is dropped when the source frame yields an empty point or the target
                 // frame's IsInRange check returns true.
-                if (y.IsEmpty || this.targetFrame.IsInRange(x.X, x.Y))
+                if (y.IsEmpty || this.targetFrame.IsInRange(x.Y, x.X))
                     return Point2.Empty;
 
-                return this.targetFrame.Interpolate(x.X, x.Y);
+                return this.targetFrame.Interpolate(x.Y, x.X);
             }
 
             return new Point2(a, b);
@@ -144,12 +144,12 @@ internal sealed class CoordinateOperation2 : IHasOpenState, IVectorFactory
         if (p.IsEmpty)
             return Point2.Empty;
 
-        x = Converter.ToPoint2(transform.Transform(x.X, x.Y, 0));
+        x = Converter.ToPoint2(transform.Transform(x.Y, x.X, 0));
 
-        if (this.targetFrame.IsInRange(x.X, x.Y))
+        if (this.targetFrame.IsInRange(x.Y, x.X))
             return Point2.Empty;
 
-        return this.targetFrame.Interpolate(x.X, x.Y);
+        return this.targetFrame.Interpolate(x.Y, x.X);
     }
 
     [HotPath]

@@ -13,7 +13,7 @@ internal sealed partial class CoreTypeRegistry
     /// </summary>
     public bool ContainsType(string ns, string name)
     {
-        return GetMembersOf((Context)(ns + "." + name)).Any();
+        return FindDeclarations((Context)(ns + "." + name)).Any();
     }
 
     /// <summary>
@@ -24,7 +24,7 @@ internal sealed partial class CoreTypeRegistry
     {
         DeclarationBase declaration;
         if (!byName.TryGetValue(name.ToKey(), out declaration))
-            declaration = GetMembersOf(name).FirstOrDefault();
+            declaration = FindDeclarations(name).FirstOrDefault();
         if (declaration == null && required)
             throw ContextErrors.Error("Missing core type: " + name);
         return declaration;
@@ -42,7 +42,17 @@ internal sealed partial class CoreTypeRegistry
 
     internal IEnumerable<DeclarationBase> hyt(Context name)
     {
-        return GetMembersOf(name);
+        return FindDeclarations(name);
+    }
+
+    /// <summary>
+    /// The declarations whose full name is <paramref name="name"/> (global marker ignored). A name
+    /// set holds the declarations of one source file under their namespace name, which a full type
+    /// name never equals, so the type lookups go through here rather than GetMembersOf.
+    /// </summary>
+    public IEnumerable<DeclarationBase> FindDeclarations(Context name)
+    {
+        return Types.SelectMany(set => set.Items).Where(declaration => declaration.FullName.Matches(name));
     }
 
     /// <summary>

@@ -57,7 +57,7 @@ internal abstract partial class DeclarationBase
         get
         {
             DeclarationBase root = this;
-            while (root.Owner != null)
+            while (root.Owner != null && root.Owner != root)
                 root = root.Owner;
             return root;
         }

@@ -83,9 +83,13 @@ internal abstract partial class DeferredMember : IDependencySource
         return this as CoreTypeRegistry ?? FindAncestor<CoreTypeRegistry>();
     }
 
+    /// <summary>
+    /// The nearest enclosing declaration; a top-level declaration owns itself (TypeSymbol2 reads
+    /// its own kind through RequiredOwner).
+    /// </summary>
     private DeclarationBase FindOwner()
     {
-        return FindAncestor<DeclarationBase>();
+        return FindAncestor<DeclarationBase>() ?? this as DeclarationBase;
     }
 
     /// <summary>

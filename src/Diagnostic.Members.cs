@@ -23,9 +23,14 @@ internal sealed partial class Diagnostic
 
     public DiagnosticSeverity Kind => this.Category;
 
-    public string Code => this.Section;
+    /// <summary>
+    /// The two sides an ignore rule (OperatorFilterNode) matches: the project file reads its left
+    /// value from the "message" attribute and its right value from the "node" attribute, so Code
+    /// is the rule message and Message the full name of the node the finding is on.
+    /// </summary>
+    public string Code => this.Description;
 
-    public string Message => this.Description;
+    public string Message => this.Section;
 
     public void Print(System.Text.StringBuilder builder, Diagnostic previous)
     {

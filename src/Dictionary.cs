@@ -50,7 +50,6 @@ internal sealed partial class IntHashTable
 
     public void Clear()
     {
-        // Fills the keys with -1 rather than 0, and Get and IndexOf only stop at a 0 slot.
         ArrayUtil.Fill(Keys, 0, -1);
         count = 0;
     }
@@ -338,7 +337,6 @@ internal sealed class LongIntHashTable
 
     public void Clear()
     {
-        // Same -1 fill as IntHashTable.Clear.
         ArrayUtil.Fill(Keys, 0, -1);
         count = 0;
     }

@@ -5,7 +5,8 @@ internal enum DisposeState
 {
     Created,
     Active,
-    Started,
+    /// <summary>The in-use state under the name the started checks use (same as Active).</summary>
+    Started = Active,
     Disposing,
     Disposed
 }

@@ -33,8 +33,11 @@ internal sealed partial class FilePath
     /// <summary>A path whose last segment names a file rather than a folder.</summary>
     public bool IsFilePath => !TrailingSeparator && lastSegmentStart < BodyEnd && LastSegment != "." && LastSegment != "..";
 
+    /// <summary>The path in the form that path comparisons walk: absolute and normalized. A file keeps its name.</summary>
+    public FilePath Folder => Normalized;
+
     /// <summary>The folder of this path: the path itself when it names a folder, else its parent.</summary>
-    public FilePath Folder => IsFilePath ? (GetParent() ?? CurrentDirectory) : this;
+    public FilePath ContainingFolder => IsFilePath ? (GetParent() ?? CurrentDirectory) : this;
 
     public string PathName => LastSegment;
 
@@ -73,6 +76,8 @@ internal sealed partial class FilePath
     /// </summary>
     public FilePath Resolve(string text)
     {
+        if (string.IsNullOrEmpty(text))
+            return this;
         FilePath other = Parse(text);
         if (string.IsNullOrEmpty(Text) || other.isAbsolute)
             return other;

@@ -34,7 +34,7 @@ internal sealed partial class FilePath
     public static FilePath mtg(string name) => TryParse(name);
 
     /// <summary>This path, made absolute against the folder of <paramref name="basePath"/> when it is relative.</summary>
-    public FilePath mtg(FilePath basePath) => MakeAbsolute(basePath?.Folder);
+    public FilePath mtg(FilePath basePath) => MakeAbsolute(basePath?.ContainingFolder);
 
     public static FilePath mtf(FilePath first, FilePath second) => Coalesce(first, second);
 

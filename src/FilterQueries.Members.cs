@@ -21,7 +21,7 @@ internal static partial class FilterQueries
         CoreTypeRegistry registry = FindRegistry(context);
         if (registry == null || name == null)
             return Enumerable.Empty<DeclarationBase>();
-        return registry.GetMembersOf(name);
+        return registry.FindDeclarations(name);
     }
 
     /// <summary>

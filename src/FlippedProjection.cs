@@ -19,7 +19,7 @@ internal sealed class FlippedProjection : ProjectionBase2
       // The flags this wrapper already holds are XORed into the request before wrapping again.
       a ^= swap ? LayerFlags.Flip : default(LayerFlags);
       a ^= inv ? LayerFlags.Invert : default(LayerFlags);
-      return base.WithFlags(a);
+      return proj.WithFlags(a);
    }
 
    public override Boolean IsInRange(double lat, double lon) => proj.IsInRange(lat, lon);

@@ -20,14 +20,14 @@ internal static partial class GeometryUtil
     }
 
     /// <summary>
-    /// The spherical coordinates of a point: X the radius, Y the longitude around the y axis (from -pi
-    /// to pi, 0 on +x), Z the polar angle from +y (0 to pi).
+    /// The spherical coordinates of a point, the inverse of FromSpherical: X the radius, Y the azimuth
+    /// around the z axis (from -pi to pi, 0 on +x), Z the polar angle from +z (0 to pi).
     /// </summary>
     public static Vector3 ToSpherical(Vector3 point)
     {
         double radius = point.Length;
-        double polar = radius > 0d ? Math.Acos(Math.Max(-1d, Math.Min(1d, point.Y / radius))) : 0d;
-        return new Vector3(radius, Math.Atan2(point.Z, point.X), polar);
+        double polar = radius > 0d ? Math.Acos(Math.Max(-1d, Math.Min(1d, point.Z / radius))) : 0d;
+        return new Vector3(radius, Math.Atan2(point.Y, point.X), polar);
     }
 
     /// <summary>The distance between segments [p1, q1] and [p2, q2].</summary>

@@ -24,9 +24,10 @@ internal partial struct Guid128
     {
     }
 
-    /// <summary>Reads the 32 hex digits that <see cref="ToString"/> writes (high half first).</summary>
+    /// <summary>Reads the 32 hex digits that <see cref="ToString"/> writes (high half first); dashes and braces, as in module ids, are skipped.</summary>
     public static Guid128 Parse(string text)
     {
+        text = text.Replace("-", "").Trim('{', '}');
         return new Guid128(long.Parse(text.Substring(0, 16), NumberStyles.HexNumber), long.Parse(text.Substring(16, 16), NumberStyles.HexNumber));
     }
 

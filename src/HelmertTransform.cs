@@ -1,9 +1,9 @@
 using System;
 
 /// <summary>
-/// Seven-parameter (position vector) datum shift: geodetic longitude, latitude (radians) and height
+/// Seven-parameter (position vector) datum shift: geodetic latitude, longitude (radians) and height
 /// on the source ellipsoid go to geocentric coordinates, are translated (metres), rotated (arc-seconds)
-/// and scaled (parts per million), and come back as geodetic coordinates on the target ellipsoid.
+/// and scaled (parts per million), and come back as longitude, latitude and height on the target ellipsoid.
 /// </summary>
 internal sealed class HelmertTransform : CopyableTransform
 {
@@ -26,7 +26,7 @@ internal sealed class HelmertTransform : CopyableTransform
             sourceFrame = GeocentricTransform.Create(source);
             targetFrame = GeocentricTransform.Create(target);
         }
-        Vector3 p = sourceFrame.ToGeocentric(y, x, z);
+        Vector3 p = sourceFrame.ToGeocentric(x, y, z);
         double rx = rotation.X * ArcSecond, ry = rotation.Y * ArcSecond, rz = rotation.Z * ArcSecond;
         double m = 1.0 + scale * 1e-6;
         double gx = translation.X + m * (p.X - rz * p.Y + ry * p.Z);

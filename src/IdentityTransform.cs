@@ -5,7 +5,8 @@ internal sealed class IdentityTransform : CopyableTransform
 
     public static readonly IdentityTransform Instance = new IdentityTransform();
 
-    public override Vector3 Transform(double x, double y, double z) => new Vector3(x, y, z);
+    /// <summary>Like every datum transform, takes (latitude, longitude, height) and returns (longitude, latitude, height).</summary>
+    public override Vector3 Transform(double x, double y, double z) => new Vector3(y, x, z);
 
     public override ICopyable Inverse() => this;
 

@@ -272,7 +272,8 @@ internal static class MathUtil
     // Obfuscated names of the same operations, one per argument type.
     public static int lxf(int value) => Abs(value);
     public static double lxf(double value) => Math.Abs(value);
-    public static double lxf(double a, double b) => Max(a, b);
+    public static double lxf(double a, double b) => a - b;
+    public static double lxf(double value, int digits) => Round(value, digits);
     public static long lxf(long value, long divisor) => CeilDiv(value, divisor);
     public static int lxf(int value, int divisor) => CeilDiv(value, divisor);
     public static int lxf(int value, int min, int max) => Clamp(value, min, max);

@@ -18,7 +18,22 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
 
     public virtual int SlotCount => 0;
 
-    public virtual int ChildCount => SlotCount;
+    /// <summary>
+    /// SlotCount where a type declares it; the generated model types only override GetChild, whose
+    /// slots run until the first index that yields null.
+    /// </summary>
+    public virtual int ChildCount
+    {
+        get
+        {
+            if (SlotCount > 0)
+                return SlotCount;
+            int count = 0;
+            while (GetChild(count) != null)
+                count++;
+            return count;
+        }
+    }
 
     /// <summary>
     /// The project file this object belongs to, found up the parent chain; null when detached.

@@ -173,7 +173,7 @@ internal sealed class DeleteOperation : Operation
 
 			try
 			{
-				if (PathExtensions.IsFile(parent) == false)
+				if (PathExtensions.IsDirectory(parent) == false)
 				{
 					return;
 				}
@@ -203,7 +203,7 @@ internal sealed class DeleteOperation : Operation
 		{
 			try
 			{
-				PathExtensions.DeleteDirectory(file);
+				PathExtensions.DeleteFile(file);
 			}
 			catch (ArchiveIoException ex)
 			{
@@ -304,7 +304,7 @@ internal sealed class Md5Operation : Operation
 
 		try
 		{
-			notDirectory = (PathExtensions.IsDirectory(this.path) == false);
+			notDirectory = (PathExtensions.IsFile(this.path) == false);
 		}
 		catch (ArchiveIoException ex)
 		{
@@ -330,7 +330,7 @@ internal sealed class Md5Operation : Operation
 	{
 		try
 		{
-			if ((this.path == null) || (PathExtensions.IsDirectory(this.path) == false))
+			if ((this.path == null) || (PathExtensions.IsFile(this.path) == false))
 			{
 				return;
 			}

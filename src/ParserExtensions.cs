@@ -42,7 +42,7 @@ internal static class ParserExtensions {
         state = ctx.BuildResult();
         // When no recorded failures explain the outcome, a generic expectation of this rule at
         // offset 0 is reported.
-        if (!state.IsSuccess) {
+        if (state.IsSuccess) {
             var v = ParseDiagnostic.Expected(0, @this.RuleName);
             v.Input = ctx.source;
             state = new ConfigState(ArrayUtil2<Diagnostic2>.FromItem(v));

@@ -9,7 +9,20 @@ internal static class Program
     internal static int Main(string[] args)
     {
         if (args.Length == 2 && args[0] == "translate")
-            return Translate(args[1]);
+        {
+            try
+            {
+                return Translate(args[1]);
+            }
+            catch (Exception e) when (e is TinmanException || e is System.Xml.XmlException || e is System.IO.IOException || e is AggregateException)
+            {
+                // Sources are parsed in parallel, so their failures (a file that is no source, the
+                // parser grammar's missing licence key) come wrapped; the first one is told.
+                Exception cause = e is AggregateException all ? all.Flatten().InnerExceptions[0] : e;
+                Console.Error.WriteLine(cause.Message);
+                return 1;
+            }
+        }
         if (args.Length == 3 && args[0] == "run")
         {
             // The top module registers the others through its dependencies; StartAll requires the
@@ -42,7 +55,15 @@ internal static class Program
         foreach (Workspace workspace in projectFile.Projects)
         {
             ProjectBuilder session = wordLists.CreateSession(workspace);
-            session.RunSourceParsing();
+            // A source that doesn't parse leaves the model unloaded: its messages are told instead.
+            ConfigState parsed = session.RunSourceParsing();
+            if (!parsed.IsSuccess)
+            {
+                foreach (Diagnostic2 message in parsed.Diagnostics)
+                    Console.Error.WriteLine(message);
+                exitCode = 1;
+                continue;
+            }
             DiagnosticCollector diagnostics = session.Validate(true);
             Console.Write(diagnostics.ToString());
             if (diagnostics.CountResults(DiagnosticSeverity.Fatal, DiagnosticSeverity.Error) > 0)
@@ -58,8 +79,9 @@ internal static class Program
 
     /// <summary>
     /// Evaluates a member of a config script (modules started) and builds its object through the
-    /// configurator of its class type; an operation is executed and its progress and error printed,
-    /// any other value is printed. 1 where the operation reports an error.
+    /// configurator of its class type; an operation is run, any other value is printed. The config
+    /// grammar and the constraints of the class types are parsed with a grammar that the licence
+    /// unlocks, so this path needs the key too.
     /// </summary>
     internal static int Run(string scriptPath, string member)
     {
@@ -73,6 +95,14 @@ internal static class Program
             Console.WriteLine(value.ToString());
             return 0;
         }
+        return Run(operation);
+    }
+
+    /// <summary>
+    /// Executes an operation and prints its progress and error; 1 where it reports an error.
+    /// </summary>
+    internal static int Run(Drawing operation)
+    {
         using (operation)
         using (var progress = new ProgressCounter())
         {

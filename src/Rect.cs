@@ -110,11 +110,11 @@ internal readonly partial struct Rect : IEquatable<Rect>
 			&& MaxX == other.MaxX
 			&& MaxY == other.MaxY;
 
-	public Rect Intersect(Rect other)
+	public Rect Union(Rect other)
 		=> new Rect(Min(other.MinX, MinX), Min(other.MinY, MinY), Max(other.MaxX, MaxX), Max(other.MaxY, MaxY));
 
 	[HotPath]
-	public Rect Union(Rect other)
+	public Rect Intersect(Rect other)
 	{
 		var minX = Max(MinX, other.MinX);
 		var minY = Max(MinY, other.MinY);

@@ -13,10 +13,11 @@ internal sealed class SimilarityTransform : CopyableTransform
     private double scale;
     private double angle;
 
+    /// <summary>Takes (latitude, longitude, height) like every datum transform and maps the (longitude, latitude) point.</summary>
     public override Vector3 Transform(double x, double y, double z)
     {
         double c = scale * Math.Cos(angle), s = scale * Math.Sin(angle);
-        return new Vector3(c * x - s * y + offsetX, s * x + c * y + offsetY, z);
+        return new Vector3(c * y - s * x + offsetX, s * y + c * x + offsetY, z);
     }
 
     public override ICopyable Inverse()

@@ -1114,7 +1114,7 @@ internal sealed class CopyOperation : Operation
 
 			try
 			{
-				if ((file == null) || !PathExtensions.IsFile(file))
+				if ((file == null) || !PathExtensions.IsDirectory(file))
 				{
 					return;
 				}
@@ -1162,7 +1162,7 @@ internal sealed class CopyOperation : Operation
 
 			for (var num = 0; (num < files.Length); num++)
 			{
-				maps[num] = targetFiles.Append(files[num].Name);
+				maps[num] = targetFiles.Child(files[num].Name);
 			}
 		}
 		else

@@ -111,7 +111,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             {
                 try
                 {
-                    return PathExtensions.DeleteFile( target);
+                    return PathExtensions.DeleteDirectory( target);
                 }
                 catch (ArchiveIoException e)
                 {
@@ -129,7 +129,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
         foreach( VirtualPathMapping mapping in mappings)
         {
             FilePath target = mapping.MapPath( path, volume);
-            if (target != null && PathExtensions.IsFile( target))
+            if (target != null && PathExtensions.IsDirectory( target))
             {
                 return true;
             }
@@ -162,7 +162,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             {
                 try
                 {
-                    return PathExtensions.DeleteDirectory( target);
+                    return PathExtensions.DeleteFile( target);
                 }
                 catch (ArchiveIoException e)
                 {
@@ -189,7 +189,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
         foreach (VirtualPathMapping mapping in mappings)
         {
             FilePath target = mapping.MapPath(path, volume);
-            if (target != null && PathExtensions.IsDirectory( target))
+            if (target != null && PathExtensions.IsFile( target))
             {
                 return target;
             }
@@ -211,7 +211,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             FilePath target;
             if ((target = mapping.MapPath(path, volume)) != null)
             {
-                bool exists = PathExtensions.IsDirectory( target);
+                bool exists = PathExtensions.IsFile( target);
                 if (creation != 0 && mapping.Usage == VirtualPathUsage.Read)
                 {
                     readOnlyExists |= exists;

@@ -3,16 +3,22 @@ using System.Linq;
 internal sealed partial class Workspace
 {
     /// <summary>
-    /// Makes a path absolute: a relative path is taken from the workspace base path, which itself
-    /// is taken from the folder of the workspace file; null gives the base path.
+    /// Makes a path absolute: a relative path is taken from the workspace base path, which the
+    /// project file resolves (else it is taken from the folder of the workspace file); null gives
+    /// the base path.
     /// </summary>
     public FilePath GetFullPath(FilePath path)
     {
         FilePath root = null;
-        if (FilePath.IsNotDefault)
-            root = FilePath.Target.GetParent();
-        if (BasePath.IsNotDefault)
-            root = BasePath.Target.IsAbsolute ? BasePath.Target : global::FilePath.Combine(root, BasePath.Target);
+        if (ProjectFileOrNull != null)
+            root = ProjectFileOrNull.ResolvePath(BasePath.RawValue);
+        else
+        {
+            if (FilePath.IsNotDefault)
+                root = FilePath.Target.GetParent();
+            if (BasePath.IsNotDefault)
+                root = BasePath.Target.IsAbsolute ? BasePath.Target : global::FilePath.Combine(root, BasePath.Target);
+        }
         if (path == null)
             return root;
         return path.IsAbsolute ? path : global::FilePath.Combine(root, path);

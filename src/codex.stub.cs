@@ -1257,12 +1257,13 @@ internal enum Capabilities : int
 	/// All is the union of the six capabilities (63 = 2^6 - 1).
 	/// </summary>
 	All = 63,
-	Bottom = 64,
-	Far = 128,
-	Left = 256,
-	Near = 512,
-	Right = 1024,
-	Top = 2048,
+	// View frustum planes: ViewFrustum.ExtractFromMatrix walks them by doubling from Left to Far.
+	Left = 64,
+	Right = 128,
+	Top = 256,
+	Bottom = 512,
+	Near = 1024,
+	Far = 2048,
 }
 
 [EnumInfo]

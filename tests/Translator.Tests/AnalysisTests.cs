@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class AnalysisTests
@@ -11,5 +12,122 @@ public class AnalysisTests
         Assert.True(set.ContainsIgnoreCase("xml"));
         Assert.True(set.ContainsIgnoreCase("iOS"));
         Assert.False(set.ContainsIgnoreCase("IOS"));
+    }
+
+    /// <summary>The model the translator builds from a parsed unit (ProjectBuilder.ParseSources).</summary>
+    private static CoreTypeRegistry Registry(CodeUnit unit)
+    {
+        var registry = new CoreTypeRegistry();
+        registry.Entries.Add(ErrorFactory2.ConvertNamespace(unit, FilePath.Parse("/src/Color.cs")));
+        return registry;
+    }
+
+    private static DiagnosticCollector Analyze(Checker<CoreTypeRegistry> rule, CodeUnit unit)
+    {
+        var diagnostics = new DiagnosticCollector();
+        rule.Analyze(Registry(unit), diagnostics);
+        return diagnostics;
+    }
+
+    [Fact]
+    public void EnumRules_ReportMissingZeroAndGaps_AndNothingForAContiguousEnum()
+    {
+        Diagnostic[] found = Analyze(EnumRules.Instance, TranslatorModelTests.EnumUnit(1, 3)).AllResults;
+
+        Assert.Equal(2, found.Length);
+        Assert.Contains(found, d => d.Severity == DiagnosticSeverity.Warning && d.Description.Contains("ordinal value 0"));
+        Assert.Contains(found, d => d.Severity == DiagnosticSeverity.Suggestion && d.Description.Contains("contiguous"));
+        Assert.Empty(Analyze(EnumRules.Instance, TranslatorModelTests.EnumUnit(0, 1, 2)).AllResults);
+    }
+
+    [Fact]
+    public void DiagnosticCollector_GroupsBySeverityAndPrintsEachHeaderOnce()
+    {
+        CoreTypeRegistry registry = Registry(TranslatorModelTests.EnumUnit(1, 3));
+        var diagnostics = new DiagnosticCollector();
+        EnumRules.Instance.Analyze(registry, diagnostics);
+        EnumRules.Instance.Analyze(registry, diagnostics);
+
+        string[] lines = diagnostics.ToString().Split('\n');
+        Assert.Equal(2, lines.Count(line => line.Contains("/src/Color.cs")));
+        Assert.Equal(1, lines.Count(line => line.Contains("Missing default enum item")));
+        Assert.True(lines.ToList().FindIndex(line => line.StartsWith("[Suggestion]")) < lines.ToList().FindIndex(line => line.StartsWith("[Warning]")));
+    }
+
+    [Fact]
+    public void RuleRunner_WithFirstSet_RunsNothingOnceResultsExist()
+    {
+        CoreTypeRegistry registry = Registry(TranslatorModelTests.EnumUnit(1, 3));
+        var runner = new RuleRunner<CoreTypeRegistry>().AddRules(EnumRules.Instance, BoxingCheck.Instance);
+        var diagnostics = new DiagnosticCollector();
+
+        runner.RunRules(registry, diagnostics, true);
+        Assert.Equal(2, diagnostics.AllResults.Length);
+        runner.RunRules(registry, diagnostics, true);
+        Assert.Equal(2, diagnostics.AllResults.Length);
+        runner.RunRules(registry, diagnostics, false);
+        Assert.Equal(4, diagnostics.AllResults.Length);
+        Assert.Equal(2, diagnostics.CountResults());
+    }
+
+    [Fact]
+    public void ExceptionDocumentation_ReportsUndocumentedPublicTypesOnly()
+    {
+        CodeUnit publicEnum = TranslatorModelTests.EnumUnit(RenderFlags.Public, new[] { "None" }, new long[] { 0 });
+
+        Diagnostic found = Assert.Single(Analyze(ExceptionDocumentation2.Instance, publicEnum).AllResults);
+        Assert.Equal("Type has no documentation.", found.Description);
+        Assert.EndsWith("Demo.Model.Color", found.Section);
+        Assert.Empty(Analyze(ExceptionDocumentation2.Instance, TranslatorModelTests.EnumUnit(0)).AllResults);
+    }
+
+    [Fact]
+    public void MemberNameRules_ReportAMemberNamedLikeItsType()
+    {
+        CodeUnit clash = TranslatorModelTests.EnumUnit(RenderFlags.None, new[] { "None", "Color" }, new long[] { 0, 1 });
+
+        Diagnostic found = Assert.Single(Analyze(MemberNameRules.Instance, clash).AllResults);
+        Assert.Equal(DiagnosticSeverity.Error, found.Severity);
+        Assert.Empty(Analyze(MemberNameRules.Instance, TranslatorModelTests.EnumUnit(0, 1)).AllResults);
+    }
+
+    [Fact]
+    public void NativeRegionCheck_ReportsATypeDeclaredTwice()
+    {
+        var registry = Registry(TranslatorModelTests.EnumUnit(0, 1));
+        registry.Entries.Add(ErrorFactory2.ConvertNamespace(TranslatorModelTests.EnumUnit(0, 1), FilePath.Parse("/src/Copy.cs")));
+        var diagnostics = new DiagnosticCollector();
+        NativeRegionCheck.Instance.Analyze(registry, diagnostics);
+
+        Diagnostic found = Assert.Single(diagnostics.AllResults);
+        Assert.StartsWith("Duplicate GUID", found.Description);
+        Assert.Equal("/src/Copy.cs", found.Name);
+        Assert.Empty(Analyze(NativeRegionCheck.Instance, TranslatorModelTests.EnumUnit(0, 1)).AllResults);
+    }
+
+    [Fact]
+    public void UnknownTypeCheck_ReportsOnlyTheUnresolvedBaseType()
+    {
+        CoreTypeRegistry registry = TranslatorModelTests.ClassRegistry();
+        registry.Entries.Add(ErrorFactory2.ConvertNamespace(TranslatorModelTests.ClassUnit("Demo", "Other", "Demo.Missing"), FilePath.Parse("/src/Other.cs")));
+        var diagnostics = new DiagnosticCollector();
+        UnknownTypeCheck.Instance.Analyze(registry, diagnostics);
+
+        Diagnostic found = Assert.Single(diagnostics.AllResults);
+        Assert.Equal(DiagnosticSeverity.Error, found.Severity);
+        Assert.Contains("Demo.Missing", found.Description);
+        Assert.Equal("/src/Other.cs", found.Name);
+    }
+
+    [Fact]
+    public void TypeRules_StayQuietOnAValidClassHierarchy()
+    {
+        CoreTypeRegistry registry = TranslatorModelTests.ClassRegistry();
+        var diagnostics = new DiagnosticCollector();
+        new RuleRunner<CoreTypeRegistry>()
+            .AddRules(UnknownTypeCheck.Instance, QualifiedNameRules.Instance, StaticTemplateCheck.Instance, IncludeDependencyCheck.Instance, NonPublicConstructorCheck.Instance, MemberNameRules.Instance, NativeRegionCheck.Instance)
+            .RunRules(registry, diagnostics, false);
+
+        Assert.Empty(diagnostics.AllResults);
     }
 }

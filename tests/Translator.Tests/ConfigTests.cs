@@ -14,4 +14,90 @@ public class ConfigTests
                 Stage.LeftShift, Stage.RightShift, Stage.Remainder, Stage.And, Stage.Or, Stage.XOr,
                 Stage.LogicalAnd, Stage.LogicalOr });
     }
+
+    // Expression nodes (what the script parser builds) evaluate over a scope: an identifier is
+    // looked up, numbers multiply, and a string plus a number concatenates.
+    [Fact]
+    public void ExpressionsEvaluateOverAScope()
+    {
+        var scope = new ConfigTable();
+        scope.Add("n", ConfigValue.NewNumber(4));
+        var product = new ConfigBinaryExpression(new IdentifierExpression(scope, null, "n"), Stage.Multiply,
+            new HexLiteralExpression(ConfigValue.NewNumber(2.5), false));
+        Assert.Equal(10, product.Evaluate(scope).AsNumber);
+        var text = new ConfigBinaryExpression(new HexLiteralExpression(ConfigValue.NewString("a"), false), Stage.Add,
+            new HexLiteralExpression(ConfigValue.NewNumber(1), false));
+        Assert.Equal("a1", text.Evaluate().AsString);
+    }
+
+    // A scope finds its own entries before its parent's.
+    [Fact]
+    public void ScopeEntriesShadowTheParent()
+    {
+        var parent = new ConfigTable();
+        parent.Add("a", ConfigValue.NewNumber(1));
+        parent.Add("b", ConfigValue.NewNumber(2));
+        var child = new ConfigTable(parent);
+        child.Add("a", ConfigValue.NewNumber(3));
+        Assert.Equal(3, child.Find("a").AsNumber);
+        Assert.Equal(2, child.Find("b").AsNumber);
+        Assert.True(child.ContainsField("b"));
+        Assert.False(parent.ContainsField("c"));
+    }
+
+    // Values convert between the built-in types.
+    [Fact]
+    public void ValuesConvertBetweenBuiltInTypes()
+    {
+        Assert.Equal(12.5, ConfigValue.NewString("12.5").AsNumber);
+        Assert.Equal("2", ConfigValue.NewNumber(2).AsString);
+        Assert.True(ConfigValue.NewString("true").AsBool);
+        Assert.Equal(1, ConfigValue.NewBool(true).AsNumber);
+        Assert.True(ConfigType.Number.IsConvertibleTo(ConfigType.Text));
+        Assert.False(ConfigType.Number.IsConvertibleTo(ConfigType.Path));
+    }
+
+    // An enum type is registered under its name; members are found by name or display name, and
+    // the last member added is the default.
+    [Fact]
+    public void EnumTypeFindsItsMembers()
+    {
+        EnumType colour = EnumType.Create("ConfigTests.Colour", DiagnosticsModule.Instance)
+            .AddMember("Red").AddMember("Green", "green").AddMember("Blue").Build();
+        Assert.Same(colour, ConfigType.Get("ConfigTests.Colour"));
+        Assert.Equal(3, colour.MemberCount);
+        Assert.Equal(1, colour.IndexOf("Green"));
+        Assert.Equal(1, colour.IndexOf("green", true));
+        Assert.Equal(-1, colour.IndexOf("Pink"));
+        Assert.Equal("Colour", colour.GetShortName());
+        Assert.Equal(2, colour.CreateValue().AsNumber);
+    }
+
+    // A class type's instances start from the field defaults, the subclass inheriting its
+    // superclass's fields.
+    [Fact]
+    public void ClassTypeInstancesHaveTheirFields()
+    {
+        ClassType shape = ClassType.NewBuilder("ConfigTests.Shape", DiagnosticsModule.Instance)
+            .AddField("size", ConfigType.Number, ConfigValue.NewNumber(3)).Build();
+        ClassType box = ClassType.NewBuilder("ConfigTests.Box", DiagnosticsModule.Instance).SetSuperClass(shape)
+            .AddField("label", ConfigType.Text, ConfigValue.NewString("x")).Build();
+        ConfigValue value = box.GetPrototype().NewInstance().SetNumber("size", 5);
+        Assert.Equal(5, value.GetNumber("size"));
+        Assert.Equal("x", value.GetString("label"));
+        Assert.Equal(3, box.GetPrototype().NewInstance().GetNumber("size"));
+        Assert.True(box.IsSameOrSubtype(shape));
+        Assert.False(shape.IsSameOrSubtype(box));
+    }
+
+    // Unknown and duplicate type names are errors; the script grammar is a licence resource, so
+    // without the key a script does not load.
+    [Fact]
+    public void TypeNameAndLoadErrors()
+    {
+        Assert.Throws<ConfigException>(() => ConfigType.Get("ConfigTests.NoSuchType"));
+        EnumType.Create("ConfigTests.Twice", DiagnosticsModule.Instance).AddMember("A").Build();
+        Assert.Throws<ConfigException>(() => EnumType.Create("ConfigTests.Twice", DiagnosticsModule.Instance).AddMember("A").Build());
+        Assert.ThrowsAny<TinmanException>(() => NameNormalizer.LoadText("script T;\n\na = 1;\n"));
+    }
 }

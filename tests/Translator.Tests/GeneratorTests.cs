@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 public class GeneratorTests
@@ -24,5 +26,229 @@ public class GeneratorTests
 
         Assert.Equal(LineState.Outside, parser.ParseLine("#region Native {" + Guid.Empty + "} x"));
         Assert.Equal(LineState.Outside, parser.ParseLine("#region Other {" + Guid.Empty + "}"));
+    }
+
+    [Fact]
+    public void SourceWriter_WrapsAtMarkedBreakWithContinuationIndent()
+    {
+        var text = new System.IO.StringWriter();
+        var writer = new SourceWriter(text, 20);
+        writer.WriteText("call");
+        writer.BeginParenGroup();
+        foreach (string arg in new[] { "alpha", "beta", "gamma" })
+        {
+            writer.WriteText(arg + ",");
+            writer.MarkBreak();
+            writer.Space();
+        }
+        writer.WriteText("delta");
+        writer.EndGroup();
+        writer.WriteLine(";");
+        Assert.Equal("call(alpha, beta,\n    gamma, delta);\n", text.ToString().Replace("\r\n", "\n"));
+    }
+
+    private sealed class NoNativeBlocks : GenerationContext
+    {
+        public string GetConditionText(Guid id, BlockKind2 mode) => null;
+    }
+
+    /// <summary>Puts the declaration in namespace Demo of a registry, as the source conversion does.</summary>
+    private static T Declare<T>(CoreTypeRegistry registry, T declaration, string name, Modifiers modifiers) where T : DeclarationBase
+    {
+        declaration.Name.Target = name;
+        declaration.Modifiers.Value = modifiers;
+        var header = new HeaderNode();
+        header.Modifiers.Target.Names.Target = (Context)"Demo";
+        header.Modifiers.Target.Items.Add(declaration);
+        registry.Entries.Add(header);
+        return declaration;
+    }
+
+    private static string Write(DeclarationBase declaration, Func<TextWriter, SourceWriterBase> create)
+    {
+        var text = new StringWriter();
+        using (SourceWriterBase writer = create(text))
+        {
+            writer.Style = Defaults2.DefaultNamingStyle;
+            if (writer is CppWriterBase cpp)
+                cpp.CurrentScope = new WriterCache("out", Defaults2.DefaultNamingStyle);
+            declaration.Accept(writer, null);
+        }
+        return text.ToString().Replace("\r\n", "\n");
+    }
+
+    [Fact]
+    public void CodexHeaderWriter_WritesGuardedClassInItsNamespace()
+    {
+        var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
+
+        string text = Write(foo, t => new CodexHeaderWriter(t, new NoNativeBlocks(), "out"));
+
+        Assert.StartsWith("#ifndef DEMO_FOO_H\n#define DEMO_FOO_H\n", text);
+        Assert.Contains("namespace Demo\n{\n  class Foo : public virtual CodeX::Object\n  {\n", text);
+        Assert.Contains("CODEX_TYPE_METADATA_BEGIN(Foo, ", text);
+        Assert.EndsWith("  };\n\n}\n\n#endif\n", text);
+    }
+
+    [Fact]
+    public void CodexHeaderWriter_MarksInternalClassPrivate()
+    {
+        var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Internal);
+
+        string text = Write(foo, t => new CodexHeaderWriter(t, new NoNativeBlocks(), "out"));
+
+        Assert.Contains("CODEX_API_PRIVATE", text);
+    }
+
+    [Fact]
+    public void CppHeaderWriter_IncludesTheTypeHeaderAndUsesItsNamespace()
+    {
+        var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
+
+        string text = Write(foo, t => new CppHeaderWriter(t, new NoNativeBlocks(), "mod"));
+
+        Assert.StartsWith("#include \"CodeX/CodeX_System.Native.h\"\n", text);
+        Assert.Contains("#include \"out/Demo/Foo.h\"\n", text);
+        Assert.Contains("namespace Demo {\n", text);
+    }
+
+    [Fact]
+    public void WriterCache_SharesOneWriterPerFullNameAndIncludesTheTypeHeader()
+    {
+        var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
+        var again = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
+        var cache = new WriterCache("out", Defaults2.DefaultNamingStyle);
+
+        HeaderDependencyWriter dependencies = cache.GetOrCreateWriter(foo);
+        var text = new StringWriter();
+        var writer = new SourceWriter(text, 120);
+        dependencies.EmitFriendIncludes(writer, true, cache);
+        writer.Dispose();
+
+        Assert.Same(dependencies, cache.GetOrCreateWriter(again));
+        Assert.Equal("#include \"out/Demo/Foo.h\"\n\n", text.ToString().Replace("\r\n", "\n"));
+    }
+
+    /// <summary>
+    /// A project file with the given targets (output folders src/out + suffix), loaded as the
+    /// translator loads it, with class Demo.Foo in its model; returns the project folder.
+    /// </summary>
+    private static string LoadProject(string targets, out ProjectFile file, out Workspace workspace)
+    {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(dir, "src", "outcpp", "Demo"));
+        File.WriteAllText(Path.Combine(dir, "src", "header.txt"), "Generated.");
+        File.WriteAllText(Path.Combine(dir, "p.xml"), "<codex base=\".\"><project base=\"src\" psi=\"p.psi\" header=\"header.txt\" name=\"Hello\" tag=\"t\">"
+            + "<project-id guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\"/>" + targets + "<input default=\"Include\"/>"
+            + "<module name=\"Hello\" tag=\"Hello\" output=\"out\"><input default=\"Include\"/></module></project></codex>");
+        file = new ProjectFile();
+        file.LoadFile(FilePath.Parse(Path.Combine(dir, "p.xml")));
+        workspace = file.Projects.First();
+        Declare(workspace.Options.Target, new ClassSymbol2(), "Foo", Modifiers.Public);
+        return dir;
+    }
+
+    private static string CppProject(out Project project, out BuildTarget target)
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/>", out _, out Workspace workspace);
+        project = workspace.Projects.First();
+        target = workspace.Targets.First();
+        return dir;
+    }
+
+    private static OverloadSet2 ColorEnum()
+    {
+        var color = new OverloadSet2();
+        foreach (var (name, value) in new[] { ("Red", 1), ("Green", 2) })
+        {
+            var item = new ConstantExpression();
+            item.Name.Target = name;
+            item.IntValue.Value = value;
+            color.Overloads.Add(item);
+        }
+        return color;
+    }
+
+    [Fact]
+    public void Generate_CppTarget_WritesHeadersAndDefinitionsOfEachType()
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/>", out ProjectFile file, out Workspace workspace);
+        Declare(workspace.Options.Target, ColorEnum(), "Color", Modifiers.Public);
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string output = Path.Combine(dir, "src", "outcpp", "Demo");
+        Assert.Equal(new[] { "Color.h", "Foo.cpp", "Foo.h" }, Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
+        Assert.StartsWith("// Foo.h\n//\n// Generated.\n\n#ifndef DEMO_FOO_H\n", File.ReadAllText(Path.Combine(output, "Foo.h")).Replace("\r\n", "\n"));
+        Assert.Contains("#include \"Demo/Foo.h\"", File.ReadAllText(Path.Combine(output, "Foo.cpp")));
+        Assert.Contains("  enum class Color\n  {\n    Red = 1,\n\n    Green = 2\n  };\n\n  CODEX_ENUM(Color)\n}", File.ReadAllText(Path.Combine(output, "Color.h")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void Generate_JavaTarget_WritesOneFilePerTypeInItsPackageFolder()
+    {
+        string dir = LoadProject("<target language=\"JAVA\" path-suffix=\"java\"/>", out ProjectFile file, out Workspace workspace);
+        Declare(workspace.Options.Target, ColorEnum(), "Color", Modifiers.Public);
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string output = Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo");
+        Assert.Equal(new[] { "Color.java", "Foo.java" }, Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
+        string color = File.ReadAllText(Path.Combine(output, "Color.java")).Replace("\r\n", "\n");
+        Assert.Contains("\npackage demo;\n", color);
+        Assert.Contains("public enum Color\n{\n  Red(1),\n\n  Green(2);\n", color);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void VcxprojFilterWriter_ListsGeneratedFilesKeepsHandWrittenOnesAndWritesFilters()
+    {
+        string dir = CppProject(out Project project, out BuildTarget target);
+        string vcxproj = Path.Combine(dir, "src", "outcpp", "Hello.vcxproj");
+        File.WriteAllText(vcxproj, "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup><ClCompile Include=\"../extra.cpp\" /><ClCompile Include=\"Old.cpp\" /></ItemGroup></Project>");
+
+        VcxprojFilterWriter.Instance.UpdateVcxprojFilters(project, target, false, false);
+
+        string items = File.ReadAllText(vcxproj);
+        Assert.Contains("<ClCompile Include=\"../extra.cpp\" />", items);
+        Assert.Contains("<ClCompile Include=\"Old.cpp\" />", items);
+        Assert.Contains("<ClCompile Include=\"Demo/Foo.cpp\" />", items);
+        Assert.Contains("<ClInclude Include=\"Demo/Foo.h\" />", items);
+        string filters = File.ReadAllText(vcxproj + ".filters");
+        Assert.Contains("<Filter Include=\"Demo\">", filters);
+        Assert.Contains("<ClInclude Include=\"Demo/Foo.h\">\r\n      <Filter>Demo</Filter>".Replace("\r\n", Environment.NewLine), filters);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void CMakeSourceUpdater_ReplacesTheSourcesOfTheTargetLibrary()
+    {
+        string dir = CppProject(out Project project, out BuildTarget target);
+        foreach (string name in new[] { "Foo.h", "Foo.cpp", "Extra.cpp" })
+            File.WriteAllText(Path.Combine(dir, "src", "outcpp", "Demo", name), "");
+        string cmake = Path.Combine(dir, "src", "CMakeLists.txt");
+        File.WriteAllText(cmake, "project(x)\nadd_library(other STATIC a.cpp)\nadd_library(outcpp SHARED\n  old.cpp\n)\n");
+
+        CMakeSourceUpdater.Instance.UpdateCMakeSources(project, target, false, false);
+
+        Assert.Equal("project(x)\nadd_library(other STATIC a.cpp)\nadd_library(outcpp SHARED\n        src/outcpp/Demo/Extra.cpp\n        src/outcpp/Demo/Foo.cpp\n"
+            + "        src/outcpp/Demo/Foo.h\n        )\n", File.ReadAllText(cmake));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void CMakeSourceUpdater_RejectsALibraryWithoutKindAndAMissingGeneratedFile()
+    {
+        string dir = CppProject(out Project project, out BuildTarget target);
+        string cmake = Path.Combine(dir, "src", "CMakeLists.txt");
+        File.WriteAllText(cmake, "add_library(outcpp old.cpp)\n");
+        Assert.Equal("Syntax error at offset: 19", Assert.ThrowsAny<Exception>(() => CMakeSourceUpdater.Instance.UpdateCMakeSources(project, target, false, false)).Message);
+
+        File.WriteAllText(cmake, "add_library(outcpp SHARED\n  old.cpp\n)\n");
+        Exception missing = Assert.ThrowsAny<Exception>(() => CMakeSourceUpdater.Instance.UpdateCMakeSources(project, target, false, false));
+        Assert.StartsWith("File not found: ", missing.Message);
+        Assert.EndsWith("Foo.h", missing.Message);
+        Directory.Delete(dir, true);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class GeoTests
@@ -28,5 +29,363 @@ public class GeoTests
         Assert.Equal(360, wrap.Normalize(720));
         // A coordinate outside an unclamped range rejects the whole point.
         Assert.Equal(Point2.Maximum, ProjectionMath.TransformPoint(new Point2(10, -1), wrap, WrapOrClamp.CreateNonWrapping(180)));
+    }
+
+    static CoordinateOperation Params(CoordinateOperationMethod method, double lat0 = 40, double lon0 = -100, double scale = 0.9996)
+    {
+        return new CoordinateOperation(method)
+            .SetParameter(SlotIndex.LatitudeOfOrigin, lat0, UnitOfMeasure.Degree)
+            .SetParameter(SlotIndex.CentralMeridian, lon0, UnitOfMeasure.Degree)
+            .SetParameter(SlotIndex.FalseEasting, 500000)
+            .SetParameter(SlotIndex.FalseNorthing, 100000)
+            .SetParameter(SlotIndex.StandardParallel1, 33, UnitOfMeasure.Degree)
+            .SetParameter(SlotIndex.StandardParallel2, 45, UnitOfMeasure.Degree)
+            .SetParameter(SlotIndex.ScaleFactor, scale);
+    }
+
+    static void AssertRoundTrip(IRangeValue projection, double latDeg, double lonDeg, double tolerance = 1e-7)
+    {
+        double lat = latDeg * Math.PI / 180, lon = lonDeg * Math.PI / 180;
+        Point2 en = projection.Interpolate(lat, lon);
+        Assert.True(double.IsFinite(en.X) && double.IsFinite(en.Y), projection + " gave " + en.X + "," + en.Y);
+        Point2 back = projection.Extrapolate(en.X, en.Y);
+        Assert.True(Math.Abs(back.X - lon) < tolerance && Math.Abs(back.Y - lat) < tolerance,
+            projection + ": " + back.Y * 180 / Math.PI + "," + back.X * 180 / Math.PI);
+    }
+
+    [Fact]
+    public void ProjectionMethods_ForwardThenInverseReturnsThePoint_OnEllipsoidAndSphere()
+    {
+        var methods = new CoordinateOperationMethod[]
+        {
+            new AlbersMethod(), new CassiniMethod(), new EquirectangularMethod(), new LambertAzimuthalMethod(),
+            new LambertConicMethod(), new LambertCylindricalMethod(), new MercatorMethod(), new ObliqueStereographicMethod(),
+            new SinusoidalMethod(), new TransverseMercatorMethod(false), new PopularMercatorMethod(),
+        };
+        foreach (Ellipsoid ellipsoid in new[] { Ellipsoid.WGS84, Ellipsoid.GRS1980AuthalicSphere })
+            foreach (var method in methods)
+                AssertRoundTrip(Params(method).Lookup(ellipsoid), 42.5, -97.25);
+    }
+
+    [Fact]
+    public void PolarStereographic_RoundTripsNearThePoleOnEllipsoidAndSphere()
+    {
+        foreach (Ellipsoid ellipsoid in new[] { Ellipsoid.WGS84, Ellipsoid.GRS1980AuthalicSphere })
+        {
+            IRangeValue polar = Params(new PolarStereographicMethod(), 90, 0, 1).Lookup(ellipsoid);
+            AssertRoundTrip(polar, 75, 30);
+            // The stereographic method picks the polar form for a pole origin.
+            AssertRoundTrip(Params(new ObliqueStereographicMethod(), 90, 0, 1).Lookup(ellipsoid), 80, -120);
+        }
+    }
+
+    [Fact]
+    public void Mercator_OriginMapsToFalseOriginAndWebMercatorSpansPiTimesRadius()
+    {
+        IRangeValue mercator = Params(new MercatorMethod(), 0, 0, 1).Lookup(Ellipsoid.WGS84);
+        Point2 origin = mercator.Interpolate(0, 0);
+        Assert.Equal(500000, origin.X, 6);
+        Assert.Equal(100000, origin.Y, 6);
+        IRangeValue web = new CoordinateOperation(new PopularMercatorMethod())
+            .SetParameter(SlotIndex.FalseEasting, 0).SetParameter(SlotIndex.FalseNorthing, 0)
+            .SetParameter(SlotIndex.CentralMeridian, 0).Lookup(Ellipsoid.WGS84);
+        Assert.Equal(20037508.34, web.Interpolate(0, Math.PI).X, 2);
+        // Beyond about 85 degrees the Mercator is out of range (IsInRange is true outside).
+        Assert.True(web.IsInRange(89 * Math.PI / 180, 0));
+        Assert.False(web.IsInRange(10 * Math.PI / 180, 0));
+    }
+
+    [Fact]
+    public void Toast_ForwardThenInverseReturnsThePoint_AnalyticAndQuadtree()
+    {
+        foreach (double zone in new[] { 0.0, -3.0 })
+        {
+            IRangeValue toast = new CoordinateOperation(new ToastMethod()).SetParameter(SlotIndex.ScaleFactor, zone)
+                .Lookup(Ellipsoid.WGS84);
+            AssertRoundTrip(toast, 30, 40, 1e-6);
+        }
+    }
+
+    [Fact]
+    public void CoordinateOperation_UnsetOrNaNSlotsThrowOnMeasure()
+    {
+        var op = new CoordinateOperation(new MercatorMethod()).SetParameter(SlotIndex.ScaleFactor, 2);
+        Assert.Equal(2, op.Measure(SlotIndex.ScaleFactor));
+        // Without a target unit an angle is read in degrees, the default angular unit.
+        Assert.Equal(180, op.SetParameter(SlotIndex.Longitude, Math.PI, UnitOfMeasure.Radian).Measure(SlotIndex.Longitude), 12);
+        Assert.Equal(Math.PI, op.Measure(SlotIndex.Longitude, UnitOfMeasure.Radian), 12);
+        op.SetParameter(SlotIndex.ScaleFactor, double.NaN);
+        Assert.False(op.Supports(SlotIndex.ScaleFactor));
+        Assert.ThrowsAny<Exception>(() => op.Measure(SlotIndex.ScaleFactor));
+        Assert.ThrowsAny<Exception>(() => op.Measure(SlotIndex.Azimuth));
+    }
+
+    [Fact]
+    public void Ellipsoid_RadiiFlatteningAndUnits()
+    {
+        Ellipsoid wgs = Ellipsoid.WGS84;
+        Assert.Equal(1 / 298.257223563, wgs.Flattening, 12);
+        Assert.Equal(6371007.18, wgs.AuthalicRadius, 1);
+        Assert.Equal(111195.08, wgs.DegreeLength(UnitOfMeasure.Degree), 1);
+        Assert.Equal(6378137.0, wgs.PrimeVerticalRadius(0), 6);
+        Assert.Equal(6378137.0 * (1 - wgs.EccentricitySquared), wgs.MeridionalRadius(0), 6);
+        Assert.True(wgs.MeridionalRadius(Math.PI / 2) > wgs.MeridionalRadius(0));
+        Assert.Equal(6378.137, wgs.WithUnit(UnitOfMeasure.Kilometre).SemiMajorAxisValue, 9);
+        Assert.Same(wgs, wgs.WithUnit(UnitOfMeasure.Metre));
+        // Equal axes fold into a sphere whose radii are the major axis.
+        var sphere = new Ellipsoid(1000, 1000);
+        Assert.True(sphere.IsSphere);
+        Assert.Equal(1000, sphere.AuthalicRadius);
+        Assert.Equal(1000, sphere.MeridionalRadius(1));
+    }
+
+    [Fact]
+    public void UnitOfMeasure_ConvertsBetweenUnitsAndPicksBaseUnits()
+    {
+        Assert.Equal(1, UnitOfMeasure.Kilometre.ConvertFrom(1000, UnitOfMeasure.Metre), 12);
+        Assert.Equal(3280.839895, UnitOfMeasure.Kilometre.ConvertTo(1, UnitOfMeasure.Foot), 5);
+        Assert.Equal(Math.PI, UnitOfMeasure.Degree.ConvertTo(180), 12);
+        Assert.Equal(UnitOfMeasure.Metre, UnitOfMeasure.ForType(AnchorPoint.Linear));
+        Assert.Equal(UnitOfMeasure.Degree, UnitOfMeasure.ForType(AnchorPoint.Angular));
+    }
+
+    [Fact]
+    public void GeocentricTransform_RoundTripsThroughEarthCentredCoordinates()
+    {
+        GeocentricTransform wgs = GeocentricTransform.Create(Datum.Wgs84);
+        Vector3 equator = wgs.ToGeocentric(new LatLon(0, 0));
+        Assert.Equal(6378137.0, equator.X, 6);
+        Vector3 pole = wgs.ToGeocentric(new LatLon(90, 0), 0);
+        Assert.Equal(6356752.314, pole.Z, 3);
+        Vector3 p = wgs.ToGeocentric(new LatLon(45, 10), 100);
+        GeoPosition back = wgs.ToGeodetic(p, Corner.None);
+        Assert.Equal(45, back.Coordinates.Latitude, 9);
+        Assert.Equal(10, back.Coordinates.Longitude, 9);
+        Assert.Equal(100, back.Height, 5);
+        // A prime meridian east of Greenwich shifts the geocentric longitude by its offset.
+        var paris = GeocentricTransform.Create(Ellipsoid.WGS84, Meridian.Paris);
+        Vector3 q = paris.ToGeocentric(new LatLon(0, 0));
+        Assert.Equal(Meridian.Paris.AngleUnit.ConvertTo(Meridian.Paris.Longitude), Math.Atan2(q.Y, q.X), 9);
+    }
+
+    [Fact]
+    public void GeoRegistry_FindsEpsgCodesPerKindAndThrowsForUnknownOnes()
+    {
+        IItemCatalog registry = GeoRegistry.Default;
+        Assert.Same(Ellipsoid.WGS84, registry.Find(TokenKind.Ellipsoid, "7030", Authority.Epsg));
+        Assert.Same(CoordinateSystem.WGS84, registry.Find(TokenKind.CoordinateSystem, "4326", Authority.Epsg));
+        Assert.Same(Meridian.Paris, registry.Find(TokenKind.Meridian, "8903", Authority.Create("EPSG")));
+        Assert.Null(registry.Search(TokenKind.Ellipsoid, "4326", Authority.Epsg));
+        Assert.ThrowsAny<Exception>(() => registry.Find(TokenKind.Datum, "999999", Authority.Epsg));
+    }
+
+    [Fact]
+    public void GeoObjectRef_ParsesNamespaceIdAndKindAndRejectsMalformedText()
+    {
+        GeoObjectRef id = GeoObjectRef.Parse(" EPSG ::4326 /CS");
+        Assert.Same(Authority.Epsg, id.Namespace);
+        Assert.Equal("4326", id.Id);
+        Assert.Equal(TokenKind.CoordinateSystem, id.Type);
+        Assert.Equal(id, GeoObjectRef.Parse(id.ToString()));
+        Assert.Null(GeoObjectRef.Parse("EPSG:4326/CS"));
+        Assert.Null(GeoObjectRef.Parse("a/b::c"));
+        Assert.Null(GeoObjectRef.Parse("EPSG:: /CS"));
+        Assert.Null(GeoObjectRef.Parse("EPSG::1/ CS"));
+        Assert.Null(GeoObjectRef.Parse(null));
+    }
+
+    [Fact]
+    public void GeorefUtil_CompassPointsRoundToTheNearestAndAngleDifferenceWraps()
+    {
+        Assert.Equal("NNE", GeorefUtil.CompassPoint(30));
+        Assert.Equal("N", GeorefUtil.CompassPoint(355));
+        Assert.Equal("W", GeorefUtil.CompassPoint(-90));
+        Assert.Equal(-20, GeorefUtil.AngleDifference(170 * Math.PI / 180, -170 * Math.PI / 180), 9);
+        Assert.Equal(10, GeorefUtil.AngleDifference(30 * Math.PI / 180, 20 * Math.PI / 180), 9);
+    }
+
+    [Fact]
+    public void LatLon_ParsesDmsAndDecimalAndFormatsAtEachPrecision()
+    {
+        LatLon p = LatLon.Parse("12°30'15\"S 45°15'00\"W");
+        Assert.Equal(-12.504166666, p.Latitude, 6);
+        Assert.Equal(-45.25, p.Longitude, 9);
+        Assert.Equal("12°30'15\"S 45°15'00\"W", p.Format(OpenFlags.Seconds));
+        Assert.Equal("13°S 45°W", p.Format(OpenFlags.Degrees));
+        Assert.Equal("12°30'S 45°15'W", p.Format(OpenFlags.Minutes | OpenFlags.TrimZeros));
+        Assert.Equal(p, LatLon.Parse(p.Format(OpenFlags.Milliseconds)));
+        LatLon d = LatLon.Parse("12.5, -45.25");
+        Assert.Equal(12.5, d.Latitude);
+        Assert.Equal(-45.25, d.Longitude);
+        Assert.True(LatLon.TryParse("?", out var invalid) && invalid.IsInvalid);
+        Assert.Equal("?", invalid.Format(OpenFlags.Seconds));
+        Assert.False(LatLon.TryParse(null, out _));
+        Assert.False(LatLon.TryParse("north", out _));
+        Assert.ThrowsAny<Exception>(() => LatLon.Parse("12 x"));
+    }
+
+    [Fact]
+    public void CoordinateSystem_GeographicTransformScalesUnitsAndALocalSystemHasNone()
+    {
+        IRangeValue geographic = CoordinateSystem.WGS84.CreateTransform();
+        Point2 lonLat = geographic.Extrapolate(10, 20);
+        Assert.Equal(10 * Math.PI / 180, lonLat.X, 12);
+        Assert.Equal(20 * Math.PI / 180, lonLat.Y, 12);
+        Assert.ThrowsAny<Exception>(() => CoordinateSystem.Empty.CreateTransform());
+        Assert.Null(CoordinateSystem.Empty.TryCreateTransform());
+        IRangeValue web = CoordinateSystem.PseudoMercator.CreateTransform();
+        Assert.Equal(20037508.34, web.Interpolate(0, Math.PI).X, 2);
+    }
+
+    [Fact]
+    public void CoordinateOperation2_ProjectsGeographicPointsToWebMercatorAndBack()
+    {
+        Assert.Null(CoordinateOperation2.Create(CoordinateSystem.WGS84, CoordinateSystem.WGS84));
+        CoordinateOperation2 op = CoordinateOperation2.Create(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator);
+        Point2 en = op.Create(180, 0);
+        Assert.Equal(20037508.34, en.X, 2);
+        Assert.Equal(0, en.Y, 6);
+        Point2 back = op.Inverse().Create(en.X, en.Y);
+        Assert.Equal(180, back.X, 6);
+    }
+
+    [Fact]
+    public void WktParser_RefusesToRunWithoutALicence()
+    {
+        // The WKT grammar sits behind the 'solvedex_3d' licence domain; without a key it reports a bad state.
+        string wkt = "GEOGCS[\"WGS 84\",DATUM[\"WGS_1984\",SPHEROID[\"WGS 84\",6378137,298.257223563]],PRIMEM[\"Greenwich\",0],UNIT[\"degree\",0.0174532925199433]]";
+        Assert.ThrowsAny<TinmanException>(() => CoordinateSystem.CreateCoordinateOperation(wkt, GeoRegistry.Default));
+    }
+
+    static Raster World360 => new Raster(CoordinateSystem.WGS84, RasterTransform.CreateFromExtent(-180, 90, 180, -90, 360, 180));
+
+    [Fact]
+    public void RasterTransform_ExtentMapsPixelsToMapAndBack()
+    {
+        IOrigin t = RasterTransform.CreateFromExtent(-180, 90, 180, -90, 360, 180);
+        Point2 map = t.Project(90, 45);
+        Assert.Equal(-90, map.X, 12);
+        Assert.Equal(45, map.Y, 12);
+        Vector3 px = t.Sample(-90, 45);
+        Assert.Equal(90, px.X, 9);
+        Assert.Equal(45, px.Y, 9);
+        // Translate shifts in pixels, Offset scales the pixel axes; 0 and 1 leave the transform as it is.
+        Assert.Equal(-80, t.Translate(10, 0).Project(90, 45).X, 12);
+        Assert.Equal(0, t.Offset(2, 1).Project(90, 45).X, 12);
+        Assert.Same(t, t.Translate(0, 0));
+        Assert.Same(t, t.Offset(1, 1));
+    }
+
+    [Fact]
+    public void Raster_CoversFullCircleOnlyForGlobalExtents()
+    {
+        Assert.True(World360.CoversFullCircle(360, 180));
+        var half = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateFromExtent(0, 90, 180, -90, 180, 180));
+        Assert.False(half.CoversFullCircle(180, 180));
+        Assert.True(Raster.WebMercator.CoversFullCircle(1 << 30, 1 << 30));
+        Assert.False(new Raster(CoordinateSystem.Empty, RasterTransform.Identity).CoversFullCircle(10, 10));
+        Assert.Same(World360.Translate(0, 0).GetType(), typeof(Raster));
+    }
+
+    [Fact]
+    public void Distortion_OneDegreePixelAtTheEquatorIsAbout111Km()
+    {
+        DoubleVector4 d = World360.ToExtent().CalculateDistortion(new Point2(180, 90));
+        Assert.Equal(111318.08, d.X, 2); // the chord of one degree
+        Assert.InRange(d.Y, 110570, 110580);
+        Assert.Equal(90, d.W, 1);
+        Assert.Equal(111.31808, World360.ToExtent().CalculateDistortion(new Point2(180, 90), UnitOfMeasure.Kilometre).X, 3);
+    }
+
+    [Fact]
+    public void RasterBind_ComposesARectToRectPixelTransform()
+    {
+        // Raster.WebMercator spans 2^30 pixels; scaling its pixels by 2^20 gives a 1024-pixel square.
+        ITransformSource factory = World360.Bind(Raster.WebMercator.Scale(1 << 20, 1 << 20));
+        ITransformPair pair = factory.Compose(RasterGridPosition.CreateRegion(360, 180), RasterGridPosition.CreateRegion(1024, 1024));
+        Vector3 centre = pair.Apply(180, 90, 0);
+        Assert.Equal(512, centre.X, 6);
+        Assert.Equal(512, centre.Y, 6);
+        Vector3 east = pair.Apply(270, 90, 0);
+        Assert.Equal(768, east.X, 6);
+        Vector3 back = pair.Invert().Apply(east.X, east.Y, 0);
+        Assert.Equal(270, back.X, 6);
+    }
+
+    [Fact]
+    public void MapProjection_MercatorRejectsPairsItCannotBuild()
+    {
+        ITransformSource mercator = MapProjectionBase.CreateMercator();
+        var cube = RasterGridPosition.CreateDefault(256);
+        Assert.ThrowsAny<TinmanException>(() => mercator.Compose(cube, cube));
+        Assert.Null(mercator.Blend(cube, cube));
+        Assert.NotNull(mercator.Compose(RasterGridPosition.CreateRegion(256, 256), cube));
+    }
+
+    [Fact]
+    public void FlippedProjection_SwapsAndNegatesAndUndoesItOnInverse()
+    {
+        IRangeValue plain = CoordinateSystem.WGS84.CreateTransform();
+        IRangeValue flipped = plain.WithFlags(LayerFlags.Flip | LayerFlags.Invert);
+        Point2 p = flipped.Interpolate(0.2, 0.5);
+        Point2 q = plain.Interpolate(0.2, 0.5);
+        Assert.Equal(-q.Y, p.X, 12);
+        Assert.Equal(-q.X, p.Y, 12);
+        Point2 back = flipped.Extrapolate(p.X, p.Y);
+        Assert.Equal(plain.Extrapolate(q.X, q.Y).X, back.X, 12);
+        // Applying the same flags again unwraps to the plain projection's behaviour.
+        Assert.Equal(q.X, flipped.WithFlags(LayerFlags.Flip | LayerFlags.Invert).Interpolate(0.2, 0.5).X, 12);
+        Assert.Same(plain, plain.WithFlags(LayerFlags.None));
+    }
+
+    [Fact]
+    public void CubemapFaceMethod_QuadTreeProjectionRoundTripsOnItsFace()
+    {
+        IRangeValue face = new CoordinateOperation(new CubemapFaceMethod())
+            .SetParameter(SlotIndex.LatitudeOfOrigin, 0).SetParameter(SlotIndex.CentralMeridian, 0).Lookup(Ellipsoid.WGS84);
+        AssertRoundTrip(face, 10, 15, 1e-6);
+    }
+
+    [Fact]
+    public void GeoBox_IncludeAndExtendGrowTheBox()
+    {
+        GeoBox box = GeoBox.Include(10, 20).ExtendTo(-5, 30).Include(new LatLon(12, 25));
+        Assert.Equal(17, box.LatitudeSpan, 12);
+        Assert.Equal(10, box.LongitudeSpan, 12);
+        Assert.True(GeoBox.Empty.IsEmpty);
+    }
+
+    static T RoundTrip<T>(T value) where T : class, ISerializable
+    {
+        var output = new MemoryDataStream(1024);
+        new BinaryStream2(output).WriteObject(value);
+        sbyte[] bytes = output.Buffer.Flip().ToArray();
+        return (T)new BinaryStream2(MemoryDataStream.FromBytes(bytes)).ReadObject();
+    }
+
+    [Fact]
+    public void GeoObjects_BinaryArchiveRoundTripsRasterSystemAndOperation()
+    {
+        CoordinateOperation op = Params(new LambertConicMethod());
+        Assert.True(op.Equals((INamedItem)RoundTrip(op)));
+        Raster world = World360;
+        Raster back = RoundTrip(world);
+        Assert.True(world.Equals((INamedItem)back));
+        Assert.Equal(world.ToExtent().CalculateDistortion(new Point2(10, 20)).X, back.ToExtent().CalculateDistortion(new Point2(10, 20)).X, 6);
+        Assert.True(CoordinateSystem.PseudoMercator.Equals((INamedItem)RoundTrip(CoordinateSystem.PseudoMercator)));
+        // A decoded standard unit is swapped for the shared instance.
+        Assert.Same(UnitOfMeasure.Metre, RoundTrip(UnitOfMeasure.Metre));
+    }
+
+    [Fact]
+    public void LatLonAndGeoBoxSerializers_RoundTripInBinary()
+    {
+        var output = new MemoryDataStream(256);
+        var writer = new BinaryStream2(output);
+        LatLon.Serializer.Write(writer, new LatLon(12.5, -45.25));
+        GeoBox.Serializer.Write(writer, GeoBox.Include(1, 2).ExtendTo(3, 4));
+        var reader = new BinaryStream2(MemoryDataStream.FromBytes(output.Buffer.Flip().ToArray()));
+        Assert.Equal(new LatLon(12.5, -45.25), LatLon.Serializer.Read(reader));
+        Assert.True(GeoBox.Include(1, 2).ExtendTo(3, 4).Equals(GeoBox.Serializer.Read(reader)));
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class HeightmapTests
@@ -51,5 +52,211 @@ public class HeightmapTests
         // Constant maps that fill to zero report Contained (cells), memory maps without full coverage Clipped (samples).
         Assert.Equal(Visibility.Area, Visibility.Contained);
         Assert.Equal(Visibility.Point, Visibility.Clipped);
+    }
+
+    const int One = 1073741823;
+
+    [Fact]
+    public void SampleSerializer_WritesOnlyNonDefaultChannelsAndReadsThemBack()
+    {
+        var output = new MemoryDataStream(256);
+        var sample = new Sample(1234, 0x0102030405060708L, 0x11223344L, One / 2, -77);
+        Sample.SerializerInstance.Write(new BinaryStream2(output), sample);
+        Sample.SerializerInstance.Write(new BinaryStream2(output), Sample.Full);
+        sbyte[] bytes = output.Buffer.Flip().ToArray();
+        // Flag byte, coverage, elevation, texture, material, displacement; then one flag byte for the full sample.
+        Assert.Equal(1 + 4 + 4 + 8 + 8 + 4 + 1, bytes.Length);
+        var input = new BinaryStream2(MemoryDataStream.FromBytes(bytes));
+        Assert.Equal(sample, Sample.SerializerInstance.Read(input));
+        Assert.Equal(Sample.Full, Sample.SerializerInstance.Read(input));
+    }
+
+    [Fact]
+    public void Sample_BlendLerpSelectAndScaleFollowTheFixedPointRules()
+    {
+        var a = new Sample(1000, 0L, 0L, One, 0);
+        var b = new Sample(3000, 0L, 0L, One, 0);
+        Assert.Equal(2000, a.Lerp(b, 32768).Elevation);
+        Assert.Equal(a, a.Lerp(b, 0));
+        Assert.Equal(3000, a.Lerp(b, 65536).Elevation);
+        // A half-covered base lets half of this sample's elevation through.
+        Assert.InRange(new Sample(1000).Blend(new Sample(0, 0L, 0L, One / 2, 0)).Elevation, 499, 501);
+        Sample cleared = new Sample(5, 0L, 0L, 7, 9).Select(BufferOptions.Elevation | BufferOptions.Coverage);
+        Assert.Equal(new Sample(0, 0L, 0L, One, 9), cleared);
+        Assert.Equal(BufferOptions.Displacement, cleared.Mask);
+        // One / 2 is a hair under half, and the product is truncated.
+        Assert.Equal(499, new Sample(1000).Scale(One / 2).Elevation);
+    }
+
+    [Fact]
+    public void LodCodec_LevelsNestByThreeAndParentsUndoChildren()
+    {
+        TileLayout2 root = LodCodec.DecodeTile(0);
+        Assert.Equal(8388608, LodCodec.CellSize(0));
+        long child = LodCodec.ParentKey(0, 3);
+        Assert.Equal(3L << 44 | 1L << 22 | 1L, child);
+        Assert.Equal(0L, LodCodec.ParentOf(child));
+        Assert.Equal(-1L, LodCodec.ParentOf(0));
+        long grandchild = LodCodec.ParentKey(child, 2);
+        Assert.Equal(child, LodCodec.ParentOf(grandchild));
+        Assert.Equal(4194304, LodCodec.CellSize(LodCodec.LevelBase(4)));
+        long tagged = LodCodec.WithLevel(grandchild, Orientation.PositiveX);
+        Assert.Equal(Orientation.PositiveX, LodCodec.LevelOf(tagged));
+        Assert.Equal(grandchild, LodCodec.StripLevel(tagged));
+        Assert.Equal(LodCodec.WithLevel(child, Orientation.PositiveX), LodCodec.Normalize(tagged));
+        Assert.Equal(-1L, LodCodec.ParentKey(67L << 44, 0));
+    }
+
+    [Fact]
+    public void HeightmapRegion_FillMeasureSubregionAndClearOutside()
+    {
+        HeightmapRegion region = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        region.FillWith(new Sample(500));
+        Assert.Equal(MirrorMode.Full, region.MeasureCoverage());
+        region.FillWith(new Sample(0, 0L, 0L, 0, 0), 0, 0, 2, 4);
+        Assert.Equal(MirrorMode.Mixed, region.MeasureCoverage());
+        Assert.Equal(MirrorMode.Empty, region.MeasureCoverage(0, 0, 2, 4));
+        HeightmapRegion right = region.Subregion(2, 0, 2, 4);
+        Assert.Equal(500, right.GetCellAt(0, 0).Elevation);
+        right.SetCellAt(1, 1, new Sample(42));
+        Assert.Equal(42, region.GetCellAt(3, 1).Elevation);
+        // ClearOutside repeats the kept rectangle's border outward, here one cell over the whole region.
+        region.ClearOutside(3, 1, 1, 1);
+        Assert.Equal(42, region.GetCellAt(0, 3).Elevation);
+        Assert.Equal(One, region.GetCellAt(0, 0).Coverage);
+    }
+
+    [Fact]
+    public void HeightmapRegion_CopyFromMovesCellsBetweenRegions()
+    {
+        HeightmapRegion source = HeightmapRegion.Create(3, 3, BufferOptions.All);
+        source.FillWith(new Sample(7));
+        source.SetCellAt(1, 1, new Sample(99));
+        HeightmapRegion target = HeightmapRegion.Create(3, 3, BufferOptions.All);
+        target.FillWith(Sample.Empty);
+        target.CopyFrom(source, 1, 1, 0, 0, 2, 2);
+        Assert.Equal(99, target.GetCellAt(0, 0).Elevation);
+        Assert.Equal(7, target.GetCellAt(1, 1).Elevation);
+        Assert.Equal(0, target.GetCellAt(2, 2).Elevation);
+    }
+
+    [Fact]
+    public void HeightmapFormat_EncodedBlocksDecodeToTheSameSamples()
+    {
+        var range = new VerticalRange(-1000, 1000);
+        HeightmapRegion region = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        for (int y = 0; y < 4; y++)
+            for (int x = 0; x < 4; x++)
+                region.SetCellAt(x, y, new Sample(range.ToIndex(x * 100 - y * 200), 0L, 0L, x == 0 ? 0 : One, 0));
+        ISurface format = HeightmapFormat.ForKindMask(BufferOptions.Elevation | BufferOptions.Coverage, RenderFlags2.Bits16 | RenderFlags2.Bits24);
+        ByteBuffer bytes = ByteBuffer.Allocate(format.Size * 16);
+        format.RenderReversed(region, bytes, range);
+        bytes.Position = 0;
+        HeightmapRegion decoded = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        format.Render(bytes, decoded, range);
+        for (int y = 0; y < 4; y++)
+            for (int x = 1; x < 4; x++)
+                Assert.Equal(x * 100 - y * 200, range.ValueAt(decoded.GetCellAt(x, y).Elevation), 1);
+        Assert.Equal(0, decoded.GetCellAt(0, 2).Coverage);
+        Assert.Same(CoverageFormat.Instance, HeightmapFormat.ForKindMask(BufferOptions.Coverage));
+    }
+
+    // Flat maps lie on the NegativeZ face, whose u and v are the cube x and y (PositiveZ mirrors u).
+    static Raster World(int w, int h) => new Raster(CoordinateSystem.WGS84, RasterTransform.CreateFromExtent(-180, 90, 180, -90, w, h));
+
+    [Fact]
+    public void HeightmapMemory_PaintedRegionsReadBackThroughClone()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.All, World(16, 16), VerticalRange.Full, true);
+        HeightmapRegion patch = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        patch.FillWith(new Sample(77));
+        canvas.Paint(new CubemapRect(4, 4, 4, 4, Orientation.NegativeZ), patch);
+        Assert.Equal(77, canvas.Clone(new CubemapRect(5, 6, 1, 1, Orientation.NegativeZ)).GetCellAt(0, 0).Elevation);
+        HeightmapRegion copy = canvas.Clone(new CubemapRect(3, 3, 3, 3, Orientation.NegativeZ));
+        Assert.Equal(0, copy.GetCellAt(0, 0).Coverage);
+        Assert.Equal(77, copy.GetCellAt(2, 2).Elevation);
+    }
+
+    [Fact]
+    public void ConstantHeightmap_ReturnsItsSampleEverywhere()
+    {
+        ILayerCanvas canvas = new ConstantHeightmap(new Sample(5), BufferOptions.Default, 8, 8, SwitchState.Rect, World(8, 8), VerticalRange.Full, false);
+        Assert.Equal(new Sample(5), canvas.GetAt(3, 7));
+        Assert.Equal(5, canvas.Clone(new CubemapRect(0, 0, 2, 2, Orientation.NegativeZ)).GetCellAt(1, 1).Elevation);
+        Assert.Equal(BufferOptions.AllSimple, canvas.Options);
+    }
+
+    [Fact]
+    public void MaterialMath_PacksSortsMergesAndBlendsFourChannels()
+    {
+        Assert.Equal(0x07070707000000FFL, MaterialMath.ReplicateByte(7));
+        Assert.Equal(0L, MaterialMath.ReplicateByte(7, 0));
+        // Identifiers sort in descending order and equal identifiers merge their weights.
+        long packed = MaterialMath.SortWeights(3, 5, 3, -1, 10, 20, 30, 99);
+        Assert.Equal(5, MaterialMath.GetChannel(packed, 0));
+        Assert.Equal(3, MaterialMath.GetChannel(packed, 1));
+        Assert.Equal(20, MaterialMath.GetByte(packed, 0));
+        Assert.Equal(40, MaterialMath.GetByte(packed, 1));
+        Assert.Equal((1L << 5) | (1L << 3), MaterialMath.ChannelMask(packed));
+        Assert.Equal(0, MaterialMath.ComputeDistance(packed, packed));
+        Assert.True(MaterialMath.ComputeDistance(packed, MaterialMath.ReplicateByte(5)) > 0);
+        long blended = MaterialMath.BlendTopFour(MaterialMath.ReplicateByte(9), MaterialMath.ReplicateByte(2), 128, 128);
+        Assert.Equal((1L << 9) | (1L << 2), MaterialMath.ChannelMask(blended));
+    }
+
+    static HeightmapRegion RoundTrip(ISurface format, HeightmapRegion region)
+    {
+        ByteBuffer bytes = ByteBuffer.Allocate(format.Size * region.Width3 * region.Height3);
+        format.RenderReversed(region, bytes, VerticalRange.Full);
+        bytes.Position = 0;
+        HeightmapRegion decoded = HeightmapRegion.Create(region.Width3, region.Height3, BufferOptions.All);
+        format.Render(bytes, decoded, VerticalRange.Full);
+        return decoded;
+    }
+
+    [Fact]
+    public void MaterialAndTextureFormats_RoundTripTheirChannels()
+    {
+        HeightmapRegion region = HeightmapRegion.Create(2, 2, BufferOptions.All);
+        long material = MaterialMath.SortWeights(4, 1, -1, -1, 200, 55, 0, 0);
+        long colour = PackedColor.FromBytes(10, 20, 30);
+        region.FillWith(new Sample(0, colour, material, One, 0));
+        Assert.Equal(material, RoundTrip(MaterialFormat.Instance, region).GetCellAt(1, 1).Material);
+        Assert.Equal(colour, RoundTrip(HeightmapFormat.ForKind(BufferOptions.Texture, RenderFlags2.Truecolor), region).GetCellAt(1, 0).Texture);
+    }
+
+    [Fact]
+    public void EdgeAngleLayer_SlopeOfOneIs45DegreesAndFlatIsZero()
+    {
+        HeightmapRegion region = HeightmapRegion.Create(3, 3, BufferOptions.All);
+        for (int y = 0; y < 3; y++)
+            for (int x = 0; x < 3; x++)
+                region.SetCellAt(x, y, new Sample(x));
+        var slopes = new EdgeAngleLayer(3, 3);
+        slopes.ComputeOrientation(region.TintGrid, new AspectRatio(1, 1));
+        Assert.Equal(45f, slopes.Samples[slopes.Offset(1) + 1], 3);
+        region.FillWith(new Sample(5));
+        slopes.ComputeOrientation(region.TintGrid, new AspectRatio(1, 1));
+        Assert.Equal(0f, slopes.Samples[slopes.Offset(2) + 2], 3);
+    }
+
+    [Fact]
+    public void HeightmapDataset_CreatedFileStoresPaintedBlocksAndItsRange()
+    {
+        FilePath path = FilePath.Parse(System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory().FullName, "t.hgt"));
+        var range = new VerticalRange(-100, 100);
+        ISurface format = HeightmapFormat.ForKindMask(BufferOptions.Elevation | BufferOptions.Coverage);
+        HeightmapRegion patch = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        patch.FillWith(new Sample(range.ToIndex(25)));
+        using (ISurfaceCanvas created = BaseLayer.Create(16, 16, Visibility.Full).Georef(World(16, 16)).Range(range).Dataset(path, format))
+        {
+            created.Paint(new CubemapRect(4, 4, 4, 4, Orientation.NegativeZ), patch);
+            created.Flush();
+            Assert.Equal(range, created.GetVerticalRange());
+            HeightmapRegion back = created.Clone(new CubemapRect(3, 3, 3, 3, Orientation.NegativeZ));
+            Assert.Equal(0, back.GetCellAt(0, 0).Coverage);
+            Assert.Equal(25, range.ValueAt(back.GetCellAt(2, 2).Elevation), 3);
+        }
+        Assert.True(System.IO.File.Exists(path.ToString()));
     }
 }

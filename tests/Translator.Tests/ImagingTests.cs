@@ -50,4 +50,135 @@ public class ImagingTests
         Assert.Equal(65535, Color.GammaToLinear(65535));
         Assert.True(Color.GammaToLinear(32768) < 32768);
     }
+
+    private static ColorBuffer Sample(bool alpha)
+    {
+        ColorBuffer image = ColorBuffer.Create(5, 3);
+        image.FillRect(0, 0, 5, 3, PackedColor.FromBytes(10, 20, 30, alpha ? 128 : 255));
+        image.SetPixel(4, 2, PackedColor.FromBytes(200, 100, 50, 255));
+        return image;
+    }
+
+    private static ColorBuffer ReadBack(FilePath path) =>
+        ColorBuffer.FromSource(ImageSource.FromFile(DataSource.FromPath(path), ImageDefaults.Default));
+
+    [Theory]
+    [InlineData("bmp", false)]
+    [InlineData("bmp", true)]
+    [InlineData("tga", false)]
+    [InlineData("tga", true)]
+    public void SaveImage_ThenReadBack_KeepsSizeAndPixels(string extension, bool alpha)
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            FilePath path = FilePath.Parse(System.IO.Path.Combine(dir.FullName, "a." + extension));
+            Sample(alpha).SaveImage(path);
+            ColorBuffer image = ReadBack(path);
+            Assert.Equal(5, image.Width4);
+            Assert.Equal(3, image.Height4);
+            long corner = image.GetPixel(4, 2), first = image.GetPixel(0, 0);
+            Assert.Equal(200, PackedColor.GetRed8(corner));
+            Assert.Equal(50, PackedColor.GetBlue8(corner));
+            Assert.Equal(20, PackedColor.GetGreen8(first));
+            Assert.Equal(alpha ? 128 : 255, PackedColor.GetAlpha8(first));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void SaveImage_Pxb_NeedsTheLicencedCoderTables()
+    {
+        // PXB planes go through RangeCoder, whose starting model is unlocked from the licence.
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            FilePath path = FilePath.Parse(System.IO.Path.Combine(dir.FullName, "a.pxb"));
+            Assert.Throws<BadStateException>(() => Sample(true).SaveImage(path));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Downsample_AveragesTwoByTwoAndRoundsOddSizesUp()
+    {
+        ColorBuffer image = ColorBuffer.Create(3, 2);
+        image.FillRect(0, 0, 3, 2, PackedColor.FromChannels(0, 0, 0));
+        image.FillRect(0, 0, 1, 2, PackedColor.FromChannels(40000, 0, 0));
+        image.FillRect(1, 0, 1, 2, PackedColor.FromChannels(20000, 0, 0));
+        ColorBuffer half = image.Downsample();
+        Assert.Equal(2, half.Width4);
+        Assert.Equal(1, half.Height4);
+        Assert.Equal(30000, PackedColor.GetRed16(half.GetPixel(0, 0)));
+    }
+
+    [Fact]
+    public void CompositeAdd_SaturatesAndDrawingIsFoundByTrimBorders()
+    {
+        ColorBuffer a = ColorBuffer.Create(2, 1), b = ColorBuffer.Create(2, 1), sum = ColorBuffer.Create(2, 1);
+        a.FillRect(0, 0, 2, 1, PackedColor.FromChannels(40000, 100, 0));
+        b.FillRect(0, 0, 2, 1, PackedColor.FromChannels(40000, 200, 0));
+        sum.Composite(a, b, BlendMode4.Add);
+        Assert.Equal(65535, PackedColor.GetRed16(sum.GetPixel(1, 0)));
+        Assert.Equal(300, PackedColor.GetGreen16(sum.GetPixel(1, 0)));
+
+        ColorBuffer canvas = ColorBuffer.Create(10, 8);
+        canvas.FillRect(0, 0, 10, 8, 0L);
+        canvas.DrawLine(2, 3, 6, 3, PackedColor.FromBytes(255, 0, 0));
+        canvas.DrawRect(4, 1, 2, 5, PackedColor.FromBytes(0, 255, 0));
+        ColorBuffer trimmed = canvas.TrimBorders(out Rect bounds);
+        Assert.Equal((2, 1, 6, 5), (bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY));
+        Assert.Equal(5, trimmed.Width4);
+        ColorBuffer empty = ColorBuffer.Create(3, 3);
+        empty.FillRect(0, 0, 3, 3, 0L);
+        Assert.Null(empty.TrimBorders(out _));
+    }
+
+    [Fact]
+    public void ScaleAndSampleBilinear_InterpolateBetweenPixels()
+    {
+        ColorBuffer image = ColorBuffer.Create(2, 1);
+        image.SetPixel(0, 0, PackedColor.FromChannels(0, 0, 0));
+        image.SetPixel(1, 0, PackedColor.FromChannels(0, 0, 0));
+        ColorBuffer wide = ColorBuffer.Create(2, 2);
+        wide.FillRect(0, 0, 1, 2, PackedColor.FromChannels(0, 0, 0));
+        wide.FillRect(1, 0, 1, 2, PackedColor.FromChannels(0, 0, 60000));
+        Assert.Equal(30000, PackedColor.GetBlue16(wide.SampleBilinear(1.0, 1.0)));
+        Assert.Equal(0, PackedColor.GetBlue16(wide.SampleBilinear(0.2, 0.5)));
+
+        ColorBuffer big = ColorBuffer.Create(4, 4);
+        big.FillRect(0, 0, 4, 4, PackedColor.FromBytes(10, 200, 30));
+        ColorBuffer small = big.Scale(2, 2);
+        Assert.Equal(2, small.Width4);
+        Assert.Equal(200, PackedColor.GetGreen8(small.GetPixel(1, 1)));
+    }
+
+    [Fact]
+    public void ColorRamp_InterpolatesAndClampsAtTheEnds()
+    {
+        long black = PackedColor.FromChannels(0, 0, 0), white = PackedColor.FromChannels(60000, 60000, 60000);
+        INumber ramp = ColorRamp.FromRange(black, white, 10.0, 20.0);
+        Assert.Equal(30000, PackedColor.GetRed16(ramp.ColorAt(15.0)), 1.0);
+        Assert.Equal(black, ramp.ColorAt(0.0));
+        Assert.Equal(white, ramp.ColorAt(99.0));
+        // A reversed range swaps the colours so the mapping stays the same.
+        Assert.Equal(white, ColorRamp.FromRange(white, black, 20.0, 10.0).ColorAt(99.0));
+        INumber stops = new ColorRamp().Append(0.0, black).Append(1.0, white).Append(2.0, black);
+        Assert.Equal(white, stops.ColorAt(1.0));
+        Assert.Equal(30000, PackedColor.GetGreen16(stops.ColorAt(1.5)), 1.0);
+    }
+
+    [Fact]
+    public void PackedColor_PackedFormatsRoundTrip()
+    {
+        Assert.Equal(unchecked((int)0x80FF0010), PackedColor.ToArgb8888(PackedColor.FromArgb8888(unchecked((int)0x80FF0010))));
+        long mid = PackedColor.Lerp(PackedColor.FromChannels(0, 0, 0, 0), PackedColor.FromChannels(1000, 2000, 3000, 4000), 0x8000);
+        Assert.Equal(1000, PackedColor.GetGreen16(mid), 1.0);
+    }
 }

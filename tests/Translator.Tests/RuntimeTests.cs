@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -33,5 +34,258 @@ public class RuntimeTests
         Assert.True(store.__nb104fe81cc6fdb0f1606ef27(new sbyte[79]) <= 0);
         Assert.Null(store.__n3842b5e9ccf3a37a47b03d94(154));
         Assert.Equal(0, store.__n004722074c6950c53a096461(new sbyte[8], null));
+    }
+    private sealed class Resource : DisposableBase
+    {
+        public int Releases;
+        protected override void ReleaseResources()
+        {
+            Releases++;
+            base.ReleaseResources();
+        }
+    }
+
+    [Fact]
+    public void IntHashTablesPutTouchGrowAndClear()
+    {
+        var table = new IntHashTable();
+        for (int i = 0; i < 600; i++)
+            table.Put(i, i * 2);
+        Assert.Equal(600, table.Count);
+        Assert.Equal(1198, table.Get(599));
+        Assert.Equal(table.IndexOf(7), table.Touch(7, 99));
+        Assert.Equal(14, table.Get(7));
+        Assert.Equal(-1, table.IndexOf(1000));
+        var copy = new IntHashTable();
+        copy.AddAll(table);
+        Assert.Equal(400, copy.Get(200));
+        table.Clear();
+        Assert.Equal(5, table.Get(3, 5));
+        table.Put(3, 1);
+        Assert.Equal(1, table.Get(3));
+        var longs = new LongIntHashTable();
+        longs.Put(1L << 40, 9);
+        Assert.Equal(9, longs.Get(1L << 40));
+        longs.Clear();
+        Assert.Equal(-1, longs.Get(1L << 40, -1));
+    }
+
+    [Fact]
+    public void OrderedTreeSetKeepsOrder()
+    {
+        var set = new OrderedTreeSet<int>((a, b) => a.CompareTo(b));
+        foreach (int v in new[] { 50, 20, 80, 10, 30, 70, 90, 60, 40 })
+            Assert.True(set.Add(v));
+        Assert.False(set.Add(30));
+        Assert.True(set.Remove(20));
+        Assert.False(set.Contains(20));
+        Assert.Equal(new[] { 30, 40, 50, 60 }, set.RangeToArray(25, 65));
+        Assert.Equal(4, set.CountRange(25, 65));
+        Assert.Equal(10, set.PopMin());
+        Assert.Equal(90, set.Max);
+        Assert.Equal(7, set.Count);
+    }
+
+    [Fact]
+    public void GridGrowsAndCubicFilterFollowsLinearData()
+    {
+        var grid = new Grid2<string>();
+        grid.SetCell(1, 0, "a");
+        grid.SetCell(3, 2, "b");
+        Assert.Equal("a", grid.GetCell(1, 0));
+        Assert.Equal("b", grid.GetCell(3, 2));
+        Assert.Null(grid.GetCell(9, 9));
+        int[] samples = new int[16];
+        for (int i = 0; i < 16; i++)
+            samples[i] = 10 * (i % 4) + 100 * (i / 4);
+        Assert.Equal(165, InterpolationFilters.CubicInterpolate(samples, 0, 1, 4, 32768, 32768));
+        Assert.Equal(HashCodeCombiner.CombineString("Tile_A", 7, false), HashCodeCombiner.CombineString("tile_a", 7, false));
+        Assert.NotEqual(HashCodeCombiner.CombineString("Tile_A"), HashCodeCombiner.CombineString("tile_a"));
+    }
+
+    [Fact]
+    public void LruCacheEvictsLeastRecentlyUsed()
+    {
+        var cache = new LruCache<int>(2, null, -1);
+        Assert.Equal(-1, cache.Fetch(10));
+        Assert.Equal(-2, cache.Fetch(20));
+        Assert.Equal(0, cache.Fetch(10));
+        Assert.Equal(-2, cache.Fetch(30));
+        Assert.Equal(-1, cache.IndexOf(20));
+        cache.Lock(0);
+        Assert.Equal(-2, cache.Fetch(40));
+        Assert.Equal(0, cache.IndexOf(10));
+        cache.Unlock(0);
+        Assert.Equal(-2, cache.Fetch(50));
+        Assert.Equal(-1, cache.IndexOf(40));
+    }
+
+    [Fact]
+    public void PoolsReuseReturnedObjects()
+    {
+        var pool = new ObjectPool<object>("test", ObjectFactory<object>.CreateFromDelegate(() => new object()), 1);
+        object a = pool.TakeLocked(), b = pool.TakeLocked();
+        pool.ReturnLocked(a);
+        pool.ReturnLocked(b);
+        Assert.Same(a, pool.TakeLocked());
+        Assert.NotSame(b, pool.TakeLocked());
+        var simple = new SimplePool<object>(ObjectFactory<object>.CreateFromDelegate(() => new object()), 1);
+        object c = simple.Take();
+        simple.Return(c);
+        Assert.Same(c, simple.Take());
+    }
+
+    [Fact]
+    public void DisposableReleasesAfterLastAcquire()
+    {
+        var item = new Resource();
+        item.Acquire();
+        item.Dispose();
+        Assert.Equal(0, item.Releases);
+        item.Dispose();
+        Assert.Equal(1, item.Releases);
+        Assert.Null(item.TryAcquire());
+        Assert.ThrowsAny<Exception>(() => item.Acquire());
+        var children = new DisposableCollection();
+        var child = new Resource();
+        children.Add(child);
+        children.Dispose();
+        Assert.Equal(1, child.Releases);
+    }
+
+    [Fact]
+    public void ErrorInfoFollowsInnerExceptions()
+    {
+        var info = ErrorInfo.FromException("Core", new InvalidOperationException("outer", new ArgumentException("inner")));
+        Assert.Equal("outer", info.Message);
+        ErrorInfo cause = Assert.Single(info.Causes);
+        Assert.Equal("inner", cause.Message);
+        Assert.Empty(cause.Causes);
+        Assert.Contains("inner", info.Format(9));
+    }
+
+    [Fact]
+    public void UnitsConvertAndDivide()
+    {
+        Assert.Equal(5000, Unit.Millisecond.ConvertTo(5, Unit.Microsecond), 6);
+        Assert.True(double.IsNaN(Unit.Bit.ConvertTo(1, Unit.Second)));
+        Unit rate = Unit.Megabit.Divide(Unit.Second);
+        Assert.Equal("Mb/s", rate.ToString());
+        Assert.Equal(1024, rate.ConvertTo(1, Unit.Kilobit.Divide(Unit.Second)), 6);
+        Assert.Equal(0.001, Unit.Millisecond.Divide(Unit.Second).ConvertTo(1, Unit.Unitless), 9);
+        Assert.Equal(330, WrapOrClamp.CreateWrapping(360).Normalize(-30));
+        Assert.Equal(360, WrapOrClamp.CreateWrapping(360).Normalize(720));
+        Assert.Equal(10, WrapOrClamp.Create(10).Normalize(12));
+        Assert.Equal(-1, WrapOrClamp.CreateNonWrapping(10).Normalize(-5));
+    }
+    private sealed class CountingWork : Callback
+    {
+        public int Runs;
+        public override void Execute(RunContext context) => Runs++;
+    }
+
+    [Fact]
+    public void ChangeNotifierCallsCurrentHandlers()
+    {
+        var notifier = new ChangeNotifier();
+        var seen = new List<object>();
+        Callback2 first = v => seen.Add("1:" + v), second = v => seen.Add("2:" + v);
+        notifier.AddHandler(first);
+        notifier.AddHandler(second);
+        notifier.Notify("a");
+        notifier.RemoveHandler(first);
+        notifier.Notify("b");
+        Assert.Equal(new object[] { "1:a", "2:a", "2:b" }, seen);
+        var typed = new TypedChangeNotifier<string>();
+        string got = null;
+        typed.AddTypedHandler(v => got = v);
+        typed.NotifyTyped("t");
+        Assert.Equal("t", got);
+    }
+
+    [Fact]
+    public void TinmanExceptionChainsCauseAndReportsThroughHandler()
+    {
+        var error = TinmanException.Create("Core.A", "top", ErrorInfo.Create("Core.B", "cause", null));
+        Assert.Equal("top / cause", error.Message);
+        Assert.Equal("An unexpected error has occurred.", TinmanException.Create("Core.A").Message);
+        Assert.Equal("cause", Assert.Single(TinmanException.FromNative("N", new Exception("cause")).Info.Causes).Message);
+        Assert.ThrowsAny<Exception>(() => TinmanException.Report("Core.A", "bad"));
+    }
+
+    [Fact]
+    public void JobRunsWorkOnItsThread()
+    {
+        var work = new CountingWork();
+        Job job = Job.Create("test-job", work);
+        job.Start();
+        Assert.True(job.Join());
+        Assert.Equal(1, work.Runs);
+        Job idle = Job.Create("idle", new CountingWork());
+        idle.Prepare();
+        Assert.True(idle.Join(false));
+    }
+
+    private static readonly object PoolGate = new object();
+
+    internal static void EnsureTaskPool()
+    {
+        lock (PoolGate)
+        {
+            if (TaskPool.TryGetInstance() == null)
+                TaskPool.Initialize();
+        }
+    }
+
+    [Fact]
+    public void WorkFactorySubmitsAndQueuesInOrder()
+    {
+        EnsureTaskPool();
+        var square = (WorkFactory<int, int>)WorkFactory<int, int>.Create(x => x * x, "square");
+        Assert.Equal(49, square.Submit(7).Finish());
+        WorkQueue<int, int> queue = square.CreateQueue(true, true);
+        var queued = (ResultQueue<int, int>)queue;
+        for (int i = 1; i <= 4; i++)
+            queued.Add(i);
+        Assert.Equal(new[] { 1, 4, 9, 16 }, new[] { queued.Take(), queued.Take(), queued.Take(), queued.Take() });
+        Assert.True(queued.IsEmpty);
+        int total = 0;
+        var jobs = (JobFactory<int>)JobFactory<int>.Create(x => System.Threading.Interlocked.Add(ref total, x), "add");
+        Assert.True(jobs.Schedule(5).WaitUntilDone(5000));
+        Assert.Equal(5, total);
+    }
+
+    [Fact]
+    public void FileOperationsCopyChecksumAndDeleteInSequence()
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        string Local(string name) => System.IO.Path.Combine(dir.FullName, name);
+        System.IO.File.WriteAllBytes(Local("a.bin"), new byte[] { 1, 2, 3, 4, 5 });
+        System.IO.File.WriteAllBytes(Local("b.bin"), new byte[] { 9 });
+        System.IO.File.WriteAllText(Local("c.txt"), "keep");
+        var copy = (Operation)Operation.CreateCopy(FilePath.Parse(Local("*.bin")), FilePath.Parse(Local("out")));
+        Drawing all = ((Operation)copy.ThenSequential(Operation.CreateChecksum(FilePath.Parse(Local("a.bin")))))
+            .ThenSequential(Operation.CreateDelete(FilePath.Parse(Local("*.bin"))));
+        var progress = new ProgressCounter();
+        all.Execute(progress);
+        Assert.Null(progress.TakeError());
+        Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, System.IO.File.ReadAllBytes(Local("out/a.bin")));
+        Assert.Equal(new byte[] { 9 }, System.IO.File.ReadAllBytes(Local("out/b.bin")));
+        Assert.Equal("7cfdd07889b3295d6a550914ab35e068 *a.bin", System.IO.File.ReadAllText(Local("a.md5")).ToLowerInvariant());
+        Assert.False(System.IO.File.Exists(Local("a.bin")));
+        Assert.True(System.IO.File.Exists(Local("c.txt")));
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void ErrorDumpWritesSectionsToFile()
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        ErrorDump dump = ErrorDump.Create(Guid.NewGuid().ToString());
+        dump.BeginSection("log").WriteString("first line");
+        FilePath file = dump.WriteDumpFile(FilePath.Parse(dir.FullName));
+        Assert.True(System.IO.File.Exists(file.ToString()));
+        Assert.True(new System.IO.FileInfo(file.ToString()).Length > 20);
+        dir.Delete(true);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -49,5 +50,252 @@ public class TranslatorModelTests
 
         Assert.Empty(tracker.FindReferencedBy(a, (ReferenceFilter<ContextBase, Node>)null));
         Assert.Empty(tracker.FindReferencedBy(c, (ReferenceFilter<Node, ContextBase>)null));
+    }
+
+    private static LiteralExpression Int(long value) => new LiteralExpression(new IntegerLiteral(value, false, false));
+
+    /// <summary>A Cx enum unit "Demo.Model.Color" (no usings), as the grammar would build it.</summary>
+    internal static CodeUnit EnumUnit(params long[] values)
+    {
+        return EnumUnit(RenderFlags.None, values.Select(value => "Item" + value).ToArray(), values);
+    }
+
+    internal static CodeUnit EnumUnit(RenderFlags modifiers, string[] names, long[] values)
+    {
+        var items = new ArrayList<ParameterSymbol>(4);
+        for (int i = 0; i < names.Length; i++)
+            items.Add(new ParameterSymbol(new MethodName(names[i]), Int(values[i]), null));
+        var declaration = new ParameterList(modifiers, new MethodName("Color"), null, new ArrayList<AttributeSymbol>(1), items);
+        return new CodeUnit(null, new QualifiedName(false, "Demo", "Model"), declaration);
+    }
+
+    /// <summary>A Cx class unit "namespace ns { public class name : bases }" without members.</summary>
+    internal static CodeUnit ClassUnit(string ns, string name, params string[] bases)
+    {
+        var baseTypes = new ArrayList<ValueTypeNode>(2);
+        foreach (string baseName in bases)
+        {
+            string[] parts = baseName.Split('.');
+            baseTypes.Add(new ValueTypeNode(new QualifiedName(false, parts[0], parts[1])));
+        }
+        var declaration = new ClassSymbol(RenderFlags.Public, 0, new MethodName(name), null, new ArrayList<AttributeSymbol>(1), new ArrayList<TypeParameterConstraint>(1), baseTypes, new ArrayList<MemberGroup>(1));
+        return new CodeUnit(null, new QualifiedName(ns), declaration);
+    }
+
+    /// <summary>System.object, Demo.Base and Demo.Derived : Demo.Base, each from its own file.</summary>
+    internal static CoreTypeRegistry ClassRegistry()
+    {
+        var registry = new CoreTypeRegistry();
+        registry.Entries.Add(ErrorFactory2.ConvertNamespace(ClassUnit("System", "object"), FilePath.Parse("/src/object.cs")));
+        registry.Entries.Add(ErrorFactory2.ConvertNamespace(ClassUnit("Demo", "Base"), FilePath.Parse("/src/Base.cs")));
+        registry.Entries.Add(ErrorFactory2.ConvertNamespace(ClassUnit("Demo", "Derived", "Demo.Base"), FilePath.Parse("/src/Derived.cs")));
+        return registry;
+    }
+
+    [Fact]
+    public void Declarations_ResolveBaseTypesByFullNameAcrossFiles()
+    {
+        CoreTypeRegistry registry = ClassRegistry();
+        DeclarationBase declared = registry.Resolve((Context)"Demo.Base", true);
+        DeclarationBase derived = registry.Resolve((Context)"::Demo.Derived", true);
+
+        Assert.Equal("Base", declared.Name.Target);
+        Assert.Same(declared, derived.Properties[0]);
+        Assert.Same(registry.Resolve(WellKnownNames.ObjectName, true), Assert.Single(declared.Properties));
+        Assert.True(registry.ContainsType("Demo", "Derived"));
+        Assert.False(registry.ContainsType("Demo", "Missing"));
+        Assert.Null(registry.Resolve((Context)"Demo", false));
+    }
+
+    [Fact]
+    public void Parsing_NeedsTheLicenceKeyForTheGrammar()
+    {
+        // The C# grammar text is a hidden string that only a licence key unlocks.
+        Assert.ThrowsAny<TinmanException>(() => CodeUnit.LoadFile("namespace A { public class B { } }"));
+        Assert.ThrowsAny<TinmanException>(() => Statement.Create("return 1;"));
+        Assert.ThrowsAny<TinmanException>(() => Expression.Parse("1 + 2"));
+        // The predefined types parse their own names, so they fail to initialize as well.
+        Assert.Throws<TypeInitializationException>(() => PredefinedType.FromKeyword("int"));
+    }
+
+    [Fact]
+    public void ConvertNamespace_TurnsACodeUnitIntoAHeaderWithItsDeclaration()
+    {
+        CodeUnit unit = EnumUnit(1, 3);
+        HeaderNode header = ErrorFactory2.ConvertNamespace(unit, FilePath.Parse("/src/Color.cs"));
+
+        Assert.Equal("Demo.Model.Color", unit.FullName.ToString());
+        Assert.Contains("enum Color", unit.ToString());
+        Assert.Equal("Demo.Model", header.Modifiers.Target.Names.Target.ToString());
+        Assert.Empty(header.Parameters);
+        var declaration = Assert.IsType<OverloadSet2>(Assert.Single(header.Modifiers.Target.Items));
+        Assert.EndsWith("Demo.Model.Color", declaration.FullName.ToString());
+        Assert.Equal(new[] { 1, 3 }, declaration.Overloads.Select(item => item.IntValue.Value));
+    }
+
+    [Fact]
+    public void Emit_WritesStatementsAndParenthesizesLooserOperands()
+    {
+        var sum = new BinaryExpression(Int(1), Level.Add, Int(2));
+        Assert.Equal("return (1 + 2) * 3;", new ReturnStatement(new BinaryExpression(sum, Level.Multiply, Int(3))).ToSourceCode().Trim());
+        Assert.Equal("return 3 * 1 + 2;", new ReturnStatement(new BinaryExpression(new BinaryExpression(Int(3), Level.Multiply, Int(1)), Level.Add, Int(2))).ToSourceCode().Trim());
+        Assert.Equal("return;", new ReturnStatement().ToSourceCode().Trim());
+    }
+
+    [Fact]
+    public void Emit_WritesNestedControlStatementsWithBlocks()
+    {
+        var condition = new BinaryExpression(Int(1), Level.Less, Int(2));
+        var body = new Block(ArrayUtil2<Statement>.Wrap(new ReturnStatement(Int(1))));
+        var statement = new IfStatement(condition, body, new ThrowStatement(Int(0)));
+
+        string text = new WhileStatement(statement, new BinaryExpression(Int(0), Level.NotEqual, Int(1))).ToSourceCode();
+
+        Assert.Equal(new[] { "while (0 != 1)", "if (1 < 2)", "{", "return 1;", "}", "else", "throw 0;" },
+            text.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0));
+    }
+
+    [Fact]
+    public void QualifiedName_AppendsComparesAndMatchesPrefixes()
+    {
+        var ab = new QualifiedName(false, "A", "B");
+        QualifiedName abc = ab.AppendPart(new MethodName("C"));
+
+        Assert.Equal("A.B.C", abc.ToString());
+        Assert.Equal(ab, abc.Qualifier);
+        Assert.True(abc.StartsWith(ab));
+        Assert.False(ab.StartsWith(abc));
+        Assert.False(abc.StartsWith(ab.WithGlobal()));
+        Assert.True(ab.CompareTo(abc) < 0);
+        Assert.True(QualifiedName.Empty.AppendPart(new MethodName("C")).IsUnknown);
+    }
+
+    [Fact]
+    public void Contracts_EmitComparisonsAndIntervals()
+    {
+        Assert.Equal(">=0", new ContractCompare(new ContractLiteral(0), true, true).ToSourceCode().Trim());
+        Assert.Equal("<5", new ContractCompare(new ContractLiteral(5), false, false).ToSourceCode().Trim());
+        Assert.Equal("0..9", new ContractInterval(new ContractLiteral(0), new ContractLiteral(9)).ToSourceCode().Trim());
+    }
+
+    [Fact]
+    public void SourceCondition_SettlesOnClosedPlatformBlocksOnly()
+    {
+        Assert.True(SourceCondition.EvaluateCondition("  "));
+        Assert.True(SourceCondition.EvaluateCondition("// TODO: later"));
+        Assert.True(SourceCondition.EvaluateCondition("#if defined(CODEX_PLATFORM_WINDOWS)\n#endif"));
+        Assert.False(SourceCondition.EvaluateCondition("#if DEBUG\n#endif"));
+    }
+
+    private static FilterRule Rule(string name, string pattern, int priority)
+    {
+        var rule = new FilterRule();
+        if (name != null)
+            rule.Name.Target = name;
+        if (pattern != null)
+            rule.Pattern.Target = FilePath.Parse(pattern);
+        rule.Counter.StoredValue = priority;
+        return rule;
+    }
+
+    [Fact]
+    public void FilterRules_ExcludeWinsTiesAndAHigherIncludeOverrulesIt()
+    {
+        var filter = new FilterRuleNode();
+        filter.Excludes.Add(Rule("Gen*.cs", null, 0));
+        filter.Includes.Add(Rule(null, "*.cs", 0));
+
+        Assert.Equal(FilterResult.Include, filter.Evaluate(FilePath.Parse("Model.cs")));
+        Assert.Equal(FilterResult.Exclude, filter.Evaluate(FilePath.Parse("Generated.cs")));
+        Assert.Equal(FilterResult.Exclude, filter.Evaluate(FilePath.Parse("notes.txt")));
+
+        filter.Includes.Add(Rule("Generated.cs", null, 1));
+        Assert.Equal(FilterResult.Include, filter.Evaluate(FilePath.Parse("Generated.cs")));
+    }
+
+    [Fact]
+    public void OperatorFilter_MatchesDiagnosticsByMessageAndNode()
+    {
+        var ignore = new OperatorFilterNode();
+        ignore.LeftValue.Target = "ordinal";
+        ignore.LeftOperator.StoredValue = OperatorFilterNode.Operator.Contain;
+        var warning = new Diagnostic(null, DiagnosticSeverity.Warning, "Missing default enum item with ordinal value 0!", null);
+
+        Assert.True(ignore.Matches(warning));
+        Assert.False(ignore.Matches(new Diagnostic(null, DiagnosticSeverity.Warning, "Type has no documentation.", null)));
+        Assert.False(ignore.Matches(new Diagnostic(null, DiagnosticSeverity.None, warning.Description, null)));
+        ignore.RightValue.Target = "::Demo";
+        ignore.RightOperator.StoredValue = OperatorFilterNode.Operator.Prefix;
+        Assert.False(ignore.Matches(warning));
+    }
+
+    [Fact]
+    public void Workspace_SavesAndLoadsItsModelAsAPsiFile()
+    {
+        DirectoryInfo folder = Directory.CreateTempSubdirectory();
+        try
+        {
+            var registry = new CoreTypeRegistry();
+            registry.Entries.Add(ErrorFactory2.ConvertNamespace(EnumUnit(0, 2), FilePath.Parse("/src/Color.cs")));
+            var workspace = new Workspace();
+            workspace.FilePath.Target = FilePath.Parse(Path.Combine(folder.FullName, "demo.psi"));
+            workspace.Description.Target = "Demo model";
+            workspace.Options.Target = registry;
+            workspace.Save(true);
+
+            Workspace loaded = Workspace.Load(FilePath.Parse(Path.Combine(folder.FullName, "demo.psi")), false);
+            Assert.Equal("Demo model", loaded.Description.Target);
+            HeaderNode header = Assert.Single(loaded.Options.Target.Entries);
+            Assert.Equal("/src/Color.cs", header.Signature.Target.ToString());
+            var declaration = Assert.IsType<OverloadSet2>(Assert.Single(header.Modifiers.Target.Items));
+            Assert.Equal(new[] { 0, 2 }, declaration.Overloads.Select(item => item.IntValue.Value));
+
+            FilePath api = FilePath.Parse(Path.Combine(folder.FullName, "demo.api"));
+            Assert.Contains("cannot load API", Assert.ThrowsAny<Exception>(() => Workspace.Load(api, false)).ToString());
+            Assert.Equal("Demo model", Workspace.Load(api, true).Description.Target);
+            File.WriteAllText(Path.Combine(folder.FullName, "bad.psi"), "not a model");
+            Assert.Contains("not a PSI file", Assert.ThrowsAny<Exception>(() => Workspace.Load(FilePath.Parse(Path.Combine(folder.FullName, "bad.psi")), false)).ToString());
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void ProjectFile_LoadsProjectsFiltersAndIgnoreRules()
+    {
+        DirectoryInfo folder = Directory.CreateTempSubdirectory();
+        try
+        {
+            string path = Path.Combine(folder.FullName, "demo.xml");
+            File.WriteAllText(path, @"<codex format=""1"">
+  <global><ignore message=""Type has no documentation."" node=""::Demo.Model""/></global>
+  <project name=""Demo"" tag=""demo"" psi=""demo.psi"">
+    <project-id guid=""0f8fad5b-d9cb-469f-a165-70867728950e"" major=""2""/>
+    <input default=""Exclude""><include><filter prefix=""*.cs""/></include></input>
+  </project>
+</codex>");
+            var file = new ProjectFile();
+            file.LoadFile(FilePath.Parse(path));
+
+            Workspace project = Assert.Single(file.Projects);
+            Assert.Equal("Demo", project.Owner.Target);
+            Assert.Equal(2, project.ProjectId.Target.Version.Target.Major.StoredValue);
+            Assert.Equal(FilterResult.Include, project.MainProject.Target.Evaluate(FilePath.Parse("Color.cs")));
+            Assert.Equal(FilterResult.Exclude, project.MainProject.Target.Evaluate(FilePath.Parse("notes.txt")));
+
+            var documented = new Diagnostic(null, DiagnosticSeverity.Suggestion, "Type has no documentation.", null);
+            Assert.False(file.IsIgnored(documented));
+            var registry = new CoreTypeRegistry();
+            registry.Entries.Add(ErrorFactory2.ConvertNamespace(EnumUnit(RenderFlags.Public, new[] { "None" }, new long[] { 0 }), FilePath.Parse("/src/Color.cs")));
+            var diagnostics = new DiagnosticCollector();
+            ExceptionDocumentation2.Instance.Analyze(registry, diagnostics);
+            Assert.True(file.IsIgnored(Assert.Single(diagnostics.AllResults)));
+        }
+        finally
+        {
+            folder.Delete(true);
+        }
     }
 }

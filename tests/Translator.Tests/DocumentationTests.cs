@@ -1,0 +1,86 @@
+using Xunit;
+
+public class DocumentationTests
+{
+    private static string Emit(SymbolNode node)
+    {
+        var stream = new MemoryTextStream(256L);
+        var code = new CodeWriter(stream, 100, "  ", FormatOptions.None);
+        node.Emit(code, new ScopedSettings());
+        code.Flush();
+        return stream.ToString();
+    }
+
+    private static DocBlockContent Block(string text)
+    {
+        var inlines = new ArrayList<InlineNode2>(1);
+        inlines.Add(new TextNode2(text));
+        var paras = new ArrayList<ParaNode>(1);
+        paras.Add(new ParaNode(inlines));
+        return new DocBlockContent(paras);
+    }
+
+    [Fact]
+    public void DocComment_EmitsSummaryAndParam()
+    {
+        var parameters = new ArrayList<ParamNode>(1);
+        parameters.Add(new ParamNode(new MethodName("a"), Block("The first.")));
+        string text = Emit(new DocComment(Block("Adds two numbers."), null, null, parameters));
+
+        Assert.Equal("<summary>\n  Adds two numbers.\n</summary>\n<param name=\"a\">\n  The first.\n</param>", text.Replace("\r\n", "\n").TrimEnd());
+    }
+
+    [Fact]
+    public void XmlDocFormatter_RewrapsLongSummary()
+    {
+        string text = "class A\n{\n    /// <summary>one two three four five six seven eight nine ten</summary>\n    void F() { }\n}";
+        string result = new XmlDocFormatter().FormatFile("a.cs", text, 30);
+
+        Assert.Contains("    /// <summary>\n    ///   one two three four\n    ///   five six seven eight\n    ///   nine ten\n    /// </summary>\n    void F() { }", result.Replace("\r\n", "\n"));
+    }
+
+    [Fact]
+    public void XmlDocFormatter_LeavesFileWithoutDocAlone()
+    {
+        Assert.Null(new XmlDocFormatter().FormatFile("a.cs", "class A { }", 100));
+    }
+
+    [Fact]
+    public void DocumentationPathOptions_RequireAntoraYml()
+    {
+        var errors = new ErrorCollector();
+        new DocumentationPathOptions().ValidateOptions(errors);
+
+        // Only antora.yml is required; the document index and root may both be left out.
+        Assert.Equal(1, errors.Count);
+        Assert.Equal("PathAntoraYml", errors.GetPath(0));
+    }
+
+    [Fact]
+    public void AsciidocVisitor_WritesParagraphAndEscapedListingInTableCell()
+    {
+        var stream = new MemoryTextStream(256L);
+        var code = new CodeWriter(stream, 100, "  ", FormatOptions.None);
+        var section = new SectionNode();
+        var para = new ParagraphNode();
+        para.Add(new TextNode { Text = "Use the option." });
+        section.Add(para);
+        section.Add(new MonospaceNode { Text = "a|b" });
+
+        section.Accept(new AsciidocVisitor(code, null, null, null, null, null, true), null);
+        code.Flush();
+
+        Assert.Contains("Use the option.", stream.ToString());
+        Assert.Contains("----\na\\|b\n----", stream.ToString().Replace("\r\n", "\n"));
+    }
+
+    [Fact]
+    public void AsciidocWriter_CrossReference()
+    {
+        var stream = new MemoryTextStream(64L);
+        var code = new CodeWriter(stream, 100, "  ", FormatOptions.None);
+        new AsciidocWriter2(code).WriteCrossReference("id", "text", BlockKind.None);
+        code.Flush();
+        Assert.Equal("<<id,text>>", stream.ToString());
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using Xunit;
+
+public class RunTests
+{
+    // Without the product's key in the environment the command ends with the licence's own error.
+    [Fact]
+    public void RunWithoutLicenceKeyFails()
+    {
+        TextWriter error = Console.Error;
+        var text = new StringWriter();
+        Console.SetError(text);
+        try
+        {
+            Assert.Equal(1, Program.Main(new[] { "run", "none.cfg", "job" }));
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        Assert.Contains("No licence key to unlock domain 'solvedex_3d'.", text.ToString());
+    }
+
+    // Behind the licence check and the script (the config grammar and the operation types'
+    // constraints are licence resources): a sequence that copies a file and checksums the copy.
+    [Fact]
+    public void RunCopiesAFileAndChecksumsTheCopy()
+    {
+        string dir = Directory.CreateTempSubdirectory("run").FullName;
+        string source = Path.Combine(dir, "a.txt"), target = Path.Combine(dir, "out", "a.txt");
+        File.WriteAllText(source, "copy me");
+        var job = new SequentialOperation("job");
+        job.AddOperation(Operation.CreateCopy(FilePath.Parse(source), FilePath.Parse(target), manyFiles: false));
+        job.AddOperation(Operation.CreateChecksum(FilePath.Parse(target)));
+
+        Assert.Equal(0, Program.Run(job));
+
+        Assert.Equal("copy me", File.ReadAllText(target));
+        string md5 = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(source)));
+        Assert.Equal(md5 + " *a.txt", File.ReadAllText(Path.Combine(dir, "out", "a.md5")).Trim(), ignoreCase: true);
+        Directory.Delete(dir, true);
+    }
+}

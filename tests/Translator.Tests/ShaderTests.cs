@@ -1,0 +1,19 @@
+using System;
+using Xunit;
+
+public class ShaderTests
+{
+    // Generate() itself needs a CodeLibrary, whose built-in types parse their names with the
+    // licence-locked grammar; the unit step of the driver runs without it.
+    [Fact]
+    public void VisitUnit_SkipsSystemUnitsAndRejectsAUnitThatNoStageMappingOwns()
+    {
+        var writer = new GlslShaderWriter { Stages = new NameMapping[0] };
+        var declaration = new ParameterList(RenderFlags.None, new MethodName("Gpu"), null, new ArrayList<AttributeSymbol>(1), new ArrayList<ParameterSymbol>(1));
+
+        writer.Visit(new CodeUnit(null, new QualifiedName(false, "System", "Shaders"), declaration), null);
+        var error = Assert.ThrowsAny<Exception>(() => writer.Visit(TranslatorModelTests.EnumUnit(1), null));
+
+        Assert.Equal("Bad declaration name: Demo.Model.Color", error.Message);
+    }
+}
