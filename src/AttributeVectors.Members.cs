@@ -10,9 +10,6 @@ internal sealed partial class DoubleVec3
     public void Set(int index, Vector3 value) => SetVector(index, value);
 
     public void Set(int index, double x, double y, double z) => SetVector(index, x, y, z);
-
-    /// <summary>Stores a single-precision vector (MeshBuilder passes its positions so).</summary>
-    public void SetVec3(int index, Vector32 value) => SetVector(index, value.X, value.Y, value.Z);
 }
 
 internal sealed partial class DoubleVec2
@@ -23,9 +20,6 @@ internal sealed partial class DoubleVec2
 internal sealed partial class FloatVec3
 {
     public void Set(int index, float x, float y, float z) => SetVec3(index, x, y, z);
-
-    /// <summary>Stores a double-precision vector, rounded to floats (MeshBuilder's normals).</summary>
-    public void SetVector(int index, Vector3 value) => SetVec3(index, (float)value.X, (float)value.Y, (float)value.Z);
 }
 
 internal sealed partial class IntVec3

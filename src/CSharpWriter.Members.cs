@@ -10,12 +10,79 @@ internal sealed partial class CSharpWriter
     /// </summary>
     private static readonly object ParameterContext = new object();
 
+    private CSharpTokens tokens;
+
+    /// <summary>
+    /// The source writer as the C# writer calls it (see <see cref="CSharpTokens"/>).
+    /// </summary>
+    private new CSharpTokens Writer2 => tokens ??= new CSharpTokens(base.Writer2);
+
     /// <summary>
     /// Writes a name as a documentation cref takes it: qualified, without the leading "::".
     /// </summary>
     void writeQualifiedName(Context name)
     {
         string text = name.ToString();
-        Writer2.WriteText(text.StartsWith("::") ? text.Substring(2) : text);
+        Writer2.Write(text.StartsWith("::") ? text.Substring(2) : text);
+    }
+
+    /// <summary>
+    /// The C# writer's calls on the source writer. Write puts a token on the current line (the
+    /// C++ writers' Write ends the line); after an opening brace or a constructor's parameter list,
+    /// Append() starts the indented lines of the body or of the ": base(...)" clause, and Indent()
+    /// ends them again before the closing brace.
+    /// </summary>
+    private sealed class CSharpTokens
+    {
+        private readonly SourceWriter writer;
+
+        public CSharpTokens(SourceWriter writer)
+        {
+            this.writer = writer;
+        }
+
+        public static implicit operator SourceWriter(CSharpTokens tokens) => tokens.writer;
+
+        public int Indentation
+        {
+            get { return writer.IndentLevel; }
+            set { writer.IndentLevel = value; }
+        }
+
+        public bool SuppressFormatting => writer.SuppressWrap;
+
+        public void Write(string text) => writer.WriteText(text);
+
+        public void Append(string text, bool breakable = false) => writer.Append(text, breakable);
+
+        public void Append() => writer.Indent();
+
+        public void Append(bool soft) => writer.SpaceIfNeeded(soft);
+
+        public void Append(int level) => writer.MarkBreak(level);
+
+        public void Space() => writer.Space();
+
+        public void NewLine() => writer.FlushPending();
+
+        public void EndLine() => writer.EndLine();
+
+        public void OpenBrace() => writer.BeginBraceGroup();
+
+        public void OpenBracket() => writer.BeginBracketGroup();
+
+        public void OpenParen() => writer.BeginParenGroup();
+
+        public void Close() => writer.EndGroup();
+
+        public void Indent() => writer.Outdent();
+
+        public void Indent(bool spaced) => writer.BeginAngleGroup(spaced);
+
+        public void Indent(string prefix, bool append) => writer.PushPrefix(prefix, append);
+
+        public void Undent() => writer.PopPrefix();
+
+        public void Undent(string text, bool breakable) => writer.Append(text, breakable);
     }
 }

@@ -18,10 +18,13 @@ internal abstract class CopyableTransform : SerializableBase, ICopyable
 
     public override int GetHashCode() => GetType().GetHashCode();
 
-    /// <summary>This transform followed by <paramref name="other"/>; an identity adds nothing.</summary>
+    /// <summary>
+    /// This transform followed by <paramref name="other"/>; an identity adds nothing, and an equal
+    /// transform (FindTransform meets one operation as both its horizontal and vertical part) is merged once.
+    /// </summary>
     public virtual ICopyable Merge(ICopyable other)
     {
-        if (other == null || other is IdentityTransform)
+        if (other == null || other is IdentityTransform || Equals(other))
         {
             return this;
         }

@@ -82,7 +82,7 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
         {
             string key = s.GetString();
             string value = s.GetString();
-            _dictionary.SetValue(key, value);
+            Set(key, value);
         }
         return this;
     }

@@ -253,7 +253,8 @@ internal enum SlotKind {
     AltitudeAgl = 9,
     AltitudeMsl = 10,
     Height = 11,
-    Key = 12,
+    // The time column of a trajectory layout.
+    Key = Time,
 }
 internal interface IVectorValue<T0> : IBoundedReference, IReadOnlyReference, IMatchTest<T0> where T0 : struct {
     IVectorValue<T0> AppendAll(ISequence<T0> p0);

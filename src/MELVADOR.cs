@@ -519,7 +519,7 @@ internal sealed partial class DatasetFileCache : DisposableBase, FlushTarget
     [Configure]
     public static DatasetFileCache OpenOrCreate(FilePath path, long stamp = 0L)
     {
-        if (!PathExtensions.IsDirectory(path))
+        if (!PathExtensions.IsFile(path))
         {
             return Create(path, stamp);
         }

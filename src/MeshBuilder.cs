@@ -117,13 +117,13 @@ internal sealed class MeshBuilder
     public Mesh BuildMesh()
     {
         Mesh mesh = new Mesh(this.count);
-        FloatVec3 normalAttribute;
-        DoubleVec3 positionAttribute;
+        DoubleVec3 normalAttribute;
+        FloatVec3 positionAttribute;
         FloatVec3 tangentAttribute;
         FloatVec3 bitangentAttribute;
         LongScalar colorAttribute = (LongScalar)(this.colors.Length > 0 ? mesh.AddAttribute(VertexAttribute.Color) : null);
-        positionAttribute = (DoubleVec3)(this.positions.Length > 0 ? mesh.AddAttribute(VertexAttribute.Position) : null);
-        normalAttribute = (FloatVec3)(this.normals.Length > 0 ? mesh.AddAttribute(VertexAttribute.Normal) : null);
+        positionAttribute = (FloatVec3)(this.positions.Length > 0 ? mesh.AddAttribute(VertexAttribute.Normal) : null);
+        normalAttribute = (DoubleVec3)(this.normals.Length > 0 ? mesh.AddAttribute(VertexAttribute.Position) : null);
         tangentAttribute = (FloatVec3)(this.tangents.Length > 0 ? mesh.AddAttribute(VertexAttribute.Tangent) : null);
         bitangentAttribute = null;
         FloatVec2 texCoordAttribute = (FloatVec2)(this.texCoords.Length > 0 ? mesh.AddAttribute(VertexAttribute.TexCoord) : null);

@@ -162,9 +162,9 @@ internal partial struct MethodName : System.IEquatable<MethodName>, System.IComp
 
     [Factory]
     public static MethodName FromName(string text) { 
-        // The text must pass the grammar's "id" rule, or Check stops here before a name is built.
+        // The text must pass the grammar's "id" rule, or ThrowOnError stops here before a name is built.
         // Operator spellings contain a space, so they come from FromOperator instead.
-        ParserExtensions.Parse((CodeUnit.Grammar.GetInstance().GetRule("id")), text).Check(); 
+        ParserExtensions.Parse((CodeUnit.Grammar.GetInstance().GetRule("id")), text).ThrowOnError(); 
         return (new MethodName(text)); 
     }
     

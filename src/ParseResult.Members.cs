@@ -10,7 +10,4 @@ internal sealed partial class ParseResult
             throw status.ToException("ParserExtensions.Parse", "Parse error");
         }
     }
-
-    /// <summary>Same as <see cref="ThrowOnError"/>.</summary>
-    public void Check() => ThrowOnError();
 }

@@ -523,11 +523,13 @@ internal enum WriteMode2 : int
     Read = 3,
     Write = 4,
     Create = 5,
-    ReadWrite = 6,
+    /// <summary>A page made fresh in memory (a new index node): like Create, nothing is loaded.</summary>
+    ReadWrite = Create,
     Load = 7,
     Lookup = 8,
     MayLock = 9,
-    MustLock = 10,
+    /// <summary>The page cache's name for Create: the slot is taken without loading a page.</summary>
+    MustLock = Create,
     Probe = 11,
 }
 

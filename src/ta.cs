@@ -77,7 +77,9 @@ internal sealed class ta : GeneratorBase
                     markup.Scope = Scope;
                     markup.Header = Scope.CreateHeader(Path.GetFileName(fileName));
                     markup.Style = this;
-                    e.Accept(markup, null);
+                    // VisitedToken makes the type write its whole file: header comment, usings and
+                    // namespace, with the type inside.
+                    e.Accept(markup, CSharpWriter.VisitedToken);
                 }
                 text = writer.ToString();
             }

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 public class DocumentationTests
@@ -31,6 +32,38 @@ public class DocumentationTests
     }
 
     [Fact]
+    public void DocNodes_EmitNumberedListAndSeeReference()
+    {
+        var items = new ArrayList<DocBlockContent>(2);
+        items.Add(Block("one"));
+        items.Add(Block("two"));
+
+        Assert.Equal("<list type=\"number\">\n  <item>\n    one\n  </item>\n  <item>\n    two\n  </item>\n</list>", Emit(new ListNode(items, true)).Replace("\r\n", "\n").TrimEnd());
+        Assert.Equal("<see cref=\"Demo.Foo\"/>", Emit(new SeeNode(new MemberRefNode(new QualifiedName(false, "Demo", "Foo")))));
+    }
+
+    [Fact]
+    public void AsciidocPageWriter_WritesOnePagePerTypeWithTitleAndDeclaration()
+    {
+        var foo = new ClassSymbol2();
+        foo.Name.Target = "Foo";
+        foo.Modifiers.Value = Modifiers.Public;
+        var header = new HeaderNode();
+        header.Modifiers.Target.Names.Target = (Context)"Demo";
+        header.Modifiers.Target.Items.Add(foo);
+        new CoreTypeRegistry().Entries.Add(header);
+        DirectoryInfo folder = Directory.CreateTempSubdirectory();
+
+        var titles = new AsciidocPageWriter(type => true).WritePages(new DeclarationBase[] { foo }, FilePath.Parse(folder.FullName));
+
+        Assert.Equal("Foo", titles["Demo.Foo"]);
+        string page = File.ReadAllText(Path.Combine(folder.FullName, "Demo.Foo.adoc")).Replace("\r\n", "\n");
+        Assert.StartsWith("= Foo\n\n== Description\n", page);
+        Assert.Contains("`class` `*Demo.Foo*`", page);
+        folder.Delete(true);
+    }
+
+    [Fact]
     public void XmlDocFormatter_RewrapsLongSummary()
     {
         string text = "class A\n{\n    /// <summary>one two three four five six seven eight nine ten</summary>\n    void F() { }\n}";
@@ -40,9 +73,10 @@ public class DocumentationTests
     }
 
     [Fact]
-    public void XmlDocFormatter_LeavesFileWithoutDocAlone()
+    public void XmlDocFormatter_LeavesFilesWithoutOrWithBrokenDocAlone()
     {
         Assert.Null(new XmlDocFormatter().FormatFile("a.cs", "class A { }", 100));
+        Assert.Null(new XmlDocFormatter().FormatFile("a.cs", "class A\n{\n    /// <summary>open\n    void F() { }\n}", 100));
     }
 
     [Fact]

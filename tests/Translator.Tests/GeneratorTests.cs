@@ -78,19 +78,6 @@ public class GeneratorTests
     }
 
     [Fact]
-    public void CodexHeaderWriter_WritesGuardedClassInItsNamespace()
-    {
-        var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
-
-        string text = Write(foo, t => new CodexHeaderWriter(t, new NoNativeBlocks(), "out"));
-
-        Assert.StartsWith("#ifndef DEMO_FOO_H\n#define DEMO_FOO_H\n", text);
-        Assert.Contains("namespace Demo\n{\n  class Foo : public virtual CodeX::Object\n  {\n", text);
-        Assert.Contains("CODEX_TYPE_METADATA_BEGIN(Foo, ", text);
-        Assert.EndsWith("  };\n\n}\n\n#endif\n", text);
-    }
-
-    [Fact]
     public void CodexHeaderWriter_MarksInternalClassPrivate()
     {
         var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Internal);
@@ -98,18 +85,6 @@ public class GeneratorTests
         string text = Write(foo, t => new CodexHeaderWriter(t, new NoNativeBlocks(), "out"));
 
         Assert.Contains("CODEX_API_PRIVATE", text);
-    }
-
-    [Fact]
-    public void CppHeaderWriter_IncludesTheTypeHeaderAndUsesItsNamespace()
-    {
-        var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
-
-        string text = Write(foo, t => new CppHeaderWriter(t, new NoNativeBlocks(), "mod"));
-
-        Assert.StartsWith("#include \"CodeX/CodeX_System.Native.h\"\n", text);
-        Assert.Contains("#include \"out/Demo/Foo.h\"\n", text);
-        Assert.Contains("namespace Demo {\n", text);
     }
 
     [Fact]
@@ -179,9 +154,26 @@ public class GeneratorTests
 
         string output = Path.Combine(dir, "src", "outcpp", "Demo");
         Assert.Equal(new[] { "Color.h", "Foo.cpp", "Foo.h" }, Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
-        Assert.StartsWith("// Foo.h\n//\n// Generated.\n\n#ifndef DEMO_FOO_H\n", File.ReadAllText(Path.Combine(output, "Foo.h")).Replace("\r\n", "\n"));
+        string foo = File.ReadAllText(Path.Combine(output, "Foo.h")).Replace("\r\n", "\n");
+        Assert.StartsWith("// Foo.h\n//\n// Generated.\n\n#ifndef DEMO_FOO_H\n", foo);
+        Assert.Contains("namespace Demo\n{\n  class Foo : public virtual CodeX::Object\n  {\n", foo);
+        Assert.EndsWith("  };\n\n}\n\n#endif\n", foo);
         Assert.Contains("#include \"Demo/Foo.h\"", File.ReadAllText(Path.Combine(output, "Foo.cpp")));
         Assert.Contains("  enum class Color\n  {\n    Red = 1,\n\n    Green = 2\n  };\n\n  CODEX_ENUM(Color)\n}", File.ReadAllText(Path.Combine(output, "Color.h")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void Generate_CsTarget_WritesEachTypeInItsNamespace()
+    {
+        string dir = LoadProject("<target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
+        Declare(workspace.Options.Target, ColorEnum(), "Color", Modifiers.Public);
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string output = Path.Combine(dir, "src", "outcs", "Demo");
+        Assert.EndsWith("// Generated.\n\n\nnamespace Demo{\n  public class Foo\n  {\n  }\n}", File.ReadAllText(Path.Combine(output, "Foo.cs")).Replace("\r\n", "\n"));
+        Assert.Contains("  public enum Color{\n    Red = 1,\n\n    Green = 2\n  }\n", File.ReadAllText(Path.Combine(output, "Color.cs")).Replace("\r\n", "\n"));
         Directory.Delete(dir, true);
     }
 

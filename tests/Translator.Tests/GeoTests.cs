@@ -388,4 +388,58 @@ public class GeoTests
         Assert.Equal(new LatLon(12.5, -45.25), LatLon.Serializer.Read(reader));
         Assert.True(GeoBox.Include(1, 2).ExtendTo(3, 4).Equals(GeoBox.Serializer.Read(reader)));
     }
+
+    [Fact]
+    public void FindTransform_UsesRegisteredDatumOperationsBothWaysAndRejectsAmbiguity()
+    {
+        var ed50 = new CoordinateSystem(new Datum(Ellipsoid.International1924, Meridian.Greenwich, "ED50"));
+        ICopyable helmert = ProjectionFactory.CreateHelmert(Ellipsoid.International1924, Ellipsoid.WGS84,
+            new Vector3(-87, -98, -121), Vector3.Zero, 0);
+        var registry = new GeoRegistry();
+        registry.Register("1", Authority.Epsg, new ToWgs84Transform(ed50, CoordinateSystem.WGS84, helmert, 1, Point2.Zero, Point2.Zero));
+        Assert.Same(helmert, registry.FindTransform(ed50, CoordinateSystem.WGS84));
+        ICopyable inverse = registry.FindTransform(CoordinateSystem.WGS84, ed50);
+        // Datum transforms take (latitude, longitude, height) and return (longitude, latitude, height).
+        Vector3 there = helmert.Transform(0.8, 0.1, 0);
+        Vector3 back = inverse.Transform(there.Y, there.X, there.Z);
+        Assert.Equal(0.1, back.X, 9);
+        Assert.Equal(0.8, back.Y, 9);
+        Assert.True(Math.Abs(there.Y - 0.8) > 1e-6);
+        registry.Register("2", Authority.Epsg, new ToWgs84Transform(ed50, CoordinateSystem.WGS84, helmert.Inverse(), 1, Point2.Zero, Point2.Zero));
+        Assert.Null(registry.FindTransform(ed50, CoordinateSystem.WGS84));
+    }
+
+    [Fact]
+    public void CoordinateSystem_DerivedSystemsKeepTheDatumAndDropWhatIsAsked()
+    {
+        CoordinateSystem face = CoordinateSystem.WGS84.WithProjection(Orientation.PositiveX);
+        Assert.True(face.IsProjected);
+        Assert.Same(CoordinateSystem.WGS84, face.WithoutProjection());
+        Assert.Same(CoordinateSystem.Empty, CoordinateSystem.Empty.WithProjection(Orientation.PositiveX));
+        CoordinateSystem plain = CoordinateSystem.WGS84.Normalize();
+        Assert.Null(plain.Name);
+        Assert.Null(plain.Geographic.Name);
+        Assert.Same(plain, plain.Normalize());
+        Assert.Same(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator.WithoutProjection());
+    }
+
+    [Fact]
+    public void InterpolatedTrajectory_InterpolatesStatesBetweenKnotsInTimeOrder()
+    {
+        var track = new InterpolatedTrajectory<AircraftState, StateVectorAccessor>();
+        Assert.True(track.Add(new AircraftState(0, 10, 20, 1000, 90)));
+        Assert.True(track.Add(new AircraftState(10, 12, 22, 3000, 90)));
+        Assert.Equal(2, track.PointCount);
+        // Altitudes go through the transform's vertical shift; without a transform they read 0.
+        Assert.Equal(0, track.GetStateAt(5).altitude);
+        AircraftState mid = track.GetStateAt(5, GeocentricTransform.WGS84);
+        Assert.Equal(11, mid.latitude, 6);
+        Assert.Equal(21, mid.longitude, 6);
+        Assert.Equal(2000, mid.altitude, 3);
+        // Interpolation is cubic: with only two knots it eases in, so a quarter of the way is not a quarter of the change.
+        Assert.Equal(10.3125, track.GetCoordinateAt(2.5).Latitude, 6);
+        Assert.Equal(1, track.FindIndex(10));
+        Assert.Equal(0, track.FindIndex(3));
+        Assert.Equal(10, track.TimeRange.Length, 9);
+    }
 }

@@ -45,7 +45,7 @@ public class GrammarTests
         Assert.Equal(4, digit.Source.Start);
         Assert.Equal(new[] { "'0'..'9'" }, digit.ExpectedItems);
         Assert.Equal("list", ((ParseDiagnostic)found[1]).Symbol);
-        Assert.ThrowsAny<Exception>(() => result.Check());
+        Assert.ThrowsAny<Exception>(() => result.ThrowOnError());
     }
 
     [Fact]

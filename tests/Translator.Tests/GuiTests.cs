@@ -27,4 +27,62 @@ public class GuiTests
         Assert.True(CharCategories.Is('\u0301', CharClassFlags.Mark));
         Assert.False(CharCategories.Is('a', CharClassFlags.All & ~CharClassFlags.Letter));
     }
+
+    /// <summary>A font image: one record row (values as darkness), its glyph below, then the trailer bytes.</summary>
+    private static ColorBuffer FontImage(int advance, int[] trailer)
+    {
+        ColorBuffer image = ColorBuffer.Create(16, 4);
+        image.FillRect(0, 0, 16, 4, PackedColor.FromBytes(255, 255, 255));
+        void Put(int x, int y, int v) => image.SetPixel(x, y, PackedColor.FromBytes(255 - v, 255 - v, 255 - v));
+        int[] record = { 1, 1, advance, 0, 0, 0, 'A' };
+        for (int i = 0; i < record.Length; i++)
+            Put(i, 0, record[i]);
+        Put(0, 1, 255);
+        for (int i = 0; i < trailer.Length; i++)
+            Put((1 + i) % 16, 2 + (1 + i) / 16, trailer[i] & 0xFF);
+        return image;
+    }
+
+    private static readonly int[] Trailer = { 1, 1, 2, 10, 8, 2, 0, 0xFF, 0xFF, 0xFF, 0xFF, 3, 0, 'A', 0, 'A', 0, 0, 0, 3, 255 };
+
+    [Fact]
+    public void PixelFont_LoadsGlyphsMetricsAndKerning()
+    {
+        PixelFont font = PixelFont.Load(FontImage(2, Trailer));
+        Assert.Equal(8, font.Ascent2);
+        Assert.NotNull(font.GetGlyph('A'));
+        Assert.Null(font.GetGlyph('B'));
+        // Tracking -1 means no tracking: the advance is the kerning pair alone (then from the cache).
+        Assert.Equal(3, font.GetAdvance('A', 'A'));
+        Assert.Equal(3, font.GetAdvance('A', 'A'));
+        Assert.Equal(0, font.GetAdvance('A', 'B'));
+    }
+
+    [Fact]
+    public void PixelFont_RejectsInkWiderThanTheAdvanceAndABadTrailer()
+    {
+        Assert.Throws<ArchiveIoException>(() => PixelFont.Load(FontImage(0, Trailer)));
+        int[] bad = (int[])Trailer.Clone();
+        bad[2] = 3;
+        // A bad trailer is caught inside Load and reported as impossible.
+        Assert.Throws<BadStateException>(() => PixelFont.Load(FontImage(2, bad)));
+    }
+
+    [Fact]
+    public void TreeItem_FindsByValueAndPath_AndRemovalDetaches()
+    {
+        TreeItem root = new TreeItem("root"), a = new TreeItem("a", null, 1), b = new TreeItem("b", null, 2), c = new TreeItem("c", null, 3);
+        root.Children.Add(a);
+        root.Children.Add(b);
+        b.Children.Add(c);
+        Assert.Same(c, root.FindByValue(3));
+        Assert.Null(root.FindByValue(4));
+        TreePath path = new TreePath(new TreePath(null, null, 1), null, 0);
+        Assert.Same(c, root.FindByPath(path));
+        Assert.Null(root.FindByPath(new TreePath(null, null, 2)));
+        Assert.Equal(2, path.ToSegments().Length);
+        b.Children.RemoveAt(0);
+        Assert.Null(c.parent);
+        Assert.Null(root.FindByValue(3));
+    }
 }

@@ -259,4 +259,69 @@ public class HeightmapTests
         }
         Assert.True(System.IO.File.Exists(path.ToString()));
     }
+
+    [Fact]
+    public void DatasetInfo_CountsRealChangesMergesAndRoundTripsInBinary()
+    {
+        var info = new DatasetInfo().Set("Name", "A").Set("Name", "A").Set("Owner", "me");
+        Assert.Equal(2, info.ChangeCount);
+        Assert.Equal("A", info.Lookup("Name"));
+        info.Set("Owner", null);
+        Assert.Null(info.Lookup("Owner"));
+        Assert.Equal("x", info.Lookup("Owner", "x"));
+        var merged = new DatasetInfo().Set("Extra", "1").Merge(info);
+        Assert.Equal("A", merged.Lookup("Name"));
+        var output = new MemoryDataStream(256);
+        new BinaryStream2(output).WriteObject(merged);
+        var back = (DatasetInfo)new BinaryStream2(MemoryDataStream.FromBytes(output.Buffer.Flip().ToArray())).ReadObject();
+        Assert.True(back.Equals(merged));
+        Assert.False(back.Equals(info));
+    }
+
+    [Fact]
+    public void MaterialPalette_MixesKeyColoursByWeight()
+    {
+        var palette = new MaterialPalette();
+        long red = PackedColor.FromBytes(255, 0, 0);
+        palette.SetKey(new MaterialKey(3, red, 0, 1, 1));
+        Assert.Equal(red, palette.MixColor(MaterialMath.ReplicateByte(3)));
+        Assert.Equal(0L, palette.MixColor(0L));
+        MaterialPalette standard = MaterialPalette.CreateDefault();
+        Assert.Equal(PackedColor.FromPaletteIndex(7), standard.MixColor(MaterialMath.ReplicateByte(7)));
+    }
+
+    [Fact]
+    public void Brushes_PaintUniformRadialAndMergedLayersIntoATarget()
+    {
+        var target = new RenderTarget(5, 5, BufferOptions.All);
+        Brush.CreateUniform(new Sample(123), BufferOptions.Elevation).Paint(null, target);
+        Assert.Equal(123, target.Canvas.GetCellAt(4, 0).Elevation);
+        // A radial brush writes only coverage, falling off from the centre; with an inner radius of
+        // one half the centre cell is full and the corners are empty.
+        ILayerState radial = Brush.CreateRadial(5, 1, 0.5);
+        radial.Paint(null, target);
+        Assert.Equal(One, target.Canvas.GetCellAt(2, 2).Coverage);
+        Assert.Equal(0, target.Canvas.GetCellAt(0, 0).Coverage);
+        Assert.Equal(123, target.Canvas.GetCellAt(2, 2).Elevation);
+        // Merged brushes paint in sequence, so the second wins where both write.
+        Brush.CreateUniform(new Sample(1), BufferOptions.Elevation).Merge(Brush.CreateUniform(new Sample(2), BufferOptions.Elevation)).Paint(null, target);
+        Assert.Equal(2, target.Canvas.GetCellAt(1, 1).Elevation);
+        RenderTarget region = Brush.CreateUniform(Sample.Full, BufferOptions.Elevation).ToRegion(3, 2);
+        Assert.Equal(3, region.Canvas.Width3);
+        Assert.Equal(2, region.Canvas.Height3);
+    }
+
+    [Fact]
+    public void NoiseLayer_IsDeterministicSmoothAndFadesCoverageOnlyWhenAsked()
+    {
+        ILayerCanvas noise = new NoiseLayer(64, 64, BufferOptions.Elevation | BufferOptions.Texture);
+        Sample a = noise.GetAt(10, 20);
+        Assert.Equal(a, noise.GetAt(10, 20));
+        Assert.InRange(a.Elevation, 0, One);
+        // Without the coverage channel the alpha stays 1, so every sample is fully covered.
+        Assert.Equal(One, a.Coverage);
+        Assert.InRange(Math.Abs(noise.GetAt(11, 20).Elevation - a.Elevation), 0, One / 10);
+        Assert.NotEqual(a.Elevation, noise.GetAt(40, 50).Elevation);
+        Assert.Equal(BufferOptions.Elevation | BufferOptions.Texture, noise.Options);
+    }
 }

@@ -158,4 +158,128 @@ public class StreamsTests
         BinaryStream entry = IOUtils.OpenZipEntry(archive, "b.txt");
         Assert.Equal("second entry", System.Text.Encoding.ASCII.GetString(U(entry.ToBuffer().ToArray())));
     }
+    private static FilePath P(string text) => FilePath.Parse(text);
+
+    [Fact]
+    public void FilePathsCombineRelateAndMatch()
+    {
+        Assert.Equal("/a/b/c/d.txt", FilePath.Combine(P("/a/b/"), P("c/d.txt")).ToString());
+        Assert.Equal("/a/b", P("/a/b/c.txt").GetParent().ToString());
+        Assert.Equal("c/d.txt", P("/a/b/c/d.txt").GetRelative(P("/a/b/")).ToString());
+        Assert.Equal("x/z.png", P("x/y.txt").ChangeExtension("z.png").ToString());
+        Assert.True(FilePath.MatchesPattern("*.t?t", "A.TXT"));
+        Assert.False(FilePath.MatchesPattern("*.t?t", "A.TXT", false));
+        Assert.StartsWith("file:", P("/tmp/a.txt").ToFileUri());
+    }
+
+    [Fact]
+    public void MemoryFileSystemServesAddedFilesReadOnly()
+    {
+        var fs = new MemoryFileSystem("/mem");
+        fs.AddFile(P("/mem/dir/a.txt"), ByteBuffer.WrapBytes(new byte[] { 97, 98, 99 }));
+        Assert.True(fs.FileExists(P("/mem/dir/a.txt")));
+        Assert.True(fs.DirectoryExists(P("/mem/dir")));
+        Assert.Equal(new[] { P("/mem/dir/a.txt") }, fs.ListFiles(P("/mem/dir")));
+        FileHandle file = fs.OpenFile(P("/mem/dir/a.txt"), FileFlags.Read);
+        ByteBuffer buffer = ByteBuffer.Allocate(8);
+        Assert.Equal(2, file.Read(1, buffer));
+        Assert.Equal(98, buffer.GetByteAt(0));
+        Assert.Throws<ArchiveIoException>(() => fs.OpenFile(P("/mem/dir/b.txt"), FileFlags.Create));
+    }
+
+    [Fact]
+    public void VirtualFileSystemMapsOntoRealFolder()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        File.WriteAllText(Path.Combine(dir.FullName, "x.txt"), "xx");
+        var vfs = new VirtualFileSystem("v:", new[] { new VirtualPathMapping(P(dir.FullName + "/"), P("/data/"), VirtualPathUsage.Write) });
+        Assert.True(vfs.FileExists(P("v:/data/x.txt")));
+        Assert.True(vfs.DirectoryExists(P("v:/data")));
+        Assert.False(vfs.FileExists(P("/data/x.txt")));
+        FileHandle file = vfs.OpenFile(P("v:/data/new.bin"), FileFlags.Create);
+        file.Write(0, ByteBuffer.WrapBytes(new byte[] { 1, 2, 3 }));
+        file.Dispose();
+        Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dir.FullName, "new.bin")));
+        Assert.Equal(new[] { P("v:/data/new.bin"), P("v:/data/x.txt") }, vfs.ListFiles(P("v:/data/")));
+        Assert.True(vfs.DeleteFile(P("v:/data/x.txt")));
+        Assert.False(File.Exists(Path.Combine(dir.FullName, "x.txt")));
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void LocalFilesReadWriteAtPositionsAndPathHelpers()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath root = P(dir.FullName + "/");
+        FilePath file = root.Child("sub").Child("f.txt");
+        PathExtensions.CreateParentDirectory(file);
+        PathExtensions.WriteAllText(file, "hello world");
+        Assert.Equal("hello world", PathExtensions.ReadAllText(file));
+        FileHandle handle = LocalFileSystem.Instance.OpenFile(file, FileFlags.Write);
+        handle.Write(6, ByteBuffer.WrapBytes(new byte[] { 87 }));
+        handle.SetLength(8);
+        handle.Dispose();
+        Assert.Equal("hello Wo", File.ReadAllText(file.ToString()));
+        PathExtensions.CopyFileTo(file, root.Child("copy.txt"));
+        Assert.Equal(8, PathExtensions.GetLength(root.Child("copy.txt")));
+        Assert.Equal(3, PathExtensions.FindAll(root).Length);
+        Assert.True(PathExtensions.DeleteRecursive(root.Child("sub")));
+        Assert.False(Directory.Exists(Path.Combine(dir.FullName, "sub")));
+        dir.Delete(true);
+    }
+    [Fact]
+    public void ArchiveErrorsAreClassifiedByCode()
+    {
+        Assert.Equal(FileErrorCode.NotFound, ArchiveIoException.FromErrorCode("T", P("/x"), unchecked((int)0x80070002)).ErrorKind);
+        Assert.Equal(FileErrorCode.SharingViolation, ArchiveIoException.FromErrorCode("T", P("/x"), 32).ErrorKind);
+        Assert.Equal(FileErrorCode.DiskFull, ArchiveIoException.FromErrorCode("T", P("/x"), 112).ErrorKind);
+        ArchiveIoException unknown = ArchiveIoException.FromErrorCode("T", P("/x"), 999);
+        Assert.Equal(FileErrorCode.Unknown, unknown.ErrorKind);
+        Assert.Contains("3E7", unknown.Message, StringComparison.OrdinalIgnoreCase);
+        Assert.Equal(FileErrorCode.NotFound, ArchiveIoException.FromException("T", P("/x"), new FileNotFoundException("gone")).ErrorKind);
+        var stream = new MemoryDataStream(8);
+        stream.SwitchToRead();
+        Assert.Equal(FileErrorCode.NoWriteAccess, Assert.Throws<ArchiveIoException>(() => ArchiveIoException.ThrowIfCannotWrite(stream)).ErrorKind);
+    }
+
+    [Fact]
+    public void DataStreamReadsTypedValuesInItsByteOrder()
+    {
+        var stream = new MemoryDataStream(64);
+        stream.Endianness = ByteOrder.BigEndian;
+        stream.WriteInt16(0x0102);
+        stream.WriteInt32(-5);
+        stream.WriteInt64(1L << 40);
+        stream.WriteDouble(2.5);
+        stream.WriteInt32Array(new[] { 7, 8 }, 0, 2);
+        stream.SwitchToRead();
+        Assert.Equal(30, stream.Length);
+        stream.PushPosition();
+        Assert.Equal(1, stream.ReadUInt8());
+        stream.PopPosition();
+        Assert.Equal(0x0102, stream.ReadInt16());
+        Assert.Equal(-5, stream.ReadInt32());
+        Assert.Equal(1L << 40, stream.ReadInt64());
+        Assert.Equal(2.5, stream.ReadDouble());
+        int[] pair = new int[2];
+        stream.ReadInt32Array(pair, 0, 2);
+        Assert.Equal(new[] { 7, 8 }, pair);
+        Assert.Equal(FileErrorCode.EndOfStream, Assert.Throws<ArchiveIoException>(() => stream.ReadSByte()).ErrorKind);
+    }
+
+    [Fact]
+    public void ByteOrderMarkSelectsTextEncoding()
+    {
+        var stream = new MemoryDataStream(64);
+        Base85Encoding writer = stream.WriteByteOrderMark(TextEncoding.Utf8);
+        writer.Write("h\u00e9llo");
+        writer.Flush();
+        stream.SwitchToRead();
+        Assert.Equal(-17, stream.Buffer.GetByteAt(0));
+        Base85Encoding reader = stream.DetectEncoding();
+        Assert.Same(TextEncoding.Utf8, reader.Encoding);
+        Assert.Equal("h\u00e9llo", reader.ReadToEnd());
+        MemoryDataStream plain = MemoryDataStream.FromBytes(S(0xEF, 0x41));
+        Assert.Equal("\u00efA", plain.DetectEncoding(SingleByteEncoding.Windows1252).ReadToEnd());
+    }
 }
