@@ -44,5 +44,9 @@ internal partial struct Color
 
     public static int ToGamma(int value) => LinearToGamma(value);
 
-    public static int SrgbToLinear(int value) => GammaToLinear(value);
+    /// <summary>
+    /// The texel value of a stored channel in an sRGB texture: BlockCompressorBase fits sRGB blocks
+    /// on these values, and PackedColor.ToGamma turns decoded texels back into stored channels.
+    /// </summary>
+    public static int SrgbToLinear(int value) => LinearToGamma(value);
 }

@@ -442,4 +442,36 @@ public class GeoTests
         Assert.Equal(0, track.FindIndex(3));
         Assert.Equal(10, track.TimeRange.Length, 9);
     }
+
+    [Fact]
+    public void TryGetBounds_AcceptsOnlyScaleAndTranslateMatrices()
+    {
+        IOrigin world = RasterTransform.CreateFromExtent(-180, 90, 180, -90, 360, 180);
+        Assert.False(world.TryGetBounds(false, false, out _, out _));
+        Assert.True(world.TryGetBounds(false, true, out Point2 scale, out Point2 offset));
+        Assert.Equal(1, scale.X, 12);
+        Assert.Equal(-1, scale.Y, 12);
+        Assert.Equal(-180, offset.X, 12);
+        Assert.Equal(90, offset.Y, 12);
+        Assert.False(RasterTransform.Identity.TryGetBounds(true, true, out _, out _));
+        Assert.False(RasterTransform.CreateAffine(1, 0.5, 0, 0, 1, 0).TryGetBounds(true, true, out _, out _));
+        Assert.False(RasterTransform.CreateFromExtent(0, 0, 10, 20, 10, 10).TryGetBounds(false, true, out _, out _));
+    }
+
+    [Fact]
+    public void GeocentricTransform_GeoidGridShiftsHeightsBetweenVerticalReferences()
+    {
+        var range = new VerticalRange(-100, 100);
+        ILayerCanvas geoid = BaseLayer.Create(257).Georef(new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube())).Range(range)
+            .Constant(new Sample(range.ToIndex(30)), BufferOptions.Elevation);
+        GeocentricTransform wgs = GeocentricTransform.Create(Datum.Wgs84).SetGrids(geoid, null, false);
+        Assert.Equal(30, wgs.GetVerticalShift(new LatLon(10, 20), Corner.Geoid), 3);
+        Assert.Equal(0, wgs.GetVerticalShift(new LatLon(10, 20), Corner.None));
+        // A height above the geoid is 30 higher above the ellipsoid, and converting back restores it.
+        var onGeoid = new GeoPosition(new LatLon(10, 20), 100, Corner.Geoid);
+        GeoPosition onEllipsoid = onGeoid.Transform(wgs, Corner.None);
+        Assert.Equal(130, onEllipsoid.Height, 3);
+        Assert.Equal(100, onEllipsoid.Transform(wgs, Corner.Geoid).Height, 3);
+        Assert.Equal(Corner.Down, new GeoPosition(new LatLon(0, 0), 1, Corner.Up).SetVerticalReference(true).Vertical);
+    }
 }

@@ -181,4 +181,36 @@ public class ImagingTests
         long mid = PackedColor.Lerp(PackedColor.FromChannels(0, 0, 0, 0), PackedColor.FromChannels(1000, 2000, 3000, 4000), 0x8000);
         Assert.Equal(1000, PackedColor.GetGreen16(mid), 1.0);
     }
+
+    [Theory]
+    [InlineData("RGBA8888", 1)]
+    [InlineData("RGB565", 5)]
+    [InlineData("ARGB4444", 9)]
+    [InlineData("DXT1", 12)]
+    [InlineData("DXT5", 12)]
+    public void SampleLevel_PacksAndUnpacksTexels(string format, int tolerance)
+    {
+        ColorBuffer image = ColorBuffer.Create(8, 8);
+        for (int y = 0; y < 8; y++)
+            for (int x = 0; x < 8; x++)
+                image.SetPixel(x, y, PackedColor.FromBytes(x * 30, 80 + y, 100));
+        PixelFormat pixelFormat = format switch
+        {
+            "RGBA8888" => PixelFormat.Rgba8888,
+            "RGB565" => PixelFormat.Rgb565,
+            "ARGB4444" => PixelFormat.Argb4444,
+            "DXT1" => PixelFormat.Dxt1,
+            _ => PixelFormat.Dxt5,
+        };
+        SampleLevel level = pixelFormat.CreateLevel(8, 8, 0);
+        level.CopyRegion(image);
+        ColorBuffer back = ColorBuffer.Create(8, 8);
+        level.WriteRegion(back);
+        foreach (var (x, y) in new[] { (0, 0), (7, 0), (3, 5), (7, 7) })
+        {
+            long expected = image.GetPixel(x, y), actual = back.GetPixel(x, y);
+            Assert.InRange(PackedColor.GetRed8(actual) - PackedColor.GetRed8(expected), -tolerance, tolerance);
+            Assert.InRange(PackedColor.GetGreen8(actual) - PackedColor.GetGreen8(expected), -tolerance, tolerance);
+        }
+    }
 }

@@ -282,4 +282,23 @@ public class StreamsTests
         MemoryDataStream plain = MemoryDataStream.FromBytes(S(0xEF, 0x41));
         Assert.Equal("\u00efA", plain.DetectEncoding(SingleByteEncoding.Windows1252).ReadToEnd());
     }
+    [Fact]
+    public void DatasetFileCacheReopensByStampAndRejectsBadHeader()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath path = P(Path.Combine(dir.FullName, "cache.hgc"));
+        DatasetFileCache.OpenOrCreate(path, 5L).Dispose();
+        long length = new FileInfo(path.ToString()).Length;
+        DatasetFileCache cache = DatasetFileCache.Open(path, true);
+        Assert.Equal(5L, cache.Stamp);
+        Assert.True(cache.ReadOnly);
+        cache.Dispose();
+        cache = DatasetFileCache.OpenOrCreate(path, 6L);
+        Assert.Equal(6L, cache.Stamp);
+        cache.Dispose();
+        Assert.Equal(length, new FileInfo(path.ToString()).Length);
+        File.WriteAllBytes(path.ToString(), new byte[80]);
+        Assert.Throws<ArchiveIoException>(() => DatasetFileCache.Open(path));
+        dir.Delete(true);
+    }
 }
