@@ -174,7 +174,7 @@ internal sealed class ObjReader : MeshReaderBase
               {
                 materialPath = Source.Path.Parent().Combine(materialPath);
 
-                if (!PathExtensions.IsDirectory(materialPath))
+                if (!PathExtensions.IsFile(materialPath))
                   materialPath = null;
               }
               else

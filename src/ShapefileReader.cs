@@ -372,7 +372,7 @@ internal sealed class ShapefileReader : ShapeBase4
 			if ((isFile)) {
 				FilePath basePath = source.Path.RemoveExtension('.');
 				FilePath path = basePath.Append(".shx");
-				bool indexExists = PathExtensions.IsDirectory(path);
+				bool indexExists = PathExtensions.IsFile(path);
 				if ((indexExists)) {
 					BinaryStream stream = PathExtensions.OpenStream(path, FileFlags.Read, 65536);
 					try {
@@ -385,7 +385,7 @@ internal sealed class ShapefileReader : ShapeBase4
 				bool readProjection = ((flags & RouteKind.ReadProjection) != 0);
 				if ((readProjection)) {
 					path = basePath.Append(".prj");
-					bool projectionExists = PathExtensions.IsDirectory(path);
+					bool projectionExists = PathExtensions.IsFile(path);
 					if ((projectionExists)) {
 						try {
 							projection = CoordinateSystem.CreateCoordinateOperation(PathExtensions.ReadAllText(path, null, false), null, null).Crs;
@@ -398,7 +398,7 @@ internal sealed class ShapefileReader : ShapeBase4
 				bool readMetadata = ((flags & RouteKind.ReadMetadata) != 0);
 				if ((readMetadata)) {
 					path = basePath.Append(".dbf");
-					bool metadataExists = PathExtensions.IsDirectory(path);
+					bool metadataExists = PathExtensions.IsFile(path);
 					if ((metadataExists)) {
 						dbfStream = PathExtensions.OpenStream(path, FileFlags.Read, 65536);
 						ReadMetadataHeader(dbfStream);

@@ -213,4 +213,17 @@ public class ImagingTests
             Assert.InRange(PackedColor.GetGreen8(actual) - PackedColor.GetGreen8(expected), -tolerance, tolerance);
         }
     }
+
+    [Fact]
+    public void ImageDefaults_PicksFormatsBySignatureThenExtension()
+    {
+        Assert.Same(ImageDefaults.Bmp, ImageDefaults.FromHeader(new byte[] { 0x42, 0x4D, 0, 0 }, 4));
+        Assert.Same(ImageDefaults.Hdr, ImageDefaults.FromHeader(System.Text.Encoding.ASCII.GetBytes("#?RADIANCE\n"), 11));
+        Assert.Null(ImageDefaults.FromHeader(new byte[] { 1, 2, 3 }, 3));
+        // TGA has no signature: only its extension names it, for reading and for writing.
+        Assert.Same(ImageDefaults.Tga, ImageDefaults.FromExtension(FilePath.Parse("/x/a.TGA")));
+        Assert.IsType<TgaWriter>(ImageDefaults.Writer.CreateWriter(FilePath.Parse("/x/a.tga")));
+        Assert.Throws<System.ArgumentException>(() => ImageDefaults.Writer.CreateWriter(FilePath.Parse("/x/a.jpg")));
+        Assert.Throws<System.ArgumentException>(() => ImageDefaults.Default.CreateImage(DataSource.FromBytes(new sbyte[] { 1, 2, 3 }), Axes.Buffered));
+    }
 }

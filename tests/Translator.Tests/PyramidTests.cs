@@ -71,4 +71,27 @@ public class PyramidTests
         Assert.False(coverage.IsInside(1, 1));
         Assert.True(coverage.IsInside(5, 5));
     }
+
+    [Fact]
+    public void Dataset_CreatedOnDisk_ReopensWithItsLayout()
+    {
+        System.IO.DirectoryInfo dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            FilePath path = FilePath.Parse(System.IO.Path.Combine(dir.FullName, "a.pyramid"));
+            IPyramidDataset created = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithPadding(2).BuildFromDataset(path);
+            created.Flush();
+            created.Dispose();
+
+            IPyramidDataset opened = PixelPyramidBase.DatasetCache.Open(path, true);
+            Assert.Equal((1024, 256, 2), (opened.Width, opened.Top, opened.Left));
+            ColorBuffer tile = ColorBuffer.Create(256, 256);
+            Assert.Equal(Result.Nothing, opened.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), tile));
+            opened.Dispose();
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
 }

@@ -251,8 +251,9 @@ public class RuntimeTests
         Assert.True(queued.IsEmpty);
         int total = 0;
         var jobs = (JobFactory<int>)JobFactory<int>.Create(x => System.Threading.Interlocked.Add(ref total, x), "add");
-        Assert.True(jobs.Schedule(5).WaitUntilDone(5000));
-        Assert.Equal(5, total);
+        jobs.Schedule(5);
+        // WaitUntilDone counts an item that isn't tracked yet as done, so the sum is awaited instead.
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref total) == 5, 5000));
     }
 
     [Fact]
@@ -286,6 +287,35 @@ public class RuntimeTests
         FilePath file = dump.WriteDumpFile(FilePath.Parse(dir.FullName));
         Assert.True(System.IO.File.Exists(file.ToString()));
         Assert.True(new System.IO.FileInfo(file.ToString()).Length > 20);
+        dir.Delete(true);
+    }
+    [Fact]
+    public void LicenceGateBlocksModuleStartWithoutKey()
+    {
+        string digits = new string('7', 100);
+        Assert.Equal(digits, LicenceDomain.NormalizeKey(digits.Insert(50, " \n").Insert(10, " ")));
+        Assert.Null(LicenceDomain.NormalizeKey(new string('7', 99)));
+        Assert.False(LicenceDomain.Instance.HasValidKey());
+        Assert.ThrowsAny<TinmanException>(() => LicenceDomain.Instance.RequireUnlocked());
+        Assert.ThrowsAny<TinmanException>(() => TinmanModule.StartAll());
+        Assert.False(TinmanModule.IsStarted);
+    }
+    [Fact]
+    public void ParallelCopiesCountFullProgress()
+    {
+        EnsureTaskPool();
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        string Local(string name) => System.IO.Path.Combine(dir.FullName, name);
+        System.IO.File.WriteAllBytes(Local("a.bin"), new byte[1000]);
+        System.IO.File.WriteAllBytes(Local("b.bin"), new byte[3000]);
+        var first = (Operation)Operation.CreateCopy(FilePath.Parse(Local("a.bin")), FilePath.Parse(Local("c.bin")), false, false, false);
+        Drawing both = first.ThenParallel(Operation.CreateCopy(FilePath.Parse(Local("b.bin")), FilePath.Parse(Local("d.bin")), false, false, false));
+        var progress = new ProgressCounter();
+        both.Execute(progress);
+        Assert.Null(progress.TakeError());
+        Assert.Equal(progress.Counts.Second, progress.Counts.First);
+        Assert.Equal(3000, new System.IO.FileInfo(Local("d.bin")).Length);
+        Assert.Equal(1000, new System.IO.FileInfo(Local("c.bin")).Length);
         dir.Delete(true);
     }
 }

@@ -301,4 +301,54 @@ public class StreamsTests
         Assert.Throws<ArchiveIoException>(() => DatasetFileCache.Open(path));
         dir.Delete(true);
     }
+    [Fact]
+    public void VectorAndCoordinateSerializersRoundTrip()
+    {
+        var stream = new MemoryDataStream(128);
+        var writer = new BinaryStream2(stream);
+        IDeserializer<Vector32> floats = new FloatVector3Serializer();
+        IDeserializer<Size2> ints = new IntVector2Serializer();
+        floats.Write(writer, new Vector32(1.5f, -2f, 3f));
+        ints.Write(writer, new Size2(-7, 9));
+        LatLon.Serializer.Write(writer, new LatLon(47.5, 9.25));
+        Vector3.Format.Write(writer, new Vector3(1, 2, 3));
+        stream.SwitchToRead();
+        Assert.Equal(60, stream.Length);
+        var reader = new BinaryStream2(stream);
+        Vector32 v = floats.Read(reader);
+        Assert.Equal((1.5f, -2f, 3f), (v.X, v.Y, v.Z));
+        Assert.Equal(new Size2(-7, 9), ints.Read(reader));
+        LatLon place = LatLon.Serializer.Read(reader);
+        Assert.Equal((47.5, 9.25), (place.Latitude, place.Longitude));
+        Vector3 d = Vector3.Format.Read(reader);
+        Assert.Equal((1.0, 2.0, 3.0), (d.X, d.Y, d.Z));
+    }
+
+    [Fact]
+    public void Latin1WritesLookAlikesForWiderCharacters()
+    {
+        ByteBuffer buffer = ByteBuffer.Allocate(4);
+        SingleByteEncoding latin1 = SingleByteEncoding.Windows1252;
+        latin1.WriteChar('\u00e9', buffer);
+        latin1.WriteChar('\u0141', buffer);
+        latin1.WriteChar('\u4e2d', buffer);
+        buffer.Flip();
+        Assert.Equal(0xE9, latin1.ReadChar(buffer));
+        Assert.Equal('L', latin1.ReadChar(buffer));
+        Assert.Equal('?', latin1.ReadChar(buffer));
+        Assert.Equal(-1, latin1.ReadChar(buffer));
+    }
+    [Fact]
+    public void DataSourceOpensBytesAndZipEntries()
+    {
+        var raw = new MemoryStream();
+        using (var zip = new ZipArchive(raw, ZipArchiveMode.Create, true))
+        using (var writer = new StreamWriter(zip.CreateEntry("b.txt").Open()))
+            writer.Write("zipped");
+        IFlagged bytes = DataSource.FromBytes(S(104, 105));
+        Assert.Equal("hi", System.Text.Encoding.ASCII.GetString(U(bytes.OpenStream().ToBuffer().ToArray())));
+        IFlagged entry = DataSource.FromBytes(S(raw.ToArray())).InZipEntry("b.txt");
+        Assert.Equal("zipped", System.Text.Encoding.ASCII.GetString(U(entry.OpenStream().ToBuffer().ToArray())));
+        Assert.Throws<ArchiveIoException>(() => DataSource.FromBytes(S(raw.ToArray())).InZipEntry("c.txt").OpenStream());
+    }
 }
