@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using Xunit;
 
@@ -41,5 +42,19 @@ public class RunTests
         string md5 = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(source)));
         Assert.Equal(md5 + " *a.txt", File.ReadAllText(Path.Combine(dir, "out", "a.md5")).Trim(), ignoreCase: true);
         Directory.Delete(dir, true);
+    }
+}
+
+// The program makes its modules before anything else runs; a module's constructor holds the global
+// lock while it makes the "res:" file system, which needs FilePath's static constructor, and that
+// one takes the global lock: tests first touching both on two threads deadlock. Both are set up
+// here, in that order, before any test runs.
+internal static class StartOrder
+{
+    [ModuleInitializer]
+    internal static void Initialize()
+    {
+        RuntimeHelpers.RunClassConstructor(typeof(FilePath).TypeHandle);
+        RuntimeHelpers.RunClassConstructor(typeof(DiagnosticsModule).TypeHandle);
     }
 }
