@@ -10,9 +10,10 @@ internal interface ArgumentInfo : IAnnotatable
     bool IsInternal { get; }
 
     /// <summary>
-    /// Declarations are not passed by reference; only parameters may say otherwise.
+    /// Seen from outside the assembly: public (this one) or protected (<see cref="IsOut"/>);
+    /// ArgumentExtensions.IsPlainArgument is false for such declarations.
     /// </summary>
-    bool IsByRef => false;
+    bool IsByRef => IsPublic;
 
-    bool IsOut => false;
+    bool IsOut => IsProtected;
 }

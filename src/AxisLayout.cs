@@ -22,8 +22,8 @@ internal sealed class AxisLayout<T>
         this.map = map;
     }
 
-    /// <summary>The first and the last cell index children occupy.</summary>
-    public Point Range => Point.Create(first, first + sizes.Length - 1);
+    /// <summary>The first cell children occupy and the end of the cells (one past the last), as the map's edges are.</summary>
+    public Point Range => Point.Create(first, first + sizes.Length);
 
     /// <summary>The size the cells need, plus the container's insets.</summary>
     public int MinimumSize
@@ -86,6 +86,9 @@ internal sealed class AxisLayout<T>
         return result;
     }
 
+    /// <summary>The last cell of a child: the map gives its cells as a start and an end past the last (Rect's Right/Bottom).</summary>
+    private static int Last(Point cells) => Math.Max(cells.X, cells.Y - 1);
+
     private int Need(T child)
     {
         Pair<int, int> margin = map.GetMaxSize(child);
@@ -101,7 +104,7 @@ internal sealed class AxisLayout<T>
         {
             Point cells = map.GetOrigin(child);
             low = Math.Min(low, cells.X);
-            high = Math.Max(high, Math.Max(cells.X, cells.Y));
+            high = Math.Max(high, Last(cells));
         }
         if (low > high)
             low = high = 0;
@@ -114,7 +117,7 @@ internal sealed class AxisLayout<T>
             foreach (T child in Children())
             {
                 Point cells = map.GetOrigin(child);
-                int start = cells.X - first, end = Math.Max(cells.X, cells.Y) - first;
+                int start = cells.X - first, end = Last(cells) - first;
                 if ((start == end) != (pass == 0))
                     continue;
                 int have = 0;
@@ -155,7 +158,7 @@ internal sealed class AxisLayout<T>
             Point cells = map.GetOrigin(child);
             Pair<int, int> margin = map.GetMaxSize(child);
             int start = GetOffset(cells.X) + insets.First + margin.First;
-            int slot = GetOffset(Math.Max(cells.X, cells.Y) + 1) + insets.First - margin.Second - start;
+            int slot = GetOffset(Last(cells) + 1) + insets.First - margin.Second - start;
             int preferred = map.GetAbsolutePosition(child);
             int size = map.IsMaxSizeSet(child) ? slot : Math.Min(preferred, slot);
             map.ApplyLayout(child, start, Math.Max(0, size), Math.Max(size, preferred));

@@ -8,10 +8,12 @@ internal enum BlendMode4
     Subtract,
     Multiply,
     Divide,
-    Blend,
     Mask,
     Intersect,
     Erase,
     Alpha,
     SourceOver,
+    // Source-over blending is the default op: the colour-operation table (PackedColor.ColorOperations)
+    // registers it as "Blend" and config defaults name it Normal.
+    Blend = Normal,
 }

@@ -12,15 +12,16 @@ internal abstract partial class CallableSymbol
     }
 
     /// <summary>
-    /// A candidate applies when it takes as many parameters as this call has arguments, not
-    /// counting its implicit leading parameter.
+    /// A candidate applies when it takes as many parameters as this call (a method call or an
+    /// object creation) has arguments, not counting its implicit leading parameter.
     /// </summary>
     private bool IsApplicable(IContainer candidate)
     {
         if (candidate == null)
             return false;
         int count = candidate.Parameters.Count - (candidate.HasImplicitParameter ? 1 : 0);
-        return count == Arity;
+        int arguments = this is MemberGroup2 call ? call.Children.Count : this is OverloadSet3 creation ? creation.Alternatives.Count : 0;
+        return count == arguments;
     }
 
     /// <summary>

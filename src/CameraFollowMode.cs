@@ -103,7 +103,7 @@ internal sealed class CameraFollowMode : CameraMode
         {
             Vector3 lhs = (projected.Subtract(pivot)).Normalize();
             Vector3 rhs = (camera.State.Position.Subtract(pivot)).Normalize();
-            Vector3 axis = (lhs.Multiply(rhs)).Normalize();
+            Vector3 axis = (lhs.Cross(rhs)).Normalize();
             camera.State.Position = projected;
             if (!axis.IsInvalid)
             {
@@ -122,9 +122,9 @@ internal sealed class CameraFollowMode : CameraMode
             if (num > 0.0)
             {
                 num *= num;
-                Vector3 side = (plane.ProjectVector(forward.Multiply(groundUp).Multiply(forward))).Normalize();
+                Vector3 side = (plane.ProjectVector(forward.Cross(groundUp).Cross(forward))).Normalize();
                 Vector3 rhs2 = (plane.ProjectVector(camera.State.Up)).Normalize();
-                Vector3 axis2 = (rhs2.Multiply(side)).Normalize();
+                Vector3 axis2 = (rhs2.Cross(side)).Normalize();
                 if (!axis2.IsInvalid)
                 {
                     // Sign decides roll direction about the radial axis; the angle is then scaled

@@ -134,7 +134,7 @@ internal abstract partial class CameraMode : IGeometryNode, IChangeSource, IDisp
     {
         var lhs = from.Subtract(origin).Normalize();
         var rhs = to.Subtract(origin).Normalize();
-        Vector3 axis = lhs.Multiply(rhs).Normalize();
+        Vector3 axis = lhs.Cross(rhs).Normalize();
         if (axis.IsInvalid)
         {
             return Matrix42.Identity;

@@ -131,9 +131,14 @@ internal abstract class ChannelNode : ImageNodeBase
 
     /// <summary>
     /// How <see cref="tyz(ReadAheadStream2)"/> reads samples: 1 and 2 for unsigned 8- and 16-bit
-    /// integers, -1 and -2 for signed ones, 0 for 32-bit floats.
+    /// integers, -1 and -2 for signed ones, 0 for 32-bit floats; the mapping becomes the range of that type.
     /// </summary>
-    protected void tyz(int mode) => sampleMode = mode;
+    protected void tyz(int mode)
+    {
+        sampleMode = mode;
+        double max = mode == 1 ? 255.0 : mode == -1 ? 127.0 : mode == 2 ? 65535.0 : mode == -2 ? 32767.0 : 1.0;
+        mapping = new ColorMapping(mode < 0 ? -max - 1.0 : 0.0, max, 0.0, 16777215.0);
+    }
 
     private double ReadSample(ReadAheadStream2 stream)
     {
@@ -156,7 +161,7 @@ internal abstract class ChannelNode : ImageNodeBase
     /// <summary>Passes over one sample.</summary>
     protected void aqfk(ReadAheadStream2 stream) => ReadSample(stream);
 
-    /// <summary>The gamma of the rows that the reader fills; <see cref="EmitRow"/> linearises them.</summary>
+    /// <summary>The gamma the file stored its values with (negative for sRGB); readers linearise while decoding.</summary>
     protected void SetSourceGamma(double value) => sourceGamma = value;
 
     protected void SetScale(double value) => gamma = value;
@@ -261,26 +266,16 @@ internal abstract class ChannelNode : ImageNodeBase
         return gamma == 1.0 || gamma == 0.0 ? v : Math.Pow(v, gamma);
     }
 
-    /// <summary>
-    /// Finishes a row that a reader filled: linearises it when the source has a gamma and rescales
-    /// it when the mapping was changed with remapping.
-    /// </summary>
+    /// <summary>Finishes a row that a reader filled: rescales it when the mapping was changed with remapping.</summary>
     protected void EmitRow(AudioChunk row)
     {
-        bool decode = sourceGamma != 1.0 && sourceGamma != 0.0;
-        if (!decode && !remap)
+        if (!remap)
             return;
         int[] values = row.Values;
         for (int i = 0; i < values.Length; i++)
         {
-            if (values[i] < 0)
-                continue;
-            double v = values[i] / (double)AudioChunk.MaxChannel;
-            if (remap)
-                v = (remapFrom.Map(values[i]) - mapping.Minimum) / (mapping.Maximum - mapping.Minimum);
-            if (decode && (i & 3) != 3)
-                v = Decode(Math.Clamp(v, 0.0, 1.0), sourceGamma);
-            values[i] = ToChannel(v);
+            if (values[i] >= 0)
+                values[i] = ToChannel((remapFrom.Map(values[i]) - mapping.Minimum) / (mapping.Maximum - mapping.Minimum));
         }
     }
 

@@ -8,7 +8,8 @@ internal abstract partial class FileNode
 
     string IStringLike.Prefix => Key;
 
-    string IStringLike.Suffix => Url;
+    /// <summary>The name (FindByLocation compares it with the name that ShapeCodec's "format" holds, the Title).</summary>
+    string IStringLike.Suffix => Title;
 
     IStringLike IStringLike.Empty => child;
 

@@ -4,23 +4,62 @@ using System.Linq;
 internal static partial class FilterQueries
 {
     /// <summary>
-    /// The model nodes whose full name is <paramref name="name"/>, looked up in the type registry
-    /// that <paramref name="context"/> belongs to.
+    /// The model nodes that <paramref name="name"/> stands for, seen from <paramref name="context"/>:
+    /// a simple name is looked up as a local, a parameter and a member of an enclosing type (bases
+    /// included), nearest scope first; then as a type (<see cref="EnumerateMembers"/>).
     /// </summary>
     public static IEnumerable<DeferredMember> EnumerateNodes(ContextBase context, Context name)
     {
+        if (name != null && name.Count == 1)
+        {
+            string text = name[0];
+            for (ContextBase node = context; node != null; node = node.Parent)
+            {
+                if (node is ExceptionDocumentation block && FindParameter(text, block) is ParameterDeclaration local)
+                    return new DeferredMember[] { local };
+            }
+            ParameterDeclaration parameter = EnumerateByName(context, text).FirstOrDefault();
+            if (parameter != null)
+                return new DeferredMember[] { parameter };
+            for (ContextBase node = context; node != null; node = node.Parent)
+            {
+                if (node is DeclarationBase type && type.FindMethods(name) is Symbol[] members && members.Length > 0)
+                    return members;
+            }
+        }
         return EnumerateMembers(context, name);
     }
 
     /// <summary>
-    /// The declarations whose full name is <paramref name="name"/>; empty when the context has no
-    /// registry or the name is null.
+    /// The declarations that the type name <paramref name="name"/> stands for, seen from
+    /// <paramref name="context"/>: relative to the enclosing file's namespace and its parents, then
+    /// to its usings, then as a full name. Empty when the context has no registry or the name is null.
     /// </summary>
     public static IEnumerable<DeclarationBase> EnumerateMembers(ContextBase context, Context name)
     {
         CoreTypeRegistry registry = FindRegistry(context);
         if (registry == null || name == null)
             return Enumerable.Empty<DeclarationBase>();
+        string text = name.ToString();
+        HeaderNode header = null;
+        for (ContextBase node = context; node != null && header == null; node = node.Parent)
+            header = node as HeaderNode;
+        if (header != null && !text.StartsWith("::", System.StringComparison.Ordinal))
+        {
+            var scopes = new List<string>();
+            if (header.Modifiers.RawValue != null && header.Modifiers.Target.Names.IsNotDefault)
+            {
+                for (Context ns = header.Modifiers.Target.Names.Target; ns != null && !ns.IsRoot; ns = ns.Qualifier)
+                    scopes.Add(ns.ToString());
+            }
+            scopes.AddRange(header.Parameters.Select(usingName => usingName.Operand.Target.ToString()));
+            foreach (string scope in scopes)
+            {
+                DeclarationBase[] found = registry.FindDeclarations((Context)(scope + "." + text)).ToArray();
+                if (found.Length > 0)
+                    return found;
+            }
+        }
         return registry.FindDeclarations(name);
     }
 

@@ -11,6 +11,11 @@ internal sealed partial class HeightmapRegion
 
     public bool IsSquare => width == height;
 
+    // BufferPool keys a cached region by Top and Width against the width and height it was rented with.
+    int IBoundedLayout.Top => width;
+
+    int IBoundedLayout.Width => height;
+
     public bool IsEmpty => width <= 0 || height <= 0;
 
     /// <summary>The layers the region holds.</summary>

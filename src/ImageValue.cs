@@ -26,7 +26,8 @@ internal abstract class ImageValue : IUnitValue
 
     public override int GetHashCode() => GetType().GetHashCode();
 
-    public IMutableMeasurement Normalize() => Realize(Axes.None);
+    /// <summary>Opens a reader of the pixels (buffered, rows in any order).</summary>
+    public IMutableMeasurement Normalize() => Realize(Axes.Buffered);
 
     public IMutableMeasurement Normalize(Axes axes) => Realize(axes);
 

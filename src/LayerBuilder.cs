@@ -89,7 +89,8 @@ internal sealed class LayerBuilder
             if (!registry.WaitFor(path, timeout))
                 throw ArchiveIoException.FromKind("Heightmap_Builder.Dataset", path, FileErrorCode.Locked);
             FileHandle file = PathExtensions.CreateFile(path, FileFlags.Write | FileFlags.Create | FileFlags.NoShare);
-            HeightmapDataset dataset = HeightmapDataset.Create(new CachedStream(file), width, height, topology, coverage, format, registry.Blocks);
+            // The dataset releases its block cache when disposed (Open acquires one the same way), so it gets a reference of its own.
+            HeightmapDataset dataset = HeightmapDataset.Create(new CachedStream(file), width, height, topology, coverage, format, (BlockCache)registry.Blocks.TryAcquire());
             try
             {
                 if (georef != null)

@@ -9,11 +9,13 @@ internal abstract partial class LookupResult : DeferredMember, ContextBase
 
     protected virtual DeclarationBase GetDeclaredType() => null;
 
-    /// <summary>True when the declaration is exactly of <paramref name="kind"/>.</summary>
-    public bool IsKind(SymbolKind kind) => Declaration is DeclarationBase declaration && declaration.TypeKind == kind;
+    /// <summary>True when the declaration is exactly of <paramref name="kind"/>; Object is System.object itself.</summary>
+    public bool IsKind(SymbolKind kind) => Declaration is DeclarationBase declaration
+        && (kind == SymbolKind.Object ? declaration.FullName == WellKnownNames.ObjectName : declaration.TypeKind == kind);
 
     /// <summary>True when the type can stand where <paramref name="kind"/> is required (see <see cref="Includes"/>).</summary>
-    public virtual bool SatisfiesConstraint(SymbolKind kind) => Declaration is DeclarationBase declaration && Includes(kind, declaration.TypeKind);
+    public virtual bool SatisfiesConstraint(SymbolKind kind) => Declaration is DeclarationBase declaration
+        && (kind == SymbolKind.Disposable ? declaration.IsDerivedFrom(WellKnownNames.DisposableName) : Includes(kind, declaration.TypeKind));
 
     /// <summary>
     /// True when a type of kind <paramref name="actual"/> meets the requirement <paramref name="kind"/>:

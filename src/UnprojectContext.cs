@@ -237,14 +237,11 @@ internal sealed class UnprojectContext
                 sourceLevel = -1;
                 Aborted = true;
                 throw new TileAbortException();
-            case Result.Missing:
+            case Result.Missing: // also Nothing
             case Result.None:
-            case Result.Nothing:
             case Result.Blank:
             case Result.Void:
-            case Result.Failed:
-            case Result.Failure:
-            case Result.Error:
+            case Result.Failed: // also Failure and Error
                 return false;
         }
         sourceValid = true;

@@ -891,24 +891,29 @@ internal enum Result : int
 {
 	/// <summary>
 	/// Failure is negative and Ok is zero, so default(Result) is Ok and a sign test separates
-	/// failure from the non-negative outcomes.
+	/// failure from the non-negative outcomes (DownsampleTileSource and ShadowTileSource return any
+	/// result below Ok as it is).
 	/// </summary>
 	Failure = -1,
+	Failed = -1,
+	Error = -1,
+	Aborted = -2,
+	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete and
+	/// the Ok that DownsampleTileSource and CopyTilesTask test are one outcome.</summary>
 	Ok = 0,
+	Complete = 0,
+	Something = 0,
 	Partial = 1,
-	Complete = 2,
-	Aborted = 3,
 	Blank = 4,
+	/// <summary>An entry without data (PyramidLayerBase's ReadOnly; CopyTilesTask writes it as a null tile).</summary>
 	Empty = 5,
-	Error = 6,
-	Failed = 7,
+	ReadOnly = 5,
 	Filled = 8,
+	/// <summary>No entry (the layers' Nothing).</summary>
 	Missing = 9,
+	Nothing = 9,
 	None = 10,
-	Nothing = 11,
 	Pending = 12,
-	ReadOnly = 13,
-	Something = 14,
 	Success = 15,
 	Transparent = 16,
 	Void = 17,

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using static CxModel;
 
 public class AnalysisTests
 {
@@ -43,7 +44,7 @@ public class AnalysisTests
     [Fact]
     public void DiagnosticCollector_GroupsBySeverityAndPrintsEachHeaderOnce()
     {
-        CoreTypeRegistry registry = Registry(TranslatorModelTests.EnumUnit(1, 3));
+        CoreTypeRegistry registry = CxModel.Registry(TranslatorModelTests.EnumUnit(1, 3));
         var diagnostics = new DiagnosticCollector();
         EnumRules.Instance.Analyze(registry, diagnostics);
         EnumRules.Instance.Analyze(registry, diagnostics);
@@ -57,7 +58,7 @@ public class AnalysisTests
     [Fact]
     public void RuleRunner_WithFirstSet_RunsNothingOnceResultsExist()
     {
-        CoreTypeRegistry registry = Registry(TranslatorModelTests.EnumUnit(1, 3));
+        CoreTypeRegistry registry = CxModel.Registry(TranslatorModelTests.EnumUnit(1, 3));
         var runner = new RuleRunner<CoreTypeRegistry>().AddRules(EnumRules.Instance, BoxingCheck.Instance);
         var diagnostics = new DiagnosticCollector();
 
@@ -129,5 +130,68 @@ public class AnalysisTests
             .RunRules(registry, diagnostics, false);
 
         Assert.Empty(diagnostics.AllResults);
+    }
+
+    private static Expression Assign(string left, string right) => new BinaryExpression(Ref(left), Level.Assign, Ref(right));
+
+    private static string[] Found(CoreTypeRegistry registry, Checker<CoreTypeRegistry> rule)
+        => CxModel.Analyze(registry, rule).AllResults.Select(d => d.Severity + ": " + d.Description).ToArray();
+
+    [Fact]
+    public void CallRules_ReportByRefConflictsNestedSideEffectsAndBoxing()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            Method(RenderFlags.Public, "void", "Take", new[] { Param("object", "p"), Param("object", "q", 0) }),
+            Method(RenderFlags.Public, "void", "Use", new[] { Param("object", "a", 0), Param("Foo", "f") },
+                Call(Ref("Take"), Ref("a"), Ref("a")), Call(Ref("Take"), Assign("a", "f"), Assign("a", "f"))),
+            Method(RenderFlags.Public, "object", "Get", new[] { Param("Foo", "f") }, new ReturnStatement(Ref("f")))));
+
+        Assert.Equal("Warning: By-reference parameter 'a' of enclosing method is passed as argument both by-value and by-reference!", Assert.Single(Found(registry, ByRefRules.Instance)));
+        Assert.Equal("Error: Expressions with more than one side effect must not be nested!", Assert.Single(Found(registry, SideEffectRules.Instance)));
+        Assert.Equal(3, Found(registry, BoxingCheck.Instance).Count(d => d == "Error: Boxing of non-object values is not supported."));
+    }
+
+    [Fact]
+    public void ConstructorRules_ReportVirtualCallsAndPublicConstructorsOfInternalTypes()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(
+            Class("Demo", RenderFlags.Public, 0, "Foo", null, Method(RenderFlags.Public | RenderFlags.Virtual, "void", "Run", new ParameterInfo[0])),
+            Class("Demo", RenderFlags.Internal, 0, "Bar", null));
+        Constructor(registry, "Demo.Foo", Modifiers.Public, Call(Ref("Run")));
+        Constructor(registry, "Demo.Bar", Modifiers.Public);
+        Constructor(registry, "Demo.Bar", Modifiers.Internal);
+
+        Assert.Equal("Error: Virtual method call in constructor!", Assert.Single(Found(registry, ConstructorVirtualCallCheck.Instance)));
+        Diagnostic found = Assert.Single(CxModel.Analyze(registry, NonPublicConstructorCheck.Instance).AllResults);
+        Assert.Equal(DiagnosticSeverity.Warning, found.Severity);
+        Assert.EndsWith("Demo.Bar", found.Section);
+    }
+
+    [Fact]
+    public void DelegateAndThrowsRules_ReportDelegateOverloadsAndUnresolvedThrowsComments()
+    {
+        var handler = new DelegateSymbol(RenderFlags.Public, Type("void"), new MethodName("Handler"), null, new ArrayList<AttributeSymbol>(1),
+            new ArrayList<TypeParameterConstraint>(1), new ArrayList<ParameterInfo>(1));
+        CoreTypeRegistry registry = CxModel.Registry(new CodeUnit(null, Name("Demo"), handler),
+            Class("Demo", RenderFlags.Public, 0, "Foo", null,
+                Method(RenderFlags.Public, "void", "On", new[] { Param("object", "h") }),
+                Method(RenderFlags.Public, "void", "On", new[] { Param("Handler", "h") }),
+                Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0], new CommentBlock(new DocCommentParser("THROWS: Demo.Missing")))));
+
+        Assert.Equal(2, Found(registry, DelegateRules.Instance).Count(d => d == "Error: Overloaded methods with delegate parameters are not supported!"));
+        Assert.Equal("Error: Unresolved throws specifier in comment.", Assert.Single(Found(registry, ThrowsSpecifierRules.Instance)));
+    }
+
+    [Fact]
+    public void DisposeRules_ReportAClassHoldingADisposableWithoutDisposal()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(Class("System", RenderFlags.Public, 1, "IDisposable", null),
+            Class("Demo", RenderFlags.Public, 0, "Res", new[] { "System.IDisposable" }),
+            Class("Demo", RenderFlags.Public, 0, "Holder", null, Field(RenderFlags.Private, "Res", "res")),
+            Class("Demo", RenderFlags.Public, 0, "Plain", null, Field(RenderFlags.Private, "object", "item")));
+
+        Diagnostic found = Assert.Single(CxModel.Analyze(registry, DisposeRules.Instance).AllResults);
+        Assert.Equal("Class is missing disposal method.", found.Description);
+        Assert.EndsWith("Demo.Holder", found.Section);
     }
 }

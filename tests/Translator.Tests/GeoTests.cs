@@ -474,4 +474,69 @@ public class GeoTests
         Assert.Equal(100, onEllipsoid.Transform(wgs, Corner.Geoid).Height, 3);
         Assert.Equal(Corner.Down, new GeoPosition(new LatLon(0, 0), 1, Corner.Up).SetVerticalReference(true).Vertical);
     }
+
+    static GeocentricTransform ConstantGeoid(double height)
+    {
+        var range = new VerticalRange(-100, 100);
+        ILayerCanvas geoid = BaseLayer.Create(257).Georef(new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube())).Range(range)
+            .Constant(new Sample(range.ToIndex(height)), BufferOptions.Elevation);
+        return GeocentricTransform.Create(Datum.Wgs84).SetGrids(geoid, null, false);
+    }
+
+    static IRangeSource<AircraftState> OpenCsv(string text)
+    {
+        string file = System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory().FullName, "track.csv");
+        System.IO.File.WriteAllText(file, text);
+        var reader = new CsvTableReader<AircraftState, StateVectorAccessor>(FilePath.Parse(file));
+        // Components: altitude 0, latitude 1, longitude 2, time 5, heading 6 (unmapped: a fixed value).
+        return reader.SetColumn(5, reader.FindColumn("t")).SetColumn(1, reader.FindColumn("lat"))
+            .SetColumn(2, reader.FindColumn("lon")).SetColumn(0, reader.FindColumn("ft")).SetTransform(0, 1, 0.3048).SetValue(6, 45);
+    }
+
+    [Fact]
+    public void CsvTableReader_ReadsMappedColumnsSkipsBlankLinesAndScalesValues()
+    {
+        AircraftState[] points = ((SampleSource<AircraftState, StateVectorAccessor>)OpenCsv("lat,lon,t,ft\n10,20,0,100\n\n\"11\",21,5,1000\n")).ToArray();
+        Assert.Equal(2, points.Length);
+        Assert.Equal(11, points[1].latitude);
+        Assert.Equal(5, points[1].time);
+        Assert.Equal(305.8, points[1].altitude, 9);
+        Assert.Equal(45, points[0].heading);
+        // A cell that is not a number stops the read with the row and column named.
+        var bad = (SampleSource<AircraftState, StateVectorAccessor>)OpenCsv("lat,lon,t,ft\n10,x,0,100\n");
+        Assert.Contains("column 1", Assert.ThrowsAny<Exception>(() => bad.ToArray()).Message);
+    }
+
+    [Fact]
+    public void SampleSource_WithCorrectionShiftsAltitudesByTheGeoidAndBuildsATrajectory()
+    {
+        var source = (SampleSource<AircraftState, StateVectorAccessor>)OpenCsv("lat,lon,t,ft\n10,20,0,0\n12,22,10,0\n");
+        // Altitudes read on the layout's own (ellipsoid) reference need no correction.
+        Assert.Same(source, source.WithCorrection(GeocentricTransform.WGS84, Corner.Ellipsoid));
+        var corrected = (SampleSource<AircraftState, StateVectorAccessor>)source.WithCorrection(ConstantGeoid(30), Corner.Geoid);
+        IVectorValue<AircraftState> track = corrected.ToTrajectory();
+        Assert.Equal(2, track.PointCount);
+        Assert.Equal(31, track.GetValueAtIndex(1).altitude, 3);
+    }
+
+    sealed class MoveState : ConverterBase<AircraftState, StateVectorAccessor, AircraftState>
+    {
+        public override AircraftState Compose(AircraftState p, double latitude, double longitude, double altitude) =>
+            new AircraftState(p.time, latitude, longitude, altitude, p.heading);
+    }
+
+    [Fact]
+    public void CoordinateConverter_ConvertsEachPointAndAppliesTheFrames()
+    {
+        var converter = new CoordinateConverter<AircraftState, StateVectorAccessor, AircraftState, StateVectorAccessor>(new MoveState());
+        AircraftState same = converter.ConvertPoint(new AircraftState(0, 10, 20, 100, 90));
+        Assert.Equal(10, same.latitude, 9);
+        Assert.Equal(100, same.altitude, 9);
+        var track = new InterpolatedTrajectory<AircraftState, StateVectorAccessor>();
+        track.Add(new AircraftState(0, 10, 20, 100, 90));
+        track.Add(new AircraftState(1, 11, 21, 200, 90));
+        IVectorValue<AircraftState> converted = converter.SetFrames(ConstantGeoid(30)).Convert(track);
+        Assert.Equal(2, converted.PointCount);
+        Assert.Equal(21, converted.GetValueAtIndex(1).longitude, 9);
+    }
 }

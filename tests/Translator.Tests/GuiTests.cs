@@ -85,4 +85,51 @@ public class GuiTests
         Assert.Null(c.parent);
         Assert.Null(root.FindByValue(3));
     }
+
+    [Fact]
+    public void StyleKey_LooksUpVariantNameAndAncestors()
+    {
+        StyleKey<int> key = new StyleKey<int>("Test.Width", 7);
+        Panel parent = new Panel(), child = new Panel();
+        parent.AddChild(child);
+        Assert.Equal(7, key.Get(child));
+        key.SetFor(parent, 3, new StyleSelector("button"));
+        Assert.Equal(3, key.GetFor(child, 0, new StyleSelector("button", "hover")));
+        Assert.Equal(0, key.GetFor(child, 0, new StyleSelector("label")));
+        key.Clear(parent, new StyleSelector("button"));
+        Assert.Equal(0, key.GetFor(child, 0, new StyleSelector("button")));
+    }
+
+    [Fact]
+    public void Panel_SizesItsGridFromTheChildrenInEachCell()
+    {
+        Panel grid = new Panel(), a = new Panel(), b = new Panel(), c = new Panel();
+        StyleProperties.Instance.Set(a, new Size2(30, 10));
+        StyleProperties.Instance.Set(b, new Size2(20, 15));
+        StyleProperties.Instance.Set(c, new Size2(70, 5));
+        grid.AddChild(a, Constraint.Create(0, 0));
+        grid.AddChild(b, Constraint.Create(1, 0));
+        // A span only adds what its cells still lack: 70 - (30 + 20) goes to the last cell.
+        grid.AddChild(c, Constraint.Create(0, 1, 2, 1));
+        Assert.Equal((70, 20), (grid.Position.X, grid.Position.Y));
+    }
+
+    [Fact]
+    public void PixelFontBuilder_TrimsGlyphsAndLaysOutRecordsAndTrailer()
+    {
+        ColorBuffer glyph = ColorBuffer.Create(8, 8);
+        glyph.FillRect(0, 0, 8, 8, PackedColor.FromBytes(255, 255, 255));
+        glyph.FillRect(2, 1, 3, 5, PackedColor.FromBytes(0, 0, 0));
+        PixelFontBuilder builder = new PixelFontBuilder();
+        Assert.True(builder.TryAddGlyph('A', glyph));
+        ColorBuffer blank = ColorBuffer.Create(8, 8);
+        blank.FillRect(0, 0, 8, 8, PackedColor.FromBytes(255, 255, 255));
+        Assert.False(builder.TryAddGlyph('B', blank));
+        ColorBuffer image = builder.Build();
+        // The record row holds the trimmed width, height, advance and the character; the glyph sits below it.
+        Assert.Equal((3, 5, 3, 'A'), (PixelFontBuilder.GetPixelAlpha(image, 0, 0), PixelFontBuilder.GetPixelAlpha(image, 1, 0), PixelFontBuilder.GetPixelAlpha(image, 2, 0), (char)PixelFontBuilder.GetPixelAlpha(image, 6, 0)));
+        Assert.Equal(255, PixelFontBuilder.GetPixelAlpha(image, 1, 3));
+        // The trailer opens one pixel into the row after the glyphs.
+        Assert.Equal((1, 1, 2), (PixelFontBuilder.GetPixelAlpha(image, 1, 6), PixelFontBuilder.GetPixelAlpha(image, 2, 6), PixelFontBuilder.GetPixelAlpha(image, 3, 6)));
+    }
 }

@@ -324,4 +324,132 @@ public class HeightmapTests
         Assert.NotEqual(a.Elevation, noise.GetAt(40, 50).Elevation);
         Assert.Equal(BufferOptions.Elevation | BufferOptions.Texture, noise.Options);
     }
+
+    [Fact]
+    public void Selectors_BlendDrawsTheOtherOnTopAndWrapScalesAlphaByCoverage()
+    {
+        long red = PackedColor.FromBytes(255, 0, 0), blue = PackedColor.FromBytes(0, 0, 255);
+        ISelector solid = PixelNodeBase.Solid(red);
+        // Offsets of zero and a contour without colours return the selector itself.
+        Assert.Same(solid, solid.Translate(0));
+        Assert.Same(solid, solid.Contour(Priority3.Normal, default(ContourRange)));
+        var target = new RenderTarget(4, 4, BufferOptions.All);
+        target.Canvas.FillWith(new Sample(0, 0L, 0L, One / 2, 0));
+        ColorBuffer buffer = ColorBuffer.Create(4, 4);
+        solid.Blend(PixelNodeBase.Solid(blue)).Wrap().Update(target, buffer);
+        long pixel = buffer.GetPixel(1, 1);
+        // The default op (Normal, registered as Blend) puts the opaque other selector over this one.
+        Assert.Equal(blue & 0xFFFFFFFFFFFFL, pixel & 0xFFFFFFFFFFFFL);
+        Assert.InRange(PackedColor.GetAlpha16(pixel), 32766, 32769);
+    }
+
+    [Fact]
+    public void HeightmapPyramidLevel_RendersAShadedPreviewOfThePaintedHeights()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(64, 64, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(64, 64), new VerticalRange(0, 100), true);
+        HeightmapRegion patch = HeightmapRegion.Create(32, 32, BufferOptions.All);
+        patch.FillWith(new Sample(One / 2));
+        canvas.Paint(new CubemapRect(0, 0, 32, 32, Orientation.PositiveZ), patch);
+        var pyramid = new HeightmapPyramidLevel(canvas, 16, 0, 0, null, default(Fit), null, null);
+        Orientation face = canvas.Layer.PrimaryFace;
+        int last = pyramid.LevelCount - 1;
+        ColorBuffer tile = ColorBuffer.Create(16, 16);
+        Assert.Equal(Result.Ok, pyramid.RenderAt(face, last, 0, 0, tile));
+        Assert.NotEqual(0, PackedColor.GetAlpha16(tile.GetPixel(8, 8)));
+        // Tiles outside the level's grid are missing.
+        Assert.Equal(Result.Missing, pyramid.RenderAt(face, last, 9, 0, tile));
+    }
+
+    [Fact]
+    public void GraticuleLayer_FillsCellsWithTheirDirectionAndMarksTheCorners()
+    {
+        ILayerCanvas layer = new GraticuleLayer(SwitchState.Rect);
+        HeightmapRegion tile = layer.Clone(new CubemapRect(0, 0, 70, 70, layer.Layer.PrimaryFace));
+        // Corner markers: a black centre inside a white square; cells are tinted and opaque.
+        Assert.Equal(-281474976710656L, tile.GetCellAt(64, 64).Texture);
+        Assert.Equal(-1L, tile.GetCellAt(65, 65).Texture);
+        long cell = tile.GetCellAt(10, 50).Texture;
+        Assert.Equal(65535, PackedColor.GetAlpha16(cell));
+        Assert.NotEqual(cell, tile.GetCellAt(64, 64).Texture);
+    }
+
+    [Fact]
+    public void RegionPool_RecycledRegionsComeBackResetToScaleOneAndTheFullRange()
+    {
+        HeightmapRegion region = HeightmapRegion.Create(13, 13, BufferOptions.Elevation | BufferOptions.Material);
+        region.Scale = 3;
+        region.CurveMap = new VerticalRange(-5, 5);
+        region.Recycle();
+        HeightmapRegion again = HeightmapRegion.Create(13, 13, BufferOptions.Elevation | BufferOptions.Material);
+        Assert.Same(region, again);
+        Assert.Equal(1d, again.Scale);
+        Assert.Equal(VerticalRange.Full, again.CurveMap);
+    }
+
+    [Fact]
+    public void ScaledHeightmap_InterpolatesTheSourceBetweenItsSamples()
+    {
+        ILayerCanvas source = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(16, 16), VerticalRange.Full, true);
+        HeightmapRegion ramp = HeightmapRegion.Create(17, 17, BufferOptions.All);
+        for (int y = 0; y < 17; y++)
+            for (int x = 0; x < 17; x++)
+                ramp.SetCellAt(x, y, new Sample(x * 1000));
+        source.Paint(new CubemapRect(0, 0, 17, 17, source.Layer.PrimaryFace), ramp);
+        ILayerCanvas scaled = new ScaledHeightmap((source.Count - 1) * 4 + 1, source);
+        // Four times the size: every fourth sample is a source sample, and the ones between are linear.
+        HeightmapRegion row = scaled.Clone(new CubemapRect(12, 20, 3, 1, source.Layer.PrimaryFace));
+        Assert.Equal(3000, row.GetCellAt(0, 0).Elevation);
+        Assert.Equal(3250, row.GetCellAt(1, 0).Elevation);
+        Assert.Equal(3500, row.GetCellAt(2, 0).Elevation);
+    }
+
+    [Fact]
+    public void SourceBase_CropSwapsMaterialSlotsAndHandsBackTheSourceOnceIdentity()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(8, 8, SwitchState.Rect, BufferOptions.All, World(8, 8), VerticalRange.Full, true);
+        HeightmapRegion patch = HeightmapRegion.Create(8, 8, BufferOptions.All);
+        patch.FillWith(new Sample(0, 0L, MaterialMath.ReplicateByte(3), One, 0));
+        canvas.Paint(new CubemapRect(0, 0, 8, 8, canvas.Layer.PrimaryFace), patch);
+        ILayerCanvas swapped = new SourceBase(canvas).Crop(3, 5, true);
+        Sample cell = swapped.Clone(new CubemapRect(0, 0, 2, 2, canvas.Layer.PrimaryFace), BufferOptions.All).GetCellAt(1, 1);
+        Assert.Equal(MaterialMath.ReplicateByte(5), cell.Material);
+        // Swapping back restores the identity, so the remapping layer gives way to its source.
+        Assert.Same(canvas, swapped.Crop(5, 3, true));
+    }
+
+    [Fact]
+    public void Export_WritesTheCanvasToANewDatasetFile()
+    {
+        var range = new VerticalRange(-100, 100);
+        ILayerCanvas canvas = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(16, 16), range, true);
+        HeightmapRegion patch = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        patch.FillWith(new Sample(range.ToIndex(40)));
+        canvas.Paint(new CubemapRect(8, 8, 4, 4, canvas.Layer.PrimaryFace), patch);
+        FilePath path = FilePath.Parse(System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory().FullName, "copy.hgt"));
+        RuntimeTests.EnsureTaskPool();
+        var progress = new ProgressCounter();
+        canvas.Export(path).Execute(progress);
+        Assert.Null(progress.TakeError());
+        // The dataset is written and closed: header, format block and the painted blocks.
+        Assert.True(new System.IO.FileInfo(path.ToString()).Length > 64 + 256);
+    }
+
+    [Fact]
+    public void FloatNormalRaster_NormalsOfARampTiltAgainstTheSlopeAtEveryColumn()
+    {
+        HeightmapRegion region = HeightmapRegion.Create(3, 3, BufferOptions.All);
+        for (int y = 0; y < 3; y++)
+            for (int x = 0; x < 3; x++)
+                region.SetCellAt(x, y, new Sample(x));
+        var normals = new FloatNormalRaster(3, 3);
+        normals.ComputeSecondDerivative(region.TintGrid, new AspectRatio(1, 1));
+        // One-sided differences at the edges are doubled, so all three columns see the same slope of one.
+        for (int column = 0; column < 3; column++)
+        {
+            int at = normals.Offset(1) + column * 3;
+            Assert.Equal(-Math.Sqrt(0.5), normals.Samples[at], 5);
+            Assert.Equal(0, normals.Samples[at + 1], 5);
+            Assert.Equal(Math.Sqrt(0.5), normals.Samples[at + 2], 5);
+        }
+    }
 }

@@ -227,3 +227,195 @@ public class ImagingTests
         Assert.Throws<System.ArgumentException>(() => ImageDefaults.Default.CreateImage(DataSource.FromBytes(new sbyte[] { 1, 2, 3 }), Axes.Buffered));
     }
 }
+
+public class ImageReaderTests
+{
+    private static ColorBuffer Decode(byte[] bytes, string extension)
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            string file = System.IO.Path.Combine(dir.FullName, "a." + extension);
+            System.IO.File.WriteAllBytes(file, bytes);
+            return ColorBuffer.FromSource(ImageSource.FromFile(DataSource.FromPath(FilePath.Parse(file)), ImageDefaults.Default));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Gif_DecodesLzwIndicesThroughThePaletteWithTransparency()
+    {
+        // 3x2, palette red/green/blue/grey, grey (3) transparent; indices 0 1 2 / 3 1 0.
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "47494638396103000200810000ff000000ff000000ff09090921f90401000003002c000000000300020000020444340105003b"), "gif");
+        Assert.Equal((3, 2), (image.Width4, image.Height4));
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(1, 1)));
+        Assert.Equal(255, PackedColor.GetBlue8(image.GetPixel(2, 0)));
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(2, 1)));
+        Assert.Equal(0, PackedColor.GetAlpha8(image.GetPixel(0, 1)));
+        Assert.Equal(255, PackedColor.GetAlpha8(image.GetPixel(1, 0)));
+    }
+
+    [Fact]
+    public void Hdr_DecodesFlatRgbeScanlines()
+    {
+        // 3x2 pixels of RGBE (128, 64, 32, 129): 1.0, 0.5, 0.25.
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "233f52414449414e43450a464f524d41543d33322d6269745f726c655f726762650a0a2d592032202b5820330a" +
+            "804020818040208180402081804020818040208180402081"), "hdr");
+        Assert.Equal((3, 2), (image.Width4, image.Height4));
+        long pixel = image.GetPixel(2, 1);
+        Assert.Equal(PackedColor.GetRed16(pixel), 2 * PackedColor.GetGreen16(pixel), 2.0);
+        Assert.Equal(PackedColor.GetGreen16(pixel), 2 * PackedColor.GetBlue16(pixel), 2.0);
+        Assert.Equal(pixel, image.GetPixel(0, 0));
+    }
+
+    [Fact]
+    public void Dds_DecodesUncompressedBgraMasks()
+    {
+        var bytes = new System.IO.MemoryStream();
+        var w = new System.IO.BinaryWriter(bytes);
+        w.Write(0x20534444);
+        foreach (int v in new[] { 124, 0x1007, 2, 2, 8, 0, 0 })
+            w.Write(v);
+        w.Write(new byte[44]);
+        foreach (int v in new[] { 32, 0x41, 0, 32, 0xFF0000, 0xFF00, 0xFF, unchecked((int)0xFF000000), 0x1000, 0, 0, 0, 0 })
+            w.Write(v);
+        foreach (uint bgra in new[] { 0xFFFF0000u, 0xFF00FF00u, 0x800000FFu, 0xFF102030u })
+            w.Write(bgra);
+        ColorBuffer image = Decode(bytes.ToArray(), "dds");
+        Assert.Equal((2, 2), (image.Width4, image.Height4));
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(1, 0)));
+        Assert.Equal(255, PackedColor.GetBlue8(image.GetPixel(0, 1)));
+        Assert.Equal(128, PackedColor.GetAlpha8(image.GetPixel(0, 1)));
+        Assert.Equal(0x20, PackedColor.GetGreen8(image.GetPixel(1, 1)));
+    }
+
+    [Fact]
+    public void Tiff_DecodesAPackBitsStripOfRgb()
+    {
+        // 2x2 sRGB (tag 40961), one strip: a literal run (red, blue) and a repeat run (grey 100).
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "49492a00080000000b000001030001000000020000000101030001000000020000000201030003000000920000000301030001000000058000000601" +
+            "030001000000020000001101040001000000980000001501030001000000030000001601030001000000020000001701040001000000090000001c01" +
+            "0300010000000100000001a0030001000000010000000000000008000800080005ff00000000fffb64"), "tif");
+        Assert.Equal((2, 2), (image.Width4, image.Height4));
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetBlue8(image.GetPixel(1, 0)));
+        Assert.Equal(0, PackedColor.GetGreen8(image.GetPixel(1, 0)));
+        Assert.Equal(100, PackedColor.GetGreen8(image.GetPixel(1, 1)));
+    }
+
+    [Fact]
+    public void ChannelScale_ConvertsBetweenBitDepthsWithRounding()
+    {
+        // The bodies scale 16 -> 24 (ScaleTo16), 24 -> 16, 24 -> 8 and 16 -> 8 bits; negatives stay -1.
+        Assert.Equal(16777215, ChannelScale.ScaleTo16(65535));
+        Assert.Equal(65535, ChannelScale.ScaleFrom8To16(16777215));
+        Assert.Equal(255, ChannelScale.ScaleFrom16To8(16777215));
+        Assert.Equal(128, ChannelScale.ScaleFrom16To8(128 * 65793));
+        Assert.Equal(255, ChannelScale.ScaleTo8Truncated(65535));
+        Assert.Equal(-1, ChannelScale.ScaleTo16(-5));
+    }
+
+    [Fact]
+    public void Curves_LinearInterpolatesAndCatmullRomPassesThroughKeys()
+    {
+        IVectorLike linear = CurveBase.Create(Kind.Linear).Add(2).Add(6);
+        Assert.Equal(3.0, linear.Evaluate(0.25), 9);
+        Assert.Equal(6.0, linear.Evaluate(5.0), 9);
+        Assert.Equal(4.0, linear.Integrate(0.0, 1.0), 6);
+        IVectorLike spline = CurveBase.Create(Kind.CatmullRom).Add(0).Add(1).Add(4).Add(9);
+        Assert.Equal(1.0, spline.Evaluate(1.0), 9);
+        Assert.Equal(4.0, spline.Evaluate(2.0), 9);
+        Assert.InRange(spline.Evaluate(1.5), 1.0, 4.0);
+        Assert.True(double.IsNaN(CurveBase.Create(Kind.Linear).Evaluate(0.5)));
+    }
+
+    [Fact]
+    public void ConstantImage_ReadsAndThroughThePointCoverageFilter()
+    {
+        long grey = PackedColor.FromChannels(40000, 20000, 10000);
+        IMutableMeasurement image = ImageSource.Constant(4, 2, grey).Normalize();
+        ColorBuffer pixels = ColorBuffer.FromImage(image);
+        Assert.Equal((4, 2), (pixels.Width4, pixels.Height4));
+        Assert.Equal(20000, PackedColor.GetGreen16(pixels.GetPixel(3, 1)), 2.0);
+
+        // Point coverage samples at pixel corners: one sample more each way.
+        IMutableMeasurement points = ((ImageNodeBase)ImageSource.Constant(4, 2, grey).Normalize()).CreateTaggedOrDefault(Visibility.Point);
+        ColorBuffer filtered = ColorBuffer.FromImage(points);
+        Assert.Equal((5, 3), (filtered.Width4, filtered.Height4));
+        Assert.Equal(10000, PackedColor.GetBlue16(filtered.GetPixel(4, 2)), 2.0);
+        Assert.Equal(40000, PackedColor.GetRed16(filtered.GetPixel(2, 1)), 2.0);
+    }
+
+    [Fact]
+    public void SampleBuffer_PaintCropLayoutAndFill()
+    {
+        ColorBuffer image = ColorBuffer.Create(3, 2);
+        for (int i = 0; i < 6; i++)
+            image.SetPixel(i % 3, i / 3, i + 1);
+        // A view of the right 2x2 block, copied out contiguously.
+        ColorBuffer view = (ColorBuffer)image.Crop(1, 0, 2, 2);
+        Assert.Equal(2L, view.GetPixel(0, 0));
+        Assert.Equal(6L, view.GetPixel(1, 1));
+        ColorBuffer copy = (ColorBuffer)view.Invert();
+        Assert.Equal(5L, copy.GetPixel(0, 1));
+        // The horizontal mirror of the top-left 2x2 block.
+        image.Paint(0, 0, 2, 2, ErrorCode.Horizontal);
+        Assert.Equal((2L, 1L, 5L), (image.GetPixel(0, 0), image.GetPixel(1, 0), image.GetPixel(0, 1)));
+        // Scrolling right by one moves each row's pixels one step.
+        image.Layout(1, 0);
+        Assert.Equal(2L, image.GetPixel(1, 0));
+        image.FillValue(7L);
+        Assert.True(image.IsUniform(7L));
+    }
+
+    [Fact]
+    public void PackedColor_HsvRoundTripAndSourceOverBlend()
+    {
+        long orange = PackedColor.FromChannels(60000, 30000, 6000);
+        long back = PackedColor.FromHsvPacked(PackedColor.ToHsv(orange));
+        Assert.Equal(60000, PackedColor.GetRed16(back), 2.0);
+        Assert.Equal(30000, PackedColor.GetGreen16(back), 2.0);
+        Assert.Equal(6000, PackedColor.GetBlue16(back), 2.0);
+        long white = PackedColor.FromChannels(65535, 65535, 65535);
+        long halfBlack = PackedColor.FromChannels(0, 0, 0, 32768);
+        Assert.Equal(32767, PackedColor.GetRed16(PackedColor.Blend(white, halfBlack)), 2.0);
+        Assert.Equal(white, PackedColor.Blend(white, PackedColor.FromChannels(0, 0, 0, 0)));
+        Assert.Equal(20000, PackedColor.GetBlue16(PackedColor.Average(PackedColor.FromChannels(0, 0, 10000), PackedColor.FromChannels(0, 0, 30000))), 1.0);
+    }
+
+    [Fact]
+    public void SignedIntRaster_MoveScalesAndClampsToTheSignedRange()
+    {
+        SignedIntRaster small = SignedIntRaster.Create(2, 2), large = SignedIntRaster.Create(2, 2);
+        small.FillValue(100);
+        large.FillValue(0x3ffffff0);
+        small.Move(2.0, 5.0);
+        large.Move(2.0, 5.0);
+        Assert.True(small.IsUniform(205));
+        Assert.True(large.IsUniform(0x3fffffff));
+        large.Move(-1.0, -0.5);
+        Assert.True(large.IsUniform(-0x3fffffff));
+    }
+
+    [Fact]
+    public void ScalarNoise_ArithmeticNodesAndOctaveSumsEvaluate()
+    {
+        IScalarFunction three = ScalarNodeBase.Create(3.0), four = ScalarNodeBase.Create(4.0);
+        Assert.Equal(7.0, three.Add(four).Evaluate(0.5, 1.0, 2.0), 9);
+        Assert.Equal(3.0, three.Min(four).Evaluate(0.0, 0.0, 0.0), 9);
+        Assert.Equal(3.0, three.Lerp(0.0, 3.5).Evaluate(1.0, 1.0, 1.0), 9);
+        // n(p) + a n(f p) + a^2 n(f^2 p) for a constant n.
+        Assert.Equal(1.75 * 4.0, new SummedOctaveNoise(3, 0.5, 2.0, four).Evaluate(0.3, 0.2, 0.1), 9);
+        IScalarFunction perlin = ScalarNodeBase.Variable;
+        Assert.Equal(perlin.Evaluate(0.3, 0.7, 0.1), perlin.Evaluate(0.3, 0.7, 0.1));
+        Assert.InRange(perlin.Evaluate(0.3, 0.7, 0.1), -1.5, 1.5);
+    }
+}

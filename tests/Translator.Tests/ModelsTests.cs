@@ -82,4 +82,102 @@ public class ModelsTests
         // 80 triangles, then the 30 icosahedron edges split in two as lines.
         Assert.Equal(80 * 3 + 60 * 2, sphere.GetIndices().Length);
     }
+
+    [Fact]
+    public void WeightedColorSet_WeightsTheCentroidAndFindsTheMainAxis()
+    {
+        WeightedColorSet set = new WeightedColorSet();
+        set.AddSample(new Vector3(0, 0, 0), 3);
+        set.AddSample(new Vector3(4, 0, 0), 1);
+        set.AddSample(new Vector3(2, 0, 0), 0);
+        set.AddSample(new Vector3(2, 0.5, 0));
+        Assert.Equal(1.2, set.GetCentroid().X, 9);
+        Assert.Equal(1.0, System.Math.Abs(set.GetAxis(0).X), 2);
+        Bounds3 sphere = set.GetBoundingSphere();
+        Assert.Equal(2.0, sphere.Center.X, 6);
+        Assert.True(sphere.Radius >= 2.0);
+        set.Reset();
+        Assert.True(set.GetCentroid().IsUndefined);
+    }
+
+    [Fact]
+    public void GeometryBuilder_SplitsAQuadAlongItsDiagonal()
+    {
+        GeometryBuilder builder = GeometryBase.NewBuilder();
+        // The first commit's builders pass positions through AddNormal (the names are swapped throughout).
+        builder.Layouts.AddNormal(0, 0, 0).FinishVertex();
+        builder.Layouts.AddNormal(1, 0, 0).FinishVertex();
+        builder.Layouts.AddNormal(1, 1, 0).FinishVertex();
+        builder.Layouts.AddNormal(0, 1, 0).FinishVertex();
+        builder.AddQuad(0, 1, 2, 3);
+        ITypeRef geometry = builder.CreateGeometry(0);
+        Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, geometry.GetIndices());
+        Assert.Equal(4, geometry.GetVertexData().VertexCount);
+    }
+
+    [Fact]
+    public void AdjacencyBuilder_FindsTheEdgeBetweenLitAndUnlitFaces()
+    {
+        AdjacencyBuilder builder = new AdjacencyBuilder();
+        Vector3 p0 = new Vector3(0, 0, 0), p1 = new Vector3(1, 0, 0), p2 = new Vector3(0, 1, 0), p3 = new Vector3(0, 0, 1);
+        builder.AddTriangle(p0, p1, p2);
+        builder.AddTriangle(p1, p0, p3);
+        // The same triangle from another start vertex, and a collapsed one, are skipped.
+        builder.AddTriangle(p1, p2, p0);
+        builder.AddTriangle(p0, p0, p1);
+        Assert.Equal(5, builder.EdgeKeys.Count);
+        builder.Accumulate(new DoubleVector4(0, -1, 1, 0));
+        Assert.Equal(new Size2(0, 1), builder.EdgeKeys.GetAt(Assert.Single(builder.VertexIds)));
+    }
+
+    [Fact]
+    public void Glb_ReadsAJsonChunkWithItsBinaryChunk_AndRejectsOtherVersions()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            var bin = new System.Collections.Generic.List<byte>();
+            foreach (float f in new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 })
+                bin.AddRange(System.BitConverter.GetBytes(f));
+            foreach (ushort i in new ushort[] { 0, 1, 2, 0 })
+                bin.AddRange(System.BitConverter.GetBytes(i));
+            byte[] json = System.Text.Encoding.UTF8.GetBytes("{\"asset\":{\"version\":\"2.0\"},\"scene\":0,\"scenes\":[{\"nodes\":[0]}]," +
+                "\"nodes\":[{\"mesh\":0}],\"meshes\":[{\"primitives\":[{\"attributes\":{\"POSITION\":0},\"indices\":1}]}]," +
+                "\"buffers\":[{\"byteLength\":44}]," +
+                "\"bufferViews\":[{\"buffer\":0,\"byteOffset\":0,\"byteLength\":36},{\"buffer\":0,\"byteOffset\":36,\"byteLength\":6}]," +
+                "\"accessors\":[{\"bufferView\":0,\"componentType\":5126,\"count\":3,\"type\":\"VEC3\",\"min\":[0,0,0],\"max\":[1,1,0]}," +
+                "{\"bufferView\":1,\"componentType\":5123,\"count\":3,\"type\":\"SCALAR\"}]}    ");
+            byte[] Glb(int version)
+            {
+                var all = new System.Collections.Generic.List<byte>();
+                void Int(int v) => all.AddRange(System.BitConverter.GetBytes(v));
+                Int(0x46546C67); Int(version); Int(12 + 8 + json.Length + 8 + bin.Count);
+                Int(json.Length); Int(0x4E4F534A); all.AddRange(json);
+                Int(bin.Count); Int(0x004E4942); all.AddRange(bin);
+                return all.ToArray();
+            }
+            string file = Path.Combine(dir.FullName, "tri.glb"), old = Path.Combine(dir.FullName, "old.glb");
+            File.WriteAllBytes(file, Glb(2));
+            File.WriteAllBytes(old, Glb(1));
+            Assert.Equal(3, CountIndices(new GlbReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot()));
+            Assert.Throws<ArchiveIoException>(() => new GlbReader(DataSource.FromPath(FilePath.Parse(old))).GetRoot());
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void TransformedGeometry_MovesACopyAndCombinesFurtherTransforms()
+    {
+        ITypeRef sphere = GeometryBase.CreateIcosphere(Vector3.Zero, 1.0, 0);
+        ITypeRef moved = sphere.WithTransform(Matrix42.FromTranslation(new Vector3(10, 0, 0)));
+        ITypeRef twice = moved.WithTransform(Matrix42.FromTranslation(new Vector3(0, 5, 0)));
+        DoubleVec3 positions = (DoubleVec3)twice.GetVertexData().GetAttribute(VertexAttribute.Position);
+        Assert.Equal(1.0, (positions.GetVector(0) - new Vector3(10, 5, 0)).Length, 6);
+        Assert.Equal(sphere.GetIndices(), twice.GetIndices());
+        // The source mesh is left as it was.
+        Assert.Equal(1.0, ((DoubleVec3)sphere.GetVertexData().GetAttribute(VertexAttribute.Position)).GetVector(0).Length, 6);
+    }
 }

@@ -94,4 +94,100 @@ public class PyramidTests
             dir.Delete(true);
         }
     }
+
+    [Fact]
+    public void PyramidLayout_LevelsHalveAndTilesStayInsideTheirLevel()
+    {
+        PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildTileRange(0L, 0L);
+        Assert.Equal(256, pyramid.GetLevelWidth(0));
+        Assert.Equal(1024, pyramid.GetLevelWidth());
+        Assert.True(pyramid.IsTileAvailable(Orientation.PosX, 1, 1, 1));
+        Assert.False(pyramid.IsTileAvailable(Orientation.PosX, 1, 2, 0));
+        Assert.False(pyramid.IsTileAvailable(Orientation.PosX, 3, 0, 0));
+    }
+
+    [Fact]
+    public void CubeFormatters_RoundTripInBinary()
+    {
+        MemoryDataStream output = new MemoryDataStream(64);
+        BinaryStream2 writer = new BinaryStream2(output);
+        new CubemapPointFormatter().WriteValue(writer, new CubeCoord(7, 9, Orientation.NegX));
+        new IntBox3Formatter().Serialize(writer, new CubeBounds(1, 2, 3, 4, 5, 6));
+        BinaryStream2 reader = new BinaryStream2(MemoryDataStream.FromBytes(output.Buffer.Flip().ToArray()));
+        CubeCoord coord = new CubemapPointFormatter().ReadValue(reader);
+        Assert.Equal((7, 9, Orientation.NegX), (coord.X, coord.Y, coord.Face));
+        CubeBounds box = new IntBox3Formatter().Deserialize(reader);
+        Assert.Equal((1, 3, 6), (box.MinX, box.MinZ, box.MaxZ));
+        Assert.Equal(7, new CubemapPointFormatter().Read(ArrayReader.Null, new CubeCoord(7, 0, Orientation.PosX)).X);
+    }
+
+    [Fact]
+    public void Blend_AddsTheTilesOfTwoPyramids()
+    {
+        long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
+        PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        PyramidSourceData b = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue);
+        PyramidSourceData blended = a.Blend(b, BlendMode4.Add);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        Assert.Equal(Result.Filled, blended.Render(new PatchKey(Orientation.PosZ, 1, 1, 0), tile));
+        long pixel = tile.GetPixel(10, 10);
+        Assert.Equal((20000, 30000), (PackedColor.GetRed16(pixel), PackedColor.GetBlue16(pixel)));
+    }
+
+    [Fact]
+    public void DownsampleTileSource_MergesFinerTilesAndCutsCoarserOnes()
+    {
+        long red = PackedColor.FromChannels(50000, 0, 0);
+        PyramidSourceData source = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        ColorBuffer big = ColorBuffer.Create(512, 512);
+        Assert.Equal(Result.Ok, new DownsampleTileSource(source, 512).Render(new PatchKey(Orientation.PosX, 0, 0, 0), big));
+        Assert.Equal(red, big.GetPixel(511, 300));
+        ColorBuffer small = ColorBuffer.Create(128, 128);
+        Assert.Equal(Result.Ok, new DownsampleTileSource(source, 128).Render(new PatchKey(Orientation.PosX, 2, 3, 1), small));
+        Assert.Equal(red, small.GetPixel(127, 0));
+    }
+
+    [Fact]
+    public void ShadowTileSource_PadsTilesFromTheSource()
+    {
+        long blue = PackedColor.FromChannels(0, 0, 50000);
+        PyramidSourceData source = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue);
+        ShadowTileSource padded = new ShadowTileSource(source, 2);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        Assert.Equal(Result.Ok, padded.Render(new PatchKey(Orientation.NegY, 1, 0, 1), tile));
+        Assert.Equal(blue, tile.GetPixel(0, 0));
+        Assert.Equal(blue, tile.GetPixel(255, 128));
+    }
+
+    [Fact]
+    public void CreateView_PassesEachRenderedTileToTheCallback()
+    {
+        long red = PackedColor.FromChannels(50000, 0, 0);
+        PyramidSourceData source = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        var seen = new System.Collections.Generic.List<PatchKey>();
+        long pixel = 0;
+        PyramidSourceData view = (PyramidSourceData)source.CreateView((key, result, region, state) =>
+        {
+            seen.Add(key);
+            pixel = region.GetPixel(5, 5);
+            Assert.Equal("state", state);
+            return Result.Empty;
+        }, "state");
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        Assert.Equal(Result.Empty, view.Render(new PatchKey(Orientation.PosZ, 1, 0, 1), tile));
+        Assert.Equal(new PatchKey(Orientation.PosZ, 1, 0, 1), Assert.Single(seen));
+        Assert.Equal(red, pixel);
+    }
+
+    [Fact]
+    public void DownsampledLevel_AddsFinerLevelsFromTheBaseLevel()
+    {
+        long green = PackedColor.FromChannels(0, 40000, 0);
+        PyramidSourceData source = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(green);
+        DownsampledLevel finer = new DownsampledLevel(source, 1024);
+        Assert.Equal(source.Height + 1, finer.Height);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        Assert.Equal(Result.Ok, finer.Render(new PatchKey(Orientation.PosX, 2, 3, 2), tile));
+        Assert.Equal(40000, PackedColor.GetGreen16(tile.GetPixel(128, 128)));
+    }
 }

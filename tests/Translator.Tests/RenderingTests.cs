@@ -47,4 +47,69 @@ public class RenderingTests
         Assert.Equal(64, new Multisample(500).count);
         Assert.Equal(1, new Multisample(0).count);
     }
+
+    [Fact]
+    public void Tetrahedron_CubeSplitsIntoFiveSharingTheCubeEdgesAndFaces()
+    {
+        Deque<Tetrahedron> tetrahedra = new Deque<Tetrahedron>(5);
+        Tetrahedron.AddCubeTetrahedra(tetrahedra, 0, 1, 2, 3, 4, 5, 6, 7);
+        Assert.Equal(5, tetrahedra.Count);
+        ArrayList<Size2> edges = new ArrayList<Size2>(12);
+        ArrayList<Edge> faces = new ArrayList<Edge>(12);
+        for (int i = 0; i < tetrahedra.Count; i++)
+        {
+            tetrahedra[i].AddEdges(edges);
+            tetrahedra[i].AddEdges(faces);
+        }
+        Assert.Equal(12, edges.Count);
+        Assert.Equal(12, faces.Count);
+        Assert.Equal(new Size2(0, 1), edges.GetAt(0));
+    }
+
+    [Fact]
+    public void DrawCall_MergesOnlyMatchingCallsAndValidatesItsBatch()
+    {
+        DrawCall a = new DrawCall(null, PrimitiveRange.Lines(0, 4)), b = new DrawCall(null, PrimitiveRange.Lines(4, 2));
+        Assert.Equal(6, a.Intersect(b).Batch.Count);
+        Assert.Null(a.Intersect(new DrawCall(null, PrimitiveRange.Lines(4, 2), null, ViewFlags.FrontFaces, 1)));
+        Assert.Null(a.Intersect(new DrawCall(null, PrimitiveRange.Lines(8, 2))));
+        ErrorCollector errors = new ErrorCollector();
+        new DrawCall(null, PrimitiveRange.Empty).Validate(errors);
+        Assert.True(errors.HasErrors);
+    }
+
+    [Fact]
+    public void CameraState_OrientsOrthonormallyAndRejectsDegenerateTargets()
+    {
+        CameraState2 camera = new CameraState2();
+        camera.Position = new Vector3(0, 0, 5);
+        Assert.True(camera.SetOrientation(Vector3.Zero, new Vector3(0, 1, 1)));
+        Assert.Equal(-1.0, camera.Forward.Z, 9);
+        Assert.Equal(1.0, camera.Up.Y, 9);
+        Assert.Equal(1.0, System.Math.Abs(camera.Right.X), 9);
+        int version = camera.Version;
+        Assert.False(camera.SetOrientation(camera.Position, Vector3.Zero));
+        Assert.False(camera.SetOrientation(Vector3.Zero, new Vector3(0, 0, 1)));
+        Assert.Equal(version, camera.Version);
+        camera.Translate(2);
+        Assert.Equal(3.0, camera.Position.Z, 9);
+        Vector3 target = camera.CreateViewMatrix().TransformPoint(Vector3.Zero);
+        Assert.Equal((0.0, 0.0, 3.0), (System.Math.Round(target.X, 9), System.Math.Round(target.Y, 9), System.Math.Round(System.Math.Abs(target.Z), 9)));
+        camera.Zoom = 0.5;
+        Assert.Equal(1.0, camera.Zoom);
+    }
+
+    [Fact]
+    public void RenderQueue_IdsAreOneBasedAndEmptyOrInvalidCommandsAreDropped()
+    {
+        RenderQueue queue = new RenderQueue();
+        Assert.Equal(0, queue.Enqueue(null, Rect.Empty));
+        Assert.Equal(0, queue.Enqueue(null, Rect.Create(0, 0, 4, 4), default(Vector2f), float.NaN));
+        int id = queue.Enqueue(null, Rect.Create(1, 2, 4, 4), default(Vector2f), 1f, 3);
+        Assert.Equal(1, id);
+        Assert.Equal(3, queue.GetCommand(id).Layer);
+        Assert.Equal(-1, queue.GetLineIndex(id));
+        // Without a size there is no coverage, so everything is visible.
+        Assert.True(queue.IsVisible(Rect.Create(0, 0, 8, 8)));
+    }
 }

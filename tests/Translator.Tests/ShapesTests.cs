@@ -82,4 +82,97 @@ public class ShapesTests
             dir.Delete(true);
         }
     }
+
+    [Fact]
+    public void PolygonShape_OffsetIsTheDistanceToTheNearestEdge()
+    {
+        var square = new PolygonShape(new[] { new Point2(0, 0), new Point2(4, 0), new Point2(4, 4), new Point2(0, 4) }, false, null, null, null);
+        Assert.Equal(2.0, square.Offset(6, 2), 6);
+        Assert.Equal(5.0, square.Offset(7, 8), 6);
+        Assert.Equal(-1.0, square.Offset(1, 2), 6);
+        Assert.Equal(1.0, square.OffsetDetailed(3, 5, out _, out _), 6);
+    }
+
+    [Fact]
+    public void IntersectExcludeAndScaled_CombineTheDistances()
+    {
+        IVectorShape box = ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10));
+        IVectorShape circle = ShapeBase.Create(new Point2(10, 5), 2.0);
+        // Intersect keeps the farther distance (UnionShape), Exclude the nearer (IntersectShape, "Shape_Minimum").
+        Assert.Equal(8.0, box.Intersect(circle).Offset(0, 5), 6);
+        Assert.Equal(1.0, box.Exclude(circle).Offset(13, 5), 6);
+        Assert.Equal(-5.0, box.Exclude(circle).Offset(5, 5), 6);
+        // Scaled is an OffsetShape: every distance grows by the factor.
+        Assert.Equal(4.0, circle.Scaled(2.0).Offset(14, 5), 6);
+    }
+
+    [Fact]
+    public void Triangulate_SquareWithCentreGivesFourTriangles()
+    {
+        Point2[] points = { new Point2(0, 0), new Point2(2, 0), new Point2(2, 2), new Point2(0, 2), new Point2(1, 1) };
+        Edge[] triangles = PartitionUtil.Triangulate(points);
+        Assert.Equal(4, triangles.Length);
+        Assert.All(triangles, t => Assert.Contains(4, new[] { t.A, t.B, t.C }));
+        Assert.Empty(PartitionUtil.Triangulate(new[] { new Point2(0, 0), new Point2(1, 1) }));
+    }
+
+    [Fact]
+    public void ResolutionUtil_ComposeAndInvertAgreeWithTransformPoint()
+    {
+        for (ErrorCode a = ErrorCode.None; a <= ErrorCode.DiagonalInv; a++)
+        {
+            Assert.Equal(ErrorCode.None, ResolutionUtil.Compose(a, ResolutionUtil.Invert(a)));
+            for (ErrorCode b = ErrorCode.None; b <= ErrorCode.DiagonalInv; b++)
+            {
+                // Compose(a, b) applies a first, then b.
+                Size2 p = ResolutionUtil.TransformPoint(3, 1, a);
+                Assert.Equal(ResolutionUtil.TransformPoint(p.X, p.Y, b), ResolutionUtil.TransformPoint(3, 1, ResolutionUtil.Compose(a, b)));
+            }
+        }
+        Assert.Equal(new Size2(3, 0), ResolutionUtil.TransformRect(0, 0, ErrorCode.Horizontal, 4, 2));
+        Assert.True(ResolutionUtil.SwapsAxes(ErrorCode.Rotate));
+    }
+
+    [Fact]
+    public void Resolve_FindsAFormatByItsNameIgnoringCase()
+    {
+        Assert.Same(ShapeFormat2.JsonFormat, ShapeFormat2.Resolve("json"));
+        Assert.Same(ShapeFormat2.ShpFormat, ShapeFormat2.Resolve("SHP"));
+        Assert.Same(ShapeFormat2.AnyFormat, ShapeFormat2.Resolve(ShapeFormat2.AnyFormat.Title));
+    }
+
+    [Fact]
+    public void Triangulator_BuildsEdgesFacesOrPointsByContent()
+    {
+        IVectorShape outline = new Triangulator(0, 0, 0).AddQuad(0, 0, 4, 2).BuildAuto();
+        Rect2d bounds = outline.GetBounds();
+        Assert.Equal((0.0, 0.0, 4.0, 2.0), (bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY));
+        Assert.Equal(2.0, outline.Offset(6, 1), 6);
+        Assert.Equal(1.0, System.Math.Abs(outline.Offset(1, 1)), 6);
+
+        IVectorShape cloud = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(10, 0).BuildAuto();
+        Assert.Equal(3.0, cloud.Offset(10, 3), 6);
+
+        IVectorShape mesh = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(0, 4).AddFace(0, 1, 2).BuildAuto();
+        Assert.Equal(1.0, mesh.Offset(-1, 1), 6);
+        Assert.Null(new Triangulator(0, 0, 0).BuildTriangulation());
+    }
+
+    [Fact]
+    public void HullBuilder_BuildsADepthPlaneAndOneSidePlanePerHullEdge()
+    {
+        var points = new ArrayList<Vector3>(8);
+        foreach (var (x, y, z) in new[] { (0.0, 0.0, 1.0), (4.0, 0.0, 2.0), (4.0, 4.0, 5.0), (0.0, 4.0, 1.0), (2.0, 2.0, 3.0), (2.0, 0.0, 1.0) })
+            points.Add(new Vector3(x, y, z));
+        var hull = new HullBuilder();
+        hull.BuildSegments(points);
+        // The centre and the collinear (2, 0) are not hull corners: four sides plus the far plane.
+        Assert.Equal(5, hull.SegmentCount);
+        // The centre lies 2 from every side, all on the same side of the planes.
+        var centre = new Vector3(2, 2, 0);
+        for (int i = 1; i < hull.SegmentCount; i++)
+            Assert.Equal(2.0 * System.Math.Sign(hull.Seek(1).Distance(centre)), hull.Seek(i).Distance(centre), 6);
+        hull.BuildSegments(new ArrayList<Vector3>(2));
+        Assert.Equal(0, hull.SegmentCount);
+    }
 }

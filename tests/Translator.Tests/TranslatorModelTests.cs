@@ -298,4 +298,24 @@ public class TranslatorModelTests
             folder.Delete(true);
         }
     }
+
+    [Fact]
+    public void Calls_ResolveToTheOverloadWithTheMostDerivedParameters()
+    {
+        ExpressionStatement exact = CxModel.Call(CxModel.Ref("Put"), CxModel.Ref("f"));
+        ExpressionStatement loose = CxModel.Call(CxModel.Ref("Put"), CxModel.Ref("o"));
+        ExpressionStatement none = CxModel.Call(CxModel.Ref("Put"), CxModel.Ref("o"), CxModel.Ref("o"));
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Method(RenderFlags.Public, "void", "Put", new[] { CxModel.Param("object", "item") }),
+            CxModel.Method(RenderFlags.Public, "void", "Put", new[] { CxModel.Param("Foo", "item") }),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("Foo", "f"), CxModel.Param("object", "o") }, exact, loose, none)));
+
+        var calls = new System.Collections.Generic.List<MemberGroup2>();
+        ObjectFactory2.Traverse<MemberGroup2>(registry, false, calls.Add);
+        Assert.Equal(3, calls.Count);
+        string ParameterType(MemberGroup2 call) => ((ClassSymbol3)call.Scope5.OptionalItem)?.MemberSet[0].Type.Target.Declaration.FullName.ToString();
+        Assert.EndsWith("Demo.Foo", ParameterType(calls[0]));
+        Assert.EndsWith("System.object", ParameterType(calls[1]));
+        Assert.Null(calls[2].Scope5.OptionalItem);
+    }
 }
