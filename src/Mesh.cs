@@ -29,13 +29,11 @@ internal sealed partial class Mesh
         return (double[])GetArray(attribute);
     }
 
+    /// <summary>The attribute's values, or null when the mesh lacks it (particle effects and samplers treat absent channels as optional).</summary>
     private Array GetArray(VertexAttribute attribute)
     {
         Array array;
-        if (!arrays.TryGetValue(attribute, out array))
-        {
-            throw new ArgumentException("The mesh has no attribute " + attribute.Name + ".", "attribute");
-        }
+        arrays.TryGetValue(attribute, out array);
         return array;
     }
 }

@@ -29,7 +29,7 @@ internal sealed class MeshAttributeWriter : IUpdatable
 
     public VertexElement State => layout.GetElement(0);
 
-    /// <summary>Takes the attribute's values from the mesh; a mesh without the attribute throws.</summary>
+    /// <summary>Takes the attribute's values from the mesh (null when the mesh lacks it).</summary>
     public void Visit(Mesh mesh)
     {
         switch (attribute.Format)

@@ -51,10 +51,11 @@ internal sealed class ModelNode : IElementNode2
 
     public ScanFlags Flags { get; set; }
 
-    public UnitOfMeasure Unit { get; set; }
+    /// <summary>The unit of the coordinates; metres unless a reader says otherwise.</summary>
+    public UnitOfMeasure Unit { get; set; } = UnitOfMeasure.Metre;
 
-    /// <summary>The collision shape of the node, or null.</summary>
-    public IContainerNode2 Container { get; set; }
+    /// <summary>The collision shape of the node; the empty collider unless one is set.</summary>
+    public IContainerNode2 Container { get; set; } = EmptyCollider.Instance;
 
     /// <summary>The fade-in range; Impossible (the default) for none.</summary>
     public UnitMap SourceUnits { get; set; } = UnitMap.Impossible;

@@ -2,6 +2,13 @@ using System;
 
 internal sealed partial class ScreenSurface
 {
+    /// <summary>Creates the per-refresh copies that Refresh fills from Transform and Occluder.</summary>
+    public ScreenSurface()
+    {
+        frame = new ViewFrame();
+        camera = new CameraSettings();
+    }
+
     ViewFrame IHasPrimary.Primary
     {
         get { return this.Transform; }

@@ -142,7 +142,8 @@ internal static partial class StringUtil
 
     public static string kof(string value) => value?.ToUpperInvariant();
 
-    public static string kof(string value, string defaultValue) => (value ?? defaultValue)?.ToUpperInvariant();
+    /// <summary>The value, or the default when it is null (widget texts and labels store null as "").</summary>
+    public static string kof(string value, string defaultValue) => value ?? defaultValue;
 
     public static char NormalizeChar(char value) => char.ToLowerInvariant(value);
 

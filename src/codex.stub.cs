@@ -1302,7 +1302,8 @@ internal enum Orientation : int
 	All = 8,
 	Any = 9,
 	Auto = 10,
-	Flat = 11,
+	// Flat maps keep their blocks on the one face that RasterGridPosition.PrimaryFace gives a flat grid.
+	Flat = PositiveZ,
 	Planar = 12,
 	Both = 13,
 	Front = 14,

@@ -132,4 +132,33 @@ public class GuiTests
         // The trailer opens one pixel into the row after the glyphs.
         Assert.Equal((1, 1, 2), (PixelFontBuilder.GetPixelAlpha(image, 1, 6), PixelFontBuilder.GetPixelAlpha(image, 2, 6), PixelFontBuilder.GetPixelAlpha(image, 3, 6)));
     }
+
+    [Fact]
+    public void EventSource_BuildsAPanelThatSignalsItsListenersOnRelease()
+    {
+        var signals = new System.Collections.Generic.List<FieldDescriptor>();
+        Panel content = new Panel();
+        EventSource source = EventSource.Create().Add(content).WithLabel("Options").WithPayload(7).Subscribe(signals.Add).Build();
+        Assert.Equal("Options", source.Label);
+        Assert.Same(source, content.Parent);
+        // Released without having emitted: the listeners get one final signal 0 with the payload.
+        source.Dispose();
+        FieldDescriptor last = Assert.Single(signals);
+        Assert.Equal((TransitionKind)0, last.Kind);
+        Assert.Equal(7, last.Hint);
+    }
+
+    [Fact]
+    public void Constraint_MergeTakesOnlyWhatTheBaseLeftUnset()
+    {
+        Constraint style = Constraint.Create(1, 2).WithMargin(3);
+        Constraint overlay = Constraint.Create(5, 5).WithMargin(9).WithPadding(4).WithAlignment(TextFlags.Right);
+        Constraint merged = style.Merge(overlay);
+        Assert.Equal(Rect.Create(1, 2, 1, 1), merged.Bounds);
+        Assert.Equal(3, merged.OuterMargin.Left);
+        Assert.Equal(4, merged.InnerPadding.Top);
+        Assert.Equal(TextFlags.Right, merged.Alignment);
+        // Create fills alignment without marking it, so the overlay's alignment wins; a set one stays.
+        Assert.Equal(TextFlags.Left, Constraint.Create(0, 0).WithAlignment(TextFlags.Left).Merge(overlay).Alignment);
+    }
 }

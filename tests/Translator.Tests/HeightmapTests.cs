@@ -452,4 +452,32 @@ public class HeightmapTests
             Assert.Equal(Math.Sqrt(0.5), normals.Samples[at + 2], 5);
         }
     }
+
+    [Fact]
+    public void LodPartition_SampleRowAndColumnReadFourNeighboursAcrossBlocks()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(16, 16), VerticalRange.Full, true);
+        HeightmapRegion grid = HeightmapRegion.Create(17, 17, BufferOptions.All);
+        for (int y = 0; y < 17; y++)
+            for (int x = 0; x < 17; x++)
+                grid.SetCellAt(x, y, new Sample(x * 100 + y));
+        Orientation face = canvas.Layer.PrimaryFace;
+        canvas.Paint(new CubemapRect(0, 0, 17, 17, face), grid);
+        var partition = (HeightmapLodPartition)canvas;
+        partition.SampleRow(5, 7, face, out Sample a, out Sample b, out Sample c, out Sample d);
+        Assert.Equal(new[] { 407, 507, 607, 707 }, new[] { a.Elevation, b.Elevation, c.Elevation, d.Elevation });
+        partition.SampleColumn(5, 7, face, out a, out b, out c, out d);
+        Assert.Equal(new[] { 506, 507, 508, 509 }, new[] { a.Elevation, b.Elevation, c.Elevation, d.Elevation });
+    }
+
+    [Fact]
+    public void HeightmapMeshBuffers_StoreEachSharedVertexOnce()
+    {
+        var buffers = new HeightmapMeshBuffers();
+        buffers.AddVertex(new Edge(1073741824, 5, 7));
+        buffers.AddVertex(new Edge(1073741824, 9, 7));
+        buffers.AddVertex(new Edge(1073741824, 5, 7));
+        Assert.Equal(2, buffers.vertices.Count);
+        Assert.Equal(new[] { 0, 1, 0 }, new[] { buffers.indices[0], buffers.indices[1], buffers.indices[2] });
+    }
 }

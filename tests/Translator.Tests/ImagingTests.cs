@@ -418,4 +418,149 @@ public class ImageReaderTests
         Assert.Equal(perlin.Evaluate(0.3, 0.7, 0.1), perlin.Evaluate(0.3, 0.7, 0.1));
         Assert.InRange(perlin.Evaluate(0.3, 0.7, 0.1), -1.5, 1.5);
     }
+
+    [Fact]
+    public void Jpeg_DecodesABaselineGreyBlock()
+    {
+        // 8x8 grey baseline JPEG: quantisation 1, one DC code (category 8: +128 -> level 144), one AC code (EOB).
+        ColorBuffer image = Decode(System.Convert.FromHexString("ffd8ffdb004300" +
+            string.Concat(System.Linq.Enumerable.Repeat("01", 64)) +
+            "ffc0000b080008000801011100ffc40014000100000000000000000000000000000008" +
+            "ffc40014100100000000000000000000000000000000ffda0008010100003f00403fffd9"), "jpg");
+        Assert.Equal((8, 8), (image.Width4, image.Height4));
+        Assert.Equal(144, PackedColor.GetRed8(image.GetPixel(0, 0)), 1.0);
+        Assert.Equal(144, PackedColor.GetBlue8(image.GetPixel(7, 7)), 1.0);
+    }
+
+    [Fact]
+    public void Tiff_DecodesAnLzwStripWithHorizontalPrediction()
+    {
+        // The same pixels as the PackBits test, LZW-coded (tag 259 = 5) with predictor 2 (tag 317).
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "49492a00080000000c0000010300010000000200000001010300010000000200000002010300030000009e0000000301030001000000050000000601" +
+            "030001000000020000001101040001000000a400000015010300010000000300000016010300010000000200000017010400010000000e0000001c01" +
+            "030001000000010000003d010300010000000200000001a00300010000000100000000000000080008000800803fc000000801fe648440c01010"), "tif");
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetBlue8(image.GetPixel(1, 0)));
+        Assert.Equal(0, PackedColor.GetRed8(image.GetPixel(1, 0)));
+        Assert.Equal(100, PackedColor.GetGreen8(image.GetPixel(1, 1)));
+    }
+
+    [Fact]
+    public void ImageOperations_MontageCropBlendAndResizeConstantImages()
+    {
+        long red = PackedColor.FromChannels(40000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
+        IUnitValue a = ImageSource.Constant(4, 2, red), b = ImageSource.Constant(4, 2, blue);
+        ColorBuffer montage = ColorBuffer.FromSource(ImageSource.Grid(2, 0, new[] { a, b }));
+        Assert.Equal((8, 2), (montage.Width4, montage.Height4));
+        Assert.Equal(red, montage.GetPixel(3, 1));
+        Assert.Equal(blue, montage.GetPixel(4, 0));
+
+        ColorBuffer crop = ColorBuffer.FromSource(a.CreateRect(1, 0, 2, 1));
+        Assert.Equal((2, 1), (crop.Width4, crop.Height4));
+
+        long sum = ColorBuffer.FromSource(a.Merge(b, BlendMode4.Add)).GetPixel(2, 1);
+        Assert.Equal(40000, PackedColor.GetRed16(sum), 2.0);
+        Assert.Equal(30000, PackedColor.GetBlue16(sum), 2.0);
+
+        ColorBuffer resized = ColorBuffer.FromSource(a.CreateGrid(2, 1));
+        Assert.Equal((2, 1), (resized.Width4, resized.Height4));
+        Assert.Equal(40000, PackedColor.GetRed16(resized.GetPixel(1, 0)), 2.0);
+    }
+
+    private static T RoundTrip<T>(T value) where T : class, ISerializable
+    {
+        var output = new MemoryDataStream(1024);
+        new BinaryStream2(output).WriteObject(value);
+        return (T)new BinaryStream2(MemoryDataStream.FromBytes(output.Buffer.Flip().ToArray())).ReadObject();
+    }
+
+    [Fact]
+    public void ColorRamps_TransformModulateAndSurviveBinaryRoundTrip()
+    {
+        long black = PackedColor.FromChannels(0, 0, 0), white = PackedColor.FromChannels(60000, 60000, 60000);
+        INumber two = ColorRamp.FromRange(black, white, 0.0, 10.0);
+        // Transform(offset, scale) maps the domain to (x - offset) / scale: 0..10 becomes -50..-45.
+        INumber moved = two.Transform(100.0, 2.0);
+        Assert.Equal(30000, PackedColor.GetRed16(moved.ColorAt(-47.5)), 1.0);
+        Assert.Equal(0.5, two.IndexAt(5.0), 9);
+        Assert.Equal(30000, PackedColor.GetGreen16(RoundTrip(two).ColorAt(5.0)), 1.0);
+        INumber stops = new ColorRamp().Append(0.0, black).Append(1.0, white).Append(3.0, black);
+        Assert.Equal(30000, PackedColor.GetBlue16(RoundTrip(stops).ColorAt(2.0)), 1.0);
+        long red = PackedColor.FromChannels(65535, 0, 0);
+        Assert.Equal(0, PackedColor.GetGreen16(ColorRamp.FromColor(white).Modulate(red).ColorAt(0.0)));
+        Assert.Equal(60000, PackedColor.GetRed16(ColorRamp.FromColor(white).Modulate(red).ColorAt(0.0)), 2.0);
+    }
+
+    [Fact]
+    public void SampleLevel_ConvertToAndResizeKeepTheColours()
+    {
+        ColorBuffer image = ColorBuffer.Create(4, 4);
+        image.FillRect(0, 0, 4, 4, PackedColor.FromBytes(200, 100, 50));
+        SampleLevel level = PixelFormat.Rgba8888.CreateLevel(4, 4, 0), copy = PixelFormat.Rgba8888.CreateLevel(4, 4, 0);
+        level.CopyRegion(image);
+        copy.CopyRegion(image);
+        // Resize and ConvertTo dispose the level they start from.
+        SampleLevel small = copy.Resize(2, 2, PixelFormat.Rgb565, true);
+        Assert.Equal((2, 2), (small.Width, small.Height));
+        ColorBuffer back = ColorBuffer.Create(2, 2);
+        small.WriteRegion(back);
+        Assert.Equal(100, PackedColor.GetGreen8(back.GetPixel(1, 1)), 3.0);
+        // (ToBase85/Save write TXB planes through the licence-gated RangeCoder.)
+        SampleLevel text = level.ConvertTo(PixelFormat.Argb4444, true);
+        ColorBuffer decoded = ColorBuffer.Create(4, 4);
+        text.WriteRegion(decoded);
+        Assert.Equal(200, PackedColor.GetRed8(decoded.GetPixel(3, 3)), 9.0);
+    }
+
+    [Fact]
+    public void ImageOperations_ChromaKeyAndChannelExtract()
+    {
+        long green = PackedColor.FromChannels(0, 65535, 0), red = PackedColor.FromChannels(50000, 0, 0);
+        IUnitValue montage = ImageSource.Grid(2, 0, new[] { ImageSource.Constant(2, 1, green), ImageSource.Constant(2, 1, red) });
+        // The key colour becomes transparent; other colours stay opaque.
+        ColorBuffer keyed = ColorBuffer.FromSource(montage.CreateFromTicks(green, 1));
+        Assert.Equal(0, PackedColor.GetAlpha16(keyed.GetPixel(0, 0)));
+        Assert.Equal(65535, PackedColor.GetAlpha16(keyed.GetPixel(3, 0)));
+        // The red channel as grey.
+        ColorBuffer channel = ColorBuffer.FromSource(montage.CreateOfKind(ElementKind.Red));
+        Assert.Equal(0, PackedColor.GetGreen16(channel.GetPixel(1, 0)), 2.0);
+        Assert.Equal(50000, PackedColor.GetGreen16(channel.GetPixel(2, 0)), 2.0);
+    }
+
+    [Fact]
+    public void RawImage_ReadsInterleavedSamplesAfterTheOffsetWithAStride()
+    {
+        // Four header bytes, then rows of 2 BGR pixels padded to 8 bytes.
+        sbyte[] bytes = (sbyte[])(System.Array)new byte[] { 9, 9, 9, 9, 255, 0, 0, 0, 0, 255, 7, 7, 0, 255, 0, 10, 20, 30, 7, 7 };
+        IUnitValue raw = ImageSource.Raw(DataSource.FromBytes(bytes), 2, 2, cil.Bgr8, 4, 8);
+        ColorBuffer image = ColorBuffer.FromSource(raw);
+        Assert.Equal((2, 2), (image.Width4, image.Height4));
+        Assert.Equal(255, PackedColor.GetBlue8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(1, 0)));
+        Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(0, 1)));
+        // Raw samples are taken as linear values.
+        Assert.Equal(30 * 257, PackedColor.GetRed16(image.GetPixel(1, 1)), 2.0);
+    }
+
+    [Fact]
+    public void ImageOperations_InvertChannelsAndPad()
+    {
+        IUnitValue image = ImageSource.Constant(2, 2, PackedColor.FromChannels(10000, 20000, 65535));
+        long inverted = ColorBuffer.FromSource(image.CreateFromKind(ElementKind.Red)).GetPixel(1, 1);
+        Assert.Equal(65535 - 10000, PackedColor.GetRed16(inverted), 2.0);
+        Assert.Equal(20000, PackedColor.GetGreen16(inverted), 2.0);
+        ColorBuffer padded = ColorBuffer.FromImage(((ImageNodeBase)image.Normalize()).CreateSized(1));
+        Assert.Equal((4, 4), (padded.Width4, padded.Height4));
+    }
+
+    [Fact]
+    public void ColorFunctions_ConstantAndScalarThroughARamp()
+    {
+        long orange = PackedColor.FromChannels(60000, 30000, 0);
+        Assert.Equal(orange, ColorFunctionBase.Constant(orange).Evaluate(1.0, 2.0, 3.0));
+        INumber ramp = ColorRamp.FromRange(PackedColor.FromChannels(0, 0, 0), PackedColor.FromChannels(0, 0, 40000), 0.0, 1.0);
+        long mid = ScalarNodeBase.Create(0.25).ToColorRamp(ramp).Evaluate(5.0, 5.0, 5.0);
+        Assert.Equal(10000, PackedColor.GetBlue16(mid), 1.0);
+    }
 }

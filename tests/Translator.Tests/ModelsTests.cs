@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using Xunit;
 
@@ -179,5 +180,44 @@ public class ModelsTests
         Assert.Equal(sphere.GetIndices(), twice.GetIndices());
         // The source mesh is left as it was.
         Assert.Equal(1.0, ((DoubleVec3)sphere.GetVertexData().GetAttribute(VertexAttribute.Position)).GetVector(0).Length, 6);
+    }
+
+    [Fact]
+    public void SceneDumper_WritesEachGeometryOnceThenByReference()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj");
+            File.WriteAllText(source, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            IElementNode2 model = ReadObj(source);
+            MemoryDataStream stream = new MemoryDataStream(4096);
+            Base85Encoding text = stream.WriteByteOrderMark(TextEncoding.Utf8);
+            SceneDumper dumper = new SceneDumper(text);
+            dumper.WriteModel(model);
+            long first = stream.Length;
+            dumper.WriteModel(model);
+            Assert.True(first > 3 && stream.Length - first < first);
+            ITypeRef geometry = Assert.Single(dumper.GetGeometries());
+            Assert.NotNull(dumper.GetGeometryId(geometry));
+            Assert.Null(dumper.GetGeometryId(null));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Int8Writer_QuantizesNormalizedComponentsAndPadsW()
+    {
+        ByteBuffer bytes = ByteBuffer.Allocate(8);
+        Int8Writer unsigned = new Int8Writer(false, 3, true, false), signed = new Int8Writer(true, 4, true, false);
+        unsigned.SetPoint(bytes);
+        unsigned.SetColor(1f, 0.25f, -1f, 0f);
+        signed.SetPoint(bytes);
+        signed.SetColor(-1f, 2f, 0f, 0.5f);
+        // Three components get w = 1; values are clamped to the type's range first.
+        Assert.Equal(new sbyte[] { -1, 64, 0, -1, -127, 127, 0, 64 }, new[] { 0, 1, 2, 3, 4, 5, 6, 7 }.Select(bytes.GetByteAt));
     }
 }

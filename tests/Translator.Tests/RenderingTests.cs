@@ -112,4 +112,33 @@ public class RenderingTests
         // Without a size there is no coverage, so everything is visible.
         Assert.True(queue.IsVisible(Rect.Create(0, 0, 8, 8)));
     }
+
+    [Fact]
+    public void RotationEffect_IntegratesAngularVelocityIntoTheRotation()
+    {
+        Mesh particles = new Mesh(2);
+        RotationEffect effect = new RotationEffect();
+        effect.Bind(particles);
+        float[] rotation = particles.GetFloats(ParticleBuffer.RotationChannel), spin = particles.GetFloats(ParticleBuffer.AngularVelocityChannel);
+        rotation[3] = rotation[7] = 1;
+        spin[2] = (float)System.Math.PI;
+        effect.SetTimeStep(0.5f);
+        effect.ProcessRange(0, 2);
+        // A quarter turn about Z for the first particle; the second does not spin.
+        Assert.Equal(System.Math.Sqrt(0.5), System.Math.Abs(rotation[2]), 5);
+        Assert.Equal(System.Math.Sqrt(0.5), System.Math.Abs(rotation[3]), 5);
+        Assert.Equal(1.0, rotation[7], 6);
+    }
+
+    [Fact]
+    public void InvertTexture_InvertsTheChosenChannelsAndCancelsOut()
+    {
+        IScopeNode source = TextureSource.FromPackedColor(PackedColor.FromChannels(1000, 2000, 3000, 65535));
+        IScopeNode inverted = new InvertTexture(source, 1 | 4);
+        long pixel = inverted.Enter().GetPixel(2, 2);
+        Assert.Equal((64535, 2000, 62535), (PackedColor.GetRed16(pixel), PackedColor.GetGreen16(pixel), PackedColor.GetBlue16(pixel)));
+        Assert.Same(source, inverted.GetChild(5));
+        Assert.Same(inverted, inverted.GetChild(0));
+        Assert.True(inverted.GetChild(1).Equals(new InvertTexture(source, 4)));
+    }
 }

@@ -175,4 +175,54 @@ public class ShapesTests
         hull.BuildSegments(new ArrayList<Vector3>(2));
         Assert.Equal(0, hull.SegmentCount);
     }
+
+    [Fact]
+    public void LasReader_ReadsScaledPointRecordsAsAPointMesh()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string file = Path.Combine(dir.FullName, "a.las");
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("LASF"));
+                w.Write(new byte[92]);
+                w.Write(200u);
+                w.Write(0);
+                w.Write((byte)2);
+                w.Write((short)26);
+                w.Write(2);
+                w.Write(new byte[20]);
+                foreach (double v in new[] { 0.01, 0.01, 0.01, 100.0, 200.0, 0.0 })
+                    w.Write(v);
+                w.Write(new byte[200 - 179]);
+                foreach (var (x, y, z) in new[] { (100, 200, 300), (-100, 0, 50) })
+                {
+                    w.Write(x); w.Write(y); w.Write(z);
+                    w.Write((short)0); w.Write((byte)0); w.Write((byte)2); w.Write(0);
+                    w.Write((short)-1); w.Write((short)0); w.Write((short)0);
+                }
+            }
+            IElementNode2 model = new LasReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
+            Assert.Equal(1, model.Flags);
+            Assert.Equal(2, model.GetPart(0).Geometry.ComponentSize);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void TriangleAndIndexTrees_FindTheNearestItem()
+    {
+        Vector3[] points = { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(0.5, 0.5, 0.5) };
+        var triangles = new TriangleTree(points, new[] { new Edge(0, 1, 2) }, 1);
+        Assert.Equal(0.25, triangles.Cost(0, new Vector3(0.2, 0.2, 0.25)), 6);
+        Assert.Equal(0.5, triangles.Cost(0, new Vector3(1.5, 0, 0)), 6);
+        var nearest = new IndexTree(points);
+        for (int i = 0; i < points.Length; i++)
+            nearest.Insert(i);
+        Assert.Equal(0.1, nearest.Cost(0, new Vector3(0.5, 0.5, 0.6)), 6);
+    }
 }

@@ -73,4 +73,65 @@ public class TerrainMeshTests
         Assert.Equal(int.MaxValue ^ 2, frustum.ComputeMask(new Vector3(3, 0, 0.5), 0.1, new Vector3(-3, 0, 0)));
         Assert.Equal(-1, frustum.ComputeMask(new Vector3(3, 0, 0.5), 0.1, new Vector3(1, 0, 0)));
     }
+
+    [Fact]
+    public void DistanceQueries_WithoutAnAttachedMeshReportNoSurface()
+    {
+        // Without a data source the field has no model: every point is infinitely far and the normal undefined.
+        var field = new DistanceField();
+        Assert.Equal(double.PositiveInfinity, field.DistanceTo(new Vector3(1, 2, 3)));
+        Assert.Equal(double.PositiveInfinity, field.DistanceAndNormal(new Vector3(1, 2, 3), out Vector3 normal));
+        Assert.True(normal.IsInvalid);
+        // The branch-and-bound query has no ready job, so it answers 0.
+        Assert.Equal(0, new MinDistanceQuery().Query(new Vector3(1, 2, 3)));
+    }
+
+    static Mesh Samples(params double[] xyzr)
+    {
+        var mesh = new Mesh(xyzr.Length / 4);
+        mesh.AddAttribute(VertexAttribute.SamplePosition);
+        mesh.AddAttribute(VertexAttribute.Radius);
+        mesh.AddAttribute(VertexAttribute.Specular);
+        for (int i = 0; i < mesh.VertexCount; i++)
+        {
+            for (int k = 0; k < 3; k++)
+                mesh.GetDoubles(VertexAttribute.SamplePosition)[i * 3 + k] = xyzr[i * 4 + k];
+            mesh.GetFloats(VertexAttribute.Radius)[i] = (float)xyzr[i * 4 + 3];
+        }
+        return mesh;
+    }
+
+    [Fact]
+    public void TerrainSurface_SplitsWhereTheTintedValueExceedsTheThreshold()
+    {
+        Mesh mesh = Samples(0, 0, 0, 1, 5, 0, 0, 1);
+        float[] specular = mesh.GetFloats(VertexAttribute.Specular);
+        specular[0] = 0.5f;
+        specular[1] = 2f;
+        var surface = new TerrainSurface();
+        surface.Bind(mesh);
+        surface.Refresh();
+        Assert.False(surface.ShouldSplit(0, 0, 0, 1));
+        Assert.True(surface.ShouldSplit(1, 0, 0, 1));
+        // A new tint takes effect at the next Refresh, and negative weights count as zero.
+        surface.Tint = new FloatVector4(4, 0, 0, 0);
+        Assert.False(surface.ShouldSplit(0, 0, 0, 1));
+        surface.Refresh();
+        Assert.True(surface.ShouldSplit(0, 0, 0, 1));
+        surface.Tint = new FloatVector4(-1, 0, 0, 0);
+        surface.Refresh();
+        Assert.False(surface.ShouldSplit(1, 0, 0, 1));
+    }
+
+    [Fact]
+    public void ScreenSurface_RefreshesAndAlwaysSplitsAroundTheViewpoint()
+    {
+        // A sample whose sphere holds the viewpoint at the frame centre.
+        Mesh mesh = Samples(0, 0, 0, 10);
+        mesh.AddAttribute(VertexAttribute.Normal);
+        var surface = new ScreenSurface { Transform = new ViewFrame(), Occluder = new CameraSettings() };
+        surface.Bind(mesh);
+        surface.Refresh();
+        Assert.True(surface.ShouldSplit(0, 0, 0, 1e9));
+    }
 }
