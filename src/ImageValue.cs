@@ -26,8 +26,8 @@ internal abstract class ImageValue : IUnitValue
 
     public override int GetHashCode() => GetType().GetHashCode();
 
-    /// <summary>Opens a reader of the pixels (buffered, rows in any order).</summary>
-    public IMutableMeasurement Normalize() => Realize(Axes.Buffered);
+    /// <summary>Opens a reader of the pixels, rows top to bottom (Vertical: GIF deinterlaces).</summary>
+    public IMutableMeasurement Normalize() => Realize(Axes.Buffered | Axes.Vertical);
 
     public IMutableMeasurement Normalize(Axes axes) => Realize(axes);
 

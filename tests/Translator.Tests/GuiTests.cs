@@ -161,4 +161,16 @@ public class GuiTests
         // Create fills alignment without marking it, so the overlay's alignment wins; a set one stays.
         Assert.Equal(TextFlags.Left, Constraint.Create(0, 0).WithAlignment(TextFlags.Left).Merge(overlay).Alignment);
     }
+
+    [Fact]
+    public void Palette_CachesByColoursReducedTo16Bits()
+    {
+        long text = PackedColor.FromBytes(200, 100, 50), near = PackedColor.FromBytes(201, 100, 50);
+        long fore = PackedColor.FromBytes(10, 20, 30), back = PackedColor.FromBytes(240, 240, 240), high = PackedColor.FromBytes(0, 128, 255);
+        Palette palette = Palette.Create(text, fore, back, high);
+        Assert.Equal((text, fore), (palette.Text, palette.Foreground));
+        // A colour that reduces to the same RGB565 value shares the cached palette, old colour included.
+        Assert.Same(palette, Palette.Create(near, fore, back, high));
+        Assert.NotSame(palette, Palette.Create(text, fore, back, PackedColor.FromBytes(255, 0, 0)));
+    }
 }

@@ -563,4 +563,14 @@ public class ImageReaderTests
         long mid = ScalarNodeBase.Create(0.25).ToColorRamp(ramp).Evaluate(5.0, 5.0, 5.0);
         Assert.Equal(10000, PackedColor.GetBlue16(mid), 1.0);
     }
+
+    [Fact]
+    public void Gif_InterlacedRowsComeBackInImageOrder()
+    {
+        // 1x8, interlaced: rows stored as 0, 4, 2, 6, 1, 3, 5, 7; row r has palette index r % 4 (red 80 * index).
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "47494638396101000800810000000000500000a00000f000002c00000000010008004002040424315a003b"), "gif");
+        for (int row = 0; row < 8; row++)
+            Assert.Equal(80 * (row % 4), PackedColor.GetRed8(image.GetPixel(0, row)));
+    }
 }

@@ -220,4 +220,18 @@ public class ModelsTests
         // Three components get w = 1; values are clamped to the type's range first.
         Assert.Equal(new sbyte[] { -1, 64, 0, -1, -127, 127, 0, 64 }, new[] { 0, 1, 2, 3, 4, 5, 6, 7 }.Select(bytes.GetByteAt));
     }
+
+    [Fact]
+    public void ModelCollider_SweepsAPointToTheModelSurface()
+    {
+        ITypeRef sphere = GeometryBase.CreateIcosphere(Vector3.Zero, 1.0, 2);
+        ArrayList<IMemberSymbol> members = new ArrayList<IMemberSymbol>(1);
+        members.Add(new DrawCall(sphere, PrimitiveRange.IndexedTriangles(0, 320 * 3)));
+        ModelCollider collider = new ModelCollider(new MeshSource(), members, true);
+        double distance = collider.SweepDistance(new Vector3(5, 0, 0));
+        Assert.InRange(distance, 4.0, 4.1);
+        // The search stops at the limits it is given.
+        Assert.Equal(2.0, collider.SweepDistance(new Vector3(5, 0, 0), 2.0));
+        Assert.Equal(4.5, collider.SweepDistance(new Vector3(5, 0, 0), double.MaxValue, 4.5));
+    }
 }

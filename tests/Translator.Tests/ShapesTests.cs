@@ -37,13 +37,13 @@ public class ShapesTests
         }
     }
 
-    /// <summary>A shapefile header (100 bytes) for point records; lengths are in 16-bit words.</summary>
-    private static void Header(BinaryWriter w, int words)
+    /// <summary>A shapefile header (100 bytes), for point records by default; lengths are in 16-bit words.</summary>
+    private static void Header(BinaryWriter w, int words, int type = 1)
     {
         foreach (int v in new[] { 9994, 0, 0, 0, 0, 0, words })
             w.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(v));
         w.Write(1000);
-        w.Write(1);
+        w.Write(type);
         w.Write(new byte[64]);
     }
 
@@ -214,7 +214,7 @@ public class ShapesTests
     }
 
     [Fact]
-    public void TriangleAndIndexTrees_FindTheNearestItem()
+    public void TriangleSegmentAndIndexTrees_FindTheNearestItem()
     {
         Vector3[] points = { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(0.5, 0.5, 0.5) };
         var triangles = new TriangleTree(points, new[] { new Edge(0, 1, 2) }, 1);
@@ -224,5 +224,45 @@ public class ShapesTests
         for (int i = 0; i < points.Length; i++)
             nearest.Insert(i);
         Assert.Equal(0.1, nearest.Cost(0, new Vector3(0.5, 0.5, 0.6)), 6);
+        var segments = new SegmentTree(points, new[] { new Size2(0, 1), new Size2(1, 2) }, 2);
+        Assert.Equal(0.3, segments.Cost(0, new Vector3(0.5, -0.3, 0)), 6);
+    }
+
+    [Fact]
+    public void ReadShapes_ShapefilePolygonRecordBecomesAnArea()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            double[] ring = { 0, 0, 0, 4, 4, 4, 4, 0, 0, 0 };
+            int words = (4 + 4 + 32 + 4 + 4 + 4 + ring.Length * 8) / 2;
+            using (var shp = new BinaryWriter(File.Create(Path.Combine(dir.FullName, "p.shp"))))
+            using (var shx = new BinaryWriter(File.Create(Path.Combine(dir.FullName, "p.shx"))))
+            {
+                Header(shp, 50 + 4 + words, 5);
+                Header(shx, 50 + 4, 5);
+                shx.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(50));
+                shx.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(words));
+                shp.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(1));
+                shp.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(words));
+                shp.Write(5);
+                foreach (double v in new double[] { 0, 0, 4, 4 })
+                    shp.Write(v);
+                shp.Write(1);
+                shp.Write(ring.Length / 2);
+                shp.Write(0);
+                foreach (double v in ring)
+                    shp.Write(v);
+            }
+            IVectorShape shape = ShapeFormat2.ShpFormat.ReadShapes(DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")))).ReadShapes();
+            Rect2d bounds = shape.GetBounds();
+            Assert.Equal((0.0, 0.0, 4.0, 4.0), (bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY));
+            Assert.Equal(2.0, shape.Offset(6, 2), 6);
+            Assert.Equal(-1.0, shape.Offset(1, 2), 6);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
     }
 }
