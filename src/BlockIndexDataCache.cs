@@ -20,7 +20,7 @@ internal sealed class BlockIndexDataCache<TKey, TValue> : IBitWriter
 	}
 
 	/// <summary>
-	/// Fills the slot from a full 8192-byte block read big-endian, so the node's shape must match
+	/// Fills the slot from a full 8192-byte block read little-endian, so the node's shape must match
 	/// WriteTo's layout exactly.
 	/// </summary>
 	public void LoadPage(int slot, int sourceId, long offset, int size)
@@ -29,7 +29,7 @@ internal sealed class BlockIndexDataCache<TKey, TValue> : IBitWriter
 		storage.ReadRaw(offset, 0L, stream.Buffer, 0, 8192);
 		stream.Position = 8192L;
 		stream.SwitchToRead();
-		stream.Endianness = ByteOrder.BigEndian;
+		stream.Endianness = ByteOrder.LittleEndian;
 		CacheNodeBase node = new BlockIndexNode<TKey, TValue>(tree, offset);
 		node.ReadFrom(stream);
 		streamPool.ReturnLocked(stream);

@@ -1,7 +1,7 @@
 #pragma warning disable 1591
 
 /// <summary>
-/// Refers to an 8-byte big-endian value stored either at a fixed file position or relative to the
+/// Refers to an 8-byte little-endian value stored either at a fixed file position or relative to the
 /// storage origin.
 /// </summary>
 [SecondMarker, Inline, Flag]  internal struct BlockPointer
@@ -15,7 +15,7 @@
 		try {
 			if(IsAbsolute)  storage.BaseStream.ReadInto(Offset, buffer, -1, -1);
 			else  storage.BaseStream.ReadInto(storage.origin + Offset, buffer, -1, -1);
-			return buffer.ReadLong(ByteOrder.BigEndian);
+			return buffer.ReadLong(ByteOrder.LittleEndian);
 		} finally {  buffer.Dispose();  }
 	}
 
@@ -26,7 +26,7 @@
 	{
 		ByteBuffer buffer = ByteBuffer.Allocate(8);
 		try {
-			buffer.WriteLong(value, ByteOrder.BigEndian);
+			buffer.WriteLong(value, ByteOrder.LittleEndian);
 			buffer.Flip();
 			if(IsAbsolute)  storage.BaseStream.WriteBuffer(Offset, buffer, -1, -1);
 			else  storage.BaseStream.WriteBuffer(storage.origin + Offset, buffer, -1, -1);

@@ -28,6 +28,8 @@ internal sealed partial class BlockStorage
 
     /// <summary>
     /// Allocates a block of length bytes from the best-fitting free extent and returns its offset.
+    /// Entries are added before the old ones are removed, so no index empties and recycles its root
+    /// (which would queue a new root whose allocation comes back here).
     /// </summary>
     internal long ntr(long length)
     {
@@ -36,19 +38,18 @@ internal sealed partial class BlockStorage
         {
             throw ArchiveIoException.ForFileError("BlockStorage.Allocate", "No free extent is large enough.");
         }
-        ExtentIndex.Remove(free);
-        OffsetIndex.Remove(free.Start);
-        OffsetIndex.Add(free.WithLength(length));
         if (free.Length > length)
         {
             Extent rest = free.TrimStart(length);
-            OffsetIndex.Add(rest);
             ExtentIndex.Add(rest);
+            OffsetIndex.Add(rest);
             if (rest.IsUnbounded)
             {
                 pendingSeek = rest.Start;
             }
         }
+        ExtentIndex.Remove(free);
+        OffsetIndex.Add(free.WithLength(length));
         return free.Start;
     }
 
@@ -63,27 +64,31 @@ internal sealed partial class BlockStorage
             return;
         }
         long start = used.Start, end = used.EndOffset;
-        OffsetIndex.Remove(start);
         Extent next = OffsetIndex.Find(end, default(Extent));
-        if (next.HasLength && next.IsPositive)
+        bool joinNext = next.HasLength && next.IsPositive;
+        if (joinNext)
+        {
+            end = next.EndOffset;
+        }
+        Extent prev = start > 0L ? OffsetIndex.Lookup(start - 1L, default(Extent)) : default(Extent);
+        bool joinPrev = prev.HasLength && prev.IsPositive && prev.EndOffset == start;
+        if (joinPrev)
+        {
+            start = prev.Start;
+        }
+        Extent merged = new Extent(start, end - start, true);
+        ExtentIndex.Add(merged);
+        OffsetIndex.Add(merged);
+        if (joinNext)
         {
             ExtentIndex.Remove(next);
             OffsetIndex.Remove(next.Start);
-            end = next.EndOffset;
         }
-        if (start > 0L)
+        if (joinPrev)
         {
-            Extent prev = OffsetIndex.Lookup(start - 1L, default(Extent));
-            if (prev.HasLength && prev.IsPositive && prev.EndOffset == start)
-            {
-                ExtentIndex.Remove(prev);
-                OffsetIndex.Remove(prev.Start);
-                start = prev.Start;
-            }
+            ExtentIndex.Remove(prev);
+            OffsetIndex.Remove(used.Start);
         }
-        Extent merged = new Extent(start, end - start, true);
-        OffsetIndex.Add(merged);
-        ExtentIndex.Add(merged);
         if (merged.IsUnbounded)
         {
             pendingSeek = merged.Start;

@@ -318,4 +318,75 @@ public class RuntimeTests
         Assert.Equal(1000, new System.IO.FileInfo(Local("c.bin")).Length);
         dir.Delete(true);
     }
+
+    [Fact]
+    public void BlockCompressedLayersAreRentedBackBySizeAndChannels()
+    {
+        BlockCompressedLayer layer = BlockCompressedLayer.Rent(8, 8, 3);
+        layer.MarkDirty();
+        Assert.NotSame(layer, BlockCompressedLayer.Rent(8, 8, 4));
+        Assert.Same(layer, BlockCompressedLayer.Rent(8, 8, 3));
+    }
+
+    [Fact]
+    public void DimensionCounterAveragesInItsOwnUnit()
+    {
+        var parent = new Dimension("Net", Unit.Unknown);
+        var latency = new Dimension("Latency", Unit.Second, 3, parent);
+        Assert.Equal("Net.Latency", latency.QualifiedName);
+        Assert.Same(parent, latency.Parent);
+        var counter = new DimensionCounter(latency, 60000);
+        counter.AddValue(1500, Unit.Millisecond);
+        counter.AddValue(1.5, Unit.Second);
+        counter.AddValue(7, Unit.Bit);
+        Assert.Equal(1.0, counter.GetValue(Unit.Second), 9);
+        Assert.Equal(1000.0, counter.GetValue(Unit.Millisecond), 9);
+        latency.SetRange(5, 2);
+        Assert.Equal(Interval.Between(2, double.MaxValue), latency.GetExponent((Orientation2)1));
+    }
+
+    [Fact]
+    public void CompositeReportsReadyOnlyWhenNoChildWasAdded()
+    {
+        var root = new IndexComposite();
+        var child = new IndexComposite();
+        root.AddChild(child);
+        root.AddChild(child);
+        Assert.Equal(0, root.ReadCount());
+        Assert.Equal(1, root.ReadCount());
+        child.AddChild(new IndexComposite());
+        Assert.Equal(0, root.ReadCount());
+        Assert.Equal(1, root.ReadCount());
+        root.RemoveChild(child);
+        Assert.False(StateExtensions.IsStarted(child));
+    }
+
+    [Fact]
+    public void LockRetryFileTargetAppendsLines()
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        string file = System.IO.Path.Combine(dir.FullName, "log.txt");
+        var target = new LockRetryFileTarget(FilePath.Parse(file), FormatOptions.CrLf);
+        target.Post("  first  ", LogVerbosity.Info);
+        target.Post("second", LogVerbosity.Error);
+        Assert.Equal("first\r\nsecond\r\n", System.IO.File.ReadAllText(file));
+        new LockRetryFileTarget(FilePath.Parse(file), (FormatOptions)0).Post("third", LogVerbosity.Info);
+        Assert.EndsWith("second\r\nthird\n", System.IO.File.ReadAllText(file));
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void CoreModulesRegisterInDependencyOrder()
+    {
+        // InitializeModules and Start need the unlocked licence and its resources; only the order is checked.
+        TinmanModule[] created = { DiagnosticsModule.Instance, TerrainCacheConfig.Instance, ResourcePackage.Instance };
+        IReadOnlyList<TinmanModule> modules = TinmanModule.Modules;
+        var order = new List<TinmanModule>();
+        for (int i = 0; i < modules.Length; i++)
+            order.Add(modules.GetAt(i));
+        Assert.True(order.IndexOf(DiagnosticsModule.Instance) < order.IndexOf(ResourcePackage.Instance));
+        Assert.True(order.IndexOf(TerrainCacheConfig.Instance) < order.IndexOf(ResourcePackage.Instance));
+        Assert.Same(ResourcePackage.Instance, TinmanModule.Find(ResourcePackage.Instance.Id));
+        Assert.InRange(TerrainCacheConfig.GetCacheSizeMb(), 128, 1024);
+    }
 }

@@ -351,4 +351,144 @@ public class StreamsTests
         Assert.Equal("zipped", System.Text.Encoding.ASCII.GetString(U(entry.OpenStream().ToBuffer().ToArray())));
         Assert.Throws<ArchiveIoException>(() => DataSource.FromBytes(S(raw.ToArray())).InZipEntry("c.txt").OpenStream());
     }
+
+    [Fact]
+    public void BlockTreeKeepsOrderThroughSplitsRemovalAndReopen()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath path = P(Path.Combine(dir.FullName, "tree.bst"));
+        FileHandle file = PathExtensions.CreateFile(path, FileFlags.Create);
+        BlockStorage storage = BlockStorage.Create(file.AsFile(), 8L);
+        file.Dispose();
+        OrderedIndex<long> index = OrderedIndex<long>.CreateNew(storage, StorageDefaults.LongComparer, BlockPointer.FromAbsolute(0L));
+        storage.EnterExclusive();
+        for (long i = 0; i < 1500; i++)
+            index.Add(i * 7919 % 1500 * 2);
+        for (long i = 0; i < 1500; i += 3)
+            index.Remove(i * 2);
+        storage.ExitLock();
+        storage.Dispose();
+        file = PathExtensions.CreateFile(path, FileFlags.Write);
+        storage = BlockStorage.Open(file.AsFile(), 8L);
+        file.Dispose();
+        index = OrderedIndex<long>.OpenExisting(storage, StorageDefaults.LongComparer, BlockPointer.FromAbsolute(0L));
+        storage.EnterLock();
+        Assert.Equal(1000, index.CountRange(0L, true, 3000L, false));
+        Assert.Equal(2L, index.Key);
+        Assert.Equal(-1L, index.Find(6L, -1L));
+        Assert.Equal(4L, index.Find(4L, -1L));
+        Assert.Equal(8L, index.Ceiling(6L, -1L));
+        Assert.Equal(4L, index.Lookup(6L, -1L));
+        storage.ExitLock();
+        storage.Dispose();
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void DatasetFileCacheServesStoredReadsUntilCommit()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath data = P(Path.Combine(dir.FullName, "data.bin")), path = P(Path.Combine(dir.FullName, "cache.hgc"));
+        File.WriteAllBytes(data.ToString(), new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 });
+        var dataset = new DatasetId(new Guid128(5, 6));
+        byte[] ReadThrough(DatasetFileCache cache)
+        {
+            var stream = new CachedStream(LocalFileSystem.Instance.OpenFile(data, FileFlags.Read));
+            stream.Attach(dataset, cache);
+            ByteBuffer buffer = ByteBuffer.Allocate(3);
+            stream.Read(2L, buffer, 0, 3);
+            stream.Dispose();
+            return U(buffer.ToArray());
+        }
+        DatasetFileCache cache = DatasetFileCache.Create(path, 1L);
+        Assert.Equal(new byte[] { 2, 3, 4 }, ReadThrough(cache));
+        cache.Dispose();
+        File.WriteAllBytes(data.ToString(), new byte[] { 9, 9, 9, 9, 9, 9, 9, 9 });
+        cache = DatasetFileCache.Open(path);
+        Assert.Equal(new byte[] { 2, 3, 4 }, ReadThrough(cache));
+        cache.Commit();
+        cache.Dispose();
+        cache = DatasetFileCache.Open(path);
+        Assert.Equal(new byte[] { 9, 9, 9 }, ReadThrough(cache));
+        cache.Dispose();
+        dir.Delete(true);
+    }
+
+    private sealed class PageLog : IBitWriter
+    {
+        public readonly System.Collections.Generic.List<string> Calls = new System.Collections.Generic.List<string>();
+        public void DetachPage(int page, bool flush) { }
+        public void LoadPage(int page, int slot, long offset, int length) => Calls.Add("load " + offset);
+        public bool CanReleasePage(int page, bool force) => true;
+        public void StorePage(int page, int slot, long offset, bool release) => Calls.Add("store " + offset);
+    }
+
+    [Fact]
+    public void DataCacheLoadsOnceAndWritesBackDirtyPages()
+    {
+        Assert.Equal(3, DataCache.GetSourceId(DataCache.MakeKey(3, 5)));
+        Assert.Equal(600, DataCache.GetSourceId(DataCache.MakeKey(600, 5)));
+        Assert.Equal(5L, DataCache.GetOffset(DataCache.MakeKey(600, 5)));
+        var cache = new NodeArray(2);
+        var log = new PageLog();
+        cache.EnterLock();
+        int source = cache.RegisterSource(log);
+        int first = cache.AcquirePage(source, 10);
+        cache.SetReady(cache.AcquirePage(source, 20));
+        Assert.Equal(first, cache.AcquirePage(source, 10));
+        cache.AcquirePage(source, 30);
+        cache.ExitLock();
+        Assert.Equal(new[] { "load 10", "load 20", "store 20", "load 30" }, log.Calls);
+    }
+
+    [Fact]
+    public void FileHandlesSliceCacheAndFindTheirFileSystem()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath path = P(Path.Combine(dir.FullName, "f.bin"));
+        File.WriteAllBytes(path.ToString(), new byte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 });
+        Assert.Same(LocalFileSystem.Instance, FileSystemBase.FindFileSystem(path));
+        FileHandle file = LocalFileSystem.Instance.OpenFile(path, FileFlags.Write);
+        ByteBuffer buffer = ByteBuffer.Allocate(2);
+        file.Slice(6L).Read(1L, buffer);
+        Assert.Equal(7, buffer.GetByteAt(0));
+        Assert.False(file.AsReadOnly().CanWrite);
+        FileHandle cached = file.WithCache(new FixedSizeBuffer(4, 2));
+        cached.Write(5L, ByteBuffer.WrapBytes(new byte[] { 50, 60 }));
+        ByteBuffer back = ByteBuffer.Allocate(4);
+        cached.Read(4L, back);
+        Assert.Equal(new byte[] { 4, 50, 60, 7 }, U(back.ToArray()));
+        cached.Flush();
+        cached.Dispose();
+        Assert.Equal(50, File.ReadAllBytes(path.ToString())[5]);
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void ImageFormatIsFoundByMagicBytes()
+    {
+        byte[] gif = { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 0, 0 };
+        Assert.Same(ImageDefaults.Indexed, ImageDefaults.FromHeader(gif, gif.Length));
+        Assert.Same(ImageDefaults.Bmp, ImageDefaults.FromHeader(new byte[] { 0x42, 0x4D, 1 }, 3));
+        Assert.Same(ImageDefaults.twy, ImageDefaults.FromExtension(P("/a/b.JPEG")));
+        Assert.Null(ImageDefaults.FromHeader(new byte[10], 10));
+    }
+
+    [Fact]
+    public void ReadAheadStreamDeliversSourceBytesInOrder()
+    {
+        byte[] data = new byte[1000];
+        for (int i = 0; i < data.Length; i++)
+            data[i] = (byte)(i * 7);
+        var stream = new ReadAheadStream(MemoryDataStream.FromBytes(S(data)), 64, 3);
+        Assert.Equal(0, stream.ReadByte());
+        ByteBuffer buffer = ByteBuffer.Allocate(1000);
+        int total = 0, n;
+        while ((n = stream.ReadInto(buffer)) > 0)
+            total += n;
+        Assert.Equal(999, total);
+        buffer.Flip();
+        Assert.Equal(data[1..], U(buffer.ToArray()));
+        stream.Dispose();
+    }
 }
