@@ -16,7 +16,8 @@ internal sealed partial class NamespaceNode
         NamespaceNode child = ((IPairCollection<MethodName, NamespaceNode>)namespaces).GetValueOrDefault(part, null);
         if (child == null)
         {
-            child = new NamespaceNode(name.AppendPart(part));
+            // The root's name is unknown, and appending to it would leave every name unknown.
+            child = new NamespaceNode(name.IsUnknown ? part.ToSet(false) : name.AppendPart(part));
             child.SetParent(this);
             namespaces.SetValue(part, child);
         }

@@ -3,8 +3,8 @@ internal static partial class SymbolLookup
     /// <summary>
     /// Finds what <paramref name="name"/> names in <paramref name="container"/>. From a statement
     /// the search goes outwards: the variables that enclosing statements declare, and in a block
-    /// the variables declared before the current statement, then the first node that is not a
-    /// statement (its type parameters, or the members of a class). Null when nothing matches.
+    /// the variables declared before the current statement, up to the enclosing type declaration
+    /// (the members of a class, its base classes included). Null when nothing matches.
     /// </summary>
     internal static SymbolNode FindMember(MethodName name, SymbolNode container)
     {
@@ -24,7 +24,7 @@ internal static partial class SymbolLookup
                 return found;
             }
 
-            if (!(node is Statement))
+            if (node is SymbolModifier)
             {
                 break;
             }

@@ -243,4 +243,20 @@ public class GeneratorTests
         Assert.EndsWith("Foo.h", missing.Message);
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_CppTarget_IncludesTheHeaderOfTheBaseClass()
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/>", out ProjectFile file, out Workspace workspace);
+        var bar = new ClassSymbol2();
+        bar.BaseTypes.Add((TypeReference)ErrorFactory2.ConvertName(CxModel.Type("Demo.Foo")));
+        Declare(workspace.Options.Target, bar, "Bar", Modifiers.Public);
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string text = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Bar.h")).Replace("\r\n", "\n");
+        Assert.Contains("#include \"Demo/Foo.h\"", text);
+        Assert.Contains("  class Bar : public Foo\n", text);
+        Directory.Delete(dir, true);
+    }
 }

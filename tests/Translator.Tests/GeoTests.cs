@@ -539,4 +539,33 @@ public class GeoTests
         Assert.Equal(2, converted.PointCount);
         Assert.Equal(21, converted.GetValueAtIndex(1).longitude, 9);
     }
+
+    // The job a pose layer is attached to: only its model and layout are read.
+    private sealed class PoseJob : IDataSource
+    {
+        public IMathModel Model { get; init; }
+        public ILayerCanvas Layout { get; init; }
+        public bool IsReady => true;
+        public IContext Settings => null;
+        public MeshTree Renderer => null;
+        public Triangulator3 Palette => null;
+        public Mesh Cache => null;
+        public DisposeState State => DisposeState.Active;
+        public bool IsActive => true;
+        public Disposable TryAcquire() => this;
+        public Disposable Acquire() => this;
+        public void Dispose() { }
+    }
+
+    [Fact]
+    public void SampleLayer_PlacesTheAircraftAtItsGeocentricPointOnceAttached()
+    {
+        var world = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateFromExtent(-180, 90, 180, -90, 16, 16));
+        var layout = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.Elevation, world, new VerticalRange(-100, 100), true);
+        var layer = new SampleLayer();
+        layer.Pose = new AircraftState(0, 0, 0, 1000, 90);
+        Assert.Equal(Affine3d.Identity, layer.Transform);
+        layer.Attach(new PoseJob { Model = ProjectedGeometryFactory.ForCoordinateSystem(CoordinateSystem.WGS84, RasterGridPosition.CreateShaped(SwitchState.Cubemap, 16, 16, Visibility.Full)), Layout = layout });
+        Assert.Equal(6378137 + 1000, layer.Transform.Offset.Length, 3);
+    }
 }

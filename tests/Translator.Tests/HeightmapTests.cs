@@ -257,7 +257,9 @@ public class HeightmapTests
             Assert.Equal(0, back.GetCellAt(0, 0).Coverage);
             Assert.Equal(25, range.ValueAt(back.GetCellAt(2, 2).Elevation), 3);
         }
-        Assert.True(System.IO.File.Exists(path.ToString()));
+        // Reopened from disk: size and range come back (painted blocks are range-coded, licence-gated).
+        using (HeightmapDataset reopened = BaseLayer.Registry.OpenCanvas(path, true))
+            Assert.Equal((16, 16, range), (reopened.Width, reopened.Height, reopened.GetVerticalRange()));
     }
 
     [Fact]
@@ -430,8 +432,8 @@ public class HeightmapTests
         var progress = new ProgressCounter();
         canvas.Export(path).Execute(progress);
         Assert.Null(progress.TakeError());
-        // The dataset is written and closed: header, format block and the painted blocks.
-        Assert.True(new System.IO.FileInfo(path.ToString()).Length > 64 + 256);
+        using (HeightmapDataset reopened = BaseLayer.Registry.OpenCanvas(path, true))
+            Assert.Equal((16, 16, range), (reopened.Width, reopened.Height, reopened.GetVerticalRange()));
     }
 
     [Fact]

@@ -80,6 +80,7 @@ public class PyramidTests
         {
             FilePath path = FilePath.Parse(System.IO.Path.Combine(dir.FullName, "a.pyramid"));
             IPyramidDataset created = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithPadding(2).BuildFromDataset(path);
+            created.Draw(Orientation.NegZ, 1, 0, 1, ColorBuffer.Create(256, 256));
             created.Flush();
             created.Dispose();
 
@@ -87,6 +88,7 @@ public class PyramidTests
             Assert.Equal((1024, 256, 2), (opened.Width, opened.Top, opened.Left));
             ColorBuffer tile = ColorBuffer.Create(256, 256);
             Assert.Equal(Result.Nothing, opened.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), tile));
+            Assert.Equal(Result.ReadOnly, opened.Render(new PatchKey(Orientation.NegZ, 1, 0, 1), tile));
             opened.Dispose();
         }
         finally

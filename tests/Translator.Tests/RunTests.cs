@@ -4,6 +4,10 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using Xunit;
 
+// The code's registries and trackers (ReferenceTracker.Instance, the module list) are process-wide,
+// so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class RunTests
 {
     // Without the product's key in the environment the command ends with the licence's own error.

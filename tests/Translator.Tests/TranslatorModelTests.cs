@@ -318,4 +318,104 @@ public class TranslatorModelTests
         Assert.EndsWith("System.object", ParameterType(calls[1]));
         Assert.Null(calls[2].Scope5.OptionalItem);
     }
+
+    [Fact]
+    public void SymbolLookup_ResolvesLocalsMembersAndTypesFromAMethodBody()
+    {
+        NamedCallExpression early = CxModel.Ref("count");
+        NamedCallExpression late = CxModel.Ref("count");
+        ExpressionStatement call = CxModel.Call(CxModel.Ref("Put"), CxModel.Ref("count"));
+        var local = new VariableStatement(new ConstantSymbol(new MethodName("count"), CxModel.Type("Foo")));
+        OverloadCandidate exact = CxModel.Method(RenderFlags.Public, "void", "Put", new[] { CxModel.Param("Foo", "item") });
+        CodeUnit unit = CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Field(RenderFlags.None, "int", "count"),
+            CxModel.Method(RenderFlags.Public, "void", "Put", new[] { CxModel.Param("object", "item") }),
+            exact,
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], new ExpressionStatement(early), local, new ExpressionStatement(late), call));
+
+        // A local hides the field only after its declaration; the call takes the overload whose parameter type matches exactly.
+        Assert.IsType<StructField>(SymbolLookup.LookupInScope(new MethodName("count"), null, early));
+        Assert.IsType<ConstantSymbol>(SymbolLookup.LookupInScope(new MethodName("count"), null, late));
+        Assert.IsType<OverloadSet>(SymbolLookup.LookupInScope(new MethodName("Put"), null, late));
+        Assert.True(call.Expression.Pure);
+        Assert.Same(exact, call.Expression.Node);
+        Assert.Same(unit.Declaration, SymbolLookup.LookupQualifiedName(CxModel.Name("Demo.Foo"), late, false, false));
+        Assert.Same(unit.Declaration, SymbolLookup.LookupQualifiedName(CxModel.Name("Foo"), late, false, false));
+        Assert.Null(SymbolLookup.LookupQualifiedName(CxModel.Name("Demo.Bar"), late, false, false));
+    }
+
+    [Fact]
+    public void SelectBestOverload_IsAmbiguousWhenTwoMatchesCannotBeOrdered()
+    {
+        ExpressionStatement call = CxModel.Call(CxModel.Ref("Put"), CxModel.Ref("f"));
+        ParameterInfo optional = new ParameterInfo(new ConstantSymbol(new MethodName("more"), CxModel.Type("Foo"), Int(0)), 1, false, new ArrayList<AttributeSymbol>(1));
+        CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Method(RenderFlags.Public, "void", "Put", new[] { CxModel.Param("Foo", "item") }),
+            CxModel.Method(RenderFlags.Public, "void", "Put", new[] { CxModel.Param("Foo", "item"), optional }),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], new VariableStatement(new ConstantSymbol(new MethodName("f"), CxModel.Type("Foo"))), call));
+
+        var invocation = (InvocationExpression)call.Expression;
+        Assert.False(invocation.Pure);
+        Assert.Equal(-1, SymbolLookup.SelectBestOverload((OverloadSet)invocation.Target.Node, invocation.Arguments));
+    }
+
+    [Fact]
+    public void MemberAccess_ResolvesAnEnumItemAndEmitsQualifiedNames()
+    {
+        var access = new MemberAccessExpression(CxModel.Ref("Color"), CxModel.Ref("Red"));
+        var items = new ArrayList<ParameterSymbol>(2);
+        items.Add(new ParameterSymbol(new MethodName("Red"), Int(1), null));
+        items.Add(new ParameterSymbol(new MethodName("Crimson"), access, null));
+        new CodeUnit(null, CxModel.Name("Demo"), new ParameterList(RenderFlags.Public, new MethodName("Color"), null, new ArrayList<AttributeSymbol>(1), items));
+
+        Assert.True(access.Pure);
+        Assert.Same(items[0], access.Node);
+        Assert.Equal("Color.Red", access.ToSourceCode().Trim());
+        Assert.Equal("List<Foo>", new NamedCallExpression(new MethodName("List"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Foo"))).ToSourceCode().Trim());
+    }
+
+    [Fact]
+    public void MethodName_OperatorNamesReadBackAsTheirOperator()
+    {
+        foreach (CxOperator op in Enum.GetValues<CxOperator>().Skip(1))
+            Assert.Equal(op, MethodName.FromOperator(op).OperatorKind);
+        Assert.Equal("operator <<", MethodName.FromOperator(CxOperator.ShiftLeft).ToString());
+        Assert.True(MethodName.FromOperator(CxOperator.None).IsNull);
+        Assert.Equal(CxOperator.None, new MethodName("operator").OperatorKind);
+    }
+
+    [Fact]
+    public void NamespaceNode_HoldsChildNamespacesAndTypesOnce()
+    {
+        var root = new NamespaceNode(QualifiedName.Empty);
+        NamespaceNode demo = root.AddNamespace(new MethodName("Demo"));
+        CodeUnit unit = CxModel.Class("Demo", "Foo");
+        demo.AddType(unit);
+
+        Assert.Same(demo, root.AddNamespace(new MethodName("Demo")));
+        Assert.Equal("Demo", demo.Name.ToString());
+        Assert.Same(demo, unit.Parent);
+        Assert.Same(unit, Assert.Single(demo.Types.SecondValues));
+        var group = new NamespaceGroup(demo.Name);
+        group.AddMember(demo);
+        Assert.Same(demo, Assert.Single(group.Members));
+    }
+
+    [Fact]
+    public void OwnerScope_Evaluate_FindsAReferenceToTheFieldInAnExpression()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Field(RenderFlags.None, "int", "count"),
+            CxModel.Method(RenderFlags.Public, "int", "Get", new ParameterInfo[0], new ExpressionStatement(CxModel.Ref("count"))),
+            CxModel.Method(RenderFlags.Public, "int", "Sum", new ParameterInfo[0], new ReturnStatement(new BinaryExpression(CxModel.Ref("count"), Level.Add, CxModel.Ref("count"))))));
+        var fields = new System.Collections.Generic.List<OwnerScope>();
+        ObjectFactory2.Traverse<OwnerScope>(registry, false, fields.Add);
+        var methods = new System.Collections.Generic.List<ClassSymbol3>();
+        ObjectFactory2.Traverse<ClassSymbol3>(registry, false, methods.Add);
+        OwnerScope count = Assert.Single(fields);
+
+        Assert.Equal(ResultKind2.Self, count.Evaluate(((ReferenceNode2)methods[0].Attributes2.Target.Children.Single()).TargetRef.Target));
+        Assert.Equal(ResultKind2.None, count.Evaluate(methods[1].Attributes2.Target));
+        Assert.Equal(ResultKind2.None, count.Evaluate(null));
+    }
 }
