@@ -491,4 +491,90 @@ public class StreamsTests
         Assert.Equal(data[1..], U(buffer.ToArray()));
         stream.Dispose();
     }
+
+    [Fact]
+    public void SocketEndpointSendsAndReceivesOverLoopback()
+    {
+        IListener listener = new SocketEndpoint("127.0.0.1", 0).CreateListener();
+        var socket = (System.Net.Sockets.Socket)typeof(SocketServer).GetField("m_socket", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(listener);
+        int port = ((System.Net.IPEndPoint)socket.LocalEndPoint).Port;
+        var accepted = System.Threading.Tasks.Task.Run(() => listener.Accept());
+        IConnection client = new SocketEndpoint("127.0.0.1", port).Connect();
+        IConnection server = accepted.Result;
+        byte[] data = new byte[70000];
+        new Random(3).NextBytes(data);
+        var sent = System.Threading.Tasks.Task.Run(() => client.Send(ByteBuffer.WrapBytes(data)));
+        ByteBuffer received = ByteBuffer.Allocate(data.Length);
+        Assert.True(server.Receive(received));
+        Assert.True(sent.Result);
+        received.Flip();
+        Assert.Equal(data, U(received.ToArray()));
+        client.Dispose();
+        Assert.False(server.Receive(ByteBuffer.Allocate(1)));
+        server.Dispose();
+        listener.Dispose();
+        Assert.Null(listener.Accept());
+    }
+
+    [Fact]
+    public void HttpFileSystemReadsRangesOfServedFile()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var http = new System.Net.HttpListener();
+        http.Prefixes.Add("http://localhost:" + port + "/");
+        http.Start();
+        byte[] body = System.Text.Encoding.ASCII.GetBytes("0123456789");
+        var serving = System.Threading.Tasks.Task.Run(() =>
+        {
+            while (http.IsListening)
+            {
+                System.Net.HttpListenerContext context;
+                try { context = http.GetContext(); } catch (Exception) { return; }
+                if (context.Request.Url.AbsolutePath != "/f.txt")
+                    context.Response.StatusCode = 404;
+                else if (context.Request.HttpMethod == "HEAD")
+                    context.Response.ContentLength64 = body.Length;
+                else
+                    context.Response.OutputStream.Write(body);
+                context.Response.Close();
+            }
+        });
+        FilePath path = P("http://localhost:" + port + "/f.txt");
+        Assert.True(HttpFileSystem.Instance.FileExists(path));
+        FileHandle file = HttpFileSystem.Instance.OpenFile(path, FileFlags.Read);
+        Assert.Equal(10L, file.GetLength());
+        ByteBuffer buffer = ByteBuffer.Allocate(3);
+        Assert.Equal(3, file.Read(4L, buffer));
+        Assert.Equal("456", System.Text.Encoding.ASCII.GetString(U(buffer.ToArray())));
+        Assert.Throws<ArchiveIoException>(() => file.Write(0L, buffer));
+        Assert.False(HttpFileSystem.Instance.FileExists(P("http://localhost:" + port + "/none.txt")));
+        file.Dispose();
+        http.Stop();
+        http.Close();
+    }
+
+    [Fact]
+    public void ResourceCacheSharesOneOpenDatasetPerPath()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath path = P(Path.Combine(dir.FullName, "a.pyramid"));
+        PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildFromDataset(path).Dispose();
+        var loader = new PyramidDatasetLoader();
+        IPyramidDataset first = loader.Open(path, true);
+        IPyramidDataset second = loader.Open(P(dir.FullName + "/x/../a.pyramid"), true);
+        IPyramidDataset found = loader.Find(path);
+        Assert.Same(first, second);
+        Assert.Same(first, found);
+        loader.Remove(first);
+        Assert.Null(loader.Find(path));
+        Assert.True(loader.WaitFor(path, 0));
+        found.Dispose();
+        second.Dispose();
+        first.Dispose();
+        loader.Dispose();
+        dir.Delete(true);
+    }
 }
