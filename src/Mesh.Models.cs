@@ -69,9 +69,17 @@ internal sealed partial class Mesh : IPatch
         return arrays.TryGetValue(attribute, out array) ? array as long[] : null;
     }
 
+    /// <summary>The attribute as Int32s; packed colours (kept as longs) are narrowed to one Int32 each.</summary>
     public int[] GetInt32s(VertexAttribute attribute)
     {
-        return (int[])GetArray(attribute);
+        Array array = GetArray(attribute);
+        long[] longs = array as long[];
+        if (longs == null)
+            return (int[])array;
+        int[] result = new int[longs.Length];
+        for (int i = 0; i < longs.Length; i++)
+            result[i] = (int)longs[i];
+        return result;
     }
 
     /// <summary>Copies vertex source to vertex target in every attribute.</summary>

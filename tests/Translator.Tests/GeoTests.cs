@@ -568,4 +568,162 @@ public class GeoTests
         layer.Attach(new PoseJob { Model = ProjectedGeometryFactory.ForCoordinateSystem(CoordinateSystem.WGS84, RasterGridPosition.CreateShaped(SwitchState.Cubemap, 16, 16, Visibility.Full)), Layout = layout });
         Assert.Equal(6378137 + 1000, layer.Transform.Offset.Length, 3);
     }
+
+    static void AssertPairRoundTrips(ITransformPair pair, double x, double y, double z, double tolerance = 1e-6)
+    {
+        Vector3 there = pair.Apply(x, y, z);
+        Assert.True(double.IsFinite(there.X) && there != Vector3.Maximum, pair + " gave " + there);
+        Vector3 back = pair.Invert().Apply(there.X, there.Y, there.Z);
+        Assert.True(Math.Abs(back.X - x) < tolerance && Math.Abs(back.Y - y) < tolerance, pair + ": " + back);
+    }
+
+    [Fact]
+    public void PlateCaree_LatitudeBandToCubeAndBackReturnsThePixel()
+    {
+        // Rect to cube is the Lambert conic band, its inverse (cube to rect) the Albers conic band.
+        ITransformSource band = MapProjectionBase.CreatePlateCaree(-180, 60, -60);
+        ITransformPair pair = band.Compose(RasterGridPosition.CreateRegion(360, 120), RasterGridPosition.CreateDefault(256));
+        AssertPairRoundTrips(pair, 100, 30, 0);
+    }
+
+    [Fact]
+    public void Mercator_SinusoidalRectToCubeAndBackReturnsThePixel()
+    {
+        ITransformPair pair = MapProjectionBase.CreateMercator().Compose(RasterGridPosition.CreateRegion(256, 256), RasterGridPosition.CreateDefault(256));
+        // Rows go through asin(cos): a quarter down is the equator, half-way down the north pole.
+        Vector3 equator = pair.Apply(128, 64, 0);
+        Assert.Equal(CubemapMath.SphericalToCubeVector(0, 0, 256).X, equator.X, 6);
+        Vector3 pole = pair.Apply(0, 128, 0);
+        Vector3 expected = CubemapMath.SphericalToCubeVector(-Math.PI, Math.PI / 2, 256);
+        Assert.Equal(expected.Z, pole.Z, 6);
+        Assert.Equal(expected.Y, pole.Y, 6);
+    }
+
+    [Fact]
+    public void RasterBind_CubeToCubeAndCubeToRectPairsRoundTripAndChain()
+    {
+        var cube = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube());
+        RasterGridPosition cubeGrid = RasterGridPosition.CreateDefault(256);
+        Vector3 p = CubemapMath.FaceCoordToCube(40.0, 100.0, Orientation.PositiveX, 256);
+        ITransformPair cubeToCube = cube.Bind(cube).Compose(cubeGrid, cubeGrid);
+        AssertPairRoundTrips(cubeToCube, p.X, p.Y, p.Z);
+        ITransformPair cubeToRect = cube.Bind(World360).Compose(cubeGrid, RasterGridPosition.CreateRegion(360, 180));
+        AssertPairRoundTrips(cubeToRect, p.X, p.Y, p.Z);
+        // Chaining applies the first pair, then the second; the chain's inverse undoes both.
+        ITransformPair chain = cubeToCube.Compose(cubeToRect);
+        Vector3 direct = cubeToRect.ProjectPoint(cubeToCube.ProjectPoint(p));
+        Assert.Equal(direct.X, chain.ProjectPoint(p).X, 9);
+        Assert.Equal(direct.Y, chain.ProjectPointWithValue(new DoubleVector4(p.X, p.Y, p.Z, 1)).Y, 9);
+        AssertPairRoundTrips(chain, p.X, p.Y, p.Z);
+    }
+
+    [Fact]
+    public void GeorefUtil_CreateProjectionBindsTheSourcesRastersOrRefusesWithoutOne()
+    {
+        var range = new VerticalRange(-100, 100);
+        ILayerCanvas world = BaseLayer.Create(257).Georef(World360).Range(range).Constant(new Sample(0), BufferOptions.Elevation);
+        ITransformSource factory = GeorefUtil.CreateProjection(world, world);
+        AssertPairRoundTrips(factory.Compose(RasterGridPosition.CreateRegion(360, 180), RasterGridPosition.CreateRegion(360, 180)), 10, 20, 0);
+        Assert.ThrowsAny<GeorefException>(() => GeorefUtil.CreateProjection(BaseLayer.Create(257).Range(range).Constant(new Sample(0), BufferOptions.Elevation), world));
+    }
+
+    [Fact]
+    public void PointExtensions_ProjectCoordsTakesDegreesAndProjectPointReturnsRadians()
+    {
+        IRangeValue web = CoordinateSystem.PseudoMercator.CreateTransform();
+        Point2 en = web.ProjectCoords(new LatLon(0, 180));
+        Assert.Equal(20037508.34, en.X, 2);
+        Assert.Equal(Math.PI, web.ProjectPoint(en).X, 9);
+    }
+
+    [Fact]
+    public void AircraftState_CreateTakesTheHeightFromTheTransformedWaypoint()
+    {
+        var waypoint = new GeoPosition(new LatLon(10, 20), 100, Corner.Geoid);
+        AircraftState state = AircraftState.Create(5, waypoint, new Vector3(90, 5, -3), ConstantGeoid(30));
+        Assert.Equal(130, state.altitude, 3);
+        Assert.Equal(10, state.latitude);
+        Assert.Equal(90, state.heading);
+        Assert.Equal(-3, state.roll);
+    }
+
+    [Fact]
+    public void MapTransform_ProjectsDatasetPixelsToTheMapAndBack()
+    {
+        var range = new VerticalRange(-100, 100);
+        ILayerCanvas world = BaseLayer.Create(360, 180, Visibility.Point).Georef(World360).Range(range).Constant(new Sample(0), BufferOptions.Elevation);
+        var map = new MapTransform(world, CoordinateSystem.PseudoMercator, Rect2d.FromCorners(0, 0, 360, 180));
+        Point2 east = map.Project(360, 90, 0.0);
+        Assert.Equal(20037508.34, east.X, 2);
+        Assert.Equal(0, east.Y, 6);
+        Vector3 px = map.Unproject(east.X / 2, 0);
+        Assert.Equal(270, px.X, 6);
+        Assert.Equal(90, px.Y, 6);
+        Assert.ThrowsAny<GeorefException>(() => new MapTransform(world, null, Rect2d.FromCorners(0, 0, 1, 1)));
+    }
+
+    static void AssertModelRoundTrips(IMathModel model, LatLon p)
+    {
+        Vector3 v = model.Solve(p);
+        LatLon back = model.Build(v.X, v.Y, v.Z);
+        Assert.True(Math.Abs(back.Latitude - p.Latitude) < 1e-6 && Math.Abs(back.Longitude - p.Longitude) < 1e-6, model + ": " + back);
+    }
+
+    [Fact]
+    public void ProjectedGeometryFactory_ModelsPickedByCrsKindSolveAndBuildLatLon()
+    {
+        var cube = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube());
+        AssertModelRoundTrips(ProjectedGeometryFactory.ForGeoreference(cube, RasterGridPosition.CreateDefault(256)), new LatLon(10, 20));
+        IMathModel web = ProjectedGeometryFactory.ForGeoreference(Raster.WebMercator.Scale(1 << 20, 1 << 20), RasterGridPosition.CreateRegion(1024, 1024));
+        AssertModelRoundTrips(web, new LatLon(10, 20));
+        LatLon centre = web.Build(512, 512, 0);
+        Assert.Equal(0, centre.Latitude, 6);
+        Assert.Equal(0, centre.Longitude, 6);
+        // A geographic system needs a cube-map grid; a projected one needs the raster transform.
+        Assert.ThrowsAny<GeorefException>(() => ProjectedGeometryFactory.ForCoordinateSystem(CoordinateSystem.WGS84, RasterGridPosition.CreateRegion(8, 8)));
+        Assert.ThrowsAny<GeorefException>(() => ProjectedGeometryFactory.ForCoordinateSystem(CoordinateSystem.PseudoMercator, RasterGridPosition.CreateRegion(8, 8)));
+    }
+
+    [Fact]
+    public void CrsBuilder_BuildsAProjectedSystemFromCatalogRefsAndReportsUnknownOnes()
+    {
+        var builder = new CrsBuilder(GeoRegistry.Default)
+        {
+            GeographicCrsRef = GeoObjectRef.Parse("EPSG::4326/CS"),
+            ProjectionKind = new MercatorMethod(),
+            ProjectedCrsName = "World Mercator",
+        };
+        builder.SetAxisValue(SlotIndex.CentralMeridian, 0, UnitOfMeasure.Degree).SetAxisValue(SlotIndex.ScaleFactor, 1)
+            .SetAxisValue(SlotIndex.FalseEasting, 0).SetAxisValue(SlotIndex.FalseNorthing, 0);
+        CoordinateSystem crs = builder.Build();
+        Assert.Empty(builder.Errors);
+        Assert.True(crs.IsProjected);
+        Assert.Same(CoordinateSystem.WGS84, crs.WithoutProjection());
+        Assert.Equal(20037508.34, crs.CreateTransform().Interpolate(0, Math.PI).X, 2);
+        var unknown = new CrsBuilder(GeoRegistry.Default) { DatumRef = new GeoObjectRef(TokenKind.Datum, "999999", Authority.Epsg) };
+        unknown.Build();
+        Assert.NotEmpty(unknown.Errors);
+    }
+
+    [Fact]
+    public void ProjectionSerializer_PlateCareeConfigRoundTripsItsBand()
+    {
+        ITransformSource band = MapProjectionBase.CreatePlateCaree(-90, 60, -60);
+        ITransformSource back = MapProjectionBase.Descriptor.FromValue(((MapProjectionBase)band).ToConfig());
+        var rect = RasterGridPosition.CreateRegion(360, 120);
+        var cube = RasterGridPosition.CreateDefault(256);
+        Assert.Equal(band.Compose(rect, cube).Apply(100, 30, 0).X, back.Compose(rect, cube).Apply(100, 30, 0).X, 9);
+        Assert.IsType<MercatorProjection>(MapProjectionBase.Descriptor.FromValue(((MapProjectionBase)MapProjectionBase.CreateMercator()).ToConfig()));
+    }
+
+    [Fact]
+    public void TrajectoryElevationAt_ReadsTheAltitudeOfTheInterpolatedPoint()
+    {
+        var track = new InterpolatedTrajectory<AircraftState, StateVectorAccessor>();
+        track.Add(new AircraftState(0, 10, 20, 1000, 90));
+        track.Add(new AircraftState(10, 12, 22, 3000, 90));
+        GeocentricTransform wgs = track.CreateProjection();
+        Assert.Same(wgs, track.CreateProjection(wgs));
+        Assert.Equal(2000, track.ElevationAt(wgs, 5, true), 3);
+    }
 }

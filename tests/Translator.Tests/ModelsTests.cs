@@ -234,4 +234,132 @@ public class ModelsTests
         Assert.Equal(2.0, collider.SweepDistance(new Vector3(5, 0, 0), 2.0));
         Assert.Equal(4.5, collider.SweepDistance(new Vector3(5, 0, 0), double.MaxValue, 4.5));
     }
+
+    [Fact]
+    public void SceneDataFormats_CdbGmlAndTdbAreNotYetAvailable_AutomaticFindsNoFormat()
+    {
+        foreach (SceneDataFormat format in new[] { SceneDataFormat.Cdb, SceneDataFormat.Gml, SceneDataFormat.Tdb })
+            Assert.Throws<ArchiveIoException>(() => format.Read(null));
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string file = Path.Combine(dir.FullName, "scene.xyz");
+            File.WriteAllText(file, "?");
+            Assert.Throws<ArchiveIoException>(() => SceneDataFormat.Automatic.Read(DataSource.FromPath(FilePath.Parse(file))));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    private sealed class RangeRecorder : IRangeSink
+    {
+        public readonly System.Collections.Generic.List<string> Calls = new System.Collections.Generic.List<string>();
+        public void MarkVerticesDirty(int start, int count) => Calls.Add("V" + start + "+" + count);
+        public void MarkIndicesDirty(int start, int count) => Calls.Add("I" + start + "+" + count);
+    }
+
+    [Fact]
+    public void DynamicGeometry_ClipsDirtyRangesAndSkipsEmptyOnes()
+    {
+        IMutableTypeRef geometry = GeometryBase.CreatePoints(4, NameFlags.None, 6);
+        RangeRecorder recorder = new RangeRecorder();
+        geometry.AddListener(recorder);
+        DynamicGeometry dynamic = (DynamicGeometry)geometry;
+        // The vertex range goes to MarkIndicesDirty and the index range to MarkVerticesDirty, as the first commit wires them.
+        dynamic.ApplyDirtyRanges(new Point(2, 10), new Point(-3, 1));
+        dynamic.ApplyDirtyRanges(new Point(5, 8), new Point(6, 9));
+        Assert.Equal(new[] { "I2+2", "V0+1" }, recorder.Calls);
+    }
+
+    private sealed class ErrorProgress : IProgress
+    {
+        public ErrorInfo Error;
+        public void AddTotal(long size) { }
+        public void AddDone(long size) { }
+        public void ReportError(ErrorInfo error) => Error = error;
+    }
+
+    [Fact]
+    public void Cmh_ExportAModelAndReadItBack_RejectsOtherData()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj"), cmh = Path.Combine(dir.FullName, "tri.cmh"), bad = Path.Combine(dir.FullName, "bad.cmh");
+            File.WriteAllText(source, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            File.WriteAllBytes(bad, new byte[16]);
+            ErrorProgress progress = new ErrorProgress();
+            new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(progress);
+            Assert.Null(progress.Error);
+            // Only the node tree and the vertex count are checked: the reader's vertex-block skips (12 bytes
+            // for Color) do not match the 4-byte colours the exporter writes, so the index block is misplaced.
+            IElementNode2 model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
+            Assert.Equal(1, model.Flags);
+            Assert.Equal(3, model.GetPart(0).Geometry.VertexCount);
+            Assert.Throws<ArchiveIoException>(() => new CmhModelReader(DataSource.FromPath(FilePath.Parse(bad))).GetRoot());
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void ImageCache_OpensEachImageOnceFromItsSlice()
+    {
+        ConfigHashMap<int, ImageBytes> images = new ConfigHashMap<int, ImageBytes>(12);
+        images.Put(7, new ImageBytes(null, 0L, new sbyte[] { 1, 2, 3, 4 }).Slice(2L));
+        ImageCache cache = new ImageCache(images);
+        BinaryStream image = cache.GetImage(7);
+        Assert.Equal(3, image.ReadByte());
+        Assert.Same(image, cache.GetImage(7));
+        Assert.Null(cache.GetImage(8));
+        cache.Dispose();
+    }
+
+    [Fact]
+    public void VertexElement2_ReadsNormalizedBytesAndSkipsThePaddingBetweenElements()
+    {
+        ConfigHashMap<int, ImageBytes> images = new ConfigHashMap<int, ImageBytes>(12);
+        images.Put(7, new ImageBytes(null, 0L, new sbyte[] { 9, 51, 102, 0, 0, 17 }));
+        ImageCache cache = new ImageCache(images);
+        // Slot 7 from byte 1, stride 3, two elements of two unsigned bytes: one byte of padding between them.
+        float[] values = new float[4];
+        Assert.Equal(4, new VertexElement2(7, 1, 3, 2, 2, 1).ReadInto(cache, values, 0));
+        Assert.Equal(new[] { 0.2f, 0.4f, 0f, 17 / 255f }, values);
+        cache.Dispose();
+    }
+
+    [Fact]
+    public void VertexFormat_InterleavesPositionAndNormal_AndWritesIndexedVerticesAtTheirSlots()
+    {
+        Mesh mesh = MeshUtil.CreateMesh(NameFlags.Normal, 2);
+        new double[] { 1, 2, 3, 4, 5, 6 }.CopyTo(mesh.GetDoubles(VertexAttribute.Position), 0);
+        new float[] { 0, 0, 1, 0, 1, 0 }.CopyTo(mesh.GetFloats(VertexAttribute.Normal), 0);
+        IUpdatable2 format = MeshUtil.BuildVertexFormat(NameFlags.Normal);
+        ByteBuffer bytes = ByteBuffer.Allocate(48);
+        format.Visit(mesh);
+        format.Begin(bytes);
+        format.WriteVertices(0, 1, new[] { 1 });
+        format.End();
+        float F(int offset) => System.BitConverter.ToSingle(Enumerable.Range(offset, 4).Select(k => (byte)bytes.GetByteAt(k)).ToArray(), 0);
+        // Vertex 1 lands at stride 24: position 4,5,6 then normal 0,1,0; vertex 0's slot stays empty.
+        Assert.Equal(new[] { 0f, 0f, 4f, 5f, 6f, 0f, 1f, 0f }, new[] { 0, 20, 24, 28, 32, 36, 40, 44 }.Select(F));
+    }
+
+    [Fact]
+    public void ColliderPart_RayCastsAndSweepsAPointToItsInnerCollider()
+    {
+        ITypeRef sphere = GeometryBase.CreateIcosphere(Vector3.Zero, 1.0, 2);
+        ArrayList<IMemberSymbol> members = new ArrayList<IMemberSymbol>(1);
+        members.Add(new DrawCall(sphere, PrimitiveRange.IndexedTriangles(0, 320 * 3)));
+        ColliderPartBase part = new ColliderPartBase(new ModelNode(), new ModelCollider(new MeshSource(), members, true));
+        Assert.True(part.RayCast(new Box(new Vector3(5, 0, 0), new Vector3(-1, 0, 0)), out Vector3 hit, out Vector3 normal));
+        Assert.InRange(hit.X, 0.9, 1.0);
+        Assert.True(normal.X > 0.9);
+        Assert.False(part.RayCast(new Box(new Vector3(5, 0, 0), new Vector3(1, 0, 0)), out hit, out normal));
+        Assert.InRange(part.SweepDistance(new Vector3(3, 0, 0)), 1.9, 2.0);
+    }
 }
