@@ -13,7 +13,8 @@ internal sealed class BufferedFileStream : DataStreamBase
     private long position;
 
     /// <summary>
-    /// A shareable stream leaves the file open when it is disposed; otherwise it disposes it.
+    /// A shareable stream holds a reference of the file (a fresh handle, or one its caller acquired)
+    /// and disposes it with itself; otherwise the file stays open for its owner.
     /// </summary>
     public BufferedFileStream(FileHandle file, int capacity, bool shareable)
     {
@@ -107,7 +108,7 @@ internal sealed class BufferedFileStream : DataStreamBase
         {
             if (writing)
                 FlushWrites();
-            if (!shareable)
+            if (shareable)
                 file.Dispose();
             file = null;
         }

@@ -1,5 +1,12 @@
 internal sealed partial class CameraState2
 {
+    /// <summary>A new camera is unzoomed (zoom 1, the least Zoom allows) with a 60 degree field of view.</summary>
+    public CameraState2()
+    {
+        zoom = 1d;
+        fieldOfView = 60d;
+    }
+
     /// <summary>The count of changes so far (Version).</summary>
     public int Revision => Version;
 

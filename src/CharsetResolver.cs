@@ -71,9 +71,8 @@ internal sealed class CharsetResolver : TextProcessor
 				{
 					end = value.Length;
 				}
-				// The substring is taken from the original string because the indexes from the
-				// lowercased copy match it. An unknown name falls back to Windows1252.
-				return TextEncoding.FindEncoding(contentType.Substring(start, end - start), SingleByteEncoding.Windows1252);
+				// An unknown name falls back to Windows1252.
+				return TextEncoding.FindEncoding(value.Substring(start, end - start), SingleByteEncoding.Windows1252);
 			}
 		}
 		return SingleByteEncoding.Windows1252;

@@ -135,7 +135,7 @@ internal sealed class CmhModelReader : ModelReaderBase
             int vertexCount = (int)ArrayUtil.ReadPackedLong(stream);
             long vertexOffset = stream.Position;
             stream.Skip(12 * vertexCount);
-            if ((flags & NameFlags.Color) != 0)
+            if ((flags & NameFlags.DoublePrecision) != 0)
                 stream.Skip(12 * vertexCount);
             if ((flags & NameFlags.Normal) != 0)
                 stream.Skip(12 * vertexCount);
@@ -144,7 +144,7 @@ internal sealed class CmhModelReader : ModelReaderBase
             if ((flags & NameFlags.Binormal) != 0)
                 stream.Skip(12 * vertexCount);
             if ((flags & NameFlags.TexCoord0) != 0)
-                stream.Skip(8 * vertexCount);
+                stream.Skip(4 * vertexCount);
             if ((flags & NameFlags.TexCoord1) != 0)
                 stream.Skip(8 * vertexCount);
             if ((flags & NameFlags.TexCoord2) != 0)

@@ -54,7 +54,7 @@ internal static class SettingsExtensions
 		if((x = a.Location) == null) return null;
 
 		x = x.Combine(StringUtil.IfEmpty(b, "Settings.json", true));
-	    if(!PathExtensions.IsDirectory(x)) return null;
+	    if(!PathExtensions.IsFile(x)) return null;
 		
 		// The parsed file content is handed to the node's LoadState, and the method returns the
 		// parent of the settings path.

@@ -19,5 +19,6 @@ internal enum FileFlags
     Shared = 64,
     Share = Shared,
     NoShare = 128,
-    Support = 256
+    /// <summary>Keeps an existing file to write on (a resumed copy): the Update mode.</summary>
+    Support = Update
 }

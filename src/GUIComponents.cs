@@ -542,7 +542,7 @@ internal sealed class FileSystemDataModel : ItemAdapterBase<FilePath>
 		{
 			// Any I/O failure while probing the entry is treated as false, so GetChildAt then
 			// returns null.
-			return PathExtensions.IsFile(m_files.GetAt(ix));
+			return PathExtensions.IsDirectory(m_files.GetAt(ix));
 		}
 		catch (ArchiveIoException fnfe)
 		{

@@ -80,7 +80,8 @@ internal static partial class GeometryUtil
         Vector3 d = q.Subtract(p), e1 = b.Subtract(a), e2 = c.Subtract(a);
         Vector3 h = d.Cross(e2);
         double det = e1.Dot(h);
-        if (Math.Abs(det) > 1e-300)
+        // A segment parallel to the plane (det zero but for rounding) can't cross it.
+        if (Math.Abs(det) > 1e-12 * d.Length * e1.Length * e2.Length)
         {
             Vector3 s = p.Subtract(a);
             double u = s.Dot(h) / det;

@@ -25,13 +25,14 @@ internal enum NameFlags : int
     BitangentA = Bitangents,
     Color = 32,
     Colors = Color,
+    /// <summary>The CMH reader's names for the last three vertex blocks, in file order: colours, then the two texture coordinate sets.</summary>
+    TexCoord0 = Color,
     TexCoords = 64,
     TextureCoords = TexCoords,
-    TexCoord0 = TexCoords,
     TextureMap = TexCoords,
+    TexCoord1 = TexCoords,
     TexCoords2 = 128,
     TextureCoordsExtra = TexCoords2,
-    TexCoord1 = TexCoords2,
     BonePartition = TexCoords2,
-    TexCoord2 = 256,
+    TexCoord2 = TexCoords2,
 }

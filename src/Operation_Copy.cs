@@ -1252,7 +1252,7 @@ internal sealed class OperationMonitor : DisposableBase, IOperationStatus
 	{
 		// The running state is read before the counters, so a job that ends during this poll still
 		// gets one last pass that reports 100.
-		Boolean result = this.job.IsRunning;
+		Boolean result = this.job.IsActive6;
 
 		this.sync.Lock();
 

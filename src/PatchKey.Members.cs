@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// The key of one tile: cube face, level and tile column/row. Packed into a long as face (bits
-/// 60..62), level (54..59), row (27..53) and column (0..26); a valid packed key is never negative.
+/// 51..53), level (46..50), row (23..45) and column (0..22), so that it fits the 54-bit page
+/// offset of a DataCache key; a valid packed key is never negative.
 /// </summary>
 internal partial struct PatchKey : IEquatable<PatchKey>
 {
@@ -45,10 +46,10 @@ internal partial struct PatchKey : IEquatable<PatchKey>
     public long scz() => Of(Face, Level, X, Y);
 
     public static long Of(Orientation face, int level, int x, int y) =>
-        (long)face << 60 | (long)level << 54 | (long)y << 27 | (long)x;
+        (long)face << 51 | (long)level << 46 | (long)y << 23 | (long)x;
 
     public static PatchKey Of(long packed) =>
-        new PatchKey((Orientation)(int)(packed >> 60 & 7), (int)(packed >> 54 & 63), (int)(packed & 0x7FFFFFF), (int)(packed >> 27 & 0x7FFFFFF));
+        new PatchKey((Orientation)(int)(packed >> 51 & 7), (int)(packed >> 46 & 31), (int)(packed & 0x7FFFFF), (int)(packed >> 23 & 0x7FFFFF));
 
     public static PatchKey FromPacked(long packed) => Of(packed);
 

@@ -39,7 +39,7 @@ internal sealed partial class PixelPyramidDataset
             idBytes[8 + i] = (sbyte)(id.Low >> (56 - 8 * i));
         }
 
-        BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, true);
+        BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, false);
         try
         {
             stream.ajpv = ByteOrder.LSB;

@@ -5,6 +5,6 @@ internal partial struct Size2
 
     public Size2 mjb(Size2 s) => mjb(s.X, s.Y);
 
-    /// <summary>The size less x and y; e.g. (10, 8) less (2, 3) is (8, 5).</summary>
-    public Size2 mjc(int x, int y) => new Size2(X - x, Y - y);
+    /// <summary>The size less y and x, the vertical amount first (callers pass bottom before right); e.g. (10, 8) less y 3, x 2 is (8, 5).</summary>
+    public Size2 mjc(int y, int x) => new Size2(X - x, Y - y);
 }

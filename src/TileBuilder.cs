@@ -5,7 +5,7 @@ sealed class TileBuilder<T> where T : IColumnItem
     {
         bool isCube = layer.Source.Dimension == SwitchState.Cube;
         TransformTable[] tables = new TransformTable[items.Length];
-        for (Orientation face = Orientation.NegativeX; face <= Orientation.PositiveZ; face++)
+        for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
         {
             CoordinateSystem system;
             Raster source = layer.Source;

@@ -229,7 +229,7 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
                                     if (queue.IsActive || outline.Measure(local, margins.Max / resolution, transform.Simplify()) != 2) {
                                         // The test rejects a shape whose gradient maximum lies
                                         // above the tile's range minimum.
-                                        if (!(shape.Gradient.Max > range.Min)) {
+                                        if (!(shape.Gradient.Min > range.Max)) {
                                             untouched = false;
                                             if (levels.Matches(level) && range.Overlaps(shape.Gradient)) {
                                                 // A subtractive or intersecting shape has nothing to
@@ -352,7 +352,7 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
                                 margins = queue.Next();
                                 if (queue.IsOpen || outline.Measure(local, -margins.Min / resolution, transform.Simplify()) != -1) {
                                     if (queue.IsActive || outline.Measure(local, margins.Max / resolution, transform.Simplify()) != 2) {
-                                        if (!(shape.Gradient.Max > range.Min)) {
+                                        if (!(shape.Gradient.Min > range.Max)) {
                                             untouched = false;
                                             if (levels.Matches(level) && range.Overlaps(shape.Gradient)) {
                                                 if (empty) {

@@ -24,7 +24,8 @@ internal abstract class TiledSourceBase<TBuffer> : DisposableBase, IRenderSurfac
         this.tileSize = tileSize;
         this.extent = extent;
         this.padding = padding;
-        layout = RasterGridPosition.CreateShaped(shape, extent, extent, Visibility.Area);
+        // The grid is the 2^30 square that the georeference is expressed in, whatever the extent.
+        layout = RasterGridPosition.CreateShaped(shape, 1 << 30, 1 << 30, Visibility.Area);
         observers = new TypedChangeNotifier<TileVisit>();
     }
 

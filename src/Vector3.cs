@@ -43,7 +43,8 @@ internal partial struct Vector3 : IEquatable<Vector3>
     public Vector3 Divide(double s) => new Vector3(X / s, Y / s, Z / s);
     public Vector3 Divide(Vector3 v) => new Vector3(X / v.X, Y / v.Y, Z / v.Z);
     public Vector3 Negate() => new Vector3(-X, -Y, -Z);
-    public Vector3 Reciprocal() => new Vector3(1.0 / X, 1.0 / Y, 1.0 / Z);
+    /// <summary>The additive inverse: LinearVectorFunction.Divide (the Sub op code) subtracts by adding it.</summary>
+    public Vector3 Reciprocal() => Negate();
     public double Dot(Vector3 v) => X * v.X + Y * v.Y + Z * v.Z;
     public double Dot(double x, double y, double z) => X * x + Y * y + Z * z;
     public Vector3 Cross(Vector3 v) => new Vector3(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);

@@ -54,8 +54,8 @@ internal static class ZoomLevelExtensions
          lowerSize = (upperSize = 0);
       }
       range = new DoubleVector4((double)lowerSize, lowerScale, (double)upperSize, upperScale);
-      // Picks whichever bracketing size lies closer to the scale value.
-      if (MathUtil.Abs((double)lowerSize - scale) < MathUtil.Abs((double)upperSize - scale))
+      // Picks whichever bracketing size has the scale closer to the source scale.
+      if (MathUtil.Abs(lowerScale - scale) < MathUtil.Abs(upperScale - scale))
       {
          return lowerSize;
       }

@@ -381,7 +381,8 @@ internal enum Alignment : int
 	Baseline = 5,
 	Spread = 6,
 	Cube = 7,
-	Cubemap = 8,
+	// The one cube mode: CubeShape reports Cubemap, RasterSourceBase and the shape type list say Cube.
+	Cubemap = Cube,
 	Faces = 9,
 	Graph = 10,
 	Group = 11,
@@ -1088,17 +1089,19 @@ internal enum Mode : int
 	Running = 1,
 	Paused = 2,
 	Stopped = 3,
+	// The vector-noise op codes: config names (Add, Sub, Mul, Norm), the IVectorFunction methods
+	// that make them and the names OpVectorFunction evaluates are one code each.
 	Add = 4,
-	Divide = 5,
-	Invert = 6,
-	Mul = 7,
-	Norm = 8,
-	Sub = 9,
-	Union = 10,
-	difference = 11,
-	intersection = 12,
-	symmetric_difference = 13,
-	union = 14,
+	Sub = 5,
+	Mul = 6,
+	Norm = 7,
+	Divide = Sub,
+	Union = Mul,
+	Invert = Norm,
+	union = Add,
+	difference = Sub,
+	intersection = Mul,
+	symmetric_difference = Norm,
 }
 
 internal delegate bool IndexedPredicate<in TItem>(TItem item, int index);

@@ -726,4 +726,33 @@ public class GeoTests
         Assert.Same(wgs, track.CreateProjection(wgs));
         Assert.Equal(2000, track.ElevationAt(wgs, 5, true), 3);
     }
+
+    [Fact]
+    public void ProjectedGeometry_LocalGridIsAFlatViewportAndTheOtherHandednessWrapsIt()
+    {
+        // An empty system whose raster only scales and shifts: grid x/y go to world x/z, height to y.
+        IOrigin raster = RasterTransform.CreateFromExtent(100, 50, 132, 18, 16, 16);
+        IMathModel flat = ProjectedGeometryFactory.ForCoordinateSystem(CoordinateSystem.Empty, RasterGridPosition.CreateRegion(16, 16), raster);
+        Vector3 p = flat.Sample(3, 4, 0, 7);
+        Assert.Equal((106.0, 7.0, 58.0), (p.X, p.Y, p.Z));
+        Assert.Equal(7, flat.ProjectPoint(p, out Vector3 grid));
+        Assert.Equal((3.0, 4.0), (grid.X, grid.Y));
+        // The other handedness wraps the model in a matrix that negates z, and undoes it on lookup.
+        IMathModel mirrored = flat.WithAxis(Axis.Negative);
+        Assert.Equal(Axis.Negative, mirrored.Axis);
+        Vector3 q = mirrored.Sample(3, 4, 0, 7);
+        Assert.Equal(-58, q.Z, 9);
+        Assert.Equal(7, mirrored.ProjectPoint(q, out grid), 9);
+        Assert.Equal(4, grid.Y, 9);
+    }
+
+    [Fact]
+    public void MeasureExtent_BoundsTheGlobeUpToItsHighestPoint()
+    {
+        var cube = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube());
+        IMathModel globe = ProjectedGeometryFactory.ForGeoreference(cube, RasterGridPosition.CreateDefault(256));
+        Bounds3 bounds = globe.MeasureExtent(new VerticalRange(0, 1000));
+        Assert.True(bounds.Center.Length < 1);
+        Assert.Equal(6378137 + 1000, bounds.Radius, 0);
+    }
 }

@@ -173,4 +173,120 @@ public class GuiTests
         Assert.Same(palette, Palette.Create(near, fore, back, high));
         Assert.NotSame(palette, Palette.Create(text, fore, back, PackedColor.FromBytes(255, 0, 0)));
     }
+
+    [Fact]
+    public void GuiComponent_DispatchHandlesClicksMatchingItsInputFilterExactly()
+    {
+        Panel panel = new Panel();
+        panel.InputFilter = new KeyBinding(TokenKind2.F1);
+        Assert.True(panel.Dispatch(ShaderOperand.CreateRegister(TokenKind2.F1, Size2.Zero, CodeFlags.None)));
+        Assert.False(panel.Dispatch(ShaderOperand.CreateRegister(TokenKind2.F1, Size2.Zero, CodeFlags.Control)));
+        Assert.False(panel.Dispatch(ShaderOperand.CreateRegisterAlt(TokenKind2.F1, Size2.Zero, CodeFlags.None)));
+        Assert.Equal("Ctrl+Shift+F1", new KeyBinding(TokenKind2.F1, CodeFlags.Control | CodeFlags.Shift).ToString());
+    }
+
+    [Fact]
+    public void InputQueue_EntersWithRegionRelativeEventsAndReleasesHeldButtonsOnExit()
+    {
+        InputQueue queue = new InputQueue { Bounds = Rect.Create(10, 10, 20, 20) };
+        queue.QueueFiltered(ShaderOperand.CreateSlotAlt(SearchDirection.Left, new Size2(15, 16), CodeFlags.None));
+        queue.QueueFiltered(ShaderOperand.CreateSlotWide(SearchDirection.Left, new Size2(50, 50), CodeFlags.None));
+        ProcessingStage[] expected = { ProcessingStage.Entered, ProcessingStage.Pressed, ProcessingStage.Released, ProcessingStage.PointerLeave, ProcessingStage.None };
+        foreach (ProcessingStage stage in expected)
+        {
+            ShaderOperand e = queue.Dequeue();
+            Assert.Equal(stage, e.Stage);
+            if (stage != ProcessingStage.None)
+                Assert.Equal(new Size2(5, 6), e.Position);
+        }
+    }
+
+    [Fact]
+    public void FileSystemDataModel_ListsDirectoriesFirstAndExpandsOnlyDirectories()
+    {
+        System.IO.DirectoryInfo dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir.FullName, "sub"));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir.FullName, "sub", "x.txt"), "x");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir.FullName, "b.txt"), "b");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir.FullName, "a.dat"), "a");
+            FileSystemDataModel model = new FileSystemDataModel(FilePath.Parse(dir.FullName), "*.txt");
+            Assert.Equal(new[] { "sub", "b.txt" }, new[] { model.ItemAt(0).Name, model.ItemAt(1).Name });
+            Assert.Equal(1, ((FileSystemDataModel)model.GetChildAt(0)).Count8);
+            Assert.Null(model.GetChildAt(1));
+            Assert.Equal(0, new FileSystemDataModel(FilePath.Parse(System.IO.Path.Combine(dir.FullName, "none"))).Count8);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void WidgetSettings_SaveToSettingsJsonAndLoadOnlyAnExistingFile()
+    {
+        System.IO.DirectoryInfo dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            SplashScreen widget = new SplashScreen();
+            widget.SettingsPath = FilePath.Parse(dir.FullName);
+            Assert.True(widget.Matches());
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "Settings.json")));
+            Assert.True(widget.Contains());
+            Assert.False(widget.Contains("Other.json"));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Viewport_SlicesInsetTheParentAndSumWithoutNesting()
+    {
+        ISliceSource inset = ViewportBase.Default.Slice(10, 5, 20, 15);
+        Rect area = inset.__n4643cfadde2003194a84ce2b(100, 50);
+        Assert.Equal((10, 5, 70, 30), (area.Left, area.Top, area.Width, area.Height));
+        Assert.Same(ViewportBase.Default, inset.Slice(-10, -5, -20, -15));
+        Assert.Same(ViewportBase.Default, ViewportBase.Default.Slice(0, 0, 0, 0));
+    }
+
+    [Fact]
+    public void TreeView_MovesItsCursorByKeyAndResolvesPathsFromIndexLists()
+    {
+        TreeItem root = new TreeItem("root"), a = new TreeItem("a", null, 1), b = new TreeItem("b", null, 2);
+        root.Children.Add(a);
+        root.Children.Add(b);
+        b.Children.Add(new TreeItem("c", null, 3));
+        TreeView view = new TreeView(new TreeItemAdapter(root), new TreeCellFactory());
+        Assert.True(view.EnsureCursor());
+        Assert.False(view.EnsureCursor());
+        Assert.True(view.Dispatch(ShaderOperand.CreateRegisterAlt(TokenKind2.Down, Size2.Zero, CodeFlags.None)));
+        Assert.Equal(1, view.Cursor2.Index);
+        ArrayBuilder indices = new ArrayBuilder();
+        indices.AddItem().SetValue(1);
+        indices.AddItem().SetValue(0);
+        TreePath path = TreePath.Resolve(indices, view.Root);
+        Assert.Equal((0, 1), (path.Index, path.Parent.Index));
+        Assert.True(path.Equals(TreePath.Resolve(path.ToIndexList(), view.Root)));
+        indices.AddItem().SetValue(0);
+        Assert.Null(TreePath.Resolve(indices, view.Root));
+    }
+
+    [Fact]
+    public void InputField_TypingReplacesTheSelectionAndEscapeFirstClearsIt()
+    {
+        InputField field = new InputField();
+        field.Text = "hello";
+        field.MoveCaretTo(1);
+        field.MoveCaretTo(3, true);
+        Assert.Equal("el", field.SelectedText);
+        Assert.True(field.Dispatch(ShaderOperand.CreateSymbol('X', Size2.Zero)));
+        Assert.Equal(("hXlo", 2), (field.Text, field.CaretPosition));
+        field.MoveCaretTo(0, true);
+        Assert.Equal("hX", field.SelectedText);
+        Assert.True(field.Dispatch(ShaderOperand.CreateRegister(TokenKind2.Escape, Size2.Zero, CodeFlags.None)));
+        Assert.Equal("", field.SelectedText);
+    }
 }

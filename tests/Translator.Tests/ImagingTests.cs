@@ -226,6 +226,41 @@ public class ImagingTests
         Assert.Throws<System.ArgumentException>(() => ImageDefaults.Writer.CreateWriter(FilePath.Parse("/x/a.jpg")));
         Assert.Throws<System.ArgumentException>(() => ImageDefaults.Default.CreateImage(DataSource.FromBytes(new sbyte[] { 1, 2, 3 }), Axes.Buffered));
     }
+    [Fact]
+    public void ImageWriteTask_WritesAnImageExpressionThroughItsWriter()
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            FilePath path = FilePath.Parse(System.IO.Path.Combine(dir.FullName, "a.tga"));
+            IUnitValue image = ImageSource.Constant(3, 2, PackedColor.FromBytes(200, 100, 50)).CreateRect(1, 0, 2, 2);
+            RuntimeTests.EnsureTaskPool();
+            var progress = new ProgressCounter();
+            image.Convert(ImageDefaults.Writer.CreateWriter(path)).Execute(progress);
+            Assert.Null(progress.TakeError());
+            ColorBuffer back = ReadBack(path);
+            Assert.Equal((2, 2), (back.Width4, back.Height4));
+            Assert.Equal(100, PackedColor.GetGreen8(back.GetPixel(1, 1)), 1.0);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+    [Fact]
+    public void ColorRamp_EdgeBandsAndViewportGradient()
+    {
+        long band = PackedColor.FromChannels(0, 40000, 0), outer = PackedColor.FromChannels(0, 0, 40000);
+        INumber edges = ColorRamp.FromEdgeBands(1.0, band, outer);
+        Assert.Equal(band, edges.ColorAt(0.2));
+        Assert.Equal(outer, edges.ColorAt(-3.0));
+        Assert.Equal(0L, edges.ColorAt(3.0));
+        // A range far from Earth's gets the Planet gradient stretched over it.
+        INumber viewport = ColorRamp.FromViewport(new VerticalRange(0, 10));
+        Assert.Equal(PackedColor.GetBlue16(ColorRamp.Planet.ColorAt(-1.0)), PackedColor.GetBlue16(viewport.ColorAt(0.0)), 2.0);
+        Assert.Equal(PackedColor.GetRed16(ColorRamp.Planet.ColorAt(0.0)), PackedColor.GetRed16(viewport.ColorAt(5.0)), 2.0);
+        Assert.Equal(PackedColor.GetGreen16(ColorRamp.Planet.ColorAt(1.0)), PackedColor.GetGreen16(viewport.ColorAt(10.0)), 2.0);
+    }
 }
 
 public class ImageReaderTests
@@ -572,5 +607,167 @@ public class ImageReaderTests
             "47494638396101000800810000000000500000a00000f000002c00000000010008004002040424315a003b"), "gif");
         for (int row = 0; row < 8; row++)
             Assert.Equal(80 * (row % 4), PackedColor.GetRed8(image.GetPixel(0, row)));
+    }
+
+    [Fact]
+    public void Jpeg_YCbCr420DecodesAlikeFromOneScanOrThree()
+    {
+        // 16x16, Y sampled 2x2 and Cb/Cr 1x1 (the buffered converter): luma 144 on top, 128 below, Cr 144, Cb 128.
+        string head = "ffd8ffdb004300" + string.Concat(System.Linq.Enumerable.Repeat("01", 64)) +
+            "ffc00011080010001003012200021100031100ffc4001500000200000000000000000000000000000008" +
+            "ffc40014100100000000000000000000000000000000";
+        // One interleaved scan, then one scan per component (coefficients kept in block grids).
+        foreach (string scans in new[] { "ffda000c03010002000300003f0060017f00c03fffd9",
+            "ffda0008010100003f0060017f0fffda0008010200003f001fffda0008010300003f00601fffd9" })
+        {
+            ColorBuffer image = Decode(System.Convert.FromHexString(head + scans), "jpg");
+            Assert.Equal((16, 16), (image.Width4, image.Height4));
+            long top = image.GetPixel(15, 7), bottom = image.GetPixel(0, 8);
+            Assert.Equal((166, 133, 144), (PackedColor.GetRed8(top), PackedColor.GetGreen8(top), PackedColor.GetBlue8(top)));
+            Assert.Equal((150, 117, 128), (PackedColor.GetRed8(bottom), PackedColor.GetGreen8(bottom), PackedColor.GetBlue8(bottom)));
+            Assert.Equal(top, image.GetPixel(0, 1));
+        }
+    }
+
+    [Fact]
+    public void PooledRasters_ReadAnImageAndWriteItBack()
+    {
+        IUnitValue image = ImageSource.Constant(4, 2, PackedColor.FromChannels(65535, 32768, 0));
+        // A scalar raster takes the grey of the red channel over its 0..2^30-1 range.
+        IntRaster heights = IntRaster.Create(4, 2);
+        RasterExtensions2.ReadAll(heights, image.CreateOfKind(ElementKind.Red).Normalize());
+        Assert.True(heights.IsUniform(0x3fffffff));
+        heights.Invert2();
+        Assert.True(heights.IsUniform(0));
+        heights.Move(1.0, -5.0);
+        Assert.True(heights.IsUniform(0));
+        // Bicubic resampling of a ramp shifted by half a sample stays on the ramp.
+        for (int x = 0; x < 4; x++)
+            heights.FillValue(1000 * x, x, 0, 1, 2);
+        IntRaster shifted = IntRaster.Create(4, 2);
+        heights.TransformInto(AffineMatrix.Translation(0.5f, 0f), false, shifted);
+        Assert.Equal(1500, shifted.Samples[shifted.Offset(1, 1)], 1.0);
+        // A material raster keeps four weights (0..255) by channel; the pool's owners give it the 24-bit map.
+        LongColorRaster weights = LongColorRaster.Create(4, 2);
+        weights.ColorMap = LongColorRaster.ValueRange;
+        RasterExtensions2.ReadAll(weights, image.Normalize());
+        long back = ColorBuffer.FromImage(RasterExtensions2.OpenCursor(weights)).GetPixel(3, 1);
+        Assert.Equal((255, 0, 255), (PackedColor.GetRed8(back), PackedColor.GetBlue8(back), PackedColor.GetAlpha8(back)));
+        Assert.Equal(PackedColor.GetGreen8(PackedColor.FromChannels(0, 32768, 0)), PackedColor.GetGreen8(back), 1.0);
+    }
+
+    [Fact]
+    public void CellularAndClampNoise_Evaluate()
+    {
+        // Default cellular noise is the distance to the nearest feature point; the clamp bounds it.
+        IScalarFunction cellular = ScalarNodeBase.Create();
+        double d = cellular.Evaluate(0.3, 1.7, 2.2);
+        Assert.InRange(d, 0.0, 2.0);
+        Assert.Equal(2 * d + 1, ScalarNodeBase.Create(b0: 2, c: 1).Evaluate(0.3, 1.7, 2.2), 9);
+        Assert.Equal(d * d, ScalarNodeBase.Create(b0: 0, a0: 1).Evaluate(0.3, 1.7, 2.2), 9);
+        Assert.Equal(d + 0.1, cellular.Lerp(d + 0.1, 9.0).Evaluate(0.3, 1.7, 2.2));
+        Assert.Equal(d / 2, cellular.Lerp(-9.0, d / 2).Evaluate(0.3, 1.7, 2.2));
+    }
+
+    [Fact]
+    public void Noise_SurvivesBinaryRoundTripButConfigNeedsTheLicence()
+    {
+        IScalarFunction noise = new SummedOctaveNoise(3, 0.5, 2.0, ScalarNodeBase.Create(b0: 2, c: 1).Lerp(0.0, 1.5));
+        IScalarFunction back = RoundTrip(noise);
+        Assert.Equal(noise.Evaluate(0.3, 0.7, 0.1), back.Evaluate(0.3, 0.7, 0.1));
+        Assert.True(noise.Equals((IValueMarker)back));
+        // Config text needs the licence-locked config language.
+        Assert.IsType<BadStateException>(Assert.ThrowsAny<System.Exception>(() => ((IFactory)noise).ToConfig()).GetBaseException());
+    }
+
+    [Fact]
+    public void SampleLevel_BitPlaneLevelsNeedTheLicencedCoder()
+    {
+        // Each 16-bit texel is split into byte planes, which the licence-gated RangeCoder packs.
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            SampleLevel level = PixelFormat.Rgb565.CreateLevel(4, 4, 0);
+            Assert.Throws<BadStateException>(() => level.Save(FilePath.Parse(System.IO.Path.Combine(dir.FullName, "a.txb"))));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void PyramidLevel_ReadsARegionAsAnImage()
+    {
+        long red = PackedColor.FromChannels(60000, 0, 0), blue = PackedColor.FromChannels(0, 0, 60000);
+        PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildTileRange(red, blue);
+        // Columns 200..349 of level 1 cross two tiles.
+        ColorBuffer image = ColorBuffer.FromSource(pyramid.CreateTransform(1, new CubemapRect(200, 100, 150, 20, Orientation.PosX)));
+        Assert.Equal((150, 20), (image.Width4, image.Height4));
+        Assert.Equal(30000, PackedColor.GetRed16(image.GetPixel(149, 19)));
+        Assert.Equal(30000, PackedColor.GetBlue16(image.GetPixel(0, 0)));
+    }
+
+    [Fact]
+    public void VectorNoise_OperatorsEvaluateComponentwise()
+    {
+        // Input: p * 2 + (1, 0, 0); at (1, 1, 1) that is (3, 2, 2).
+        IVectorFunction p = VectorFunction.Create(2.0, new Vector3(1, 0, 0)), q = VectorFunction.Create(1.0, Vector3.Zero);
+        Assert.Equal(new Vector3(3, 2, 2), p.Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(4, 3, 3), p.Add(q).Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(3, 2, 2), p.Union(q).Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(2, 1, 1), p.Divide(q).Evaluate(1, 1, 1));
+        Assert.Equal(1.0, p.Invert().Evaluate(1, 1, 1).Length, 9);
+        // Constants fold into the linear node and keep the same meaning.
+        IVectorFunction two = VectorFunction.Create(new Vector3(2, 2, 2));
+        Assert.Equal(new Vector3(5, 4, 4), p.Add(two).Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(6, 4, 4), p.Union(two).Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(1, 0, 0), p.Divide(two).Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(3, 2, 2), p.Add(two).Divide(two).Evaluate(1, 1, 1));
+        Assert.Equal(new Vector3(7, 6, 6), RoundTrip(p.Transform(q.Add(two))).Evaluate(1, 1, 1));
+    }
+
+    [Fact]
+    public void ImageResize_GrowsThroughTheCubicFilters()
+    {
+        long red = PackedColor.FromChannels(40000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
+        IUnitValue montage = ImageSource.Grid(2, 0, new[] { ImageSource.Constant(2, 1, red), ImageSource.Constant(2, 1, blue) });
+        ColorBuffer big = ColorBuffer.FromSource(montage.CreateGrid(8, 3));
+        Assert.Equal((8, 3), (big.Width4, big.Height4));
+        Assert.Equal(40000, PackedColor.GetRed16(big.GetPixel(0, 2)), 2.0);
+        Assert.Equal(30000, PackedColor.GetBlue16(big.GetPixel(7, 0)), 2.0);
+        Assert.InRange(PackedColor.GetRed16(big.GetPixel(4, 1)), 1, 39999);
+    }
+
+    [Fact]
+    public void Coverage_AreaFromPointsAveragesTwoByTwo()
+    {
+        long red = PackedColor.FromChannels(40000, 0, 0), blue = PackedColor.FromChannels(0, 0, 40000);
+        IUnitValue montage = ImageSource.Grid(2, 0, new[] { ImageSource.Constant(2, 1, red), ImageSource.Constant(2, 1, blue) });
+        IMutableMeasurement points = ((ImageNodeBase)montage.Normalize()).CreateTaggedOrDefault(Visibility.Point);
+        ColorBuffer area = ColorBuffer.FromImage(((ImageNodeBase)points).CreateTaggedOrDefault(Visibility.Area));
+        Assert.Equal((4, 1), (area.Width4, area.Height4));
+        Assert.Equal(40000, PackedColor.GetRed16(area.GetPixel(0, 0)), 2.0);
+        Assert.Equal(0, PackedColor.GetBlue16(area.GetPixel(0, 0)), 2.0);
+        Assert.Equal(30000, PackedColor.GetRed16(area.GetPixel(1, 0)), 2.0);
+        Assert.Equal(10000, PackedColor.GetBlue16(area.GetPixel(1, 0)), 2.0);
+    }
+
+    [Fact]
+    public void RandomImage_IsRepeatableAndVoidsMoreAsAsked()
+    {
+        ColorBuffer noise = ColorBuffer.FromSource(ImageSource.Random(16, 16, 50, 7));
+        Assert.True(noise.Equals(ColorBuffer.FromSource(ImageSource.Random(16, 16, 50, 7))));
+        Assert.False(noise.Equals(ColorBuffer.FromSource(ImageSource.Random(16, 16, 50, 8))));
+        int Holes(ColorBuffer image)
+        {
+            int count = 0;
+            for (int i = 0; i < 256; i++)
+                count += PackedColor.GetAlpha16(image.GetPixel(i % 16, i / 16)) == 0 ? 1 : 0;
+            return count;
+        }
+        // The low byte of the running state decides the voids; (a negative state reads as void too.)
+        Assert.True(Holes(noise) > Holes(ColorBuffer.FromSource(ImageSource.Random(16, 16, 0, 7))));
+        Assert.Equal(256, Holes(ColorBuffer.FromSource(ImageSource.Random(16, 16, 100, 7))), 4.0);
     }
 }

@@ -288,16 +288,18 @@ public class ModelsTests
         try
         {
             string source = Path.Combine(dir.FullName, "tri.obj"), cmh = Path.Combine(dir.FullName, "tri.cmh"), bad = Path.Combine(dir.FullName, "bad.cmh");
-            File.WriteAllText(source, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            File.WriteAllText(source, "v 0 0 0\nv 1 0 0\nv 0 1 0\nvn 0 0 1\nvt 0 0\nf 1/1/1 2/1/1 3/1/1\n");
             File.WriteAllBytes(bad, new byte[16]);
             ErrorProgress progress = new ErrorProgress();
             new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(progress);
             Assert.Null(progress.Error);
-            // Only the node tree and the vertex count are checked: the reader's vertex-block skips (12 bytes
-            // for Color) do not match the 4-byte colours the exporter writes, so the index block is misplaced.
             IElementNode2 model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
             Assert.Equal(1, model.Flags);
-            Assert.Equal(3, model.GetPart(0).Geometry.VertexCount);
+            ITypeRef geometry = model.GetPart(0).Geometry;
+            Assert.Equal(new[] { 0, 1, 2 }, geometry.GetIndices());
+            Mesh data = geometry.GetVertexData();
+            Assert.Equal(new double[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }, data.GetDoubles(VertexAttribute.Position));
+            Assert.Equal(new float[] { 0, 0, 1 }, data.GetFloats(VertexAttribute.Normal)[6..9]);
             Assert.Throws<ArchiveIoException>(() => new CmhModelReader(DataSource.FromPath(FilePath.Parse(bad))).GetRoot());
         }
         finally
@@ -361,5 +363,8 @@ public class ModelsTests
         Assert.True(normal.X > 0.9);
         Assert.False(part.RayCast(new Box(new Vector3(5, 0, 0), new Vector3(1, 0, 0)), out hit, out normal));
         Assert.InRange(part.SweepDistance(new Vector3(3, 0, 0)), 1.9, 2.0);
+        // Two unit spheres 5 apart: their surfaces are 3 apart (the facing triangles are parallel).
+        ColliderPartBase other = new ColliderPartBase(new ModelNode(), new ModelCollider(new MeshSource(), members, true));
+        Assert.Equal(3.0, part.SweepCollider(other, new Affine3d(new Vector3(5, 0, 0))), 6);
     }
 }

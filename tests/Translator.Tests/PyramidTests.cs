@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class PyramidTests
@@ -191,5 +192,156 @@ public class PyramidTests
         ColorBuffer tile = ColorBuffer.Create(256, 256);
         Assert.Equal(Result.Ok, finer.Render(new PatchKey(Orientation.PosX, 2, 3, 2), tile));
         Assert.Equal(40000, PackedColor.GetGreen16(tile.GetPixel(128, 128)));
+    }
+
+    [Fact]
+    public void CoverageTracer_MarksTheTargetBlocksASourceRectangleProjectsTo()
+    {
+        var cube = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube());
+        RasterGridPosition grid = RasterGridPosition.CreateDefault(256);
+        TileCoverage covered = TileCoverage.Create(grid);
+        var tracer = new CoverageTracer(cube.Bind(cube).Compose(grid, grid), covered);
+        Assert.False(tracer.Add(CubemapRect.Empty));
+        Assert.True(tracer.Add(new CubemapRect(64, 64, 64, 64, Orientation.NegZ)));
+        tracer.Run();
+        // The same-grid projection covers the rectangle's own blocks, on its own face only.
+        Assert.True(covered.IsInside(100, 100, Orientation.NegZ));
+        Assert.False(covered.IsInside(200, 200, Orientation.NegZ));
+        Assert.False(covered.IsInside(100, 100, Orientation.PosX));
+    }
+
+    [Fact]
+    public void Save_KeepsTheSourceTilesInPagesOfATileTable()
+    {
+        long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
+        PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        PyramidSourceData cached = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), BlendMode4.Add).Save();
+        Assert.IsType<WriteBuffer>(cached);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        Assert.Equal(Result.Filled, cached.Render(new PatchKey(Orientation.PosX, 1, 1, 0), tile));
+        Assert.Equal(red | blue, tile.GetPixel(3, 3));
+        Assert.Equal(Result.Filled, cached.Render(new PatchKey(Orientation.PosX, 1, 1, 0), tile));
+        Assert.NotEqual(Result.Filled, cached.Render(new PatchKey(Orientation.PosX, 1, 2, 0), tile));
+    }
+
+    // A 24-bit BMP of one colour, as a tile server would send it.
+    static byte[] Bmp(int size, byte r, byte g, byte b)
+    {
+        int row = (size * 3 + 3) & ~3;
+        byte[] data = new byte[54 + row * size];
+        data[0] = (byte)'B';
+        data[1] = (byte)'M';
+        BitConverter.GetBytes(data.Length).CopyTo(data, 2);
+        BitConverter.GetBytes(54).CopyTo(data, 10);
+        BitConverter.GetBytes(40).CopyTo(data, 14);
+        BitConverter.GetBytes(size).CopyTo(data, 18);
+        BitConverter.GetBytes(size).CopyTo(data, 22);
+        data[26] = 1;
+        data[28] = 24;
+        for (int y = 0; y < size; y++)
+            for (int x = 0; x < size; x++)
+            {
+                data[54 + y * row + x * 3] = b;
+                data[55 + y * row + x * 3] = g;
+                data[56 + y * row + x * 3] = r;
+            }
+        return data;
+    }
+
+    [Fact]
+    public void UrlPyramid_FetchesTilesFromATileServerAndTakesA400AsMissing()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var http = new System.Net.HttpListener();
+        http.Prefixes.Add("http://localhost:" + port + "/");
+        http.Start();
+        byte[] body = Bmp(16, 255, 0, 0);
+        var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (http.IsListening)
+            {
+                System.Net.HttpListenerContext context;
+                try { context = http.GetContext(); } catch (Exception) { return; }
+                requests.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
+                if (context.Request.Url.AbsolutePath == "/1/1/0.bmp")
+                    context.Response.OutputStream.Write(body);
+                else
+                    context.Response.StatusCode = context.Request.Url.AbsolutePath == "/1/0/0.bmp" ? 400 : 500;
+                context.Response.Close();
+            }
+        });
+        try
+        {
+            // Without a client of its own the pyramid uses the program's default web client.
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile("http://localhost:" + port + "/{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
+            ColorBuffer tile = ColorBuffer.Create(16, 16);
+            Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.PosZ, 1, 1, 0), tile));
+            Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));
+            // 400 means no such tile, any other failure is an error; the top level has no URL.
+            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.PosZ, 1, 0, 0), tile));
+            Assert.Equal(Result.Error, tiles.Render(new PatchKey(Orientation.PosZ, 1, 0, 1), tile));
+            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.PosZ, 2, 0, 0), tile));
+            Assert.Equal(new[] { "GET /1/1/0.bmp", "GET /1/0/0.bmp", "GET /1/0/1.bmp" }, requests.ToArray());
+        }
+        finally
+        {
+            http.Stop();
+            http.Close();
+        }
+    }
+
+    [Fact]
+    public void FindZoomLevel_PicksTheCubeSizeWhoseScaleIsClosestToTheSource()
+    {
+        // 360 degrees over 2700 samples: about 14.8 km a sample at the centre, between the
+        // 513 (17.6 km) and 1025 (8.8 km) cubes, and nearer the first.
+        var raster = new Raster(CoordinateSystem.WGS84, RasterTransform.CreateFromExtent(-180, 90, 180, -90, 2700, 1350));
+        ILayerCanvas canvas = BaseLayer.Create(2700, 1350, Visibility.Point).Georef(raster).Range(new VerticalRange(0, 10)).Constant(new Sample(0), BufferOptions.Elevation);
+        Assert.Equal(513, canvas.FindZoomLevel(out DoubleVector4 range));
+        Assert.Equal((513.0, 1025.0), (range.X, range.Z));
+        Assert.True(range.Y > 14000 && range.W < 14000);
+        Assert.Same(UnitOfMeasure.Metre, canvas.GetVerticalUnit());
+        // Without a georeference there is nothing to measure.
+        ILayerCanvas plain = BaseLayer.Create(64, 64, Visibility.Point).Range(new VerticalRange(0, 10)).Constant(new Sample(0), BufferOptions.Elevation);
+        Assert.Equal(0, plain.FindZoomLevel(out range));
+        Assert.Null(plain.GetFullResolutionView());
+    }
+
+    [Fact]
+    public void MapShapes_PaintStoredShapesIntoTheTilesTheyCoverUntilTouchedAgain()
+    {
+        IShapeTileSource view = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildView();
+        // A 5000 km square north-east of (0, 0), in web-mercator metres, shown at any resolution.
+        IVectorShape square = ShapeBase.Create(Rect2d.FromCorners(0, 0, 5e6, 5e6), CoordinateSystem.PseudoMercator);
+        MapShape stored = view.Store(MapShape.Create(square).WithGradient(Interval.Unbounded), false);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        PatchKey key = new PatchKey(view.Layer.PrimaryFace, 2, 2, 1);
+        Assert.Equal(Result.Ok, view.Render(key, tile));
+        Assert.Equal(-1L, tile.GetPixel(64, 192));
+        Assert.Equal(0L, tile.GetPixel(192, 64));
+        Assert.Equal(Result.Missing, view.Render(new PatchKey(view.Layer.PrimaryFace, 2, 0, 3), tile));
+        view.Touch(stored);
+        Assert.Equal(Result.Missing, view.Render(key, tile));
+    }
+
+    [Fact]
+    public void PyramidSource_OpensATileCanvasGeoreferencedInPixelsOfTheFinestLevel()
+    {
+        RuntimeTests.EnsureTaskPool();
+        PyramidSourceData flat = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildTile(PackedColor.FromChannels(1, 2, 3));
+        var source = new PyramidSource(flat);
+        Assert.Equal((1024, 1024), (source.Source8.X, source.Source8.Y));
+        Assert.Equal(-20037508.342789244, source.Format.Transform.Project(0, 0).X, 6);
+        CanvasBase canvas = source.Open(new BlockBuffer());
+        Assert.IsType<TileLayer>(canvas);
+        // The canvas takes the pyramid's georeference, rescaled from 2^30 units to its 1024 pixels.
+        Point2 centre = canvas.Projection.Transform.Project(512, 512);
+        Assert.Equal(0, centre.X, 6);
+        Assert.Equal(0, centre.Y, 6);
+        canvas.Dispose();
     }
 }

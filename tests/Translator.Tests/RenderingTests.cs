@@ -141,4 +141,71 @@ public class RenderingTests
         Assert.Same(inverted, inverted.GetChild(0));
         Assert.True(inverted.GetChild(1).Equals(new InvertTexture(source, 4)));
     }
+
+    [Fact]
+    public void Multisample_ClampsTheCountAndRoundTripsThroughItsSchema()
+    {
+        Assert.Equal(1, new Multisample(0).count);
+        Assert.Equal("8xMSAA", Multisample.Balanced.ToString());
+        Assert.Equal(Multisample.Max, Multisample.Registry.FromValue(Multisample.Registry.ToConfig(new Multisample(100))));
+    }
+
+    [Fact]
+    public void TextureSource_PatternsAndChannelRemapping()
+    {
+        ColorBuffer checker = TextureSource.CheckerPattern.Enter();
+        Assert.Equal(128, checker.Width4);
+        Assert.NotEqual(checker.GetPixel(40, 40), checker.GetPixel(72, 40));
+        Assert.Equal(512, TextureSource.GradientPattern.Enter().Width4);
+        IScopeNode source = TextureSource.FromPackedColor(PackedColor.FromChannels(1000, 2000, 3000, 65535));
+        Assert.Same(source, TextureSource.Swizzle(source));
+        // Red and green swap, blue is inverted and alpha forced to one, all from the original pixel.
+        long pixel = TextureSource.Swizzle(source, 2, 1, -3, 5).Enter().GetPixel(1, 1);
+        Assert.Equal((2000, 1000, 62535, 65535), (PackedColor.GetRed16(pixel), PackedColor.GetGreen16(pixel), PackedColor.GetBlue16(pixel), PackedColor.GetAlpha16(pixel)));
+    }
+
+    [Fact]
+    public void NormalMapper_FlatGreyGivesNormalsStraightUp()
+    {
+        long normal = NormalMapper.Create(TextureSource.MidGray, 1.0).Enter().GetPixel(1, 1);
+        Assert.Equal((32768, 32768, 65535), (PackedColor.GetRed16(normal), PackedColor.GetGreen16(normal), PackedColor.GetBlue16(normal)));
+    }
+
+    [Fact]
+    public void SkyViewport_ProjectsPointsToPixelsAndDepthBackToDistance()
+    {
+        SkyViewport view = new SkyViewport();
+        view.Width = 200;
+        view.Height = 100;
+        view.State.Position = new Vector3(0, 0, 5);
+        Assert.True(view.State.SetOrientation(Vector3.Zero, new Vector3(0, 1, 0)));
+        Assert.Equal((100f, 50f), (view.ProjectPoint(0, 0, 0).X, view.ProjectPoint(0, 0, 0).Y));
+        // A new camera sees 60 degrees vertically: one unit up at distance 5 is 50 / (5 tan 30) pixels up.
+        Assert.Equal(50 - 50 / (5 * System.Math.Tan(System.Math.PI / 6)), view.ProjectPoint(0, 1, 0).Y, 3);
+        Assert.True(view.ProjectPoint(0, 0, 10).Equals(Vector2f.Empty));
+        Assert.Equal(5.0, view.ToLinear(view.ProjectWithDepth(0, 0, 0).Z), 2);
+    }
+
+    [Fact]
+    public void MaterialParameters_ClampAssignResetAndCloneWithTheMaterial()
+    {
+        Material material = Material.FromPackedColor(PackedColor.FromBytes(200, 100, 50), 2f);
+        MaterialParameter<float> roughness = material.Roughness;
+        roughness.Value = 2f;
+        roughness.Mode = 5;
+        roughness.Texture = TextureSource.White;
+        Assert.Equal((1f, 3), (roughness.Value, roughness.Mode));
+        // Normal maps have no channel to choose: their mode stays as it is.
+        material.Normal.Mode = 2;
+        Assert.NotEqual(2, material.Normal.Mode);
+        Material copy = material.Clone();
+        Assert.True(copy.Roughness.Equals(roughness));
+        Assert.Equal(2f, copy.LineThickness);
+        roughness.Assign(0.5f);
+        Assert.True(roughness.IsDefault(true, false));
+        Assert.False(roughness.IsDefault());
+        Assert.False(copy.Roughness.Equals(roughness));
+        roughness.ResetToDefault();
+        Assert.True(roughness.IsDefault());
+    }
 }

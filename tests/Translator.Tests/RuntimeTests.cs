@@ -389,4 +389,117 @@ public class RuntimeTests
         Assert.Same(ResourcePackage.Instance, TinmanModule.Find(ResourcePackage.Instance.Id));
         Assert.InRange(TerrainCacheConfig.GetCacheSizeMb(), 128, 1024);
     }
+
+    [Fact]
+    public void ModuleResourcePathsLieUnderModuleName()
+    {
+        FilePath path = ResourcePackage.Instance.GetResourcePath("Resources/logo.pxb");
+        Assert.Equal("res:/Tinman.Engine/Resources/logo.pxb", path.ToString());
+        Assert.Equal(path, ResourcePackage.Instance.GetResourcePath(FilePath.Parse("/Resources/logo.pxb")));
+    }
+
+    [Fact]
+    public void OperationMonitorPollsCopyToCompletion()
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        string Local(string name) => System.IO.Path.Combine(dir.FullName, name);
+        System.IO.File.WriteAllBytes(Local("a.bin"), new byte[5000]);
+        OperationMonitor monitor = Operation.CreateCopy(FilePath.Parse(Local("a.bin")), FilePath.Parse(Local("b.bin")), false, false, false).ToSequence();
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => !monitor.Poll(), 10000));
+        Assert.Null(monitor.Error);
+        Assert.Equal(100, monitor.Percent);
+        Assert.Equal(0.0, monitor.Remaining);
+        Assert.Equal(5000, new System.IO.FileInfo(Local("b.bin")).Length);
+        monitor.Dispose();
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void FactorySingletonReportsFailureOnceThenRefusesToRetry()
+    {
+        var failing = new FactorySingleton<object>(() => throw new InvalidOperationException("boom"));
+        Assert.Contains("boom", Assert.ThrowsAny<TinmanException>(() => failing.GetInstance()).Message);
+        Assert.Contains("cyclic", Assert.ThrowsAny<TinmanException>(() => failing.Preload()).Message);
+        var working = new FactorySingleton<object>(() => new object());
+        Assert.Same(working.GetInstance(), working.GetInstance());
+    }
+
+    [Fact]
+    public void ColorBufferPoolHandsReturnedBufferBackReset()
+    {
+        ColorBuffer first = ColorBuffer.Create(24, 24);
+        first.CachedFlags = RenderFlags2.Alpha;
+        first.MarkDirty();
+        ColorBuffer again = ColorBuffer.Create(24, 24);
+        Assert.Same(first, again);
+        Assert.Equal(RenderFlags2.None, again.CachedFlags);
+        Assert.Equal(24, ((IBoundedLayout)again).Width);
+        Assert.NotSame(again, ColorBuffer.Create(24, 24));
+    }
+
+    [Fact]
+    public void ContextRunsItsDeferredJobsWhenUnregistered()
+    {
+        EnsureTaskPool();
+        var seen = new List<int>();
+        var jobs = (JobFactory<int>)JobFactory<int>.Create(x => seen.Add(x), "deferred", JobPriority.FireAndForget);
+        var context = new IContext("first");
+        var other = new IContext("second");
+        jobs.Schedule(1, context);
+        jobs.Schedule(2, other);
+        jobs.Schedule(3, context);
+        Assert.Empty(seen);
+        Assert.True(context.TryUnregister());
+        Assert.Equal(new[] { 1, 3 }, seen);
+        Assert.False(context.TryUnregister());
+        other.Dispose();
+        Assert.Equal(new[] { 1, 3 }, seen);
+    }
+
+    [Fact]
+    public void LongKeyLruCacheEvictsOldestAndReusesFreedSlotFirst()
+    {
+        var cache = new LongKeyLruCache(2, -1L);
+        Assert.Equal(-1, cache.Fetch(1L << 40));
+        Assert.Equal(-2, cache.Fetch(7));
+        Assert.Equal(0, cache.Fetch(1L << 40));
+        Assert.Equal(-2, cache.Fetch(9));
+        Assert.Equal(-1, cache.IndexOf(7));
+        cache.Remove(9);
+        Assert.Equal(-2, cache.Fetch(11));
+        Assert.Equal(0, cache.IndexOf(1L << 40));
+    }
+
+    [Fact]
+    public void ResumedCopyContinuesAtTargetEndAndKeepsTimestamp()
+    {
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        string Local(string name) => System.IO.Path.Combine(dir.FullName, name);
+        System.IO.File.WriteAllBytes(Local("a.bin"), new byte[] { 1, 2, 3, 4, 5, 6 });
+        var stamp = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+        System.IO.File.SetLastWriteTimeUtc(Local("a.bin"), stamp);
+        System.IO.File.WriteAllBytes(Local("b.bin"), new byte[] { 9, 9 });
+        var progress = new ProgressCounter();
+        Operation.CreateCopy(FilePath.Parse(Local("a.bin")), FilePath.Parse(Local("b.bin")), true, true, false).Execute(progress);
+        Assert.Null(progress.TakeError());
+        Assert.Equal(new byte[] { 9, 9, 3, 4, 5, 6 }, System.IO.File.ReadAllBytes(Local("b.bin")));
+        Assert.Equal(stamp, System.IO.File.GetLastWriteTimeUtc(Local("b.bin")));
+        Assert.Equal(progress.Counts.Second, progress.Counts.First);
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void ModelPathsNameTheOwnerFieldOfEachNode()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Field(RenderFlags.None, "int", "count"),
+            CxModel.Method(RenderFlags.Public, "int", "Get", new ParameterInfo[0], new ExpressionStatement(CxModel.Ref("count")))));
+        var fields = new List<OwnerScope>();
+        ObjectFactory2.Traverse<OwnerScope>(registry, false, fields.Add);
+        var methods = new List<ClassSymbol3>();
+        ObjectFactory2.Traverse<ClassSymbol3>(registry, false, methods.Add);
+        Assert.StartsWith("CoreTypeRegistry/Entries[", ObjectFactory2.Describe(fields[0]));
+        Assert.EndsWith("/Members[0]:OwnerScope", ObjectFactory2.Describe(fields[0]));
+        Assert.EndsWith("/Members[1]:ClassSymbol3", ObjectFactory2.Describe(methods[0]));
+    }
 }

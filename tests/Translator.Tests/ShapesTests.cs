@@ -12,6 +12,10 @@ public class ShapesTests
         IVectorShape circle = ShapeBase.Create(new Point2(1, 1), 2.0);
         Assert.Equal(3.0, circle.Offset(6, 1), 6);
         Assert.Equal(-1.0, circle.Offset(2, 1), 6);
+        // Checkerboard cells alternate in sign; the distance is to the nearest cell edge.
+        IVectorShape checker = ShapeBase.Create(2.0, new Point2(1, 1));
+        Assert.Equal(0.5, checker.Offset(1.5, 2), 6);
+        Assert.Equal(-0.5, checker.Offset(3.5, 2), 6);
     }
 
     [Fact]
@@ -264,5 +268,185 @@ public class ShapesTests
         {
             dir.Delete(true);
         }
+    }
+
+    [Fact]
+    public void ShapeTiles_RasterizeTheSampleWithASoftBorder()
+    {
+        // A heightmap brush shape routes its box through the contour factory to a ramp renderer.
+        Shape brush = Shape.FromSample(ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10)), new Sample(1000), 2.0);
+        HeightmapRegion region = HeightmapRegion.Create(20, 20, BufferOptions.All);
+        // Pixel centres run from -4.5 to 14.5.
+        Assert.True(brush.Tiles.TryRoute(region, Rect2d.FromCorners(-5, -5, 15, 15)));
+        Assert.Equal(1000, region.GetCellAt(10, 10).Elevation);
+        Assert.Equal(0, region.GetCellAt(0, 10).Elevation);
+        // 0.5 outside with a falloff of 2: 1 - SmoothStep(0.25) keeps 84%.
+        Assert.Equal(843, region.GetCellAt(4, 10).Elevation);
+        Assert.False(brush.Tiles.TryRoute(region, Rect2d.FromCorners(50, 50, 70, 70)));
+        // Contour bands: 0 inside the range, then steps counted from the nearer end, rounded away
+        // from zero; without a step only the side.
+        Assert.Equal((3, -2, 1), (new ContourRange(Interval.FromBounds(0, 10), 2).IndexOf(15), new ContourRange(Interval.FromBounds(0, 10), 2).IndexOf(-3), new ContourRange(Interval.FromBounds(0, 10)).IndexOf(15)));
+    }
+
+    [Fact]
+    public void TileQuadtree_SelectsTheSmallestTilesTheShapeTouches()
+    {
+        IVectorShape box = ShapeBase.Create(Rect2d.FromCorners(10, 10, 100, 100));
+        // A flat map has one root tile; halves narrower than 256 are not split off, and
+        // neighbouring halves share their edge samples (2^n + 1 wide, as ShapeHeightmap makes it).
+        var search = new TileQuadtree(SwitchState.Rect, 1025, 1025, 256);
+        Assert.Equal(new[] { new CubemapRect(0, 0, 257, 257, Orientation.Flat) }, search.SelectCandidates(box, 0, null, 100));
+        // With no room to refine, the touched root is kept as it is.
+        Assert.Equal(new[] { new CubemapRect(0, 0, 1025, 1025, Orientation.Flat) }, search.SelectCandidates(box, 0, null, 1));
+        Assert.Empty(search.SelectCandidates(ShapeBase.Create(Rect2d.FromCorners(2000, 0, 2100, 10)), 0, null, 100));
+    }
+
+    [Fact]
+    public void PointCloud_NearestPointIsFoundAfterTheQuadtreeSplits()
+    {
+        var random = new System.Random(7);
+        var cloud = new Triangulator(0, 0, 0);
+        var points = new Point2[200];
+        for (int i = 0; i < points.Length; i++)
+        {
+            points[i] = new Point2(random.NextDouble() * 100, random.NextDouble() * 100);
+            cloud.AddPoint(points[i].X, points[i].Y);
+        }
+        IVectorShape shape = cloud.BuildAuto();
+        foreach (var (x, y) in new[] { (50.0, 50.0), (-20.0, 130.0), (99.0, 1.0) })
+        {
+            double nearest = double.MaxValue;
+            foreach (Point2 p in points)
+                nearest = System.Math.Min(nearest, System.Math.Sqrt((p.X - x) * (p.X - x) + (p.Y - y) * (p.Y - y)));
+            Assert.Equal(nearest, shape.Offset(x, y), 9);
+        }
+    }
+
+    [Fact]
+    public void IndexTree_SerializedTreeAnswersTheSameQueries()
+    {
+        var random = new System.Random(3);
+        var points = new Vector3[150];
+        for (int i = 0; i < points.Length; i++)
+            points[i] = new Vector3(random.NextDouble() * 10, random.NextDouble() * 10, random.NextDouble() * 10);
+        var tree = new IndexTree(points);
+        for (int i = 0; i < points.Length; i++)
+            tree.Insert(i);
+        var output = new MemoryDataStream(4096);
+        tree.Serialize(new BinaryStream2(output), ShapeFormat.Int);
+        var copy = new IndexTree(points);
+        copy.Deserialize(new BinaryStream2(MemoryDataStream.FromBytes(output.Buffer.Flip().ToArray())), ShapeFormat.Int);
+        foreach (var probe in new[] { new Vector3(5, 5, 5), new Vector3(-3, 12, 4), new Vector3(9, 0.5, 2) })
+        {
+            double nearest = double.MaxValue;
+            foreach (Vector3 p in points)
+                nearest = System.Math.Min(nearest, System.Math.Sqrt((p.X - probe.X) * (p.X - probe.X) + (p.Y - probe.Y) * (p.Y - probe.Y) + (p.Z - probe.Z) * (p.Z - probe.Z)));
+            Assert.Equal(nearest, tree.Cost(0, probe), 6);
+            Assert.Equal(nearest, copy.Cost(0, probe), 6);
+        }
+    }
+
+    [Fact]
+    public void RampRasterizer_ColoursPixelsByTheirDistanceToTheShape()
+    {
+        long black = PackedColor.FromChannels(0, 0, 0), white = PackedColor.FromChannels(60000, 60000, 60000);
+        IRouteQueue<ColorBuffer> queue = ShapeBase.Create(ColorRamp.FromRange(white, black, 0.0, 4.0)).CreateQueue(ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10)));
+        ColorBuffer tile = ColorBuffer.Create(20, 20);
+        // Point visibility samples the pixel corners from -5 to 14 without supersampling.
+        Assert.True(queue.TryRoute(tile, Rect2d.FromCorners(-5, -5, 14, 14), 1.0, Visibility.Point));
+        Assert.Equal(white, tile.GetPixel(10, 10));
+        Assert.Equal(30000, PackedColor.GetRed16(tile.GetPixel(3, 10)), 1.0);
+        Assert.Equal(black, tile.GetPixel(0, 10));
+    }
+
+    [Fact]
+    public void ToPath_SavesACompiledShapeThatReadsBack()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            FilePath file = FilePath.Parse(Path.Combine(dir.FullName, "c.csh"));
+            ShapeBase.Create(new Point2(3, 4), 2.0).ToPath(file).Execute(null);
+            // The automatic format picks the compiled shape format by its extension.
+            IVectorShape shape = ShapeFormat2.AnyFormat.ReadShapes(DataSource.FromPath(file)).ReadShapes();
+            Assert.Equal(3.0, shape.Offset(8, 4), 6);
+            Assert.Equal(-2.0, shape.Offset(3, 4), 6);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void MapShape_MovedShapeKeepsItsRampBoundToTheNewOutline()
+    {
+        long black = PackedColor.FromChannels(0, 0, 0), white = PackedColor.FromChannels(60000, 60000, 60000);
+        MapShape map = MapShape.Create(ShapeBase.Create(Rect2d.FromCorners(0, 0, 4, 4)), 3).CreateRamped(ColorRamp.FromRange(white, black, 0.0, 1.0));
+        MapShape moved = map.CreateFrom(ShapeBase.Create(Rect2d.FromCorners(10, 0, 14, 4)));
+        Assert.Same(map, map.CreateFrom(map.Shape3));
+        Assert.Equal(3, moved.Layer);
+        ColorBuffer tile = ColorBuffer.Create(16, 4);
+        Assert.True(moved.Ramp.TryRoute(tile, Rect2d.FromCorners(0, 0, 15, 3), 1.0, Visibility.Point));
+        Assert.Equal(white, tile.GetPixel(12, 2));
+        Assert.Equal(black, tile.GetPixel(2, 2));
+    }
+
+    [Fact]
+    public void ReadSkipFilters_RoundTripThroughTheFilterGrammar()
+    {
+        Assert.Same(ReadSkipFilter.SkipFilter, ReadSkipFilter.Instances.FromValue(ReadSkipFilter.SkipFilter.ToConfig()));
+        Assert.Same(ReadSkipFilter.ReadFilter, ReadSkipFilter.Instances.FromValue(ReadSkipFilter.ReadFilter.ToConfig()));
+        Assert.False(ReadSkipFilter.SkipFilter.Check(null));
+        // Modifiers: the identity gives way to what it is combined with; Set masks the value kinds.
+        IRouteKey set = ModifierBase.Identity.ExtendStyle(StyleFlags2.Custom);
+        Assert.IsType<SetModifier>(set);
+        Assert.Equal(StyleFlags2.Custom, set.ReplaceStyle(0, StyleFlags2.All));
+    }
+
+    private static IVectorShape Cube()
+    {
+        var faces = new IVectorShape[6];
+        faces[(int)Orientation.PositiveZ] = ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10));
+        faces[(int)Orientation.NegativeX] = ShapeBase.Create(new Point2(5, 5), 2.0);
+        return new CubeShape(null, 0, null, null, faces);
+    }
+
+    [Fact]
+    public void CubeShape_SavedFacesReadBackAndScaleOneByOne()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            FilePath file = FilePath.Parse(Path.Combine(dir.FullName, "cube.csh"));
+            Cube().ToPath(file).Execute(null);
+            IVectorShape cube = ShapeFormat2.AnyFormat.ReadShapes(DataSource.FromPath(file)).GetShape();
+            Assert.Equal(Alignment.Cubemap, cube.Mode);
+            Assert.Equal(3.0, cube.WithMode(Orientation.NegativeX).Offset(10, 5), 6);
+            Assert.Null(cube.WithMode(Orientation.PositiveX));
+            Assert.Equal(6.0, cube.Scaled(1.0).WithMode(Orientation.PositiveZ).Offset(15, 5), 6);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void CubeShapeTiles_RouteEachFaceToItsOwnRasterizer()
+    {
+        Shape brush = Shape.FromSample(Cube(), new Sample(1000), 2.0);
+        Assert.IsType<CompositeRasterizer<HeightmapRegion>>(brush.Tiles);
+        HeightmapRegion region = HeightmapRegion.Create(20, 20, BufferOptions.All);
+        Rect2d bounds = Rect2d.FromCorners(-5, -5, 15, 15);
+        Assert.True(brush.Tiles.TryRoute(region, bounds, 1, Visibility.Area, Orientation.PositiveZ));
+        Assert.Equal(1000, region.GetCellAt(10, 10).Elevation);
+        // A face without a shape, or no face at all, draws nothing.
+        Assert.False(brush.Tiles.TryRoute(region, bounds, 1, Visibility.Area, Orientation.PositiveX));
+        Assert.False(brush.Tiles.TryRoute(region, bounds));
+        // The circle face lies 3 from (10, 5): outside the falloff of 2.
+        Assert.True(brush.Tiles.TryRoute(region, bounds, 1, Visibility.Area, Orientation.NegativeX));
+        Assert.Equal(0, region.GetCellAt(15, 10).Elevation);
+        Assert.Equal(1000, region.GetCellAt(10, 10).Elevation);
     }
 }

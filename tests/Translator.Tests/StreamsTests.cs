@@ -577,4 +577,99 @@ public class StreamsTests
         loader.Dispose();
         dir.Delete(true);
     }
+
+    [Fact]
+    public void FallbackDecoderReadsCharsetOfTextContentTypes()
+    {
+        byte[] utf8 = System.Text.Encoding.UTF8.GetBytes("h\u00e9\nx");
+        var output = new TextBuilder2(16);
+        Assert.True(TextEncoding.Fallback.DecodeInto(ByteBuffer.WrapBytes(utf8), "Text/Plain; Charset=UTF-8", output));
+        Assert.Equal("h\u00e9" + CharCategories.GetLineSeparator(FormatOptions.Default) + "x", output.ToString());
+        output = new TextBuilder2(16);
+        TextEncoding.Fallback.DecodeInto(ByteBuffer.WrapBytes(utf8), "application/json; charset=UTF-8", output);
+        Assert.StartsWith("h\u00c3\u00a9", output.ToString());
+    }
+
+    [Fact]
+    public void VectorDescriptorsRoundTripThroughConfigValues()
+    {
+        ConfigValue value = Converter.Descriptor.Serialize(new Vector3(1.5, -2, 3));
+        Vector3 back = Converter.Descriptor.FromValue(value);
+        Assert.Equal((1.5, -2.0, 3.0), (back.X, back.Y, back.Z));
+        DoubleVector4 four = Converter.ArrayDescriptor.FromValue(Converter.ArrayDescriptor.Serialize(new DoubleVector4(1, 2, 3, 4)));
+        Assert.Equal((1.0, 2.0, 3.0, 4.0), (four.X, four.Y, four.Z, four.W));
+        Point2 two = Converter.Point2.FromValue(Converter.Point2.Serialize(new Point2(5, 6)));
+        Assert.Equal((5.0, 6.0), (two.X, two.Y));
+        var contours = new ContourRange(Interval.Create(-100, 900), 50);
+        Assert.Equal(contours, ContourRange.Descriptor.FromValue(ContourRange.Descriptor.Serialize(contours)));
+    }
+
+    [Fact]
+    public void PathFinderFindsEntriesAndNamesWhatIsMissing()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        File.WriteAllText(Path.Combine(dir.FullName, "a.txt"), "a");
+        Directory.CreateDirectory(Path.Combine(dir.FullName, "sub"));
+        FilePath root = P(dir.FullName + "/");
+        Assert.Equal(root.Child("a.txt"), root.Find("a.txt").RequireFile());
+        Assert.Equal(root.Child("sub").WithTrailingSeparator(true), root.Find("sub").RequireDirectory().WithTrailingSeparator(true));
+        Assert.Null(root.Find("b.txt").FindFile());
+        Assert.Contains("'b.txt'", Assert.Throws<ArchiveIoException>(() => root.Find("b.txt").RequireFile()).Message);
+        dir.Delete(true);
+    }
+
+    private sealed class FlushCount : FlushTarget
+    {
+        public int Count;
+        public void Flush() => System.Threading.Interlocked.Increment(ref Count);
+    }
+
+    [Fact]
+    public void FlushTaskFlushesOnceOrOncePerPoolThread()
+    {
+        RuntimeTests.EnsureTaskPool();
+        var target = new FlushCount();
+        IOUtils.CreateFlushTask(false).__ndda48569bfc6d60795556a5d(target, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+        Assert.Equal(1, target.Count);
+        IOUtils.CreateFlushTask(true).__ndda48569bfc6d60795556a5d(target, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+        Assert.Equal(1 + Math.Max(1, TaskPool.ThreadCount), target.Count);
+    }
+
+    [Fact]
+    public void LocalFilesRenameInPlaceAndTempFilesVanishOnClose()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath file = P(Path.Combine(dir.FullName, "a.txt"));
+        File.WriteAllText(file.ToString(), "a");
+        FilePath renamed = LocalFileSystem.Instance.Rename(file, "b.txt");
+        Assert.Equal(P(Path.Combine(dir.FullName, "b.txt")), renamed);
+        Assert.True(File.Exists(renamed.ToString()));
+        Assert.Equal(FileErrorCode.NotFound, Assert.Throws<ArchiveIoException>(() => LocalFileSystem.Instance.Rename(file, "c.txt")).ErrorKind);
+        FileHandle temp = LocalFileSystem.CreateTempFile("bin");
+        string tempPath = temp.Path.ToString();
+        temp.Write(0, ByteBuffer.WrapBytes(new byte[] { 1 }));
+        Assert.EndsWith(".bin", tempPath);
+        Assert.True(File.Exists(tempPath));
+        temp.Dispose();
+        Assert.False(File.Exists(tempPath));
+        dir.Delete(true);
+    }
+
+    [Fact]
+    public void DataSourceReadsFilesAndWrappedStreamsUntilDisposed()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        string file = Path.Combine(dir.FullName, "d.bin");
+        File.WriteAllBytes(file, new byte[] { 5, 6 });
+        using (BinaryStream fromFile = DataSource.FromPath(P(file)).OpenStream())
+            Assert.Equal(new byte[] { 5, 6 }, U(fromFile.ToBuffer().ToArray()));
+        MemoryDataStream stream = MemoryDataStream.FromBytes(S(1, 2, 3));
+        IFlagged wrapped = DataSource.FromStream(stream);
+        using (BinaryStream shared = wrapped.OpenStream())
+            Assert.Equal(1, shared.ReadByte());
+        Assert.Equal(2, stream.ReadByte());
+        stream.Dispose();
+        Assert.Throws<ArchiveIoException>(() => wrapped.OpenStream());
+        dir.Delete(true);
+    }
 }

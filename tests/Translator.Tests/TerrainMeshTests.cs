@@ -27,6 +27,18 @@ public class TerrainMeshTests
     }
 
     [Fact]
+    public void ComputeAngle_ReadsAStoredHorizonByteBackAsDegrees()
+    {
+        // Bytes above and below 127.5 index the same slope table, upward and downward.
+        Assert.Equal(-AngleMath.ComputeAngle(1f, 0f, 128), AngleMath.ComputeAngle(1f, 0f, 127));
+        // The stored slope scales with the distance, so with no offset the angle doesn't depend on it.
+        Assert.Equal(AngleMath.ComputeAngle(1f, 0f, 143), AngleMath.ComputeAngle(4f, 0f, 143), 4);
+        // A height offset raises the angle above the stored one: 1 up at distance 1 is just over 45 degrees.
+        Assert.InRange(AngleMath.ComputeAngle(1f, 1f, 128), 45f, 45.5f);
+        Assert.True(AngleMath.ComputeAngle(1f, 0f, 255) > 80f);
+    }
+
+    [Fact]
     public void Combine_FoldsCountSignsIntoAnOctant()
     {
         Assert.Equal(7, AngleMath.Combine(1, 1));
@@ -133,5 +145,31 @@ public class TerrainMeshTests
         surface.Bind(mesh);
         surface.Refresh();
         Assert.True(surface.ShouldSplit(0, 0, 0, 1e9));
+    }
+
+    [Fact]
+    public void PlantTransform_InterpolatesTheHitTriangleButKeepsFieldsSetBefore()
+    {
+        // A hit triangle as RayIntersector hands it over: corner indices and barycentric weights.
+        var coords = new IntVec3(3);
+        coords.SetVec3(0, new Edge(5, 0, 0));
+        coords.SetVec3(1, new Edge(5, 4, 0));
+        coords.SetVec3(2, new Edge(5, 0, 8));
+        var positions = new DoubleVec3(3);
+        positions.SetVector(1, new Vector3(1, 0, 0));
+        positions.SetVector(2, new Vector3(0, 1, 0));
+        var hit = new PlantTransform { Indices = new Edge(0, 1, 2), Scale = new Vector3(0.5, 0.25, 0.25) };
+        hit.Evaluate(coords, null, positions, null);
+        // All corners share x = 5, so that is the face plane; the other axes are interpolated.
+        Assert.Equal(new Vector3(5, 1, 2), hit.Position);
+        Assert.Equal(Orientation.PositiveX, hit.Kind);
+        Assert.Equal(new Vector3(0.25, 0.25, 0), hit.Direction);
+        // Without stored normals the normal is the cross product of the triangle's edges.
+        Assert.Equal(1f, hit.Normal.Z);
+        // The query point set before evaluation stays; the other fields are still filled in.
+        var query = new PlantTransform { Position = new Vector3(9, 9, 9), Indices = new Edge(0, 1, 2), Scale = new Vector3(0.5, 0.25, 0.25) };
+        query.Evaluate(coords, null, positions, null);
+        Assert.Equal(new Vector3(9, 9, 9), query.Position);
+        Assert.Equal(new Vector3(0.25, 0.25, 0), query.Direction);
     }
 }
