@@ -273,6 +273,8 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
     /// </summary>
     public HeightmapRegion Clone(CubemapRect rect, BufferOptions options = BufferOptions.Default, int scale = 1, HeightmapRegion target = null, int x = 0, int y = 0, bool flip = false)
     {
+        // Only the channels this layer holds are drawn (a masked layer hides the rest of its source).
+        options &= Flags;
         int columns = (rect.Width + scale - 1) / scale;
         int rows = (rect.Height + scale - 1) / scale;
         if (target == null)

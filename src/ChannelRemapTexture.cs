@@ -31,7 +31,7 @@ sealed class ChannelRemapTexture : TextureSource {
 		Int64[] pixels = a.Samples;
 		for (Int32 c = 0; c < a.Height4; ++c) {
 			Int32 x = a.Offset(c);
-			for (Int32 d = 0; d < a.Height4; ++d) {
+			for (Int32 d = 0; d < a.Width4; ++d) {
 				Int32 r = PackedColor.GetRed16(pixels[x]);
 				Int32 g = PackedColor.GetGreen16(pixels[x]);
 				Int32 bl = PackedColor.GetBlue16(pixels[x]);

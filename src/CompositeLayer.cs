@@ -73,7 +73,7 @@ internal sealed class CompositeLayer : PresentationLayer
     public override ISceneNode2 Append(ISceneNode2 node)
     {
         int count = this.children.Length;
-        return new CompositeLayer(ArrayUtil2<ISceneNode2>.Resize(this.children, count, count + 1L));
+        return new CompositeLayer(ArrayUtil2<ISceneNode2>.Concat(this.children, node));
     }
 
     protected override void ApplyToChildren(IDataSource source)

@@ -227,8 +227,8 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
                                 margins = queue.Next();
                                 if (queue.IsOpen || outline.Measure(local, -margins.Min / resolution, transform.Simplify()) != -1) {
                                     if (queue.IsActive || outline.Measure(local, margins.Max / resolution, transform.Simplify()) != 2) {
-                                        // The test rejects a shape whose gradient maximum lies
-                                        // above the tile's range minimum.
+                                        // The test rejects a shape whose gradient minimum lies
+                                        // above the tile's range maximum.
                                         if (!(shape.Gradient.Min > range.Max)) {
                                             untouched = false;
                                             if (levels.Matches(level) && range.Overlaps(shape.Gradient)) {

@@ -482,4 +482,129 @@ public class HeightmapTests
         Assert.Equal(2, buffers.vertices.Count);
         Assert.Equal(new[] { 0, 1, 0 }, new[] { buffers.indices[0], buffers.indices[1], buffers.indices[2] });
     }
+
+    static FilePath TempPath(string name) => FilePath.Parse(System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory().FullName, name));
+
+    [Fact]
+    public void BiomeMapBuilder_HeaviestBiomesBecomeMaterialsAndThePrimaryFieldTheElevation()
+    {
+        var range = new VerticalRange(0, 100);
+        ILayerCanvas map = new BiomeMapBuilder(16, 2, SwitchState.Rect, range, World(16, 16), 1, Vector3.Zero)
+            .WithPrimary(ScalarNodeBase.Create(50d)).WithBiome(2, ScalarNodeBase.Create(0.2)).WithBiome(7, ScalarNodeBase.Create(0.8)).WithBiome(9, ScalarNodeBase.Create(0.1)).Build();
+        Sample cell = map.GetAt(3, 3);
+        Assert.Equal(50, range.ValueAt(cell.Elevation), 3);
+        // Detail 2 keeps the two heaviest biomes, heaviest first.
+        Assert.Equal(7, MaterialMath.GetChannel(cell.Material, 0));
+        Assert.Equal(2, MaterialMath.GetChannel(cell.Material, 1));
+        Assert.Equal((204, 51), (MaterialMath.GetByte(cell.Material, 0), MaterialMath.GetByte(cell.Material, 1)));
+    }
+
+    [Fact]
+    public void HeightmapSource_OpensAFlatCanvasWhoseViewAndPixelCoordinatesRoundTrip()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(64, 64, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(64, 64), VerticalRange.Full, true);
+        using (CanvasBase view = new HeightmapSource(canvas).Open(new BlockBuffer()))
+        {
+            view.Refresh();
+            LongVector2 pixel = view.ViewToPixel(10, 20);
+            Point2 back = view.PixelToView(pixel.mjm, pixel.mjn);
+            Assert.Equal((10d, 20d), (back.X, back.Y));
+            Orientation face = canvas.Layer.PrimaryFace;
+            Assert.True(view.TryFindBlock(view.BlockCornerToPixel(5, 7, face), face, out CubeCoord coord));
+            Assert.Equal((5, 7), (coord.X, coord.Y));
+        }
+    }
+
+    [Fact]
+    public void ImageImport_WritesAnElevationImageIntoANewDataset()
+    {
+        FilePath path = TempPath("image.hgt");
+        IUnitValue image = ImageSource.Procedural(ScalarNodeBase.Create(0.5), 8, 8, Matrix3.Identity, RenderFlags2.Bits16, BufferOptions.Elevation);
+        RuntimeTests.EnsureTaskPool();
+        var progress = new ProgressCounter();
+        image.Import(path).Execute(progress);
+        Assert.Null(progress.TakeError());
+        using (HeightmapDataset created = BaseLayer.Registry.OpenCanvas(path, true))
+            Assert.Equal((8, 8), (created.Width, created.Height));
+    }
+
+    [Fact]
+    public void CanvasImport_PaintsTheImageRowsAtTheGivenCorner()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(16, 16), VerticalRange.Full, true);
+        IUnitValue image = ImageSource.Procedural(ScalarNodeBase.Create(0.5), 4, 4, Matrix3.Identity, RenderFlags2.Bits16, BufferOptions.Elevation);
+        RuntimeTests.EnsureTaskPool();
+        var progress = new ProgressCounter();
+        canvas.Import(image, false, new CubeCoord(2, 3, canvas.Layer.PrimaryFace)).Execute(progress);
+        Assert.Null(progress.TakeError());
+        HeightmapRegion region = canvas.Clone(new CubemapRect(0, 0, 8, 8, canvas.Layer.PrimaryFace));
+        Assert.Equal(0, region.GetCellAt(1, 1).Coverage);
+        Assert.NotEqual(0, region.GetCellAt(3, 4).Coverage);
+        Assert.NotEqual(0, region.GetCellAt(3, 4).Elevation);
+    }
+
+    [Fact]
+    public void ModelScanBuilder_ValidateReportsEachMissingInput()
+    {
+        // Both checks run, so a builder with neither model nor heightmap reports two errors.
+        var errors = new ErrorCollector();
+        new ModelScanBuilder().Validate(errors);
+        Assert.Equal(2, errors.Count);
+    }
+
+    [Fact]
+    public void Shape_TilesPaintTheSampleInsideTheShape()
+    {
+        Shape shape = Shape.FromSample(ShapeBase.Create(Rect2d.FromCorners(2, 2, 6, 6)), new Sample(100), 0);
+        Assert.Same(shape, shape.WithFalloff(0));
+        Assert.Equal(3, shape.Create(3).Layer);
+        HeightmapRegion region = HeightmapRegion.Create(8, 8, BufferOptions.All);
+        region.FillWith(Sample.Empty);
+        shape.Tiles.TryRoute(region, Rect2d.FromCorners(0, 0, 8, 8));
+        Assert.Equal(100, region.GetCellAt(4, 4).Elevation);
+        Assert.Equal(0, region.GetCellAt(0, 0).Elevation);
+    }
+
+    [Fact]
+    public void MaskedHeightmap_KeepsOnlyTheAskedChannels()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(8, 8, SwitchState.Rect, BufferOptions.All, World(8, 8), VerticalRange.Full, true);
+        HeightmapRegion patch = HeightmapRegion.Create(8, 8, BufferOptions.All);
+        patch.FillWith(new Sample(5, PackedColor.FromBytes(1, 2, 3), 0L, One, 0));
+        canvas.Paint(new CubemapRect(0, 0, 8, 8, canvas.Layer.PrimaryFace), patch);
+        ILayerCanvas masked = canvas.WithOptions(BufferOptions.Elevation);
+        Assert.Equal(BufferOptions.Elevation, masked.Options);
+        Sample cell = masked.Clone(new CubemapRect(0, 0, 2, 2, masked.Layer.PrimaryFace)).GetCellAt(1, 1);
+        Assert.Equal((5, 0L), (cell.Elevation, cell.Texture));
+        // A palette layer turns each texture colour into the palette's nearest materials.
+        long red = PackedColor.FromBytes(255, 0, 0), blue = PackedColor.FromBytes(0, 0, 255);
+        var palette = new MaterialPalette().SetKey(new MaterialKey(3, red, 1, 1, 1)).SetKey(new MaterialKey(5, blue, 1, 1, 1));
+        ILayerCanvas coloured = new ConstantHeightmap(new Sample(0, red, 0L, One, 0), BufferOptions.All, 8, 8, SwitchState.Rect, World(8, 8), VerticalRange.Full, false).WithPalette(palette);
+        Sample mapped = coloured.GetAt(1, 1);
+        Assert.Equal((3, 255, red), (MaterialMath.GetChannel(mapped.Material, 0), MaterialMath.GetByte(mapped.Material, 0), mapped.Texture));
+    }
+
+    [Fact]
+    public void Brush_InvertPaintsTheFirstAndScalesItByTheSecondsCoverage()
+    {
+        var target = new RenderTarget(5, 5, BufferOptions.All);
+        Brush.CreateUniform(new Sample(1000), BufferOptions.Elevation).Invert(Brush.CreateRadial(5, 1, 0.5)).Paint(null, target);
+        Assert.Equal(1000, target.Canvas.GetCellAt(2, 2).Elevation);
+        Assert.Equal(0, target.Canvas.GetCellAt(0, 0).Elevation);
+    }
+
+    [Fact]
+    public void TerrainLayer_AcquiresADatasetAndAsksForAHeightmap()
+    {
+        FilePath path = TempPath("t.hgt");
+        BaseLayer.Create(16, 16, Visibility.Full).Georef(World(16, 16)).Range(new VerticalRange(-5, 5)).Dataset(path, HeightmapFormat.ForKindMask(BufferOptions.Elevation | BufferOptions.Coverage)).Dispose();
+        using (var terrain = new TerrainLayer())
+        {
+            using (ISurfaceCanvas canvas = terrain.Acquire(path))
+                Assert.Equal(new VerticalRange(-5, 5), canvas.GetVerticalRange());
+            var errors = new ErrorCollector();
+            terrain.RegisterHeightmap(errors);
+            Assert.Equal(1, errors.Count);
+        }
+    }
 }
