@@ -92,7 +92,7 @@ internal static class MathUtil
     public static int Log2(long value) => value <= 0 ? -1 : BitOperations.Log2((ulong)value);
     public static double Log2(double value) => Math.Log2(value);
 
-    public static int Floor(double value) => (int)Math.Floor(value);
+    public static double Floor(double value) => Math.Floor(value);
     public static int Floor(float value) => (int)MathF.Floor(value);
     public static long FloorToLong(double value) => (long)Math.Floor(value);
     public static int Ceiling(double value) => (int)Math.Ceiling(value);

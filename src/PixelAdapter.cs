@@ -26,6 +26,6 @@ internal sealed class PixelAdapter : DelegatingSource<PyramidSourceData>
 
     protected override Result ReadPixels(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX, int offsetY)
     {
-        return wrapped.RenderAt(face, x, y, level, buffer, offsetX, offsetY);
+        return wrapped.RenderAt(face, level, x, y, buffer, offsetX, offsetY);
     }
 }

@@ -29,10 +29,10 @@ internal partial struct Point
     public bool IsSameAs(Point other) => Equals(other);
 
     /// <summary>
-    /// This range of levels taken relative to the inner range's first level: the level shift of a
-    /// wrapper over a wrapper.
+    /// This range of levels taken relative to the inner range's first level and kept within the
+    /// inner range: the level shift of a wrapper over a wrapper.
     /// </summary>
-    public Point Combine(Point inner) => new Point(inner.Start + Start, inner.Start + End);
+    public Point Combine(Point inner) => new Point(inner.Start + Start, inner.Start + System.Math.Min(End, inner.End - inner.Start));
 
     /// <summary>The range of every non-negative int.</summary>
     public static Point Maximum => Full;

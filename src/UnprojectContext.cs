@@ -70,7 +70,7 @@ internal sealed class UnprojectContext
         written = 0;
         skipped = 0;
         int size = owner.TileSize + 2 * owner.Padding;
-        target.FillRect(targetX, targetY, size, size, 0L);
+        target.FillValue(0L, targetX, targetY, size, size, 1);
     }
 
     /// <summary>
@@ -229,7 +229,7 @@ internal sealed class UnprojectContext
         sourceX = x;
         sourceY = y;
         sourceValid = false;
-        Result result = source.RenderAt(source.Layer.PrimaryFace, x, y, srcLevel, sourceTile, 0, 0);
+        Result result = source.RenderAt(source.Layer.PrimaryFace, srcLevel, x, y, sourceTile, 0, 0);
         switch (result)
         {
             case Result.Aborted:

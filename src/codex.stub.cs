@@ -1305,13 +1305,14 @@ internal enum Orientation : int
 	All = 8,
 	Any = 9,
 	Auto = 10,
-	// Flat maps keep their blocks on the one face that RasterGridPosition.PrimaryFace gives a flat grid.
+	// Flat, Planar and Top name the one face that RasterGridPosition.PrimaryFace gives a flat grid.
 	Flat = PositiveZ,
-	Planar = 12,
+	Planar = PositiveZ,
 	Both = 13,
-	Front = 14,
-	Back = 15,
-	Top = 16,
+	// LatLon.FromCubemapFace puts Front at latitude 0, longitude 0, which CubemapMath maps onto NegZ.
+	Front = NegativeZ,
+	Back = PositiveZ,
+	Top = PositiveZ,
 	Identity = 17,
 	Default = 18,
 	Invalid = 19,

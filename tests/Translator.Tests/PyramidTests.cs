@@ -344,4 +344,37 @@ public class PyramidTests
         Assert.Equal(0, centre.Y, 6);
         canvas.Dispose();
     }
+
+    [Fact]
+    public void Unproject_ResamplesAFlatWebMercatorPyramidOntoTheCube()
+    {
+        long colour = PackedColor.FromChannels(1, 2, 3);
+        PyramidSourceData flat = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildTile(colour);
+        PyramidSourceData cube = flat.Unproject(256, 0, true, true, 1);
+        Assert.Equal((SwitchState.Cube, 1), (cube.Layer.Shape, cube.Height));
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        // Longitude 0 at the equator is the centre of NegZ; longitude 90 is the centre of PosX.
+        Assert.Equal(Result.Ok, cube.Render(new PatchKey(Orientation.NegZ, 0, 0, 0), tile));
+        Assert.Equal(colour, tile.GetPixel(128, 128));
+        Assert.Equal(Result.Ok, cube.Render(new PatchKey(Orientation.PosX, 0, 0, 0), tile));
+        // Web mercator stops short of the poles, so the polar faces keep a hole at their centre.
+        Assert.Equal(Result.Empty, cube.Render(new PatchKey(Orientation.NegY, 0, 0, 0), tile));
+        Assert.Equal(0L, tile.GetPixel(128, 128));
+    }
+
+    [Fact]
+    public void ReprojectTo_DropsTheLevelsAboveTheRangeAndKeepsThemWhenReprojectedAgain()
+    {
+        PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid();
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        tile.FillRect(0, 0, 256, 256, PackedColor.FromChannels(9, 9, 9));
+        pyramid.WriteTile(new PatchKey(Orientation.NegZ, 1, 1, 0), tile);
+        PyramidSourceData shifted = pyramid.ReprojectTo(Point.Of(0, 1));
+        Assert.Equal((2, 512), (shifted.Height, shifted.Width));
+        Assert.Equal(Result.Ok, shifted.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
+        Assert.Equal(Result.Missing, shifted.Render(new PatchKey(Orientation.NegZ, 2, 2, 0), tile));
+        // The same shift again is the same pyramid; a value range over all levels keeps the shift.
+        Assert.Same(shifted, shifted.ReprojectTo(Point.Of(0, 1)));
+        Assert.Equal(2, shifted.Reproject(Interval.Unit).Height);
+    }
 }
