@@ -251,33 +251,20 @@ public class PyramidTests
     [Fact]
     public void UrlPyramid_FetchesTilesFromATileServerAndTakesA400AsMissing()
     {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        var http = new System.Net.HttpListener();
-        http.Prefixes.Add("http://localhost:" + port + "/");
-        http.Start();
         byte[] body = Bmp(16, 255, 0, 0);
         var requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
-        System.Threading.Tasks.Task.Run(() =>
+        var http = LocalHttp.Serve(context =>
         {
-            while (http.IsListening)
-            {
-                System.Net.HttpListenerContext context;
-                try { context = http.GetContext(); } catch (Exception) { return; }
-                requests.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-                if (context.Request.Url.AbsolutePath == "/1/1/0.bmp")
-                    context.Response.OutputStream.Write(body);
-                else
-                    context.Response.StatusCode = context.Request.Url.AbsolutePath == "/1/0/0.bmp" ? 400 : 500;
-                context.Response.Close();
-            }
-        });
+            requests.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
+            if (context.Request.Url.AbsolutePath == "/1/1/0.bmp")
+                context.Response.OutputStream.Write(body);
+            else
+                context.Response.StatusCode = context.Request.Url.AbsolutePath == "/1/0/0.bmp" ? 400 : 500;
+        }, out string root);
         try
         {
             // Without a client of its own the pyramid uses the program's default web client.
-            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile("http://localhost:" + port + "/{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
             ColorBuffer tile = ColorBuffer.Create(16, 16);
             Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.PosZ, 1, 1, 0), tile));
             Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));

@@ -519,30 +519,17 @@ public class StreamsTests
     [Fact]
     public void HttpFileSystemReadsRangesOfServedFile()
     {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        var http = new System.Net.HttpListener();
-        http.Prefixes.Add("http://localhost:" + port + "/");
-        http.Start();
         byte[] body = System.Text.Encoding.ASCII.GetBytes("0123456789");
-        var serving = System.Threading.Tasks.Task.Run(() =>
+        var http = LocalHttp.Serve(context =>
         {
-            while (http.IsListening)
-            {
-                System.Net.HttpListenerContext context;
-                try { context = http.GetContext(); } catch (Exception) { return; }
-                if (context.Request.Url.AbsolutePath != "/f.txt")
-                    context.Response.StatusCode = 404;
-                else if (context.Request.HttpMethod == "HEAD")
-                    context.Response.ContentLength64 = body.Length;
-                else
-                    context.Response.OutputStream.Write(body);
-                context.Response.Close();
-            }
-        });
-        FilePath path = P("http://localhost:" + port + "/f.txt");
+            if (context.Request.Url.AbsolutePath != "/f.txt")
+                context.Response.StatusCode = 404;
+            else if (context.Request.HttpMethod == "HEAD")
+                context.Response.ContentLength64 = body.Length;
+            else
+                context.Response.OutputStream.Write(body);
+        }, out string root);
+        FilePath path = P(root + "f.txt");
         Assert.True(HttpFileSystem.Instance.FileExists(path));
         FileHandle file = HttpFileSystem.Instance.OpenFile(path, FileFlags.Read);
         Assert.Equal(10L, file.GetLength());
@@ -550,7 +537,7 @@ public class StreamsTests
         Assert.Equal(3, file.Read(4L, buffer));
         Assert.Equal("456", System.Text.Encoding.ASCII.GetString(U(buffer.ToArray())));
         Assert.Throws<ArchiveIoException>(() => file.Write(0L, buffer));
-        Assert.False(HttpFileSystem.Instance.FileExists(P("http://localhost:" + port + "/none.txt")));
+        Assert.False(HttpFileSystem.Instance.FileExists(P(root + "none.txt")));
         file.Dispose();
         http.Stop();
         http.Close();
