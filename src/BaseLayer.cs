@@ -34,7 +34,8 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
         this.size = size;
         this.width = width;
         this.height = height;
-        tileShift = 30 - MathUtil.Log2(size - 1);
+        // Block keys follow the layer's grid position, whose Extent is at least 256 cells.
+        tileShift = LayerSet.ToShift(size);
     }
 
     public SwitchState Topology => topology;
@@ -212,7 +213,8 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
 
     public bool IsDirty => IsOpen;
 
-    public bool IsVisible => IsActive;
+    /// <summary>Whether the layer may be updated (a shared open for writing needs it).</summary>
+    public virtual bool IsVisible => IsActive;
 
     bool ILayerCanvas.IsVisible3 => IsActive;
 

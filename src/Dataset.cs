@@ -314,10 +314,10 @@ internal static class LodCodec
             long code = (long)i << 0x2c;
             int height = 8388608 >> mmag;
             int h, w, me, mi;
-            h = MathUtil.FloorDiv(clipped.Left - add, height);
-            w = MathUtil.FloorDiv(clipped.Top - aend, height);
-            me = MathUtil.CeilDiv(clipped.Right - add, height);
-            mi = MathUtil.CeilDiv(clipped.Bottom - aend, height);
+            h = MathUtil.CeilDiv(clipped.Left - add, height);
+            w = MathUtil.CeilDiv(clipped.Top - aend, height);
+            me = MathUtil.FloorDiv(clipped.Right - add, height);
+            mi = MathUtil.FloorDiv(clipped.Bottom - aend, height);
             if (h <= me && w <= mi)
             {
                 int s0, s1;

@@ -5,4 +5,7 @@ internal sealed partial class HeightmapDataset
 
     /// <summary>True while no block, state or georeference change waits to be saved.</summary>
     public bool IsIdle => !FileStore.IsModified && !managementDirty && !georeferenceDirty;
+
+    /// <summary>An open dataset can be updated, and shared for writing, while its file is writable.</summary>
+    public override bool IsVisible => State == DisposeState.Active && file.CanWrite;
 }

@@ -5,9 +5,9 @@ internal static partial class LayerSet
 
     /// <summary>
     /// The cube units per cell of a layer with count samples per edge (2^n + 1): faces span 2^30
-    /// units, so 2^(30 - n).
+    /// units, so 2^(30 - n), with n at least 8 (a grid's Extent is at least 256 cells).
     /// </summary>
-    public static int ScaleForCount(int count) => 1 << (30 - MathUtil.Log2((long)(count - 1)));
+    public static int ScaleForCount(int count) => 1 << ToShift(count);
 
     /// <summary>
     /// The samples along the edge of the square that holds a width by height grid: a power of two
@@ -24,9 +24,9 @@ internal static partial class LayerSet
 {
     /// <summary>
     /// The shift from cube units (faces span 2^30) to the samples of a layer with count samples per
-    /// edge (2^n + 1): 30 - n, the log2 of <see cref="ScaleForCount"/>.
+    /// edge (2^n + 1): 30 - n with n at least 8, the log2 of <see cref="ScaleForCount"/>.
     /// </summary>
-    public static int ToShift(int count) => 30 - MathUtil.Log2((long)(count - 1));
+    public static int ToShift(int count) => 30 - MathUtil.Log2(ProjectionMath.ClampLevel(count - 1));
 }
 
 internal static partial class LayerSet

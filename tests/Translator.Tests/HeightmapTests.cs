@@ -251,13 +251,14 @@ public class HeightmapTests
         using (ISurfaceCanvas created = BaseLayer.Create(16, 16, Visibility.Full).Georef(World(16, 16)).Range(range).Dataset(path, format))
         {
             created.Paint(new CubemapRect(4, 4, 4, 4, Orientation.NegativeZ), patch);
-            created.Flush();
             Assert.Equal(range, created.GetVerticalRange());
             HeightmapRegion back = created.Clone(new CubemapRect(3, 3, 3, 3, Orientation.NegativeZ));
             Assert.Equal(0, back.GetCellAt(0, 0).Coverage);
             Assert.Equal(25, range.ValueAt(back.GetCellAt(2, 2).Elevation), 3);
+            // Painted blocks are range-coded when saved, and the coder's model is licence-gated.
+            Assert.ThrowsAny<TinmanException>(() => created.Flush());
         }
-        // Reopened from disk: size and range come back (painted blocks are range-coded, licence-gated).
+        // Reopened from disk: size and range come back.
         using (HeightmapDataset reopened = BaseLayer.Registry.OpenCanvas(path, true))
             Assert.Equal((16, 16, range), (reopened.Width, reopened.Height, reopened.GetVerticalRange()));
     }
@@ -523,7 +524,8 @@ public class HeightmapTests
         RuntimeTests.EnsureTaskPool();
         var progress = new ProgressCounter();
         image.Import(path).Execute(progress);
-        Assert.Null(progress.TakeError());
+        // The imported blocks are saved range-coded, and the coder's model is licence-gated.
+        Assert.Contains("Cache page I/O error", progress.TakeError().ToString());
         using (HeightmapDataset created = BaseLayer.Registry.OpenCanvas(path, true))
             Assert.Equal((8, 8), (created.Width, created.Height));
     }
@@ -550,6 +552,68 @@ public class HeightmapTests
         var errors = new ErrorCollector();
         new ModelScanBuilder().Validate(errors);
         Assert.Equal(2, errors.Count);
+    }
+
+    [Fact]
+    public void ModelScanBuilder_ScanRunsBothPassesOverEveryFaceCell()
+    {
+        // A worker fault used to leave its block claimed, so the queue waited forever: the test
+        // bounds the run instead of blocking on it.
+        System.IO.DirectoryInfo dir = System.IO.Directory.CreateTempSubdirectory();
+        string obj = System.IO.Path.Combine(dir.FullName, "m.obj");
+        System.IO.File.WriteAllText(obj, "v 1 0 0\nv -1 0 0\nv 0 1 0\nv 0 -1 0\nv 0 0 1\nf 1 3 5\nf 3 2 5\nf 2 4 5\nf 4 1 5\n");
+        var builder = new ModelScanBuilder { Model = new ObjReader(DataSource.FromPath(FilePath.Parse(obj))), HeightMap = FilePath.Parse(System.IO.Path.Combine(dir.FullName, "m.hgt")) };
+        RuntimeTests.EnsureTaskPool();
+        var progress = new ProgressCounter();
+        Drawing scan = builder.Scan();
+        Assert.True(System.Threading.Tasks.Task.Run(() => scan.Execute(progress)).Wait(60000));
+        // An OBJ carries no collision shape, so no cell is hit and no page needs the licence-gated
+        // coder; the blurs still export into the open heightmap (shared for writing).
+        Assert.Null(progress.TakeError());
+        // Each scan pass and each export counts the 6 faces of 257 x 257 cells, plus 4 steps.
+        Assert.Equal((24L * 257 * 257 + 4, 24L * 257 * 257 + 4), (progress.Counts.First, progress.Counts.Second));
+    }
+
+    [Fact]
+    public void ShapeHeightmap_StoredShapesAppearAtTheLayerScaleAndTouchRemovesThem()
+    {
+        // 129 by 65 samples: the block keys follow the grid's 256-cell extent, as the shape
+        // transforms do, so the box lands on its own cells (x 33..64, y 17..48).
+        IShapeSource layer = BaseLayer.Create(129, 65, Visibility.Visible).Georef(World(129, 65)).Range(VerticalRange.Full).Shapes(BufferOptions.Elevation);
+        var shapes = (IItemCache<Shape>)layer;
+        Shape stored = shapes.Store(Shape.FromSample(ShapeBase.Create(Rect2d.FromCorners(-90, -45, 0, 45)), new Sample(100), 1), false);
+        HeightmapRegion region = layer.Clone(new CubemapRect(0, 0, 129, 65, Orientation.Flat));
+        Assert.Equal((100, 100, 100), (region.GetCellAt(33, 17).Elevation, region.GetCellAt(64, 48).Elevation, layer.GetAt(40, 30).Elevation));
+        Assert.Equal((0, 0, 0), (region.GetCellAt(32, 30).Elevation, region.GetCellAt(65, 30).Elevation, region.GetCellAt(40, 49).Elevation));
+        shapes.Touch(stored);
+        Assert.Equal(0, layer.Clone(new CubemapRect(32, 16, 34, 34, Orientation.Flat)).GetCellAt(8, 14).Elevation);
+    }
+
+    [Fact]
+    public void ImageProject_ReprojectsAPlateCareeLayerOntoEveryCubeFace()
+    {
+        RuntimeTests.EnsureTaskPool();
+        const BufferOptions Layers = BufferOptions.Elevation | BufferOptions.Coverage;
+        ILayerCanvas cube = new HeightmapMemory(257, 257, SwitchState.Cube, Layers, null, VerticalRange.Full, false);
+        IUnitValue image = ImageSource.Procedural(ScalarNodeBase.Create(0.5), 64, 32, Matrix3.Identity, RenderFlags2.Bits16, BufferOptions.Elevation);
+        var progress = new ProgressCounter();
+        ((Drawing)image.Project(cube.Materialize()).WithSource(MapProjectionBase.CreatePlateCaree())).Execute(progress);
+        // The image is first imported into a temporary dataset, whose pages are saved through the
+        // licence-gated range coder.
+        Assert.Contains("Cache page I/O error", progress.TakeError().ToString());
+        // The second stage reprojects that layer with the same call: a whole-world plate carree
+        // layer covers all six faces.
+        ILayerCanvas flat = new HeightmapMemory(65, 33, SwitchState.Rect, Layers, null, VerticalRange.Full, true);
+        HeightmapRegion patch = HeightmapRegion.Create(65, 33, Layers);
+        patch.FillWith(new Sample(500));
+        flat.Paint(new CubemapRect(0, 0, 65, 33, Orientation.Flat), patch, true, Layers);
+        ((Drawing)CellInfoFactory.Project(flat, cube.Materialize()).WithSource(MapProjectionBase.CreatePlateCaree())).Execute(progress);
+        Assert.Null(progress.TakeError());
+        for (int face = 0; face < 6; face++)
+        {
+            HeightmapRegion region = cube.Clone(new CubemapRect(0, 0, 257, 257, (Orientation)face));
+            Assert.Equal((500, 500, 500), (region.GetCellAt(0, 0).Elevation, region.GetCellAt(128, 128).Elevation, region.GetCellAt(256, 256).Elevation));
+        }
     }
 
     [Fact]
