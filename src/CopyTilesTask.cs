@@ -66,7 +66,7 @@ internal sealed class CopyTilesTask : Operation
 
         if (holder == null)
         {
-            for (var i = Orientation.NegX; i <= Orientation.PosZ; i++)
+            for (var i = Orientation.PosX; i <= Orientation.NegZ; i++)
                 queue.Push(new PatchKey(i, 0, 0, 0));
 
             // 1024 is an up-front progress estimate for child tiles; each expansion uses up 4 of

@@ -22,7 +22,7 @@ internal sealed class GraticuleLayer : BaseLayer
       this.Initialize(SwitchState.Rectangular, 0, 513, 513);
     }
     faces = new ColorBuffer[6];
-    for (Orientation face = Orientation.NegativeX; face <= Orientation.PositiveZ; face++)
+    for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
     {
       int index = (int)face;
       ColorBuffer buffer = faces[index] = ColorBuffer.Create(Width, Height);

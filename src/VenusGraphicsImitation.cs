@@ -201,7 +201,7 @@ internal sealed partial class Triangulator2 : TileSearchBase
             return true;
         }
 
-        for (Orientation i = Orientation.NegativeX; i <= Orientation.PositiveZ; i++)
+        for (Orientation i = Orientation.PositiveX; i <= Orientation.NegativeZ; i++)
         {
             int meshIdx;
             if ((meshIdx = chunkData.GetFaceRoot(i)) >= 0)
