@@ -134,7 +134,7 @@ internal sealed class BufferedPaintOperation : Painter
   /// </summary>
   public override void Draw(ILayerCanvas canvas, HeightmapRegion region, BufferOptions options)
   {
-    CubemapRect rect = new CubemapRect(0, 0, Height, Width, Orientation.PositiveZ);
+    CubemapRect rect = new CubemapRect(0, 0, Height, Width, Orientation.NegativeZ);
     ILayerCanvas buffer =
       BaseLayer.Create(Height, Width, Visibility.Default).With(raster).With(options);
     try
@@ -158,7 +158,7 @@ internal sealed class BufferedPaintOperation : Painter
   }
   public override void Erase(ILayerCanvas canvas, HeightmapRegion region, BufferOptions options)
   {
-    CubemapRect rect = new CubemapRect(0, 0, Height, Width, Orientation.PositiveZ);
+    CubemapRect rect = new CubemapRect(0, 0, Height, Width, Orientation.NegativeZ);
     ILayerCanvas buffer =
       BaseLayer.Create(Height, Width, Visibility.Default).With(raster).With(options);
     // Erase runs the opposite way: the region goes into the scratch buffer first, then the buffer

@@ -274,7 +274,7 @@ internal static class MathUtil
     public static double lxf(double value) => Math.Abs(value);
     public static double lxf(double a, double b) => a - b;
     public static double lxf(double value, int digits) => Round(value, digits);
-    public static long lxf(long value, long divisor) => CeilDiv(value, divisor);
+    public static long lxf(long value, long divisor) => FloorDiv(value, divisor);
     public static int lxf(int value, int divisor) => CeilDiv(value, divisor);
     public static int lxf(int value, int min, int max) => Clamp(value, min, max);
     public static long lxf(long value, long min, long max) => Clamp(value, min, max);

@@ -12,8 +12,8 @@ partial struct RasterGridPosition : IEquatable<RasterGridPosition>
     /// Point grids report one more sample per axis than the cell count: X 4 and Y 2 give 5 by 3.
     /// </summary>
     public Size2 AsPoint => Kind == Visibility.Point ? new Size2(X + 1, Y + 1) : new Size2(X, Y);
-    public Orientation PrimaryFace => Shape == SwitchState.Cube ? Orientation.PositiveX : Orientation.PositiveZ;
-    public Orientation SecondaryFace => Shape == SwitchState.Cube ? Orientation.NegativeZ : Orientation.PositiveZ;
+    public Orientation PrimaryFace => Shape == SwitchState.Cube ? Orientation.PositiveX : Orientation.NegativeZ;
+    public Orientation SecondaryFace => Shape == SwitchState.Cube ? Orientation.NegativeZ : Orientation.NegativeZ;
     [HotPath, Factory]
     public static RasterGridPosition CreateDefault(int size = 1 << 30, Visibility kind = Visibility.Point)
     {

@@ -213,7 +213,7 @@ internal partial class RenderContext
             return;
         }
         start = Math.Max(Math.Max(start, clip.MinX), 0);
-        end = Math.Min(Math.Min(end, clip.MaxX + 1), target.Width4);
+        end = (int)Math.Min(Math.Min(end, clip.MaxX + 1L), target.Width4);
         if (end > start)
         {
             target.FillRect(start, y, end - start, 1, color);
@@ -318,7 +318,7 @@ internal partial class RenderContext
         DrawText(font, character.ToString(), x, y, color, flags, 0L);
     }
 
-    /// <summary>The glyph's inked pixels (alpha of half or more in the font image) in the colour.</summary>
+    /// <summary>The glyph's inked pixels (half dark or more on white, as PixelFont reads the image) in the colour.</summary>
     private void DrawGlyph(ColorBuffer image, GlyphShadow glyph, int penX, int top, long color)
     {
         ColorBuffer target = WidgetCanvas;
@@ -328,7 +328,7 @@ internal partial class RenderContext
             for (int column = 0; column < source.Width; column++)
             {
                 long texel = image.GetPixel(source.MinX + column, source.MinY + row);
-                if (((texel >> 48) & 0xFFFFL) >= 0x8000L)
+                if (PixelFontBuilder.ToAlphaValue(texel) < 0x8000)
                 {
                     Plot(target, penX + glyph.Spacing.X + column, top + glyph.Spacing.Y + row, color);
                 }

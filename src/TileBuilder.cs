@@ -13,7 +13,7 @@ sealed class TileBuilder<T> where T : IColumnItem
             {
                 system = source.CoordSystem.WithProjection(face);
             }
-            else if (face == Orientation.PositiveZ)
+            else if (face == Orientation.NegativeZ)
             {
                 system = source.CoordSystem;
             }

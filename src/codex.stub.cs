@@ -1305,14 +1305,14 @@ internal enum Orientation : int
 	All = 8,
 	Any = 9,
 	Auto = 10,
-	// Flat, Planar and Top name the one face that RasterGridPosition.PrimaryFace gives a flat grid.
-	Flat = PositiveZ,
-	Planar = PositiveZ,
+	// Flat, Planar and Top name the one face of a flat grid: CanvasBase's slot 5, NegZ (u, v, 0).
+	Flat = NegativeZ,
+	Planar = NegativeZ,
 	Both = 13,
 	// LatLon.FromCubemapFace puts Front at latitude 0, longitude 0, which CubemapMath maps onto NegZ.
 	Front = NegativeZ,
 	Back = PositiveZ,
-	Top = PositiveZ,
+	Top = NegativeZ,
 	Identity = 17,
 	Default = 18,
 	Invalid = 19,

@@ -289,4 +289,17 @@ public class GuiTests
         Assert.True(field.Dispatch(ShaderOperand.CreateRegister(TokenKind2.Escape, Size2.Zero, CodeFlags.None)));
         Assert.Equal("", field.SelectedText);
     }
+
+    [Fact]
+    public void Palette_DrawTextInksOnlyTheDarkPixelsOfTheGlyph()
+    {
+        // Record width 2: a 2 by 1 glyph, column 0 black ink, column 1 the image's opaque white.
+        ColorBuffer image = FontImage(2, Trailer);
+        image.SetPixel(0, 0, PackedColor.FromBytes(253, 253, 253));
+        var context = new RenderContext((IResourceSet)null) { WidgetCanvas = ColorBuffer.Create(4, 12) };
+        long ink = PackedColor.FromBytes(200, 0, 0);
+        Palette.DrawText(context, new FontHandle(PixelFont.Load(image), image), "A", 0, 0, ink, ink);
+        Assert.Equal(ink, context.WidgetCanvas.GetPixel(0, 0));
+        Assert.NotEqual(ink, context.WidgetCanvas.GetPixel(1, 0));
+    }
 }

@@ -352,7 +352,7 @@ public class HeightmapTests
         ILayerCanvas canvas = new HeightmapMemory(64, 64, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(64, 64), new VerticalRange(0, 100), true);
         HeightmapRegion patch = HeightmapRegion.Create(32, 32, BufferOptions.All);
         patch.FillWith(new Sample(One / 2));
-        canvas.Paint(new CubemapRect(0, 0, 32, 32, Orientation.PositiveZ), patch);
+        canvas.Paint(new CubemapRect(0, 0, 32, 32, canvas.Layer.PrimaryFace), patch);
         var pyramid = new HeightmapPyramidLevel(canvas, 16, 0, 0, null, default(Fit), null, null);
         Orientation face = canvas.Layer.PrimaryFace;
         int last = pyramid.LevelCount - 1;
@@ -670,5 +670,17 @@ public class HeightmapTests
             terrain.RegisterHeightmap(errors);
             Assert.Equal(1, errors.Count);
         }
+    }
+
+    [Fact]
+    public void FlatCanvas_CellsAndCoverageLieOnItsPrimaryFace()
+    {
+        // A flat grid lives on one face (NegativeZ): Clone, TileCoverage and PrimaryFace agree on it.
+        ILayerCanvas canvas = new ConstantHeightmap(new Sample(5), BufferOptions.Default, 9, 9, SwitchState.Rect, World(9, 9), VerticalRange.Full, false);
+        Orientation face = canvas.Layer.PrimaryFace;
+        Assert.Equal(5, canvas.Clone(new CubemapRect(0, 0, 8, 8, face)).GetCellAt(7, 7).Elevation);
+        TileCoverage coverage = canvas.GetCoverage(4);
+        Assert.True(coverage.IsInside(6, 6, face));
+        Assert.False(coverage.IsInside(6, 6, Orientation.PositiveZ));
     }
 }

@@ -266,12 +266,12 @@ public class PyramidTests
             // Without a client of its own the pyramid uses the program's default web client.
             PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
             ColorBuffer tile = ColorBuffer.Create(16, 16);
-            Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.PosZ, 1, 1, 0), tile));
+            Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
             Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));
             // 400 means no such tile, any other failure is an error; the top level has no URL.
-            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.PosZ, 1, 0, 0), tile));
-            Assert.Equal(Result.Error, tiles.Render(new PatchKey(Orientation.PosZ, 1, 0, 1), tile));
-            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.PosZ, 2, 0, 0), tile));
+            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), tile));
+            Assert.Equal(Result.Error, tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 1), tile));
+            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.NegZ, 2, 0, 0), tile));
             Assert.Equal(new[] { "GET /1/1/0.bmp", "GET /1/0/0.bmp", "GET /1/0/1.bmp" }, requests.ToArray());
         }
         finally
