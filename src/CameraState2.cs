@@ -344,8 +344,8 @@ internal sealed partial class CameraState2 : StateBase, IEquatable<CameraState2>
     {
         if (handedness != Axis.Left)
         {
-            return rhs.Cross(lhs);
+            return lhs.Cross(rhs);
         }
-        return lhs.Cross(rhs);
+        return rhs.Cross(lhs);
     }
 }

@@ -5,7 +5,7 @@ internal enum CaseKind
     Style = 1,
     Arrange = 2,
     InvalidateArrange = 2,
-    InvalidateBoundsChanged = 3,
+    InvalidateBoundsChanged = 4,
     Layout = 4,
     InvalidateMeasure = 4,
     Collapsible = 4,

@@ -64,7 +64,7 @@ internal sealed class CubeFilter
 
         switch (face)
         {
-            case Orientation.NegativeX:
+            case Orientation.PositiveX:
                 {
                     // The box is pinned to one wall of the cube and is step deep. Faces whose axis
                     // is mirrored count x or y down from maxCoord instead of up from 0.
@@ -73,7 +73,7 @@ internal sealed class CubeFilter
                     maxZ = (minZ = x) + step;
                     break;
                 }
-            case Orientation.PositiveX:
+            case Orientation.NegativeX:
                 {
                     minX = 0;
                     minZ = (maxZ = this.maxCoord - x) - step;
@@ -81,14 +81,14 @@ internal sealed class CubeFilter
                     maxY = (minY = y) + step;
                     break;
                 }
-            case Orientation.NegativeY:
+            case Orientation.PositiveY:
                 {
                     minY = (maxY = this.maxCoord) - step;
                     maxX = (minX = x) + step;
                     maxZ = (minZ = y) + step;
                     break;
                 }
-            case Orientation.PositiveY:
+            case Orientation.NegativeY:
                 {
                     minY = 0;
                     minZ = (maxZ = this.maxCoord - y) - step;
@@ -96,7 +96,7 @@ internal sealed class CubeFilter
                     maxY = step;
                     break;
                 }
-            case Orientation.NegativeZ:
+            case Orientation.PositiveZ:
                 {
                     minX = (maxX = this.maxCoord - x) - step;
                     minZ = (maxZ = this.maxCoord) - step;

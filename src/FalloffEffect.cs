@@ -4,6 +4,12 @@ internal sealed class FalloffEffect : ChannelEffectBase
 
 	private readonly Vector3 center;
 
+	public FalloffEffect(double strength, Vector3 center)
+	{
+		this.strength = strength;
+		this.center = center;
+	}
+
 	/// <summary>
 	/// Adds a velocity change of timeStep * strength toward center. Because the offset is divided
 	/// by its length, the change does not depend on distance.

@@ -4,6 +4,12 @@ internal sealed class GainEffect : ChannelEffectBase
 
 	private Vector2f factors;
 
+	/// <summary>Damping X is kept of the velocity and Y of the angular velocity per unit of time.</summary>
+	public GainEffect(Point2 damping)
+	{
+		this.damping = damping;
+	}
+
 	public override void SetTimeStep(float step)
 	{
 		base.SetTimeStep(step);

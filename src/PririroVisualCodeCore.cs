@@ -1221,6 +1221,15 @@ internal sealed class ChoiceBox : GuiComponent
 
     #endregion
 
+    public ChoiceBox(params string[] a)
+    {
+        choicesCollection = new ArrayList<ChoiceItem>(a.Length);
+        for (int i = 0; i < a.Length; i++)
+        {
+            choicesCollection.Add(new ChoiceItem { Text = a[i] });
+        }
+    }
+
     #endregion
 
     public static readonly StyleSelector DefaultStyle = new StyleSelector("Choice");
@@ -1474,6 +1483,19 @@ internal sealed class CheckBox : ToggleView, ITaggedText
     private string caption;
 
     private bool isToggle;
+
+    /// <summary>True for a button that flips its checked state on each click instead of being held down.</summary>
+    public bool IsToggle
+    {
+        get
+        {
+            return isToggle;
+        }
+        set
+        {
+            isToggle = value;
+        }
+    }
 
     public string Caption
     {

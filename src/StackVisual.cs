@@ -5,6 +5,14 @@ internal sealed class StackVisual : VisualElement
     private readonly int spacing;
     private readonly INode second;
 
+    public StackVisual(INode first, INode second, bool horizontal, int spacing)
+    {
+        this.first = first;
+        this.second = second;
+        this.horizontal = horizontal;
+        this.spacing = spacing;
+    }
+
     public override bool IsAnimated
     {
         get

@@ -2,6 +2,11 @@ internal sealed class TintEffect : ChannelEffectBase
 {
 	private readonly Vector3 acceleration;
 
+	public TintEffect(Vector3 acceleration)
+	{
+		this.acceleration = acceleration;
+	}
+
 	/// <summary>
 	/// Adds acceleration * timeStep to every particle's velocity. The change is computed once per
 	/// call.

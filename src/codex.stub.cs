@@ -662,7 +662,7 @@ internal enum LayoutMode : int
 	LineList = 5,
 	LineStrip = 6,
 	PointList = 7,
-	Points = 8,
+	Points = PointList,
 	TriangleList = 9,
 	TriangleStrip = 10,
 	Triangles = 11,
@@ -1303,10 +1303,10 @@ internal enum Orientation : int
 	NegZ = 5,
 	None = 7,
 	All = 8,
-	Any = 9,
 	Auto = 10,
-	// Flat, Planar and Top name the one face of a flat grid: CanvasBase's slot 5, NegZ (u, v, 0).
+	// Flat, Planar, Top and Any name the one face of a flat grid: CanvasBase's slot 5, NegZ (u, v, 0).
 	Flat = NegativeZ,
+	Any = NegativeZ,
 	Planar = NegativeZ,
 	Both = 13,
 	// LatLon.FromCubemapFace puts Front at latitude 0, longitude 0, which CubemapMath maps onto NegZ.

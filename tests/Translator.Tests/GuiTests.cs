@@ -302,4 +302,38 @@ public class GuiTests
         Assert.Equal(ink, context.WidgetCanvas.GetPixel(0, 0));
         Assert.NotEqual(ink, context.WidgetCanvas.GetPixel(1, 0));
     }
+
+    [Fact]
+    public void Panel_MeasuresAgainAfterAChildIsAddedOrRemoved()
+    {
+        Panel grid = new Panel(), a = new Panel(), b = new Panel();
+        StyleProperties.Instance.Set(a, new Size2(30, 10));
+        StyleProperties.Instance.Set(b, new Size2(6, 50));
+        grid.AddChild(a, Constraint.Create(0, 0));
+        Assert.Equal((30, 10), (grid.Position.X, grid.Position.Y));
+        grid.AddChild(b, Constraint.Create(1, 0));
+        Assert.Equal((36, 50), (grid.Position.X, grid.Position.Y));
+        grid.RemoveChild(b);
+        Assert.Equal((30, 10), (grid.Position.X, grid.Position.Y));
+    }
+
+    [Fact]
+    public void ChoiceBox_SelectsAnIndexClampedToItsChoices()
+    {
+        ChoiceBox box = new ChoiceBox("Low", "Medium", "High") { SelectedIndex = 1 };
+        Assert.Equal(1, box.SelectedIndex);
+        box.SelectedIndex = 7;
+        Assert.Equal(2, box.SelectedIndex);
+    }
+
+    [Fact]
+    public void CheckBox_AsAToggleFlipsOnEachClick()
+    {
+        CheckBox box = new CheckBox("Grid") { IsToggle = true };
+        ShaderOperand click = ShaderOperand.CreateSlot(SearchDirection.Primary, Size2.Zero, CodeFlags.None);
+        Assert.True(box.Dispatch(click));
+        Assert.True(box.IsChecked);
+        box.Dispatch(click);
+        Assert.False(box.IsChecked);
+    }
 }

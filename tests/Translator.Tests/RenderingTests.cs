@@ -208,4 +208,107 @@ public class RenderingTests
         roughness.ResetToDefault();
         Assert.True(roughness.IsDefault());
     }
+
+    [Fact]
+    public void CameraState_RightPointsToTheScreenRight()
+    {
+        CameraState2 camera = new CameraState2();
+        camera.Position = new Vector3(10, 0, 2);
+        Assert.True(camera.SetOrientation(new Vector3(10, 10, 2), new Vector3(0, 0, 1)));
+        Assert.Equal(1.0, camera.Right.X, 9);
+        // A point right of the camera lands right of the view centre.
+        Assert.True(camera.CreateViewMatrix().TransformPoint(new Vector3(11, 10, 2)).X > 0);
+        camera.Translate(0, 1);
+        Assert.Equal(11.0, camera.Position.X, 9);
+    }
+
+    [Fact]
+    public void RenderingUtil_CountsPointListPrimitives()
+    {
+        Assert.Equal(9, RenderingUtil.ComputePrimitiveCount(PrimitiveRange.Points(0, 9).Topology, 9));
+    }
+
+    [Fact]
+    public void RenderQueue_AnAreaAskedTwiceIsVisibleTheSecondTime()
+    {
+        RenderQueue queue = new RenderQueue { Size = new Size2(16, 16) };
+        Assert.False(queue.IsVisible(Rect.Create(2, 2, 4, 4)));
+        Assert.True(queue.IsVisible(Rect.Create(2, 2, 4, 4)));
+    }
+
+    [Fact]
+    public void CubeFilter_SamplesEachFaceWhereFaceToCubePutsIt()
+    {
+        for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
+        {
+            CubeFilter filter = new CubeFilter(9);
+            Edge point = CubemapMath.FaceToCube(2, 5, face, 8);
+            filter.SetSampleAt(point.X, point.Y, point.Z, PackedColor.FromBytes(255, 0, 0));
+            // The one red point among the four lattice points of the cell.
+            Assert.Equal(0.25f, filter.SampleFace(2, 5, face, 8).R, 4);
+        }
+    }
+
+    private sealed class Box : INode
+    {
+        public Size2 Size;
+
+        public bool Animates => false;
+
+        public bool Interacts => false;
+
+        public Size2 Measure(RenderContext context) => Size;
+
+        public void Draw(RenderContext context, Rect bounds, bool tinted)
+        {
+        }
+    }
+
+    [Fact]
+    public void StackVisual_MeasuresBothChildrenAndTheSpacing()
+    {
+        Box a = new Box { Size = new Size2(10, 4) }, b = new Box { Size = new Size2(6, 8) };
+        Assert.Equal(new Size2(19, 8), new StackVisual(a, b, true, 3).Measure(null));
+        Assert.Equal(new Size2(10, 15), new StackVisual(a, b, false, 3).Measure(null));
+    }
+
+    [Fact]
+    public void GainEffect_DampsVelocityAndSpinPerUnitOfTime()
+    {
+        Mesh particles = new Mesh(1);
+        particles.Require(ParticleBuffer.VelocityChannel);
+        particles.Require(ParticleBuffer.AngularVelocityChannel);
+        GainEffect effect = new GainEffect(new Point2(0.5, 0.25));
+        effect.Bind(particles);
+        particles.GetFloats(ParticleBuffer.VelocityChannel)[0] = 4;
+        particles.GetFloats(ParticleBuffer.AngularVelocityChannel)[0] = 32;
+        effect.SetTimeStep(2);
+        effect.ProcessRange(0, 1);
+        Assert.Equal(1f, particles.GetFloats(ParticleBuffer.VelocityChannel)[0], 4);
+        Assert.Equal(2f, particles.GetFloats(ParticleBuffer.AngularVelocityChannel)[0], 4);
+    }
+
+    [Fact]
+    public void TintEffect_AddsTheAccelerationOverTheStep()
+    {
+        Mesh particles = new Mesh(1);
+        TintEffect effect = new TintEffect(new Vector3(0, 0, -10));
+        effect.Bind(particles);
+        effect.SetTimeStep(0.5f);
+        effect.ProcessRange(0, 1);
+        Assert.Equal(-5f, particles.GetFloats(ParticleBuffer.VelocityChannel)[2], 4);
+    }
+
+    [Fact]
+    public void FalloffEffect_PullsTowardTheCentreAtTheSameRate()
+    {
+        Mesh particles = new Mesh(1);
+        particles.Require(VertexAttribute.Position);
+        FalloffEffect effect = new FalloffEffect(2, new Vector3(3, 4, 0));
+        effect.Bind(particles);
+        effect.SetTimeStep(0.5f);
+        effect.ProcessRange(0, 1);
+        float[] velocity = particles.GetFloats(ParticleBuffer.VelocityChannel);
+        Assert.Equal((0.6f, 0.8f), ((float)System.Math.Round(velocity[0], 4), (float)System.Math.Round(velocity[1], 4)));
+    }
 }
