@@ -665,7 +665,7 @@ internal enum LayoutMode : int
 	Points = PointList,
 	TriangleList = 9,
 	TriangleStrip = 10,
-	Triangles = 11,
+	Triangles = TriangleList,
 }
 
 internal enum ValueKind : int

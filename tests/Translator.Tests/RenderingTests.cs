@@ -76,6 +76,9 @@ public class RenderingTests
         ErrorCollector errors = new ErrorCollector();
         new DrawCall(null, PrimitiveRange.Empty).Validate(errors);
         Assert.True(errors.HasErrors);
+        errors = new ErrorCollector();
+        new DrawCall(null, PrimitiveRange.IndexedTriangles(0, 3), null, (ViewFlags)0).Validate(errors);
+        Assert.Equal(2, errors.Count);
     }
 
     [Fact]
