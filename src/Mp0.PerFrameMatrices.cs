@@ -194,7 +194,7 @@ internal sealed class ShadowCascade
         // camera-relative offset as the matrix.
         for (int i = 0; i < count; i++) {
             Vector3 offset = vertices[i].Subtract(position);
-            double depth = shadowMatrix.M31 * offset.X + shadowMatrix.M32 * offset.Y + shadowMatrix.M33 * offset.Z + shadowMatrix.M34;
+            double depth = shadowMatrix.M20 * offset.X + shadowMatrix.M21 * offset.Y + shadowMatrix.M22 * offset.Z + shadowMatrix.M23;
             if (depth > maxDepth) {
                 maxDepth = depth;
             }

@@ -69,17 +69,17 @@ internal sealed class TransformedGeometry : GeometryBase {
 		int hash = HashCodeCombiner.CombineObject((object)geometry, 933756779);
 		// All sixteen matrix entries feed the hash, so transforms that differ in any entry usually
 		// hash differently.
+		hash = HashCodeCombiner.CombineDouble(matrix.M00, hash);
+		hash = HashCodeCombiner.CombineDouble(matrix.M01, hash);
+		hash = HashCodeCombiner.CombineDouble(matrix.M02, hash);
+		hash = HashCodeCombiner.CombineDouble(matrix.M14, hash);
+		hash = HashCodeCombiner.CombineDouble(matrix.M10, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M11, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M12, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M13, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M14, hash);
+		hash = HashCodeCombiner.CombineDouble(matrix.M24, hash);
+		hash = HashCodeCombiner.CombineDouble(matrix.M20, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M21, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M22, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M23, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M24, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M31, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M32, hash);
-		hash = HashCodeCombiner.CombineDouble(matrix.M33, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M34, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M41, hash);
 		hash = HashCodeCombiner.CombineDouble(matrix.M42, hash);

@@ -473,36 +473,36 @@ internal sealed partial class ViewFrustum : FixedArray, IFlagA
             case Capabilities.Left:
                 // Each plane is the fourth row of the matrix plus or minus another row, with
                 // coefficients in (x, y, z, w) order.
-                return Plane.Create(viewProjMatrix.M41 + viewProjMatrix.M11, viewProjMatrix.M42 + viewProjMatrix.M12, viewProjMatrix.M43 + viewProjMatrix.M13, viewProjMatrix.M44 + viewProjMatrix.M14);
+                return Plane.Create(viewProjMatrix.M30 + viewProjMatrix.M00, viewProjMatrix.M31 + viewProjMatrix.M01, viewProjMatrix.M32 + viewProjMatrix.M02, viewProjMatrix.M33 + viewProjMatrix.M03);
 
             // right
             case Capabilities.Right:
-                return Plane.Create(viewProjMatrix.M41 - viewProjMatrix.M11, viewProjMatrix.M42 - viewProjMatrix.M12, viewProjMatrix.M43 - viewProjMatrix.M13, viewProjMatrix.M44 - viewProjMatrix.M14);
+                return Plane.Create(viewProjMatrix.M30 - viewProjMatrix.M00, viewProjMatrix.M31 - viewProjMatrix.M01, viewProjMatrix.M32 - viewProjMatrix.M02, viewProjMatrix.M33 - viewProjMatrix.M03);
 
             // bottom
             case Capabilities.Bottom:
-                return Plane.Create(viewProjMatrix.M41 + viewProjMatrix.M21, viewProjMatrix.M42 + viewProjMatrix.M22, viewProjMatrix.M43 + viewProjMatrix.M23, viewProjMatrix.M44 + viewProjMatrix.M24);
+                return Plane.Create(viewProjMatrix.M30 + viewProjMatrix.M10, viewProjMatrix.M31 + viewProjMatrix.M11, viewProjMatrix.M32 + viewProjMatrix.M12, viewProjMatrix.M33 + viewProjMatrix.M13);
 
             //top
             case Capabilities.Top:
-                return Plane.Create(viewProjMatrix.M41 - viewProjMatrix.M21, viewProjMatrix.M42 - viewProjMatrix.M22, viewProjMatrix.M43 - viewProjMatrix.M23, viewProjMatrix.M44 - viewProjMatrix.M24);
+                return Plane.Create(viewProjMatrix.M30 - viewProjMatrix.M10, viewProjMatrix.M31 - viewProjMatrix.M11, viewProjMatrix.M32 - viewProjMatrix.M12, viewProjMatrix.M33 - viewProjMatrix.M13);
 
             case Capabilities.Near:
                 if (!highAccuracy)
                 {
-                    return Plane.Create(viewProjMatrix.M41 + viewProjMatrix.M31, viewProjMatrix.M42 + viewProjMatrix.M32, viewProjMatrix.M43 + viewProjMatrix.M33, viewProjMatrix.M44 + viewProjMatrix.M34);
+                    return Plane.Create(viewProjMatrix.M30 + viewProjMatrix.M20, viewProjMatrix.M31 + viewProjMatrix.M21, viewProjMatrix.M32 + viewProjMatrix.M22, viewProjMatrix.M33 + viewProjMatrix.M23);
 
                 }
                 else
                 {
                     // The third row alone gives the near plane of a clip space whose depth starts
                     // at 0.
-                    return Plane.Create(viewProjMatrix.M31, viewProjMatrix.M32, viewProjMatrix.M33, viewProjMatrix.M34);
+                    return Plane.Create(viewProjMatrix.M20, viewProjMatrix.M21, viewProjMatrix.M22, viewProjMatrix.M23);
                 }
 
             // far
             case Capabilities.Far:
-                return Plane.Create(viewProjMatrix.M41 - viewProjMatrix.M31, viewProjMatrix.M42 - viewProjMatrix.M32, viewProjMatrix.M43 - viewProjMatrix.M33, viewProjMatrix.M44 - viewProjMatrix.M34);
+                return Plane.Create(viewProjMatrix.M30 - viewProjMatrix.M20, viewProjMatrix.M31 - viewProjMatrix.M21, viewProjMatrix.M32 - viewProjMatrix.M22, viewProjMatrix.M33 - viewProjMatrix.M23);
             default:
                 TinmanException.ReportUnknownItem("ViewFrustum.ExtractFromMatrix", "ViewFrustumPlane", (int)plane);
                 return default(Plane);

@@ -172,4 +172,13 @@ public class TerrainMeshTests
         Assert.Equal(new Vector3(9, 9, 9), query.Position);
         Assert.Equal(new Vector3(0.25, 0.25, 0), query.Direction);
     }
+
+    [Fact]
+    public void ExtractFromMatrix_KeepsAPointInsideAPerspectiveFrustum()
+    {
+        var frustum = new ViewFrustum();
+        frustum.ExtractFromMatrix(Matrix42.Perspective(System.Math.PI / 2, 1, 1, 100, false, true));
+        Assert.Equal(int.MaxValue, ((ICursor)frustum).ComputeMask(new Vector3(0, 0, 50), 1));
+        Assert.Equal(-1, ((ICursor)frustum).ComputeMask(new Vector3(0, 0, 200), 1));
+    }
 }
