@@ -177,7 +177,7 @@ internal sealed class AudioChunk
 
     /// <summary>
     /// Coverage of the pixels from <paramref name="start"/> to <paramref name="end"/> (the row's end
-    /// when negative): -1 when none is opaque, 0 when all are, 1 when some are.
+    /// when negative): -1 when none is opaque, 1 when all are, 0 when some are.
     /// </summary>
     public int Scan(long start, long end)
     {
@@ -189,6 +189,6 @@ internal sealed class AudioChunk
             if (!IsTransparent(i))
                 opaque++;
         }
-        return opaque == 0 ? -1 : opaque == count ? 0 : 1;
+        return opaque == 0 ? -1 : opaque == count ? 1 : 0;
     }
 }

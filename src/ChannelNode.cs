@@ -17,7 +17,7 @@ internal abstract class ChannelNode : ImageNodeBase
     private double gamma = 1.0;
     private double noData = double.NaN;
     private double sourceGamma = 1.0;
-    private ColorMapping mapping = ColorMapping.Identity;
+    private ColorMapping mapping = ColorMapping.Standard;
     private ColorMapping remapFrom;
     private bool remap;
     private BufferOptions options;

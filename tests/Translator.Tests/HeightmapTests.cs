@@ -683,4 +683,15 @@ public class HeightmapTests
         Assert.True(coverage.IsInside(6, 6, face));
         Assert.False(coverage.IsInside(6, 6, Orientation.PositiveZ));
     }
+
+    [Fact]
+    public void CanvasImport_AnOpaqueElevationImageIsFullyCoveredAtItsValue()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(16, 16, SwitchState.Rect, BufferOptions.Elevation | BufferOptions.Coverage, World(16, 16), VerticalRange.Full, true);
+        IUnitValue image = ImageSource.Procedural(ScalarNodeBase.Create(0.25), 4, 4, Matrix3.Identity, RenderFlags2.Bits16, BufferOptions.Elevation);
+        RuntimeTests.EnsureTaskPool();
+        canvas.Import(image, false, new CubeCoord(2, 3, canvas.Layer.PrimaryFace)).Execute(new ProgressCounter());
+        Sample cell = canvas.Clone(new CubemapRect(0, 0, 8, 8, canvas.Layer.PrimaryFace)).GetCellAt(3, 4);
+        Assert.Equal((1073741823, VerticalRange.Full.ToIndex(0.25)), (cell.Coverage, cell.Elevation));
+    }
 }
