@@ -694,4 +694,14 @@ public class HeightmapTests
         Sample cell = canvas.Clone(new CubemapRect(0, 0, 8, 8, canvas.Layer.PrimaryFace)).GetCellAt(3, 4);
         Assert.Equal((1073741823, VerticalRange.Full.ToIndex(0.25)), (cell.Coverage, cell.Elevation));
     }
+
+    [Fact]
+    public void Brush_OverlayPaintsTheFirstBrushOverTheSecond()
+    {
+        var target = new RenderTarget(5, 5, BufferOptions.All);
+        ((Brush)Brush.CreateUniform(new Sample(300))).Overlay(Brush.CreateUniform(new Sample(50))).Paint(null, target);
+        Assert.Equal(300, target.Canvas.GetCellAt(2, 2).Elevation);
+        ((Brush)Brush.CreateUniform(new Sample(70))).Overlay(Brush.CreateRadial(5, 1, 0.5)).Paint(null, target);
+        Assert.Equal((70, 70), (target.Canvas.GetCellAt(2, 2).Elevation, target.Canvas.GetCellAt(0, 0).Elevation));
+    }
 }
