@@ -1,5 +1,11 @@
 internal sealed partial class IndexBuffer2
 {
+    /// <summary>An empty buffer whose index array, which Triangulator3.Begin writes into, holds capacity indices.</summary>
+    public IndexBuffer2(int capacity = 65536)
+    {
+        data = new int[capacity];
+    }
+
     /// <summary>The triangle mode of the generated indices (Owner).</summary>
     public Quality Quality
     {

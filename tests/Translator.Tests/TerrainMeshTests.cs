@@ -181,4 +181,14 @@ public class TerrainMeshTests
         Assert.Equal(int.MaxValue, ((ICursor)frustum).ComputeMask(new Vector3(0, 0, 50), 1));
         Assert.Equal(-1, ((ICursor)frustum).ComputeMask(new Vector3(0, 0, 200), 1));
     }
+
+    [Fact]
+    public void Triangulator3_DecodesAStripWithAlternatingWinding()
+    {
+        var buffer = new IndexBuffer2 { Owner = Quality.Strip };
+        new[] { 0, 1, 2, 3 }.CopyTo(buffer.Data, 0);
+        buffer.Init(4, false);
+        ArrayList<int> triangles = new Triangulator3().Decode(buffer);
+        Assert.Equal(new[] { 0, 1, 2, 1, 3, 2 }, System.Linq.Enumerable.Take(triangles.Items, triangles.Count));
+    }
 }
