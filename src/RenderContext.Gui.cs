@@ -63,7 +63,7 @@ internal partial class RenderContext
     public int FrameCount => frameCount;
 
     /// <summary>The resources a GUI element looks its fonts and images up in.</summary>
-    public IResourceSet aord => resources;
+    public IResourceSet aord => Resources;
 
     /// <summary>Puts back the translation, clip, line width and channel order.</summary>
     public void Reset()

@@ -3,8 +3,8 @@ internal partial class RenderContext
 {
     private readonly IElementNode device;
 
-    /// <summary>A context drawing with the device, holding the device's resource cache.</summary>
-    public RenderContext(IElementNode device) : this(device.Resources)
+    /// <summary>A context drawing with the device; its resources are the device's cache, read when asked for, as the device may make that cache with this context.</summary>
+    public RenderContext(IElementNode device)
     {
         this.device = device;
     }

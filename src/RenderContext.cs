@@ -10,6 +10,6 @@ internal partial class RenderContext
 
     public IResourceSet Resources
     {
-        get { return resources; }
+        get { return resources ?? device?.Resources; }
     }
 }

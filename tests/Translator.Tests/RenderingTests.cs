@@ -208,4 +208,39 @@ public class RenderingTests
         roughness.ResetToDefault();
         Assert.True(roughness.IsDefault());
     }
+    /// <summary>
+    /// The device stand-in, made where the code makes a graphics context: by its settings'
+    /// GetGraphicsContext. The config route (GraphicsResource.Registry) parses its field constraints
+    /// with the licence-unlocked config grammar, so it stops at the licence here.
+    /// </summary>
+    private static StandInDevice Device(int width = 64, int height = 32)
+    {
+        return (StandInDevice)new StandInGraphics(width, height, Multisample.Off).GetGraphicsContext();
+    }
+
+    [Fact]
+    public void RenderPass_RunsAFrameOnTheDeviceStandIn()
+    {
+        StandInDevice device = Device();
+        Assert.Equal(new Size2(64, 32), device.Size);
+        Assert.IsType<BadStateException>(Assert.ThrowsAny<System.Exception>(() => GraphicsResource.Registry).GetBaseException());
+        RenderPass pass = new RenderPass();
+        pass.Begin(device.Context);
+        Assert.Same(device, pass.Device);
+        Assert.Same(device.Cache, pass.RenderTarget);
+        pass.Begin();
+        pass.Prepare();
+        pass.Activate();
+        pass.End();
+        Assert.True(pass.RenderSurface.IsActive);
+        Assert.Equal(1, pass.RenderSurface.CommittedStage);
+        pass.Draw(null);
+        pass.Deactivate();
+        pass.End();
+        // Without shadows or compositing the frame ends on the device itself, through no post filter.
+        Assert.Equal((2, 0), (pass.RenderSurface.CommittedStage, pass.RenderSurface.CommittedTarget));
+        Assert.False(pass.RenderSurface.IsActive);
+        pass.Shutdown();
+        Assert.Null(pass.Device);
+    }
 }
