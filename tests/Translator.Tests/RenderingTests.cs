@@ -243,4 +243,67 @@ public class RenderingTests
         pass.Shutdown();
         Assert.Null(pass.Device);
     }
+    [Fact]
+    public void GeometryBatch_DrawsEachCommandFromItsVertexBufferOnTheDeviceStandIn()
+    {
+        StandInDevice device = Device();
+        GeometryBatch batch = new GeometryBatch(device);
+        batch.Begin();
+        batch.StartCommand(LayoutMode.LineList);
+        batch.AddPoint(new Vector3(0, 0, 0));
+        batch.AddPoint(new Vector3(1, 2, 3));
+        batch.FinishCommand();
+        batch.StartCommand(LayoutMode.TriangleList);
+        for (int i = 0; i < 3; i++)
+            batch.AddPoint(new Vector3(i, 0, 0));
+        batch.FinishCommand();
+        batch.End();
+        Assert.Equal(2, device.Draws.Count);
+        Assert.Equal((LayoutMode.LineList, 0, 2), (device.Draws[0].Mode, device.Draws[0].Start, device.Draws[0].Count));
+        Assert.Equal((LayoutMode.TriangleList, 2, 3), (device.Draws[1].Mode, device.Draws[1].Start, device.Draws[1].Count));
+        // The second vertex's y, written through the mapped buffer.
+        StandInVertexArray vertices = (StandInVertexArray)device.Draws[0].Group.Vertices;
+        Assert.Equal(2f, System.BitConverter.Int32BitsToSingle(vertices.Memory.Bytes.GetInt32At(vertices.Layout.Stride + 4)));
+        batch.Dispose();
+        Assert.Equal(DisposeState.Disposed, vertices.State);
+    }
+
+    [Fact]
+    public void FullScreenQuad_IsSharedThroughTheCacheAndDrawnAsAStripOfFour()
+    {
+        StandInDevice device = Device();
+        FullScreenQuad quad = (FullScreenQuad)((IElementNode)device).Resources.GetOrCreate(FullScreenQuad.Factory);
+        Assert.Same(quad, device.Cache.GetOrCreate(FullScreenQuad.Factory));
+        quad.Render();
+        StandInDraw draw = Assert.Single(device.Draws);
+        Assert.Equal((LayoutMode.TriangleStrip, 0, 4, false), (draw.Mode, draw.Start, draw.Count, draw.Indexed));
+        // The first corner (-1, -1) on the near plane, which is 0 for this device's depth range.
+        ByteBuffer corners = ((StandInVertexArray)draw.Group.Vertices).Memory.Bytes;
+        Assert.Equal((-1f, -1f, 0f), (System.BitConverter.Int32BitsToSingle(corners.GetInt32At(0)), System.BitConverter.Int32BitsToSingle(corners.GetInt32At(4)), System.BitConverter.Int32BitsToSingle(corners.GetInt32At(8))));
+    }
+
+    [Fact]
+    public void ResourceCache_StoresAcquiresAndFlushes_AndTheLoaderStoresWhatItCreates()
+    {
+        StandInDevice device = Device();
+        ResourceCache2 cache = device.Cache;
+        FullScreenQuad quad = (FullScreenQuad)cache.GetOrCreate(FullScreenQuad.Factory);
+        IGridCell held = cache.Acquire(FullScreenQuad.Factory);
+        Assert.Same(quad, held);
+        held.Dispose();
+        // A key that is not streamed is created at once, and replaces the cached resource.
+        RuntimeTests.EnsureTaskPool();
+        ResourceLoader loader = device.Context.aorj;
+        loader.Enqueue("quad", FullScreenQuad.Factory, cache);
+        loader.Flush();
+        Assert.False(loader.IsBusy);
+        IGridCell loaded = cache.TryGetValue(FullScreenQuad.Factory);
+        Assert.IsType<FullScreenQuad>(loaded);
+        Assert.NotSame(quad, loaded);
+        Assert.Equal(DisposeState.Disposed, quad.State);
+        cache.Flush();
+        Assert.Equal(DisposeState.Disposed, loaded.State);
+        Assert.Null(cache.TryGetValue(FullScreenQuad.Factory));
+        Assert.Null(cache.GetError(FullScreenQuad.Factory));
+    }
 }
