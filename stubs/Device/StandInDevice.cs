@@ -107,11 +107,19 @@ internal sealed class StandInDevice : DisposableBase, IElementNode
 
     public int ShaderLevel => 5;
 
-    /// <summary>A technique is supported when it describes a pass with shaders.</summary>
+    /// <summary>A technique is supported when it describes its shaders in stages the device knows, with a first pass.</summary>
     public bool Supports(GraphicsObject2 technique)
     {
-        IItemSource2 effect = StandInEffect<GraphicsObject2>.Create(technique);
-        bool supported = effect.Count > 0 && effect.Contains(0);
+        IItemSource2 effect;
+        try
+        {
+            effect = StandInEffect<GraphicsObject2>.Create(technique);
+        }
+        catch (GraphicsException)
+        {
+            return false;
+        }
+        bool supported = effect.Contains(0);
         effect.Dispose();
         return supported;
     }

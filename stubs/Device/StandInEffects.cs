@@ -113,8 +113,10 @@ internal class StandInEffect<T0> : EffectCore<T0> where T0 : GraphicsObject2
         ypa.SetAllFlags(false);
     }
 
+    /// <summary>The pass takes the parameters as they are now.</summary>
     protected override void BeginPass()
     {
+        __n0c6d0618c10afde4230be6f1();
     }
 
     protected override void EndPass()

@@ -306,4 +306,79 @@ public class RenderingTests
         Assert.Null(cache.TryGetValue(FullScreenQuad.Factory));
         Assert.Null(cache.GetError(FullScreenQuad.Factory));
     }
+    [Fact]
+    public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
+    {
+        IElementNode device = Device();
+        StandInIndexBuffer indices = (StandInIndexBuffer)device.CreateIndexBuffer(new[] { 9, 1, 2, 3 }, 1, 3);
+        Assert.Equal((3, 2), (indices.Capacity, indices.Memory.Bytes.GetInt32At(4)));
+        // A dynamic buffer is written where it is mapped; the write is cut at the buffer's end.
+        StandInIndexBuffer mapped = (StandInIndexBuffer)device.CreateIndexBuffer(4, ShapeFlags.Dynamic);
+        mapped.WriteIndices(2, new[] { 7, 8, 9 }, 0, 3);
+        Assert.Equal((0, 7, 8), (mapped.Memory.Bytes.GetInt32At(0), mapped.Memory.Bytes.GetInt32At(8), mapped.Memory.Bytes.GetInt32At(12)));
+        // A static one stages its ranges; adjoining ranges go out together on Flush.
+        StandInVertexArray vertices = (StandInVertexArray)device.CreateVertexArray(GeometryBatch.VertexFormat, 4, ShapeFlags.None);
+        int stride = vertices.Layout.Stride;
+        ByteBuffer staged = vertices.BeginWrite(Anchor.Top);
+        vertices.Clear(1, 1);
+        staged.PutInt32(10);
+        vertices.Clear(2, 1);
+        staged.PutInt32(20);
+        Assert.Equal(0, vertices.Memory.Bytes.GetInt32At(stride));
+        vertices.Flush();
+        Assert.Equal((0, 10, 20), (vertices.Memory.Bytes.GetInt32At(0), vertices.Memory.Bytes.GetInt32At(stride), vertices.Memory.Bytes.GetInt32At(2 * stride)));
+        ByteBuffer data = ByteBuffer.Allocate(2 * stride);
+        data.PutInt32(30);
+        data.Position = stride;
+        data.PutInt32(40);
+        vertices.WriteRange(3, data, 1, 2);
+        Assert.Equal(40, vertices.Memory.Bytes.GetInt32At(3 * stride));
+    }
+
+    [Fact]
+    public void Effects_TechniquesDescribeTheirPassesAndUploadTheirParametersOnTheDeviceStandIn()
+    {
+        IElementNode device = Device();
+        StandInPostFilter filter = (StandInPostFilter)device.CreateRenderer(new ProcessEffect());
+        Assert.Equal((2, 3), (filter.Count, filter.ShaderCount));
+        Assert.Equal(filter.GetShader(0, "VS"), filter.GetShader(1, "VS"));
+        Assert.NotEqual(filter.GetShader(0, "PS"), filter.GetShader(1, "PS"));
+        IGridSlice input = device.Factory.Create(4, 4, PixelFormat.Rgba8);
+        filter.Source.Input = input;
+        filter.Source.Offset = new Vector2f(0.25f, 0.5f);
+        ((PostFilter)filter).Apply(1);
+        Assert.Same(input, filter.GetValue(filter.FindSlot("g_input"), 0));
+        Assert.Equal(new Vector2f(0.25f, 0.5f), filter.GetValue(filter.FindSlot("g_offset")));
+        Assert.False(filter.HasChanged());
+        StandInRenderSession session = (StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.Direct3D10));
+        Assert.Equal(2, session.Count);
+        Assert.Equal(new[] { "data_Position", "data_Color" }, session.Attributes);
+        // Basic terrain: eight passes, none of them compute; the highlight goes up with the first update.
+        StandInTerrainEffect terrain = (StandInTerrainEffect)device.CreateEffect(new TerrainTechnique(Edge2.Basic));
+        Assert.Equal(Edge2.Basic, ((IStreamSource)terrain).Level);
+        Assert.True(terrain.Contains(7));
+        Assert.False(terrain.Contains(8));
+        terrain.Source.HighlightColor = PackedColor.FromBytes(255, 0, 0);
+        ((IStreamSource)terrain).Begin();
+        Assert.Equal(1f, ((FloatVector4)terrain.GetValue(terrain.FindSlot("g_terrainHighlight"))).X);
+        ((IStreamSource)terrain).SetPass(3);
+        Assert.Equal(3, terrain.ActiveShaderSet);
+        ((IStreamSource)terrain).End();
+        Assert.Equal(-1, terrain.ActiveShaderSet);
+    }
+
+    [Fact]
+    public void EnvironmentMapRenderer_BuildsTheSixFacesIntoACubeTextureOfTheDeviceStandIn()
+    {
+        RuntimeTests.EnsureTaskPool();
+        StandInDevice device = Device();
+        EnvironmentMapRenderer renderer = (EnvironmentMapRenderer)device.Cache.GetOrCreate(new AtmosphereProjection());
+        renderer.SampleCount = 4;
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => renderer.Contains(0f), 20000));
+        renderer.Run();
+        StandInCubeTexture cube = (StandInCubeTexture)renderer.ReadTexture;
+        Assert.Equal(4, cube.Size);
+        for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
+            Assert.Equal(4, cube.GetFace(face).Width);
+    }
 }
