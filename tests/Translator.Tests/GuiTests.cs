@@ -302,4 +302,20 @@ public class GuiTests
         Assert.Equal(ink, context.WidgetCanvas.GetPixel(0, 0));
         Assert.NotEqual(ink, context.WidgetCanvas.GetPixel(1, 0));
     }
+    /// <summary>Widgets that draw text or icons stop at the pixel font and icon images, which are not in the sources; the checkbox box needs neither.</summary>
+    [Fact]
+    public void CheckboxPainter_DrawsItsBoxOntoTheCanvasOfTheDeviceStandIn()
+    {
+        StandInDevice device = (StandInDevice)new StandInGraphics(40, 30, Multisample.Off).GetGraphicsContext();
+        RenderContext context = device.Context;
+        Palette palette = Palette.Create(PackedColor.FromBytes(0, 0, 0), PackedColor.FromBytes(200, 200, 200), PackedColor.FromBytes(40, 40, 40), PackedColor.FromBytes(0, 120, 255));
+        context.Translate(2, 2);
+        new CheckboxPainter(palette, 24, 16).DrawBox(context, 0, 0, false);
+        Assert.Same(device.Screen, context.WidgetCanvas);
+        // The box is inset 4: it spans 6..21 across and 6..13 down.
+        Assert.NotEqual(0L, device.Screen.GetPixel(12, 10));
+        Assert.Equal(0L, device.Screen.GetPixel(5, 10));
+        Assert.Equal(0L, device.Screen.GetPixel(12, 15));
+        Assert.Equal(device.Screen.GetPixel(12, 10), device.ReadColors().GetPixel(12, 10));
+    }
 }
