@@ -314,4 +314,178 @@ public class RenderingTests
         float[] velocity = particles.GetFloats(ParticleBuffer.VelocityChannel);
         Assert.Equal((0.6f, 0.8f), ((float)System.Math.Round(velocity[0], 4), (float)System.Math.Round(velocity[1], 4)));
     }
+
+    /// <summary>
+    /// The device stand-in, made where the code makes a graphics context: by its settings'
+    /// GetGraphicsContext. The config route (GraphicsResource.Registry) parses its field constraints
+    /// with the licence-unlocked config grammar, so it stops at the licence here.
+    /// </summary>
+    private static StandInDevice Device(int width = 64, int height = 32)
+    {
+        return (StandInDevice)new StandInGraphics(width, height, Multisample.Off).GetGraphicsContext();
+    }
+
+    [Fact]
+    public void RenderPass_RunsAFrameOnTheDeviceStandIn()
+    {
+        StandInDevice device = Device();
+        Assert.Equal(new Size2(64, 32), device.Size);
+        Assert.IsType<BadStateException>(Assert.ThrowsAny<System.Exception>(() => GraphicsResource.Registry).GetBaseException());
+        RenderPass pass = new RenderPass();
+        pass.Begin(device.Context);
+        Assert.Same(device, pass.Device);
+        Assert.Same(device.Cache, pass.RenderTarget);
+        pass.Begin();
+        pass.Prepare();
+        pass.Activate();
+        pass.End();
+        Assert.True(pass.RenderSurface.IsActive);
+        Assert.Equal(1, pass.RenderSurface.CommittedStage);
+        pass.Draw(null);
+        pass.Deactivate();
+        pass.End();
+        // Without shadows or compositing the frame ends on the device itself, through no post filter.
+        Assert.Equal((2, 0), (pass.RenderSurface.CommittedStage, pass.RenderSurface.CommittedTarget));
+        Assert.False(pass.RenderSurface.IsActive);
+        pass.Shutdown();
+        Assert.Null(pass.Device);
+    }
+    [Fact]
+    public void GeometryBatch_DrawsEachCommandFromItsVertexBufferOnTheDeviceStandIn()
+    {
+        StandInDevice device = Device();
+        GeometryBatch batch = new GeometryBatch(device);
+        batch.Begin();
+        batch.StartCommand(LayoutMode.LineList);
+        batch.AddPoint(new Vector3(0, 0, 0));
+        batch.AddPoint(new Vector3(1, 2, 3));
+        batch.FinishCommand();
+        batch.StartCommand(LayoutMode.TriangleList);
+        for (int i = 0; i < 3; i++)
+            batch.AddPoint(new Vector3(i, 0, 0));
+        batch.FinishCommand();
+        batch.End();
+        Assert.Equal(2, device.Draws.Count);
+        Assert.Equal((LayoutMode.LineList, 0, 2), (device.Draws[0].Mode, device.Draws[0].Start, device.Draws[0].Count));
+        Assert.Equal((LayoutMode.TriangleList, 2, 3), (device.Draws[1].Mode, device.Draws[1].Start, device.Draws[1].Count));
+        // The second vertex's y, written through the mapped buffer.
+        StandInVertexArray vertices = (StandInVertexArray)device.Draws[0].Group.Vertices;
+        Assert.Equal(2f, System.BitConverter.Int32BitsToSingle(vertices.Memory.Bytes.GetInt32At(vertices.Layout.Stride + 4)));
+        batch.Dispose();
+        Assert.Equal(DisposeState.Disposed, vertices.State);
+    }
+
+    [Fact]
+    public void FullScreenQuad_IsSharedThroughTheCacheAndDrawnAsAStripOfFour()
+    {
+        StandInDevice device = Device();
+        FullScreenQuad quad = (FullScreenQuad)((IElementNode)device).Resources.GetOrCreate(FullScreenQuad.Factory);
+        Assert.Same(quad, device.Cache.GetOrCreate(FullScreenQuad.Factory));
+        quad.Render();
+        StandInDraw draw = Assert.Single(device.Draws);
+        Assert.Equal((LayoutMode.TriangleStrip, 0, 4, false), (draw.Mode, draw.Start, draw.Count, draw.Indexed));
+        // The first corner (-1, -1) on the near plane, which is 0 for this device's depth range.
+        ByteBuffer corners = ((StandInVertexArray)draw.Group.Vertices).Memory.Bytes;
+        Assert.Equal((-1f, -1f, 0f), (System.BitConverter.Int32BitsToSingle(corners.GetInt32At(0)), System.BitConverter.Int32BitsToSingle(corners.GetInt32At(4)), System.BitConverter.Int32BitsToSingle(corners.GetInt32At(8))));
+    }
+
+    [Fact]
+    public void ResourceCache_StoresAcquiresAndFlushes_AndTheLoaderStoresWhatItCreates()
+    {
+        StandInDevice device = Device();
+        ResourceCache2 cache = device.Cache;
+        FullScreenQuad quad = (FullScreenQuad)cache.GetOrCreate(FullScreenQuad.Factory);
+        IGridCell held = cache.Acquire(FullScreenQuad.Factory);
+        Assert.Same(quad, held);
+        held.Dispose();
+        // A key that is not streamed is created at once, and replaces the cached resource.
+        RuntimeTests.EnsureTaskPool();
+        ResourceLoader loader = device.Context.aorj;
+        loader.Enqueue("quad", FullScreenQuad.Factory, cache);
+        loader.Flush();
+        Assert.False(loader.IsBusy);
+        IGridCell loaded = cache.TryGetValue(FullScreenQuad.Factory);
+        Assert.IsType<FullScreenQuad>(loaded);
+        Assert.NotSame(quad, loaded);
+        Assert.Equal(DisposeState.Disposed, quad.State);
+        cache.Flush();
+        Assert.Equal(DisposeState.Disposed, loaded.State);
+        Assert.Null(cache.TryGetValue(FullScreenQuad.Factory));
+        Assert.Null(cache.GetError(FullScreenQuad.Factory));
+    }
+    [Fact]
+    public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
+    {
+        IElementNode device = Device();
+        StandInIndexBuffer indices = (StandInIndexBuffer)device.CreateIndexBuffer(new[] { 9, 1, 2, 3 }, 1, 3);
+        Assert.Equal((3, 2), (indices.Capacity, indices.Memory.Bytes.GetInt32At(4)));
+        // A dynamic buffer is written where it is mapped; the write is cut at the buffer's end.
+        StandInIndexBuffer mapped = (StandInIndexBuffer)device.CreateIndexBuffer(4, ShapeFlags.Dynamic);
+        mapped.WriteIndices(2, new[] { 7, 8, 9 }, 0, 3);
+        Assert.Equal((0, 7, 8), (mapped.Memory.Bytes.GetInt32At(0), mapped.Memory.Bytes.GetInt32At(8), mapped.Memory.Bytes.GetInt32At(12)));
+        // A static one stages its ranges; adjoining ranges go out together on Flush.
+        StandInVertexArray vertices = (StandInVertexArray)device.CreateVertexArray(GeometryBatch.VertexFormat, 4, ShapeFlags.None);
+        int stride = vertices.Layout.Stride;
+        ByteBuffer staged = vertices.BeginWrite(Anchor.Top);
+        vertices.Clear(1, 1);
+        staged.PutInt32(10);
+        vertices.Clear(2, 1);
+        staged.PutInt32(20);
+        Assert.Equal(0, vertices.Memory.Bytes.GetInt32At(stride));
+        vertices.Flush();
+        Assert.Equal((0, 10, 20), (vertices.Memory.Bytes.GetInt32At(0), vertices.Memory.Bytes.GetInt32At(stride), vertices.Memory.Bytes.GetInt32At(2 * stride)));
+        ByteBuffer data = ByteBuffer.Allocate(2 * stride);
+        data.PutInt32(30);
+        data.Position = stride;
+        data.PutInt32(40);
+        vertices.WriteRange(3, data, 1, 2);
+        Assert.Equal(40, vertices.Memory.Bytes.GetInt32At(3 * stride));
+    }
+
+    [Fact]
+    public void Effects_TechniquesDescribeTheirPassesAndUploadTheirParametersOnTheDeviceStandIn()
+    {
+        IElementNode device = Device();
+        StandInPostFilter filter = (StandInPostFilter)device.CreateRenderer(new ProcessEffect());
+        Assert.Equal((2, 3), (filter.Count, filter.ShaderCount));
+        Assert.Equal(filter.GetShader(0, "VS"), filter.GetShader(1, "VS"));
+        Assert.NotEqual(filter.GetShader(0, "PS"), filter.GetShader(1, "PS"));
+        IGridSlice input = device.Factory.Create(4, 4, PixelFormat.Rgba8);
+        filter.Source.Input = input;
+        filter.Source.Offset = new Vector2f(0.25f, 0.5f);
+        ((PostFilter)filter).Apply(1);
+        Assert.Same(input, filter.GetValue(filter.FindSlot("g_input"), 0));
+        Assert.Equal(new Vector2f(0.25f, 0.5f), filter.GetValue(filter.FindSlot("g_offset")));
+        Assert.False(filter.HasChanged());
+        StandInRenderSession session = (StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.Direct3D10));
+        Assert.Equal(2, session.Count);
+        Assert.Equal(new[] { "data_Position", "data_Color" }, session.Attributes);
+        // Basic terrain: eight passes, none of them compute; the highlight goes up with the first update.
+        StandInTerrainEffect terrain = (StandInTerrainEffect)device.CreateEffect(new TerrainTechnique(Edge2.Basic));
+        Assert.Equal(Edge2.Basic, ((IStreamSource)terrain).Level);
+        Assert.True(terrain.Contains(7));
+        Assert.False(terrain.Contains(8));
+        terrain.Source.HighlightColor = PackedColor.FromBytes(255, 0, 0);
+        ((IStreamSource)terrain).Begin();
+        Assert.Equal(1f, ((FloatVector4)terrain.GetValue(terrain.FindSlot("g_terrainHighlight"))).X);
+        ((IStreamSource)terrain).SetPass(3);
+        Assert.Equal(3, terrain.ActiveShaderSet);
+        ((IStreamSource)terrain).End();
+        Assert.Equal(-1, terrain.ActiveShaderSet);
+    }
+
+    [Fact]
+    public void EnvironmentMapRenderer_BuildsTheSixFacesIntoACubeTextureOfTheDeviceStandIn()
+    {
+        RuntimeTests.EnsureTaskPool();
+        StandInDevice device = Device();
+        EnvironmentMapRenderer renderer = (EnvironmentMapRenderer)device.Cache.GetOrCreate(new AtmosphereProjection());
+        renderer.SampleCount = 4;
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => renderer.Contains(0f), 20000));
+        renderer.Run();
+        StandInCubeTexture cube = (StandInCubeTexture)renderer.ReadTexture;
+        Assert.Equal(4, cube.Size);
+        for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
+            Assert.Equal(4, cube.GetFace(face).Width);
+    }
 }
