@@ -2,7 +2,7 @@ using System;
 
 /// <summary>
 /// How a file is opened: the creation mode (the values under MaskCreation, Read being none of
-/// them; every writing mode includes Write) plus independent option bits.
+/// them) plus independent option bits. Write | Update, as the writers of whole files ask, is Create.
 /// </summary>
 [Flags]
 internal enum FileFlags
@@ -11,8 +11,9 @@ internal enum FileFlags
     Read = 0,
     Write = 1,
     /// <summary>Opens an existing file, creating it when missing.</summary>
-    Update = Write | 2,
-    Create = Write | 4,
+    Update = 2,
+    /// <summary>Creates the file, or empties an existing one.</summary>
+    Create = Write | Update,
     Temporary = Write | 8,
     MaskCreation = 15,
     Sequential = 32,

@@ -10,7 +10,8 @@ internal sealed partial class FilePath
         return text != null && text.Length > 1 && text[0] == '.' && text.IndexOf('.', 1) < 0 && IsSimpleName(text.Substring(1));
     }
 
-    public bool IsFile => IsFilePath;
+    /// <summary>True when the path names an existing file.</summary>
+    public bool IsFile => PathExtensions.IsFile(this);
 
     public bool IsRooted => HasRoot;
 

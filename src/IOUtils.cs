@@ -187,7 +187,7 @@ using (ByteBuffer buffer = ByteBuffer.Allocate(nameLength))
 stream.Skip(extraLength);
 if (fileString == null || name.Equals(fileString))
     return method == 8 ?
-            BufferedStreamFactory.naa(stream, true, path.mtf(rel ?? FilePath.mtg(name)), "ZIP", size) : stream;
+            BufferedStreamFactory.naa(stream, true, path.mtf(rel ?? FilePath.mtg(name)), "ZIP", size) : ReadStored(stream, compressedSize);
 stream.Skip(compressedSize);
 if ((purpose & 8) != 0) stream.Skip(
         stream.ReadInt32() == 0x8074B50 ? 12 : 8);
@@ -195,6 +195,18 @@ if (stream.ReadUInt16() != 0x4B50) break;
 }
 // The stream is disposed only when no entry matched, even though it is borrowed.
 stream.Dispose(); throw ArchiveIoException.FromKind("IOUtils.OpenStreamZip", path.mtf(rel), FileErrorCode.NotFound);
+}
+
+/// <summary>
+/// The next <paramref name="size"/> bytes (a stored entry) in memory, as inflated entries are; the
+/// archive stream is disposed, as it is for them.
+/// </summary>
+private static BinaryStream ReadStored(BinaryStream stream, int size)
+{
+sbyte[] data = new sbyte[size];
+stream.ReadSByteArray(data, 0, size);
+stream.Dispose();
+return MemoryDataStream.FromBytes(data);
 }
 
 /// <summary>

@@ -61,13 +61,13 @@ internal sealed class OrderedTreeSet<T0> : SortedSetBase<T0>
     {
         if (root >= 0)
         {
-            int cmp = Compare(value, values[root]);
+            int cmp = Compare(value, values[root]), top = root;
             if ((cmp < 0 && Insert(left[root], root, -1, true, false, value))
                 || (cmp > 0 && Insert(right[root], root, -1, false, false, value)))
             {
-                // The root's size is raised only after a descendant slot was actually filled; a
-                // duplicate changes no size.
-                sizes[root] += 1;
+                // The old root's size is raised only after a descendant slot was actually filled (a
+                // duplicate changes no size); a rotation has left it one short, as in Insert.
+                sizes[top] += 1;
                 return true;
             }
             // Equal values are not stored again, so a duplicate add returns false and leaves the

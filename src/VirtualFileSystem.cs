@@ -340,7 +340,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             FilePath target;
             if ((target = mapping.MapPath(path, volume)) != null && mapping.Usage != VirtualPathUsage.Read)
             {
-                return PathExtensions.Rename(target, name);
+                return mapping.ReverseMapPath(PathExtensions.Rename(target, name), volume);
             }
         }
         // Renames happen only in the first writable mapping that covers the path.

@@ -100,4 +100,13 @@ public class ConfigTests
         Assert.Throws<ConfigException>(() => EnumType.Create("ConfigTests.Twice", DiagnosticsModule.Instance).AddMember("A").Build());
         Assert.ThrowsAny<TinmanException>(() => NameNormalizer.LoadText("script T;\n\na = 1;\n"));
     }
+
+    // A path plus an extension text changes the path's extension.
+    [Fact]
+    public void PathPlusExtensionChangesTheExtension()
+    {
+        var sum = new ConfigBinaryExpression(new HexLiteralExpression(ConfigValue.NewPath(FilePath.Parse("/o/out")), false), Stage.Add,
+            new HexLiteralExpression(ConfigValue.NewString(".log"), false));
+        Assert.Equal(FilePath.Parse("/o/out.log"), sum.Evaluate().AsPath);
+    }
 }

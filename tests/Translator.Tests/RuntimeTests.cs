@@ -502,4 +502,15 @@ public class RuntimeTests
         Assert.EndsWith("/Members[0]:OwnerScope", ObjectFactory2.Describe(fields[0]));
         Assert.EndsWith("/Members[1]:ClassSymbol3", ObjectFactory2.Describe(methods[0]));
     }
+
+    // A rotation at the root while adding keeps the count.
+    [Fact]
+    public void OrderedTreeSetCountsAfterARootRotation()
+    {
+        var set = new OrderedTreeSet<int>((a, b) => a.CompareTo(b));
+        set.Add(6);
+        set.Add(3);
+        set.Add(1);
+        Assert.Equal(3, set.Count);
+    }
 }

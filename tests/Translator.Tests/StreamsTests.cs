@@ -659,4 +659,50 @@ public class StreamsTests
         Assert.Throws<ArchiveIoException>(() => wrapped.OpenStream());
         dir.Delete(true);
     }
+
+    // Writing a whole file over a longer one leaves none of its old tail, as File.WriteAllBytes.
+    [Fact]
+    public void WholeFileWritesTruncateALongerFile()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath file = P(Path.Combine(dir.FullName, "f.bin")), copy = P(Path.Combine(dir.FullName, "c.bin"));
+        File.WriteAllBytes(file.ToString(), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
+        PathExtensions.WriteAllBytes(file, ByteBuffer.WrapBytes(new byte[] { 10, 11, 12 }));
+        Assert.Equal(new byte[] { 10, 11, 12 }, File.ReadAllBytes(file.ToString()));
+        File.WriteAllBytes(copy.ToString(), new byte[] { 1, 1, 1, 1, 1 });
+        PathExtensions.CopyFileTo(file, copy);
+        Assert.Equal(new byte[] { 10, 11, 12 }, File.ReadAllBytes(copy.ToString()));
+        dir.Delete(true);
+    }
+
+    // A stored entry ends at its size, not at the end of the archive.
+    [Fact]
+    public void StoredZipEntryEndsAtItsSize()
+    {
+        var raw = new MemoryStream();
+        using (var zip = new ZipArchive(raw, ZipArchiveMode.Create, true))
+        {
+            using (var writer = new StreamWriter(zip.CreateEntry("dir/two.csv", CompressionLevel.NoCompression).Open()))
+                writer.Write("a,b");
+            using (var writer = new StreamWriter(zip.CreateEntry("three.txt").Open()))
+                writer.Write("more");
+        }
+        MemoryDataStream archive = MemoryDataStream.FromBytes(S(raw.ToArray()));
+        archive.Skip(2);
+        BinaryStream entry = IOUtils.OpenZipEntry(archive, "dir/two.csv");
+        Assert.Equal("a,b", System.Text.Encoding.ASCII.GetString(U(entry.ToBuffer().ToArray())));
+    }
+
+    // A rename on the virtual volume gives the new virtual path, as ListFiles gives virtual paths.
+    [Fact]
+    public void VirtualRenameGivesTheVirtualPath()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        Directory.CreateDirectory(Path.Combine(dir.FullName, "new"));
+        File.WriteAllText(Path.Combine(dir.FullName, "new", "f.bin"), "x");
+        var vfs = new VirtualFileSystem("w:", new[] { new VirtualPathMapping(P(dir.FullName + "/"), P("/m/"), VirtualPathUsage.Write) });
+        Assert.Equal(P("w:/m/new/g.bin"), vfs.Rename(P("w:/m/new/f.bin"), "g.bin"));
+        Assert.True(File.Exists(Path.Combine(dir.FullName, "new", "g.bin")));
+        dir.Delete(true);
+    }
 }
