@@ -2,7 +2,11 @@
 internal sealed partial class HeightmapImageLayer
 {
     /// <summary>The pixel format of the image: 16-bit signed for displacement, 32-bit gray for elevation and coverage, 8- or 16-bit RGBA for texture and material.</summary>
-    private RenderFlags2 pixelFormat;
+    private RenderFlags2 pixelFormat
+    {
+        get => traits;
+        set => traits = value;
+    }
 
     /// <summary>The shape (cube or flat) of the heightmap the pixels come from.</summary>
     private SwitchState topology;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 /// <summary>
 /// The program's start: <c>translate PROJECT-FILE</c> parses, checks and generates every workspace
@@ -16,10 +17,12 @@ internal static class Program
             }
             catch (Exception e) when (e is TinmanException || e is System.Xml.XmlException || e is System.IO.IOException || e is AggregateException)
             {
-                // Sources are parsed in parallel, so their failures (a file that is no source, the
-                // parser grammar's missing licence key) come wrapped; the first one is told.
-                Exception cause = e is AggregateException all ? all.Flatten().InnerExceptions[0] : e;
-                Console.Error.WriteLine(cause.Message);
+                // Sources are parsed in parallel, so their failures come wrapped: a file that is no
+                // source, or the parser grammar's missing licence key, which the other threads then
+                // meet as the failed grammar singleton's repeat report. Each failure is told once.
+                var causes = e is AggregateException all ? all.Flatten().InnerExceptions : (System.Collections.Generic.IEnumerable<Exception>)new[] { e };
+                foreach (string message in causes.Select(x => x.Message).Distinct())
+                    Console.Error.WriteLine(message);
                 return 1;
             }
         }

@@ -683,4 +683,23 @@ public class HeightmapTests
         Assert.True(coverage.IsInside(6, 6, face));
         Assert.False(coverage.IsInside(6, 6, Orientation.PositiveZ));
     }
+
+    [Fact]
+    public void RegionImage_OfATextureLayerHasAlphaAndItsWrittenImageKeepsTheCoverage()
+    {
+        ILayerCanvas canvas = new HeightmapMemory(4, 4, SwitchState.Rect, BufferOptions.Texture | BufferOptions.Coverage, World(4, 4), VerticalRange.Full, true);
+        CubemapRect all = new CubemapRect(0, 0, 4, 4, canvas.Layer.PrimaryFace);
+        HeightmapRegion patch = HeightmapRegion.Create(4, 4, BufferOptions.All);
+        patch.FillWith(new Sample(0, PackedColor.FromBytes(200, 100, 50), 0L, One / 2, 0));
+        canvas.Paint(all, patch);
+        IUnitValue image = canvas.CreateProducer(BufferOptions.Texture | BufferOptions.Coverage, all);
+        Assert.Equal(RenderFlags2.Rgba8, image.Measure().Render);
+        FilePath path = TempPath("texture.tga");
+        RuntimeTests.EnsureTaskPool();
+        var progress = new ProgressCounter();
+        image.Convert(ImageDefaults.Writer.CreateWriter(path)).Execute(progress);
+        Assert.Null(progress.TakeError());
+        long pixel = ColorBuffer.FromSource(ImageSource.FromFile(DataSource.FromPath(path), ImageDefaults.Default)).GetPixel(1, 1);
+        Assert.Equal(128, PackedColor.GetAlpha8(pixel), 1.0);
+    }
 }

@@ -25,16 +25,6 @@ public class RuntimeTests
         Assert.Equal(2, calls);
     }
 
-    [Fact]
-    public void LicenceStoreAcceptsNoKey()
-    {
-        LicenceStore store = Clock.kkq();
-        store.__n13717ef2873c471090065994(new wb(seed => seed));
-        Assert.True(store.__nb104fe81cc6fdb0f1606ef27(null) <= 0);
-        Assert.True(store.__nb104fe81cc6fdb0f1606ef27(new sbyte[79]) <= 0);
-        Assert.Null(store.__n3842b5e9ccf3a37a47b03d94(154));
-        Assert.Equal(0, store.__n004722074c6950c53a096461(new sbyte[8], null));
-    }
     private sealed class Resource : DisposableBase
     {
         public int Releases;

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -46,12 +47,21 @@ public class TranslateTests
     public void Translate_Example_LoadsTheProjectAndStopsAtTheParserLicence()
     {
         // The C# grammar is unlocked by the licence key; without one the run ends with its error.
-        // The grammar's singleton tells that error once per process; a later try in the same test
-        // run gets its repeat report.
-        (int code, string error) = Translate(CopyExample());
+        // The grammar's singleton tells that error once per process (a later try gets its repeat
+        // report), so the program runs on its own, parsing eight sources in parallel.
+        string project = CopyExample();
+        string greeter = Path.Combine(Path.GetDirectoryName(project), "src", "Greeter.cs");
+        for (int i = 1; i < 8; i++)
+            File.WriteAllText(greeter.Replace("Greeter", "Greeter" + i), File.ReadAllText(greeter).Replace("Greeter", "Greeter" + i));
+        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet") { RedirectStandardError = true };
+        foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Translator.dll"), "translate", project })
+            start.ArgumentList.Add(arg);
+        using Process run = Process.Start(start);
+        string error = run.StandardError.ReadToEnd();
+        run.WaitForExit();
 
-        Assert.Equal(1, code);
-        Assert.True(error.Contains("No licence key to unlock domain 'solvedex_3d'.") || error.Contains("Singleton factories have cyclic dependencies!"), error);
+        Assert.Equal(1, run.ExitCode);
+        Assert.Contains("No licence key to unlock domain 'solvedex_3d'.", error);
     }
 
     [Fact]
