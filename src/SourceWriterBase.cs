@@ -36,7 +36,7 @@ internal abstract class SourceWriterBase : NodeVisitor2
     /// <summary>
     /// Gives the names of declarations, fields and members in the written code.
     /// </summary>
-    public NameProvider Style { get; set; }
+    public NameProvider Style { get; set; } = Defaults2.DefaultNamingStyle;
 
     public Scope Scope { get; set; }
 

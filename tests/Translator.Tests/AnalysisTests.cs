@@ -194,4 +194,16 @@ public class AnalysisTests
         Assert.Equal("Class is missing disposal method.", found.Description);
         Assert.EndsWith("Demo.Holder", found.Section);
     }
+
+    [Fact]
+    public void Validate_ShowsTheSourceOfAFindingOnAConvertedEnum()
+    {
+        string dir = GeneratorTests.LoadProject("", out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target.Entries.Add(ErrorFactory2.ConvertNamespace(TranslatorModelTests.EnumUnit(0, 1), FilePath.Parse("/src/Color.cs")));
+
+        Diagnostic found = new NamingWordLists(file).CreateSession(workspace).Validate(false).AllResults.First(d => d.Body != null);
+
+        Assert.Contains("Item0 = 0", found.Body);
+        System.IO.Directory.Delete(dir, true);
+    }
 }
