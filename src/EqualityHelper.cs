@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
-/// <summary>Null-safe equality of values and arrays, through the values' own Equals.</summary>
+/// <summary>Null-safe equality of values and arrays, through the values' own Equals (a model object's, for model objects).</summary>
 internal static class EqualityHelper<T>
 {
-    public static bool AreEqual(T left, T right) => EqualityComparer<T>.Default.Equals(left, right);
+    public static bool AreEqual(T left, T right) => left is ObjectBase node ? node.Equals(right as ContextBase) : EqualityComparer<T>.Default.Equals(left, right);
 
     public static bool Default(T left, T right) => AreEqual(left, right);
 

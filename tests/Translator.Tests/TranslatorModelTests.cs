@@ -418,4 +418,18 @@ public class TranslatorModelTests
         Assert.Equal(ResultKind2.None, count.Evaluate(methods[1].Attributes2.Target));
         Assert.Equal(ResultKind2.None, count.Evaluate(null));
     }
+
+    [Fact]
+    public void ResolveProjects_OrdersAProjectAfterTheProjectItDependsOn()
+    {
+        string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "p.xml");
+        File.WriteAllText(path, "<codex><project name=\"B\" tag=\"b\" psi=\"b.psi\"><project-id guid=\"0f8fad5b-d9cb-469f-a165-70867728950e\"/>"
+            + "<dependency guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\" major=\"1\" minor=\"0\"/><input default=\"Include\"/></project>"
+            + "<project name=\"A\" tag=\"a\" psi=\"a.psi\"><project-id guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\"/><input default=\"Include\"/></project></codex>");
+        var file = new ProjectFile();
+        file.LoadFile(FilePath.Parse(path));
+
+        Assert.Equal(new[] { "A", "B" }, file.ResolveProjects().Select(project => project.Owner.Target));
+        Directory.Delete(Path.GetDirectoryName(path), true);
+    }
 }
