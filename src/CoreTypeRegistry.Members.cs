@@ -56,10 +56,13 @@ internal sealed partial class CoreTypeRegistry
     }
 
     /// <summary>
-    /// Seeds the built-in System declarations that the parsed sources do not bring.
+    /// Hands each declaration's defaults on to the members below it (an enum's type to its items),
+    /// once the sources and core types are in.
     /// </summary>
     internal void __n71394a12a41de5bfdcc1a7e6()
     {
-        LoadCoreTypes();
+        foreach (HeaderNode header in Entries)
+            foreach (DeclarationBase declaration in header.Modifiers.Target.Items)
+                declaration.PropagateDefaults();
     }
 }

@@ -195,15 +195,37 @@ public class AnalysisTests
         Assert.EndsWith("Demo.Holder", found.Section);
     }
 
+    /// <summary>A session on a project file loaded as translate loads it, its model holding System.object and the units as ParseSources converts them.</summary>
+    private static ProjectBuilder Session(params CodeUnit[] units)
+    {
+        string path = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(path, "<codex><project name=\"Demo\" tag=\"d\" psi=\"d.psi\"><project-id guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\"/><input default=\"Include\"/></project></codex>");
+        var file = new ProjectFile();
+        file.LoadFile(FilePath.Parse(path));
+        System.IO.File.Delete(path);
+        Workspace workspace = file.Projects.First();
+        workspace.Options.Target = CxModel.Registry(units);
+        return new NamingWordLists(file).CreateSession(workspace);
+    }
+
     [Fact]
     public void Validate_ShowsTheSourceOfAFindingOnAConvertedEnum()
     {
-        string dir = GeneratorTests.LoadProject("", out ProjectFile file, out Workspace workspace);
-        workspace.Options.Target.Entries.Add(ErrorFactory2.ConvertNamespace(TranslatorModelTests.EnumUnit(0, 1), FilePath.Parse("/src/Color.cs")));
-
-        Diagnostic found = new NamingWordLists(file).CreateSession(workspace).Validate(false).AllResults.First(d => d.Body != null);
+        Diagnostic found = Session(TranslatorModelTests.EnumUnit(0, 1)).Validate(false).AllResults.First(d => d.Body != null);
 
         Assert.Contains("Item0 = 0", found.Body);
-        System.IO.Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void Validate_RunsTheLaterRulesOnceTheParseStepsHandTheEnumTypeToItsItems()
+    {
+        ProjectBuilder session = Session(TranslatorModelTests.EnumUnit(1, 2));
+        session.Project.Options.Target.ResetState();
+        session.Project.Options.Target.__n71394a12a41de5bfdcc1a7e6();
+
+        string[] found = session.Validate(false).AllResults.Select(d => d.Description).ToArray();
+
+        Assert.Contains("Missing default enum item with ordinal value 0!", found);
+        Assert.DoesNotContain("Invalid or missing value!", found);
     }
 }
