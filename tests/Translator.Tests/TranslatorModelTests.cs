@@ -432,4 +432,20 @@ public class TranslatorModelTests
         Assert.Equal(new[] { "A", "B" }, file.ResolveProjects().Select(project => project.Owner.Target));
         Directory.Delete(Path.GetDirectoryName(path), true);
     }
+
+    [Fact]
+    public void Workspace_KeepsAStructsKindNameAndMembersThroughThePsiFile()
+    {
+        string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "shop.psi");
+        var workspace = new Workspace();
+        workspace.FilePath.Target = FilePath.Parse(path);
+        workspace.Options.Target = CxModel.Registry(CxModel.Class("Shop", RenderFlags.Public, -1, "Item", null, CxModel.Field(RenderFlags.Public, "object", "count")));
+        workspace.Save(true);
+
+        DeclarationBase item = Workspace.Load(FilePath.Parse(path), false).Options.Target.Resolve((Context)"Shop.Item", true);
+
+        Assert.Equal(SymbolKind.Struct, item.TypeKind);
+        Assert.Equal("count", ((OwnerScope)Assert.Single(item.FindMethods())).Name.Target);
+        Directory.Delete(Path.GetDirectoryName(path), true);
+    }
 }
