@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 /// <summary>
 /// Base of the source code writers: a model visitor that writes through a <see cref="SourceWriter"/>,
@@ -173,6 +174,19 @@ internal abstract class SourceWriterBase : NodeVisitor2
             statement.Accept(this, state);
         }
         writer.FlushPending();
+    }
+
+    /// <summary>
+    /// Writes a block where the writer stands: its statements, each on its own line, indented
+    /// between braces; the caller ends the line after the closing brace.
+    /// </summary>
+    public override void Visit(ExceptionDocumentation node, object state)
+    {
+        writer.WriteText("{");
+        writer.Indent();
+        EmitStatements(node.Children.Where(IsEmittable), null);
+        writer.Outdent();
+        writer.WriteText("}");
     }
 
     /// <summary>

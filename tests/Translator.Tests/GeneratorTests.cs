@@ -259,4 +259,29 @@ public class GeneratorTests
         Assert.Contains("  class Bar : public Foo\n", text);
         Directory.Delete(dir, true);
     }
+
+    /// <summary>Generates class Demo.Item { Item next; public Item Next() { return next; } } for the targets; returns the project folder.</summary>
+    private static string GenerateItem(string targets)
+    {
+        string dir = LoadProject(targets, out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Item", null, CxModel.Field(RenderFlags.Private, "Item", "next"),
+            CxModel.Method(RenderFlags.Public, "Item", "Next", new ParameterInfo[0], new ReturnStatement(CxModel.Ref("next")))));
+        ((TypeSymbol2)workspace.Options.Target.Resolve((Context)"Demo.Item", true)).AttributeLists[0].Name.Target = "Members";
+        ProjectBuilder session = new NamingWordLists(file).CreateSession(workspace);
+        foreach (BuildTarget target in workspace.Targets)
+            session.Generate(target);
+        return dir;
+    }
+
+    [Fact]
+    public void Generate_WritesTheBodiesOfMethods()
+    {
+        string dir = GenerateItem("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>");
+
+        string cpp = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Item.cpp")).Replace("\r\n", "\n");
+        string cs = File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Item.cs")).Replace("\r\n", "\n");
+        Assert.Contains("::Next() noexcept\n\n{\n  return", cpp);
+        Assert.Contains("    public Item Next()\n    {\n", cs);
+        Directory.Delete(dir, true);
+    }
 }
