@@ -170,7 +170,7 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     public override void Generate(GenerationContext c)
     {
         WriterCache cache = new WriterCache(null, this);
-        string includeName = aivv == null ? Scope.ProjectName : aivv.JoinWith("/");
+        string includeName = aivv == null || aivv.aicl == 0 ? Scope.ProjectName : aivv.JoinWith("/");
         foreach (DeclarationBase e in Types)
         {
             if (!kbd(e))

@@ -284,4 +284,15 @@ public class GeneratorTests
         Assert.Contains("    public Item Next()\n    {\n", cs);
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_CppTarget_IncludesTheExportHeaderFromTheProjectFolderWithoutATypePrefix()
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/>", out ProjectFile file, out Workspace workspace);
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        Assert.Contains("#include \"Hello/Hello_Hello.Export.h\"", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Foo.cpp")));
+        Directory.Delete(dir, true);
+    }
 }
