@@ -20,9 +20,9 @@ internal sealed class BoxingCheck : Checker<CoreTypeRegistry>
 	[Rule("AC896C47-ACB8-4CEF-90D0-952E37A6A855", "Boxing of non-object values is not supported.", RuleLevel.Warning)]
 	private static void ReportBoxing(DiagnosticCollector a, ContextBase b, LookupResult x)
 	{
-		// Value-type sources are left unreported; every other return type reaching this point is
-		// reported as an error.
-		if (!x.IsKind(SymbolKind.ValueType))
+		// A value-type source (struct, enum) is boxed where it stands for an object; a reference
+		// type is not.
+		if (x.SatisfiesConstraint(SymbolKind.ValueType))
 		{
 			a.Report(b, true, DiagnosticSeverity.Error);
 		}

@@ -148,7 +148,7 @@ public class AnalysisTests
 
         Assert.Equal("Warning: By-reference parameter 'a' of enclosing method is passed as argument both by-value and by-reference!", Assert.Single(Found(registry, ByRefRules.Instance)));
         Assert.Equal("Error: Expressions with more than one side effect must not be nested!", Assert.Single(Found(registry, SideEffectRules.Instance)));
-        Assert.Equal(3, Found(registry, BoxingCheck.Instance).Count(d => d == "Error: Boxing of non-object values is not supported."));
+        Assert.Empty(Found(registry, BoxingCheck.Instance));
     }
 
     [Fact]
@@ -227,5 +227,16 @@ public class AnalysisTests
 
         Assert.Contains("Missing default enum item with ordinal value 0!", found);
         Assert.DoesNotContain("Invalid or missing value!", found);
+    }
+
+    [Fact]
+    public void BoxingCheck_ReportsAStructReturnedAsObjectOnly()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(Class("Demo", RenderFlags.Public, -1, "Point", null),
+            Class("Demo", RenderFlags.Public, 0, "Foo", null,
+                Method(RenderFlags.Public, "object", "Box", new[] { Param("Point", "p") }, new ReturnStatement(Ref("p"))),
+                Method(RenderFlags.Public, "object", "Keep", new[] { Param("Foo", "f"), Param("object", "o") }, new ReturnStatement(Ref("f")), new ReturnStatement(Ref("o")))));
+
+        Assert.Equal("Error: Boxing of non-object values is not supported.", Assert.Single(Found(registry, BoxingCheck.Instance)));
     }
 }
