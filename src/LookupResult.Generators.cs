@@ -26,7 +26,9 @@ internal abstract partial class LookupResult
 
     /// <summary>
     /// How a value of this type is passed: the type of a parameter follows the parameter's kind
-    /// (a plain parameter is passed as a constant reference, In); any other type is held by value.
+    /// (a plain parameter is passed as a constant reference, In); the declared type of a member is
+    /// held in the writer's owning form (Out, a pointer for a class type); any other type (a base
+    /// type, a type argument) is written by value.
     /// </summary>
     public PassingMode Mode
     {
@@ -34,7 +36,7 @@ internal abstract partial class LookupResult
         {
             ParameterDeclaration parameter = Parent as ParameterDeclaration;
             if (parameter == null)
-                return PassingMode.Value;
+                return Parent is Symbol ? PassingMode.Out : PassingMode.Value;
             switch (parameter.ParameterKind.StoredValue)
             {
                 case lg.Ref: return PassingMode.Ref;

@@ -295,4 +295,15 @@ public class GeneratorTests
         Assert.Contains("#include \"Hello/Hello_Hello.Export.h\"", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Foo.cpp")));
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_CppTarget_HoldsFieldsAndReturnsOfClassTypeThroughPointers()
+    {
+        string dir = GenerateItem("<target language=\"CPP\" path-suffix=\"cpp\"/>");
+
+        string header = string.Concat(File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Item.h")).Where(c => !char.IsWhiteSpace(c)));
+        Assert.Contains("CodeX::Ptr<Item>next;", header);
+        Assert.Contains("CodeX::Ptr<Item>Next()noexcept;", header);
+        Directory.Delete(dir, true);
+    }
 }
