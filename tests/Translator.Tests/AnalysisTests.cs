@@ -148,7 +148,7 @@ public class AnalysisTests
 
         Assert.Equal("Warning: By-reference parameter 'a' of enclosing method is passed as argument both by-value and by-reference!", Assert.Single(Found(registry, ByRefRules.Instance)));
         Assert.Equal("Error: Expressions with more than one side effect must not be nested!", Assert.Single(Found(registry, SideEffectRules.Instance)));
-        Assert.Equal(3, Found(registry, BoxingCheck.Instance).Count(d => d == "Error: Boxing of non-object values is not supported."));
+        Assert.Empty(Found(registry, BoxingCheck.Instance));
     }
 
     [Fact]
@@ -193,5 +193,50 @@ public class AnalysisTests
         Diagnostic found = Assert.Single(CxModel.Analyze(registry, DisposeRules.Instance).AllResults);
         Assert.Equal("Class is missing disposal method.", found.Description);
         Assert.EndsWith("Demo.Holder", found.Section);
+    }
+
+    /// <summary>A session on a project file loaded as translate loads it, its model holding System.object and the units as ParseSources converts them.</summary>
+    private static ProjectBuilder Session(params CodeUnit[] units)
+    {
+        string path = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(path, "<codex><project name=\"Demo\" tag=\"d\" psi=\"d.psi\"><project-id guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\"/><input default=\"Include\"/></project></codex>");
+        var file = new ProjectFile();
+        file.LoadFile(FilePath.Parse(path));
+        System.IO.File.Delete(path);
+        Workspace workspace = file.Projects.First();
+        workspace.Options.Target = CxModel.Registry(units);
+        return new NamingWordLists(file).CreateSession(workspace);
+    }
+
+    [Fact]
+    public void Validate_ShowsTheSourceOfAFindingOnAConvertedEnum()
+    {
+        Diagnostic found = Session(TranslatorModelTests.EnumUnit(0, 1)).Validate(false).AllResults.First(d => d.Body != null);
+
+        Assert.Contains("Item0 = 0", found.Body);
+    }
+
+    [Fact]
+    public void Validate_RunsTheLaterRulesOnceTheParseStepsHandTheEnumTypeToItsItems()
+    {
+        ProjectBuilder session = Session(TranslatorModelTests.EnumUnit(1, 2));
+        session.Project.Options.Target.ResetState();
+        session.Project.Options.Target.__n71394a12a41de5bfdcc1a7e6();
+
+        string[] found = session.Validate(false).AllResults.Select(d => d.Description).ToArray();
+
+        Assert.Contains("Missing default enum item with ordinal value 0!", found);
+        Assert.DoesNotContain("Invalid or missing value!", found);
+    }
+
+    [Fact]
+    public void BoxingCheck_ReportsAStructReturnedAsObjectOnly()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(Class("Demo", RenderFlags.Public, -1, "Point", null),
+            Class("Demo", RenderFlags.Public, 0, "Foo", null,
+                Method(RenderFlags.Public, "object", "Box", new[] { Param("Point", "p") }, new ReturnStatement(Ref("p"))),
+                Method(RenderFlags.Public, "object", "Keep", new[] { Param("Foo", "f"), Param("object", "o") }, new ReturnStatement(Ref("f")), new ReturnStatement(Ref("o")))));
+
+        Assert.Equal("Error: Boxing of non-object values is not supported.", Assert.Single(Found(registry, BoxingCheck.Instance)));
     }
 }
