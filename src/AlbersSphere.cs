@@ -22,9 +22,9 @@ internal sealed class AlbersSphere : ProjectionBase2
    public override Point2 Interpolate(double lat, double lon)
    {
       double θ = n * GeorefUtil.NormalizeLongitude(lon - lon0);
-      // On the sphere, sin(lat) takes the place of the isometric latitude used in the ellipsoidal
+      // On the sphere, 2·sin(lat) takes the place of the isometric latitude used in the ellipsoidal
       // form.
-      double ρ = A * Math.Sqrt(C - n * Math.Sin(lat)) / n;
+      double ρ = A * Math.Sqrt(C - 2 * n * Math.Sin(lat)) / n;
       return new Point2(x0 + ρ * Math.Sin(θ), y0 + ρ0 - ρ * Math.Cos(θ));
    }
 
@@ -34,7 +34,7 @@ internal sealed class AlbersSphere : ProjectionBase2
       double θ = Math.Atan((east - x0) / (ρ0 - north + y0));
       double ρ = GeometryUtil.Hypot(east - x0, ρ0 - north + y0);
       // q is the sine of the latitude. Outside [−1, 1], Asin yields NaN.
-      double q = (C - ρ * ρ * K) / n;
+      double q = (C - ρ * ρ * K) / (2 * n);
       return new Point2(GeorefUtil.NormalizeLongitude(lon0 + θ / n), Math.Asin(q));
    }
 
@@ -54,11 +54,11 @@ internal sealed class AlbersSphere : ProjectionBase2
       double sin2 = Math.Sin(lat2);
       double cos1 = Math.Cos(lat1);
       double cos2 = Math.Cos(lat2);
-      // Needs sin2 ≠ sin1. For example, lat1 = 0 and lat2 = π/2 give n = 1 and C = 1, and with
-      // lat0 = 0 this gives ρ0 = A.
-      n = (cos1 * cos1 - cos2 * cos2) / (sin2 - sin1);
+      // Needs sin2 ≠ sin1. For example, lat1 = 0 and lat2 = π/2 give n = 1/2 and C = 1, and with
+      // lat0 = 0 this gives ρ0 = 2A.
+      n = (cos1 * cos1 - cos2 * cos2) / (2 * (sin2 - sin1));
       K = n * n / A / A;
-      C = cos1 * cos1 + n * sin1;
-      ρ0 = A * Math.Sqrt(C - n * sin0) / n;
+      C = cos1 * cos1 + 2 * n * sin1;
+      ρ0 = A * Math.Sqrt(C - 2 * n * sin0) / n;
    }
 }

@@ -36,7 +36,7 @@ internal sealed class LambertAzimuthalEqualAreaSphere : ProjectionBase2
       if(polar != 0)
       {
          // At the pole, q = polar, so rho is 0.
-         double rho = a * Math.Sqrt(1 - polar * q);
+         double rho = a * Math.Sqrt(2 - 2 * polar * q);
          return new Point2(x0 + rho * sinLon, y0 - polar * rho * cosLon);
       }
       else
@@ -101,11 +101,11 @@ internal sealed class LambertAzimuthalEqualAreaSphere : ProjectionBase2
       double b1 = Math.Asin(Math.Sin(lat1));
       cosb1 = Math.Cos(b1);
       sinb1 = Math.Sin(b1);
-      // yd is a times 1/√2.
-      yd = a * 0.7071067811865476;
-      // Here b1 equals lat1, so d = 1/0.7071 ≈ √2 for any non-polar origin.
+      // On the sphere qp = 2, so yd = a·√(qp/2) = a.
+      yd = a;
+      // Here b1 equals lat1, so d = 1 for any non-polar origin.
       d = a * Math.Cos(lat1) / (yd * cosb1);
       // In the polar inverse, rho = 0 gives latitude ±π/2.
-      K2 = a * a;
+      K2 = 2 * a * a;
    }
 }

@@ -14,16 +14,15 @@ internal sealed class LambertCylindricalSphere : ProjectionBase2
     public override Point2 Interpolate(double latitude, double longitude)
     {
         double s = Sin(latitude);
-        // Northing is R·sin(lat)/(2k); the equal-area form needs the 2 because q = 2·sin(lat) on
-        // the sphere.
-        return new Point2(_falseEasting + _scale * GeorefUtil.NormalizeLongitude(longitude - _centralMeridian) * _radius, _falseNorthing + s / (2.0 * _scale) * _radius);
+        // Northing is R·sin(lat)/k: the ellipsoid's q/2 is sin(lat) on the sphere.
+        return new Point2(_falseEasting + _scale * GeorefUtil.NormalizeLongitude(longitude - _centralMeridian) * _radius, _falseNorthing + s / _scale * _radius);
     }
 
     public override Point2 Extrapolate(double easting, double northing)
     {
-        // The sine of latitude is 2k(N - FN)/(2R)·2 here; outside [-1, 1] Asin gives NaN. The
-        // result is (longitude, latitude).
-        double z = Asin(2.0 * (northing - _falseNorthing) * _scale / 1.0 / _radius);
+        // The sine of latitude is k(N - FN)/R; outside [-1, 1] Asin gives NaN. The result is
+        // (longitude, latitude).
+        double z = Asin((northing - _falseNorthing) * _scale / _radius);
         return new Point2(GeorefUtil.NormalizeLongitude(_centralMeridian + (easting - _falseEasting) / _radius / _scale), z);
     }
 

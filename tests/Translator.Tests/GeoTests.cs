@@ -755,4 +755,41 @@ public class GeoTests
         Assert.True(bounds.Center.Length < 1);
         Assert.Equal(6378137 + 1000, bounds.Radius, 0);
     }
+
+    static Point2 SphereEN(CoordinateOperation op, double latDeg, double lonDeg)
+    {
+        Point2 en = op.Lookup(Ellipsoid.GRS1980AuthalicSphere).Interpolate(latDeg * Math.PI / 180, lonDeg * Math.PI / 180);
+        return new Point2(en.X - 500000, en.Y - 100000);
+    }
+
+    [Fact]
+    public void AlbersSphere_MatchesSnyderSphericalFormulas()
+    {
+        // n = (sin φ1 + sin φ2) / 2, C = cos² φ1 + 2n sin φ1, ρ = R √(C − 2n sin φ) / n.
+        Point2 en = SphereEN(Params(new AlbersMethod(), 23, -96)
+            .SetParameter(SlotIndex.StandardParallel1, 29.5, UnitOfMeasure.Degree)
+            .SetParameter(SlotIndex.StandardParallel2, 45.5, UnitOfMeasure.Degree), 35, -75);
+        Assert.Equal(1881180.023, en.X, 1);
+        Assert.Equal(1539728.721, en.Y, 1);
+    }
+
+    [Fact]
+    public void LambertAzimuthalSphere_MatchesSnyderObliqueAndPolarFormulas()
+    {
+        // k' = √(2 / (1 + sin φ1 sin φ + cos φ1 cos φ cos λ)); polar ρ = 2R sin(π/4 − φ/2).
+        Point2 oblique = SphereEN(Params(new LambertAzimuthalMethod(), 45, 0), 50, 10);
+        Assert.Equal(713036.577, oblique.X, 1);
+        Assert.Equal(600873.818, oblique.Y, 1);
+        Point2 polar = SphereEN(Params(new LambertAzimuthalMethod(), 90, 0), 60, 30);
+        Assert.Equal(1648937.948, polar.X, 1);
+        Assert.Equal(-2856044.305, polar.Y, 1);
+    }
+
+    [Fact]
+    public void LambertCylindricalSphere_NorthingIsRadiusTimesSineOverScale()
+    {
+        Point2 en = SphereEN(Params(new LambertCylindricalMethod(), 0, 20).SetParameter(SlotIndex.StandardParallel1, 30, UnitOfMeasure.Degree), 45, 50);
+        Assert.Equal(2888932.112, en.X, 1);
+        Assert.Equal(5201905.433, en.Y, 1);
+    }
 }
