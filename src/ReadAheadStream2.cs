@@ -86,7 +86,7 @@ internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStrea
     void WriteInt32s(int[] values, int offset, int count) => WriteInt32Array(values, offset, count);
     void WriteIndices(int[] values, int offset, int count) => WriteInt32Array(values, offset, count);
     int __n7d30d0b2d6366892018320b2() => ReadUInt8();
-    int __nacfed174ab0c127d2c66675f() => ReadUInt8();
+    int __nacfed174ab0c127d2c66675f() => ReadSByte();
     int __n96bd982904fa39f8ed43a7d3() => ReadUInt16();
     short __n4cb65dc9e1c32db99d49f9c6() => ReadInt16();
     int __n9404d796e826097d3e131e25() => ReadInt32();

@@ -19,7 +19,7 @@ internal sealed class TgaImageReader : ChannelNode
       long extensionOffset = 0L;
       bool noFooter = false;
 
-      if ( stream.ajpx >= FooterSignature.Length )
+      if ( stream.ajpx >= FooterSignature.Length + 8L )
       {
         sbyte[] signature = new sbyte[FooterSignature.Length];
         stream.ajpy = stream.ajpx - signature.Length - 8L;

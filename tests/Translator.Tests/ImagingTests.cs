@@ -770,4 +770,26 @@ public class ImageReaderTests
         Assert.True(Holes(noise) > Holes(ColorBuffer.FromSource(ImageSource.Random(16, 16, 0, 7))));
         Assert.Equal(256, Holes(ColorBuffer.FromSource(ImageSource.Random(16, 16, 100, 7))), 4.0);
     }
+
+    [Fact]
+    public void Tga_DecodesRunLengthPackets()
+    {
+        // 3x2 grey, top-down, type 11: a run of three 100s, then a raw packet 10 20 30; TGA 2.0 footer.
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "00000b000000000000000000030002000820" + "8264020a141e" + "0000000000000000" + "54525545564953494f4e2d5846494c452e00"), "tga");
+        Assert.Equal((3, 2), (image.Width4, image.Height4));
+        Assert.Equal(100, PackedColor.GetGreen8(image.GetPixel(2, 0)));
+        Assert.Equal(10, PackedColor.GetGreen8(image.GetPixel(0, 1)));
+        Assert.Equal(30, PackedColor.GetGreen8(image.GetPixel(2, 1)));
+    }
+
+    [Fact]
+    public void Tga_ReadsAFileShorterThanTheFooter()
+    {
+        // 3x2 grey, top-down, type 3, no footer: 24 bytes in all.
+        ColorBuffer image = Decode(System.Convert.FromHexString("000003000000000000000000030002000820" + "0a141e28323c"), "tga");
+        Assert.Equal((3, 2), (image.Width4, image.Height4));
+        Assert.Equal(10, PackedColor.GetGreen8(image.GetPixel(0, 0)));
+        Assert.Equal(60, PackedColor.GetGreen8(image.GetPixel(2, 1)));
+    }
 }
