@@ -11,9 +11,9 @@ internal enum BlendMode4
     Mask,
     Intersect,
     Erase,
-    Alpha,
     SourceOver,
     // Source-over blending is the default op: the colour-operation table (PackedColor.ColorOperations)
-    // registers it as "Blend" and config defaults name it Normal.
+    // registers it as "Blend", config defaults name it Normal and pyramid blends Alpha.
     Blend = Normal,
+    Alpha = Normal,
 }

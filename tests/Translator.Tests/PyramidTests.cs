@@ -364,4 +364,17 @@ public class PyramidTests
         Assert.Same(shifted, shifted.ReprojectTo(Point.Of(0, 1)));
         Assert.Equal(2, shifted.Reproject(Interval.Unit).Height);
     }
+
+    [Fact]
+    public void Blend_ByDefaultLaysTheSecondPyramidOverTheFirst()
+    {
+        long red = PackedColor.FromChannels(40000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000, 32768);
+        PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        PyramidSourceData b = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        a.Blend(b).Render(new PatchKey(Orientation.PosZ, 1, 1, 0), tile);
+        long pixel = tile.GetPixel(10, 10);
+        Assert.True(PackedColor.GetRed16(pixel) > 0 && PackedColor.GetBlue16(pixel) > 0);
+        Assert.Equal(PackedColor.Blend(red, blue), pixel);
+    }
 }
