@@ -181,8 +181,8 @@ internal sealed class ArrayBuilder : ArrayReader
         return result;
     }
 
-    private static TinmanException Error(string text, int position) =>
-        TinmanException.Create("Json.Parse", "Invalid JSON at offset " + position.ToString(CultureInfo.InvariantCulture) + ".");
+    private static ParseException Error(string text, int position) =>
+        new ParseException("Invalid JSON at offset " + position.ToString(CultureInfo.InvariantCulture) + ".");
 
     private static void SkipSpace(string text, ref int position)
     {

@@ -269,7 +269,7 @@ internal sealed class ObjModelWriter : Operation
 						data.Write("vt ");
 						data.Write(TextBuilder.FormatDouble(tu.X, NumberStyle.SinglePrecision));
 						data.Write(" ");
-						data.Write(TextBuilder.FormatDouble(tu.Y, NumberStyle.SinglePrecision));
+						data.Write(TextBuilder.FormatDouble(1f - tu.Y, NumberStyle.SinglePrecision));
 						data.Write("\n");
 					}
 				}

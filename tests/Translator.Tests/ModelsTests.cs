@@ -367,4 +367,40 @@ public class ModelsTests
         ColliderPartBase other = new ColliderPartBase(new ModelNode(), new ModelCollider(new MeshSource(), members, true));
         Assert.Equal(3.0, part.SweepCollider(other, new Affine3d(new Vector3(5, 0, 0))), 6);
     }
+
+    [Fact]
+    public void Gltf_MalformedJsonIsAnInvalidGltfFile()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string file = Path.Combine(dir.FullName, "bad.gltf");
+            File.WriteAllText(file, "{\"asset\": [");
+            var error = Assert.ThrowsAny<System.Exception>(() => new GltfModelReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot());
+            Assert.IsType<ArchiveIoException>(error);
+            Assert.Contains("malformed JSON data", error.Message);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Obj_WriterKeepsTextureVAsRead()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj"), copy = Path.Combine(dir.FullName, "copy.obj");
+            File.WriteAllText(source, "v 0 0 0\nv 1 0 0\nv 0 1 0\nvt 0.1 0.2\nf 1/1 2/1 3/1\n");
+            new ObjModelWriter(FilePath.Parse(copy), ReadObj(source)).Execute(null);
+            string[] vt = File.ReadAllLines(copy).First(line => line.StartsWith("vt ")).Split(' ');
+            Assert.Equal(0.2, double.Parse(vt[2], System.Globalization.CultureInfo.InvariantCulture), 6);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
 }
