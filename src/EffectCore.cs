@@ -8,8 +8,8 @@ using System;
 /// </summary>
 internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITableSource where T0 : GraphicsObject2
 {
-    /// <summary>Stage names in stage order: compute 0, pixel 1, geometry 2, mesh 3, hull 4, domain 5, amplification 6, vertex 7.</summary>
-    private static readonly string[] StageNames = { "CS", "PS", "GS", "MS", "HS", "DS", "AS", "VS" };
+    /// <summary>Stage names in stage order: compute 0, pixel 1, geometry 2, mesh 3, tessellate patch 4, tessellate vertex 5, amplification 6, vertex 7.</summary>
+    private static readonly string[] StageNames = { "CS", "PS", "GS", "MS", "TP", "TV", "AS", "VS" };
 
     private sealed class NameSet : IValueSet<string>
     {

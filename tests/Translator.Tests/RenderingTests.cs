@@ -488,4 +488,15 @@ public class RenderingTests
         for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
             Assert.Equal(4, cube.GetFace(face).Width);
     }
+
+    [Fact]
+    public void TerrainTechnique_TessellationLevelPutsItsPatchAndVertexShadersInStagesOfTheDeviceStandIn()
+    {
+        IElementNode device = Device();
+        Assert.True(device.IsSupported(new TerrainTechnique(Edge2.Tessellation)));
+        StandInTerrainEffect terrain = (StandInTerrainEffect)device.CreateEffect(new TerrainTechnique(Edge2.Tessellation));
+        // The material passes and the wireframe pass share the tessellate-vertex shader.
+        Assert.NotNull(terrain.GetShader(3, "TP"));
+        Assert.Equal(terrain.GetShader(3, "TV"), terrain.GetShader(7, "TV"));
+    }
 }
