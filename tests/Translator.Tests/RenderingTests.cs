@@ -499,4 +499,13 @@ public class RenderingTests
         Assert.NotNull(terrain.GetShader(3, "TP"));
         Assert.Equal(terrain.GetShader(3, "TV"), terrain.GetShader(7, "TV"));
     }
+
+    [Fact]
+    public void TextureCube_ByteSizeCoversSixFacesOfItsEdgeAcrossItsLevels()
+    {
+        IElementNode device = Device();
+        // Edge 4 with the full chain (levels 0): 16 + 4 + 1 texels a face, four bytes each.
+        IRasterNode cube = device.CreateCubeTexture(4, PixelFormat.Rgba8, 0, true);
+        Assert.Equal(6 * 21 * 4, ArrayUtil.SizeOf(cube));
+    }
 }
