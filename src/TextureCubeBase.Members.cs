@@ -13,8 +13,8 @@ internal abstract partial class TextureCubeBase
 
     bool IGridRange.IsEmpty => hasMips;
 
-    /// <summary>The mip level count.</summary>
-    int IGridRange.Span => layers;
+    /// <summary>The mip level count; 0 levels asked for give the full chain.</summary>
+    int IGridRange.Span => RenderingUtil.ComputeMipCount(size, size, layers);
 
     int IRasterNode.MipLevels => size;
 }
