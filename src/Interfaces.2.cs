@@ -959,8 +959,8 @@ internal enum Direction3 {
     Direct3D9 = 3,
     Dx10 = 4,
     Dx9 = 5,
-    None = 6,
-    Scaled = 7,
+    None = Direct3D9,
+    Scaled = Direct3D10,
 }
 /// <summary>
 /// These are sequential ordinals, not bits, and Left is 0, which makes it the default value.

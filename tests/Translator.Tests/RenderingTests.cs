@@ -523,4 +523,14 @@ public class RenderingTests
         // The cube is made with levels 0, the full chain: edge 4 has levels 0 to 2.
         Assert.Equal(2f, lighting.EnvironmentLevels.X);
     }
+
+    [Fact]
+    public void RendererTechnique_TheScaledRendererGeometryBatchPrefersHasTheLinePass()
+    {
+        IElementNode device = Device();
+        // GeometryBatch selects pass 1 for zoomed lines; its fallback, None, draws them with pass 0.
+        StandInRenderSession scaled = (StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.Scaled));
+        Assert.True(scaled.Contains(1));
+        Assert.False(((StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.None))).Contains(1));
+    }
 }
