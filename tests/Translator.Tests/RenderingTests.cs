@@ -488,4 +488,49 @@ public class RenderingTests
         for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
             Assert.Equal(4, cube.GetFace(face).Width);
     }
+
+    [Fact]
+    public void TerrainTechnique_TessellationLevelPutsItsPatchAndVertexShadersInStagesOfTheDeviceStandIn()
+    {
+        IElementNode device = Device();
+        Assert.True(device.IsSupported(new TerrainTechnique(Edge2.Tessellation)));
+        StandInTerrainEffect terrain = (StandInTerrainEffect)device.CreateEffect(new TerrainTechnique(Edge2.Tessellation));
+        // The material passes and the wireframe pass share the tessellate-vertex shader.
+        Assert.NotNull(terrain.GetShader(3, "TP"));
+        Assert.Equal(terrain.GetShader(3, "TV"), terrain.GetShader(7, "TV"));
+    }
+
+    [Fact]
+    public void TextureCube_ByteSizeCoversSixFacesOfItsEdgeAcrossItsLevels()
+    {
+        IElementNode device = Device();
+        // Edge 4 with the full chain (levels 0): 16 + 4 + 1 texels a face, four bytes each.
+        IRasterNode cube = device.CreateCubeTexture(4, PixelFormat.Rgba8, 0, true);
+        Assert.Equal(6 * 21 * 4, ArrayUtil.SizeOf(cube));
+    }
+
+    [Fact]
+    public void EnvironmentMapRenderer_GivesTheLightingTheTopLevelOfItsFullChainCube()
+    {
+        RuntimeTests.EnsureTaskPool();
+        StandInDevice device = Device();
+        EnvironmentMapRenderer renderer = (EnvironmentMapRenderer)device.Cache.GetOrCreate(new AtmosphereProjection());
+        renderer.SampleCount = 4;
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => renderer.Contains(0f), 20000));
+        renderer.Run();
+        LightingState lighting = new LightingState();
+        renderer.ApplyParameters(lighting);
+        // The cube is made with levels 0, the full chain: edge 4 has levels 0 to 2.
+        Assert.Equal(2f, lighting.EnvironmentLevels.X);
+    }
+
+    [Fact]
+    public void RendererTechnique_TheScaledRendererGeometryBatchPrefersHasTheLinePass()
+    {
+        IElementNode device = Device();
+        // GeometryBatch selects pass 1 for zoomed lines; its fallback, None, draws them with pass 0.
+        StandInRenderSession scaled = (StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.Scaled));
+        Assert.True(scaled.Contains(1));
+        Assert.False(((StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.None))).Contains(1));
+    }
 }
