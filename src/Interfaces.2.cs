@@ -971,12 +971,12 @@ internal enum Edge2 {
     Right = 0x000002,
     Bottom = 0x000003,
     Basic = 4,
-    Compute = 5,
-    Geometry = 6,
-    High = 7,
-    Highest = 8,
-    Low = 9,
-    Tessellation = 10,
+    Geometry = 5,
+    Tessellation = 6,
+    Compute = 7,
+    Low = Basic,
+    High = Tessellation,
+    Highest = Compute,
 }
 internal interface IAudioSource {
     IReadOnlyList<Dimension> Dimensions { get; }

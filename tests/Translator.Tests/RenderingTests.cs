@@ -498,6 +498,9 @@ public class RenderingTests
         // The material passes and the wireframe pass share the tessellate-vertex shader.
         Assert.NotNull(terrain.GetShader(3, "TP"));
         Assert.Equal(terrain.GetShader(3, "TV"), terrain.GetShader(7, "TV"));
+        // Compute is the level above Tessellation: it keeps the tessellated passes.
+        Assert.Equal(Edge2.Compute, TerrainTechnique.FindMaxLevel(device));
+        Assert.NotNull(((StandInTerrainEffect)device.CreateEffect(new TerrainTechnique(Edge2.Compute))).GetShader(3, "TP"));
     }
 
     [Fact]
