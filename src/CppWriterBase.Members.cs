@@ -11,6 +11,14 @@ internal abstract partial class CppWriterBase
 
     private readonly Stack<NameProvider> renamingStyles = new Stack<NameProvider>();
 
+    private CppTokens tokens;
+
+    /// <summary>
+    /// The source writer as the C++ writer calls it (see <see cref="CppTokens"/>); the header
+    /// writers deriving from it call the source writer itself.
+    /// </summary>
+    private new CppTokens Writer2 => tokens ??= new CppTokens(base.Writer2);
+
     /// <summary>
     /// Turns renaming off: names come from the naming style of their own project
     /// (<see cref="DefaultNameProvider"/>) until the matching <see cref="ExitNoRename"/>. Calls nest.
@@ -261,5 +269,63 @@ internal abstract partial class CppWriterBase
         EmitStatements(node.Cleanup.Value.Children.Where(IsEmittable), null);
         Writer2.Unindent();
         Writer2.WriteLine("});");
+    }
+
+    /// <summary>
+    /// The C++ writer's calls on the source writer: Write puts a token on the current line and
+    /// WriteLine ends the line after it (the header writers' Write ends the line).
+    /// </summary>
+    private sealed class CppTokens
+    {
+        private readonly SourceWriter writer;
+
+        public CppTokens(SourceWriter writer)
+        {
+            this.writer = writer;
+        }
+
+        public string LinePrefix
+        {
+            get { return writer.CurrentLine; }
+            set { writer.CurrentLine = value; }
+        }
+
+        public bool IsMinified => writer.SuppressWrap;
+
+        public int LineCount => writer.LineCount;
+
+        public void Write(string text) => writer.WriteText(text);
+
+        public void Write(string text, bool breakable) => writer.Append(text, breakable);
+
+        public void WriteLine(string text) => writer.WriteLine(text, false);
+
+        public void WriteFormat(string text, params object[] value) => writer.WriteFormat(text, value);
+
+        public void WriteSpace() => writer.Space();
+
+        public void WriteSpaceIf(bool condition) => writer.WriteSpaceIf(condition);
+
+        public void NewLine() => writer.FlushPending();
+
+        public void EnsureNewLine() => writer.FlushPending();
+
+        public void EnsureBlankLines(int count) => writer.WriteBlankLines(count);
+
+        public void WriteRule(char ch) => writer.PadToWidth(ch);
+
+        public void BreakHint(int level) => writer.MarkBreak(level);
+
+        public void OpenParen() => writer.BeginParenGroup();
+
+        public void OpenAngle(bool spaced) => writer.BeginAngleGroup(spaced);
+
+        public void OpenSquare() => writer.BeginBracketGroup();
+
+        public void CloseBracket() => writer.EndGroup();
+
+        public void Indent() => writer.Indent();
+
+        public void Unindent() => writer.Outdent();
     }
 }
