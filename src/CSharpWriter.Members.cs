@@ -27,6 +27,29 @@ internal sealed partial class CSharpWriter
     }
 
     /// <summary>
+    /// Writes a return statement; the block around it ends the line.
+    /// </summary>
+    public override void Visit(ReturnNode _node, object data)
+    {
+        Writer2.Write("return");
+        if (_node.Expression.HasValue)
+        {
+            Writer2.Space();
+            EmitOptional<CallableSymbol>(_node.Expression, null);
+        }
+        Writer2.Append(";");
+    }
+
+    /// <summary>
+    /// Writes an expression statement; the block around it ends the line.
+    /// </summary>
+    public override void Visit(ReferenceNode2 _node, object data)
+    {
+        EmitOptional<CallableSymbol>(_node.TargetRef, null);
+        Writer2.Append(";");
+    }
+
+    /// <summary>
     /// The C# writer's calls on the source writer. Write puts a token on the current line (the
     /// C++ writers' Write ends the line); after an opening brace or a constructor's parameter list,
     /// Append() starts the indented lines of the body or of the ": base(...)" clause, and Indent()

@@ -253,6 +253,24 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
+    /// Writes a simple name: a parameter or local by its name, a member of the enclosing type by
+    /// its field name, a type by its class name.
+    /// </summary>
+    public override void Visit(TypeArgument node, object options)
+    {
+        Writer2.Write(NameFormatting.Format<DeferredMember>(Style, node.Argument));
+    }
+
+    /// <summary>
+    /// Writes an expression statement on a line of its own.
+    /// </summary>
+    public override void Visit(ReferenceNode2 node, object options)
+    {
+        EmitOptional<CallableSymbol>(node.TargetRef, null);
+        Writer2.WriteLine(";");
+    }
+
+    /// <summary>
     /// Writes what opens the braces of a try statement placed in a block of its own. For a finally
     /// body (C++ has none) that is a guard holding the body in a lambda, which runs it when the
     /// braces are left, normally or by an exception.

@@ -280,8 +280,8 @@ public class GeneratorTests
 
         string cpp = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Item.cpp")).Replace("\r\n", "\n");
         string cs = File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Item.cs")).Replace("\r\n", "\n");
-        Assert.Contains("::Next() noexcept\n\n{\n  return", cpp);
-        Assert.Contains("    public Item Next()\n    {\n", cs);
+        Assert.Contains("\nPtr<Item> Item::Next() noexcept\n{\n  return next;\n}\n", cpp);
+        Assert.Contains("\n    public Item Next()\n    {\n      return next;\n    }\n", cs);
         Directory.Delete(dir, true);
     }
 
