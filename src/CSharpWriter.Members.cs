@@ -51,7 +51,7 @@ internal sealed partial class CSharpWriter
 
     /// <summary>
     /// The C# writer's calls on the source writer. Write puts a token on the current line (the
-    /// C++ writers' Write ends the line); after an opening brace or a constructor's parameter list,
+    /// C++ header writers' Write ends the line); after an opening brace or a constructor's parameter list,
     /// Append() starts the indented lines of the body or of the ": base(...)" clause, and Indent()
     /// ends them again before the closing brace.
     /// </summary>
