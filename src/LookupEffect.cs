@@ -1,4 +1,4 @@
-internal sealed class LookupEffect : ChannelEffectBase
+internal sealed partial class LookupEffect : ChannelEffectBase
 {
 	private readonly INumber colorGradient;
 

@@ -43,6 +43,28 @@ internal sealed partial class MapController
     /// <summary>Whether the last update step reported a change.</summary>
     private bool wasChanged;
 
+    /// <summary>
+    /// A controller over the tile <paramref name="scene"/>; the other parts are handed in as they are (surface
+    /// and overlay may be null). It starts with no layers and no behaviours.
+    /// </summary>
+    public MapController(TerrainTile scene, DatasetFileCache surface, ResourceTracker pageRegistry, RenderBatch overlay, FeatureSampler clock, IPointEvaluator input, IDrawSession drawSession)
+    {
+        this.scene = scene;
+        this.surface = surface;
+        this.pageRegistry = pageRegistry;
+        this.overlay = overlay;
+        this.clock = clock;
+        this.input = input;
+        this.drawSession = drawSession;
+        layers = new ArrayList<ISceneNode>(12);
+        layerLock = new ThreadLock();
+        pendingSaves = new Deque<ISceneNode>(12);
+        behaviors = new ArrayList<MapBehavior>(12);
+        behaviorLock = new ThreadLock();
+        indexByName = new ConfigHashMap<string, int>(12);
+        indexByKey = new ConfigHashMap<string, int>(12);
+    }
+
     DatasetFileCache IDocumentSession.Callback => Surface;
 
     IReadOnlyArray<ISceneNode> IDocumentSession.Children => Layers;

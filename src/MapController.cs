@@ -191,7 +191,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
 
         // Inserting at the priority position keeps the list sorted ascending by priority; update,
         // hit test and release all rely on this order.
-        layers.SetAt(FindInsertIndex(node, (IReadOnlyList<ISceneNode>)layers), node);
+        layers.Insert(FindInsertIndex(node, (IReadOnlyList<ISceneNode>)layers), node);
         node.Attach(this);
         behaviorLock.Enter();
         try

@@ -46,4 +46,22 @@ internal sealed partial class ParticleBuffer
 
     /// <summary>The particles the worker updates per step: every active one.</summary>
     public int PendingCount => activeCount;
+
+    /// <summary>
+    /// A ring of <paramref name="capacity"/> particles, stepped <paramref name="stepDuration"/> at a time by the
+    /// effect chain <paramref name="writer"/>. The buffer owns the position and age channels; the effects add theirs.
+    /// </summary>
+    public ParticleBuffer(int capacity, double stepDuration, IVectorMath writer)
+    {
+        this.capacity = capacity;
+        this.stepDuration = stepDuration;
+        this.writer = writer;
+        mesh = new Mesh(capacity);
+        mesh.Require(VertexAttribute.Position);
+        mesh.Require(ageAttribute);
+        times = new double[capacity << 1];
+        monitor = new ThreadLock();
+        writer.SetTimeStep((float)stepDuration);
+        writer.Bind(mesh);
+    }
 }

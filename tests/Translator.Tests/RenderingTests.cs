@@ -208,4 +208,43 @@ public class RenderingTests
         roughness.ResetToDefault();
         Assert.True(roughness.IsDefault());
     }
+
+    [Fact]
+    public void ParticleBuffer_StepsItsRingThroughTheLookupCurvesWrappingPastTheEnd()
+    {
+        IVectorLike size = CurveBase.Create(Kind.Linear).Add(1).Add(3);
+        ParticleBuffer buffer = new ParticleBuffer(4, 0.25, new LookupEffect(null, size, null));
+        float[] age = buffer.Layout.GetFloats(ParticleBuffer.AgeChannel), sizes = buffer.Layout.GetFloats(ParticleBuffer.SizeChannel);
+        for (int i = 0; i < 4; i++)
+        {
+            age[2 * i] = 0.5f;
+            age[2 * i + 1] = 1f;
+        }
+        // Two particles from slot 3 wrap to slot 0; half their life gives the curve's middle.
+        buffer.WriteWrapped(3, 2);
+        Assert.Equal(new[] { 2f, 0f, 0f, 2f }, sizes);
+        Assert.Null(buffer.Layout.GetInts(ParticleBuffer.ColorChannel));
+        Assert.False(buffer.Contains(0.5f));
+        Assert.Equal(0.5, buffer.Elapsed);
+        buffer.Dispose();
+    }
+
+    [Fact]
+    public void MapController_UpdateStepReportsChangedNodesAndRemovesGroupsWithTheirChildren()
+    {
+        MapController map = new MapController(null, null, null, null, null, null, null);
+        GroupNode group = new GroupNode(), child = new GroupNode();
+        group.Load(child);
+        map.Load(group);
+        // Attaching the group loads its child into the map as well.
+        Assert.Equal(2, map.Layers.Length);
+        Assert.False(map.Contains(0.1f));
+        child.NotifyChanged();
+        Assert.True(map.Contains(0.1f));
+        Assert.False(map.Contains(0.1f));
+        Assert.Equal(-1, map.IndexOfName("ground"));
+        map.Save(group);
+        Assert.Equal(0, map.Layers.Length);
+        map.Dispose();
+    }
 }
