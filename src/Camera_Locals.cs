@@ -289,7 +289,7 @@ internal abstract class ProjectionBase3 : ObservableBase, IScalar2, ConfigBase, 
 		hashCode = HashCodeCombiner.MixObject(this, 0);
 	}
 }
-internal sealed class ImageProjection : ProjectionBase3
+internal sealed partial class ImageProjection : ProjectionBase3
 {
 	private double left;
 
@@ -695,7 +695,7 @@ internal sealed class FaceTarget : DisposableBase
 		this.faceIndex = faceIndex;
 	}
 }
-internal sealed class AtmosphereProjection : ProjectionBase3
+internal sealed partial class AtmosphereProjection : ProjectionBase3
 {
 	private long groundColor;
 
@@ -864,7 +864,7 @@ internal sealed class AtmosphereProjection : ProjectionBase3
 		return PackedColor.SetAlphaBits(65535, PackedColor.Scale(color, 1.0 / zoom));
 	}
 }
-internal sealed class OffsetProjection : ProjectionBase3
+internal sealed partial class OffsetProjection : ProjectionBase3
 {
 	private bool flipped;
 

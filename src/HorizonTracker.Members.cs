@@ -1,5 +1,13 @@
 internal sealed partial class HorizonTracker
 {
+    /// <summary>A tracker with its own distance query, distance field and ray intersector, attached with it.</summary>
+    public HorizonTracker()
+    {
+        distanceQuery = new MinDistanceQuery();
+        distanceField = new DistanceField();
+        intersector = new RayIntersector();
+    }
+
     Bounds3 ICalculator.Bounds => Horizon;
 
     /// <summary>A capped model's horizon is the sphere around its body.</summary>

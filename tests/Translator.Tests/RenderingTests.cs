@@ -247,4 +247,22 @@ public class RenderingTests
         Assert.Equal(0, map.Layers.Length);
         map.Dispose();
     }
+
+    [Fact]
+    public void AtmosphereProjection_ShowsTheSunOnItsSkyAndTurnsWithAnOffset()
+    {
+        long blue = PackedColor.FromBytes(0, 0, 255), white = PackedColor.FromBytes(255, 255, 255);
+        AtmosphereProjection sky = new AtmosphereProjection();
+        sky.SkyColor = sky.SunSkyColor = blue;
+        sky.SunColor = white;
+        sky.SunGlow = 4;
+        OffsetProjection turned = new OffsetProjection(sky);
+        // The sun 30 degrees up at azimuth 90: the inner sky keeps it at 0 and the offset turns it.
+        turned.Configure(30, 90, 1);
+        turned.Snapshot();
+        Assert.Equal((30.0, 90.0), (turned.Left, turned.Top));
+        Assert.Equal(white, turned.SamplePixel(30.1, 90));
+        Assert.Equal(blue, turned.SamplePixel(60, -90));
+        Assert.Equal(white, sky.SamplePixel(30.1, 0));
+    }
 }
