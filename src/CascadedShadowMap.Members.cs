@@ -35,6 +35,24 @@ internal sealed partial class CascadedShadowMap
 /// <summary>The names the terrain view uses for the shadow map's settings.</summary>
 internal sealed partial class CascadedShadowMap
 {
+    /// <summary>
+    /// Three cascades of <paramref name="resolution"/> texels a side; neighbouring cascades blend over
+    /// <paramref name="overlap"/> of the smaller slice. The casters are gathered into the first cascade's vertex set.
+    /// </summary>
+    public CascadedShadowMap(int resolution, double overlap)
+    {
+        this.resolution = resolution;
+        this.overlap = overlap;
+        cascades = new ShadowCascade[] { new ShadowCascade(0), new ShadowCascade(1), new ShadowCascade(2) };
+        marks = new MeshMarks();
+        vertexUpdater = new VertexUpdater(cascades[0].lightData);
+        firstSplit = new RollingAverage();
+        secondSplit = new RollingAverage();
+        thirdSplit = new RollingAverage();
+        lastSplit = new RollingAverage();
+        cullRange = Interval.Empty;
+    }
+
     public int Count => CascadeCount;
 
     /// <summary>The padding around shadow casters (ShadowBias).</summary>

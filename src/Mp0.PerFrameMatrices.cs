@@ -1,7 +1,7 @@
 /// <summary>
 /// One cascade of the shadow map: its light-space matrices and the depth interval it covers.
 /// </summary>
-internal sealed class ShadowCascade
+internal sealed partial class ShadowCascade
 {
     internal readonly ProximityCollector shadowTexture;
 

@@ -149,7 +149,8 @@ internal sealed partial class TerrainView
     private int cameraRevision;
     private int boundsVersion;
 
-    public TerrainView(TerrainTile tile, IRenderContext renderer)
+    /// <summary>A view of the tile; its shadow map has cascades of the given resolution blending over the given overlap.</summary>
+    public TerrainView(TerrainTile tile, IRenderContext renderer, int shadowResolution, double shadowOverlap)
     {
         this.tile     = tile;
         this.renderer = renderer;
@@ -175,7 +176,7 @@ internal sealed partial class TerrainView
         this.attachmentSearch = new ObjectCuller();
         this.distanceLimiter  = new DistanceLimiter();
         this.primitiveBatch   = new GeometryCache();
-        this.shadowCascades   = new CascadedShadowMap();
+        this.shadowCascades   = new CascadedShadowMap(shadowResolution, shadowOverlap);
         this.tileSearch       = new Triangulator2();
         this.indexGenerator   = new IndexBuffer2();
         this.layerNodes       = new ConfigHashMap<TerrainLayer2, DrawCommand>(16);
@@ -202,6 +203,53 @@ internal sealed partial class TerrainView
         {
             this.attachmentQuery = new SectorPlanter();
             this.attachmentQuery.TryAttach(source);
+        }
+    }
+
+    /// <summary>Whether the terrain and its objects cast shadows.</summary>
+    public bool ShadowsEnabled
+    {
+        get { return this.shadowsEnabled; }
+        set { this.shadowsEnabled = value; }
+    }
+
+    /// <summary>How far the shadow cascades reach; 0 or less takes half the ground's radius instead.</summary>
+    public double ShadowDistance
+    {
+        set { this.shadowDistance = value; }
+    }
+
+    /// <summary>The distance at which the light stands overhead; the light sinks as the shadow distance falls below it.</summary>
+    public double ShadowFalloff
+    {
+        set { this.shadowFalloff = value; }
+    }
+
+    /// <summary>Without a shadow distance, the light's elevation is atan of this over six ground radii.</summary>
+    public double ShadowScale
+    {
+        set { this.shadowScale = value; }
+    }
+
+    /// <summary>A positive value replaces the range the lighting reaches.</summary>
+    public double ShadowRange
+    {
+        set { this.shadowRange = value; }
+    }
+
+    /// <summary>Where the shadow cascades start.</summary>
+    public double ShadowNear
+    {
+        set { this.shadowNear = value; }
+    }
+
+    /// <summary>The least and greatest displacement of the terrain's surface.</summary>
+    public Vector2f DisplacementRange
+    {
+        set
+        {
+            this.displacementMin = value.X;
+            this.displacementMax = value.Y;
         }
     }
 

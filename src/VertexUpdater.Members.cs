@@ -2,6 +2,12 @@ using System;
 
 internal sealed partial class VertexUpdater
 {
+    /// <summary>An updater that builds its caster volumes into <paramref name="mesher"/>.</summary>
+    public VertexUpdater(MarchingTetrahedra mesher) : this()
+    {
+        this.mesher = mesher;
+    }
+
     ViewFrame IHasPrimary.Primary
     {
         get { return this.ViewSource; }

@@ -265,4 +265,34 @@ public class RenderingTests
         Assert.Equal(blue, turned.SamplePixel(60, -90));
         Assert.Equal(white, sky.SamplePixel(30.1, 0));
     }
+
+    [Fact]
+    public void CascadedShadowMap_SplitsTheCastersDepthIntoThreeOverlappingFittedCascades()
+    {
+        CascadedShadowMap shadows = new CascadedShadowMap(1024, 0.5);
+        shadows.Target = new ViewFrame { AxisX = new Vector3(0, 0, 1) };
+        shadows.ProjectionInfo = new CameraSettings { EffectiveFov = 60 };
+        shadows.LightDirection = new Vector3(0, -1, 0);
+        shadows.Range = Interval.Create(1, 100);
+        // One slab of casters from 1 to 100 ahead of the view, gathered by the visitor.
+        Vector3[] c = new Vector3[8];
+        for (int i = 0; i < 8; i++)
+        {
+            c[i] = new Vector3((i & 1) != 0 ? 10 : -10, (i & 2) != 0 ? 1 : -1, (i & 4) != 0 ? 100 : 1);
+        }
+        VisitorAction casters = (cursor, mesher) => mesher.AddCube(c[0], c[1], c[2], c[3], c[4], c[5], c[6], c[7]);
+        // The splits are averaged over the last 100 ms: a second frame after that stands alone.
+        shadows.Update(casters);
+        System.Threading.Thread.Sleep(150);
+        shadows.Update(casters);
+        Assert.Equal((3, 2), (shadows.Count, shadows.GetCascade(2).Index));
+        // IsValid tells of an empty cascade: the far one holds most of the casters.
+        Assert.False(shadows.GetCascade(2).IsValid);
+        Assert.True(shadows.GetCascade(2).MaxDepth > 0);
+        Assert.Equal(1.0, shadows.RangeOf(0).Min, 6);
+        Assert.True(shadows.RangeOf(0).Min < shadows.RangeOf(1).Min && shadows.RangeOf(1).Min < shadows.RangeOf(2).Min);
+        // Neighbouring cascades overlap, and the last one ends where the casters do.
+        Assert.True(shadows.RangeOf(0).Max > shadows.RangeOf(1).Min && shadows.RangeOf(1).Max > shadows.RangeOf(2).Min);
+        Assert.Equal(100.0, shadows.RangeOf(2).Max, 6);
+    }
 }
