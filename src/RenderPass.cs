@@ -2,7 +2,7 @@
 /// Scene pass that optionally renders cascaded shadows and draws into intermediate targets
 /// composited to the screen by a post filter.
 /// </summary>
-internal sealed class RenderPass : RenderPassBase
+internal sealed partial class RenderPass : RenderPassBase
 {
     private int pendingCascade;
 
