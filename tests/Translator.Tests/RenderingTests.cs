@@ -331,7 +331,7 @@ public class RenderingTests
         StandInDevice device = Device();
         Assert.Equal(new Size2(64, 32), device.Size);
         Assert.IsType<BadStateException>(Assert.ThrowsAny<System.Exception>(() => GraphicsResource.Registry).GetBaseException());
-        RenderPass pass = new RenderPass();
+        RenderPass pass = new RenderPass((BlendMode3)0);
         pass.Begin(device.Context);
         Assert.Same(device, pass.Device);
         Assert.Same(device.Cache, pass.RenderTarget);
@@ -535,5 +535,92 @@ public class RenderingTests
         StandInRenderSession scaled = (StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.Scaled));
         Assert.True(scaled.Contains(1));
         Assert.False(((StandInRenderSession)device.CreateRenderer(new RendererTechnique(Direction3.None))).Contains(1));
+    }
+
+    [Fact]
+    public void ParticleBuffer_StepsItsRingThroughTheLookupCurvesWrappingPastTheEnd()
+    {
+        IVectorLike size = CurveBase.Create(Kind.Linear).Add(1).Add(3);
+        ParticleBuffer buffer = new ParticleBuffer(4, 0.25, new LookupEffect(null, size, null));
+        float[] age = buffer.Layout.GetFloats(ParticleBuffer.AgeChannel), sizes = buffer.Layout.GetFloats(ParticleBuffer.SizeChannel);
+        for (int i = 0; i < 4; i++)
+        {
+            age[2 * i] = 0.5f;
+            age[2 * i + 1] = 1f;
+        }
+        // Two particles from slot 3 wrap to slot 0; half their life gives the curve's middle.
+        buffer.WriteWrapped(3, 2);
+        Assert.Equal(new[] { 2f, 0f, 0f, 2f }, sizes);
+        Assert.Null(buffer.Layout.GetInts(ParticleBuffer.ColorChannel));
+        Assert.False(buffer.Contains(0.5f));
+        Assert.Equal(0.5, buffer.Elapsed);
+        buffer.Dispose();
+    }
+
+    [Fact]
+    public void MapController_UpdateStepReportsChangedNodesAndRemovesGroupsWithTheirChildren()
+    {
+        MapController map = new MapController(null, null, null, null, null, null, null);
+        GroupNode group = new GroupNode(), child = new GroupNode();
+        group.Load(child);
+        map.Load(group);
+        // Attaching the group loads its child into the map as well.
+        Assert.Equal(2, map.Layers.Length);
+        Assert.False(map.Contains(0.1f));
+        child.NotifyChanged();
+        Assert.True(map.Contains(0.1f));
+        Assert.False(map.Contains(0.1f));
+        Assert.Equal(-1, map.IndexOfName("ground"));
+        map.Save(group);
+        Assert.Equal(0, map.Layers.Length);
+        map.Dispose();
+    }
+
+    [Fact]
+    public void AtmosphereProjection_ShowsTheSunOnItsSkyAndTurnsWithAnOffset()
+    {
+        long blue = PackedColor.FromBytes(0, 0, 255), white = PackedColor.FromBytes(255, 255, 255);
+        AtmosphereProjection sky = new AtmosphereProjection();
+        sky.SkyColor = sky.SunSkyColor = blue;
+        sky.SunColor = white;
+        sky.SunGlow = 4;
+        OffsetProjection turned = new OffsetProjection(sky);
+        // The sun 30 degrees up at azimuth 90: the inner sky keeps it at 0 and the offset turns it.
+        turned.Configure(30, 90, 1);
+        turned.Snapshot();
+        Assert.Equal((30.0, 90.0), (turned.Left, turned.Top));
+        Assert.Equal(white, turned.SamplePixel(30.1, 90));
+        Assert.Equal(blue, turned.SamplePixel(60, -90));
+        Assert.Equal(white, sky.SamplePixel(30.1, 0));
+    }
+
+    [Fact]
+    public void CascadedShadowMap_SplitsTheCastersDepthIntoThreeOverlappingFittedCascades()
+    {
+        CascadedShadowMap shadows = new CascadedShadowMap(1024, 0.5);
+        shadows.Target = new ViewFrame { AxisX = new Vector3(0, 0, 1) };
+        shadows.ProjectionInfo = new CameraSettings { EffectiveFov = 60 };
+        shadows.LightDirection = new Vector3(0, -1, 0);
+        shadows.Range = Interval.Create(1, 100);
+        // One slab of casters from 1 to 100 ahead of the view, gathered by the visitor.
+        Vector3[] c = new Vector3[8];
+        for (int i = 0; i < 8; i++)
+        {
+            c[i] = new Vector3((i & 1) != 0 ? 10 : -10, (i & 2) != 0 ? 1 : -1, (i & 4) != 0 ? 100 : 1);
+        }
+        VisitorAction casters = (cursor, mesher) => mesher.AddCube(c[0], c[1], c[2], c[3], c[4], c[5], c[6], c[7]);
+        // The splits are averaged over the last 100 ms: a second frame after that stands alone.
+        shadows.Update(casters);
+        System.Threading.Thread.Sleep(150);
+        shadows.Update(casters);
+        Assert.Equal((3, 2), (shadows.Count, shadows.GetCascade(2).Index));
+        // IsValid tells of an empty cascade: the far one holds most of the casters.
+        Assert.False(shadows.GetCascade(2).IsValid);
+        Assert.True(shadows.GetCascade(2).MaxDepth > 0);
+        Assert.Equal(1.0, shadows.RangeOf(0).Min, 6);
+        Assert.True(shadows.RangeOf(0).Min < shadows.RangeOf(1).Min && shadows.RangeOf(1).Min < shadows.RangeOf(2).Min);
+        // Neighbouring cascades overlap, and the last one ends where the casters do.
+        Assert.True(shadows.RangeOf(0).Max > shadows.RangeOf(1).Min && shadows.RangeOf(1).Max > shadows.RangeOf(2).Min);
+        Assert.Equal(100.0, shadows.RangeOf(2).Max, 6);
     }
 }
