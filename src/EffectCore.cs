@@ -80,6 +80,28 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     }
 
     /// <summary>
+    /// Adds the shaders of a pass, each given as "STAGE | Name | Module", for example
+    /// "PS | Sky.PS_Map | Tinman"; null entries are skipped. <paramref name="source"/> names the caller in errors.
+    /// </summary>
+    public void AddShaders(string source, int pass, params string[] shaders)
+    {
+        foreach (string shader in shaders)
+        {
+            if (shader == null)
+            {
+                continue;
+            }
+            string[] parts = shader.Split('|');
+            int stage;
+            if (parts.Length != 3 || (stage = ParseStage(parts[0])) < 0)
+            {
+                throw GraphicsException.Create(source, "Malformed shader declaration: " + shader);
+            }
+            AddShader(pass, stage, FilePath.mtf(parts[2].Trim()).apuo(parts[1].Trim()));
+        }
+    }
+
+    /// <summary>
     /// Puts the shader at <paramref name="path"/> into stage <paramref name="type"/> of shader set
     /// <paramref name="set"/>. Sets that name the same file for a stage share one shader.
     /// </summary>

@@ -33,20 +33,7 @@ internal sealed class EffectInstance<T0> : ILogSink where T0 : GraphicsObject2
     /// </summary>
     public void AddShaders(int pass, string shader1 = null, string shader2 = null, string shader3 = null, string shader4 = null, string shader5 = null)
     {
-        foreach (string shader in new[] { shader1, shader2, shader3, shader4, shader5 })
-        {
-            if (shader == null)
-            {
-                continue;
-            }
-            string[] parts = shader.Split('|');
-            int stage;
-            if (parts.Length != 3 || (stage = EffectCore<T0>.ParseStage(parts[0])) < 0)
-            {
-                throw GraphicsException.Create("GLEffect.AddShaders", "Malformed shader declaration: " + shader);
-            }
-            effect.AddShader(pass, stage, FilePath.mtf(parts[2].Trim()).apuo(parts[1].Trim()));
-        }
+        effect.AddShaders("GLEffect.AddShaders", pass, shader1, shader2, shader3, shader4, shader5);
     }
 
     public void AddDefine(string name, bool value = false)

@@ -217,20 +217,7 @@ internal sealed class StandInShaderSink<T0> : ILogSink where T0 : GraphicsObject
     /// <summary>Each shader is "STAGE | Name | Module"; null entries are skipped.</summary>
     public void AddShaders(int pass, string shader1 = null, string shader2 = null, string shader3 = null, string shader4 = null, string shader5 = null)
     {
-        foreach (string shader in new[] { shader1, shader2, shader3, shader4, shader5 })
-        {
-            if (shader == null)
-            {
-                continue;
-            }
-            string[] parts = shader.Split('|');
-            int stage;
-            if (parts.Length != 3 || (stage = EffectCore<T0>.ParseStage(parts[0])) < 0)
-            {
-                throw GraphicsException.Create("StandInEffect.AddShaders", "Malformed shader declaration: " + shader);
-            }
-            effect.AddShader(pass, stage, FilePath.mtf(parts[2].Trim()).apuo(parts[1].Trim()));
-        }
+        effect.AddShaders("StandInEffect.AddShaders", pass, shader1, shader2, shader3, shader4, shader5);
     }
 
     public void AddDefine(string name, bool value = false) => effect.Defines[name] = value;

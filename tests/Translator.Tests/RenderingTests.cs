@@ -487,6 +487,10 @@ public class RenderingTests
         Assert.Equal(4, cube.Size);
         for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
             Assert.Equal(4, cube.GetFace(face).Width);
+        LightingState lighting = new LightingState();
+        renderer.ApplyParameters(lighting);
+        // The cube is made with levels 0, the full chain: edge 4 has levels 0 to 2.
+        Assert.Equal(2f, lighting.EnvironmentLevels.X);
     }
 
     [Fact]
@@ -510,21 +514,6 @@ public class RenderingTests
         // Edge 4 with the full chain (levels 0): 16 + 4 + 1 texels a face, four bytes each.
         IRasterNode cube = device.CreateCubeTexture(4, PixelFormat.Rgba8, 0, true);
         Assert.Equal(6 * 21 * 4, ArrayUtil.SizeOf(cube));
-    }
-
-    [Fact]
-    public void EnvironmentMapRenderer_GivesTheLightingTheTopLevelOfItsFullChainCube()
-    {
-        RuntimeTests.EnsureTaskPool();
-        StandInDevice device = Device();
-        EnvironmentMapRenderer renderer = (EnvironmentMapRenderer)device.Cache.GetOrCreate(new AtmosphereProjection());
-        renderer.SampleCount = 4;
-        Assert.True(System.Threading.SpinWait.SpinUntil(() => renderer.Contains(0f), 20000));
-        renderer.Run();
-        LightingState lighting = new LightingState();
-        renderer.ApplyParameters(lighting);
-        // The cube is made with levels 0, the full chain: edge 4 has levels 0 to 2.
-        Assert.Equal(2f, lighting.EnvironmentLevels.X);
     }
 
     [Fact]
