@@ -29,8 +29,9 @@ internal partial struct Edge : IEquatable<Edge>
 
     public Edge Add(Edge e) => new Edge(X + e.X, Y + e.Y, Z + e.Z);
     public Edge Subtract(Edge e) => new Edge(X - e.X, Y - e.Y, Z - e.Z);
-    public Edge Scale(int s) => new Edge(X * s, Y * s, Z * s);
-    public Edge ScaledBy(int s) => Scale(s);
+    /// <summary>From cube units to the samples of a layer: each coordinate shifted right by shift (LayerSet.ToShift).</summary>
+    public Edge Scale(int shift) => ShiftRight(shift);
+    public Edge ScaledBy(int s) => new Edge(X * s, Y * s, Z * s);
     public Edge ShiftLeft(int bits) => new Edge(X << bits, Y << bits, Z << bits);
     public Edge ShiftRight(int bits) => new Edge(X >> bits, Y >> bits, Z >> bits);
 

@@ -37,7 +37,8 @@ internal abstract partial class MeshBase
 
     private IVector pendingGeometry;
 
-    private int vertexCount;
+    /// <summary>The active vertices of the mesh; RefreshScale steers it towards Resolution.</summary>
+    protected int vertexCount;
 
     private int resolution;
 
@@ -108,6 +109,31 @@ internal abstract partial class MeshBase
     private bool diverged;
 
     private bool forceRefresh;
+
+    protected MeshBase()
+    {
+        this.sync = new ThreadLock();
+        this.qualityFilter = new RollingAverage();
+        // Faces the base mesh has no root for keep -1.
+        this.faceRoots = new int[30];
+        ArrayUtil.Fill(this.faceRoots, -1, -1);
+    }
+
+    /// <summary>
+    /// Binds the mesh to the buffer that holds its slots, the canvas it samples and the model that
+    /// places the samples; until released, the mesh hears the canvas' region changes.
+    /// </summary>
+    protected void Bind(MeshBuffer context, ILayerCanvas canvas, IMathModel model)
+    {
+        this.context = context;
+        this.canvas = canvas;
+        this.model = model;
+        // The face edge in samples: 2^30 cube units shifted down to the canvas.
+        this.faceSize = 1 << (30 - LayerSet.ToShift(canvas.Count));
+        // One flag per 256 vertex slots (MarkTileDirty).
+        this.dirtyTiles = new bool[(context.FaceCapacity + 255) >> 8];
+        canvas.Items3.Add(this);
+    }
 
     /// <summary>Builds the base mesh; false when it can't be built yet.</summary>
     internal abstract bool TryInitialize();

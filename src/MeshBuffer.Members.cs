@@ -115,6 +115,105 @@ internal sealed partial class MeshBuffer
 
     private bool mLruEnabled;
 
+    /// <summary>
+    /// A buffer of <paramref name="capacity"/> face slots. The streams may be null; the vertex
+    /// table is the face allocator itself, since the vertex stream holds one record per face slot.
+    /// </summary>
+    public MeshBuffer(int capacity, IContext options, Triangulator3 pool, Mesh materials, IWorkBuilder<CommandQueue, CommandQueue> executor, IIndexedWriter vertexStream = null, IBufferedCounter indexStream = null)
+    {
+        mFaceAllocator = new FaceAllocator(capacity);
+        mVertexTable = mFaceAllocator;
+        // Links, children and the two parent links start empty (-1), so a fresh slot has no parent.
+        mFaceLinks = NewSlots(capacity * 4, -1);
+        mFaceNeighbours = NewSlots(capacity * 4, -1);
+        mFaceStates = NewSlots(capacity * 4, -1);
+        for (int i = 3; i < mFaceStates.Length; i += 4)
+        {
+            mFaceStates[i] = 0;
+        }
+        mFaceTypes = new int[capacity];
+        mFaceFlags = new int[capacity];
+        mVertexIndices = new int[0];
+        mFaceWrites = new int[0];
+        // One budget of command words (see RefreshBudget).
+        mCommands = new CommandBuffer(32768);
+        mBudget = 32768;
+        mUpdateLock = new ThreadLock();
+        mCommandLock = new ThreadLock();
+        mNodes = new NodeTreeBase[0];
+        mNodeRegistry = new ArrayList<MeshBase>();
+        mChangedVertices = new Deque<int>();
+        mReleasedFaces = new Deque<int>();
+        mQueueTasks = new Deque<TaskItemResult<CommandQueue>>();
+        // FlushPending keeps up to 32 queue tasks in flight.
+        mQueuePool = new SimplePool<CommandQueue>(DefaultPoolPolicy<CommandQueue>.Instance, 32);
+        mQueue = new Deque<MeshBase>();
+        mPendingMeshes = new Deque<MeshBase>();
+        mActiveMeshes = new ArrayList<MeshBase>();
+        mChanged = new ArrayList<MeshBase>();
+        mExecutor = executor;
+        mOptions = options;
+        mPool = pool;
+        mMaterials = materials;
+        mVertexStream = vertexStream;
+        mIndexStream = indexStream;
+    }
+
+    private static int[] NewSlots(int length, int value)
+    {
+        int[] slots = new int[length];
+        ArrayUtil.Fill(slots, value, -1);
+        return slots;
+    }
+
+    /// <summary>
+    /// Adds a tree to the buffer and its refinement queue; the counterpart of RemoveVertex. The
+    /// node array is replaced, as there, so enumerations of the old array are not disturbed.
+    /// </summary>
+    internal void Attach(NodeTreeBase tree)
+    {
+        mCommandLock.Enter();
+        try
+        {
+            NodeTreeBase[] nodes = mNodes;
+            int index = ArrayUtil2<NodeTreeBase>.IndexOf(null, nodes, null);
+            mNodes = new NodeTreeBase[index < 0 ? nodes.Length + 1 : nodes.Length];
+            ArrayUtil2<NodeTreeBase>.Copy(nodes, 0, mNodes, 0, nodes.Length);
+            if (index < 0)
+            {
+                index = nodes.Length;
+            }
+            mNodes[index] = tree;
+            tree.BufferIndex = index;
+            mNodeRegistry.Add(tree);
+            tree.QueueIndex = mQueue.Length;
+            mQueue.Enqueue(tree);
+            mCommandLock.PulseAll();
+        }
+        finally
+        {
+            mCommandLock.Exit();
+        }
+    }
+
+    /// <summary>Two parent links, a spare link and the state word per face slot; a tree's edge links.</summary>
+    internal int[] FaceStates
+    {
+        get { return mFaceStates; }
+    }
+
+    /// <summary>Four children per face slot; a tree's edge children.</summary>
+    internal int[] FaceNeighbours
+    {
+        get { return mFaceNeighbours; }
+    }
+
+    /// <summary>The face slots the buffer can hand out.</summary>
+    internal int FaceCapacity
+    {
+        get { return mFaceTypes.Length; }
+    }
+
     /// <summary>The lock that guards the command state and the refinement queue.</summary>
     public ThreadLock Sync
     {

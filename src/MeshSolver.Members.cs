@@ -65,4 +65,27 @@ internal abstract partial class MeshSolver
     private double horizonScale;
 
     private bool flipNormals;
+
+    /// <summary>
+    /// Binds the per-vertex data to the buffer's vertex slots: positions and radii are the
+    /// buffer mesh's Position and Radius channels, which the refiners read; the cube coordinates
+    /// (in 2^30 cube units, scaled down by levelShift for the model) and the areas are the solver's.
+    /// </summary>
+    protected void BindVertices(int capacity, Mesh mesh, int levelShift)
+    {
+        this.positions = (DoubleVec3)(mesh.FindAttribute(VertexAttribute.Position) ?? mesh.AddAttribute(VertexAttribute.Position));
+        this.vertexRadii = ((FloatScalar)(mesh.FindAttribute(VertexAttribute.Radius) ?? mesh.AddAttribute(VertexAttribute.Radius))).Data;
+        this.coordinates = new IntVec3(capacity);
+        this.cubeCoords = this.coordinates.Data;
+        this.vertexAreas = new float[capacity * 2];
+        this.cubeScale = 1.0 / (1 << levelShift);
+        // As the normal rasters do: normals flip when the model's axis is not up.
+        this.flipNormals = this.model.Axis != Axis.Up;
+    }
+
+    /// <summary>Three cube coordinates per vertex; the tree's vertex coordinates.</summary>
+    protected int[] CubeCoords
+    {
+        get { return this.cubeCoords; }
+    }
 }

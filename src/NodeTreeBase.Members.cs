@@ -2,8 +2,8 @@ using System;
 
 internal abstract partial class NodeTreeBase
 {
-    /// <summary>The buffer that owns the edge slots of this tree.</summary>
-    private MeshBuffer pool;
+    /// <summary>The buffer that owns the edge slots of this tree: the mesh's context.</summary>
+    private MeshBuffer pool => Context;
 
     /// <summary>Four links per edge slot; entry 3 holds the state bits.</summary>
     protected int[] edgeLinks;
@@ -11,8 +11,8 @@ internal abstract partial class NodeTreeBase
     /// <summary>Four children per edge slot.</summary>
     protected int[] edgeChildren;
 
-    /// <summary>Three cube coordinates per vertex.</summary>
-    private int[] vertexCoords;
+    /// <summary>Three cube coordinates per vertex: the solver's cube coordinates.</summary>
+    private int[] vertexCoords => CubeCoords;
 
     private int[] vertexAttributes;
 
@@ -38,13 +38,37 @@ internal abstract partial class NodeTreeBase
 
     private int constraintTag;
 
-    private int visitCount;
+    // The pass counters are the mesh's, which UpdateQuality clears before each pass and reads
+    // after it: visited nodes are tested, fixed ones skipped, (de)activations failed; the active
+    // nodes are the vertex count.
+    private ref int visitCount => ref this.testedCount;
 
-    private int fixedCount;
+    private ref int fixedCount => ref this.skippedCount;
 
-    private int activeCount;
+    private ref int activeCount => ref this.vertexCount;
 
-    private int activationCount;
+    private ref int activationCount => ref this.failedCount;
+
+    /// <summary>
+    /// Binds the tree to its buffer (edge links and children are the buffer's face states and
+    /// neighbours), the canvas it samples and the model, and queues it for refinement; the limiter
+    /// decides each split, down to maxLevel, which is also the depth of a pass.
+    /// </summary>
+    internal void Attach(MeshBuffer buffer, ILayerCanvas canvas, IMathModel model, ILevelLimiter limiter, int maxLevel)
+    {
+        Bind(buffer, canvas, model);
+        levelShift = LayerSet.ToShift(canvas.Count);
+        BindVertices(buffer.FaceCapacity, buffer.Materials, levelShift);
+        edgeLinks = buffer.FaceStates;
+        edgeChildren = buffer.FaceNeighbours;
+        sampleBuilder = new Integrator(model, canvas.Layer3);
+        levelLimiter = limiter;
+        this.maxLevel = maxLevel;
+        maxDepth = maxLevel;
+        // Only the radius channel (bit 32 of ComputeSeamMask) is bound.
+        seamSeed = 32;
+        buffer.Attach(this);
+    }
 
     /// <summary>The cube table the base mesh is built from.</summary>
     protected abstract CubeTable CreateStateSet();
