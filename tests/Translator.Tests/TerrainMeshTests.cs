@@ -191,4 +191,39 @@ public class TerrainMeshTests
         ArrayList<int> triangles = new Triangulator3().Decode(buffer);
         Assert.Equal(new[] { 0, 1, 2, 1, 3, 2 }, System.Linq.Enumerable.Take(triangles.Items, triangles.Count));
     }
+
+    private sealed class SplitEverywhere : ILevelLimiter
+    {
+        public bool CanRefine(int vertex, int root, int parent, int maxLevel) => true;
+    }
+
+    [Fact]
+    public void MeshTree_AttachedToABuffer_RefinesARootIntoAMidpointAndReleasesIt()
+    {
+        var buffer = new MeshBuffer(64, null, null, new Mesh(64), null);
+        ILayerCanvas canvas = BaseLayer.Create(257).Range(new VerticalRange(0, 10)).Constant(new Sample(0), BufferOptions.Elevation);
+        IMathModel globe = ProjectedGeometryFactory.ForGeoreference(new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube()), RasterGridPosition.CreateDefault(256));
+        var tree = new CornerMeshSmoother();
+        tree.Attach(buffer, canvas, globe, new SplitEverywhere(), 4);
+        Assert.Same(tree, buffer.Queue.GetAt(0));
+        Assert.Same(tree, buffer.Trees[tree.BufferIndex]);
+        // A root R whose first link P has its second link Q; R's north and south children are unresolved.
+        int root = buffer.AllocateEdge(0L), p = buffer.AllocateEdge(0L), q = buffer.AllocateEdge(0L);
+        int[] links = buffer.FaceStates, children = buffer.FaceNeighbours;
+        links[root] = p;
+        links[p | 1] = q;
+        children[root] = children[root | 2] = -2;
+        tree.SubdivideNode(1, root, root);
+        // The north lookup built the midpoint of P and Q, linked back to R and fixed until its sample comes.
+        int mid = children[root];
+        Assert.True(mid >= 0);
+        Assert.Equal(4, buffer.Vertices.UsedCount);
+        Assert.Equal(root, links[mid]);
+        Assert.Equal(q, links[mid | 2]);
+        Assert.NotEqual(0, links[mid | 3] & 1 << 4);
+        // Releasing the subtree drops every reference the buffer holds for R and the midpoint.
+        tree.ReleaseSubtree(root);
+        Assert.Equal(2, buffer.Vertices.UsedCount);
+        Assert.Equal(-1, children[root]);
+    }
 }
