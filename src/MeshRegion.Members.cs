@@ -20,6 +20,13 @@ internal sealed partial class MeshRegion
 
     private object mLayers, mSamples, mTags, mEdges, mPoints, mFaces, mGrid, mScanner, mSolver, mTree, mLookup;
 
+    /// <summary>A region of the canvas (which the region then owns) at the level and face of settings.</summary>
+    public MeshRegion(ILayerCanvas canvas, PatchKey settings)
+    {
+        mCanvas = canvas;
+        mSettings = settings;
+    }
+
     FloatVector4 IHasSecondary.Secondary
     {
         get { return this.Parent; }
