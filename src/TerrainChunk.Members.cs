@@ -30,6 +30,19 @@ internal sealed partial class TerrainChunk
 
     private int[] lodLevels;
 
+    /// <summary>
+    /// A chunk whose tiles share the given mesh buffer, drawn with the given renderer flags; the
+    /// chunk owns the buffer. It starts with no instances and no layers.
+    /// </summary>
+    public TerrainChunk(MeshBuffer buffer, ExportFlags renderer)
+    {
+        this.buffer = buffer;
+        this.renderer = renderer;
+        this.batch = new RenderBatch();
+        this.instances = new ArrayList<ChunkResources>(4);
+        this.layers = new ArrayList<TerrainLayer2>(12);
+    }
+
     /// <summary>Same as <see cref="Renderer"/>.</summary>
     public ExportFlags Flags
     {

@@ -45,6 +45,31 @@ internal sealed partial class TerrainTile
 
     private IGridBuffer shadowBuffer;
 
+    /// <summary>
+    /// A tile on the chunk whose ground is the given mesh; the tile owns both. Its horizon tracker
+    /// and occluder attach to the ground. It starts with one layer, made here since
+    /// <see cref="CreateLayer"/> never reaches the layer alpha marker -1000: its active layer, a
+    /// color layer with the mask the view reads.
+    /// </summary>
+    public TerrainTile(TerrainChunk chunk, IPlaybackSource bounds)
+    {
+        this.chunk = chunk;
+        this.bounds = bounds;
+        layers = new ArrayList<TerrainLayer2>(12);
+        objects = new PathCollection<TerrainObject>(12);
+        primitives = new PathCollection<TerrainPrimitive>(12);
+        attachments = new PathCollection<TerrainAttachment>(12);
+
+        decals = new HorizonTracker();
+        occluder = new RayIntersector();
+        AttachExtensions.TryAttach(decals, bounds);
+        AttachExtensions.TryAttach(occluder, bounds);
+
+        activeLayer = new TerrainLayer2(this, -1000f, Priority4.Color);
+        layers.Add(activeLayer);
+        chunk.layers.Add(activeLayer);
+    }
+
     public IReadOnlyList<TerrainPrimitive> Primitives
     {
         get
