@@ -198,6 +198,8 @@ internal sealed partial class TerrainView
         this.objectSearch.TryAttach(source);
         this.attachmentSearch.TryAttach(source);
         this.shadowCascades.TryAttach(source);
+        // The tile search reads the mesh tree and version of the tile's ground (Result, IsCurrent).
+        this.tileSearch.TryAttach(source);
 
         if(tile.AttachmentCount > 0)
         {
