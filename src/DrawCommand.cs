@@ -23,7 +23,10 @@ internal sealed class DrawCommand : IComparable<DrawCommand>
     {
         this.view         = view;
         this.layer        = layer;
-        this.selectors    = new LodSelector[] { new LodSelector(), new LodSelector(), new LodSelector() };
+        // Only texture layers sample their three slots; the view skips nodes without selectors.
+        this.selectors    = layer.Kind == Priority4.Imagery
+                ? new LodSelector[] { new LodSelector(), new LodSelector(), new LodSelector() }
+                : null;
         this.colorLayer   = new LodSelector();
         this.edgeLayer    = new LodSelector();
         this.imageryLayer = new LodSelector();
@@ -74,9 +77,12 @@ internal sealed class DrawCommand : IComparable<DrawCommand>
         this.imageryLayer.Reset();
         this.overlayLayer.Reset();
 
-        foreach(LodSelector selector in this.selectors)
+        if(this.selectors != null)
         {
-            selector.Reset();
+            foreach(LodSelector selector in this.selectors)
+            {
+                selector.Reset();
+            }
         }
     }
 
