@@ -114,9 +114,10 @@ internal abstract partial class MeshBase
     {
         this.sync = new ThreadLock();
         this.qualityFilter = new RollingAverage();
-        // Faces the base mesh has no root for keep -1.
+        // Faces the base mesh has no root for keep -1, in the applied copy as well.
         this.faceRoots = new int[30];
         ArrayUtil.Fill(this.faceRoots, -1, -1);
+        ArrayUtil.Fill(this.appliedAttributes, -1, -1);
     }
 
     /// <summary>
@@ -133,6 +134,8 @@ internal abstract partial class MeshBase
         // One flag per 256 vertex slots (MarkTileDirty).
         this.dirtyTiles = new bool[(context.FaceCapacity + 255) >> 8];
         canvas.Items3.Add(this);
+        // The renderers walk the applied tree: the buffer's streamed links under the applied face table.
+        this.buffers = context.CreateTree(this.appliedAttributes);
     }
 
     /// <summary>Builds the base mesh; false when it can't be built yet.</summary>

@@ -208,6 +208,12 @@ internal sealed partial class MeshBuffer
         get { return mFaceNeighbours; }
     }
 
+    /// <summary>The applied face links, flags and data (the streamed copy), read through a mesh's face table.</summary>
+    internal MeshTree CreateTree(int[] faces)
+    {
+        return new MeshTree(faces, mFaceLinks, mFaceFlags, mFaceTypes);
+    }
+
     /// <summary>The face slots the buffer can hand out.</summary>
     internal int FaceCapacity
     {

@@ -612,4 +612,30 @@ public class RenderingTests
         Assert.True(shadows.RangeOf(0).Max > shadows.RangeOf(1).Min && shadows.RangeOf(1).Max > shadows.RangeOf(2).Min);
         Assert.Equal(100.0, shadows.RangeOf(2).Max, 6);
     }
+
+    [Fact]
+    public void TerrainView_DrawsAFrameOfAGroundTileWithShadowsOnTheDevice()
+    {
+        RuntimeTests.EnsureTaskPool();
+        StandInDevice device = Device();
+        Mesh mesh = new Mesh(64);
+        var buffer = new MeshBuffer(64, null, new Triangulator3(), mesh, null);
+        ILayerCanvas canvas = BaseLayer.Create(257).Range(new VerticalRange(0, 10)).Constant(new Sample(0), BufferOptions.Elevation);
+        IMathModel globe = ProjectedGeometryFactory.ForGeoreference(new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube()), RasterGridPosition.CreateDefault(256));
+        var ground = new CornerMeshSmoother();
+        ground.Attach(buffer, canvas, globe, null, 4);
+        TerrainTile tile = new TerrainTile(new TerrainChunk(buffer, ExportFlags.None), ground);
+        TerrainView view = new TerrainView(tile, new RenderPass(BlendMode3.Shadows), 256, 0.5);
+        view.TerrainData = new AtmosphereProjection();
+        view.Viewpoint = new Rect(0, 0, 64, 32);
+        view.ShadowsEnabled = true;
+        view.Begin(device.Context);
+        view.Start();
+        view.Run();
+        System.Console.WriteLine("draws-after " + device.Draws.Count + " level " + view.LodLevel + " " + view.MaxLodLevel);
+        foreach (var d in device.Draws) System.Console.WriteLine("D " + d.Mode + " " + d.Start + " " + d.Count + " " + d.Indexed);
+        System.Console.WriteLine("VP " + device.Viewport + " nodes " + view.PatchNodes.Length + " " + (view.PatchNodes[0].Layer == tile.ActiveLayer) + " q " + view.AverageQuality + " stage " + view.Renderer.RenderSurface.CommittedStage+","+view.Renderer.RenderSurface.CommittedTarget + " active " + view.Renderer.RenderSurface.IsActive);
+        ((IRenderEvents)view).End();
+        System.Console.WriteLine("after end " + view.MaxLodLevel + " nodes " + view.PatchNodes.Length);
+    }
 }
