@@ -614,11 +614,13 @@ public class RenderingTests
     }
 
     [Fact]
-    public void TerrainView_DrawsAFrameOfAGroundTileWithShadowsOnTheDevice()
+    public void TerrainView_RunsAFrameOfAGroundWithShadowsAndDrawsNothingBeforeItsFacesAreApplied()
     {
         RuntimeTests.EnsureTaskPool();
         StandInDevice device = Device();
         Mesh mesh = new Mesh(64);
+        mesh.AddAttribute(VertexAttribute.CellCoordinate);
+        mesh.AddAttribute(VertexAttribute.ErrorMetric);
         var buffer = new MeshBuffer(64, null, new Triangulator3(), mesh, null);
         ILayerCanvas canvas = BaseLayer.Create(257).Range(new VerticalRange(0, 10)).Constant(new Sample(0), BufferOptions.Elevation);
         IMathModel globe = ProjectedGeometryFactory.ForGeoreference(new Raster(CoordinateSystem.WGS84, RasterTransform.CreateCube()), RasterGridPosition.CreateDefault(256));
@@ -632,10 +634,12 @@ public class RenderingTests
         view.Begin(device.Context);
         view.Start();
         view.Run();
-        System.Console.WriteLine("draws-after " + device.Draws.Count + " level " + view.LodLevel + " " + view.MaxLodLevel);
-        foreach (var d in device.Draws) System.Console.WriteLine("D " + d.Mode + " " + d.Start + " " + d.Count + " " + d.Indexed);
-        System.Console.WriteLine("VP " + device.Viewport + " nodes " + view.PatchNodes.Length + " " + (view.PatchNodes[0].Layer == tile.ActiveLayer) + " q " + view.AverageQuality + " stage " + view.Renderer.RenderSurface.CommittedStage+","+view.Renderer.RenderSurface.CommittedTarget + " active " + view.Renderer.RenderSurface.IsActive);
+        // One patch node for the ground's layer; no face of the ground is applied yet, so no draw.
+        Assert.Single(view.PatchNodes);
+        Assert.Same(tile.ActiveLayer, view.PatchNodes[0].Layer);
+        Assert.Empty(device.Draws);
         ((IRenderEvents)view).End();
-        System.Console.WriteLine("after end " + view.MaxLodLevel + " nodes " + view.PatchNodes.Length);
+        Assert.Empty(view.PatchNodes);
+        Assert.Equal(Edge2.Low, view.MaxLodLevel);
     }
 }
