@@ -471,9 +471,9 @@ internal enum ToggleState : int
 {
     Off = 0,
     On = 1,
-    InsertEach = 2,
+    InsertEach = Select,
     Select = 3,
-    SelectEach = 4,
+    SelectEach = Where,
     Where = 5,
 }
 
@@ -485,11 +485,11 @@ internal enum Direction : int
     West = 3,
     Inv = 4,
     Minus = 5,
-    Negative = 6,
+    Negative = Minus,
     Not = 7,
-    Ones = 8,
+    Ones = Inv,
     Plus = 9,
-    Positive = 10,
+    Positive = Plus,
 }
 
 /// <summary>

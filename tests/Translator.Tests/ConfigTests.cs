@@ -109,4 +109,33 @@ public class ConfigTests
             new HexLiteralExpression(ConfigValue.NewString(".log"), false));
         Assert.Equal(FilePath.Parse("/o/out.log"), sum.Evaluate().AsPath);
     }
+
+    // The script parser builds unary nodes with Minus, Plus and Inv; the evaluator must take them
+    // as negation, parent directory of a path and bitwise complement.
+    [Fact]
+    public void UnaryOperatorsAsTheParserBuildsThem()
+    {
+        Assert.Equal(-5, new UnaryExpression2(Direction.Minus, new HexLiteralExpression(ConfigValue.NewNumber(5), false)).Evaluate().AsNumber);
+        Assert.Equal(-6, new UnaryExpression2(Direction.Inv, new HexLiteralExpression(ConfigValue.NewNumber(5), false)).Evaluate().AsNumber);
+        Assert.Equal(FilePath.Parse("/a"), new UnaryExpression2(Direction.Plus, new HexLiteralExpression(ConfigValue.NewPath(FilePath.Parse("/a/b.txt")), false)).Evaluate().AsPath);
+    }
+
+    // "list select expr" maps each element "#", "list where test" keeps the elements passing the
+    // test, with the modes the script parser gives them.
+    [Fact]
+    public void SelectMapsAndWhereFiltersAList()
+    {
+        var items = new VariableScope();
+        items.DefineSymbol("#", ConfigType.Number);
+        var list = new ArrayExpression(ConfigType.Number.MakeArrayType(), default, true,
+            new ConfigExpression[] { new HexLiteralExpression(ConfigValue.NewNumber(3), false), new HexLiteralExpression(ConfigValue.NewNumber(1), false) }, false);
+        var element = new IdentifierExpression(items, null, "#");
+
+        ConfigList mapped = new ForEachExpression(list, new ConfigBinaryExpression(element, Stage.Multiply, new HexLiteralExpression(ConfigValue.NewNumber(10), false)), ToggleState.Select).Evaluate(new ConfigTable()).Elements;
+        ConfigList kept = new ForEachExpression(list, new ConfigBinaryExpression(element, Stage.Greater, new HexLiteralExpression(ConfigValue.NewNumber(2), false)), ToggleState.Where).Evaluate(new ConfigTable()).Elements;
+
+        Assert.Equal(new double[] { 30, 10 }, new[] { mapped.GetAt(0).AsNumber, mapped.GetAt(1).AsNumber });
+        Assert.Equal(1, kept.Count);
+        Assert.Equal(3, kept.GetAt(0).AsNumber);
+    }
 }
