@@ -322,7 +322,7 @@ internal abstract partial class CppWriterBase
 
         public void WriteSpace() => writer.Space();
 
-        public void WriteSpaceIf(bool condition) => writer.WriteSpaceIf(condition);
+        public void WriteSpaceIf(bool soft) => writer.SpaceIfNeeded(soft);
 
         public void NewLine() => writer.FlushPending();
 

@@ -306,4 +306,20 @@ public class GeneratorTests
         Assert.Contains("CodeX::Ptr<Item>Next()noexcept;", header);
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_CppTarget_SeparatesNoexceptFromOverride()
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/>", out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = CxModel.Registry(CxModel.Class("System", "Exception"),
+            CxModel.Class("Demo", RenderFlags.Public, 0, "Shape", null, CxModel.Method(RenderFlags.Protected | RenderFlags.Abstract, "Shape", "Make", new ParameterInfo[0])),
+            CxModel.Class("Demo", RenderFlags.Public | RenderFlags.Sealed, 0, "Box", new[] { "Demo.Shape" }, CxModel.Method(RenderFlags.Protected | RenderFlags.Override, "Shape", "Make", new ParameterInfo[0])));
+        foreach (string type in new[] { "Demo.Shape", "Demo.Box" })
+            ((TypeSymbol2)workspace.Options.Target.Resolve((Context)type, true)).AttributeLists[0].Name.Target = "Members";
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        Assert.Contains(" Make() noexcept override;", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Box.h")));
+        Directory.Delete(dir, true);
+    }
 }
