@@ -377,7 +377,7 @@ internal enum RenderFlags : int
     Protected = 524288,
     Public = 1048576,
     ReadOnly = 2097152,
-    Readonly = 4194304,
+    Readonly = ReadOnly,
     Sealed = 8388608,
     Static = 16777216,
     Virtual = 33554432,

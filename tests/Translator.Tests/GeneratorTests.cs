@@ -322,4 +322,18 @@ public class GeneratorTests
         Assert.Contains(" Make() noexcept override;", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Box.h")));
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_CsTarget_KeepsAReadonlyField()
+    {
+        string dir = LoadProject("<target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Node", null,
+            CxModel.Field(RenderFlags.Protected | RenderFlags.ReadOnly, "Node", "owner")));
+        ((TypeSymbol2)workspace.Options.Target.Resolve((Context)"Demo.Node", true)).AttributeLists[0].Name.Target = "Members";
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        Assert.Contains("\n    protected readonly Node owner;\n", File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Node.cs")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
 }
