@@ -13,7 +13,7 @@ internal enum ExprKind
     Marshalled,
     Impure,
     Owned,
-    Borrowed,
     Created,
     Transferred,
+    Borrowed = None,
 }

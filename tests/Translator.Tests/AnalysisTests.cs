@@ -239,4 +239,15 @@ public class AnalysisTests
 
         Assert.Equal("Error: Boxing of non-object values is not supported.", Assert.Single(Found(registry, BoxingCheck.Instance)));
     }
+
+    [Fact]
+    public void DisposeRules_LetAMethodReturnAndPassOnBorrowedValues()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            Field(RenderFlags.Private, "Foo", "next"),
+            Method(RenderFlags.Public, "void", "Take", new[] { Param("Foo", "f") }),
+            Method(RenderFlags.Public, "Foo", "Pass", new[] { Param("Foo", "f") }, Call(Ref("Take"), Ref("next")), new ReturnStatement(Ref("f")))));
+
+        Assert.Empty(Found(registry, DisposeRules.Instance));
+    }
 }
