@@ -448,4 +448,18 @@ public class TranslatorModelTests
         Assert.Equal("count", ((OwnerScope)Assert.Single(item.FindMethods())).Name.Target);
         Directory.Delete(Path.GetDirectoryName(path), true);
     }
+
+    [Fact]
+    public void ConvertNamespace_TakesComparisonsShiftsAndXorAsTheParserNamesThem()
+    {
+        Level[] operators = { Level.Less, Level.GreaterEqual, Level.ShiftRight, Level.LogicalXOr };
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("Foo", "a") },
+                operators.Select(op => (Statement)new ExpressionStatement(new BinaryExpression(CxModel.Ref("a"), op, CxModel.Ref("a")))).ToArray())));
+
+        var converted = new System.Collections.Generic.List<BinaryExpression2>();
+        ObjectFactory2.Traverse<BinaryExpression2>(registry, false, converted.Add);
+        Assert.Equal(new[] { BinaryOperator.LessThan, BinaryOperator.GreaterThanOrEqual, BinaryOperator.RightShift, BinaryOperator.ExclusiveOr },
+            converted.Select(binary => binary.Operator.Value));
+    }
 }
