@@ -462,4 +462,14 @@ public class TranslatorModelTests
         Assert.Equal(new[] { BinaryOperator.LessThan, BinaryOperator.GreaterThanOrEqual, BinaryOperator.RightShift, BinaryOperator.ExclusiveOr },
             converted.Select(binary => binary.Operator.Value));
     }
+
+    [Fact]
+    public void UnaryOperators_AsTheParserNamesThem_EmitAndConvert()
+    {
+        Priority[] operators = { Priority.Minus, Priority.Negation, Priority.Invert, Priority.IncrementPost };
+
+        Assert.Equal(new[] { "-a", "!a", "~a", "a++" }, operators.Select(op => new UnaryExpression(CxModel.Ref("a"), op).ToSourceCode().Trim()));
+        var converted = (ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new UnaryExpression(CxModel.Ref("a"), Priority.Minus)));
+        Assert.Equal(UnaryOperator.Negate, ((PropertyAccessor)converted.TargetRef.Target).AccessorKind.Value);
+    }
 }
