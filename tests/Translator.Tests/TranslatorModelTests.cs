@@ -448,4 +448,28 @@ public class TranslatorModelTests
         Assert.Equal("count", ((OwnerScope)Assert.Single(item.FindMethods())).Name.Target);
         Directory.Delete(Path.GetDirectoryName(path), true);
     }
+
+    [Fact]
+    public void ConvertNamespace_TakesComparisonsShiftsAndXorAsTheParserNamesThem()
+    {
+        Level[] operators = { Level.Less, Level.GreaterEqual, Level.ShiftRight, Level.LogicalXOr };
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Foo", null,
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("Foo", "a") },
+                operators.Select(op => (Statement)new ExpressionStatement(new BinaryExpression(CxModel.Ref("a"), op, CxModel.Ref("a")))).ToArray())));
+
+        var converted = new System.Collections.Generic.List<BinaryExpression2>();
+        ObjectFactory2.Traverse<BinaryExpression2>(registry, false, converted.Add);
+        Assert.Equal(new[] { BinaryOperator.LessThan, BinaryOperator.GreaterThanOrEqual, BinaryOperator.RightShift, BinaryOperator.ExclusiveOr },
+            converted.Select(binary => binary.Operator.Value));
+    }
+
+    [Fact]
+    public void UnaryOperators_AsTheParserNamesThem_EmitAndConvert()
+    {
+        Priority[] operators = { Priority.Minus, Priority.Negation, Priority.Invert, Priority.IncrementPost };
+
+        Assert.Equal(new[] { "-a", "!a", "~a", "a++" }, operators.Select(op => new UnaryExpression(CxModel.Ref("a"), op).ToSourceCode().Trim()));
+        var converted = (ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new UnaryExpression(CxModel.Ref("a"), Priority.Minus)));
+        Assert.Equal(UnaryOperator.Negate, ((PropertyAccessor)converted.TargetRef.Target).AccessorKind.Value);
+    }
 }
