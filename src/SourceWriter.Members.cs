@@ -77,12 +77,6 @@ internal sealed partial class SourceWriter
         Space();
     }
 
-    public void WriteSpaceIf(bool condition)
-    {
-        if (condition)
-            Space();
-    }
-
     /// <summary>
     /// Finishes the current line if it holds any text.
     /// </summary>
