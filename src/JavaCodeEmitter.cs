@@ -3,7 +3,7 @@ using System.IO;
 /// <summary>
 /// A code generator which translates a declaration hierarchy to Java.
 /// </summary>
-internal sealed class JavaCodeEmitter : SourceWriterBase
+internal sealed partial class JavaCodeEmitter : SourceWriterBase
 {
 	private bool insert_open_p;
 

@@ -336,4 +336,14 @@ public class GeneratorTests
         Assert.Contains("\n    protected readonly Node owner;\n", File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Node.cs")).Replace("\r\n", "\n"));
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_JavaTarget_WritesTheFieldsAndMethodsOfAClass()
+    {
+        string dir = GenerateItem("<target language=\"JAVA\" path-suffix=\"java\"/>");
+
+        string java = File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Item.java")).Replace("\r\n", "\n");
+        Assert.EndsWith("\npackage demo;\n\npublic class Item\n{\n  private Item next;\n\n  public Item Next()\n  {\n    return next;\n  }\n}\n", java);
+        Directory.Delete(dir, true);
+    }
 }
