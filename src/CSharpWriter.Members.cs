@@ -50,6 +50,38 @@ internal sealed partial class CSharpWriter
     }
 
     /// <summary>
+    /// Writes a binary operation, the operator between its operands; parentheses are nodes of
+    /// their own.
+    /// </summary>
+    public override void Visit(BinaryExpression2 _node, object data)
+    {
+        EmitOptional<CallableSymbol>(_node.Left, null);
+        Writer2.Append(" " + GetOperatorText(_node.Operator.Value) + " ", true);
+        EmitOptional<CallableSymbol>(_node.Right, null);
+    }
+
+    /// <summary>
+    /// Writes an assignment.
+    /// </summary>
+    public override void Visit(MaxSizeExpression _node, object data)
+    {
+        EmitOptional<CallableSymbol>(_node.Rank, null);
+        Writer2.Append(" " + GetOperatorText(_node.Sizes.Value) + " ", true);
+        EmitOptional<CallableSymbol>(_node.Bound, null);
+    }
+
+    /// <summary>
+    /// Writes a call: the called member and its arguments, each with its out or ref keyword.
+    /// </summary>
+    public override void Visit(MemberGroup2 _node, object data)
+    {
+        EmitOptional<CallableSymbol>(_node.Members, null);
+        Writer2.OpenParen();
+        EmitDelimitedList<CallableSymbol>(_node.Children, true, ParameterContext);
+        Writer2.Close();
+    }
+
+    /// <summary>
     /// The C# writer's calls on the source writer. Write puts a token on the current line (the
     /// C++ header writers' Write ends the line); after an opening brace or a constructor's parameter list,
     /// Append() starts the indented lines of the body or of the ": base(...)" clause, and Indent()

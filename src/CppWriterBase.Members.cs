@@ -271,6 +271,68 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
+    /// Writes a binary operation, the operator between its operands; parentheses are nodes of
+    /// their own.
+    /// </summary>
+    public override void Visit(BinaryExpression2 node, object options)
+    {
+        EmitOptional<CallableSymbol>(node.Left, null);
+        Writer2.Write(" " + GetOperatorText(node.Operator.Data) + " ", true);
+        EmitOptional<CallableSymbol>(node.Right, null);
+    }
+
+    /// <summary>
+    /// Writes an assignment; the value is written as one passed where the target's type is expected.
+    /// </summary>
+    public override void Visit(MaxSizeExpression node, object options)
+    {
+        EmitOptional<CallableSymbol>(node.Rank, null);
+        Writer2.Write(" " + GetOperatorText(node.Sizes.Data) + " ", true);
+        WriteOperand(node.Bound.Value, node.Rank.Value.ReturnType, false, false);
+    }
+
+    /// <summary>
+    /// Writes a call: the called member, then each argument against the parameter of the chosen
+    /// overload at its place (after an extension method's receiver), as a constructor call does.
+    /// </summary>
+    public override void Visit(MemberGroup2 node, object options)
+    {
+        EmitOptional<CallableSymbol>(node.Members, null);
+        Writer2.OpenParen();
+        IContainer container = node.Scope5.Container;
+        int offset = container != null && container.HasImplicitParameter ? 1 : 0;
+        for (int i = 0; i < node.Children.Count; i++)
+        {
+            if (i > 0)
+            {
+                Writer2.Write(",");
+                Writer2.BreakHint(600);
+                Writer2.WriteSpaceIf(true);
+            }
+            else
+                Writer2.BreakHint(600);
+
+            LookupResult parameterType = container != null && i + offset < container.Parameters.Count ? container.Parameters[i + offset].Type.Value : null;
+            WriteOperand(node.Children[i], parameterType, false, false);
+        }
+        Writer2.CloseBracket();
+    }
+
+    /// <summary>
+    /// Writes a member access: a static member through "::", an instance member through the
+    /// qualifier type's operator ("->" on the pointer to a class, "." on a value), with the
+    /// declaring type before the name where <see cref="WriteQualifier"/> needs it.
+    /// </summary>
+    public override void Visit(NamedReference node, object options)
+    {
+        EmitOptional<CallableSymbol>(node.Qualifier, null);
+        Symbol member = node.namedMembers.OptionalItem;
+        Writer2.Write(member != null && member.IsStatic ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
+        WriteQualifier(node);
+        Writer2.Write(NameFormatting.Format<Symbol>(Style, node.namedMembers));
+    }
+
+    /// <summary>
     /// Writes what opens the braces of a try statement placed in a block of its own. For a finally
     /// body (C++ has none) that is a guard holding the body in a lambda, which runs it when the
     /// braces are left, normally or by an exception.

@@ -28,7 +28,6 @@ internal abstract partial class LookupResult : DeferredMember, ContextBase
         switch (kind)
         {
             case SymbolKind.Class:
-            case SymbolKind.Reference:
             case SymbolKind.ReferenceType:
                 return IsReferenceKind(actual) && (kind != SymbolKind.Class || (actual != SymbolKind.Interface && actual != SymbolKind.Delegate));
             case SymbolKind.Struct:

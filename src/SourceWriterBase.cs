@@ -312,6 +312,57 @@ internal abstract class SourceWriterBase : NodeVisitor2
     }
 
     /// <summary>
+    /// The text of a binary operator, the same in C++ and C#.
+    /// </summary>
+    protected static string GetOperatorText(BinaryOperator op)
+    {
+        switch (op)
+        {
+            case BinaryOperator.Add: return "+";
+            case BinaryOperator.Subtract: return "-";
+            case BinaryOperator.Multiply: return "*";
+            case BinaryOperator.Divide: return "/";
+            case BinaryOperator.Modulo: return "%";
+            case BinaryOperator.ShiftLeft: return "<<";
+            case BinaryOperator.ShiftRight: return ">>";
+            case BinaryOperator.LessThan: return "<";
+            case BinaryOperator.LessThanOrEqual: return "<=";
+            case BinaryOperator.GreaterThan: return ">";
+            case BinaryOperator.GreaterThanOrEqual: return ">=";
+            case BinaryOperator.Equal: return "==";
+            case BinaryOperator.NotEqual: return "!=";
+            case BinaryOperator.BitwiseAnd: return "&";
+            case BinaryOperator.BitwiseXor: return "^";
+            case BinaryOperator.BitwiseOr: return "|";
+            case BinaryOperator.LogicalAnd: return "&&";
+            case BinaryOperator.LogicalOr: return "||";
+            default: throw ContextErrors.Unexpected<BinaryOperator>(op);
+        }
+    }
+
+    /// <summary>
+    /// The text of an assignment operator: "=" or a compound one such as "+=".
+    /// </summary>
+    protected static string GetOperatorText(AssignOperator op)
+    {
+        switch (op)
+        {
+            case AssignOperator.Assign: return "=";
+            case AssignOperator.Add: return "+=";
+            case AssignOperator.Subtract: return "-=";
+            case AssignOperator.Multiply: return "*=";
+            case AssignOperator.Divide: return "/=";
+            case AssignOperator.Modulo: return "%=";
+            case AssignOperator.And: return "&=";
+            case AssignOperator.Or: return "|=";
+            case AssignOperator.ExclusiveOr: return "^=";
+            case AssignOperator.LeftShift: return "<<=";
+            case AssignOperator.RightShift: return ">>=";
+            default: throw ContextErrors.Unexpected<AssignOperator>(op);
+        }
+    }
+
+    /// <summary>
     /// False for a statement that is not written; the base writes every statement there is.
     /// </summary>
     protected virtual bool IsEmittable(Statement2 statement)

@@ -336,4 +336,28 @@ public class GeneratorTests
         Assert.Contains("\n    protected readonly Node owner;\n", File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Node.cs")).Replace("\r\n", "\n"));
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_WritesOperatorsCallsAssignmentsAndMemberAccess()
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
+        var add = CxModel.Method(RenderFlags.Public, "Item", "Add", new[] { CxModel.Param("Item", "a"), CxModel.Param("Item", "b") },
+            new ReturnStatement(new BinaryExpression(CxModel.Ref("a"), Level.Add, CxModel.Ref("b"))));
+        var link = CxModel.Method(RenderFlags.Public, "Item", "Link", new[] { CxModel.Param("Item", "other") },
+            new ExpressionStatement(new BinaryExpression(CxModel.Ref("next"), Level.Assign, new InvocationExpression(CxModel.Ref("Link"), ArrayUtil2<Argument>.Wrap(new[] { new Argument(CxModel.Ref("other")) })))),
+            new ReturnStatement(new MemberAccessExpression(CxModel.Ref("other"), CxModel.Ref("next"))));
+        workspace.Options.Target = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Item", null, CxModel.Field(RenderFlags.Private, "Item", "next"), add, link));
+        ((TypeSymbol2)workspace.Options.Target.Resolve((Context)"Demo.Item", true)).AttributeLists[0].Name.Target = "Members";
+        ProjectBuilder session = new NamingWordLists(file).CreateSession(workspace);
+        foreach (BuildTarget target in workspace.Targets)
+            session.Generate(target);
+
+        string cpp = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Item.cpp")).Replace("\r\n", "\n");
+        string cs = File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Item.cs")).Replace("\r\n", "\n");
+        Assert.Contains("\n{\n  return a + b;\n}\n", cpp);
+        Assert.Contains("\n{\n  next = Link(other);\n  return other->next;\n}\n", cpp);
+        Assert.Contains("\n    {\n      return a + b;\n    }\n", cs);
+        Assert.Contains("\n    {\n      next = Link(other);\n      return other.next;\n    }\n", cs);
+        Directory.Delete(dir, true);
+    }
 }
