@@ -61,6 +61,16 @@ internal sealed partial class CSharpWriter
     }
 
     /// <summary>
+    /// Writes an expression in the parentheses its place needs.
+    /// </summary>
+    public override void Visit(Forwarder _node, object data)
+    {
+        Writer2.OpenParen();
+        EmitOptional<CallableSymbol>(_node.Target, null);
+        Writer2.Close();
+    }
+
+    /// <summary>
     /// Writes an assignment.
     /// </summary>
     public override void Visit(MaxSizeExpression _node, object data)

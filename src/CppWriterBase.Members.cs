@@ -282,6 +282,16 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
+    /// Writes an expression in the parentheses its place needs.
+    /// </summary>
+    public override void Visit(Forwarder node, object options)
+    {
+        Writer2.OpenParen();
+        EmitOptional<CallableSymbol>(node.Target, null);
+        Writer2.CloseBracket();
+    }
+
+    /// <summary>
     /// Writes an assignment; the value is written as one passed where the target's type is expected.
     /// </summary>
     public override void Visit(MaxSizeExpression node, object options)

@@ -342,7 +342,7 @@ public class GeneratorTests
     {
         string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
         var add = CxModel.Method(RenderFlags.Public, "Item", "Add", new[] { CxModel.Param("Item", "a"), CxModel.Param("Item", "b") },
-            new ReturnStatement(new BinaryExpression(CxModel.Ref("a"), Level.Add, CxModel.Ref("b"))));
+            new ReturnStatement(new BinaryExpression(new BinaryExpression(CxModel.Ref("a"), Level.Add, CxModel.Ref("b")), Level.Multiply, CxModel.Ref("a"))));
         var link = CxModel.Method(RenderFlags.Public, "Item", "Link", new[] { CxModel.Param("Item", "other") },
             new ExpressionStatement(new BinaryExpression(CxModel.Ref("next"), Level.Assign, new InvocationExpression(CxModel.Ref("Link"), ArrayUtil2<Argument>.Wrap(new[] { new Argument(CxModel.Ref("other")) })))),
             new ReturnStatement(new MemberAccessExpression(CxModel.Ref("other"), CxModel.Ref("next"))));
@@ -354,9 +354,9 @@ public class GeneratorTests
 
         string cpp = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Item.cpp")).Replace("\r\n", "\n");
         string cs = File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Item.cs")).Replace("\r\n", "\n");
-        Assert.Contains("\n{\n  return a + b;\n}\n", cpp);
+        Assert.Contains("\n{\n  return (a + b) * a;\n}\n", cpp);
         Assert.Contains("\n{\n  next = Link(other);\n  return other->next;\n}\n", cpp);
-        Assert.Contains("\n    {\n      return a + b;\n    }\n", cs);
+        Assert.Contains("\n    {\n      return (a + b) * a;\n    }\n", cs);
         Assert.Contains("\n    {\n      next = Link(other);\n      return other.next;\n    }\n", cs);
         Directory.Delete(dir, true);
     }
