@@ -792,4 +792,22 @@ public class GeoTests
         Assert.Equal(2888932.112, en.X, 1);
         Assert.Equal(5201905.433, en.Y, 1);
     }
+
+    [Fact]
+    public void BarycentricRaster_TranslateShiftsPixelsLikeTheAffineTransform()
+    {
+        // Three tiepoints of map = (100 + 2 px, 200 - 3 py); the same transform as an affine one.
+        IOrigin tiepoints = RasterTransform.CreateBarycentric(new Point2(0, 0), new Point2(100, 200),
+            new Point2(10, 0), new Point2(120, 200), new Point2(0, 10), new Point2(100, 170));
+        IOrigin affine = RasterTransform.CreateAffine(2, 0, 100, 0, -3, 200);
+        Raster shifted = new Raster(CoordinateSystem.WGS84, tiepoints).Translate(1, 2);
+        // Pixel (5, 4) of the shifted raster is pixel (6, 6) of the original: map (112, 182).
+        Point2 map = shifted.Transform.Project(5, 4);
+        Assert.Equal(affine.Translate(1, 2).Project(5, 4), map);
+        Assert.Equal(112, map.X, 9);
+        Assert.Equal(182, map.Y, 9);
+        Vector3 pixel = shifted.Transform.Sample(112, 182);
+        Assert.Equal(5, pixel.X, 9);
+        Assert.Equal(4, pixel.Y, 9);
+    }
 }
