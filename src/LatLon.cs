@@ -95,13 +95,13 @@ internal readonly struct LatLon : IEquatable<LatLon>
         // Each face of a cubemap maps to the point at its centre on the sphere.
         switch (face)
         {
-            case Orientation.East:
+            case Orientation.PositiveX:
                 return new(0, 90);
-            case Orientation.West:
+            case Orientation.NegativeX:
                 return new(0, -90);
             case Orientation.South:
                 return new(-90, 0);
-            case Orientation.North:
+            case Orientation.NegativeY:
                 return new(90, 0);
             case Orientation.Back:
                 return new(0, -180);

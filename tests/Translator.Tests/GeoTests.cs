@@ -810,4 +810,18 @@ public class GeoTests
         Assert.Equal(5, pixel.X, 9);
         Assert.Equal(4, pixel.Y, 9);
     }
+
+    [Fact]
+    public void WithProjection_EachFaceProjectionIsCentredOnThatFace()
+    {
+        // The centre of each face as the cube maths place it: PosX at longitude 90, NegY at the north pole.
+        for (Orientation face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++)
+        {
+            LatLon centre = LatLon.FromVector(CubemapMath.FaceToCube(512, 512, face, 1024), 1024);
+            IRangeValue projection = CoordinateSystem.WGS84.WithProjection(face).CreateTransform();
+            Point2 p = projection.Interpolate(centre.LatitudeRadians, centre.LongitudeRadians);
+            Assert.Equal(0, p.X, 6);
+            Assert.Equal(0, p.Y, 6);
+        }
+    }
 }
