@@ -899,8 +899,9 @@ internal enum Result : int
 	Failed = -1,
 	Error = -1,
 	Aborted = -2,
-	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete and
-	/// the Ok that DownsampleTileSource and CopyTilesTask test are one outcome.</summary>
+	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete,
+	/// the Ok that DownsampleTileSource, CopyTilesTask and HttpTilePyramid give and the Success that
+	/// TileLayer2 tests are one outcome.</summary>
 	Ok = 0,
 	Complete = 0,
 	Something = 0,
@@ -915,7 +916,7 @@ internal enum Result : int
 	Nothing = 9,
 	None = 10,
 	Pending = 12,
-	Success = 15,
+	Success = Ok,
 	Transparent = 16,
 	Void = 17,
 }

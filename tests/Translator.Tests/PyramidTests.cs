@@ -377,4 +377,34 @@ public class PyramidTests
         Assert.True(PackedColor.GetRed16(pixel) > 0 && PackedColor.GetBlue16(pixel) > 0);
         Assert.Equal(PackedColor.Blend(red, blue), pixel);
     }
+
+    [Fact]
+    public void UrlPyramidFromLevelOne_BuildsLevelZeroFromTheFourServerTilesOfItsFirstLevel()
+    {
+        var colours = new[] { Bmp(16, 255, 0, 0), Bmp(16, 0, 255, 0), Bmp(16, 0, 0, 255), Bmp(16, 255, 255, 255) };
+        var http = LocalHttp.Serve(context =>
+        {
+            string[] parts = context.Request.Url.AbsolutePath.Trim('/').Replace(".bmp", "").Split('/');
+            if (parts[0] == "0")
+                context.Response.OutputStream.Write(colours[int.Parse(parts[1]) + 2 * int.Parse(parts[2])]);
+            else
+                context.Response.StatusCode = 404;
+        }, out string root);
+        try
+        {
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.TiledFromLevelOne);
+            ColorBuffer tile = ColorBuffer.Create(16, 16);
+            // The server's first level has 2x2 tiles; each shrinks into one quadrant of level 0.
+            Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 0, 0, 0), tile));
+            Assert.Equal((65535, 0), (PackedColor.GetRed16(tile.GetPixel(2, 2)), PackedColor.GetGreen16(tile.GetPixel(2, 2))));
+            Assert.Equal((0, 65535), (PackedColor.GetRed16(tile.GetPixel(12, 2)), PackedColor.GetGreen16(tile.GetPixel(12, 2))));
+            Assert.Equal(65535, PackedColor.GetBlue16(tile.GetPixel(2, 12)));
+            Assert.Equal(65535, PackedColor.GetGreen16(tile.GetPixel(12, 12)));
+        }
+        finally
+        {
+            http.Stop();
+            http.Close();
+        }
+    }
 }
