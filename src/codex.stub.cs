@@ -900,8 +900,8 @@ internal enum Result : int
 	Error = -1,
 	Aborted = -2,
 	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete,
-	/// the Ok that DownsampleTileSource, CopyTilesTask and HttpTilePyramid give and the Success that
-	/// TileLayer2 tests are one outcome.</summary>
+	/// BlendedSource's and WriteBuffer's Filled, the Ok that DownsampleTileSource, CopyTilesTask and
+	/// HttpTilePyramid give and the Success that TileLayer2 tests are one outcome.</summary>
 	Ok = 0,
 	Complete = 0,
 	Something = 0,
@@ -910,7 +910,7 @@ internal enum Result : int
 	/// <summary>An entry without data (PyramidLayerBase's ReadOnly; CopyTilesTask writes it as a null tile).</summary>
 	Empty = 5,
 	ReadOnly = 5,
-	Filled = 8,
+	Filled = Ok,
 	/// <summary>No entry (the layers' Nothing).</summary>
 	Missing = 9,
 	Nothing = 9,

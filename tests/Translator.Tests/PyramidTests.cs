@@ -407,4 +407,19 @@ public class PyramidTests
             http.Close();
         }
     }
+
+    [Fact]
+    public void DownsampleTileSource_RetilesABlendedPyramid()
+    {
+        long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
+        PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        PyramidSourceData blended = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), BlendMode4.Add);
+        // Merged from four blended tiles, and cut from a blended tile: both hold the sum.
+        ColorBuffer big = ColorBuffer.Create(512, 512);
+        Assert.Equal(Result.Ok, new DownsampleTileSource(blended, 512).Render(new PatchKey(Orientation.PosX, 0, 0, 0), big));
+        Assert.Equal(red | blue, big.GetPixel(400, 100));
+        ColorBuffer small = ColorBuffer.Create(128, 128);
+        Assert.Equal(Result.Ok, new DownsampleTileSource(blended, 128).Render(new PatchKey(Orientation.PosX, 2, 3, 1), small));
+        Assert.Equal(red | blue, small.GetPixel(5, 5));
+    }
 }
