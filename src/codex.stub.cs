@@ -756,9 +756,10 @@ internal enum DrawFlags : int
 	Glow = 16,
 	Glass = 32,
 	/// <summary>
-	/// All is the union of the six single-bit flags (1 + 2 + 4 + 8 + 16 + 32 = 63).
+	/// All is the union of every flag, Buffers and Caches included (255), so that a plain Flush()
+	/// also refreshes page buffers and drops caches.
 	/// </summary>
-	All = 63,
+	All = 255,
 	Buffers = 64,
 	Caches = 128,
 }

@@ -422,4 +422,29 @@ public class PyramidTests
         Assert.Equal(Result.Ok, new DownsampleTileSource(blended, 128).Render(new PatchKey(Orientation.PosX, 2, 3, 1), small));
         Assert.Equal(red | blue, small.GetPixel(5, 5));
     }
+
+    [Fact]
+    public void SavedUrlPyramid_FlushReloadsTheTilesItKeeps()
+    {
+        byte[] current = Bmp(16, 255, 0, 0);
+        var http = LocalHttp.Serve(context => context.Response.OutputStream.Write(current), out string root);
+        try
+        {
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled, default(Fit), null, null, false).Save();
+            ColorBuffer tile = ColorBuffer.Create(16, 16);
+            PatchKey key = new PatchKey(Orientation.NegZ, 1, 1, 0);
+            tiles.Render(key, tile);
+            Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));
+            // The server's tile changes; a flush drops the kept copy, so the next read sees the new one.
+            current = Bmp(16, 0, 0, 255);
+            tiles.Flush();
+            Assert.Equal(Result.Ok, tiles.Render(key, tile));
+            Assert.Equal(65535, PackedColor.GetBlue16(tile.GetPixel(5, 5)));
+        }
+        finally
+        {
+            http.Stop();
+            http.Close();
+        }
+    }
 }
