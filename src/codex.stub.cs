@@ -756,9 +756,10 @@ internal enum DrawFlags : int
 	Glow = 16,
 	Glass = 32,
 	/// <summary>
-	/// All is the union of the six single-bit flags (1 + 2 + 4 + 8 + 16 + 32 = 63).
+	/// All is the union of every flag, Buffers and Caches included (255), so that a plain Flush()
+	/// also refreshes page buffers and drops caches.
 	/// </summary>
-	All = 63,
+	All = 255,
 	Buffers = 64,
 	Caches = 128,
 }
@@ -899,8 +900,9 @@ internal enum Result : int
 	Failed = -1,
 	Error = -1,
 	Aborted = -2,
-	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete and
-	/// the Ok that DownsampleTileSource and CopyTilesTask test are one outcome.</summary>
+	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete,
+	/// BlendedSource's and WriteBuffer's Filled, the Ok that DownsampleTileSource, CopyTilesTask and
+	/// HttpTilePyramid give and the Success that TileLayer2 tests are one outcome.</summary>
 	Ok = 0,
 	Complete = 0,
 	Something = 0,
@@ -909,13 +911,13 @@ internal enum Result : int
 	/// <summary>An entry without data (PyramidLayerBase's ReadOnly; CopyTilesTask writes it as a null tile).</summary>
 	Empty = 5,
 	ReadOnly = 5,
-	Filled = 8,
+	Filled = Ok,
 	/// <summary>No entry (the layers' Nothing).</summary>
 	Missing = 9,
 	Nothing = 9,
 	None = 10,
 	Pending = 12,
-	Success = 15,
+	Success = Ok,
 	Transparent = 16,
 	Void = 17,
 }

@@ -377,4 +377,74 @@ public class PyramidTests
         Assert.True(PackedColor.GetRed16(pixel) > 0 && PackedColor.GetBlue16(pixel) > 0);
         Assert.Equal(PackedColor.Blend(red, blue), pixel);
     }
+
+    [Fact]
+    public void UrlPyramidFromLevelOne_BuildsLevelZeroFromTheFourServerTilesOfItsFirstLevel()
+    {
+        var colours = new[] { Bmp(16, 255, 0, 0), Bmp(16, 0, 255, 0), Bmp(16, 0, 0, 255), Bmp(16, 255, 255, 255) };
+        var http = LocalHttp.Serve(context =>
+        {
+            string[] parts = context.Request.Url.AbsolutePath.Trim('/').Replace(".bmp", "").Split('/');
+            if (parts[0] == "0")
+                context.Response.OutputStream.Write(colours[int.Parse(parts[1]) + 2 * int.Parse(parts[2])]);
+            else
+                context.Response.StatusCode = 404;
+        }, out string root);
+        try
+        {
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.TiledFromLevelOne);
+            ColorBuffer tile = ColorBuffer.Create(16, 16);
+            // The server's first level has 2x2 tiles; each shrinks into one quadrant of level 0.
+            Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 0, 0, 0), tile));
+            Assert.Equal((65535, 0), (PackedColor.GetRed16(tile.GetPixel(2, 2)), PackedColor.GetGreen16(tile.GetPixel(2, 2))));
+            Assert.Equal((0, 65535), (PackedColor.GetRed16(tile.GetPixel(12, 2)), PackedColor.GetGreen16(tile.GetPixel(12, 2))));
+            Assert.Equal(65535, PackedColor.GetBlue16(tile.GetPixel(2, 12)));
+            Assert.Equal(65535, PackedColor.GetGreen16(tile.GetPixel(12, 12)));
+        }
+        finally
+        {
+            http.Stop();
+            http.Close();
+        }
+    }
+
+    [Fact]
+    public void DownsampleTileSource_RetilesABlendedPyramid()
+    {
+        long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
+        PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
+        PyramidSourceData blended = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), BlendMode4.Add);
+        // Merged from four blended tiles, and cut from a blended tile: both hold the sum.
+        ColorBuffer big = ColorBuffer.Create(512, 512);
+        Assert.Equal(Result.Ok, new DownsampleTileSource(blended, 512).Render(new PatchKey(Orientation.PosX, 0, 0, 0), big));
+        Assert.Equal(red | blue, big.GetPixel(400, 100));
+        ColorBuffer small = ColorBuffer.Create(128, 128);
+        Assert.Equal(Result.Ok, new DownsampleTileSource(blended, 128).Render(new PatchKey(Orientation.PosX, 2, 3, 1), small));
+        Assert.Equal(red | blue, small.GetPixel(5, 5));
+    }
+
+    [Fact]
+    public void SavedUrlPyramid_FlushReloadsTheTilesItKeeps()
+    {
+        byte[] current = Bmp(16, 255, 0, 0);
+        var http = LocalHttp.Serve(context => context.Response.OutputStream.Write(current), out string root);
+        try
+        {
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled, default(Fit), null, null, false).Save();
+            ColorBuffer tile = ColorBuffer.Create(16, 16);
+            PatchKey key = new PatchKey(Orientation.NegZ, 1, 1, 0);
+            tiles.Render(key, tile);
+            Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));
+            // The server's tile changes; a flush drops the kept copy, so the next read sees the new one.
+            current = Bmp(16, 0, 0, 255);
+            tiles.Flush();
+            Assert.Equal(Result.Ok, tiles.Render(key, tile));
+            Assert.Equal(65535, PackedColor.GetBlue16(tile.GetPixel(5, 5)));
+        }
+        finally
+        {
+            http.Stop();
+            http.Close();
+        }
+    }
 }
