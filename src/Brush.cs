@@ -476,8 +476,8 @@ internal sealed class RadialBrush : Brush
       int right = heights.Offset(heights.Width4 - 1, row);
       for (int column = 0; column < halfWidth; column++)
       {
-        double dx = MathUtil.Abs((double)column + 0.5d - radius);
-        double dy = MathUtil.Abs((double)row + 0.5d - radius);
+        double dx = MathUtil.Abs((double)column - radius);
+        double dy = MathUtil.Abs((double)row - radius);
         // This is a shape-norm distance: 2 gives a circle, 1 a diamond, and large values approach
         // a square.
         double distance =

@@ -723,4 +723,16 @@ public class HeightmapTests
         long pixel = ColorBuffer.FromSource(ImageSource.FromFile(DataSource.FromPath(path), ImageDefaults.Default)).GetPixel(1, 1);
         Assert.Equal(128, PackedColor.GetAlpha8(pixel), 1.0);
     }
+
+    [Fact]
+    public void Brush_RadialFallsOffLinearlyFromTheCentreCell()
+    {
+        var target = new RenderTarget(7, 7, BufferOptions.All);
+        Brush.CreateRadial(7, 1, 0).Paint(null, target);
+        // Radius 3 around cell (3, 3): full at the centre, 1 - 1/3 one cell across, 1 - sqrt(2)/3 diagonally.
+        Assert.Equal(One, target.Canvas.GetCellAt(3, 3).Coverage);
+        Assert.Equal(2.0 / 3, target.Canvas.GetCellAt(4, 3).Coverage / (double)One, 6);
+        Assert.Equal(1 - System.Math.Sqrt(2) / 3, target.Canvas.GetCellAt(2, 2).Coverage / (double)One, 6);
+        Assert.Equal(0, target.Canvas.GetCellAt(0, 3).Coverage);
+    }
 }
