@@ -52,7 +52,7 @@ internal sealed class WeightedColorSet {
   public Bounds32 GetTransform() {
     if ((flags & 2) == 0) {
       flags |= 2;
-      box = Bounds32.Empty;
+      box = Bounds32.Inverted;
       tpl_int count = samples.Count;
       Vector3[] items = samples.Items;
       for (tpl_int i = 0; i < count; i++) {
@@ -69,7 +69,7 @@ internal sealed class WeightedColorSet {
       Vector3 axis0 = GetAxis(0);
       Vector3 axis1 = GetAxis(1);
       Vector3 axis2 = GetAxis(2);
-      Bounds32 local = Bounds32.Empty;
+      Bounds32 local = Bounds32.Inverted;
       tpl_int count = samples.Count;
       Vector3[] items = samples.Items;
       Matrix3 basis = Matrix3.FromAxes(axis0, axis1, axis2, 1);

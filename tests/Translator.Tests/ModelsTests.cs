@@ -403,4 +403,18 @@ public class ModelsTests
             dir.Delete(true);
         }
     }
+
+    [Fact]
+    public void ModelCollider_BoundsHoldOnlyTheModelAwayFromTheOrigin()
+    {
+        ITypeRef sphere = GeometryBase.CreateIcosphere(new Vector3(5, 6, 7), 1.0, 2);
+        ArrayList<IMemberSymbol> members = new ArrayList<IMemberSymbol>(1);
+        members.Add(new DrawCall(sphere, PrimitiveRange.IndexedTriangles(0, 320 * 3)));
+        Bounds32 bounds = new ModelCollider(new MeshSource(), members, true).Transform;
+        // A unit sphere around (5, 6, 7): the box spans about 4..6, 5..7 and 6..8, not down to the origin.
+        Assert.InRange(bounds.MinX, 4.0, 4.2);
+        Assert.InRange(bounds.MaxX, 5.8, 6.0);
+        Assert.InRange(bounds.MinY, 5.0, 5.2);
+        Assert.InRange(bounds.MinZ, 6.0, 6.2);
+    }
 }
