@@ -95,11 +95,11 @@ internal sealed class ScrollBar : GuiComponent
 				{
 					// Paging keeps one step of overlap, e.g. a view height of 100 with a step of
 					// 10 scrolls by 90.
-					ScrollBy(step - target.ViewHeight);
+					ScrollBy(step - (vertical ? target.ViewHeight : target.ViewWidth));
 				}
 				else
 				{
-					ScrollBy(target.ViewHeight - step);
+					ScrollBy((vertical ? target.ViewHeight : target.ViewWidth) - step);
 				}
 				return true;
 			}

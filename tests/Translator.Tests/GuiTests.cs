@@ -353,4 +353,33 @@ public class GuiTests
         Assert.Equal(0L, device.Screen.GetPixel(12, 15));
         Assert.Equal(device.Screen.GetPixel(12, 10), device.ReadColors().GetPixel(12, 10));
     }
+
+    private sealed class WideView : ICounterSet
+    {
+        public int Current { get; set; }
+        public int Maximum { get; set; }
+        public int Width => 100;
+        public int Height => 30;
+        public int ViewWidth => 100;
+        public int ViewHeight => 30;
+        public int ContentWidth => 1000;
+        public int ContentHeight => 30;
+        public int ScrollStep => 10;
+        public void Open() { }
+    }
+
+    [Fact]
+    public void ScrollBar_HorizontalTrackClickPagesByTheViewWidthLessAStep()
+    {
+        WideView view = new WideView();
+        Panel panel = new Panel();
+        ScrollBar bar = new ScrollBar(view, BindMode.Horizontal);
+        panel.AddChild(bar);
+        bar.SetAnchor(0, 200, 200);
+        bar.SetBoundsAndPosition(0, 20, 20);
+        // The track spans 22..177 and the thumb sits at its start: a click at 150 pages right by 100 - 10.
+        Assert.True(bar.Dispatch(ShaderOperand.CreateSlotAlt(SearchDirection.Click, new Size2(150, 10), CodeFlags.None)));
+        Assert.Equal(90, view.Current);
+        Assert.Equal(0, view.Maximum);
+    }
 }
