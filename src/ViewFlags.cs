@@ -5,7 +5,7 @@ internal enum ViewFlags
     None = 0,
     FrontFaces = 1,
     BackFaces = 2,
-    FlipWinding = 4,
+    FlipWinding = CastShadows,
     Visible = 8,
     Opaque = 16,
     Transparent = 32,

@@ -417,4 +417,22 @@ public class ModelsTests
         Assert.InRange(bounds.MinY, 5.0, 5.2);
         Assert.InRange(bounds.MinZ, 6.0, 6.2);
     }
+
+    [Fact]
+    public void Cmh_AnExportedPartKeepsItsViewFlags()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj"), cmh = Path.Combine(dir.FullName, "tri.cmh");
+            File.WriteAllText(source, "v 0 0 0\nv 2 0 0\nv 0 3 0\nf 1 2 3\n");
+            new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
+            // Files before version 5 store the shadow bit inverted; the reader flips back the same bit.
+            Assert.Equal(ViewFlags.Visible, new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot().GetPart(0).Visibility);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
 }
