@@ -5,7 +5,7 @@ internal static class CmhFlags
 
     public static ViewFlags ToViewFlags(int bits) => (ViewFlags)(bits >> CmhEncoding.ViewShift & 0x3FF);
 
-    public static int ToLayer(int bits) => (bits >> CmhEncoding.LayerShift & 0x3FF) - CmhEncoding.LayerBias;
+    public static int ToLayer(int bits) => bits << 4 >> 22;
 
     public static NameFlags ToNameFlags(int bits) => (NameFlags)bits;
 

@@ -435,4 +435,26 @@ public class ModelsTests
             dir.Delete(true);
         }
     }
+
+    [Fact]
+    public void Cmh_ANodeWithoutPartsReadsBackWithoutParts()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            byte[] bytes = new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }.SelectMany(System.BitConverter.GetBytes).ToArray();
+            string gltf = Path.Combine(dir.FullName, "tri.gltf"), cmh = Path.Combine(dir.FullName, "tri.cmh");
+            File.WriteAllText(gltf, "{\"asset\":{\"version\":\"2.0\"},\"nodes\":[{\"mesh\":0}],\"meshes\":[{\"primitives\":[{\"attributes\":{\"POSITION\":0}}]}]," +
+                "\"buffers\":[{\"byteLength\":36,\"uri\":\"data:application/octet-stream;base64," + System.Convert.ToBase64String(bytes) + "\"}]," +
+                "\"bufferViews\":[{\"buffer\":0,\"byteLength\":36}],\"accessors\":[{\"bufferView\":0,\"componentType\":5126,\"count\":3,\"type\":\"VEC3\"}]}");
+            new ModelExporter(new GltfModelReader(DataSource.FromPath(FilePath.Parse(gltf))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
+            // The glTF root only groups the mesh node, so it has no part of its own.
+            IElementNode2 model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
+            Assert.Equal((0, 1, 1), (model.Flags, model.Index, model.GetChild(0).Flags));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
 }
