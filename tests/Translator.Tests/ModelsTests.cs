@@ -403,4 +403,58 @@ public class ModelsTests
             dir.Delete(true);
         }
     }
+
+    [Fact]
+    public void ModelCollider_BoundsHoldOnlyTheModelAwayFromTheOrigin()
+    {
+        ITypeRef sphere = GeometryBase.CreateIcosphere(new Vector3(5, 6, 7), 1.0, 2);
+        ArrayList<IMemberSymbol> members = new ArrayList<IMemberSymbol>(1);
+        members.Add(new DrawCall(sphere, PrimitiveRange.IndexedTriangles(0, 320 * 3)));
+        Bounds32 bounds = new ModelCollider(new MeshSource(), members, true).Transform;
+        // A unit sphere around (5, 6, 7): the box spans about 4..6, 5..7 and 6..8, not down to the origin.
+        Assert.InRange(bounds.MinX, 4.0, 4.2);
+        Assert.InRange(bounds.MaxX, 5.8, 6.0);
+        Assert.InRange(bounds.MinY, 5.0, 5.2);
+        Assert.InRange(bounds.MinZ, 6.0, 6.2);
+    }
+
+    [Fact]
+    public void Cmh_AnExportedPartKeepsItsViewFlags()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj"), cmh = Path.Combine(dir.FullName, "tri.cmh");
+            File.WriteAllText(source, "v 0 0 0\nv 2 0 0\nv 0 3 0\nf 1 2 3\n");
+            new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
+            // Files before version 5 store the shadow bit inverted; the reader flips back the same bit.
+            Assert.Equal(ViewFlags.Visible, new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot().GetPart(0).Visibility);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Cmh_ANodeWithoutPartsReadsBackWithoutParts()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            byte[] bytes = new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 }.SelectMany(System.BitConverter.GetBytes).ToArray();
+            string gltf = Path.Combine(dir.FullName, "tri.gltf"), cmh = Path.Combine(dir.FullName, "tri.cmh");
+            File.WriteAllText(gltf, "{\"asset\":{\"version\":\"2.0\"},\"nodes\":[{\"mesh\":0}],\"meshes\":[{\"primitives\":[{\"attributes\":{\"POSITION\":0}}]}]," +
+                "\"buffers\":[{\"byteLength\":36,\"uri\":\"data:application/octet-stream;base64," + System.Convert.ToBase64String(bytes) + "\"}]," +
+                "\"bufferViews\":[{\"buffer\":0,\"byteLength\":36}],\"accessors\":[{\"bufferView\":0,\"componentType\":5126,\"count\":3,\"type\":\"VEC3\"}]}");
+            new ModelExporter(new GltfModelReader(DataSource.FromPath(FilePath.Parse(gltf))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
+            // The glTF root only groups the mesh node, so it has no part of its own.
+            IElementNode2 model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
+            Assert.Equal((0, 1, 1), (model.Flags, model.Index, model.GetChild(0).Flags));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
 }
