@@ -572,10 +572,10 @@ internal enum Kind : int
     Linear = 1,
     Cubic = 2,
     CatmullRom = 3,
-    Curvature = 4,
-    Position = 5,
+    Curvature = UniformBSpline,
+    Position = Linear,
     Smooth = 6,
-    Tangent = 7,
+    Tangent = CatmullRom,
     UniformBSpline = 8,
 }
 #endregion

@@ -792,4 +792,14 @@ public class ImageReaderTests
         Assert.Equal(10, PackedColor.GetGreen8(image.GetPixel(0, 0)));
         Assert.Equal(60, PackedColor.GetGreen8(image.GetPixel(2, 1)));
     }
+
+    [Fact]
+    public void Curves_AreRebuiltFromTheContinuityTheyReport()
+    {
+        // The curve schema writes a curve's Category as its continuity (Position, Tangent,
+        // Curvature) and reads it back through CurveBase.Create, which picks the curve class.
+        Assert.IsType<CatmullRomCurve>(CurveBase.Create(CurveBase.Create(Kind.CatmullRom).Category));
+        Assert.IsType<LinearCurve>(CurveBase.Create(CurveBase.Create(Kind.Linear).Category));
+        Assert.IsType<UniformBSplineCurve>(CurveBase.Create(CurveBase.Create(Kind.UniformBSpline).Category));
+    }
 }
