@@ -574,7 +574,7 @@ internal enum Kind : int
     CatmullRom = 3,
     Curvature = UniformBSpline,
     Position = Linear,
-    Smooth = 6,
+    Smooth = CatmullRom,
     Tangent = CatmullRom,
     UniformBSpline = 8,
 }

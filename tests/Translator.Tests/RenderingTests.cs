@@ -642,4 +642,25 @@ public class RenderingTests
         Assert.Empty(view.PatchNodes);
         Assert.Equal(Edge2.Low, view.MaxLodLevel);
     }
+
+    [Fact]
+    public void CameraPathPlayer_PlaysADecodedPathThroughItsKeys()
+    {
+        // Two keys per second, two keys: position, forward, up (three doubles each), then zoom.
+        var output = new MemoryDataStream(256);
+        var writer = new BinaryStream2(output);
+        writer.WriteInt32(2);
+        writer.WriteDouble(0);
+        writer.WriteDouble(1);
+        writer.WriteInt32(2);
+        foreach (double x in new[] { 0.0, 10.0 })
+        {
+            foreach (double v in new[] { x, 0, 0, 0, 1, 0, 0, 0, 1, 1 })
+                writer.WriteDouble(v);
+        }
+        var player = (CameraPathPlayer)new CameraPathPlayer().Decode(0, new BinaryStream2(MemoryDataStream.FromBytes(output.Buffer.Flip().ToArray())));
+        var state = new CameraState2();
+        player.Sample(0.5, state);
+        Assert.Equal(10.0, state.Position.X, 4);
+    }
 }
