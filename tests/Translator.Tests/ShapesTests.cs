@@ -449,4 +449,29 @@ public class ShapesTests
         Assert.Equal(0, region.GetCellAt(15, 10).Elevation);
         Assert.Equal(1000, region.GetCellAt(10, 10).Elevation);
     }
+
+    [Fact]
+    public void ReadShapes_ShapefilePointZKeepsItsElevationByDefault()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            // One PointZ record (type 11): x, y, z, m. ReadShapes asks for elevations by default.
+            using (var shp = new BinaryWriter(File.Create(Path.Combine(dir.FullName, "p.shp"))))
+            {
+                Header(shp, 50 + 4 + 18, 11);
+                shp.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(1));
+                shp.Write(System.Buffers.Binary.BinaryPrimitives.ReverseEndianness(18));
+                shp.Write(11);
+                foreach (double v in new double[] { 1, 2, 5, 0 })
+                    shp.Write(v);
+            }
+            IVectorShape shape = ShapeFormat2.ShpFormat.ReadShapes(DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")))).GetShape();
+            Assert.Equal(5.0, shape.Weight(0, StyleFlags2.Elevation));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
 }
