@@ -522,7 +522,7 @@ internal enum WriteMode2 : int
     Overwrite = 2,
     Read = 3,
     Write = 4,
-    Create = 5,
+    Create = Overwrite,
     /// <summary>A page made fresh in memory (a new index node): like Create, nothing is loaded.</summary>
     ReadWrite = Create,
     Load = 7,

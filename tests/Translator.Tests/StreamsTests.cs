@@ -705,4 +705,18 @@ public class StreamsTests
         Assert.True(File.Exists(Path.Combine(dir.FullName, "new", "g.bin")));
         dir.Delete(true);
     }
+
+    [Fact]
+    public void DataCacheDoesNotLoadAPageAcquiredToBeOverwrittenWhole()
+    {
+        // CachedFile.Write acquires a page it covers whole with Overwrite: there is nothing to load.
+        var cache = new NodeArray(2);
+        var log = new PageLog();
+        cache.EnterLock();
+        int source = cache.RegisterSource(log);
+        cache.SetReady(cache.AcquirePage(source, 10, WriteMode2.Overwrite), true);
+        cache.AcquirePage(source, 20, WriteMode2.None);
+        cache.ExitLock();
+        Assert.Equal(new[] { "load 20" }, log.Calls);
+    }
 }
