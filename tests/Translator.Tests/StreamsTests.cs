@@ -719,4 +719,20 @@ public class StreamsTests
         cache.ExitLock();
         Assert.Equal(new[] { "load 20" }, log.Calls);
     }
+
+    [Fact]
+    public void ReadingPastTheEndIsReportedAsEndOfFile()
+    {
+        // Streams report EndOfStream, FileBase.ReadAll IO_ReadPastEndOfFile; FromKind words EndOfFile.
+        var stream = MemoryDataStream.FromBytes(S(1));
+        stream.ReadSByte();
+        Assert.StartsWith("End of file", Assert.Throws<ArchiveIoException>(() => stream.ReadSByte()).Message);
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath path = P(Path.Combine(dir.FullName, "f.bin"));
+        File.WriteAllBytes(path.ToString(), new byte[] { 1, 2 });
+        FileHandle file = LocalFileSystem.Instance.OpenFile(path, FileFlags.Read);
+        Assert.StartsWith("End of file", Assert.Throws<ArchiveIoException>(() => file.ReadAll(0L, ByteBuffer.Allocate(4))).Message);
+        file.Dispose();
+        dir.Delete(true);
+    }
 }
