@@ -10,5 +10,5 @@ internal enum Axes
 	// Image reading: Buffered (X, as JpegImageReader and BufferForwarder test it) and Sequential ask readers
 	// for buffered and in-order rows, Vertical reads rows in file order, the rest select the metadata that
 	// image sources resolve.
-	Vertical = 2, Buffered = X, Sequential = 16, Georeference = 32, Coordinates = 64, Data = 128, Spatial = 256
+	Vertical = 2, Buffered = X, Sequential = 16, Georeference = Spatial, Coordinates = Spatial, Data = 128, Spatial = 256
 }

@@ -261,6 +261,30 @@ public class ImagingTests
         Assert.Equal(PackedColor.GetRed16(ColorRamp.Planet.ColorAt(0.0)), PackedColor.GetRed16(viewport.ColorAt(5.0)), 2.0);
         Assert.Equal(PackedColor.GetGreen16(ColorRamp.Planet.ColorAt(1.0)), PackedColor.GetGreen16(viewport.ColorAt(10.0)), 2.0);
     }
+
+    [Fact]
+    public void Curves_AreRebuiltFromTheContinuityTheyReport()
+    {
+        // The curve schema writes a curve's Category as its continuity (Position, Tangent,
+        // Curvature) and reads it back through CurveBase.Create, which picks the curve class.
+        Assert.IsType<CatmullRomCurve>(CurveBase.Create(CurveBase.Create(Kind.CatmullRom).Category));
+        Assert.IsType<LinearCurve>(CurveBase.Create(CurveBase.Create(Kind.Linear).Category));
+        Assert.IsType<UniformBSplineCurve>(CurveBase.Create(CurveBase.Create(Kind.UniformBSpline).Category));
+    }
+
+    [Fact]
+    public void PyramidRegionImage_ResolvesItsGeoreferenceWhenAskedForSpatialInfo()
+    {
+        // ImageOperations asks an image for its georeference with GetInfo(Axes.Spatial).
+        RuntimeTests.EnsureTaskPool();
+        PyramidSourceData flat = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildTile(PackedColor.FromChannels(1, 2, 3));
+        IUnitValue region = flat.CreateTransform(2, new CubemapRect(0, 0, 256, 256, Orientation.Flat));
+        Raster georef = region.GetInfo(Axes.Spatial).Source;
+        Assert.NotNull(georef);
+        Assert.Equal(-20037508.342789244, georef.Transform.Project(0.5, 0.5).X, 6);
+        // Image_Import asks for the input's georeference with Axes.Coordinates.
+        Assert.NotNull(region.GetInfo(Axes.Coordinates).Source);
+    }
 }
 
 public class ImageReaderTests
@@ -791,15 +815,5 @@ public class ImageReaderTests
         Assert.Equal((3, 2), (image.Width4, image.Height4));
         Assert.Equal(10, PackedColor.GetGreen8(image.GetPixel(0, 0)));
         Assert.Equal(60, PackedColor.GetGreen8(image.GetPixel(2, 1)));
-    }
-
-    [Fact]
-    public void Curves_AreRebuiltFromTheContinuityTheyReport()
-    {
-        // The curve schema writes a curve's Category as its continuity (Position, Tangent,
-        // Curvature) and reads it back through CurveBase.Create, which picks the curve class.
-        Assert.IsType<CatmullRomCurve>(CurveBase.Create(CurveBase.Create(Kind.CatmullRom).Category));
-        Assert.IsType<LinearCurve>(CurveBase.Create(CurveBase.Create(Kind.Linear).Category));
-        Assert.IsType<UniformBSplineCurve>(CurveBase.Create(CurveBase.Create(Kind.UniformBSpline).Category));
     }
 }
