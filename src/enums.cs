@@ -522,7 +522,7 @@ internal enum WriteMode2 : int
     Overwrite = 2,
     Read = 3,
     Write = 4,
-    Create = 5,
+    Create = Overwrite,
     /// <summary>A page made fresh in memory (a new index node): like Create, nothing is loaded.</summary>
     ReadWrite = Create,
     Load = 7,
@@ -572,10 +572,10 @@ internal enum Kind : int
     Linear = 1,
     Cubic = 2,
     CatmullRom = 3,
-    Curvature = 4,
-    Position = 5,
-    Smooth = 6,
-    Tangent = 7,
+    Curvature = UniformBSpline,
+    Position = Linear,
+    Smooth = CatmullRom,
+    Tangent = CatmullRom,
     UniformBSpline = 8,
 }
 #endregion

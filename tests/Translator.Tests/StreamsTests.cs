@@ -705,4 +705,34 @@ public class StreamsTests
         Assert.True(File.Exists(Path.Combine(dir.FullName, "new", "g.bin")));
         dir.Delete(true);
     }
+
+    [Fact]
+    public void DataCacheDoesNotLoadAPageAcquiredToBeOverwrittenWhole()
+    {
+        // CachedFile.Write acquires a page it covers whole with Overwrite: there is nothing to load.
+        var cache = new NodeArray(2);
+        var log = new PageLog();
+        cache.EnterLock();
+        int source = cache.RegisterSource(log);
+        cache.SetReady(cache.AcquirePage(source, 10, WriteMode2.Overwrite), true);
+        cache.AcquirePage(source, 20, WriteMode2.None);
+        cache.ExitLock();
+        Assert.Equal(new[] { "load 20" }, log.Calls);
+    }
+
+    [Fact]
+    public void ReadingPastTheEndIsReportedAsEndOfFile()
+    {
+        // Streams report EndOfStream, FileBase.ReadAll IO_ReadPastEndOfFile; FromKind words EndOfFile.
+        var stream = MemoryDataStream.FromBytes(S(1));
+        stream.ReadSByte();
+        Assert.StartsWith("End of file", Assert.Throws<ArchiveIoException>(() => stream.ReadSByte()).Message);
+        var dir = Directory.CreateTempSubdirectory();
+        FilePath path = P(Path.Combine(dir.FullName, "f.bin"));
+        File.WriteAllBytes(path.ToString(), new byte[] { 1, 2 });
+        FileHandle file = LocalFileSystem.Instance.OpenFile(path, FileFlags.Read);
+        Assert.StartsWith("End of file", Assert.Throws<ArchiveIoException>(() => file.ReadAll(0L, ByteBuffer.Allocate(4))).Message);
+        file.Dispose();
+        dir.Delete(true);
+    }
 }
