@@ -6,7 +6,7 @@ internal enum FileErrorCode
     NotFound,
     FileNotFound,
     DirectoryNotFound,
-    IO_NoSuchFile,
+    IO_NoSuchFile = NotFound,
     AccessDenied,
     NoReadAccess,
     NoWriteAccess,

@@ -735,4 +735,22 @@ public class StreamsTests
         file.Dispose();
         dir.Delete(true);
     }
+
+    [Fact]
+    public void MissingHttpFileIsReportedAsNotFound()
+    {
+        // HttpFile fails a 404 with IO_NoSuchFile; FromKind words a missing file as 'Not found'.
+        var http = LocalHttp.Serve(context => context.Response.StatusCode = 404, out string root);
+        try
+        {
+            FileHandle file = HttpFileSystem.Instance.OpenFile(P(root + "none.bin"), FileFlags.Read);
+            ArchiveIoException error = Assert.Throws<ArchiveIoException>(() => file.Read(0L, ByteBuffer.Allocate(4)));
+            Assert.Equal(FileErrorCode.NotFound, error.ErrorKind);
+            Assert.StartsWith("Not found", error.Message);
+        }
+        finally
+        {
+            http.Stop();
+        }
+    }
 }
