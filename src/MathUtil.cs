@@ -254,12 +254,12 @@ internal static class MathUtil
     public static double CubicInterpolate(double p0, double p1, double p2, double p3, double t) => CatmullRom(p0, p1, p2, p3, t);
     public static double SplineInterpolate(double p0, double p1, double p2, double p3, double t) => BSpline(p0, p1, p2, p3, t);
 
-    /// <summary>Where the line through (x0,y0) and (x1,y1) meets the axes: (x at y=0, y at x=0).</summary>
+    /// <summary>The line through (x0,y0) and (x1,y1) as (slope, y at x=0), so -Y / X is where it meets y=0 (as CreateTorus reads it).</summary>
     public static Point2 Intersect(double x0, double y0, double x1, double y1)
     {
         double slope = (y1 - y0) / (x1 - x0);
         double yAxis = y0 - slope * x0;
-        return new Point2(-yAxis / slope, yAxis);
+        return new Point2(slope, yAxis);
     }
 
     /// <summary>Scale and offset of the linear map taking x0 to y0 and x1 to y1.</summary>

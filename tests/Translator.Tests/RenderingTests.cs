@@ -663,4 +663,25 @@ public class RenderingTests
         player.Sample(0.5, state);
         Assert.Equal(10.0, state.Position.X, 4);
     }
+
+    [Fact]
+    public void GeometryBase_ConeSidesGetNormalsAtRightAnglesToTheSlope()
+    {
+        // A cone widening from radius 1 at the bottom to 2 at height 2, with rounded caps: its side
+        // rises 1 for every 0.5 outward, so a side normal is (2 outward, -1 up) / sqrt 5.
+        Mesh mesh = GeometryBase.CreateTorus(2, 1, 2, 1, 1, 4).GetVertexData();
+        double[] p = mesh.GetDoubles(VertexAttribute.Position);
+        float[] n = mesh.GetFloats(VertexAttribute.Normal);
+        int sides = 0;
+        for (int i = 0; i < mesh.VertexCount; i++)
+        {
+            double radius = System.Math.Sqrt(p[3 * i] * p[3 * i] + p[3 * i + 2] * p[3 * i + 2]);
+            if (p[3 * i + 1] < 0 || p[3 * i + 1] > 2 || System.Math.Abs(radius - (1 + p[3 * i + 1] / 2)) > 1e-9)
+                continue;
+            sides++;
+            Assert.Equal(-1 / System.Math.Sqrt(5), n[3 * i + 1], 5);
+            Assert.Equal(2 / System.Math.Sqrt(5), (n[3 * i] * p[3 * i] + n[3 * i + 2] * p[3 * i + 2]) / radius, 5);
+        }
+        Assert.Equal(12, sides);
+    }
 }
