@@ -204,9 +204,10 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
         int nb;
         bool star = false;
         int cf = -1;
-        for (na = pattern.Length - 1, nb = name.Length - 1; na >= 0;)
+        int cn = -1;
+        for (na = pattern.Length - 1, nb = name.Length - 1; na >= 0 || cf >= 0 && nb >= 0;)
         {
-            switch (pattern[na])
+            switch (na < 0 ? '\0' : pattern[na])
             {
                 case '*':
                     star = true;
@@ -219,14 +220,16 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
                     break;
                 default:
                     if (nb < 0) return false;
-                    if (StringUtil.Compare(pattern[na], name[nb], ignoreCase) == 0)
+                    if (na >= 0 && StringUtil.Compare(pattern[na], name[nb], ignoreCase) == 0)
                     {
                         if (star)
                         {
                             // Remembers where the first literal after a star matched, so a later
-                            // mismatch can restart there with the star active again. Matching a
-                            // separator gives up that chance.
+                            // mismatch, or name left over when the pattern runs out, can restart
+                            // there with the star taking one more char. Matching a separator gives
+                            // up that chance.
                             cf = na;
+                            cn = nb;
                             star = false;
                         }
                         if (cf >= 0 && IsSeparator(name[nb]))
@@ -240,9 +243,10 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
                     }
                     else
                     {
-                        if (cf > 0)
+                        if (cf >= 0)
                         {
                             na = cf;
+                            nb = cn;
                             star = true;
                             cf = -1;
                         }

@@ -172,6 +172,16 @@ public class StreamsTests
         Assert.StartsWith("file:", P("/tmp/a.txt").ToFileUri());
     }
 
+    // A star takes one more char and matching restarts when a literal mismatches or the pattern
+    // runs out with name left over.
+    [Fact]
+    public void WildcardsBacktrackOverRepeatedLiterals()
+    {
+        Assert.True(FilePath.MatchesPattern("b*", "bbb"));
+        Assert.True(FilePath.MatchesPattern("img_*.png", "img_img_2.png"));
+        Assert.False(FilePath.MatchesPattern("img_*.png", "img_a/b.png"));
+    }
+
     [Fact]
     public void MemoryFileSystemServesAddedFilesReadOnly()
     {
