@@ -277,7 +277,7 @@ internal sealed class LocalFileSystem : FileSystemBase
 		{
 			IIndexedList<FilePath> list   = new ArrayList<FilePath>( 12 );
 			var      dinfo  = new DirectoryInfo( path.ToString() );
-			var      finfos = pattern == null ? dinfo.GetFileSystemInfos() : dinfo.GetFileSystemInfos( pattern );
+			var      finfos = dinfo.GetFileSystemInfos();
 			foreach ( var  finfo in finfos )
 				if ( ( finfo.Attributes & ( FileAttributes.Directory | FileAttributes.System ) ) == FileAttributes.Directory )
 					if ( pattern == null || FilePath.Matches( pattern, finfo.Name, ignoreCase ) )
@@ -302,9 +302,9 @@ internal sealed class LocalFileSystem : FileSystemBase
 		{
 			IIndexedList<FilePath> list   = new ArrayList<FilePath>( 12 );
 			var      dinfo  = new DirectoryInfo( path.ToString() );
-			// The pattern is checked again by FilePath.Matches below, so that case sensitivity is
+			// The pattern is checked by FilePath.Matches below only, so that case sensitivity is
 			// controlled here rather than by the file system's own matching.
-			var      finfos = dinfo.GetFileSystemInfos( pattern == null ? "*" : pattern );
+			var      finfos = dinfo.GetFileSystemInfos();
 			foreach ( var finfo in finfos )
 				if ( ( finfo.Attributes & ( FileAttributes.Directory | FileAttributes.System ) ) == 0 )
 					if ( pattern == null || FilePath.Matches( pattern, finfo.Name, ignoreCase ) )

@@ -182,6 +182,19 @@ public class StreamsTests
         Assert.False(FilePath.MatchesPattern("img_*.png", "img_a/b.png"));
     }
 
+    // Case is left to FilePath.Matches (ignored by default), not to the file system's own filter.
+    [Fact]
+    public void LocalListingIgnoresCase()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        File.WriteAllText(Path.Combine(dir.FullName, "a.txt"), "");
+        File.WriteAllText(Path.Combine(dir.FullName, "B.TXT"), "");
+        Directory.CreateDirectory(Path.Combine(dir.FullName, "Sub"));
+        Assert.Equal(2, LocalFileSystem.Instance.ListFiles(P(dir.FullName), "*.txt").Length);
+        Assert.Equal(new[] { P(Path.Combine(dir.FullName, "Sub")) }, LocalFileSystem.Instance.ListDirectories(P(dir.FullName), "sub", true));
+        dir.Delete(true);
+    }
+
     [Fact]
     public void MemoryFileSystemServesAddedFilesReadOnly()
     {
