@@ -258,7 +258,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
         foreach (VirtualPathMapping mapping in mappings)
         {
             FilePath relative;
-            if ((relative = mapping.Mapped.MakeRelative( path, null, true)) != null)
+            if ((relative = mapping.Mapped.MakeRelative( path.WithoutVolume(), null, true)) != null && relative != FilePath.CurrentDirectory)
             {
                 result.Add( path.Child( relative.FirstSegment));
             }

@@ -229,6 +229,19 @@ public class StreamsTests
         dir.Delete(true);
     }
 
+    // A mapping at /a/b/ makes a listing of / contain /a, on the volume's paths.
+    [Fact]
+    public void VirtualListingShowsMountPoints()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        var vfs = new VirtualFileSystem("q:", new[] { new VirtualPathMapping(P(dir.FullName + "/"), P("/a/b/"), VirtualPathUsage.Read),
+            new VirtualPathMapping(P(dir.FullName + "/"), P("/data/"), VirtualPathUsage.Read) });
+        Assert.Equal(new[] { P("q:/a"), P("q:/data") }, vfs.ListDirectories(P("q:/")));
+        Assert.Equal(new[] { P("q:/a/b") }, vfs.ListDirectories(P("q:/a")));
+        Assert.Empty(vfs.ListDirectories(P("q:/data")));
+        dir.Delete(true);
+    }
+
     [Fact]
     public void LocalFilesReadWriteAtPositionsAndPathHelpers()
     {
