@@ -1137,7 +1137,7 @@ internal sealed class ProgressThrottle : IProgress
 			// Progress is rescaled to a range of 0 to factor, and only the increase is passed on.
 			// With factor 100, total 400 and done 250, the value is 62; if 60 was already
 			// reported, 2 is forwarded.
-			completeSize = (MathUtil.Min(this.total, this.done) * this.factor / this.total);
+			completeSize = (long)((Int128)MathUtil.Min(this.total, this.done) * this.factor / this.total);
 		}
 
 		// Rescaled progress only ever grows, so a rise in total that lowers the ratio forwards

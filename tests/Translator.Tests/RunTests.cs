@@ -47,6 +47,23 @@ public class RunTests
         Assert.Equal(md5 + " *a.txt", File.ReadAllText(Path.Combine(dir, "out", "a.md5")).Trim(), ignoreCase: true);
         Directory.Delete(dir, true);
     }
+
+    // Progress rescaled to 0..factor (about 2^31) in a nested sequence does not overflow: all done.
+    [Fact]
+    public void NestedSequenceReportsItsCopiesDone()
+    {
+        string dir = Directory.CreateTempSubdirectory("run").FullName, source = Path.Combine(dir, "a.txt");
+        File.WriteAllText(source, "x");
+        var inner = new SequentialOperation("inner");
+        for (int i = 0; i < 3; i++)
+            inner.AddOperation(Operation.CreateCopy(FilePath.Parse(source), FilePath.Parse(Path.Combine(dir, i + ".txt")), manyFiles: false));
+        var outer = new SequentialOperation("outer");
+        outer.AddOperation(inner);
+        using var progress = new ProgressCounter();
+        outer.Execute(progress);
+        Assert.Equal(progress.Counts.Second, progress.Counts.First);
+        Directory.Delete(dir, true);
+    }
 }
 
 // The program makes its modules before anything else runs; a module's constructor holds the global
