@@ -45,6 +45,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 		// The value is set to null on purpose: Find later creates the value from the stored type
 		// on first read.
 		values.SetValue(name, null);
+		revision = ConfigRevision.kzb(this);
 	}
 	
 	public void DefineDeclaration(string name, ConfigExpression expression)

@@ -120,6 +120,18 @@ public class ConfigTests
         Assert.Equal(FilePath.Parse("/a"), new UnaryExpression2(Direction.Plus, new HexLiteralExpression(ConfigValue.NewPath(FilePath.Parse("/a/b.txt")), false)).Evaluate().AsPath);
     }
 
+    // Defining a symbol advances the scope's local revision, so its cached names are rebuilt.
+    [Fact]
+    public void ScopeNamesFollowNewSymbols()
+    {
+        var scope = new VariableScope();
+        scope.DefineSymbol("a", ConfigType.Number);
+        Assert.True(scope.ContainsField("a"));
+        scope.DefineSymbol("b", ConfigType.Number);
+        Assert.True(scope.ContainsField("b"));
+        Assert.Equal(2, scope.Count);
+    }
+
     // "list select expr" maps each element "#", "list where test" keeps the elements passing the
     // test, with the modes the script parser gives them.
     [Fact]
