@@ -453,7 +453,7 @@ private void AppendOctal(long value, int size)
         int i = 22;
         while(i-->0)
         {
-            var digit = (int) (value>>(i*3) & 7L);
+            var digit = (int) (value>>>(i*3) & 7L);
             value &= ~(7L<<(i*3));
             size--;
             if(digit==0 && leading && size>0)

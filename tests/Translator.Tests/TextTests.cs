@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -18,6 +19,13 @@ public class TextTests
         Assert.Equal("000000FF", TextBuilder.FormatLong(255, NumberStyle.Hex32));
         Assert.Equal("0005", TextBuilder.FormatLong(5, NumberStyle.FourDigits));
         Assert.Equal("-9223372036854775808", TextBuilder.FormatLong(long.MinValue));
+    }
+
+    // The top octal digit holds the sign bit alone.
+    [Fact]
+    public void FormatsNegativeOctal()
+    {
+        Assert.Equal(Convert.ToString(-1L, 8), new TextBuilder2(32).Append(-1L, NumberStyle.Oct).ToString());
     }
 
     [Fact]
