@@ -34,7 +34,7 @@ internal class TextBuilder
 	public static int CountDigits(long value)
 	{
 		// The result is at least 1, which covers an input of 0.
-		return MathUtil.Max(1, (int)MathUtil.Ceiling(MathUtil.Log(MathUtil.Abs(value)) / Math.Log(10.0)));
+		return MathUtil.Max(1, (int)MathUtil.Floor(Math.Log10(MathUtil.Abs(value))) + 1);
 	}
 
 	[HotPath]

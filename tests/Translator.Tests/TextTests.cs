@@ -29,6 +29,13 @@ public class TextTests
     }
 
     [Fact]
+    public void CountsDigitsOfPowersOfTen()
+    {
+        Assert.Equal(3, TextBuilder.CountDigits(100));
+        Assert.Equal(4, TextBuilder.CountDigits(-1000));
+    }
+
+    [Fact]
     public void ControlEscaperRoundTrips()
     {
         var escaped = TextEscaper.ControlEscaper.Escape("a'b\n\\");
