@@ -172,6 +172,29 @@ public class StreamsTests
         Assert.StartsWith("file:", P("/tmp/a.txt").ToFileUri());
     }
 
+    // A star takes one more char and matching restarts when a literal mismatches or the pattern
+    // runs out with name left over.
+    [Fact]
+    public void WildcardsBacktrackOverRepeatedLiterals()
+    {
+        Assert.True(FilePath.MatchesPattern("b*", "bbb"));
+        Assert.True(FilePath.MatchesPattern("img_*.png", "img_img_2.png"));
+        Assert.False(FilePath.MatchesPattern("img_*.png", "img_a/b.png"));
+    }
+
+    // Case is left to FilePath.Matches (ignored by default), not to the file system's own filter.
+    [Fact]
+    public void LocalListingIgnoresCase()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        File.WriteAllText(Path.Combine(dir.FullName, "a.txt"), "");
+        File.WriteAllText(Path.Combine(dir.FullName, "B.TXT"), "");
+        Directory.CreateDirectory(Path.Combine(dir.FullName, "Sub"));
+        Assert.Equal(2, LocalFileSystem.Instance.ListFiles(P(dir.FullName), "*.txt").Length);
+        Assert.Equal(new[] { P(Path.Combine(dir.FullName, "Sub")) }, LocalFileSystem.Instance.ListDirectories(P(dir.FullName), "sub", true));
+        dir.Delete(true);
+    }
+
     [Fact]
     public void MemoryFileSystemServesAddedFilesReadOnly()
     {
@@ -203,6 +226,19 @@ public class StreamsTests
         Assert.Equal(new[] { P("v:/data/new.bin"), P("v:/data/x.txt") }, vfs.ListFiles(P("v:/data/")));
         Assert.True(vfs.DeleteFile(P("v:/data/x.txt")));
         Assert.False(File.Exists(Path.Combine(dir.FullName, "x.txt")));
+        dir.Delete(true);
+    }
+
+    // A mapping at /a/b/ makes a listing of / contain /a, on the volume's paths.
+    [Fact]
+    public void VirtualListingShowsMountPoints()
+    {
+        var dir = Directory.CreateTempSubdirectory();
+        var vfs = new VirtualFileSystem("q:", new[] { new VirtualPathMapping(P(dir.FullName + "/"), P("/a/b/"), VirtualPathUsage.Read),
+            new VirtualPathMapping(P(dir.FullName + "/"), P("/data/"), VirtualPathUsage.Read) });
+        Assert.Equal(new[] { P("q:/a"), P("q:/data") }, vfs.ListDirectories(P("q:/")));
+        Assert.Equal(new[] { P("q:/a/b") }, vfs.ListDirectories(P("q:/a")));
+        Assert.Empty(vfs.ListDirectories(P("q:/data")));
         dir.Delete(true);
     }
 
