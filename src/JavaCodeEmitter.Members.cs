@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 /// <summary>
@@ -21,10 +23,30 @@ internal sealed partial class JavaCodeEmitter
 	/// <inheritdoc/>
 	public override void Visit(ClassSymbol2 e, object context)
 	{
+		this.WriteType(e, "class ");
+	}
+
+	/// <summary>
+	/// Writes an interface.
+	/// </summary>
+	public override void Visit(AnnotatedNode e, object context)
+	{
+		this.WriteType(e, "interface ");
+	}
+
+	/// <summary>
+	/// Writes a class or an interface: its head with the types it extends and implements, then its members.
+	/// </summary>
+	private void WriteType(TypeSymbol2 e, string keyword)
+	{
 		this.AccessLevel(e);
 		this.WriteModifiers(e.Modifiers.Value);
-		this.Writer2.WriteText("class ");
+		this.Writer2.WriteText(keyword);
 		this.Writer2.WriteText(this.Style.GetClassName(e, false));
+		// An interface extends its interfaces; a class extends its base class and implements its interfaces.
+		bool isInterface = e is AnnotatedNode;
+		this.WriteTypeList(" extends ", e.BaseTypes.Where(t => isInterface || !(t.Reference.Resolved is AnnotatedNode)));
+		this.WriteTypeList(" implements ", e.BaseTypes.Where(t => !isInterface && t.Reference.Resolved is AnnotatedNode));
 		this.Writer2.EndLine();
 
 		this.Writer2.BeginBraceGroup();
@@ -44,18 +66,45 @@ internal sealed partial class JavaCodeEmitter
 		this.Writer2.EndLine();
 	}
 
+	/// <summary>
+	/// Writes the keyword and the types after it, if there are any.
+	/// </summary>
+	private void WriteTypeList(string keyword, IEnumerable<TypeReference> types)
+	{
+		if (!types.Any())
+			return;
+		this.Writer2.WriteText(keyword);
+		this.EmitDelimitedList(types, false, null);
+	}
+
 	/// <inheritdoc/>
 	public override void Visit(OwnerScope e, object context)
 	{
+		this.WriteField(e, e.Modifiers.Value, e.CallableRef);
+	}
+
+	/// <summary>
+	/// Writes a constant as a static final field.
+	/// </summary>
+	public override void Visit(EmptyMember e, object context)
+	{
+		this.WriteField(e, Modifiers.Static | Modifiers.Readonly, e.Arguments);
+	}
+
+	/// <summary>
+	/// Writes a field with the given modifiers and its initial value, if it has one.
+	/// </summary>
+	private void WriteField(Symbol e, Modifiers flags, ReferenceNode.SingleReference<CallableSymbol> value)
+	{
 		this.AccessLevel(e);
-		this.WriteModifiers(e.Modifiers.Value);
+		this.WriteModifiers(flags);
 		this.EmitOptional<LookupResult>(e.Scope4, null);
 		this.Writer2.Space();
 		this.Writer2.WriteText(this.Style.GetFieldName(e));
-		if (e.CallableRef.IsSet)
+		if (value.IsSet)
 		{
 			this.Writer2.WriteText(" = ");
-			this.EmitOptional<CallableSymbol>(e.CallableRef, null);
+			this.EmitOptional<CallableSymbol>(value, null);
 		}
 		this.Writer2.WriteText(";");
 		this.Writer2.EndLine();
@@ -77,14 +126,48 @@ internal sealed partial class JavaCodeEmitter
 		this.Writer2.BeginParenGroup();
 		this.EmitDelimitedList<ParameterDeclaration>(e.MemberSet, true, null);
 		this.Writer2.EndGroup();
-		if (e.Attributes2.Target.IsDocumented.Value)
+		this.WriteBody(e.Attributes2.Target);
+	}
+
+	/// <summary>
+	/// Writes a property as the accessor methods Get{Name}() and Set{Name}(value), as the C++ writers name them.
+	/// </summary>
+	public override void Visit(ValueNode2 e, object context)
+	{
+		if (e.LeftBinding.IsSet)
+		{
+			this.AccessLevel(e);
+			this.WriteModifiers(e.Modifiers.Value);
+			this.EmitOptional<LookupResult>(e.Scope4, null);
+			this.Writer2.WriteText(" Get" + this.Style.GetFieldName(e) + "()");
+			this.WriteBody(e.LeftBinding.Target);
+		}
+		if (e.RightBinding.IsSet)
+		{
+			if (e.LeftBinding.IsSet)
+				this.Writer2.WriteBlankLines(1);
+			this.AccessLevel(e);
+			this.WriteModifiers(e.Modifiers.Value);
+			this.Writer2.WriteText("void Set" + this.Style.GetFieldName(e) + "(");
+			this.EmitOptional<LookupResult>(e.Scope4, null);
+			this.Writer2.WriteText(" value)");
+			this.WriteBody(e.RightBinding.Target);
+		}
+	}
+
+	/// <summary>
+	/// Writes the body of a method or accessor on the lines below its head; one without a body ends with ";".
+	/// </summary>
+	private void WriteBody(ExceptionDocumentation body)
+	{
+		if (body.IsDocumented.Value)
 		{
 			this.Writer2.WriteText(";");
 		}
 		else
 		{
 			this.Writer2.FlushPending();
-			this.EmitOptional<ExceptionDocumentation>(e.Attributes2, null);
+			body.Accept(this, null);
 		}
 		this.Writer2.EndLine();
 	}
@@ -100,7 +183,22 @@ internal sealed partial class JavaCodeEmitter
 	/// <inheritdoc/>
 	public override void Visit(TypeReference e, object context)
 	{
-		this.Writer2.WriteText(NameFormatting.Format<DeclarationBase>(this.Style, e.Reference));
+		// Java names the predefined object and string types Object and String.
+		if (e.IsEquivalentTo(WellKnownNames.ObjectName))
+			this.Writer2.WriteText("Object");
+		else if (e.IsEquivalentTo(WellKnownNames.StringName))
+			this.Writer2.WriteText("String");
+		else
+			this.Writer2.WriteText(NameFormatting.Format<DeclarationBase>(this.Style, e.Reference));
+	}
+
+	/// <summary>
+	/// Writes an array type: its element type, then "[]".
+	/// </summary>
+	public override void Visit(ArrayTypeReference e, object context)
+	{
+		this.EmitOptional<LookupResult>(e.Element, null);
+		this.Writer2.WriteText("[]");
 	}
 
 	/// <inheritdoc/>

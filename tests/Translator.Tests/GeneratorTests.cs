@@ -348,6 +348,28 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_JavaTarget_WritesBaseTypesInterfacesConstantsPropertiesAndArrayTypes()
+    {
+        string dir = LoadProject("<target language=\"JAVA\" path-suffix=\"java\"/>", out ProjectFile file, out Workspace workspace);
+        var name = new PropertySymbol(RenderFlags.Public, CxModel.Type("string"), new MethodName("Name"), null, new ArrayList<AttributeSymbol>(1), 0,
+            CxModel.Body(new ReturnStatement(CxModel.Ref("tag"))), CxModel.Body(), null);
+        var max = new ConstantMember(RenderFlags.Public, CxStatements.Variable(CxStatements.Int, "Max", CxModel.Ref("Limit")), null, new ArrayList<AttributeSymbol>(1));
+        workspace.Options.Target = CxModel.Registry(CxModel.Class("System", "string"), CxModel.Class("Demo", RenderFlags.Public, 1, "IShape", null), CxModel.Class("Demo", "Shape"),
+            CxModel.Class("Demo", RenderFlags.Public, 0, "Box", new[] { "Demo.Shape", "Demo.IShape" }, max, CxModel.Field(RenderFlags.Private, "object", "tag"), name,
+                CxStatements.Method(RenderFlags.Public, CxModel.Type("void"), "Fill", new[] { CxStatements.Param(CxStatements.ArrayOf(CxModel.Type("string")), "items") })));
+        ((TypeSymbol2)workspace.Options.Target.Resolve((Context)"Demo.Box", true)).AttributeLists[0].Name.Target = "Members";
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string output = Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo");
+        Assert.EndsWith("\npublic interface IShape\n{\n}\n", File.ReadAllText(Path.Combine(output, "IShape.java")).Replace("\r\n", "\n"));
+        Assert.EndsWith("\npublic class Box extends Shape implements IShape\n{\n  public static final int Max = Limit;\n\n  private Object tag;\n\n"
+            + "  public String GetName()\n  {\n    return tag;\n  }\n\n  public void SetName(String value)\n  {\n  }\n\n  public void Fill(String[] items)\n  {\n  }\n}\n",
+            File.ReadAllText(Path.Combine(output, "Box.java")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void Generate_WritesOperatorsCallsAssignmentsAndMemberAccess()
     {
         string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
