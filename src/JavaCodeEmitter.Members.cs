@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Linq;
 
 /// <summary>
-/// The classes of the Java emitter: the class, its fields and methods, and what their bodies use.
+/// The types of the Java emitter (classes and interfaces), their members, and the statements and expressions of their bodies.
 /// </summary>
 internal sealed partial class JavaCodeEmitter
 {
@@ -217,5 +217,434 @@ internal sealed partial class JavaCodeEmitter
 			this.EmitOptional<CallableSymbol>(e.Value, null);
 		}
 		this.Writer2.WriteText(";");
+	}
+
+	/// <summary>
+	/// The text of each unary operator, in the order of <see cref="UnaryOperator"/>.
+	/// </summary>
+	private static readonly string[] UnaryOperatorTexts = { "-", "+", "!", "~", "++", "--", "++", "--" };
+
+	/// <summary>
+	/// Writes the body of a loop or branch on the lines below its head.
+	/// </summary>
+	private void EmitBody(Statement2 body)
+	{
+		this.Writer2.FlushPending();
+		this.EmitEmbeddedStatement(body, null);
+	}
+
+	/// <summary>
+	/// Writes a statement head, its parenthesized condition and its body.
+	/// </summary>
+	private void EmitConditional(string keyword, ReferenceNode.SingleReference<CallableSymbol> condition, Statement2 body)
+	{
+		this.Writer2.WriteText(keyword);
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<CallableSymbol>(condition, null);
+		this.Writer2.EndGroup();
+		this.EmitBody(body);
+	}
+
+	/// <inheritdoc/>
+	public override void Visit(ReferenceNode2 e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.TargetRef, null);
+		this.Writer2.WriteText(";");
+	}
+
+	/// <summary>
+	/// Writes a local variable and its initial value, if it has one.
+	/// </summary>
+	public override void Visit(PairNode3 e, object context)
+	{
+		this.EmitOptional<ParameterDeclaration>(e.Second, null);
+		if (e.First.HasValue)
+		{
+			this.Writer2.WriteText(" = ");
+			this.EmitOptional<CallableSymbol>(e.First, null);
+		}
+		this.Writer2.WriteText(";");
+	}
+
+	/// <summary>
+	/// Writes an if statement; an else branch that is an if statement follows "else" on its line.
+	/// </summary>
+	public override void Visit(ConditionNode e, object context)
+	{
+		this.EmitConditional("if ", e.Receiver, e.Expression.Value);
+		if (!e.Alternative.HasValue)
+			return;
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText("else");
+		if (e.Alternative.Value is ConditionNode)
+		{
+			this.Writer2.Space();
+			e.Alternative.Value.Accept(this, null);
+		}
+		else
+		{
+			this.EmitBody(e.Alternative.Value);
+		}
+	}
+
+	/// <summary>
+	/// Writes a for loop: the loop variable with its initial value, the condition, the increments.
+	/// </summary>
+	public override void Visit(BranchNode e, object context)
+	{
+		this.Writer2.WriteText("for ");
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<ParameterDeclaration>(e.Guard, null);
+		if (e.Else.HasValue)
+		{
+			this.Writer2.WriteText(" = ");
+			this.EmitOptional<CallableSymbol>(e.Else, null);
+		}
+		this.Writer2.WriteText("; ");
+		this.EmitOptional<CallableSymbol>(e.Then, null);
+		this.Writer2.WriteText("; ");
+		this.EmitDelimitedList<CallableSymbol>(e.Candidates, false, null);
+		this.Writer2.EndGroup();
+		this.EmitBody(e.Condition.Value);
+	}
+
+	/// <summary>
+	/// Writes a foreach loop as Java's for (T v : items).
+	/// </summary>
+	public override void Visit(CompositeNode e, object context)
+	{
+		this.Writer2.WriteText("for ");
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<ParameterDeclaration>(e.Argument, null);
+		this.Writer2.WriteText(" : ");
+		this.EmitOptional<CallableSymbol>(e.Callee, null);
+		this.Writer2.EndGroup();
+		this.EmitBody(e.Body.Value);
+	}
+
+	/// <inheritdoc/>
+	public override void Visit(BlockContainer e, object context)
+	{
+		this.EmitConditional("while ", e.Statements, e.Body.Value);
+	}
+
+	/// <summary>
+	/// Writes a do loop; "while" and the condition follow the body on a line of their own.
+	/// </summary>
+	public override void Visit(PairNode2 e, object context)
+	{
+		this.Writer2.WriteText("do");
+		this.EmitBody(e.Statement.Value);
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText("while ");
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<CallableSymbol>(e.Expression, null);
+		this.Writer2.EndGroup();
+		this.Writer2.WriteText(";");
+	}
+
+	/// <inheritdoc/>
+	public override void Visit(SwitchNode e, object context)
+	{
+		this.Writer2.WriteText("switch ");
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<CallableSymbol>(e.Selector, null);
+		this.Writer2.EndGroup();
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText("{");
+		this.Writer2.Indent();
+		this.EmitAll<SwitchSection>(e.Sections);
+		this.Writer2.Outdent();
+		this.Writer2.WriteText("}");
+	}
+
+	/// <summary>
+	/// Writes the labels of a switch section, each on its own line, then its statements indented below them.
+	/// </summary>
+	public override void Visit(SwitchSection e, object context)
+	{
+		this.EmitAll<CaseLabel>(e.Labels);
+		this.Writer2.Indent();
+		this.EmitStatements(e.Statements, null);
+		this.Writer2.Outdent();
+	}
+
+	/// <summary>
+	/// Writes a case label; one without a value is the default label.
+	/// </summary>
+	public override void Visit(CaseLabel e, object context)
+	{
+		this.Writer2.FlushPending();
+		if (e.Value.HasValue)
+		{
+			this.Writer2.WriteText("case ");
+			this.EmitOptional<CallableSymbol>(e.Value, null);
+			this.Writer2.WriteText(":");
+		}
+		else
+		{
+			this.Writer2.WriteText("default:");
+		}
+	}
+
+	/// <summary>
+	/// Writes a break statement.
+	/// </summary>
+	public override void Visit(EmptyNode2 e, object context)
+	{
+		this.Writer2.WriteText("break;");
+	}
+
+	/// <summary>
+	/// Writes a continue statement.
+	/// </summary>
+	public override void Visit(EmptyNode3 e, object context)
+	{
+		this.Writer2.WriteText("continue;");
+	}
+
+	/// <summary>
+	/// Writes a throw statement.
+	/// </summary>
+	public override void Visit(lv e, object context)
+	{
+		this.Writer2.WriteText("throw");
+		if (e.Value.HasValue)
+		{
+			this.Writer2.Space();
+			this.EmitOptional<CallableSymbol>(e.Value, null);
+		}
+		this.Writer2.WriteText(";");
+	}
+
+	/// <summary>
+	/// Writes a try statement with its catch and finally blocks, each keyword on a line of its own.
+	/// </summary>
+	public override void Visit(TryNode e, object context)
+	{
+		this.Writer2.WriteText("try");
+		this.EmitBody(e.TryBody.Value);
+		if (e.CatchBody.HasValue)
+		{
+			this.Writer2.FlushPending();
+			this.Writer2.WriteText("catch ");
+			this.Writer2.BeginParenGroup();
+			this.EmitOptional<ParameterDeclaration>(e.CatchVariable, null);
+			this.Writer2.EndGroup();
+			this.EmitBody(e.CatchBody.Value);
+		}
+		if (e.FinallyBody.HasValue)
+		{
+			this.Writer2.FlushPending();
+			this.Writer2.WriteText("finally");
+			this.EmitBody(e.FinallyBody.Value);
+		}
+	}
+
+	/// <summary>
+	/// Writes a comment line.
+	/// </summary>
+	public override void Visit(NamedNode e, object context)
+	{
+		this.Writer2.WriteText("// " + e.Name.Value);
+	}
+
+	/// <summary>
+	/// Writes this; every other expression is written by the visit of its own kind.
+	/// </summary>
+	public override void Visit(CallableSymbol e, object context)
+	{
+		if (e is ThisExpression)
+			this.Writer2.WriteText("this");
+	}
+
+	/// <summary>
+	/// Writes a binary operation, the operator between its operands; parentheses are nodes of their own.
+	/// </summary>
+	public override void Visit(BinaryExpression2 e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.Left, null);
+		this.Writer2.WriteText(" " + GetOperatorText(e.Operator.Value) + " ");
+		this.EmitOptional<CallableSymbol>(e.Right, null);
+	}
+
+	/// <summary>
+	/// Writes an assignment.
+	/// </summary>
+	public override void Visit(MaxSizeExpression e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.Rank, null);
+		this.Writer2.WriteText(" " + GetOperatorText(e.Sizes.Value) + " ");
+		this.EmitOptional<CallableSymbol>(e.Bound, null);
+	}
+
+	/// <summary>
+	/// Writes an expression in the parentheses its place needs.
+	/// </summary>
+	public override void Visit(Forwarder e, object context)
+	{
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<CallableSymbol>(e.Target, null);
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes a call: the called member and its arguments.
+	/// </summary>
+	public override void Visit(MemberGroup2 e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.Members, null);
+		this.Writer2.BeginParenGroup();
+		this.EmitDelimitedList<CallableSymbol>(e.Children, true, null);
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes a member access: the qualifier, ".", the member's name.
+	/// </summary>
+	public override void Visit(NamedReference e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.Qualifier, null);
+		this.Writer2.WriteText("." + NameFormatting.Format<Symbol>(this.Style, e.namedMembers));
+	}
+
+	/// <summary>
+	/// Writes the condition, then the value when it is true (ElsePart, as the converter fills it), then the value when it is false.
+	/// </summary>
+	public override void Visit(TernaryOperation e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.Condition, null);
+		this.Writer2.WriteText(" ? ");
+		this.EmitOptional<CallableSymbol>(e.ElsePart, null);
+		this.Writer2.WriteText(" : ");
+		this.EmitOptional<CallableSymbol>(e.ThenPart, null);
+	}
+
+	/// <summary>
+	/// Writes a cast: the type in parentheses, then the value.
+	/// </summary>
+	public override void Visit(ReferenceExpression e, object context)
+	{
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.Writer2.EndGroup();
+		this.Writer2.Space();
+		this.EmitOptional<CallableSymbol>(e.Inner, null);
+	}
+
+	/// <summary>
+	/// Writes a unary operation; an increment or decrement after its operand is written after it.
+	/// </summary>
+	public override void Visit(PropertyAccessor e, object context)
+	{
+		string text = UnaryOperatorTexts[(int)e.AccessorKind.Value];
+		if (!e.IsSetterOrInit)
+			this.Writer2.WriteText(text);
+		this.EmitOptional<CallableSymbol>(e.Value, null);
+		if (e.IsSetterOrInit)
+			this.Writer2.WriteText(text);
+	}
+
+	/// <summary>
+	/// Writes an indexing: the array (the right operand), then the index (the left operand) in brackets.
+	/// </summary>
+	public override void Visit(BinaryOperation e, object context)
+	{
+		this.EmitOptional<CallableSymbol>(e.RightOperand, null);
+		this.Writer2.BeginBracketGroup();
+		this.EmitOptional<CallableSymbol>(e.LeftOperand, null);
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes the creation of an object: new T(arguments).
+	/// </summary>
+	public override void Visit(OverloadSet3 e, object context)
+	{
+		this.Writer2.WriteText("new ");
+		this.EmitOptional<TypeReference>(e.Source, null);
+		this.Writer2.BeginParenGroup();
+		this.EmitDelimitedList<CallableSymbol>(e.Alternatives, true, null);
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes the creation of an array: new T[length] with a "[]" for each further rank, or new T[] { items }.
+	/// </summary>
+	public override void Visit(CompositeExpression e, object context)
+	{
+		this.Writer2.WriteText("new ");
+		this.EmitOptional<LookupResult>(e.Result, null);
+		if (e.Receiver.HasValue)
+		{
+			this.Writer2.BeginBracketGroup();
+			this.EmitOptional<CallableSymbol>(e.Receiver, null);
+			this.Writer2.EndGroup();
+			for (int i = 0; i < e.Position.Value; i++)
+				this.Writer2.WriteText("[]");
+		}
+		else
+		{
+			this.Writer2.WriteText("[] { ");
+			this.EmitDelimitedList<CallableSymbol>(e.Arguments, true, null);
+			this.Writer2.WriteText(" }");
+		}
+	}
+
+	/// <summary>
+	/// Writes a literal.
+	/// </summary>
+	public override void Visit(ReferenceLeaf e, object context)
+	{
+		this.EmitOptional<ReferenceBase>(e.target, null);
+	}
+
+	/// <summary>
+	/// Writes an integer literal; a long one gets the L suffix.
+	/// </summary>
+	public override void Visit(ModifierNode e, object context)
+	{
+		this.Writer2.WriteText(e.Timestamp.Value.ToString(CultureInfo.InvariantCulture) + (e.IsStatic.Value ? "L" : ""));
+	}
+
+	/// <summary>
+	/// Writes a real literal in invariant round-trip form; a whole number gets ".0" and a float the f suffix.
+	/// </summary>
+	public override void Visit(RealLiteralNode e, object context)
+	{
+		string text = e.IsDouble.Value ? e.Value.Value.ToString("R", CultureInfo.InvariantCulture) : ((float)e.Value.Value).ToString("R", CultureInfo.InvariantCulture);
+		if (text.IndexOfAny(new[] { '.', 'E' }) < 0)
+			text += ".0";
+		this.Writer2.WriteText(e.IsDouble.Value ? text : text + "f");
+	}
+
+	/// <summary>
+	/// Writes a string literal; its text is stored escaped.
+	/// </summary>
+	public override void Visit(StringLiteralNode e, object context)
+	{
+		this.Writer2.WriteText("\"" + e.Text.Value + "\"");
+	}
+
+	/// <summary>
+	/// Writes a char literal; its text is stored escaped.
+	/// </summary>
+	public override void Visit(NameHolder e, object context)
+	{
+		this.Writer2.WriteText("'" + e.Names.Value + "'");
+	}
+
+	/// <inheritdoc/>
+	public override void Visit(BoolFlagNode e, object context)
+	{
+		this.Writer2.WriteText(e.Enabled.Value ? "true" : "false");
+	}
+
+	/// <summary>
+	/// Writes the null literal.
+	/// </summary>
+	public override void Visit(EmptyNode4 e, object context)
+	{
+		this.Writer2.WriteText("null");
 	}
 }

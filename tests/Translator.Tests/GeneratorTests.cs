@@ -348,6 +348,25 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_JavaTarget_WritesTheStatementsAndExpressionsOfMethodBodies()
+    {
+        string dir = LoadProject("<target language=\"JAVA\" path-suffix=\"java\"/>", out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = CxStatements.Registry();
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string java = File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Box.java")).Replace("\r\n", "\n");
+        Assert.Contains("\n  {\n    int total = n;\n    for (int i = n; i < n; i++)\n    {\n      if (items[i] < total)\n        continue;\n      total += items[i];\n    }\n"
+            + "    for (int v : items)\n    {\n      total = total + v;\n    }\n    while (total > n)\n    {\n      total = total / n;\n    }\n    do\n    {\n      --total;\n    }\n"
+            + "    while (total > n);\n    if (n == total)\n    {\n      return n;\n    }\n    else if (n < total)\n    {\n      return items[n];\n    }\n    else\n    {\n      total = -total;\n    }\n"
+            + "    switch (n)\n    {\n      case One:\n      case Two:\n        total = n;\n        break;\n      default:\n        total = !n;\n        break;\n    }\n    return total;\n  }\n", java);
+        Assert.Contains("\n    boolean f;\n    Box b = new Box();\n    count = b != other ? (int) d : ~count;\n    int[] sized = new int[n];\n    int[] listed = new int[] { n, count };\n"
+            + "    super.Run();\n    count = 7;\n    count = (count + 1) * 2;\n    d = 1.5;\n    s = \"a\\n\";\n    c = 'x';\n    f = true;\n    f = !false;\n    b = null;\n    return this;\n  }\n", java);
+        Assert.Contains("\n    try\n    {\n      throw new Exception();\n    }\n    catch (Exception e)\n    {\n      count = -count;\n    }\n    finally\n    {\n      ++count;\n    }\n", java);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void Generate_JavaTarget_WritesBaseTypesInterfacesConstantsPropertiesAndArrayTypes()
     {
         string dir = LoadProject("<target language=\"JAVA\" path-suffix=\"java\"/>", out ProjectFile file, out Workspace workspace);
