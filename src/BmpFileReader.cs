@@ -108,7 +108,7 @@ internal sealed class BmpFileReader : ChannelNode
 			}
 			stream.Skip(8L);
 			dataOffset = stream.ReadUInt32();
-			stream.Skip(4L);
+			int headerSize = stream.ReadInt32();
 			int width;
 			if ((width = stream.ReadInt32()) < 0)
 			{
@@ -177,7 +177,7 @@ internal sealed class BmpFileReader : ChannelNode
 				redMask = stream.ReadInt32();
 				greenMask = stream.ReadInt32();
 				blueMask = stream.ReadInt32();
-				alphaMask = stream.ReadInt32();
+				alphaMask = headerSize >= 56 ? stream.ReadInt32() : 0;
 			}
 			else
 			{

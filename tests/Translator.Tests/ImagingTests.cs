@@ -816,4 +816,15 @@ public class ImageReaderTests
         Assert.Equal(10, PackedColor.GetGreen8(image.GetPixel(0, 0)));
         Assert.Equal(60, PackedColor.GetGreen8(image.GetPixel(2, 1)));
     }
+
+    [Fact]
+    public void Bmp_ReadsThreeBitfieldMasksAfterAnInfoHeader()
+    {
+        // 2x1, 16-bit, 40-byte header with BI_BITFIELDS: masks F800/07E0/001F, then red and green.
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "424d4600000000000000420000002800000002000000010000000100100003000000040000000000000000000000000000000000000000f80000e00700001f00000000f8e007"), "bmp");
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(1, 0)));
+        Assert.Equal(0, PackedColor.GetRed8(image.GetPixel(1, 0)));
+    }
 }
