@@ -7,8 +7,9 @@ using System;
 internal enum Axes
 {
 	None = 0, X = 1, Y = 2, Z = 4, All = 7,
-	// Image reading: Buffered (X, as JpegImageReader and BufferForwarder test it) and Sequential ask readers
-	// for buffered and in-order rows, Vertical reads rows in file order, the rest select the metadata that
-	// image sources resolve.
-	Vertical = 2, Buffered = X, Sequential = 16, Georeference = Spatial, Coordinates = Spatial, Data = 128, Spatial = 256
+	// Image reading: Buffered (X, as JpegImageReader and BufferForwarder test it) asks readers for
+	// rows, Vertical reads rows in file order; Sequential (what the TIFF reader reads its GeoKeys
+	// under), Georeference and Coordinates are Spatial, the georeference request; the rest select
+	// the metadata that image sources resolve.
+	Vertical = 2, Buffered = X, Sequential = Spatial, Georeference = Spatial, Coordinates = Spatial, Data = 128, Spatial = 256
 }

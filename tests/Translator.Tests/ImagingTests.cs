@@ -827,4 +827,19 @@ public class ImageReaderTests
         Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(1, 0)));
         Assert.Equal(0, PackedColor.GetRed8(image.GetPixel(1, 0)));
     }
+
+    [Fact]
+    public void GeoTiff_GivesItsGeoreferenceWhenAskedForSpatialInfo()
+    {
+        // 4x2 grey; pixel scale (0.5, 0.25), tie point (0,0) -> (10,50); GeoKeys 1024 = 2, 1025 = 1, 2048 = 4326.
+        IUnitValue image = ImageSource.FromFile(DataSource.FromBytes((sbyte[])(System.Array)System.Convert.FromHexString(
+            "49492a00080000000c000001030001000000040000000101030001000000020000000201030001000000080000000301030001000000010000000601" +
+            "030001000000010000001101040001000000060100001501030001000000010000001601030001000000020000001701040001000000080000000e83" +
+            "0c00030000009e00000082840c0006000000b6000000af87030010000000e600000000000000000000000000e03f000000000000d03f000000000000" +
+            "0000000000000000000000000000000000000000000000000000000000000000244000000000000049400000000000000000010001000000030000040000" +
+            "010002000104000001000100000800000100e6100001020304050607")), ImageDefaults.Default);
+        Raster georef = image.GetInfo(Axes.Spatial).Source;
+        Assert.NotNull(georef);
+        Assert.Equal((11.0, 49.75), (georef.Transform.Project(2, 1).X, georef.Transform.Project(2, 1).Y));
+    }
 }
