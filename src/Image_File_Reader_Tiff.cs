@@ -842,7 +842,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 /* Add a horizontal difference decoding filter. */
                 if (predictor)
                 {
-                    reader = new TiffPredictorStream(reader, sampleCount * 8 / bitsPerSample);
+                    reader = new TiffPredictorStream(reader, this.planeCount > 1 ? 1 : sampleCount * 8 / bitsPerSample + (this.hasUnusedExtraSample ? 1 : 0));
                 }
 
                 this.chunkReaders[index] = reader;

@@ -829,6 +829,26 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void Tiff_PredictsEachSampleFromTheSameSampleOfThePreviousPixel()
+    {
+        // 4x1 RGB, planar (tag 284 = 2), predictor 2: R 10 20 35 5, G 20 90 100 0, B 1 2 3 4.
+        ColorBuffer planar = Decode(System.Convert.FromHexString(
+            "49492a00080000000c0000010300010000000400000001010300010000000100000002010300030000009e0000000301030001000000010000000601" +
+            "030001000000020000001101040003000000a40000001501030001000000030000001601030001000000010000001701040003000000b00000001c01" +
+            "030001000000020000003d010300010000000200000001a00300010000000100000000000000080008000800bc000000c0000000c400000004000000" +
+            "04000000040000000a0a0fe214460a9c01010101"), "tif");
+        Assert.Equal((20, 90, 2), (PackedColor.GetRed8(planar.GetPixel(1, 0)), PackedColor.GetGreen8(planar.GetPixel(1, 0)), PackedColor.GetBlue8(planar.GetPixel(1, 0))));
+        Assert.Equal(5, PackedColor.GetRed8(planar.GetPixel(3, 0)));
+        // 3x1 RGBX, the fourth sample unused (tag 338 = 0): (10,20,30) (40,60,90) (5,200,100).
+        ColorBuffer rgbx = Decode(System.Convert.FromHexString(
+            "49492a00080000000c0000010300010000000300000001010300010000000100000002010300040000009e0000000301030001000000010000000601" +
+            "030001000000020000001101040001000000a600000015010300010000000400000016010300010000000100000017010400010000000c0000003d01" +
+            "0300010000000200000052010300010000000000000001a0030001000000010000000000000008000800080008000a141e001e283c07dd8c0a02"), "tif");
+        Assert.Equal((40, 60, 90), (PackedColor.GetRed8(rgbx.GetPixel(1, 0)), PackedColor.GetGreen8(rgbx.GetPixel(1, 0)), PackedColor.GetBlue8(rgbx.GetPixel(1, 0))));
+        Assert.Equal(200, PackedColor.GetGreen8(rgbx.GetPixel(2, 0)));
+    }
+
+    [Fact]
     public void GeoTiff_GivesItsGeoreferenceWhenAskedForSpatialInfo()
     {
         // 4x2 grey; pixel scale (0.5, 0.25), tie point (0,0) -> (10,50); GeoKeys 1024 = 2, 1025 = 1, 2048 = 4326.
