@@ -862,4 +862,16 @@ public class ImageReaderTests
         Assert.NotNull(georef);
         Assert.Equal((11.0, 49.75), (georef.Transform.Project(2, 1).X, georef.Transform.Project(2, 1).Y));
     }
+
+    [Fact]
+    public void Gif_InterlacedRowsComeBackInImageOrderWhenComputed()
+    {
+        // The 1x8 interlaced GIF above, read into texels as ImageValue.Compute and the image write task read it.
+        IUnitValue gif = ImageSource.FromFile(DataSource.FromBytes((sbyte[])(System.Array)System.Convert.FromHexString(
+            "47494638396101000800810000000000500000a00000f000002c00000000010008004002040424315a003b")), ImageDefaults.Default);
+        ColorBuffer image = ColorBuffer.Create(1, 8);
+        gif.Compute().WriteRegion(image);
+        for (int row = 0; row < 8; row++)
+            Assert.Equal(80 * (row % 4), PackedColor.GetRed8(image.GetPixel(0, row)));
+    }
 }
