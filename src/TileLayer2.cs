@@ -163,9 +163,9 @@ internal sealed class TileLayer2 : HttpTilePyramid
 			// maxY, in that order. Round-trip formatting keeps the coordinates exact.
 			session.SetArgument(0, (long)TileSize, NumberStyle.None);
 			session.SetArgument(1, minX, NumberStyle.RoundTrip);
-			session.SetArgument(2, minY, NumberStyle.RoundTrip);
+			session.SetArgument(2, tile.MinY, NumberStyle.RoundTrip);
 			session.SetArgument(3, maxX, NumberStyle.RoundTrip);
-			session.SetArgument(4, maxY, NumberStyle.RoundTrip);
+			session.SetArgument(4, tile.MaxY, NumberStyle.RoundTrip);
 			return session.Render();
 		}
 		// Levels outside levelNames get no URL, and this covers the top level that tiled modes do

@@ -282,6 +282,28 @@ public class PyramidTests
     }
 
     [Fact]
+    public void UrlPyramidBoundingBox_AsksForMinXMinYMaxXMaxY()
+    {
+        var queries = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        var http = LocalHttp.Serve(context =>
+        {
+            queries.Enqueue(context.Request.Url.Query);
+            context.Response.StatusCode = 404;
+        }, out string root);
+        try
+        {
+            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "wms?bbox={1},{2},{3},{4}"), 16, 3, Priority2.BoundingBox, default(Fit), Raster.WebMercator);
+            tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), ColorBuffer.Create(16, 16));
+            Assert.Equal(new[] { "?bbox=-20037508.342789244,0,0,20037508.342789244" }, queries.ToArray());
+        }
+        finally
+        {
+            http.Stop();
+            http.Close();
+        }
+    }
+
+    [Fact]
     public void FindZoomLevel_PicksTheCubeSizeWhoseScaleIsClosestToTheSource()
     {
         // 360 degrees over 2700 samples: about 14.8 km a sample at the centre, between the
