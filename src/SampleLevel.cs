@@ -433,7 +433,7 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 			region = (ColorBuffer)src.Crop(xOff, yOff, w, h);
 			region = region.ResizeCanvas(Width2, Height2, 0L);
 		}
-		ReadTexels(region, xOff, yOff);
+		ReadTexels(region, region == src ? xOff : 0, region == src ? yOff : 0);
 	}
 
 	public void CopyRegion(ColorBuffer src, PlanTier tier = PlanTier.Default)

@@ -573,6 +573,21 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void SampleLevel_ReadRegionTakesTheTexelsFromTheOffsetAndPadsPastTheImage()
+    {
+        ColorBuffer image = ColorBuffer.Create(10, 10);
+        image.SetPixel(4, 4, PackedColor.FromBytes(200, 0, 0));
+        image.SetPixel(9, 9, PackedColor.FromBytes(0, 200, 0));
+        SampleLevel level = PixelFormat.Rgba8888.CreateLevel(8, 8, 0);
+        level.ReadRegion(image, 4, 4);
+        ColorBuffer back = ColorBuffer.Create(8, 8);
+        level.WriteRegion(back);
+        Assert.Equal(200, PackedColor.GetRed8(back.GetPixel(0, 0)));
+        Assert.Equal(200, PackedColor.GetGreen8(back.GetPixel(5, 5)));
+        Assert.Equal(0L, back.GetPixel(7, 7));
+    }
+
+    [Fact]
     public void ImageOperations_ChromaKeyAndChannelExtract()
     {
         long green = PackedColor.FromChannels(0, 65535, 0), red = PackedColor.FromChannels(50000, 0, 0);
