@@ -6,7 +6,7 @@ internal partial struct Color
     private static readonly int[] ToLinearTable = BuildTable(true);
     private static readonly int[] ToGammaTable = BuildTable(false);
 
-    /// <summary>Sine of i/1536 of a turn scaled to 32767; 1920 entries so that i + 384 reads the cosine.</summary>
+    /// <summary>Sine of i/1536 of a turn scaled to 32767; 1921 entries so that i + 384 reads the cosine of every hue index 0..1536.</summary>
     public static readonly int[] SineTable = BuildSine();
 
     private static int[] BuildTable(bool toLinear)
@@ -26,7 +26,7 @@ internal partial struct Color
 
     private static int[] BuildSine()
     {
-        int[] table = new int[1920];
+        int[] table = new int[1921];
         for (int i = 0; i < table.Length; i++)
             table[i] = (int)Math.Round(32767.0 * Math.Sin(i * Math.PI / 768.0));
         return table;

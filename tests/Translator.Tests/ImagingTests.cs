@@ -451,6 +451,13 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void PackedColor_PerceptualDistanceReadsTheCosineOfAFullTurnHue()
+    {
+        // Red just short of a full turn of hue: its cosine is the sine table's entry 1536 + 384.
+        Assert.Equal(1.0, PackedColor.PerceptualDistance(PackedColor.FromChannels(65535, 0, 100), PackedColor.FromChannels(0, 65535, 0)));
+    }
+
+    [Fact]
     public void SignedIntRaster_MoveScalesAndClampsToTheSignedRange()
     {
         SignedIntRaster small = SignedIntRaster.Create(2, 2), large = SignedIntRaster.Create(2, 2);
