@@ -43,7 +43,7 @@ internal sealed class Gray8Codec : SampleLevel
             for (int j = 0; j < Width2; j++)
             {
                 int level = Data.ReadByte() & 0xFF;
-                samples[offset++] = redOnly ? PackedColor.FromBytes(level, 0, 0) : PackedColor.FromBytes(level, level, level);
+                samples[offset++] = PackedColor.FromRgb24(redOnly ? level << 16 : level * 0x10101, flag);
             }
         }
         Data.Rewind();
@@ -58,7 +58,8 @@ internal sealed class Gray8Codec : SampleLevel
             for (int j = 0; j < Width2; j++)
             {
                 long c = samples[offset++];
-                Data.PutByte((sbyte)(redOnly ? PackedColor.GetRed8(c) : PackedColor.ToLuma8(c)));
+                int level = redOnly ? PackedColor.GetRed16(c) : PackedColor.ToLuma(c);
+                Data.PutByte((sbyte)(((flag ? Color.LinearToGamma(level) : level) + 128) / 257));
             }
         }
         Data.Rewind();

@@ -896,4 +896,26 @@ public class ImageReaderTests
         for (int row = 0; row < 8; row++)
             Assert.Equal(80 * (row % 4), PackedColor.GetRed8(image.GetPixel(0, row)));
     }
+
+    [Fact]
+    public void Dds_R8IsReadLinear()
+    {
+        // 1x1, DX10 header with DXGI format 61 (R8_UNORM), one byte 128: linear, so red16 is 128 * 257.
+        var bytes = new System.IO.MemoryStream();
+        var w = new System.IO.BinaryWriter(bytes);
+        foreach (int v in new[] { 0x20534444, 124, 0x1007, 1, 1, 1, 0, 0 })
+            w.Write(v);
+        w.Write(new byte[44]);
+        foreach (int v in new[] { 32, 4, 0x30315844, 0, 0, 0, 0, 0, 0x1000, 0, 0, 0, 0, 61, 3, 0, 1, 0 })
+            w.Write(v);
+        w.Write((byte)128);
+        ColorBuffer image = Decode(bytes.ToArray(), "dds");
+        Assert.Equal(32896, PackedColor.GetRed16(image.GetPixel(0, 0)));
+        Assert.Equal(0, PackedColor.GetGreen16(image.GetPixel(0, 0)));
+        // Stored back into a linear R8 level, the byte is 128 again.
+        SampleLevel level = PixelFormat.R8.CreateLevel(1, 1, 0);
+        level.Flag = false;
+        level.ReadRegion(image);
+        Assert.Equal(128, level.Data.GetByteAt(0) & 255);
+    }
 }
