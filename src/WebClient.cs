@@ -121,7 +121,7 @@ internal sealed class WebClient : DisposableBase, IWebClient
         }
         catch (HttpRequestException e)
         {
-            return new WebResponse(uri, FileErrorCode.NotFound, e);
+            return new WebResponse(uri, FileErrorCode.IoError, e);
         }
         catch (Exception e) when (e is IOException || e is InvalidOperationException || e is UriFormatException)
         {

@@ -282,6 +282,17 @@ public class PyramidTests
     }
 
     [Fact]
+    public void UrlPyramid_TakesAServerThatCannotBeReachedAsAnError()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile("http://127.0.0.1:" + port + "/{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
+        Assert.Equal(Result.Error, tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), ColorBuffer.Create(16, 16)));
+    }
+
+    [Fact]
     public void UrlPyramidBoundingBox_AsksForMinXMinYMaxXMaxY()
     {
         var queries = new System.Collections.Concurrent.ConcurrentQueue<string>();
