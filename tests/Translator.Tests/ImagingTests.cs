@@ -451,6 +451,13 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void PackedColor_PerceptualDistanceReadsTheCosineOfAFullTurnHue()
+    {
+        // Red just short of a full turn of hue: its cosine is the sine table's entry 1536 + 384.
+        Assert.Equal(1.0, PackedColor.PerceptualDistance(PackedColor.FromChannels(65535, 0, 100), PackedColor.FromChannels(0, 65535, 0)));
+    }
+
+    [Fact]
     public void SignedIntRaster_MoveScalesAndClampsToTheSignedRange()
     {
         SignedIntRaster small = SignedIntRaster.Create(2, 2), large = SignedIntRaster.Create(2, 2);
@@ -570,6 +577,21 @@ public class ImageReaderTests
         ColorBuffer decoded = ColorBuffer.Create(4, 4);
         text.WriteRegion(decoded);
         Assert.Equal(200, PackedColor.GetRed8(decoded.GetPixel(3, 3)), 9.0);
+    }
+
+    [Fact]
+    public void SampleLevel_ReadRegionTakesTheTexelsFromTheOffsetAndPadsPastTheImage()
+    {
+        ColorBuffer image = ColorBuffer.Create(10, 10);
+        image.SetPixel(4, 4, PackedColor.FromBytes(200, 0, 0));
+        image.SetPixel(9, 9, PackedColor.FromBytes(0, 200, 0));
+        SampleLevel level = PixelFormat.Rgba8888.CreateLevel(8, 8, 0);
+        level.ReadRegion(image, 4, 4);
+        ColorBuffer back = ColorBuffer.Create(8, 8);
+        level.WriteRegion(back);
+        Assert.Equal(200, PackedColor.GetRed8(back.GetPixel(0, 0)));
+        Assert.Equal(200, PackedColor.GetGreen8(back.GetPixel(5, 5)));
+        Assert.Equal(0L, back.GetPixel(7, 7));
     }
 
     [Fact]
@@ -815,5 +837,85 @@ public class ImageReaderTests
         Assert.Equal((3, 2), (image.Width4, image.Height4));
         Assert.Equal(10, PackedColor.GetGreen8(image.GetPixel(0, 0)));
         Assert.Equal(60, PackedColor.GetGreen8(image.GetPixel(2, 1)));
+    }
+
+    [Fact]
+    public void Bmp_ReadsThreeBitfieldMasksAfterAnInfoHeader()
+    {
+        // 2x1, 16-bit, 40-byte header with BI_BITFIELDS: masks F800/07E0/001F, then red and green.
+        ColorBuffer image = Decode(System.Convert.FromHexString(
+            "424d4600000000000000420000002800000002000000010000000100100003000000040000000000000000000000000000000000000000f80000e00700001f00000000f8e007"), "bmp");
+        Assert.Equal(255, PackedColor.GetRed8(image.GetPixel(0, 0)));
+        Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(1, 0)));
+        Assert.Equal(0, PackedColor.GetRed8(image.GetPixel(1, 0)));
+    }
+
+    [Fact]
+    public void Tiff_PredictsEachSampleFromTheSameSampleOfThePreviousPixel()
+    {
+        // 4x1 RGB, planar (tag 284 = 2), predictor 2: R 10 20 35 5, G 20 90 100 0, B 1 2 3 4.
+        ColorBuffer planar = Decode(System.Convert.FromHexString(
+            "49492a00080000000c0000010300010000000400000001010300010000000100000002010300030000009e0000000301030001000000010000000601" +
+            "030001000000020000001101040003000000a40000001501030001000000030000001601030001000000010000001701040003000000b00000001c01" +
+            "030001000000020000003d010300010000000200000001a00300010000000100000000000000080008000800bc000000c0000000c400000004000000" +
+            "04000000040000000a0a0fe214460a9c01010101"), "tif");
+        Assert.Equal((20, 90, 2), (PackedColor.GetRed8(planar.GetPixel(1, 0)), PackedColor.GetGreen8(planar.GetPixel(1, 0)), PackedColor.GetBlue8(planar.GetPixel(1, 0))));
+        Assert.Equal(5, PackedColor.GetRed8(planar.GetPixel(3, 0)));
+        // 3x1 RGBX, the fourth sample unused (tag 338 = 0): (10,20,30) (40,60,90) (5,200,100).
+        ColorBuffer rgbx = Decode(System.Convert.FromHexString(
+            "49492a00080000000c0000010300010000000300000001010300010000000100000002010300040000009e0000000301030001000000010000000601" +
+            "030001000000020000001101040001000000a600000015010300010000000400000016010300010000000100000017010400010000000c0000003d01" +
+            "0300010000000200000052010300010000000000000001a0030001000000010000000000000008000800080008000a141e001e283c07dd8c0a02"), "tif");
+        Assert.Equal((40, 60, 90), (PackedColor.GetRed8(rgbx.GetPixel(1, 0)), PackedColor.GetGreen8(rgbx.GetPixel(1, 0)), PackedColor.GetBlue8(rgbx.GetPixel(1, 0))));
+        Assert.Equal(200, PackedColor.GetGreen8(rgbx.GetPixel(2, 0)));
+    }
+
+    [Fact]
+    public void GeoTiff_GivesItsGeoreferenceWhenAskedForSpatialInfo()
+    {
+        // 4x2 grey; pixel scale (0.5, 0.25), tie point (0,0) -> (10,50); GeoKeys 1024 = 2, 1025 = 1, 2048 = 4326.
+        IUnitValue image = ImageSource.FromFile(DataSource.FromBytes((sbyte[])(System.Array)System.Convert.FromHexString(
+            "49492a00080000000c000001030001000000040000000101030001000000020000000201030001000000080000000301030001000000010000000601" +
+            "030001000000010000001101040001000000060100001501030001000000010000001601030001000000020000001701040001000000080000000e83" +
+            "0c00030000009e00000082840c0006000000b6000000af87030010000000e600000000000000000000000000e03f000000000000d03f000000000000" +
+            "0000000000000000000000000000000000000000000000000000000000000000244000000000000049400000000000000000010001000000030000040000" +
+            "010002000104000001000100000800000100e6100001020304050607")), ImageDefaults.Default);
+        Raster georef = image.GetInfo(Axes.Spatial).Source;
+        Assert.NotNull(georef);
+        Assert.Equal((11.0, 49.75), (georef.Transform.Project(2, 1).X, georef.Transform.Project(2, 1).Y));
+    }
+
+    [Fact]
+    public void Gif_InterlacedRowsComeBackInImageOrderWhenComputed()
+    {
+        // The 1x8 interlaced GIF above, read into texels as ImageValue.Compute and the image write task read it.
+        IUnitValue gif = ImageSource.FromFile(DataSource.FromBytes((sbyte[])(System.Array)System.Convert.FromHexString(
+            "47494638396101000800810000000000500000a00000f000002c00000000010008004002040424315a003b")), ImageDefaults.Default);
+        ColorBuffer image = ColorBuffer.Create(1, 8);
+        gif.Compute().WriteRegion(image);
+        for (int row = 0; row < 8; row++)
+            Assert.Equal(80 * (row % 4), PackedColor.GetRed8(image.GetPixel(0, row)));
+    }
+
+    [Fact]
+    public void Dds_R8IsReadLinear()
+    {
+        // 1x1, DX10 header with DXGI format 61 (R8_UNORM), one byte 128: linear, so red16 is 128 * 257.
+        var bytes = new System.IO.MemoryStream();
+        var w = new System.IO.BinaryWriter(bytes);
+        foreach (int v in new[] { 0x20534444, 124, 0x1007, 1, 1, 1, 0, 0 })
+            w.Write(v);
+        w.Write(new byte[44]);
+        foreach (int v in new[] { 32, 4, 0x30315844, 0, 0, 0, 0, 0, 0x1000, 0, 0, 0, 0, 61, 3, 0, 1, 0 })
+            w.Write(v);
+        w.Write((byte)128);
+        ColorBuffer image = Decode(bytes.ToArray(), "dds");
+        Assert.Equal(32896, PackedColor.GetRed16(image.GetPixel(0, 0)));
+        Assert.Equal(0, PackedColor.GetGreen16(image.GetPixel(0, 0)));
+        // Stored back into a linear R8 level, the byte is 128 again.
+        SampleLevel level = PixelFormat.R8.CreateLevel(1, 1, 0);
+        level.Flag = false;
+        level.ReadRegion(image);
+        Assert.Equal(128, level.Data.GetByteAt(0) & 255);
     }
 }
