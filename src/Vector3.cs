@@ -7,7 +7,7 @@ internal partial struct Vector3 : IEquatable<Vector3>
     public static readonly Vector3 Undefined = new Vector3(double.NaN, double.NaN, double.NaN);
     public static readonly Vector3 Invalid = Undefined;
     public static readonly Vector3 NaN = Undefined;
-    public static readonly Vector3 Maximum = new Vector3(double.MaxValue, double.MaxValue, double.MaxValue);
+    public static readonly Vector3 Maximum = Undefined;
 
     public double X;
     public double Y;

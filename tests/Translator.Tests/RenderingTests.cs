@@ -663,6 +663,14 @@ public class RenderingTests
         player.Sample(0.5, state);
         Assert.Equal(10.0, state.Position.X, 4);
     }
+    [Fact]
+    public void CameraPathPlayer_AnEmptyPathLeavesTheCameraWhereItIs()
+    {
+        var state = new CameraState2();
+        state.Position = new Vector3(7, 7, 7);
+        new CameraPathPlayer().Sample(0.3, state);
+        Assert.Equal(new Vector3(7, 7, 7), state.Position);
+    }
 
     [Fact]
     public void GeometryBase_ConeSidesGetNormalsAtRightAnglesToTheSlope()
