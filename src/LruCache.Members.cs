@@ -27,9 +27,9 @@ internal sealed partial class LruCache<TData>
         get { return mEntityCount; }
     }
 
-    /// <summary>Releases one lock of a slot (see <see cref="Unlock"/>).</summary>
+    /// <summary>Evicts the key of a slot (see <see cref="RemoveAt"/>).</summary>
     public void __nfebe80285d9374d28bd037a9(int entryIndex)
     {
-        Unlock(entryIndex);
+        RemoveAt(entryIndex);
     }
 }

@@ -414,6 +414,14 @@ public class RenderingTests
         Assert.Null(cache.GetError(FullScreenQuad.Factory));
     }
     [Fact]
+    public void ResourceCache_CreatesARemovedKeyAgain()
+    {
+        ResourceCache2 cache = Device().Cache;
+        cache.GetOrCreate(FullScreenQuad.Factory);
+        cache.Remove(FullScreenQuad.Factory);
+        Assert.IsType<FullScreenQuad>(cache.GetOrCreate(FullScreenQuad.Factory));
+    }
+    [Fact]
     public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
     {
         IElementNode device = Device();
