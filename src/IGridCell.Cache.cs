@@ -1,6 +1,6 @@
 /// <summary>What a resource cache asks of a loaded entry.</summary>
 internal partial interface IGridCell
 {
-    /// <summary>True while the loaded resource is still valid, so the cache keeps it.</summary>
-    bool ajec => Validate();
+    /// <summary>True while nothing binds the loaded resource, so the cache may evict it.</summary>
+    bool ajec => !Validate();
 }

@@ -320,9 +320,9 @@ public class RenderingTests
     /// GetGraphicsContext. The config route (GraphicsResource.Registry) parses its field constraints
     /// with the licence-unlocked config grammar, so it stops at the licence here.
     /// </summary>
-    private static StandInDevice Device(int width = 64, int height = 32)
+    private static StandInDevice Device(int width = 64, int height = 32, int memory = 0)
     {
-        return (StandInDevice)new StandInGraphics(width, height, Multisample.Off).GetGraphicsContext();
+        return (StandInDevice)new StandInGraphics(width, height, Multisample.Off, memory).GetGraphicsContext();
     }
 
     [Fact]
@@ -413,6 +413,26 @@ public class RenderingTests
         Assert.Null(cache.TryGetValue(FullScreenQuad.Factory));
         Assert.Null(cache.GetError(FullScreenQuad.Factory));
     }
+    /// <summary>A key of a 40 MiB resource that nothing binds.</summary>
+    private sealed class Block : ResourceBase, IComparableKey
+    {
+        private readonly int id;
+
+        public Block(int id) => this.id = id;
+
+        public override ValueKind Usage => ValueKind.Texture;
+
+        public override long ByteSize => 40L << 20;
+
+        protected override string DebugName => "Block";
+
+        public IGridCell Create(RenderContext context) => new Block(id);
+
+        public bool Equals(IComparableKey other) => other is Block block && block.id == id;
+
+        public override int GetHashCode() => id;
+    }
+
     [Fact]
     public void ResourceCache_CreatesARemovedKeyAgain()
     {
@@ -420,6 +440,15 @@ public class RenderingTests
         cache.GetOrCreate(FullScreenQuad.Factory);
         cache.Remove(FullScreenQuad.Factory);
         Assert.IsType<FullScreenQuad>(cache.GetOrCreate(FullScreenQuad.Factory));
+    }
+    [Fact]
+    public void ResourceCache_OverTheBudgetEvictsTheLeastRecentlyUsedUnboundEntry()
+    {
+        ResourceCache2 cache = Device(memory: 128).Cache;
+        for (int i = 0; i < 4; i++)
+            cache.GetOrCreate(new Block(i));
+        Assert.Null(cache.TryGetValue(new Block(0)));
+        Assert.NotNull(cache.TryGetValue(new Block(3)));
     }
     [Fact]
     public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
