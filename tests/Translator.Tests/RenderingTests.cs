@@ -451,6 +451,14 @@ public class RenderingTests
         Assert.NotNull(cache.TryGetValue(new Block(3)));
     }
     [Fact]
+    public void ResourceCache_ReportsTheMegabytesInUseOutOfItsBudget()
+    {
+        IResourceSet cache = Device(memory: 128).Cache;
+        for (int i = 0; i < 3; i++)
+            cache.GetOrCreate(new Block(i));
+        Assert.Equal((121, 128), (cache.Used, cache.Capacity));
+    }
+    [Fact]
     public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
     {
         IElementNode device = Device();
