@@ -459,6 +459,12 @@ public class RenderingTests
         Assert.Equal((121, 128), (cache.Used, cache.Capacity));
     }
     [Fact]
+    public void ShaderEffectBase_AMalformedShaderSpecificationIsAGraphicsError()
+    {
+        GraphicsException e = Assert.Throws<GraphicsException>(() => ShaderEffectBase.ParseShaderSpec("XS | a | b"));
+        Assert.Contains("Malformed shader specification: XS | a | b", e.Message);
+    }
+    [Fact]
     public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
     {
         IElementNode device = Device();
