@@ -20,7 +20,7 @@ internal partial class Panel
     /// </summary>
     protected bool HandleScroll(ShaderOperand input, bool byLines, CodeFlags kinds)
     {
-        if ((kinds & CodeFlags.Wheel) == 0 || input.Stage != ProcessingStage.Wheel)
+        if ((kinds & CodeFlags.Wheel) == 0 || input.Stage != ProcessingStage.Scrolled)
             return false;
         int step = byLines && primaryBuffer != null ? primaryBuffer.LineHeight : 1;
         int x = ScrollX;

@@ -12,6 +12,8 @@ internal enum ProcessingStage
     /// <summary>A click (press and release).</summary>
     Single = 5,
     Click = 5,
+    /// <summary>The click phase under CameraController's name: a click of a slot or of Escape leaves free mode.</summary>
+    Wheel = 5,
     /// <summary>A key or button went down.</summary>
     Alt = 6,
     Pressed = 6,
@@ -28,7 +30,6 @@ internal enum ProcessingStage
     /// <summary>A wheel scroll.</summary>
     Range = 9,
     Scrolled = 9,
-    Wheel = 9,
     /// <summary>The pointer entered.</summary>
     First = 10,
     Entered = 10,

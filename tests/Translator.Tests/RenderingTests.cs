@@ -724,6 +724,15 @@ public class RenderingTests
     }
 
     [Fact]
+    public void CameraController_AnEscapeClickLeavesFreeMode()
+    {
+        var controller = new CameraController();
+        controller.IsTransitioning = true;
+        Assert.True(controller.Dispatch(ShaderOperand.CreateRegister(TokenKind2.Escape, Size2.Zero, CodeFlags.None)));
+        Assert.False(controller.IsTransitioning);
+    }
+
+    [Fact]
     public void GeometryBase_ConeSidesGetNormalsAtRightAnglesToTheSlope()
     {
         // A cone widening from radius 1 at the bottom to 2 at height 2, with rounded caps: its side
