@@ -320,9 +320,9 @@ public class RenderingTests
     /// GetGraphicsContext. The config route (GraphicsResource.Registry) parses its field constraints
     /// with the licence-unlocked config grammar, so it stops at the licence here.
     /// </summary>
-    private static StandInDevice Device(int width = 64, int height = 32)
+    private static StandInDevice Device(int width = 64, int height = 32, int memory = 0)
     {
-        return (StandInDevice)new StandInGraphics(width, height, Multisample.Off).GetGraphicsContext();
+        return (StandInDevice)new StandInGraphics(width, height, Multisample.Off, memory).GetGraphicsContext();
     }
 
     [Fact]
@@ -412,6 +412,57 @@ public class RenderingTests
         Assert.Equal(DisposeState.Disposed, loaded.State);
         Assert.Null(cache.TryGetValue(FullScreenQuad.Factory));
         Assert.Null(cache.GetError(FullScreenQuad.Factory));
+    }
+    /// <summary>A key of a 40 MiB resource that nothing binds.</summary>
+    private sealed class Block : ResourceBase, IComparableKey
+    {
+        private readonly int id;
+
+        public Block(int id) => this.id = id;
+
+        public override ValueKind Usage => ValueKind.Texture;
+
+        public override long ByteSize => 40L << 20;
+
+        protected override string DebugName => "Block";
+
+        public IGridCell Create(RenderContext context) => new Block(id);
+
+        public bool Equals(IComparableKey other) => other is Block block && block.id == id;
+
+        public override int GetHashCode() => id;
+    }
+
+    [Fact]
+    public void ResourceCache_CreatesARemovedKeyAgain()
+    {
+        ResourceCache2 cache = Device().Cache;
+        cache.GetOrCreate(FullScreenQuad.Factory);
+        cache.Remove(FullScreenQuad.Factory);
+        Assert.IsType<FullScreenQuad>(cache.GetOrCreate(FullScreenQuad.Factory));
+    }
+    [Fact]
+    public void ResourceCache_OverTheBudgetEvictsTheLeastRecentlyUsedUnboundEntry()
+    {
+        ResourceCache2 cache = Device(memory: 128).Cache;
+        for (int i = 0; i < 4; i++)
+            cache.GetOrCreate(new Block(i));
+        Assert.Null(cache.TryGetValue(new Block(0)));
+        Assert.NotNull(cache.TryGetValue(new Block(3)));
+    }
+    [Fact]
+    public void ResourceCache_ReportsTheMegabytesInUseOutOfItsBudget()
+    {
+        IResourceSet cache = Device(memory: 128).Cache;
+        for (int i = 0; i < 3; i++)
+            cache.GetOrCreate(new Block(i));
+        Assert.Equal((121, 128), (cache.Used, cache.Capacity));
+    }
+    [Fact]
+    public void ShaderEffectBase_AMalformedShaderSpecificationIsAGraphicsError()
+    {
+        GraphicsException e = Assert.Throws<GraphicsException>(() => ShaderEffectBase.ParseShaderSpec("XS | a | b"));
+        Assert.Contains("Malformed shader specification: XS | a | b", e.Message);
     }
     [Fact]
     public void BufferBase_WritesIndicesInPlaceAndStagesContiguousRangesIntoOneWrite()
@@ -662,6 +713,23 @@ public class RenderingTests
         var state = new CameraState2();
         player.Sample(0.5, state);
         Assert.Equal(10.0, state.Position.X, 4);
+    }
+    [Fact]
+    public void CameraPathPlayer_AnEmptyPathLeavesTheCameraWhereItIs()
+    {
+        var state = new CameraState2();
+        state.Position = new Vector3(7, 7, 7);
+        new CameraPathPlayer().Sample(0.3, state);
+        Assert.Equal(new Vector3(7, 7, 7), state.Position);
+    }
+
+    [Fact]
+    public void CameraController_AnEscapeClickLeavesFreeMode()
+    {
+        var controller = new CameraController();
+        controller.IsTransitioning = true;
+        Assert.True(controller.Dispatch(ShaderOperand.CreateRegister(TokenKind2.Escape, Size2.Zero, CodeFlags.None)));
+        Assert.False(controller.IsTransitioning);
     }
 
     [Fact]
