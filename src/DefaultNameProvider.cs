@@ -10,7 +10,7 @@ internal sealed class DefaultNameProvider : NameProvider
 
     public string GetMemberName(ParameterDeclaration member)
     {
-        return member.Owner3.RequiredOwner.NamingStyle.GetMemberName(member);
+        return member.RequiredOwner.NamingStyle.GetMemberName(member);
     }
 
     public string GetClassName(DeclarationBase declaration, bool useQualifiers = false)

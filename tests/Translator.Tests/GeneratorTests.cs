@@ -337,6 +337,27 @@ public class GeneratorTests
         Directory.Delete(dir, true);
     }
 
+    /// <summary>Generates the C# of <paramref name="registry"/> as a Cs target does; returns Demo/<paramref name="type"/>.cs.</summary>
+    private static string GenerateCs(CoreTypeRegistry registry, string type)
+    {
+        string dir = LoadProject("<target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = registry;
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+        string cs = File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", type + ".cs")).Replace("\r\n", "\n");
+        Directory.Delete(dir, true);
+        return cs;
+    }
+
+    [Fact]
+    public void Generate_CsTarget_WritesADelegate()
+    {
+        var measure = new DelegateSymbol(RenderFlags.Public, CxModel.Type("Box"), new MethodName("Measure"), null, new ArrayList<AttributeSymbol>(1),
+            new ArrayList<TypeParameterConstraint>(1), ArrayUtil2<ParameterInfo>.Wrap(new[] { CxModel.Param("Box", "b") }));
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", "Box"), new CodeUnit(null, CxModel.Name("Demo"), measure));
+
+        Assert.Contains("public delegate Box Measure(Box b);", GenerateCs(registry, "Measure"));
+    }
+
     [Fact]
     public void Generate_JavaTarget_WritesTheFieldsAndMethodsOfAClass()
     {
