@@ -248,6 +248,8 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     public override void Visit(ClassSymbol3 _node, object data)
     {
+        // A constructor arrives here too; its own overload writes it.
+        if (_node is ConstructorInitializer) return;
         startNewLine(_node);
 
         EmitOptional<LookupResult>(_node.Scope4, null);

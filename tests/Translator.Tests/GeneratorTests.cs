@@ -349,6 +349,15 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_CsTarget_WritesAConstructorOnce()
+    {
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", "Box"));
+        ((AttributeSection)CxModel.Constructor(registry, "Demo.Box", Modifiers.Public).Parent).Name.Target = "Members";
+
+        Assert.Contains("#region Members\n    public Box()\n    {\n    }\n\n    #endregion", GenerateCs(registry, "Box"));
+    }
+
+    [Fact]
     public void Generate_CsTarget_WritesADelegate()
     {
         var measure = new DelegateSymbol(RenderFlags.Public, CxModel.Type("Box"), new MethodName("Measure"), null, new ArrayList<AttributeSymbol>(1),
