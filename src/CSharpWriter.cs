@@ -513,6 +513,8 @@ internal sealed partial class CSharpWriter : SourceWriterBase
             }
         }
 
+        // "this" has no visitor of its own and is visited as a callable only.
+        if (_node is ThisExpression) Writer2.Write("this");
         base.Visit(_node, data);
     }
 

@@ -349,6 +349,27 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_CsTarget_WritesEveryStatementExpressionAndLiteral()
+    {
+        CoreTypeRegistry registry = CxStatements.Registry();
+        var debug = new ListNode3();
+        debug.Children.Add(new NamedNode { Name = { Target = "checked" } });
+        CxStatements.BodyOf(registry, "Demo.Box", "Guard").Add(debug);
+
+        string cs = GenerateCs(registry, "Box");
+        Assert.Contains("public int Sum(int[] items, int n)\n    {\n      int total = n;\n      for (int i = n; i < n; i++) {\n        if (items[i] < total)\n          continue;\n"
+            + "        total += items[i];\n      }\n      foreach (int v in items) {\n        total = total + v;\n      }\n      while (total > n) {\n        total = total / n;\n      }\n"
+            + "      do {\n        --total;\n      } while (total > n);\n      if (n == total) {\n        return n;\n      }\n      else if (n < total) {\n        return items[n];\n      }\n"
+            + "      else {\n        total = -total;\n      }\n      switch (n) {\n        case One:\n        case Two:\n          total = n;\n          break;\n        default:\n"
+            + "          total = !n;\n          break;\n      }\n      return total;\n    }\n", cs);
+        Assert.Contains("      double d;\n      string s;\n      char c;\n      bool f;\n      Box b = new Box();\n      count = b != other ? (int)d : ~count;\n"
+            + "      int[] sized = new int[n];\n      int[] listed = new int[] { n, count };\n      base.Run();\n      count = 7;\n      count = (count + 1) * 2;\n      d = 1.5;\n"
+            + "      s = \"a\\n\";\n      c = 'x';\n      f = true;\n      f = !false;\n      b = null;\n      return this;\n    }\n", cs);
+        Assert.Contains("      try {\n        throw new Exception();\n      }\n      catch (Exception e) {\n        count = -count;\n      }\n      finally {\n        ++count;\n      }\n"
+            + "      #if DEBUG\n      // checked\n      #endif\n    }\n", cs);
+    }
+
+    [Fact]
     public void Generate_CsTarget_WritesAConstructorOnce()
     {
         CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("Demo", "Box"));
