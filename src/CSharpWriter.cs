@@ -248,6 +248,8 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     public override void Visit(ClassSymbol3 _node, object data)
     {
+        // A constructor arrives here too; its own overload writes it.
+        if (_node is ConstructorInitializer) return;
         startNewLine(_node);
 
         EmitOptional<LookupResult>(_node.Scope4, null);
@@ -511,6 +513,8 @@ internal sealed partial class CSharpWriter : SourceWriterBase
             }
         }
 
+        // "this" has no visitor of its own and is visited as a callable only.
+        if (_node is ThisExpression) Writer2.Write("this");
         base.Visit(_node, data);
     }
 
