@@ -27,8 +27,9 @@ internal abstract partial class LookupResult
     /// <summary>
     /// How a value of this type is passed: the type of a parameter follows the parameter's kind
     /// (a plain parameter is passed as a constant reference, In); the declared type of a member is
-    /// held in the writer's owning form (Out, a pointer for a class type); any other type (a base
-    /// type, a type argument) is written by value.
+    /// held in the writer's owning form (Out, a pointer for a class type), and so is that of a
+    /// variable declared in a body (a local, loop or catch variable); any other type (a base type,
+    /// a type argument) is written by value.
     /// </summary>
     public PassingMode Mode
     {
@@ -37,6 +38,8 @@ internal abstract partial class LookupResult
             ParameterDeclaration parameter = Parent as ParameterDeclaration;
             if (parameter == null)
                 return Parent is Symbol ? PassingMode.Out : PassingMode.Value;
+            if (parameter.Parent is Statement2)
+                return PassingMode.Out;
             switch (parameter.ParameterKind.StoredValue)
             {
                 case lg.Ref: return PassingMode.Ref;

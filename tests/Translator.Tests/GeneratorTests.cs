@@ -370,4 +370,27 @@ public class GeneratorTests
         Assert.Contains("\n    {\n      next = Link(other);\n      return other.next;\n    }\n", cs);
         Directory.Delete(dir, true);
     }
+
+    /// <summary>
+    /// Generates CxStatements' Demo.Box for the C++ target, with the converted "// note" and debug
+    /// block "count = 0;" after Guard's try statement; returns the text of Box.cpp.
+    /// </summary>
+    private static string GenerateCppBox()
+    {
+        string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/>", out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = CxStatements.Registry();
+        ItemList<Statement2> guard = CxStatements.BodyOf(workspace.Options.Target, "Demo.Box", "Guard");
+        guard.Add(new NamedNode { Name = { Target = "note" } });
+        guard.Add(new ListNode3 { Children = { CxStatements.Set("count", CxStatements.Integer(0)) } });
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+        string text = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Box.cpp")).Replace("\r\n", "\n");
+        Directory.Delete(dir, true);
+        return text;
+    }
+
+    [Fact]
+    public void Generate_CppTarget_CatchesByReference()
+    {
+        Assert.Contains("\n    catch (Exception& e)\n", GenerateCppBox());
+    }
 }
