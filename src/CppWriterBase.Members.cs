@@ -345,13 +345,14 @@ internal abstract partial class CppWriterBase
     /// <summary>
     /// Writes what opens the braces of a try statement placed in a block of its own. For a finally
     /// body (C++ has none) that is a guard holding the body in a lambda, which runs it when the
-    /// braces are left, normally or by an exception.
+    /// braces are left, normally or by an exception. The guard is not named finally: a variable is
+    /// in scope in its own initializer, where it would hide the function.
     /// </summary>
     protected void WriteBlockPrologue(BlockContext placement, TryNode node)
     {
         if (placement != BlockContext.Finally)
             return;
-        Writer2.Write("auto finally = ");
+        Writer2.Write("auto finally_ = ");
         Writer2.Write(MapRuntimeTypeName("finally"));
         Writer2.WriteLine("([&]()");
         Writer2.WriteLine("{");

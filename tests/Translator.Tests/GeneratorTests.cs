@@ -393,4 +393,10 @@ public class GeneratorTests
     {
         Assert.Contains("\n    catch (Exception& e)\n", GenerateCppBox());
     }
+
+    [Fact]
+    public void Generate_CppTarget_NamesTheFinallyGuardApartFromTheFunction()
+    {
+        Assert.Contains("\n    auto finally_ = finally([&]()\n", GenerateCppBox());
+    }
 }
