@@ -329,17 +329,287 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes a member access: a static member through "::", an instance member through the
-    /// qualifier type's operator ("->" on the pointer to a class, "." on a value), with the
-    /// declaring type before the name where <see cref="WriteQualifier"/> needs it.
+    /// Writes a member access: a static member and a member of the base type through "::", an
+    /// instance member through the qualifier type's operator ("->" on the pointer to a class, "."
+    /// on a value), with the declaring type before the name where <see cref="WriteQualifier"/>
+    /// needs it.
     /// </summary>
     public override void Visit(NamedReference node, object options)
     {
         EmitOptional<CallableSymbol>(node.Qualifier, null);
         Symbol member = node.namedMembers.OptionalItem;
-        Writer2.Write(member != null && member.IsStatic ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
+        Writer2.Write(member != null && member.IsStatic || node.Qualifier.Value is LazyEvaluatedExpression ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
         WriteQualifier(node);
         Writer2.Write(NameFormatting.Format<Symbol>(Style, node.namedMembers));
+    }
+
+    /// <summary>
+    /// Writes an if statement; an else branch that is an if statement again continues the chain
+    /// on the same line, as "else if".
+    /// </summary>
+    public override void Visit(ConditionNode node, object options)
+    {
+        Writer2.Write("if ", true);
+        Writer2.Write("(");
+        EmitOptional<CallableSymbol>(node.Receiver, null);
+        Writer2.WriteLine(")");
+        EmitEmbeddedStatement(node.Expression.Value, null);
+        if (!node.Alternative.HasValue)
+            return;
+        Writer2.NewLine();
+        if (node.Alternative.Value is ConditionNode)
+        {
+            Writer2.Write("else ", true);
+            node.Alternative.Value.Accept(this, null);
+            return;
+        }
+        Writer2.WriteLine("else");
+        EmitEmbeddedStatement(node.Alternative.Value, null);
+    }
+
+    /// <summary>
+    /// Writes a for statement: the loop variable with its initial value, the condition and the
+    /// increments.
+    /// </summary>
+    public override void Visit(BranchNode node, object options)
+    {
+        Writer2.Write("for ", true);
+        Writer2.Write("(");
+        EmitOptional<ParameterDeclaration>(node.Guard, DeclarationContext);
+        if (node.Else.HasValue)
+        {
+            Writer2.Write(" = ", true);
+            WriteOperand(node.Else.Value, node.Guard.Value.Type.Value, false, false);
+        }
+        Writer2.Write("; ", true);
+        EmitOptional<CallableSymbol>(node.Then, null);
+        Writer2.Write("; ", true);
+        for (int i = 0; i < node.Candidates.Count; i++)
+        {
+            if (i > 0)
+                Writer2.Write(", ", true);
+            node.Candidates[i].Accept(this, null);
+        }
+        Writer2.WriteLine(")");
+        EmitEmbeddedStatement(node.Condition.Value, null);
+    }
+
+    /// <summary>
+    /// Writes a while statement.
+    /// </summary>
+    public override void Visit(BlockContainer node, object options)
+    {
+        Writer2.Write("while ", true);
+        Writer2.Write("(");
+        EmitOptional<CallableSymbol>(node.Statements, null);
+        Writer2.WriteLine(")");
+        EmitEmbeddedStatement(node.Body.Value, null);
+    }
+
+    /// <summary>
+    /// Writes a do statement, its condition after the body.
+    /// </summary>
+    public override void Visit(PairNode2 node, object options)
+    {
+        Writer2.WriteLine("do");
+        EmitEmbeddedStatement(node.Statement.Value, null);
+        Writer2.NewLine();
+        Writer2.Write("while ", true);
+        Writer2.Write("(");
+        EmitOptional<CallableSymbol>(node.Expression, null);
+        Writer2.WriteLine(");");
+    }
+
+    /// <summary>
+    /// Writes a switch statement: each section's labels, then its statements indented below them.
+    /// </summary>
+    public override void Visit(SwitchNode node, object options)
+    {
+        Writer2.Write("switch ", true);
+        Writer2.Write("(");
+        EmitOptional<CallableSymbol>(node.Selector, null);
+        Writer2.WriteLine(")");
+        Writer2.Write("{");
+        Writer2.Indent();
+        EmitAll<SwitchSection>(node.Sections);
+        Writer2.Unindent();
+        Writer2.WriteLine("}");
+    }
+
+    public override void Visit(SwitchSection node, object options)
+    {
+        EmitAll<CaseLabel>(node.Labels);
+        Writer2.Indent();
+        EmitStatements(node.Statements.Where(IsEmittable), null);
+        Writer2.Unindent();
+    }
+
+    /// <summary>
+    /// Writes a case label; a label without a value is the default label.
+    /// </summary>
+    public override void Visit(CaseLabel node, object options)
+    {
+        if (node.Value.HasValue)
+        {
+            Writer2.Write("case ", true);
+            node.Value.Value.Accept(this, null);
+            Writer2.WriteLine(":");
+        }
+        else
+            Writer2.WriteLine("default:");
+    }
+
+    /// <summary>
+    /// Writes a break statement.
+    /// </summary>
+    public override void Visit(EmptyNode2 node, object options)
+    {
+        Writer2.WriteLine("break;");
+    }
+
+    /// <summary>
+    /// Writes a continue statement.
+    /// </summary>
+    public override void Visit(EmptyNode3 node, object options)
+    {
+        Writer2.WriteLine("continue;");
+    }
+
+    /// <summary>
+    /// Writes a throw statement; one without a value throws the caught exception again.
+    /// </summary>
+    public override void Visit(lv node, object options)
+    {
+        Writer2.Write("throw");
+        if (node.Value.HasValue)
+        {
+            Writer2.WriteSpace();
+            node.Value.Value.Accept(this, null);
+        }
+        Writer2.WriteLine(";");
+    }
+
+    /// <summary>
+    /// Writes a local variable, declared as a foreach variable is, with its initial value.
+    /// </summary>
+    public override void Visit(PairNode3 node, object options)
+    {
+        EmitOptional<ParameterDeclaration>(node.Second, DeclarationContext);
+        if (node.First.HasValue)
+        {
+            Writer2.Write(" = ", true);
+            WriteOperand(node.First.Value, node.Second.Value.Type.Value, false, false);
+        }
+        Writer2.WriteLine(";");
+    }
+
+    /// <summary>
+    /// Writes a comment line of a body.
+    /// </summary>
+    public override void Visit(NamedNode node, object options)
+    {
+        EmitRawLine("// " + node.Name.Value);
+    }
+
+    /// <summary>
+    /// Writes a block of debug-only code between the debug markers.
+    /// </summary>
+    public override void Visit(ListNode3 node, object options)
+    {
+        WriteDebugStart();
+        EmitStatements(node.Children.Where(IsEmittable), null);
+        WriteDebugEnd();
+    }
+
+    /// <summary>
+    /// Writes a literal: the literal node it wraps.
+    /// </summary>
+    public override void Visit(ReferenceLeaf node, object options)
+    {
+        EmitOptional<ReferenceBase>(node.target, null);
+    }
+
+    public override void Visit(BoolFlagNode node, object options)
+    {
+        Writer2.Write(node.Enabled.StoredValue ? "true" : "false");
+    }
+
+    /// <summary>
+    /// Writes "this"; it has no visitor of its own and is visited as a callable.
+    /// </summary>
+    public override void Visit(CallableSymbol node, object options)
+    {
+        if (node is ThisExpression)
+            Writer2.Write("this");
+    }
+
+    /// <summary>
+    /// Writes "base" as the name of the base type, which the member access qualifies with "::".
+    /// </summary>
+    public override void Visit(LazyEvaluatedExpression node, object options)
+    {
+        WriteTypeName((TypeReference)node.ReturnType);
+    }
+
+    /// <summary>
+    /// Writes a conditional expression; the converter holds the value if true in ElsePart.
+    /// </summary>
+    public override void Visit(TernaryOperation node, object options)
+    {
+        EmitOptional<CallableSymbol>(node.Condition, null);
+        Writer2.Write(" ? ", true);
+        EmitOptional<CallableSymbol>(node.ElsePart, null);
+        Writer2.Write(" : ", true);
+        EmitOptional<CallableSymbol>(node.ThenPart, null);
+    }
+
+    /// <summary>
+    /// Writes a cast as a static_cast to the target type.
+    /// </summary>
+    public override void Visit(ReferenceExpression node, object options)
+    {
+        WriteOperand(node.Inner.Value, node.Reference.Value, false, true);
+    }
+
+    /// <summary>
+    /// Writes a unary operation, the operator before its operand or, for a post-increment or
+    /// post-decrement, after it.
+    /// </summary>
+    public override void Visit(PropertyAccessor node, object options)
+    {
+        string text = node.AccessorKind.StoredValue switch
+        {
+            UnaryOperator.Negate => "-",
+            UnaryOperator.Plus => "+",
+            UnaryOperator.Not => "!",
+            UnaryOperator.Complement => "~",
+            UnaryOperator.PreIncrement or UnaryOperator.PostIncrement => "++",
+            _ => "--",
+        };
+        if (!node.IsSetterOrInit)
+            Writer2.Write(text);
+        EmitOptional<CallableSymbol>(node.Value, null);
+        if (node.IsSetterOrInit)
+            Writer2.Write(text);
+    }
+
+    /// <summary>
+    /// Writes an array created from an initializer list: the array type, then its items in braces.
+    /// </summary>
+    protected void WriteArrayInitializer(CompositeExpression node)
+    {
+        Writer2.Write(MapRuntimeTypeName("Array"));
+        Writer2.OpenAngle(true);
+        EmitOptional<LookupResult>(node.Result, null);
+        Writer2.CloseBracket();
+        Writer2.Write("{");
+        for (int i = 0; i < node.Arguments.Count; i++)
+        {
+            if (i > 0)
+                Writer2.Write(", ", true);
+            node.Arguments[i].Accept(this, null);
+        }
+        Writer2.Write("}");
     }
 
     /// <summary>

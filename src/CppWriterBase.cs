@@ -1386,7 +1386,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
     public sealed override void Visit(CompositeExpression node, object options)
     {
         if(!node.Size.HasValue)
-            return;
+            { WriteArrayInitializer(node); return; }
 
         // Position is the rank, and one Array< is opened for each level from 0 through rank
         // inclusive, so a rank of 1 gives Array<Array<T>>; the closing loop below must use the

@@ -389,6 +389,22 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_CppTarget_WritesEveryStatementAndExpression()
+    {
+        string cpp = GenerateCppBox();
+
+        Assert.Contains("\n{\n  int32 total = n;\n  for (int32 i = n; i < n; i++)\n  {\n    if (items[i] < total)\n      continue;\n    total += items[i];\n  }\n"
+            + "  for (int32 v : items)\n  {\n    total = total + v;\n  }\n  while (total > n)\n  {\n    total = total / n;\n  }\n"
+            + "  do\n  {\n    --total;\n  }\n  while (total > n);\n"
+            + "  if (n == total)\n  {\n    return n;\n  }\n  else if (n < total)\n  {\n    return items[n];\n  }\n  else\n  {\n    total = -total;\n  }\n"
+            + "  switch (n)\n  {\n    case One:\n    case Two:\n      total = n;\n      break;\n    default:\n      total = !n;\n      break;\n  }\n  return total;\n}\n", cpp);
+        Assert.Contains("\n{\n  float64 d;\n  String s;\n  zchar c;\n  bool f;\n  Box::ptr b = CODEX_NEW Box();\n  count = b != other ? static_cast<int32>(d) : ~count;\n"
+            + "  Array<int32> sized = Array<int32>(n);\n  Array<int32> listed = Array<int32>{n, count};\n  Shape::Run();\n"
+            + "  count = 7;\n  count = (count + 1) * 2;\n  d = 1.5;\n  s = \"a\\n\"_CX;\n  c = L'x';\n  f = true;\n  f = !false;\n  b = nullptr;\n  return this;\n}\n", cpp);
+        Assert.Contains("\n  }\n  // note\n  #ifdef _DEBUG\n  count = 0;\n  #endif\n}\n", cpp);
+    }
+
+    [Fact]
     public void Generate_CppTarget_CatchesByReference()
     {
         Assert.Contains("\n    catch (Exception& e)\n", GenerateCppBox());
