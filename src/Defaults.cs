@@ -29,13 +29,14 @@ internal sealed class Defaults : LookupResult
     /// <summary>A built-in type is never unresolved, even where no System library declares it.</summary>
     public override bool IsError => false;
 
-    /// <summary>The full name of the type's declaration; null for void.</summary>
+    /// <summary>The full name of the type's declaration.</summary>
     public Context FullName
     {
         get
         {
             switch (Kind.StoredValue)
             {
+                case PrimitiveKind.Void: return WellKnownNames.VoidName;
                 case PrimitiveKind.Bool: return WellKnownNames.BooleanType;
                 case PrimitiveKind.Char: return WellKnownNames.CharType;
                 case PrimitiveKind.Int8: return Context.OfType<sbyte>();

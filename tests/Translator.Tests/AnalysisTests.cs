@@ -196,7 +196,7 @@ public class AnalysisTests
     }
 
     /// <summary>A session on a project file loaded as translate loads it, its model holding System.object and the units as ParseSources converts them.</summary>
-    private static ProjectBuilder Session(params CodeUnit[] units)
+    internal static ProjectBuilder Session(params CodeUnit[] units)
     {
         string path = System.IO.Path.GetTempFileName();
         System.IO.File.WriteAllText(path, "<codex><project name=\"Demo\" tag=\"d\" psi=\"d.psi\"><project-id guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\"/><input default=\"Include\"/></project></codex>");

@@ -472,4 +472,47 @@ public class TranslatorModelTests
         var converted = (ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new UnaryExpression(CxModel.Ref("a"), Priority.Minus)));
         Assert.Equal(UnaryOperator.Negate, ((PropertyAccessor)converted.TargetRef.Target).AccessorKind.Value);
     }
+
+    private static System.Collections.Generic.List<T> All<T>(ContextBase root) where T : class
+    {
+        var found = new System.Collections.Generic.List<T>();
+        ObjectFactory2.Traverse<T>(root, false, found.Add);
+        return found;
+    }
+    /// <summary>A session on the units and System's Void, Int32, Double and Boolean, converted as ParseSources converts them.</summary>
+    private static ProjectBuilder Parsed(params CodeUnit[] units)
+        => AnalysisTests.Session(units.Concat(new[] { "Void", "Int32", "Double", "Boolean" }.Select(name => CxModel.Class("System", RenderFlags.Public, -1, name, null))).ToArray());
+    /// <summary>
+    /// Runs the last ParseSources steps, after making the names void, int, double and bool the built-in types (as the
+    /// licensed parser does) and naming each member group.
+    /// </summary>
+    private static CoreTypeRegistry Finish(ProjectBuilder session)
+    {
+        CoreTypeRegistry registry = session.Project.Options.Target;
+        string[] names = { "void", "int", "double", "bool" };
+        foreach (TypeReference type in All<TypeReference>(registry))
+        {
+            int kind = Array.IndexOf(names, type.Reference.RawValue?.ToString());
+            if (kind >= 0)
+                ((PersistableObject)type.Container).ReplaceChild(type, new[] { Defaults.Void, Defaults.Int, Defaults.Double, Defaults.Bool }[kind]);
+        }
+        foreach (AttributeSection section in All<AttributeSection>(registry))
+            section.Name.Target = "Members";
+        registry.ResetState();
+        registry.__n71394a12a41de5bfdcc1a7e6();
+        return registry;
+    }
+    private static string[] Errors(ProjectBuilder session)
+    {
+        Finish(session);
+        return session.Validate(false).AllResults.Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.Description).ToArray();
+    }
+    [Fact]
+    public void Validate_TakesVoidMethodsAndConstructors()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0])));
+        CxModel.Constructor(session.Project.Options.Target, "Demo.Calc", Modifiers.Public);
+
+        Assert.Empty(Errors(session));
+    }
 }
