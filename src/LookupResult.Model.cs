@@ -50,6 +50,13 @@ internal abstract partial class LookupResult
         return null;
     }
 
+    /// <summary>This reference placed at <paramref name="slot"/> of a node, so that it resolves from there.</summary>
+    public LookupResult PlacedAt(Child slot)
+    {
+        Container = slot;
+        return this;
+    }
+
     /// <summary>The type argument that <paramref name="member"/> (a type parameter) stands for in this reference; null if none.</summary>
     public virtual LookupResult FindMember(NamespaceNode2 member) => null;
 

@@ -8,7 +8,7 @@ internal sealed class RealLiteralNode : ReferenceBase
 
     public override int ChildCount => 2;
 
-    public override LookupResult Target => IsDouble.StoredValue ? Defaults.Double : Defaults.Float;
+    public override LookupResult Target => (IsDouble.StoredValue ? Defaults.Double : Defaults.Float).PlacedAt(IsDouble);
 
     public RealLiteralNode()
     {

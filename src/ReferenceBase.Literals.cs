@@ -4,18 +4,18 @@
 internal sealed partial class NameHolder
 {
     /// <summary>A char literal.</summary>
-    public override LookupResult Target => Defaults.Char;
+    public override LookupResult Target => Defaults.Char.PlacedAt(Names);
 }
 
 internal sealed partial class ModifierNode
 {
     /// <summary>An integer literal: long when it carries the long suffix (IsStatic), else int.</summary>
-    public override LookupResult Target => IsStatic.StoredValue ? Defaults.Long : Defaults.Int;
+    public override LookupResult Target => (IsStatic.StoredValue ? Defaults.Long : Defaults.Int).PlacedAt(IsStatic);
 }
 
 internal sealed partial class BoolFlagNode
 {
-    public override LookupResult Target => Defaults.Bool;
+    public override LookupResult Target => Defaults.Bool.PlacedAt(Enabled);
 }
 
 internal sealed partial class EmptyNode4

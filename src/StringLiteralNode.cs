@@ -7,7 +7,7 @@ internal sealed class StringLiteralNode : ReferenceBase
 
     public override int ChildCount => 1;
 
-    public override LookupResult Target => new TypeReference(WellKnownNames.StringName);
+    public override LookupResult Target => new TypeReference(WellKnownNames.StringName).PlacedAt(Text);
 
     public StringLiteralNode()
     {

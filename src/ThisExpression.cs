@@ -15,7 +15,7 @@ internal sealed class ThisExpression : CallableSymbol
         for (ContextBase node = Parent; node != null; node = node.Parent)
         {
             if (node is TypeSymbol2 type)
-                return new TypeReference(type.FullName);
+                return new TypeReference(type.FullName).PlacedAt(Container);
         }
         return TypeReference.ObjectType;
     }

@@ -482,6 +482,12 @@ public class TranslatorModelTests
     /// <summary>A session on the units and System's Void, Int32, Double and Boolean, converted as ParseSources converts them.</summary>
     private static ProjectBuilder Parsed(params CodeUnit[] units)
         => AnalysisTests.Session(units.Concat(new[] { "Void", "Int32", "Double", "Boolean" }.Select(name => CxModel.Class("System", RenderFlags.Public, -1, name, null))).ToArray());
+    /// <summary>Puts <paramref name="node"/> where the model has the name <paramref name="placeholder"/> (literals need the licensed grammar).</summary>
+    private static void Replace(ProjectBuilder session, string placeholder, CallableSymbol node)
+    {
+        TypeArgument name = All<TypeArgument>(session.Project.Options.Target).First(argument => (string)argument.Argument.Target == placeholder);
+        ((PersistableObject)name.Container).ReplaceChild(name, node);
+    }
     /// <summary>
     /// Runs the last ParseSources steps, after making the names void, int, double and bool the built-in types (as the
     /// licensed parser does) and naming each member group.
@@ -506,6 +512,20 @@ public class TranslatorModelTests
     {
         Finish(session);
         return session.Validate(false).AllResults.Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.Description).ToArray();
+    }
+    [Fact]
+    public void Calls_ResolveOnLiteralAndThisArguments()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "int", "c0"),
+            CxModel.Method(RenderFlags.Public, "void", "Take", new[] { CxModel.Param("double", "d"), CxModel.Param("int", "i") }),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxModel.Call(CxModel.Ref("Take"), CxModel.Ref("real"), CxModel.Ref("seven")),
+                CxModel.Call(CxModel.Ref("Take"), CxModel.Ref("real2"), new MemberAccessExpression(CxModel.Ref("self"), CxModel.Ref("c0"))))));
+        Replace(session, "real", new ReferenceLeaf { target = { Target = new RealLiteralNode { IsDouble = { Value = true } } } });
+        Replace(session, "real2", new ReferenceLeaf { target = { Target = new RealLiteralNode { IsDouble = { Value = true } } } });
+        Replace(session, "seven", new ReferenceLeaf { target = { Target = new ModifierNode() } });
+        Replace(session, "self", new ThisExpression());
+
+        Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
     [Fact]
     public void Validate_TakesVoidMethodsAndConstructors()
