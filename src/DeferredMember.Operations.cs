@@ -1,19 +1,18 @@
 internal sealed partial class TernaryOperation
 {
-    /// <summary>The type of the branch taken when the condition holds; the other branch converts to it.</summary>
+    /// <summary>The type of the branch taken when the condition holds (ElsePart, as the converter fills it); the other branch converts to it.</summary>
     protected override LookupResult ComputeReturnType()
     {
-        CallableSymbol branch = ThenPart.IsNotDefault ? ThenPart.Target : ElsePart.RawValue;
+        CallableSymbol branch = ElsePart.IsNotDefault ? ElsePart.Target : ThenPart.RawValue;
         return branch?.ReturnType;
     }
 }
 
 internal sealed partial class BinaryOperation
 {
-    /// <summary>The type of the left operand; the right operand converts to it.</summary>
+    /// <summary>The element type of the indexed array (the right operand; the left one is the index).</summary>
     protected override LookupResult ComputeReturnType()
     {
-        CallableSymbol operand = LeftOperand.IsNotDefault ? LeftOperand.Target : RightOperand.RawValue;
-        return operand?.ReturnType;
+        return (RightOperand.RawValue?.ReturnType as ArrayTypeReference)?.Element.RawValue;
     }
 }

@@ -528,6 +528,18 @@ public class TranslatorModelTests
         Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
     [Fact]
+    public void Calls_ResolveOnAnArrayElementAndOnAConditional()
+    {
+        var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0]),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array, CxModel.Param("int", "i"), CxModel.Param("bool", "flag"), CxModel.Param("Calc", "c"), CxModel.Param("object", "o") },
+                CxModel.Call(new MemberAccessExpression(new IndexExpression(CxModel.Ref("cs"), CxModel.Ref("i")), CxModel.Ref("Run"))),
+                CxModel.Call(new MemberAccessExpression(new ConditionalExpression(CxModel.Ref("flag"), CxModel.Ref("c"), CxModel.Ref("o")), CxModel.Ref("Run"))))));
+
+        Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
+    }
+    [Fact]
     public void Validate_TakesVoidMethodsAndConstructors()
     {
         ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0])));
