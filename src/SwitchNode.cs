@@ -69,13 +69,13 @@ internal sealed class SwitchSection : DeferredMember
 /// </summary>
 internal sealed class CaseLabel : DeferredMember
 {
-    public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Value;
+    public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference Value;
 
     public override int ChildCount => 1;
 
     public CaseLabel()
     {
-        Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
+        Value = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
     public override void Accept(INodeVisitor2 visitor, object state = null)

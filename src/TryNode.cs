@@ -5,18 +5,18 @@
 internal sealed class TryNode : Statement2
 {
     public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference TryBody;
-    public readonly ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference CatchVariable;
-    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference CatchBody;
-    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference FinallyBody;
+    public readonly ReferenceNode.SingleReference<ParameterDeclaration>.NonCreatingSingleReference CatchVariable;
+    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference CatchBody;
+    public readonly ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference FinallyBody;
 
     public override int ChildCount => 4;
 
     // The writers and the dependency walk name the slots so.
     public ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference Body => TryBody;
-    public ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference Handler => CatchBody;
-    public ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference Cleanup => FinallyBody;
-    public ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference Variable => CatchVariable;
-    public ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference CatchParameter => CatchVariable;
+    public ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference Handler => CatchBody;
+    public ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference Cleanup => FinallyBody;
+    public ReferenceNode.SingleReference<ParameterDeclaration>.NonCreatingSingleReference Variable => CatchVariable;
+    public ReferenceNode.SingleReference<ParameterDeclaration>.NonCreatingSingleReference CatchParameter => CatchVariable;
 
     /// <summary>Where the C++ writer places the statement: a try with a finally body stands in braces of its own.</summary>
     public BlockContext Placement => FinallyBody.IsNotDefault ? BlockContext.Finally : BlockContext.Block;
@@ -24,9 +24,9 @@ internal sealed class TryNode : Statement2
     public TryNode()
     {
         TryBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);
-        CatchVariable = new ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference(this);
-        CatchBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);
-        FinallyBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NullableSingleReference(this);
+        CatchVariable = new ReferenceNode.SingleReference<ParameterDeclaration>.NonCreatingSingleReference(this);
+        CatchBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference(this);
+        FinallyBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference(this);
     }
 
     public override void Accept(INodeVisitor2 visitor, object state = null)

@@ -4,16 +4,16 @@
 /// </summary>
 internal sealed class lv : Statement2
 {
-    public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference iwk;
+    public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference iwk;
 
     public override int ChildCount => 1;
 
     /// <summary>The thrown value, as the converter and the visitors name it.</summary>
-    public ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Value => iwk;
+    public ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference Value => iwk;
 
     public lv()
     {
-        iwk = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
+        iwk = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
     public override void Accept(INodeVisitor2 visitor, object state = null)

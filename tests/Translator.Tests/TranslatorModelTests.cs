@@ -540,6 +540,17 @@ public class TranslatorModelTests
         Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
     [Fact]
+    public void Validate_TakesAnEmptyReturnADefaultLabelARethrowAndATryWithoutCatchOrFinally()
+    {
+        var cases = ArrayUtil2<SwitchCase>.Wrap(new SwitchCase(CxModel.Ref("i"), ArrayUtil2<Statement>.Wrap(new ReturnStatement())), new SwitchCase(null, ArrayUtil2<Statement>.Wrap(new ReturnStatement())));
+        var caught = new ConstantSymbol(new MethodName("e"), CxModel.Type("Exception"));
+        ProjectBuilder session = Parsed(CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("int", "i") }, new SwitchStatement(CxModel.Ref("i"), cases),
+                new TryStatement(CxModel.Body(), caught, CxModel.Body(new ThrowStatement()), null), new TryStatement(CxModel.Body(), null, null, CxModel.Body()))));
+
+        Assert.Empty(Errors(session));
+    }
+    [Fact]
     public void Validate_TakesVoidMethodsAndConstructors()
     {
         ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0])));
