@@ -11,7 +11,7 @@ internal static partial class AssertionUtil
         ConditionNode condition = statement as ConditionNode;
         if (condition == null)
             return false;
-        foreach (Statement2 branch in new[] { condition.Expression.Target, condition.Alternative.Target })
+        foreach (Statement2 branch in new[] { condition.Expression.Target, condition.Alternative.RawValue })
         {
             if (branch != null && !IsValidAssertionStatement(branch) && !(branch is ExceptionDocumentation block && IsValidAssertionBlock(block)))
                 return false;

@@ -7,7 +7,7 @@ internal sealed partial class Precondition
     internal static Precondition Match(Statement2 statement)
     {
         ConditionNode check = statement as ConditionNode;
-        if (check == null || check.Alternative.Target != null || check.Receiver.Target == null)
+        if (check == null || check.Alternative.RawValue != null || check.Receiver.Target == null)
             return null;
         Statement2 body = check.Expression.Target;
         if (body is ExceptionDocumentation block && block.Children.Count == 1)

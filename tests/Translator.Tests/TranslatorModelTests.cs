@@ -558,4 +558,15 @@ public class TranslatorModelTests
 
         Assert.Empty(Errors(session));
     }
+    [Fact]
+    public void Validate_TakesAnIfWithoutElseInADebugBlockAndInAnAssertion()
+    {
+        IfStatement Check() => new IfStatement(new BinaryExpression(CxModel.Ref("x"), Level.Equal, CxModel.Ref("c0")), new ThrowStatement(CxModel.Ref("err")));
+        ParameterInfo[] parameters = { CxModel.Param("Calc", "x"), CxModel.Param("Exception", "err") };
+        ProjectBuilder session = Parsed(CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "Calc", "c0"),
+            CxModel.Method(RenderFlags.Public, "void", "Use", parameters, new DebugBlock(ArrayUtil2<Statement>.Wrap(Check()))),
+            CxModel.Method(RenderFlags.Public, "void", "AssertSame", parameters, Check())));
+
+        Assert.Empty(Errors(session));
+    }
 }
