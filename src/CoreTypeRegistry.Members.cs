@@ -57,12 +57,14 @@ internal sealed partial class CoreTypeRegistry
 
     /// <summary>
     /// Hands each declaration's defaults on to the members below it (an enum's type to its items),
-    /// once the sources and core types are in.
+    /// then brings the model into canonical form (a setter gets its value parameter), once the
+    /// sources and core types are in.
     /// </summary>
     internal void __n71394a12a41de5bfdcc1a7e6()
     {
         foreach (HeaderNode header in Entries)
             foreach (DeclarationBase declaration in header.Modifiers.Target.Items)
                 declaration.PropagateDefaults();
+        Normalize();
     }
 }

@@ -569,4 +569,12 @@ public class TranslatorModelTests
 
         Assert.Empty(Errors(session));
     }
+    [Fact]
+    public void Validate_GivesASetterItsValueParameter()
+    {
+        var next = new PropertySymbol(RenderFlags.Public, CxModel.Type("Box"), new MethodName("Next"), null, new ArrayList<AttributeSymbol>(1), 0, CxModel.Body(new ReturnStatement(CxModel.Ref("next"))),
+            CxModel.Body(new ExpressionStatement(new BinaryExpression(CxModel.Ref("next"), Level.Assign, CxModel.Ref("value")))), null);
+
+        Assert.Empty(Errors(Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Box", null, CxModel.Field(RenderFlags.Private, "Box", "next"), next))));
+    }
 }
