@@ -271,7 +271,10 @@ internal enum RuleFlags : long
     ForCondition = 17592186044416,
     ForEachExpression = 35184372088832,
     ForIncrement = 70368744177664,
-    Generic = 140737488355328,
+    /// <summary>
+    /// Generic is InvocationTarget: a name takes type arguments where it is called, as in Make&lt;T&gt;().
+    /// </summary>
+    Generic = InvocationTarget,
     IfCondition = 281474976710656,
     IndexIndex = 562949953421312,
     IndexTarget = 1125899906842624,

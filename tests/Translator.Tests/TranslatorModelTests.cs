@@ -479,15 +479,18 @@ public class TranslatorModelTests
         ObjectFactory2.Traverse<T>(root, false, found.Add);
         return found;
     }
+
     /// <summary>A session on the units and System's Void, Int32, Double and Boolean, converted as ParseSources converts them.</summary>
     private static ProjectBuilder Parsed(params CodeUnit[] units)
         => AnalysisTests.Session(units.Concat(new[] { "Void", "Int32", "Double", "Boolean" }.Select(name => CxModel.Class("System", RenderFlags.Public, -1, name, null))).ToArray());
+
     /// <summary>Puts <paramref name="node"/> where the model has the name <paramref name="placeholder"/> (literals need the licensed grammar).</summary>
     private static void Replace(ProjectBuilder session, string placeholder, CallableSymbol node)
     {
         TypeArgument name = All<TypeArgument>(session.Project.Options.Target).First(argument => (string)argument.Argument.Target == placeholder);
         ((PersistableObject)name.Container).ReplaceChild(name, node);
     }
+
     /// <summary>
     /// Runs the last ParseSources steps, after making the names void, int, double and bool the built-in types (as the
     /// licensed parser does) and naming each member group.
@@ -508,11 +511,13 @@ public class TranslatorModelTests
         registry.__n71394a12a41de5bfdcc1a7e6();
         return registry;
     }
+
     private static string[] Errors(ProjectBuilder session)
     {
         Finish(session);
         return session.Validate(false).AllResults.Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.Description).ToArray();
     }
+
     [Fact]
     public void Calls_ResolveOnLiteralAndThisArguments()
     {
@@ -527,6 +532,7 @@ public class TranslatorModelTests
 
         Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
+
     [Fact]
     public void Calls_ResolveOnAnArrayElementAndOnAConditional()
     {
@@ -539,6 +545,7 @@ public class TranslatorModelTests
 
         Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
+
     [Fact]
     public void Validate_TakesAnEmptyReturnADefaultLabelARethrowAndATryWithoutCatchOrFinally()
     {
@@ -550,6 +557,7 @@ public class TranslatorModelTests
 
         Assert.Empty(Errors(session));
     }
+
     [Fact]
     public void Validate_TakesVoidMethodsAndConstructors()
     {
@@ -558,6 +566,7 @@ public class TranslatorModelTests
 
         Assert.Empty(Errors(session));
     }
+
     [Fact]
     public void Validate_TakesAnIfWithoutElseInADebugBlockAndInAnAssertion()
     {
@@ -569,6 +578,7 @@ public class TranslatorModelTests
 
         Assert.Empty(Errors(session));
     }
+
     [Fact]
     public void Validate_GivesASetterItsValueParameter()
     {
@@ -576,5 +586,14 @@ public class TranslatorModelTests
             CxModel.Body(new ExpressionStatement(new BinaryExpression(CxModel.Ref("next"), Level.Assign, CxModel.Ref("value")))), null);
 
         Assert.Empty(Errors(Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Box", null, CxModel.Field(RenderFlags.Private, "Box", "next"), next))));
+    }
+
+    [Fact]
+    public void ConvertStatement_TakesTypeArgumentsOnACalledName()
+    {
+        NamedCallExpression Make() => new NamedCallExpression(new MethodName("Make"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")));
+
+        foreach (Expression target in new Expression[] { Make(), new MemberAccessExpression(CxModel.Ref("c"), Make()) })
+            Assert.IsType<MemberGroup2>(((ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new InvocationExpression(target, ArrayUtil2<Argument>.Wrap())))).TargetRef.Target);
     }
 }
