@@ -68,7 +68,7 @@ internal sealed class NamingWordLists
     /// Built lazily on first use; both dictionary and abbreviation words are matched without regard
     /// to case.
     /// </summary>
-    internal BuildLock DictionaryWordSet => this.dictionaryWordSet ?? (this.dictionaryWordSet = new BuildLock(new CaseInsensitiveSet(this.dictionaryWords, this.abbreviationWords)));
+    internal BuildLock DictionaryWordSet => this.dictionaryWordSet ?? (this.dictionaryWordSet = new BuildLock(new CaseInsensitiveSet(this.dictionaryWords.Concat(this.abbreviationWords), new string[0])));
 
     /// <summary>
     /// The order of this array is the order in which the checks are applied.

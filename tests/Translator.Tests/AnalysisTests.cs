@@ -250,4 +250,21 @@ public class AnalysisTests
 
         Assert.Empty(Found(registry, DisposeRules.Instance));
     }
+
+    [Fact]
+    public void DictionaryRule_MatchesAnAbbreviationInAnyCase()
+    {
+        string path = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(path, "Xml\n");
+        var lists = new NamingWordLists();
+        lists.LoadWordList(FilePath.Parse(path), WordListFlavour.Abbreviation);
+        System.IO.File.Delete(path);
+        BuildLock rule = lists.DictionaryWordSet;
+        DiagnosticCollector found = CxModel.Analyze(CxModel.Registry(Class("Demo", RenderFlags.Public, 0, "Foo", null, Field(RenderFlags.Private, "Foo", "xmlWidgetz"))), rule);
+        rule.jjc();
+
+        string[] words = found.AllResults.Select(d => d.Description).ToArray();
+        Assert.Contains("Word 'Widgetz' is not in the dictionary.", words);
+        Assert.DoesNotContain("Word 'xml' is not in the dictionary.", words);
+    }
 }
