@@ -196,7 +196,7 @@ public class AnalysisTests
     }
 
     /// <summary>A session on a project file loaded as translate loads it, its model holding System.object and the units as ParseSources converts them.</summary>
-    private static ProjectBuilder Session(params CodeUnit[] units)
+    internal static ProjectBuilder Session(params CodeUnit[] units)
     {
         string path = System.IO.Path.GetTempFileName();
         System.IO.File.WriteAllText(path, "<codex><project name=\"Demo\" tag=\"d\" psi=\"d.psi\"><project-id guid=\"3f2a6c1e-8b4d-4e57-9a0c-5d7e1b2f4a68\"/><input default=\"Include\"/></project></codex>");
@@ -249,5 +249,22 @@ public class AnalysisTests
             Method(RenderFlags.Public, "Foo", "Pass", new[] { Param("Foo", "f") }, Call(Ref("Take"), Ref("next")), new ReturnStatement(Ref("f")))));
 
         Assert.Empty(Found(registry, DisposeRules.Instance));
+    }
+
+    [Fact]
+    public void DictionaryRule_MatchesAnAbbreviationInAnyCase()
+    {
+        string path = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(path, "Xml\n");
+        var lists = new NamingWordLists();
+        lists.LoadWordList(FilePath.Parse(path), WordListFlavour.Abbreviation);
+        System.IO.File.Delete(path);
+        BuildLock rule = lists.DictionaryWordSet;
+        DiagnosticCollector found = CxModel.Analyze(CxModel.Registry(Class("Demo", RenderFlags.Public, 0, "Foo", null, Field(RenderFlags.Private, "Foo", "xmlWidgetz"))), rule);
+        rule.jjc();
+
+        string[] words = found.AllResults.Select(d => d.Description).ToArray();
+        Assert.Contains("Word 'Widgetz' is not in the dictionary.", words);
+        Assert.DoesNotContain("Word 'xml' is not in the dictionary.", words);
     }
 }

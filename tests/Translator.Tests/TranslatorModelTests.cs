@@ -472,4 +472,128 @@ public class TranslatorModelTests
         var converted = (ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new UnaryExpression(CxModel.Ref("a"), Priority.Minus)));
         Assert.Equal(UnaryOperator.Negate, ((PropertyAccessor)converted.TargetRef.Target).AccessorKind.Value);
     }
+
+    private static System.Collections.Generic.List<T> All<T>(ContextBase root) where T : class
+    {
+        var found = new System.Collections.Generic.List<T>();
+        ObjectFactory2.Traverse<T>(root, false, found.Add);
+        return found;
+    }
+
+    /// <summary>A session on the units and System's Void, Int32, Double and Boolean, converted as ParseSources converts them.</summary>
+    private static ProjectBuilder Parsed(params CodeUnit[] units)
+        => AnalysisTests.Session(units.Concat(new[] { "Void", "Int32", "Double", "Boolean" }.Select(name => CxModel.Class("System", RenderFlags.Public, -1, name, null))).ToArray());
+
+    /// <summary>Puts <paramref name="node"/> where the model has the name <paramref name="placeholder"/> (literals need the licensed grammar).</summary>
+    private static void Replace(ProjectBuilder session, string placeholder, CallableSymbol node)
+    {
+        TypeArgument name = All<TypeArgument>(session.Project.Options.Target).First(argument => (string)argument.Argument.Target == placeholder);
+        ((PersistableObject)name.Container).ReplaceChild(name, node);
+    }
+
+    /// <summary>
+    /// Runs the last ParseSources steps, after making the names void, int, double and bool the built-in types (as the
+    /// licensed parser does) and naming each member group.
+    /// </summary>
+    private static CoreTypeRegistry Finish(ProjectBuilder session)
+    {
+        CoreTypeRegistry registry = session.Project.Options.Target;
+        string[] names = { "void", "int", "double", "bool" };
+        foreach (TypeReference type in All<TypeReference>(registry))
+        {
+            int kind = Array.IndexOf(names, type.Reference.RawValue?.ToString());
+            if (kind >= 0)
+                ((PersistableObject)type.Container).ReplaceChild(type, new[] { Defaults.Void, Defaults.Int, Defaults.Double, Defaults.Bool }[kind]);
+        }
+        foreach (AttributeSection section in All<AttributeSection>(registry))
+            section.Name.Target = "Members";
+        registry.ResetState();
+        registry.__n71394a12a41de5bfdcc1a7e6();
+        return registry;
+    }
+
+    private static string[] Errors(ProjectBuilder session)
+    {
+        Finish(session);
+        return session.Validate(false).AllResults.Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.Description).ToArray();
+    }
+
+    [Fact]
+    public void Calls_ResolveOnLiteralAndThisArguments()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "int", "c0"),
+            CxModel.Method(RenderFlags.Public, "void", "Take", new[] { CxModel.Param("double", "d"), CxModel.Param("int", "i") }),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxModel.Call(CxModel.Ref("Take"), CxModel.Ref("real"), CxModel.Ref("seven")),
+                CxModel.Call(CxModel.Ref("Take"), CxModel.Ref("real2"), new MemberAccessExpression(CxModel.Ref("self"), CxModel.Ref("c0"))))));
+        Replace(session, "real", new ReferenceLeaf { target = { Target = new RealLiteralNode { IsDouble = { Value = true } } } });
+        Replace(session, "real2", new ReferenceLeaf { target = { Target = new RealLiteralNode { IsDouble = { Value = true } } } });
+        Replace(session, "seven", new ReferenceLeaf { target = { Target = new ModifierNode() } });
+        Replace(session, "self", new ThisExpression());
+
+        Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
+    }
+
+    [Fact]
+    public void Calls_ResolveOnAnArrayElementAndOnAConditional()
+    {
+        var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0]),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array, CxModel.Param("int", "i"), CxModel.Param("bool", "flag"), CxModel.Param("Calc", "c"), CxModel.Param("object", "o") },
+                CxModel.Call(new MemberAccessExpression(new IndexExpression(CxModel.Ref("cs"), CxModel.Ref("i")), CxModel.Ref("Run"))),
+                CxModel.Call(new MemberAccessExpression(new ConditionalExpression(CxModel.Ref("flag"), CxModel.Ref("c"), CxModel.Ref("o")), CxModel.Ref("Run"))))));
+
+        Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
+    }
+
+    [Fact]
+    public void Validate_TakesAnEmptyReturnADefaultLabelARethrowAndATryWithoutCatchOrFinally()
+    {
+        var cases = ArrayUtil2<SwitchCase>.Wrap(new SwitchCase(CxModel.Ref("i"), ArrayUtil2<Statement>.Wrap(new ReturnStatement())), new SwitchCase(null, ArrayUtil2<Statement>.Wrap(new ReturnStatement())));
+        var caught = new ConstantSymbol(new MethodName("e"), CxModel.Type("Exception"));
+        ProjectBuilder session = Parsed(CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("int", "i") }, new SwitchStatement(CxModel.Ref("i"), cases),
+                new TryStatement(CxModel.Body(), caught, CxModel.Body(new ThrowStatement()), null), new TryStatement(CxModel.Body(), null, null, CxModel.Body()))));
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
+    public void Validate_TakesVoidMethodsAndConstructors()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0])));
+        CxModel.Constructor(session.Project.Options.Target, "Demo.Calc", Modifiers.Public);
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
+    public void Validate_TakesAnIfWithoutElseInADebugBlockAndInAnAssertion()
+    {
+        IfStatement Check() => new IfStatement(new BinaryExpression(CxModel.Ref("x"), Level.Equal, CxModel.Ref("c0")), new ThrowStatement(CxModel.Ref("err")));
+        ParameterInfo[] parameters = { CxModel.Param("Calc", "x"), CxModel.Param("Exception", "err") };
+        ProjectBuilder session = Parsed(CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "Calc", "c0"),
+            CxModel.Method(RenderFlags.Public, "void", "Use", parameters, new DebugBlock(ArrayUtil2<Statement>.Wrap(Check()))),
+            CxModel.Method(RenderFlags.Public, "void", "AssertSame", parameters, Check())));
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
+    public void Validate_GivesASetterItsValueParameter()
+    {
+        var next = new PropertySymbol(RenderFlags.Public, CxModel.Type("Box"), new MethodName("Next"), null, new ArrayList<AttributeSymbol>(1), 0, CxModel.Body(new ReturnStatement(CxModel.Ref("next"))),
+            CxModel.Body(new ExpressionStatement(new BinaryExpression(CxModel.Ref("next"), Level.Assign, CxModel.Ref("value")))), null);
+
+        Assert.Empty(Errors(Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Box", null, CxModel.Field(RenderFlags.Private, "Box", "next"), next))));
+    }
+
+    [Fact]
+    public void ConvertStatement_TakesTypeArgumentsOnACalledName()
+    {
+        NamedCallExpression Make() => new NamedCallExpression(new MethodName("Make"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")));
+
+        foreach (Expression target in new Expression[] { Make(), new MemberAccessExpression(CxModel.Ref("c"), Make()) })
+            Assert.IsType<MemberGroup2>(((ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new InvocationExpression(target, ArrayUtil2<Argument>.Wrap())))).TargetRef.Target);
+    }
 }
