@@ -63,7 +63,7 @@ internal sealed class CoordinateSystemWktParser
         // order, against the WGS84 ellipsoid.
         if (this.geogToWGS84 != null && output != null)
             this.toWgs84 = new ToWgs84Transform(output, CoordinateSystem.WGS84,
-                ProjectionFactory.CreateHelmert(output.Geographic.Ellipsoid, Ellipsoid.WGS84,
+                ProjectionFactory.CreateHelmert(output.Geographic, Datum.Wgs84,
                     new Vector3(this.geogToWGS84[0], this.geogToWGS84[1], this.geogToWGS84[2]),
                     new Vector3(this.geogToWGS84[3], this.geogToWGS84[4], this.geogToWGS84[5]),
                     this.geogToWGS84[6]),

@@ -2,8 +2,8 @@ using System;
 
 /// <summary>
 /// Seven-parameter (position vector) datum shift: geodetic latitude, longitude (radians) and height
-/// on the source ellipsoid go to geocentric coordinates, are translated (metres), rotated (arc-seconds)
-/// and scaled (parts per million), and come back as longitude, latitude and height on the target ellipsoid.
+/// on the source datum (longitude from its prime meridian) go to geocentric coordinates, are translated (metres),
+/// rotated (arc-seconds) and scaled (parts per million), and come back as longitude, latitude and height on the target datum.
 /// </summary>
 internal sealed class HelmertTransform : CopyableTransform
 {
@@ -11,8 +11,8 @@ internal sealed class HelmertTransform : CopyableTransform
 
     private const double ArcSecond = Math.PI / (180.0 * 3600.0);
 
-    private Ellipsoid source;
-    private Ellipsoid target;
+    private Datum source;
+    private Datum target;
     private Vector3 translation;
     private Vector3 rotation;
     private double scale;
@@ -55,8 +55,8 @@ internal sealed class HelmertTransform : CopyableTransform
 
     public override ISerializable Decode(int version, BinaryStream2 stream)
     {
-        source = (Ellipsoid)stream.ReadObject();
-        target = (Ellipsoid)stream.ReadObject();
+        source = (Datum)stream.ReadObject();
+        target = (Datum)stream.ReadObject();
         double dx = stream.ReadDouble(), dy = stream.ReadDouble(), dz = stream.ReadDouble();
         double rx = stream.ReadDouble(), ry = stream.ReadDouble(), rz = stream.ReadDouble();
         translation = new Vector3(dx, dy, dz);
@@ -83,7 +83,7 @@ internal sealed class HelmertTransform : CopyableTransform
     {
     }
 
-    public HelmertTransform(Ellipsoid source, Ellipsoid target, Vector3 translation, Vector3 rotation, double scale) : base(Descriptor)
+    public HelmertTransform(Datum source, Datum target, Vector3 translation, Vector3 rotation, double scale) : base(Descriptor)
     {
         this.source = source;
         this.target = target;

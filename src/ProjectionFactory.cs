@@ -13,7 +13,7 @@ internal static class ProjectionFactory
     /// The seven-parameter shift from <paramref name="source"/> to <paramref name="target"/>:
     /// translation in metres, rotation in arc-seconds and scale in parts per million.
     /// </summary>
-    public static ICopyable CreateHelmert(Ellipsoid source, Ellipsoid target, Vector3 translation, Vector3 rotation, double scale)
+    public static ICopyable CreateHelmert(Datum source, Datum target, Vector3 translation, Vector3 rotation, double scale)
     {
         return new HelmertTransform(source, target, translation, rotation, scale);
     }

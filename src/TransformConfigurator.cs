@@ -27,7 +27,7 @@ internal sealed class TransformConfigurator : ConfiguratorObject<ICopyable>
         }
         if (type == HelmertType)
         {
-            return new HelmertTransform(Ellipsoid.Provider.ReadChild(value, "source"), Ellipsoid.Provider.ReadChild(value, "target"),
+            return new HelmertTransform(Datum.Definition.ReadChild(value, "source"), Datum.Definition.ReadChild(value, "target"),
                 new Vector3(value.GetNumber("dx"), value.GetNumber("dy"), value.GetNumber("dz")),
                 new Vector3(value.GetNumber("rx"), value.GetNumber("ry"), value.GetNumber("rz")), value.GetNumber("scale"));
         }
@@ -46,7 +46,7 @@ internal sealed class TransformConfigurator : ConfiguratorObject<ICopyable>
         CompoundType = ClassType.NewBuilder("Tinman.Georef.Transform.Compound", TerrainCacheConfig.Instance).Extend(transformType)
             .AddField("first", transformType, null, "# != null").AddField("second", transformType, null, "# != null").Build();
         HelmertType = ClassType.NewBuilder("Tinman.Georef.Transform.Helmert", TerrainCacheConfig.Instance).Extend(transformType)
-            .AddField("source", (INamed)Ellipsoid.Provider, null, "# != null").AddField("target", (INamed)Ellipsoid.Provider, null, "# != null")
+            .AddField("source", (INamed)Datum.Definition, null, "# != null").AddField("target", (INamed)Datum.Definition, null, "# != null")
             .AddField("dx", ConfigType.Number, ConfigValue.ZeroValue).AddField("dy", ConfigType.Number, ConfigValue.ZeroValue).AddField("dz", ConfigType.Number, ConfigValue.ZeroValue)
             .AddField("rx", ConfigType.Number, ConfigValue.ZeroValue).AddField("ry", ConfigType.Number, ConfigValue.ZeroValue).AddField("rz", ConfigType.Number, ConfigValue.ZeroValue)
             .AddField("scale", ConfigType.Number, ConfigValue.ZeroValue).Build();

@@ -393,7 +393,7 @@ public class GeoTests
     public void FindTransform_UsesRegisteredDatumOperationsBothWaysAndRejectsAmbiguity()
     {
         var ed50 = new CoordinateSystem(new Datum(Ellipsoid.International1924, Meridian.Greenwich, "ED50"));
-        ICopyable helmert = ProjectionFactory.CreateHelmert(Ellipsoid.International1924, Ellipsoid.WGS84,
+        ICopyable helmert = ProjectionFactory.CreateHelmert(ed50.Geographic, Datum.Wgs84,
             new Vector3(-87, -98, -121), Vector3.Zero, 0);
         var registry = new GeoRegistry();
         registry.Register("1", Authority.Epsg, new ToWgs84Transform(ed50, CoordinateSystem.WGS84, helmert, 1, Point2.Zero, Point2.Zero));
@@ -407,6 +407,18 @@ public class GeoTests
         Assert.True(Math.Abs(there.Y - 0.8) > 1e-6);
         registry.Register("2", Authority.Epsg, new ToWgs84Transform(ed50, CoordinateSystem.WGS84, helmert.Inverse(), 1, Point2.Zero, Point2.Zero));
         Assert.Null(registry.FindTransform(ed50, CoordinateSystem.WGS84));
+    }
+
+    [Fact]
+    public void HelmertTransform_KeepsThePrimeMeridianOfEachDatum()
+    {
+        // NTF (Paris) in grads to NTF (Greenwich) in degrees: 0.5 gr east of Paris is 0.45 + 2.33722917 degrees.
+        var ntf = new CoordinateSystem(new Datum(Ellipsoid.Clarke1880IGN, Meridian.Paris), null, null, UnitOfMeasure.Grad);
+        var greenwich = new CoordinateSystem(new Datum(Ellipsoid.Clarke1880IGN));
+        var op = new CoordinateOperation2(ntf, greenwich, ProjectionFactory.CreateHelmert(ntf.Geographic, greenwich.Geographic, Vector3.Zero, Vector3.Zero, 0));
+        Point2 p = op.Create(0.5, 53.5);
+        Assert.Equal(2.78722917, p.X, 6);
+        Assert.Equal(48.15, p.Y, 9);
     }
 
     [Fact]
