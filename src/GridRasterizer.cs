@@ -139,8 +139,8 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
         background = ramp.ColorAt(ramp.Unit.lzl);
         // One slot per pattern unit: even segments become gaps and odd segments become dashes.
         dashes = new bool[pattern.TotalLength];
-        // Period is the pattern length times its offset, in output units.
-        period = pattern.TotalLength * pattern.Offset;
+        // Period is the pattern length, one output unit a slot; the offset is a phase, not a scale.
+        period = pattern.TotalLength;
         // The -0.5 phase shifts the index by half a slot before truncation.
         phase = -0.5;
         int position = 0;

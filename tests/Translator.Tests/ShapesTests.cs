@@ -360,6 +360,18 @@ public class ShapesTests
     }
 
     [Fact]
+    public void GridRasterizer_DrawsADottedBandInDashesAndGaps()
+    {
+        long black = PackedColor.FromChannels(0, 0, 0), white = PackedColor.FromChannels(60000, 60000, 60000);
+        IRouteQueue<ColorBuffer> queue = ShapeBase.Create(ColorRamp.FromRange(white, black, 0.0, 4.0), DashPattern.Dotted).CreateQueue(ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10)));
+        ColorBuffer tile = ColorBuffer.Create(20, 20);
+        // Area visibility supersamples the band; one pattern slot is one output unit along the edge.
+        Assert.True(queue.TryRoute(tile, Rect2d.FromCorners(-5, -5, 14, 14), 1.0, Visibility.Area));
+        Assert.Equal(0L, tile.GetPixel(8, 2));
+        Assert.NotEqual(0L, tile.GetPixel(9, 2));
+    }
+
+    [Fact]
     public void ToPath_SavesACompiledShapeThatReadsBack()
     {
         DirectoryInfo dir = Directory.CreateTempSubdirectory();
