@@ -383,7 +383,6 @@ internal enum Alignment : int
 	Cube = 7,
 	// The one cube mode: CubeShape reports Cubemap, RasterSourceBase and the shape type list say Cube.
 	Cubemap = Cube,
-	Faces = 9,
 	Graph = 10,
 	Group = 11,
 	Implicit = 12,
@@ -396,11 +395,13 @@ internal enum Alignment : int
 	Points = 19,
 	Polygon = 20,
 	Polygons = 21,
-	Polylines = 22,
-	Segments = 23,
 	Signed = 24,
 	Solid = 25,
 	Triangles = 26,
+	// ShapeBase2's names for the kinds ShapeBase3.Kind reports: linked runs carry a winding.
+	Segments = Lines,
+	Polylines = Polygons,
+	Faces = Triangles,
 	Unknown = 27,
 	Unsigned = 28,
 }

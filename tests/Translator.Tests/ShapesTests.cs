@@ -163,6 +163,16 @@ public class ShapesTests
     }
 
     [Fact]
+    public void Resample_TurnsRunsAndFacesIntoSegmentsAndFindsTheRunsOfAPolyline()
+    {
+        IVectorShape polyline = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(4, 4).AddEdge(0, 1).AddEdge(1, 2).BuildWithEdgeFlips(false);
+        IVectorShape mesh = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(0, 4).AddFace(0, 1, 2).BuildAuto();
+        Assert.Single(polyline.GetAllRuns());
+        Assert.Equal(1.0, ((IVectorTransforms)polyline).Resample(Alignment.Segments).Offset(2, -1), 6);
+        Assert.Equal(1.0, ((IVectorTransforms)mesh).Resample(Alignment.Segments).Offset(-1, 1), 6);
+    }
+
+    [Fact]
     public void HullBuilder_BuildsADepthPlaneAndOneSidePlanePerHullEdge()
     {
         var points = new ArrayList<Vector3>(8);
