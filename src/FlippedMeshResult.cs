@@ -34,6 +34,9 @@ internal sealed class FlippedMeshResult : TopologyBase
     /// <summary>The edge before this one, -1 at the start of an open chain.</summary>
     public override int IndexOf(int index) => links[index].X;
 
+    /// <summary>The edges before and after this one, as GetIndices walks a chain back to its start.</summary>
+    public override Size2 PointAt(int index) => links[index];
+
     public override double Offset(double x, double y, double maximum = double.MaxValue)
     {
         Edge segment;
