@@ -194,27 +194,27 @@ internal sealed partial class ChannelIndex : IAllocator, IBufferView, IOptionSet
         options &= Flags & source.Flags;
         if ((options & BufferOptions.Coverage) != 0)
         {
-            ArrayUtil.Copy(Coverages, start, source.Coverages, sourceStart, count);
+            ArrayUtil.Copy(source.Coverages, sourceStart, Coverages, start, count);
         }
 
         if ((options & BufferOptions.Elevation) != 0)
         {
-            ArrayUtil.Copy(Elevations, start, source.Elevations, sourceStart, count);
+            ArrayUtil.Copy(source.Elevations, sourceStart, Elevations, start, count);
         }
 
         if ((options & BufferOptions.Displacement) != 0)
         {
-            ArrayUtil.Copy(Displacements, start, source.Displacements, sourceStart, count);
+            ArrayUtil.Copy(source.Displacements, sourceStart, Displacements, start, count);
         }
 
         if ((options & BufferOptions.Texture) != 0)
         {
-            ArrayUtil.Copy(Textures, start, source.Textures, sourceStart, count);
+            ArrayUtil.Copy(source.Textures, sourceStart, Textures, start, count);
         }
 
         if ((options & BufferOptions.Material) != 0)
         {
-            ArrayUtil.Copy(Materials, start, source.Materials, sourceStart, count);
+            ArrayUtil.Copy(source.Materials, sourceStart, Materials, start, count);
         }
     }
 

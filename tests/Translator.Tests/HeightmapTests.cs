@@ -141,6 +141,16 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void ChannelIndex_CopyFromWritesTheTargetAndLeavesTheSource()
+    {
+        ChannelIndex source = new ChannelIndex(4), target = new ChannelIndex(4);
+        source.Elevations = new[] { 100, 200, 300, 400 };
+        target.CopyFrom(source, 2, BufferOptions.All, 1, 0);
+        Assert.Equal(new[] { 0, 100, 200, 0 }, target.Elevations);
+        Assert.Equal(new[] { 100, 200, 300, 400 }, source.Elevations);
+    }
+
+    [Fact]
     public void HeightmapFormat_EncodedBlocksDecodeToTheSameSamples()
     {
         var range = new VerticalRange(-1000, 1000);
