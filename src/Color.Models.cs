@@ -1,5 +1,3 @@
-using System;
-
 internal partial struct Color
 {
     /// <summary>All channels zero, alpha included: no colour set.</summary>
@@ -18,13 +16,8 @@ internal partial struct Color
     /// <summary>The colour with every channel clamped to [0, 1].</summary>
     public Color Saturate() => new Color(Clamp(R), Clamp(G), Clamp(B), Clamp(A));
 
-    /// <summary>The saturated colour as 8-bit channels: alpha, red, green, blue from the high byte down.</summary>
-    public long ToArgb()
-    {
-        return (long)Byte(A) << 24 | (long)Byte(R) << 16 | (long)Byte(G) << 8 | Byte(B);
-    }
+    /// <summary>The packed value (16 bits a channel, alpha highest) that CmhModelReader reads back with <see cref="FromPacked"/>.</summary>
+    public long ToArgb() => ToPacked();
 
     private static float Clamp(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
-
-    private static int Byte(float value) => (int)Math.Round(Clamp(value) * 255f);
 }

@@ -418,6 +418,32 @@ public class ModelsTests
         Assert.InRange(bounds.MinZ, 6.0, 6.2);
     }
 
+    private static (IStyleSheet Obj, IStyleSheet Cmh) ExportMaterial(string mtl)
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj"), cmh = Path.Combine(dir.FullName, "tri.cmh");
+            File.WriteAllText(Path.Combine(dir.FullName, "tri.mtl"), "newmtl m\n" + mtl);
+            File.WriteAllText(source, "mtllib tri.mtl\nv 0 0 0\nv 2 0 0\nv 0 3 0\nusemtl m\nf 1 2 3\n");
+            new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
+            return (ReadObj(source).GetPart(0).Material, new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot().GetPart(0).Material);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Cmh_AnExportedMaterialKeepsItsBaseColour()
+    {
+        Color color = ExportMaterial("Kd 0.2 0.4 0.6\n").Cmh.BaseColor.Value;
+        Assert.Equal(0.2, color.Red, 4);
+        Assert.Equal(0.4, color.Green, 4);
+        Assert.Equal(0.6, color.Blue, 4);
+    }
+
     [Fact]
     public void Cmh_AnExportedPartKeepsItsViewFlags()
     {
