@@ -445,6 +445,16 @@ public class ModelsTests
     }
 
     [Fact]
+    public void Cmh_AnExportedMaterialKeepsEachParameterInItsSlot()
+    {
+        (IStyleSheet obj, IStyleSheet cmh) = ExportMaterial("Ks 0.5 0 0\nsharpness 300\n");
+        Assert.Equal(0.5, cmh.Reflectivity.Value.Red, 4);
+        Assert.Equal(0f, cmh.Emissive.Value.Red);
+        Assert.Equal(0.3f, cmh.Glossiness.Value);
+        Assert.Equal((obj.Roughness.Value, obj.Metalness.Value), (cmh.Roughness.Value, cmh.Metalness.Value));
+    }
+
+    [Fact]
     public void Cmh_AnExportedPartKeepsItsViewFlags()
     {
         DirectoryInfo dir = Directory.CreateTempSubdirectory();
