@@ -184,7 +184,8 @@ internal static class MathUtil
         return r;
     }
 
-    public static double Ulp(double value) => Math.BitIncrement(Math.Abs(value)) - Math.Abs(value);
+    /// <summary>The spacing of doubles at the value; at double.MaxValue the spacing below it, not infinity.</summary>
+    public static double Ulp(double value) => Math.Abs(value) < double.MaxValue ? Math.BitIncrement(Math.Abs(value)) - Math.Abs(value) : Math.Abs(value) - Math.BitDecrement(Math.Abs(value));
     public static float Ulp(float value) => MathF.BitIncrement(MathF.Abs(value)) - MathF.Abs(value);
 
     public static bool IsNaN(double value) => double.IsNaN(value);

@@ -236,6 +236,28 @@ public class ModelsTests
     }
 
     [Fact]
+    public void ModelCollider_SweepsPointsToTrianglesUnderTheDefaultLimit()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string points = Path.Combine(dir.FullName, "p.obj"), wall = Path.Combine(dir.FullName, "w.obj");
+            File.WriteAllText(points, "v 0 0 0\nv 0.5 0.5 0.5\nv 0 0.5 0\nf 1 2 3\n");
+            File.WriteAllText(wall, "v 10 0 0\nv 10 1 0\nv 10 1 1\nv 10 0 1\nf 1 2 3 4\n");
+            ArrayList<IMemberSymbol> cloud = new ArrayList<IMemberSymbol>(1), faces = new ArrayList<IMemberSymbol>(1);
+            cloud.Add(new DrawCall(ReadObj(points).GetPart(0).Geometry, PrimitiveRange.Points(0, 2)));
+            faces.Add(ReadObj(wall).GetPart(0));
+            // The default limit is double.MaxValue; the hit is clamped below it, not below -infinity.
+            ModelCollider collider = new ModelCollider(new MeshSource(), cloud, true);
+            Assert.Equal(9.5, collider.SweepCollider(new ModelCollider(new MeshSource(), faces, true), Affine3d.Identity), 6);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
     public void SceneDataFormats_CdbGmlAndTdbAreNotYetAvailable_AutomaticFindsNoFormat()
     {
         foreach (SceneDataFormat format in new[] { SceneDataFormat.Cdb, SceneDataFormat.Gml, SceneDataFormat.Tdb })
