@@ -466,7 +466,7 @@ internal sealed class ObjReader : MeshReaderBase
 
   private int GetVertexIndex(Edge vertex, int smoothingGroup)
   {
-    var key = Converter.ToVector(vertex, smoothingGroup);
+    var key = Converter.ToVector(new Edge(vertex.X < 0 ? vertex.X + _positions.Count + 1 : vertex.X, vertex.Y < 0 ? vertex.Y + _texCoords.Count + 1 : vertex.Y, vertex.Z < 0 ? vertex.Z + _normals.Count + 1 : vertex.Z), smoothingGroup);
     int index;
 
     if ((index = _vertexMap.GetValueOrDefault(key, -1)) < 0)

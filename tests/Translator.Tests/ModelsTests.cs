@@ -409,6 +409,23 @@ public class ModelsTests
     }
 
     [Fact]
+    public void Obj_RelativeFaceIndicesCountBackFromTheVerticesReadSoFar()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "rel.obj");
+            File.WriteAllText(source, "s 1\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf -3 -2 -1\nv 5 0 0\nv 6 0 0\nv 5 1 0\nf -3 -2 -1\n");
+            Mesh data = ReadObj(source).GetPart(0).Geometry.GetVertexData();
+            Assert.Equal(new double[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 5, 0, 0, 6, 0, 0, 5, 1, 0 }, data.GetDoubles(VertexAttribute.Position));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
     public void Obj_WriterKeepsTextureVAsRead()
     {
         DirectoryInfo dir = Directory.CreateTempSubdirectory();
