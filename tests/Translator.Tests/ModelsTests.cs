@@ -236,6 +236,28 @@ public class ModelsTests
     }
 
     [Fact]
+    public void ModelCollider_SweepsPointsToTrianglesUnderTheDefaultLimit()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string points = Path.Combine(dir.FullName, "p.obj"), wall = Path.Combine(dir.FullName, "w.obj");
+            File.WriteAllText(points, "v 0 0 0\nv 0.5 0.5 0.5\nv 0 0.5 0\nf 1 2 3\n");
+            File.WriteAllText(wall, "v 10 0 0\nv 10 1 0\nv 10 1 1\nv 10 0 1\nf 1 2 3 4\n");
+            ArrayList<IMemberSymbol> cloud = new ArrayList<IMemberSymbol>(1), faces = new ArrayList<IMemberSymbol>(1);
+            cloud.Add(new DrawCall(ReadObj(points).GetPart(0).Geometry, PrimitiveRange.Points(0, 2)));
+            faces.Add(ReadObj(wall).GetPart(0));
+            // The default limit is double.MaxValue; the hit is clamped below it, not below -infinity.
+            ModelCollider collider = new ModelCollider(new MeshSource(), cloud, true);
+            Assert.Equal(9.5, collider.SweepCollider(new ModelCollider(new MeshSource(), faces, true), Affine3d.Identity), 6);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
     public void SceneDataFormats_CdbGmlAndTdbAreNotYetAvailable_AutomaticFindsNoFormat()
     {
         foreach (SceneDataFormat format in new[] { SceneDataFormat.Cdb, SceneDataFormat.Gml, SceneDataFormat.Tdb })
@@ -387,6 +409,23 @@ public class ModelsTests
     }
 
     [Fact]
+    public void Obj_RelativeFaceIndicesCountBackFromTheVerticesReadSoFar()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "rel.obj");
+            File.WriteAllText(source, "s 1\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf -3 -2 -1\nv 5 0 0\nv 6 0 0\nv 5 1 0\nf -3 -2 -1\n");
+            Mesh data = ReadObj(source).GetPart(0).Geometry.GetVertexData();
+            Assert.Equal(new double[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 5, 0, 0, 6, 0, 0, 5, 1, 0 }, data.GetDoubles(VertexAttribute.Position));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
     public void Obj_WriterKeepsTextureVAsRead()
     {
         DirectoryInfo dir = Directory.CreateTempSubdirectory();
@@ -416,6 +455,42 @@ public class ModelsTests
         Assert.InRange(bounds.MaxX, 5.8, 6.0);
         Assert.InRange(bounds.MinY, 5.0, 5.2);
         Assert.InRange(bounds.MinZ, 6.0, 6.2);
+    }
+
+    private static (IStyleSheet Obj, IStyleSheet Cmh) ExportMaterial(string mtl)
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            string source = Path.Combine(dir.FullName, "tri.obj"), cmh = Path.Combine(dir.FullName, "tri.cmh");
+            File.WriteAllText(Path.Combine(dir.FullName, "tri.mtl"), "newmtl m\n" + mtl);
+            File.WriteAllText(source, "mtllib tri.mtl\nv 0 0 0\nv 2 0 0\nv 0 3 0\nusemtl m\nf 1 2 3\n");
+            new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
+            return (ReadObj(source).GetPart(0).Material, new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot().GetPart(0).Material);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void Cmh_AnExportedMaterialKeepsItsBaseColour()
+    {
+        Color color = ExportMaterial("Kd 0.2 0.4 0.6\n").Cmh.BaseColor.Value;
+        Assert.Equal(0.2, color.Red, 4);
+        Assert.Equal(0.4, color.Green, 4);
+        Assert.Equal(0.6, color.Blue, 4);
+    }
+
+    [Fact]
+    public void Cmh_AnExportedMaterialKeepsEachParameterInItsSlot()
+    {
+        (IStyleSheet obj, IStyleSheet cmh) = ExportMaterial("Ks 0.5 0 0\nsharpness 300\n");
+        Assert.Equal(0.5, cmh.Reflectivity.Value.Red, 4);
+        Assert.Equal(0f, cmh.Emissive.Value.Red);
+        Assert.Equal(0.3f, cmh.Glossiness.Value);
+        Assert.Equal((obj.Roughness.Value, obj.Metalness.Value), (cmh.Roughness.Value, cmh.Metalness.Value));
     }
 
     [Fact]

@@ -163,6 +163,16 @@ public class ShapesTests
     }
 
     [Fact]
+    public void Resample_TurnsRunsAndFacesIntoSegmentsAndFindsTheRunsOfAPolyline()
+    {
+        IVectorShape polyline = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(4, 4).AddEdge(0, 1).AddEdge(1, 2).BuildWithEdgeFlips(false);
+        IVectorShape mesh = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(0, 4).AddFace(0, 1, 2).BuildAuto();
+        Assert.Single(polyline.GetAllRuns());
+        Assert.Equal(1.0, ((IVectorTransforms)polyline).Resample(Alignment.Segments).Offset(2, -1), 6);
+        Assert.Equal(1.0, ((IVectorTransforms)mesh).Resample(Alignment.Segments).Offset(-1, 1), 6);
+    }
+
+    [Fact]
     public void HullBuilder_BuildsADepthPlaneAndOneSidePlanePerHullEdge()
     {
         var points = new ArrayList<Vector3>(8);
@@ -357,6 +367,18 @@ public class ShapesTests
         Assert.Equal(white, tile.GetPixel(10, 10));
         Assert.Equal(30000, PackedColor.GetRed16(tile.GetPixel(3, 10)), 1.0);
         Assert.Equal(black, tile.GetPixel(0, 10));
+    }
+
+    [Fact]
+    public void GridRasterizer_DrawsADottedBandInDashesAndGaps()
+    {
+        long black = PackedColor.FromChannels(0, 0, 0), white = PackedColor.FromChannels(60000, 60000, 60000);
+        IRouteQueue<ColorBuffer> queue = ShapeBase.Create(ColorRamp.FromRange(white, black, 0.0, 4.0), DashPattern.Dotted).CreateQueue(ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10)));
+        ColorBuffer tile = ColorBuffer.Create(20, 20);
+        // Area visibility supersamples the band; one pattern slot is one output unit along the edge.
+        Assert.True(queue.TryRoute(tile, Rect2d.FromCorners(-5, -5, 14, 14), 1.0, Visibility.Area));
+        Assert.Equal(0L, tile.GetPixel(8, 2));
+        Assert.NotEqual(0L, tile.GetPixel(9, 2));
     }
 
     [Fact]
