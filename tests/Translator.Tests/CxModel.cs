@@ -69,6 +69,29 @@ internal static class CxModel
         return constructor;
     }
 
+    internal static System.Collections.Generic.List<T> All<T>(ContextBase root) where T : class
+    {
+        var found = new System.Collections.Generic.List<T>();
+        ObjectFactory2.Traverse<T>(root, false, found.Add);
+        return found;
+    }
+
+    private static readonly string[] Keywords = { "void", "bool", "char", "int", "double" };
+
+    /// <summary>
+    /// Makes each converted keyword type (a TypeReference "int") the built-in type ErrorFactory2 makes
+    /// of the Cx predefined type, which needs the licensed grammar.
+    /// </summary>
+    internal static void UseKeywordTypes(ContextBase root)
+    {
+        foreach (TypeReference type in All<TypeReference>(root))
+        {
+            int kind = System.Array.IndexOf(Keywords, type.Reference.RawValue?.ToString());
+            if (kind >= 0)
+                ((PersistableObject)type.Container).ReplaceChild(type, new[] { Defaults.Void, Defaults.Bool, Defaults.Char, Defaults.Int, Defaults.Double }[kind]);
+        }
+    }
+
     internal static DiagnosticCollector Analyze(CoreTypeRegistry registry, params Checker<CoreTypeRegistry>[] rules)
     {
         var diagnostics = new DiagnosticCollector();

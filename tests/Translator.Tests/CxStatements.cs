@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
@@ -155,31 +153,6 @@ internal static class CxStatements
         return null;
     }
 
-    private static readonly Dictionary<string, Func<Defaults>> Keywords = new Dictionary<string, Func<Defaults>>
-    {
-        ["void"] = () => Defaults.Void, ["bool"] = () => Defaults.Bool, ["char"] = () => Defaults.Char, ["int"] = () => Defaults.Int, ["double"] = () => Defaults.Double,
-    };
-
-    /// <summary>
-    /// Sets each converted keyword type (a TypeReference "int" here) to the built-in type ErrorFactory2
-    /// makes of the Cx PredefinedType, which needs the licensed grammar.
-    /// </summary>
-    internal static void UseKeywordTypes(ObjectBase node)
-    {
-        for (int i = 0; node.GetChild(i) != null; i++)
-        {
-            object child = node.GetChild(i);
-            object value = child.GetType().GetProperty("RawValue")?.GetValue(child);
-            if (value is TypeReference type && Keywords.TryGetValue(type.Reference.Target.ToString(), out var keyword))
-                child.GetType().GetProperty("Target").SetValue(child, keyword());
-            else if (value is ObjectBase inner)
-                UseKeywordTypes(inner);
-            else if (child is IEnumerable items && !(child is string))
-                foreach (ObjectBase item in items.OfType<ObjectBase>().ToList())
-                    UseKeywordTypes(item);
-        }
-    }
-
     /// <summary>
     /// System.Exception, System.string, Demo.Shape and Demo.Box converted, with the keyword types
     /// built in, each type's member section named "Members".
@@ -189,8 +162,7 @@ internal static class CxStatements
     internal static CoreTypeRegistry Registry()
     {
         CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("System", "Exception"), CxModel.Class("System", "string"), Shape(), Box());
-        foreach (var entry in registry.Entries)
-            UseKeywordTypes(entry);
+        CxModel.UseKeywordTypes(registry);
         foreach (string type in new[] { "Demo.Shape", "Demo.Box" })
             ((TypeSymbol2)registry.Resolve((Context)type, true)).AttributeLists[0].Name.Target = "Members";
         ItemList<Statement2> fill = BodyOf(registry, "Demo.Box", "Fill");

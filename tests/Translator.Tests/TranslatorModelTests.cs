@@ -473,13 +473,6 @@ public class TranslatorModelTests
         Assert.Equal(UnaryOperator.Negate, ((PropertyAccessor)converted.TargetRef.Target).AccessorKind.Value);
     }
 
-    private static System.Collections.Generic.List<T> All<T>(ContextBase root) where T : class
-    {
-        var found = new System.Collections.Generic.List<T>();
-        ObjectFactory2.Traverse<T>(root, false, found.Add);
-        return found;
-    }
-
     /// <summary>A session on the units and System's Void, Int32, Double and Boolean, converted as ParseSources converts them.</summary>
     private static ProjectBuilder Parsed(params CodeUnit[] units)
         => AnalysisTests.Session(units.Concat(new[] { "Void", "Int32", "Double", "Boolean" }.Select(name => CxModel.Class("System", RenderFlags.Public, -1, name, null))).ToArray());
@@ -487,7 +480,7 @@ public class TranslatorModelTests
     /// <summary>Puts <paramref name="node"/> where the model has the name <paramref name="placeholder"/> (literals need the licensed grammar).</summary>
     private static void Replace(ProjectBuilder session, string placeholder, CallableSymbol node)
     {
-        TypeArgument name = All<TypeArgument>(session.Project.Options.Target).First(argument => (string)argument.Argument.Target == placeholder);
+        TypeArgument name = CxModel.All<TypeArgument>(session.Project.Options.Target).First(argument => (string)argument.Argument.Target == placeholder);
         ((PersistableObject)name.Container).ReplaceChild(name, node);
     }
 
@@ -498,14 +491,8 @@ public class TranslatorModelTests
     private static CoreTypeRegistry Finish(ProjectBuilder session)
     {
         CoreTypeRegistry registry = session.Project.Options.Target;
-        string[] names = { "void", "int", "double", "bool" };
-        foreach (TypeReference type in All<TypeReference>(registry))
-        {
-            int kind = Array.IndexOf(names, type.Reference.RawValue?.ToString());
-            if (kind >= 0)
-                ((PersistableObject)type.Container).ReplaceChild(type, new[] { Defaults.Void, Defaults.Int, Defaults.Double, Defaults.Bool }[kind]);
-        }
-        foreach (AttributeSection section in All<AttributeSection>(registry))
+        CxModel.UseKeywordTypes(registry);
+        foreach (AttributeSection section in CxModel.All<AttributeSection>(registry))
             section.Name.Target = "Members";
         registry.ResetState();
         registry.__n71394a12a41de5bfdcc1a7e6();
@@ -530,7 +517,7 @@ public class TranslatorModelTests
         Replace(session, "seven", new ReferenceLeaf { target = { Target = new ModifierNode() } });
         Replace(session, "self", new ThisExpression());
 
-        Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
+        Assert.Equal(new[] { true, true }, CxModel.All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
 
     [Fact]
@@ -543,7 +530,7 @@ public class TranslatorModelTests
                 CxModel.Call(new MemberAccessExpression(new IndexExpression(CxModel.Ref("cs"), CxModel.Ref("i")), CxModel.Ref("Run"))),
                 CxModel.Call(new MemberAccessExpression(new ConditionalExpression(CxModel.Ref("flag"), CxModel.Ref("c"), CxModel.Ref("o")), CxModel.Ref("Run"))))));
 
-        Assert.Equal(new[] { true, true }, All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
+        Assert.Equal(new[] { true, true }, CxModel.All<MemberGroup2>(Finish(session)).Select(call => call.Scope5.OptionalItem != null));
     }
 
     [Fact]
