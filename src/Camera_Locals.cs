@@ -583,8 +583,9 @@ internal sealed class EnvironmentMapRenderer : ResourceBase, IHitTest, IRectangl
 				}
 				textures[current] = elementNode.CreateCubeTexture(target.resolution, target.format, 0, target.isUnitScale);
 			}
-			// Face index n sets bit n; all six make 63.
-			progress |= 1 << (int)target.faceIndex;
+			// Face index n sets bit n; all six make 63. The face jobs run at once on the pool's
+			// threads, so the bit is set atomically.
+			System.Threading.Interlocked.Or(ref progress, 1 << (int)target.faceIndex);
 		}
 	}
 
