@@ -1,11 +1,11 @@
 /// <summary>A reference to a type in the PSI code model, resolved to its declaration where there is one.</summary>
 internal abstract partial class LookupResult : DeferredMember, ContextBase
 {
-    /// <summary>The declaration this reference resolves to, or null when it resolves to none.</summary>
-    public DeclarationBase Declaration => GetDeclaredType();
+    /// <summary>The declaration this reference resolves to (for an array, System.Array of the element type), or null when it resolves to none.</summary>
+    public DeclarationBase Declaration => CreateArrayType();
 
     /// <summary>Same as <see cref="Declaration"/>.</summary>
-    public DeclarationBase Definition => GetDeclaredType();
+    public DeclarationBase Definition => CreateArrayType();
 
     protected virtual DeclarationBase GetDeclaredType() => null;
 

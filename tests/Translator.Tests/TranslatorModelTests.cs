@@ -534,6 +534,17 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Validate_TakesAnArrayParameter()
+    {
+        var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
+        var typeParameters = new ArrayList<TypeParameterConstraint>(1);
+        typeParameters.Add(new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null));
+        var system = new CodeUnit(null, CxModel.Name("System"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Array"), null, new ArrayList<AttributeSymbol>(1), typeParameters, new ArrayList<ValueTypeNode>(1), new ArrayList<MemberGroup>(1)), null);
+
+        Assert.Empty(Errors(Parsed(system, CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array })))));
+    }
+
+    [Fact]
     public void Validate_TakesAnEmptyReturnADefaultLabelARethrowAndATryWithoutCatchOrFinally()
     {
         var cases = ArrayUtil2<SwitchCase>.Wrap(new SwitchCase(CxModel.Ref("i"), ArrayUtil2<Statement>.Wrap(new ReturnStatement())), new SwitchCase(null, ArrayUtil2<Statement>.Wrap(new ReturnStatement())));
