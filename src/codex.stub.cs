@@ -770,7 +770,8 @@ internal enum Toggle : int
 	Off = 0,
 	On = 1,
 	Intersect = 2,
-	Intersection = 3,
+	// One coverage: PyramidNodeSchema passes Intersect, BlendedSource tests Intersection.
+	Intersection = Intersect,
 	Union = 4,
 }
 

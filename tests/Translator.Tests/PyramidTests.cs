@@ -412,6 +412,18 @@ public class PyramidTests
     }
 
     [Fact]
+    public void CombineEntry_WithoutUnion_IsEmptyWhereTheSecondPyramidHasNoTile()
+    {
+        PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(PackedColor.FromChannels(30000, 0, 0));
+        PyramidSourceData b = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildPyramid();
+        PatchKey key = new PatchKey(Orientation.PosZ, 1, 1, 0);
+        b.WriteTile(key, ColorBuffer.Create(256, 256));
+        // The blend PyramidNodeSchema builds for a Combine entry with union: false (its schema
+        // needs the licence-locked config language).
+        Assert.Equal(Result.Empty, a.Blend(b, BlendMode4.Replace, Toggle.Intersect).Render(key, ColorBuffer.Create(256, 256)));
+    }
+
+    [Fact]
     public void UrlPyramidFromLevelOne_BuildsLevelZeroFromTheFourServerTilesOfItsFirstLevel()
     {
         var colours = new[] { Bmp(16, 255, 0, 0), Bmp(16, 0, 255, 0), Bmp(16, 0, 0, 255), Bmp(16, 255, 255, 255) };
