@@ -43,6 +43,8 @@ sealed class LineShape : ShapeBase
 
     public override bool IsEmpty => shapes.Count == 0;
 
+    public override Alignment Kind => Alignment.Group;
+
     public override int ChildCount2 => shapes.Count;
 
     public override int VertexCount

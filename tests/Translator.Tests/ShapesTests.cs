@@ -173,6 +173,15 @@ public class ShapesTests
     }
 
     [Fact]
+    public void Resample_OfAGeoJsonGroupResamplesItsMembers()
+    {
+        byte[] json = System.Text.Encoding.UTF8.GetBytes("{\"type\":\"Polygon\",\"coordinates\":[[[0,0],[4,0],[4,2],[0,2],[0,0]]]}");
+        IVectorShape group = ShapeFormat2.JsonFormat.ReadShapes(DataSource.FromBytes((sbyte[])(System.Array)json)).ReadShapes();
+        // The polygon's ring, resampled to segments: 1 from the top edge.
+        Assert.Equal(1.0, ((IVectorTransforms)group).Resample(Alignment.Segments).Offset(2, 3), 6);
+    }
+
+    [Fact]
     public void HullBuilder_BuildsADepthPlaneAndOneSidePlanePerHullEdge()
     {
         var points = new ArrayList<Vector3>(8);
