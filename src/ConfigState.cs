@@ -37,6 +37,6 @@ internal struct ConfigState
     public Exception ToException(string source, string message)
     {
         string detail = diagnostics != null && diagnostics.Length > 0 ? ": " + diagnostics[0] : "";
-        return new ParseException(source + ": " + message + detail);
+        return new ParseException(source + (message != null ? ": " + message : "") + detail);
     }
 }

@@ -101,6 +101,16 @@ public class ConfigTests
         Assert.ThrowsAny<TinmanException>(() => NameNormalizer.LoadText("script T;\n\na = 1;\n"));
     }
 
+    // The heightmap, pyramid and WKT loaders (behind the licence-locked config language) collect
+    // their errors and throw them with a null message: the text is the source and the diagnostic.
+    [Fact]
+    public void ErrorsThrownWithoutMessageNameSourceAndDiagnostic()
+    {
+        var errors = new ErrorCollector();
+        errors.AddForField("height", ConfigMessageFactory.Create(), null);
+        Assert.Equal("Heightmap_Config.DoFromValue: Error: Value must be greater than zero.", errors.Errors.ToException("Heightmap_Config.DoFromValue", null).Message);
+    }
+
     // A path plus an extension text changes the path's extension.
     [Fact]
     public void PathPlusExtensionChangesTheExtension()
