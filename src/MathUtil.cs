@@ -295,7 +295,7 @@ internal static class MathUtil
     public static double lxt(double value) => Math.Sin(value);
     public static double lxv(double t) => SmoothStep(t);
     public static double lxx(double value) => Math.Sqrt(value);
-    public static int aprs(long value) => DecimalDigitCount(value);
+    public static int aprs(long value) => DecimalDigitCount(value) + (value < 0 ? 1 : 0);
     public static bool aprt(double value) => double.IsNaN(value);
     public static bool apru(double value) => double.IsNegativeInfinity(value);
     public static bool aprv(double value) => double.IsFinite(value);

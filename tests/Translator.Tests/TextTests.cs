@@ -28,6 +28,15 @@ public class TextTests
         Assert.Equal(Convert.ToString(-1L, 8), new TextBuilder2(32).Append(-1L, NumberStyle.Oct).ToString());
     }
 
+    // Bits 10 to 25 of the style hold the scale exponent biased by 0x8000: 5 scaled by 10^-3.
+    [Fact]
+    public void FormatsAScaledNumberWithANegativePowerPlain()
+    {
+        NumberStyle milli = (NumberStyle)((0x8000L - 3) << 10);
+        Assert.Equal("0.005", new TextBuilder2(32).Append(5L, milli).ToString());
+        Assert.Equal("-0.005", new TextBuilder2(32).Append(-5L, milli).ToString());
+    }
+
     [Fact]
     public void CountsDigitsOfPowersOfTen()
     {
