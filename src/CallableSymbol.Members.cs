@@ -27,7 +27,8 @@ internal abstract partial class CallableSymbol
     /// <summary>
     /// True when each argument's type fits the parameter at its place; the arguments line up with
     /// the last parameters, so an implicit leading parameter is skipped. With
-    /// <paramref name="exact"/> the types must match, else an argument may also be a subtype.
+    /// <paramref name="exact"/> the types must match, else an argument may also be a subtype, or null
+    /// (which has no type) for a reference type.
     /// </summary>
     private static bool Matches(bool exact, IEnumerable<ParameterDeclaration> parameters, ItemList<CallableSymbol> arguments)
     {
@@ -42,7 +43,7 @@ internal abstract partial class CallableSymbol
             LookupResult argumentType = given[i].ReturnType;
             if (argumentType == null)
                 return false;
-            if (!argumentType.MatchesType(parameterType) && (exact || !argumentType.IsSubtypeOf(parameterType)))
+            if (!argumentType.MatchesType(parameterType) && (exact || !argumentType.IsSubtypeOf(parameterType) && !(argumentType.IsEmpty && parameterType.SatisfiesConstraint(SymbolKind.ReferenceType))))
                 return false;
         }
         return true;

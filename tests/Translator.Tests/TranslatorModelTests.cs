@@ -534,6 +534,17 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Validate_ResolvesACallWithANullArgument()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "TakeN", new[] { CxModel.Param("Calc", "c") }),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxModel.Call(CxModel.Ref("TakeN"), CxModel.Ref("nil")))));
+        Replace(session, "nil", CxStatements.Null());
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
     public void Validate_TakesAnArrayParameter()
     {
         var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
