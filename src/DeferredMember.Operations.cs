@@ -1,9 +1,9 @@
 internal sealed partial class TernaryOperation
 {
-    /// <summary>The type of the branch taken when the condition holds (ElsePart, as the converter fills it); the other branch converts to it.</summary>
+    /// <summary>The type of the branch taken when the condition holds (ElsePart, as the converter fills it), unless that branch is null (no type); the other branch converts to it.</summary>
     protected override LookupResult ComputeReturnType()
     {
-        CallableSymbol branch = ElsePart.IsNotDefault ? ElsePart.Target : ThenPart.RawValue;
+        CallableSymbol branch = ElsePart.IsNotDefault && ElsePart.Target.ReturnType?.IsEmpty != true ? ElsePart.Target : ThenPart.RawValue;
         return branch?.ReturnType;
     }
 }

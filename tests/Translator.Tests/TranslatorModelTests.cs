@@ -545,6 +545,18 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Validate_ResolvesACallOnAConditionalWhoseTrueBranchIsNull()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0]),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("bool", "flag"), CxModel.Param("Calc", "c") },
+                CxModel.Call(new MemberAccessExpression(new ConditionalExpression(CxModel.Ref("flag"), CxModel.Ref("nil"), CxModel.Ref("c")), CxModel.Ref("Run"))))));
+        Replace(session, "nil", CxStatements.Null());
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
     public void Validate_TakesAnArrayParameter()
     {
         var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
