@@ -12,8 +12,8 @@ internal enum ExprKind
     Exported,
     Marshalled,
     Impure,
-    Owned,
     Created,
-    Transferred,
     Borrowed = None,
+    Owned = Local,
+    Transferred = Exported,
 }

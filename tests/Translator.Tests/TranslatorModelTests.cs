@@ -557,6 +557,27 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Validate_TakesReturningAndAssigningFieldsThroughThis()
+    {
+        Expression Own(string field) => new MemberAccessExpression(CxModel.Ref("self"), CxModel.Ref(field));
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "Calc", "c0"), CxModel.Field(RenderFlags.None, "int", "count"),
+            CxModel.Method(RenderFlags.Public, "Calc", "Get", new ParameterInfo[0], new ReturnStatement(Own("c0"))),
+            CxModel.Method(RenderFlags.Public, "void", "Set", new[] { CxModel.Param("Calc", "c"), CxModel.Param("int", "n") }, CxStatements.Assign(Own("count"), CxModel.Ref("n")), CxStatements.Assign(Own("c0"), CxModel.Ref("c")))));
+        for (int i = 0; i < 3; i++)
+            Replace(session, "self", new ThisExpression());
+
+        Assert.Empty(Errors(session));
+    }
+
+    /// <summary>"namespace System { public class Array&lt;T&gt; { } }", the declaration of every array type.</summary>
+    private static CodeUnit SystemArray()
+    {
+        var typeParameters = new ArrayList<TypeParameterConstraint>(1);
+        typeParameters.Add(new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null));
+        return new CodeUnit(null, CxModel.Name("System"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Array"), null, new ArrayList<AttributeSymbol>(1), typeParameters, new ArrayList<ValueTypeNode>(1), new ArrayList<MemberGroup>(1)), null);
+    }
+
+    [Fact]
     public void Validate_TakesAnArrayParameter()
     {
         var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
