@@ -824,15 +824,17 @@ internal sealed partial class CreationExpressionCheck : Checker<CoreTypeRegistry
     private CreationExpressionCheck() {
     }
     private static bool IsResultUsed(CompositeExpression expression) {
-        // A composite creation's result counts as used only when the expression is imported.
-        if (!expression.IsImported) {
+        // A composite creation's result counts as used only when the expression is imported or
+        // initializes a local.
+        if (!expression.IsImported && !(expression.Parent is PairNode3)) {
             return false;
         }
         return true;
     }
     /// <summary>
     /// These rules are tried in order and the first match counts as used; a class-typed result also
-    /// counts when the call is a member or a local, and otherwise only when its parent is a field.
+    /// counts when the call is a member or a local, and otherwise only when its parent is a field,
+    /// a local it initializes, a return or a throw.
     /// </summary>
     private static bool IsResultUsed(CallableSymbol callable) {
         if (callable.IsDelegateSite) {
@@ -855,7 +857,7 @@ internal sealed partial class CreationExpressionCheck : Checker<CoreTypeRegistry
                 return true;
             }
         }
-        return callable.Parent is OwnerScope;
+        return callable.Parent is OwnerScope || callable.Parent is PairNode3 || callable.Parent is ReturnNode || callable.Parent is lv;
     }
     public static readonly Checker<CoreTypeRegistry> Instance = new CreationExpressionCheck();
     private sealed partial class CreationExpressionVisitor {

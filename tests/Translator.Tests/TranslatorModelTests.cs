@@ -581,11 +581,20 @@ public class TranslatorModelTests
     public void Validate_TakesAnArrayParameter()
     {
         var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
-        var typeParameters = new ArrayList<TypeParameterConstraint>(1);
-        typeParameters.Add(new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null));
-        var system = new CodeUnit(null, CxModel.Name("System"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Array"), null, new ArrayList<AttributeSymbol>(1), typeParameters, new ArrayList<ValueTypeNode>(1), new ArrayList<MemberGroup>(1)), null);
 
-        Assert.Empty(Errors(Parsed(system, CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array })))));
+        Assert.Empty(Errors(Parsed(SystemArray(), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array })))));
+    }
+
+    [Fact]
+    public void Validate_TakesNewInAnInitializerAReturnAndAThrowAsUsed()
+    {
+        ProjectBuilder session = Parsed(SystemArray(), CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "Calc", "Make", new[] { CxModel.Param("int", "n") }, CxStatements.Local(CxModel.Type("Calc"), "made", CxStatements.New(CxModel.Type("Calc"))),
+                CxStatements.Local(CxStatements.ArrayOf(CxStatements.Int), "five", CxStatements.NewArray(CxStatements.Int, CxModel.Ref("n"))), new ReturnStatement(CxStatements.New(CxModel.Type("Calc")))),
+            CxModel.Method(RenderFlags.Public, "void", "Fail", new ParameterInfo[0], CxStatements.Throw(CxStatements.New(CxModel.Type("Exception"))))));
+        Finish(session);
+
+        Assert.DoesNotContain("Result of new() must be stored in a variable!", session.Validate(false).AllResults.Select(d => d.Description));
     }
 
     [Fact]
