@@ -534,14 +534,67 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Validate_ResolvesACallWithANullArgument()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "TakeN", new[] { CxModel.Param("Calc", "c") }),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxModel.Call(CxModel.Ref("TakeN"), CxModel.Ref("nil")))));
+        Replace(session, "nil", CxStatements.Null());
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
+    public void Validate_ResolvesACallOnAConditionalWhoseTrueBranchIsNull()
+    {
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0]),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("bool", "flag"), CxModel.Param("Calc", "c") },
+                CxModel.Call(new MemberAccessExpression(new ConditionalExpression(CxModel.Ref("flag"), CxModel.Ref("nil"), CxModel.Ref("c")), CxModel.Ref("Run"))))));
+        Replace(session, "nil", CxStatements.Null());
+
+        Assert.Empty(Errors(session));
+    }
+
+    [Fact]
+    public void Validate_TakesReturningAndAssigningFieldsThroughThis()
+    {
+        Expression Own(string field) => new MemberAccessExpression(CxModel.Ref("self"), CxModel.Ref(field));
+        ProjectBuilder session = Parsed(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "Calc", "c0"), CxModel.Field(RenderFlags.None, "int", "count"),
+            CxModel.Method(RenderFlags.Public, "Calc", "Get", new ParameterInfo[0], new ReturnStatement(Own("c0"))),
+            CxModel.Method(RenderFlags.Public, "void", "Set", new[] { CxModel.Param("Calc", "c"), CxModel.Param("int", "n") }, CxStatements.Assign(Own("count"), CxModel.Ref("n")), CxStatements.Assign(Own("c0"), CxModel.Ref("c")))));
+        for (int i = 0; i < 3; i++)
+            Replace(session, "self", new ThisExpression());
+
+        Assert.Empty(Errors(session));
+    }
+
+    /// <summary>"namespace System { public class Array&lt;T&gt; { } }", the declaration of every array type.</summary>
+    private static CodeUnit SystemArray()
+    {
+        var typeParameters = new ArrayList<TypeParameterConstraint>(1);
+        typeParameters.Add(new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null));
+        return new CodeUnit(null, CxModel.Name("System"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Array"), null, new ArrayList<AttributeSymbol>(1), typeParameters, new ArrayList<ValueTypeNode>(1), new ArrayList<MemberGroup>(1)), null);
+    }
+
+    [Fact]
     public void Validate_TakesAnArrayParameter()
     {
         var array = new ParameterInfo(new ConstantSymbol(new MethodName("cs"), new ArrayType(CxModel.Type("Calc"), 1)), 1, false, new ArrayList<AttributeSymbol>(1));
-        var typeParameters = new ArrayList<TypeParameterConstraint>(1);
-        typeParameters.Add(new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null));
-        var system = new CodeUnit(null, CxModel.Name("System"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Array"), null, new ArrayList<AttributeSymbol>(1), typeParameters, new ArrayList<ValueTypeNode>(1), new ArrayList<MemberGroup>(1)), null);
 
-        Assert.Empty(Errors(Parsed(system, CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array })))));
+        Assert.Empty(Errors(Parsed(SystemArray(), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Use", new[] { array })))));
+    }
+
+    [Fact]
+    public void Validate_TakesNewInAnInitializerAReturnAndAThrowAsUsed()
+    {
+        ProjectBuilder session = Parsed(SystemArray(), CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            CxModel.Method(RenderFlags.Public, "Calc", "Make", new[] { CxModel.Param("int", "n") }, CxStatements.Local(CxModel.Type("Calc"), "made", CxStatements.New(CxModel.Type("Calc"))),
+                CxStatements.Local(CxStatements.ArrayOf(CxStatements.Int), "five", CxStatements.NewArray(CxStatements.Int, CxModel.Ref("n"))), new ReturnStatement(CxStatements.New(CxModel.Type("Calc")))),
+            CxModel.Method(RenderFlags.Public, "void", "Fail", new ParameterInfo[0], CxStatements.Throw(CxStatements.New(CxModel.Type("Exception"))))));
+        Finish(session);
+
+        Assert.DoesNotContain("Result of new() must be stored in a variable!", session.Validate(false).AllResults.Select(d => d.Description));
     }
 
     [Fact]
