@@ -533,6 +533,46 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
+	/// Writes an as operation as Java's (x instanceof T ? (T) x : null).
+	/// </summary>
+	public override void Visit(WrappedExpression e, object context)
+	{
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.Writer2.WriteText(" instanceof ");
+		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.Writer2.WriteText(" ? (");
+		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.Writer2.WriteText(") ");
+		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.Writer2.WriteText(" : null");
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes the default value of a type: false for boolean, a cast of zero for the other primitive types, null for the rest.
+	/// </summary>
+	public override void Visit(LeafNode e, object context)
+	{
+		LookupResult type = e.Reference.Value;
+		if (type.IsPrimitive(PrimitiveKind.Bool))
+		{
+			this.Writer2.WriteText("false");
+		}
+		else if (type is Defaults)
+		{
+			this.Writer2.BeginParenGroup();
+			type.Accept(this, null);
+			this.Writer2.EndGroup();
+			this.Writer2.WriteText(" 0");
+		}
+		else
+		{
+			this.Writer2.WriteText("null");
+		}
+	}
+
+	/// <summary>
 	/// Writes a unary operation; an increment or decrement after its operand is written after it.
 	/// </summary>
 	public override void Visit(PropertyAccessor e, object context)

@@ -439,6 +439,32 @@ public class GeneratorTests
         Directory.Delete(dir, true);
     }
 
+    /// <summary>Generates CxStatements' Demo.Box, changed by <paramref name="change"/>, for the Java target; returns the text of Box.java.</summary>
+    private static string GenerateJavaBox(Action<CoreTypeRegistry> change)
+    {
+        string dir = LoadProject("<target language=\"JAVA\" path-suffix=\"java\"/>", out ProjectFile file, out Workspace workspace);
+        CoreTypeRegistry registry = CxStatements.Registry();
+        change(registry);
+        workspace.Options.Target = registry;
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+        string java = File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Box.java")).Replace("\r\n", "\n");
+        Directory.Delete(dir, true);
+        return java;
+    }
+
+    [Fact]
+    public void Generate_JavaTarget_WritesAsAndDefaultInJavaForms()
+    {
+        string java = GenerateJavaBox(registry =>
+        {
+            ItemList<Statement2> fill = CxStatements.BodyOf(registry, "Demo.Box", "Fill");
+            fill.Insert(fill.Count - 1, CxStatements.Set("b", new WrappedExpression { Inner = { Target = CxStatements.Name("other") }, Reference = { Target = ErrorFactory2.ConvertName(CxModel.Type("Box")) } }));
+            fill.Insert(fill.Count - 1, CxStatements.Set("count", new LeafNode { Reference = { Target = Defaults.Int } }));
+        });
+
+        Assert.Contains("\n    b = (other instanceof Box ? (Box) other : null);\n    count = (int) 0;\n    return this;\n", java);
+    }
+
     [Fact]
     public void Generate_WritesOperatorsCallsAssignmentsAndMemberAccess()
     {
