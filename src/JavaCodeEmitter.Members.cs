@@ -126,7 +126,26 @@ internal sealed partial class JavaCodeEmitter
 		this.Writer2.BeginParenGroup();
 		this.EmitDelimitedList<ParameterDeclaration>(e.MemberSet, true, null);
 		this.Writer2.EndGroup();
-		this.WriteBody(e.Attributes2.Target);
+		ConstructorInitializer constructor = e as ConstructorInitializer;
+		if (constructor == null || constructor.Initializer.Value == InitializerKind.None)
+		{
+			this.WriteBody(e.Attributes2.Target);
+			return;
+		}
+		// Java calls the base constructor (super) or another of its own (this) as the first statement of the body.
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText("{");
+		this.Writer2.Indent();
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText(constructor.Initializer.Value == InitializerKind.Base ? "super" : "this");
+		this.Writer2.BeginParenGroup();
+		this.EmitDelimitedList<CallableSymbol>(constructor.BaseArguments, true, null);
+		this.Writer2.EndGroup();
+		this.Writer2.WriteText(";");
+		this.EmitStatements(e.Attributes2.Target.Children.Where(this.IsEmittable), null);
+		this.Writer2.Outdent();
+		this.Writer2.WriteText("}");
+		this.Writer2.EndLine();
 	}
 
 	/// <summary>

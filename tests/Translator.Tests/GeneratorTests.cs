@@ -466,6 +466,19 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_JavaTarget_CallsTheBaseConstructorWithItsArguments()
+    {
+        string java = GenerateJavaBox(registry =>
+        {
+            ConstructorInitializer box = CxModel.Constructor(registry, "Demo.Box", Modifiers.Public, CxStatements.Do(CxStatements.Unary(Priority.PreIncrement, CxModel.Ref("count"))));
+            box.Initializer.Value = InitializerKind.Base;
+            box.BaseArguments.Add(CxStatements.Integer(7));
+        });
+
+        Assert.Contains("\n  public Box()\n  {\n    super(7);\n    ++count;\n  }\n", java);
+    }
+
+    [Fact]
     public void Generate_WritesOperatorsCallsAssignmentsAndMemberAccess()
     {
         string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
