@@ -423,18 +423,23 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes a throw statement.
+	/// Writes a throw statement; one without a value throws the variable of the catch it stands in again.
 	/// </summary>
 	public override void Visit(lv e, object context)
 	{
 		this.Writer2.WriteText("throw");
+		this.Writer2.Space();
 		if (e.Value.HasValue)
-		{
-			this.Writer2.Space();
 			this.EmitOptional<CallableSymbol>(e.Value, null);
-		}
+		else
+			this.Writer2.WriteText(this.caught);
 		this.Writer2.WriteText(";");
 	}
+
+	/// <summary>
+	/// The name of the variable of the catch being written, or null outside a catch.
+	/// </summary>
+	private string caught;
 
 	/// <summary>
 	/// Writes a try statement with its catch and finally blocks, each keyword on a line of its own.
@@ -445,12 +450,19 @@ internal sealed partial class JavaCodeEmitter
 		this.EmitBody(e.TryBody.Value);
 		if (e.CatchBody.HasValue)
 		{
+			// Java names every catch variable; one without a name gets the name of the catch around it (or e)
+			// followed by "$", which no C# name has.
+			string outer = this.caught;
+			ParameterDeclaration variable = e.CatchVariable.Value;
+			this.caught = variable.Name.HasValue ? this.Style.GetMemberName(variable) : (outer ?? "e") + "$";
 			this.Writer2.FlushPending();
 			this.Writer2.WriteText("catch ");
 			this.Writer2.BeginParenGroup();
-			this.EmitOptional<ParameterDeclaration>(e.CatchVariable, null);
+			this.EmitOptional<LookupResult>(variable.Type, null);
+			this.Writer2.WriteText(" " + this.caught);
 			this.Writer2.EndGroup();
 			this.EmitBody(e.CatchBody.Value);
+			this.caught = outer;
 		}
 		if (e.FinallyBody.HasValue)
 		{

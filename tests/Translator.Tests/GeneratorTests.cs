@@ -453,6 +453,14 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_JavaTarget_RethrowsTheCaughtVariable()
+    {
+        string java = GenerateJavaBox(registry => ((TryNode)CxStatements.BodyOf(registry, "Demo.Box", "Guard")[0]).CatchBody.Value.Children.Add(new lv()));
+
+        Assert.Contains("\n    catch (Exception e)\n    {\n      count = -count;\n      throw e;\n    }\n", java);
+    }
+
+    [Fact]
     public void Generate_JavaTarget_WritesAsAndDefaultInJavaForms()
     {
         string java = GenerateJavaBox(registry =>
@@ -463,6 +471,14 @@ public class GeneratorTests
         });
 
         Assert.Contains("\n    b = (other instanceof Box ? (Box) other : null);\n    count = (int) 0;\n    return this;\n", java);
+    }
+
+    [Fact]
+    public void Generate_JavaTarget_NamesACatchWithoutAVariableName()
+    {
+        string java = GenerateJavaBox(registry => ((TryNode)CxStatements.BodyOf(registry, "Demo.Box", "Guard")[0]).CatchVariable.Value.Name.Target = null);
+
+        Assert.Contains("\n    catch (Exception e$)\n    {\n      count = -count;\n    }\n", java);
     }
 
     [Fact]
