@@ -126,7 +126,26 @@ internal sealed partial class JavaCodeEmitter
 		this.Writer2.BeginParenGroup();
 		this.EmitDelimitedList<ParameterDeclaration>(e.MemberSet, true, null);
 		this.Writer2.EndGroup();
-		this.WriteBody(e.Attributes2.Target);
+		ConstructorInitializer constructor = e as ConstructorInitializer;
+		if (constructor == null || constructor.Initializer.Value == InitializerKind.None)
+		{
+			this.WriteBody(e.Attributes2.Target);
+			return;
+		}
+		// Java calls the base constructor (super) or another of its own (this) as the first statement of the body.
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText("{");
+		this.Writer2.Indent();
+		this.Writer2.FlushPending();
+		this.Writer2.WriteText(constructor.Initializer.Value == InitializerKind.Base ? "super" : "this");
+		this.Writer2.BeginParenGroup();
+		this.EmitDelimitedList<CallableSymbol>(constructor.BaseArguments, true, null);
+		this.Writer2.EndGroup();
+		this.Writer2.WriteText(";");
+		this.EmitStatements(e.Attributes2.Target.Children.Where(this.IsEmittable), null);
+		this.Writer2.Outdent();
+		this.Writer2.WriteText("}");
+		this.Writer2.EndLine();
 	}
 
 	/// <summary>
@@ -404,18 +423,23 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes a throw statement.
+	/// Writes a throw statement; one without a value throws the variable of the catch it stands in again.
 	/// </summary>
 	public override void Visit(lv e, object context)
 	{
 		this.Writer2.WriteText("throw");
+		this.Writer2.Space();
 		if (e.Value.HasValue)
-		{
-			this.Writer2.Space();
 			this.EmitOptional<CallableSymbol>(e.Value, null);
-		}
+		else
+			this.Writer2.WriteText(this.caught);
 		this.Writer2.WriteText(";");
 	}
+
+	/// <summary>
+	/// The name of the variable of the catch being written, or null outside a catch.
+	/// </summary>
+	private string caught;
 
 	/// <summary>
 	/// Writes a try statement with its catch and finally blocks, each keyword on a line of its own.
@@ -426,12 +450,19 @@ internal sealed partial class JavaCodeEmitter
 		this.EmitBody(e.TryBody.Value);
 		if (e.CatchBody.HasValue)
 		{
+			// Java names every catch variable; one without a name gets the name of the catch around it (or e)
+			// followed by "$", which no C# name has.
+			string outer = this.caught;
+			ParameterDeclaration variable = e.CatchVariable.Value;
+			this.caught = variable.Name.HasValue ? this.Style.GetMemberName(variable) : (outer ?? "e") + "$";
 			this.Writer2.FlushPending();
 			this.Writer2.WriteText("catch ");
 			this.Writer2.BeginParenGroup();
-			this.EmitOptional<ParameterDeclaration>(e.CatchVariable, null);
+			this.EmitOptional<LookupResult>(variable.Type, null);
+			this.Writer2.WriteText(" " + this.caught);
 			this.Writer2.EndGroup();
 			this.EmitBody(e.CatchBody.Value);
+			this.caught = outer;
 		}
 		if (e.FinallyBody.HasValue)
 		{
@@ -530,6 +561,46 @@ internal sealed partial class JavaCodeEmitter
 		this.Writer2.EndGroup();
 		this.Writer2.Space();
 		this.EmitOptional<CallableSymbol>(e.Inner, null);
+	}
+
+	/// <summary>
+	/// Writes an as operation as Java's (x instanceof T ? (T) x : null).
+	/// </summary>
+	public override void Visit(WrappedExpression e, object context)
+	{
+		this.Writer2.BeginParenGroup();
+		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.Writer2.WriteText(" instanceof ");
+		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.Writer2.WriteText(" ? (");
+		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.Writer2.WriteText(") ");
+		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.Writer2.WriteText(" : null");
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes the default value of a type: false for boolean, a cast of zero for the other primitive types, null for the rest.
+	/// </summary>
+	public override void Visit(LeafNode e, object context)
+	{
+		LookupResult type = e.Reference.Value;
+		if (type.IsPrimitive(PrimitiveKind.Bool))
+		{
+			this.Writer2.WriteText("false");
+		}
+		else if (type is Defaults)
+		{
+			this.Writer2.BeginParenGroup();
+			type.Accept(this, null);
+			this.Writer2.EndGroup();
+			this.Writer2.WriteText(" 0");
+		}
+		else
+		{
+			this.Writer2.WriteText("null");
+		}
 	}
 
 	/// <summary>
