@@ -476,7 +476,9 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes a throw statement; one without a value throws the caught exception again.
+    /// Writes a throw statement; one without a value throws the caught exception again. A new
+    /// object is thrown by value (its creation is written without CODEX_NEW), as the catch takes
+    /// it by reference.
     /// </summary>
     public override void Visit(lv node, object options)
     {

@@ -1531,7 +1531,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
     public sealed override void Visit(OverloadSet3 node, object options)
     {
-        bool isClass = node.Source.Value.SatisfiesConstraint(SymbolKind.Class);
+        bool isClass = node.Source.Value.SatisfiesConstraint(SymbolKind.Class) && !(node.Parent is lv);
         // A newly created class instance is passed through wrap when it is a member or a local.
         bool wrapped = isClass && (node.IsMember || node.IsLocalOf);
         if(wrapped)

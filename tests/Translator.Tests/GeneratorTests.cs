@@ -503,6 +503,12 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_CppTarget_ThrowsANewObjectByValue()
+    {
+        Assert.Contains("\n      throw Exception();\n", GenerateCppBox());
+    }
+
+    [Fact]
     public void Generate_CppTarget_NamesTheFinallyGuardApartFromTheFunction()
     {
         Assert.Contains("\n    auto finally_ = finally([&]()\n", GenerateCppBox());
