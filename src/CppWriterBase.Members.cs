@@ -229,7 +229,8 @@ internal abstract partial class CppWriterBase
     /// <summary>
     /// Writes a value passed where <paramref name="type"/> is expected (an argument, a returned
     /// value). A primitive value of another primitive type is converted with static_cast, as the
-    /// writer does for sizes and indexes; <paramref name="forceCast"/> casts to any target type.
+    /// writer does for sizes and indexes; <paramref name="forceCast"/> casts to any target type,
+    /// written in the form a value of it is held in (a class through its pointer, Ptr&lt;T&gt;).
     /// </summary>
     protected void WriteOperand(CallableSymbol value, LookupResult type, bool parenthesize, bool forceCast)
     {
@@ -241,7 +242,7 @@ internal abstract partial class CppWriterBase
         {
             Writer2.Write("static_cast");
             Writer2.OpenAngle(true);
-            type.Accept(this, PassingMode.Value);
+            type.Accept(this, PassingMode.Out);
             Writer2.CloseBracket();
             Writer2.OpenParen();
         }

@@ -513,4 +513,38 @@ public class GeneratorTests
     {
         Assert.Contains("\n    auto finally_ = finally([&]()\n", GenerateCppBox());
     }
+
+    /// <summary>
+    /// Generates class Demo.Calc { private int count; public int Size { get { return count; } set { count = value; } }
+    /// public void Use(object o, Calc other) { Calc c2 = (Calc)o; Size = count; count = other.Size; other.Size = Size; } }
+    /// for the targets; returns the project folder.
+    /// </summary>
+    private static string GenerateCalc(string targets)
+    {
+        string dir = LoadProject(targets, out ProjectFile file, out Workspace workspace);
+        var size = new PropertySymbol(RenderFlags.Public, CxStatements.Int, new MethodName("Size"), null, new ArrayList<AttributeSymbol>(1), 0,
+            CxModel.Body(new ReturnStatement(CxModel.Ref("count"))), CxModel.Body(CxStatements.Assign(CxModel.Ref("count"), CxModel.Ref("value"))), null);
+        var use = CxStatements.Method(RenderFlags.Public, CxModel.Type("void"), "Use", new[] { CxModel.Param("object", "o"), CxModel.Param("Calc", "other") },
+            CxStatements.Local(CxModel.Type("Calc"), "c2", CxStatements.Cast(CxModel.Type("Calc"), CxModel.Ref("o"))),
+            CxStatements.Assign(CxModel.Ref("Size"), CxModel.Ref("count")),
+            CxStatements.Assign(CxModel.Ref("count"), CxStatements.Member(CxModel.Ref("other"), "Size")),
+            CxStatements.Assign(CxStatements.Member(CxModel.Ref("other"), "Size"), CxModel.Ref("Size")));
+        CoreTypeRegistry registry = workspace.Options.Target = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.Private, "int", "count"), size, use));
+        CxModel.UseKeywordTypes(registry);
+        ((TypeSymbol2)registry.Resolve((Context)"Demo.Calc", true)).AttributeLists[0].Name.Target = "Members";
+        registry.__n71394a12a41de5bfdcc1a7e6();
+        ProjectBuilder session = new NamingWordLists(file).CreateSession(workspace);
+        foreach (BuildTarget target in workspace.Targets)
+            session.Generate(target);
+        return dir;
+    }
+
+    [Fact]
+    public void Generate_CppTarget_CastsToAClassInItsPointerForm()
+    {
+        string dir = GenerateCalc("<target language=\"CPP\" path-suffix=\"cpp\"/>");
+
+        Assert.Contains("\n  Calc::ptr c2 = static_cast<Ptr<Calc> >(o);\n", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
 }
