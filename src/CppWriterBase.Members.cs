@@ -255,11 +255,34 @@ internal abstract partial class CppWriterBase
 
     /// <summary>
     /// Writes a simple name: a parameter or local by its name, a member of the enclosing type by
-    /// its field name, a type by its class name.
+    /// its field name, a type by its class name, a property by its accessor.
     /// </summary>
     public override void Visit(TypeArgument node, object options)
     {
-        Writer2.Write(NameFormatting.Format<DeferredMember>(Style, node.Argument));
+        Writer2.Write(GetAccessName(node, NameFormatting.Format<DeferredMember>(Style, node.Argument)));
+    }
+
+    /// <summary>
+    /// The name by which a body uses a member. A property is declared as its accessors, so it is
+    /// assigned through Set{Name}, to which the assignment passes the value, and read through
+    /// Get{Name}() ({Name}() for a plain one), as the header writers declare them.
+    /// </summary>
+    private static string GetAccessName(CallableSymbol node, string name)
+    {
+        var property = node.Owner2 as ValueNode2;
+        if (property == null)
+            return name;
+        if (IsSetterCall(node))
+            return "Set" + name;
+        return (property.IsSimple ? name : "Get" + name) + "()";
+    }
+
+    /// <summary>
+    /// True for a property that "=" assigns: the assignment is written as the setter's call.
+    /// </summary>
+    private static bool IsSetterCall(CallableSymbol target)
+    {
+        return target.IsExported && target.Owner2 is ValueNode2 && ((MaxSizeExpression)target.Parent).Sizes.Data == AssignOperator.Assign;
     }
 
     /// <summary>
@@ -293,13 +316,16 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes an assignment; the value is written as one passed where the target's type is expected.
+    /// Writes an assignment; the value is written as one passed where the target's type is expected,
+    /// in parentheses after the setter of a property.
     /// </summary>
     public override void Visit(MaxSizeExpression node, object options)
     {
         EmitOptional<CallableSymbol>(node.Rank, null);
-        Writer2.Write(" " + GetOperatorText(node.Sizes.Data) + " ", true);
-        WriteOperand(node.Bound.Value, node.Rank.Value.ReturnType, false, false);
+        bool setter = IsSetterCall(node.Rank.Value);
+        if (!setter)
+            Writer2.Write(" " + GetOperatorText(node.Sizes.Data) + " ", true);
+        WriteOperand(node.Bound.Value, node.Rank.Value.ReturnType, setter, false);
     }
 
     /// <summary>
@@ -333,7 +359,7 @@ internal abstract partial class CppWriterBase
     /// Writes a member access: a static member and a member of the base type through "::", an
     /// instance member through the qualifier type's operator ("->" on the pointer to a class, "."
     /// on a value), with the declaring type before the name where <see cref="WriteQualifier"/>
-    /// needs it.
+    /// needs it; a property by its accessor.
     /// </summary>
     public override void Visit(NamedReference node, object options)
     {
@@ -341,7 +367,7 @@ internal abstract partial class CppWriterBase
         Symbol member = node.namedMembers.OptionalItem;
         Writer2.Write(member != null && member.IsStatic || node.Qualifier.Value is LazyEvaluatedExpression ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
         WriteQualifier(node);
-        Writer2.Write(NameFormatting.Format<Symbol>(Style, node.namedMembers));
+        Writer2.Write(GetAccessName(node, NameFormatting.Format<Symbol>(Style, node.namedMembers)));
     }
 
     /// <summary>

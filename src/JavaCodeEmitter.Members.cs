@@ -201,10 +201,12 @@ internal sealed partial class JavaCodeEmitter
 		this.Writer2.WriteText("[]");
 	}
 
-	/// <inheritdoc/>
+	/// <summary>
+	/// Writes a simple name; a property by its accessor.
+	/// </summary>
 	public override void Visit(TypeArgument e, object context)
 	{
-		this.Writer2.WriteText(NameFormatting.Format<DeferredMember>(this.Style, e.Argument));
+		this.Writer2.WriteText(GetAccessName(e, NameFormatting.Format<DeferredMember>(this.Style, e.Argument)));
 	}
 
 	/// <inheritdoc/>
@@ -469,13 +471,38 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes an assignment.
+	/// Writes an assignment; that of a property as the call of its setter.
 	/// </summary>
 	public override void Visit(MaxSizeExpression e, object context)
 	{
 		this.EmitOptional<CallableSymbol>(e.Rank, null);
-		this.Writer2.WriteText(" " + GetOperatorText(e.Sizes.Value) + " ");
+		bool setter = IsSetterCall(e.Rank.Value);
+		if (setter)
+			this.Writer2.BeginParenGroup();
+		else
+			this.Writer2.WriteText(" " + GetOperatorText(e.Sizes.Value) + " ");
 		this.EmitOptional<CallableSymbol>(e.Bound, null);
+		if (setter)
+			this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// The name by which a body uses a member: a property is declared as its accessor methods, so it
+	/// is assigned through Set{Name}, to which the assignment passes the value, and read through Get{Name}().
+	/// </summary>
+	private static string GetAccessName(CallableSymbol e, string name)
+	{
+		if (!(e.Owner2 is ValueNode2))
+			return name;
+		return IsSetterCall(e) ? "Set" + name : "Get" + name + "()";
+	}
+
+	/// <summary>
+	/// True for a property that "=" assigns: the assignment is written as the setter's call.
+	/// </summary>
+	private static bool IsSetterCall(CallableSymbol target)
+	{
+		return target.IsExported && target.Owner2 is ValueNode2 && ((MaxSizeExpression)target.Parent).Sizes.Value == AssignOperator.Assign;
 	}
 
 	/// <summary>
@@ -500,12 +527,12 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes a member access: the qualifier, ".", the member's name.
+	/// Writes a member access: the qualifier, ".", the member's name (a property's accessor).
 	/// </summary>
 	public override void Visit(NamedReference e, object context)
 	{
 		this.EmitOptional<CallableSymbol>(e.Qualifier, null);
-		this.Writer2.WriteText("." + NameFormatting.Format<Symbol>(this.Style, e.namedMembers));
+		this.Writer2.WriteText("." + GetAccessName(e, NameFormatting.Format<Symbol>(this.Style, e.namedMembers)));
 	}
 
 	/// <summary>

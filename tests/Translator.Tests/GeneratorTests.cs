@@ -547,4 +547,16 @@ public class GeneratorTests
         Assert.Contains("\n  Calc::ptr c2 = static_cast<Ptr<Calc> >(o);\n", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n"));
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_ReadsAndAssignsPropertiesThroughTheirAccessors()
+    {
+        string dir = GenerateCalc("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"JAVA\" path-suffix=\"java\"/>");
+
+        string cpp = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n");
+        string java = File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Calc.java")).Replace("\r\n", "\n");
+        Assert.Contains("\n  SetSize(count);\n  count = other->GetSize();\n  other->SetSize(GetSize());\n}\n", cpp);
+        Assert.Contains("\n    SetSize(count);\n    count = other.GetSize();\n    other.SetSize(GetSize());\n  }\n", java);
+        Directory.Delete(dir, true);
+    }
 }
