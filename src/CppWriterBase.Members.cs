@@ -229,7 +229,8 @@ internal abstract partial class CppWriterBase
     /// <summary>
     /// Writes a value passed where <paramref name="type"/> is expected (an argument, a returned
     /// value). A primitive value of another primitive type is converted with static_cast, as the
-    /// writer does for sizes and indexes; <paramref name="forceCast"/> casts to any target type.
+    /// writer does for sizes and indexes; <paramref name="forceCast"/> casts to any target type,
+    /// written in the form a value of it is held in (a class through its pointer, Ptr&lt;T&gt;).
     /// </summary>
     protected void WriteOperand(CallableSymbol value, LookupResult type, bool parenthesize, bool forceCast)
     {
@@ -241,7 +242,7 @@ internal abstract partial class CppWriterBase
         {
             Writer2.Write("static_cast");
             Writer2.OpenAngle(true);
-            type.Accept(this, PassingMode.Value);
+            type.Accept(this, PassingMode.Out);
             Writer2.CloseBracket();
             Writer2.OpenParen();
         }
@@ -254,11 +255,34 @@ internal abstract partial class CppWriterBase
 
     /// <summary>
     /// Writes a simple name: a parameter or local by its name, a member of the enclosing type by
-    /// its field name, a type by its class name.
+    /// its field name, a type by its class name, a property by its accessor.
     /// </summary>
     public override void Visit(TypeArgument node, object options)
     {
-        Writer2.Write(NameFormatting.Format<DeferredMember>(Style, node.Argument));
+        Writer2.Write(GetAccessName(node, NameFormatting.Format<DeferredMember>(Style, node.Argument)));
+    }
+
+    /// <summary>
+    /// The name by which a body uses a member. A property is declared as its accessors, so it is
+    /// assigned through Set{Name}, to which the assignment passes the value, and read through
+    /// Get{Name}() ({Name}() for a plain one), as the header writers declare them.
+    /// </summary>
+    private static string GetAccessName(CallableSymbol node, string name)
+    {
+        var property = node.Owner2 as ValueNode2;
+        if (property == null)
+            return name;
+        if (IsSetterCall(node))
+            return "Set" + name;
+        return (property.IsSimple ? name : "Get" + name) + "()";
+    }
+
+    /// <summary>
+    /// True for a property that "=" assigns: the assignment is written as the setter's call.
+    /// </summary>
+    private static bool IsSetterCall(CallableSymbol target)
+    {
+        return target.IsExported && target.Owner2 is ValueNode2 && ((MaxSizeExpression)target.Parent).Sizes.Data == AssignOperator.Assign;
     }
 
     /// <summary>
@@ -292,13 +316,16 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes an assignment; the value is written as one passed where the target's type is expected.
+    /// Writes an assignment; the value is written as one passed where the target's type is expected,
+    /// in parentheses after the setter of a property.
     /// </summary>
     public override void Visit(MaxSizeExpression node, object options)
     {
         EmitOptional<CallableSymbol>(node.Rank, null);
-        Writer2.Write(" " + GetOperatorText(node.Sizes.Data) + " ", true);
-        WriteOperand(node.Bound.Value, node.Rank.Value.ReturnType, false, false);
+        bool setter = IsSetterCall(node.Rank.Value);
+        if (!setter)
+            Writer2.Write(" " + GetOperatorText(node.Sizes.Data) + " ", true);
+        WriteOperand(node.Bound.Value, node.Rank.Value.ReturnType, setter, false);
     }
 
     /// <summary>
@@ -332,7 +359,7 @@ internal abstract partial class CppWriterBase
     /// Writes a member access: a static member and a member of the base type through "::", an
     /// instance member through the qualifier type's operator ("->" on the pointer to a class, "."
     /// on a value), with the declaring type before the name where <see cref="WriteQualifier"/>
-    /// needs it.
+    /// needs it; a property by its accessor.
     /// </summary>
     public override void Visit(NamedReference node, object options)
     {
@@ -340,7 +367,7 @@ internal abstract partial class CppWriterBase
         Symbol member = node.namedMembers.OptionalItem;
         Writer2.Write(member != null && member.IsStatic || node.Qualifier.Value is LazyEvaluatedExpression ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
         WriteQualifier(node);
-        Writer2.Write(NameFormatting.Format<Symbol>(Style, node.namedMembers));
+        Writer2.Write(GetAccessName(node, NameFormatting.Format<Symbol>(Style, node.namedMembers)));
     }
 
     /// <summary>
@@ -476,7 +503,9 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes a throw statement; one without a value throws the caught exception again.
+    /// Writes a throw statement; one without a value throws the caught exception again. A new
+    /// object is thrown by value (its creation is written without CODEX_NEW), as the catch takes
+    /// it by reference.
     /// </summary>
     public override void Visit(lv node, object options)
     {
