@@ -597,7 +597,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     public override void Visit(TypeReference _node, object data)
     {
-        if (_node.IsError)
+        if (_node.IsError || _node.IsGenericParameter)
         {
             Writer2.Write(_node.Reference.Target.ToString());
             return;

@@ -53,7 +53,7 @@ internal sealed partial class TypeArgument
             case Symbol member:
                 return member.Scope4.Target;
             case DeclarationBase declaration:
-                return declaration.CreateTypeReference();
+                return declaration.CreateTypeReference().PlacedAt(Argument);
             default:
                 return null;
         }

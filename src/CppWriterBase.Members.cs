@@ -329,14 +329,15 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes a member access: a static member and a member of the base type through "::", an
-    /// instance member through the qualifier type's operator ("->" on the pointer to a class, "."
-    /// on a value), with the declaring type before the name where <see cref="WriteQualifier"/>
-    /// needs it.
+    /// Writes a member access: the qualifier with its type arguments, then a static member and a
+    /// member of the base type through "::", an instance member through the qualifier type's
+    /// operator ("->" on the pointer to a class, "." on a value), with the declaring type before
+    /// the name where <see cref="WriteQualifier"/> needs it.
     /// </summary>
     public override void Visit(NamedReference node, object options)
     {
         EmitOptional<CallableSymbol>(node.Qualifier, null);
+        WriteTypeArgs(node.Arguments);
         Symbol member = node.namedMembers.OptionalItem;
         Writer2.Write(member != null && member.IsStatic || node.Qualifier.Value is LazyEvaluatedExpression ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
         WriteQualifier(node);

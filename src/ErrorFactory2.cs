@@ -747,7 +747,7 @@ internal static class ErrorFactory2
 
     private static TypeArgument Convert(this NamedCallExpression namedCall)
     {
-        if (namedCall.Arguments.Count > 0 && namedCall.Role != RuleFlags.Generic)
+        if (namedCall.Arguments.Count > 0 && namedCall.Role != RuleFlags.Generic && namedCall.Role != RuleFlags.MemberTarget)
         {
             throw Unsupported(namedCall);
         }

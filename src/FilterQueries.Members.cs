@@ -34,12 +34,15 @@ internal static partial class FilterQueries
     /// The declarations that the type name <paramref name="name"/> stands for, seen from
     /// <paramref name="context"/>: relative to the enclosing file's namespace and its parents, then
     /// to its usings, then as a full name. Empty when the context has no registry or the name is null.
+    /// A type reference that names a type parameter stands for the parameter's constraint type, or object.
     /// </summary>
     public static IEnumerable<DeclarationBase> EnumerateMembers(ContextBase context, Context name)
     {
         CoreTypeRegistry registry = FindRegistry(context);
         if (registry == null || name == null)
             return Enumerable.Empty<DeclarationBase>();
+        if ((context as LookupResult)?.TypeParameter is NamespaceNode2 parameter)
+            return parameter.Dictionary.IsSet ? new[] { parameter.Dictionary.Declaration } : registry.FindDeclarations(WellKnownNames.ObjectName);
         string text = name.ToString();
         HeaderNode header = null;
         for (ContextBase node = context; node != null && header == null; node = node.Parent)

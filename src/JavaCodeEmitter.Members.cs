@@ -183,8 +183,11 @@ internal sealed partial class JavaCodeEmitter
 	/// <inheritdoc/>
 	public override void Visit(TypeReference e, object context)
 	{
-		// Java names the predefined object and string types Object and String.
-		if (e.IsEquivalentTo(WellKnownNames.ObjectName))
+		// A type parameter is written by its name; Java names the predefined object and string types
+		// Object and String.
+		if (e.IsGenericParameter)
+			this.Writer2.WriteText((string)e.Reference.Target);
+		else if (e.IsEquivalentTo(WellKnownNames.ObjectName))
 			this.Writer2.WriteText("Object");
 		else if (e.IsEquivalentTo(WellKnownNames.StringName))
 			this.Writer2.WriteText("String");

@@ -108,7 +108,7 @@ public class GeneratorTests
     /// A project file with the given targets (output folders src/out + suffix), loaded as the
     /// translator loads it, with class Demo.Foo in its model; returns the project folder.
     /// </summary>
-    private static string LoadProject(string targets, out ProjectFile file, out Workspace workspace)
+    internal static string LoadProject(string targets, out ProjectFile file, out Workspace workspace)
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
         Directory.CreateDirectory(Path.Combine(dir, "src", "outcpp", "Demo"));

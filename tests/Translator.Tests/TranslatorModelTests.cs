@@ -505,6 +505,14 @@ public class TranslatorModelTests
         return session.Validate(false).AllResults.Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.Description).ToArray();
     }
 
+    /// <summary>A session as <see cref="Parsed"/> makes it, on a project that generates for <paramref name="targets"/> into <paramref name="dir"/>.</summary>
+    private static ProjectBuilder Parsed(string targets, out string dir, params CodeUnit[] units)
+    {
+        dir = GeneratorTests.LoadProject(targets, out ProjectFile file, out Workspace workspace);
+        workspace.Options.Target = Parsed(units).Project.Options.Target;
+        return new NamingWordLists(file).CreateSession(workspace);
+    }
+
     [Fact]
     public void Calls_ResolveOnLiteralAndThisArguments()
     {
@@ -593,5 +601,33 @@ public class TranslatorModelTests
 
         foreach (Expression target in new Expression[] { Make(), new MemberAccessExpression(CxModel.Ref("c"), Make()) })
             Assert.IsType<MemberGroup2>(((ReferenceNode2)ErrorFactory2.ConvertStatement(new ExpressionStatement(new InvocationExpression(target, ArrayUtil2<Argument>.Wrap())))).TargetRef.Target);
+    }
+
+    [Fact]
+    public void TypeParameters_ResolveAndAGenericTypeQualifiesAStaticCall()
+    {
+        ArrayList<TypeParameterConstraint> T()
+        {
+            var list = new ArrayList<TypeParameterConstraint>(1);
+            list.Add(new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null));
+            return list;
+        }
+        var members = ArrayUtil2<MemberEntry>.Wrap(CxModel.Field(RenderFlags.Private, "T", "item"), CxModel.Method(RenderFlags.Public | RenderFlags.Static, "void", "Make", new ParameterInfo[0]));
+        var box = new CodeUnit(null, CxModel.Name("Demo"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Box"), null, new ArrayList<AttributeSymbol>(1), T(), new ArrayList<ValueTypeNode>(1),
+            new ArrayList<MemberGroup>(1) { new MemberGroup(null, members) }), ArrayUtil2<QualifiedName>.Wrap(CxModel.Name("System")));
+        var make = new OverloadCandidate(RenderFlags.Public, CxModel.Type("T"), new MethodName("Make"), null, new ArrayList<AttributeSymbol>(1), T(), ArrayUtil2<ParameterInfo>.Wrap(),
+            CxModel.Body(new ReturnStatement(new DefaultExpression(CxModel.Type("T")))));
+        var boxOfCalc = new NamedCallExpression(new MethodName("Box"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")));
+        ProjectBuilder session = Parsed("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>", out string dir, box,
+            CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, make, CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxModel.Call(new MemberAccessExpression(boxOfCalc, CxModel.Ref("Make"))))));
+
+        Assert.Empty(Errors(session));
+        foreach (BuildTarget target in session.Project.Targets)
+            session.Generate(target);
+        Assert.Contains("\n{\n  Box<Calc>::Make();\n}\n", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n"));
+        string cs = File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Calc.cs")).Replace("\r\n", "\n");
+        Assert.Contains("    public T Make<T>()\n    {\n      return default(T);\n    }\n", cs);
+        Assert.Contains("      Box<Calc>.Make();\n", cs);
+        Directory.Delete(dir, true);
     }
 }
