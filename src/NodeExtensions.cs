@@ -8,6 +8,7 @@ internal static class NodeExtensions
 	{
 		ChildCollector collector = new ChildCollector(null);
 		source.CollectReferences(collector);
+		collector.Collect(source as ContextBase);
 		return collector.Build();
 	}
 }

@@ -30,5 +30,6 @@ internal sealed class lv : Statement2
     public override void CollectChildren(ChildCollector collector)
     {
         collector.iwj(iwk);
+        collector.Add(iwk.RawValue?.ReturnType?.Declaration, Severity2.Throws);
     }
 }

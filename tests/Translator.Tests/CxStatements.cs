@@ -154,14 +154,14 @@ internal static class CxStatements
     }
 
     /// <summary>
-    /// System.Exception, System.string, Demo.Shape and Demo.Box converted, with the keyword types
+    /// System.Exception, System.OutOfMemoryException, System.string, Demo.Shape and Demo.Box converted, with the keyword types
     /// built in, each type's member section named "Members".
     /// Box.Fill then ends with the converted "base.Run(); count = 7; count = (count + 1) * 2; d = 1.5;
     /// s = "a\n"; c = 'x'; f = true; f = !false; b = null; return this;".
     /// </summary>
     internal static CoreTypeRegistry Registry()
     {
-        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("System", "Exception"), CxModel.Class("System", "string"), Shape(), Box());
+        CoreTypeRegistry registry = CxModel.Registry(CxModel.Class("System", "Exception"), CxModel.Class("System", "OutOfMemoryException"), CxModel.Class("System", "string"), Shape(), Box());
         CxModel.UseKeywordTypes(registry);
         foreach (string type in new[] { "Demo.Shape", "Demo.Box" })
             ((TypeSymbol2)registry.Resolve((Context)type, true)).AttributeLists[0].Name.Target = "Members";

@@ -630,4 +630,19 @@ public class TranslatorModelTests
         Assert.Contains("      Box<Calc>.Make();\n", cs);
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void Generate_CppTarget_WritesAMethodThatThrowsWithoutNoexcept()
+    {
+        var guard = CxModel.Method(RenderFlags.Public, "void", "Guard", new[] { CxModel.Param("Calc", "other"), CxModel.Param("Exception", "error") },
+            new IfStatement(new BinaryExpression(CxModel.Ref("other"), Level.Equal, CxModel.Ref("nothing")), new ThrowStatement(CxModel.Ref("error"))));
+        ProjectBuilder session = Parsed("<target language=\"CPP\" path-suffix=\"cpp\"/>", out string dir, CxModel.Class("System", "Exception"), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, guard));
+        Replace(session, "nothing", CxStatements.Null());
+        Finish(session);
+
+        session.Generate(session.Project.Targets.First());
+
+        Assert.Contains("\nvoid Calc::Guard(Calc* other, Exception& error)\n{\n", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
 }
