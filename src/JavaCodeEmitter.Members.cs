@@ -43,6 +43,7 @@ internal sealed partial class JavaCodeEmitter
 		this.WriteModifiers(e.Modifiers.Value);
 		this.Writer2.WriteText(keyword);
 		this.Writer2.WriteText(this.Style.GetClassName(e, false));
+		this.WriteAngleList(e.ChildNodes);
 		// An interface extends its interfaces; a class extends its base class and implements its interfaces.
 		bool isInterface = e is AnnotatedNode;
 		this.WriteTypeList(" extends ", e.BaseTypes.Where(t => isInterface || !(t.Reference.Resolved is AnnotatedNode)));
@@ -75,6 +76,26 @@ internal sealed partial class JavaCodeEmitter
 			return;
 		this.Writer2.WriteText(keyword);
 		this.EmitDelimitedList(types, false, null);
+	}
+
+	/// <summary>
+	/// Writes type parameters or type arguments in angle brackets, if there are any.
+	/// </summary>
+	private void WriteAngleList<T>(ItemList<T> items) where T : VisitableNode
+	{
+		if (items.Count == 0)
+			return;
+		this.Writer2.BeginAngleGroup();
+		this.EmitDelimitedList(items, false, null);
+		this.Writer2.EndGroup();
+	}
+
+	/// <summary>
+	/// Writes a type parameter by its name.
+	/// </summary>
+	public override void Visit(NamespaceNode2 e, object context)
+	{
+		this.Writer2.WriteText(e.Label.Value);
 	}
 
 	/// <inheritdoc/>
@@ -117,6 +138,11 @@ internal sealed partial class JavaCodeEmitter
 	{
 		this.AccessLevel(e);
 		this.WriteModifiers(e.Modifiers.Value);
+		if (e.TypeParameters2.Count > 0)
+		{
+			this.WriteAngleList(e.TypeParameters2);
+			this.Writer2.Space();
+		}
 		if (!(e is ConstructorInitializer))
 		{
 			this.EmitOptional<LookupResult>(e.Scope4, null);
@@ -183,8 +209,8 @@ internal sealed partial class JavaCodeEmitter
 	/// <inheritdoc/>
 	public override void Visit(TypeReference e, object context)
 	{
-		// A type parameter is written by its name; Java names the predefined object and string types
-		// Object and String.
+		// A type parameter is written by its name, its type arguments follow in angle brackets.
+		// Java names the predefined object and string types Object and String.
 		if (e.IsGenericParameter)
 			this.Writer2.WriteText((string)e.Reference.Target);
 		else if (e.IsEquivalentTo(WellKnownNames.ObjectName))
@@ -193,6 +219,7 @@ internal sealed partial class JavaCodeEmitter
 			this.Writer2.WriteText("String");
 		else
 			this.Writer2.WriteText(NameFormatting.Format<DeclarationBase>(this.Style, e.Reference));
+		this.WriteAngleList(e.Elements);
 	}
 
 	/// <summary>

@@ -440,6 +440,38 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void Generate_JavaTarget_WritesTypeParametersAndTypeArguments()
+    {
+        string dir = LoadProject("<target language=\"JAVA\" path-suffix=\"java\"/>", out ProjectFile file, out Workspace workspace);
+        ArrayList<TypeParameterConstraint> Parameter(string name)
+        {
+            var list = new ArrayList<TypeParameterConstraint>(1);
+            list.Add(new TypeParameterConstraint(new MethodName(name), 0, false, false, false, null));
+            return list;
+        }
+        var keep = new OverloadCandidate(RenderFlags.Public, CxModel.Type("U"), new MethodName("Keep"), null, new ArrayList<AttributeSymbol>(1), Parameter("U"),
+            ArrayUtil2<ParameterInfo>.Wrap(CxModel.Param("U", "value")), CxModel.Body(new ReturnStatement(CxModel.Ref("value"))));
+        var holder = new ClassSymbol(RenderFlags.Public, 0, new MethodName("Holder"), null, new ArrayList<AttributeSymbol>(1), Parameter("T"), new ArrayList<ValueTypeNode>(1),
+            new ArrayList<MemberGroup>(1) { new MemberGroup(null, ArrayUtil2<MemberEntry>.Wrap(CxModel.Field(RenderFlags.Public, "T", "item"), keep)) });
+        ValueTypeNode HolderOfCalc() => new ArrayType2(CxModel.Name("Holder"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")));
+        workspace.Options.Target = CxModel.Registry(new CodeUnit(null, CxModel.Name("Demo"), holder), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
+            new StructField(RenderFlags.Private, CxStatements.Variable(HolderOfCalc(), "h"), null, new ArrayList<AttributeSymbol>(1)),
+            CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxStatements.Assign(CxModel.Ref("h"), CxStatements.New(HolderOfCalc())))));
+        foreach (string type in new[] { "Demo.Holder", "Demo.Calc" })
+            ((TypeSymbol2)workspace.Options.Target.Resolve((Context)type, true)).AttributeLists[0].Name.Target = "Members";
+
+        new NamingWordLists(file).CreateSession(workspace).Generate(workspace.Targets.First());
+
+        string output = Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo");
+        Assert.EndsWith("\npublic class Holder<T>\n{\n  public T item;\n\n  public <U> U Keep(U value)\n  {\n    return value;\n  }\n}\n",
+            File.ReadAllText(Path.Combine(output, "Holder.java")).Replace("\r\n", "\n"));
+        string calc = File.ReadAllText(Path.Combine(output, "Calc.java")).Replace("\r\n", "\n");
+        Assert.Contains("\n  private Holder<Calc> h;\n", calc);
+        Assert.Contains("\n    h = new Holder<Calc>();\n", calc);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void Generate_WritesOperatorsCallsAssignmentsAndMemberAccess()
     {
         string dir = LoadProject("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/>", out ProjectFile file, out Workspace workspace);
