@@ -356,14 +356,15 @@ internal abstract partial class CppWriterBase
     }
 
     /// <summary>
-    /// Writes a member access: a static member and a member of the base type through "::", an
-    /// instance member through the qualifier type's operator ("->" on the pointer to a class, "."
-    /// on a value), with the declaring type before the name where <see cref="WriteQualifier"/>
-    /// needs it; a property by its accessor.
+    /// Writes a member access: the qualifier with its type arguments, then a static member and a
+    /// member of the base type through "::", an instance member through the qualifier type's
+    /// operator ("->" on the pointer to a class, "." on a value), with the declaring type before
+    /// the name where <see cref="WriteQualifier"/> needs it; a property by its accessor.
     /// </summary>
     public override void Visit(NamedReference node, object options)
     {
         EmitOptional<CallableSymbol>(node.Qualifier, null);
+        WriteTypeArgs(node.Arguments);
         Symbol member = node.namedMembers.OptionalItem;
         Writer2.Write(member != null && member.IsStatic || node.Qualifier.Value is LazyEvaluatedExpression ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
         WriteQualifier(node);
