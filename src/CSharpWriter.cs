@@ -573,6 +573,12 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         }
 
         Writer2.Write(NameFormatting.Format<DeferredMember>(Style, _node.Argument));
+        if (!_node.Arguments.IsEmpty)
+        {
+            Writer2.Indent(true);
+            EmitDelimitedList<LookupResult>(_node.Arguments, false, null);
+            Writer2.Close();
+        }
     }
 
     public override void Visit(IdentifiedNode _node, object data)

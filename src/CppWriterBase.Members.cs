@@ -255,11 +255,13 @@ internal abstract partial class CppWriterBase
 
     /// <summary>
     /// Writes a simple name: a parameter or local by its name, a member of the enclosing type by
-    /// its field name, a type by its class name, a property by its accessor.
+    /// its field name, a type by its class name, a property by its accessor; a called name's type
+    /// arguments after it.
     /// </summary>
     public override void Visit(TypeArgument node, object options)
     {
         Writer2.Write(GetAccessName(node, NameFormatting.Format<DeferredMember>(Style, node.Argument)));
+        WriteTypeArgs(node.Arguments);
     }
 
     /// <summary>

@@ -753,6 +753,14 @@ internal static class ErrorFactory2
         }
 
         var result = new TypeArgument { Argument = { Target = (Context)namedCall.SymbolName.ToString() } };
+        if (namedCall.Role == RuleFlags.Generic)
+        {
+            foreach (var argument in namedCall.Arguments)
+            {
+                result.Arguments.Add(ConvertName(argument));
+            }
+        }
+
         result.SetScope(namedCall);
         return result;
     }

@@ -251,10 +251,16 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes a simple name; a property by its accessor.
+	/// Writes a simple name; a property by its accessor; a called name's type arguments before it,
+	/// after "this." or its type, as Java's explicit type arguments need a qualifier.
 	/// </summary>
 	public override void Visit(TypeArgument e, object context)
 	{
+		if (e.Arguments.Count > 0)
+		{
+			this.Writer2.WriteText(e.Callee.IsStatic ? NameFormatting.Format(this.Style, e.Callee.RequiredOwner) + "." : "this.");
+			this.WriteAngleList(e.Arguments);
+		}
 		this.Writer2.WriteText(GetAccessName(e, NameFormatting.Format<DeferredMember>(this.Style, e.Argument)));
 	}
 

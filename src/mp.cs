@@ -591,6 +591,7 @@ sealed partial class DependencyCollector : NodeVisitor2
                 this.VisitOptional<LookupResult>(value.Scope4, null);
             }
         }
+        this.VisitAll<LookupResult>(node.Arguments, state);
     }
 
     public override void Visit(OverloadSet3 node, object state)

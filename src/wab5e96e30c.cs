@@ -321,6 +321,7 @@ internal sealed class TypeReference : LookupResult {
 }
 internal sealed partial class TypeArgument : CallableSymbol {
     public readonly ReferenceNode.MultiReference<Context, DeferredMember>.MultiReferenceBase.CountedMultiReference Argument;
+    public readonly ItemList<LookupResult>.ChildListSlot Arguments;
     public override int Kind {
         get {
             return 1;
@@ -343,6 +344,7 @@ internal sealed partial class TypeArgument : CallableSymbol {
     }
     public TypeArgument() {
         this.Argument = new ReferenceNode.MultiReference<Context, DeferredMember>.MultiReferenceBase.CountedMultiReference(this, new ReferenceSelector<Context, DeferredMember>(FilterQueries.EnumerateNodes));
+        this.Arguments = new ItemList<LookupResult>.ChildListSlot(this);
     }
     public override void Accept(INodeVisitor2 visitor, object state = null) {
         base.Accept(visitor, state);
@@ -352,6 +354,8 @@ internal sealed partial class TypeArgument : CallableSymbol {
         Child result;
         if (index == 0) {
             result = this.Argument;
+        } else if (index == 1) {
+            result = this.Arguments;
         } else {
             result = null;
         }
