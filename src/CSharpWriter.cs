@@ -555,6 +555,12 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         }
 
         Writer2.Write(NameFormatting.Format<Symbol>(Style, _node.namedMembers));
+        if (!_node.MemberArguments.IsEmpty)
+        {
+            Writer2.Indent(true);
+            EmitDelimitedList<LookupResult>(_node.MemberArguments, false, null);
+            Writer2.Close();
+        }
     }
 
     public override void Visit(TypeArgument _node, object data)

@@ -361,7 +361,8 @@ internal abstract partial class CppWriterBase
     /// Writes a member access: the qualifier with its type arguments, then a static member and a
     /// member of the base type through "::", an instance member through the qualifier type's
     /// operator ("->" on the pointer to a class, "." on a value), with the declaring type before
-    /// the name where <see cref="WriteQualifier"/> needs it; a property by its accessor.
+    /// the name where <see cref="WriteQualifier"/> needs it; a property by its accessor; a called
+    /// member's type arguments after the name.
     /// </summary>
     public override void Visit(NamedReference node, object options)
     {
@@ -371,6 +372,7 @@ internal abstract partial class CppWriterBase
         Writer2.Write(member != null && member.IsStatic || node.Qualifier.Value is LazyEvaluatedExpression ? "::" : CodeExtensions.GetMemberAccessOperator(node.Qualifier.Value.ReturnType));
         WriteQualifier(node);
         Writer2.Write(GetAccessName(node, NameFormatting.Format<Symbol>(Style, node.namedMembers)));
+        WriteTypeArgs(node.MemberArguments);
     }
 
     /// <summary>

@@ -741,6 +741,15 @@ internal static class ErrorFactory2
             }
         }
 
+        // A called member's own type arguments (c.Make<Calc>()) have their own slot.
+        if (access.Role == RuleFlags.Generic)
+        {
+            foreach (var argument in access.Name.Arguments)
+            {
+                result.MemberArguments.Add(ConvertName(argument));
+            }
+        }
+
         result.SetScope(access);
         return result;
     }

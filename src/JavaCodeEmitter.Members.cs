@@ -594,12 +594,14 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes a member access: the qualifier, ".", the member's name (a property's accessor).
+	/// Writes a member access: the qualifier, ".", a called member's type arguments, the member's name (a property's accessor).
 	/// </summary>
 	public override void Visit(NamedReference e, object context)
 	{
 		this.EmitOptional<CallableSymbol>(e.Qualifier, null);
-		this.Writer2.WriteText("." + GetAccessName(e, NameFormatting.Format<Symbol>(this.Style, e.namedMembers)));
+		this.Writer2.WriteText(".");
+		this.WriteAngleList(e.MemberArguments);
+		this.Writer2.WriteText(GetAccessName(e, NameFormatting.Format<Symbol>(this.Style, e.namedMembers)));
 	}
 
 	/// <summary>

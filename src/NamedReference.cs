@@ -2,13 +2,15 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Member access by name on a qualifier, with optional type arguments applied to the qualifier's
-/// type before lookup.
+/// type before lookup, and a called member's own type arguments (c.Make&lt;Calc&gt;()).
 /// </summary>
 internal sealed partial class NamedReference : CallableSymbol
 {
 	public readonly ReferenceNode.MultiReference<string, Symbol>.MultiReferenceBase.CountedMultiReference namedMembers;
 
 	public readonly ItemList<LookupResult>.ChildListSlot Arguments;
+
+	public readonly ItemList<LookupResult>.ChildListSlot MemberArguments;
 
 	public readonly ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference Qualifier;
 
@@ -69,6 +71,7 @@ internal sealed partial class NamedReference : CallableSymbol
 		Qualifier = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
 		namedMembers = new ReferenceNode.MultiReference<string, Symbol>.MultiReferenceBase.CountedMultiReference(this, new ReferenceSelector<string, Symbol>(ResolveNamedMembers));
 		Arguments = new ItemList<LookupResult>.ChildListSlot(this);
+		MemberArguments = new ItemList<LookupResult>.ChildListSlot(this);
 	}
 
 	public override void Accept(INodeVisitor2 visitor, object data = null)
@@ -87,6 +90,8 @@ internal sealed partial class NamedReference : CallableSymbol
 				return Arguments;
 			case 2:
 				return Qualifier;
+			case 3:
+				return MemberArguments;
 			default:
 				return null;
 		}

@@ -507,6 +507,7 @@ sealed partial class DependencyCollector : NodeVisitor2
         }
         this.VisitOptional<CallableSymbol>(node.Qualifier, state);
         this.VisitAll<LookupResult>(node.Arguments, state);
+        this.VisitAll<LookupResult>(node.MemberArguments, state);
     }
 
     public override void Visit(Symbol node, object state)

@@ -704,6 +704,26 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Generate_WritesAGenericMemberCallsTypeArguments()
+    {
+        var parameters = new ArrayList<TypeParameterConstraint>(1) { new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null) };
+        var make = new OverloadCandidate(RenderFlags.Public, CxModel.Type("T"), new MethodName("Make"), null, new ArrayList<AttributeSymbol>(1), parameters, ArrayUtil2<ParameterInfo>.Wrap(),
+            CxModel.Body(new ReturnStatement(new DefaultExpression(CxModel.Type("T")))));
+        var call = CxStatements.Invoke(new MemberAccessExpression(CxModel.Ref("c"), new NamedCallExpression(new MethodName("Make"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")))));
+        ProjectBuilder session = Parsed("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/><target language=\"JAVA\" path-suffix=\"java\"/>", out string dir,
+            CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.None, "Calc", "c0"), make,
+                CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("Calc", "c") }, CxStatements.Assign(CxModel.Ref("c0"), call))));
+
+        Assert.Empty(Errors(session));
+        foreach (BuildTarget target in session.Project.Targets)
+            session.Generate(target);
+        Assert.Contains("c0 = c->Make<Calc>();", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")));
+        Assert.Contains("c0 = c.Make<Calc>();", File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Calc.cs")));
+        Assert.Contains("c0 = c.<Calc>Make();", File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Calc.java")));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void Generate_CppTarget_WritesAMethodThatThrowsWithoutNoexcept()
     {
         var guard = CxModel.Method(RenderFlags.Public, "void", "Guard", new[] { CxModel.Param("Calc", "other"), CxModel.Param("Exception", "error") },
