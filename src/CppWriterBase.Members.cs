@@ -269,22 +269,48 @@ internal abstract partial class CppWriterBase
     /// assigned through Set{Name}, to which the assignment passes the value, and read through
     /// Get{Name}() ({Name}() for a plain one), as the header writers declare them.
     /// </summary>
-    private static string GetAccessName(CallableSymbol node, string name)
+    private string GetAccessName(CallableSymbol node, string name)
     {
         var property = node.Owner2 as ValueNode2;
         if (property == null)
             return name;
-        if (IsSetterCall(node))
+        if (IsSetterCall(node) && node != rereadProperty)
             return "Set" + name;
         return (property.IsSimple ? name : "Get" + name) + "()";
     }
 
     /// <summary>
-    /// True for a property that "=" assigns: the assignment is written as the setter's call.
+    /// True for a property that an assignment, an increment or a decrement sets: it is written as
+    /// the setter's call.
     /// </summary>
     private static bool IsSetterCall(CallableSymbol target)
     {
-        return target.IsExported && target.Owner2 is ValueNode2 && ((MaxSizeExpression)target.Parent).Sizes.Data == AssignOperator.Assign;
+        return (target.IsExported || target.Parent is PropertyAccessor unary && unary.AccessorKind.StoredValue >= UnaryOperator.PreIncrement) && target.Owner2 is ValueNode2;
+    }
+
+    /// <summary>
+    /// The property that <see cref="WriteSetterValue"/> writes again, read through its getter.
+    /// </summary>
+    private CallableSymbol rereadProperty;
+
+    /// <summary>
+    /// Writes, in parentheses, the value that a compound assignment, an increment or a decrement
+    /// passes to the setter of <paramref name="property"/>: its getter's value, the operator, then
+    /// the operand (in parentheses where it binds more loosely) or, for none, 1. Size += 3 is
+    /// written SetSize(GetSize() + 3), Size++ SetSize(GetSize() + 1).
+    /// </summary>
+    private void WriteSetterValue(CallableSymbol property, string operatorText, CallableSymbol operand)
+    {
+        Writer2.OpenParen();
+        rereadProperty = property;
+        property.Accept(this, null);
+        rereadProperty = null;
+        Writer2.Write(" " + operatorText + " ", true);
+        if (operand == null)
+            Writer2.Write("1");
+        else
+            WriteOperand(operand, null, operand is BinaryExpression2 || operand is TernaryOperation || operand is MaxSizeExpression || operand is ForwardingSymbol, false);
+        Writer2.CloseBracket();
     }
 
     /// <summary>
@@ -319,12 +345,17 @@ internal abstract partial class CppWriterBase
 
     /// <summary>
     /// Writes an assignment; the value is written as one passed where the target's type is expected,
-    /// in parentheses after the setter of a property.
+    /// in parentheses after the setter of a property, with the getter's value for a compound one.
     /// </summary>
     public override void Visit(MaxSizeExpression node, object options)
     {
         EmitOptional<CallableSymbol>(node.Rank, null);
         bool setter = IsSetterCall(node.Rank.Value);
+        if (setter && node.Sizes.Data != AssignOperator.Assign)
+        {
+            WriteSetterValue(node.Rank.Value, GetOperatorText(node.Sizes.Data).TrimEnd('='), node.Bound.Value);
+            return;
+        }
         if (!setter)
             Writer2.Write(" " + GetOperatorText(node.Sizes.Data) + " ", true);
         WriteOperand(node.Bound.Value, node.Rank.Value.ReturnType, setter, false);
@@ -605,7 +636,7 @@ internal abstract partial class CppWriterBase
 
     /// <summary>
     /// Writes a unary operation, the operator before its operand or, for a post-increment or
-    /// post-decrement, after it.
+    /// post-decrement, after it; the increment or decrement of a property as its setter's call.
     /// </summary>
     public override void Visit(PropertyAccessor node, object options)
     {
@@ -618,6 +649,12 @@ internal abstract partial class CppWriterBase
             UnaryOperator.PreIncrement or UnaryOperator.PostIncrement => "++",
             _ => "--",
         };
+        if (IsSetterCall(node.Value.Value))
+        {
+            node.Value.Value.Accept(this, null);
+            WriteSetterValue(node.Value.Value, text.Substring(1), null);
+            return;
+        }
         if (!node.IsSetterOrInit)
             Writer2.Write(text);
         EmitOptional<CallableSymbol>(node.Value, null);

@@ -538,12 +538,17 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes an assignment; that of a property as the call of its setter.
+	/// Writes an assignment; that of a property as the call of its setter, with the getter's value for a compound one.
 	/// </summary>
 	public override void Visit(MaxSizeExpression e, object context)
 	{
 		this.EmitOptional<CallableSymbol>(e.Rank, null);
 		bool setter = IsSetterCall(e.Rank.Value);
+		if (setter && e.Sizes.Value != AssignOperator.Assign)
+		{
+			this.WriteSetterValue(e.Rank.Value, GetOperatorText(e.Sizes.Value).TrimEnd('='), e.Bound.Value);
+			return;
+		}
 		if (setter)
 			this.Writer2.BeginParenGroup();
 		else
@@ -557,19 +562,48 @@ internal sealed partial class JavaCodeEmitter
 	/// The name by which a body uses a member: a property is declared as its accessor methods, so it
 	/// is assigned through Set{Name}, to which the assignment passes the value, and read through Get{Name}().
 	/// </summary>
-	private static string GetAccessName(CallableSymbol e, string name)
+	private string GetAccessName(CallableSymbol e, string name)
 	{
 		if (!(e.Owner2 is ValueNode2))
 			return name;
-		return IsSetterCall(e) ? "Set" + name : "Get" + name + "()";
+		return IsSetterCall(e) && e != this.rereadProperty ? "Set" + name : "Get" + name + "()";
 	}
 
 	/// <summary>
-	/// True for a property that "=" assigns: the assignment is written as the setter's call.
+	/// True for a property that an assignment, an increment or a decrement sets: it is written as the setter's call.
 	/// </summary>
 	private static bool IsSetterCall(CallableSymbol target)
 	{
-		return target.IsExported && target.Owner2 is ValueNode2 && ((MaxSizeExpression)target.Parent).Sizes.Value == AssignOperator.Assign;
+		return (target.IsExported || target.Parent is PropertyAccessor unary && unary.AccessorKind.Value >= UnaryOperator.PreIncrement) && target.Owner2 is ValueNode2;
+	}
+
+	/// <summary>
+	/// The property that <see cref="WriteSetterValue"/> writes again, read through its getter.
+	/// </summary>
+	private CallableSymbol rereadProperty;
+
+	/// <summary>
+	/// Writes, in parentheses, the value that a compound assignment, an increment or a decrement passes to the setter of
+	/// <paramref name="property"/>: its getter's value, the operator, then the operand (in parentheses where it binds more
+	/// loosely) or, for none, 1. Size += 3 is written SetSize(GetSize() + 3), Size++ SetSize(GetSize() + 1).
+	/// </summary>
+	private void WriteSetterValue(CallableSymbol property, string operatorText, CallableSymbol operand)
+	{
+		this.Writer2.BeginParenGroup();
+		this.rereadProperty = property;
+		property.Accept(this, null);
+		this.rereadProperty = null;
+		this.Writer2.WriteText(" " + operatorText + " ");
+		bool parenthesize = operand is BinaryExpression2 || operand is TernaryOperation || operand is MaxSizeExpression || operand is ForwardingSymbol;
+		if (parenthesize)
+			this.Writer2.BeginParenGroup();
+		if (operand == null)
+			this.Writer2.WriteText("1");
+		else
+			operand.Accept(this, null);
+		if (parenthesize)
+			this.Writer2.EndGroup();
+		this.Writer2.EndGroup();
 	}
 
 	/// <summary>
@@ -667,11 +701,18 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <summary>
-	/// Writes a unary operation; an increment or decrement after its operand is written after it.
+	/// Writes a unary operation; an increment or decrement after its operand is written after it, that of a property as
+	/// its setter's call.
 	/// </summary>
 	public override void Visit(PropertyAccessor e, object context)
 	{
 		string text = UnaryOperatorTexts[(int)e.AccessorKind.Value];
+		if (IsSetterCall(e.Value.Value))
+		{
+			e.Value.Value.Accept(this, null);
+			this.WriteSetterValue(e.Value.Value, text.Substring(1), null);
+			return;
+		}
 		if (!e.IsSetterOrInit)
 			this.Writer2.WriteText(text);
 		this.EmitOptional<CallableSymbol>(e.Value, null);

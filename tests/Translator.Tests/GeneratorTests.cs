@@ -603,8 +603,9 @@ public class GeneratorTests
 
     /// <summary>
     /// Generates class Demo.Calc { private int count; public int Size { get { return count; } set { count = value; } }
-    /// public void Use(object o, Calc other) { Calc c2 = (Calc)o; Size = count; count = other.Size; other.Size = Size; } }
-    /// for the targets; returns the project folder.
+    /// public void Use(object o, Calc other) { Calc c2 = (Calc)o; Size = count; count = other.Size; other.Size = Size; }
+    /// public void Grow(Calc other) { Size += 3; Size++; other.Size -= 2; --other.Size; count += 3; } }
+    /// for the targets (Grow's literals are set converted, as the grammar parses them); returns the project folder.
     /// </summary>
     private static string GenerateCalc(string targets)
     {
@@ -616,9 +617,18 @@ public class GeneratorTests
             CxStatements.Assign(CxModel.Ref("Size"), CxModel.Ref("count")),
             CxStatements.Assign(CxModel.Ref("count"), CxStatements.Member(CxModel.Ref("other"), "Size")),
             CxStatements.Assign(CxStatements.Member(CxModel.Ref("other"), "Size"), CxModel.Ref("Size")));
-        CoreTypeRegistry registry = workspace.Options.Target = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.Private, "int", "count"), size, use));
+        var grow = CxStatements.Method(RenderFlags.Public, CxModel.Type("void"), "Grow", new[] { CxModel.Param("Calc", "other") },
+            CxStatements.Do(CxStatements.Binary(CxModel.Ref("Size"), Level.AddAssign, CxModel.Ref("count"))),
+            CxStatements.Do(CxStatements.Unary(Priority.PostIncrement, CxModel.Ref("Size"))),
+            CxStatements.Do(CxStatements.Binary(CxStatements.Member(CxModel.Ref("other"), "Size"), Level.SubtractAssign, CxModel.Ref("count"))),
+            CxStatements.Do(CxStatements.Unary(Priority.PreDecrement, CxStatements.Member(CxModel.Ref("other"), "Size"))),
+            CxStatements.Do(CxStatements.Binary(CxModel.Ref("count"), Level.AddAssign, CxModel.Ref("count"))));
+        CoreTypeRegistry registry = workspace.Options.Target = CxModel.Registry(CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Field(RenderFlags.Private, "int", "count"), size, use, grow));
         CxModel.UseKeywordTypes(registry);
         ((TypeSymbol2)registry.Resolve((Context)"Demo.Calc", true)).AttributeLists[0].Name.Target = "Members";
+        ItemList<Statement2> body = CxStatements.BodyOf(registry, "Demo.Calc", "Grow");
+        foreach ((int at, long value) in new[] { (0, 3L), (2, 2L), (4, 3L) })
+            ((MaxSizeExpression)((ReferenceNode2)body[at]).TargetRef.Target).Bound.Target = CxStatements.Integer(value);
         registry.__n71394a12a41de5bfdcc1a7e6();
         ProjectBuilder session = new NamingWordLists(file).CreateSession(workspace);
         foreach (BuildTarget target in workspace.Targets)
@@ -644,6 +654,18 @@ public class GeneratorTests
         string java = File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Calc.java")).Replace("\r\n", "\n");
         Assert.Contains("\n  SetSize(count);\n  count = other->GetSize();\n  other->SetSize(GetSize());\n}\n", cpp);
         Assert.Contains("\n    SetSize(count);\n    count = other.GetSize();\n    other.SetSize(GetSize());\n  }\n", java);
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void Generate_AssignsPropertiesThroughTheirAccessorsByCompoundOperatorsIncrementsAndDecrements()
+    {
+        string dir = GenerateCalc("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"JAVA\" path-suffix=\"java\"/>");
+
+        string cpp = File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n");
+        string java = File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Calc.java")).Replace("\r\n", "\n");
+        Assert.Contains("\n  SetSize(GetSize() + 3);\n  SetSize(GetSize() + 1);\n  other->SetSize(other->GetSize() - 2);\n  other->SetSize(other->GetSize() - 1);\n  count += 3;\n}\n", cpp);
+        Assert.Contains("\n    SetSize(GetSize() + 3);\n    SetSize(GetSize() + 1);\n    other.SetSize(other.GetSize() - 2);\n    other.SetSize(other.GetSize() - 1);\n    count += 3;\n  }\n", java);
         Directory.Delete(dir, true);
     }
 }
