@@ -713,8 +713,18 @@ internal static class ErrorFactory2
         }
     }
 
-    private static NamedReference Convert(this MemberAccessExpression access)
+    private static CallableSymbol Convert(this MemberAccessExpression access)
     {
+        // A member target with type arguments is a generic type named with its namespace
+        // (Demo.Box<Calc>.Make()): a name of the type as written, like a member target's
+        // NamedCallExpression, whose type arguments the enclosing access copies.
+        if (access.Name.Arguments.Count > 0 && access.Role == RuleFlags.MemberTarget)
+        {
+            var type = new TypeArgument { Argument = { Target = (Context)(access.Target + "." + access.Name.SymbolName) } };
+            type.SetScope(access);
+            return type;
+        }
+
         // A name with type arguments is allowed only when its role is Generic. The type arguments
         // on the target expression are copied onto this access.
         if (access.Name.Arguments.Count > 0 && access.Role != RuleFlags.Generic)

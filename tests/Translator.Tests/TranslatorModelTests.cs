@@ -685,6 +685,26 @@ public class TranslatorModelTests
     }
 
     [Fact]
+    public void Generate_WritesAStaticCallOnAGenericTypeNamedWithItsNamespace()
+    {
+        var parameters = new ArrayList<TypeParameterConstraint>(1) { new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null) };
+        var members = ArrayUtil2<MemberEntry>.Wrap(CxModel.Method(RenderFlags.Public | RenderFlags.Static, "void", "Make", new ParameterInfo[0]));
+        var box = new CodeUnit(null, CxModel.Name("Demo"), new ClassSymbol(RenderFlags.Public, 0, new MethodName("Box"), null, new ArrayList<AttributeSymbol>(1), parameters, new ArrayList<ValueTypeNode>(1),
+            new ArrayList<MemberGroup>(1) { new MemberGroup(null, members) }), ArrayUtil2<QualifiedName>.Wrap(CxModel.Name("System")));
+        var demoBoxOfCalc = new MemberAccessExpression(CxModel.Ref("Demo"), new NamedCallExpression(new MethodName("Box"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc"))));
+        ProjectBuilder session = Parsed("<target language=\"CPP\" path-suffix=\"cpp\"/><target language=\"CS\" path-suffix=\"cs\"/><target language=\"JAVA\" path-suffix=\"java\"/>", out string dir, box,
+            CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null, CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxModel.Call(new MemberAccessExpression(demoBoxOfCalc, CxModel.Ref("Make"))))));
+
+        Assert.Empty(Errors(session));
+        foreach (BuildTarget target in session.Project.Targets)
+            session.Generate(target);
+        Assert.Contains("\n{\n  Box<Calc>::Make();\n}\n", File.ReadAllText(Path.Combine(dir, "src", "outcpp", "Demo", "Calc.cpp")).Replace("\r\n", "\n"));
+        Assert.Contains("\n      Box<Calc>.Make();\n", File.ReadAllText(Path.Combine(dir, "src", "outcs", "Demo", "Calc.cs")).Replace("\r\n", "\n"));
+        Assert.Contains("\n    Box.Make();\n", File.ReadAllText(Path.Combine(dir, "src", "outjava", "src", "main", "java", "demo", "Calc.java")).Replace("\r\n", "\n"));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void Generate_WritesAGenericCallsTypeArguments()
     {
         var parameters = new ArrayList<TypeParameterConstraint>(1) { new TypeParameterConstraint(new MethodName("T"), 0, false, false, false, null) };
