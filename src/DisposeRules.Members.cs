@@ -106,6 +106,29 @@ internal sealed partial class DisposeRules
         }
 
         /// <summary>
+        /// A call's argument is checked against its parameter, as a returned value is against its
+        /// method: a parameter carrying MarshalName takes ownership, any other only borrows.
+        /// </summary>
+        internal void VisitArgument(CallableSymbol node)
+        {
+            ParameterDeclaration parameter = node.OwningGroup == null ? null : node.Parameter;
+            if (parameter == null)
+                return;
+            AssignmentInspectionImpl(Results, TransferredObjects, node, node, node.Visibility, AnnotationExtensions.HasAnnotation(parameter, WellKnownNames.MarshalName) ? ExprKind.Transferred : ExprKind.Borrowed);
+        }
+
+        /// <summary>
+        /// A local initialized with a created value holds it from then on, so it is no longer
+        /// orphaned.
+        /// </summary>
+        internal void VisitLocal(PairNode3 node)
+        {
+            CallableSymbol value = node.First.ValueOrNull;
+            if (value != null && value.Visibility == ExprKind.Created)
+                TransferredObjects.Remove(value);
+        }
+
+        /// <summary>
         /// Disposing a created value is where it ends, so it is no longer orphaned.
         /// </summary>
         internal void VisitDisposeTransfer(MemberGroup2 node)

@@ -29,6 +29,8 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
     ObjectFactory2.ForEach<CallableSymbol>(registry, false, context.VisitOwnershipExpression);
     ObjectFactory2.ForEach<MaxSizeExpression>(registry, false, context.VisitOwnershipAssignment);
     ObjectFactory2.ForEach<ReturnNode>(registry, false, context.VisitArgument);
+    ObjectFactory2.ForEach<CallableSymbol>(registry, false, context.VisitArgument);
+    ObjectFactory2.ForEach<PairNode3>(registry, false, context.VisitLocal);
     ObjectFactory2.ForEach<MemberGroup2>(registry, false, context.VisitDisposeTransfer);
     ObjectFactory2.ForEach<OverloadSet3>(registry, false, context.VisitArrayCreation);
     ObjectFactory2.ForEach<ConstructorInitializer>(registry, false, context.VisitInitializer);

@@ -12,8 +12,8 @@ internal enum ExprKind
     Exported,
     Marshalled,
     Impure,
-    Created,
     Borrowed = None,
     Owned = Local,
+    Created = Invocation,
     Transferred = Exported,
 }

@@ -251,6 +251,65 @@ public class AnalysisTests
         Assert.Empty(Found(registry, DisposeRules.Instance));
     }
 
+    private static ArrayList<AttributeSymbol> Attributes(params string[] names)
+    {
+        var attributes = new ArrayList<AttributeSymbol>(1);
+        foreach (string name in names)
+            attributes.Add(new AttributeSymbol(Type(name), ArrayUtil2<Expression>.Wrap(new Expression[0])));
+        return attributes;
+    }
+
+    /// <summary>"new Res()"</summary>
+    private static Expression NewRes() => CxStatements.New(Type("Res"));
+
+    /// <summary>
+    /// "namespace System { public interface IDisposable { [ArrayCleanup] void Dispose(); } }", "namespace Demo { public class Res :
+    /// IDisposable { public void Dispose() { } } }" and "namespace Demo { public class User { public void Keep(Res r) { }
+    /// public void Take([Configure] Res r) { } members } }".
+    /// </summary>
+    private static CoreTypeRegistry DisposableUser(params MemberEntry[] members)
+    {
+        var dispose = new OverloadCandidate(RenderFlags.None, Type("void"), new MethodName("Dispose"), null, Attributes("ArrayCleanup"),
+            new ArrayList<TypeParameterConstraint>(1), ArrayUtil2<ParameterInfo>.Wrap(new ParameterInfo[0]), null);
+        var taken = new ParameterInfo(new ConstantSymbol(new MethodName("r"), Type("Res")), 1, false, Attributes("Configure"));
+        var take = new OverloadCandidate(RenderFlags.Public, Type("void"), new MethodName("Take"), null, Attributes(),
+            new ArrayList<TypeParameterConstraint>(1), ArrayUtil2<ParameterInfo>.Wrap(taken), Body());
+        return CxModel.Registry(Class("System", RenderFlags.Public, 1, "IDisposable", null, dispose),
+            Class("Demo", RenderFlags.Public, 0, "Res", new[] { "System.IDisposable" }, Method(RenderFlags.Public, "void", "Dispose", new ParameterInfo[0])),
+            Class("Demo", RenderFlags.Public, 0, "User", null, new MemberEntry[] { Method(RenderFlags.Public, "void", "Keep", new[] { Param("Res", "r") }), take }.Concat(members).ToArray()));
+    }
+
+    [Fact]
+    public void DisposeRules_ReportACreatedDisposableLeftUnheld_AndNotOneALocalHolds()
+    {
+        CoreTypeRegistry left = DisposableUser(Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0], CxStatements.Do(NewRes())));
+        CoreTypeRegistry held = DisposableUser(Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0], CxStatements.Local(Type("Res"), "t", NewRes())));
+
+        Assert.Equal("Error: Orphaned expression giving ownership.", Assert.Single(Found(left, DisposeRules.Instance)));
+        Assert.Empty(Found(held, DisposeRules.Instance));
+    }
+
+    [Fact]
+    public void DisposeRules_CheckACreatedDisposableArgumentAgainstItsParameter()
+    {
+        CoreTypeRegistry registry = DisposableUser(Method(RenderFlags.Public, "void", "Run", new ParameterInfo[0], Call(Ref("Keep"), NewRes()), Call(Ref("Take"), NewRes())));
+
+        Assert.Equal("Error: Invalid ownership transfer: 'new Res()' / Invocation => None.", Assert.Single(Found(registry, DisposeRules.Instance)));
+    }
+
+    [Fact]
+    public void DisposeRules_LetAMarkedMethodReturnACreatedDisposable_ButNotAnUnmarkedOneOrAParameterTakeIt()
+    {
+        var make = new OverloadCandidate(RenderFlags.Public, Type("Res"), new MethodName("Make"), null, Attributes("Configure"),
+            new ArrayList<TypeParameterConstraint>(1), ArrayUtil2<ParameterInfo>.Wrap(new ParameterInfo[0]), Body(new ReturnStatement(NewRes())));
+        CoreTypeRegistry marked = DisposableUser(make);
+        CoreTypeRegistry unmarked = DisposableUser(Method(RenderFlags.Public, "Res", "Plain", new ParameterInfo[0], new ReturnStatement(NewRes())),
+            Method(RenderFlags.Public, "void", "Set", new[] { Param("Res", "p") }, CxStatements.Assign(Ref("p"), NewRes())));
+
+        Assert.Empty(Found(marked, DisposeRules.Instance));
+        Assert.Equal(new[] { "Error: Invalid ownership transfer: 'new Res()' / Invocation => None.", "Error: Invalid ownership transfer: 'new Res()' / Invocation => None." }, Found(unmarked, DisposeRules.Instance));
+    }
+
     [Fact]
     public void DictionaryRule_MatchesAnAbbreviationInAnyCase()
     {
