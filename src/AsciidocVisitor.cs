@@ -120,9 +120,9 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
         output
             .Append("image:", false);
 
-        // A non-null argument turns "image:" into "image::", the block image form; VisitParagraph
-        // passes "" for a paragraph holding a single image.
-        if (argument != null)
+        // A non-null argument other than lastToken turns "image:" into "image::", the block image
+        // form; VisitParagraph passes "" for a paragraph holding a single image.
+        if (argument != null && argument != lastToken)
             output.Append(":", false);
 
         // The image source is resolved against imageSourceBase and canonicalised before being made
