@@ -127,19 +127,19 @@ internal sealed class AsciidocWriter2
     public void WriteFormattedText(string text, EmphasisKind emphasis = EmphasisKind.None, BlockKind flags = BlockKind.None)
     {
         // Leading or trailing whitespace is removed from the text and turned into a spacing flag;
-        // if both are present, SpaceAfter replaces SpaceBefore.
+        // the flags are added to those supplied by the caller.
         var trimmedStart = text.TrimStart();
         if (trimmedStart != text)
         {
             text = trimmedStart;
-            flags = BlockKind.SpaceBefore;
+            flags |= BlockKind.SpaceBefore;
         }
 
         var trimmedEnd = text.TrimEnd();
         if (trimmedEnd != text)
         {
             text = trimmedEnd;
-            flags = BlockKind.SpaceAfter;
+            flags |= BlockKind.SpaceAfter;
         }
 
         StartBlock(flags);
