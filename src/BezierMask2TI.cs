@@ -15,7 +15,7 @@ internal partial struct Boundaries<T0> where T0 : struct
 
     internal readonly Alphabet<T0> Owner;
 
-    public bool IsRoot => Owner == null;
+    public bool IsRoot => Owner != null && Position == 0;
 
     /// <summary>
     /// Second argument goes to Position, third to Width, fourth to Cost.
