@@ -302,12 +302,12 @@ internal sealed class CompositeBrush : BrushPair
     // Only layers the second brush provides are blended; if none apply, the first brush is painted
     // alone.
     BufferOptions layers = options & second.Options;
-    options = layers;
     if (layers == BufferOptions.None)
     {
       first.Paint(painter, target, options);
       return;
     }
+    options = layers;
     // The derived target is made before the first paint, then the first is painted over every
     // layer so the blend has a complete base.
     RenderTarget derived = target.Derive(second, BufferOptions.All);
@@ -587,8 +587,8 @@ internal sealed class MaskBrush : BrushWrapper
   protected override void ApplyLayers(Painter painter, RenderTarget target, BufferOptions options)
   {
     inner.Paint(painter, target, layers);
-    target.Canvas.MultiplyScalar(limit, options);
-    painter.Erase(canvas, target.Canvas, options);
+    target.Canvas.MultiplyScalar(limit, layers);
+    painter.Erase(canvas, target.Canvas, layers);
   }
   internal MaskBrush([Borrowed] ILayerState brush, int limit, [Borrowed] ILayerCanvas canvas, BufferOptions layers) : base(brush)
   {
