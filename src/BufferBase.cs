@@ -229,9 +229,9 @@ internal abstract partial class BufferBase : ResourceBase, IGridBuffer, IAllocat
 			return;
 		}
 
-		address = PlatformInfo.OffsetPointer(address, first, 1);
+		IntPtr target = PlatformInfo.OffsetPointer(address, first, 1);
 		// Copies ints; count is in bytes here, so it is shifted back.
-		Marshal.Copy(indices, offset, address, count >> 2);
+		Marshal.Copy(indices, offset, target, count >> 2);
 		UnmapNative(address, Point.FromRange(first, first + count));
 	}
 
