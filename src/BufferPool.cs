@@ -145,6 +145,23 @@ internal abstract class BufferPool : DisposableBase
 	{
 		if (sync != null)
 		{
+			ThreadLock threadLock = sync;
+			threadLock.Enter();
+
+			try
+			{
+				while (cache.Length > 0)
+				{
+					Release(cache.RemoveFirst());
+				}
+
+				cachedBytes = 0;
+			}
+			finally
+			{
+				threadLock.Exit();
+			}
+
 			sync.Dispose();
 			sync = null;
 		}
