@@ -133,6 +133,9 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
     [Configure]
     [Factory]
     public static ByteBuffer AllocateNative(int capacity, IntPtr address = default(IntPtr)) {
+        if (!nativeByteOrderKnown) {
+            NativeEndianDetermine();
+        }
         ByteBuffer buffer;
         try {
             buffer = new ByteBuffer(capacity, true);
@@ -228,7 +231,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
     /// </summary>
     public int ReadInt(ByteOrder order) {
         int value;
-        // This comparison is only valid after TryAllocate has set nativeByteOrder. Until then it
+        // This comparison is only valid after TryAllocate or AllocateNative has set nativeByteOrder. Until then it
         // still holds its default value.
         if (order == nativeByteOrder){
             value = ReadInt32();
