@@ -50,11 +50,17 @@ internal sealed class CachedTilePyramid : PixelPyramidBase {
         try {
             int index;
             if ((index = this.IndexOf(canvas)) >= 0) {
-                canvas.Dispose();
                 if (transparent) {
+                    canvas.Dispose();
                     canvas.Dispose();
                     sources.RemoveAt(index);
                     // Clearing the snapshot makes the next GetSources rebuild it from the list.
+                    sourceArray = null;
+                }
+                else {
+                    // The new entry takes the caller's reference, and the old one releases the
+                    // stored one.
+                    sources.ReplaceAt(index, new TileEntry(canvas, color)).Dispose();
                     sourceArray = null;
                 }
             }
