@@ -80,8 +80,8 @@ internal sealed class CameraOverlay : IMarker
             {
                 screen = screen.Offset((float)bounds.Left, (float)bounds.Top, 0f);
                 context.Translate(screen.XY);
-                context.DrawCircle(screen.X, screen.Y, 18f, -281474976710656L, 3689573994723278847L);
-                context.DrawCircle(screen.X, screen.Y, 5f, -3689573994723278848L, -2678980608L);
+                context.DrawCircle(0f, 0f, 18f, -281474976710656L, 3689573994723278847L);
+                context.DrawCircle(0f, 0f, 5f, -3689573994723278848L, -2678980608L);
                 context.PopTransform();
                 string text;
                 switch (controller.Follow.StateCode)
