@@ -550,7 +550,6 @@ internal sealed class EnvironmentMapRenderer : ResourceBase, IHitTest, IRectangl
 
 	private void OnJobCompleted(FaceTarget target)
 	{
-		progress = 0;
 	}
 
 	private void OnJobFailed(FaceTarget target, ErrorInfo error)
