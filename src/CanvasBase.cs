@@ -557,7 +557,6 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         }
         if (Store != null)
         {
-            Store.Dispose();
             Store = null;
         }
         BlockCache = null;
