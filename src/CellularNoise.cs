@@ -69,7 +69,8 @@ internal sealed class CellularNoise : ScalarNodeBase
 
     public override bool Equals(IValueMarker other)
     {
-        return other is CellularNoise;
+        return other is CellularNoise o && _a0 == o._a0 && _a1 == o._a1 && _a2 == o._a2 && _a3 == o._a3 &&
+               _b0 == o._b0 && _b1 == o._b1 && _b2 == o._b2 && _b3 == o._b3 && _c == o._c;
     }
 
     public override void Encode(int version, BinaryStream2 writer)
