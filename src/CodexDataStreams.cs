@@ -14,29 +14,28 @@ internal static class DataStreamExtensions
 	{
 		TextEncoding detected = null;
 		long position = @this.Position;
-		// At least one byte is needed here; on an empty stream the read throws instead of falling
-		// back to the default encoding.
-		sbyte first = @this.ReadInt8();
-		// The signed values -17, -69, -65 are the bytes 0xEF 0xBB 0xBF, the UTF-8 byte-order mark;
-		// the other branches test 0xFE 0xFF (big-endian UTF-16) and 0xFF 0xFE (little-endian
-		// UTF-16).
-		if (first == -17)
+		// ReadByte gives -1 at end of data, so an empty or short stream falls back to the default
+		// encoding.
+		int first = @this.ReadByte();
+		// The bytes 0xEF 0xBB 0xBF are the UTF-8 byte-order mark; the other branches test
+		// 0xFE 0xFF (big-endian UTF-16) and 0xFF 0xFE (little-endian UTF-16).
+		if (first == 0xEF)
 		{
-			if (@this.ReadInt8() == -69 && @this.ReadInt8() == -65)
+			if (@this.ReadByte() == 0xBB && @this.ReadByte() == 0xBF)
 			{
 				detected = TextEncoding.Utf8;
 			}
 		}
-		else if (first == -2)
+		else if (first == 0xFE)
 		{
-			if (@this.ReadInt8() == -1)
+			if (@this.ReadByte() == 0xFF)
 			{
 				detected = TextEncoding.BigEndianUnicode;
 			}
 		}
-		else if (first == -1)
+		else if (first == 0xFF)
 		{
-			if (@this.ReadInt8() == -2)
+			if (@this.ReadByte() == 0xFE)
 			{
 				detected = TextEncoding.Unicode;
 			}
