@@ -318,7 +318,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 		}
 		inner = original.inner;
 		enabled = original.enabled;
-		childTransforms = original.childTransforms;
+		childTransforms = (children != null) ? new Affine3d[children.Length] : null;
 		Rebuild(node, attributes);
 	}
 	[HotPath]
