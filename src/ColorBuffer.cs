@@ -802,7 +802,7 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 	}
 
 	public void SetFlags(RenderFlags2 flags = RenderFlags2.None) {
-		CachedFlags = flags & (RenderFlags2.Wide | RenderFlags2.Alpha | RenderFlags2.Rgb);
+		CachedFlags = flags & (RenderFlags2.Wide | RenderFlags2.Alpha | RenderFlags2.Rgb | RenderFlags2.Gray);
 	}
 
 	public string ToBase85() {

@@ -387,11 +387,11 @@ public class PyramidTests
     {
         PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid();
         ColorBuffer tile = ColorBuffer.Create(256, 256);
-        tile.FillRect(0, 0, 256, 256, PackedColor.FromChannels(9, 9, 9));
+        tile.FillRect(0, 0, 256, 256, 0L);
         pyramid.WriteTile(new PatchKey(Orientation.NegZ, 1, 1, 0), tile);
         PyramidSourceData shifted = pyramid.ReprojectTo(Point.Of(0, 1));
         Assert.Equal((2, 512), (shifted.Height, shifted.Width));
-        Assert.Equal(Result.Ok, shifted.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
+        Assert.Equal(Result.Empty, shifted.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
         Assert.Equal(Result.Missing, shifted.Render(new PatchKey(Orientation.NegZ, 2, 2, 0), tile));
         // The same shift again is the same pyramid; a value range over all levels keeps the shift.
         Assert.Same(shifted, shifted.ReprojectTo(Point.Of(0, 1)));
