@@ -159,7 +159,8 @@ internal sealed partial class CommandLineSplitter : DisposableBase, ErrorContext
             // A comment character counts only at the start of a row; the rest of that line is
             // skipped.
             if (ch == commentChar &&
-                parts.Length == 0)
+                parts.Length == 0 &&
+                current.Length == 0)
             {
                 do
                 {
