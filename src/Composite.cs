@@ -6,7 +6,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
 {
     [Borrowed] protected ArrayList<T> items;
 
-    protected T[] snapshot;
+    protected T[] snapshot = new T[0];
 
     [Borrowed] protected ThreadLock syncLock;
 
