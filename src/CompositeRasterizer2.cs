@@ -21,9 +21,12 @@ internal sealed class CompositeRasterizer2 : RasterizerBase
     public override Rect2f GetBounds(IVersionStamp source)
     {
         Rect2f bounds = Rect2f.Inverted;
+        bool first = true;
         foreach (IStampStore rasterizer in this.rasterizers)
         {
-            bounds = bounds.Intersect(rasterizer.GetBounds(source));
+            Rect2f inner = rasterizer.GetBounds(source);
+            bounds = first ? inner : bounds.Intersect(inner);
+            first = false;
         }
         return bounds;
     }
