@@ -1,6 +1,6 @@
 /// <summary>
-/// A ternary expression. All three parts are written at precedence 2, so any child whose precedence
-/// is below 2 is wrapped in parentheses.
+/// A ternary expression. Both branches are written at precedence 2 and the condition at precedence 3,
+/// so a branch below 2 or a condition below 3 is wrapped in parentheses.
 /// </summary>
 internal sealed class ConditionalExpression : Expression, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
@@ -94,9 +94,9 @@ internal sealed class ConditionalExpression : Expression, IExpressionFlags, ICon
 
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {
-        // A nested ternary in any position is written bare, because equal precedence does not
-        // trigger parentheses.
-        condition.WriteOperand(writer, settings, Precedence);
+        // A nested ternary in either branch is written bare, because equal precedence does not
+        // trigger parentheses. The condition is written one level higher, so a nested ternary there is wrapped.
+        condition.WriteOperand(writer, settings, Precedence + 1);
         writer.Space(true)
             .Write("?", false)
             .Space(true);
