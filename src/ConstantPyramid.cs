@@ -30,12 +30,14 @@ internal sealed class ConstantPyramid : PixelPyramidBase
         {
             var f = PackedColor.GetAlpha16(first);
             var s = PackedColor.GetAlpha16(second);
+            var t = PackedColor.GetAlpha16(twoColors);
 
-            // Storage needs alpha only when one of the colours has partial alpha; fully
-            // transparent or fully opaque colours need none.
+            // Storage needs alpha only when one of the colours, or their average, has partial alpha;
+            // fully transparent or fully opaque colours need none.
             if (f <= 0 || f >= ushort.MaxValue)
                 if (s <= 0 || s >= ushort.MaxValue)
-                    return Fit.None;
+                    if (t <= 0 || t >= ushort.MaxValue)
+                        return Fit.None;
 
             return Fit.Alpha;
         }
