@@ -235,8 +235,10 @@ internal sealed class CoordinateSystemWktParser
 
         // Axes named in reverse order are swapped back first, so the orientation checks below
         // always test the horizontal pair as (east-like, north-like).
+        bool namesSwapped = false;
         if (lon.First == "Y" && lat.First == "X" || lon.First == "LAT" && lat.First == "LON")
         {
+            namesSwapped = true;
             var temp = lon;
             lon = lat;
             lat = temp;
@@ -266,6 +268,9 @@ internal sealed class CoordinateSystemWktParser
 
             return LayerFlags.None;
         }
+
+        if (namesSwapped)
+            axes ^= LayerFlags.AxesSwapped;
 
         if (hgt.Second == 1)
             axes |= LayerFlags.VerticalDown;
@@ -631,13 +636,13 @@ internal sealed class CoordinateSystemWktParser
         // Missing trailing TOWGS84 values default to 0.
         this.geogToWGS84 = new double[7];
 
-        this.geogToWGS84[0] = towGs84Block.Count >= 1 ? ReadNumber(source, towGs84Block.GetChild(1)) : 0;
-        this.geogToWGS84[1] = towGs84Block.Count >= 2 ? ReadNumber(source, towGs84Block.GetChild(2)) : 0;
-        this.geogToWGS84[2] = towGs84Block.Count >= 3 ? ReadNumber(source, towGs84Block.GetChild(3)) : 0;
-        this.geogToWGS84[3] = towGs84Block.Count >= 4 ? ReadNumber(source, towGs84Block.GetChild(4)) : 0;
-        this.geogToWGS84[4] = towGs84Block.Count >= 5 ? ReadNumber(source, towGs84Block.GetChild(5)) : 0;
-        this.geogToWGS84[5] = towGs84Block.Count >= 6 ? ReadNumber(source, towGs84Block.GetChild(6)) : 0;
-        this.geogToWGS84[6] = towGs84Block.Count >= 7 ? ReadNumber(source, towGs84Block.GetChild(7)) : 0;
+        this.geogToWGS84[0] = towGs84Block.Count > 1 ? ReadNumber(source, towGs84Block.GetChild(1)) : 0;
+        this.geogToWGS84[1] = towGs84Block.Count > 2 ? ReadNumber(source, towGs84Block.GetChild(2)) : 0;
+        this.geogToWGS84[2] = towGs84Block.Count > 3 ? ReadNumber(source, towGs84Block.GetChild(3)) : 0;
+        this.geogToWGS84[3] = towGs84Block.Count > 4 ? ReadNumber(source, towGs84Block.GetChild(4)) : 0;
+        this.geogToWGS84[4] = towGs84Block.Count > 5 ? ReadNumber(source, towGs84Block.GetChild(5)) : 0;
+        this.geogToWGS84[5] = towGs84Block.Count > 6 ? ReadNumber(source, towGs84Block.GetChild(6)) : 0;
+        this.geogToWGS84[6] = towGs84Block.Count > 7 ? ReadNumber(source, towGs84Block.GetChild(7)) : 0;
 
         // Check zeros here...
         foreach (var param in this.geogToWGS84)
