@@ -64,13 +64,15 @@ internal sealed class CopyTilesTask : Operation
 
         int context_Count;
 
+        var expand = holder == null;
+
         if (holder == null)
         {
             for (var i = Orientation.PosX; i <= Orientation.NegZ; i++)
                 queue.Push(new PatchKey(i, 0, 0, 0));
 
             // 1024 is an up-front progress estimate for child tiles; each expansion uses up 4 of
-            // it, and whatever remains is added back at the end.
+            // it, and whatever remains is removed at the end.
             context_Count = 1024;
         }
         else
@@ -141,7 +143,7 @@ internal sealed class CopyTilesTask : Operation
                 // Children are queued only after a tile is rendered successfully, so Missing or
                 // Error subtrees are pruned. 12 in the queue's initial capacity is the count of 6
                 // roots plus room for one expansion.
-                if (holder == null && i.Level < source.Height - 1)
+                if (expand && i.Level < source.Height - 1)
                 {
                     for (var j = 0; j < 4; j++)
                         queue.Push(i.Child(j));
@@ -154,9 +156,9 @@ internal sealed class CopyTilesTask : Operation
             }
         }
 
-        // Adds back the part of the estimate that was not used so the progress totals stay
+        // Removes the part of the estimate that was not used so the progress totals stay
         // consistent.
-        curr.AddTotal(context_Count);
+        curr.AddTotal(-context_Count);
     }
 
     internal CopyTilesTask(ISequence<PatchKey> holder, IMatchTest<PatchKey> locations, int mode, [Borrowed] PyramidSourceData source, [Borrowed] PyramidSourceData target)
