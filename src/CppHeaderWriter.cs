@@ -325,6 +325,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
             Writer2.WriteText("#ifndef");
             Writer2.Space();
             Writer2.Write(guard);
+            Writer2.EndLine();
             Writer2.WriteText("#define");
             Writer2.Space();
             Writer2.Write(guard);
