@@ -714,12 +714,12 @@ internal abstract partial class CppWriterBase : SourceWriterBase
     {
         bool needSpace;
 
-        // For const members the leading space is written with " const", so needSpace becomes false
-        // and noexcept follows directly.
+        // For const members the leading space is written with " const", and a space is still
+        // needed before noexcept or a specifier that follows.
         if(IsConstMember(member))
         {
             Writer2.Write(" const", true);
-            needSpace = false;
+            needSpace = true;
         }
         else
             needSpace = true;
