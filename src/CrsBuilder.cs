@@ -388,7 +388,7 @@ internal sealed class CrsBuilder
         if (this.ProjectedCrs != null)
             return; // Already constructed
 
-        if (this.ProjectedCrsRef == null && this.ProjectedCrsName == null && this.ProjectionRef == null && this.ProjectionKind == null &&
+        if (this.Projection == null && this.ProjectedCrsRef == null && this.ProjectedCrsName == null && this.ProjectionRef == null && this.ProjectionKind == null &&
             this.ProjectionName == null && this.LinearUnit == null && this.LinearUnitRef == null)
             return;
 
