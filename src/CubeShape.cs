@@ -141,7 +141,7 @@ internal sealed class CubeShape : ShapeBase
       if ((mine != null) || (theirs != null))
       {
         if (mine == null)
-          all[(int)face] = theirs;
+          all[(int)face] = null;
         else if (theirs == null)
           all[(int)face] = mine;
         else all[(int)face] = mine.Exclude(theirs);
@@ -238,14 +238,18 @@ internal sealed class CubeShape : ShapeBase
   /// </summary>
   private void Explode()
   {
-    if (faces != null) return;
+    if (faceIndices != null) return;
 
-    faces = new IVectorShape[6];
+    bool fresh = faces == null;
+    if (fresh) faces = new IVectorShape[6];
     IIndexedList<int> indices = new ArrayList<int>(12);
-    if (shape != null)
+    if (fresh && shape != null)
       for (int i = 0; i < faces.Length; i++)
         faces[i] = ((IVectorTransforms)shape).Extrude(
           new CoordinateOperation2(shape.Anchor, shape.Anchor.WithProjection((Orientation)i)), accuracy);
+    for (int i = 0; i < faces.Length; i++)
+      if (faces[i] != null)
+        indices.Add(i);
     faceIndices = indices.ToArray();
   }
 
