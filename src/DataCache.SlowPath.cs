@@ -487,12 +487,15 @@ CacheObject {
 
     private void RecordError(int source_tag, ErrorInfo error)
     {
+        if (error == null) {
+            return;
+        }
         // The error map is created lazily and set back to null by ThrowOnError once it is empty.
         if (_errors == null) {
             _errors = new ConfigHashMap<int, ErrorInfo>(ArrayUtil.IntHash,
             ArrayUtil.IntEquals, 12);
         }
-        // Only the latest result per source is kept; each call replaces the previous entry.
+        // Only the latest failure per source is kept; a success leaves a recorded failure in place.
         _errors.Put(source_tag, error);
     }
 
