@@ -501,7 +501,13 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     private IEnumerable<ClassSymbol3> EnumerateExtensions()
     {
-        foreach (var extension in ContainingType.DistinctNames.SelectMany(FindDeclarations).Where(declaration => declaration.IsStatic).SelectMany(GetExtensionsIn))
+        var containing = airt;
+        if (containing == null)
+        {
+            yield break;
+        }
+
+        foreach (var extension in containing.DistinctNames.SelectMany(FindDeclarations).Where(declaration => declaration.IsStatic).SelectMany(GetExtensionsIn))
         {
             yield return extension;
         }
