@@ -100,7 +100,7 @@ internal sealed class Dimension : IEquatable<Dimension>, IDirectoryProvider
                 parent.AddChild(this);
                 // A parent of unknown unit with no parent of its own is attached under Root once
                 // it gets a child; the root-level checks keep Root itself from being attached.
-                if (parent.Unit.IsUnknown && parent.Parent == null)
+                if (parent.Unit.IsUnknown && parent.Parent == null && parent != Root)
                 {
                     Root.AddChild(parent);
                 }
