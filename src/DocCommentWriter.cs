@@ -59,13 +59,20 @@ internal sealed class DocCommentWriter : DisposableBase
     /// </summary>
     public void Outdent()
     {
+        bool atLineStart = AtLineStart;
+
         mIndentBlocks--;
 
         InvokeIndentBlockLengthUpdateMethod();
 
-        if (!AtLineStart)
+        if (!atLineStart)
         {
             NewLine();
+        }
+        else
+        {
+            mBuilder.Remove(mBuilder.Length - mIndentBlockLength, mIndentBlockLength);
+            mDocumentLocation -= mIndentBlockLength;
         }
     }
 
