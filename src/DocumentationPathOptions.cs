@@ -68,7 +68,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
         {
             // Unlike the other paths, the index folder is resolved against the document root
             // rather than against antora.yml.
-            if (!PathExtensions.IsDirectory(documentIndexPath.mtg(documentRootPath)))
+            if (!PathExtensions.IsDirectory(documentIndexPath.mtg(documentRootPath?.mtg(antoraYmlPath))))
             {
                 errors.kuu("PathDocumentIndex", ConfigMessageFactory.kti(documentIndexPath, ConfigMessageKind.NotFound), null);
             }
