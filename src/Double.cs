@@ -121,13 +121,12 @@ internal static class DoubleFormatter
 
                         while (n < end)
                         {
-                            // The character that ends the exponent digits is consumed as well, so
-                            // any text after the exponent makes n fall short of end and the result
-                            // is NaN.
+                            // Any character after the exponent digits that is not a digit makes
+                            // the result NaN.
                             c = text[n++];
                             if (c < '0' || c > '9')
                             {
-                                break;
+                                return MathUtil.NaN;
                             }
 
                             int digitValue = c - '0';
@@ -753,6 +752,11 @@ internal static class DoubleFormatter
         {
             significand >>= 1;
             exponent++;
+        }
+
+        if (exponent + 1075L > 2046L)
+        {
+            return double.PositiveInfinity;
         }
 
         // Masks off the hidden bit and stores the biased exponent; 1075 is the bias of 1023 plus
