@@ -212,7 +212,7 @@ internal sealed class DownsampledLevel : DelegatingLayer<PyramidSourceData>
         int shift = level - baseLevel;
         tx >>= shift;
         ty >>= shift;
-        return wrapped.Contains(span, level, tx, ty);
+        return wrapped.Contains(span, baseLevel, tx, ty);
     }
 
     internal DownsampledLevel([Borrowed] PyramidSourceData source, int base_offset)
