@@ -109,8 +109,7 @@ sealed class DrawCall: IMemberSymbol,IDescribable,IEquatable<IMemberSymbol>{
     if((call=other as DrawCall)==null){
       return false;
     }
-    // Uses the Flags property, so derived transparency counts toward equality, while the hash uses
-    // raw flags.
+    // Uses the Flags property, so derived transparency counts toward equality, as does the hash.
     return (
       batch.Equals(call.batch)&&
       Flags==call.Flags&&
@@ -125,7 +124,7 @@ sealed class DrawCall: IMemberSymbol,IDescribable,IEquatable<IMemberSymbol>{
     if(hashCode==0){
       int hash=479525493;
       hash=HashCodeCombiner.CombineInt(batch.GetHashCode(),hash);
-      hash=HashCodeCombiner.MixInt((int)flags,hash);
+      hash=HashCodeCombiner.MixInt((int)Flags,hash);
       hash=HashCodeCombiner.CombineObject(geometry,hash);
       hash=HashCodeCombiner.MixInt(layer,hash);
       hash=HashCodeCombiner.CombineObject(material,hash);
