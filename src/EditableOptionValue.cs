@@ -12,7 +12,7 @@ internal abstract partial class EditableOptionValue<T, TOption> : EditableValue<
         {
             // Changing the option or alternate flag reconverts the current value so it matches the
             // new setting.
-            if (value.Equals(option))
+            if (object.Equals(value, option))
             {
                 return;
             }
