@@ -123,6 +123,7 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
             if (parseState.IsError || !StringUtil.AreEqual(EditText, formattedText))
             {
                 EditText = formattedText;
+                parseState = TextSpan.Empty;
                 return true;
             }
         }
@@ -174,6 +175,7 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
         if (parseState.IsError)
         {
             EditText = formattedText;
+            parseState = TextSpan.Empty;
         }
     }
 
