@@ -1005,6 +1005,10 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		for (int i = 0; i < base.ShaderTypeCount; i++)
 		{
 			int index = GetShaderIndex(ActiveShaderSet, i);
+			if (index < 0)
+			{
+				continue;
+			}
 			int count = slotCounts.Get(i, 0);
 			for (int j = 0; j < count; j++)
 			{
