@@ -570,7 +570,7 @@ internal sealed class UnionNode:PatternNode{
    public override bool StartsWith(char c)
    {
       if(base_instance.StartsWith(c))
-         return false;
+         return true;
       return predicate.StartsWith(c);
    }
 
