@@ -90,7 +90,13 @@ internal sealed partial class EnumBuilder
         DefaultComparers<EnumMember>.Sort(this._strings, 0, -1);
 
         if (first)
+        {
+            this._strings.Add(member);
+            for (int i = this._strings.IndexOf(member); i > 0; i--)
+                this._strings.SetAt(i, this._strings.GetAt(i - 1));
             this._strings.SetAt(0, member);
+            this._defaultIndex = 0;
+        }
         else
             this._defaultIndex = this._strings.IndexOf(member);
 
