@@ -45,6 +45,7 @@ internal sealed class MaterialPalette : IFactory
 		// Keys with a non-zero distance trigger a rebuild of activeKeys in material order;
 		// zero-distance keys leave it as it was.
 		keys[a.Material] = a;
+		isDefault = false;
 		if (!a.IsZeroDistance)
 		{
 			activeKeys.Clear();
