@@ -138,7 +138,7 @@ internal sealed partial class GeocentricTransform
 	[HotPath]
 	public Vector3 ToGeocentric(Vector3 position)
 	{
-		return ToGeodeticVector(position.mkd, position.mke, position.mkf);
+		return ToGeocentric(position.mke, position.mkd, position.mkf);
 	}
 
 	[HotPath]
