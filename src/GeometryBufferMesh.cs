@@ -430,9 +430,16 @@ MeshBuffer
                         mUpdateLock.Enter();
                         try
                         {
-                            TryBeginExclusive(true);
+                            bool held = mUpdateDepth < 0;
+                            if(!held)
+                            {
+                                TryBeginExclusive(true);
+                            }
                             num += WriteAllFaces(stream);
-                            EndExclusive();
+                            if(!held)
+                            {
+                                EndExclusive();
+                            }
                         }
                         finally
                         {
