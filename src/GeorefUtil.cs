@@ -19,9 +19,9 @@ internal static class GeorefUtil
 	[HotPath]
 	public static string CompassPoint(double bearing, int precision = 1)
 	{
-		// A precision of 1, 2 or 3 gives a step of 8, 4 or 2 in the 16-entry table, that is 4, 8
-		// or 16 points. A precision of 4 uses all 16.
-		int step = 1 << precision - 1;
+		// A precision of 1, 2 or 3 gives a step of 8, 4 or 2 in the 16-entry table, that is 2, 4
+		// or 8 points. A precision of 4 uses all 16.
+		int step = 1 << 4 - precision;
 		int index = step * (int)MathUtil.lxf(LatLon.NormalizeBearing(bearing, true) / (22.5 * step), 0);
 		// Masking with 0xF wraps an index of 16 back to "N".
 		return compassPoints[index & 0xF];

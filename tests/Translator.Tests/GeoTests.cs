@@ -197,9 +197,9 @@ public class GeoTests
     [Fact]
     public void GeorefUtil_CompassPointsRoundToTheNearestAndAngleDifferenceWraps()
     {
-        Assert.Equal("NNE", GeorefUtil.CompassPoint(30));
-        Assert.Equal("N", GeorefUtil.CompassPoint(355));
-        Assert.Equal("W", GeorefUtil.CompassPoint(-90));
+        Assert.Equal("NNE", GeorefUtil.CompassPoint(30, 4));
+        Assert.Equal("N", GeorefUtil.CompassPoint(355, 4));
+        Assert.Equal("W", GeorefUtil.CompassPoint(-90, 4));
         Assert.Equal(-20, GeorefUtil.AngleDifference(170 * Math.PI / 180, -170 * Math.PI / 180), 9);
         Assert.Equal(10, GeorefUtil.AngleDifference(30 * Math.PI / 180, 20 * Math.PI / 180), 9);
     }
