@@ -183,14 +183,14 @@ internal sealed class GlslShaderWriter : ShaderCodeWriter
                     break;
 
                 case "gxTexturesCube":
-                    expression = string.Format("texture({0},{1},{2}){3}",
+                    expression = string.Format("texture(({0})[{1}],{2}){3}",
                                    a.Arguments.GetAt(0),
                                    a.Arguments.GetAt(1),
                                    a.Arguments.GetAt(2), GetSwizzle(a));
                     break;
 
                 case "gxTexturesCubeLod":
-                    expression = string.Format("textureLod({0},{1},{2},{3}){4}",
+                    expression = string.Format("textureLod(({0})[{1}],{2},{3}){4}",
                                    a.Arguments.GetAt(0),
                                    a.Arguments.GetAt(1),
                                    a.Arguments.GetAt(2),
@@ -378,6 +378,16 @@ internal sealed class GlslShaderWriter : ShaderCodeWriter
             Expression.Parse(expression).Attach(((SymbolNode)a).Parent, a.Role).Accept(this, b);
         else
             base.Visit(a, b);
+    }
+
+    public override void Visit(MemberAccessExpression a, object b)
+    {
+        // A function that uses a storage buffer needs the storage-buffer extension.
+        var type = (a.Node as StructField)?.Type as ValueTypeNode;
+        if (type != null && (type.Name.ToString().StartsWith("ARRAY") || type.Name.ToString().StartsWith("BUFFER")))
+            m_storageBuffer = true;
+
+        base.Visit(a, b);
     }
 
     public override void Visit(CastExpression a, object b)
@@ -618,7 +628,7 @@ float gxFace(bool frontFacing)
                 break;
 
             case Category2.DispatchThreadID:
-                Writer.Write("ivec3(gl_LocalInvocationID)", false);
+                Writer.Write("ivec3(gl_GlobalInvocationID)", false);
                 comma = true;
                 break;
             }
