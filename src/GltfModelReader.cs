@@ -7,7 +7,11 @@ internal sealed class GltfModelReader : ModelReaderBase
     ArrayReader rootNode;
     try
     {
-      rootNode = ArrayBuilder.Parse(Source.OpenStream().CreateTextReader(TextEncoding.Utf8).ToBuffer());
+      using (var stream = Source.OpenStream())
+      using (var reader = stream.CreateTextReader(TextEncoding.Utf8))
+      {
+        rootNode = ArrayBuilder.Parse(reader.ToBuffer());
+      }
     }
     catch (ParseException)
     {

@@ -30,8 +30,12 @@ internal sealed class JsonShapeReader : ShapeBase4
             this.__dataPath = data.DataPath;
 
             // The whole stream is read into memory as UTF-8 before parsing begins.
-            ArrayReader root = ArrayBuilder.Parse(
-                data.OpenStream().ToReader(TextEncoding.Utf8).ReadAll());
+            ArrayReader root;
+            using (var stream = data.OpenStream())
+            using (var reader = stream.ToReader(TextEncoding.Utf8))
+            {
+                root = ArrayBuilder.Parse(reader.ReadAll());
+            }
 
             this.__shapeGraph = new Deque<FeatureRecord>(12);
             this.ParseRoot(root);
