@@ -208,7 +208,7 @@ sealed partial class GridLineBuilder {
             // The cross product of the offsets from the midpoint measures how far the segment
             // bends. Once it is within tolerance * cubeScale, the two endpoints stand in for the
             // whole curve.
-            if (GeometryUtil.Cross((double)(first.X - middle.X), (double)(first.Y - middle.Y), (double)(last.X - middle.X), (double)(last.Y - middle.Y)) <= tolerance * cubeScale) {
+            if (Math.Abs(GeometryUtil.Cross((double)(first.X - middle.X), (double)(first.Y - middle.Y), (double)(last.X - middle.X), (double)(last.Y - middle.Y))) <= tolerance * cubeScale) {
                 lineFaces.Add(firstFace);
                 lineIndices.Add(AddVertex(first, firstFace));
                 lineIndices.Add(AddVertex(last, firstFace));
