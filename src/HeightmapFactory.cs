@@ -324,7 +324,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         MapShapesOp = ClassType.NewBuilder("Tinman.Heightmap.MapShapes", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("shapes", (ConfigType)Shape.Type.Name.MakeArray(), "# != null")
             .Field("width", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
             .Field("layers", (INamed)LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Default), (string)null).Field("range", (INamed)VerticalRange.Descriptor, (ConfigValue)null, (string)null)
-            .Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Field("accuracy", ConfigType.Integer, ConfigValue.ZeroValue, "# > 0").Build();
+            .Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Field("accuracy", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Build();
         SplitOp = ClassType.NewBuilder("Tinman.Heightmap.Split", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null").Field("layers", (INamed)LayerSet.Descriptor, "# != null").Build();
         TestOp = ClassType.NewBuilder("Tinman.Heightmap.Test", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("rectangular", ConfigType.Boolean, (ConfigValue)null, (string)null).Build();
         SwizzleOp = ClassType.NewBuilder("Tinman.Heightmap.Swizzle", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null")
