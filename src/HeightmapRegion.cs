@@ -1299,7 +1299,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         {
             if (blend)
             {
-                CopyLayersFrom(other, columns, rows, options, x, y, otherX, otherY);
+                other.CopyLayersFrom(this, columns, rows, options, otherX, otherY, x, y);
             }
             return;
         }

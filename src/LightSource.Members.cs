@@ -31,7 +31,7 @@ internal sealed partial class LightSource
         /// <summary>Copies the stamped layers into target.</summary>
         public void CopyLayers(HeightmapRegion target, int columns, int rows, BufferOptions options, int x, int y, int otherX, int otherY, int step, int otherStep, ErrorCode transform)
         {
-            target.CopyLayersFrom(region, columns, rows, options, x, y, otherX, otherY, step, otherStep, transform);
+            region.CopyLayersFrom(target, columns, rows, options, x, y, otherX, otherY, step, otherStep, transform);
         }
     }
 }
