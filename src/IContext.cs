@@ -18,7 +18,11 @@ internal sealed partial class IContext : DisposableBase
       // Created on first access. ReleaseResources disposes it only if it was created.
       if( this.syncMonitor == null )
       {
-        this.syncMonitor = new ThreadLock();
+        ThreadLock created = new ThreadLock();
+        if( System.Threading.Interlocked.CompareExchange( ref this.syncMonitor, created, null ) != null )
+        {
+          created.Dispose();
+        }
       }
 
       return this.syncMonitor;
