@@ -326,15 +326,12 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			// A missing values list is applied as an empty interval.
 			if(values.IsNull)
 			{
-				image.CreateFromUnit(Interval.Empty);
+				return image.CreateFromUnit(Interval.Empty);
 			}
 			else
 			{
-				image.CreateFromUnit(ValueList.Descriptor.FromValue(values));
+				return image.CreateFromUnit(ValueList.Descriptor.FromValue(values));
 			}
-			// The input image itself is returned after CreateFromUnit, not the value that call
-			// returns.
-			return image;
 		}
 		if(kind==ProceduralColorOp)
 		{
