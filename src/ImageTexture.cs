@@ -66,11 +66,14 @@ internal sealed class ImageTexture : TextureSource
     }
 
 
-    SignedIntRaster                                   grid = SignedIntRaster.Create(map.Count, map.Precision);
+    using  (map)
+    {
+      SignedIntRaster                                 grid = SignedIntRaster.Create(map.Count, map.Precision);
 
-    grid.ColorMap = a;
-    RasterExtensions2.ReadAll(grid, map);
-    return  grid;
+      grid.ColorMap = a;
+      RasterExtensions2.ReadAll(grid, map);
+      return  grid;
+    }
   }
 
   public
