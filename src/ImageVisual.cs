@@ -74,6 +74,10 @@ internal sealed class ImageVisual : VisualElement, IValueNode, IVisitable2, INod
             }
             frame = PackedColor.Multiply(frame, stamp);
         }
+        if (this.paint == null)
+        {
+            return;
+        }
         IntVector4 texCoords = this.frameSource.TexCoords;
         // Channel order is set just for this image and reset to identity after it.
         context.SetSwizzle(texCoords.X, texCoords.Y, texCoords.Z, texCoords.W);
