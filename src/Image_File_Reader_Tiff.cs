@@ -275,7 +275,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
             int row = this.Channels + index;
             for (int start = 0; start < tyh; start += chunkWidth)
             {
-                int end = MathUtil.lxi(tyh, start + chunkWidth);
+                int end = start + chunkWidth;
                 int tile = start / chunkWidth;
 
                 // Read samples for one tile.
