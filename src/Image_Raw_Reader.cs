@@ -99,7 +99,7 @@ sealed class RawImageReader:ChannelNode
 	/// </summary>
 	protected override void DiscardRows(int rows)
 	{
-		stream.__nde0e4b48e13062abf29378fc((long)rows * (tyh * samples.Length * bytesPerSample + rowPadding));
+		stream.__nde0e4b48e13062abf29378fc((long)rows * (tyh * samples.Length * bytesPerSample + rowPadding) - (Rank == 0 && rows > 0 ? rowPadding : 0));
 	}
 
 	internal RawImageReader(Axes axes, [Borrowed] BinaryStream stream, int width, int height, cil layout, int stride):base(axes)
