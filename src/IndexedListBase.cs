@@ -79,9 +79,9 @@ internal abstract class IndexedListBase<T0> : MutableSetBase<T0>, IIndexedList<T
                 kept++;
             }
         }
-        RemoveRange(kept, Count - kept);
-        // Count was reduced by RemoveRange, so this returns true whenever the list ends with kept
-        // items only, including when it is empty.
-        return kept == Count;
+        int removed = Count - kept;
+        RemoveRange(kept, removed);
+        // Returns true only when at least one item matched the filter and was removed.
+        return removed > 0;
     }
 }
