@@ -104,7 +104,7 @@ internal partial class InputField : TextWidget
 			else
 			{
 				Text = TextBuilder.ConcatThree(Text.Substring(0, selectionStart), value, Text.Substring(selectionEnd));
-				caretIndex = (selectionEnd = selectionStart + value.Length);
+				caretIndex = (selectionEnd = (selectionStart += value.Length));
 			}
 			ResetBlink();
 			EnsureCaretVisible();
@@ -201,9 +201,9 @@ internal partial class InputField : TextWidget
 			return result;
 		}
 		blinkTime += elapsed;
-		// Max(blinkTime, 0.6) is always at least 0.6, so this is always true and the caret state
-		// does not alternate here. ResetBlink is the only place that clears caretHidden.
-		bool num = MathUtil.Max(blinkTime, 0.6f) > 0.3f;
+		// The caret is hidden for the second half of each 0.6 second cycle, so it alternates
+		// here. ResetBlink restarts the cycle with the caret shown.
+		bool num = (blinkTime % 0.6f) > 0.3f;
 		result = caretHidden != num;
 		caretHidden = num;
 		// pendingScroll is -1 when no scroll is queued.
