@@ -203,9 +203,8 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
 			// Holds this point's position for the next point's speed.
 			previousPosition = geocentric;
 
-			// Linear ramp by index, not by time. With a single point the division is 0/0, which
-			// gives NaN.
-			double offset = startOffset + index * (endOffset - startOffset) / (PointCount - 1);
+			// Linear ramp by index, not by time. A single point takes the start offset.
+			double offset = PointCount > 1 ? startOffset + index * (endOffset - startOffset) / (PointCount - 1) : startOffset;
 
 			var point = GetValueAtIndex(index);
 			// && binds tighter than ||, so the condition is excluded OR (limit > 0 AND speed at or
@@ -239,10 +238,10 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
 	public AircraftState GetStateAt(double time, GeocentricTransform transform = null, bool ellipsoidal = true) {
 		int index;
 		// Times before the first knot clamp to the first point, and times at or after the last
-		// knot clamp to the last point; there is no extrapolation. The clamped branches drop the
-		// ellipsoidal argument.
-		if ((index = FindIndex(time)) < 0) return GetStateAtIndex(0, transform);
-		if (index >= lastIndex) return GetStateAtIndex(lastIndex, transform);
+		// knot clamp to the last point; there is no extrapolation. The clamped branches pass the
+		// ellipsoidal argument through.
+		if ((index = FindIndex(time)) < 0) return GetStateAtIndex(0, transform, ellipsoidal);
+		if (index >= lastIndex) return GetStateAtIndex(lastIndex, transform, ellipsoidal);
 
 		var weights = GetInterpolationWeights(index, time);
 		// Cubic weights can overshoot, so latitude is clamped and longitude re-normalised after
@@ -340,9 +339,9 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
     /// </summary>
     public GeoPosition GetVectorAt(double time, bool ellipsoidal = true) {
         int index;
-        // Clamped ends always use ellipsoidal true, whatever the caller passed.
-        if ((index = FindIndex(time)) < 0) return GetVectorAtIndex(0, true);
-        if (index >= lastIndex) return GetVectorAtIndex(lastIndex, true);
+        // Clamped ends pass the caller's ellipsoidal flag through.
+        if ((index = FindIndex(time)) < 0) return GetVectorAtIndex(0, ellipsoidal);
+        if (index >= lastIndex) return GetVectorAtIndex(lastIndex, ellipsoidal);
 
         var weights = GetInterpolationWeights(index, time);
         var values = AltitudeValues;
@@ -637,7 +636,7 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
         Corner reference = Interpolator.VerticalReferenceOf(Kind, true);
 
         // Return raw altitude only
-        if (reference == Corner.Ellipsoid) return altitude;
+        if (reference == Corner.Ellipsoid && ellipsoidal) return altitude;
 
         // Check for missing parameters
         if (transform == null) return 0;
