@@ -28,6 +28,16 @@ internal abstract partial class JobFactory<T> : NamedSubject, JobQueue<T>, ILink
         JobCompleteHandler<T> onComplete = null,
         JobFailHandler<T> onFail = null)
     {
+        return Schedule(input, context, onComplete, onFail, false);
+    }
+
+    private TaskItemVoid Schedule(
+        T input,
+        IContext context,
+        JobCompleteHandler<T> onComplete,
+        JobFailHandler<T> onFail,
+        bool persistent)
+    {
         var pool = TaskPool.GetInstance();
         var syncLock = pool.SyncLock;
         syncLock.Enter();
@@ -54,6 +64,8 @@ internal abstract partial class JobFactory<T> : NamedSubject, JobQueue<T>, ILink
                 item.OnFailed = fault;
             // The item carries the same lock that guards the queue.
             item.lockObj = syncLock;
+            if (persistent)
+                item.isPersistent = true;
             pool.Enqueue(item);
         }
         finally
@@ -70,9 +82,8 @@ internal abstract partial class JobFactory<T> : NamedSubject, JobQueue<T>, ILink
         JobCompleteHandler<T> onComplete = null,
         JobFailHandler<T> onFail = null)
     {
-        // The persistent flag is set only after Schedule has enqueued the item and released the
-        // lock.
-        Schedule(input, context, onComplete, onFail).isPersistent = true;
+        // The persistent flag is set under the lock, before the item is enqueued.
+        Schedule(input, context, onComplete, onFail, true);
     }
 
     protected JobFactory(string name, JobPriority priority)
