@@ -1551,6 +1551,10 @@ internal sealed class JpegImageReader : ChannelNode {
     lastDcValues[i]=0;
    }
    eobRun=0;
+   savedBitCount = 0;
+   savedBitBuffer = 0;
+   dataExhausted = false;
+   restartsToGo = restartInterval;
   } else {
    if (spectralLimit != 63) {
     decodeMode=6;
