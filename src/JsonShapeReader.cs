@@ -177,6 +177,8 @@ internal sealed class JsonShapeReader : ShapeBase4
             // consumes it.
             FeatureRecord feature = this.__shapeGraph.RemoveFirst();
             this.__shapeIndex++;
+            this.__coordinateSystem = null;
+            this.__alignment = null;
 
             if (!started)
             {
@@ -344,6 +346,8 @@ internal sealed class JsonShapeReader : ShapeBase4
 
             this.__shapeGraph.RemoveFirst();
             this.__shapeIndex++;
+            this.__coordinateSystem = null;
+            this.__alignment = null;
 
             if (!started)
             {
