@@ -31,6 +31,7 @@ private string Build()
 public LabelSession SetArgument(int index, long value, NumberStyle format=0)
 {
     values[index] = TextBuilder.FormatLong(value, format);
+    values[values.Length-1] = null;
     // The count is clamped to 0 to int.MaxValue, so negative values behave like 0 in plural and
     // choice selection.
     counts[index] = (int) MathUtil.lxf(value, 0L, 0x7FFFFFFFL);
@@ -47,6 +48,7 @@ public LabelSession SetArgument(int index, long value, NumberStyle format=0)
 public LabelSession SetArgument(int index, double value, NumberStyle format=0)
 {
     values[index] = TextBuilder.FormatDouble(value, format);
+    values[values.Length-1] = null;
     counts[index] = (int) MathUtil.lxf(MathUtil.lxf(value, 0), 0d, 2147483647d);
     return this;
 }
@@ -61,6 +63,7 @@ public LabelSession SetArgument(int index, double value, NumberStyle format=0)
 public LabelSession SetArgument(int index, string value, TextEscaper culture=null)
 {
     values[index] = (culture != null) ? culture.Escape(value) : value;
+    values[values.Length-1] = null;
     // A string counts as 1 unless the helper reports it as empty or null, in which case it counts
     // as 0.
     counts[index] = StringUtil.koe(value) ? 0 : 1;
