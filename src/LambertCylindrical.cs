@@ -23,7 +23,7 @@ internal sealed class LambertCylindrical : ProjectionBase2
         double s = Sin(latitude);
         // Authalic q at this latitude; at the equator s = 0 gives q = 0 and the northing is the
         // false northing.
-        x = (1.0 - _eccentricitySquared) * (s / (1.0 - _eccentricitySquared * s * s) - _halfInverseEccentricity * Log((1.0 - _eccentricity * s) / (1.0 + _eccentricity * s)));
+        x = (1.0 - _eccentricitySquared) * (s / (1.0 - _eccentricitySquared * s * s) + (_eccentricity == 0.0 ? s : -_halfInverseEccentricity * Log((1.0 - _eccentricity * s) / (1.0 + _eccentricity * s))));
         return new Point2(_falseEasting + _scale * GeorefUtil.NormalizeLongitude(longitude - _centralMeridian) * _semiMajorAxis, _falseNorthing + x / (2.0 * _scale) * _semiMajorAxis);
     }
 
@@ -48,13 +48,13 @@ internal sealed class LambertCylindrical : ProjectionBase2
         _falseEasting = measurer.Measure(SlotIndex.FalseEasting, ellipsoid.UnitValue);
         _falseNorthing = measurer.Measure(SlotIndex.FalseNorthing, ellipsoid.UnitValue);
         _eccentricitySquared = ellipsoid.EccentricitySquared;
-        // On a sphere (e = 0) the log term is zeroed so the division by e does not run.
+        // On a sphere (e = 0) the log term is replaced by its limit so the division by e does not run.
         _halfInverseEccentricity = _eccentricity == 0.0 ? 0.0 : 1.0 / (2.0 * _eccentricity);
         // Scale at the standard parallel; it stretches eastings and shrinks northings by the same
         // factor to keep areas equal.
         _scale = Cos(stdpar) / Sqrt(1.0 - _eccentricitySquared * Pow(Sin(stdpar), 2.0));
-        // q at the pole; with e = 0 it is 1.
-        _polarQ = (1.0 - _eccentricitySquared) * (1.0 / (1.0 - _eccentricitySquared) - _halfInverseEccentricity * Log((1.0 - _eccentricity) / (1.0 + _eccentricity)));
+        // q at the pole; with e = 0 it is 2.
+        _polarQ = (1.0 - _eccentricitySquared) * (1.0 / (1.0 - _eccentricitySquared) + (_eccentricity == 0.0 ? 1.0 : -_halfInverseEccentricity * Log((1.0 - _eccentricity) / (1.0 + _eccentricity))));
         _latitudeSeries = GeorefUtil.MeridianSeriesForward(_eccentricitySquared);
     }
 }
