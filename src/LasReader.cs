@@ -48,6 +48,12 @@ internal sealed class LasReader : MeshReaderBase
       _offsetY = stream.ReadDouble();
       _offsetZ = stream.ReadDouble();
 
+      if (pointCount == 0 && pointFormat >= 6)
+      {
+        stream.Skip(68L);
+        pointCount = stream.ReadInt32();
+      }
+
       stream.Skip(pointDataOffset - stream.Position);
 
       _builder = new MeshBuilder();
