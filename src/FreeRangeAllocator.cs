@@ -190,7 +190,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 
 		usedCount += count;
 
-		for (int i = usedCount - 1; i > index; i--)
+		for (int i = usedCount - 1; i >= index + count; i--)
 			runLengths[i] = runLengths[i - count];
 	}
 

@@ -392,7 +392,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 
 		// Copies from the end down so entries are not overwritten before they move. Needs index +
 		// count <= usedCount.
-		for (int i = usedCount - 1; i > index; i--)
+		for (int i = usedCount - 1; i >= index + count; i--)
 		{
 			runLengths[i] = runLengths[i - count];
 			slotRects[i] = slotRects[i - count];
