@@ -242,11 +242,11 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 
 	private void UpdateSharpness()
 	{
-		// Both thresholds are held at 2 or above and are 0.2 apart when the value exceeds 2.3, so
-		// the scale stays finite.
+		// Both thresholds are held at 2 or above and are always 0.2 apart, so the scale stays
+		// finite.
 		float value = this.sharpness * 2f;
 		float low = (float)MathUtil.Max(2d, value - 0.3);
-		float high = (float)MathUtil.Max(2d, value - 0.1);
+		float high = low + 0.2f;
 		this.sharpnessScale = 1f / (high - low);
 		this.sharpnessOffset = -low * this.sharpnessScale;
 	}
