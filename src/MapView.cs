@@ -58,6 +58,7 @@ sealed partial class MapView : IGridView, IFlagB {
             zoom = value;
             zoomMin = zoom * 0.7071067811865476;
             zoomMax = zoom * 1.4142135623730951;
+            dirty = true;
         }
     }
 
