@@ -30,7 +30,7 @@ internal static class MaterialMath {
     do {
       // The side whose current identifier is larger, or the side still running while the other is
       // done, advances alone.
-      if (x_done || x < y) {
+      if (x_done || (!y_done && x < y)) {
         if ((signum = MathUtil.Max(signum, (int)(b & 0xFFL))) == 0xFF) return 0xFF;
         b >>= 8;
         // Padding slots repeat the previous identifier, so seeing the same identifier again marks
