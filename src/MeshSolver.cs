@@ -584,6 +584,7 @@ internal abstract partial class MeshSolver : MeshBase
 		}
 		else
 		{
+			this.basePositions.Set(vertex, sample.total);
 			toLeft = this.basePositions.Get(left).Subtract(sample.total);
 			toRight = this.basePositions.Get(right).Subtract(sample.total);
 			toTop = this.basePositions.Get(top).Subtract(sample.total);
