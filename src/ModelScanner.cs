@@ -183,7 +183,14 @@ internal sealed class ScanModelFactory : ConfiguratorObject<Drawing>
             // becomes 5.
             builder.BlurY = (int)MathUtil.Max(1d, MathUtil.Round(blur.X, 0));
             builder.BlurX = (int)MathUtil.Max(1d, MathUtil.Round(blur.Y, 0));
-            return builder.Scan();
+            try
+            {
+                return builder.Scan();
+            }
+            finally
+            {
+                builder.Dispose();
+            }
         }
 
         // Configuration values of any other type go to the base factory.
