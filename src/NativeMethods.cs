@@ -180,10 +180,10 @@ internal static class NativeMethods {
         public readonly uint BorderWidth;
         public readonly uint BorderHeight;
         /// <summary>
-        /// The field order follows WINDOWINFO, whose atomWindowType is a 16-bit ATOM; the nint here
-        /// changes the native layout.
+        /// The field order follows WINDOWINFO, whose atomWindowType is a 16-bit ATOM; the ushort here
+        /// matches the native layout.
         /// </summary>
-        public readonly nint WindowType;
+        public readonly ushort WindowType;
         public readonly ushort CreatorVersion;
     }
 }
