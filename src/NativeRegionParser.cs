@@ -30,6 +30,10 @@ sealed class NativeRegionParser : ILineClassifier
 				return LineState.End;
 			}
 		}
+		else if ( line.StartsWith("#region") )
+		{
+			++depth;
+		}
 		return LineState.Inside;
 	}
 }
