@@ -278,9 +278,11 @@ internal sealed class OcclusionMap
         var farFar = maxX2 + maxY2;
 
         var cell = maxLevels[level];
-        // Skips the box when even its highest cell, at its farthest corner, can't raise the
+        // Skips the box when even its highest cell, at its nearest point, can't raise the
         // current slope.
-        if (!ExceedsSlope(MathUtil.Max(MathUtil.Max(nearNear, farNear), MathUtil.Max(nearFar, farFar)), cell.Samples[cell.Offset(cellX, cellY)] - centerHeight))
+        var nearestX = minX > 0 ? minX : maxX < 0 ? -maxX : 0;
+        var nearestY = minY > 0 ? minY : maxY < 0 ? -maxY : 0;
+        if (!ExceedsSlope((long)nearestX * nearestX + (long)nearestY * nearestY, cell.Samples[cell.Offset(cellX, cellY)] - centerHeight))
             return;
 
         var midX = minX + maxX >> 1;
