@@ -1811,7 +1811,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
             }
             else if (rt == 0)
             {
-                pendingEdges.PushBack(ebi);
+                edgeLinks[ebi | 3] &= ~(1 << 5);
             }
         }
 
