@@ -625,8 +625,8 @@ internal sealed partial class ExceptionDocumentation : Statement2
 	{
 		if (mode == 2 && ReferenceEquals(child, Children))
 		{
-			ConstructorInitializer initializer = child.Parent as ConstructorInitializer;
-			// Uses the initializer's signature when the slot's parent is a constructor
+			ConstructorInitializer initializer = Parent as ConstructorInitializer;
+			// Uses the initializer's signature when this node's parent is a constructor
 			// initializer, else the default signature.
 			Signature source = initializer != null ? initializer.References : DefaultSignature;
 			Severity2 kind = source.OverallSeverity;
