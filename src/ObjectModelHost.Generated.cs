@@ -531,7 +531,7 @@ internal abstract partial class TypeSymbol2 : DeclarationBase
 		// is.
 		if (FullName != WellKnownNames.ObjectName && result.All(type => type.FullName != WellKnownNames.ObjectName))
 		{
-			SymbolKind kind = RequiredOwner.TypeKind;
+			SymbolKind kind = TypeKind;
 			if (kind == SymbolKind.SimpleClass || kind == SymbolKind.Class)
 			{
 				CoreTypeRegistry registry = Body;
