@@ -36,6 +36,8 @@ internal abstract class ObjectPoolBase : DisposableBase
   [Borrowed]
   internal ThreadLock Lock;
 
+  private bool ownsLock;
+
   private string? name;
 
   internal int PooledBytes;
@@ -89,7 +91,8 @@ internal abstract class ObjectPoolBase : DisposableBase
   {
     this.name = name;
     // A lock passed by the caller is shared; one is created only when null is passed.
-    // ReleaseResources disposes it either way.
+    // ReleaseResources disposes only a lock created here.
+    ownsLock = threadLock == null;
     Lock = GetLock(threadLock);
     MaxBytes = maximumBytes;
     MaxItems = maximumCount;
@@ -104,7 +107,10 @@ internal abstract class ObjectPoolBase : DisposableBase
   {
     if (Lock != null)
     {
-      Lock.Dispose();
+      if (ownsLock)
+      {
+        Lock.Dispose();
+      }
       Lock = null;
     }
 
