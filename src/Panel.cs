@@ -76,8 +76,8 @@ internal partial class Panel : GuiComponent
             style = style.With(DockFlags);
             style = style.With(Foreground);
             style = style.WithSecondary(Border);
-            // Border is applied twice, once as secondary and once as tertiary.
-            style = style.WithTertiary(Border);
+            // Border is applied as secondary and Outline as tertiary.
+            style = style.WithTertiary(Outline);
             style = style.With(borders);
             style = style.WithSecondary(Padding);
             style = style.WithSecondary(MaxSize);
@@ -141,7 +141,16 @@ internal partial class Panel : GuiComponent
         // A child moves by detaching from its old parent first, so it is never listed under two
         // containers.
         if (!object.ReferenceEquals(m.parent, this) && m.parent != null)
-            m.parent.RemoveChild(m);
+        {
+            Panel oldParent = m.parent;
+            oldParent.children.Remove(m);
+            m.parent = null;
+            if (object.ReferenceEquals(oldParent.focusedChild, m))
+                oldParent.focusedChild = null;
+            if (oldParent.HasRenderTarget)
+                m.Deactivate();
+            oldParent.InvalidateLayout(CaseKind.InvalidateBoundsChanged);
+        }
 
         m.Style = constraint.With(m.DefaultState);
         // The new child goes before the index of its own focused child when that is in this list,
