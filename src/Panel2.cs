@@ -390,8 +390,8 @@ internal sealed class Panel2 : Panel, ITaggedText
 	}
 
 	/// <summary>
-	/// Walks the whole parent chain and keeps the last Panel2 found, so only the outermost one is
-	/// expanded here.
+	/// Walks the whole parent chain and expands every Panel2 found, keeping the last one, which is
+	/// the outermost.
 	/// </summary>
 	private void ExpandOutermostPanel()
 	{
@@ -402,6 +402,7 @@ internal sealed class Panel2 : Panel, ITaggedText
 			if (panel is Panel2)
 			{
 				outermost = (Panel2)panel;
+				outermost.IsOn = false;
 			}
 			panel = panel.parent;
 		}
