@@ -209,8 +209,8 @@ internal sealed partial class ParticleBuffer : DisposableBase, IAllocator, IHitT
             times[headSlot << 1] = 0;
             times[(headSlot << 1) | 1] = 0;
 
-            // The head slot is taken from the sequence before it is advanced.
-            headSlot = firstSequence++ % capacity;
+            // The head slot is taken from the sequence after it is advanced.
+            headSlot = ++firstSequence % capacity;
             activeCount--;
         }
     }
