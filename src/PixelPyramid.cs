@@ -111,6 +111,7 @@ internal sealed class PixelPyramid : PixelPyramidBase {
                 Rect2d bounds = Rect2d.FromOriginAndSize((double)(x * span), (double)(y * span), (double)span, (double)span);
                 for (int i = 0; i < samplePoints.Length; i++) {
                     if (samplePoints[i].Face == face && bounds.Contains(samplePoints[i].Uv)) {
+                        contexts.ReturnLocked(context);
                         return Result.Empty;
                     }
                 }
