@@ -260,6 +260,8 @@ internal sealed partial class SectorPlanter : IndexedElementBase<PendingSector>,
 		// MaxValue and max MinValue, so every cell fails the range check.
 		if (minSlope != maxSlope)
 		{
+			if (slopeRanges == null)
+				return;
 			if (slopeRanges[offset] > maxSlope)
 				return;
 			if (slopeRanges[offset | 1] < minSlope)
@@ -439,12 +441,12 @@ internal sealed partial class SectorPlanter : IndexedElementBase<PendingSector>,
 	}
 
 	/// <summary>
-	/// Packs level, sector index and seed into one grid key. The seed is OR-ed in unshifted, so a
-	/// negative seed sign-extends and overwrites the level and index bits.
+	/// Packs level, sector index and seed into one grid key. The seed fills only the low 32 bits,
+	/// so it never touches the level and index bits.
 	/// </summary>
 	private long GetKey(int index, int level = 0)
 	{
-		return (long)level << 61 | (long)index << 32 | seed;
+		return (long)level << 61 | (long)index << 32 | (seed & 0xFFFFFFFFL);
 	}
 
 	private void PlantCell(int index)
@@ -456,6 +458,8 @@ internal sealed partial class SectorPlanter : IndexedElementBase<PendingSector>,
 		float slope;
 		if (minSlope != maxSlope)
 		{
+			if (slopeRanges == null)
+				return;
 			slope = slopes[index];
 			if (slopeRanges[offset] > maxSlope)
 				return;
@@ -1325,9 +1329,9 @@ internal sealed partial class ScatterFilter : TileSearchBase, IFilter, IPathHold
 
 	private void UpdateFlags()
 	{
-		// The threshold test runs only when radii, view frame and curve are all present.
-		useThreshold = threshold > 0f && radii != null && viewFrame != null && curve != null;
-		useRadius = radius > 0f && extents != null;
+		// The radius test runs only when extents, view frame and curve are all present.
+		useThreshold = threshold > 0f && radii != null;
+		useRadius = radius > 0f && extents != null && viewFrame != null && curve != null;
 	}
 }
 
