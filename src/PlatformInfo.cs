@@ -323,14 +323,15 @@ internal static class PlatformInfo
         NativeMethods2.QueryPerformanceCounter(out ticks);
         ticks -= startMicros;
         // Example: 3,000,000 ticks at a frequency of 10,000,000 gives 300,000 microseconds.
-        // Multiplying before dividing keeps precision but can overflow for very long uptimes.
-        ticks = ticks * 1000000UL / startMicrosFreq;
+        // Whole seconds and the remainder are converted separately to keep precision without
+        // overflow.
+        ticks = ticks / startMicrosFreq * 1000000UL + ticks % startMicrosFreq * 1000000UL / startMicrosFreq;
       }
       else
       {
         // TickCount has millisecond resolution; the unchecked conversion and unsigned subtraction
         // keep the difference correct across one wrap of TickCount.
-        ticks = (unchecked((ulong)Environment.TickCount) - startMicros) * 1000UL;
+        ticks = unchecked((ulong)((uint)Environment.TickCount - (uint)startMicros)) * 1000UL;
       }
 
       return ticks;
@@ -534,7 +535,7 @@ internal static class PlatformInfo
 
   private static void UpdateCpuUsage()
   {
-    long now = ElapsedMilliseconds;
+    long now = ElapsedMicroseconds / 1000L;
     if (now - lastCpuSample < 250L)
     {
       return;
@@ -582,7 +583,7 @@ internal static class PlatformInfo
 
   private static void UpdateWorkingSet()
   {
-    long now = ElapsedMilliseconds;
+    long now = ElapsedMicroseconds / 1000L;
     // Refreshed at most once per second, because Process.Refresh is relatively costly.
     if (now - lastWorkingSetSample < 1000L)
     {
