@@ -73,7 +73,7 @@ internal sealed class PolarStereographic : ProjectionBase2 {
         double longitude;
         // On the central meridian Atan2 would need no special case, but an exact match keeps the
         // input meridian unchanged.
-        if (x == falseEasting) {
+        if (x == falseEasting && (this.isNorth ? y <= falseNorthing : y >= falseNorthing)) {
             longitude = centralMeridian;
         } else if (this.isNorth) {
             longitude = centralMeridian + MathUtil.Atan2(x - falseEasting, falseNorthing - y);

@@ -58,7 +58,7 @@ internal sealed class PolarStereographicSphere : ProjectionBase2 {
 
         double longitude;
         // An exact match with the false easting keeps the longitude on the central meridian.
-        if (x == falseEasting) {
+        if (x == falseEasting && (this.isNorth ? y <= falseNorthing : y >= falseNorthing)) {
             longitude = centralMeridian;
         } else if (this.isNorth) {
             longitude = centralMeridian + MathUtil.Atan2(x - falseEasting, falseNorthing - y);
