@@ -382,6 +382,11 @@ internal struct StyleSelector : IEquatable<StyleSelector>
 
     private static int CalculateHash(string a, string b)
     {
+        // Matches the zero hash of the default value, Any.
+        if (a == null && b == null)
+        {
+            return 0;
+        }
         return HashCodeCombiner.CombineString(a, HashCodeCombiner.CombineString(b, 133565902, true), true);
     }
 
