@@ -296,7 +296,7 @@ internal sealed class ProjectBuilder
 
             foreach (Project project in mProject.Projects)
             {
-                target.CreateCodeGenerator(project, false).__n975e9af3745c3aacf3f48ae9(blockHandler, reportHandler);
+                target.CreateCodeGenerator(project, false)?.__n975e9af3745c3aacf3f48ae9(blockHandler, reportHandler);
             }
         }
         return errors.aizs;
