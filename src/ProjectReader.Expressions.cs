@@ -562,10 +562,13 @@ internal sealed class MemberAccessExpression2 : ConfigExpression
 			}
 		}
 
-		// Without a target, the field is returned directly. This path skips the "length" special
-		// case below.
+		// Without a target, the element count or the field is returned directly.
 		if (equals == null)
+		{
+			if ((objectValue.ValueType.IsComposite) && (myName == "length"))
+				return ConfigValue.NewNumber(objectValue.IsNull ? 0 : objectValue.Elements.Count);
 			return ConfigResolver2.Lookup(objectValue.Fields, myName, null);
+		}
 
         if((objectValue.ValueType.IsComposite)&&(myName == "length"))
             equals.AsNumber = (objectValue.IsNull ? 0 : objectValue.Elements.Count);
@@ -663,7 +666,7 @@ internal sealed class MemberAccessExpression2 : ConfigExpression
 
 	private ConfigException createException(string op, ConfigValue res, ErrorInfo info)
 	{
-		return ConfigException.FunctionCallError(op, res.ValueType.TypeName + "." + myName, info);
+		return ConfigException.FunctionCallError(op, (res != null ? res.ValueType : ResultType).TypeName + "." + myName, info);
 	}
 }
 internal sealed class ObjectExpression : ConfigExpression
