@@ -222,15 +222,15 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
 
                 // A tile with no child references is removed entirely, and each ancestor loses one
                 // reference. An ancestor whose only reference was this branch is removed too. The
-                // walk stops at the first ancestor that still has other references, or once alsg
-                // is reached.
+                // walk stops at the first ancestor that still has other references or its own
+                // data, or once alsg is reached.
                 if (info.Refs == 0)
                 {
                     this.ReleaseTile(key);
                     for (parent = key.aqcv(); !parent.alsg; parent = parent.aqcv())
                     {
                         TileInfo parentInfo = this.LookupTile(parent);
-                        if (parentInfo.Refs > 1)
+                        if (parentInfo.Refs > 1 || parentInfo.State == Result.Something)
                         {
                             this.StoreTile(parent, parentInfo.AddRefs(-1), null);
                             return;

@@ -90,8 +90,8 @@ internal sealed class PyramidTileCache : PyramidLayerBase
     }
 
     /// <summary>
-    /// The state is always recorded. Bytes are kept only for Ok tiles with data; otherwise any
-    /// stored bytes are removed and disposed.
+    /// The state is always recorded. Bytes are replaced for Ok tiles with data and kept for Ok
+    /// tiles without; otherwise any stored bytes are removed and disposed.
     /// </summary>
     protected override void StoreTile(PatchKey key, TileInfo info, ByteBuffer data = null)
     {
@@ -111,6 +111,11 @@ internal sealed class PyramidTileCache : PyramidLayerBase
                 }
             }
             buffer.Rewind().PutFromBuffer(data, -1);
+            return;
+        }
+        // An Ok tile without data is a change of its reference count only, so its bytes stay.
+        if (info.State == Result.Ok)
+        {
             return;
         }
         ByteBuffer removed = buffers.Remove(key, null);
