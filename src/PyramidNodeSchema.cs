@@ -511,7 +511,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
         else
         {
             // When validating in Open mode, HTTP paths and directories are accepted without
-            // opening them; any other path is reported.
+            // opening them; any other path is opened below.
             if (validate && mode == Severity.Open)
             {
                 if (path.GetFileSystem() is HttpFileSystem)
@@ -519,10 +519,6 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
 
                 if (PathExtensions.IsDirectory(path))
                     return null;
-
-                errors.Add(ConfigMessageFactory.ForPath(path, ConfigMessageKind.Error));
-
-                return null;
             }
 
             try
@@ -536,9 +532,10 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
             {
                 if (e.ErrorKind != FileErrorCode.None)
                 {
-                    // Outside validation every error kind is treated as Other, which is not in the
-                    // tolerated list below, so any failure is reported and returns null.
-                    var err = validate ? e.ErrorKind : FileErrorCode.Other;
+                    // Outside validation only a missing file keeps its kind, so the dataset may then be
+                    // created; any other error is treated as Other, which is reported and returns null.
+                    var err = validate || e.ErrorKind == FileErrorCode.FileNotFound ||
+                        e.ErrorKind == FileErrorCode.DirectoryNotFound ? e.ErrorKind : FileErrorCode.Other;
 
                     // Missing, unreadable, unsupported or corrupted files are tolerated here; the
                     // dataset counts as absent and may then be created.
