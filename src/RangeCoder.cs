@@ -174,7 +174,7 @@ internal static class RangeCoder
         {
             chars = (chars << 8) | (srcLeft-- > 0 ? src.ReadByte() & 0xff : 0);
         }
-        while (true)
+        while (len > 0)
         {
             delta = MathUtil.Min(delta, (long)counts[256]);
             int x = (int)MathUtil.Min(chars - quasiDist, delta);
