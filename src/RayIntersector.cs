@@ -198,7 +198,7 @@ internal sealed partial class RayIntersector : TileSearchBase, IFilter, IPathHol
                                     break;
                                 }
                             }
-                            else
+                            else if (neighbor != -1)
                             {
                                 this.heightSource.GetVertices(cell, i, out IntVector4 quad);
                                 int first = quad.X;
