@@ -207,7 +207,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 			this.storage.Exit();
 		}
 
-		if (changes != null)
+		if (changes != null && this.layer != null)
 		{
 			changes.Bind(new Predicate2<CubemapRect>(this.MarkDirty));
 		}
