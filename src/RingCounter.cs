@@ -7,6 +7,7 @@ internal sealed class RingCounter : DisposableBase, IAllocator
   internal readonly int SlotCount;
   [Borrowed]
   internal ThreadLock Monitor;
+  private bool ownsMonitor;
 
   /// <summary>
   /// These counters have no locking of their own, so callers hold Monitor through Enter and Exit
@@ -58,11 +59,12 @@ internal sealed class RingCounter : DisposableBase, IAllocator
   {
     this.SlotCount = count;
 
-    // With no shared monitor, a private one is created. ReleaseResources disposes Monitor in
-    // either case.
+    // With no shared monitor, a private one is created. ReleaseResources disposes Monitor only
+    // when it was created here.
     if( monitor == null )
     {
       monitor = new ThreadLock();
+      this.ownsMonitor = true;
     }
 
     this.Monitor = monitor;
@@ -154,7 +156,10 @@ internal sealed class RingCounter : DisposableBase, IAllocator
   {
     if( this.Monitor != null )
     {
-      this.Monitor.Dispose();
+      if( this.ownsMonitor )
+      {
+        this.Monitor.Dispose();
+      }
       this.Monitor = null;
     }
 
