@@ -134,7 +134,7 @@ internal sealed class RsaEngine : DigestBase {
         while (count > 0 && buffer.ReadByte() == 0) {
             count--;
         }
-        buffer.Position = buffer.Position - 1;
+        buffer.Position = buffer.Position - (count > 0 ? 1 : 0);
         int[] words = new int[(count + 3) >> 2];
         int remaining = count & 3;
         if (remaining == 0) {
