@@ -92,7 +92,9 @@ public override bool IsReversible => true;
 
 public override bool Equals(apm other)
 {
-    return other is CharRule;
+    if(!(other is CharRule o))
+        return false;
+    return o.point.Equals(point);
 }
 
 protected override apm CreateInverse()
