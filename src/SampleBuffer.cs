@@ -102,7 +102,7 @@ internal abstract partial class SampleBuffer<T> : IGridLayout2, IBoundedLayout, 
 
 				// index steps along the diagonal; j counts the distance from it, with j *
 				// ChannelCount to the right and j * StrideBytes downward.
-				for (int i = 0; i < n; i++)
+				for (int i = 0; i <= n; i++)
 				{
 					int j = 1;
 
@@ -135,7 +135,7 @@ internal abstract partial class SampleBuffer<T> : IGridLayout2, IBoundedLayout, 
 				int rowLimit = MathUtil.Min(y + width, Height4) - y;
 				int index = Offset(x + width - 1, y);
 
-				for (int i = 0; i < n; i++)
+				for (int i = 0; i <= n; i++)
 				{
 					int j = 1;
 
@@ -969,8 +969,8 @@ internal abstract partial class SampleBuffer<T> : IGridLayout2, IBoundedLayout, 
 		// Half a sample in normalised units: for a width of 4, this is 0.125.
 		HalfStep = new Point2(0.5 / width, 0.5 / height);
 		colorMap = ColorMapping.Identity;
-		MapScale = Point2.Zero;
-		MapOffset = Point2.Zero;
+		MapScale = colorMap.Scale;
+		MapOffset = colorMap.Offset;
 	}
 
 	#endregion
