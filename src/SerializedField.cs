@@ -30,8 +30,8 @@ internal sealed class SerializedField : IComparable<SerializedField>
 
     public int CompareTo(SerializedField other)
     {
-        // Ordinal comparison by name only; the comparison uses the current culture.
-        return Field.Name.CompareTo(other.Field.Name);
+        // Ordinal comparison by name only; the comparison does not depend on the current culture.
+        return string.CompareOrdinal(Field.Name, other.Field.Name);
     }
 
     public PersistableObject GetValue(object owner)
