@@ -751,7 +751,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 		node.Body.Accept(this, null);
 		Writer.EnsureNewLine().Write("while", false).Space(true).OpenParen();
 		node.Condition.Accept(this, null);
-		Writer.Close().NewLine(1);
+		Writer.Close().EndStatement(true).NewLine(1);
 	}
 
 	public override void Visit(ExpressionStatement node, object state)
