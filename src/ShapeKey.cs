@@ -22,6 +22,11 @@ internal sealed class ShapeKey : IComparableKey, IEquatable<IComparableKey>
         return this.path.Equals(key.path);
     }
 
+    public override bool Equals(object obj)
+    {
+        return this.Equals(obj as IComparableKey);
+    }
+
     public override int GetHashCode()
     {
         return this.hash;
