@@ -71,6 +71,12 @@ public class ConfigTests
         Assert.Equal(-1, colour.IndexOf("Pink"));
         Assert.Equal("Colour", colour.GetShortName());
         Assert.Equal(2, colour.CreateValue().AsNumber);
+        // SetDefault(true) sorts the members and moves the default to the front.
+        EnumType shade = EnumType.Create("ConfigTests.Shade", DiagnosticsModule.Instance)
+            .AddMember("Red").AddMember("Green").AddMember("Blue").SetDefault(true).Build();
+        Assert.Equal(3, shade.MemberCount);
+        Assert.Equal(new[] { 0, 1, 2 }, new[] { shade.IndexOf("Blue"), shade.IndexOf("Green"), shade.IndexOf("Red") });
+        Assert.Equal(0, shade.CreateValue().AsNumber);
     }
 
     // A class type's instances start from the field defaults, the subclass inheriting its

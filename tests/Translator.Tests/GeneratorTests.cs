@@ -17,6 +17,11 @@ public class GeneratorTests
         Assert.Equal(LineState.Inside, parser.ParseLine("x = 1;"));
         Assert.Equal(LineState.End, parser.ParseLine("#endregion"));
         Assert.Equal(LineState.Outside, parser.ParseLine("#endregion"));
+        // A nested region's #endregion stays inside.
+        Assert.Equal(LineState.Begin, parser.ParseLine("#region Native {" + id + "}"));
+        Assert.Equal(LineState.Inside, parser.ParseLine("#region Inner"));
+        Assert.Equal(LineState.Inside, parser.ParseLine("#endregion"));
+        Assert.Equal(LineState.End, parser.ParseLine("#endregion"));
     }
 
     [Fact]

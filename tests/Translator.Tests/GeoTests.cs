@@ -74,6 +74,8 @@ public class GeoTests
         {
             IRangeValue polar = Params(new PolarStereographicMethod(), 90, 0, 1).Lookup(ellipsoid);
             AssertRoundTrip(polar, 75, 30);
+            // Straight beyond the pole from the central meridian lies the opposite meridian.
+            Assert.Equal(Math.PI, Math.Abs(polar.Extrapolate(500000, 200000).X), 9);
             // The stereographic method picks the polar form for a pole origin.
             AssertRoundTrip(Params(new ObliqueStereographicMethod(), 90, 0, 1).Lookup(ellipsoid), 80, -120);
         }
@@ -453,6 +455,25 @@ public class GeoTests
         Assert.Equal(1, track.FindIndex(10));
         Assert.Equal(0, track.FindIndex(3));
         Assert.Equal(10, track.TimeRange.Length, 9);
+    }
+
+    [Fact]
+    public void InterpolatedTrajectory_EndsAndPosesFollowTheEllipsoidalFlagAndOnePointResamples()
+    {
+        var track = new InterpolatedTrajectory<AircraftState, StateVectorAccessor>();
+        track.Add(new AircraftState(0, 10, 20, 1000, 90));
+        track.Add(new AircraftState(10, 12, 22, 3000, 90));
+        GeocentricTransform geoid = ConstantGeoid(30);
+        // Past the last knot the state and vector clamp to it, with the caller's flag as inside.
+        Assert.Equal(track.GetStateAtIndex(1, geoid, false).altitude, track.GetStateAt(20, geoid, false).altitude, 6);
+        Assert.Equal(track.GetVectorAtIndex(1, false).Vertical, track.GetVectorAt(20, false).Vertical);
+        // A pose above the geoid is the ellipsoidal height less the geoid height.
+        Assert.Equal(1970, track.GetPointAt(5, geoid, false).Height, 3);
+        // One point takes the start offset: aligned to the ground, excluded from blending, at 0.
+        var single = new InterpolatedTrajectory<AircraftState, StateVectorAccessor>();
+        single.Add(new AircraftState(0, 10, 20, 1000, 90));
+        var resampled = (InterpolatedTrajectory<AircraftState, StateVectorAccessor>)single.Resample(GeocentricTransform.WGS84, Interval.Create(0, 100), Interval.Create(-1, 1), 0);
+        Assert.Equal(0, resampled.GetValueAtIndex(0).altitude, 6);
     }
 
     [Fact]

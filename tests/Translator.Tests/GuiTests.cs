@@ -291,6 +291,17 @@ public class GuiTests
     }
 
     [Fact]
+    public void InputField_PastedTextEndsTheSelectionWithTheCaretAfterIt()
+    {
+        InputField field = new InputField();
+        field.Text = "hello";
+        field.MoveCaretTo(1);
+        field.MoveCaretTo(3, true);
+        field.SelectedText = "AB";
+        Assert.Equal(("hABlo", 3, ""), (field.Text, field.CaretPosition, field.SelectedText));
+    }
+
+    [Fact]
     public void Palette_DrawTextInksOnlyTheDarkPixelsOfTheGlyph()
     {
         // Record width 2: a 2 by 1 glyph, column 0 black ink, column 1 the image's opaque white.
@@ -315,6 +326,44 @@ public class GuiTests
         Assert.Equal((36, 50), (grid.Position.X, grid.Position.Y));
         grid.RemoveChild(b);
         Assert.Equal((30, 10), (grid.Position.X, grid.Position.Y));
+    }
+
+    [Fact]
+    public void Panel_AChildMovedToAnotherPanelStaysUndisposed()
+    {
+        Panel first = new Panel(), second = new Panel(), child = new Panel();
+        first.AddChild(child);
+        second.AddChild(child);
+        Assert.Equal((0, 1), (first.Children2.Length, second.Children2.Length));
+        Assert.Equal(DisposeState.Active, child.State);
+    }
+
+    [Fact]
+    public void Panel_StyleCarriesTheOutline()
+    {
+        Panel panel = new Panel();
+        panel.Outline = BindMode.Vertical;
+        Assert.Equal((BindMode.Vertical, BindMode.None), (panel.Style.Outline, panel.Style.Border));
+        Panel copy = new Panel();
+        copy.Style = panel.Style;
+        Assert.Equal(BindMode.Vertical, copy.Outline);
+    }
+
+    [Fact]
+    public void StyleSelector_ANamelessSelectorHashesAsAny()
+    {
+        StyleSelector any = StyleSelector.Any.WithVariant("");
+        Assert.True(any.Equals(StyleSelector.Any));
+        Assert.Equal(StyleSelector.Any.GetHashCode(), any.GetHashCode());
+        var styles = new System.Collections.Generic.Dictionary<StyleSelector, int> { [StyleSelector.Any] = 1 };
+        Assert.True(styles.ContainsKey(any));
+    }
+
+    [Fact]
+    public void WindowInfo_HasTheSizeOfTheNativeWindowInfo()
+    {
+        // WINDOWINFO: cbSize, two RECTs, five DWORD/UINT fields, then two 16-bit fields.
+        Assert.Equal(60, System.Runtime.InteropServices.Marshal.SizeOf<NativeMethods.WindowInfo>());
     }
 
     [Fact]

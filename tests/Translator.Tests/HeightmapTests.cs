@@ -141,6 +141,18 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void HeightmapRegion_BlendingIntoARegionWithoutCoverageCopiesFromTheSource()
+    {
+        HeightmapRegion source = HeightmapRegion.Create(3, 3, BufferOptions.All);
+        source.FillWith(new Sample(7));
+        HeightmapRegion target = HeightmapRegion.Create(3, 3, BufferOptions.Elevation);
+        target.FillWith(new Sample(0));
+        target.CopyFrom(source, 0, 0, 1, 1, 2, 2, BufferOptions.All, true);
+        Assert.Equal((0, 7, 7), (target.GetCellAt(0, 0).Elevation, target.GetCellAt(1, 1).Elevation, target.GetCellAt(2, 2).Elevation));
+        Assert.Equal(7, source.GetCellAt(0, 0).Elevation);
+    }
+
+    [Fact]
     public void ChannelIndex_CopyFromWritesTheTargetAndLeavesTheSource()
     {
         ChannelIndex source = new ChannelIndex(4), target = new ChannelIndex(4);
@@ -212,6 +224,14 @@ public class HeightmapTests
         Assert.True(MaterialMath.ComputeDistance(packed, MaterialMath.ReplicateByte(5)) > 0);
         long blended = MaterialMath.BlendTopFour(MaterialMath.ReplicateByte(9), MaterialMath.ReplicateByte(2), 128, 128);
         Assert.Equal((1L << 9) | (1L << 2), MaterialMath.ChannelMask(blended));
+    }
+
+    [Fact]
+    public void MaterialMath_DistanceWeighsTheChannelsLeftOnceTheOtherValueEnds()
+    {
+        // 9 is passed first; then 5 alone remains, and its weight 100 is the larger difference.
+        Assert.Equal(100, MaterialMath.ComputeDistance(MaterialMath.ReplicateByte(5, 100), MaterialMath.ReplicateByte(9, 50)));
+        Assert.Equal(100, MaterialMath.ComputeDistance(MaterialMath.ReplicateByte(9, 50), MaterialMath.ReplicateByte(5, 100)));
     }
 
     static HeightmapRegion RoundTrip(ISurface format, HeightmapRegion region)
@@ -665,6 +685,32 @@ public class HeightmapTests
         Brush.CreateUniform(new Sample(1000), BufferOptions.Elevation).Invert(Brush.CreateRadial(5, 1, 0.5)).Paint(null, target);
         Assert.Equal(1000, target.Canvas.GetCellAt(2, 2).Elevation);
         Assert.Equal(0, target.Canvas.GetCellAt(0, 0).Elevation);
+    }
+
+    [Fact]
+    public void Brush_BlendWithNoSharedLayerPaintsTheFirstBrushAlone()
+    {
+        var target = new RenderTarget(5, 5, BufferOptions.All);
+        Brush.CreateUniform(new Sample(123), BufferOptions.Elevation).Blend(Brush.CreateUniform(new Sample(9), BufferOptions.Displacement)).Paint(null, target);
+        Assert.Equal(123, target.Canvas.GetCellAt(2, 2).Elevation);
+    }
+
+    static float Occlusion(params (int X, int Height)[] cells)
+    {
+        // An 8 by 8 flat grid, sampled at column 0 of row 3, with the given cells raised along that row.
+        SignedIntRaster heights = SignedIntRaster.Create(8, 8);
+        foreach (var cell in cells)
+            heights.Samples[heights.Offset(cell.X, 3)] = cell.Height;
+        return new OcclusionMap(heights, 1, 0).SampleOcclusion(0, 3);
+    }
+
+    [Fact]
+    public void OcclusionMap_ATallerCellBehindALowOneStillShadesTheSample()
+    {
+        Assert.Equal(1f, Occlusion());
+        Assert.True(Occlusion((1, 1)) < 1f);
+        // Seen past the low cell, the one four cells away is steeper (36 / 16 over 1 / 1).
+        Assert.True(Occlusion((1, 1), (4, 6)) < Occlusion((1, 1)));
     }
 
     [Fact]

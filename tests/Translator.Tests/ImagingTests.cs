@@ -436,6 +436,33 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void SampleBuffer_TransposeMovesTheLastRowOfTheRectangleToo()
+    {
+        ColorBuffer image = ColorBuffer.Create(3, 3);
+        for (int i = 0; i < 9; i++)
+            image.SetPixel(i % 3, i / 3, i + 1);
+        // 3 by 2 becomes 2 by 3: pixel (2, 1) lands at (1, 2).
+        image.Paint(0, 0, 3, 2, ErrorCode.Transpose);
+        Assert.Equal((4L, 3L, 2L, 6L), (image.GetPixel(1, 0), image.GetPixel(0, 2), image.GetPixel(0, 1), image.GetPixel(1, 2)));
+        // A single row becomes a single column.
+        ColorBuffer row = ColorBuffer.Create(3, 3);
+        for (int i = 0; i < 3; i++)
+            row.SetPixel(i, 0, i + 1);
+        row.Paint(0, 0, 3, 1, ErrorCode.Transpose);
+        Assert.Equal((1L, 2L, 3L), (row.GetPixel(0, 0), row.GetPixel(0, 1), row.GetPixel(0, 2)));
+    }
+
+    [Fact]
+    public void ColorBuffer_SetFlagsKeepsTheGreyBit()
+    {
+        // PyramidLayerBase sets a grey format (Depth) on the buffer before Scan, which writes the
+        // planes that Format names (Scan itself is licence-gated).
+        ColorBuffer image = ColorBuffer.Create(2, 1);
+        image.SetFlags(RenderFlags2.Gray | RenderFlags2.Alpha);
+        Assert.Equal(RenderFlags2.Gray | RenderFlags2.Alpha, image.Format);
+    }
+
+    [Fact]
     public void PackedColor_HsvRoundTripAndSourceOverBlend()
     {
         long orange = PackedColor.FromChannels(60000, 30000, 6000);
@@ -625,6 +652,17 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void RawImage_ACropBelowTheFirstRowSkipsItsPaddingOnce()
+    {
+        // The rows of RawImage_ReadsInterleavedSamplesAfterTheOffsetWithAStride; the crop passes over row 0.
+        sbyte[] bytes = (sbyte[])(System.Array)new byte[] { 9, 9, 9, 9, 255, 0, 0, 0, 0, 255, 7, 7, 0, 255, 0, 10, 20, 30, 7, 7 };
+        ColorBuffer image = ColorBuffer.FromSource(ImageSource.Raw(DataSource.FromBytes(bytes), 2, 2, cil.Bgr8, 4, 8).CreateRect(0, 1, 2, 1));
+        Assert.Equal((2, 1), (image.Width4, image.Height4));
+        Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(0, 0)));
+        Assert.Equal(30 * 257, PackedColor.GetRed16(image.GetPixel(1, 0)), 2.0);
+    }
+
+    [Fact]
     public void ImageOperations_InvertChannelsAndPad()
     {
         IUnitValue image = ImageSource.Constant(2, 2, PackedColor.FromChannels(10000, 20000, 65535));
@@ -713,6 +751,14 @@ public class ImageReaderTests
         Assert.Equal(d * d, ScalarNodeBase.Create(b0: 0, a0: 1).Evaluate(0.3, 1.7, 2.2), 9);
         Assert.Equal(d + 0.1, cellular.Lerp(d + 0.1, 9.0).Evaluate(0.3, 1.7, 2.2));
         Assert.Equal(d / 2, cellular.Lerp(-9.0, d / 2).Evaluate(0.3, 1.7, 2.2));
+    }
+
+    [Fact]
+    public void CellularNoise_NodesWithOtherCoefficientsAreNotEqual()
+    {
+        Assert.True(ScalarNodeBase.Create(b0: 2, c: 1).Equals((IValueMarker)ScalarNodeBase.Create(b0: 2, c: 1)));
+        Assert.False(ScalarNodeBase.Create(b0: 2, c: 1).Equals((IValueMarker)ScalarNodeBase.Create(b0: 2, c: 3)));
+        Assert.False(ScalarNodeBase.Create().Equals((IValueMarker)ScalarNodeBase.Create(b0: 0, a0: 1)));
     }
 
     [Fact]

@@ -21,6 +21,13 @@ public class PyramidTests
     }
 
     [Fact]
+    public void ConstantPyramid_AnOpaqueAndAClearColourAverageToPartialAlpha()
+    {
+        PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTileRange(PackedColor.FromChannels(60000, 0, 0), 0L);
+        Assert.Equal(Fit.Alpha, pyramid.Surface);
+    }
+
+    [Fact]
     public void MemoryPyramid_EmptyTilesKeepIndexEntriesWithoutData()
     {
         PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid();
@@ -180,6 +187,37 @@ public class PyramidTests
         Assert.Equal(Result.Empty, view.Render(new PatchKey(Orientation.PosZ, 1, 0, 1), tile));
         Assert.Equal(new PatchKey(Orientation.PosZ, 1, 0, 1), Assert.Single(seen));
         Assert.Equal(red, pixel);
+    }
+
+    private sealed class Tally : IProgress
+    {
+        public long Total, Done;
+        public void AddTotal(long size) => Total += size;
+        public void AddDone(long size) => Done += size;
+        public void ReportError(ErrorInfo error) => throw new InvalidOperationException(error.ToString());
+    }
+
+    [Fact]
+    public void CreateMosaic_CopiesTheGivenKeysOnlyOrElseTheWholePyramidAndFinishesItsProgress()
+    {
+        PyramidSourceData source = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(PackedColor.FromChannels(50000, 0, 0));
+        var seen = new System.Collections.Generic.List<PatchKey>();
+        PyramidSourceData view = (PyramidSourceData)source.CreateView((key, result, region, state) =>
+        {
+            seen.Add(key);
+            return Result.Empty;
+        });
+        var keys = new ArrayList<PatchKey>(1);
+        keys.Add(new PatchKey(Orientation.PosZ, 0, 0, 0));
+        var tally = new Tally();
+        ((Operation)view.CreateMosaic(null, 0, keys)).Execute(tally);
+        Assert.Equal(new PatchKey(Orientation.PosZ, 0, 0, 0), Assert.Single(seen));
+        Assert.Equal(tally.Total, tally.Done);
+        // Without keys: the six roots and their four children each.
+        seen.Clear();
+        tally = new Tally();
+        ((Operation)view.CreateMosaic()).Execute(tally);
+        Assert.Equal((30, 30L, 30L), (seen.Count, tally.Total, tally.Done));
     }
 
     [Fact]

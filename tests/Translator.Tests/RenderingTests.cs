@@ -82,6 +82,16 @@ public class RenderingTests
     }
 
     [Fact]
+    public void DrawCall_ACallEqualThroughItsMaterialsTransparencyHashesTheSame()
+    {
+        // A half-transparent material adds Transparent to the flags, so the two calls are equal.
+        Material glass = Material.FromPackedColor(PackedColor.FromFloats(1f, 1f, 1f, 0.5f));
+        DrawCall plain = new DrawCall(null, PrimitiveRange.Lines(0, 4), glass), marked = new DrawCall(null, PrimitiveRange.Lines(0, 4), glass, ViewFlags.FrontFaces | ViewFlags.Transparent);
+        Assert.True(plain.Equals(marked));
+        Assert.Equal(plain.GetHashCode(), marked.GetHashCode());
+    }
+
+    [Fact]
     public void CameraState_OrientsOrthonormallyAndRejectsDegenerateTargets()
     {
         CameraState2 camera = new CameraState2();

@@ -111,6 +111,18 @@ public class RuntimeTests
     }
 
     [Fact]
+    public void RemoveWhereReportsOnlyActualRemovals()
+    {
+        var list = new ArrayList<int>(12);
+        list.Add(1);
+        list.Add(2);
+        list.Add(3);
+        Assert.False(list.RemoveWhere(x => x > 5));
+        Assert.True(list.RemoveWhere(x => x == 2));
+        Assert.Equal(new[] { 1, 3 }, list.ToArray());
+    }
+
+    [Fact]
     public void PoolsReuseReturnedObjects()
     {
         var pool = new ObjectPool<object>("test", ObjectFactory<object>.CreateFromDelegate(() => new object()), 1);
@@ -335,6 +347,15 @@ public class RuntimeTests
         Assert.Equal(Interval.Between(2, double.MaxValue), latency.GetExponent((Orientation2)1));
     }
 
+    // A child of Root leaves Root without a parent.
+    [Fact]
+    public void DimensionUnderRootKeepsRootParentless()
+    {
+        var child = new Dimension("Rooted", Unit.Second, 0, Dimension.Root);
+        Assert.Same(Dimension.Root, child.Parent);
+        Assert.Null(Dimension.Root.Parent);
+    }
+
     [Fact]
     public void CompositeReportsReadyOnlyWhenNoChildWasAdded()
     {
@@ -349,6 +370,15 @@ public class RuntimeTests
         Assert.Equal(1, root.ReadCount());
         root.RemoveChild(child);
         Assert.False(StateExtensions.IsStarted(child));
+    }
+
+    // Locking the children of a new composite, before any ReadCount, has nothing to lock.
+    [Fact]
+    public void CompositeLocksBeforeFirstReadCount()
+    {
+        var root = new IndexComposite();
+        root.AcquireLock();
+        root.ReleaseLock();
     }
 
     [Fact]

@@ -16,4 +16,18 @@ public class ShaderTests
 
         Assert.Equal("Bad declaration name: Demo.Model.Color", error.Message);
     }
+
+    [Fact]
+    public void DoWhile_EndsItsConditionWithASemicolon()
+    {
+        var writer = new GlslShaderWriter();
+        var buffer = new MemoryTextStream(1024L);
+        var code = new CodeWriter(buffer, 100, "  ", FormatOptions.None);
+        typeof(ShaderCodeWriter).GetField("Writer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(writer, code);
+
+        writer.Visit(CxStatements.DoWhile(CxModel.Body(CxStatements.Do(CxModel.Ref("step"))), CxModel.Ref("more")), null);
+        code.Flush();
+
+        Assert.EndsWith("while (more);", buffer.ToString().TrimEnd());
+    }
 }

@@ -41,6 +41,22 @@ public class ShapesTests
         }
     }
 
+    [Fact]
+    public void ReadShapes_GeoJson_FeaturesWithOtherPropertiesAreReadApart()
+    {
+        byte[] json = System.Text.Encoding.UTF8.GetBytes("{\"type\":\"FeatureCollection\",\"features\":[" +
+            "{\"type\":\"Feature\",\"properties\":{\"name\":\"a\"},\"geometry\":{\"type\":\"Point\",\"coordinates\":[1,2]}}," +
+            "{\"type\":\"Feature\",\"properties\":{\"name\":\"b\"},\"geometry\":{\"type\":\"Point\",\"coordinates\":[10,5]}}]}");
+        using (IRouteSession session = ShapeFormat2.JsonFormat.ReadShapes(DataSource.FromBytes((sbyte[])(System.Array)json)))
+        {
+            // The second feature's own properties end the run of the first.
+            Point2 first = session.GetShape().GetBounds().Center;
+            Assert.Equal((1.0, 2.0), (first.X, first.Y));
+            Point2 second = session.GetShape().GetBounds().Center;
+            Assert.Equal((10.0, 5.0), (second.X, second.Y));
+        }
+    }
+
     /// <summary>A shapefile header (100 bytes), for point records by default; lengths are in 16-bit words.</summary>
     private static void Header(BinaryWriter w, int words, int type = 1)
     {
@@ -229,6 +245,48 @@ public class ShapesTests
             IElementNode2 model = new LasReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
             Assert.Equal(1, model.Flags);
             Assert.Equal(2, model.GetPart(0).Geometry.ComponentSize);
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void LasReader_ReadsTheLargePointCountOfFormat6()
+    {
+        DirectoryInfo dir = Directory.CreateTempSubdirectory();
+        try
+        {
+            // A LAS 1.4 header (375 bytes): formats 6 to 10 leave the legacy count at 107 zero and
+            // give the count as 64 bits at 247.
+            string file = Path.Combine(dir.FullName, "a.las");
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("LASF"));
+                w.Write(new byte[92]);
+                w.Write(375u);
+                w.Write(0);
+                w.Write((byte)6);
+                w.Write((short)30);
+                w.Write(0);
+                w.Write(new byte[20]);
+                foreach (double v in new[] { 0.01, 0.01, 0.01, 100.0, 200.0, 0.0 })
+                    w.Write(v);
+                w.Write(new byte[68]);
+                w.Write(2L);
+                w.Write(new byte[375 - 255]);
+                foreach (var (x, y, z) in new[] { (100, 200, 300), (-100, 0, 50) })
+                {
+                    w.Write(x); w.Write(y); w.Write(z);
+                    w.Write((short)0); w.Write((short)0); w.Write((byte)2);
+                    w.Write(new byte[13]);
+                }
+            }
+            var reader = new LasReader(DataSource.FromPath(FilePath.Parse(file)));
+            reader.GetRoot();
+            Assert.Equal(99.0, reader.Bounds.MinX, 6);
+            Assert.Equal(101.0, reader.Bounds.MaxX, 6);
         }
         finally
         {
@@ -461,6 +519,18 @@ public class ShapesTests
         {
             dir.Delete(true);
         }
+    }
+
+    [Fact]
+    public void CubeShape_FacesAreItsChildrenAndExcludingFromAnEmptyFaceLeavesItEmpty()
+    {
+        var cube = (CubeShape)Cube();
+        Assert.Equal(2, cube.ChildCount2);
+        Assert.Equal(1, cube.ModeIndex(Orientation.PositiveZ));
+        Assert.Equal(3.0, cube.ChildAt(0).Offset(10, 5), 6);
+        var faces = new IVectorShape[6];
+        faces[(int)Orientation.PositiveX] = ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10));
+        Assert.Null(cube.Exclude(new CubeShape(null, 0, null, null, faces)).WithMode(Orientation.PositiveX));
     }
 
     [Fact]

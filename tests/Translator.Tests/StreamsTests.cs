@@ -86,6 +86,25 @@ public class StreamsTests
         Assert.Equal(0x0A0B, buffer.ReadShort(ByteOrder.LittleEndian));
     }
 
+    // A native buffer made before any other buffer still swaps for the non-native order.
+    [Fact]
+    public void NativeByteBufferWritesBigEndianAfterOrderReset()
+    {
+        byte[] memory = new byte[4];
+        System.Runtime.InteropServices.GCHandle pin = System.Runtime.InteropServices.GCHandle.Alloc(memory, System.Runtime.InteropServices.GCHandleType.Pinned);
+        try
+        {
+            ByteBuffer.ResetNativeByteOrder();
+            ByteBuffer buffer = ByteBuffer.AllocateNative(4, pin.AddrOfPinnedObject());
+            buffer.WriteInt(0x01020304, ByteOrder.BigEndian);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, memory);
+        }
+        finally
+        {
+            pin.Free();
+        }
+    }
+
     [Fact]
     public void Base85RoundTripsBytes()
     {
@@ -318,6 +337,15 @@ public class StreamsTests
         MemoryDataStream plain = MemoryDataStream.FromBytes(S(0xEF, 0x41));
         Assert.Equal("\u00efA", plain.DetectEncoding(SingleByteEncoding.Windows1252).ReadToEnd());
     }
+
+    // Too short for a byte-order mark, the stream falls back to the given encoding.
+    [Fact]
+    public void ByteOrderMarkDetectionFallsBackOnShortStreams()
+    {
+        Assert.Equal("", MemoryDataStream.FromBytes(S()).DetectEncoding(SingleByteEncoding.Windows1252).ReadToEnd());
+        Assert.Equal("\u00ef", MemoryDataStream.FromBytes(S(0xEF)).DetectEncoding(SingleByteEncoding.Windows1252).ReadToEnd());
+        Assert.Equal("\u00fe", MemoryDataStream.FromBytes(S(0xFE)).DetectEncoding(SingleByteEncoding.Windows1252).ReadToEnd());
+    }
     [Fact]
     public void DatasetFileCacheReopensByStampAndRejectsBadHeader()
     {
@@ -453,10 +481,16 @@ public class StreamsTests
     private sealed class PageLog : IBitWriter
     {
         public readonly System.Collections.Generic.List<string> Calls = new System.Collections.Generic.List<string>();
+        public bool FailStores;
         public void DetachPage(int page, bool flush) { }
         public void LoadPage(int page, int slot, long offset, int length) => Calls.Add("load " + offset);
         public bool CanReleasePage(int page, bool force) => true;
-        public void StorePage(int page, int slot, long offset, bool release) => Calls.Add("store " + offset);
+        public void StorePage(int page, int slot, long offset, bool release)
+        {
+            if (FailStores)
+                throw new IOException("disk full");
+            Calls.Add("store " + offset);
+        }
     }
 
     [Fact]
@@ -475,6 +509,22 @@ public class StreamsTests
         cache.AcquirePage(source, 30);
         cache.ExitLock();
         Assert.Equal(new[] { "load 10", "load 20", "store 20", "load 30" }, log.Calls);
+    }
+
+    // A failed write-back is still reported when the load into the same slot succeeds.
+    [Fact]
+    public void DataCacheReportsFailedWriteBackBeforeSuccessfulLoad()
+    {
+        var cache = new NodeArray(2);
+        var log = new PageLog { FailStores = true };
+        cache.EnterLock();
+        int source = cache.RegisterSource(log);
+        int first = cache.AcquirePage(source, 10);
+        cache.SetReady(cache.AcquirePage(source, 20));
+        Assert.Equal(first, cache.AcquirePage(source, 10));
+        Assert.Throws<ArchiveIoException>(() => cache.AcquirePage(source, 30));
+        cache.ExitLock();
+        Assert.Equal(new[] { "load 10", "load 20", "load 30" }, log.Calls);
     }
 
     [Fact]

@@ -226,4 +226,18 @@ public class TerrainMeshTests
         Assert.Equal(2, buffer.Vertices.UsedCount);
         Assert.Equal(-1, children[root]);
     }
+
+    private sealed class DisabledPlants : PlantSettings
+    {
+        public override bool IsEnabled => false;
+    }
+
+    [Fact]
+    public void SectorPlanter_DisabledSettingsWithoutSlopeDataPlantNothing()
+    {
+        // No slope attribute is attached, so a disabled configuration must reject cells without reading slopes.
+        var planter = new SectorPlanter();
+        planter.Configure(new DisabledPlants());
+        Assert.Null(Record.Exception(() => planter.Select(0)));
+    }
 }

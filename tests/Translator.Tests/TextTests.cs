@@ -87,6 +87,8 @@ public class TextTests
         Assert.Equal(5e-324, DoubleFormatter.ParseDouble("5e-324"));
         Assert.True(double.IsNaN(DoubleFormatter.ParseDouble("")));
         Assert.True(double.IsNaN(DoubleFormatter.ParseDouble("1e")));
+        Assert.True(double.IsNaN(DoubleFormatter.ParseDouble("1e5x")));
+        Assert.Equal(double.PositiveInfinity, DoubleFormatter.ParseDouble("1e400"));
     }
 
     [Fact]
@@ -125,6 +127,10 @@ public class TextTests
         Assert.Equal(new[] { "a", "b\"c", "d" }, splitter.SplitArguments());
         Assert.Equal(new[] { "e" }, splitter.SplitArguments());
         Assert.Null(splitter.SplitArguments());
+        // A comment character inside the first field is text.
+        using var inner = new CommandLineSplitter(FilePath.Empty, new StringReader("a#b,c\nd"));
+        Assert.Equal(new[] { "a#b", "c" }, inner.SplitArguments());
+        Assert.Equal(new[] { "d" }, inner.SplitArguments());
     }
 
     [Fact]
@@ -133,6 +139,10 @@ public class TextTests
         var label = Label.Compile("{0} file{0?s|}");
         Assert.Equal("1 file", label.Session.SetArgument(0, 1L).Render());
         Assert.Equal("3 files", label.Session.SetArgument(0, 3L).Render());
+        // A session renders again after an argument changes.
+        var session = label.Session;
+        Assert.Equal("1 file", session.SetArgument(0, 1L).Render());
+        Assert.Equal("2 files", session.SetArgument(0, 2L).Render());
         // Choice counts are clamped to the alternatives; '#' is the count, "\\|" a literal bar, "{{" a brace.
         var choice = Label.Compile("{{{0>a\\|b|one|# many}");
         Assert.Equal("{a|b", choice.Session.SetArgument(0, -1L).Render());

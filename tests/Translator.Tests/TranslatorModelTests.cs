@@ -140,6 +140,9 @@ public class TranslatorModelTests
         Assert.Equal("return (1 + 2) * 3;", new ReturnStatement(new BinaryExpression(sum, Level.Multiply, Int(3))).ToSourceCode().Trim());
         Assert.Equal("return 3 * 1 + 2;", new ReturnStatement(new BinaryExpression(new BinaryExpression(Int(3), Level.Multiply, Int(1)), Level.Add, Int(2))).ToSourceCode().Trim());
         Assert.Equal("return;", new ReturnStatement().ToSourceCode().Trim());
+        var nested = new ConditionalExpression(new ConditionalExpression(Int(1), Int(2), Int(3)), Int(4), Int(5));
+        Assert.Equal("return (1 ? 2 : 3) ? 4 : 5;", new ReturnStatement(nested).ToSourceCode().Trim());
+        Assert.Equal("return 1 ? 2 : 3 ? 4 : 5;", new ReturnStatement(new ConditionalExpression(Int(1), Int(2), new ConditionalExpression(Int(3), Int(4), Int(5)))).ToSourceCode().Trim());
     }
 
     [Fact]
