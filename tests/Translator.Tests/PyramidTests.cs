@@ -21,6 +21,13 @@ public class PyramidTests
     }
 
     [Fact]
+    public void ConstantPyramid_AnOpaqueAndAClearColourAverageToPartialAlpha()
+    {
+        PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTileRange(PackedColor.FromChannels(60000, 0, 0), 0L);
+        Assert.Equal(Fit.Alpha, pyramid.Surface);
+    }
+
+    [Fact]
     public void MemoryPyramid_EmptyTilesKeepIndexEntriesWithoutData()
     {
         PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid();
@@ -180,6 +187,37 @@ public class PyramidTests
         Assert.Equal(Result.Empty, view.Render(new PatchKey(Orientation.PosZ, 1, 0, 1), tile));
         Assert.Equal(new PatchKey(Orientation.PosZ, 1, 0, 1), Assert.Single(seen));
         Assert.Equal(red, pixel);
+    }
+
+    private sealed class Tally : IProgress
+    {
+        public long Total, Done;
+        public void AddTotal(long size) => Total += size;
+        public void AddDone(long size) => Done += size;
+        public void ReportError(ErrorInfo error) => throw new InvalidOperationException(error.ToString());
+    }
+
+    [Fact]
+    public void CreateMosaic_CopiesTheGivenKeysOnlyOrElseTheWholePyramidAndFinishesItsProgress()
+    {
+        PyramidSourceData source = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(PackedColor.FromChannels(50000, 0, 0));
+        var seen = new System.Collections.Generic.List<PatchKey>();
+        PyramidSourceData view = (PyramidSourceData)source.CreateView((key, result, region, state) =>
+        {
+            seen.Add(key);
+            return Result.Empty;
+        });
+        var keys = new ArrayList<PatchKey>(1);
+        keys.Add(new PatchKey(Orientation.PosZ, 0, 0, 0));
+        var tally = new Tally();
+        ((Operation)view.CreateMosaic(null, 0, keys)).Execute(tally);
+        Assert.Equal(new PatchKey(Orientation.PosZ, 0, 0, 0), Assert.Single(seen));
+        Assert.Equal(tally.Total, tally.Done);
+        // Without keys: the six roots and their four children each.
+        seen.Clear();
+        tally = new Tally();
+        ((Operation)view.CreateMosaic()).Execute(tally);
+        Assert.Equal((30, 30L, 30L), (seen.Count, tally.Total, tally.Done));
     }
 
     [Fact]
@@ -387,11 +425,11 @@ public class PyramidTests
     {
         PyramidSourceData pyramid = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid();
         ColorBuffer tile = ColorBuffer.Create(256, 256);
-        tile.FillRect(0, 0, 256, 256, PackedColor.FromChannels(9, 9, 9));
+        tile.FillRect(0, 0, 256, 256, 0L);
         pyramid.WriteTile(new PatchKey(Orientation.NegZ, 1, 1, 0), tile);
         PyramidSourceData shifted = pyramid.ReprojectTo(Point.Of(0, 1));
         Assert.Equal((2, 512), (shifted.Height, shifted.Width));
-        Assert.Equal(Result.Ok, shifted.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
+        Assert.Equal(Result.Empty, shifted.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
         Assert.Equal(Result.Missing, shifted.Render(new PatchKey(Orientation.NegZ, 2, 2, 0), tile));
         // The same shift again is the same pyramid; a value range over all levels keeps the shift.
         Assert.Same(shifted, shifted.ReprojectTo(Point.Of(0, 1)));
