@@ -26,10 +26,10 @@ internal sealed class SinusoidalProjection : RasterProjectionBase
         {
             yaw += 6.283185307179586;
         }
-        // Y times pitchScale runs from 0 to 2, so the cosine argument spans pi to minus pi and
+        // Y times pitchScale runs from 0 to 2, so the tanh argument spans pi to minus pi and
         // asin of it gives pitch.
         return CubemapMath.SphericalToCubeVector(yaw,
-            MathUtil.Asin(MathUtil.Cos((1d - y*pitchScale)*3.141592653589793)), TargetGrid.Extent);
+            MathUtil.Asin(System.Math.Tanh((1d - y*pitchScale)*3.141592653589793)), TargetGrid.Extent);
     }
 
     internal SinusoidalProjection(ITransformSource transforms, RasterGridPosition source,
