@@ -663,6 +663,8 @@ internal sealed class SourceBase :
     /// </summary>
     internal static void Swap(int[] mapping, int first, int second)
     {
+        first = ToSlot(first);
+        second = ToSlot(second);
         int[] copy;
         ArrayUtil.Copy(mapping, 0, copy = new int[257], 0, mapping.Length);
         for (int i = 0; i < copy.Length; i++) {
@@ -689,7 +691,8 @@ internal sealed class SourceBase :
         IIndexedList<int> cycle = new ArrayList<int>(12);
         cycle.Add(start);
         int current = start;
-        while (this.mapping[current] != current && this.mapping[current] != start) {
+        int steps = 0;
+        while (this.mapping[current] != current && this.mapping[current] != start && ++steps < this.mapping.Length) {
             current = this.mapping[current];
             cycle.Add(current);
         }
