@@ -61,6 +61,7 @@ internal abstract class SpatialTreeBase<TItem, TBounds, TPoint, TSource, TAggreg
 
         Items = null;
         ItemNext = null;
+        ItemCapacity = 0;
         ItemCount = 0;
         FirstFreeItem = -1;
         EnsureCapacity(itemCount);
@@ -199,6 +200,7 @@ internal abstract class SpatialTreeBase<TItem, TBounds, TPoint, TSource, TAggreg
         {
             int slot = AllocateItem();
             Items[slot] = item;
+            SetItemFlag(slot, flag);
             ItemNext[slot] = NodeStraddlers[node];
             NodeStraddlers[node] = slot;
             NodeBounds[node] = aggregator.Add(NodeBounds[node], source.Convert(item));
