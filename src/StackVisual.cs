@@ -17,8 +17,8 @@ internal sealed class StackVisual : VisualElement
     {
         get
         {
-            // Animated only when both children animate.
-            return this.first.Animates && this.second.Animates;
+            // Animated when either child animates.
+            return this.first.Animates || this.second.Animates;
         }
     }
 
