@@ -324,6 +324,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 		// Breadth-first search over owner types then base types; the first matching overridable
 		// member of the same name wins.
 		List<TypeSymbol2> pending = new List<TypeSymbol2>(owner.Properties);
+		HashSet<TypeSymbol2> visited = new HashSet<TypeSymbol2>(pending);
 		do
 		{
 			TypeSymbol2[] types = pending.ToArray();
@@ -340,9 +341,9 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 				foreach (object baseType in type.BaseTypes)
 				{
 					DeclarationBase declaration = ((TypeReference)baseType).Reference.OptionalItem;
-					// Already-pending base types are skipped, so a type reached twice in one round
-					// is queued once.
-					if (declaration != null && !pending.Contains((TypeSymbol2)declaration))
+					// Already-seen base types are skipped, so each type is queued at most once
+					// across all rounds.
+					if (declaration != null && visited.Add((TypeSymbol2)declaration))
 					{
 						pending.Add((TypeSymbol2)declaration);
 					}
