@@ -263,7 +263,7 @@ internal static partial class SymbolLookup
                         // A positive result means the current best is more specific, so this
                         // candidate is dropped. Zero means the new candidate replaces the best, so
                         // among equally good overloads the later one wins.
-                        int comparison = CompareParameters (candidate.Parameters, overloads.Members.GetAt (best).Parameters);
+                        int comparison = CompareParameters (overloads.Members.GetAt (best).Parameters, candidate.Parameters);
 
                         if (comparison < 0)
                         {
@@ -326,7 +326,7 @@ internal static partial class SymbolLookup
                 {
                     if (best >= 0)
                     {
-                        int comparison = CompareParameters (method.Parameters, methods.GetAt (best).Parameters);
+                        int comparison = CompareParameters (methods.GetAt (best).Parameters, method.Parameters);
 
                         if (comparison < 0)
                         {
