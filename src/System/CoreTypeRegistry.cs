@@ -1012,7 +1012,7 @@ namespace System
   /// </summary>
   internal void Register(DeclarationBase declaration)
   {
-    ((declaration).IsPartial ? staticMembersSlot : instanceMembersSlot).Reset(null);
+    if ((declaration).IsPartial) staticMembersSlot.Reset(null); else instanceMembersSlot.Reset(null);
     Context key = (declaration).FullName.ToKey();
     byName[key] = declaration;
   }
