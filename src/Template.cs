@@ -77,6 +77,7 @@ public BlockTemplate(DocCommentParser txt)
     placeholderPrefix = "$#$";
     frames = new Deque<BlockFrame>(12);
     output = new TextBuilder2();
+    Reset();
 }
 
 /// <summary>
@@ -104,7 +105,7 @@ public void Emit()
 public void Reset()
 {
     // Markers changed after construction take effect only when Reset copies them. Until then the
-    // active markers are null.
+    // previously copied markers stay active.
     activeBegin = beginPrefix;
     activeEnd = endPrefix;
     activePlaceholder = placeholderPrefix;
