@@ -391,6 +391,7 @@ internal sealed class TerrainMaterial : GraphicsObject2
         DisplacementMap = null;
         DisplacementNormalMap = null;
         ColorTextures.Release();
+        NormalTextures.Release();
         Slots.Release();
     }
 
