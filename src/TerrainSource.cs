@@ -36,7 +36,7 @@ sealed class TerrainSource : DisposableBase, IDescribable
 
     protected override void ReleaseResources()
     {
-        if (canvas != null) { canvas.Dispose(); canvas = null; }
+        canvas = null;
         sink = null;
         model = null;
         offset = null;
