@@ -326,7 +326,7 @@ internal sealed partial class TerrainView
                     this.effect.SetPass(5);
                     // The GPU path draws through the uploader's binding and buffer; the CPU path
                     // uses the plain binding with no buffer.
-                    device.Bind(this.tileSearch.UseGpu ? this.uploadBinding : this.binding, -1, 0);
+                    device.Bind(this.tileSearch.UseGpu && this.uploadBinding != null ? this.uploadBinding : this.binding, -1, 0);
                     state.Buffer = this.uploader == null ? null : this.uploader.PrimaryBuffer;
                     cascade.Output.WriteBatch(this.tileSearch, state, null, 0);
                     state.Buffer = null;
@@ -376,7 +376,7 @@ internal sealed partial class TerrainView
 
         device.SetViewport(this.viewRect);
         device.SetScissor(this.viewRect);
-        device.Bind(this.tileSearch.UseGpu ? this.uploadBinding : this.binding, -1, 0);
+        device.Bind(this.tileSearch.UseGpu && this.uploadBinding != null ? this.uploadBinding : this.binding, -1, 0);
         state.Buffer = this.uploader == null ? null : this.uploader.PrimaryBuffer;
 
         this.LoadCamera(this.technique.Camera, frozen);
