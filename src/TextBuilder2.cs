@@ -139,12 +139,12 @@ public TextBuilder2 Append(long value, NumberStyle format=0)
     default:
         if(zoom == 0)
         {
-            EnsureCapacity(20);
+            EnsureCapacity(MathUtil.lxh(20, lead+1));
             AppendDecimal(value, lead);
         }
         else
         {
-            EnsureCapacity(26);
+            EnsureCapacity(MathUtil.lxh(26, lead+2));
             AppendScaled(value, lead, zoom);
         }
         break;
