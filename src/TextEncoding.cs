@@ -9,7 +9,7 @@ internal abstract class TextEncoding {
     public abstract int GetCharByteCount( char character );
 
     /// <summary>
-    /// Keeps only digits and lowercase ASCII letters, then matches the result. For example, "utf-8"
+    /// Lowercases ASCII letters and keeps only digits and letters, then matches the result. For example, "utf-8"
     /// and "utf_8" both give "utf8". Unknown names and null return fallback.
     /// </summary>
     [Factory]
@@ -22,6 +22,10 @@ internal abstract class TextEncoding {
         for (int index = 0; index < name.Length; index++)
         {
             char character = name[ index];
+            if (character >= 'A' && character <= 'Z')
+            {
+                character = (char)(character + ('a' - 'A'));
+            }
             if ((character >= '0' && character <= '9') || (character >= 'a' && character <= 'z'))
             {
                 builder.Append(character, 1);
