@@ -40,14 +40,14 @@ internal sealed partial class TextNode : ContentNode, ISpacingSource, InlineNode
 	public int WordCount { get {return words.Length;} }
 
 	public TextNode(): base(Descriptor)
-		{text = "";}
+		{Text = "";}
 
 	public override void Accept(IContentVisitor visitor, object state)
 		{if(visitor!=null) visitor.VisitText(this, state);}
 
 	public override ISerializable Read(int version, BinaryStream2 stream)
 	{
-		text = stream.ReadString();
+		Text = stream.ReadString();
 		style = (EmphasisKind)stream.ReadUInt8();
 		flags = (BlockKind)stream.ReadUInt8();
 		return this;
