@@ -4,7 +4,7 @@ internal sealed partial class TextVisual : VisualElement, INamedNode, IVisitable
     {
         get
         {
-            return this.font.Source;
+            return this.font?.Source;
         }
         set
         {
