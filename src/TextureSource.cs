@@ -20,7 +20,7 @@ internal abstract class TextureSource : IScopeNode, IStyleRef, IComparableKey, I
   /// <summary>The texture descriptor.</summary>
   public static readonly IScopeNode                   GradientPattern  = new GradientTexture();
   /// <summary>The texture descriptor.</summary>
-  public static readonly IScopeNode                   MagentaOpaque    = new ColorTexture(unchecked((long)0xFFFF000037420000L), true);
+  public static readonly IScopeNode                   MagentaOpaque    = new ColorTexture(unchecked((long)0xFFFF0000FFFF0000L), true);
   /// <summary>The texture descriptor.</summary>
   public static readonly IScopeNode                   ErrorPattern     = new ErrorTexture();
   /// <summary>The texture descriptor.</summary>
