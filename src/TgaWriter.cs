@@ -46,7 +46,7 @@ internal sealed class TgaWriter : ImageWriterBase
 			stream.WriteByte((sbyte)(hasAlpha ? 32 : 24));
 			// Descriptor bit 5 marks the origin at the top, so rows go out in the order they are
 			// read.
-			stream.WriteByte(32);
+			stream.WriteByte((sbyte)(hasAlpha ? 32 | 8 : 32));
 
 			AudioChunk source = AudioChunk.Create(image);
 			while (!image.IsValid)
