@@ -44,9 +44,9 @@ internal sealed class TileLayer2 : HttpTilePyramid
 		}
 		else
 		{
-			// Level names are the decimal level index. TiledFromLevelOne keeps one name per level
-			// because it serves a synthetic level 0; other tiled modes use one fewer.
-			levelNames = new string[mode == Priority2.TiledFromLevelOne ? LevelCount : LevelCount - 1];
+			// Level names are the decimal level index. Plain tiled mode keeps one name per level;
+			// TiledFromLevelOne uses one fewer because it serves a synthetic level 0.
+			levelNames = new string[mode == Priority2.TiledFromLevelOne ? LevelCount - 1 : LevelCount];
 			for (int i = 0; i < levelNames.Length; i++)
 				levelNames[i] = TextBuilder.FormatDouble(i, NumberStyle.None);
 			// Non-bounding-box modes never read the corners or the bounds, so they stay empty or
@@ -168,8 +168,8 @@ internal sealed class TileLayer2 : HttpTilePyramid
 			session.SetArgument(4, tile.MaxY, NumberStyle.RoundTrip);
 			return session.Render();
 		}
-		// Levels outside levelNames get no URL, and this covers the top level that tiled modes do
-		// not name.
+		// Levels outside levelNames get no URL, and this covers the top level that TiledFromLevelOne
+		// does not name.
 		if (level < 0 || level >= levelNames.Length)
 			return null;
 		session.SetArgument(0, levelNames[level], null);
