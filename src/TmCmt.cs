@@ -118,7 +118,8 @@ sealed class RenderTarget
             this.scale = value;
             // Scale feeds the normal and edge calculations, so both must be recomputed after a
             // change.
-            this.Invalidate(BufferOptions.Elevation);
+            this.normalsDirty = true;
+            this.edgesDirty = true;
         }
     }
     /// <summary>Width of the value.</summary>
@@ -173,13 +174,11 @@ sealed class RenderTarget
     private RenderTarget(RenderTarget source, BufferOptions flags, BufferOptions extra)
     {
         this.coord = CubeCoord.Invalid;
-        // Normals and edges depend only on elevation, so the cache is shared with the source only
-        // when elevation is copied; otherwise it is rebuilt lazily.
+        // Normals and edges depend only on elevation; each target keeps its own cache, which is
+        // built lazily.
         if ((flags & BufferOptions.Elevation) != 0)
         {
-            this.normals = source.normals;
             this.normalsDirty = source.normalsDirty;
-            this.edges = source.edges;
             this.edgesDirty = source.edgesDirty;
         }
         else
@@ -212,6 +211,8 @@ sealed class RenderTargetFactory: ObjectFactory<RenderTarget>
         target.Canvas.Scale = 1.0;
         target.Canvas.CurveMap = VerticalRange.Full;
         target.Scale = 1;
+        target.Map = null;
+        target.Filter = null;
         // Invalidating every layer forces normals and edges to be recomputed from the new pixel
         // data.
         target.Invalidate(BufferOptions.All);
