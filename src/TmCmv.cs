@@ -368,7 +368,7 @@ sealed class PixelSchema:
         this.ContourSchema = ClassType.NewBuilder("Tinman.Pixel.Contour", TerrainCacheConfig.Instance).Define(this.baseSchema)
             .Define("source", this.baseSchema, "# != null")
             .Define("value", ContourRange.EnumDescriptor).Define("range", ContourRange.Descriptor)
-            .Define("strength", ConfigType.Number, ConfigValue.ZeroValue, "# >= 0 && # < 1")
+            .Define("strength", ConfigType.Number, ConfigValue.ZeroValue, "# >= 0")
             .Define("colorLine", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(0L))
             .Define("colorFill", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(0L))
             .Define("material", ConfigType.Number, ConfigValue.ZeroValue, "# >= 0 && # <= 255").Build();
