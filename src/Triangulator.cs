@@ -476,7 +476,7 @@ internal sealed class Triangulator
         for (int index = 0; index <= 1; index++)
         {
             StyleFlags2 flag;
-            if (((flag = ShapeBase3.FlagFromIndex(index)) & shape.Style) != 0)
+            if (((flag = ShapeBase3.FlagFromIndex(index)) & styles) != 0)
             {
                 for (int i = 0; i < shape.Rank; i++)
                 {
@@ -549,7 +549,7 @@ internal sealed class Triangulator
         ClearFaces();
         _checkpoint = 0;
         _points.Reset();
-        _sourcePoints = null;
+        _sourcePoints?.Reset();
         return this;
     }
 
@@ -1085,7 +1085,9 @@ internal sealed class Triangulator
             ArrayList<double> values = _attributes.GetOrDefault((int)flag, null);
             if (values != null)
             {
-                SetAttribute(index, values.GetAt(from) * (1d - t) + values.GetAt(to) * t, flag);
+                double fromValue = from < values.Count ? values.GetAt(from) : MathUtil.NaN;
+                double toValue = to < values.Count ? values.GetAt(to) : MathUtil.NaN;
+                SetAttribute(index, fromValue * (1d - t) + toValue * t, flag);
             }
         }
     }
@@ -1313,6 +1315,10 @@ internal sealed class Triangulator
                         _edgeScratch.Add(new Size2(-1, -1));
                         continue;
                     }
+                }
+                else if (!_edgeSet.Add(edge))
+                {
+                    continue;
                 }
 
                 _edgeScratch.Add(edge);
