@@ -34,7 +34,8 @@ internal sealed class UnitOfMeasure : GeoObject {
         this.unitType = unitType;
     }
     /// <summary>
-    /// Gives the base unit for a type; an unknown type is reported and returns null.
+    /// Gives the default unit for a type (degree for angles); an unknown type is reported and
+    /// returns null.
     /// </summary>
     [HotPath]
     public static UnitOfMeasure ForType(AnchorPoint unitType) {
@@ -61,7 +62,8 @@ internal sealed class UnitOfMeasure : GeoObject {
         if (factor != 1d) {
             return this;
         }
-        UnitOfMeasure standard = ForType(unitType);
+        // ForType gives degree for angles, so the base unit radian is looked up here.
+        UnitOfMeasure standard = unitType == AnchorPoint.Angle ? Radian : ForType(unitType);
         if (standard.Equals((INamedItem)this)) {
             return standard;
         }
