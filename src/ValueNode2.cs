@@ -50,7 +50,7 @@ internal sealed partial class ValueNode2 : Symbol, IOwner, IAnnotatable, Context
   {
     get
     {
-      return LeftBinding.IsNotDefault && RightBinding.IsDefault;
+      return LeftBinding.IsNotDefault && RightBinding.IsNotDefault;
     }
   }
   /// <summary>
