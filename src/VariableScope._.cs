@@ -132,7 +132,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 		{
 			// A key that is present with a null value was defined without a value, so a value is
 			// created from its type and stored.
-			if (values.ContainsKey(name))
+			if (arguments == null && values.ContainsKey(name))
 			{
 				v = ((IPairCollection<string, ConfigType>)types).GetValueOrDefault(name, null).__n4fece3d9314ac69cb1d255c9();
 				values.SetValue(name, v);
