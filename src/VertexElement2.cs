@@ -144,17 +144,22 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
     }
 
     /// <summary>
-    /// Reads Count scalar values with no padding skip between them, unlike the other overloads; the
+    /// Reads Count scalar values, skipping padding between them like the other overloads; the
     /// returned index is one past the last written slot.
     /// </summary>
     public int ReadInto(ImageCache images, [ArrayParam] int[] values, int index)
     {
+        int padding = Padding;
         BinaryStream stream = images.GetImage(Slot);
         stream.ajpy = Offset;
         if (ComponentType == 1)
         {
             for (int i = 0; i < Count; i++)
             {
+                if (i > 0)
+                {
+                    stream.__nde0e4b48e13062abf29378fc(padding);
+                }
                 values[index] = stream.__n7d30d0b2d6366892018320b2();
                 index++;
             }
@@ -163,6 +168,10 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
         {
             for (int i = 0; i < Count; i++)
             {
+                if (i > 0)
+                {
+                    stream.__nde0e4b48e13062abf29378fc(padding);
+                }
                 values[index] = stream.__n96bd982904fa39f8ed43a7d3();
                 index++;
             }
@@ -171,6 +180,10 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
         {
             for (int i = 0; i < Count; i++)
             {
+                if (i > 0)
+                {
+                    stream.__nde0e4b48e13062abf29378fc(padding);
+                }
                 values[index] = stream.__n9404d796e826097d3e131e25();
                 index++;
             }
