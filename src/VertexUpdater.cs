@@ -170,7 +170,7 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		Vector3 p1Top = p1.Add(direction.Multiply((double)(top - h1)));
 		Vector3 p2Top = p2.Add(direction.Multiply((double)(top - h2)));
 		Vector3 p3Top = p3.Add(direction.Multiply((double)(top - h3)));
-		this.mesher.AddCube(p0, p0Top, p1, p1Top, p3, p3Top, p2, p2Top);
+		this.mesher.AddCube(p0, p0Top, p3, p3Top, p2, p2Top, p1, p1Top);
 	}
 
 	public override void Select(int a)
