@@ -233,7 +233,7 @@ internal abstract class ViewBase<T0> : LayerBase, ISceneLayer, ISceneItem, Dispo
         Size2 origin;
         // Anchor (0,0) puts the top-left corner at the projected point and (1,1) the bottom-right;
         // the -0.5 shifts to pixel centres before rounding.
-        Vector2f corner = Converter.ToVector2f(projected).Offset(size.X * anchor.X - 0.5f, size.Y * anchor.Y - 0.5f);
+        Vector2f corner = Converter.ToVector2f(projected).Offset(-size.X * anchor.X - 0.5f, -size.Y * anchor.Y - 0.5f);
         origin = Converter.ToSize2(corner.Round());
         return attachedView.Metadata.Submit(node, Rect.FromSize(origin.X, origin.Y, size.X, size.Y), corner, projected.Depth, 0);
     }
