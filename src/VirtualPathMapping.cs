@@ -56,14 +56,15 @@ internal sealed class VirtualPathMapping : IDescribable, IFactory, IEquatable<Vi
     }
 
     /// <summary>
-    /// Reports an error when a Read or Write mapping has no file at Path, or when checking throws.
+    /// Reports an error when a Read or Write mapping has no file or folder at Path, or when checking
+    /// throws.
     /// </summary>
     public void ReportProblems( ErrorCollector errors) {
         bool missing;
         try {
             // Create mappings are exempt, because their folder is made when the file system is
             // built.
-            missing = Usage != VirtualPathUsage.Create && !PathExtensions.IsFile( Path);
+            missing = Usage != VirtualPathUsage.Create && !PathExtensions.IsFile( Path) && !PathExtensions.IsDirectory( Path);
         } catch (ArchiveIoException ex) {
             errors.Report( "FileSystem", ConfigMessageFactory.Create( ex.Message, ConfigMessageKind.Error), null);
             return;
