@@ -196,6 +196,7 @@ internal sealed partial class VisualCache : DisposableBase, CacheObject
         if (offset < 0)
         {
             offset = allocator.Allocate(length);
+            ranges[index] = Point.Of(offset * 6, (offset + length) * 6);
         }
 
         var indices = indexMesh.Indices;
