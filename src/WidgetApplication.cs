@@ -390,11 +390,13 @@ internal sealed partial class WidgetApplication : WidgetBase
 
     private void m_Load()
     {
-        // Loading runs only while m_IsLoaded is set.
-        if (!m_IsLoaded)
+        // Loading runs only while m_IsLoaded is clear.
+        if (m_IsLoaded)
         {
             return;
         }
+
+        m_IsLoaded = true;
 
         for (int i = 0; i < m_Widgets.Length; ++i)
         {
@@ -477,6 +479,12 @@ internal sealed partial class WidgetApplication : WidgetBase
     private bool m_UpdateInputFocus()
     {
         bool changed = false;
+
+        // Without an input source there is no focus to update.
+        if (addo == null)
+        {
+            return false;
+        }
 
         // See if the current widget has released the input.
         if (m_ActiveWidget != null
