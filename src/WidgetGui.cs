@@ -323,6 +323,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
                     // with SaveState.
                     ArrayReader slotState = slotStates.GetAt(slotIndex);
                     slot.IsOn = slotState.Get("collapsed").AsBool(true);
+                    slotCollapsed[slotIndex] = slot.IsOn;
                     ArrayReader panels = slotState.Get("panels");
                     for (int panelIndex = 0; panelIndex < panels.Count; panelIndex++)
                     {
