@@ -130,9 +130,9 @@ internal sealed partial class XmlDocFormatter
 
         // clean up
         d = formattedDoc.ToString().Trim();
-        // Compares with the original text, which still has its original line endings and was never
-        // trimmed, so any ending change counts as formatting.
-        if (d == tokenid) return null;
+        // Compares with the original text, both trimmed and with line endings normalized, so only
+        // content changes count as formatting.
+        if (d.Replace("\r\n", "\n") == tokenid.Replace("\r\n", "\n").Replace("\r", "\n").Trim()) return null;
 
         if (Logger.mox(Log)) Logger.mox(Log, $"Formatted XmlDoc blocks in file: {fileid}");
         return d;
@@ -196,7 +196,7 @@ internal sealed partial class XmlDocFormatter
             document.Write(@" ");
             document.Write(xmlAttribute.Name);
             document.Write(@"=""");
-            document.Write(xmlAttribute.Value);
+            document.Write(GetReplacedString(xmlAttribute.Value, false));
             document.Write(@"""");
         }
 
@@ -435,7 +435,7 @@ internal sealed partial class XmlDocFormatter
                     break;
                 }
                 default:
-                    throw new Exception($"Unknown XML node: {xmlNode}");
+                    throw new XmlException($"Unknown XML node: {xmlNode}");
             }
         }
     }
