@@ -87,28 +87,28 @@ internal sealed partial class MeshTree
         // Scans the four links of the parent for entries whose slot points back at this node.
         // Links 0 and 2 are matched through slots 0/1 and links 1 and 3 through slots 2/3; the
         // last match wins.
-        if ((link = shadowDown[parentKey | 0]) >= 0)
+        if (parent >= 0 && (link = shadowDown[parentKey | 0]) >= 0)
         {
             if (shadowDown[link | 0] == key)
                 first = link >> 2;
             if (shadowDown[link | 1] == key)
                 second = link >> 2;
         }
-        if ((link = shadowDown[parentKey | 1]) >= 0)
+        if (parent >= 0 && (link = shadowDown[parentKey | 1]) >= 0)
         {
             if (shadowDown[link | 2] == key)
                 first = link >> 2;
             if (shadowDown[link | 3] == key)
                 second = link >> 2;
         }
-        if ((link = shadowDown[parentKey | 2]) >= 0)
+        if (parent >= 0 && (link = shadowDown[parentKey | 2]) >= 0)
         {
             if (shadowDown[link | 0] == key)
                 first = link >> 2;
             if (shadowDown[link | 1] == key)
                 second = link >> 2;
         }
-        if ((link = shadowDown[parentKey | 3]) >= 0)
+        if (parent >= 0 && (link = shadowDown[parentKey | 3]) >= 0)
         {
             if (shadowDown[link | 2] == key)
                 first = link >> 2;
