@@ -365,6 +365,9 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
         if (name.Equals(Number.TypeName)) {
             return Number;
         }
+        if (name.Equals(Path.TypeName)) {
+            return Path;
+        }
         if (name.Equals(Text.TypeName)) {
             return Text;
         }
