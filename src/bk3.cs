@@ -195,7 +195,7 @@ internal abstract class BlockCompressorBase : SampleLevel
 		}
 		// The inverse filter runs before compression. StoreTile runs the forward filter after
 		// decompression, so the two must stay paired.
-		PredictiveFilter.FilterInverse(scratch, 0, width / 4, height / 4);
+		PredictiveFilter.FilterInverse(scratch, 0, MathUtil.Max(1, width / 4), MathUtil.Max(1, height / 4));
 		offset = RangeCoder.CompressWithOffset(scratch.Flip(), target, offset);
 		return offset;
 	}
@@ -219,7 +219,7 @@ internal abstract class BlockCompressorBase : SampleLevel
 					scratch.PutByte((sbyte)((value & mask) >> shift));
 				}
 			}
-			PredictiveFilter.FilterInverse(scratch, 0, width / 4, height / 4);
+			PredictiveFilter.FilterInverse(scratch, 0, MathUtil.Max(1, width / 4), MathUtil.Max(1, height / 4));
 			offset = RangeCoder.CompressWithOffset(scratch.Flip(), target, offset);
 		}
 		return offset;
@@ -868,7 +868,7 @@ internal sealed class DxtColorTileWriter : BlockCompressorBase
 		if (paddedWidth > Width2 || paddedHeight > Height2)
 		{
 			source = ColorBuffer.Create(paddedWidth, paddedHeight);
-			buffer.CopyTo(source, 0, 0, Width2, Height2, 0, 0, 1, 1, ErrorCode.None);
+			buffer.CopyTo(source, 0, 0, Width2, Height2, left, top, 1, 1, ErrorCode.None);
 			left = (top = 0);
 		}
 		else
