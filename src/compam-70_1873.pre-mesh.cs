@@ -69,7 +69,7 @@ internal sealed class TileState {
             }
         }
         int level;
-        if (cornersChanged || boundingQuad.Equals(Matrix3.Empty)) {
+        if (cornersChanged || systemChanged || boundingQuad.Equals(Matrix3.Empty)) {
             boundingQuad = Matrix3.FromCorners(FirstCorner, SecondCorner, ThirdCorner, FourthCorner);
             expandedQuad = boundingQuad.Inverse;
             for (int i = 0; i < 9; i++) {
