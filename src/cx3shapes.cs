@@ -122,7 +122,7 @@ internal sealed class ColorRampRenderer : AdaptiveRasterizer<HeightmapRegion>
                             // so the sample material is mixed with an empty material by that
                             // weight.
                             int weight = (int)(coverage*255.0);
-                            packed[index] = MaterialMath.BlendTopFour(_sample.Material, 0L, weight, 1 - weight);
+                            packed[index] = MaterialMath.BlendTopFour(_sample.Material, 0L, weight, 255 - weight);
                         }
                     }
 
@@ -301,7 +301,7 @@ internal sealed class ColorRampRenderer : AdaptiveRasterizer<HeightmapRegion>
                         if (hasPacked)
                         {
                             int weight = (int)(coverage*255.0);
-                            packed[index] = MaterialMath.BlendTopFour(_sample.Material, 0L, weight, 1 - weight);
+                            packed[index] = MaterialMath.BlendTopFour(_sample.Material, 0L, weight, 255 - weight);
                         }
                     }
 
@@ -905,7 +905,7 @@ internal sealed class IdModifier : ModifierBase
     #region Public
 
     /// <inheritdoc/>
-    public override IRouteKey Combine(IRouteKey other) => other.Combine(this);
+    public override IRouteKey Combine(IRouteKey other) => other is IdModifier ? base.Combine(other) : other.Combine(this);
 
     /// <inheritdoc/>
     public override bool Equals(IRouteKey other) =>
@@ -1011,7 +1011,7 @@ internal sealed class SetModifier : ModifierBase
             ? new SetModifier(
                 set._coordinateSystem == null ? _coordinateSystem : set._coordinateSystem,
                 set._metadata == null ? _metadata : set._metadata,
-                set._values)
+                _values & set._values)
             : base.Combine(other);
 
     /// <inheritdoc/>
@@ -1056,7 +1056,7 @@ internal sealed class SetModifier : ModifierBase
         if (_values == style)
             return this;
 
-        return new SetModifier(_coordinateSystem, _metadata, style);
+        return new SetModifier(_coordinateSystem, _metadata, _values & style);
     }
 
     #endregion
