@@ -10,7 +10,7 @@ internal enum AccessMask : int
     AllBits = 15,
     Read = 1,
     Write = 2,
-    ReadWrite = 12,
+    ReadWrite = 3,
     Execute = 4,
     Admin = 8,
     /// <summary>
