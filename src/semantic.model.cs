@@ -517,7 +517,10 @@ internal sealed partial class ChannelIndex : IAllocator, IBufferView, IOptionSet
 
         // Coverages are combined last because every blend above reads the current Coverages as its
         // weight. Combining them first would change those weights.
-        Sample.MixInts(other.Coverages, 0, Coverages, 0, count, interlace);
+        if ((options & BufferOptions.Coverage) != 0)
+        {
+            Sample.MixInts(other.Coverages, 0, Coverages, 0, count, interlace);
+        }
     }
 
     /// <summary>
