@@ -557,9 +557,9 @@ internal sealed class OverloadSet3 : CallableSymbol {
     }
     public override ExprKind Visibility {
         get {
-            // Invocable only when the source type's declaration has an entry method; this reads
-            // Source.Target without a null check.
-            if (!this.Source.Target.Declaration.HasEntryMethod) {
+            // Invocable only when the source type's declaration has an entry method; an unset
+            // source gives None.
+            if (this.Source.IsDefault || !this.Source.Target.Declaration.HasEntryMethod) {
                 return ExprKind.None;
             }
             return ExprKind.Invocation;
