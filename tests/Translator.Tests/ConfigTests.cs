@@ -102,6 +102,7 @@ public class ConfigTests
     public void TypeNameAndLoadErrors()
     {
         Assert.Throws<ConfigException>(() => ConfigType.Get("ConfigTests.NoSuchType"));
+        Assert.Same(ConfigType.Path, ConfigType.Get("path"));
         EnumType.Create("ConfigTests.Twice", DiagnosticsModule.Instance).AddMember("A").Build();
         Assert.Throws<ConfigException>(() => EnumType.Create("ConfigTests.Twice", DiagnosticsModule.Instance).AddMember("A").Build());
         Assert.ThrowsAny<TinmanException>(() => NameNormalizer.LoadText("script T;\n\na = 1;\n"));
@@ -146,6 +147,16 @@ public class ConfigTests
         scope.DefineSymbol("b", ConfigType.Number);
         Assert.True(scope.ContainsField("b"));
         Assert.Equal(2, scope.Count);
+    }
+
+    // A lookup with arguments passes over the local value (on to the parent) and leaves it alone.
+    [Fact]
+    public void ScopeFindWithArgumentsSkipsTheLocalValue()
+    {
+        var scope = new VariableScope();
+        ConfigValue local = scope.BindSymbol("f", ConfigType.Number);
+        Assert.Null(scope.Find("f", new ConfigValue[0]));
+        Assert.Same(local, scope.Find("f"));
     }
 
     // "list select expr" maps each element "#", "list where test" keeps the elements passing the

@@ -70,6 +70,10 @@ public class DocumentationTests
         string result = new XmlDocFormatter().FormatFile("a.cs", text, 30);
 
         Assert.Contains("    /// <summary>\n    ///   one two three four\n    ///   five six seven eight\n    ///   nine ten\n    /// </summary>\n    void F() { }", result.Replace("\r\n", "\n"));
+        // A formatted file ending in a newline is left unchanged.
+        Assert.Null(new XmlDocFormatter().FormatFile("a.cs", result + "\n", 30));
+        // Attribute values are escaped again when written.
+        Assert.Contains("<see cref=\"M&lt;T>\"/>", new XmlDocFormatter().FormatFile("a.cs", "/// <summary>See <see cref=\"M&lt;T&gt;\"/> here, one two three four five</summary>", 30));
     }
 
     [Fact]
@@ -77,6 +81,8 @@ public class DocumentationTests
     {
         Assert.Null(new XmlDocFormatter().FormatFile("a.cs", "class A { }", 100));
         Assert.Null(new XmlDocFormatter().FormatFile("a.cs", "class A\n{\n    /// <summary>open\n    void F() { }\n}", 100));
+        // A block the formatter cannot write (CDATA) is kept as it is.
+        Assert.Null(new XmlDocFormatter().FormatFile("a.cs", "class A\n{\n    /// <code><![CDATA[a < b]]></code>\n    void F() { }\n}", 100));
     }
 
     [Fact]
@@ -106,6 +112,16 @@ public class DocumentationTests
 
         Assert.Contains("Use the option.", stream.ToString());
         Assert.Contains("----\na\\|b\n----", stream.ToString().Replace("\r\n", "\n"));
+    }
+
+    [Fact]
+    public void TextNode_ReadBackSplitsTheStoredTextIntoWords()
+    {
+        var stream = new MemoryDataStream(64);
+        new TextNode { Text = " one  two " }.Write(0, new BinaryStream2(stream));
+        stream.SwitchToRead();
+        var node = (TextNode)new TextNode().Read(0, new BinaryStream2(stream));
+        Assert.Equal((2, "two"), (node.WordCount, node.GetWord(1)));
     }
 
     [Fact]

@@ -377,6 +377,7 @@ public class GeoTests
         Assert.True(CoordinateSystem.PseudoMercator.Equals((INamedItem)RoundTrip(CoordinateSystem.PseudoMercator)));
         // A decoded standard unit is swapped for the shared instance.
         Assert.Same(UnitOfMeasure.Metre, RoundTrip(UnitOfMeasure.Metre));
+        Assert.Same(UnitOfMeasure.Radian, RoundTrip(UnitOfMeasure.Radian));
     }
 
     [Fact]
@@ -623,13 +624,10 @@ public class GeoTests
     public void Mercator_SinusoidalRectToCubeAndBackReturnsThePixel()
     {
         ITransformPair pair = MapProjectionBase.CreateMercator().Compose(RasterGridPosition.CreateRegion(256, 256), RasterGridPosition.CreateDefault(256));
-        // Rows go through asin(cos): a quarter down is the equator, half-way down the north pole.
-        Vector3 equator = pair.Apply(128, 64, 0);
-        Assert.Equal(CubemapMath.SphericalToCubeVector(0, 0, 256).X, equator.X, 6);
-        Vector3 pole = pair.Apply(0, 128, 0);
-        Vector3 expected = CubemapMath.SphericalToCubeVector(-Math.PI, Math.PI / 2, 256);
-        Assert.Equal(expected.Z, pole.Z, 6);
-        Assert.Equal(expected.Y, pole.Y, 6);
+        // Rows go through asin(tanh), the inverse of the Mercator rows of the cube-to-rect pair, so
+        // pixels in the upper and in the lower half both come back.
+        AssertPairRoundTrips(pair, 100, 30, 0);
+        AssertPairRoundTrips(pair, 100, 200, 0);
     }
 
     [Fact]

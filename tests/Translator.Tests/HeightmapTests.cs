@@ -163,6 +163,15 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void ChannelIndex_MergingOnlyElevationLeavesTheCoverage()
+    {
+        ChannelIndex samples = new ChannelIndex(2), other = new ChannelIndex(2, BufferOptions.Elevation);
+        samples.Coverages = new[] { One / 2, One / 2 };
+        samples.Merge(other, 2, BufferOptions.Elevation);
+        Assert.Equal(new[] { One / 2, One / 2 }, samples.Coverages);
+    }
+
+    [Fact]
     public void HeightmapFormat_EncodedBlocksDecodeToTheSameSamples()
     {
         var range = new VerticalRange(-1000, 1000);
@@ -446,6 +455,9 @@ public class HeightmapTests
         ILayerCanvas swapped = new SourceBase(canvas).Crop(3, 5, true);
         Sample cell = swapped.Clone(new CubemapRect(0, 0, 2, 2, canvas.Layer.PrimaryFace), BufferOptions.All).GetCellAt(1, 1);
         Assert.Equal(MaterialMath.ReplicateByte(5), cell.Material);
+        // -1 is the no-material value a stored swap step reads back: swapping it with 3 cuts 3 away.
+        Sample cut = new SourceBase(canvas).Crop(-1, 3, true).Clone(new CubemapRect(0, 0, 2, 2, canvas.Layer.PrimaryFace), BufferOptions.All).GetCellAt(1, 1);
+        Assert.Equal(0, cut.Coverage);
         // Swapping back restores the identity, so the remapping layer gives way to its source.
         Assert.Same(canvas, swapped.Crop(5, 3, true));
     }
@@ -778,6 +790,22 @@ public class HeightmapTests
         Assert.Null(progress.TakeError());
         long pixel = ColorBuffer.FromSource(ImageSource.FromFile(DataSource.FromPath(path), ImageDefaults.Default)).GetPixel(1, 1);
         Assert.Equal(128, PackedColor.GetAlpha8(pixel), 1.0);
+    }
+
+    [Fact]
+    public void RenderTarget_ADerivedTargetRecomputesNormalsWithoutTouchingTheSources()
+    {
+        var target = new RenderTarget(5, 5, BufferOptions.All);
+        target.Canvas.SetCellAt(2, 2, new Sample(100000));
+        float[] normals = (float[])target.Values.Samples.Clone();
+        // A mask brush reads elevation, so the derived target starts from the source's elevation.
+        ILayerState reader = Brush.CreateUniform(new Sample(0), BufferOptions.Elevation)
+            .Wrap(new ConstantHeightmap(new Sample(0), BufferOptions.Default, 5, 5, SwitchState.Rect, World(5, 5), VerticalRange.Full, false), BufferOptions.Elevation);
+        RenderTarget derived = target.Derive(reader);
+        Assert.Equal(100000, derived.Canvas.GetCellAt(2, 2).Elevation);
+        Brush.CreateUniform(new Sample(0), BufferOptions.Elevation).Paint(null, derived);
+        Assert.NotEqual(normals, derived.Values.Samples);
+        Assert.Equal(normals, target.Values.Samples);
     }
 
     [Fact]

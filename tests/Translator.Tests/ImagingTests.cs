@@ -82,6 +82,9 @@ public class ImagingTests
             Assert.Equal(50, PackedColor.GetBlue8(corner));
             Assert.Equal(20, PackedColor.GetGreen8(first));
             Assert.Equal(alpha ? 128 : 255, PackedColor.GetAlpha8(first));
+            // The TGA descriptor's low bits count the alpha bits of a pixel.
+            if (extension == "tga")
+                Assert.Equal(alpha ? 8 : 0, System.IO.File.ReadAllBytes(System.IO.Path.Combine(dir.FullName, "a.tga"))[17] & 15);
         }
         finally
         {
@@ -619,6 +622,12 @@ public class ImageReaderTests
         Assert.Equal(200, PackedColor.GetRed8(back.GetPixel(0, 0)));
         Assert.Equal(200, PackedColor.GetGreen8(back.GetPixel(5, 5)));
         Assert.Equal(0L, back.GetPixel(7, 7));
+        // A block-compressed level padded to a whole block reads from the offset too.
+        SampleLevel dxt = PixelFormat.Dxt1.CreateLevel(2, 2, 0);
+        dxt.ReadRegion(image, 4, 4);
+        ColorBuffer small = ColorBuffer.Create(2, 2);
+        dxt.WriteRegion(small);
+        Assert.Equal(200, PackedColor.GetRed8(small.GetPixel(0, 0)), 12.0);
     }
 
     [Fact]

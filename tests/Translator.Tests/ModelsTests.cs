@@ -353,6 +353,10 @@ public class ModelsTests
         float[] values = new float[4];
         Assert.Equal(4, new VertexElement2(7, 1, 3, 2, 2, 1).ReadInto(cache, values, 0));
         Assert.Equal(new[] { 0.2f, 0.4f, 0f, 17 / 255f }, values);
+        // Scalar bytes, stride 3: two bytes of padding between them.
+        int[] scalars = new int[2];
+        Assert.Equal(2, new VertexElement2(7, 1, 3, 2, 1, 1).ReadInto(cache, scalars, 0));
+        Assert.Equal(new[] { 51, 0 }, scalars);
         cache.Dispose();
     }
 

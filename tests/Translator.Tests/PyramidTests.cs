@@ -294,7 +294,7 @@ public class PyramidTests
         var http = LocalHttp.Serve(context =>
         {
             requests.Enqueue(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-            if (context.Request.Url.AbsolutePath == "/1/1/0.bmp")
+            if (context.Request.Url.AbsolutePath == "/1/1/0.bmp" || context.Request.Url.AbsolutePath == "/2/0/0.bmp")
                 context.Response.OutputStream.Write(body);
             else
                 context.Response.StatusCode = context.Request.Url.AbsolutePath == "/1/0/0.bmp" ? 400 : 500;
@@ -306,11 +306,11 @@ public class PyramidTests
             ColorBuffer tile = ColorBuffer.Create(16, 16);
             Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
             Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));
-            // 400 means no such tile, any other failure is an error; the top level has no URL.
+            // 400 means no such tile, any other failure is an error; the finest level is fetched too.
             Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), tile));
             Assert.Equal(Result.Error, tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 1), tile));
-            Assert.Equal(Result.Empty, tiles.Render(new PatchKey(Orientation.NegZ, 2, 0, 0), tile));
-            Assert.Equal(new[] { "GET /1/1/0.bmp", "GET /1/0/0.bmp", "GET /1/0/1.bmp" }, requests.ToArray());
+            Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 2, 0, 0), tile));
+            Assert.Equal(new[] { "GET /1/1/0.bmp", "GET /1/0/0.bmp", "GET /1/0/1.bmp", "GET /2/0/0.bmp" }, requests.ToArray());
         }
         finally
         {

@@ -16,6 +16,9 @@ public class RenderingTests
         Assert.Equal(100, PackedColor.GetGreen8(back.GetPixel(2, 1)));
         Assert.True(texture.Equals(TextureSource.FromPackedColor(color)));
         Assert.False(texture.Equals(TextureSource.FromPackedColor(color, false)));
+        // A colour with a shared instance enters as that colour too.
+        long shared = unchecked((long)0xFFFF0000FFFF0000L);
+        Assert.Equal(shared, TextureSource.FromPackedColor(shared).Enter().GetPixel(3, 3));
     }
 
     [Fact]
@@ -266,7 +269,7 @@ public class RenderingTests
     {
         public Size2 Size;
 
-        public bool Animates => false;
+        public bool Animates { get; set; }
 
         public bool Interacts => false;
 
@@ -283,6 +286,7 @@ public class RenderingTests
         Box a = new Box { Size = new Size2(10, 4) }, b = new Box { Size = new Size2(6, 8) };
         Assert.Equal(new Size2(19, 8), new StackVisual(a, b, true, 3).Measure(null));
         Assert.Equal(new Size2(10, 15), new StackVisual(a, b, false, 3).Measure(null));
+        Assert.True(new StackVisual(a, new Box { Animates = true }, false, 3).IsAnimated);
     }
 
     [Fact]

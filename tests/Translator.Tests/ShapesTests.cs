@@ -179,11 +179,21 @@ public class ShapesTests
     }
 
     [Fact]
+    public void Triangulator_KeepsItsSurfaceAcrossAReset()
+    {
+        var triangulator = new Triangulator(0, 0, 0).SetSurface(CoordinateOperation2.Create(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator));
+        triangulator.AddPoint(0, 0).Reset().AddPoint(0, 0).AddPoint(0.001, 0);
+        Assert.Equal(2, triangulator.PointCount);
+    }
+
+    [Fact]
     public void Resample_TurnsRunsAndFacesIntoSegmentsAndFindsTheRunsOfAPolyline()
     {
         IVectorShape polyline = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(4, 4).AddEdge(0, 1).AddEdge(1, 2).BuildWithEdgeFlips(false);
         IVectorShape mesh = new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(0, 4).AddFace(0, 1, 2).BuildAuto();
         Assert.Single(polyline.GetAllRuns());
+        // A repeated edge is dropped, so the run is still built.
+        Assert.Single(new Triangulator(0, 0, 0).AddPoint(0, 0).AddPoint(4, 0).AddPoint(4, 4).AddEdge(0, 1).AddEdge(0, 1).AddEdge(1, 2).BuildWithEdgeFlips(false).GetAllRuns());
         Assert.Equal(1.0, ((IVectorTransforms)polyline).Resample(Alignment.Segments).Offset(2, -1), 6);
         Assert.Equal(1.0, ((IVectorTransforms)mesh).Resample(Alignment.Segments).Offset(-1, 1), 6);
     }
@@ -491,6 +501,12 @@ public class ShapesTests
         IRouteKey set = ModifierBase.Identity.ExtendStyle(StyleFlags2.Custom);
         Assert.IsType<SetModifier>(set);
         Assert.Equal(StyleFlags2.Custom, set.ReplaceStyle(0, StyleFlags2.All));
+        // Like applying them in turn, two Sets keep only the value kinds both allow.
+        IRouteKey both = set.Combine(ModifierBase.Identity.ExtendStyle(StyleFlags2.Custom | StyleFlags2.Elevation));
+        Assert.Equal(StyleFlags2.Custom, both.ReplaceStyle(0, StyleFlags2.All));
+        Assert.Equal(StyleFlags2.Custom, set.ExtendStyle(StyleFlags2.Custom | StyleFlags2.Elevation).ReplaceStyle(0, StyleFlags2.All));
+        // Two names combine into a sequence rather than handing the call back and forth.
+        Assert.IsType<SequenceModifier>(ModifierBase.Identity.WithName("a").Combine(ModifierBase.Identity.WithName("b")));
     }
 
     private static IVectorShape Cube()

@@ -238,6 +238,12 @@ public class StreamsTests
         Assert.True(vfs.FileExists(P("v:/data/x.txt")));
         Assert.True(vfs.DirectoryExists(P("v:/data")));
         Assert.False(vfs.FileExists(P("/data/x.txt")));
+        // A mapping onto an existing folder is valid; one onto a missing folder is reported.
+        var errors = new ErrorCollector();
+        new VirtualPathMapping(P(dir.FullName + "/"), P("/data/"), VirtualPathUsage.Read).ReportProblems(errors);
+        Assert.Equal(0, errors.Count);
+        new VirtualPathMapping(P(dir.FullName + "/none/"), P("/data/"), VirtualPathUsage.Read).ReportProblems(errors);
+        Assert.Equal(1, errors.Count);
         FileHandle file = vfs.OpenFile(P("v:/data/new.bin"), FileFlags.Create);
         file.Write(0, ByteBuffer.WrapBytes(new byte[] { 1, 2, 3 }));
         file.Dispose();

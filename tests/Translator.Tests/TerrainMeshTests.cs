@@ -227,6 +227,14 @@ public class TerrainMeshTests
         Assert.Equal(-1, children[root]);
     }
 
+    [Fact]
+    public void MeshTree_ARootWithoutAParentTakesItsCornersFromTheFaceTable()
+    {
+        // Node 0 is a face root whose parent entry is negative; the face table row is root, corners, parent, data.
+        var tree = new MeshTree(new[] { 0, 7, 8, -1, 9 }, new[] { -1, -1, -1, -1 }, new[] { -1 }, new[] { 9 });
+        Assert.Equal(new IntVector4(7, 8, -1, 9), tree.GetCorners(0));
+    }
+
     private sealed class DisabledPlants : PlantSettings
     {
         public override bool IsEnabled => false;

@@ -19,6 +19,9 @@ public class TextTests
         Assert.Equal("000000FF", TextBuilder.FormatLong(255, NumberStyle.Hex32));
         Assert.Equal("0005", TextBuilder.FormatLong(5, NumberStyle.FourDigits));
         Assert.Equal("-9223372036854775808", TextBuilder.FormatLong(long.MinValue));
+        // A minimum of 40 digits, and 5 scaled by 10^50 with a minimum of 60, outgrow the fixed reserve.
+        Assert.Equal(new string('0', 39) + "5", TextBuilder.FormatLong(5, (NumberStyle)39));
+        Assert.Equal("5" + new string('0', 50), TextBuilder.FormatLong(5, (NumberStyle)(((0x8000L + 50) << 10) | 59)));
     }
 
     // The top octal digit holds the sign bit alone.
@@ -97,6 +100,7 @@ public class TextTests
         Assert.Same(TextEncoding.Utf8, TextEncoding.FindEncoding("utf_8"));
         Assert.Same(SingleByteEncoding.Windows1252, TextEncoding.FindEncoding("latin1"));
         Assert.Same(SingleByteEncoding.Cp437, TextEncoding.FindEncoding("IBM437"));
+        Assert.Same(TextEncoding.Utf8, TextEncoding.FindEncoding("UTF-8"));
         Assert.Null(TextEncoding.FindEncoding("EBCDIC"));
     }
 
@@ -159,5 +163,9 @@ public class TextTests
         template.Emit();
         Assert.Equal("head\nv=1\nv=2\ntail\n", template.ToString());
         Assert.ThrowsAny<System.Exception>(() => template.SetValue("x", "3"));
+        // A new template works without a first Reset.
+        var fresh = new BlockTemplate(new DocCommentParser("head\n// BEGIN: Row(x)\nv=$x$\n// END: Row"));
+        fresh.Block("Row").SetValue("x", "1").Emit();
+        Assert.Equal("head\nv=1\n", fresh.ToString());
     }
 }

@@ -105,6 +105,13 @@ public class TranslatorModelTests
         Assert.True(registry.ContainsType("Demo", "Derived"));
         Assert.False(registry.ContainsType("Demo", "Missing"));
         Assert.Null(registry.Resolve((Context)"Demo", false));
+
+        // Registering a declaration drops the cached list, so the new type shows up in it.
+        Assert.Equal(3, registry.InstanceMembers.Length);
+        HeaderNode added = ErrorFactory2.ConvertNamespace(ClassUnit("Demo", "Added"), FilePath.Parse("/src/Added.cs"));
+        registry.Entries.Add(added);
+        registry.Register(added.Modifiers.Target.Items[0]);
+        Assert.Contains(added.Modifiers.Target.Items[0], registry.InstanceMembers);
     }
 
     [Fact]
