@@ -250,7 +250,7 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
 
         // Maps pixel (column,row) to the bilinear quad; the half-pixel term moves centred samples
         // to the pixel centres.
-        transform = Matrix3.men(p00, p10, p11, p01).apsn(new Matrix3(1d / columns, 
+        transform = Matrix3.FromCorners(p00, p10, p11, p01).Multiply(new Matrix3(1d / columns, 
                     0d, centered * 0.5 / width, 0d, 1d / rows, centered * 0.5 / height, 0d, 
                     0d, 1d));
         

@@ -29,7 +29,7 @@ internal sealed class CachedTilePyramid : PixelPyramidBase {
     }
     public override Raster Georeference {
         get {
-            return Raster.Ungeoreferenced2;
+            return Raster.Ungeoreferenced;
         }
     }
     /// <summary>

@@ -129,38 +129,38 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // Both arrays are reset first because only the six placed slots are written below.
         for (int i = 0; i < bounds.Length; i++)
         {
-            bounds[i] = FaceBounds.qaa;
+            bounds[i] = FaceBounds.Empty;
         }
         for (int i = 0; i < transforms.Length; i++)
         {
             transforms[i] = 0;
         }
         index = (int)face;
-        bounds[index] = FaceBounds.qai(edge, edge, size, size);
+        bounds[index] = FaceBounds.FromSize(edge, edge, size, size);
         transforms[index] = transform;
         usedFaces = 1 << index;
         wrap = BuildFaceTransform(size, -1, 0, face, out neighbor);
         index = (int)neighbor.Face;
         corner = ResolutionUtil.TransformPoint(0L, edge, transform, edge, edge);
-        bounds[index] = FaceBounds.qai(corner.mjm, corner.mjn, size, size);
+        bounds[index] = FaceBounds.FromSize(corner.mjm, corner.mjn, size, size);
         transforms[index] = ResolutionUtil.Compose(wrap, transform);
         usedFaces |= 1 << index;
         wrap = BuildFaceTransform(size, 1, 0, face, out neighbor);
         index = (int)neighbor.Face;
         corner = ResolutionUtil.TransformPoint(threeEdges, edge, transform, twoEdges, edge);
-        bounds[index] = FaceBounds.qai(corner.mjm - edge, corner.mjn, size, size);
+        bounds[index] = FaceBounds.FromSize(corner.mjm - edge, corner.mjn, size, size);
         transforms[index] = ResolutionUtil.Compose(wrap, transform);
         usedFaces |= 1 << index;
         wrap = BuildFaceTransform(size, 0, -1, face, out neighbor);
         index = (int)neighbor.Face;
         corner = ResolutionUtil.TransformPoint(edge, 0L, transform, edge, edge);
-        bounds[index] = FaceBounds.qai(corner.mjm, corner.mjn, size, size);
+        bounds[index] = FaceBounds.FromSize(corner.mjm, corner.mjn, size, size);
         transforms[index] = ResolutionUtil.Compose(wrap, transform);
         usedFaces |= 1 << index;
         wrap = BuildFaceTransform(size, 0, 1, face, out neighbor);
         index = (int)neighbor.Face;
         corner = ResolutionUtil.TransformPoint(edge, threeEdges, transform, edge, twoEdges);
-        bounds[index] = FaceBounds.qai(corner.mjm, corner.mjn - edge, size, size);
+        bounds[index] = FaceBounds.FromSize(corner.mjm, corner.mjn - edge, size, size);
         transforms[index] = ResolutionUtil.Compose(wrap, transform);
         usedFaces |= 1 << index;
         index = -1;
@@ -168,7 +168,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // side.
         for (int i = 0; i < 6; i++)
         {
-            if (bounds[i].akyg.aptq(twoEdges, edge))
+            if (bounds[i].MinCorner.aptq(twoEdges, edge))
             {
                 index = i;
                 break;
@@ -186,7 +186,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // usedFaces has a bit for each of the five faces placed so far. XOR with 63 leaves only
         // the bit of the face still missing.
         index = MathUtil.lxh((long)(63 ^ usedFaces));
-        bounds[index] = FaceBounds.qai(threeEdges, edge, size, size);
+        bounds[index] = FaceBounds.FromSize(threeEdges, edge, size, size);
         transforms[index] = ResolutionUtil.Compose(BuildFaceTransform(size, (int)corner.mjm, (int)corner.mjn, face, out neighbor), transform);
     }
     /// <summary>
@@ -233,8 +233,8 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         {
             return CubemapRect.Empty;
         }
-        x -= faceBounds[face].qad;
-        y -= faceBounds[face].qaf;
+        x -= faceBounds[face].MinX;
+        y -= faceBounds[face].MinY;
         // The inverse transform turns about the tile centre, so the tile keeps its footprint on
         // the face. With 256-pixel blocks at level 1, half is 256.
         half = (blockSize >> 1) << level;
@@ -306,10 +306,10 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             {
                 for (int i = 0; i < faceBounds.Length; i++)
                 {
-                    faceBounds[i] = FaceBounds.qab;
+                    faceBounds[i] = FaceBounds.Inverted;
                     faceTransforms[i] = 0;
                 }
-                faceBounds[5] = FaceBounds.qai(0L, 0L, gridWidth, gridHeight);
+                faceBounds[5] = FaceBounds.FromSize(0L, 0L, gridWidth, gridHeight);
             }
             else
             {
@@ -452,7 +452,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         for (int i = 0; i < 6; i++)
         {
             FaceBounds bounds = faceBounds[i];
-            if (x >= bounds.qad && x <= bounds.qae && y >= bounds.qaf && y <= bounds.qag)
+            if (x >= bounds.MinX && x <= bounds.MaxX && y >= bounds.MinY && y <= bounds.MaxY)
             {
                 return i;
             }
@@ -627,7 +627,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             coord = CubeCoord.Invalid;
             return false;
         }
-        LongVector2 local = ResolutionUtil.TransformPoint(x - faceBounds[index].qad, y - faceBounds[index].qaf, ResolutionUtil.Invert(faceTransforms[index]), (long)halfFace, (long)halfFace);
+        LongVector2 local = ResolutionUtil.TransformPoint(x - faceBounds[index].MinX, y - faceBounds[index].MinY, ResolutionUtil.Invert(faceTransforms[index]), (long)halfFace, (long)halfFace);
         coord = new CubeCoord((int)local.mjm, (int)local.mjn, (Orientation)index);
         return true;
     }
@@ -671,7 +671,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // Clamps to the face's sample range before offsetting into the layout, so results never
         // leave the face's bounds.
         CubeCoord clamped = new CubeCoord((int)local.mjm, (int)local.mjn, coord.Face).ClampToFace(faceSamples - 1);
-        return faceBounds[face].akyg.mjo((long)clamped.X, (long)clamped.Y);
+        return faceBounds[face].MinCorner.mjo((long)clamped.X, (long)clamped.Y);
     }
     public LongVector2 BlockCornerToPixel(int x, int y, Orientation face = FlatFace)
     {

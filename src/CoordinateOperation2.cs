@@ -113,49 +113,45 @@ internal sealed class CoordinateOperation2 : IHasOpenState, IVectorFactory
         return new CoordinateOperation2(this.inverseTransform, this.transform, this.targetCrs, this.targetFrame, this.sourceCrs, this.sourceFrame);
     }
 
-    public Point2 Create(double a, double b)
+    public Point2 Create(double x, double y)
     {
-        Point2 x;
+        Point2 point;
 
         if (this.transform == null)
         {
             if (!ReferenceEquals(this.sourceFrame, this.targetFrame))
             {
-                Point2 y;
-
-                y = x = this.sourceFrame.Extrapolate(a, b);
+                point = this.sourceFrame.Extrapolate(x, y);
 
                 // A point is dropped when the source frame yields an empty point or the target
                 // frame's IsInRange check returns true.
-                if (y.IsEmpty || this.targetFrame.IsInRange(x.Y, x.X))
+                if (point.IsEmpty || this.targetFrame.IsInRange(point.Y, point.X))
                     return Point2.Empty;
 
-                return this.targetFrame.Interpolate(x.Y, x.X);
+                return this.targetFrame.Interpolate(point.Y, point.X);
             }
 
-            return new Point2(a, b);
+            return new Point2(x, y);
         }
 
 
-        Point2 p;
+        point = sourceFrame.Extrapolate(x, y);
 
-        p = x = sourceFrame.Extrapolate(a, b);
-
-        if (p.IsEmpty)
+        if (point.IsEmpty)
             return Point2.Empty;
 
-        x = Converter.ToPoint2(transform.Transform(x.Y, x.X, 0));
+        point = Converter.ToPoint2(transform.Transform(point.Y, point.X, 0));
 
-        if (this.targetFrame.IsInRange(x.Y, x.X))
+        if (this.targetFrame.IsInRange(point.Y, point.X))
             return Point2.Empty;
 
-        return this.targetFrame.Interpolate(x.Y, x.X);
+        return this.targetFrame.Interpolate(point.Y, point.X);
     }
 
     [HotPath]
-    public double Scale(double a)
+    public double Scale(double value)
     {
-        return a * this.scale;
+        return value * this.scale;
     }
 
     internal CoordinateOperation2(ICopyable transform, ICopyable inverse, CoordinateSystem source, IRangeValue sourceFrame,

@@ -103,10 +103,10 @@ internal abstract class CoordinateOperationMethod : GeoObject
 
 		for (int i = 0; i < methods.Length; i++)
 		{
-			var obj = methods.GetAt(i);
+			var method = methods.GetAt(i);
 
 			// Keys come from the normalised name, so two methods normalising alike would collide.
-			builder.Add(NameNormalizer.ToIdentifier(obj.Name), (CoordinateOperationMethod)(obj), null);
+			builder.Add(NameNormalizer.ToIdentifier(method.Name), (CoordinateOperationMethod)(method), null);
 		}
 
 		builder.Complete(false, false);

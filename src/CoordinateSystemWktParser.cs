@@ -121,36 +121,36 @@ internal sealed class CoordinateSystemWktParser
         return node.Kind == "STR" ? node.GetText(source) : "";
     }
 
-    private static ParseFailure UnknownAxisAlignment(Point a)
+    private static ParseFailure UnknownAxisAlignment(Point position)
     {
-        return new ParseFailure(a, "Unknown axis alignment!", false);
+        return new ParseFailure(position, "Unknown axis alignment!", false);
     }
 
-    private static ParseFailure UnknownCoordinateSystem(ExpressionNode a, string b)
+    private static ParseFailure UnknownCoordinateSystem(ExpressionNode node, string name)
     {
-        return new ParseFailure(a, TextBuilder.CreateParser("Unknown coordinate system: '#'!").FillLast(b), false);
+        return new ParseFailure(node, TextBuilder.CreateParser("Unknown coordinate system: '#'!").FillLast(name), false);
     }
 
-    private static ParseFailure UnknownParameter(ExpressionNode a, string b)
+    private static ParseFailure UnknownParameter(ExpressionNode node, string name)
     {
-        return new ParseFailure(a, TextBuilder.CreateParser("Unknown parameter: '#'").FillLast(b), false);
+        return new ParseFailure(node, TextBuilder.CreateParser("Unknown parameter: '#'").FillLast(name), false);
     }
 
-    private static ParseFailure UnknownProjection(ExpressionNode a, string b)
+    private static ParseFailure UnknownProjection(ExpressionNode node, string name)
     {
-        return new ParseFailure(a, TextBuilder.CreateParser("Unknown projection: '#'").FillLast(b), false);
+        return new ParseFailure(node, TextBuilder.CreateParser("Unknown projection: '#'").FillLast(name), false);
     }
 
     /// <summary>
     /// Returns the first matching child only; later duplicates are ignored.
     /// </summary>
-    private static NameSyntax FindChild(SourceText source, NameSyntax b, string x)
+    private static NameSyntax FindChild(SourceText source, NameSyntax node, string keyword)
     {
         // Called to locate mandatory (or mandatory in most cases) sub keyword inside current keyword...
-        for (int i = 0; i < b.Count; i++)
+        for (int i = 0; i < node.Count; i++)
         {
-            var term = b.GetChild(i);
-            if (term.Kind == "OBJ" && term.Keyword.GetText(source) == x)
+            var term = node.GetChild(i);
+            if (term.Kind == "OBJ" && term.Keyword.GetText(source) == keyword)
                 return term;
         }
 
@@ -158,16 +158,16 @@ internal sealed class CoordinateSystemWktParser
         return null;
     }
 
-    private static NameSyntax[] FindChildren(SourceText source, NameSyntax b, string x)
+    private static NameSyntax[] FindChildren(SourceText source, NameSyntax node, string keyword)
     {
         // Create a list of optional sub keywords inside current keyword...
 
         IIndexedList<NameSyntax> temp = new ArrayList<NameSyntax>(12);
 
-        for (int i = 0; i < b.Count; i++)
+        for (int i = 0; i < node.Count; i++)
         {
-            var term = b.GetChild(i);
-            if (term.Kind == "OBJ" && term.Keyword.GetText(source) == x)
+            var term = node.GetChild(i);
+            if (term.Kind == "OBJ" && term.Keyword.GetText(source) == keyword)
                 temp.Add(term);
         }
 
@@ -182,23 +182,23 @@ internal sealed class CoordinateSystemWktParser
     }
 
     // Helper to parse AUTHORITY keyword...
-    private GeoObjectRef ReadAuthority(SourceText source, NameSyntax node, TokenKind b)
+    private GeoObjectRef ReadAuthority(SourceText source, NameSyntax node, TokenKind kind)
     {
-        NameSyntax te;
+        NameSyntax authorityBlock;
         // Without a catalog, authorities are never read, since nothing could resolve them.
-        if (this.catalog == null || (te = FindChild(source, node, "AUTHORITY")) == null)
+        if (this.catalog == null || (authorityBlock = FindChild(source, node, "AUTHORITY")) == null)
             return null;
 
-        te.ExpectKind(source, "OBJ");
-        te.ExpectArgumentCount(source, 3, 3);
+        authorityBlock.ExpectKind(source, "OBJ");
+        authorityBlock.ExpectArgumentCount(source, 3, 3);
 
-        var name = ReadString(source, te.FirstArgument);
-        var code = ReadString(source, te.SecondArgument);
+        var name = ReadString(source, authorityBlock.FirstArgument);
+        var code = ReadString(source, authorityBlock.SecondArgument);
 
-        return new GeoObjectRef(b, code, Authority.Create(name));
+        return new GeoObjectRef(kind, code, Authority.Create(name));
     }
 
-    private LayerFlags ReadAxisOrder(SourceText source, NameSyntax node, int b)
+    private LayerFlags ReadAxisOrder(SourceText source, NameSyntax node, int axisSet)
     {
         var axis = FindChildren(source, node, "AXIS");
 
@@ -207,9 +207,9 @@ internal sealed class CoordinateSystemWktParser
         Pair<string, int> lat;
         Pair<string, int> hgt;
 
-        // b selects the axis set: 3 vertical, 2 projected or local, anything else geographic.
+        // axisSet selects the axis set: 3 vertical, 2 projected or local, anything else geographic.
         // Missing AXIS entries fall back to the conventional east/north/up order.
-        if (b == 3)
+        if (axisSet == 3)
         {
             hgt = axis.Length >= 1 ? ReadAxis(source, axis[0]) : Pair<string, int>.Create("Z", 6);
 
@@ -220,7 +220,7 @@ internal sealed class CoordinateSystemWktParser
             return axes;
         }
 
-        if (b == 2)
+        if (axisSet == 2)
         {
             lon = (axis.Length >= 1) ? ReadAxis(source, axis[0]) : Pair<string, int>.Create("X", 2);
             lat = (axis.Length >= 2) ? ReadAxis(source, axis[1]) : Pair<string, int>.Create("Y", 3);
@@ -655,20 +655,20 @@ internal sealed class CoordinateSystemWktParser
         this.geogToWGS84 = null;
     }
 
-    private void ReadUnit(SourceText source, NameSyntax node, AnchorPoint b, int c)
+    private void ReadUnit(SourceText source, NameSyntax node, AnchorPoint kind, int unitSlot)
     {
         var unitBlock = FindChild(source, node, "UNIT");
         if (unitBlock == null)
         {
-            // c picks the target: 1 angular, 2 linear, 3 vertical. Without a UNIT block angular
+            // unitSlot picks the target: 1 angular, 2 linear, 3 vertical. Without a UNIT block angular
             // defaults to degrees, and both linear and vertical default to metres in the
             // LinearUnit field.
-            if (c == 1)
+            if (unitSlot == 1)
             {
                 builder.AngularUnit = UnitOfMeasure.Degree;
                 return;
             }
-            else if (c != 2 && c != 3)
+            else if (unitSlot != 2 && unitSlot != 3)
             {
                 return;
             }
@@ -695,7 +695,7 @@ internal sealed class CoordinateSystemWktParser
             if (this.catalog != null)
                 unit = TransformLookupExtensions.FindObjectByKey(this.catalog, unitId) as UnitOfMeasure;
 
-            switch (c)
+            switch (unitSlot)
             {
                 case 1:
 
@@ -722,13 +722,13 @@ internal sealed class CoordinateSystemWktParser
         }
 
         var name = ReadString(source, unitBlock.FirstArgument);
-        unit = new UnitOfMeasure(ReadNumber(source, unitBlock.SecondArgument), b, name);
+        unit = new UnitOfMeasure(ReadNumber(source, unitBlock.SecondArgument), kind, name);
 
         // A matching catalog unit replaces the freshly built one when available.
         if (this.catalog != null)
             unit = (UnitOfMeasure)TransformLookupExtensions.FindAlternate(this.catalog, unit);
 
-        switch (c)
+        switch (unitSlot)
         {
             default:
                 return;
@@ -785,18 +785,18 @@ internal sealed class CoordinateSystemWktParser
     /// Angular slots take the current angular unit, scale slots the default scale unit, and
     /// everything else the current linear unit.
     /// </summary>
-    private void SetParameter(SlotIndex a, double b)
+    private void SetParameter(SlotIndex slot, double value)
     {
-        switch (CoordinateOperation.GetUnitKind(a))
+        switch (CoordinateOperation.GetUnitKind(slot))
         {
             case AnchorPoint.Angular:
-                builder.SetAxisValue(a, b, builder.AngularUnit);
+                builder.SetAxisValue(slot, value, builder.AngularUnit);
                 break;
             case AnchorPoint.Scale:
-                builder.SetAxisValue(a, b);
+                builder.SetAxisValue(slot, value);
                 break;
             default:
-                builder.SetAxisValue(a, b, builder.LinearUnit);
+                builder.SetAxisValue(slot, value, builder.LinearUnit);
                 break;
         }
     }

@@ -292,19 +292,19 @@ internal sealed class CrsBuilder
     }
 
     // Set a projection parameter
-    public CrsBuilder SetAxisValue(SlotIndex a, double b, UnitOfMeasure x = null)
+    public CrsBuilder SetAxisValue(SlotIndex slot, double value, UnitOfMeasure unit = null)
     {
         // Without an explicit unit, the default unit for the slot's kind is used, so angular,
         // linear and scale slots each keep a matching unit.
-        var unit = x ?? UnitOfMeasure.ForType(CoordinateOperation.GetUnitKind(a));
+        var slotUnit = unit ?? UnitOfMeasure.ForType(CoordinateOperation.GetUnitKind(slot));
 
         // Note: Won't validate if parameter fits for current projection method yet, this is better to be done
         // in Build() as there will probably be other properties being set...
 
-        int index = (int)a;
+        int index = (int)slot;
         // A later call for the same slot overwrites the earlier value and unit.
-        this.values[index] = b;
-        this.units[index] = unit;
+        this.values[index] = value;
+        this.units[index] = slotUnit;
         return this;
     }
 
@@ -312,17 +312,17 @@ internal sealed class CrsBuilder
     /// Joins with " + " only when both are present; otherwise returns whichever is non-null, or
     /// null.
     /// </summary>
-    private static string JoinNames(string a, string b)
+    private static string JoinNames(string first, string second)
     {
-        if (a == null && b == null) return null;
-        if (a != null && b != null) return TextBuilder.ConcatThree(a, " + ", b);
-        if (a != null) return a;
-        return b;
+        if (first == null && second == null) return null;
+        if (first != null && second != null) return TextBuilder.ConcatThree(first, " + ", second);
+        if (first != null) return first;
+        return second;
     }
 
-    private static ConfigMessageFactory UnknownObjectError(GeoObjectRef a)
+    private static ConfigMessageFactory UnknownObjectError(GeoObjectRef id)
     {
-        return ConfigMessageFactory.Create(TextBuilder.CreateParser("Unknown geo object: '#'").FillLast(a), ConfigMessageKind.Error);
+        return ConfigMessageFactory.Create(TextBuilder.CreateParser("Unknown geo object: '#'").FillLast(id), ConfigMessageKind.Error);
     }
 
     /// <summary>

@@ -40,18 +40,3 @@ internal readonly partial struct CubeBounds
     /// <summary>-1 when the boxes share no point; otherwise 0 or 1 as Relate gives.</summary>
     public int FindIntersection(CubeBounds other) => Relate(other);
 }
-
-internal readonly partial struct CubeBounds
-{
-    public int qbb => MinX;
-
-    public int qbc => MaxX;
-
-    public int qbd => MinY;
-
-    public int qbe => MaxY;
-
-    public int qbf => MinZ;
-
-    public int qbg => MaxZ;
-}

@@ -138,18 +138,18 @@ internal sealed class CubeFilter
             var bounds = this.faceBounds[i];
             // The box is clipped to this face's bounds on each axis. If any axis comes out empty,
             // the face adds nothing.
-            var fromX = MathUtil.lxh(bounds.qbb, minX);
-            var toX = MathUtil.lxi(bounds.qbc, maxX);
+            var fromX = MathUtil.lxh(bounds.MinX, minX);
+            var toX = MathUtil.lxi(bounds.MaxX, maxX);
 
             if (fromX <= toX)
             {
-                var fromY = MathUtil.lxh(bounds.qbd, minY);
-                var toY = MathUtil.lxi(bounds.qbe, maxY);
+                var fromY = MathUtil.lxh(bounds.MinY, minY);
+                var toY = MathUtil.lxi(bounds.MaxY, maxY);
 
                 if (fromY <= toY)
                 {
-                    var fromZ = MathUtil.lxh(bounds.qbf, minZ);
-                    var toZ = MathUtil.lxi(bounds.qbg, maxZ);
+                    var fromZ = MathUtil.lxh(bounds.MinZ, minZ);
+                    var toZ = MathUtil.lxi(bounds.MaxZ, maxZ);
 
                     if (fromZ <= toZ)
                     {

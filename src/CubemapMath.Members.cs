@@ -18,9 +18,6 @@ static partial class CubemapMath
 
     public static Edge IntFaceCoordToVector(int u, int v, Orientation face, int size = DefaultSize) => FaceToCube(u, v, face, size);
 
-    /// <summary>The cube vector of a face coordinate; size is the highest coordinate on the face.</summary>
-    public static Edge tcm(CubeCoord coord, int size) => FaceToCube(coord, size);
-
     public static Edge FaceToVector(int u, int v, Orientation face, int size) => FaceToCube(u, v, face, size);
 }
 

@@ -26,8 +26,8 @@ internal sealed class Datum : GeoObject
 			meridianOrNull = null;
 		}
 		return DatumConfigurator.Factory.GetInstance().geoSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
-			.SetConfigured("id", GeoObjectRef.wri(this))
-			.SetString("name", amwl)
+			.SetConfigured("id", GeoObjectRef.FromObject(this))
+			.SetString("name", Name)
 			.SetConfigured("ellipsoid", ellipsoidOrNull)
 			.SetConfigured("meridian", meridianOrNull)
 			.Resolve(this);
@@ -98,7 +98,7 @@ internal sealed class Datum : GeoObject
 	/// </summary>
 	public Datum WithoutName()
 	{
-		if (amwl == null)
+		if (Name == null)
 		{
 			return this;
 		}

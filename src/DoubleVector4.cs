@@ -36,14 +36,14 @@ internal partial struct DoubleVector4 : IEquatable<DoubleVector4>
 	}
 	
 	[HotPath]
-	public DoubleVector4 Add(DoubleVector4 a) => new DoubleVector4(X + a.X, Y + a.Y, Z + a.Z, W + a.W);
+	public DoubleVector4 Add(DoubleVector4 other) => new DoubleVector4(X + other.X, Y + other.Y, Z + other.Z, W + other.W);
 	
 	[HotPath]
-	public DoubleVector4 Divide(double a)
+	public DoubleVector4 Divide(double divisor)
 	{
 		// One division and four multiplications instead of four divisions. Results can differ from
-		// X / a in the last bit; a of zero gives infinities or NaN rather than an exception.
-		var inverse = 1 / a;
+		// X / divisor in the last bit; divisor of zero gives infinities or NaN rather than an exception.
+		var inverse = 1 / divisor;
 		return new DoubleVector4(X * inverse, Y * inverse, Z * inverse, W * inverse);
 	}
 	
@@ -54,11 +54,11 @@ internal partial struct DoubleVector4 : IEquatable<DoubleVector4>
 	public bool Equals(DoubleVector4 other) => X == other.X && Y == other.Y && Z == other.Z && W == other.W;
 
 	[HotPath]
-	public bool ApproximatelyEquals(DoubleVector4 a) => 
-		MathUtil.ApproximatelyEquals(X, a.X) &&
-		MathUtil.ApproximatelyEquals(Y, a.Y) &&
-		MathUtil.ApproximatelyEquals(Z, a.Z) && 
-	    MathUtil.ApproximatelyEquals(W, a.W);
+	public bool ApproximatelyEquals(DoubleVector4 other) => 
+		MathUtil.ApproximatelyEquals(X, other.X) &&
+		MathUtil.ApproximatelyEquals(Y, other.Y) &&
+		MathUtil.ApproximatelyEquals(Z, other.Z) && 
+	    MathUtil.ApproximatelyEquals(W, other.W);
 	
 	[HotPath]
 	public bool ApproximatelyEquals(double x, double y, double z, double w) =>
@@ -80,12 +80,12 @@ internal partial struct DoubleVector4 : IEquatable<DoubleVector4>
 	}
 
 	[HotPath]
-	public DoubleVector4 Subtract(DoubleVector4 a) => new DoubleVector4(X - a.X, Y - a.Y, Z - a.Z, W - a.W);
+	public DoubleVector4 Subtract(DoubleVector4 other) => new DoubleVector4(X - other.X, Y - other.Y, Z - other.Z, W - other.W);
 	
 	[HotPath]
 	public override string ToString() => Format(NumberStyle.Default);
 
 	[HotPath]
-	public string Format(NumberStyle a) =>
-		TextBuilder.CreateWriter("(#,#,#,#)").First(X, a).Second(Y, a).Third(Z, a).Fourth(W, a);
+	public string Format(NumberStyle style) =>
+		TextBuilder.CreateWriter("(#,#,#,#)").First(X, style).Second(Y, style).Third(Z, style).Fourth(W, style);
 }

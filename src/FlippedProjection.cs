@@ -12,14 +12,14 @@ internal sealed class FlippedProjection : ProjectionBase2
    /// </summary>
    public override Boolean IsWrapping => base.IsWrapping ^ swap ^ inv;
 
-   public override IRangeValue WithFlags(LayerFlags a)
+   public override IRangeValue WithFlags(LayerFlags flags)
    {
       // With neither flip nor invert requested, the wrapper is returned unchanged.
-      if((a & (LayerFlags.Flip | LayerFlags.Invert)) == 0) return this;
+      if((flags & (LayerFlags.Flip | LayerFlags.Invert)) == 0) return this;
       // The flags this wrapper already holds are XORed into the request before wrapping again.
-      a ^= swap ? LayerFlags.Flip : default(LayerFlags);
-      a ^= inv ? LayerFlags.Invert : default(LayerFlags);
-      return proj.WithFlags(a);
+      flags ^= swap ? LayerFlags.Flip : default(LayerFlags);
+      flags ^= inv ? LayerFlags.Invert : default(LayerFlags);
+      return proj.WithFlags(flags);
    }
 
    public override Boolean IsInRange(double lat, double lon) => proj.IsInRange(lat, lon);
@@ -57,11 +57,11 @@ internal sealed class FlippedProjection : ProjectionBase2
       inv ? TextBuilder.ConcatValueWithString(proj, "_Inv") :
       proj.ToString();
 
-   internal FlippedProjection(IRangeValue a, LayerFlags f)
+   internal FlippedProjection(IRangeValue projection, LayerFlags flags)
    {
-      proj = a;
+      proj = projection;
       // Only the Flip and Invert bits are kept. Other flags have no effect here.
-      swap = (f & LayerFlags.Flip) != 0;
-      inv = (f & LayerFlags.Invert) != 0;
+      swap = (flags & LayerFlags.Flip) != 0;
+      inv = (flags & LayerFlags.Invert) != 0;
    }
 }

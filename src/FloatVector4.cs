@@ -32,7 +32,7 @@ internal struct FloatVector4 : IEquatable<FloatVector4>
 	}
 	
 	[HotPath]
-	public FloatVector4 Add(FloatVector4 a) => new FloatVector4(X + a.X, Y + a.Y, Z + a.Z, W + a.W);
+	public FloatVector4 Add(FloatVector4 other) => new FloatVector4(X + other.X, Y + other.Y, Z + other.Z, W + other.W);
 	
 	[HotPath]
 	public FloatVector4 Add(float x, float y, float z, float w) => new FloatVector4(X + x, Y + y, Z + z, W + w);
@@ -50,12 +50,12 @@ internal struct FloatVector4 : IEquatable<FloatVector4>
 	public FloatVector4 Max(float x, float y, float z, float w) => new FloatVector4(X > x ? X : x, Y > y ? Y : y, Z > z ? Z : z, W > w ? W : w);
 
 	[HotPath]
-	public FloatVector4 Subtract(FloatVector4 a) => new FloatVector4(X - a.X, Y - a.Y, Z - a.Z, W - a.W);
+	public FloatVector4 Subtract(FloatVector4 other) => new FloatVector4(X - other.X, Y - other.Y, Z - other.Z, W - other.W);
 	
 	[HotPath]
 	public override string ToString() => Format(NumberStyle.Float);
 
 	[HotPath]
-	public string Format(NumberStyle a) =>
-		TextBuilder.CreateWriter("(#,#,#,#)").First(X, a).Second(Y, a).Third(Z, a).Fourth(W, a);
+	public string Format(NumberStyle style) =>
+		TextBuilder.CreateWriter("(#,#,#,#)").First(X, style).Second(Y, style).Third(Z, style).Fourth(W, style);
 }

@@ -11,12 +11,11 @@ internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
 		if (value.ValueType == idSchema)
 		{
 			string text = value.GetString("id", false);
-			string text2 = text;
 			// An id that is absent is accepted. Only an id that is present but cannot be parsed is
 			// reported as an error.
-			if (text != null && GeoObjectRef.wri(text2) == null)
+			if (text != null && GeoObjectRef.Parse(text) == null)
 			{
-				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Invalid #: '#'").nji(GeoObjectRef.amwn.Name.__n484a6faa015631815fedf69a(null, null), null).njh(text2, null), ConfigMessageKind.Error));
+				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Invalid #: '#'").nji(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(text, null), ConfigMessageKind.Error));
 			}
 		}
 	}
@@ -25,8 +24,8 @@ internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
 	{
 		if (value.ValueType == idSchema)
 		{
-			// A missing or invalid id resolves to whatever wri returns for that string.
-			return GeoObjectRef.wri(value.GetString("id", false));
+			// A missing or invalid id resolves to whatever Parse returns for that string.
+			return GeoObjectRef.Parse(value.GetString("id", false));
 		}
 		return base.Deserialize(value);
 	}

@@ -28,7 +28,7 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 	{
 		try
 		{
-			return ClassType.NewBuilder(name, TerrainCacheConfig.Instance).WithConfigurator(this).AddTypedField("id", GeoObjectRef.amwn, null, null)
+			return ClassType.NewBuilder(name, TerrainCacheConfig.Instance).WithConfigurator(this).AddTypedField("id", GeoObjectRef.Repository, null, null)
 				.AddField("name", ConfigType.pam, null, null);
 		}
 		catch (ParseException ex)
@@ -52,7 +52,7 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 		GeoObjectRef key;
 		try
 		{
-			key = GeoObjectRef.amwn.__n99e813bd89a9a6a8c69fab4b(value, "id");
+			key = GeoObjectRef.Repository.__n99e813bd89a9a6a8c69fab4b(value, "id");
 		}
 		catch (ParseException ex)
 		{
@@ -79,12 +79,12 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 			}
 			if (errors != null)
 			{
-				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Mismatching #: '#'").nji(GeoObjectRef.amwn.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
+				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Mismatching #: '#'").nji(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
 			}
 		}
 		else if (errors != null)
 		{
-			errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Unknown #: '#'").nji(GeoObjectRef.amwn.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
+			errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Unknown #: '#'").nji(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
 		}
 		return null;
 	}

@@ -12,7 +12,7 @@ abstract partial class GeoObject : SerializableBase, INamedItem, ISerializable, 
 	public abstract ConfigValue ToConfigValue ();
 
 	/// <summary>The object's string.</summary>
-	public string Name3 {
+	public string Name {
 		get { return mObjectString; }
 	}
 
@@ -179,7 +179,7 @@ abstract partial class GeoObject : SerializableBase, INamedItem, ISerializable, 
 			return TextBuilder.ConcatThree ("{", objId.ToString (), "}");
 
 		// A null name prints as "?".
-		string objStr = (Name3 == null) ? "?" : Name3;
+		string objStr = (Name == null) ? "?" : Name;
 
 		return TextBuilder.CreateEncoder ("{#/#}").Append (objStr, null).AppendLast (GetTag (mObjectType), null);
 	}

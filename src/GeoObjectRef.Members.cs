@@ -2,9 +2,6 @@ using System;
 
 sealed partial class GeoObjectRef
 {
-    /// <summary>The binder for this type.</summary>
-    public static IBinder<GeoObjectRef> amwn => Repository;
-
     /// <summary>The namespace.</summary>
     public Authority Authority => mNamespace;
 
@@ -28,10 +25,4 @@ sealed partial class GeoObjectRef
 
     /// <summary>Fetch the registered reference of a named item, or null.</summary>
     public static GeoObjectRef Of(INamedItem item) => FromObject(item);
-
-    /// <summary>Fetch the registered reference of a named item, or null.</summary>
-    public static GeoObjectRef wri(INamedItem item) => FromObject(item);
-
-    /// <summary>Parse a "namespace::id/kind" string; null on error.</summary>
-    public static GeoObjectRef wri(string text) => Parse(text);
 }

@@ -112,8 +112,8 @@ internal sealed class GeoRegistry : SerializableBase, IItemCatalog, ISerializabl
       this.objects.Clear();
       this.keys.Clear();
       this.kindCache.Clear();
-      int num = stream.ReadInt32();
-      for (int i = 0; i < num; i++)
+      int count = stream.ReadInt32();
+      for (int i = 0; i < count; i++)
       {
          GeoObjectRef key = (GeoObjectRef)stream.ReadObject();
          INamedItem item = (INamedItem)stream.ReadObject();
@@ -121,12 +121,12 @@ internal sealed class GeoRegistry : SerializableBase, IItemCatalog, ISerializabl
          this.keys.SetValue(item, key);
       }
       this.aliases.Clear();
-      num = stream.ReadInt32();
-      for (int j = 0; j < num; j++)
+      count = stream.ReadInt32();
+      for (int j = 0; j < count; j++)
       {
-         GeoObjectRef key2 = (GeoObjectRef)stream.ReadObject();
+         GeoObjectRef alias = (GeoObjectRef)stream.ReadObject();
          GeoObjectRef value = (GeoObjectRef)stream.ReadObject();
-         this.aliases.SetValue(key2, value);
+         this.aliases.SetValue(alias, value);
       }
       return this;
    }
@@ -185,11 +185,11 @@ internal sealed class GeoRegistry : SerializableBase, IItemCatalog, ISerializabl
             val.Add(current);
          }
       }
-      foreach (GeoObjectRef current2 in this.aliases.FirstKeys)
+      foreach (GeoObjectRef alias in this.aliases.FirstKeys)
       {
-         if (current2.Kind == kind)
+         if (alias.Kind == kind)
          {
-            val.Add(current2);
+            val.Add(alias);
          }
       }
       return val.ToArray();
@@ -249,19 +249,19 @@ internal sealed class GeoRegistry : SerializableBase, IItemCatalog, ISerializabl
    public override void Encode(int version, BinaryStream2 stream)
    {
       stream.WriteString(this.name);
-      KeyValuePair2<GeoObjectRef, INamedItem>[] array = this.objects.ToArray();
-      stream.WriteInt32(array.Length);
-      for (int i = 0; i < array.Length; i++)
+      KeyValuePair2<GeoObjectRef, INamedItem>[] objectEntries = this.objects.ToArray();
+      stream.WriteInt32(objectEntries.Length);
+      for (int i = 0; i < objectEntries.Length; i++)
       {
-         stream.WriteObject(array[i].Key);
-         stream.WriteObject(array[i].Value);
+         stream.WriteObject(objectEntries[i].Key);
+         stream.WriteObject(objectEntries[i].Value);
       }
-      KeyValuePair2<GeoObjectRef, GeoObjectRef>[] array2 = this.aliases.ToArray();
-      stream.WriteInt32(array2.Length);
-      for (int j = 0; j < array2.Length; j++)
+      KeyValuePair2<GeoObjectRef, GeoObjectRef>[] aliasEntries = this.aliases.ToArray();
+      stream.WriteInt32(aliasEntries.Length);
+      for (int j = 0; j < aliasEntries.Length; j++)
       {
-         stream.WriteObject(array2[j].Key);
-         stream.WriteObject(array2[j].Value);
+         stream.WriteObject(aliasEntries[j].Key);
+         stream.WriteObject(aliasEntries[j].Value);
       }
    }
 

@@ -76,8 +76,8 @@ internal sealed partial class GeocentricTransform
 		primaryRange = VerticalRange.Empty;
 		// This is the flattening f = (a - b) / a. For a = 6378137 and b = 6356752.3142, f ≈
 		// 0.0033528, so e² = 2f - f² ≈ 0.00669438.
-		double num = (semiMajorAxis - semiMinorAxis) / semiMajorAxis;
-		eccentricitySquared = 2.0 * num - num * num;
+		double flattening = (semiMajorAxis - semiMinorAxis) / semiMajorAxis;
+		eccentricitySquared = 2.0 * flattening - flattening * flattening;
 		oneMinusEccentricitySquared = 1.0 - eccentricitySquared;
 		// This is the second eccentricity squared, e'² = e² / (1 - e²) ≈ 0.0067395 for the values
 		// above. A sphere (a = b) gives zero for every term.
@@ -198,7 +198,7 @@ internal sealed partial class GeocentricTransform
 			}
 			corner = Corner.Terrain;
 		}
-		double num = 0.0;
+		double height = 0.0;
 		// The primary grid contributes for Geoid, and for Terrain only when the grids are
 		// combined.
 		if (corner == Corner.Geoid || (combineGrids && corner == Corner.Terrain))
@@ -219,7 +219,7 @@ internal sealed partial class GeocentricTransform
 				}
 				// The elevation is truncated to long before the range maps it into this
 				// transform's unit.
-				num += primaryRange.ValueAt((long)sample.Elevation);
+				height += primaryRange.ValueAt((long)sample.Elevation);
 			}
 		}
 		// The secondary grid contributes to Terrain only, and its value is added to any primary
@@ -236,9 +236,9 @@ internal sealed partial class GeocentricTransform
 			{
 				sample2 = Sample.Empty;
 			}
-			num += secondaryRange.ValueAt((long)sample2.Elevation);
+			height += secondaryRange.ValueAt((long)sample2.Elevation);
 		}
-		return num;
+		return height;
 	}
 
 	/// <summary>

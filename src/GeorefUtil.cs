@@ -135,52 +135,52 @@ internal static class GeorefUtil
 	[HotPath]
 	internal static DoubleVector4 MeridianSeriesForward(double n)
 	{
-		double num = n * n;
-		double num2 = num * n;
-		double num3 = n / 3.0 + 31.0 * num / 180.0 + 517.0 * num2 / 5040.0;
-		double num4 = 23.0 * num / 360.0 + 251.0 * num2 / 3780.0;
-		double num5 = 761.0 * num2 / 45360.0;
-		return new DoubleVector4(1.0, num3, num4, num5);
+		double n2 = n * n;
+		double n3 = n2 * n;
+		double c2 = n / 3.0 + 31.0 * n2 / 180.0 + 517.0 * n3 / 5040.0;
+		double c4 = 23.0 * n2 / 360.0 + 251.0 * n3 / 3780.0;
+		double c6 = 761.0 * n3 / 45360.0;
+		return new DoubleVector4(1.0, c2, c4, c6);
 	}
 
 	[HotPath]
 	internal static DoubleVector4 MeridianSeriesInverse(double n)
 	{
-		double num = n * n;
-		double num2 = num * n;
-		double num3 = num * num;
-		double num4 = n / 2.0 + 5.0 * num / 24.0 + num2 / 12.0 + 13.0 * num3 / 360.0;
-		double num5 = 7.0 * num / 48.0 + 29.0 * num2 / 240.0 + 811.0 * num3 / 11520.0;
-		double num6 = 7.0 * num2 / 120.0 + 81.0 * num3 / 1120.0;
-		double num7 = 4279.0 * num3 / 161280.0;
-		return new DoubleVector4(num4, num5, num6, num7);
+		double n2 = n * n;
+		double n3 = n2 * n;
+		double n4 = n2 * n2;
+		double c2 = n / 2.0 + 5.0 * n2 / 24.0 + n3 / 12.0 + 13.0 * n4 / 360.0;
+		double c4 = 7.0 * n2 / 48.0 + 29.0 * n3 / 240.0 + 811.0 * n4 / 11520.0;
+		double c6 = 7.0 * n3 / 120.0 + 81.0 * n4 / 1120.0;
+		double c8 = 4279.0 * n4 / 161280.0;
+		return new DoubleVector4(c2, c4, c6, c8);
 	}
 
 	[HotPath]
 	internal static DoubleVector4 ProjectionSeries(double scale, double e2)
 	{
-		double num = e2 * e2;
-		double num2 = num * e2;
-		double num3 = scale * (1.0 - e2 / 4.0 - 3.0 * num / 64.0 - 5.0 * num2 / 256.0);
-		double num4 = 0.0 - scale * (3.0 * e2 / 8.0 + 3.0 * num / 32.0 + 45.0 * num2 / 1024.0);
-		double num5 = scale * (15.0 * num / 256.0 + 45.0 * num2 / 1024.0);
-		double num6 = 0.0 - scale * (35.0 * num2 / 3072.0);
-		return new DoubleVector4(num3, num4, num5, num6);
+		double e4 = e2 * e2;
+		double e6 = e4 * e2;
+		double c0 = scale * (1.0 - e2 / 4.0 - 3.0 * e4 / 64.0 - 5.0 * e6 / 256.0);
+		double c2 = 0.0 - scale * (3.0 * e2 / 8.0 + 3.0 * e4 / 32.0 + 45.0 * e6 / 1024.0);
+		double c4 = scale * (15.0 * e4 / 256.0 + 45.0 * e6 / 1024.0);
+		double c6 = 0.0 - scale * (35.0 * e6 / 3072.0);
+		return new DoubleVector4(c0, c2, c4, c6);
 	}
 
 	[HotPath]
 	internal static DoubleVector4 ConformalSeries(double e2)
 	{
-		double num = MathUtil.lxx(1.0 - e2);
-		num = (1.0 - num) / (1.0 + num);
-		e2 = num * num;
-		double num2 = e2 * num;
-		double num3 = e2 * e2;
-		double num4 = 3.0 * num / 2.0 - 27.0 * num2 / 32.0;
-		double num5 = 21.0 * e2 / 16.0 - 55.0 * num3 / 32.0;
-		double num6 = 151.0 * num2 / 96.0;
-		double num7 = 1097.0 * num3 / 512.0;
-		return new DoubleVector4(num4, num5, num6, num7);
+		double e1 = MathUtil.lxx(1.0 - e2);
+		e1 = (1.0 - e1) / (1.0 + e1);
+		e2 = e1 * e1;
+		double e1Pow3 = e2 * e1;
+		double e1Pow4 = e2 * e2;
+		double c2 = 3.0 * e1 / 2.0 - 27.0 * e1Pow3 / 32.0;
+		double c4 = 21.0 * e2 / 16.0 - 55.0 * e1Pow4 / 32.0;
+		double c6 = 151.0 * e1Pow3 / 96.0;
+		double c8 = 1097.0 * e1Pow4 / 512.0;
+		return new DoubleVector4(c2, c4, c6, c8);
 	}
 
 	[HotPath]
@@ -223,10 +223,10 @@ internal static class GeorefUtil
 	[HotPath]
 	internal static double IsometricLatitude(double sinLatitude, double eccentricity)
 	{
-		double num = eccentricity * eccentricity;
-		double num2 = eccentricity * sinLatitude;
+		double e2 = eccentricity * eccentricity;
+		double eSin = eccentricity * sinLatitude;
 		// A zero eccentricity would divide by zero; using 1 as the divisor keeps the sphere case
 		// finite.
-		return (1.0 - num) * (sinLatitude / (1.0 - num * sinLatitude * sinLatitude) - MathUtil.lxs((1.0 - num2) / (1.0 + num2)) / ((eccentricity != 0.0) ? (2.0 * eccentricity) : 1.0));
+		return (1.0 - e2) * (sinLatitude / (1.0 - e2 * sinLatitude * sinLatitude) - MathUtil.lxs((1.0 - eSin) / (1.0 + eSin)) / ((eccentricity != 0.0) ? (2.0 * eccentricity) : 1.0));
 	}
 }

@@ -104,7 +104,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
             for (int row = 0;  row < height; row++) {
                 for (int column = 0; column < width; column++) {
                     Point2 position, axisX, axisY;
-                    position = transform.men((double)column, (double)row, out axisX, out axisY);
+                    position = transform.TransformWithDerivatives((double)column, (double)row, out axisX, out axisY);
                     axisX = axisX.mhs(0.5);
                     axisY = axisY.mhs(0.5);
                     
@@ -119,7 +119,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
             for (int row = 0; row < height; row++) {
                 for (int column = 0; column < width; column++) {
                     samples[offset + column] = Ramp.ColorAt(ShapeExtensions.MeasureLength(Field, 
-                                transform.apsl((double)column, (double)row, 1d), maxDistance) * scale);
+                                transform.TransformPoint((double)column, (double)row, 1d), maxDistance) * scale);
                 }
                 
                 offset += stride;

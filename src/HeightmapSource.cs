@@ -72,7 +72,7 @@ sealed class HeightmapSource : CanvasSource
 	public override Sample Prepare(CubeCoord coord)
 	{
 		// source.Count - 1 is passed as the highest coordinate the sample lookup may use.
-		return CellInfoFactory.vnk(source, CubemapMath.tcm(coord, source.Count - 1));
+		return CellInfoFactory.vnk(source, CubemapMath.FaceToCube(coord, source.Count - 1));
 	}
 	protected override void ReleaseResources()
 	{

@@ -27,7 +27,7 @@ internal struct IntVector4 : IEquatable<IntVector4>
 	}
 	
 	[HotPath]
-	public IntVector4 Add(IntVector4 a) => new IntVector4(X + a.X, Y + a.Y, Z + a.Z, W + a.W);
+	public IntVector4 Add(IntVector4 other) => new IntVector4(X + other.X, Y + other.Y, Z + other.Z, W + other.W);
 	
 	[HotPath]
 	public int Component(int i, int or = 0)
@@ -56,12 +56,12 @@ internal struct IntVector4 : IEquatable<IntVector4>
 	public IntVector4 Min(int x, int y, int z, int w) => new IntVector4(X < x ? X : x, Y < y ? Y : y, Z < z ? Z : z, W < w ? W : w);
 
 	[HotPath]
-	public IntVector4 Subtract(IntVector4 a) => new IntVector4(X - a.X, Y - a.Y, Z - a.Z, W - a.W);	
+	public IntVector4 Subtract(IntVector4 other) => new IntVector4(X - other.X, Y - other.Y, Z - other.Z, W - other.W);	
 	
 	[HotPath]
 	public override string ToString() => Format(NumberStyle.Default);
 
 	[HotPath]
-	public string Format(NumberStyle a) =>
-		TextBuilder.CreateWriter("(#,#,#,#)").First(X, a).Second(Y, a).Third(Z, a).Fourth(W, a);
+	public string Format(NumberStyle style) =>
+		TextBuilder.CreateWriter("(#,#,#,#)").First(X, style).Second(Y, style).Third(Z, style).Fourth(W, style);
 }

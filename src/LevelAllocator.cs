@@ -75,7 +75,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 		w = MathUtil.lxf(first.miv - last.miv) + y;
 		h = MathUtil.lxf(first.miw - last.miw) + y;
 
-		return Rect.pzy(MathUtil.lxi(first.miv, last.miv), MathUtil.lxi(first.miw, last.miw), w, h);
+		return Rect.FromSize(MathUtil.lxi(first.miv, last.miv), MathUtil.lxi(first.miw, last.miw), w, h);
 	}
 
 	[HotPath]
@@ -325,8 +325,8 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 	public override Rect GetRect(int offset)
 	{
 		int slot;
-		if ((slot = FindSlot(offset)) < 0) return Rect.pzk;
-		else return runLengths[slot] > 0 ? slotRects[slot] : Rect.pzk;
+		if ((slot = FindSlot(offset)) < 0) return Rect.Empty;
+		else return runLengths[slot] > 0 ? slotRects[slot] : Rect.Empty;
 	}
 
 	public override void Reset()
@@ -335,7 +335,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 
 		// Clears every rectangle so that none outlives the used range it described.
 		for (int i = 0; i < slotRects.Length; i++)
-			slotRects[i] = Rect.pzk;
+			slotRects[i] = Rect.Empty;
 	}
 
 	public override int PackCoord(Size2 coord) => (int)MortonCodec.Encode(coord);
@@ -368,7 +368,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 		runLengths[index] = value;
 		// A slot set here is free or cleared, so any rectangle left over from a used range is
 		// dropped.
-		slotRects[index] = Rect.pzk;
+		slotRects[index] = Rect.Empty;
 	}
 
 	protected override void SetAllocatedSlot(int index, int offset, int size)
@@ -385,7 +385,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 			// Both arrays grow together so that a slot index means the same range in each.
 			slotRects = ArrayUtil2<Rect>.pgc(slotRects, usedCount, usedCount + count);
 			for (int i = usedCount; i < slotRects.Length; i++)
-				slotRects[i] = Rect.pzk;
+				slotRects[i] = Rect.Empty;
 		}
 
 		usedCount += count;

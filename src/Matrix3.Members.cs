@@ -21,10 +21,8 @@ internal partial struct Matrix3
         return new Point2((M00 * x + M01 * y + M02 * w) / W, (M10 * x + M11 * y + M12 * w) / W);
     }
 
-    public Point2 apsl(double x, double y, double w) => TransformPoint(x, y, w);
-
     /// <summary>The image of (x, y) with the derivatives of the map along x and along y there.</summary>
-    public Point2 men(double x, double y, out Point2 axisX, out Point2 axisY)
+    public Point2 TransformWithDerivatives(double x, double y, out Point2 axisX, out Point2 axisY)
     {
         double X = M00 * x + M01 * y + M02;
         double Y = M10 * x + M11 * y + M12;
@@ -39,7 +37,7 @@ internal partial struct Matrix3
     /// The projective map of the unit square onto the quad: (0,0) to p00, (1,0) to p10, (1,1) to
     /// p11 and (0,1) to p01.
     /// </summary>
-    public static Matrix3 men(Point2 p00, Point2 p10, Point2 p11, Point2 p01)
+    public static Matrix3 FromCorners(Point2 p00, Point2 p10, Point2 p11, Point2 p01)
     {
         double sx = p00.X - p10.X + p11.X - p01.X;
         double sy = p00.Y - p10.Y + p11.Y - p01.Y;
@@ -54,9 +52,6 @@ internal partial struct Matrix3
             p10.Y - p00.Y + g * p10.Y, p01.Y - p00.Y + h * p01.Y, p00.Y, g, h, 1.0);
     }
 
-    /// <summary>This map after the other: points go through other first.</summary>
-    public Matrix3 apsn(Matrix3 other) => Multiply(other);
-
     /// <summary>The point with weight w through the map.</summary>
     public Point2 Apply(Point2 point, double w) => TransformPoint(point.X, point.Y, w);
 
@@ -69,9 +64,6 @@ internal partial struct Matrix3
 {
     /// <summary>The zero matrix, used as "no map set".</summary>
     public static readonly Matrix3 Empty = default(Matrix3);
-
-    /// <summary>The projective map of the unit square onto the quad p00, p10, p11, p01 (men).</summary>
-    public static Matrix3 FromCorners(Point2 p00, Point2 p10, Point2 p11, Point2 p01) => men(p00, p10, p11, p01);
 
     public Point2 Map(double x, double y, double w) => TransformPoint(x, y, w);
 }

@@ -407,10 +407,10 @@ internal sealed class ObliqueMercatorMethod : CoordinateOperationMethod
 	/// Must read the same fields in the same order as WriteState: base state first, then the
 	/// variant as one signed byte.
 	/// </summary>
-	public override ISerializable Decode( int what, BinaryStream2 r )
+	public override ISerializable Decode( int version, BinaryStream2 stream )
 	{
-		base.Decode( what, r );
-		this._type = r.ReadSByte();
+		base.Decode( version, stream );
+		this._type = stream.ReadSByte();
 		return this;
 	}
 
@@ -425,10 +425,10 @@ internal sealed class ObliqueMercatorMethod : CoordinateOperationMethod
 		return _type == rhs._type && base.Equals( other );
 	}
 
-	public override void Encode( int what, BinaryStream2 w )
+	public override void Encode( int version, BinaryStream2 stream )
 	{
-		base.Encode( what, w );
-		w.WriteSByte( (sbyte)_type );
+		base.Encode( version, stream );
+		stream.WriteSByte( (sbyte)_type );
 	}
 
 	/// <summary>
@@ -698,10 +698,10 @@ internal sealed class TransverseMercatorMethod : CoordinateOperationMethod
 	/// <summary>
 	/// Order must match WriteState: base state, then the hemisphere flag as a boolean.
 	/// </summary>
-	public override ISerializable Decode( int what, BinaryStream2 r )
+	public override ISerializable Decode( int version, BinaryStream2 stream )
 	{
-		base.Decode( what, r );
-		this.southern_hemisphere = r.ReadBoolean();
+		base.Decode( version, stream );
+		this.southern_hemisphere = stream.ReadBoolean();
 		return this;
 	}
 
@@ -716,10 +716,10 @@ internal sealed class TransverseMercatorMethod : CoordinateOperationMethod
 		return southern_hemisphere == rhs.southern_hemisphere && base.Equals( other );
 	}
 
-	public override void Encode( int what, BinaryStream2 w )
+	public override void Encode( int version, BinaryStream2 stream )
 	{
-		base.Encode( what, w );
-		w.WriteBoolean( southern_hemisphere );
+		base.Encode( version, stream );
+		stream.WriteBoolean( southern_hemisphere );
 	}
 
 	/// <summary>

@@ -15,7 +15,6 @@ internal partial struct PatchKey : IEquatable<PatchKey>
     /// <summary>The key that stands for every tile of every face (level -1 matches all).</summary>
     public static readonly PatchKey All = new PatchKey(Orientation.Any, -1, 0, 0);
     public static readonly PatchKey Any = All;
-    public static readonly PatchKey scq = All;
     /// <summary>No tile; also the parent of a face root.</summary>
     public static readonly PatchKey Empty = new PatchKey(Orientation.None, -1, -1, -1);
 
@@ -30,20 +29,18 @@ internal partial struct PatchKey : IEquatable<PatchKey>
     public Orientation Orientation => Face;
 
     /// <summary>True past the root: the key has no tile (the parent of a level-0 key).</summary>
-    public bool alsg => Level < 0;
+    public bool IsPastRoot => Level < 0;
 
     /// <summary>True when the column and row lie inside the face at this level.</summary>
     public bool IsOnFace => Level >= 0 && X >= 0 && Y >= 0 && X < 1 << Level && Y < 1 << Level;
 
     /// <summary>The parent key; a level-0 key has Empty as parent.</summary>
-    public PatchKey aqcv() => Level <= 0 ? Empty : new PatchKey(Face, Level - 1, X >> 1, Y >> 1);
+    public PatchKey Parent() => Level <= 0 ? Empty : new PatchKey(Face, Level - 1, X >> 1, Y >> 1);
 
     /// <summary>Child 0..3, ordered top-left, top-right, bottom-left, bottom-right.</summary>
     public PatchKey Child(int index) => new PatchKey(Face, Level + 1, (X << 1) + (index & 1), (Y << 1) + (index >> 1 & 1));
 
-    public PatchKey scz(int index) => Child(index);
-
-    public long scz() => Of(Face, Level, X, Y);
+    public long Pack() => Of(Face, Level, X, Y);
 
     public static long Of(Orientation face, int level, int x, int y) =>
         (long)face << 51 | (long)level << 46 | (long)y << 23 | (long)x;

@@ -109,7 +109,7 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
             for (int row = 0;  row < height; row++) {
                 for (int column = 0; column < width; column++) {
                     Point2 position, axisX, axisY;
-                    position = transform.men((double)column, (double)row, out axisX, out axisY);
+                    position = transform.TransformWithDerivatives((double)column, (double)row, out axisX, out axisY);
                     axisX = axisX.mhs(0.5);
                     axisY = axisY.mhs(0.5);
                     
@@ -124,7 +124,7 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
         } else {
             for (int row = 0; row < height; row++) {
                 for (int column = 0; column < width; column++) {
-                    samples[offset + column] = Transform2.ColorAt(ShapeExtensions.MeasureLength(Field, transform.apsl((double)column, (double)row, 
+                    samples[offset + column] = Transform2.ColorAt(ShapeExtensions.MeasureLength(Field, transform.TransformPoint((double)column, (double)row, 
                                 1d), maxDistance) * scale);
                 }
                 

@@ -101,10 +101,10 @@ internal sealed partial class PixelPyramidBuilder : ILayerInfo {
         if (georef != null) {
             return this;
         }
-        // Without a georef, shape On falls back to Ungeoreferenced2 and any other shape to
+        // Without a georef, shape On falls back to Ungeoreferenced and any other shape to
         // WebMercator.
         if (shape == SwitchState.On) {
-            georef = Raster.Ungeoreferenced2;
+            georef = Raster.Ungeoreferenced;
         } else {
             georef = Raster.WebMercator;
         }

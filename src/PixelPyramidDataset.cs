@@ -18,13 +18,13 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         return PyramidNodeSchema.Instance.GetInstance().DatasetSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
             .SetPath("path", this.Path)
             .SetChild("mode", ModeCatalog.Modes.ToValue(mode))
-            .SetLong("size", this.alry)
-            .SetBool("cube", this.alsb.tel == SwitchState.Cube)
-            .SetLong("tile", this.alse)
-            .SetLong("pad", this.alsd)
+            .SetLong("size", this.Extent)
+            .SetBool("cube", this.Layout.Shape == SwitchState.Cube)
+            .SetLong("tile", this.TileSize)
+            .SetLong("pad", this.Padding)
             .SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this))
             .SetConfigured("metadata", (IFactory)this.Metadata)
-            .SetChild("flags", bvw.alsq.ToValue(this.PixelFormat))
+            .SetChild("flags", PyramidOptions.Flags.ToValue(this.PixelFormat))
             .Resolve(this);
     }
 
@@ -118,7 +118,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
     protected override void ReleaseTile(PatchKey key)
     {
-        long tileKey = key.scz();
+        long tileKey = key.Pack();
         // A missing key yields Empty with offset -1, so no block is handed to apxc.
         TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
 
@@ -141,13 +141,13 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     /// </summary>
     protected override TileInfo LookupTile(PatchKey key)
     {
-        TileEntry2 entry = this.index.Find(key.scz(), TileEntry2.Empty);
+        TileEntry2 entry = this.index.Find(key.Pack(), TileEntry2.Empty);
         return new TileInfo(entry.Flags, entry.Kind, entry.Height);
     }
 
     protected override ByteBuffer LookupTile(PatchKey key, out TileInfo info)
     {
-        TileEntry2 entry = this.index.Find(key.scz(), TileEntry2.Empty);
+        TileEntry2 entry = this.index.Find(key.Pack(), TileEntry2.Empty);
         ByteBuffer data = this.Store.ReadBlock(entry.FileOffset, null);
         info = new TileInfo(entry.Flags, entry.Kind, entry.Height);
         return data;
@@ -166,7 +166,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
     protected override void StoreTile(PatchKey key, TileInfo info, ByteBuffer data = null)
     {
-        long tileKey = key.scz();
+        long tileKey = key.Pack();
         TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
 
         // Any state other than Something drops the existing block and keeps an entry with offset
@@ -239,7 +239,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         }
 
         // Unsaved changes are flushed synchronously unless the file is fixed-size. Flush failures
-        // of type aav are logged rather than thrown, so disposal still completes.
+        // of type TaskFailedException are logged rather than thrown, so disposal still completes.
         bool fixedSize = this.file.IsFixedSize;
         if (this.Store != null && this.Store.IsModified && !fixedSize)
         {
@@ -247,7 +247,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
             {
                 IOUtils.CreateFlushTask(true).__ndda48569bfc6d60795556a5d(this, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
             }
-            catch (aav exception)
+            catch (TaskFailedException exception)
             {
                 if (Logger.moz(PixelPyramidDataset.Log))
                 {

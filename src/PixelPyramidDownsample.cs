@@ -100,20 +100,20 @@ sealed class PixelPyramidDownsample : Operation
             ColorBuffer first;
             // Cancellation returns null all the way up. Child buffers already produced are marked
             // with MarkDirty first.
-            if ((first = this.Downsample(key.scz(0), progress)) == null)
+            if ((first = this.Downsample(key.Child(0), progress)) == null)
             {
                 return null;
             }
 
             ColorBuffer second;
-            if ((second = this.Downsample(key.scz(1), progress)) == null)
+            if ((second = this.Downsample(key.Child(1), progress)) == null)
             {
                 first.MarkDirty();
                 return null;
             }
 
             ColorBuffer third;
-            if ((third = this.Downsample(key.scz(2), progress)) == null)
+            if ((third = this.Downsample(key.Child(2), progress)) == null)
             {
                 first.MarkDirty();
                 second.MarkDirty();
@@ -121,7 +121,7 @@ sealed class PixelPyramidDownsample : Operation
             }
 
             ColorBuffer fourth;
-            if ((fourth = this.Downsample(key.scz(3), progress)) == null)
+            if ((fourth = this.Downsample(key.Child(3), progress)) == null)
             {
                 first.MarkDirty();
                 second.MarkDirty();

@@ -5,8 +5,8 @@ internal static class PointExtensions
 	/// Rebuilds the point through the factory.
 	/// </summary>
 	[HotPath]
-	public static Point2 Transform(this IVectorFactory a, Point2 b)
+	public static Point2 Transform(this IVectorFactory factory, Point2 point)
 	{
-		return a.Create(b.mhn, b.mho);
+		return factory.Create(point.mhn, point.mho);
 	}
 }

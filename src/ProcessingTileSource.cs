@@ -2,7 +2,7 @@
 /// Wraps a source and passes each rendered tile to a callback, along with its key, state, region
 /// and user state.
 /// </summary>
-sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, btv
+sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, IProcessingView
 {
     CommandCallback processor;
     object userState;
@@ -15,15 +15,15 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
         }
         set
         {
-            // Assigning the same value does nothing. A change notifies scj with a TileVisit over
-            // PatchKey.scq.
+            // Assigning the same value does nothing. A change notifies Items2 with a TileVisit over
+            // PatchKey.All.
             if (this.processor == value)
             {
                 return;
             }
 
             this.processor = value;
-            this.scj.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.scq));
+            this.Items2.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.All));
         }
     }
 
@@ -41,7 +41,7 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
             }
 
             this.userState = value;
-            this.scj.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.scq));
+            this.Items2.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.All));
         }
     }
 
@@ -57,36 +57,36 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
     /// </summary>
     public override PyramidSourceData Clip(int value)
     {
-        if (this.sch == value)
+        if (this.Extent == value)
         {
             return this;
         }
 
-        btv result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Clip(value), this.processor, this.userState);
+        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Clip(value), this.processor, this.userState);
         this.Dispose();
         return result;
     }
 
     public override PyramidSourceData Rotate(int value)
     {
-        if (this.sck == value)
+        if (this.Padding == value)
         {
             return this;
         }
 
-        btv result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Rotate(value), this.processor, this.userState);
+        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Rotate(value), this.processor, this.userState);
         this.Dispose();
         return result;
     }
 
     public override PyramidSourceData Scale(int value)
     {
-        if (this.scl == value)
+        if (this.TileSize == value)
         {
             return this;
         }
 
-        btv result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Scale(value), this.processor, this.userState);
+        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Scale(value), this.processor, this.userState);
         this.Dispose();
         return result;
     }
@@ -104,8 +104,8 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
         CommandCallback callback;
         Result result = ((IRenderSurface<ColorBuffer>)this.wrapped).RenderAt(face, level, x, y, buffer, offsetX, offsetY);
 
-        // The region is the scl by scl area at the given offset.
-        ColorBuffer region = (ColorBuffer)(object)buffer.__n6e7764f15b5d61d6533bf779(offsetX, offsetY, this.scl, this.scl);
+        // The region is the TileSize by TileSize area at the given offset.
+        ColorBuffer region = (ColorBuffer)(object)buffer.__n6e7764f15b5d61d6533bf779(offsetX, offsetY, this.TileSize, this.TileSize);
         // When the wrapped source returns anything but Something, the region is reset before the
         // callback sees it.
         if (result != Result.Something)

@@ -9,12 +9,12 @@ internal abstract partial class ProjectionBase2 : IRangeValue, IHasOpenState
    /// <summary>
    /// Forward mapping from latitude and longitude in radians to an east/north map point.
    /// </summary>
-   public abstract Point2 Interpolate(double p0, double p1);
+   public abstract Point2 Interpolate(double lat, double lon);
 
    /// <summary>
    /// Inverse mapping. The result holds longitude in X and latitude in Y.
    /// </summary>
-   public abstract Point2 Extrapolate(double p0, double p1);
+   public abstract Point2 Extrapolate(double x, double y);
 
    /// <summary>
    /// Only wrappers and cube-face tiles override this.
@@ -24,8 +24,8 @@ internal abstract partial class ProjectionBase2 : IRangeValue, IHasOpenState
    /// <summary>
    /// Flips the inputs/outputs of the projection to match the specified flags.
    /// </summary>
-   public virtual IRangeValue WithFlags(LayerFlags f) =>
-      (f & (LayerFlags.Flip | LayerFlags.Invert)) == 0 ? this : new FlippedProjection(this, f);
+   public virtual IRangeValue WithFlags(LayerFlags flags) =>
+      (flags & (LayerFlags.Flip | LayerFlags.Invert)) == 0 ? this : new FlippedProjection(this, flags);
 
    /// <summary>
    /// Returns true if the point is outside the valid domain of the projection.
@@ -38,13 +38,13 @@ internal abstract partial class ProjectionBase2 : IRangeValue, IHasOpenState
    /// Returns true if the latitude is outside the valid domain of the projection.
    /// </summary>
    [HotPath]
-   protected static Boolean IsOutOfLatitude(double a, double b = 0, double x = Math.PI / 2) =>
-      Math.Abs(a) > Math.PI / 2 || Math.Abs(a - b) > x;
+   protected static Boolean IsOutOfLatitude(double lat, double center = 0, double range = Math.PI / 2) =>
+      Math.Abs(lat) > Math.PI / 2 || Math.Abs(lat - center) > range;
 
    /// <summary>
    /// Returns true if the longitude is outside the valid domain of the projection.
    /// </summary>
    [HotPath]
-   protected static Boolean IsOutOfLongitude(double a, double b, double x = Math.PI / 2) =>
-      Math.Abs(GeorefUtil.NormalizeLongitude(a - b)) > x;
+   protected static Boolean IsOutOfLongitude(double lon, double center, double range = Math.PI / 2) =>
+      Math.Abs(GeorefUtil.NormalizeLongitude(lon - center)) > range;
 }

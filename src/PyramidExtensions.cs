@@ -27,7 +27,7 @@ internal static partial class PyramidExtensions {
     }
     [Releases]
     [Configure]
-    public static btv CreateView(this PyramidSourceData pyramid, CommandCallback callback = null, object state = null) {
+    public static IProcessingView CreateView(this PyramidSourceData pyramid, CommandCallback callback = null, object state = null) {
         return new ProcessingTileSource(pyramid, callback, state);
     }
     [Releases]

@@ -185,11 +185,11 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
                 stored = stored | RenderFlags2.Depth;
             }
 
-            data = ByteBuffer.Allocate(ErrorFactory.uue(stored) * this.scl * this.scl);
+            data = ByteBuffer.Allocate(ErrorFactory.uue(stored) * this.TileSize * this.TileSize);
             // The buffer's format is switched only for Scan and then restored, so the caller's
             // buffer keeps its own format.
             buffer.SetFlags(stored);
-            buffer.Scan(data, offsetX, offsetY, this.scl, this.scl);
+            buffer.Scan(data, offsetX, offsetY, this.TileSize, this.TileSize);
             data.Flip();
 
             buffer.SetFlags(format);
@@ -223,11 +223,11 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
                 // A tile with no child references is removed entirely, and each ancestor loses one
                 // reference. An ancestor whose only reference was this branch is removed too. The
                 // walk stops at the first ancestor that still has other references or its own
-                // data, or once alsg is reached.
+                // data, or once IsPastRoot is reached.
                 if (info.Refs == 0)
                 {
                     this.ReleaseTile(key);
-                    for (parent = key.aqcv(); !parent.alsg; parent = parent.aqcv())
+                    for (parent = key.Parent(); !parent.IsPastRoot; parent = parent.Parent())
                     {
                         TileInfo parentInfo = this.LookupTile(parent);
                         if (parentInfo.Refs > 1 || parentInfo.State == Result.Something)
@@ -269,7 +269,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
             // a new level-3 tile under an existing level-2 parent with Refs 2 raises it to 3, then
             // stops at level 1.
             bool added = info.State == Result.Nothing;
-            for (parent = key.aqcv(); !parent.alsg; parent = parent.aqcv())
+            for (parent = key.Parent(); !parent.IsPastRoot; parent = parent.Parent())
             {
                 TileInfo parentInfo = this.LookupTile(parent);
                 if (parentInfo.State == Result.Nothing)
@@ -305,7 +305,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
     /// </summary>
     public sealed override void Attach(Raster raster)
     {
-        Raster bound = Raster.TransformFor(raster, this.alsb);
+        Raster bound = Raster.TransformFor(raster, this.Layout);
         if (EqualityHelper<INamedItem>.pgg(bound, this.geoReference))
         {
             return;

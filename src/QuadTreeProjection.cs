@@ -29,10 +29,10 @@ internal sealed class QuadTreeProjection : ProjectionBase2
    public override Point2 Extrapolate(double east, double north) =>
       CubemapMath.VectorToFacePixel(CubemapMath.FaceCoordToVector(east / scale + Half, north / scale + Half, face, Size), Size);
 
-   internal QuadTreeProjection(Orientation a, double b)
+   internal QuadTreeProjection(Orientation face, double radius)
    {
-      face = a;
-      // A face coordinate of Size maps to Half·scale = b·π/4.
-      scale = Math.PI / 4 * b / Half;
+      this.face = face;
+      // A face coordinate of Size maps to Half·scale = radius·π/4.
+      scale = Math.PI / 4 * radius / Half;
    }
 }

@@ -22,17 +22,17 @@ internal sealed class Raster : GeoObject
 		/// </summary>
 		public override ConfigValue ToConfigValue()
 		{
-			CoordinateSystem obj = coordSys;
-			if (CoordinateSystem.WGS84.Equals(obj))
+			CoordinateSystem system = coordSys;
+			if (CoordinateSystem.WGS84.Equals(system))
 			{
-				obj = null;
+				system = null;
 			}
-			IOrigin obj2 = transform;
-			if (RasterTransform.CreateCube(1073741824, null).Equals(obj2))
+			IOrigin origin = transform;
+			if (RasterTransform.CreateCube(1073741824, null).Equals(origin))
 			{
-				obj2 = null;
+				origin = null;
 			}
-			return GeorefLoader.Loader.GetInstance().geoSchema.CreateValue().NewInstance().SetConfigured("id", GeoObjectRef.From(this)).SetString("name", this.Name).SetConfigured("coordSys", obj).SetConfigured("raster", obj2).Resolve(this);
+			return GeorefLoader.Loader.GetInstance().geoSchema.CreateValue().NewInstance().SetConfigured("id", GeoObjectRef.From(this)).SetString("name", this.Name).SetConfigured("coordSys", system).SetConfigured("raster", origin).Resolve(this);
 		}
 		public CoordinateSystem CoordSystem
 		{
@@ -69,59 +69,59 @@ internal sealed class Raster : GeoObject
 			}
 		}
 		[Factory]
-		public static Raster TransformFor(Raster a, RasterGridPosition b)
+		public static Raster TransformFor(Raster raster, RasterGridPosition position)
 		{
-			if (a == null)
+			if (raster == null)
 			{
 				return null;
 			}
 			// A grid position whose shape disagrees with this raster's dimension yields null
 			// instead of a resized raster.
-			if (a.Dimension != b.Shape)
+			if (raster.Dimension != position.Shape)
 			{
 				return null;
 			}
-			return a.WithResolution(b.Extent);
+			return raster.WithResolution(position.Extent);
 		}
 		/// <summary>
 		/// Null arguments fall back to WGS84 and to the default cube transform.
 		/// </summary>
-		public Raster(CoordinateSystem a, IOrigin b = null, string x = null) : base(Raster.TypeId, TokenKind.Raster, false, x)
+		public Raster(CoordinateSystem coordSys, IOrigin transform = null, string name = null) : base(Raster.TypeId, TokenKind.Raster, false, name)
 		{
-			CoordinateSystem obj;
-			if (a == null)
+			CoordinateSystem system;
+			if (coordSys == null)
 			{
-				obj = CoordinateSystem.WGS84;
+				system = CoordinateSystem.WGS84;
 			}
 			else
 			{
-				obj = a;
+				system = coordSys;
 			}
-			IOrigin obj2;
-			if (b == null)
+			IOrigin origin;
+			if (transform == null)
 			{
-				obj2 = RasterTransform.CreateCube(1073741824, null);
+				origin = RasterTransform.CreateCube(1073741824, null);
 			}
 			else
 			{
-				obj2 = b;
+				origin = transform;
 			}
 			// A cube transform needs geographic coordinates, so any projection is stripped and a
 			// result that is still not geographic is replaced by WGS84.
-			if (obj2.Size > 0)
+			if (origin.Size > 0)
 			{
-				obj = obj.WithoutProjection();
-				if (!obj.IsGeographic)
+				system = system.WithoutProjection();
+				if (!system.IsGeographic)
 				{
-					obj = CoordinateSystem.WGS84;
+					system = CoordinateSystem.WGS84;
 				}
 			}
-			this.coordSys = obj;
-			this.transform = obj2;
+			this.coordSys = system;
+			this.transform = origin;
 		}
-		public Raster WithFace(Orientation a)
+		public Raster WithFace(Orientation face)
 		{
-			IOrigin result = this.transform.WithAngle(a);
+			IOrigin result = this.transform.WithAngle(face);
 			// Returning this when the transform is unchanged keeps identity stable for callers
 			// that compare by reference.
 			if (object.ReferenceEquals(result, this.transform))
@@ -130,46 +130,46 @@ internal sealed class Raster : GeoObject
 			}
 			return new Raster(this.coordSys, result, this.Name);
 		}
-		public Raster Translate(double a, double b)
+		public Raster Translate(double x, double y)
 		{
 			// A zero shift or a missing transform leaves the raster as it is.
-			if ((a == 0 && b == 0) || this.transform == null)
+			if ((x == 0 && y == 0) || this.transform == null)
 			{
 				return this;
 			}
-			IOrigin result = this.transform.Translate(a, b);
+			IOrigin result = this.transform.Translate(x, y);
 			if (object.ReferenceEquals(result, this.transform))
 			{
 				return this;
 			}
 			return new Raster(this.coordSys, result, this.Name);
 		}
-		public Raster ScaleUniform(double a)
+		public Raster ScaleUniform(double scale)
 		{
-			return this.Scale(a, a);
+			return this.Scale(scale, scale);
 		}
-		public Raster Scale(double a, double b)
+		public Raster Scale(double x, double y)
 		{
 			// The transform's Offset method performs scaling, despite its name.
-			IOrigin result = this.transform.Offset(a, b);
+			IOrigin result = this.transform.Offset(x, y);
 			if (object.ReferenceEquals(result, this.transform))
 			{
 				return this;
 			}
 			return new Raster(this.coordSys, result, this.Name);
 		}
-		public Raster WithResolution(int a = 1073741824)
+		public Raster WithResolution(int size = 1073741824)
 		{
-			IOrigin obj = this.transform.WithSize(a);
-			if (object.ReferenceEquals(obj, this.transform))
+			IOrigin result = this.transform.WithSize(size);
+			if (object.ReferenceEquals(result, this.transform))
 			{
 				return this;
 			}
-			return new Raster(this.coordSys, obj, this.Name);
+			return new Raster(this.coordSys, result, this.Name);
 		}
-		public Raster Reproject(UnitOfMeasure a = null, VerticalDatum b = null)
+		public Raster Reproject(UnitOfMeasure verticalUnit = null, VerticalDatum vertical = null)
 		{
-			return new Raster(this.coordSys.WithVertical(a, b), this.transform, this.Name);
+			return new Raster(this.coordSys.WithVertical(verticalUnit, vertical), this.transform, this.Name);
 		}
 		public ProjectionDistortionCalculator ToExtent()
 		{
@@ -179,33 +179,33 @@ internal sealed class Raster : GeoObject
 		/// Fields are read in the same order WriteTo writes them: base data, then the coordinate
 		/// system, then the transform.
 		/// </summary>
-		public override ISerializable Decode(int a, BinaryStream2 b)
+		public override ISerializable Decode(int version, BinaryStream2 stream)
 		{
-			base.Decode(a, b);
-			this.coordSys = (CoordinateSystem)(b.ReadObject());
-			this.transform = (IOrigin)(b.ReadObject());
+			base.Decode(version, stream);
+			this.coordSys = (CoordinateSystem)(stream.ReadObject());
+			this.transform = (IOrigin)(stream.ReadObject());
 			return this;
 		}
 		public override bool Equals(INamedItem other)
 		{
-			Raster obj;
-			if ((obj = (other as Raster)) == null)
+			Raster raster;
+			if ((raster = (other as Raster)) == null)
 			{
 				return false;
 			}
 			// The transforms are compared with tolerance, so two rasters can be equal when their
 			// doubles differ slightly.
-			return this.transform.Equals(obj.transform) && this.coordSys.Equals(obj.coordSys) && base.Equals(other);
+			return this.transform.Equals(raster.transform) && this.coordSys.Equals(raster.coordSys) && base.Equals(other);
 		}
-		public ITransformSource Bind(Raster a = null, ICopyable b = null)
+		public ITransformSource Bind(Raster target = null, ICopyable transform = null)
 		{
-			return new RasterProjectionFactory(this, a, b);
+			return new RasterProjectionFactory(this, target, transform);
 		}
-		public override void Encode(int a, BinaryStream2 b)
+		public override void Encode(int version, BinaryStream2 stream)
 		{
-			base.Encode(a, b);
-			b.WriteObject(this.coordSys);
-			b.WriteObject(this.transform);
+			base.Encode(version, stream);
+			stream.WriteObject(this.coordSys);
+			stream.WriteObject(this.transform);
 		}
 		/// <summary>
 		/// Samples at most 128 columns from each edge, stepping inward along the middle row, and
@@ -214,13 +214,13 @@ internal sealed class Raster : GeoObject
 		/// seconds.
 		/// </summary>
 		[HotPath]
-		public bool CoversFullCircle(int a, int b)
+		public bool CoversFullCircle(int width, int height)
 		{
-			double centerX = (double)a * 0.5;
-			double centerY = (double)b * 0.5;
+			double centerX = width * 0.5;
+			double centerY = height * 0.5;
 			// With a width of 1000 only 128 columns are sampled on each side; with a width of 50
 			// all 50 are sampled.
-			int samples = MathUtil.Min(a, 128);
+			int samples = MathUtil.Min(width, 128);
 			GeoBox left;
 			GeoBox right;
 			if (this.coordSys.IsGeographic)
@@ -230,10 +230,10 @@ internal sealed class Raster : GeoObject
 				left = (right = GeoBox.Include(0.0, degree.ConvertFrom(this.transform.Project(centerX, centerY, 0.0).X, unit)));
 				for (int i = 0; i < samples; i++)
 				{
-					left = left.ExtendTo(0.0, degree.ConvertFrom(this.transform.Project((double)i, centerY, 0.0).X, unit));
-					// Columns run from a down to a-samples+1, so the right edge starts at pixel
-					// index a and not at a-1.
-					right = right.ExtendTo(0.0, degree.ConvertFrom(this.transform.Project((double)(a - i), centerY, 0.0).X, unit));
+					left = left.ExtendTo(0.0, degree.ConvertFrom(this.transform.Project(i, centerY, 0.0).X, unit));
+					// Columns run from width down to width-samples+1, so the right edge starts at pixel
+					// index width and not at width-1.
+					right = right.ExtendTo(0.0, degree.ConvertFrom(this.transform.Project(width - i, centerY, 0.0).X, unit));
 				}
 			}
 			else if (this.coordSys.IsProjected)
@@ -253,8 +253,8 @@ internal sealed class Raster : GeoObject
 				left = (right = GeoBox.Include(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project(centerX, centerY, 0.0)).X * 57.29577951308232));
 				for (int i = 0; i < samples; i++)
 				{
-					left = left.ExtendTo(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project((double)i, centerY, 0.0)).X * 57.29577951308232);
-					right = right.ExtendTo(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project((double)(a - i), centerY, 0.0)).X * 57.29577951308232);
+					left = left.ExtendTo(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project(i, centerY, 0.0)).X * 57.29577951308232);
+					right = right.ExtendTo(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project(width - i, centerY, 0.0)).X * 57.29577951308232);
 				}
 			}
 			else
@@ -264,12 +264,12 @@ internal sealed class Raster : GeoObject
 			}
 			return left.LongitudeSpan + right.LongitudeSpan >= 359.991666666667;
 		}
-		protected override int ComputeHash(int a)
+		protected override int ComputeHash(int hash)
 		{
-			a = base.ComputeHash(a);
-			a = HashCodeCombiner.CombineObject(this.coordSys, a);
-			a = HashCodeCombiner.CombineObject(this.transform, a);
-			return a;
+			hash = base.ComputeHash(hash);
+			hash = HashCodeCombiner.CombineObject(this.coordSys, hash);
+			hash = HashCodeCombiner.CombineObject(this.transform, hash);
+			return hash;
 		}
 		[Constructor]
 		public Raster() : base(Raster.TypeId, TokenKind.Raster, false)
@@ -303,7 +303,7 @@ internal sealed class Raster : GeoObject
 
 		public static readonly Raster WebMercator = Raster.CreateWebMercator();
 
-		public static readonly Raster Ungeoreferenced2 = Raster.CreateUngeoreferenced();
+		public static readonly Raster Ungeoreferenced = Raster.CreateUngeoreferenced();
 
 		public static readonly Raster WorldGeographic = Raster.CreateWorldGeographic();
 

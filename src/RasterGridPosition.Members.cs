@@ -8,8 +8,6 @@ partial struct RasterGridPosition
     public SwitchState Mode => Shape;
 
     public SwitchState MapType => Shape;
-
-    public SwitchState tel => Shape;
 }
 
 partial struct RasterGridPosition

@@ -21,76 +21,76 @@ internal sealed class RasterSchemaRegistry : ConfiguratorObject<IOrigin>
 				return this.rasterType;
 			}
 		}
-		protected override IOrigin Deserialize(ConfigValue a)
+		protected override IOrigin Deserialize(ConfigValue value)
 		{
-			ConfigType valueType = a.ValueType;
+			ConfigType valueType = value.ValueType;
 			if (valueType == this.TiepointScaleType)
 			{
-				Point2 rasterPoint = Converter.Point2Format.ReadField(a, "raster");
-				Point2 mapPoint = Converter.Point2Format.ReadField(a, "map");
-				Point2 scale = Converter.Point2Format.ReadField(a, "scale");
+				Point2 rasterPoint = Converter.Point2Format.ReadField(value, "raster");
+				Point2 mapPoint = Converter.Point2Format.ReadField(value, "map");
+				Point2 scale = Converter.Point2Format.ReadField(value, "scale");
 				return RasterTransform.CreateTiepointScale(rasterPoint, mapPoint, scale);
 			}
 			if (valueType == this.BarycentricType)
 			{
-				Point2 rasterA = Converter.Point2Format.ReadField(a, "rasterA");
-				Point2 mapA = Converter.Point2Format.ReadField(a, "mapA");
-				Point2 rasterB = Converter.Point2Format.ReadField(a, "rasterB");
-				Point2 mapB = Converter.Point2Format.ReadField(a, "mapB");
-				Point2 rasterC = Converter.Point2Format.ReadField(a, "rasterC");
-				Point2 mapC = Converter.Point2Format.ReadField(a, "mapC");
+				Point2 rasterA = Converter.Point2Format.ReadField(value, "rasterA");
+				Point2 mapA = Converter.Point2Format.ReadField(value, "mapA");
+				Point2 rasterB = Converter.Point2Format.ReadField(value, "rasterB");
+				Point2 mapB = Converter.Point2Format.ReadField(value, "mapB");
+				Point2 rasterC = Converter.Point2Format.ReadField(value, "rasterC");
+				Point2 mapC = Converter.Point2Format.ReadField(value, "mapC");
 				return RasterTransform.CreateBarycentric(rasterA, mapA, rasterB, mapB, rasterC, mapC);
 			}
 			if (valueType == this.CubeFaceType)
 			{
 				// Nested transforms are read recursively, so a face, scale or offset can wrap any
 				// other kind.
-				IOrigin obj = this.ReadField(a, "raster");
-				Orientation face = CubemapMath.FaceEnum.ReadField(a, "face");
-				return obj.WithAngle(face);
+				IOrigin inner = this.ReadField(value, "raster");
+				Orientation face = CubemapMath.FaceEnum.ReadField(value, "face");
+				return inner.WithAngle(face);
 			}
 			if (valueType == this.MatrixType)
 			{
-				double m11 = a.GetNumber("a");
-				double m12 = a.GetNumber("b");
-				double m13 = a.GetNumber("d");
-				double m21 = a.GetNumber("e");
-				double m22 = a.GetNumber("f");
-				double m23 = a.GetNumber("h");
+				double m11 = value.GetNumber("a");
+				double m12 = value.GetNumber("b");
+				double m13 = value.GetNumber("d");
+				double m21 = value.GetNumber("e");
+				double m22 = value.GetNumber("f");
+				double m23 = value.GetNumber("h");
 				return RasterTransform.CreateAffine(m11, m12, m13, m21, m22, m23);
 			}
 			if (valueType == this.ScaleType)
 			{
-				IOrigin inner = this.ReadField(a, "raster");
-				Point2 scale = Converter.Point2Format.ReadField(a, "scale");
+				IOrigin inner = this.ReadField(value, "raster");
+				Point2 scale = Converter.Point2Format.ReadField(value, "scale");
 				// Goes through Offset, so scaling a cube transform has no effect. The schema
 				// default scale is (0,0), not (1,1).
 				return inner.Offset(scale.X, scale.Y);
 			}
 			if (valueType == this.OffsetType)
 			{
-				IOrigin inner = this.ReadField(a, "raster");
-				Point2 offset = Converter.Point2Format.ReadField(a, "offset");
+				IOrigin inner = this.ReadField(value, "raster");
+				Point2 offset = Converter.Point2Format.ReadField(value, "offset");
 				return inner.Translate(offset.X, offset.Y);
 			}
 			if (valueType == this.CubeType)
 			{
 				// The size read from configuration is clamped to 0..256, even though the schema
 				// default is 1073741824.
-				int size = ProjectionMath.ClampLevel(a.GetInt("size"), 0, 256);
-				UnitOfMeasure unit = UnitOfMeasure.Descriptor.ReadField(a, "unit");
+				int size = ProjectionMath.ClampLevel(value.GetInt("size"), 0, 256);
+				UnitOfMeasure unit = UnitOfMeasure.Descriptor.ReadField(value, "unit");
 				return RasterTransform.CreateCube(size, unit);
 			}
 			if (valueType == this.ProjectType)
 			{
-				Matrix3 map = MatrixCodec.Matrix3Format.ReadField(a, "matrix");
+				Matrix3 map = MatrixCodec.Matrix3Format.ReadField(value, "matrix");
 				// The extent keeps its default of Unbounded because configuration does not store
 				// one.
 				RasterTransformMatrix result = new RasterTransformMatrix();
 				result.SetMatrix(map);
 				return result;
 			}
-			return base.Deserialize(a);
+			return base.Deserialize(value);
 		}
 		[Constructor]
 		public RasterSchemaRegistry()

@@ -36,89 +36,89 @@ internal sealed class RasterTransformAffine : RasterTransform
 				return new Matrix3(this.m11, this.m12, this.m13, this.m21, this.m22, this.m23, 0.0, 0.0, 1.0);
 			}
 		}
-		public override ISerializable Decode(int a, BinaryStream2 b)
+		public override ISerializable Decode(int version, BinaryStream2 stream)
 		{
-			this.m11 = b.ReadDouble();
-			this.m12 = b.ReadDouble();
-			this.m13 = b.ReadDouble();
-			this.m21 = b.ReadDouble();
-			this.m22 = b.ReadDouble();
-			this.m23 = b.ReadDouble();
+			this.m11 = stream.ReadDouble();
+			this.m12 = stream.ReadDouble();
+			this.m13 = stream.ReadDouble();
+			this.m21 = stream.ReadDouble();
+			this.m22 = stream.ReadDouble();
+			this.m23 = stream.ReadDouble();
 			this.ComputeInverse();
 			return this;
 		}
-		public override Vector3 Sample(double a, double b)
+		public override Vector3 Sample(double x, double y)
 		{
-			return new Vector3(this.inv11 * a + this.inv12 * b + this.inv13, this.inv21 * a + this.inv22 * b + this.inv23, 0.0);
+			return new Vector3(this.inv11 * x + this.inv12 * y + this.inv13, this.inv21 * x + this.inv22 * y + this.inv23, 0.0);
 		}
-		public override IOrigin Translate(double a, double b)
+		public override IOrigin Translate(double x, double y)
 		{
-			if (a == 0.0 && b == 0.0)
+			if (x == 0.0 && y == 0.0)
 			{
 				return this;
 			}
-			// Shifting by (a,b) in pixel units moves the map origin by the matrix applied to
-			// (a,b); the linear part is unchanged.
-			return new RasterTransformAffine(this.m11, this.m12, this.m13 + a * this.m11 + b * this.m12, this.m21, this.m22, this.m23 + a * this.m21 + b * this.m22);
+			// Shifting by (x,y) in pixel units moves the map origin by the matrix applied to
+			// (x,y); the linear part is unchanged.
+			return new RasterTransformAffine(this.m11, this.m12, this.m13 + x * this.m11 + y * this.m12, this.m21, this.m22, this.m23 + x * this.m21 + y * this.m22);
 		}
-		public override IOrigin Offset(double a, double b)
+		public override IOrigin Offset(double x, double y)
 		{
-			if (a == 1.0 && b == 1.0)
+			if (x == 1.0 && y == 1.0)
 			{
 				return this;
 			}
-			// Multiplies the pixel-x column by a and the pixel-y column by b, so scaling applies
+			// Multiplies the pixel-x column by x and the pixel-y column by y, so scaling applies
 			// in pixel space and the origin stays fixed.
-			return new RasterTransformAffine(this.m11 * a, this.m12 * b, this.m13, this.m21 * a, this.m22 * b, this.m23);
+			return new RasterTransformAffine(this.m11 * x, this.m12 * y, this.m13, this.m21 * x, this.m22 * y, this.m23);
 		}
-		public override Point2 Project(double a, double b, double x = 0.0)
+		public override Point2 Project(double x, double y, double z = 0.0)
 		{
-			return new Point2(this.m11 * a + this.m12 * b + this.m13, this.m21 * a + this.m22 * b + this.m23);
+			return new Point2(this.m11 * x + this.m12 * y + this.m13, this.m21 * x + this.m22 * y + this.m23);
 		}
-		public override void Encode(int a, BinaryStream2 b)
+		public override void Encode(int version, BinaryStream2 stream)
 		{
-			b.WriteDouble(this.m11);
-			b.WriteDouble(this.m12);
-			b.WriteDouble(this.m13);
-			b.WriteDouble(this.m21);
-			b.WriteDouble(this.m22);
-			b.WriteDouble(this.m23);
+			stream.WriteDouble(this.m11);
+			stream.WriteDouble(this.m12);
+			stream.WriteDouble(this.m13);
+			stream.WriteDouble(this.m21);
+			stream.WriteDouble(this.m22);
+			stream.WriteDouble(this.m23);
 		}
-		protected override bool IsSameAs(IOrigin a)
+		protected override bool IsSameAs(IOrigin other)
 		{
-			RasterTransformAffine obj;
-			if ((obj = (a as RasterTransformAffine)) == null)
+			RasterTransformAffine affine;
+			if ((affine = (other as RasterTransformAffine)) == null)
 			{
 				return false;
 			}
-			return MathUtil.ApproxEquals(this.m11, obj.m11) && MathUtil.ApproxEquals(this.m12, obj.m12) && MathUtil.ApproxEquals(this.m13, obj.m13) && MathUtil.ApproxEquals(this.m21, obj.m21) && MathUtil.ApproxEquals(this.m22, obj.m22) && MathUtil.ApproxEquals(this.m23, obj.m23);
+			return MathUtil.ApproxEquals(this.m11, affine.m11) && MathUtil.ApproxEquals(this.m12, affine.m12) && MathUtil.ApproxEquals(this.m13, affine.m13) && MathUtil.ApproxEquals(this.m21, affine.m21) && MathUtil.ApproxEquals(this.m22, affine.m22) && MathUtil.ApproxEquals(this.m23, affine.m23);
 		}
 		[Constructor]
 		public RasterTransformAffine() : base(RasterTransformAffine.TypeId)
 		{
 			this.m11 = (this.inv11 = (this.m22 = (this.inv22 = 1.0)));
 		}
-		internal RasterTransformAffine(double a, double b, double x, double y, double @as, double by) : base(RasterTransformAffine.TypeId)
+		internal RasterTransformAffine(double m11, double m12, double m13, double m21, double m22, double m23) : base(RasterTransformAffine.TypeId)
 		{
-			this.m11 = a;
-			this.m12 = b;
-			this.m13 = x;
-			this.m21 = y;
-			this.m22 = @as;
-			this.m23 = by;
+			this.m11 = m11;
+			this.m12 = m12;
+			this.m13 = m13;
+			this.m21 = m21;
+			this.m22 = m22;
+			this.m23 = m23;
 			this.ComputeInverse();
 		}
 		internal void ComputeInverse()
 		{
-			// A zero determinant, as in a singular matrix, makes num infinite and the inverse
+			// A zero determinant, as in a singular matrix, makes invDet infinite and the inverse
 			// non-finite; no error is raised.
-			double num = 1.0 / (this.m11 * this.m22 - this.m21 * this.m12);
-			this.inv11 = this.m22 * num;
-			this.inv12 = -this.m12 * num;
-			this.inv13 = (this.m12 * this.m23 - this.m22 * this.m13) * num;
-			this.inv21 = -this.m21 * num;
-			this.inv22 = this.m11 * num;
-			this.inv23 = (-this.m11 * this.m23 + this.m21 * this.m13) * num;
+			double invDet = 1.0 / (this.m11 * this.m22 - this.m21 * this.m12);
+			this.inv11 = this.m22 * invDet;
+			this.inv12 = -this.m12 * invDet;
+			this.inv13 = (this.m12 * this.m23 - this.m22 * this.m13) * invDet;
+			this.inv21 = -this.m21 * invDet;
+			this.inv22 = this.m11 * invDet;
+			this.inv23 = (-this.m11 * this.m23 + this.m21 * this.m13) * invDet;
 		}
 		public static readonly ReadContext TypeId = new ComponentFormatOf<RasterTransformAffine>("RasterTransform_Affine", 51);
 	}

@@ -34,81 +34,81 @@ internal sealed class RasterTransformBarycentric : RasterTransform
 				return this.matrix;
 			}
 		}
-		public override ISerializable Decode(int a, BinaryStream2 b)
+		public override ISerializable Decode(int version, BinaryStream2 stream)
 		{
-			this.rasterA = Point2.Codec.Read(b);
-			this.mapA = Point2.Codec.Read(b);
-			this.rasterB = Point2.Codec.Read(b);
-			this.mapB = Point2.Codec.Read(b);
-			this.rasterC = Point2.Codec.Read(b);
-			this.mapC = Point2.Codec.Read(b);
+			this.rasterA = Point2.Codec.Read(stream);
+			this.mapA = Point2.Codec.Read(stream);
+			this.rasterB = Point2.Codec.Read(stream);
+			this.mapB = Point2.Codec.Read(stream);
+			this.rasterC = Point2.Codec.Read(stream);
+			this.mapC = Point2.Codec.Read(stream);
 			this.ComputeCoefficients();
 			return this;
 		}
-		public override Vector3 Sample(double a, double b)
+		public override Vector3 Sample(double x, double y)
 		{
-			// num is the weight of C and num2 is the weight of B; A takes the remainder, so the
+			// weightC is the weight of C and weightB is the weight of B; A takes the remainder, so the
 			// three weights sum to 1.
-			double num = (this.mapBaX * (b - this.mapA.Y) - this.mapBaY * (a - this.mapA.X)) * this.mapInvDet;
-			double num2 = (this.mapAcX * (b - this.mapC.Y) - this.mapAcY * (a - this.mapC.X)) * this.mapInvDet;
-			double num3 = 1.0 - num2 - num;
-			return new Vector3(this.rasterA.X * num3 + this.rasterB.X * num2 + this.rasterC.X * num, this.rasterA.Y * num3 + this.rasterB.Y * num2 + this.rasterC.Y * num, 0.0);
+			double weightC = (this.mapBaX * (y - this.mapA.Y) - this.mapBaY * (x - this.mapA.X)) * this.mapInvDet;
+			double weightB = (this.mapAcX * (y - this.mapC.Y) - this.mapAcY * (x - this.mapC.X)) * this.mapInvDet;
+			double weightA = 1.0 - weightB - weightC;
+			return new Vector3(this.rasterA.X * weightA + this.rasterB.X * weightB + this.rasterC.X * weightC, this.rasterA.Y * weightA + this.rasterB.Y * weightB + this.rasterC.Y * weightC, 0.0);
 		}
-		public override IOrigin Translate(double a, double b)
+		public override IOrigin Translate(double x, double y)
 		{
-			if (a == 0.0 && b == 0.0)
+			if (x == 0.0 && y == 0.0)
 			{
 				return this;
 			}
 			// Shifting moves the raster tiepoints while the map tiepoints stay fixed.
-			return new RasterTransformBarycentric(this.rasterA.Translate(a, b), this.mapA, this.rasterB.Translate(a, b), this.mapB, this.rasterC.Translate(a, b), this.mapC);
+			return new RasterTransformBarycentric(this.rasterA.Translate(x, y), this.mapA, this.rasterB.Translate(x, y), this.mapB, this.rasterC.Translate(x, y), this.mapC);
 		}
-		public override IOrigin Offset(double a, double b)
+		public override IOrigin Offset(double x, double y)
 		{
-			if (a == 1.0 && b == 1.0)
+			if (x == 1.0 && y == 1.0)
 			{
 				return this;
 			}
 			// The raster points are divided by the factor so that the map-space effect matches the
 			// affine Offset. A factor of 0 gives infinities.
-			a = 1.0 / a;
-			b = 1.0 / b;
-			return new RasterTransformBarycentric(this.rasterA.Scale(a, b), this.mapA, this.rasterB.Scale(a, b), this.mapB, this.rasterC.Scale(a, b), this.mapC);
+			x = 1.0 / x;
+			y = 1.0 / y;
+			return new RasterTransformBarycentric(this.rasterA.Scale(x, y), this.mapA, this.rasterB.Scale(x, y), this.mapB, this.rasterC.Scale(x, y), this.mapC);
 		}
-		public override Point2 Project(double a, double b, double x = 0.0)
+		public override Point2 Project(double x, double y, double z = 0.0)
 		{
-			double num = (this.rasterBaX * (b - this.rasterA.Y) - this.rasterBaY * (a - this.rasterA.X)) * this.rasterInvDet;
-			double num2 = (this.rasterAcX * (b - this.rasterC.Y) - this.rasterAcY * (a - this.rasterC.X)) * this.rasterInvDet;
-			double num3 = 1.0 - num2 - num;
-			return new Point2(this.mapA.X * num3 + this.mapB.X * num2 + this.mapC.X * num, this.mapA.Y * num3 + this.mapB.Y * num2 + this.mapC.Y * num);
+			double weightC = (this.rasterBaX * (y - this.rasterA.Y) - this.rasterBaY * (x - this.rasterA.X)) * this.rasterInvDet;
+			double weightB = (this.rasterAcX * (y - this.rasterC.Y) - this.rasterAcY * (x - this.rasterC.X)) * this.rasterInvDet;
+			double weightA = 1.0 - weightB - weightC;
+			return new Point2(this.mapA.X * weightA + this.mapB.X * weightB + this.mapC.X * weightC, this.mapA.Y * weightA + this.mapB.Y * weightB + this.mapC.Y * weightC);
 		}
-		public override void Encode(int a, BinaryStream2 b)
+		public override void Encode(int version, BinaryStream2 stream)
 		{
-			Point2.Codec.Write(b, this.rasterA);
-			Point2.Codec.Write(b, this.mapA);
-			Point2.Codec.Write(b, this.rasterB);
-			Point2.Codec.Write(b, this.mapB);
-			Point2.Codec.Write(b, this.rasterC);
-			Point2.Codec.Write(b, this.mapC);
+			Point2.Codec.Write(stream, this.rasterA);
+			Point2.Codec.Write(stream, this.mapA);
+			Point2.Codec.Write(stream, this.rasterB);
+			Point2.Codec.Write(stream, this.mapB);
+			Point2.Codec.Write(stream, this.rasterC);
+			Point2.Codec.Write(stream, this.mapC);
 		}
-		protected override bool IsSameAs(IOrigin a)
+		protected override bool IsSameAs(IOrigin other)
 		{
-			RasterTransformBarycentric obj;
-			return (obj = (a as RasterTransformBarycentric)) != null && this.mapA.ApproxEquals(obj.mapA) && this.mapB.ApproxEquals(obj.mapB) && this.mapC.ApproxEquals(obj.mapC) && this.rasterA.ApproxEquals(obj.rasterA) && this.rasterB.ApproxEquals(obj.rasterB) && this.rasterC.ApproxEquals(obj.rasterC);
+			RasterTransformBarycentric barycentric;
+			return (barycentric = (other as RasterTransformBarycentric)) != null && this.mapA.ApproxEquals(barycentric.mapA) && this.mapB.ApproxEquals(barycentric.mapB) && this.mapC.ApproxEquals(barycentric.mapC) && this.rasterA.ApproxEquals(barycentric.rasterA) && this.rasterB.ApproxEquals(barycentric.rasterB) && this.rasterC.ApproxEquals(barycentric.rasterC);
 		}
 		[Constructor]
 		public RasterTransformBarycentric() : base(RasterTransformBarycentric.TypeId)
 		{
 			this.matrix = Matrix3.Undefined;
 		}
-		internal RasterTransformBarycentric(Point2 a, Point2 b, Point2 x, Point2 y, Point2 @as, Point2 by) : base(RasterTransformBarycentric.TypeId)
+		internal RasterTransformBarycentric(Point2 rasterA, Point2 mapA, Point2 rasterB, Point2 mapB, Point2 rasterC, Point2 mapC) : base(RasterTransformBarycentric.TypeId)
 		{
-			this.rasterA = a;
-			this.mapA = b;
-			this.rasterB = x;
-			this.mapB = y;
-			this.rasterC = @as;
-			this.mapC = by;
+			this.rasterA = rasterA;
+			this.mapA = mapA;
+			this.rasterB = rasterB;
+			this.mapB = mapB;
+			this.rasterC = rasterC;
+			this.mapC = mapC;
 			this.matrix = Matrix3.Undefined;
 			this.ComputeCoefficients();
 		}

@@ -20,57 +20,57 @@ internal sealed class RasterTransformCube : RasterTransform
 				return this.size;
 			}
 		}
-		public override ISerializable Decode(int a, BinaryStream2 b)
+		public override ISerializable Decode(int version, BinaryStream2 stream)
 		{
-			this.size = b.ReadInt32();
-			this.unit = (UnitOfMeasure)(b.ReadObject());
+			this.size = stream.ReadInt32();
+			this.unit = (UnitOfMeasure)(stream.ReadObject());
 			return this;
 		}
-		public override Vector3 Sample(double a, double b)
+		public override Vector3 Sample(double x, double y)
 		{
 			// Map angles are converted out of the stored unit before the cube lookup, and Project
 			// converts back the other way.
-			return CubemapMath.SphericalToCubeVector(this.unit.ConvertTo(a, null), this.unit.ConvertTo(b, null), this.size);
+			return CubemapMath.SphericalToCubeVector(this.unit.ConvertTo(x, null), this.unit.ConvertTo(y, null), this.size);
 		}
-		public override IOrigin Translate(double a, double b)
+		public override IOrigin Translate(double x, double y)
 		{
 			return this;
 		}
-		public override IOrigin Offset(double a, double b)
+		public override IOrigin Offset(double x, double y)
 		{
 			return this;
 		}
-		public override IOrigin WithSize(int a)
+		public override IOrigin WithSize(int size)
 		{
-			if (a == this.size)
+			if (size == this.size)
 			{
 				return this;
 			}
-			return new RasterTransformCube(a, this.unit);
+			return new RasterTransformCube(size, this.unit);
 		}
-		public override Point2 Project(double a, double b, double x = 0.0)
+		public override Point2 Project(double x, double y, double z = 0.0)
 		{
-			Point2 uv = CubemapMath.PointToFaceUv(a, b, x, this.size);
+			Point2 uv = CubemapMath.PointToFaceUv(x, y, z, this.size);
 			return new Point2(this.unit.ConvertFrom(uv.X, null), this.unit.ConvertFrom(uv.Y, null));
 		}
-		public override void Encode(int a, BinaryStream2 b)
+		public override void Encode(int version, BinaryStream2 stream)
 		{
-			b.WriteInt32(this.size);
-			b.WriteObject(this.unit);
+			stream.WriteInt32(this.size);
+			stream.WriteObject(this.unit);
 		}
-		protected override bool IsSameAs(IOrigin a)
+		protected override bool IsSameAs(IOrigin other)
 		{
-			RasterTransformCube obj;
-			if ((obj = (a as RasterTransformCube)) == null)
+			RasterTransformCube cube;
+			if ((cube = (other as RasterTransformCube)) == null)
 			{
 				return false;
 			}
-			return this.size == obj.size && this.unit.Equals(obj.unit);
+			return this.size == cube.size && this.unit.Equals(cube.unit);
 		}
-		internal RasterTransformCube(int a, UnitOfMeasure b) : base(RasterTransformCube.TypeId)
+		internal RasterTransformCube(int size, UnitOfMeasure unit) : base(RasterTransformCube.TypeId)
 		{
-			this.size = a;
-			this.unit = b;
+			this.size = size;
+			this.unit = unit;
 		}
 		/// <summary>
 		/// Used for binary decoding, which fills size and unit through Decode.

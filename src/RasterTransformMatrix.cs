@@ -36,52 +36,52 @@ internal sealed class RasterTransformMatrix : RasterTransform
 			this.matrix = Matrix3.Identity;
 			this.extent = Rect2d.Unbounded;
 		}
-		public override ISerializable Decode(int a, BinaryStream2 b)
+		public override ISerializable Decode(int version, BinaryStream2 stream)
 		{
-			Matrix3 value1 = Matrix3.Codec.Read(b);
-			Rect2d value = Rect2d.Serializer.Read(b);
-			this.SetMatrix(value1);
-			this.Extent = value;
+			Matrix3 matrix = Matrix3.Codec.Read(stream);
+			Rect2d extent = Rect2d.Serializer.Read(stream);
+			this.SetMatrix(matrix);
+			this.Extent = extent;
 			return this;
 		}
-		public override Vector3 Sample(double a, double b)
+		public override Vector3 Sample(double x, double y)
 		{
 			// The extent test is applied to the map point before inverting, whereas Project tests
 			// its result.
-			if (!this.extent.Contains(a, b))
+			if (!this.extent.Contains(x, y))
 			{
 				return Vector3.Invalid;
 			}
-			return Converter.ToVector3(this.inverse.Transform(a, b, 1.0));
+			return Converter.ToVector3(this.inverse.Transform(x, y, 1.0));
 		}
-		public override Point2 Project(double a, double b, double x = 0.0)
+		public override Point2 Project(double x, double y, double z = 0.0)
 		{
-			Point2 result = this.matrix.Transform(a, b, 1.0);
+			Point2 result = this.matrix.Transform(x, y, 1.0);
 			if (!this.extent.Contains(result))
 			{
 				return Point2.Invalid;
 			}
 			return result;
 		}
-		public override void Encode(int a, BinaryStream2 b)
+		public override void Encode(int version, BinaryStream2 stream)
 		{
-			Matrix3.Codec.Write(b, this.matrix);
-			Rect2d.Serializer.Write(b, this.extent);
+			Matrix3.Codec.Write(stream, this.matrix);
+			Rect2d.Serializer.Write(stream, this.extent);
 		}
-		public void SetMatrix(Matrix3 a)
+		public void SetMatrix(Matrix3 matrix)
 		{
-			this.matrix = a;
-			this.inverse = a.Inverse;
+			this.matrix = matrix;
+			this.inverse = matrix.Inverse;
 		}
-		protected override bool IsSameAs(IOrigin a)
+		protected override bool IsSameAs(IOrigin other)
 		{
-			RasterTransformMatrix obj;
-			if ((obj = (a as RasterTransformMatrix)) == null)
+			RasterTransformMatrix transform;
+			if ((transform = (other as RasterTransformMatrix)) == null)
 			{
 				return false;
 			}
 			// Only the inverses are compared; the extent is not part of equality.
-			return this.inverse.ApproxEquals(obj.inverse);
+			return this.inverse.ApproxEquals(transform.inverse);
 		}
 		public static readonly ReadContext TypeId = new ComponentFormatOf<RasterTransformMatrix>("RasterTransformMatrix", 50);
 	}

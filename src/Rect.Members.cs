@@ -34,23 +34,6 @@ internal readonly partial struct Rect
     /// <summary>Contains every point.</summary>
     public static Rect Infinite => Everything;
 
-    // The names the widgets and viewports use.
-    public int pzn => MinX;
-    public int pzp => MinY;
-    public int pzo => MaxX;
-    public int pzq => MaxY;
-    public int akyf => Width;
-    public int akya => Height;
-    public Size2 akyc => Size;
-    public bool akyb => IsEmpty;
-    public Size2 akxz => Center;
-    public Size2 akyd => CornerMinXMinY;
-    public Size2 akxy => CornerMaxXMaxY;
-    public static Rect pzk => Empty;
-    public bool aqai(Size2 point) => Contains(point);
-    public static Rect pzx(Size2 corner1, Size2 corner2) => FromCorners(corner1, corner2);
-    public static Rect pzy(int x, int y, int width, int height) => FromSize(x, y, width, height);
-
     /// <summary>The rectangle at (x, y) reaching to the client extent (width, height) of a window.</summary>
     public static Rect FromBounds(int x, int y, int width, int height) => FromSize(x, y, width, height);
 

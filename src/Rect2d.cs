@@ -127,9 +127,9 @@ internal struct Rect2d : IEquatable<Rect2d>
     /// Creates a rectangle from two arbitrary corners.
     /// </summary>
     [HotPath]
-    public static Rect2d FromCorners(Point2 a, Point2 b)
+    public static Rect2d FromCorners(Point2 corner1, Point2 corner2)
     {
-        return FromCorners(a.X, a.Y, b.X, b.Y);
+        return FromCorners(corner1.X, corner1.Y, corner2.X, corner2.Y);
     }
 
     /// <summary>
@@ -179,9 +179,9 @@ internal struct Rect2d : IEquatable<Rect2d>
     /// Classifies the segment between the given points against this rectangle.
     /// </summary>
     [HotPath]
-    public int ClassifySegment(Point2 a, Point2 b)
+    public int ClassifySegment(Point2 start, Point2 end)
     {
-        return ClassifySegment(a.X, a.Y, b.X, b.Y);
+        return ClassifySegment(start.X, start.Y, end.X, end.Y);
     }
 
     /// <summary>

@@ -36,14 +36,6 @@ internal abstract class TiledSourceBase<TBuffer> : DisposableBase, IRenderSurfac
     protected int levels => LevelCount;
     protected TypedChangeNotifier<TileVisit> changes => observers;
     protected TypedChangeNotifier<TileVisit> listener => observers;
-    protected int scl => tileSize;
-    protected int sck => padding;
-    protected int sch => extent;
-    protected ITypedNotifier<TileVisit> scj => observers;
-    protected int alse => tileSize;
-    protected int alsd => padding;
-    protected int alry => extent;
-    protected RasterGridPosition alsb => layout;
 
     public int TileSize => tileSize;
     public int Padding => padding;

@@ -7,15 +7,14 @@ internal static class TransformLookupExtensions
    /// </summary>
    public static ICopyable FindTransform(this IItemCatalog catalog, CoordinateSystem source, CoordinateSystem target)
    {
-      INamedItem[] array = catalog.FindAll(TokenKind.DatumOperation);
+      INamedItem[] operations = catalog.FindAll(TokenKind.DatumOperation);
       ICopyable geoTransform = null;
       ICopyable projTransform = null;
-      INamedItem[] array2 = array;
-      for (int i = 0; i < array2.Length; i++)
+      for (int i = 0; i < operations.Length; i++)
       {
          // Every DatumOperation entry is assumed to be a ToWgs84Transform; any other type throws
          // here.
-         ToWgs84Transform operation = (ToWgs84Transform)array2[i];
+         ToWgs84Transform operation = (ToWgs84Transform)operations[i];
          if (GeorefUtil.GeorefsEqual(source, operation.SourceCrs) && GeorefUtil.GeorefsEqual(target, operation.TargetCrs))
          {
             if (geoTransform != null)

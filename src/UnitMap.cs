@@ -55,21 +55,21 @@ internal struct UnitMap : System.IEquatable<UnitMap>
     }
 
     /// <summary>Converts a content point to the corresponding anchor-point</summary>
-    /// <param name="a">The content point</param>
+    /// <param name="value">The content point</param>
     [HotPath]
-    public double Apply(double a)
+    public double Apply(double value)
     {
         // Results are always clamped to [0, 1], even for values far outside the range.
-        return MathUtil.Clamp(a * this.Scale + this.Offset, 0.0, 1.0);
+        return MathUtil.Clamp(value * this.Scale + this.Offset, 0.0, 1.0);
     }
 
     /// <summary>Converts an anchor point to the corresponding content-point</summary>
-    /// <param name="a">The anchor point</param>
+    /// <param name="value">The anchor point</param>
     [HotPath]
-    public double Invert(double a)
+    public double Invert(double value)
     {
         // Not clamped; a zero Scale divides by zero and yields infinity or NaN.
-        return (a - this.Offset) / this.Scale;
+        return (value - this.Offset) / this.Scale;
     }
 
     /// <summary>Indicates whether another mapping is equal to this one</summary>
@@ -90,11 +90,11 @@ internal struct UnitMap : System.IEquatable<UnitMap>
     }
 
     /// <summary>Indicates whether this instance maps everything to the given constant value</summary>
-    /// <param name="a">The constant value</param>
+    /// <param name="value">The constant value</param>
     [HotPath]
-    public bool IsConstantAt(double a)
+    public bool IsConstantAt(double value)
     {
-        return this.Scale == 0.0 && this.Offset == a;
+        return this.Scale == 0.0 && this.Offset == value;
     }
 
     /// <summary>Converts this instance to single precision values</summary>
@@ -128,28 +128,28 @@ internal struct UnitMap : System.IEquatable<UnitMap>
     }
 
     /// <summary>Combines two mappings so they are compatible</summary>
-    /// <param name="a">The other mapping</param>
+    /// <param name="other">The other mapping</param>
     [HotPath]
-    public UnitMap Combine(UnitMap a)
+    public UnitMap Combine(UnitMap other)
     {
         // Impossible absorbs the other map, and Everything leaves it unchanged.
-        if (this.Equals(Impossible) || a.Equals(Impossible))
+        if (this.Equals(Impossible) || other.Equals(Impossible))
         {
             return Impossible;
         }
 
         if (this.Equals(Everything))
         {
-            return a;
+            return other;
         }
 
-        if (a.Equals(Everything))
+        if (other.Equals(Everything))
         {
             return this;
         }
 
         // Maps of opposite direction cannot share a range, so they combine to Impossible.
-        if (MathUtil.Sign(this.Scale) != MathUtil.Sign(a.Scale))
+        if (MathUtil.Sign(this.Scale) != MathUtil.Sign(other.Scale))
         {
             return Impossible;
         }
@@ -159,24 +159,24 @@ internal struct UnitMap : System.IEquatable<UnitMap>
         if (this.Scale > 0.0)
         {
             return Between(
-            MathUtil.Max(this.Invert(0.0), a.Invert(0.0)),
-            MathUtil.Min(this.Invert(1.0), a.Invert(1.0)));
+            MathUtil.Max(this.Invert(0.0), other.Invert(0.0)),
+            MathUtil.Min(this.Invert(1.0), other.Invert(1.0)));
         }
 
         // For falling maps the bounds are picked the other way round, so that the overlap is kept
         // in that direction too.
         return Between(
-        MathUtil.Min(this.Invert(0.0), a.Invert(0.0)),
-        MathUtil.Max(this.Invert(1.0), a.Invert(1.0)));
+        MathUtil.Min(this.Invert(0.0), other.Invert(0.0)),
+        MathUtil.Max(this.Invert(1.0), other.Invert(1.0)));
     }
 
     /// <summary>
     /// The first argument is Scale, the second Offset.
     /// </summary>
-    internal UnitMap(double a, double b)
+    internal UnitMap(double scale, double offset)
     {
-        this.Scale = a;
-        this.Offset = b;
+        this.Scale = scale;
+        this.Offset = offset;
     }
 }
 
@@ -185,17 +185,17 @@ internal sealed class UnitMapSerializer : SerializerBase<UnitMap>
     /// <summary>
     /// Reads Scale then Offset, matching the order in Write.
     /// </summary>
-    public override UnitMap Read(BinaryStream2 a)
+    public override UnitMap Read(BinaryStream2 stream)
     {
-        var x = a.ReadDouble();
-        var b = a.ReadDouble();
-        return new UnitMap(x, b);
+        var scale = stream.ReadDouble();
+        var offset = stream.ReadDouble();
+        return new UnitMap(scale, offset);
     }
 
-    public override void Write(BinaryStream2 a, UnitMap b)
+    public override void Write(BinaryStream2 stream, UnitMap value)
     {
-        a.WriteDouble(b.Scale);
-        a.WriteDouble(b.Offset);
+        stream.WriteDouble(value.Scale);
+        stream.WriteDouble(value.Offset);
     }
 
     public UnitMapSerializer()

@@ -1,22 +1,22 @@
 internal sealed class UnitScaledProjection : ProjectionBase2
 {
-   readonly UnitOfMeasure su;
+   readonly UnitOfMeasure unit;
 
    /// <summary>
    /// X comes from longitude and Y from latitude, matching the other projections.
    /// </summary>
    public override Point2 Interpolate(double lat, double lon) =>
       new Point2(
-         su.ConvertFrom(lon, null),
-         su.ConvertFrom(lat, null));
+         unit.ConvertFrom(lon, null),
+         unit.ConvertFrom(lat, null));
 
    public override Point2 Extrapolate(double east, double north) =>
       new Point2(
-         su.ConvertTo(east, null),
-         su.ConvertTo(north, null));
+         unit.ConvertTo(east, null),
+         unit.ConvertTo(north, null));
 
-   internal UnitScaledProjection(UnitOfMeasure u)
+   internal UnitScaledProjection(UnitOfMeasure unit)
    {
-      su = u;
+      this.unit = unit;
    }
 }

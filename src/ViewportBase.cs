@@ -55,12 +55,12 @@ internal sealed class RegionTracker : ISliceSource, ConfigBase
     public Rect __n4643cfadde2003194a84ce2b(int width, int height)
     {
         Rect parentQuadrant = m_Controller.Content;
-        // When akyb holds for the holder's content, the whole surface is used.
-        if (!parentQuadrant.akyb)
+        // When IsEmpty holds for the holder's content, the whole surface is used.
+        if (!parentQuadrant.IsEmpty)
         {
             return parentQuadrant;
         }
-        return Rect.pzy(0, 0, width, height);
+        return Rect.FromSize(0, 0, width, height);
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ internal sealed class RootViewport : ViewportBase
 {
     public override Rect __n4643cfadde2003194a84ce2b(int width, int height)
     {
-        return Rect.pzy(0, 0, width, height);
+        return Rect.FromSize(0, 0, width, height);
     }
 }
 
@@ -117,13 +117,13 @@ internal sealed class GridCellViewport : ViewportBase
         if (m_Direction == 0)
         {
             // Compute inclusive range for lower and exclusive for upper.
-            lower = new Size2(parent.akyf * m_Offset / m_Divisor, parent.akya * m_Axis / m_OverallExtent);
-            upper = new Size2(parent.akyf * (m_Offset + 1) / m_Divisor, parent.akya * (m_Axis + 1) / m_OverallExtent);
+            lower = new Size2(parent.Width * m_Offset / m_Divisor, parent.Height * m_Axis / m_OverallExtent);
+            upper = new Size2(parent.Width * (m_Offset + 1) / m_Divisor, parent.Height * (m_Axis + 1) / m_OverallExtent);
         }
         else
         {
-            int effectiveWidth = parent.akyf;
-            int effectiveHeight = parent.akya;
+            int effectiveWidth = parent.Width;
+            int effectiveHeight = parent.Height;
             // A positive direction rounds the cell size up: (100+2)/3 = 34, so the cells start at
             // 0, 34 and 68, and the last one ends at 102, past the parent. A negative direction
             // rounds down to 33 and leaves 1 pixel unused.
@@ -141,7 +141,7 @@ internal sealed class GridCellViewport : ViewportBase
         }
 
         // Cell offsets are relative to the parent's origin.
-        return Rect.pzy(parent.pzn + lower.miv, parent.pzp + lower.miw, upper.miv - lower.miv, upper.miw - lower.miw);
+        return Rect.FromSize(parent.MinX + lower.miv, parent.MinY + lower.miw, upper.miv - lower.miv, upper.miw - lower.miw);
     }
 
     protected override int ajas
@@ -169,8 +169,8 @@ internal sealed class OffsetViewport : ViewportBase
     {
         Rect parentQuadrant = m_Quadrant.__n4643cfadde2003194a84ce2b(width, height);
         // Note the argument order: top before left, and bottom before right.
-        parentQuadrant = Rect.pzx(parentQuadrant.akyd.miz(m_InnerTop, m_InnerLeft),
-            parentQuadrant.akxy.mjc(m_InnerBottom, m_InnerRight));
+        parentQuadrant = Rect.FromCorners(parentQuadrant.CornerMinXMinY.miz(m_InnerTop, m_InnerLeft),
+            parentQuadrant.CornerMaxXMaxY.mjc(m_InnerBottom, m_InnerRight));
         return parentQuadrant;
     }
 
@@ -232,21 +232,21 @@ internal sealed class SplitViewport : ViewportBase
     public override Rect __n4643cfadde2003194a84ce2b(int width, int height)
     {
         Rect parentQuadrant = m_Quadrant.__n4643cfadde2003194a84ce2b(width, height);
-        // A wide or square parent is split left and right at akxz. A tall parent is split top and
+        // A wide or square parent is split left and right at Center. A tall parent is split top and
         // bottom. The second part includes the far edge, hence the +1.
-        if (parentQuadrant.akyf >= parentQuadrant.akya)
+        if (parentQuadrant.Width >= parentQuadrant.Height)
         {
             if (m_SquaringVertically)
             {
-                return Rect.pzy(parentQuadrant.pzn, parentQuadrant.pzp, parentQuadrant.akxz.miv - parentQuadrant.pzn, parentQuadrant.akya);
+                return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.MinY, parentQuadrant.Center.miv - parentQuadrant.MinX, parentQuadrant.Height);
             }
-            return Rect.pzy(parentQuadrant.akxz.miv, parentQuadrant.pzp, parentQuadrant.pzo - parentQuadrant.akxz.miv + 1, parentQuadrant.akya);
+            return Rect.FromSize(parentQuadrant.Center.miv, parentQuadrant.MinY, parentQuadrant.MaxX - parentQuadrant.Center.miv + 1, parentQuadrant.Height);
         }
         if (m_SquaringVertically)
         {
-            return Rect.pzy(parentQuadrant.pzn, parentQuadrant.pzp, parentQuadrant.akyf, parentQuadrant.akxz.miw - parentQuadrant.pzp);
+            return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.MinY, parentQuadrant.Width, parentQuadrant.Center.miw - parentQuadrant.MinY);
         }
-        return Rect.pzy(parentQuadrant.pzn, parentQuadrant.akxz.miw, parentQuadrant.akyf, parentQuadrant.pzq - parentQuadrant.akxz.miw + 1);
+        return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.Center.miw, parentQuadrant.Width, parentQuadrant.MaxY - parentQuadrant.Center.miw + 1);
     }
 
     protected override int ajas
@@ -439,7 +439,7 @@ internal sealed class EventSourceBuilder : DisposableBase
     public EventSourceBuilder Add([Borrowed] GuiComponent emitBase)
     {
         // Each added component takes the next row, and the lane count then sizes the button cells.
-        emitBase.Margin = Rect.pzy(0, m_LaneExtent++, 2, 1);
+        emitBase.Margin = Rect.FromSize(0, m_LaneExtent++, 2, 1);
         m_EmitterBase.AddChild(emitBase);
         return this;
     }

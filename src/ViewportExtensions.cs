@@ -66,15 +66,15 @@ internal static class ViewportExtensions
       Point2 geo = PointExtensions2.ProjectPoint(transform, origin.ToViewCoords(center));
       // Interpolate takes latitude first, so the geographic Y is passed before X.
       Vector3 screen = origin.ProjectToGeo(transform.Interpolate(geo.Y, geo.X));
-      double num = screen.X - center.X;
-      if (MathUtil.Abs(num) > size.X)
+      double offset = screen.X - center.X;
+      if (MathUtil.Abs(offset) > size.X)
       {
-         result = result.Translate(num, 0.0);
+         result = result.Translate(offset, 0.0);
       }
-      num = screen.Y - center.Y;
-      if (MathUtil.Abs(num) > size.Y)
+      offset = screen.Y - center.Y;
+      if (MathUtil.Abs(offset) > size.Y)
       {
-         result = result.Translate(0.0, num);
+         result = result.Translate(0.0, offset);
       }
       return result;
    }

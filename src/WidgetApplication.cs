@@ -84,7 +84,7 @@ internal sealed partial class WidgetApplication : WidgetBase
         }
         else
         {
-            localInput = input.IsAt(m_ActiveWidget.Data.akxz.mjb(input.adib));
+            localInput = input.IsAt(m_ActiveWidget.Data.Center.mjb(input.adib));
         }
 
         // Pass the input to the GUI panel first.
@@ -507,7 +507,7 @@ internal sealed partial class WidgetApplication : WidgetBase
             {
                 IDocumentNode widget = m_Widgets.GetAt(i);
                 // The first widget in list order that contains the pivot wins.
-                if (widget.Data.aqai(m_InputPivot))
+                if (widget.Data.Contains(m_InputPivot))
                 {
                     m_SetActiveWidget(widget);
 

@@ -206,7 +206,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             }
 
             // Pass the input to the child handlers.
-            if (Pipeline.Dispatch(translatedInput.IsAt(surfaceBounds.akyd)))
+            if (Pipeline.Dispatch(translatedInput.IsAt(surfaceBounds.CornerMinXMinY)))
             {
                 invalidated = true;
                 continue;
@@ -253,7 +253,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         Pipeline.__n5faafe70f8c43d0d5bb5dee1();
 
         // Clearing the bounds makes the next region update count as a change.
-        m_Bounds = Rect.pzk;
+        m_Bounds = Rect.Empty;
         Context = null;
 
         Size = Size2.miu;
@@ -269,7 +269,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         Size = size;
         // The version is invalidated even when the viewport is unchanged, because the new size
         // alone can move the bounds.
-        m_Bounds = Rect.pzk;
+        m_Bounds = Rect.Empty;
 
         m_QuadrantVersion = m_Quadrant.ajao - 1;
         m_UpdateRegion();
@@ -598,7 +598,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
 
     protected WidgetBase() : base(true)
     {
-        m_Bounds = Rect.pzk;
+        m_Bounds = Rect.Empty;
         m_Quadrant = ViewportBase.Default;
 
         m_InputQueue = new InputQueue();
@@ -723,21 +723,21 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         m_QuadrantVersion = version;
 
         Rect newBounds = m_Quadrant.__n4643cfadde2003194a84ce2b(Size.miv, Size.miw);
-        // A rectangle for which akyb holds is replaced by the reset value.
-        if (newBounds.akyb)
+        // A rectangle for which IsEmpty holds is replaced by the reset value.
+        if (newBounds.IsEmpty)
         {
-            newBounds = Rect.pzk;
+            newBounds = Rect.Empty;
         }
 
         bool geometryChanged = !m_Bounds.Equals(newBounds);
-        // OnSizeChanged and the repaint run only when akyc changes. A move with the same akyc
+        // OnSizeChanged and the repaint run only when Size changes. A move with the same Size
         // still returns true but skips OnSizeChanged.
-        bool layoutChanged = !m_Bounds.akyc.Equals(newBounds.akyc);
+        bool layoutChanged = !m_Bounds.Size.Equals(newBounds.Size);
         m_Bounds = newBounds;
 
         if (layoutChanged)
         {
-            OnSizeChanged(newBounds.akyc);
+            OnSizeChanged(newBounds.Size);
             MarkDirty();
         }
         return geometryChanged;

@@ -4,6 +4,6 @@ using System;
 /// A pyramid view that hands each rendered tile to a callback together with a caller's state
 /// (ProcessingTileSource; see PyramidExtensions.CreateView).
 /// </summary>
-internal interface btv : ITaggedSurface
+internal interface IProcessingView : ITaggedSurface
 {
 }
