@@ -44,15 +44,4 @@ internal partial struct AffineMatrix
 
     /// <summary>This matrix times other: points go through other first, then this.</summary>
     public AffineMatrix Transform(AffineMatrix other) => Multiply(other);
-
-    // Element names used by the GL effect parameters (row-major).
-    public float mev => M00;
-    public float mew => M01;
-    public float mex => M02;
-    public float mey => M10;
-    public float mez => M11;
-    public float mfa => M12;
-    public float mfb => M20;
-    public float mfc => M21;
-    public float mfd => M22;
 }

@@ -51,14 +51,10 @@ internal sealed class ArrayList<T> : IndexedListBase<T>, IReadOnlyArray<T>
 
     public int Size => count;
 
-    public int aksi => count;
-
     /// <summary>The backing array; only the first Count slots are in use.</summary>
     public T[] Items => items;
 
     public T[] Buffer => items;
-
-    public T[] aksf => items;
 
     T[] IReadOnlyArray<T>.Array => items;
 

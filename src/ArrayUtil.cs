@@ -44,9 +44,6 @@ internal static class ArrayUtil
 
     public static int Compare<T>(T left, T right) => Comparer<T>.Default.Compare(left, right);
 
-    public static int lnt(int left, int right) => left.CompareTo(right);
-    public static int lnt(long left, long right) => left.CompareTo(right);
-
     /// <summary>The sign of end - start: 1 forward, -1 backward, 0 for none.</summary>
     public static double Direction(double start, double end) => Math.Sign(end - start);
 
@@ -100,21 +97,8 @@ internal static class ArrayUtil
 
     public static long GetMemorySize(IBufferView view) => SizeOf(view);
 
-    public static long lnt(IBufferView view) => SizeOf(view);
-
-    /// <summary>True where both are null or hold equal items.</summary>
-    public static bool lnt<T>(T[] left, T[] right) => AreEqual(left, right);
-
     /// <summary>Sets the first count items to value; a negative count sets them all.</summary>
-    public static void lnt(int[] array, int value, int count) => Array.Fill(array, value, 0, count < 0 ? array.Length : count);
-
-    public static void lnt(short[] array, short value, int count) => Array.Fill(array, value, 0, count < 0 ? array.Length : count);
-
-    public static void lnt<T>(T[] source, int sourceIndex, T[] target, int targetIndex, int count) =>
-        Array.Copy(source, sourceIndex, target, targetIndex, count);
-
-    public static int lnt(long current, long required, int numerator, int denominator) =>
-        Grow(current, required, numerator, denominator);
+    public static void Fill(short[] array, short value, int count) => Array.Fill(array, value, 0, count < 0 ? array.Length : count);
 
     /// <summary>
     /// The capacity after growing current by numerator/denominator, at least required and at most
@@ -181,7 +165,7 @@ internal static class ArrayUtil
     }
 
     /// <summary>True for a non-null object that is still usable (an active resource, or any other object).</summary>
-    public static bool appv(object value)
+    public static bool IsUsable(object value)
     {
         IDisposableResource resource;
         if ((resource = value as IDisposableResource) != null)

@@ -20,7 +20,7 @@ internal sealed class AutomaticFormat : SceneDataFormat
             catch (ParseException exception)
             {
                 if (global::Logger.IsEnabled(Logger))
-                    global::Logger.Warning(Logger, (TinmanException)exception);
+                    global::Logger.Warning(Logger, exception);
             }
         }
 

@@ -15,6 +15,4 @@ internal abstract partial class BaseLayer
     public static IBinder<ILayerCanvas> Configurator => Descriptor;
 
     public static IBinder<ILayerCanvas> LayerType => Descriptor;
-
-    public static IBinder<ILayerCanvas> amkg => Descriptor;
 }

@@ -42,7 +42,7 @@ internal abstract partial class BaseLayer
     /// <summary>A layer of the shape, georeference and range of canvas.</summary>
     public static LayerBuilder Create(ILayerCanvas canvas)
     {
-        return Create(canvas.Layer).Georef(canvas.Source).Range(canvas.Layer3);
+        return Create(canvas.Layer).Georef(canvas.Source).Range(canvas.Range);
     }
 
     public static LayerBuilder Configure(int width, int height, Visibility coverage) => Create(width, height, coverage);

@@ -147,7 +147,7 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
     /// <summary>Writes a region at offset x, y of source into rect; generated layers are read-only.</summary>
     protected virtual void UpdatePartitions(CubemapRect rect, HeightmapRegion source, int offsetX, int offsetY, BufferOptions options)
     {
-        throw TinmanException.Create("Heightmap.Paint", "The heightmap is read-only.", (ErrorInfo) null);
+        throw TinmanException.Create("Heightmap.Paint", "The heightmap is read-only.", null);
     }
 
     protected virtual void TrackRegion(CubeBounds region)
@@ -218,9 +218,9 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
 
     bool ILayerCanvas.IsVisible3 => IsActive;
 
-    VerticalRange ILayerCanvas.Layer3 => Range;
+    VerticalRange ILayerCanvas.Range => Range;
 
-    public ITypedNotifier<RegionChange> Items3
+    public ITypedNotifier<RegionChange> Changes
     {
         get
         {

@@ -139,7 +139,7 @@ internal sealed class BufferedPaintOperation : Painter
       BaseLayer.Create(Height, Width, Visibility.Default).With(raster).With(options);
     try
     {
-      CanvasTransfer transfer = CellInfoFactory.CreateTransfer(canvas.ToStatic(), buffer, (ITransformSource)null);
+      CanvasTransfer transfer = CellInfoFactory.CreateTransfer(canvas.ToStatic(), buffer, null);
       try
       {
         transfer.Execute(rect);
@@ -167,7 +167,7 @@ internal sealed class BufferedPaintOperation : Painter
     try
     {
       ILayerCanvas target = canvas.ToStatic();
-      CanvasTransfer transfer = CellInfoFactory.CreateTransfer(buffer, target, (ITransformSource)null);
+      CanvasTransfer transfer = CellInfoFactory.CreateTransfer(buffer, target, null);
       try
       {
         transfer.Execute(rect);
@@ -249,7 +249,7 @@ internal sealed class NormalizedBrush : BrushWrapper
       blue = zero;
       green = zero;
       red = zero;
-      long[] pixels = ((SampleBuffer<long>)target.Canvas.MaskGrid).Samples;
+      long[] pixels = target.Canvas.MaskGrid.Samples;
       for (int row = 0; row < height; row++)
       {
         int offset = target.Canvas.Offset(row);
@@ -372,12 +372,12 @@ internal sealed class BrushSerializer : ConfiguratorObject<ILayerState>
   [Constructor]
   public BrushSerializer()
   {
-    schema = ClassType.NewBuilder("Tinman.Brush", (TinmanModule)TerrainCacheConfig.Instance).Factory((IResolverFactory)this).Abstract().Build();
+    schema = ClassType.NewBuilder("Tinman.Brush", (TinmanModule)TerrainCacheConfig.Instance).Factory(this).Abstract().Build();
     // Field constraints: sub-brushes must be non-null, the radial size and the slope bounds must
     // be positive, and inner lies in 0..1.
     appendSchema =
       ClassType.NewBuilder("Tinman.Brush.Append", (TinmanModule)TerrainCacheConfig.Instance).Base(schema).Field("first",
-      (ConfigType)schema, "# != null").Field("second", (ConfigType)schema, "# != null").Build();
+      schema, "# != null").Field("second", schema, "# != null").Build();
     radialSchema =
       ClassType.NewBuilder("Tinman.Brush.Radial", (TinmanModule)TerrainCacheConfig.Instance).Base(schema).Field("size",
       ConfigType.Number, "# > 0").Field("power", ConfigType.Number, ConfigValue.OneValue, "# >= 0").Field
@@ -385,11 +385,11 @@ internal sealed class BrushSerializer : ConfiguratorObject<ILayerState>
       ConfigType.Number, ConfigValue.NewNumber(2d), "# > 0").Build();
     slopeSchema =
       ClassType.NewBuilder("Tinman.Brush.Slope", (TinmanModule)TerrainCacheConfig.Instance).Base(schema).Field("first",
-      (ConfigType)schema, "# != null").Field("from", ConfigType.Number, "# > 0").Field("to", ConfigType.Number,
+      schema, "# != null").Field("from", ConfigType.Number, "# > 0").Field("to", ConfigType.Number,
       "# > 0").Build();
     uniformSchema = ClassType.NewBuilder("Tinman.Brush.Uniform", (TinmanModule)TerrainCacheConfig.Instance).Base
-      (schema).Field("sample", (INamed)Sample.Serializer, (string)null).Field("layers", (INamed)LayerSet.Descriptor,
-      LayerSet.Descriptor.ToRecord(BufferOptions.All), (string)null).Build();
+      (schema).Field("sample", Sample.Serializer, null).Field("layers", LayerSet.Descriptor,
+      LayerSet.Descriptor.ToRecord(BufferOptions.All), null).Build();
   }
   internal static readonly SingletonBase<BrushSerializer> Instance = new DefaultSingleton<BrushSerializer>();
 }
@@ -522,7 +522,7 @@ internal sealed class SlopeBrush : BrushWrapper
   {
     return
       BrushSerializer.Instance.GetInstance().slopeSchema.Prototype().NewInstance().
-      SetConfigured("first", (IFactory)inner).SetFloat("from", from).SetFloat("to", to).
+      SetConfigured("first", inner).SetFloat("from", from).SetFloat("to", to).
       Resolve(this);
   }
   public override BufferOptions WriteLayers => BufferOptions.Coverage;
@@ -535,9 +535,9 @@ internal sealed class SlopeBrush : BrushWrapper
     int[] values;
     IntRaster heights = target.Canvas.Heights;
     values = heights.Samples;
-    width = region.Width3;
+    width = region.Width;
     {
-      height = region.Height3;
+      height = region.Height;
       for (int row = 0; row < height; row++)
       {
         int source = normals.Offset(row);

@@ -1228,7 +1228,7 @@ internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IP
 		intersector.Attach(source);
 		isCapped = DetectCapped();
 		frame = source.Model.Units;
-		VerticalRange range = source.Layout.Layer3.ScaleByUnits(ZoomLevelExtensions.GetVerticalUnit(source.Layout), frame);
+		VerticalRange range = source.Layout.Range.ScaleByUnits(ZoomLevelExtensions.GetVerticalUnit(source.Layout), frame);
 		// A capped model uses a sphere of body radius plus the top of the vertical range as its
 		// horizon; otherwise the extent is measured.
 		if (isCapped)

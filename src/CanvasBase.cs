@@ -82,7 +82,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         currentCoverage = TileCoverage.Create(position);
         visibleRegions = new CubemapRect[6];
         cachePolicy = new BlockCachePolicy(store);
-        BlockCache = new LruCache<BlockKey>(blockCapacity, cachePolicy, BlockKey.Empty, new Equality<BlockKey>(DefaultComparers2<BlockKey>.pgf), null);
+        BlockCache = new LruCache<BlockKey>(blockCapacity, cachePolicy, BlockKey.Empty, new Equality<BlockKey>(DefaultComparers2<BlockKey>.Default), null);
         requestedVersions = new int[blockCapacity];
         loadedVersions = new int[blockCapacity];
         blockVersions = new int[blockCapacity];
@@ -254,7 +254,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     void OnBlockCreated(Pair<int, ColorBuffer> job)
     {
         pendingJobs--;
-        BlockCache.__nfebe80285d9374d28bd037a9(job.kzg);
+        BlockCache.__nfebe80285d9374d28bd037a9(job.First);
     }
     void OnBlockLoaded(BlockLoadJob<int, CubemapRect, BlockKey> job)
     {
@@ -461,8 +461,8 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     }
     void BindBlock(Pair<int, ColorBuffer> job)
     {
-        int block = job.kzg;
-        ColorBuffer buffer = job.kzh;
+        int block = job.First;
+        ColorBuffer buffer = job.Second;
         Store.Bind(block, buffer);
         buffer.MarkDirty();
         // Records which block version this buffer holds, so Refresh can tell whether the block is
@@ -490,7 +490,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                 buffer.__nc1f2b4b3c8d9f1c2cb5cc969(0, MathUtil.lxh(0, buffer.anaz - ((rect.Bottom - gridHeight + level) / level)), -1, -1, 1);
             }
         }
-        createQueue.__necb7ef2d00d0848b170e06e6(Pair<int, ColorBuffer>.kzi(block, buffer), null, null, null);
+        createQueue.__necb7ef2d00d0848b170e06e6(Pair<int, ColorBuffer>.Create(block, buffer), null, null, null);
     }
     void CollectRegions(BlockLoadJob<CubemapRect[], int, TileCoverage> job)
     {
@@ -594,7 +594,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             return blockSize;
         }
     }
-    public RasterGridPosition Source7
+    public RasterGridPosition GridPosition
     {
         get
         {

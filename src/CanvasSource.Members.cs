@@ -8,7 +8,7 @@ abstract partial class CanvasSource
     VerticalRange IDataSession.Cursor => Behavior;
 
     /// <summary>The block size of the canvases this source opens.</summary>
-    int ISequenced.Sequence => Resolution2;
+    int ISequenced.Sequence => Resolution;
 
     Raster ISourced.Source => Format;
 

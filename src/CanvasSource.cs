@@ -20,7 +20,7 @@ abstract partial class CanvasSource : DisposableBase, IDataSession, Disposable, 
 	/// <summary>
 	/// Defaults to 128, the same default the schema gives "block".
 	/// </summary>
-	public int Resolution2
+	public int Resolution
 	{
 		get
 		{

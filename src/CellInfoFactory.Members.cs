@@ -3,19 +3,7 @@ static partial class CellInfoFactory
     /// <summary>The vertical range of the canvas's samples, as regions cloned from it use.</summary>
     public static VerticalRange FromCanvas(this ILayerCanvas canvas)
     {
-        return canvas.Layer3;
-    }
-
-    /// <summary>The vertical range in vertical units (see <see cref="GetVerticalRange"/>).</summary>
-    public static VerticalRange vnk(ILayerCanvas canvas)
-    {
-        return canvas.GetVerticalRange();
-    }
-
-    /// <summary>The sample at a cube vector (see <see cref="SampleAt(ILayerCanvas, Edge)"/>).</summary>
-    public static Sample vnk(ILayerCanvas canvas, Edge node)
-    {
-        return canvas.SampleAt(node);
+        return canvas.Range;
     }
 }
 
@@ -62,7 +50,7 @@ static partial class CellInfoFactory
     /// <summary>Another hold on the canvas, for an operation that takes one over.</summary>
     public static ILayerCanvas Materialize(this ILayerCanvas canvas)
     {
-        return ((IAcquirable<ILayerCanvas>)canvas).Acquire();
+        return canvas.Acquire();
     }
 
     /// <summary>Reprojects canvas (borrowed) onto output (taken over).</summary>

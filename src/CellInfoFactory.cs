@@ -54,7 +54,7 @@ static partial class CellInfoFactory
     public static LayerTransform Transform(this ILayerCanvas canvas, ILayerCanvas other, ITransformSource transform = null)
     {
         // With no transform given, one is bound from the canvas source.
-        if (transform == null) transform = canvas.Source.Bind((Raster)null, (ICopyable)null);
+        if (transform == null) transform = canvas.Source.Bind(null, null);
         return new LayerTransform(canvas, transform.Compose(canvas.Layer, other.Layer, true, false), other);
     }
 
@@ -68,7 +68,7 @@ static partial class CellInfoFactory
     [Synchronized]
     public static TileCoverage GetCoverage(this ILayerCanvas canvas, int tileSize = 512)
     {
-        TileCoverage coverage = TileCoverage.Create((ILayerInfo)canvas);
+        TileCoverage coverage = TileCoverage.Create(canvas);
         CollectTiles(canvas, coverage, tileSize);
         return coverage;
     }
@@ -119,6 +119,6 @@ static partial class CellInfoFactory
     [HotPath]
     public static VerticalRange GetVerticalRange(this ILayerCanvas canvas)
     {
-        return canvas.Layer3.ScaleBy(ZoomLevelExtensions.GetVerticalUnit(canvas).Factor);
+        return canvas.Range.ScaleBy(ZoomLevelExtensions.GetVerticalUnit(canvas).Factor);
     }
 }

@@ -597,7 +597,7 @@ internal class ChannelBufferCache
         {
             // Capacity is taken from count rounded up to a power of two, bounded against 8192 by
             // MathUtil.Bound.
-            count = MathUtil.Bound(8192, count, (int)MathUtil.NextPowerOfTwo(count));
+            count = MathUtil.Bound(8192, count, MathUtil.NextPowerOfTwo(count));
             _buffer = new ChannelIndex(count, options);
         }
         else

@@ -48,6 +48,4 @@ internal static partial class CharCategories
 
     /// <summary>True when <paramref name="c"/> is in any of the classes of <paramref name="flags"/>.</summary>
     public static bool Is(char c, CharClassFlags flags) => (GetFlags(c) & flags) != 0;
-
-    public static bool njf(char c, CharClassFlags flags) => Is(c, flags);
 }

@@ -228,7 +228,7 @@ internal sealed class CmhModelReader : ModelReaderBase
     private void ReadParameterHeader(IFrameState parameter)
     {
         parameter.Channel = stream.ReadByte();
-        parameter.Mapping = CmhFlags.ToMapping((int)stream.ReadByte());
+        parameter.Mapping = CmhFlags.ToMapping(stream.ReadByte());
         parameter.Map = ReadTexture(stream.ReadInt64());
     }
 

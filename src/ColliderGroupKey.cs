@@ -30,7 +30,7 @@ internal struct ColliderGroupKey : System.IEquatable<ColliderGroupKey>
 				list.Add(member);
 			}
 		}
-		IMemberSymbol[] sorted = ((ISequence<IMemberSymbol>)list).ToArray();
+		IMemberSymbol[] sorted = list.ToArray();
 		ArrayUtil2<IMemberSymbol>.Sort(sorted, new Comparison2<IMemberSymbol>(CompareMembers));
 		IComparableKey[] keys = new IComparableKey[sorted.Length];
 		PrimitiveRange[] ranges = new PrimitiveRange[sorted.Length];

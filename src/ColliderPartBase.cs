@@ -111,7 +111,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 	{
 		if (maxDistance > minDistance && IsEnabled)
 		{
-			maxDistance = ((IMeasureCalculator)inner).SweepDistance(point, maxDistance, minDistance);
+			maxDistance = inner.SweepDistance(point, maxDistance, minDistance);
 			if (children != null)
 			{
 				Affine3d[] transforms = ChildTransforms;
@@ -119,7 +119,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 				// no nearer hit can matter.
 				for (int i = 0; i < children.Length && maxDistance > minDistance; i++)
 				{
-					maxDistance = MeshUtil.SphereSweepHit(point, maxDistance, minDistance, (IMeasureCalculator)children[i], transforms[i]);
+					maxDistance = MeshUtil.SphereSweepHit(point, maxDistance, minDistance, children[i], transforms[i]);
 				}
 			}
 		}
@@ -170,7 +170,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 	{
 		if (IsEnabled)
 		{
-			bool hit = ((IMeasureCalculator)inner).RayCast(ray, out hitPoint, out normal, maxDistance);
+			bool hit = inner.RayCast(ray, out hitPoint, out normal, maxDistance);
 			if (hit)
 			{
 				// The inner hit shortens the ray, so children only report hits that are nearer.
@@ -188,7 +188,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 					double localMax = (maxDistance == double.MaxValue) ? double.MaxValue : childTransform.UnscaleLength(maxDistance);
 					Vector3 localPoint;
 					Vector3 localNormal;
-					if (((IMeasureCalculator)children[i]).RayCast(localRay, out localPoint, out localNormal, localMax))
+					if (children[i].RayCast(localRay, out localPoint, out localNormal, localMax))
 					{
 						// The result is true for any child hit, but hitPoint and normal move only
 						// when that hit is nearer than the current best.

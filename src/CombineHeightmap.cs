@@ -27,7 +27,7 @@ internal sealed class CombineHeightmap : HeightmapBase
 
     public override BufferOptions Flags => Source.Options | second.Options;
 
-    public override VerticalRange Range => Source.Layer3.Combine(second.Layer3);
+    public override VerticalRange Range => Source.Range.Combine(second.Range);
 
     protected override Sample SampleCell(int x, int y, int z)
     {

@@ -57,7 +57,7 @@ internal sealed partial class ConfigHashMap<TKey, TValue> : CollectionView<KeyVa
 
     /// <summary>Keys compare by the key equality; the map's operations need no value equality.</summary>
     public ConfigHashMap(Equality<TKey> keyEquality, Equality<TValue> valueEquality, int capacity)
-        : this((Selector<TKey>)null, keyEquality, capacity)
+        : this(null, keyEquality, capacity)
     {
     }
 

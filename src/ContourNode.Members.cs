@@ -18,7 +18,7 @@ sealed partial class ContourNode
                 steps[y * width + x] = this.range.IndexOf(this.ValueAt(target, x, y));
             }
         }
-        long[] output = ((SampleBuffer<long>)buffer).Samples;
+        long[] output = buffer.Samples;
         for (int y = 0; y < height; y++)
         {
             int dst = buffer.Offset(y);

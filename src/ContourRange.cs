@@ -51,7 +51,7 @@ internal partial struct ContourRange : System.IEquatable<ContourRange>
     IBuilder<Priority3>
       builder =
         EnumFactory<Priority3>.NewBuilder("Tinman.Pixel.Contour.Value", (TinmanModule)TerrainCacheConfig.Instance,
-        (Equality<Priority3>)null, (ItemAction<Priority3>)null, false);
+        null, null, false);
     builder.AddItem("Elevation", Priority3.Elevation, null);
     builder.AddItem("Slope", Priority3.Slope, null);
     builder.AddItem("Material", Priority3.Material, null);
@@ -87,8 +87,8 @@ internal sealed class ContourRangeSerializer : DescriptorBase<ContourRange>
     // The config record holds the interval as its from and to bounds, plus the step.
     schema =
       ClassType.NewBuilder("Tinman.Pixel.Contour.Range", (TinmanModule)TerrainCacheConfig.Instance).Field("step",
-      ConfigType.Number, (string)null).Field("from", ConfigType.Number, (string)null).Field("to", ConfigType.Number,
-      (string)null).Build();
+      ConfigType.Number, null).Field("from", ConfigType.Number, null).Field("to", ConfigType.Number,
+      null).Build();
   }
   internal static readonly SingletonBase<ContourRangeSerializer> Instance = new DefaultSingleton<ContourRangeSerializer>();
 }

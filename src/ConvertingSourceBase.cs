@@ -34,7 +34,7 @@ internal abstract class ConvertingSourceBase : TiledSourceBase<SampleLevel>, IPi
     /// <summary>The geo-reference follows the pixels; another one needs update permission.</summary>
     public override void Attach(Raster georef)
     {
-        if (EqualityHelper<INamedItem>.AreEqual((INamedItem)Raster.TransformFor(georef, Layout), (INamedItem)Georeference))
+        if (EqualityHelper<INamedItem>.AreEqual(Raster.TransformFor(georef, Layout), Georeference))
         {
             return;
         }

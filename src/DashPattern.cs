@@ -50,7 +50,7 @@ internal	struct	DashPattern : System.IEquatable<DashPattern>
 	/// <summary>
 	/// Only the lengths are compared; the offset is ignored.
 	/// </summary>
-	public bool						Equals(DashPattern other)							=> ArrayUtil.lnt(lengths, other.lengths);
+	public bool						Equals(DashPattern other)							=> ArrayUtil.AreEqual(lengths, other.lengths);
 	
 	[HotPath]
 	public int						GetLength(int a)									=> lengths[a];

@@ -93,12 +93,12 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
         if (other == (object)this) return true;
         // Keys are checked in both directions, so extra keys on either side make the objects
         // unequal. A key missing on one side is compared as null.
-        return Matches((INameLookup)this, other) && Matches(other, (INameLookup)this);
+        return Matches(this, other) && Matches(other, this);
     }
 
     public string Lookup(string key, string defaultValue = null)
     {
-        return ((IPairCollection<string, string>)_dictionary).GetValueOrDefault(key, defaultValue);
+        return _dictionary.GetValueOrDefault(key, defaultValue);
     }
 
     public string Lookup(Category field, string defaultValue = null)
@@ -115,7 +115,7 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
         foreach (string key in _dictionary.FirstKeys)
         {
             s.Put(key);
-            s.Put(((IPairCollection<string, string>)_dictionary).GetValueOrDefault(key, null));
+            s.Put(_dictionary.GetValueOrDefault(key, null));
         }
     }
 
@@ -262,7 +262,7 @@ internal sealed class DatasetInfoSerializer : ConfiguratorObject<INameLookup>
         {
             b.AddField(StringUtil.FirstToLower(DatasetInfo.FieldName(i)), ConfigType.Text, null, null);
         }
-        b.AddField("custom", (ConfigType)ConfigType.Text.ArrayOf().ArrayOf(), null, null);
+        b.AddField("custom", ConfigType.Text.ArrayOf().ArrayOf(), null, null);
         _nodeType = b.Build();
     }
 

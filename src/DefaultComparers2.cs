@@ -9,10 +9,6 @@ internal static class DefaultComparers2<T>
 
     public static bool Instance(T left, T right) => Default(left, right);
 
-    public static bool pgf(T left, T right) => Default(left, right);
-
-    public static bool pgf(T[] left, T[] right) => ArrayUtil.AreEqual(left, right);
-
     public static bool ArrayEquals(T[] left, T[] right) => ArrayUtil.AreEqual(left, right);
 
     public static bool SequenceEqual(T[] left, T[] right) => ArrayUtil.AreEqual(left, right);

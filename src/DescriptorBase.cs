@@ -44,7 +44,7 @@ internal abstract partial class DescriptorBase<T> : IBinder<T>, INamed, IDirecto
     {
         ConfigExpression converted = TargetType.MatchConversion(new HexLiteralExpression(value, false), true, new TypeVisitSet());
         ConfigValue result;
-        if (converted == null || (object)(result = converted.Evaluate((IStringNode)null, (ConfigValue)null)).ValueType == (object)value.ValueType)
+        if (converted == null || (object)(result = converted.Evaluate(null, null)).ValueType == (object)value.ValueType)
         {
             throw ConfigException.NotAssignable("Descriptor.FromValue", value.ValueType, TargetType);
         }

@@ -834,7 +834,7 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		base.ReleaseResources();
 	}
 
-	protected sealed override void __n0c6d0618c10afde4230be6f1()
+	protected sealed override void UploadChangedParameters()
 	{
 		UpdateDirtyState(false);
 		UploadDirtyBuffers();
@@ -1025,7 +1025,7 @@ abstract partial class EffectBase<T0, T1, T2, T3, T4> : EffectCore<T0> where T0 
 		UploadDirtyBuffers();
 	}
 
-	protected sealed override void __nced0eddfddd8c448cba5ec77()
+	protected sealed override void PrepareFirstPass()
 	{
 	}
 

@@ -17,19 +17,19 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     }
 
     /// <summary>The technique the effect was built for.</summary>
-    protected readonly T0 ypa;
+    protected readonly T0 source;
 
     /// <summary>Number of shader sets (passes).</summary>
-    protected int ansj;
+    protected int shaderSetCount;
 
     /// <summary>The active shader set, or -1.</summary>
-    protected int ansk = -1;
+    protected int activeShaderSet = -1;
 
     /// <summary>Number of distinct shaders.</summary>
-    protected int ansl;
+    protected int shaderCount;
 
     /// <summary>Number of shader stages per set.</summary>
-    protected int ansm;
+    protected int shaderTypeCount;
 
     private readonly EffectGrid<int> shaderTable = new EffectGrid<int>(-1);
     private readonly EffectList<int> shaderTypes = new EffectList<int>(-1);
@@ -40,27 +40,27 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
 
     protected EffectCore(T0 source)
     {
-        ypa = source;
-        ansm = StageNames.Length;
+        this.source = source;
+        shaderTypeCount = StageNames.Length;
     }
 
-    public T0 Source => ypa;
+    public T0 Source => source;
 
-    public int ShaderTypeCount => ansm;
+    public int ShaderTypeCount => shaderTypeCount;
 
-    public int ShaderCount => ansl;
+    public int ShaderCount => shaderCount;
 
-    public int ShaderSetCount => ansj;
+    public int ShaderSetCount => shaderSetCount;
 
-    public int ActiveShaderSet => ansk;
+    public int ActiveShaderSet => activeShaderSet;
 
     public IValueSet<string> Names => names;
 
     /// <summary>Number of passes.</summary>
-    public int Count => ansj;
+    public int Count => shaderSetCount;
 
     /// <summary>Number of shader stages a pass can hold.</summary>
-    public int Capacity => ansm;
+    public int Capacity => shaderTypeCount;
 
     public int SlotCount => slots.Count;
 
@@ -69,8 +69,8 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     /// </summary>
     public void Initialize(int options = 0)
     {
-        ypa.DescribeShaders(CreateInstance(), options);
-        ypa.BindBuffer(this, options);
+        source.DescribeShaders(CreateInstance(), options);
+        source.BindBuffer(this, options);
     }
 
     /// <summary>Stage number of a stage name such as "VS" or "PS"; -1 when unknown.</summary>
@@ -108,7 +108,7 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     public int AddShader(int set, int type, FilePath path)
     {
         int shader = -1;
-        for (int i = 0; i < ansl; i++)
+        for (int i = 0; i < shaderCount; i++)
         {
             if (shaderTypes.Get(i) == type && Equals(shaderPaths.Get(i), path))
             {
@@ -118,29 +118,27 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
         }
         if (shader < 0)
         {
-            shader = ansl++;
+            shader = shaderCount++;
             shaderTypes.Set(shader, type);
             shaderPaths.Set(shader, path);
         }
         shaderTable.Set(set, type, shader);
-        ansj = MathUtil.Max(ansj, set + 1);
+        shaderSetCount = MathUtil.Max(shaderSetCount, set + 1);
         return shader;
     }
 
     /// <summary>The shader of a set for a stage, or -1 when the set has none there.</summary>
-    protected int aqjg(int set, int type) => shaderTable.Get(set, type);
-
-    protected int GetShaderIndex(int set, int type) => aqjg(set, type);
+    protected int GetShaderIndex(int set, int type) => shaderTable.Get(set, type);
 
     /// <summary>The stage a shader belongs to.</summary>
     protected int GetShaderType(int shader) => shaderTypes.Get(shader);
 
     /// <summary>Tells whether the set holds a shader for any stage.</summary>
-    protected bool __n4f9bf146753cfe77dedea6d0(int set)
+    protected bool HasShaders(int set)
     {
-        for (int i = 0; i < ansm; i++)
+        for (int i = 0; i < shaderTypeCount; i++)
         {
-            if (aqjg(set, i) >= 0)
+            if (GetShaderIndex(set, i) >= 0)
             {
                 return true;
             }
@@ -149,21 +147,21 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     }
 
     /// <summary>Creates the driver shaders added since the last call, from index <paramref name="first"/> on.</summary>
-    protected void yoy(int first)
+    protected void CreateShaders(int first)
     {
-        for (int i = MathUtil.Max(first, createdShaders); i < ansl; i++)
+        for (int i = MathUtil.Max(first, createdShaders); i < shaderCount; i++)
         {
             CreateShader(shaderTypes.Get(i), i, shaderPaths.Get(i));
         }
-        createdShaders = MathUtil.Max(createdShaders, ansl);
+        createdShaders = MathUtil.Max(createdShaders, shaderCount);
     }
 
     protected ShaderBinding GetParameter(int id) => GetBinding(id);
 
-    public bool Contains(int pass) => pass >= 0 && pass < ansj && __n4f9bf146753cfe77dedea6d0(pass);
+    public bool Contains(int pass) => pass >= 0 && pass < shaderSetCount && HasShaders(pass);
 
     /// <summary>Tells whether the technique has parameters changed since its last upload.</summary>
-    public bool HasChanged() => ypa.GetFlags() != 0;
+    public bool HasChanged() => source.GetFlags() != 0;
 
     /// <summary>
     /// Uploads the technique's parameters: to the active pass, or, with no pass active, ahead of the
@@ -171,13 +169,13 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     /// </summary>
     public void Update()
     {
-        if (ansk >= 0)
+        if (activeShaderSet >= 0)
         {
-            __n0c6d0618c10afde4230be6f1();
+            UploadChangedParameters();
         }
         else
         {
-            __nced0eddfddd8c448cba5ec77();
+            PrepareFirstPass();
         }
     }
 
@@ -186,9 +184,9 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     {
         if (pass < 0)
         {
-            if (ansk >= 0)
+            if (activeShaderSet >= 0)
             {
-                ansk = -1;
+                activeShaderSet = -1;
                 OnDeactivate();
             }
             return true;
@@ -197,11 +195,11 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
         {
             return false;
         }
-        if (ansk >= 0)
+        if (activeShaderSet >= 0)
         {
             EndPass();
         }
-        ansk = pass;
+        activeShaderSet = pass;
         BeginPass();
         return true;
     }
@@ -317,10 +315,10 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
     protected abstract void CreateShader(int type, int shader, FilePath path);
 
     /// <summary>Uploads changed parameters while a pass is active.</summary>
-    protected abstract void __n0c6d0618c10afde4230be6f1();
+    protected abstract void UploadChangedParameters();
 
     /// <summary>Prepares the effect before its first pass is selected.</summary>
-    protected abstract void __nced0eddfddd8c448cba5ec77();
+    protected abstract void PrepareFirstPass();
 
     /// <summary>Binds the newly active pass.</summary>
     protected abstract void BeginPass();

@@ -240,7 +240,7 @@ internal static class TransformExtensions
 	}
 	public static IVectorLike Apply(this IVectorLike a, Vector3 b)
 	{
-		return a.Add(b.mkd, b.mke, b.mkf);
+		return a.Add(b.X, b.Y, b.Z);
 	}
 	public static IVectorLike Apply(this IVectorLike a, DoubleVector4 b)
 	{
@@ -252,7 +252,7 @@ internal static class TransformExtensions
 	}
 	public static IVectorLike Apply(this IVectorLike a, Vector3 b, Vector3 x)
 	{
-		return a.Append(b.mkd, x.mkd, b.mke, x.mke, b.mkf, x.mkf);
+		return a.Append(b.X, x.X, b.Y, x.Y, b.Z, x.Z);
 	}
 	public static IVectorLike Apply(this IVectorLike a, DoubleVector4 b, DoubleVector4 x)
 	{

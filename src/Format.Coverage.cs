@@ -16,8 +16,8 @@ internal sealed class CoverageFormat : HeightmapFormat
     {
         // The height samples are allocated only once a sample below full coverage appears;
         // all-full tiles never allocate them.
-        var width = region.Width3;
-        var height = region.Height3;
+        var width = region.Width;
+        var height = region.Height;
         var full = true;
         var buffer = region.HeightsIfAllocated == null ? null : region.HeightsIfAllocated.Samples;
 
@@ -66,8 +66,8 @@ internal sealed class CoverageFormat : HeightmapFormat
     public override void RenderReversed(HeightmapRegion region, ByteBuffer output, VerticalRange range)
     {
         var coverage = region.HeightsIfAllocated;
-        var encodeWidth = region.Width3;
-        var encodeHeight = region.Height3;
+        var encodeWidth = region.Width;
+        var encodeHeight = region.Height;
 
         // With no coverage samples the whole tile is full, written as byte -1 (0xFF) per sample.
         if (coverage == null)

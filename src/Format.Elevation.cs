@@ -41,8 +41,8 @@ internal sealed class ElevationFormat : HeightmapFormat
         // Each loop reads one byte per plane at offset, offset+plane and offset+2*plane, then
         // steps offset by one.
         var offset = input.Position;
-        var width = region.Width3;
-        var height = region.Height3;
+        var width = region.Width;
+        var height = region.Height;
 
         var src = buffer.Samples;
         var plane = width * height;
@@ -133,8 +133,8 @@ internal sealed class ElevationFormat : HeightmapFormat
         var destDelta = (dest + 1L) / 2L;
 
         var offset = output.Position;
-        var width = region.Width3;
-        var height = region.Height3;
+        var width = region.Width;
+        var height = region.Height;
 
         var src = buffer.Samples;
         var plane = width * height;

@@ -143,7 +143,7 @@ internal abstract partial class HeightmapFormat : SerializableBase, ISurface, IO
     /// </summary>
     private static IBinder<ISurface> CreateRegistry()
     {
-        IBuilder<ISurface> builder = EnumFactory<ISurface>.Create("Tinman.Heightmap.Format", (TinmanModule)TerrainCacheConfig.Instance, (Equality<ISurface>)null, (ItemAction<ISurface>)null, false);
+        IBuilder<ISurface> builder = EnumFactory<ISurface>.Create("Tinman.Heightmap.Format", (TinmanModule)TerrainCacheConfig.Instance, null, null, false);
         builder.Register("C8", CoverageFormat.Instance, null);
         builder.Register("D8", new ElevationFormat(1, false), null);
         builder.Register("D16", new ElevationFormat(2, false), null);
@@ -200,7 +200,7 @@ internal sealed class HeightmapFormatMerger : IMerger<ISurface>
                 indices.Add(found);
         }
 
-        return ((ISequence<int>)indices).ToArray();
+        return indices.ToArray();
     }
 
     public HeightmapFormatMerger()

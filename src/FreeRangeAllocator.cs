@@ -117,7 +117,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 	/// <summary>Marks the whole range as free.</summary>
 	public virtual void Reset()
 	{
-		ArrayUtil.lnt(runLengths, 0, -1);
+		ArrayUtil.Fill(runLengths, 0, -1);
 		// One free range covering the whole space, stored as minus its end.
 		runLengths[0] = -(freeLength = totalLength); usedCount = 1;
 	}
@@ -224,7 +224,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 		while (low <= high)
 		{
 			int mid = low + high >> 1;
-			int tmp = ArrayUtil.lnt(offset, MathUtil.lxf(runLengths[mid]));
+			int tmp = ArrayUtil.IntCompare(offset, MathUtil.lxf(runLengths[mid]));
 
 			if (tmp < 0) high = mid - 1;
 			else if (tmp > 0) low = mid + 1;

@@ -138,22 +138,22 @@ internal sealed partial class GeocentricTransform
 	[HotPath]
 	public Vector3 ToGeocentric(Vector3 position)
 	{
-		return ToGeocentric(position.mke, position.mkd, position.mkf);
+		return ToGeocentric(position.Y, position.X, position.Z);
 	}
 
 	[HotPath]
 	public GeoPosition ToGeodetic(Vector3 position, Corner corner)
 	{
-		return ToGeodetic(position.mkd, position.mke, position.mkf, corner);
+		return ToGeodetic(position.X, position.Y, position.Z, corner);
 	}
 
 	[HotPath]
 	public GeoPosition ToGeodetic(double x, double y, double z, Corner corner)
 	{
 		Vector3 geodetic = ToGeodeticVector(x, y, z);
-		// Note the swapped components: the geodetic vector carries longitude in mkd and latitude
-		// in mke, and the shift is subtracted to undo the one added on the way in.
-		return new GeoPosition(LatLon.FromRadians(geodetic.mke, geodetic.mkd), geodetic.mkf - GetVerticalShift(geodetic.mke, geodetic.mkd, corner), corner);
+		// Note the swapped components: the geodetic vector carries longitude in X and latitude
+		// in Y, and the shift is subtracted to undo the one added on the way in.
+		return new GeoPosition(LatLon.FromRadians(geodetic.Y, geodetic.X), geodetic.Z - GetVerticalShift(geodetic.Y, geodetic.X, corner), corner);
 	}
 
 	[HotPath]
@@ -255,7 +255,7 @@ internal sealed partial class GeocentricTransform
 		{
 			// The ranges are scaled into this transform's unit, so the shifts add directly to
 			// heights in that unit.
-			primaryRange = primary.Layer3.ScaleByUnits(ZoomLevelExtensions.GetVerticalUnit(primary), unit);
+			primaryRange = primary.Range.ScaleByUnits(ZoomLevelExtensions.GetVerticalUnit(primary), unit);
 			primaryEvaluator = ZoomLevelExtensions.CreateView(primary, GeoReference, Rect2d.Unbounded, null);
 		}
 		else
@@ -265,7 +265,7 @@ internal sealed partial class GeocentricTransform
 		}
 		if (secondary != null)
 		{
-			secondaryRange = secondary.Layer3.ScaleByUnits(ZoomLevelExtensions.GetVerticalUnit(secondary), unit);
+			secondaryRange = secondary.Range.ScaleByUnits(ZoomLevelExtensions.GetVerticalUnit(secondary), unit);
 			secondaryEvaluator = ZoomLevelExtensions.CreateView(secondary, GeoReference, Rect2d.Unbounded, null);
 		}
 		else

@@ -191,7 +191,7 @@ internal abstract partial class GeometryBase : ITypeRef, IComparableKey, IEquata
 		}
 		else
 		{
-			bottomRings = (int)MathUtil.Round(slices / PiDouble * (Pi - 2d * bottomAngle)) / 2;
+			bottomRings = MathUtil.Round(slices / PiDouble * (Pi - 2d * bottomAngle)) / 2;
 			// Rounds the ring count halfway toward the next multiple of step, then keeps at least
 			// 2 rings for a cap.
 			bottomRings += (bottomRings + step - 1) / step * step - bottomRings + 1 >> 1;
@@ -206,7 +206,7 @@ internal abstract partial class GeometryBase : ITypeRef, IComparableKey, IEquata
 		}
 		else
 		{
-			topRings = (int)MathUtil.Round(slices / PiDouble * (Pi + 2d * topAngle)) / 2;
+			topRings = MathUtil.Round(slices / PiDouble * (Pi + 2d * topAngle)) / 2;
 			topRings += (topRings + step - 1) / step * step - topRings + 1 >> 1;
 			topRings = MathUtil.Max(2, topRings);
 		}
@@ -474,7 +474,7 @@ internal abstract partial class GeometryBase : ITypeRef, IComparableKey, IEquata
 			ArrayUtil.Copy(indices, 0, result.indices, 0, indices.Length);
 		}
 
-		mesh.CopyTo(0, (IPatch)result.buffer, 0, mesh.VertexCount);
+		mesh.CopyTo(0, result.buffer, 0, mesh.VertexCount);
 		return result;
 	}
 

@@ -22,12 +22,12 @@ MeshBuffer
     [Indexed]
     public long ByteSize
     {
-        get => ArrayUtil.SizeOf((IBufferView)mFaceAllocator)
-            + ArrayUtil.SizeOf((IBufferView)mCommands)
+        get => ArrayUtil.SizeOf(mFaceAllocator)
+            + ArrayUtil.SizeOf(mCommands)
             + ArrayUtil.SizeOf(mFaceLinks)
             + ArrayUtil.SizeOf(mFaceTypes)
             + ArrayUtil.SizeOf(mFaceFlags)
-            + ArrayUtil.SizeOf((IBufferView)mVertexTable)
+            + ArrayUtil.SizeOf(mVertexTable)
             + ArrayUtil.SizeOf(mFaceNeighbours)
             + ArrayUtil.SizeOf(mFaceStates);
     }

@@ -39,7 +39,7 @@ MeshSource
     /// <summary>
     /// Always true; this source never reports itself as not ready.
     /// </summary>
-    public bool IsReady2
+    public bool IsReady
     {
         get
         {

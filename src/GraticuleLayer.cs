@@ -84,7 +84,7 @@ internal sealed class GraticuleLayer : BaseLayer
   {
     // Each tile is read straight from the precomputed face buffer for its level; nothing is drawn
     // per request.
-    faces[(int)rect.Face].CopyTo((SampleBuffer<long>)region.MaskGrid, x, y, width, height, rect.Left, rect.Top,
+    faces[(int)rect.Face].CopyTo(region.MaskGrid, x, y, width, height, rect.Left, rect.Top,
       level, 1, ErrorCode.None);
   }
   protected override Sample SampleCell(int x, int y, int z)
@@ -285,8 +285,8 @@ internal sealed class VerticalRangeSerializer : DescriptorBase<VerticalRange>
   {
     schema =
       ClassType.NewBuilder("Tinman.Georef.Vertical.Range", (TinmanModule)TerrainCacheConfig.Instance).Field
-      ("minimum", ConfigType.Number, (string)null).Field("maximum", ConfigType.Number,
-      (string)null).Build();
+      ("minimum", ConfigType.Number, null).Field("maximum", ConfigType.Number,
+      null).Build();
   }
   internal static readonly SingletonBase<VerticalRangeSerializer> Instance = new DefaultSingleton<VerticalRangeSerializer>();
 }

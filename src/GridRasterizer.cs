@@ -168,7 +168,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
             distance *= scale;
             
             // Inside the band, only points on a dash take the ramp colour.
-            if (distance > lower && IsDash(scale, edge.mlv, edge.mlw, weights.mkd)) {
+            if (distance > lower && IsDash(scale, edge.mlv, edge.mlw, weights.X)) {
                 return Ramp.ColorAt(distance);
             }
 

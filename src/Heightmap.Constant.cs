@@ -61,7 +61,7 @@ internal sealed class ConstantHeightmap : BaseLayer
 
         anonymous
             .SetChild("layers", LayerSet.Serializer.ToValue(layers_))
-            .SetConfigured("georef", (IFactory) ZoomLevelExtensions.GetFullResolutionView(this))
+            .SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView(this))
             .SetChild("sample", Sample.Serializer.ToValue(sample));
 
         // The range is written only when the blended mask bit is set in the layers, so decoding

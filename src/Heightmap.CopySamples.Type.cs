@@ -35,15 +35,15 @@ internal sealed class CopySamplesFactory : ConfiguratorObject<Drawing>
     public CopySamplesFactory()
     {
         definition = ClassType.NewBuilder("Tinman.Heightmap.Copy", (TinmanModule) TerrainCacheConfig.Instance)
-            .Add((IResolverFactory) this)
-            .Add((INamed) Operation.Registry)
-            .Add("source", (INamed) BaseLayer.Serializer, "# != null")
+            .Add(this)
+            .Add(Operation.Registry)
+            .Add("source", BaseLayer.Serializer, "# != null")
             .Add("target", ConfigType.Path, "# != null")
-            .Add("format", (INamed) ErrorFactory.RenderFlagsType,
-                ErrorFactory.RenderFlagsType.ToValue(RenderFlags2.Default), (string) null)
-            .Add("info", (INamed) DatasetInfo.Serializer, (ConfigValue) null, (string) null)
-            .Add("op", (INamed) RenderOps.Serializer, (ConfigValue) null, (string) null)
-            .Add("create", ConfigType.Bool, ConfigValue.TrueValue, (string) null)
+            .Add("format", ErrorFactory.RenderFlagsType,
+                ErrorFactory.RenderFlagsType.ToValue(RenderFlags2.Default), null)
+            .Add("info", DatasetInfo.Serializer, null, null)
+            .Add("op", RenderOps.Serializer, null, null)
+            .Add("create", ConfigType.Bool, ConfigValue.TrueValue, null)
             .Build();
     }
 

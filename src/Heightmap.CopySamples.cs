@@ -20,7 +20,7 @@ internal sealed class CopySamplesOperation : Operation
             op = RenderOps.Serializer.ToValue(operation_);
 
         return CopySamplesFactory.Instance.GetInstance().definition.AsValue().NewInstance()
-            .SetConfigured("source", (IFactory) retrieve_)
+            .SetConfigured("source", retrieve_)
             .SetPath("target", target_)
             .SetChild("format", ErrorFactory.RenderFlagsType.ToValue(options_))
             .SetChild("info", DatasetInfo.Serializer.ToValue(info_))
@@ -62,7 +62,7 @@ internal sealed class CopySamplesOperation : Operation
         catch (TaskFailedException e)
         {
             if (Logger.IsAssertOn(DisposableBase.TypeTag))
-                Logger.AssertFailed(DisposableBase.TypeTag, (TinmanException) e);
+                Logger.AssertFailed(DisposableBase.TypeTag, e);
         }
 
         if (progress != null)
@@ -114,7 +114,7 @@ internal sealed class CopySamplesOperation : Operation
         }
         else
         {
-            output = BaseLayer.FileFormat.Open(target_, false, (ContextCallback) null);
+            output = BaseLayer.FileFormat.Open(target_, false, null);
 
             // If the opened target is the source canvas itself, the run stops and the output is
             // disposed so the handle does not leak.
@@ -131,11 +131,11 @@ internal sealed class CopySamplesOperation : Operation
                 output.Register(info_);
 
             TileCoverage block = CellInfoFactory.GetCoverage(retrieve_, 512);
-            long sizeTotal = RasterExtensions.CountCells((Region) block);
+            long sizeTotal = RasterExtensions.CountCells(block);
 
             monitor.Begin(sizeTotal);
 
-            CubemapRect[] areas = LayerSet.Split((Region) block, sizeTotal);
+            CubemapRect[] areas = LayerSet.Split(block, sizeTotal);
 
             for (int i = 0; i < areas.Length && !IsCancelled; i++)
             {
@@ -189,16 +189,16 @@ internal sealed class CopySamplesOperation : Operation
         progress = new IContext("Heightmap_CopySamples");
         IWorkBuilder<BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect>, long> sampling =
             WorkFactory<BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect>, long>.Create(
-                new WorkCallback<BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect>, long>(task),
+                new WorkCallback<BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect>, long>(CopySection),
                 "Copy", JobPriority.Normal, progress,
-                (JobCompleteHandler<BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect>>) null,
-                (JobFailHandler<BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect>>) null);
+                null,
+                null);
 
         // At most 16 jobs are queued at once.
         samples = sampling.Build(false, false, 16);
     }
 
-    private long task(BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect> section)
+    private long CopySection(BlockLoadJob<ILayerCanvas, ILayerCanvas, CubemapRect> section)
     {
         // The source is read with a border as wide as the operation's length, so the operation
         // sees neighbouring cells. Only the inner block is painted, offset by that border.

@@ -15,7 +15,7 @@ internal abstract class HeightmapBase : BaseLayer
         Source = source;
         Initialize(source.State, source.Count, source.Depth, source.Width);
         onChange = RequestTiles;
-        source.Items3.AddTypedHandler(onChange);
+        source.Changes.AddTypedHandler(onChange);
     }
 
     /// <summary>Takes this layer's own hold on its source.</summary>
@@ -33,7 +33,7 @@ internal abstract class HeightmapBase : BaseLayer
 
     public override RasterGridPosition Layer => Size == Source.Count ? Source.Layer : base.Layer;
 
-    public override VerticalRange Range => Source.Layer3;
+    public override VerticalRange Range => Source.Range;
 
     public override bool IsOpen => Source.IsDirty;
 
@@ -55,7 +55,7 @@ internal abstract class HeightmapBase : BaseLayer
     {
         if (Source != null)
         {
-            Source.Items3.RemoveTypedHandler(onChange);
+            Source.Changes.RemoveTypedHandler(onChange);
             Source.Dispose();
             Source = null;
         }

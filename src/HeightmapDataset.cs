@@ -86,7 +86,7 @@ internal sealed partial class HeightmapDataset :
 		config.SetPath ("path", file.Path)
 			  .SetChild ("mode", ModeCatalog.Modes.ToValue (mode))
 			  .SetChild ("format", HeightmapFormat.Registry.ToValue (format))
-			  .SetConfigured ("georef", (IFactory) ZoomLevelExtensions.GetFullResolutionView ((ISourced) this))
+			  .SetConfigured ("georef", ZoomLevelExtensions.GetFullResolutionView (this))
 			  .SetChild ("metadata", DatasetInfo.Serializer.ToValue (metadata));
 
 		if ((Flags & BufferOptions.HasRange) != 0)
@@ -273,7 +273,7 @@ internal sealed partial class HeightmapDataset :
 
 		// A region may be released only if it still has the page shape and layer set this dataset
 		// expects.
-		return region.Width3 == 256 && region.Height3 == 256 && region.Layers == Flags;
+		return region.Width == 256 && region.Height == 256 && region.Layers == Flags;
 	}
 
 	/// <summary>
@@ -292,7 +292,7 @@ internal sealed partial class HeightmapDataset :
 
 		if (entry.IsEmpty)
 		{
-			TinmanException.Report ("Heightmap_Dataset.CacheWritePage", (string) null);
+			TinmanException.Report ("Heightmap_Dataset.CacheWritePage", null);
 			return;
 		}
 
@@ -307,7 +307,7 @@ internal sealed partial class HeightmapDataset :
 
 		if (region != null && entry.Packed < 0 && !relocate && !released)
 		{
-			region.Normalize2 ();
+			region.QuantizeCoverage ();
 			entry = entry.WithPacked (SaveLimit);
 
 			int layers = format.Size;
@@ -413,7 +413,7 @@ internal sealed partial class HeightmapDataset :
 		FileStore.EnterExclusive ();
 		try
 		{
-			BinaryStream header = ((BufferedByteStream) file.AsFile ()).OpenStream (65536, true);
+			BinaryStream header = file.AsFile ().OpenStream (65536, true);
 			try
 			{
 				// The revision field sits at byte 20 of the header, after magic (8), version (2),
@@ -433,7 +433,7 @@ internal sealed partial class HeightmapDataset :
 				ModeCatalog.ResolveLodKey
 					(FileStore,
 					 managementOffset,
-					 24L, (ISerializable) Management,
+					 24L, Management,
 					 managementDirty ? -1 : 0);
 
 			managementOffset = result.First;
@@ -443,7 +443,7 @@ internal sealed partial class HeightmapDataset :
 				ModeCatalog.ResolveLodKey
 					(FileStore,
 					 georeferenceOffset,
-					 48L, (ISerializable) georeference,
+					 48L, georeference,
 					 georeferenceDirty ? -1 : 0);
 
 			georeferenceOffset = result.First;
@@ -453,7 +453,7 @@ internal sealed partial class HeightmapDataset :
 				ModeCatalog.ResolveLodKey
 					(FileStore,
 					 metadataOffset,
-					 56L, (ISerializable) metadata,
+					 56L, metadata,
 					 metadataChangeCount);
 
 			metadataOffset = result.First;
@@ -505,10 +505,10 @@ internal sealed partial class HeightmapDataset :
 
 			formatOffset =
 				FileStore.WriteBlock
-					(ShapeFormat.ToBuffer ((ISerializable) merged),
+					(ShapeFormat.ToBuffer (merged),
 					 formatOffset);
 
-			BinaryStream header = ((BufferedByteStream) file.AsFile ()).OpenStream (8, true);
+			BinaryStream header = file.AsFile ().OpenStream (8, true);
 			try
 			{
 				// Byte 40 of the header holds the format block offset.
@@ -533,7 +533,7 @@ internal sealed partial class HeightmapDataset :
 	{
 		Raster transformed = Raster.TransformFor (raster, Layer);
 
-		if (EqualityHelper<INamedItem>.AreEqual ((INamedItem) transformed, (INamedItem) georeference))
+		if (EqualityHelper<INamedItem>.AreEqual (transformed, georeference))
 			return;
 
 		MapEntityExtensions.EnsureCanUpdate (this, "Heightmap_Dataset.UpdateGeoref");
@@ -546,12 +546,12 @@ internal sealed partial class HeightmapDataset :
 		Register
 			(INameLookup	lookup)
 	{
-		if (EqualityHelper<INameLookup>.AreEqual ((INameLookup) metadata, lookup))
+		if (EqualityHelper<INameLookup>.AreEqual (metadata, lookup))
 			return;
 
 		MapEntityExtensions.EnsureCanUpdate (this, "Heightmap_Dataset.UpdateInfo");
 
-		metadata = DatasetInfo.From ((INameLookup) metadata).Merge (lookup);
+		metadata = DatasetInfo.From (metadata).Merge (lookup);
 
 		// One less than the new count, so the next Save sees a difference and writes the metadata.
 		metadataChangeCount =
@@ -738,7 +738,7 @@ internal sealed partial class HeightmapDataset :
 
 		if (slot < 0)
 		{
-			TinmanException.Report ("Heightmap_Dataset.BlockEnd", (string) null);
+			TinmanException.Report ("Heightmap_Dataset.BlockEnd", null);
 			return;
 		}
 
@@ -758,7 +758,7 @@ internal sealed partial class HeightmapDataset :
 		int slot = Blocks.AcquirePage (CacheId, key, WriteMode2.Load);
 
 		Blocks.buffers [slot] = value;
-		Blocks.RemovePage (slot, (int) ArrayUtil.ByteSize ((IBufferView) value));
+		Blocks.RemovePage (slot, (int) ArrayUtil.ByteSize (value));
 
 		if (Blocks.entries [slot].IsEmpty)
 			Blocks.entries [slot] = new BlockEntry (key, -1L, 0, 0, 0);
@@ -807,7 +807,7 @@ internal sealed partial class HeightmapDataset :
 			catch (TaskFailedException e)
 			{
 				if (Logger.CanWarn (Log))
-					Logger.Warn (Log, (TinmanException) e);
+					Logger.Warn (Log, e);
 			}
 		}
 
@@ -821,7 +821,7 @@ internal sealed partial class HeightmapDataset :
 			catch (ArchiveIoException e)
 			{
 				if (Logger.CanWarn (Log))
-					Logger.Warn (Log, (TinmanException) e);
+					Logger.Warn (Log, e);
 			}
 			finally
 			{
@@ -882,7 +882,7 @@ internal sealed partial class HeightmapDataset :
 			blocks.EnterLock ();
 			try
 			{
-				CacheId = blocks.RegisterSource ((IBitWriter) this);
+				CacheId = blocks.RegisterSource (this);
 			}
 			finally
 			{
@@ -917,7 +917,7 @@ internal sealed partial class HeightmapDataset :
 		OpenError
 			(string			operation,
 			 ErrorContext	context)
-				=>	ArchiveIoException.ForInvalidFile (operation, context.Path, "HGT", (string) null);
+				=>	ArchiveIoException.ForInvalidFile (operation, context.Path, "HGT", null);
 
 	[Configure]
 	internal static HeightmapDataset
@@ -954,8 +954,8 @@ internal sealed partial class HeightmapDataset :
 		dataset.BlockMap =
 			BlockMap<long, BlockEntry>.Create
 				(dataset.FileStore,
-				 (IEntrySerializer<long, BlockEntry>) dataset,
-				 (IKeyComparer<BlockEntry>) dataset,
+				 dataset,
+				 dataset,
 				 BlockPointer.FromAbsolute (32L));
 
 		dataset.FileStore.EnterExclusive ();
@@ -963,7 +963,7 @@ internal sealed partial class HeightmapDataset :
 		{
 			dataset.formatOffset =
 				dataset.FileStore.WriteBlock
-					(ShapeFormat.ToBuffer ((ISerializable) normalized),
+					(ShapeFormat.ToBuffer (normalized),
 					 -1L);
 
 			dataset.FileStore.FlushAll ();
@@ -973,7 +973,7 @@ internal sealed partial class HeightmapDataset :
 			dataset.FileStore.ExitLock ();
 		}
 
-		header = ((BufferedByteStream) file.AsFile ()).OpenStream (65536, true);
+		header = file.AsFile ().OpenStream (65536, true);
 		try
 		{
 			// Header layout, little-endian: magic, version 1, width, height, flags (bit 0 for
@@ -1037,17 +1037,17 @@ internal sealed partial class HeightmapDataset :
 			header.Order = ByteOrder.LittleEndian;
 
 			if (header.ReadInt64 () != FCC)
-				throw OpenError ("Heightmap_Dataset.Open", (ErrorContext) header);
+				throw OpenError ("Heightmap_Dataset.Open", header);
 
 			if (header.ReadInt16 () != 1)
-				throw OpenError ("Heightmap_Dataset.Open", (ErrorContext) header);
+				throw OpenError ("Heightmap_Dataset.Open", header);
 
 			// Dimensions are limited to 0 through 1073741825.
 			if ((width = header.ReadInt32 ()) < 0 || width > 1073741825)
-				throw OpenError ("Heightmap_Dataset.Open", (ErrorContext) header);
+				throw OpenError ("Heightmap_Dataset.Open", header);
 
 			if ((height = header.ReadInt32 ()) < 0 || height > 1073741825)
-				throw OpenError ("Heightmap_Dataset.Open", (ErrorContext) header);
+				throw OpenError ("Heightmap_Dataset.Open", header);
 
 			topology = (header.ReadUInt16 () & 1) == 0 ? SwitchState.Off : SwitchState.On;
 
@@ -1066,7 +1066,7 @@ internal sealed partial class HeightmapDataset :
 
 			// The state block is required; the header is rejected without it.
 			if (managementAt == -1L)
-				throw OpenError ("Heightmap_Dataset.Open", (ErrorContext) header);
+				throw OpenError ("Heightmap_Dataset.Open", header);
 
 			storage = BlockStorage.Open (file.AsFile (), 64L);
 		}
@@ -1080,7 +1080,7 @@ internal sealed partial class HeightmapDataset :
 		{
 			ISurface format =
 				HeightmapFormat.Normalized
-					((ISurface) ShapeFormat.FromBuffer (storage.ReadBlock (formatAt, (ByteBuffer) null)));
+					((ISurface) ShapeFormat.FromBuffer (storage.ReadBlock (formatAt, null)));
 
 			HeightmapDataset dataset =
 				new HeightmapDataset
@@ -1098,10 +1098,10 @@ internal sealed partial class HeightmapDataset :
 			dataset.managementOffset = managementAt;
 
 			dataset.Management =
-				(DatasetState) ShapeFormat.FromBuffer (storage.ReadBlock (managementAt, (ByteBuffer) null));
+				(DatasetState) ShapeFormat.FromBuffer (storage.ReadBlock (managementAt, null));
 
 			if (dataset.Management == null)
-				throw ArchiveIoException.ForInvalidFile ("Heightmap_Dataset.Open", file.Path, "HGT", (string) null);
+				throw ArchiveIoException.ForInvalidFile ("Heightmap_Dataset.Open", file.Path, "HGT", null);
 
 			// A georeference that cannot be read is logged and dropped, so the dataset still opens
 			// without it.
@@ -1110,14 +1110,14 @@ internal sealed partial class HeightmapDataset :
 				try
 				{
 					dataset.georeference =
-						(Raster) ShapeFormat.FromBuffer (storage.ReadBlock (georeferenceAt, (ByteBuffer) null));
+						(Raster) ShapeFormat.FromBuffer (storage.ReadBlock (georeferenceAt, null));
 				}
 				catch (ArchiveIoException e)
 				{
 					if (Logger.Info (Log))
 						Logger.Info
 							(Log, TextBuilder.CreateParser ("Cannot deserialize geo-reference:\r\n#")
-									.Arg (e.Message, (TextEscaper) null));
+									.Arg (e.Message, null));
 
 					dataset.georeference		= null;
 					dataset.georeferenceOffset	= -1L;
@@ -1132,14 +1132,14 @@ internal sealed partial class HeightmapDataset :
 				try
 				{
 					dataset.metadata =
-						(DatasetInfo) ShapeFormat.FromBuffer (storage.ReadBlock (metadataAt, (ByteBuffer) null));
+						(DatasetInfo) ShapeFormat.FromBuffer (storage.ReadBlock (metadataAt, null));
 				}
 				catch (ArchiveIoException e)
 				{
 					if (Logger.Info (Log))
 						Logger.Info
 							(Log, TextBuilder.CreateParser ("Cannot deserialize metadata:\r\n#")
-									.Arg (e.Message, (TextEscaper) null));
+									.Arg (e.Message, null));
 
 					dataset.metadata		= null;
 					dataset.metadataOffset	= -1L;
@@ -1154,8 +1154,8 @@ internal sealed partial class HeightmapDataset :
 			dataset.BlockMap =
 				BlockMap<long, BlockEntry>.Load
 					(dataset.FileStore,
-					 (IEntrySerializer<long, BlockEntry>) dataset,
-					 (IKeyComparer<BlockEntry>) dataset,
+					 dataset,
+					 dataset,
 					 BlockPointer.FromAbsolute (32L));
 
 			return dataset;

@@ -77,7 +77,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             ILayerCanvas first = FromValue(value.GetChild("first", false));
             ILayerCanvas second = FromValue(value.GetChild("second", false));
             bool inverse = value.GetBool("inverse");
-            return ((ICanvasOps)first).Clip(second, inverse);
+            return first.Clip(second, inverse);
         }
         if (type == RampOp)
         {
@@ -91,7 +91,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             ILayerCanvas second = FromValue(value.GetChild("second", false));
             BlendMode4 textureOp = PackedColor.ColorOperations.GetValue(value, "textureOp");
             BlendMode2 scalarOp = ScalarOps.GetValue(value, "scalarOp");
-            return ((ICanvasOps)first).Blend(second, textureOp, scalarOp);
+            return first.Blend(second, textureOp, scalarOp);
         }
         // Constant, Dataset, Memory and MapShapes collect their size and mode problems in a local
         // collector. If any error was recorded, the partly built result is disposed and all
@@ -222,7 +222,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             VerticalRange range = VerticalRange.Descriptor.GetValue(value, "range");
             UnitOfMeasure unit = UnitOfMeasure.Descriptor.GetValue(value, "unit");
             bool reinterpret = value.GetBool("reinterpret");
-            return ((ICanvasOps)heightmap).Restrict(range, unit, reinterpret);
+            return heightmap.Restrict(range, unit, reinterpret);
         }
         if (type == ScaleOp)
         {
@@ -277,58 +277,58 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         ScalarOps = scalarOps.Build(false, false);
         // This is the read-only "info" record. DescribeInfo fills it from a live canvas; it is not
         // used as input.
-        ClassType info = ClassType.NewBuilder("Tinman.Heightmap.Info", (TinmanModule)TerrainCacheConfig.Instance).Field("width", ConfigType.Integer, (string)null).Field("height", ConfigType.Integer, (string)null).Field("size", ConfigType.Integer, (string)null)
-            .Field("layers", (INamed)LayerSet.Descriptor, (string)null).Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Field("range", (INamed)VerticalRange.Descriptor, VerticalRange.Descriptor.ToValue(VerticalRange.Empty), (string)null)
-            .Field("rectangular", ConfigType.Boolean, (string)null).Field("coverage", (INamed)ErrorFactory.Descriptor, (string)null).Field("resolution", ConfigType.Integer, (ConfigValue)null, (string)null).Build();
+        ClassType info = ClassType.NewBuilder("Tinman.Heightmap.Info", (TinmanModule)TerrainCacheConfig.Instance).Field("width", ConfigType.Integer, null).Field("height", ConfigType.Integer, null).Field("size", ConfigType.Integer, null)
+            .Field("layers", LayerSet.Descriptor, null).Field("georef", Raster.TypeInfo, null, null).Field("range", VerticalRange.Descriptor, VerticalRange.Descriptor.ToValue(VerticalRange.Empty), null)
+            .Field("rectangular", ConfigType.Boolean, null).Field("coverage", ErrorFactory.Descriptor, null).Field("resolution", ConfigType.Integer, null, null).Build();
         heightmapType = ClassType.NewBuilder("Tinman.Heightmap", (TinmanModule)TerrainCacheConfig.Instance).Implements(ModeCatalog.Serializer).Abstract().ResolvedBy(this)
-            .Field("info", (ConfigType)info, new Handler(DescribeInfo), (ConfigValue)null).Build();
+            .Field("info", info, new Handler(DescribeInfo), null).Build();
         // The string constraints ("# != null", "# >= 0") are checked by the configuration system,
         // not by the factory methods below.
-        BorderOp = ClassType.NewBuilder("Tinman.Heightmap.Border", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null").Field("falloff", ConfigType.Integer, "# >= 0").Field("sample", (INamed)Sample.Serializer, (ConfigValue)null, (string)null).Build();
-        ClipOp = ClassType.NewBuilder("Tinman.Heightmap.Clip", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", (ConfigType)heightmapType, "# != null").Field("second", (ConfigType)heightmapType, "# != null")
-            .Field("inverse", ConfigType.Boolean, ConfigValue.FalseValue, (string)null).Build();
-        RampOp = ClassType.NewBuilder("Tinman.Heightmap.Ramp", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null").Field("ramp", (INamed)ColorRamp.Descriptor, "# != null").Build();
-        CombineOp = ClassType.NewBuilder("Tinman.Heightmap.Combine", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", (ConfigType)heightmapType, "# != null").Field("second", (ConfigType)heightmapType, "# != null").Field("textureOp", (INamed)PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(BlendMode4.Replace), (string)null)
-            .Field("scalarOp", (INamed)ScalarOps, ScalarOps.ToValue(BlendMode2.Add), (string)null).Build();
+        BorderOp = ClassType.NewBuilder("Tinman.Heightmap.Border", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null").Field("falloff", ConfigType.Integer, "# >= 0").Field("sample", Sample.Serializer, null, null).Build();
+        ClipOp = ClassType.NewBuilder("Tinman.Heightmap.Clip", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", heightmapType, "# != null").Field("second", heightmapType, "# != null")
+            .Field("inverse", ConfigType.Boolean, ConfigValue.FalseValue, null).Build();
+        RampOp = ClassType.NewBuilder("Tinman.Heightmap.Ramp", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null").Field("ramp", ColorRamp.Descriptor, "# != null").Build();
+        CombineOp = ClassType.NewBuilder("Tinman.Heightmap.Combine", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", heightmapType, "# != null").Field("second", heightmapType, "# != null").Field("textureOp", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(BlendMode4.Replace), null)
+            .Field("scalarOp", ScalarOps, ScalarOps.ToValue(BlendMode2.Add), null).Build();
         // For Constant, Dataset, Memory and MapShapes, width, height and size all default to 0,
         // meaning not given. The creators require either both width and height, or size.
-        ConstantOp = ClassType.NewBuilder("Tinman.Heightmap.Constant", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("sample", (INamed)Sample.Serializer, (string)null)
+        ConstantOp = ClassType.NewBuilder("Tinman.Heightmap.Constant", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("sample", Sample.Serializer, null)
             .Field("width", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
-            .Field("layers", (INamed)LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.None), (string)null).Field("coverage", (INamed)ErrorFactory.Descriptor, ErrorFactory.Descriptor.ToValue(Visibility.Visible), (string)null)
-            .Field("range", (INamed)VerticalRange.Descriptor, (ConfigValue)null, (string)null).Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Build();
+            .Field("layers", LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.None), null).Field("coverage", ErrorFactory.Descriptor, ErrorFactory.Descriptor.ToValue(Visibility.Visible), null)
+            .Field("range", VerticalRange.Descriptor, null, null).Field("georef", Raster.TypeInfo, null, null).Build();
         DatasetOp = ClassType.NewBuilder("Tinman.Heightmap.Dataset", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("path", ConfigType.Path, "# != null")
-            .Field("mode", (INamed)ModeCatalog.Modes, ModeCatalog.Modes.ToValue(Severity.Open), (string)null).Field("width", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
-            .Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("format", (INamed)HeightmapFormat.Registry, (ConfigValue)null, (string)null).Field("coverage", (INamed)ErrorFactory.Descriptor, ErrorFactory.Descriptor.ToValue(Visibility.Visible), (string)null)
-            .Field("range", (INamed)VerticalRange.Descriptor, (ConfigValue)null, (string)null).Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Field("metadata", (INamed)DatasetInfo.Serializer, (ConfigValue)null, (string)null).Build();
-        MaterialOp = ClassType.NewBuilder("Tinman.Heightmap.Material", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null")
-            .Field("material", (INamed)MaterialPalette.Descriptor, "# != null").Build();
+            .Field("mode", ModeCatalog.Modes, ModeCatalog.Modes.ToValue(Severity.Open), null).Field("width", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
+            .Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("format", HeightmapFormat.Registry, null, null).Field("coverage", ErrorFactory.Descriptor, ErrorFactory.Descriptor.ToValue(Visibility.Visible), null)
+            .Field("range", VerticalRange.Descriptor, null, null).Field("georef", Raster.TypeInfo, null, null).Field("metadata", DatasetInfo.Serializer, null, null).Build();
+        MaterialOp = ClassType.NewBuilder("Tinman.Heightmap.Material", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null")
+            .Field("material", MaterialPalette.Descriptor, "# != null").Build();
         MemoryOp = ClassType.NewBuilder("Tinman.Heightmap.Memory", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("width", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
-            .Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("layers", (INamed)LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Default), (string)null)
-            .Field("coverage", (INamed)ErrorFactory.Descriptor, ErrorFactory.Descriptor.ToValue(Visibility.Visible), (string)null).Field("range", (INamed)VerticalRange.Descriptor, (ConfigValue)null, (string)null).Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Build();
-        MergeOp = ClassType.NewBuilder("Tinman.Heightmap.Merge", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", (ConfigType)heightmapType, "# != null").Field("second", (ConfigType)heightmapType, "# != null").Build();
-        ProceduralMaterialOp = ClassType.NewBuilder("Tinman.Heightmap.Procedural.Material", (TinmanModule)TerrainCacheConfig.Instance).Field("material", ConfigType.Integer, "# >= 0 && # <= 255").Field("weight", (INamed)ScalarNodeBase.NodeRegistry, (string)null).Build();
+            .Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("layers", LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Default), null)
+            .Field("coverage", ErrorFactory.Descriptor, ErrorFactory.Descriptor.ToValue(Visibility.Visible), null).Field("range", VerticalRange.Descriptor, null, null).Field("georef", Raster.TypeInfo, null, null).Build();
+        MergeOp = ClassType.NewBuilder("Tinman.Heightmap.Merge", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", heightmapType, "# != null").Field("second", heightmapType, "# != null").Build();
+        ProceduralMaterialOp = ClassType.NewBuilder("Tinman.Heightmap.Procedural.Material", (TinmanModule)TerrainCacheConfig.Instance).Field("material", ConfigType.Integer, "# >= 0 && # <= 255").Field("weight", ScalarNodeBase.NodeRegistry, null).Build();
         // Procedural and Random require width > 0, while height may stay 0 to pick the square
         // form.
         ProceduralOp = ClassType.NewBuilder("Tinman.Heightmap.Procedural", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("width", ConfigType.Integer, "# > 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
-            .Field("coverage", (INamed)ScalarNodeBase.NodeRegistry, (ConfigValue)null, (string)null)
-            .Field("elevation", (INamed)ScalarNodeBase.NodeRegistry, (ConfigValue)null, (string)null).Field("displacement", (INamed)ScalarNodeBase.NodeRegistry, (ConfigValue)null, (string)null).Field("texture", (INamed)ColorFunctionBase.Schema2, (ConfigValue)null, (string)null)
-            .Field("material", (ConfigType)ProceduralMaterialOp.MakeArray(), (ConfigValue)null, (string)null).Field("scale", ConfigType.Integer, ConfigValue.OneValue, (string)null)
-            .Field("seed", (INamed)Converter.Descriptor, Converter.Descriptor.ToValue(Vector3.Zero), (string)null).Field("range", (INamed)VerticalRange.Descriptor, (ConfigValue)null, (string)null)
-            .Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Build();
+            .Field("coverage", ScalarNodeBase.NodeRegistry, null, null)
+            .Field("elevation", ScalarNodeBase.NodeRegistry, null, null).Field("displacement", ScalarNodeBase.NodeRegistry, null, null).Field("texture", ColorFunctionBase.Schema2, null, null)
+            .Field("material", ProceduralMaterialOp.MakeArray(), null, null).Field("scale", ConfigType.Integer, ConfigValue.OneValue, null)
+            .Field("seed", Converter.Descriptor, Converter.Descriptor.ToValue(Vector3.Zero), null).Field("range", VerticalRange.Descriptor, null, null)
+            .Field("georef", Raster.TypeInfo, null, null).Build();
         RandomOp = ClassType.NewBuilder("Tinman.Heightmap.Random", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType)
-            .Field("layers", (INamed)LayerSet.Descriptor, (string)null).Field("width", ConfigType.Integer, "# > 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Build();
-        RangeOp = ClassType.NewBuilder("Tinman.Heightmap.Range", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null")
-            .Field("range", (INamed)VerticalRange.Descriptor, "# != null").Field("unit", (INamed)UnitOfMeasure.Descriptor, (ConfigValue)null, (string)null).Field("reinterpret", ConfigType.Boolean, ConfigValue.FalseValue, (string)null).Build();
+            .Field("layers", LayerSet.Descriptor, null).Field("width", ConfigType.Integer, "# > 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Build();
+        RangeOp = ClassType.NewBuilder("Tinman.Heightmap.Range", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null")
+            .Field("range", VerticalRange.Descriptor, "# != null").Field("unit", UnitOfMeasure.Descriptor, null, null).Field("reinterpret", ConfigType.Boolean, ConfigValue.FalseValue, null).Build();
         ScaleOp = ClassType.NewBuilder("Tinman.Heightmap.Scale", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType)
-            .Field("heightmap", (ConfigType)heightmapType, "# != null").Field("size", ConfigType.Integer, "# > 0").Build();
-        MapShapesOp = ClassType.NewBuilder("Tinman.Heightmap.MapShapes", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("shapes", (ConfigType)Shape.Type.Name.MakeArray(), "# != null")
+            .Field("heightmap", heightmapType, "# != null").Field("size", ConfigType.Integer, "# > 0").Build();
+        MapShapesOp = ClassType.NewBuilder("Tinman.Heightmap.MapShapes", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("shapes", Shape.Type.Name.MakeArray(), "# != null")
             .Field("width", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("height", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Field("size", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0")
-            .Field("layers", (INamed)LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Default), (string)null).Field("range", (INamed)VerticalRange.Descriptor, (ConfigValue)null, (string)null)
-            .Field("georef", (INamed)Raster.TypeInfo, (ConfigValue)null, (string)null).Field("accuracy", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Build();
-        SplitOp = ClassType.NewBuilder("Tinman.Heightmap.Split", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null").Field("layers", (INamed)LayerSet.Descriptor, "# != null").Build();
-        TestOp = ClassType.NewBuilder("Tinman.Heightmap.Test", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("rectangular", ConfigType.Boolean, (ConfigValue)null, (string)null).Build();
-        SwizzleOp = ClassType.NewBuilder("Tinman.Heightmap.Swizzle", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", (ConfigType)heightmapType, "# != null")
-            .Field("first", ConfigType.Integer, (string)null).Field("second", ConfigType.Integer, (string)null).Field("mode", ConfigType.Boolean, (string)null).Build();
+            .Field("layers", LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Default), null).Field("range", VerticalRange.Descriptor, null, null)
+            .Field("georef", Raster.TypeInfo, null, null).Field("accuracy", ConfigType.Integer, ConfigValue.ZeroValue, "# >= 0").Build();
+        SplitOp = ClassType.NewBuilder("Tinman.Heightmap.Split", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null").Field("layers", LayerSet.Descriptor, "# != null").Build();
+        TestOp = ClassType.NewBuilder("Tinman.Heightmap.Test", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("rectangular", ConfigType.Boolean, null, null).Build();
+        SwizzleOp = ClassType.NewBuilder("Tinman.Heightmap.Swizzle", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null")
+            .Field("first", ConfigType.Integer, null).Field("second", ConfigType.Integer, null).Field("mode", ConfigType.Boolean, null).Build();
     }
 
     [Configure]
@@ -567,7 +567,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         // Georef, metadata, format and range are written only when they differ from the file, and
         // only if the dataset is writable. A read-only dataset records an error but is still
         // returned.
-        if (georef != null && !EqualityHelper<INamedItem>.AreEqual((INamedItem)georef, (INamedItem)ZoomLevelExtensions.GetFullResolutionView((ISourced)dataset)))
+        if (georef != null && !EqualityHelper<INamedItem>.AreEqual(georef, ZoomLevelExtensions.GetFullResolutionView(dataset)))
         {
             if (dataset.IsVisible)
             {
@@ -603,7 +603,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
             }
         }
         // An empty range means not given and never overwrites the stored range.
-        if (!range.Equals(VerticalRange.Empty) && !range.Equals(dataset.Layer3))
+        if (!range.Equals(VerticalRange.Empty) && !range.Equals(dataset.Range))
         {
             if (dataset.IsVisible)
             {
@@ -686,7 +686,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         source.Weight = accuracy;
         foreach (Shape shape in shapes)
         {
-            ((IItemCache<Shape>)source).Store(shape, false);
+            source.Store(shape, false);
         }
         return source;
     }
@@ -771,7 +771,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         target.SetLong("height", (long)canvas.Width);
         target.SetLong("size", (long)canvas.Count);
         target.SetChild("layers", LayerSet.Descriptor.ToValue(canvas.Options));
-        target.SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView((ISourced)canvas));
+        target.SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView(canvas));
         target.SetChild("range", VerticalRange.Descriptor.ToValue(CellInfoFactory.FromCanvas(canvas)));
         target.SetBool("rectangular", canvas.Layer.Shape == SwitchState.Off);
         target.SetChild("coverage", ErrorFactory.Descriptor.ToValue(canvas.Layer.Kind));

@@ -15,6 +15,6 @@ internal static class HeightmapFormatExtensions
 		first.Visit(list);
 		second.Visit(list);
 
-		return new GroupFormat(((ISequence<ISurface>)list).ToArray());
+		return new GroupFormat(list.ToArray());
 	}
 }

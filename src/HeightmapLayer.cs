@@ -58,7 +58,7 @@ sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
             if (dirtyRects != null && now - lastInvalidation > 250) {
                 // The rects are copied out under the lock so that the block scan below runs
                 // without holding it.
-                rects = ((ISequence<CubemapRect>)dirtyRects).ToArray();
+                rects = dirtyRects.ToArray();
                 dirtyRects = null;
             } else {
                 rects = null;
@@ -116,7 +116,7 @@ sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
     /// </summary>
     protected override void ReleaseResources() {
         if (canvas != null) {
-            canvas.Items3.Remove(this);
+            canvas.Changes.Remove(this);
         }
         base.ReleaseResources();
         if (canvas != null) {
@@ -149,13 +149,13 @@ sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
         region.Scale = canvas.Scale;
         region.CurveMap = CellInfoFactory.FromCanvas(canvas);
         region.RestrictTo(canvas, padded, scale);
-        region.ApplyTransform(0, 0, region.Width3, region.Height3, code);
+        region.ApplyTransform(0, 0, region.Width, region.Height, code);
         target.Scale = scale;
         ColorBuffer rendered = ColorBuffer.Create(target.Width, target.Height);
         selector.Update(target, rendered);
         ColorBuffer tile = ColorBuffer.Create(TileSize, TileSize);
         // Copies TileSize x TileSize starting at offset (border, border), which drops the padding.
-        rendered.CopyTo((SampleBuffer<long>)tile, 0, 0, TileSize, TileSize, border, border, 1, 1, ErrorCode.None);
+        rendered.CopyTo(tile, 0, 0, TileSize, TileSize, border, border, 1, 1, ErrorCode.None);
         // The target goes back to the pool only on success. An exception above means it is not
         // returned.
         targetPool.ReturnLocked(target);
@@ -174,7 +174,7 @@ sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
         targetPool = new ObjectPool<RenderTarget>("Canvas_Heightmap", RenderTarget.Create(TileSize + selector.Index * 2, TileSize + selector.Index * 2, selector.Options), 12, 0, null);
         dirtyLock = new ThreadLock();
         lastInvalidation = PlatformInfo.ElapsedMilliseconds;
-        canvas.Items3.Add(this);
+        canvas.Changes.Add(this);
     }
 
     /// <summary>

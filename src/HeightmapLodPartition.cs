@@ -335,7 +335,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 						// A new 256x256 block is fully reset with coverage before use and treated
 						// as empty, so the first write counts as a change.
 						block = HeightmapRegion.Create(256, 256, Flags, false);
-						block.ResetLayers(true, block.Width3, block.Height3, BufferOptions.Coverage, 0, 0, 1);
+						block.ResetLayers(true, block.Width, block.Height, BufferOptions.Coverage, 0, 0, 1);
 						blockMode = MirrorMode.Empty;
 					}
 					else
@@ -579,7 +579,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 			// Counts must stay within -9..8; anything outside is reported and propagation stops.
 			if (num < -9 || num > 8)
 			{
-				TinmanException.Report("Heightmap_LodPartition.BlockCountParent", (string)null);
+				TinmanException.Report("Heightmap_LodPartition.BlockCountParent", null);
 				return;
 			}
 			// A negative result means the counter was just created. -9 means a full child arrived

@@ -26,7 +26,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 		{
 			config = HeightmapFactory.Serializer.Get().MemoryOp.GetDescriptor().NewInstance().SetLong("width", Width).SetLong("height", Height).SetChild("coverage", ErrorFactory.Configurator.ToValue(fullCoverage ? Visibility.Area : Visibility.Clipped));
 		}
-		config.SetChild("layers", LayerSet.Configurator.ToValue(flags)).SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView((ISourced)this));
+		config.SetChild("layers", LayerSet.Configurator.ToValue(flags)).SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView(this));
 		if ((Flags & (BufferOptions.Elevation | BufferOptions.Displacement)) != 0)
 		{
 			config.SetChild("range", VerticalRange.Descriptor.ToValue(Range));
@@ -80,7 +80,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 	/// </summary>
 	protected internal override int BlockCount(long lodBlockKey)
 	{
-		return ((IPairCollection<long, sbyte>)blockCounts).GetValueOrDefault(lodBlockKey, -1);
+		return blockCounts.GetValueOrDefault(lodBlockKey, -1);
 	}
 
 	/// <summary>
@@ -90,7 +90,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 	/// </summary>
 	protected override int BlockCount(long lodBlockKey, int deltaCount)
 	{
-		int count = ((IPairCollection<long, sbyte>)blockCounts).GetValueOrDefault(lodBlockKey, -1);
+		int count = blockCounts.GetValueOrDefault(lodBlockKey, -1);
 		bool created;
 		if (count == -1)
 		{
@@ -120,7 +120,7 @@ internal sealed class HeightmapMemory : HeightmapLodPartition
 
 	protected override HeightmapRegion GetBlock(long lodBlockKey)
 	{
-		return ((IPairCollection<long, HeightmapRegion>)blocks).GetValueOrDefault(lodBlockKey, null);
+		return blocks.GetValueOrDefault(lodBlockKey, null);
 	}
 
 	/// <summary>

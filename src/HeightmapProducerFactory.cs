@@ -39,7 +39,7 @@ internal sealed class HeightmapProducerFactory
 	{
 		return
 			ImageOperations.Factory.Get ().HeightmapRegionOp.CreateConfig ().NewInstance ()
-				.SetConfigured ("heightmap",	(IFactory) source)
+				.SetConfigured ("heightmap",	source)
 				.SetChild ("layer",				LayerSet.Descriptor.ToValue (layers))
 				.SetChild ("region",			CubemapRect.Descriptor.ToValue (region))
 				.SetLong ("stride",				(long) stride)

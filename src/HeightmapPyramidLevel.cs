@@ -35,8 +35,8 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
     public override ConfigValue ToConfig()
     {
         return PyramidNodeSchema.Instance.Get().WrapSchema.CreateConfig().NewInstance()
-            .SetConfigured("source", (IFactory)canvas)
-            .SetConfigured("layer", (IFactory)selector)
+            .SetConfigured("source", canvas)
+            .SetConfigured("layer", selector)
             .SetLong("tile", tileSize)
             .SetLong("pad", padding)
             .SetLong("levels", (sourceLevels == LevelCount) ? 0 : sourceLevels)
@@ -97,7 +97,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
                 .WithPadding(padding)
                 .BuildTile(0L);
         }
-        return ((ICanvasOps)sourceCanvas.Repeat(newSize + 1)).Build(tileSize, padding, levels, layer, fit, blend, sink);
+        return (sourceCanvas.Repeat(newSize + 1)).Build(tileSize, padding, levels, layer, fit, blend, sink);
     }
 
     public override PyramidSourceData Rotate(int newPadding)
@@ -111,7 +111,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         IMathModel blend = blendModel;
         IElementSink sink = elementSink;
         Dispose();
-        return ((ICanvasOps)sourceCanvas).Build(tileSize, newPadding, sourceLevels, layer, fit, blend, sink);
+        return sourceCanvas.Build(tileSize, newPadding, sourceLevels, layer, fit, blend, sink);
     }
 
     public override PyramidSourceData Scale(int newTileSize)
@@ -125,7 +125,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         IMathModel blend = blendModel;
         IElementSink sink = elementSink;
         Dispose();
-        return ((ICanvasOps)sourceCanvas).Build(newTileSize, padding, sourceLevels, layer, fit, blend, sink);
+        return sourceCanvas.Build(newTileSize, padding, sourceLevels, layer, fit, blend, sink);
     }
 
     /// <summary>
@@ -136,7 +136,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
     {
         if (canvas != null)
         {
-            canvas.Items3.Remove(this);
+            canvas.Changes.Remove(this);
             canvas.Dispose();
             canvas = null;
         }
@@ -185,7 +185,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
             }
             if (Logger.IsErrorEnabled(PyramidLogger))
             {
-                Logger.LogError(PyramidLogger, (TinmanException)exception);
+                Logger.LogError(PyramidLogger, exception);
             }
             return Result.Failed;
         }
@@ -265,7 +265,7 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         matrix = matrix.Multiply(AffineMatrix.Scaling(scaledTile, scaledTile, 1f));
         matrix = matrix.Multiply(AffineMatrix.Scaling(1f / (float)tile, 1f / (float)tile, 1f));
         transform = matrix.Multiply(AffineMatrix.Translation(0.5f, 0.5f));
-        margin = border + (int)MathUtil.Ceil(scaledPadding);
+        margin = border + MathUtil.Ceil(scaledPadding);
         // The canvas must supply every buffer the selector, the sink and the blend weights need.
         BufferOptions options = selector.Options;
         if (sink != null)
@@ -280,6 +280,6 @@ internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<Region
         targetPool = new ObjectPool<RenderTarget>("PixelPyramid_Heightmap", RenderTarget.Create(tile + 2 * margin + 1, tile + 2 * margin + 1, options), 12, 0, null);
         canvasScale = canvas.Scale;
         verticalRange = CellInfoFactory.GetVerticalRange(canvas);
-        canvas.Items3.Add(this);
+        canvas.Changes.Add(this);
     }
 }

@@ -56,8 +56,6 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
 
     public SignedIntRaster TintGrid => Tints;
 
-    public int Height3 => height;
-
     public double Scale { get => scale; set => scale = value; }
     /// <summary>
     /// True when the region starts at index 0 and rows are packed with no gap. Only then can layers
@@ -73,7 +71,6 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
     public int Stride => stride;
     public ColorBuffer MaskGrid => Masks;
     public VerticalRange CurveMap { get => curveMap; set => curveMap = value; }
-    public int Width3 => width;
 
     /// <summary>
     /// With swap set, width and height are exchanged before renting. The region comes from the
@@ -137,12 +134,12 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         {
             if (contiguous)
             {
-                maskValues = ((SampleBuffer<long>)(Masks = ColorBuffer.Create(width, height))).Samples;
+                maskValues = (Masks = ColorBuffer.Create(width, height)).Samples;
             }
             else
             {
                 long[] samples = new long[bufferLength];
-                maskValues = ((SampleBuffer<long>)(Masks = new ColorBuffer(width, height, offsetX, stride, samples))).Samples;
+                maskValues = (Masks = new ColorBuffer(width, height, offsetX, stride, samples)).Samples;
             }
         }
         if (Packed == null && (options & BufferOptions.Packed) != 0)
@@ -151,13 +148,13 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
             if (contiguous)
             {
                 Packed = packed = LongColorRaster.Create(width, height);
-                packedValues = ((SampleBuffer<long>)packed).Samples;
+                packedValues = packed.Samples;
             }
             else
             {
                 long[] samples = new long[bufferLength];
                 Packed = packed = new LongColorRaster(width, height, offsetX, stride, samples);
-                packedValues = ((SampleBuffer<long>)packed).Samples;
+                packedValues = packed.Samples;
             }
         }
     }
@@ -236,7 +233,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         {
             // Dropping the whole layer is cheaper than filling it and has the same meaning, since
             // a null height layer reads as full coverage.
-            if (!clear && left == 0 && top == 0 && columns == Width3 && rows == Height3)
+            if (!clear && left == 0 && top == 0 && columns == Width && rows == Height)
             {
                 var heights = HeightLayer;
                 HeightLayer = null;
@@ -348,7 +345,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         }
         if (columns < 0)
         {
-            columns = (Width3 - left) / step;
+            columns = (Width - left) / step;
         }
         if (columns <= 0)
         {
@@ -356,7 +353,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         }
         if (rows < 0)
         {
-            rows = (Height3 - top) / step;
+            rows = (Height - top) / step;
         }
         if (rows <= 0)
         {
@@ -686,7 +683,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
     /// rescaled by the same ratio, so the values that depend on coverage stay in proportion. Zero
     /// and full coverage are left unchanged.
     /// </summary>
-    public void Normalize2()
+    public void QuantizeCoverage()
     {
         if (HeightValues == null)
         {
@@ -804,11 +801,11 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         {
             return this;
         }
-        IntRaster heights = HeightLayer == null ? null : (IntRaster)((SampleBuffer<int>)HeightLayer).Crop(left, top, columns, rows);
-        SignedIntRaster slopes = Slopes == null ? null : (SignedIntRaster)((SampleBuffer<int>)Slopes).Crop(left, top, columns, rows);
-        SignedIntRaster tints = Tints == null ? null : (SignedIntRaster)((SampleBuffer<int>)Tints).Crop(left, top, columns, rows);
-        ColorBuffer masks = Masks == null ? null : (ColorBuffer)((SampleBuffer<long>)Masks).Crop(left, top, columns, rows);
-        LongColorRaster packed = Packed == null ? null : (LongColorRaster)((SampleBuffer<long>)Packed).Crop(left, top, columns, rows);
+        IntRaster heights = HeightLayer == null ? null : (IntRaster)(HeightLayer).Crop(left, top, columns, rows);
+        SignedIntRaster slopes = Slopes == null ? null : (SignedIntRaster)(Slopes).Crop(left, top, columns, rows);
+        SignedIntRaster tints = Tints == null ? null : (SignedIntRaster)(Tints).Crop(left, top, columns, rows);
+        ColorBuffer masks = Masks == null ? null : (ColorBuffer)(Masks).Crop(left, top, columns, rows);
+        LongColorRaster packed = Packed == null ? null : (LongColorRaster)(Packed).Crop(left, top, columns, rows);
         // The new offset is the absolute index of the top-left cell in the shared array; the
         // stride is kept.
         HeightmapRegion region = new HeightmapRegion(columns, rows, Offset(left, top), stride, layers, heights, tints, masks, packed, slopes);
@@ -825,19 +822,19 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
     {
         if (otherColumns < 0)
         {
-            otherColumns = other.Width3 - otherX;
+            otherColumns = other.Width - otherX;
         }
         if (columns < 0)
         {
-            columns = Width3 - x;
+            columns = Width - x;
         }
         if (otherRows < 0)
         {
-            otherRows = other.Height3 - otherY;
+            otherRows = other.Height - otherY;
         }
         if (rows < 0)
         {
-            rows = Height3 - y;
+            rows = Height - y;
         }
         if (otherColumns <= 0 || otherRows <= 0)
         {
@@ -897,8 +894,8 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         bufferLength = offsetX + (height - 1) * stride + width;
         HeightValues = heights == null ? null : heights.Samples;
         TintValues = tints == null ? null : tints.Samples;
-        maskValues = masks == null ? null : ((SampleBuffer<long>)masks).Samples;
-        packedValues = packed == null ? null : ((SampleBuffer<long>)packed).Samples;
+        maskValues = masks == null ? null : masks.Samples;
+        packedValues = packed == null ? null : packed.Samples;
         SlopeValues = slopes == null ? null : slopes.Samples;
         scale = 1d;
         curveMap = VerticalRange.Full;
@@ -1095,7 +1092,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         }
         if ((options & BufferOptions.Mask) != 0)
         {
-            long[] otherMasks = ((SampleBuffer<long>)other.MaskGrid).Samples;
+            long[] otherMasks = other.MaskGrid.Samples;
             for (int row = 0; row < height; row++)
             {
                 int index = Offset(row);
@@ -1138,7 +1135,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         }
         if ((options & BufferOptions.Packed) != 0)
         {
-            long[] otherPacked = ((SampleBuffer<long>)other.PackedGrid).Samples;
+            long[] otherPacked = other.PackedGrid.Samples;
             for (int row = 0; row < height; row++)
             {
                 int index = Offset(row);
@@ -1231,11 +1228,11 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
         }
         if (columns < 0)
         {
-            columns = Width3 - left;
+            columns = Width - left;
         }
         if (rows < 0)
         {
-            rows = Height3 - top;
+            rows = Height - top;
         }
         for (int row = 0; row < rows; row++)
         {

@@ -8,7 +8,7 @@ sealed class HeightmapSource : CanvasSource
 	{
 		// Writes the same keys that SourceSchemas reads back, so any key added here must also be
 		// read there.
-		return SourceSchemas.Instance.GetInstance().HeightmapSchema.__n4fece3d9314ac69cb1d255c9().NewInstance().SetLong("block", Resolution2).SetConfigured("source", source).SetConfigured("layer", layer).SetBool("smooth", smooth).Resolve(this);
+		return SourceSchemas.Instance.GetInstance().HeightmapSchema.__n4fece3d9314ac69cb1d255c9().NewInstance().SetLong("block", Resolution).SetConfigured("source", source).SetConfigured("layer", layer).SetBool("smooth", smooth).Resolve(this);
 	}
     public override Raster Format
     {
@@ -42,7 +42,7 @@ sealed class HeightmapSource : CanvasSource
 	{
 		get
 		{
-			return CellInfoFactory.vnk(source);
+			return CellInfoFactory.GetVerticalRange(source);
 		}
 	}
 	public bool Smooth
@@ -67,12 +67,12 @@ sealed class HeightmapSource : CanvasSource
 		{
 			selector = PixelNodeBase.Preview(source, true, (BufferOptions)0x4000000F);
 		}
-		return new HeightmapLayer(Resolution2, (ILayerCanvas)source.TryAcquire(), smooth, selector, binder);
+		return new HeightmapLayer(Resolution, (ILayerCanvas)source.TryAcquire(), smooth, selector, binder);
 	}
 	public override Sample Prepare(CubeCoord coord)
 	{
 		// source.Count - 1 is passed as the highest coordinate the sample lookup may use.
-		return CellInfoFactory.vnk(source, CubemapMath.FaceToCube(coord, source.Count - 1));
+		return CellInfoFactory.SampleAt(source, CubemapMath.FaceToCube(coord, source.Count - 1));
 	}
 	protected override void ReleaseResources()
 	{

@@ -99,7 +99,7 @@ internal sealed class BlockCache : DataCache
 	protected override int
 		ComputePageCost
 			(int	slot)
-		=>	(int) ArrayUtil.ByteSize ((IBufferView) buffers [slot]);
+		=>	(int) ArrayUtil.ByteSize (buffers [slot]);
 
 
 	internal

@@ -45,14 +45,14 @@ internal sealed class HeightmapImportFactory : ConfiguratorObject<Drawing> {
     [Constructor]
     public HeightmapImportFactory() {
         schema = ClassType.NewBuilder("Solvedex.Heightmap.Import", (TinmanModule)TerrainCacheConfig.Instance)
-            .Add((IResolverFactory)this)
-            .Add((INamed)Operation.Registry)
-            .Add("image", (INamed)ImageValue.Registry, "# != null")
-            .Add("dataset", (INamed)BaseLayer.LayerType, "# != null")
+            .Add(this)
+            .Add(Operation.Registry)
+            .Add("image", ImageValue.Registry, "# != null")
+            .Add("dataset", BaseLayer.LayerType, "# != null")
             .Add("validate", ConfigType.BoolType, ConfigValue.TrueValue, null)
-            .Add("topLeft", (INamed)CubeCoord.CoordsType, CubeCoord.CoordsType.ToValue(CubeCoord.Invalid), null)
-            .Add("transform", (INamed)ResolutionUtil.Registry, null, null)
-            .Add("materials", (INamed)Converter.Vector4Type, Converter.Vector4Type.ToValue(new DoubleVector4(0.0, 1.0, 2.0, 3.0)), null)
+            .Add("topLeft", CubeCoord.CoordsType, CubeCoord.CoordsType.ToValue(CubeCoord.Invalid), null)
+            .Add("transform", ResolutionUtil.Registry, null, null)
+            .Add("materials", Converter.Vector4Type, Converter.Vector4Type.ToValue(new DoubleVector4(0.0, 1.0, 2.0, 3.0)), null)
             .Build();
     }
 

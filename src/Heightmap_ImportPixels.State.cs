@@ -24,11 +24,11 @@ internal sealed class HeightmapRegionUpdate {
         buffer = new AudioChunk(width, RenderFlags2.Rgba8);
         heightBuffer = HeightmapRegion.Create(buffer.Width, 1, kind | BufferOptions.Coverage, false);
         // The output buffer swaps width and height when the transform swaps axes.
-        outputBuffer = HeightmapRegion.Create(heightBuffer.Width3, heightBuffer.Height3, heightBuffer.Layers, ResolutionUtil.SwapsAxes(transform));
+        outputBuffer = HeightmapRegion.Create(heightBuffer.Width, heightBuffer.Height, heightBuffer.Layers, ResolutionUtil.SwapsAxes(transform));
     }
 
     internal void ApplyTo(ILayerCanvas canvas) {
-        VerticalRange range = canvas.Layer3;
+        VerticalRange range = canvas.Range;
         IGridLayout2 layout = heightBuffer.GetLayer(kind);
         if (kind == BufferOptions.Elevation || kind == BufferOptions.Displacement) {
             // This maps the 24-bit pixel range 0..16777215 through the image mapping and the unit
@@ -53,13 +53,13 @@ internal sealed class HeightmapRegionUpdate {
                 return;
             }
             if (coverage > 0) {
-                heightBuffer.ResetLayers(false, heightBuffer.Width3, heightBuffer.Height3, BufferOptions.Coverage, 0, 0, 1);
+                heightBuffer.ResetLayers(false, heightBuffer.Width, heightBuffer.Height, BufferOptions.Coverage, 0, 0, 1);
             }
             else {
                 heightBuffer.Heights.AssignRow(0, buffer);
             }
         }
-        heightBuffer.CopyLayersFrom(outputBuffer, heightBuffer.Width3, heightBuffer.Height3, BufferOptions.All, 0, 0, 0, 0, 1, 1, transform);
+        heightBuffer.CopyLayersFrom(outputBuffer, heightBuffer.Width, heightBuffer.Height, BufferOptions.All, 0, 0, 0, 0, 1, 1, transform);
         // The row's end pixels are transformed separately, so a transform that flips the row still
         // yields the right corners.
         Size2 start = ResolutionUtil.Transform(buffer.Width - 1, seamOffset, transform, 0, 0).Add(tileState);

@@ -12,13 +12,13 @@ internal partial interface ILayerCanvas : IRenderLayer, Disposable, IDisposableR
 
 	bool IsVisible3 { get; }
 
-	ITypedNotifier<RegionChange> Items3 { get; }
+	ITypedNotifier<RegionChange> Changes { get; }
 
 	int Count { get; }
 
 	SwitchState State { get; }
 
-	VerticalRange Layer3 { get; }
+	VerticalRange Range { get; }
 
 	int Depth { get; }
 

@@ -36,7 +36,7 @@ internal sealed class ImageBytes : IEquatable<ImageBytes>
     if (_data != null)
       return MemoryDataStream.FromBytesRange(_data, (int) _offset, (int) (_data.Length - _offset));
 
-    return ((BufferedByteStream) PathExtensions.CreateFile(_path, FileFlags.Read).SkipTo(_offset))
+    return (PathExtensions.CreateFile(_path, FileFlags.Read).SkipTo(_offset))
       .ToBufferedStream(65536, true);
   }
 

@@ -7,7 +7,7 @@ internal sealed class ImageCache : DisposableBase
 
   public BinaryStream GetImage(int index)
   {
-    var stream = ((IPairCollection<int, BinaryStream>) _streams).GetValueOrDefault(index, null);
+    var stream = _streams.GetValueOrDefault(index, null);
 
     if (stream == null)
     {

@@ -91,7 +91,7 @@ internal sealed partial class ImportPixelsOperation : Operation {
         // The context is shared with the work queue, so Cancel also stops region updates that are
         // pending.
         this.context = new IContext("Heightmap_ImportPixels");
-        IWorkBuilder<HeightmapRegionUpdate, HeightmapRegionUpdate> builder = WorkFactory<HeightmapRegionUpdate, HeightmapRegionUpdate>.Create(new WorkCallback<HeightmapRegionUpdate, HeightmapRegionUpdate>(this.UpdateRegion), "UpdateRegion", JobPriority.Normal, context, (JobCompleteHandler<HeightmapRegionUpdate>)null, (JobFailHandler<HeightmapRegionUpdate>)null);
+        IWorkBuilder<HeightmapRegionUpdate, HeightmapRegionUpdate> builder = WorkFactory<HeightmapRegionUpdate, HeightmapRegionUpdate>.Create(new WorkCallback<HeightmapRegionUpdate, HeightmapRegionUpdate>(this.UpdateRegion), "UpdateRegion", JobPriority.Normal, context, null, null);
         // The last argument, 16, is passed to the work builder as it stands.
         this.report = builder.Build(false, false, 16);
     }

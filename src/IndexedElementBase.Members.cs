@@ -2,6 +2,6 @@ internal abstract partial class IndexedElementBase<T0>
 {
     int ICountable.Count
     {
-        get { return this.Count7; }
+        get { return this.Count; }
     }
 }

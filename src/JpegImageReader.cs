@@ -296,7 +296,7 @@ internal sealed class JpegImageReader : ChannelNode {
 
  internal static void CopyPlane([ ArrayParam ] sbyte[][] source,int sourceRow,[ ArrayParam ] sbyte[][] target,int targetRow,int rows,int length) {
   for(int i=0;i<rows;i++) {
-   ArrayUtil.lnt(source[sourceRow+i],0,target[targetRow+i],0,length);
+   ArrayUtil.Copy(source[sourceRow+i],0,target[targetRow+i],0,length);
   }
  }
  internal ArchiveIoException CreateJpegErrorInstance(string a,string b) {
@@ -416,7 +416,7 @@ internal sealed class JpegImageReader : ChannelNode {
    }
   }
   result.MaxCodes[17]=1048575;
-  ArrayUtil.lnt(result.LookAheadCodes,0,result.LookAheadCodes.Length);
+  ArrayUtil.Fill(result.LookAheadCodes,0,result.LookAheadCodes.Length);
   p=0;
   for(int length = 1; length <= 8; length++) {
    for(int i = 1; i <= bits[length]; i++) {
@@ -1184,8 +1184,8 @@ internal sealed class JpegImageReader : ChannelNode {
     }
     targetValues = dcHuffmanValues[index];
    }
-   ArrayUtil.lnt(bits,0,targetBits,0,targetBits.Length);
-   ArrayUtil.lnt(values,0,targetValues,0,targetValues.Length);
+   ArrayUtil.Copy(bits,0,targetBits,0,targetBits.Length);
+   ArrayUtil.Copy(values,0,targetValues,0,targetValues.Length);
   }
 
   if (length!=0) {
@@ -1503,7 +1503,7 @@ internal sealed class JpegImageReader : ChannelNode {
      "missing quantization table");
 	}
     short[] table = new short[64];
-    ArrayUtil.lnt(quantTables[tableIndex], 0, table, 0, table.Length);
+    ArrayUtil.Copy(quantTables[tableIndex], 0, table, 0, table.Length);
     component.QuantTable = table;
     components[scanComponents[i]] = component;
    }
@@ -1761,7 +1761,7 @@ internal sealed class JpegImageReader : ChannelNode {
    for(int x = 0; x <= lastColumn; x++) {
     if (spectralLimit != 0) {
      for(int n=0;n<blocksInMcu;n++) {
-      ArrayUtil.lnt(mcuBlocks[n], 0, mcuBlocks[n].Length);
+      ArrayUtil.Fill(mcuBlocks[n], 0, mcuBlocks[n].Length);
      }
     }
     DecodeMcu(mcuBlocks);

@@ -95,7 +95,7 @@ internal sealed class LayerChain : Operation, IChainable
         {
             transforms.Metadata = matrix;
         }
-        using (LayerTransform transform = new LayerTransform(((IAcquirable<ILayerCanvas>)source).Acquire(), transforms.Compose(source.Layer, next.Layer, false, false), next))
+        using (LayerTransform transform = new LayerTransform(source.Acquire(), transforms.Compose(source.Layer, next.Layer, false, false), next))
         {
             transform.Clip = clip;
             transform.Execute(progress);
@@ -105,10 +105,10 @@ internal sealed class LayerChain : Operation, IChainable
     private void CopyPlain(IProgress progress)
     {
         TileCoverage coverage = source.GetCoverage(512);
-        progress.Begin(((Region)coverage).CountCells());
+        progress.Begin(coverage.CountCells());
         using (CanvasTransfer transfer = new CanvasTransfer(source, next, null))
         {
-            foreach (CubemapRect rect in ((Region)coverage).CollectRects())
+            foreach (CubemapRect rect in coverage.CollectRects())
             {
                 if (IsCancelled)
                 {

@@ -11,7 +11,7 @@ internal static partial class LayerSet
 
     private static IBinder<BufferOptions> CreateDescriptor()
     {
-        IBuilder<BufferOptions> options = EnumFactory<BufferOptions>.Create("Tinman.Heightmap.Layers", (TinmanModule)TerrainCacheConfig.Instance, (Equality<BufferOptions>)null, (ItemAction<BufferOptions>)null, false);
+        IBuilder<BufferOptions> options = EnumFactory<BufferOptions>.Create("Tinman.Heightmap.Layers", (TinmanModule)TerrainCacheConfig.Instance, null, null, false);
         options.Add("None", BufferOptions.None, null);
         options.Add("Elevation", BufferOptions.Elevation, null);
         options.Add("Texture", BufferOptions.Texture, null);

@@ -40,12 +40,12 @@ internal sealed class LayerTransform : Operation
     /// </summary>
     protected override void RunCore(IProgress progress)
     {
-        TileCoverage covered = TileCoverage.Create((ILayerInfo)target);
+        TileCoverage covered = TileCoverage.Create(target);
         CoverageTracer tracer = new CoverageTracer(projection, covered);
-        ((Region)source.GetCoverage(512)).Bind(tracer.Add);
+        source.GetCoverage(512).Bind(tracer.Add);
         tracer.Run();
-        CubemapRect[] rects = ((Region)covered).CollectRects();
-        progress.Begin(((Region)covered).CountCells());
+        CubemapRect[] rects = covered.CollectRects();
+        progress.Begin(covered.CountCells());
         using (CanvasTransfer transfer = new CanvasTransfer(source, target, projection.Invert()))
         {
             foreach (CubemapRect rect in rects)

@@ -3,7 +3,7 @@ internal sealed partial class LightSource
 {
     private Stamp source;
 
-    internal LightSource(HeightmapRegion region) : base(region.Width3, region.Height3)
+    internal LightSource(HeightmapRegion region) : base(region.Width, region.Height)
     {
         source = new Stamp(region);
     }
@@ -20,9 +20,9 @@ internal sealed partial class LightSource
 
         public BufferOptions LayerOptions => region.Layers;
 
-        public int PrimaryLayer => region.Width3;
+        public int PrimaryLayer => region.Width;
 
-        public int SecondaryLayer => region.Height3;
+        public int SecondaryLayer => region.Height;
 
         public double Scale => region.Scale;
 

@@ -62,7 +62,7 @@ internal sealed class LoadRequest : DisposableBase
 
 			// The failure is also stored in the registry, so lookups see the error and stop
 			// waiting.
-			if( ArrayUtil.appv( registry ) )
+			if( ArrayUtil.IsUsable( registry ) )
 				registry.Store( name, key, null, error );
 
 			return;
@@ -73,7 +73,7 @@ internal sealed class LoadRequest : DisposableBase
 
 		// A registry that is no longer usable cannot take ownership, so the new resource is
 		// disposed here.
-		if( ArrayUtil.appv( registry ) )
+		if( ArrayUtil.IsUsable( registry ) )
 			registry.Store( name, key, resource, null );
 		else
 			resource.Dispose();

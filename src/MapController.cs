@@ -54,7 +54,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     {
         get
         {
-            return scene.Bounds.Layout.Layer3;
+            return scene.Bounds.Layout.Range;
         }
     }
 

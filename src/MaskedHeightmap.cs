@@ -7,7 +7,7 @@ internal sealed class MaskedHeightmap : HeightmapBase
 
 	public override ConfigValue ToConfig()
 	{
-		return HeightmapFactory.Serializer.Get().SplitOp.Describe().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetChild("layers", LayerSet.Configurator.ToValue(Layers_Base_Base)).Resolve(this);
+		return HeightmapFactory.Serializer.Get().SplitOp.Describe().NewInstance().SetConfigured("heightmap", Source).SetChild("layers", LayerSet.Configurator.ToValue(Layers_Base_Base)).Resolve(this);
 	}
 
 	public override BufferOptions Flags

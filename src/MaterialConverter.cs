@@ -77,8 +77,8 @@ internal sealed class MaterialConverter : DescriptorBase<long> {
     // The base type is abstract, so only the three concrete types below appear as values.
     materialType = ClassType.NewBuilder("Tinman.Material", (TinmanModule)TerrainCacheConfig.Instance).Abstract().Build();
     tokenType = ClassType.NewBuilder("Tinman.Material.Token", (TinmanModule)TerrainCacheConfig.Instance).Extends(materialType).Field("id", ConfigType.Number, "# >= 0 && # <= 255").Build();
-    weightType = ClassType.NewBuilder("Tinman.Material.Weight", (TinmanModule)TerrainCacheConfig.Instance).Extends(materialType).Field("material", (ConfigType)materialType, (string)null).Field("weight", ConfigType.Number, "# >= 0 && # <= 1").Build();
-    mixType = ClassType.NewBuilder("Tinman.Material.Mix", (TinmanModule)TerrainCacheConfig.Instance).Extends(materialType).Field("a", (ConfigType)materialType, (string)null).Field("b", (ConfigType)materialType, (string)null).Field("c", (ConfigType)materialType, (ConfigValue)null, (string)null).Field("d", (ConfigType)materialType, (ConfigValue)null, (string)null).Build();
+    weightType = ClassType.NewBuilder("Tinman.Material.Weight", (TinmanModule)TerrainCacheConfig.Instance).Extends(materialType).Field("material", materialType, null).Field("weight", ConfigType.Number, "# >= 0 && # <= 1").Build();
+    mixType = ClassType.NewBuilder("Tinman.Material.Mix", (TinmanModule)TerrainCacheConfig.Instance).Extends(materialType).Field("a", materialType, null).Field("b", materialType, null).Field("c", materialType, null, null).Field("d", materialType, null, null).Build();
   }
 
   internal static readonly SingletonBase<MaterialConverter> Instance = new DefaultSingleton<MaterialConverter>();

@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using Microsoft.Build.Framework;
 
 /// <summary>
-/// Eight byte planes of Width3 by Height3 bytes each, joined into one 64-bit sample per cell, with
+/// Eight byte planes of Width by Height bytes each, joined into one 64-bit sample per cell, with
 /// plane p giving bits 8p to 8p+7.
 /// </summary>
 internal sealed class MaterialFormat : HeightmapFormat
@@ -31,8 +31,8 @@ internal sealed class MaterialFormat : HeightmapFormat
 	public override void Render(ByteBuffer buffer, HeightmapRegion region, VerticalRange range)
 	{
 		int i = buffer.Position;
-		int j = region.Width3;
-		int k = region.Height3;
+		int j = region.Width;
+		int k = region.Height;
 		int l = j * k;
 		long[] samples = region.PackedGrid.Samples;
 
@@ -70,8 +70,8 @@ internal sealed class MaterialFormat : HeightmapFormat
 	public override void RenderReversed(HeightmapRegion region, ByteBuffer buffer, VerticalRange range)
 	{
 		int i = buffer.Position;
-		int j = region.Width3;
-		int k = region.Height3;
+		int j = region.Width;
+		int k = region.Height;
 		int l = j * k;
 		long[] samples = region.PackedGrid.Samples;
 

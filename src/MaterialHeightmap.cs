@@ -4,7 +4,7 @@ internal sealed class MaterialHeightmap : HeightmapBase
 
 	public override ConfigValue ToConfig()
 	{
-		return HeightmapFactory.Serializer.Get().MaterialOp.GetDescriptor().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetConfigured("material", (IFactory)material).Resolve(this);
+		return HeightmapFactory.Serializer.Get().MaterialOp.GetDescriptor().NewInstance().SetConfigured("heightmap", Source).SetConfigured("material", material).Resolve(this);
 	}
 
 	public override BufferOptions Flags => Source.Options | BufferOptions.Material;

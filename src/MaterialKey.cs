@@ -31,7 +31,7 @@ internal	struct	MaterialKey : System.IEquatable<MaterialKey>, System.IComparable
 	
 	public	static readonly	MaterialKey	Sentinel = new MaterialKey(-1, 0, 1, 1, 1);
 
-	public int					CompareTo(MaterialKey other)						=> ArrayUtil.lnt(Material, other.Material);
+	public int					CompareTo(MaterialKey other)						=> ArrayUtil.IntCompare(Material, other.Material);
 	/// <summary>
 	/// Cost falls off with perceptual distance scaled by Distance and reaches 0 once the scaled
 	/// distance exceeds Clamp.

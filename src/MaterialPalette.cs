@@ -18,7 +18,7 @@ internal sealed class MaterialPalette : IFactory
 			z.SetChild("default", MaterialMath.Materials.ToValue(defaultColor));
 			var w	= z.GetChild("keys", false);
 			w.NewInstance();
-			for (var i = 0; i < activeKeys.aksi; i++)
+			for (var i = 0; i < activeKeys.Count; i++)
 				w.Elements.pej().CopyFrom(MaterialKey.Descriptor.Write(activeKeys.GetAt(i)));
 		}
 		return z;
@@ -78,8 +78,8 @@ internal sealed class MaterialPalette : IFactory
 	/// </summary>
 	public long					ReducePalette(long a)
 	{
-		var length						= activeKeys.aksi;
-		var kt							= activeKeys.aksf;
+		var length						= activeKeys.Count;
+		var kt							= activeKeys.Items;
 		var prev						= -1;
 		int K							= -1;
 		int V							= -1;

@@ -18,20 +18,20 @@ internal sealed partial class Mesh : IPatch
         {
             case Format.Double:
             case Format.Float64:
-                patch = attribute.Components == 1 ? new DoubleScalar(n) : attribute.Components == 2 ? new DoubleVec2(n) : attribute.Components == 3 ? new DoubleVec3(n) : (IPatch)new DoubleVec4(n);
+                patch = attribute.Components == 1 ? new DoubleScalar(n) : attribute.Components == 2 ? new DoubleVec2(n) : attribute.Components == 3 ? new DoubleVec3(n) : new DoubleVec4(n);
                 data = ((DoubleAttribute)patch).Data;
                 break;
             case Format.Single:
             case Format.Float32:
-                patch = attribute.Components == 1 ? new FloatScalar(n) : attribute.Components == 2 ? new FloatVec2(n) : attribute.Components == 3 ? new FloatVec3(n) : (IPatch)new FloatVec4(n);
+                patch = attribute.Components == 1 ? new FloatScalar(n) : attribute.Components == 2 ? new FloatVec2(n) : attribute.Components == 3 ? new FloatVec3(n) : new FloatVec4(n);
                 data = ((FloatAttribute)patch).Data;
                 break;
             case Format.Int32:
-                patch = attribute.Components == 1 ? new IntScalar(n) : attribute.Components == 2 ? new IntVec2(n) : attribute.Components == 3 ? new IntVec3(n) : (IPatch)new IntVec4(n);
+                patch = attribute.Components == 1 ? new IntScalar(n) : attribute.Components == 2 ? new IntVec2(n) : attribute.Components == 3 ? new IntVec3(n) : new IntVec4(n);
                 data = ((IntAttribute)patch).Data;
                 break;
             default:
-                patch = attribute.Components == 1 ? new LongScalar(n) : attribute.Components == 2 ? new LongVec2(n) : attribute.Components == 3 ? new LongVec3(n) : (IPatch)new LongVec4(n);
+                patch = attribute.Components == 1 ? new LongScalar(n) : attribute.Components == 2 ? new LongVec2(n) : attribute.Components == 3 ? new LongVec3(n) : new LongVec4(n);
                 data = ((LongAttribute)patch).Data;
                 break;
         }

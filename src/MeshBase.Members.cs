@@ -133,7 +133,7 @@ internal abstract partial class MeshBase
         this.faceSize = 1 << (30 - LayerSet.ToShift(canvas.Count));
         // One flag per 256 vertex slots (MarkTileDirty).
         this.dirtyTiles = new bool[(context.FaceCapacity + 255) >> 8];
-        canvas.Items3.Add(this);
+        canvas.Changes.Add(this);
         // The renderers walk the applied tree: the buffer's streamed links under the applied face table.
         this.buffers = context.CreateTree(this.appliedAttributes);
     }
@@ -289,12 +289,12 @@ internal abstract partial class MeshBase
 
     bool IDataSource.IsReady
     {
-        get { return this.IsReady3; }
+        get { return this.IsReady; }
     }
 
     IContext IDataSource.Settings
     {
-        get { return this.Options2; }
+        get { return this.Settings; }
     }
 
     MeshTree IDataSource.Renderer

@@ -47,7 +47,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 		}
 	}
 
-	public bool IsReady3
+	public bool IsReady
 	{
 		get
 		{
@@ -118,7 +118,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 		}
 	}
 
-	public IContext Options2
+	public IContext Settings
 	{
 		get
 		{
@@ -266,7 +266,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 					{
 						if (this.dirtyCoverage == null)
 						{
-							this.dirtyCoverage = TileCoverage.Create((ILayerInfo)this.canvas);
+							this.dirtyCoverage = TileCoverage.Create(this.canvas);
 						}
 						CubeBounds bounds = CubeBounds.FromMinMax(minX, minY, minZ, maxX, maxY, maxZ);
 						bool changed = false;
@@ -347,7 +347,7 @@ internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDat
 		// into this mesh.
 		if (this.canvas != null)
 		{
-			this.canvas.Items3.Remove(this);
+			this.canvas.Changes.Remove(this);
 			this.canvas.Dispose();
 			this.canvas = null;
 		}

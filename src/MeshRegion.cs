@@ -41,11 +41,11 @@ MeshRegion
         int maxLevel = MaxLevel;
         if(mSettings.Level > maxLevel)
         {
-            errors.Add("region", (Diagnostic2)ConfigMessageFactory.Create("Invalid region level.", ConfigMessageKind.Error), (ExpressionNode)null);
+            errors.Add("region", ConfigMessageFactory.Create("Invalid region level.", ConfigMessageKind.Error), null);
         }
         if((int)mSettings.Face < (int)mCanvas.Layer.MinFace || (int)mSettings.Face > (int)mCanvas.Layer.MaxFace)
         {
-            errors.Add("region", (Diagnostic2)ConfigMessageFactory.Create("Invalid region face.", ConfigMessageKind.Error), (ExpressionNode)null);
+            errors.Add("region", ConfigMessageFactory.Create("Invalid region face.", ConfigMessageKind.Error), null);
         }
     }
 

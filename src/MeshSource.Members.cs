@@ -15,7 +15,7 @@ internal sealed partial class MeshSource
 
     ILayerCanvas IDataSource.Layout => Textures;
 
-    bool IDataSource.IsReady => IsReady2;
+    bool IDataSource.IsReady => IsReady;
 
     IContext IDataSource.Settings => Effects;
 

@@ -95,14 +95,14 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 	/// </summary>
 	public override ISerializable Decode(int version, BinaryStream2 stream)
 	{
-		int mask = (int)ArrayUtil.ReadLong((ByteReader)stream);
+		int mask = (int)ArrayUtil.ReadLong(stream);
 		bounds = Bounds32.Format.Read(stream);
 		center = Vector3.Format.Read(stream);
 		extent = Bounds3.Format.Read(stream);
 		if ((mask & 1) != 0)
 		{
-			segments = new SegmentTree(((IDeserializer<Vector3>)Vector3.Format).ReadArray(stream, false));
-			segments.Deserialize(stream, (IDeserializer<Size2>)Size2.Format);
+			segments = new SegmentTree(Vector3.Format.ReadArray(stream, false));
+			segments.Deserialize(stream, Size2.Format);
 		}
 		else
 		{
@@ -110,7 +110,7 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 		}
 		if ((mask & 2) != 0)
 		{
-			indices = new IndexTree(((IDeserializer<Vector3>)Vector3.Format).ReadArray(stream, false));
+			indices = new IndexTree(Vector3.Format.ReadArray(stream, false));
 			indices.Deserialize(stream, ShapeFormat.Int);
 		}
 		else
@@ -119,8 +119,8 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 		}
 		if ((mask & 4) != 0)
 		{
-			triangles = new TriangleTree(((IDeserializer<Vector3>)Vector3.Format).ReadArray(stream, false));
-			triangles.Deserialize(stream, (IDeserializer<Edge>)Edge.Format);
+			triangles = new TriangleTree(Vector3.Format.ReadArray(stream, false));
+			triangles.Deserialize(stream, Edge.Format);
 		}
 		else
 		{
@@ -256,7 +256,7 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 		{
 			if (triangles != null)
 			{
-				return ((IBoundaryProvider<Bounds32>)triangles).TreeBounds;
+				return triangles.TreeBounds;
 			}
 			return default(Boundaries<Bounds32>);
 		}
@@ -264,7 +264,7 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 		{
 			if (segments != null)
 			{
-				return ((IBoundaryProvider<Bounds32>)segments).TreeBounds;
+				return segments.TreeBounds;
 			}
 			return default(Boundaries<Bounds32>);
 		}
@@ -272,7 +272,7 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 		{
 			if (indices != null)
 			{
-				return ((IBoundaryProvider<Bounds32>)indices).TreeBounds;
+				return indices.TreeBounds;
 			}
 			return default(Boundaries<Bounds32>);
 		}
@@ -301,24 +301,24 @@ internal sealed partial class ModelCollider : SerializableBase, IContainerNode2,
 		{
 			mask |= 4;
 		}
-		ArrayUtil.WriteLong((ISerializableStream)stream, (long)mask);
+		ArrayUtil.WriteLong(stream, (long)mask);
 		Bounds32.Format.Write(stream, bounds);
 		Vector3.Format.Write(stream, center);
 		Bounds3.Format.Write(stream, extent);
 		if (segments != null)
 		{
-			((IDeserializer<Vector3>)Vector3.Format).WriteArray(stream, segments.points, false);
-			segments.Serialize(stream, (IDeserializer<Size2>)Size2.Format);
+			Vector3.Format.WriteArray(stream, segments.points, false);
+			segments.Serialize(stream, Size2.Format);
 		}
 		if (indices != null)
 		{
-			((IDeserializer<Vector3>)Vector3.Format).WriteArray(stream, indices.points, false);
+			Vector3.Format.WriteArray(stream, indices.points, false);
 			indices.Serialize(stream, ShapeFormat.Int);
 		}
 		if (triangles != null)
 		{
-			((IDeserializer<Vector3>)Vector3.Format).WriteArray(stream, triangles.points, false);
-			triangles.Serialize(stream, (IDeserializer<Edge>)Edge.Format);
+			Vector3.Format.WriteArray(stream, triangles.points, false);
+			triangles.Serialize(stream, Edge.Format);
 		}
 	}
 	/// <summary>

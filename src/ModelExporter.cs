@@ -26,7 +26,7 @@ private FilePath _Path ;
  
      public static IBinder < Drawing > ModelFactory { get { return ModelImportProvider . Factory . GetInstance ( ) ; } }
  
-     public override ConfigValue ToConfig ( ) { return ModelImportProvider . Factory . GetInstance ( ) . Schema . GetDefaults ( ) . NewInstance ( ) . SetConfigured ( "model" , ( IFactory ) _Model ) . SetPath ( "path" , _Path ) . Resolve ( this ) ; }
+     public override ConfigValue ToConfig ( ) { return ModelImportProvider . Factory . GetInstance ( ) . Schema . GetDefaults ( ) . NewInstance ( ) . SetConfigured ( "model" , _Model ) . SetPath ( "path" , _Path ) . Resolve ( this ) ; }
  
      public override String Name { get { return "Model.CMH" ; } }
  
@@ -41,7 +41,7 @@ private FilePath _Path ;
      /// node and 64 per texture, so 2 geometries and 1 texture add 16 + 64 = 80 to the total. A
      /// cancelled run still flushes and closes the stream before the path is deleted.
      /// </summary>
-     protected override void RunCore ( IProgress progress ) { _Geometries = new ConfigHashMap < ITypeRef , Int64 > ( new Equality < ITypeRef > ( AreEqual ) , 12 ) ; _Materials = new ConfigHashMap < IStyleSheet , Int64 > ( new Equality < IStyleSheet > ( EqualityHelper < IStyleSheet > . Default ) , 12 ) ; _Nodes = new CountSet < IElementNode2 , Int64 > ( 12 ) ; _Meshes = new ConfigHashMap < IMemberSymbol , Int64 > ( new Equality < IMemberSymbol > ( EqualityHelper < IMemberSymbol > . Default ) , 12 ) ; _Textures = new ConfigHashMap < IScopeNode , Int64 > ( new Equality < IScopeNode > ( AreEqual ) , 12 ) ; IElementNode2 root = _Model . GetRoot ( ) ; _Version = 1 ; CollectNode ( root ) ; progress . AddTotal ( _Geometries . Count * 8 ) ; progress . AddTotal ( _Materials . Count ) ; progress . AddTotal ( _Nodes . Count ) ; progress . AddTotal ( _Textures . Count * 64 ) ; _Stream = ( ( BufferedByteStream ) PathExtensions . CreateFile ( _Path , FileFlags . Create ) ) . Buffered ( 65536 , true ) ; _Writer = ShapeFormat . CreateWriter ( _Stream ) ; _Stream . WriteInt64 ( 727905342476608393L ) ; ArrayUtil . WriteVarInt ( _Stream , _Version ) ; _Stream . PushPosition ( ) ; _Stream . WriteInt64 ( 0L ) ; WriteGeometries ( progress ) ; WriteTextures ( progress ) ; WriteMaterials ( progress ) ; Int64 rootOffset = _Stream . Position ; WriteNode ( root ) ; _Stream . PopPosition ( ) ; _Stream . WriteInt64 ( rootOffset ) ; _Stream . Flush ( ) ; _Stream . Dispose ( ) ; _Stream = null ; if ( IsCancelled ) { PathExtensions . DeleteDirectory ( _Path ) ; } }
+     protected override void RunCore ( IProgress progress ) { _Geometries = new ConfigHashMap < ITypeRef , Int64 > ( new Equality < ITypeRef > ( AreEqual ) , 12 ) ; _Materials = new ConfigHashMap < IStyleSheet , Int64 > ( new Equality < IStyleSheet > ( EqualityHelper < IStyleSheet > . Default ) , 12 ) ; _Nodes = new CountSet < IElementNode2 , Int64 > ( 12 ) ; _Meshes = new ConfigHashMap < IMemberSymbol , Int64 > ( new Equality < IMemberSymbol > ( EqualityHelper < IMemberSymbol > . Default ) , 12 ) ; _Textures = new ConfigHashMap < IScopeNode , Int64 > ( new Equality < IScopeNode > ( AreEqual ) , 12 ) ; IElementNode2 root = _Model . GetRoot ( ) ; _Version = 1 ; CollectNode ( root ) ; progress . AddTotal ( _Geometries . Count * 8 ) ; progress . AddTotal ( _Materials . Count ) ; progress . AddTotal ( _Nodes . Count ) ; progress . AddTotal ( _Textures . Count * 64 ) ; _Stream = ( PathExtensions . CreateFile ( _Path , FileFlags . Create ) ) . Buffered ( 65536 , true ) ; _Writer = ShapeFormat . CreateWriter ( _Stream ) ; _Stream . WriteInt64 ( 727905342476608393L ) ; ArrayUtil . WriteVarInt ( _Stream , _Version ) ; _Stream . PushPosition ( ) ; _Stream . WriteInt64 ( 0L ) ; WriteGeometries ( progress ) ; WriteTextures ( progress ) ; WriteMaterials ( progress ) ; Int64 rootOffset = _Stream . Position ; WriteNode ( root ) ; _Stream . PopPosition ( ) ; _Stream . WriteInt64 ( rootOffset ) ; _Stream . Flush ( ) ; _Stream . Dispose ( ) ; _Stream = null ; if ( IsCancelled ) { PathExtensions . DeleteDirectory ( _Path ) ; } }
  
      /// <summary>
      /// Object order is by reference, so the first-seen index of each collected object breaks ties
@@ -49,9 +49,9 @@ private FilePath _Path ;
      /// </summary>
      internal ModelExporter ( [ Borrowed ] IDisposableSession model , FilePath path ) { _Model = model ; _Path = path ; _ObjectOrder = new ObjectIndex2 < Object > ( new Equality < Object > ( Comparers < Object > . ByReference ) , new Selector < Object > ( Comparers < Object > . ByReference ) ) ; }
  
-     private static Boolean AreEqual ( ITypeRef a , ITypeRef b ) { return a . Equals ( ( IComparableKey ) b ) ; }
+     private static Boolean AreEqual ( ITypeRef a , ITypeRef b ) { return a . Equals ( b ) ; }
  
-     private static Boolean AreEqual ( IScopeNode a , IScopeNode b ) { return a . Equals ( ( IComparableKey ) b ) ; }
+     private static Boolean AreEqual ( IScopeNode a , IScopeNode b ) { return a . Equals ( b ) ; }
  
      /// <summary>
      /// A child transform needs the full layout when encoding its matrix and decoding it again does
@@ -148,7 +148,7 @@ private FilePath _Path ;
  
      private void WriteParameter ( MaterialParameter < Single > parameter ) { WriteParameter ( ( IFrameState ) parameter ) ; _Stream . WriteFloat ( parameter . Value ) ; }
  
-     private void WriteParameter ( MaterialParameter < Color > parameter , Boolean withAlpha ) { WriteParameter ( ( IFrameState ) parameter ) ; Color color = parameter . Value ; _Stream . WriteFloat ( color . Red ) ; _Stream . WriteFloat ( color . Green ) ; _Stream . WriteFloat ( color . Blue ) ; if ( withAlpha ) { _Stream . WriteFloat ( color . Alpha ) ; } }
+     private void WriteParameter ( MaterialParameter < Color > parameter , Boolean withAlpha ) { WriteParameter ( parameter ) ; Color color = parameter . Value ; _Stream . WriteFloat ( color . Red ) ; _Stream . WriteFloat ( color . Green ) ; _Stream . WriteFloat ( color . Blue ) ; if ( withAlpha ) { _Stream . WriteFloat ( color . Alpha ) ; } }
  
      /// <summary>
      /// Version 5 writes full parameter records, including line thickness and refraction. Older versions

@@ -27,7 +27,7 @@ internal sealed class ModelGeometryBuffer : ResourceBase, IRangeSink {
 	/// <summary>Size in bytes</summary>
 	public override long ByteSize {
 		get {
-			return (ArrayUtil.SizeOf((IBufferView)renderGroup.Vertices) + ArrayUtil.SizeOf((IBufferView)renderGroup.Indices));
+			return (ArrayUtil.SizeOf(renderGroup.Vertices) + ArrayUtil.SizeOf(renderGroup.Indices));
 		}
 	}
 	/// <summary>Ctor</summary>

@@ -15,7 +15,7 @@ private readonly ClassType _Type ;
      /// <summary>
      /// Both "model" and "path" are declared non-null, and Create relies on that.
      /// </summary>
-     [ Constructor ] public ModelImportProvider ( ) { _Type = ClassType . NewBuilder ( "Tinman.Model.Import" , ( TinmanModule ) ResourcePackage . Instance ) . With ( ( INamed ) Operation . Registry ) . With ( ( IResolverFactory ) this ) . With ( "model" , ( INamed ) ModelTypes . Model , "# != null" ) . With ( "path" , ConfigType . PathType , "# != null" ) . Build ( ) ; }
+     [ Constructor ] public ModelImportProvider ( ) { _Type = ClassType . NewBuilder ( "Tinman.Model.Import" , ( TinmanModule ) ResourcePackage . Instance ) . With ( Operation . Registry ) . With ( this ) . With ( "model" , ModelTypes . Model , "# != null" ) . With ( "path" , ConfigType . PathType , "# != null" ) . Build ( ) ; }
  
      internal static readonly SingletonBase < ModelImportProvider > Factory = new DefaultSingleton < ModelImportProvider > ( ) ;
  }

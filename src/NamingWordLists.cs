@@ -98,7 +98,7 @@ internal sealed class NamingWordLists
         QualifiedNameRules.Instance,
         pv.jhm,
         pw.jhn,
-        pz.jht,
+        pz.Instance,
         qb.jhy,
         qe.jii,
         qj.jit,

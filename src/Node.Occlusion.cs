@@ -39,7 +39,7 @@ internal sealed class OcclusionNode : PixelNodeBase
             for (var x = 0; x < heights.Width4; x++)
             {
                 var shade = map.SampleOcclusion(x, y);
-                ((SampleBuffer<long>)buffer).Samples[buffer.Offset(x, y)] = PackedColor.FromFloats(shade, shade, shade, 1f);
+                buffer.Samples[buffer.Offset(x, y)] = PackedColor.FromFloats(shade, shade, shade, 1f);
             }
         }
     }
@@ -76,7 +76,7 @@ internal sealed class OcclusionMap
     {
         this.scale = scale;
         this.rangeSquared = rangeSquared;
-        size = (int)MathUtil.NextPowerOfTwo(MathUtil.Max(heights.Width4, heights.Height4));
+        size = MathUtil.NextPowerOfTwo(MathUtil.Max(heights.Width4, heights.Height4));
         levelCount = MathUtil.Log2((long)size) + 1;
         // Centers the grid in the square; the padding of maxLevels[0] is filled with -1073741823
         // so it never occludes.
@@ -89,7 +89,7 @@ internal sealed class OcclusionMap
         // the min or max of 2x2 cells.
         minLevels[0] = maxLevels[0] = SignedIntRaster.Create(size, size);
         maxLevels[0].FillValue(-1073741823, 0, 0, -1, -1, 1);
-        heights.CopyTo((SampleBuffer<int>)maxLevels[0], offsetX, offsetY, -1, -1, 0, 0, 1, 1, ErrorCode.None);
+        heights.CopyTo(maxLevels[0], offsetX, offsetY, -1, -1, 0, 0, 1, 1, ErrorCode.None);
 
         for (var level = 1; level < levelCount; level++)
         {

@@ -25,7 +25,7 @@ internal sealed class RampNode : PixelNodeBase
         }
 
         return schema.Prototype().NewInstance()
-            .SetConfigured("ramp", (IFactory)ramp)
+            .SetConfigured("ramp", ramp)
             .SetBool("adjust", adjust)
             .Resolve(this);
     }
@@ -68,7 +68,7 @@ internal sealed class RampNode : PixelNodeBase
         }
 
         var samples = layer.Samples;
-        var output = ((SampleBuffer<long>)buffer).Samples;
+        var output = buffer.Samples;
         for (var y = 0; y < height; y++)
         {
             var src = layer.Offset(y);

@@ -13,7 +13,7 @@ internal sealed class ShadeNode : PixelNodeBase
     public override ConfigValue ToConfig()
     {
         return PixelSchema.Instance.GetInstance().ShadeSchema.Prototype().NewInstance()
-            .SetConfigured("source", (IFactory)source)
+            .SetConfigured("source", source)
             .SetChild("colorFrom", PackedColor.BaseColors.ToValue(colorFrom))
             .SetChild("colorTo", PackedColor.BaseColors.ToValue(colorTo))
             .SetChild("elevationFrom", ConfigValue.NewNumber(elevationFrom))
@@ -40,7 +40,7 @@ internal sealed class ShadeNode : PixelNodeBase
         var height = target.Height;
         var range = canvas.CurveMap;
         var heights = canvas.TintGrid.Samples;
-        var output = ((SampleBuffer<long>)buffer).Samples;
+        var output = buffer.Samples;
 
         for (var y = 0; y < height; y++)
         {

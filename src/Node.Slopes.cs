@@ -5,7 +5,7 @@ internal sealed class SlopesNode : PixelNodeBase
     public override ConfigValue ToConfig()
     {
         return PixelSchema.Instance.GetInstance().SlopesSchema.Prototype().NewInstance()
-            .SetConfigured("ramp", (IFactory)ramp)
+            .SetConfigured("ramp", ramp)
             .Resolve(this);
     }
 
@@ -19,7 +19,7 @@ internal sealed class SlopesNode : PixelNodeBase
     protected override void Evaluate(RenderTarget target, ColorBuffer buffer)
     {
         var slopes = target.Normals.Samples;
-        var output = ((SampleBuffer<long>)buffer).Samples;
+        var output = buffer.Samples;
         var width = target.Width;
         var height = target.Height;
 

@@ -5,7 +5,7 @@ internal sealed class TextureNode : PixelNodeBase
     public override ConfigValue ToConfig()
     {
         return PixelSchema.Instance.GetInstance().TextureSchema.Prototype().NewInstance()
-            .SetConfigured("material", (IFactory)palette)
+            .SetConfigured("material", palette)
             .Resolve(this);
     }
 
@@ -18,12 +18,12 @@ internal sealed class TextureNode : PixelNodeBase
         // Without a palette the mask grid is copied straight into the output.
         if (palette == null)
         {
-            target.Canvas.MaskGrid.CopyTo((SampleBuffer<long>)buffer, 0, 0, -1, -1, 0, 0, 1, 1, ErrorCode.None);
+            target.Canvas.MaskGrid.CopyTo(buffer, 0, 0, -1, -1, 0, 0, 1, 1, ErrorCode.None);
             return;
         }
 
-        var packed = ((SampleBuffer<long>)target.Canvas.PackedGrid).Samples;
-        var output = ((SampleBuffer<long>)buffer).Samples;
+        var packed = target.Canvas.PackedGrid.Samples;
+        var output = buffer.Samples;
         var width = target.Width;
         var height = target.Height;
 

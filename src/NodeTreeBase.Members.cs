@@ -61,7 +61,7 @@ internal abstract partial class NodeTreeBase
         BindVertices(buffer.FaceCapacity, buffer.Materials, levelShift);
         edgeLinks = buffer.FaceStates;
         edgeChildren = buffer.FaceNeighbours;
-        sampleBuilder = new Integrator(model, canvas.Layer3);
+        sampleBuilder = new Integrator(model, canvas.Range);
         levelLimiter = limiter;
         this.maxLevel = maxLevel;
         maxDepth = maxLevel;

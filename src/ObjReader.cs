@@ -40,7 +40,7 @@ internal sealed class ObjReader : MeshReaderBase
     var materialRanges = new ArrayList<Pair<int, IStyleSheet>>(12);
     materialRanges.Add(Pair<int, IStyleSheet>.Create(0, null));
 
-    stream = ((ReadAheadStream2) Source.OpenStream()).CreateReadAhead(65536, 16);
+    stream = Source.OpenStream().CreateReadAhead(65536, 16);
     try
     {
       IStyleSheet material = null;
@@ -206,7 +206,7 @@ internal sealed class ObjReader : MeshReaderBase
             else
               materialName = parser.ToString();
 
-            material = ((IPairCollection<string, IStyleSheet>) _materials).GetValueOrDefault(materialName, null);
+            material = _materials.GetValueOrDefault(materialName, null);
 
             if (material == null && StringUtil.ToLower(materialName) != "default" &&
                 !_materials.ContainsKey(materialName))

@@ -100,13 +100,13 @@ internal sealed class OptimizedGeometry : GeometryBase {
 			}
 			for (int i = 0; i < unique.Length; i++) {
 				// Only the referenced vertices are copied, each into its compacted slot.
-				original.CopyTo(unique.GetAt(i), mesh, ((IPairCollection<int, int>)map).GetValueOrDefault(unique.GetAt(i), 0), 1);
+				original.CopyTo(unique.GetAt(i), mesh, map.GetValueOrDefault(unique.GetAt(i), 0), 1);
 			}
 			indices = new int[sourceIndices.Length];
 			for (int i = 0; i < indices.Length; i++) {
 				// The indices are rewritten into the compacted numbering, so 7,3,7,9 becomes
 				// 0,1,0,2.
-				indices[i] = ((IPairCollection<int, int>)map).GetValueOrDefault(sourceIndices[i], 0);
+				indices[i] = map.GetValueOrDefault(sourceIndices[i], 0);
 			}
 		}
 		catch (ArchiveIoException ex) {

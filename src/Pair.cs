@@ -13,16 +13,12 @@ internal readonly struct Pair<T1, T2> : IEquatable<Pair<T1, T2>>
         Second = second;
     }
 
-    public T1 kzg => First;
-    public T2 kzh => Second;
     public T1 Key => First;
     public T2 Value => Second;
 
     public static Pair<T1, T2> Create(T1 first, T2 second) => new Pair<T1, T2>(first, second);
 
     public static Pair<T1, T2> Of(T1 first, T2 second) => new Pair<T1, T2>(first, second);
-
-    public static Pair<T1, T2> kzi(T1 first, T2 second) => new Pair<T1, T2>(first, second);
 
     public bool Equals(Pair<T1, T2> other) =>
         EqualityComparer<T1>.Default.Equals(First, other.First) && EqualityComparer<T2>.Default.Equals(Second, other.Second);

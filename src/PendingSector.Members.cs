@@ -4,7 +4,7 @@ internal partial struct PendingSector
 {
     Orientation IOrderedValue<PendingSector>.Kind
     {
-        get { return this.Kind2; }
+        get { return this.Kind; }
     }
 
     bool IOrderedValue<PendingSector>.IsPositive

@@ -86,7 +86,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
     public int CompareKey(long key, TileEntry2 entry)
     {
-        return ArrayUtil.lnt(key, entry.Key);
+        return ArrayUtil.LongComparison(key, entry.Key);
     }
 
     /// <summary>
@@ -156,12 +156,12 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     protected override void SaveGeoReference(Raster geoReference)
     {
         // The returned address is kept, and the next save passes it back in.
-        this.geoReferenceAddress = ModeCatalog.ResolveLodKey(this.Store, this.geoReferenceAddress, 42L, (ISerializable)geoReference, -1).kzg;
+        this.geoReferenceAddress = ModeCatalog.ResolveLodKey(this.Store, this.geoReferenceAddress, 42L, (ISerializable)geoReference, -1).First;
     }
 
     protected override void SaveMetadata(DatasetInfo metadata)
     {
-        this.metadataAddress = ModeCatalog.ResolveLodKey(this.Store, this.metadataAddress, 50L, (ISerializable)metadata, -1).kzg;
+        this.metadataAddress = ModeCatalog.ResolveLodKey(this.Store, this.metadataAddress, 50L, (ISerializable)metadata, -1).First;
     }
 
     protected override void StoreTile(PatchKey key, TileInfo info, ByteBuffer data = null)
@@ -437,7 +437,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
             {
                 try
                 {
-                    geoReference = (Raster)ShapeFormat.nbj(storage.ReadBlock(geoReferenceOffset, null));
+                    geoReference = (Raster)ShapeFormat.FromBuffer(storage.ReadBlock(geoReferenceOffset, null));
                 }
                 catch (ArchiveIoException exception)
                 {
@@ -461,7 +461,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
             {
                 try
                 {
-                    metadata = (DatasetInfo)ShapeFormat.nbj(storage.ReadBlock(metadataOffset, null));
+                    metadata = (DatasetInfo)ShapeFormat.FromBuffer(storage.ReadBlock(metadataOffset, null));
                 }
                 catch (ArchiveIoException exception)
                 {

@@ -84,13 +84,13 @@ internal sealed partial class SectorPlanter : IndexedElementBase<PendingSector>,
 
 	private int minValue;
 
-	public ViewFrame Source4
+	public ViewFrame Primary
 	{
 		get { return viewFrame; }
 		set { viewFrame = value; }
 	}
 
-	public bool IsActive3
+	public bool IsActive
 	{
 		get { return isActive; }
 	}
@@ -751,7 +751,7 @@ internal partial struct PendingSector : IOrderedValue<PendingSector>, IComparabl
 
 	internal readonly int Count;
 
-	public Orientation Kind2
+	public Orientation Kind
 	{
 		get { return Orientation.None; }
 	}
@@ -765,7 +765,7 @@ internal partial struct PendingSector : IOrderedValue<PendingSector>, IComparabl
 
 	public bool IsNull
 	{
-		get { return Depth == 0 || Kind2 == Orientation.None; }
+		get { return Depth == 0 || Kind == Orientation.None; }
 	}
 
 	public int Depth
@@ -1224,7 +1224,7 @@ internal sealed partial class ScatterFilter : TileSearchBase, IFilter, IPathHold
 
 	private CameraSettings curve;
 
-	public ViewFrame Source5
+	public ViewFrame Primary
 	{
 		get { return viewFrame; }
 		set

@@ -283,19 +283,19 @@ internal struct PrimitiveRange : System.IEquatable<PrimitiveRange>, System.IComp
         {
             int result;
 
-            if ((result = ArrayUtil.lnt(this.BaseVertex, other.BaseVertex)) != 0)
+            if ((result = ArrayUtil.IntCompare(this.BaseVertex, other.BaseVertex)) != 0)
             {
                 return result;
             }
-            else if ((result = ArrayUtil.lnt((int)this.Topology, (int)other.Topology)) != 0)
+            else if ((result = ArrayUtil.IntCompare((int)this.Topology, (int)other.Topology)) != 0)
             {
                 return result;
             }
-            else if ((result = ArrayUtil.lnt(this.Start, other.Start)) != 0)
+            else if ((result = ArrayUtil.IntCompare(this.Start, other.Start)) != 0)
             {
                 return result;
             }
-            else if ((result = ArrayUtil.lnt(this.Count, other.Count)) != 0)
+            else if ((result = ArrayUtil.IntCompare(this.Count, other.Count)) != 0)
             {
                 return result;
             }

@@ -577,7 +577,7 @@ internal sealed class StyleStore
         if (entries == null)
         {
             // Selector maps are created on the first write only.
-            entries = new ConfigHashMap<StyleSelector, IDictionaryBase<string, object>>(new Equality<StyleSelector>(DefaultComparers2<StyleSelector>.pgf), 12);
+            entries = new ConfigHashMap<StyleSelector, IDictionaryBase<string, object>>(new Equality<StyleSelector>(DefaultComparers2<StyleSelector>.Default), 12);
         }
         values = ((IPairCollection<StyleSelector, IDictionaryBase<string, object>>)entries).GetValueOrDefault(style, null);
         if (values == null)

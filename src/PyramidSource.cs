@@ -64,7 +64,7 @@ sealed class PyramidSource : CanvasSource
         colorError = -4294967296L;
         colorVoid = -4294901761L;
         colorGrid = -281474976645121L;
-        Resolution2 = source.Top;
+        Resolution = source.Top;
         // Grid bounds and georeference both come from the last level, Height - 1.
         int level = source.Height - 1;
         gridPosition = PyramidInfoExtensions.GetTileBounds(source, level);

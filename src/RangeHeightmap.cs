@@ -20,7 +20,7 @@ internal sealed class RangeHeightmap : HeightmapBase
         this.unit = unit;
         this.reinterpret = reinterpret;
         VerticalRange target = range.ScaleByUnits(unit);
-        VerticalRange before = source.Layer3;
+        VerticalRange before = source.Range;
         factor = reinterpret || target.Quantum == 0.0 ? 1.0 : before.Quantum / target.Quantum;
     }
 

@@ -2,7 +2,7 @@ internal sealed class ReadAccessOperation : BrushPair {
 
 
 	public override ConfigValue ToConfig() {
-		return BrushSerializer.Instance.GetInstance().appendSchema.Prototype().NewInstance().SetConfigured("first", (IFactory)first).SetConfigured("second", (IFactory)second).Resolve(this);
+		return BrushSerializer.Instance.GetInstance().appendSchema.Prototype().NewInstance().SetConfigured("first", first).SetConfigured("second", second).Resolve(this);
 	}
 
 

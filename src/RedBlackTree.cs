@@ -495,7 +495,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// free list from high to low, so the lowest new index is handed out first.
   /// </summary>
   private void EnsureCapacity(long minimum) {
-    int newCapacity = ArrayUtil.lnt(this.capacity, MathUtil.lxg(12L, minimum), 3, 2);
+    int newCapacity = ArrayUtil.Grow(this.capacity, MathUtil.lxg(12L, minimum), 3, 2);
     if (newCapacity <= this.capacity) {
       return;
     }

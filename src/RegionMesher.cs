@@ -98,7 +98,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 		this.regionCache.ReleaseAll();
 		if (this.layer != null)
 		{
-			this.layer.Items3.Unregister(this);
+			this.layer.Changes.Unregister(this);
 			this.layer = null;
 		}
 
@@ -132,7 +132,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 
 			if (this.pendingChanges == null)
 			{
-				this.pendingChanges = TileCoverage.Create((ILayerInfo)this.layer);
+				this.pendingChanges = TileCoverage.Create(this.layer);
 			}
 
 			this.pendingChanges.Add(a.Rect);
@@ -177,13 +177,13 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 			this.CollectResults(false);
 			if (this.layer != null)
 			{
-				this.layer.Items3.Unregister(this);
+				this.layer.Changes.Unregister(this);
 			}
 
 			this.layer = canvas;
 			if (this.layer != null)
 			{
-				this.layer.Items3.Register(this);
+				this.layer.Changes.Register(this);
 			}
 
 			this.regionCache.ReleaseAll();
@@ -243,7 +243,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 			{
 				if (global::Logger.IsError(RegionMesher.Logger))
 				{
-					global::Logger.Error(RegionMesher.Logger, (TinmanException)exception);
+					global::Logger.Error(RegionMesher.Logger, exception);
 				}
 
 				continue;

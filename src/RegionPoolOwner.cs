@@ -14,7 +14,7 @@ internal sealed class RegionPoolOwner : BufferPool
         HeightmapRegion region = (HeightmapRegion)instance;
         // Resets all layers at the region's current size before the per-layer color maps below are
         // restored to their defaults.
-        region.ResetLayers(false, region.Width3, region.Height3, BufferOptions.All, 0, 0, 1);
+        region.ResetLayers(false, region.Width, region.Height, BufferOptions.All, 0, 0, 1);
         if (region.HeightLayer != null)
         {
             region.HeightLayer.ColorMap = IntRaster.ValueRange;

@@ -12,7 +12,7 @@ internal sealed partial class RegionTask
         BufferOptions options = hasSource ? BufferOptions.Displacement : BufferOptions.Elevation | BufferOptions.Coverage;
         HeightmapRegion buffer = HeightmapRegion.Create(region.Width, region.Height, options);
         int cubeSize = geometry.Layer.Extent;
-        VerticalRange targetRange = target.Layer3;
+        VerticalRange targetRange = target.Range;
         Bounds3 sphere = model.Extent;
         // A ray started this far from the origin lies outside the model's bounding sphere.
         double reach = sphere.IsEmpty ? 0d : sphere.Center.Subtract(origin).Length + sphere.Radius + 1d;
@@ -38,7 +38,7 @@ internal sealed partial class RegionTask
                 else
                 {
                     Sample height = source.GetAt(p.X, p.Y, p.Z);
-                    double elevation = source.Layer3.ValueAt(height.Elevation);
+                    double elevation = source.Range.ValueAt(height.Elevation);
                     geometry.Split(p.X, p.Y, p.Z, elevation, out position, out up);
                     Vector3 start = origin.Add(position);
                     // The nearer of the outward and inward hits gives the signed displacement.

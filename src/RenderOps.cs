@@ -68,7 +68,7 @@ internal sealed class RenderOpSerializer : ConfiguratorObject<IRenderTarget2>
         BlurType = ClassType.NewBuilder("Tinman.Heightmap.Op.Blur", TerrainCacheConfig.Instance)
             .Extend(opType)
             .AddField("radius", ConfigType.Integer, "# >= 0")
-            .AddField("layers", (INamed)LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Elevation))
+            .AddField("layers", LayerSet.Descriptor, LayerSet.Descriptor.ToValue(BufferOptions.Elevation))
             .Build();
     }
 

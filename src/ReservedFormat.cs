@@ -26,7 +26,7 @@ internal sealed class ReservedFormat : HeightmapFormat
 
 	public override void Render(ByteBuffer buffer, HeightmapRegion region, VerticalRange range)
 	{
-		buffer.Position += region.Width3 * region.Height3;
+		buffer.Position += region.Width * region.Height;
 	}
 	public override int ChildCount
 	{
@@ -45,7 +45,7 @@ internal sealed class ReservedFormat : HeightmapFormat
 	}
 	public override void RenderReversed(HeightmapRegion region, ByteBuffer buffer, VerticalRange range)
 	{
-		int i = region.Width3 * region.Height3;
+		int i = region.Width * region.Height;
 
 		// Zeros are written eight bytes at a time, then the remainder singly; e.g. 21 bytes is two
 		// longs and five bytes.

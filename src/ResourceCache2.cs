@@ -191,7 +191,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 				else
 				{
 					loaded[index] = true;
-					sizes[index] = ArrayUtil.lnt( (IBufferView) resource );
+					sizes[index] = ArrayUtil.SizeOf( (IBufferView) resource );
 					usedBytes += sizes[index];
 					Trim();
 				}

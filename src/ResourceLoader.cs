@@ -61,7 +61,7 @@ internal sealed partial class ResourceLoader : DisposableBase
 				resource = null;
 			}
 
-			if( resource != null && ArrayUtil.appv( registry ) )
+			if( resource != null && ArrayUtil.IsUsable( registry ) )
 				registry.Store( name, key, resource, null );
 		}
 

@@ -147,7 +147,7 @@ internal abstract partial class EffectBase2<T0>
     /// <summary>Passes count as declared once named; the shaders are added per stage.</summary>
     internal void AddPass(int pass)
     {
-        ansj = MathUtil.Max(ansj, pass + 1);
+        shaderSetCount = MathUtil.Max(shaderSetCount, pass + 1);
     }
 
     /// <summary>Binds a buffer to a storage buffer binding point.</summary>

@@ -37,7 +37,7 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 		{
 			if (isCurrent)
 			{
-				int[] akty = agcd.akty;
+				int[] akty = agcd.ValueArray;
 				foreach (int programID in akty)
 				{
 					__n9f9767fb401b8433df569634(programID);
@@ -49,7 +49,7 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 		{
 			if (isCurrent)
 			{
-				int[] akty2 = agcb.akty;
+				int[] akty2 = agcb.ValueArray;
 				foreach (int frameBufferID in akty2)
 				{
 					__n08a43f7644fe880484e4ec96(frameBufferID);
@@ -89,12 +89,12 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 		bool isCurrent = agca.__n61a23fd1089f683c00b6f4b9("GLContext.FrameBufferCleanup");
 		// Iterates over a copy of the keys because matching entries are removed from the table
 		// during the loop.
-		ResourceBindings[] aktx = agcb.aktx.__n42825cb2f8ce69d3fd913986();
+		ResourceBindings[] aktx = agcb.FirstKeys.__n42825cb2f8ce69d3fd913986();
 		for (int i = 0; i < aktx.Length; i++)
 		{
 			if (aktx[i].Contains(renderTarget))
 			{
-				int programID = agcb.__ne8e1f3a369195a4364dec018(aktx[i], 0);
+				int programID = agcb.Remove(aktx[i], 0);
 				if (isCurrent)
 				{
 					__n08a43f7644fe880484e4ec96(programID);
@@ -128,7 +128,7 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 		if ((layout = agcd.GetValueOrDefault(key, 0)) == 0)
 		{
 			layout = __nc70693975a2b5b41a518002c(key.agcf, key.agch, key.agcg);
-			agcd.__nb6908c6ec464d15ed3bed719(key, layout);
+			agcd.Put(key, layout);
 		}
 		__nf38be9a24a6402b294a1fa43(layout);
 	}
@@ -148,13 +148,13 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 		bool flag = agca.__n61a23fd1089f683c00b6f4b9("GLContext.InputLayoutCleanup");
 		// Removes every cached layout that refers to the given group or view by reference; a null
 		// argument matches nothing.
-		PipelineStateKey[] akty = agcd.aktx.__n42825cb2f8ce69d3fd913986();
+		PipelineStateKey[] akty = agcd.FirstKeys.__n42825cb2f8ce69d3fd913986();
 		for (int i = 0; i < akty.Length; i++)
 		{
 			var key = akty[i];
 			if ((group != null && (object)group == (object)key.agcf) || (view != null && (object)view == (object)key.agcg))
 			{
-				int programID = agcd.__ne8e1f3a369195a4364dec018(key, 0);
+				int programID = agcd.Remove(key, 0);
 				if (flag)
 				{
 					__n9f9767fb401b8433df569634(programID);
@@ -176,7 +176,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	{
 		int pass;
 		// A pass value of 0 or less means there is no active program, so the binding is ignored.
-		if ((pass = agcv.yxa(ansk)) <= 0)
+		if ((pass = agcv.yxa(activeShaderSet)) <= 0)
 		{
 			return;
 		}
@@ -261,42 +261,42 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
-				val.PutFloat(value.mev);
-				val.PutFloat(value.mew);
-				val.PutFloat(value.mex);
+				val.PutFloat(value.M00);
+				val.PutFloat(value.M01);
+				val.PutFloat(value.M02);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 12)) != null)
 			{
-				val.PutFloat(value.mey);
-				val.PutFloat(value.mez);
-				val.PutFloat(value.mfa);
+				val.PutFloat(value.M10);
+				val.PutFloat(value.M11);
+				val.PutFloat(value.M12);
 			}
 			if ((val = GetParameterSlice(parameter, index, 2, 12)) != null)
 			{
-				val.PutFloat(value.mfb);
-				val.PutFloat(value.mfc);
-				val.PutFloat(value.mfd);
+				val.PutFloat(value.M20);
+				val.PutFloat(value.M21);
+				val.PutFloat(value.M22);
 			}
 		}
 		else
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
-				val.PutFloat(value.mev);
-				val.PutFloat(value.mey);
-				val.PutFloat(value.mfb);
+				val.PutFloat(value.M00);
+				val.PutFloat(value.M10);
+				val.PutFloat(value.M20);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 12)) != null)
 			{
-				val.PutFloat(value.mew);
-				val.PutFloat(value.mez);
-				val.PutFloat(value.mfc);
+				val.PutFloat(value.M01);
+				val.PutFloat(value.M11);
+				val.PutFloat(value.M21);
 			}
 			if ((val = GetParameterSlice(parameter, index, 2, 12)) != null)
 			{
-				val.PutFloat(value.mex);
-				val.PutFloat(value.mfa);
-				val.PutFloat(value.mfd);
+				val.PutFloat(value.M02);
+				val.PutFloat(value.M12);
+				val.PutFloat(value.M22);
 			}
 		}
 	}
@@ -511,9 +511,9 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
-				val.PutFloat(value.mlb);
-				val.PutFloat(value.mlc);
-				val.PutFloat(value.mld);
+				val.PutFloat(value.X);
+				val.PutFloat(value.Y);
+				val.PutFloat(value.Z);
 			}
 		}
 	}
@@ -545,7 +545,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 		else if (phase == 0)
 		{
-			FieldFlags current = ypa.GetView(ansk);
+			FieldFlags current = source.GetView(activeShaderSet);
 			// Re-enables flags that are new in the view, plus flags already tracked that were
 			// marked for reapply.
 			FieldFlags enabled = current & ~agcx;
@@ -625,7 +625,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			slot = __nb38e51c4cd45620eb71bc116();
 			__nea936626896908c1e54d8b7a(slot, value);
 			slot = AddBuffer(slot);
-			agde.__nb6908c6ec464d15ed3bed719(key, slot);
+			agde.Put(key, slot);
 		}
 		return slot;
 	}
@@ -646,7 +646,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.CreateEncoder("Vertex attributes have conflicting semantics: #, #").nji(name, (TextEscaper)null).njh(item.pio, (TextEscaper)null));
 			}
 		}
-		agdo.__nb6908c6ec464d15ed3bed719(name, new IntVector4(location, (int)semantic, start, count));
+		agdo.Put(name, new IntVector4(location, (int)semantic, start, count));
 	}
 
 	protected virtual string CacheKeyPrefix => null;
@@ -666,7 +666,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			if (isCurrent)
 			{
-				for (int i = 0; i < ansj; i++)
+				for (int i = 0; i < shaderSetCount; i++)
 				{
 					__n10752c14d0da815c9c97bbac(agcv.yxa(i));
 				}
@@ -688,7 +688,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			if (isCurrent)
 			{
-				for (int k = 0; k < ansl; k++)
+				for (int k = 0; k < shaderCount; k++)
 				{
 					__nf5d5ccbafdec0f505641d4ab(agcl.yxa(k));
 				}
@@ -743,13 +743,13 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		base.ReleaseResources();
 	}
 
-	protected sealed override void __n0c6d0618c10afde4230be6f1()
+	protected sealed override void UploadChangedParameters()
 	{
-		ypa.__n54c9847dada28a3798a84517(this, false);
+		source.__n54c9847dada28a3798a84517(this, false);
 		FlushBuffers();
 	}
 
-	protected override void __nced0eddfddd8c448cba5ec77()
+	protected override void PrepareFirstPass()
 	{
 		agcs = 0;
 		agcr.SetTargetView(agdn);
@@ -868,18 +868,18 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	protected sealed override void BeginPass()
 	{
-		int pass = agcv.yxa(ansk);
+		int pass = agcv.yxa(activeShaderSet);
 		if (pass != agcs)
 		{
 			// The program and target format are rebound only when the pass changes; the argument
 			// tells whether the pass was switched.
 			__ne0c747bb814b3de31f5a388a(agcs = pass);
 			agcr.SetTargetFormat(pass);
-			ypa.__n54c9847dada28a3798a84517(this, true);
+			source.__n54c9847dada28a3798a84517(this, true);
 		}
 		else
 		{
-			ypa.__n54c9847dada28a3798a84517(this, false);
+			source.__n54c9847dada28a3798a84517(this, false);
 		}
 		FlushBuffers();
 		UpdateRenderState(0);
@@ -899,14 +899,14 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		ShaderImporter importer = new ShaderImporter();
 		ArrayList<string> sources = new ArrayList<string>(1);
 		sources.Add(importer.ahtf(path, agcq));
-		agcl.yxa(shader, __nd0cbf50388715d8b078512d0(type, sources.aksf, path));
+		agcl.yxa(shader, __nd0cbf50388715d8b078512d0(type, sources.Items, path));
 		agda.yxa(shader, Guid128.kyu((IEnumerable<string>)sources));
 	}
 
 	[Hook]
 	protected virtual Pair<int, sbyte[]> __nd7f125a072fdfe6c729c513a(int program)
 	{
-		return Pair<int, sbyte[]>.kzi(0, null);
+		return Pair<int, sbyte[]>.Create(0, null);
 	}
 
 	[Hook]
@@ -947,7 +947,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	void BindResource(int parameter, int index, int handle, int length)
 	{
 		int pass;
-		if ((pass = agcv.yxa(ansk)) <= 0)
+		if ((pass = agcv.yxa(activeShaderSet)) <= 0)
 		{
 			return;
 		}
@@ -1004,10 +1004,10 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	Guid128 ComputeSourceHash(int pass)
 	{
 		IIndexedList<string> hashes = new ArrayList<string>(12);
-		for (int i = 0; i < ansm; i++)
+		for (int i = 0; i < shaderTypeCount; i++)
 		{
 			int shader;
-			if ((shader = aqjg(pass, i)) < 0)
+			if ((shader = GetShaderIndex(pass, i)) < 0)
 			{
 				// Stages without a shader hash as "-", so different stage layouts give different
 				// hashes.
@@ -1027,13 +1027,13 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			return;
 		}
-		yoy(0);
+		CreateShaders(0);
 		agcw = true;
 		string text = CacheKeyPrefix;
 		agdi = new ConfigHashMap<string, int>(StringUtil.knz, StringUtil.koa, 12);
-		for (int i = 0; i < ansj; i++)
+		for (int i = 0; i < shaderSetCount; i++)
 		{
-			if (!__n4f9bf146753cfe77dedea6d0(i))
+			if (!HasShaders(i))
 			{
 				continue;
 			}
@@ -1093,7 +1093,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				program = __n3ee25552f53747067f91f30f(program, i);
 			}
 			agcv.yxa(i, program);
-			agcu.__nb6908c6ec464d15ed3bed719(sourceHash, program);
+			agcu.Put(sourceHash, program);
 			__nab07263c407c0a40810b9306(program);
 			// Only newly compiled programs are cached, and only when a prefix and a cache
 			// directory both exist.
@@ -1102,13 +1102,13 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				continue;
 			}
 			Pair<int, sbyte[]> compiled = __nd7f125a072fdfe6c729c513a(program);
-			if (compiled.kzh != null)
+			if (compiled.Second != null)
 			{
 				ArrayBuilder metadata = new ArrayBuilder();
-				metadata.nke("binary-format", (string)null).nkh(compiled.kzg);
+				metadata.nke("binary-format", (string)null).nkh(compiled.First);
 				metadata.nke("source-hash", (string)null).apwo(sourceHash.ToString());
 				metadata.nke("platform-hash", (string)null).apwo(platformHash.ToString());
-				ByteBuffer buffer = ByteBuffer.Wrap(compiled.kzh, 0, -1);
+				ByteBuffer buffer = ByteBuffer.Wrap(compiled.Second, 0, -1);
 				try
 				{
 					// The binary is written before the metadata, so incomplete metadata never

@@ -179,8 +179,8 @@ public override int Match(string source, int startIndex, TextBuilder2 output)
     // other-category characters are escaped.
     if(ch > 0xFF
         || ch != SingleByteEncoding.Windows1252.ToChar(SingleByteEncoding.Windows1252.ToCode(ch))
-        || CharCategories.njf(ch, CharClassFlags.Mark)
-        || CharCategories.njf(ch, CharClassFlags.Other))
+        || CharCategories.Is(ch, CharClassFlags.Mark)
+        || CharCategories.Is(ch, CharClassFlags.Other))
     {
         // The flag value 3 sets a minimum of four hex digits, which matches the four digits
         // UnicodeEscapeRule reads back.

@@ -54,7 +54,7 @@ internal sealed class SampleDescriptor : DescriptorBase<Sample>
     {
         // The field defaults (coverage 1, everything else 0) match the defaults of the Sample
         // constructor.
-        _type = ClassType.NewBuilder("Tinman.Heightmap.Sample", (TinmanModule)TerrainCacheConfig.Instance).AddField("coverage", ConfigType.Number, ConfigValue.OneValue, "# >= 0 && # <= 1").AddField("elevation", ConfigType.Number, ConfigValue.ZeroValue, "# >= -1 && # <= 1").AddField("texture", PackedColor.BaseColors.Name, PackedColor.BaseColors.ToDocument(0L), (string)null).AddField("material", MaterialMath.Materials.Name, MaterialMath.Materials.ToDocument(0L), (string)null)
+        _type = ClassType.NewBuilder("Tinman.Heightmap.Sample", (TinmanModule)TerrainCacheConfig.Instance).AddField("coverage", ConfigType.Number, ConfigValue.OneValue, "# >= 0 && # <= 1").AddField("elevation", ConfigType.Number, ConfigValue.ZeroValue, "# >= -1 && # <= 1").AddField("texture", PackedColor.BaseColors.Name, PackedColor.BaseColors.ToDocument(0L), null).AddField("material", MaterialMath.Materials.Name, MaterialMath.Materials.ToDocument(0L), null)
             .AddField("displacement", ConfigType.Number, ConfigValue.ZeroValue, "# >= -1 && # <= 1")
             .Build();
     }

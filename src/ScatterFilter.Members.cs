@@ -4,8 +4,8 @@ internal sealed partial class ScatterFilter
 {
     ViewFrame IHasPrimary.Primary
     {
-        get { return this.Source5; }
-        set { this.Source5 = value; }
+        get { return this.Primary; }
+        set { this.Primary = value; }
     }
 
     CameraSettings IHasTertiary.Tertiary

@@ -249,7 +249,7 @@ sealed partial class SceneDumper: DisposableBase{
   void WriteParameter(string name,string value,IFrameState parameter){
     bool noMap=parameter.Map==null;
     // Channels 0 to 3 map to .R, .G, .B and .A; any other value adds no suffix.
-    string channel=((int)parameter.Channel) switch{
+    string channel=(parameter.Channel) switch{
       0=>".R",
       1=>".G",
       2=>".B",

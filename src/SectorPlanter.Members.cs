@@ -4,8 +4,8 @@ internal sealed partial class SectorPlanter
 {
     ViewFrame IHasPrimary.Primary
     {
-        get { return this.Source4; }
-        set { this.Source4 = value; }
+        get { return this.Primary; }
+        set { this.Primary = value; }
     }
 }
 
@@ -72,8 +72,8 @@ internal sealed partial class SectorPlanter
         set { buffer = value; }
     }
 
-    /// <summary>True when a pass reused stale sectors, so another pass is due (IsActive3).</summary>
-    public bool HasChanges => IsActive3;
+    /// <summary>True when a pass reused stale sectors, so another pass is due (IsActive).</summary>
+    public bool HasChanges => IsActive;
 
     public void SetPlant(PlantSettings value) => Configure(value);
 }

@@ -28,6 +28,6 @@ internal sealed partial class ShadowSampler
 
     bool IResettable.IsAtEnd
     {
-        get { return this.IsActive2; }
+        get { return this.IsActive; }
     }
 }

@@ -23,6 +23,6 @@ internal sealed partial class ShadowSource
             cachedShadow = shadow;
         }
         HeightmapRegion region = cachedShadow.Canvas;
-        region.CopyLayersFrom(target.Canvas, region.Width3, region.Height3, options);
+        region.CopyLayersFrom(target.Canvas, region.Width, region.Height, options);
     }
 }

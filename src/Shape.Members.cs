@@ -3,5 +3,5 @@ internal sealed partial class Shape
 {
     int IColumnItem.Index => Layer;
 
-    IVectorShape IColumnItem.Shape4 => Shape2;
+    IVectorShape IColumnItem.Shape4 => VectorShape;
 }

@@ -33,7 +33,7 @@ internal sealed partial class Shape : SerializableBase, IItemFactory<Shape>, ICo
     /// <returns>The configuration value.</returns>
     public ConfigValue ToConfig()
     {
-        ConfigValue config = ShapeDescriptor.Instance.GetInstance().Definition.GetTemplate().NewInstance().SetConfigured("shape", (IFactory)_shape).SetNumber("falloff", _falloff).SetLong("layer", (long)_layer);
+        ConfigValue config = ShapeDescriptor.Instance.GetInstance().Definition.GetTemplate().NewInstance().SetConfigured("shape", _shape).SetNumber("falloff", _falloff).SetLong("layer", (long)_layer);
         Sample[] samples;
         // A sample set is written out sample by sample. A single sample becomes a one-element
         // array.
@@ -68,7 +68,7 @@ internal sealed partial class Shape : SerializableBase, IItemFactory<Shape>, ICo
     /// <summary>
     /// Gets the vector shape.
     /// </summary>
-    public IVectorShape Shape2 => _shape;
+    public IVectorShape VectorShape => _shape;
 
     /// <summary>
     /// Gets the queue of heightmap tiles that this shape covers.
@@ -212,7 +212,7 @@ internal sealed partial class Shape : SerializableBase, IItemFactory<Shape>, ICo
     /// <returns>The shape.</returns>
     public Shape CreateAt(CoordinateSystem coordinates, double value = 0d)
     {
-        return CreateFrom(((IVectorTransforms)_shape).Translate(coordinates, value));
+        return CreateFrom(_shape.Translate(coordinates, value));
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ internal sealed partial class Shape : SerializableBase, IItemFactory<Shape>, ICo
     /// <returns>The shape.</returns>
     public Shape CreateScaled(double value = 0d)
     {
-        return CreateFrom(((IVectorTransforms)_shape).Rotate(value));
+        return CreateFrom(_shape.Rotate(value));
     }
 
     /// <summary>

@@ -28,8 +28,6 @@ internal static class ShapeFormat
     /// <summary>Reads one object from a buffer written by ToBuffer.</summary>
     public static ISerializable FromBuffer(ByteBuffer buffer) => Read(MemoryDataStream.FromBuffer(buffer));
 
-    public static ISerializable nbj(ByteBuffer buffer) => FromBuffer(buffer);
-
     public static ByteBuffer Of(ISerializable value) => ToBuffer(value);
 
     /// <summary>An object reader over the stream.</summary>

@@ -19,7 +19,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			info.SetLong("width", Width).SetLong("height", Height);
 		}
 
-		info.SetChild("layers", LayerSet.Configurator.ToValue(Layers_Base_Base)).SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this)).SetNumber("accuracy", Shape_Accuracy_Base)
+		info.SetChild("layers", LayerSet.Configurator.ToValue(Layers_Base_Base)).SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView(this)).SetNumber("accuracy", Shape_Accuracy_Base)
 			.SetChild("shapes", Shape.Type.ToValueArray(Shape_Infos_Init().First));
 
 		// The vertical range is written only when an elevation or displacement channel is present.
@@ -100,7 +100,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		{
 			Height_Infos.buffers[index] = height_Load_Info = HeightmapRegion.Create(256, 256, Flags, false);
 
-			height_Load_Info.ResetLayers(true, height_Load_Info.Width3, height_Load_Info.Height3, BufferOptions.Elevation | BufferOptions.Texture | BufferOptions.Color | BufferOptions.Displacement | BufferOptions.Coverage, 0, 0, 1);
+			height_Load_Info.ResetLayers(true, height_Load_Info.Width, height_Load_Info.Height, BufferOptions.Elevation | BufferOptions.Texture | BufferOptions.Color | BufferOptions.Displacement | BufferOptions.Coverage, 0, 0, 1);
 		}
 
 		Rect2d bounds_2d = Rect2d.FromCorners(tile_bounds_on_lod.ColumnAt(0), tile_bounds_on_lod.RowAt(0), tile_bounds_on_lod.ColumnAt(tile_bounds_on_lod.Extent - 1), tile_bounds_on_lod.RowAt(tile_bounds_on_lod.Depth - 1));
@@ -128,7 +128,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 				{
 					Shape shape_Info_Base = sorted.First[num2];
 
-					IVectorShape vector_Shape = shape_Info_Base.Shape2;
+					IVectorShape vector_Shape = shape_Info_Base.VectorShape;
 
 					if (vector_Shape.Mode != Alignment.PerFace || (vector_Shape = vector_Shape.WithMode(face)) != null)
 					{
@@ -138,15 +138,15 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 						if (vector_Shape.Measure(other, -shape_Info_Base.Falloff / num3, transform.Simplify()) != -1 && shape_Info_Base.Tiles.TryRoute(height_Load_Info2, other, num3, Visibility.Visible, face, transform.Simplify()))
 						{
-							height_Load_Info2.ApplyTransform(0, 0, height_Load_Info2.Width3, height_Load_Info2.Height3, transform.Matrix);
+							height_Load_Info2.ApplyTransform(0, 0, height_Load_Info2.Width, height_Load_Info2.Height, transform.Matrix);
 
 							if (height_Load_Info2 == height_Load_Info)
 							{
-								height_Load_Info2 = HeightmapRegion.Create(height_Load_Info.Width3, height_Load_Info.Height3, height_Load_Info.Layers, false);
+								height_Load_Info2 = HeightmapRegion.Create(height_Load_Info.Width, height_Load_Info.Height, height_Load_Info.Layers, false);
 							}
 							else
 							{
-								height_Load_Info.CopyFrom(height_Load_Info2, 0, 0, 0, 0, height_Load_Info.Width3, height_Load_Info.Height3, height_Load_Info.Layers, false);
+								height_Load_Info.CopyFrom(height_Load_Info2, 0, 0, 0, 0, height_Load_Info.Width, height_Load_Info.Height, height_Load_Info.Layers, false);
 							}
 						}
 					}
@@ -187,7 +187,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			return false;
 		}
 
-		return height_Load_Info.Width3 == 256 && height_Load_Info.Height3 == 256 && height_Load_Info.Layers == Flags;
+		return height_Load_Info.Width == 256 && height_Load_Info.Height == 256 && height_Load_Info.Layers == Flags;
 	}
 
 	public void StorePage(int index_initial, int index_final, long tile_id, bool success)
@@ -256,13 +256,13 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			}
 			else
 			{
-				double num = a.Shape2.Anchor.PrimaryUnit.Factor / Spatial_Base_Base.CoordSystem.PrimaryUnit.Factor;
+				double num = a.VectorShape.Anchor.PrimaryUnit.Factor / Spatial_Base_Base.CoordSystem.PrimaryUnit.Factor;
 
 				shape_Info_Base = a.CreateAt(Spatial_Base_Base.CoordSystem, Shape_Accuracy_Base).WithFalloff(a.Falloff * num);
 			}
 		}
 
-		return shape_Info_Base.CreateFrom(shape_Info_Base.Shape2.Normalize());
+		return shape_Info_Base.CreateFrom(shape_Info_Base.VectorShape.Normalize());
 	}
 
 	/// <summary>
@@ -511,7 +511,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 			Shape shape_Info_Base = sorted.First[num];
 
-			IVectorShape vector_Shape = shape_Info_Base.Shape2;
+			IVectorShape vector_Shape = shape_Info_Base.VectorShape;
 
 			if (vector_Shape.Mode == Alignment.PerFace && (vector_Shape = vector_Shape.WithMode(tds)) == null)
 			{
@@ -686,7 +686,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 				// Falloff is negated and scaled to grid units to widen the candidate search. The
 				// result holds at most 100 rects.
-				return Hzmps_Shapes_Active_Map.SelectCandidates(shape.Shape2, -shape.Falloff / World_Scale, table, 100);
+				return Hzmps_Shapes_Active_Map.SelectCandidates(shape.VectorShape, -shape.Falloff / World_Scale, table, 100);
 			}
 		}
 

@@ -12,7 +12,7 @@ internal sealed class SortBuffer : ChannelBufferCache, IAllocator
 	{
 		// Capacity is at least 8192 and otherwise rounded up to a power of two, so regrowth is
 		// rare.
-		size = MathUtil.Max(8192, size, (int)MathUtil.NextPowerOfTwo(size));
+		size = MathUtil.Max(8192, size, MathUtil.NextPowerOfTwo(size));
 		Bounds = new Size2[size];
 		Keys = new long[size];
 		Order = new int[size];

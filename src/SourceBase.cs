@@ -160,7 +160,7 @@ internal sealed class SourceBase :
             }
             buffer.SetOptions(BufferOptions.Coverage | BufferOptions.Material);
             int[] coverage = buffer.Heights.Samples;
-            long[] materials = ((SampleBuffer<long>)buffer.PackedGrid).Samples;
+            long[] materials = buffer.PackedGrid.Samples;
             for (int row = 0; row < height; row++) {
                 int savedIndex = saved == null ? 0 : saved.Offset(row);
                 int index = buffer.Offset(bufferX, row + bufferY);
@@ -245,7 +245,7 @@ internal sealed class SourceBase :
                     }
                 }
                 if ((options & BufferOptions.Texture) != 0) {
-                    long[] colors = ((SampleBuffer<long>)buffer.MaskGrid).Samples;
+                    long[] colors = buffer.MaskGrid.Samples;
                     for (int row = 0; row < height; row++) {
                         int savedIndex = saved.Offset(row);
                         int index = buffer.Offset(bufferX, row + bufferY);
@@ -696,7 +696,7 @@ internal sealed class SourceBase :
             current = this.mapping[current];
             cycle.Add(current);
         }
-        return this.mapping[current] != start ? null : ((ISequence<int>)cycle).ToArray();
+        return this.mapping[current] != start ? null : cycle.ToArray();
     }
     int mode;
     BufferOptions requiredFlags;

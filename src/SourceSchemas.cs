@@ -11,7 +11,7 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
         baseSchema = ClassType.NewBuilder("Tinman.Canvas", TerrainCacheConfig.Instance).otg().otg(this).apxh();
         // "source" must be non-null and "block" must be positive, defaulting to 128. "smooth"
         // defaults to false.
-        HeightmapSchema = ClassType.NewBuilder("Tinman.Canvas.HeightmapSource", TerrainCacheConfig.Instance).otg(baseSchema).otg("source", BaseLayer.amkg, "# != null").otg("layer", PixelNodeBase.Catalog).otg("smooth", ConfigType.pai, ConfigValue.FalseValue).otg("block", ConfigType.pak, ConfigValue.NewNumber(128), "# > 0").apxh();
+        HeightmapSchema = ClassType.NewBuilder("Tinman.Canvas.HeightmapSource", TerrainCacheConfig.Instance).otg(baseSchema).otg("source", BaseLayer.Descriptor, "# != null").otg("layer", PixelNodeBase.Catalog).otg("smooth", ConfigType.pai, ConfigValue.FalseValue).otg("block", ConfigType.pak, ConfigValue.NewNumber(128), "# > 0").apxh();
         PyramidSchema = ClassType.NewBuilder("Tinman.Canvas.PyramidSource", TerrainCacheConfig.Instance).otg(baseSchema).otg("source", PixelPyramidBase.SharedCache, "# != null").otg("colorError", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294967296L)).otg("colorVoid", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294901761L)).apxh();
     }
     public override ConfigType Schema
@@ -29,12 +29,12 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
         {
             // These keys must match the ones HeightmapSource writes when saving its configuration.
             int block = config.GetInt("block");
-            ILayerCanvas source = BaseLayer.amkg.__n99e813bd89a9a6a8c69fab4b(config, "source");
+            ILayerCanvas source = BaseLayer.Descriptor.__n99e813bd89a9a6a8c69fab4b(config, "source");
             ISelector layer = PixelNodeBase.Catalog.__n99e813bd89a9a6a8c69fab4b(config, "layer");
             bool smooth = config.GetBool("smooth");
             return new HeightmapSource(source)
             {
-                Resolution2 = block,
+                Resolution = block,
                 Layer4 = layer,
                 Smooth = smooth
             };

@@ -24,7 +24,7 @@ internal sealed class SurfaceSample : INamedValue
 
     public void Accept(INodeVisitor visitor, object context = null)
     {
-        visitor.Visit((INamedValue)this, context);
+        visitor.Visit(this, context);
     }
 
     public INamedValue WithFlags(ValueFlags flags)

@@ -115,7 +115,7 @@ internal sealed class TerrainLayer : DisposableBase, IDescribable, IAcquirable2
     public void RegisterHeightmap(ErrorCollector errors)
     {
         if (heightmap == null)
-            errors.Add("TerrainHeightmap", (Diagnostic2) ConfigMessageFactory.Required(), (ExpressionNode) null);
+            errors.Add("TerrainHeightmap", ConfigMessageFactory.Required(), null);
     }
 
     protected override void ReleaseResources()

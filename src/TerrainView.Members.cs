@@ -308,7 +308,7 @@ internal sealed partial class TerrainView
 
         if((this.layoutFlags & LayoutFlags2.Attachments) != 0 && this.attachmentQuery != null)
         {
-            for(int index = 0; index < this.attachmentQuery.Count7; ++index)
+            for(int index = 0; index < this.attachmentQuery.Count; ++index)
             {
                 this.attachmentQuery.ValueAt(index).ApplyTo(this.attachmentQuery, algorithm);
             }
@@ -361,7 +361,7 @@ internal sealed partial class TerrainView
 
         bool drawn = false;
 
-        for(int index = 0; index < this.attachmentQuery.Count7; ++index)
+        for(int index = 0; index < this.attachmentQuery.Count; ++index)
         {
             PendingSector sector = this.attachmentQuery.ValueAt(index);
 

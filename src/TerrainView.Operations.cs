@@ -267,7 +267,7 @@ internal sealed partial class TerrainView
 
                 if((this.layoutFlags & LayoutFlags2.AttachmentBounds) != 0 && this.attachmentQuery != null)
                 {
-                    for(int index = 0; index < this.attachmentQuery.Count7; ++index)
+                    for(int index = 0; index < this.attachmentQuery.Count; ++index)
                     {
                         PendingSector sector = this.attachmentQuery.ValueAt(index);
 
@@ -374,7 +374,7 @@ internal sealed partial class TerrainView
                     {
                         LodSelector selector = node.selectors[index];
 
-                        for(int patch = 0; patch < selector.Count7; ++patch)
+                        for(int patch = 0; patch < selector.Count; ++patch)
                         {
                             RegionPatch region = selector.ValueAt(patch);
 

@@ -471,7 +471,7 @@ internal sealed partial class TerrainView
                     switch(node.layer.Kind)
                     {
                         case Priority4.Color:
-                            if(node.colorLayer.Count7 > 0)
+                            if(node.colorLayer.Count > 0)
                             {
                                 this.technique.HighlightColor = 0L;
                                 this.effect.SetPass(0);
@@ -480,7 +480,7 @@ internal sealed partial class TerrainView
                             break;
 
                         case Priority4.Terrain:
-                            if(node.edgeLayer.Count7 > 0)
+                            if(node.edgeLayer.Count > 0)
                             {
                                 this.technique.Terrain.GridLines = (this.layoutFlags & LayoutFlags2.GridLines) == 0
                                         ? 0f
@@ -494,7 +494,7 @@ internal sealed partial class TerrainView
                             break;
 
                         case Priority4.Imagery:
-                            if(node.imageryLayer.Count7 > 0)
+                            if(node.imageryLayer.Count > 0)
                             {
                                 this.technique.Highlight.Color = node.layer.Textures.HighlightColor;
                                 this.effect.SetPass(6);
@@ -503,7 +503,7 @@ internal sealed partial class TerrainView
                             break;
 
                         case Priority4.Overlay:
-                            if(node.overlayLayer.Count7 > 0)
+                            if(node.overlayLayer.Count > 0)
                             {
                                 this.technique.HighlightColor = node.layer.Overlay.Color;
                                 this.effect.SetPass(2);
@@ -513,7 +513,7 @@ internal sealed partial class TerrainView
                     }
                 }
 
-                if(this.primitiveBatch.Count7 > 0)
+                if(this.primitiveBatch.Count > 0)
                 {
                     // Primitives are written after each layer using the layer index, so each
                     // primitive draws on the layer chosen above.
@@ -842,7 +842,7 @@ internal sealed partial class TerrainView
 
             node.Start();
 
-            if(layer.Kind == Priority4.Terrain && node.edgeLayer.Count7 != 0)
+            if(layer.Kind == Priority4.Terrain && node.edgeLayer.Count != 0)
             {
                 this.tileGeometry.Bind(this.technique.Terrain);
             }

@@ -202,7 +202,7 @@ public api BeginSpan(string source)
 
 public void Remove(int startIndex, int count)
 {
-    ArrayUtil.lnt(buffer, startIndex+count, buffer, startIndex, this.Length-startIndex-count);
+    ArrayUtil.Copy(buffer, startIndex+count, buffer, startIndex, this.Length-startIndex-count);
     length -= count;
 }
 
@@ -478,7 +478,7 @@ private void EnsureCapacity(int desiredSize)
         return;
     // The new size covers at least length plus desiredSize. The long sum avoids int overflow
     // before the helper sees it.
-    var newSize = ArrayUtil.lnt(length, length+(long)desiredSize, 5, 4);
+    var newSize = ArrayUtil.Grow(length, length+(long)desiredSize, 5, 4);
     var newArray = new char[newSize];
     for(var i=0; i<length; i++)
     {

@@ -29,9 +29,9 @@ internal sealed class TextNode2 : InlineNode2 {
 	/// <summary>Constructs a new instance of this class.</summary>
 	public TextNode2( string text, bool escapeRaw = false, bool isCode = false, BlockKind flags = default( BlockKind ) ) : base() {
 		Pair<string, BlockKind> split = WordTokenizer.Split( text, null );
-		this.text = escapeRaw ? EscapeMap.EscapeRaw( split.kzg ) : split.kzg;
+		this.text = escapeRaw ? EscapeMap.EscapeRaw( split.First ) : split.First;
 		this.isCode = isCode;
-		this.flags = split.kzh | flags;
+		this.flags = split.Second | flags;
 		}
 
 	/// <summary>Executes the specified visitor on this syntax node.</summary>

@@ -87,8 +87,8 @@ internal sealed class TextureAlphaFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		// In 16-bit mode the low-byte plane starts one plane (w * h bytes) after the high-byte
 		// plane; in 8-bit mode there is no second plane.
@@ -134,8 +134,8 @@ internal sealed class TextureAlphaFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = (hasAlpha) ? w * h : 0;
 
@@ -195,8 +195,8 @@ internal sealed class TextureGrayscaleFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = (hasAlpha) ? w * h : 0;
 
@@ -239,8 +239,8 @@ internal sealed class TextureGrayscaleFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = (hasAlpha) ? w * h : 0;
 
@@ -310,8 +310,8 @@ internal sealed class TextureGrayscaleAlphaFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		// Alpha is always stored here, so the plane stride is needed even without 16-bit samples.
 		int ssp = w * h;
@@ -359,8 +359,8 @@ internal sealed class TextureGrayscaleAlphaFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = w * h;
 
@@ -428,8 +428,8 @@ internal sealed class TextureTruecolorFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = w * h;
 
@@ -480,8 +480,8 @@ internal sealed class TextureTruecolorFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = w * h;
 
@@ -560,8 +560,8 @@ internal sealed class TextureTruecolorAlphaFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = w * h;
 
@@ -614,8 +614,8 @@ internal sealed class TextureTruecolorAlphaFormat : TextureFormatBase
 	{
 		int o = buffer.Position;
 		ColorBuffer img = region.MaskGrid;
-		int w = region.Width3;
-		int h = region.Height3;
+		int w = region.Width;
+		int h = region.Height;
 		long[] idata = img.Samples;
 		int ssp = w * h;
 

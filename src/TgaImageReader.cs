@@ -27,7 +27,7 @@ internal sealed class TgaImageReader : ChannelNode
         stream.Skip( 4L );
         stream.ReadSByteArray( signature, 0, signature.Length );
 
-        if ( !ArrayUtil.lnt( signature, FooterSignature ) )
+        if ( !ArrayUtil.AreEqual( signature, FooterSignature ) )
           noFooter = true;
       }
 

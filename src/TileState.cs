@@ -62,7 +62,7 @@ internal sealed class TileState {
             try {
                 // Creating the projector can fail for a coordinate system it cannot handle; that
                 // invalidates the state rather than throwing to the caller.
-                projector = ZoomLevelExtensions.CreateView((ISourced)canvas, system, Rect2d.Unbounded, null);
+                projector = ZoomLevelExtensions.CreateView(canvas, system, Rect2d.Unbounded, null);
             } catch (GeorefException) {
                 Invalidate();
                 return false;

@@ -29,7 +29,7 @@ internal sealed class TileTreeBuilder<TValue> : BatchedElementBase<CellState> wh
     {
         // Return the index arrays held by batched states to the pool before the base class drops
         // them.
-        for (int i = 0; i < this.Count7; i++)
+        for (int i = 0; i < this.Count; i++)
         {
             CellState state = this.ValueAt(i);
             this.ReturnArray(state.Indices);

@@ -25,7 +25,7 @@ sealed class RenderTarget
             this.model = value;
         }
     }
-    public int Height => this.Canvas.Height3;
+    public int Height => this.Canvas.Height;
     private int[] indices;
     public IElementSink Filter
     {
@@ -42,7 +42,7 @@ sealed class RenderTarget
         {
             if (this.normals == null)
             {
-                this.normals = new FloatNormalRaster(this.Canvas.Width3, this.Canvas.Height3);
+                this.normals = new FloatNormalRaster(this.Canvas.Width, this.Canvas.Height);
                 this.normalsDirty = true;
             }
             // Normals are recomputed only when a read finds them dirty, so a run of invalidations
@@ -82,7 +82,7 @@ sealed class RenderTarget
         {
             if (this.edges == null)
             {
-                this.edges = new EdgeAngleLayer(this.Canvas.Width3, this.Canvas.Height3);
+                this.edges = new EdgeAngleLayer(this.Canvas.Width, this.Canvas.Height);
                 this.edgesDirty = true;
             }
             if (this.edgesDirty)
@@ -123,7 +123,7 @@ sealed class RenderTarget
         }
     }
     /// <summary>Width of the value.</summary>
-    public int Width => this.Canvas.Width3;
+    public int Width => this.Canvas.Width;
     internal int[] Indices
     {
         get
@@ -187,11 +187,11 @@ sealed class RenderTarget
             this.edgesDirty = true;
         }
         this.scale = source.scale;
-        this.Canvas = HeightmapRegion.Create(source.Canvas.Width3, source.Canvas.Height3, flags | extra, false);
+        this.Canvas = HeightmapRegion.Create(source.Canvas.Width, source.Canvas.Height, flags | extra, false);
         // Only the layers in flags are copied from the source; layers in extra are allocated but
         // keep their fresh contents.
         source.Canvas.CopyLayersFrom(
-            this.Canvas, this.Canvas.Width3, this.Canvas.Height3, flags,
+            this.Canvas, this.Canvas.Width, this.Canvas.Height, flags,
             0, 0, 0, 0,
             1, 1, 0);
     }

@@ -108,7 +108,7 @@ sealed class AdjustNode: PixelNodeBase
 {
     public override ConfigValue ToConfig() =>
         PixelSchema.Instance.GetInstance().AdjustSchema.Prototype().NewInstance()
-            .SetConfigured("source", (IFactory) this.source)
+            .SetConfigured("source", this.source)
             .SetLong("brightness", this.brightness)
             .SetLong("saturation", this.saturation)
             .SetBool("slope", this.slope)
@@ -141,7 +141,7 @@ sealed class AdjustNode: PixelNodeBase
         int height;
         int width = target.Width;
         height = target.Height;
-        samples = ((SampleBuffer<long>) buffer).Samples;
+        samples = buffer.Samples;
         if (this.slope)
         {
             // This reads target.Normals, the edge-angle layer, and not the surface normals.
@@ -194,8 +194,8 @@ sealed class CombineNode: PixelNodeBase
 {
     public override ConfigValue ToConfig() =>
         PixelSchema.Instance.GetInstance().CombineSchema.Prototype().NewInstance()
-            .SetConfigured("first", (IFactory) this.first)
-            .SetConfigured("second", (IFactory) this.second)
+            .SetConfigured("first", this.first)
+            .SetConfigured("second", this.second)
             .SetChild("op", PackedColor.ColorOperations.ToValue(this.op))
             .Resolve(this);
     public override BufferOptions Flags => this.first.Options | this.second.Options;
@@ -442,7 +442,7 @@ sealed partial class ContourNode: PixelNodeBase
 {
     public override ConfigValue ToConfig() =>
         PixelSchema.Instance.GetInstance().ContourSchema.Prototype().NewInstance()
-            .SetConfigured("source", (IFactory) this.source)
+            .SetConfigured("source", this.source)
             .SetChild("value", ContourRange.EnumDescriptor.ToValue(this.value))
             .SetChild("range", ContourRange.Descriptor.ToValue(this.range))
             .SetLong("strength", this.strength)
@@ -549,7 +549,7 @@ sealed class LitNode: PixelNodeBase
     {
         this.source.Update(target, buffer);
         float[] normals = target.Values.Samples;
-        long[] samples = ((SampleBuffer<long>) buffer).Samples;
+        long[] samples = buffer.Samples;
         int width = target.Width;
         int height = target.Height;
         Pair<Vector32, Color>[] entries = this.lights.Items;
@@ -640,8 +640,8 @@ sealed class MaterialNode: PixelNodeBase
         HeightmapRegion canvas = target.Canvas;
         int width = target.Width;
         int height = target.Height;
-        long[] keys = ((SampleBuffer<long>) canvas.PackedGrid).Samples;
-        long[] samples = ((SampleBuffer<long>) buffer).Samples;
+        long[] keys = canvas.PackedGrid.Samples;
+        long[] samples = buffer.Samples;
         for (int row = 0; row < height; row++)
         {
             int keyIndex = canvas.Offset(row);
@@ -689,7 +689,7 @@ sealed class ModulateNode: PixelNodeBase
     public override ConfigValue ToConfig()
     {
         return PixelSchema.Instance.GetInstance().ModulateSchema.Prototype().NewInstance()
-            .SetConfigured("source", (IFactory) this.source)
+            .SetConfigured("source", this.source)
             .Resolve(this);
     }
     public override BufferOptions Flags => this.source.Options | BufferOptions.Coverage;
@@ -703,7 +703,7 @@ sealed class ModulateNode: PixelNodeBase
         int width = target.Width;
         int height = target.Height;
         int[] heights = canvas.Heights.Samples;
-        long[] samples = ((SampleBuffer<long>) buffer).Samples;
+        long[] samples = buffer.Samples;
         for (int row = 0; row < height; row++)
         {
             int heightIndex = canvas.Offset(row);
@@ -747,7 +747,7 @@ sealed class NormalsNode: PixelNodeBase
     {
         int width, height;
         float[] normals = target.Values.Samples;
-        long[] samples = ((SampleBuffer<long>) buffer).Samples;
+        long[] samples = buffer.Samples;
         width = target.Width;
         height = target.Height;
         for (int row = 0; row < height; row++)

@@ -46,7 +46,7 @@ internal abstract class TopologyBase :  ShapeBase3
         
         // A weight of exactly 1 means the nearest point sits on a vertex, so the side test uses
         // the neighbouring edges instead of the edge itself.
-        if (weights.mkd == 1d) {
+        if (weights.X == 1d) {
             if (edge.mlw < 0) {
                 // No neighbour on either side: the sign cannot be resolved, so the distance keeps
                 // only the winding sign.
@@ -117,7 +117,7 @@ internal abstract class TopologyBase :  ShapeBase3
 
         // The second test only runs for vertex hits, checking the point against the other adjacent
         // vertex.
-        if (weights.mkd == 1d) {
+        if (weights.X == 1d) {
             dx = point.mhn - x;
             dy = point.mho - y;
             cross = ex * dy - dx * ey;

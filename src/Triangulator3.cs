@@ -323,7 +323,7 @@ internal sealed partial class Triangulator3
         {
             try
             {
-                throw TinmanException.Create("Triangulator.FanLeaf", null, (ErrorInfo) null);
+                throw TinmanException.Create("Triangulator.FanLeaf", null, null);
             }
             catch (TinmanException error)
             {

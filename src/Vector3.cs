@@ -20,10 +20,6 @@ internal partial struct Vector3 : IEquatable<Vector3>
         Z = z;
     }
 
-    public double mkd => X;
-    public double mke => Y;
-    public double mkf => Z;
-
     public double LengthSquared => X * X + Y * Y + Z * Z;
     public double Length => Math.Sqrt(LengthSquared);
     public bool IsNaN => double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z);

@@ -6,9 +6,4 @@ internal partial struct Vector32
 
     /// <summary>Same as <see cref="Normalized"/>: the unit vector of this direction.</summary>
     public Vector32 Normalize() => Normalized();
-
-    // Component names used by the GL effect parameters.
-    public float mlb => X;
-    public float mlc => Y;
-    public float mld => Z;
 }

@@ -14,11 +14,11 @@ internal sealed class LinearVectorFunction : UnaryVectorFunction<IVectorFunction
             config = this.child.ToConfig();
             if (!this.scale.IsExactly(1.0, 1.0, 1.0))
             {
-                config = VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetChild("noise", config).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(Mode.intersection)).SetConfigured("other", (IFactory)VectorFunction.Create(this.scale));
+                config = VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetChild("noise", config).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(Mode.intersection)).SetConfigured("other", VectorFunction.Create(this.scale));
             }
             if (!this.offset.IsExactly(0.0, 0.0, 0.0))
             {
-                config = VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetChild("noise", config).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(Mode.union)).SetConfigured("other", (IFactory)VectorFunction.Create(this.offset));
+                config = VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetChild("noise", config).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(Mode.union)).SetConfigured("other", VectorFunction.Create(this.offset));
             }
         }
         return config.Resolve(this);
@@ -98,7 +98,7 @@ internal sealed class MultiSumVectorFunction : UnaryVectorFunction<IVectorFuncti
 {
     public override ConfigValue ToConfigValue()
     {
-        return VectorFunctionFactory.Instance.Get().MultiSumType.GetConfig().NewInstance().SetConfigured("noise", (IFactory)this.child).SetLong("octaves", this.octaves).SetNumber("amplitude", this.amplitude).SetNumber("frequency", this.frequency).Resolve(this);
+        return VectorFunctionFactory.Instance.Get().MultiSumType.GetConfig().NewInstance().SetConfigured("noise", this.child).SetLong("octaves", this.octaves).SetNumber("amplitude", this.amplitude).SetNumber("frequency", this.frequency).Resolve(this);
     }
     public override Vector3 Evaluate(double x, double y, double z)
     {
@@ -161,7 +161,7 @@ internal sealed class OpVectorFunction : BinaryVectorFunction<IVectorFunction, I
 
     public override ConfigValue ToConfigValue()
     {
-        return VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetConfigured("noise", (IFactory)this.first).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(this.mode)).SetConfigured("other", (IFactory)this.second).Resolve(this);
+        return VectorFunctionFactory.Instance.Get().OpType.GetConfig().NewInstance().SetConfigured("noise", this.first).SetChild("op", VectorFunctionFactory.Instance.Get().opCodeMap.ToValue(this.mode)).SetConfigured("other", this.second).Resolve(this);
     }
     public override Vector3 Evaluate(double x, double y, double z)
     {
@@ -286,9 +286,9 @@ internal sealed class WhirlVectorFunction : UnaryVectorFunction<IScalarFunction>
     }
     public override Vector3 Evaluate(double x, double y, double z)
     {
-        double offsetX = ((INumericValue<double>)this.child).Evaluate(y, z, -x);
-        double offsetY = ((INumericValue<double>)this.child).Evaluate(z, x, -y);
-        double offsetZ = ((INumericValue<double>)this.child).Evaluate(x, y, -z);
+        double offsetX = this.child.Evaluate(y, z, -x);
+        double offsetY = this.child.Evaluate(z, x, -y);
+        double offsetZ = this.child.Evaluate(x, y, -z);
         return new Vector3(x + offsetX, y + offsetY, z + offsetZ);
     }
     public override bool Equals(IValueMarker other)
@@ -337,7 +337,7 @@ internal abstract partial class IndexedElementBase<T0> : TileSearchBase, IIndexe
             this.ranks.Put(item.Precision, j);
         }
     }
-    public int Count7
+    public int Count
     {
         get
         {
@@ -489,7 +489,7 @@ internal abstract class BatchedElementBase<T0> : IndexedElementBase<T0>, IBatchS
     }
     public void WriteBatch(Triangulator2 target, IGridState state, IndexedPredicate<T0> predicate = null, int argument = 0)
     {
-        int count = this.Count7;
+        int count = this.Count;
         for (int i = 0; i < count; i++)
         {
             T0 item = this.ValueAt(i);
@@ -869,7 +869,7 @@ internal sealed partial class ShadowSampler : TileSearchBase, IResettable, IScat
             this.region = value;
         }
     }
-    public bool IsActive2
+    public bool IsActive
     {
         get
         {
@@ -940,7 +940,7 @@ internal sealed partial class ShadowSampler : TileSearchBase, IResettable, IScat
     }
     public void Rewind()
     {
-        if (!this.IsActive2)
+        if (!this.IsActive)
         {
             return;
         }

@@ -25,8 +25,8 @@ internal sealed partial class VertexBatch : GeometryBase
     if (that == null)
       return false;
 
-    return EqualityHelper<VertexKey>.AreEqual((IReadOnlyList<VertexKey>) vertices,
-      (IReadOnlyList<VertexKey>) that.vertices);
+    return EqualityHelper<VertexKey>.AreEqual(vertices,
+      that.vertices);
   }
 
   public override int GetHashCode() => _hashCode;

@@ -34,27 +34,27 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
     public int CompareTo(VertexElement2 other)
     {
         int cmp;
-        if ((cmp = ArrayUtil.lnt(Slot, other.Slot)) != 0)
+        if ((cmp = ArrayUtil.IntCompare(Slot, other.Slot)) != 0)
         {
             return cmp;
         }
-        if ((cmp = ArrayUtil.lnt(Offset, other.Offset)) != 0)
+        if ((cmp = ArrayUtil.IntCompare(Offset, other.Offset)) != 0)
         {
             return cmp;
         }
-        if ((cmp = ArrayUtil.lnt(Count, other.Count)) != 0)
+        if ((cmp = ArrayUtil.IntCompare(Count, other.Count)) != 0)
         {
             return cmp;
         }
-        if ((cmp = ArrayUtil.lnt(Stride, other.Stride)) != 0)
+        if ((cmp = ArrayUtil.IntCompare(Stride, other.Stride)) != 0)
         {
             return cmp;
         }
-        if ((cmp = ArrayUtil.lnt(ComponentType, other.ComponentType)) != 0)
+        if ((cmp = ArrayUtil.IntCompare(ComponentType, other.ComponentType)) != 0)
         {
             return cmp;
         }
-        if ((cmp = ArrayUtil.lnt(Shape, other.Shape)) != 0)
+        if ((cmp = ArrayUtil.IntCompare(Shape, other.Shape)) != 0)
         {
             return cmp;
         }
@@ -335,8 +335,8 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
         return TextBuilder.CreateReader("(#:#/#:#.#)").njl((long)Slot, default(NumberStyle))
         .njk((long)Offset, default(NumberStyle))
         .njj((long)Stride, default(NumberStyle))
-        .nji(tok1, (TextEscaper)null)
-        .njh(tok2, (TextEscaper)null);
+        .nji(tok1, null)
+        .njh(tok2, null);
     }
 
     private int Padding

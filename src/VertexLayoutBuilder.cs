@@ -19,7 +19,7 @@ internal sealed class VertexLayoutBuilder
     {
         // The list is copied to an array, so later calls to Add do not affect formats already
         // built.
-        return new InterleavedFormat(((ISequence<IUpdatable>)attributes).ToArray(), alignment);
+        return new InterleavedFormat(attributes.ToArray(), alignment);
     }
 
     internal VertexLayoutBuilder()

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class pz : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jht = new pz();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new pz();
 
     private pz()
     {

@@ -35,14 +35,14 @@ internal class StandInEffect<T0> : EffectCore<T0> where T0 : GraphicsObject2
 
     internal void AddPass(int pass)
     {
-        ansj = MathUtil.Max(ansj, pass + 1);
+        shaderSetCount = MathUtil.Max(shaderSetCount, pass + 1);
     }
 
     /// <summary>Takes the technique's shader description and makes its shaders.</summary>
     internal void Build()
     {
         Initialize();
-        yoy(0);
+        CreateShaders(0);
     }
 
     private static long Key(int slot, int index) => ((long)slot << 32) | (uint)index;
@@ -83,9 +83,9 @@ internal class StandInEffect<T0> : EffectCore<T0> where T0 : GraphicsObject2
     /// <summary>Walks the stages of the active pass that hold a shader, in stage order.</summary>
     protected override int NextPassIndex(int stage)
     {
-        for (int next = stage < 0 ? 0 : stage + 1; next < ansm && ansk >= 0; next++)
+        for (int next = stage < 0 ? 0 : stage + 1; next < shaderTypeCount && activeShaderSet >= 0; next++)
         {
-            if (GetShaderIndex(ansk, next) >= 0)
+            if (GetShaderIndex(activeShaderSet, next) >= 0)
             {
                 return next;
             }
@@ -100,23 +100,23 @@ internal class StandInEffect<T0> : EffectCore<T0> where T0 : GraphicsObject2
     protected override void CreateShader(int type, int shader, FilePath path) => shaders[shader] = path;
 
     /// <summary>Uploads the technique's changed parameters into the slots.</summary>
-    protected override void __n0c6d0618c10afde4230be6f1()
+    protected override void UploadChangedParameters()
     {
-        ypa.Upload(this, false);
-        ypa.SetAllFlags(false);
+        source.Upload(this, false);
+        source.SetAllFlags(false);
     }
 
     /// <summary>Uploads every parameter ahead of the first pass.</summary>
-    protected override void __nced0eddfddd8c448cba5ec77()
+    protected override void PrepareFirstPass()
     {
-        ypa.Upload(this, true);
-        ypa.SetAllFlags(false);
+        source.Upload(this, true);
+        source.SetAllFlags(false);
     }
 
     /// <summary>The pass takes the parameters as they are now.</summary>
     protected override void BeginPass()
     {
-        __n0c6d0618c10afde4230be6f1();
+        UploadChangedParameters();
     }
 
     protected override void EndPass()

@@ -22,7 +22,7 @@ public class GuiTests
     public void ControlCharactersAreControlAndOther()
     {
         Assert.True(CharCategories.Is('\n', CharClassFlags.Control));
-        Assert.True(CharCategories.njf('\n', CharClassFlags.Other));
+        Assert.True(CharCategories.Is('\n', CharClassFlags.Other));
         Assert.False(CharCategories.Is('\u200B', CharClassFlags.Control));
         Assert.True(CharCategories.Is('\u0301', CharClassFlags.Mark));
         Assert.False(CharCategories.Is('a', CharClassFlags.All & ~CharClassFlags.Letter));

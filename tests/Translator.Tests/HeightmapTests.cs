@@ -245,10 +245,10 @@ public class HeightmapTests
 
     static HeightmapRegion RoundTrip(ISurface format, HeightmapRegion region)
     {
-        ByteBuffer bytes = ByteBuffer.Allocate(format.Size * region.Width3 * region.Height3);
+        ByteBuffer bytes = ByteBuffer.Allocate(format.Size * region.Width * region.Height);
         format.RenderReversed(region, bytes, VerticalRange.Full);
         bytes.Position = 0;
-        HeightmapRegion decoded = HeightmapRegion.Create(region.Width3, region.Height3, BufferOptions.All);
+        HeightmapRegion decoded = HeightmapRegion.Create(region.Width, region.Height, BufferOptions.All);
         format.Render(bytes, decoded, VerticalRange.Full);
         return decoded;
     }
@@ -349,8 +349,8 @@ public class HeightmapTests
         Brush.CreateUniform(new Sample(1), BufferOptions.Elevation).Merge(Brush.CreateUniform(new Sample(2), BufferOptions.Elevation)).Paint(null, target);
         Assert.Equal(2, target.Canvas.GetCellAt(1, 1).Elevation);
         RenderTarget region = Brush.CreateUniform(Sample.Full, BufferOptions.Elevation).ToRegion(3, 2);
-        Assert.Equal(3, region.Canvas.Width3);
-        Assert.Equal(2, region.Canvas.Height3);
+        Assert.Equal(3, region.Canvas.Width);
+        Assert.Equal(2, region.Canvas.Height);
     }
 
     [Fact]
