@@ -4,7 +4,7 @@ using System.Text;
 
 /// <summary>
 /// A JSON value that is built in place: Append makes it an array, Add/Set with a name make it an
-/// object. Parse reads JSON text; nke(path) loads a file and __ncb3fcfc27d041694646bf388 saves one.
+/// object. Parse reads JSON text; Load(path) loads a file and Save saves one.
 /// </summary>
 internal sealed class ArrayBuilder : ArrayReader
 {
@@ -62,10 +62,6 @@ internal sealed class ArrayBuilder : ArrayReader
         }
         return this;
     }
-
-    public ArrayBuilder nkh(object value) => SetValue(value);
-
-    public ArrayBuilder apwo(string value) => SetValue(value);
 
     private void MakeArray()
     {
@@ -132,7 +128,7 @@ internal sealed class ArrayBuilder : ArrayReader
     /// <summary>The named member as a builder, added as a new array when missing.</summary>
     public ArrayBuilder Add(string name, string comment)
     {
-        ArrayBuilder member = nke(name, comment);
+        ArrayBuilder member = GetMember(name, comment);
         if (member.IsNull)
         {
             member.MakeArray();
@@ -141,7 +137,7 @@ internal sealed class ArrayBuilder : ArrayReader
     }
 
     /// <summary>The named member as a builder, added (null) when missing.</summary>
-    public ArrayBuilder nke(string name, string comment)
+    public ArrayBuilder GetMember(string name, string comment)
     {
         MakeObject();
         int index = names.LastIndexOf(name);
@@ -157,11 +153,11 @@ internal sealed class ArrayBuilder : ArrayReader
     #region Files and text
 
     /// <summary>The JSON in the file, or an empty value when the file does not exist.</summary>
-    public static ArrayBuilder nke(FilePath path) =>
+    public static ArrayBuilder Load(FilePath path) =>
         path.IsFile() ? Parse(path.ReadAllText(TextEncoding.Utf8, true)) : new ArrayBuilder();
 
     /// <summary>Writes this value as indented JSON to the file.</summary>
-    public void __ncb3fcfc27d041694646bf388(FilePath path) => path.WriteAllText(ToString(true), TextEncoding.Utf8, false);
+    public void Save(FilePath path) => path.WriteAllText(ToString(true), TextEncoding.Utf8, false);
 
     /// <summary>Reads JSON text; a null or blank text gives the null value.</summary>
     public static ArrayBuilder Parse(string text)

@@ -13,7 +13,4 @@ internal partial struct BorderSpec
 
     /// <summary>No border, as components start.</summary>
     public static BorderSpec Default => None;
-
-    /// <summary>The default of the Border style property: no border.</summary>
-    public static BorderSpec abaz => None;
 }

@@ -23,7 +23,7 @@ internal sealed partial class BufferArray : DisposableBase, ResolvedTexture, Dis
 	public IGridCell Create( RenderContext context )
 	{
 		// true is passed together with all levels to the device creation call.
-		return context.aorf.anrb.__nb1eff2d308c610b0e37aebe0( levels, true );
+		return context.Graphics.Factory.CreateFrom( levels, true );
 	} // Create()
 
 
@@ -34,7 +34,7 @@ internal sealed partial class BufferArray : DisposableBase, ResolvedTexture, Dis
 			return false;
 
 		// Keys match when their level arrays are equal element by element.
-		return EqualityHelper<SampleLevel>.pgg( levels, array.levels );
+		return EqualityHelper<SampleLevel>.ArraysEqual( levels, array.levels );
 	} // Equals()
 
 

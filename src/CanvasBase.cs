@@ -47,7 +47,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     internal IContext CanvasContext;
     JobQueue<BlockLoadJob<CubemapRect[], int, TileCoverage>> collectQueue;
     JobQueue<TileCoverage> updateQueue;
-    public static readonly LogChannel Logger = LogFactory.apub("Tinman.Terrain.Tools.Canvas");
+    public static readonly LogChannel Logger = LogFactory.GetChannel("Tinman.Terrain.Tools.Canvas");
     public static readonly Size2 MaxSize = new Size2(8192, 8192);
     private const Orientation FlatFace = (Orientation)5;
     private const Orientation AnyFace = (Orientation)(-1);
@@ -69,15 +69,15 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // each of them.
         blockCapacity = ComputeCapacity(MaxSize);
         store.Unbind(blockCapacity);
-        viewOrigin = Size2.miu;
-        viewSize = Size2.miu;
+        viewOrigin = Size2.Zero;
+        viewSize = Size2.Zero;
         faceSize = position.Extent;
         // Faces share their border samples, so a face of faceSize cells holds faceSize + 1 samples
         // along each side.
         faceSamples = faceSize + 1;
         halfFace = faceSize / 2;
-        gridWidth = position.AsPoint.miv;
-        gridHeight = position.AsPoint.miw;
+        gridWidth = position.AsPoint.X;
+        gridHeight = position.AsPoint.Y;
         coverage = TileCoverage.Create(position);
         currentCoverage = TileCoverage.Create(position);
         visibleRegions = new CubemapRect[6];
@@ -272,7 +272,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // The step > 0 test also ends the loop if doubling overflows int.
         for (; step > 0; step <<= 1)
         {
-            int blocks = MathUtil.lxf(size.miv, step) * MathUtil.lxf(size.miw, step);
+            int blocks = MathUtil.lxf(size.X, step) * MathUtil.lxf(size.Y, step);
             count += blocks;
             if (step == blockSize)
             {
@@ -323,15 +323,15 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             LongVector2 center = BlockToPixel(viewCenter);
             // zoom is pixels per view unit. An 800-unit-wide view at zoom 2 starts 800 pixels left
             // of the centre.
-            long left = center.mjm - ((long)viewSize.miv * zoom / 2L);
-            long top = center.mjn - ((long)viewSize.miw * zoom / 2L);
+            long left = center.mjm - ((long)viewSize.X * zoom / 2L);
+            long top = center.mjn - ((long)viewSize.Y * zoom / 2L);
             long span = blockSize << zoomLevel;
             int minX = (int)MathUtil.lxf(left, span);
             int minY = (int)MathUtil.lxf(top, span);
             // The last visible pixel is (viewSize - 1) * zoom past the left edge, not viewSize *
             // zoom.
-            int maxX = (int)MathUtil.lxf(left + ((viewSize.miv - 1L) * zoom), span);
-            int maxY = (int)MathUtil.lxf(top + ((viewSize.miw - 1L) * zoom), span);
+            int maxX = (int)MathUtil.lxf(left + ((viewSize.X - 1L) * zoom), span);
+            int maxY = (int)MathUtil.lxf(top + ((viewSize.Y - 1L) * zoom), span);
             // The Blocks flag is set and grid lines are rebuilt only when the block range really
             // moved.
             if (minX != minBlockX || minY != minBlockY || maxX != maxBlockX || maxY != maxBlockY)
@@ -377,18 +377,18 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                 CubemapRect rect;
                 // A face fully inside the view takes the whole grid and one fully outside is
                 // empty. Only partly visible faces are clipped to the view and snapped.
-                if (min.miv >= 0 && min.miw >= 0 && max.miv < viewSize.miv && max.miw < viewSize.miw)
+                if (min.X >= 0 && min.Y >= 0 && max.X < viewSize.X && max.Y < viewSize.Y)
                 {
                     regions[(int)face] = new CubemapRect(0, 0, gridWidth, gridHeight, face);
                 }
-                else if (max.miv < 0 || max.miw < 0 || min.miv >= viewSize.miv || min.miw >= viewSize.miw)
+                else if (max.X < 0 || max.Y < 0 || min.X >= viewSize.X || min.Y >= viewSize.Y)
                 {
                     regions[(int)face] = CubemapRect.Empty;
                 }
                 else
                 {
-                    min = min.mja(0, 0);
-                    max = max.mjb(viewSize.miv - 1, viewSize.miw - 1);
+                    min = min.Max(0, 0);
+                    max = max.Min(viewSize.X - 1, viewSize.Y - 1);
                     if (!TryFindBlockAt(min, face, out first) || !TryFindBlockAt(max, face, out last))
                     {
                         regions[(int)face] = CubemapRect.Empty;
@@ -420,7 +420,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             // Set before queueing, so a second collection cannot start while this one is in
             // flight.
             regionsPending = true;
-            collectQueue.__ndda48569bfc6d60795556a5d(BlockLoadJob<CubemapRect[], int, TileCoverage>.kzz(regions, (blockSize >> 3) * zoom, target), null, null, null);
+            collectQueue.Schedule(BlockLoadJob<CubemapRect[], int, TileCoverage>.kzz(regions, (blockSize >> 3) * zoom, target), null, null, null);
         }
     }
     void OnBlockCreateFailed(Pair<int, ColorBuffer> job, ErrorInfo error)
@@ -490,7 +490,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                 buffer.__nc1f2b4b3c8d9f1c2cb5cc969(0, MathUtil.lxh(0, buffer.anaz - ((rect.Bottom - gridHeight + level) / level)), -1, -1, 1);
             }
         }
-        createQueue.__necb7ef2d00d0848b170e06e6(Pair<int, ColorBuffer>.Create(block, buffer), null, null, null);
+        createQueue.Start(Pair<int, ColorBuffer>.Create(block, buffer), null, null, null);
     }
     void CollectRegions(BlockLoadJob<CubemapRect[], int, TileCoverage> job)
     {
@@ -508,7 +508,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             }
         }
         // Target is null here if the canvas became dirty during collection.
-        updateQueue.__necb7ef2d00d0848b170e06e6(collector.Target, null, null, null);
+        updateQueue.Start(collector.Target, null, null, null);
     }
     void ApplyRegions(TileCoverage result)
     {
@@ -642,7 +642,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     public Point2 PixelToView(double x, double y)
     {
         LongVector2 center = this.BlockToPixel(viewCenter);
-        return new Point2(((x - center.mjm) / zoom) + viewOrigin.miv, ((y - center.mjn) / zoom) + viewOrigin.miw);
+        return new Point2(((x - center.mjm) / zoom) + viewOrigin.X, ((y - center.mjn) / zoom) + viewOrigin.Y);
     }
     public virtual AccessFlags Refresh()
     {
@@ -683,14 +683,14 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     }
     public LongVector2 ViewRectToPixel(Size2 point)
     {
-        return this.ViewToPixel(point.miv, point.miw);
+        return this.ViewToPixel(point.X, point.Y);
     }
     public LongVector2 ViewToPixel(int x, int y)
     {
         long scale = zoom;
         // BlockToPixel brings the layout up to date, so this conversion always uses current face
         // bounds.
-        return this.BlockToPixel(viewCenter).mjo(scale * (x - viewOrigin.miv), scale * (y - viewOrigin.miw));
+        return this.BlockToPixel(viewCenter).mjo(scale * (x - viewOrigin.X), scale * (y - viewOrigin.Y));
     }
     public bool TryFindBlockAt(Size2 point, Orientation face, out CubeCoord coord)
     {

@@ -7,6 +7,4 @@ internal static class Cast2<T>
     public static object Box(T value) => value;
     public static T Convert(object value, T fallback) => Unbox(value, fallback);
     public static object Convert(T value) => value;
-    public static T kvl(object value, T fallback) => Unbox(value, fallback);
-    public static object kvl(T value) => value;
 }

@@ -26,8 +26,6 @@ internal partial struct Constraint
 
     public static Constraint Define(int column, int row, int columnSpan = 1, int rowSpan = 1) => Create(column, row, columnSpan, rowSpan);
 
-    public static Constraint abar(int column, int row, int columnSpan = 1, int rowSpan = 1) => Create(column, row, columnSpan, rowSpan);
-
     public static Constraint From(Rect bounds) => Create(bounds);
 
     /// <summary>Margin and padding set to zero, so the widget fills its cell.</summary>
@@ -82,12 +80,6 @@ internal partial struct Constraint
     public Constraint Define(TextFlags alignment) => WithAlignment(alignment);
 
     public Constraint Fill(BindMode overflow) => WithOverflow(overflow);
-
-    public Constraint abar(TextFlags alignment) => WithAlignment(alignment);
-
-    public Constraint abar(BindMode width) => WithWidth(width);
-
-    public Constraint aqle(int top, int left, int bottom, int right) => WithPaddingSides(top, left, bottom, right);
 
     /// <summary>The constraint a component starts from: padding 1, margin 2.</summary>
     public static Constraint Default => Standard;

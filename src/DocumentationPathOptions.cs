@@ -90,5 +90,5 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
         }
     }
 
-    public static readonly LogChannel Logger = LogFactory.apub("CodeX.Framework.Generator.Asciidoc.DocumentationGenerator");
+    public static readonly LogChannel Logger = LogFactory.GetChannel("CodeX.Framework.Generator.Asciidoc.DocumentationGenerator");
 }

@@ -44,8 +44,6 @@ internal class Drawable : ResourceBase
 
     public Size2 Size => size;
 
-    public Size2 aoqx => size;
-
     public int Width => size.Width;
 
     public int Height => size.Height;

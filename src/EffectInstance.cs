@@ -19,7 +19,7 @@ internal sealed class EffectInstance<T0> : ILogSink where T0 : GraphicsObject2
     /// <summary>Drops the defines given so far.</summary>
     public void Reset()
     {
-        effect.agcq.Clear();
+        effect.Defines.Clear();
     }
 
     public void AddPass(int pass)
@@ -38,7 +38,7 @@ internal sealed class EffectInstance<T0> : ILogSink where T0 : GraphicsObject2
 
     public void AddDefine(string name, bool value = false)
     {
-        effect.agcq.Put(name, value);
+        effect.Defines.Put(name, value);
     }
 
     /// <summary>The sampler flags come from the technique, under the sampler name or else the texture name.</summary>

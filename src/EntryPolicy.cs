@@ -11,9 +11,9 @@ internal sealed class EntryPolicy : ISlot<IComparableKey>
 		if( ( resource = resources[index] ) == null || !StateExtensions.IsStarted( resource ) )
 			return true;
 
-		// Loaded entries follow ajec. Borrowed entries are kept only while Validate fails.
+		// Loaded entries follow CanEvict. Borrowed entries are kept only while Validate fails.
 		if( loaded[index] )
-			return resource.ajec;
+			return resource.CanEvict;
 
 		return !resource.Validate();
 	} // ShouldKeep()

@@ -7,10 +7,6 @@ internal static class EqualityHelper<T>
 
     public static bool Default(T left, T right) => AreEqual(left, right);
 
-    public static bool pgg(T left, T right) => AreEqual(left, right);
-
-    public static bool pgg(T[] left, T[] right) => ArrayUtil.AreEqual(left, right);
-
     public static bool SequenceEqual(T[] left, T[] right) => ArrayUtil.AreEqual(left, right);
 
     public static bool ArraysEqual(T[] left, T[] right) => ArrayUtil.AreEqual(left, right);

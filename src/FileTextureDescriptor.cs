@@ -8,7 +8,7 @@ internal sealed class FileTextureDescriptor : ResourceDescriptor
 	}
 	public override IGridCell Create( RenderContext context )
 	{
-		return BufferFactoryExtensions.Allocate( context.aorf.anrb, source );
+		return BufferFactoryExtensions.Allocate( context.Graphics.Factory, source );
 	} // Create()
 
 

@@ -18,10 +18,10 @@ internal sealed class FontHandle : ResourceBase, ICharClassifier
     public static readonly IComparableKey Large = Default;
 
     /// <summary>The font of a field's text.</summary>
-    public static readonly IComparableKey abvy = Default;
+    public static readonly IComparableKey TextFont = Default;
 
     /// <summary>The font of a field's hint text.</summary>
-    public static readonly IComparableKey abwa = Default;
+    public static readonly IComparableKey HintFont = Default;
 
     private PixelFont font;
     private ColorBuffer image;
@@ -42,9 +42,6 @@ internal sealed class FontHandle : ResourceBase, ICharClassifier
     public int Descent => font.Descent;
 
     public int LineHeight => font.LineHeight;
-
-    /// <summary>The depth of the descenders below the baseline.</summary>
-    public int aosp => font.Descent;
 
     /// <summary>The width of one cell when characters are set in a fixed grid: the widest advance.</summary>
     public int CellWidth => font.MaxAdvance;

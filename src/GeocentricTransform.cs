@@ -82,9 +82,9 @@ internal sealed partial class GeocentricTransform
 		// This is the second eccentricity squared, e'² = e² / (1 - e²) ≈ 0.0067395 for the values
 		// above. A sphere (a = b) gives zero for every term.
 		secondEccentricitySquared = eccentricitySquared / (1.0 - eccentricitySquared);
-		hasTransform = !matrix.mgb(Matrix42.mfh);
-		derivedTransform = matrix.ajkc;
-		secondDerivedTransform = derivedTransform.ajkd;
+		hasTransform = !matrix.Equals(Matrix42.Identity);
+		derivedTransform = matrix.Inverted;
+		secondDerivedTransform = derivedTransform.Transposed;
 	}
 
 	[Factory]
@@ -108,7 +108,7 @@ internal sealed partial class GeocentricTransform
 	{
 		// A semi-minor axis of zero means a sphere, so it falls back to the semi-major axis.
 		double minor = ((semiMinor == 0.0) ? semiMajor : semiMinor);
-		return new GeocentricTransform(semiMajor, minor, meridian, unitOfMeasure, Matrix42.mfh);
+		return new GeocentricTransform(semiMajor, minor, meridian, unitOfMeasure, Matrix42.Identity);
 	}
 
 	[HotPath]

@@ -6,9 +6,9 @@ internal sealed partial class GlApiBinding
 	/// <summary>
 	/// Log channel of the GL binding; set by the static constructor.
 	/// </summary>
-	private static readonly LogChannel aegx;
+	private static readonly LogChannel api;
 
-	public static LogChannel Api => aegx;
+	public static LogChannel Api => api;
 
 	private bool aebo, aebp, aebq, aebr, aebs, aebt, aebu, aebv, aebw, aebx, aeby, aebz, aeca, aecb, aecc, aecd,
 		aece, aecf, aecg, aech, aeci, aecj, aeck, aecl, aecm, aecn, aeco, aecp, aecq, aecr, aecs, aect, aecu, aecv,

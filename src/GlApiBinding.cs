@@ -10,7 +10,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// </summary>
 	static GlApiBinding()
 	{
-		aegx = LogFactory.apub("Solvedex.Engine.API.GL");
+		api = LogFactory.GetChannel("Solvedex.Engine.API.GL");
 	}
 
 	/// <summary>
@@ -62,7 +62,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// <summary>
 	/// Pulls pending debug messages into the caller's buffer.
 	/// </summary>
-	protected override int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
+	protected override int FetchDebugMessages(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
 	{
 		// The message count is taken from lengths.Length, so lengths must be at least as long as
 		// sources, types and severities. Ids are not requested and are passed as null. The byte
@@ -75,7 +75,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	/// where the flags are assigned, these are the 4.3 core block, GL_ARB_debug_output and
 	/// GL_KHR_debug. If none is set, the query is skipped and 0 is returned.
 	/// </summary>
-	protected override int __na361c60d9d7401366258c7bd()
+	protected override int GetMaxDebugMessageLength()
 	{
 		// All three flags keep their default of false unless LoadEntryPoints set them, so this
 		// check only means something after loading has run.
@@ -85,16 +85,16 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 		}
 		int[] array;
 		// The array holds exactly one element, and only element 0 is read back.
-		this.GetIntegerValue(37187, array = this.agbr(1));
+		this.GetIntegerValue(37187, array = this.NewResultArray(1));
 		return array[0];
 	}
 
 	/// <summary>
 	/// Every instance returns the same static channel created in the static constructor.
 	/// </summary>
-	protected override LogChannel __n32705eb54e125f274c79b94d()
+	protected override LogChannel GetDebugLog()
 	{
-		return GlApiBinding.aegx;
+		return GlApiBinding.api;
 	}
 
 	/// <summary>
@@ -1902,7 +1902,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 		}
 		// The core-version blocks run after every extension block. Where a core name shares a
 		// field with an extension name, the core pointer is the one kept when it resolves.
-		if (this.agbr(4, 2))
+		if (this.IsVersionAtLeast(4, 2))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eeu>("glBindImageTexture", -1, out this.aehs, false);
@@ -1919,7 +1919,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fnd>("glTexStorage3D", -1, out this.afqb, false);
 			this.aegs = supported;
 		}
-		if (this.agbr(4, 3))
+		if (this.IsVersionAtLeast(4, 3))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efh>("glBindVertexBuffer", -1, out this.aeif, false);
@@ -1971,7 +1971,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			// GetSupportedFlag reads this flag.
 			this.aegt = supported;
 		}
-		if (this.agbr(4, 4))
+		if (this.IsVersionAtLeast(4, 4))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eep>("glBindBuffersBase", -1, out this.aehn, false);
@@ -1985,7 +1985,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ehe>("glClearTexSubImage", -1, out this.aekc, false);
 			this.aegu = supported;
 		}
-		if (this.agbr(4, 5))
+		if (this.IsVersionAtLeast(4, 5))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efe>("glBindTextureUnit", -1, out this.aeic, false);
@@ -2100,7 +2100,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ftw>("glVertexArrayVertexBuffers", -1, out this.afwt, false);
 			this.aegv = supported;
 		}
-		if (this.agbr(4, 6))
+		if (this.IsVersionAtLeast(4, 6))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbk>("glMultiDrawArraysIndirectCount", -1, out this.afei, false);
@@ -2127,7 +2127,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	{
 		int[] array;
 		// The single returned value is used as the number of indexed extension strings.
-		this.GetIntegerValue(33309, array = this.agbr(1));
+		this.GetIntegerValue(33309, array = this.NewResultArray(1));
 		if (index >= array[0])
 		{
 			return null;
@@ -2137,32 +2137,32 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 
 	/// <summary>
 	/// Up to four driver queries are tried. A result is folded in through MathUtil.lxh only when
-	/// the agbr() check after that query passes. Unsupported queries are expected to fail that
+	/// the QuerySucceeded() check after that query passes. Unsupported queries are expected to fail that
 	/// check and are skipped.
 	/// </summary>
-	protected override int __n0fc02daebede9f816429b90e()
+	protected override int GetVideoMemory()
 	{
-		this.agbr("GL.VideoMemory");
+		this.BeginQueries("GL.VideoMemory");
 		int[] array;
 		// Starts at 0, so the method returns 0 when every query is rejected.
 		int kilobytes = 0;
-		this.GetIntegerValue(36936, array = this.agbr(1));
-		if (this.agbr())
+		this.GetIntegerValue(36936, array = this.NewResultArray(1));
+		if (this.QuerySucceeded())
 		{
 			kilobytes = MathUtil.lxh(kilobytes, array[0]);
 		}
-		this.GetIntegerValue(34811, array = this.agbr(1));
-		if (this.agbr())
+		this.GetIntegerValue(34811, array = this.NewResultArray(1));
+		if (this.QuerySucceeded())
 		{
 			kilobytes = MathUtil.lxh(kilobytes, array[0]);
 		}
-		this.GetIntegerValue(34812, array = this.agbr(1));
-		if (this.agbr())
+		this.GetIntegerValue(34812, array = this.NewResultArray(1));
+		if (this.QuerySucceeded())
 		{
 			kilobytes = MathUtil.lxh(kilobytes, array[0]);
 		}
-		this.GetIntegerValue(34813, array = this.agbr(1));
-		if (this.agbr())
+		this.GetIntegerValue(34813, array = this.NewResultArray(1));
+		if (this.QuerySucceeded())
 		{
 			kilobytes = MathUtil.lxh(kilobytes, array[0]);
 		}

@@ -21,21 +21,21 @@ internal sealed partial class GlesApi : ShaderMessagePump {
     /// Always returns 0 and leaves the buffer and all four arrays exactly as the caller passed
     /// them. Callers cannot tell from the arrays whether anything was queried.
     /// </summary>
-    protected override int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] first, int[] second, int[] third, int[] fourth) {
+    protected override int FetchDebugMessages(ByteBuffer buffer, int[] first, int[] second, int[] third, int[] fourth) {
         return 0;
     }
 
     /// <summary>
     /// Always 0, whatever the driver supports.
     /// </summary>
-    protected override int __na361c60d9d7401366258c7bd() {
+    protected override int GetMaxDebugMessageLength() {
         return 0;
     }
 
     /// <summary>
     /// Every instance returns the same channel, created once in the static constructor.
     /// </summary>
-    protected override LogChannel __n32705eb54e125f274c79b94d() {
+    protected override LogChannel GetDebugLog() {
         return log;
     }
 
@@ -201,6 +201,6 @@ internal sealed partial class GlesApi : ShaderMessagePump {
     /// through GetApiInfo.
     /// </summary>
     static GlesApi() {
-        log = LogFactory.apub("Tinman.Engine.API.GLSC");
+        log = LogFactory.GetChannel("Tinman.Engine.API.GLSC");
     }
 }

@@ -1,7 +1,7 @@
 /// <summary>Texts asked through <see cref="IPropertyBag"/> are localized; a component scrolls its content as an <see cref="ICounterSet"/>.</summary>
 abstract partial class GuiComponent
 {
-    string IPropertyBag.__nf9ba08839afef3e08267ea9a(string path) => Localize(path);
+    string IPropertyBag.Resolve(string path) => Localize(path);
 
     /// <summary>Ends rendering: the render context and the fonts built for it are released.</summary>
     public void End() => DetachRenderContext();

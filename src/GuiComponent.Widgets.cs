@@ -9,7 +9,4 @@ abstract partial class GuiComponent
 
     /// <summary>Drops cached sizes and asks for a new layout and paint; components holding cached content drop it first.</summary>
     public virtual void Invalidate() => RaiseChanged(CaseKind.Layout);
-
-    /// <summary>The text localized for the component (Localize), as captions are shown.</summary>
-    public string __nf9ba08839afef3e08267ea9a(string path) => Localize(path);
 }

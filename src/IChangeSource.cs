@@ -5,7 +5,5 @@ internal interface IChangeSource
 
     void Connect(IDispatchVisitor visitor);
 
-    void __neea83af843232727497c7534(IDispatchVisitor visitor) => Connect(visitor);
-
     void Notify();
 }

@@ -33,14 +33,8 @@ internal partial interface IElementNode
 
     IContainerNode CreateSurface(int width, int height, SurfaceFlags flags, long color = 0, float depth = 1, int stencil = 0) => CreateContainer(width, height, flags, color, depth, stencil);
 
-    IContainerNode __ncf56087467f1cbabb0362c46(int width, int height, SurfaceFlags flags, long color = 0, float depth = 1, int stencil = 0) => CreateContainer(width, height, flags, color, depth, stencil);
-
     /// <summary>A cube texture of the edge size, format and level count (CreateRaster).</summary>
     IRasterNode CreateCubeTexture(int size, PixelFormat format, int levels = 1, bool mipmapped = true) => CreateRaster(size, format, levels, mipmapped);
-
-    IRasterNode __n6346719fce46f8ab7f41bee7(int size, PixelFormat format, int levels = 1, bool mipmapped = true) => CreateRaster(size, format, levels, mipmapped);
-
-    IGridSource anqn => GridSource;
 
     /// <summary>Draws count primitives of the group from start (DrawGroup).</summary>
     void BindAt(IRenderGroup group, int count, int start) => DrawGroup(group, count, start);

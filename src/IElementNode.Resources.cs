@@ -1,7 +1,5 @@
 /// <summary>The name the resource keys call for a device's texture factory.</summary>
 internal partial interface IElementNode
 {
-    IGridFactory anrb => Factory;
-
     IGridFactory BufferFactory => Factory;
 }

@@ -2,5 +2,5 @@
 internal partial interface IGridCell
 {
     /// <summary>True while nothing binds the loaded resource, so the cache may evict it.</summary>
-    bool ajec => !Validate();
+    bool CanEvict => !Validate();
 }

@@ -1,5 +1,5 @@
 /// <summary>An object that holds a driver context.</summary>
 internal interface IHolder2
 {
-    hga Context { get; }
+    IGlContext Context { get; }
 }

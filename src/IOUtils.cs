@@ -35,7 +35,7 @@ using (IContext data = new IContext("IOUtils")) {
                 // itself. The target's flush method must therefore tolerate concurrent calls.
                 TaskItemVoid[] tasks = new TaskItemVoid[threads - 1];
                 for (int i = 0; i < tasks.Length; ++i)
-                    tasks[i] = CreateFlushTask(false).__ndda48569bfc6d60795556a5d(target, data, null, null);
+                    tasks[i] = CreateFlushTask(false).Schedule(target, data, null, null);
                 target.__nc9438e1adc54fa320145363e();
                 // Every worker is waited on before the context is disposed, so no task outlives
                 // it.

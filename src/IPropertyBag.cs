@@ -1,7 +1,7 @@
 /// <summary>Looks up strings by key (display texts, resource paths); unknown keys come back as given.</summary>
 internal interface IPropertyBag
 {
-    string __nf9ba08839afef3e08267ea9a(string path);
+    string Resolve(string path);
 
-    string Get(string key) => __nf9ba08839afef3e08267ea9a(key);
+    string Get(string key) => Resolve(key);
 }

@@ -6,7 +6,7 @@ internal interface IReadable
     /// <summary>
     /// The driver's name (handle) of the object.
     /// </summary>
-    nint ajef { get; }
+    nint Handle { get; }
 
     /// <summary>
     /// The size of the object in bytes.

@@ -19,5 +19,4 @@ internal interface ITypedNotifier<T>
     void Remove(IHandler2<T> observer) => RemoveTypedObserver(observer);
     void Unregister(IHandler2<T> observer) => RemoveTypedObserver(observer);
     void Unsubscribe(IHandler2<T> observer) => RemoveTypedObserver(observer);
-    void __n98921a8576b8afb34c563b47(T value) => NotifyTyped(value);
 }

@@ -31,9 +31,6 @@ internal sealed partial class IconId
 
     public static Icon RadioUnchecked => RadioOff;
 
-    /// <summary>The mark of the selected entry of a choice box.</summary>
-    public static Icon aavc => Check;
-
     /// <summary>A folder entry of a file view.</summary>
     public static Icon Folder => FolderCollapsed;
 }

@@ -4,7 +4,7 @@
 /// </summary>
 sealed class ImageStreamSource:IItemSink<ColorBuffer>
 {
-  public static readonly LogChannel LogKey = LogFactory.apub("Solvedex.Terrain.Imaging.Image_StreamingSource");
+  public static readonly LogChannel LogKey = LogFactory.GetChannel("Solvedex.Terrain.Imaging.Image_StreamingSource");
 
   /// <summary>
   /// Gets the image height.

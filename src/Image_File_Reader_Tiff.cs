@@ -645,7 +645,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 this.chunkWidth = tileWidth;
                 this.chunkHeight = tileHeight;
 
-                if (this.planeCount * this.chunkCount.miv * this.chunkCount.miw > this.chunkOffsets.Length)
+                if (this.planeCount * this.chunkCount.X * this.chunkCount.Y > this.chunkOffsets.Length)
                 {
                     throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "invalid tile/row offsets");
                 }
@@ -821,7 +821,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 return;
             }
 
-            this.chunkReaders = new TiffStreamBase[this.planeCount * this.chunkCount.miv];
+            this.chunkReaders = new TiffStreamBase[this.planeCount * this.chunkCount.X];
             for (int index = 0; index < this.chunkReaders.Length; index++)
             {
                 /* Create the base reader. */
@@ -881,13 +881,13 @@ internal sealed partial class TiffRasterReader : ChannelNode
     /// <param name="tile">Tile index.</param>
     private TiffStreamBase GetChunkReader(int row, int plane, int tile)
     {
-        TiffStreamBase reader = this.chunkReaders[tile + (plane * chunkCount.miv)];
+        TiffStreamBase reader = this.chunkReaders[tile + (plane * chunkCount.X)];
         if (row % chunkHeight == 0)
         {
             /* Seek. */
             int chunkRow = row / chunkHeight;
 
-            this.stream.ajpy = this.chunkOffsets[((plane * chunkCount.miw) + chunkRow) * chunkCount.miv + tile];
+            this.stream.ajpy = this.chunkOffsets[((plane * chunkCount.Y) + chunkRow) * chunkCount.X + tile];
             reader.Reset();
         }
 

@@ -12,10 +12,4 @@ internal interface JobQueue<T>
 
     TaskItemVoid Run(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
         Schedule(input, context, onComplete, onFail);
-
-    TaskItemVoid __ndda48569bfc6d60795556a5d(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
-        Schedule(input, context, onComplete, onFail);
-
-    void __necb7ef2d00d0848b170e06e6(T input, IContext context, JobCompleteHandler<T> onComplete, JobFailHandler<T> onFail) =>
-        Start(input, context, onComplete, onFail);
 }

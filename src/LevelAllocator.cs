@@ -61,21 +61,21 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 		Size2 last;
 
 		Size2 firstCorner = MortonCodec.Decode((long)(offset + (FirstCornerOffsets[level] << y)));
-		first = firstCorner.mja(shift);
-		first = first.miz(shift);
+		first = firstCorner.ShiftRight(shift);
+		first = first.ShiftLeft(shift);
 
 		Size2 lastCorner = MortonCodec.Decode((long)(offset + (LastCornerOffsets[level] << y)));
-		last = lastCorner.mja(shift);
-		last = last.miz(shift);
+		last = lastCorner.ShiftRight(shift);
+		last = last.ShiftLeft(shift);
 
 		int w, h;
 		// Both corners are cell origins, so one cell side (2^shift) is added to reach the full
 		// extent.
 		y = 1 << shift;
-		w = MathUtil.lxf(first.miv - last.miv) + y;
-		h = MathUtil.lxf(first.miw - last.miw) + y;
+		w = MathUtil.lxf(first.X - last.X) + y;
+		h = MathUtil.lxf(first.Y - last.Y) + y;
 
-		return Rect.FromSize(MathUtil.lxi(first.miv, last.miv), MathUtil.lxi(first.miw, last.miw), w, h);
+		return Rect.FromSize(MathUtil.lxi(first.X, last.X), MathUtil.lxi(first.Y, last.Y), w, h);
 	}
 
 	[HotPath]
@@ -282,19 +282,19 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 	public override int EncodeRegion(Size2 region)
 	{
 		// Either side out of range fails at once with -1, before any shape is tried.
-		if (region.miv < 0 || region.miv > maxSlots || region.miw < 0 || region.miw > maxSlots) return -1;
+		if (region.X < 0 || region.X > maxSlots || region.Y < 0 || region.Y > maxSlots) return -1;
 
 		int major;
 		int minor;
-		if (region.miv >= region.miw)
+		if (region.X >= region.Y)
 		{
-			major = region.miv;
-			minor = region.miw;
+			major = region.X;
+			minor = region.Y;
 		}
 		else
 		{
-			major = region.miw;
-			minor = region.miv;
+			major = region.Y;
+			minor = region.X;
 		}
 
 		// One bit per shape for all seven levels. Each failed attempt clears the bit of the shape
@@ -310,9 +310,9 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 			// currentLevel must be set before Allocate, because RoundSize and SetAllocatedSlot
 			// read it during that call.
 			currentLevel = level = FindBestLevel(levels, major, minor);
-			levels = bitset ^ (bitmask << level.miv);
+			levels = bitset ^ (bitmask << level.X);
 			// This is the same area as ScaledArea. Level 4 at shift 1 gives 6 << 2 = 24.
-			int blockSize = LevelWidths[currentLevel.miv] * LevelHeights[currentLevel.miv] << (currentLevel.miw << 1);
+			int blockSize = LevelWidths[currentLevel.X] * LevelHeights[currentLevel.X] << (currentLevel.Y << 1);
 			int offset;
 			if ((offset = Allocate(blockSize)) >= 0) return offset;
 		}
@@ -347,11 +347,11 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 	{
 		// Converts size to units of 4^shift, rounding up, and converts back on return. At shift 1,
 		// size 5 becomes 2 units, and the result is a multiple of 4.
-		int d = currentLevel.miw << 1;
+		int d = currentLevel.Y << 1;
 		size = size + (1 << d) - 1 >> d;
 
 		// Levels 0 and 1 need no alignment beyond the unit rounding.
-		switch (currentLevel.miv)
+		switch (currentLevel.X)
 		{
 			case 2: size = RoundToFitA(size); break;
 			case 3: size = RoundToFitB(size); break;
@@ -374,7 +374,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 	protected override void SetAllocatedSlot(int index, int offset, int size)
 	{
 		runLengths[index] = offset + size;
-		slotRects[index] = GetLevelRect(offset, currentLevel.miv, currentLevel.miw);
+		slotRects[index] = GetLevelRect(offset, currentLevel.X, currentLevel.Y);
 	}
 
 	protected override void InsertSlots(int index, int count)

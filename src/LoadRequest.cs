@@ -37,9 +37,9 @@ internal sealed class LoadRequest : DisposableBase
 		this.key = key;
 		this.name = name;
 		this.registry = registry;
-		// Only IStyleRef keys whose anrn is set go through the background path.
+		// Only IStyleRef keys whose IsStreamed is set go through the background path.
 		sourceKey = key as IStyleRef;
-		if( sourceKey != null && !sourceKey.anrn )
+		if( sourceKey != null && !sourceKey.IsStreamed )
 			sourceKey = null;
 	} // LoadRequest()
 

@@ -3,9 +3,6 @@ internal partial struct Margin
 {
     public static readonly Margin Empty = Zero;
 
-    /// <summary>No inset: the base inset of components that lay out their own padding.</summary>
-    public static Margin aazu => Zero;
-
     /// <summary>The margin widened by the given amounts on each side.</summary>
     public Margin Expand(int left, int top, int right, int bottom) => new Margin(Left + left, Top + top, Right + right, Bottom + bottom);
 

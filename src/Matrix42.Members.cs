@@ -2,23 +2,11 @@ using System;
 
 internal partial struct Matrix42
 {
-    /// <summary>The identity matrix, under the name some callers use.</summary>
-    public static Matrix42 mfh => Identity;
-
     /// <summary>A scaling matrix with the given diagonal.</summary>
     public static Matrix42 Create(double sx, double sy, double sz, double sw)
     {
         return new Matrix42(sx, 0.0, 0.0, 0.0, 0.0, sy, 0.0, 0.0, 0.0, 0.0, sz, 0.0, 0.0, 0.0, 0.0, sw);
     }
-
-    /// <summary>Whether this matrix equals the other one.</summary>
-    public bool mgb(Matrix42 other) => Equals(other);
-
-    /// <summary>The inverse, under the name some callers use.</summary>
-    public Matrix42 ajkc => Inverted;
-
-    /// <summary>The transpose, under the name some callers use.</summary>
-    public Matrix42 ajkd => Transposed;
 
     public Matrix42 Transposed => new Matrix42(M00, M10, M20, M30, M01, M11, M21, M31, M02, M12, M22, M32, M03, M13, M23, M33);
 

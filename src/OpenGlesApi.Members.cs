@@ -6,9 +6,9 @@ internal sealed partial class OpenGlesApi
 	/// <summary>
 	/// Log channel of the GLES binding; set by the static constructor.
 	/// </summary>
-	private static readonly LogChannel agkh;
+	private static readonly LogChannel api;
 
-	public static LogChannel Api => agkh;
+	public static LogChannel Api => api;
 
 	private bool agdt, agdu, agdv, agdw, agdx, agdy, agdz, agea, ageb, agec, aged, agee, agef, ageg, agej, agek,
 		agel, agem, agen, ageo, agep, ageq, ager, ages, aget, ageu, agev, agew, agex, agey, agez, agfa, agfb, agfc,

@@ -41,12 +41,12 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 	/// ids slot is always passed as null, so message ids are never read back. buffer.Capacity is
 	/// passed as the byte limit, so the driver cannot write past the buffer's end.
 	/// </summary>
-	protected override int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
+	protected override int FetchDebugMessages(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types)
 	{
 		return InvokeWithBuffers(lengths.Length, buffer.Capacity, sources, types, null, severities, lengths, buffer.Address);
 	}
 
-	protected override int __na361c60d9d7401366258c7bd()
+	protected override int GetMaxDebugMessageLength()
 	{
 		// The queried state is read only when agei or aghm was set in LoadEntryPoints. Both flags
 		// are set only when their gate passed and all of their entry points loaded. Otherwise this
@@ -54,17 +54,17 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		if (agei || aghm)
 		{
 			int[] values;
-			// agbr(1) supplies the one-element array the driver writes into. The result is read
+			// NewResultArray(1) supplies the one-element array the driver writes into. The result is read
 			// from index 0 right after.
-			GetIntegerv(37187, values = agbr(1));
+			GetIntegerv(37187, values = NewResultArray(1));
 			return values[0];
 		}
 		return 0;
 	}
 
-	protected override LogChannel __n32705eb54e125f274c79b94d()
+	protected override LogChannel GetDebugLog()
 	{
-		return agkh;
+		return api;
 	}
 
 	/// <summary>
@@ -600,7 +600,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		agft = agbs("GL_EXT_render_snorm");
 		if (flag = agbs("GL_EXT_robustness"))
 		{
-			// agtc, agtp, agtq and ahcz are shared with GL_KHR_robustness and the agbr(3, 2)
+			// agtc, agtp, agtq and ahcz are shared with GL_KHR_robustness and the IsVersionAtLeast(3, 2)
 			// group. A later successful load overwrites the pointer bound here.
 			flag &= this.llo<ghk>("glGetGraphicsResetStatusEXT", -1, out agtc, false);
 			flag &= this.llo<ghx>("glGetnUniformfvEXT", -1, out agtp, false);
@@ -797,7 +797,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		aghl = agbs("GL_KHR_context_flush_control");
 		if (flag = agbs("GL_KHR_debug"))
 		{
-			// These fields are shared with the unsuffixed debug functions in the agbr(3, 2) group,
+			// These fields are shared with the unsuffixed debug functions in the IsVersionAtLeast(3, 2) group,
 			// which run later and rebind them when that gate passes. aghm alone still lets
 			// ReadIntState query the driver when agei ends up false.
 			flag &= this.llo<gcj>("glDebugMessageCallbackKHR", -1, out agoc, false);
@@ -851,7 +851,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		if (flag = agbs("GL_NV_blend_equation_advanced"))
 		{
 			// agll is also bound by GL_KHR_blend_equation_advanced and by glBlendBarrier in the
-			// agbr(3, 2) group. The last successful lookup wins.
+			// IsVersionAtLeast(3, 2) group. The last successful lookup wins.
 			flag &= this.llo<fzs>("glBlendBarrierNV", -1, out agll, false);
 			flag &= this.llo<gac>("glBlendParameteriNV", -1, out aglv, false);
 			aghu = flag;
@@ -1108,7 +1108,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gdi>("glDepthRangeArrayfvNV", -1, out agpb, false);
 			flag &= this.llo<gdl>("glDepthRangeIndexedfNV", -1, out agpe, false);
 			// agpi, agqm and agxk are also bound by the EXT and OES draw_buffers_indexed groups,
-			// the OES viewport group and the agbr(3, 2) group. The field ends up holding the
+			// the OES viewport group and the IsVersionAtLeast(3, 2) group. The field ends up holding the
 			// pointer from the last group that ran.
 			flag &= this.llo<gdp>("glDisableiNV", -1, out agpi, false);
 			flag &= this.llo<geu>("glEnableiNV", -1, out agqm, false);
@@ -1131,7 +1131,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		agjf = agbs("GL_OES_compressed_paletted_texture");
 		if (flag = agbs("GL_OES_copy_image"))
 		{
-			// agng is bound under three names: EXT, OES and the unsuffixed one in the agbr(3, 2)
+			// agng is bound under three names: EXT, OES and the unsuffixed one in the IsVersionAtLeast(3, 2)
 			// group. The ordering lets the unsuffixed name, loaded last, win when it is present.
 			flag &= this.llo<gbn>("glCopyImageSubDataOES", -1, out agng, false);
 			agjg = flag;
@@ -1254,9 +1254,9 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gya>("glViewportIndexedfvOES", -1, out ahjs, false);
 			agkg = flag;
 		}
-		// Unlike the extension checks, this gate is the agbr(3, 1) result rather than an agbs name
+		// Unlike the extension checks, this gate is the IsVersionAtLeast(3, 1) result rather than an agbs name
 		// test. ageh is assigned only when the gate passes.
-		if (flag = agbr(3, 1))
+		if (flag = IsVersionAtLeast(3, 1))
 		{
 			// Many of these fields, such as ahbj to ahcr, were already bound by
 			// GL_EXT_separate_shader_objects. Loading them here replaces those pointers with the
@@ -1334,7 +1334,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		// This group comes last so its unsuffixed names take precedence over the KHR, EXT, OES and
 		// NV aliases bound above. When the gate fails the method returns here, and agei keeps
 		// whatever value it had before.
-		if (!(flag = agbr(3, 2)))
+		if (!(flag = IsVersionAtLeast(3, 2)))
 		{
 			return;
 		}
@@ -1404,7 +1404,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 	protected override string? GetExtensionName(int index)
 	{
 		int[] count;
-		GetIntegerv(33309, count = agbr(1));
+		GetIntegerv(33309, count = NewResultArray(1));
 		if (index >= count[0])
 		{
 			return null;
@@ -1416,35 +1416,35 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 
 	/// <summary>
 	/// Adds up to four driver-reported memory values and returns the total in units of 1024,
-	/// rounded up. Each value is added only when the agbr() call right after its query returns
+	/// rounded up. Each value is added only when the QuerySucceeded() call right after its query returns
 	/// true, so a query that fails contributes nothing. If all four are skipped the result is 0.
 	/// </summary>
-	protected override int __n0fc02daebede9f816429b90e()
+	protected override int GetVideoMemory()
 	{
-		// agbr is called with a label string before the queries.
-		agbr("GLES.VideoMemory");
+		// BeginQueries is called with a label string before the queries.
+		BeginQueries("GLES.VideoMemory");
 		int[] values;
 		// total starts at 0 and is only ever changed through MathUtil.lxh.
 		int total = 0;
 		// A fresh one-element array is taken for each query, so a value left from an earlier query
 		// cannot be mistaken for this one.
-		GetIntegerv(36936, values = agbr(1));
-		if (agbr())
+		GetIntegerv(36936, values = NewResultArray(1));
+		if (QuerySucceeded())
 		{
 			total = MathUtil.lxh(total, values[0]);
 		}
-		GetIntegerv(34811, values = agbr(1));
-		if (agbr())
+		GetIntegerv(34811, values = NewResultArray(1));
+		if (QuerySucceeded())
 		{
 			total = MathUtil.lxh(total, values[0]);
 		}
-		GetIntegerv(34812, values = agbr(1));
-		if (agbr())
+		GetIntegerv(34812, values = NewResultArray(1));
+		if (QuerySucceeded())
 		{
 			total = MathUtil.lxh(total, values[0]);
 		}
-		GetIntegerv(34813, values = agbr(1));
-		if (agbr())
+		GetIntegerv(34813, values = NewResultArray(1));
+		if (QuerySucceeded())
 		{
 			total = MathUtil.lxh(total, values[0]);
 		}
@@ -1467,6 +1467,6 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 	/// </summary>
 	static OpenGlesApi()
 	{
-		agkh = LogFactory.apub("Tinman.Engine.API.GLES");
+		api = LogFactory.GetChannel("Tinman.Engine.API.GLES");
 	}
 }

@@ -6,27 +6,27 @@ using System;
 /// </summary>
 internal readonly struct PipelineStateKey : IEquatable<PipelineStateKey>
 {
-    public readonly IRenderGroup agcf;
+    public readonly IRenderGroup Group;
 
-    public readonly Grid2<int> agcg;
+    public readonly Grid2<int> View;
 
-    public readonly int agch;
+    public readonly int Format;
 
     public PipelineStateKey(IRenderGroup group, Grid2<int> view, int format)
     {
-        agcf = group;
-        agcg = view;
-        agch = format;
+        Group = group;
+        View = view;
+        Format = format;
     }
 
     /// <summary>
     /// True when there is no vertex group, so there is nothing to lay out (layout 0).
     /// </summary>
-    public bool apip => agcf == null;
+    public bool IsEmpty => Group == null;
 
     public bool Equals(PipelineStateKey other)
     {
-        return (object)agcf == (object)other.agcf && (object)agcg == (object)other.agcg && agch == other.agch;
+        return (object)Group == (object)other.Group && (object)View == (object)other.View && Format == other.Format;
     }
 
     public override bool Equals(object obj)
@@ -36,6 +36,6 @@ internal readonly struct PipelineStateKey : IEquatable<PipelineStateKey>
 
     public override int GetHashCode()
     {
-        return HashCode.Combine(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(agcf), System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(agcg), agch);
+        return HashCode.Combine(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(Group), System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(View), Format);
     }
 }

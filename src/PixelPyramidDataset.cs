@@ -245,7 +245,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         {
             try
             {
-                IOUtils.CreateFlushTask(true).__ndda48569bfc6d60795556a5d(this, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+                IOUtils.CreateFlushTask(true).Schedule(this, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
             }
             catch (TaskFailedException exception)
             {
@@ -496,5 +496,5 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         #endregion
     }
 
-    public static readonly LogChannel Log = LogFactory.apub("Tinman.Terrain.Pyramids.PixelPyramid_Dataset");
+    public static readonly LogChannel Log = LogFactory.GetChannel("Tinman.Terrain.Pyramids.PixelPyramid_Dataset");
 }

@@ -144,5 +144,5 @@ sealed class PixelPyramidDownsample : Operation
         return tile;
     }
 
-    public static readonly LogChannel Log = LogFactory.apub("Tinman.Terrain.Pyramids.PixelPyramid_Downsample");
+    public static readonly LogChannel Log = LogFactory.GetChannel("Tinman.Terrain.Pyramids.PixelPyramid_Downsample");
 }

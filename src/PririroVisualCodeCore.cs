@@ -47,26 +47,26 @@ internal sealed partial class Palette
         return Instances[index];
     }
 
-    public static void DrawText(RenderContext ret, FontHandle font, string text, int x, int y, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
+    public static void DrawText(RenderContext context, FontHandle font, string text, int x, int y, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
     {
-        ret.abuc(font, text, x, y, baseColor, align, BlendColor(baseColor, highColor));
+        context.DrawText(font, text, x, y, baseColor, align, BlendColor(baseColor, highColor));
     }
 
-    public static void DrawImage(RenderContext ret, Drawable font, Size2 extent, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
+    public static void DrawImage(RenderContext context, Drawable image, Size2 extent, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
     {
-        DrawFrame(ret, font, extent.miv, extent.miw, baseColor, highColor, align);
+        DrawFrame(context, image, extent.X, extent.Y, baseColor, highColor, align);
     }
 
-    public static void DrawFrame(RenderContext ret, Drawable font, int x, int y, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
+    public static void DrawFrame(RenderContext context, Drawable image, int x, int y, long baseColor, long highColor, TextFlags align = TextFlags.Left | TextFlags.Top)
     {
         long temp;
         // A zero blend adds nothing, so the extra draw pass is skipped and only the base colour is
         // drawn.
         if ((temp = BlendColor(baseColor, highColor)) != 0L)
         {
-            ret.abud(font, x, y, align, temp);
+            context.DrawSilhouette(image, x, y, align, temp);
         }
-        ret.abuc(font, x, y, align, baseColor);
+        context.Draw(image, x, y, align, baseColor);
     }
 
     [HotPath]
@@ -269,7 +269,7 @@ internal static partial class StyleProperties
 
     public static readonly StyleKey<int> Baseline = new StyleKey<int>("Baseline", 0);
 
-    public static readonly StyleKey<BorderSpec> Border = new StyleKey<BorderSpec>("Border", BorderSpec.abaz);
+    public static readonly StyleKey<BorderSpec> Border = new StyleKey<BorderSpec>("Border", BorderSpec.None);
 
     [DebugOnly]
     public static readonly StyleKey<bool> DebugShowBaselines = new StyleKey<bool>("DebugShowBaselines", false);
@@ -292,15 +292,15 @@ internal static partial class StyleProperties
 
     public static readonly StyleKey<ShadowSpec> Shadow = new StyleKey<ShadowSpec>("Shadow", ShadowSpec.Standard);
 
-    public static readonly StyleKey<Size2> Size = new StyleKey<Size2>("Size", Size2.miu);
+    public static readonly StyleKey<Size2> Size = new StyleKey<Size2>("Size", Size2.Zero);
 
     public static readonly StyleKey<TextFlags> TextAlign = new StyleKey<TextFlags>("TextAlign", TextFlags.Left | TextFlags.Top);
 
     public static readonly StyleKey<long> TextColor = new StyleKey<long>("TextColor", Palette.Dark.Text);
 
-    public static readonly StyleKey<IComparableKey> TextFont = new StyleKey<IComparableKey>("TextFont", FontHandle.abvy);
+    public static readonly StyleKey<IComparableKey> TextFont = new StyleKey<IComparableKey>("TextFont", FontHandle.TextFont);
 
-    public static readonly StyleKey<IComparableKey> TextFontHint = new StyleKey<IComparableKey>("TextFontHint", FontHandle.abwa);
+    public static readonly StyleKey<IComparableKey> TextFontHint = new StyleKey<IComparableKey>("TextFontHint", FontHandle.HintFont);
 
     #endregion
 }
@@ -426,13 +426,13 @@ internal sealed partial class StyleKey<T> : INamed2
     #region Indexer
 
     [HotPath]
-    public T Get(GuiComponent widget) => Cast2<T>.kvl(Lookup(widget, widget.ResolvedStyle), defaultValue);
+    public T Get(GuiComponent widget) => Cast2<T>.Unbox(Lookup(widget, widget.ResolvedStyle), defaultValue);
 
     [HotPath]
-    public T GetOr(GuiComponent widget, T fallback) => Cast2<T>.kvl(Lookup(widget, widget.ResolvedStyle), fallback);
+    public T GetOr(GuiComponent widget, T fallback) => Cast2<T>.Unbox(Lookup(widget, widget.ResolvedStyle), fallback);
 
     [HotPath]
-    public T GetFor(GuiComponent a, T b, StyleSelector x) => Cast2<T>.kvl(Lookup(a, x), b);
+    public T GetFor(GuiComponent a, T b, StyleSelector x) => Cast2<T>.Unbox(Lookup(a, x), b);
     #endregion
 
     #region Methods
@@ -454,7 +454,7 @@ internal sealed partial class StyleKey<T> : INamed2
         }
         // The value is boxed to object; a null box would delete the entry, because Write treats
         // null as removal.
-        widget.Cursor.Write(this, Cast2<T>.kvl(value), style);
+        widget.Cursor.Write(this, Cast2<T>.Box(value), style);
         widget.MarkLayoutDirty();
     }
 
@@ -653,7 +653,7 @@ internal sealed class ContentLayout
     {
         set
         {
-            if (EqualityHelper<IComparableKey>.pgg(value, hintFont))
+            if (EqualityHelper<IComparableKey>.AreEqual(value, hintFont))
             {
                 return;
             }
@@ -666,7 +666,7 @@ internal sealed class ContentLayout
     {
         set
         {
-            if (EqualityHelper<IComparableKey>.pgg(value, textFont))
+            if (EqualityHelper<IComparableKey>.AreEqual(value, textFont))
             {
                 return;
             }
@@ -702,7 +702,7 @@ internal sealed class ContentLayout
         }
         set
         {
-            if (EqualityHelper<IComparableKey>.pgg(value, icon))
+            if (EqualityHelper<IComparableKey>.AreEqual(value, icon))
             {
                 return;
             }
@@ -830,15 +830,15 @@ internal sealed class ContentLayout
 
     public ContentLayout()
     {
-        textFont = FontHandle.abvy;
-        hintFont = FontHandle.abwa;
-        textSize = Size2.miu;
-        iconSize = Size2.miu;
-        bounds = Size2.miu;
-        titleSize = Size2.miu;
-        textPosition = Size2.miu;
-        iconPosition = Size2.miu;
-        titlePosition = Size2.miu;
+        textFont = FontHandle.TextFont;
+        hintFont = FontHandle.HintFont;
+        textSize = Size2.Zero;
+        iconSize = Size2.Zero;
+        bounds = Size2.Zero;
+        titleSize = Size2.Zero;
+        textPosition = Size2.Zero;
+        iconPosition = Size2.Zero;
+        titlePosition = Size2.Zero;
     }
 
     #endregion
@@ -882,47 +882,47 @@ internal sealed class ContentLayout
         FontHandle font;
         Drawable image;
         // A title whose font cannot be resolved is measured as empty.
-        if (title != null && (font = (FontHandle)context.aord.__n5e72055f480b72df27fff8a3(textFont, null)) != null)
+        if (title != null && (font = (FontHandle)context.Resources.__n5e72055f480b72df27fff8a3(textFont, null)) != null)
         {
-            TextRun run = TextMeasure.abuv((ICharClassifier)font, title, 0, -1);
+            TextRun run = TextMeasure.CreateRun((ICharClassifier)font, title, 0, -1);
             total += run.Advance;
-            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.abuw(font));
+            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.GetHeight(font));
             count++;
-            spacing = MathUtil.lxh(spacing, TextMeasure.abuv((ICharClassifier)font));
-            titleSize = new Size2(run.Advance, TextMeasure.abuw(font));
-            titleBaselineOffset = TextMeasure.abux(font);
+            spacing = MathUtil.lxh(spacing, TextMeasure.Leading((ICharClassifier)font));
+            titleSize = new Size2(run.Advance, TextMeasure.GetHeight(font));
+            titleBaselineOffset = TextMeasure.MeasureBaseline(font);
         }
         else
         {
             titleBaselineOffset = 0;
-            titleSize = Size2.miu;
+            titleSize = Size2.Zero;
         }
-        if (text != null && (font = (FontHandle)context.aord.__n5e72055f480b72df27fff8a3(hintFont, null)) != null)
+        if (text != null && (font = (FontHandle)context.Resources.__n5e72055f480b72df27fff8a3(hintFont, null)) != null)
         {
-            TextRun run = TextMeasure.abuv((ICharClassifier)font, text, 0, -1);
+            TextRun run = TextMeasure.CreateRun((ICharClassifier)font, text, 0, -1);
             total += run.Advance;
-            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.abuw(font));
+            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.GetHeight(font));
             count++;
-            spacing = MathUtil.lxh(spacing, run.aotf);
-            textSize = new Size2(run.Advance, run.Offset + 2 * run.aotf);
+            spacing = MathUtil.lxh(spacing, run.VerticalPadding);
+            textSize = new Size2(run.Advance, run.Offset + 2 * run.VerticalPadding);
             textBaselineOffset = -run.Extent;
         }
         else
         {
             textBaselineOffset = 0;
-            textSize = Size2.miu;
+            textSize = Size2.Zero;
         }
-        if (icon != null && (image = (Drawable)context.aord.__n5e72055f480b72df27fff8a3(icon, null)) != null)
+        if (icon != null && (image = (Drawable)context.Resources.__n5e72055f480b72df27fff8a3(icon, null)) != null)
         {
-            iconSize = image.aoqx;
-            total += iconSize.miv;
+            iconSize = image.Size;
+            total += iconSize.X;
             // The icon's height includes spacing above and below it.
-            maxHeight = MathUtil.lxh(maxHeight, iconSize.miw + 2 * spacing);
+            maxHeight = MathUtil.lxh(maxHeight, iconSize.Y + 2 * spacing);
             count++;
         }
         else
         {
-            iconSize = Size2.miu;
+            iconSize = Size2.Zero;
         }
         // Gaps lie only between the items present: with three items there are two gaps, and with
         // none the count stays at zero instead of going negative.
@@ -944,7 +944,7 @@ internal sealed class ContentLayout
         int position, extent;
         // Slack is the free room left after the measured content, split by alignment; it can be
         // negative when the content does not fit.
-        int slack = height - bounds.miv;
+        int slack = height - bounds.X;
         int before;
         int after;
         switch (alignment)
@@ -963,7 +963,7 @@ internal sealed class ContentLayout
                 after = slack - before;
                 break;
         }
-        extent = MathUtil.lxh(width, bounds.miw);
+        extent = MathUtil.lxh(width, bounds.Y);
         position = spacing;
         // In normal order the leading slack comes before the icon; when reversed, it comes after a
         // leading icon.
@@ -973,10 +973,10 @@ internal sealed class ContentLayout
         }
         if (iconLeading)
         {
-            iconPosition = new Size2(position, extent - iconSize.miw >> 1);
-            if (iconSize.miv > 0)
+            iconPosition = new Size2(position, extent - iconSize.Y >> 1);
+            if (iconSize.X > 0)
             {
-                position += iconSize.miv + spacing;
+                position += iconSize.X + spacing;
             }
         }
         if (reversed)
@@ -984,23 +984,23 @@ internal sealed class ContentLayout
             position += before;
         }
         // The +1 before halving rounds the centring offset up; the leading icon uses no +1.
-        titlePosition = new Size2(position, titleBaselineOffset + (extent - titleSize.miw + 1 >> 1));
-        if (titleSize.miv > 0)
+        titlePosition = new Size2(position, titleBaselineOffset + (extent - titleSize.Y + 1 >> 1));
+        if (titleSize.X > 0)
         {
-            position += titleSize.miv + spacing;
+            position += titleSize.X + spacing;
         }
         if (reversed)
         {
             position += after;
         }
-        textPosition = new Size2(position, textBaselineOffset + (extent - textSize.miw + 1 >> 1));
-        if (textSize.miv > 0)
+        textPosition = new Size2(position, textBaselineOffset + (extent - textSize.Y + 1 >> 1));
+        if (textSize.X > 0)
         {
-            position += textSize.miv + spacing;
+            position += textSize.X + spacing;
         }
         if (!iconLeading)
         {
-            iconPosition = new Size2(position, extent - iconSize.miw + 1 >> 1);
+            iconPosition = new Size2(position, extent - iconSize.Y + 1 >> 1);
         }
     }
 
@@ -1029,9 +1029,9 @@ internal sealed class ChoiceBox : GuiComponent
     {
         if (vertical)
         {
-            return 1 + TextMeasure.abux(primaryBuffer) + primaryBuffer.aosp;
+            return 1 + TextMeasure.MeasureBaseline(primaryBuffer) + primaryBuffer.Descent;
         }
-        return 2 + dop.abad(choiceRowHeight, choiceRowHeight);
+        return 2 + ChoiceRowMetrics.MaxRowHeight(choiceRowHeight, choiceRowHeight);
     }
 
     protected override Size2 ComputePosition()
@@ -1040,27 +1040,27 @@ internal sealed class ChoiceBox : GuiComponent
         int b = 0;
         for (int x = 0; x < choicesCollection.Length; x++)
         {
-            b = MathUtil.lxh(b, TextMeasure.aqlt((ICharClassifier)primaryBuffer, choicesCollection.GetAt(x).ResolveText(this), 0, -1));
+            b = MathUtil.lxh(b, TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, choicesCollection.GetAt(x).ResolveText(this), 0, -1));
         }
         if (vertical)
         {
-            b += 2 + 2 * TextMeasure.abuv((ICharClassifier)primaryBuffer);
-            a = new Size2(choicesCollection.Length * b, TextMeasure.abuw(primaryBuffer) + 2);
+            b += 2 + 2 * TextMeasure.Leading((ICharClassifier)primaryBuffer);
+            a = new Size2(choicesCollection.Length * b, TextMeasure.GetHeight(primaryBuffer) + 2);
         }
         else
         {
-            int y = dop.abad(primaryBuffer);
+            int y = ChoiceRowMetrics.RowHeight(primaryBuffer);
             choiceRowHeight = y;
             checkPainter = new CheckboxPainter(renderState, y, choicesCollection.Length * choiceRowHeight);
             b = MathUtil.lxh(b, y);
-            a = a.mja(checkPainter.Width + b + 10, checkPainter.Height + 4);
+            a = a.Max(checkPainter.Width + b + 10, checkPainter.Height + 4);
         }
         return a;
     }
 
     protected override bool TryHandleInput(ShaderOperand a)
     {
-        if (a.adif == ProcessingStage.KeyDown && a.LacksFlags(CodeFlags.Shift | CodeFlags.Control | CodeFlags.Alt))
+        if (a.Stage == ProcessingStage.KeyDown && a.LacksFlags(CodeFlags.Shift | CodeFlags.Control | CodeFlags.Alt))
         {
             switch (a.Register)
             {
@@ -1103,7 +1103,7 @@ internal sealed class ChoiceBox : GuiComponent
 
     protected override bool HandleFocusInput(ShaderOperand a)
     {
-        if (a.IsSlot(SearchDirection.Primary, CodeFlags.None) || a.adif == ProcessingStage.PointerMove && a.adia == CodeFlags.PrimaryButton)
+        if (a.IsSlot(SearchDirection.Primary, CodeFlags.None) || a.Stage == ProcessingStage.PointerMove && a.Flags == CodeFlags.PrimaryButton)
         {
             // Open runs before the index is set, so the selection change happens on the opened
             // state.
@@ -1113,13 +1113,13 @@ internal sealed class ChoiceBox : GuiComponent
                 // In the vertical mode the choices share the width equally, so the pointer x
                 // scaled by Length/Width gives the column; for example x=150, 3 choices, Width=300
                 // gives index 1.
-                SelectedIndex = a.adib.miv * choicesCollection.Length / Width;
+                SelectedIndex = a.First.X * choicesCollection.Length / Width;
             }
             else
             {
                 // In the other mode each choice is one row of choiceRowHeight, so pointer y
                 // divided by that height gives the row index; the setter clamps overshoot.
-                SelectedIndex = a.adib.miw / choiceRowHeight;
+                SelectedIndex = a.First.Y / choiceRowHeight;
             }
             return true;
         }
@@ -1146,12 +1146,12 @@ internal sealed class ChoiceBox : GuiComponent
                 for (int i = 0; i < choicesCollection.Length; i++)
                 {
                     int right = (i + 1) * x;
-                    int top = 1 + TextMeasure.abux(primaryBuffer);
+                    int top = 1 + TextMeasure.MeasureBaseline(primaryBuffer);
                     string label = choicesCollection.GetAt(i).ResolveText(this);
-                    Palette.DrawText(a, primaryBuffer, label, RenderContext.abuc(TextFlags.Center, right - TextMeasure.aqlt((ICharClassifier)primaryBuffer, label, 0, -1), i * x), top, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
+                    Palette.DrawText(a, primaryBuffer, label, RenderContext.Align(TextFlags.Center, right - TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, label, 0, -1), i * x), top, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
                     if (i < choicesCollection.Length - 1)
                     {
-                        a.abud(right, 0, Height, y);
+                        a.DrawVerticalSpan(right, 0, Height, y);
                     }
                 }
                 return;
@@ -1159,15 +1159,15 @@ internal sealed class ChoiceBox : GuiComponent
         }
         else
         {
-            int top = 2 + dop.abad(choiceRowHeight, choiceRowHeight) - primaryBuffer.aosp;
+            int top = 2 + ChoiceRowMetrics.MaxRowHeight(choiceRowHeight, choiceRowHeight) - primaryBuffer.Descent;
             for (int i = 0; i < choicesCollection.Length; i++)
             {
-                Palette.DrawText(a, primaryBuffer, choicesCollection.GetAt(i).ResolveText(this), RenderContext.abuc(align, Width - 6, checkPainter.Width + 5), top + i * choiceRowHeight, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
+                Palette.DrawText(a, primaryBuffer, choicesCollection.GetAt(i).ResolveText(this), RenderContext.Align(align, Width - 6, checkPainter.Width + 5), top + i * choiceRowHeight, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
             }
             checkPainter.DrawBox(a, 2, 2, false);
             if (b >= 0)
             {
-                checkPainter.DrawIcon(a, (IComparableKey)IconId.aavc, 2, 2 + b * choiceRowHeight);
+                checkPainter.DrawIcon(a, (IComparableKey)IconId.Check, 2, 2 + b * choiceRowHeight);
             }
         }
     }
@@ -1293,7 +1293,7 @@ internal sealed class ChoiceItem : ITaggedText
         }
         if (resolvedText == null && presenter != null)
         {
-            resolvedText = presenter.__nf9ba08839afef3e08267ea9a(text);
+            resolvedText = presenter.Resolve(text);
         }
         return resolvedText;
     }
@@ -1316,11 +1316,11 @@ internal sealed class CheckBox : ToggleView, ITaggedText
     {
         if (layout.Title != null)
         {
-            return 2 + layout.TextPosition.miw + primaryBuffer.aosp;
+            return 2 + layout.TextPosition.Y + primaryBuffer.Descent;
         }
         if (layout.Text != null)
         {
-            return 2 + layout.IconPosition.miw + secondaryBuffer.aosp;
+            return 2 + layout.IconPosition.Y + secondaryBuffer.Descent;
         }
         return base.ComputeZOrder();
     }
@@ -1328,8 +1328,8 @@ internal sealed class CheckBox : ToggleView, ITaggedText
     protected override Size2 ComputePosition()
     {
         layout.Title = displayCaption;
-        layout.Text = ((GuiComponent)this).InputFilter.aphp ? null : ((GuiComponent)this).InputFilter.ToString();
-        return base.ComputePosition().mja(layout.LabelBounds.miz(4, 4));
+        layout.Text = ((GuiComponent)this).InputFilter.IsEmpty ? null : ((GuiComponent)this).InputFilter.ToString();
+        return base.ComputePosition().Max(layout.LabelBounds.AddYX(4, 4));
     }
 
     protected override bool TryHandleInput(ShaderOperand a)
@@ -1355,7 +1355,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         {
             return true;
         }
-        if ((a.IsSlotAlt(SearchDirection.Primary) || a.adif == ProcessingStage.PointerLeave) && Activate(1))
+        if ((a.IsSlotAlt(SearchDirection.Primary) || a.Stage == ProcessingStage.PointerLeave) && Activate(1))
         {
             return true;
         }
@@ -1383,39 +1383,39 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         int x = 2;
         // When checked, the face is drawn at 0,0 instead of 2,2 and the content shifts right by
         // one, so the button looks pressed.
-        a.abuc(0, 0, Width, Height, 4, 0L, renderState.SurfaceRaised, BorderFlags.All);
+        a.Draw(0, 0, Width, Height, 4, 0L, renderState.SurfaceRaised, BorderFlags.All);
         if (IsChecked)
         {
-            a.abuc(0, 0, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
-            a.abuc(0, 0, Width, Height, 4, 0L, PackedColor.Multiply(renderState.ForegroundSubtle, 4629981891913580543L), BorderFlags.All);
+            a.Draw(0, 0, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
+            a.Draw(0, 0, Width, Height, 4, 0L, PackedColor.Multiply(renderState.ForegroundSubtle, 4629981891913580543L), BorderFlags.All);
             b++;
         }
         else
         {
-            a.abuc(2, 2, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
+            a.Draw(2, 2, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
         }
-        a.abuc(0, 0, Width, Height, 4, IsAnimating ? renderState.ForegroundSubtle : renderState.Overlay, 0L, BorderFlags.All);
+        a.Draw(0, 0, Width, Height, 4, IsAnimating ? renderState.ForegroundSubtle : renderState.Overlay, 0L, BorderFlags.All);
         if (layout.Icon != null)
         {
             Size2 ab = layout.ArrowPosition;
             int offset = shadow.Offset;
-            Drawable by = (Drawable)a.aord.__n5e72055f480b72df27fff8a3(layout.Icon, null);
+            Drawable by = (Drawable)a.Resources.__n5e72055f480b72df27fff8a3(layout.Icon, null);
             // A negative shadow offset means no shadow is drawn.
             if (offset >= 0)
             {
-                a.abuc(by, b + ab.miv + offset, x + ab.miw + offset, TextFlags.Left | TextFlags.Top, shadow.BlurColor);
+                a.Draw(by, b + ab.X + offset, x + ab.Y + offset, TextFlags.Left | TextFlags.Top, shadow.BlurColor);
             }
-            a.abuc(by, b + ab.miv, x + ab.miw, TextFlags.Left | TextFlags.Top, -1L);
+            a.Draw(by, b + ab.X, x + ab.Y, TextFlags.Left | TextFlags.Top, -1L);
         }
         if (layout.Title != null)
         {
             Size2 titleAt = layout.TextPosition;
-            DrawTextPrimary(layout.Title, b + titleAt.miv, x + titleAt.miw, TextFlags.Left | TextFlags.Top);
+            DrawTextPrimary(layout.Title, b + titleAt.X, x + titleAt.Y, TextFlags.Left | TextFlags.Top);
         }
         if (layout.Text != null)
         {
             Size2 textAt = layout.IconPosition;
-            DrawTextSecondary(layout.Text, b + textAt.miv, x + textAt.miw, TextFlags.Left | TextFlags.Top);
+            DrawTextSecondary(layout.Text, b + textAt.X, x + textAt.Y, TextFlags.Left | TextFlags.Top);
         }
     }
 
@@ -1427,7 +1427,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         layout.Icon = StyleProperties.Icon.Get(this);
         // Enforces a minimum padding of 4 whatever the style says.
         layout.Padding = MathUtil.lxh(4, layout.Padding);
-        baseSize = global::Margin.aazu;
+        baseSize = global::Margin.Zero;
         // The caption is resolved after the styles are rebuilt.
         UpdateCaption();
     }
@@ -1473,7 +1473,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
 
     private void UpdateCaption()
     {
-        displayCaption = __nf9ba08839afef3e08267ea9a(caption);
+        displayCaption = Localize(caption);
     }
 
     #endregion

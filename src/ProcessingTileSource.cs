@@ -23,7 +23,7 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
             }
 
             this.processor = value;
-            this.Items2.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.All));
+            this.Items2.NotifyTyped(new TileVisit(this, PatchKey.All));
         }
     }
 
@@ -41,7 +41,7 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
             }
 
             this.userState = value;
-            this.Items2.__n98921a8576b8afb34c563b47(new TileVisit(this, PatchKey.All));
+            this.Items2.NotifyTyped(new TileVisit(this, PatchKey.All));
         }
     }
 

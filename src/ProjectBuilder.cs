@@ -8,7 +8,7 @@ using System.Linq;
 /// </summary>
 internal sealed class ProjectBuilder
 {
-    public static readonly LogChannel Log = LogFactory.apub("CodeX.Framework.Tools.TranslatorProject");
+    public static readonly LogChannel Log = LogFactory.GetChannel("CodeX.Framework.Tools.TranslatorProject");
 
     private readonly Workspace mProject;
     private readonly NamingWordLists mWordLists;

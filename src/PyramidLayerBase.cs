@@ -306,7 +306,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
     public sealed override void Attach(Raster raster)
     {
         Raster bound = Raster.TransformFor(raster, this.Layout);
-        if (EqualityHelper<INamedItem>.pgg(bound, this.geoReference))
+        if (EqualityHelper<INamedItem>.AreEqual(bound, this.geoReference))
         {
             return;
         }
@@ -318,7 +318,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
 
     public void Register(INameLookup lookup)
     {
-        if (EqualityHelper<INameLookup>.pgg(this.metadata, lookup))
+        if (EqualityHelper<INameLookup>.AreEqual(this.metadata, lookup))
         {
             return;
         }

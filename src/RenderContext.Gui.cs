@@ -62,9 +62,6 @@ internal partial class RenderContext
     /// <summary>The frames finished since the context was made.</summary>
     public int FrameCount => frameCount;
 
-    /// <summary>The resources a GUI element looks its fonts and images up in.</summary>
-    public IResourceSet aord => Resources;
-
     /// <summary>Puts back the translation, clip, line width and channel order.</summary>
     public void Reset()
     {
@@ -91,7 +88,7 @@ internal partial class RenderContext
     }
 
     /// <summary>Ends the frame the draws so far belong to.</summary>
-    public void abud()
+    public void FinishFrame()
     {
         inFrame = true;
         EndFrame();
@@ -134,11 +131,6 @@ internal partial class RenderContext
     public static int Align(TextFlags flags, int far, int near, int offset)
     {
         return AlignAxis((int)(flags & TextFlags.VerticalMask), (int)TextFlags.Top, (int)TextFlags.Bottom, far, near) + offset;
-    }
-
-    public static int abuc(TextFlags flags, int far, int near)
-    {
-        return Align(flags, far, near);
     }
 
     /// <summary>Fills the whole canvas with the colour.</summary>
@@ -220,11 +212,6 @@ internal partial class RenderContext
         }
     }
 
-    public void abuc(int x, int y, int width, int height, int radius, long stroke, long fill, BorderFlags corners)
-    {
-        Draw(x, y, width, height, radius, stroke, fill, corners);
-    }
-
     public void DrawFrame(int x, int y, int width, int height, int radius, long stroke, long fill, BorderFlags corners)
     {
         Draw(x, y, width, height, radius, stroke, fill, corners);
@@ -263,7 +250,7 @@ internal partial class RenderContext
     }
 
     /// <summary>A vertical line at x from y0 to y1.</summary>
-    public void abud(int x, int y0, int y1, long color)
+    public void DrawVerticalSpan(int x, int y0, int y1, long color)
     {
         DrawVerticalLine(x, y0, y1 - y0, color);
     }
@@ -304,11 +291,6 @@ internal partial class RenderContext
     }
 
     public void Draw(FontHandle font, string text, int x, int y, long color, TextFlags flags, long background)
-    {
-        DrawText(font, text, x, y, color, flags, background);
-    }
-
-    public void abuc(FontHandle font, string text, int x, int y, long color, TextFlags flags, long background)
     {
         DrawText(font, text, x, y, color, flags, background);
     }
@@ -357,13 +339,8 @@ internal partial class RenderContext
         }
     }
 
-    public void abuc(Drawable image, int x, int y, TextFlags flags, long tint)
-    {
-        Draw(image, x, y, flags, tint);
-    }
-
     /// <summary>The image's shape in one colour (a highlight pass under the image).</summary>
-    public void abud(Drawable image, int x, int y, TextFlags flags, long color)
+    public void DrawSilhouette(Drawable image, int x, int y, TextFlags flags, long color)
     {
         if (image == null || image.Pixels == null)
         {

@@ -3,13 +3,10 @@ internal partial class RenderContext
 {
     private ResourceLoader loader;
 
-    /// <summary>The device this context draws with.</summary>
-    public IElementNode aorf => device;
-
     public IElementNode Graphics => device;
 
     /// <summary>The loader that creates streamed resources in the background; made on first use.</summary>
-    public ResourceLoader aorj => loader ??= new ResourceLoader(this);
+    public ResourceLoader Loader => loader ??= new ResourceLoader(this);
 
     /// <summary>The device's texture factory, which the plain fill texture is made with.</summary>
     public IGridFactory Surface => device.Factory;

@@ -93,14 +93,14 @@ internal partial class RenderContext
     }
 
     /// <summary>Takes the context for the calling thread; a thread may take it again.</summary>
-    public bool __n61a23fd1089f683c00b6f4b9()
+    public bool Lock()
     {
         System.Threading.Monitor.Enter(clips);
         return true;
     }
 
-    /// <summary>Releases one take of <see cref="__n61a23fd1089f683c00b6f4b9"/>.</summary>
-    public void __n78b255132c3d0cd65db1d638()
+    /// <summary>Releases one take of <see cref="Lock"/>.</summary>
+    public void Unlock()
     {
         System.Threading.Monitor.Exit(clips);
     }

@@ -10,7 +10,7 @@ internal abstract class ResourceBase2 : NativeLibraryBase
     /// <summary>
     /// Log channel of the API libraries.
     /// </summary>
-    public static readonly LogChannel Api = LogFactory.apub("Tinman.Engine.API");
+    public static readonly LogChannel Api = LogFactory.GetChannel("Tinman.Engine.API");
 
     private readonly string name;
 

@@ -28,8 +28,8 @@ internal partial struct ResourceBindings : IEquatable<ResourceBindings>
 	[HotPath]
 	public ResourceBindings With( IContainerNode node )
 	{
-		// Nodes that are null or fail anrv are ignored, and the unchanged value is returned.
-		if( node == null || !node.anrv )
+		// Nodes that are null or fail HasColor are ignored, and the unchanged value is returned.
+		if( node == null || !node.HasColor )
 			return this;
 
 		// Slots fill in order, so a null slot means every slot after it is empty too. Count and
@@ -79,9 +79,9 @@ internal partial struct ResourceBindings : IEquatable<ResourceBindings>
 	[HotPath]
 	public ResourceBindings WithOwner( IContainerNode node )
 	{
-		// The owner is replaced, and is cleared to null when the node fails anrw. The slots stay
+		// The owner is replaced, and is cleared to null when the node fails HasDepth. The slots stay
 		// the same.
-		return new ResourceBindings( node != null && node.anrw ? node : null, slot1, slot2, slot3, slot4, slot5, slot6, slot7, slot8 );
+		return new ResourceBindings( node != null && node.HasDepth ? node : null, slot1, slot2, slot3, slot4, slot5, slot6, slot7, slot8 );
 	}
 
 
@@ -153,14 +153,14 @@ internal partial struct ResourceBindings : IEquatable<ResourceBindings>
 	{
 		get
 		{
-			// The first slot's layout wins over the owner's. Size2.miu is returned when both are
+			// The first slot's layout wins over the owner's. Size2.Zero is returned when both are
 			// absent.
 			if( slot1 != null )
-				return slot1.ansa;
+				return slot1.Size;
 			if( owner != null )
-				return owner.ansa;
+				return owner.Size;
 
-			return Size2.miu;
+			return Size2.Zero;
 		}
 	}
 

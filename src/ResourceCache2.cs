@@ -37,9 +37,9 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 	public ResourceCache2( RenderContext context ) : base( false )
 	{
 		this.context = context;
-		// The budget is derived from 128 MiB (134217728) and half of alma. A budget of 0 turns
+		// The budget is derived from 128 MiB (134217728) and half of Total. A budget of 0 turns
 		// trimming off.
-		budgetBytes = MathUtil.lxg( 134217728L, context.aorf.anrb.alma / 2L );
+		budgetBytes = MathUtil.lxg( 134217728L, context.Graphics.Factory.Total / 2L );
 
 		// The arrays and the LRU share this capacity, so a slot index is valid in all of them.
 		int capacity = 16384;
@@ -48,7 +48,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 		sizes = new long[capacity];
 		errors = new ErrorInfo[capacity];
 
-		cache = new LruCache<IComparableKey>( loaded.Length, new EntryPolicy( loaded, resources ), null, new Equality<IComparableKey>( EqualityHelper<IComparableKey>.pgg ), null );
+		cache = new LruCache<IComparableKey>( loaded.Length, new EntryPolicy( loaded, resources ), null, new Equality<IComparableKey>( EqualityHelper<IComparableKey>.AreEqual ), null );
 	} // ResourceCache2()
 
 
@@ -78,7 +78,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 		else
 		{
 			loaded[index] = true;
-			sizes[index] = resource.ajee;
+			sizes[index] = resource.ByteSize;
 		}
 		usedBytes += sizes[index];
 
@@ -207,7 +207,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 			IStyleRef style;
 			// Streamed keys get the fallback as a placeholder and are loaded in the background.
 			// The equality check stops a key from falling back to itself.
-			if( fallback != null && !fallback.Equals( key ) && ( style = key as IStyleRef ) != null && style.anrn )
+			if( fallback != null && !fallback.Equals( key ) && ( style = key as IStyleRef ) != null && style.IsStreamed )
 			{
 				resources[index] = GetOrCreate( fallback );
 				// The placeholder is marked not loaded, so clearing this slot never disposes a
@@ -215,7 +215,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 				loaded[index] = false;
 				sizes[index] = 0;
 
-				context.aorj.Enqueue( null, key, this );
+				context.Loader.Enqueue( null, key, this );
 			}
 			else
 			{
@@ -240,7 +240,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 				else
 				{
 					loaded[index] = true;
-					sizes[index] = created.ajee;
+					sizes[index] = created.ByteSize;
 				}
 				usedBytes += sizes[index];
 				Trim();
@@ -384,7 +384,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 	} // ClearSlot()
 
 
-	public static readonly LogChannel Log = LogFactory.apub( "Tinman.Engine.Rendering.ResourceCache" );
+	public static readonly LogChannel Log = LogFactory.GetChannel( "Tinman.Engine.Rendering.ResourceCache" );
 
 	private LruCache<IComparableKey> cache;
 

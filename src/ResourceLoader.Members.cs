@@ -1,5 +1,4 @@
 /// <summary>The busy flag under the name the widgets poll: while loads run, they keep repainting.</summary>
 internal sealed partial class ResourceLoader
 {
-    public bool anth => IsBusy;
 }

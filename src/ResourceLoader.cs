@@ -65,7 +65,7 @@ internal sealed partial class ResourceLoader : DisposableBase
 				registry.Store( name, key, resource, null );
 		}
 
-		preloadQueue.__necb7ef2d00d0848b170e06e6( request, null, null, null );
+		preloadQueue.Start( request, null, null, null );
 		pending++;
 	} // Enqueue()
 
@@ -123,11 +123,11 @@ internal sealed partial class ResourceLoader : DisposableBase
 
 		// Preparation and creation run as separate jobs, and the request moves on to the create
 		// queue.
-		createQueue.__necb7ef2d00d0848b170e06e6( request, null, null, null );
+		createQueue.Start( request, null, null, null );
 	} // OnPreload()
 
 
-	public static readonly LogChannel Log = LogFactory.apub( "Tinman.Engine.Rendering.ResourceLoader" );
+	public static readonly LogChannel Log = LogFactory.GetChannel( "Tinman.Engine.Rendering.ResourceLoader" );
 
 	private RenderContext context;
 

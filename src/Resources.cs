@@ -8,22 +8,22 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 	{
 		get
 		{
-			return agbz > 0;
+			return pendingTasks > 0;
 		}
 	}
 
-	public hga Context => agca;
+	public IGlContext Context => context;
 
 	public override sealed bool ProcessPending()
 	{
 		// Pending work runs only if the context could be made current, and the context is released
 		// afterwards.
-		if (!agca.__n61a23fd1089f683c00b6f4b9("GLContext.Wait"))
+		if (!context.MakeCurrent("GLContext.Wait"))
 		{
 			return false;
 		}
 		bool result = base.ProcessPending();
-		agca.__n78b255132c3d0cd65db1d638();
+		context.ReleaseCurrent();
 		return result;
 	}
 
@@ -31,41 +31,41 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 	{
 		// Driver objects are deleted only when the context is current; otherwise the tables are
 		// just dropped.
-		bool isCurrent = agca.__n61a23fd1089f683c00b6f4b9("GLContext.DisposeResources");
+		bool isCurrent = context.MakeCurrent("GLContext.DisposeResources");
 		base.ReleaseResources();
-		if (agcd != null)
+		if (vertexArrays != null)
 		{
 			if (isCurrent)
 			{
-				int[] akty = agcd.ValueArray;
+				int[] akty = vertexArrays.ValueArray;
 				foreach (int programID in akty)
 				{
-					__n9f9767fb401b8433df569634(programID);
+					DeleteVertexArray(programID);
 				}
 			}
-			agcd = null;
+			vertexArrays = null;
 		}
-		if (agcb != null)
+		if (frameBuffers != null)
 		{
 			if (isCurrent)
 			{
-				int[] akty2 = agcb.ValueArray;
+				int[] akty2 = frameBuffers.ValueArray;
 				foreach (int frameBufferID in akty2)
 				{
-					__n08a43f7644fe880484e4ec96(frameBufferID);
+					DeleteFrameBuffer(frameBufferID);
 				}
 			}
-			agcb = null;
+			frameBuffers = null;
 		}
 		if (isCurrent)
 		{
-			agca.__n78b255132c3d0cd65db1d638();
+			context.ReleaseCurrent();
 		}
 		// The context is disposed last, after every program and framebuffer that depends on it.
-		if (agca != null)
+		if (context != null)
 		{
-			agca.Dispose();
-			agca = null;
+			context.Dispose();
+			context = null;
 		}
 	}
 
@@ -75,7 +75,7 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 		{
 			// Probes the format by creating a 16x16 surface and disposing it; a GraphicsException
 			// means the format is unsupported.
-			__ncf56087467f1cbabb0362c46(16, 16, format, 0L, 1f, 0).Dispose();
+			CreateRenderTarget(16, 16, format, 0L, 1f, 0).Dispose();
 			return true;
 		}
 		catch (GraphicsException)
@@ -86,24 +86,24 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 
 	internal void CleanFrameBuffers(IContainerNode renderTarget)
 	{
-		bool isCurrent = agca.__n61a23fd1089f683c00b6f4b9("GLContext.FrameBufferCleanup");
+		bool isCurrent = context.MakeCurrent("GLContext.FrameBufferCleanup");
 		// Iterates over a copy of the keys because matching entries are removed from the table
 		// during the loop.
-		ResourceBindings[] aktx = agcb.FirstKeys.__n42825cb2f8ce69d3fd913986();
+		ResourceBindings[] aktx = frameBuffers.FirstKeys.__n42825cb2f8ce69d3fd913986();
 		for (int i = 0; i < aktx.Length; i++)
 		{
 			if (aktx[i].Contains(renderTarget))
 			{
-				int programID = agcb.Remove(aktx[i], 0);
+				int programID = frameBuffers.Remove(aktx[i], 0);
 				if (isCurrent)
 				{
-					__n08a43f7644fe880484e4ec96(programID);
+					DeleteFrameBuffer(programID);
 				}
 			}
 		}
 		if (isCurrent)
 		{
-			agca.__n78b255132c3d0cd65db1d638();
+			context.ReleaseCurrent();
 		}
 	}
 
@@ -113,85 +113,84 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 	/// </summary>
 	void SetPipelineState(PipelineStateKey key)
 	{
-		if (agcc.Equals(key))
+		if (currentLayoutKey.Equals(key))
 		{
 			return;
 		}
-		agcc = key;
+		currentLayoutKey = key;
 		// Keys with this flag bind layout 0 and never enter the cache.
-		if (key.apip)
+		if (key.IsEmpty)
 		{
-			__nf38be9a24a6402b294a1fa43(0);
+			BindVertexArray(0);
 			return;
 		}
 		int layout;
-		if ((layout = agcd.GetValueOrDefault(key, 0)) == 0)
+		if ((layout = vertexArrays.GetValueOrDefault(key, 0)) == 0)
 		{
-			layout = __nc70693975a2b5b41a518002c(key.agcf, key.agch, key.agcg);
-			agcd.Put(key, layout);
+			layout = CreateVertexArray(key.Group, key.Format, key.View);
+			vertexArrays.Put(key, layout);
 		}
-		__nf38be9a24a6402b294a1fa43(layout);
+		BindVertexArray(layout);
 	}
 
 	internal void SetTargetView(Grid2<int> view)
 	{
-		SetPipelineState(new PipelineStateKey(agcc.agcf, view, agcc.agch));
+		SetPipelineState(new PipelineStateKey(currentLayoutKey.Group, view, currentLayoutKey.Format));
 	}
 
 	internal void SetTargetFormat(int format)
 	{
-		SetPipelineState(new PipelineStateKey(agcc.agcf, agcc.agcg, format));
+		SetPipelineState(new PipelineStateKey(currentLayoutKey.Group, currentLayoutKey.View, format));
 	}
 
 	internal void CleanInputLayouts(IRenderGroup group, Grid2<int> view)
 	{
-		bool flag = agca.__n61a23fd1089f683c00b6f4b9("GLContext.InputLayoutCleanup");
+		bool flag = context.MakeCurrent("GLContext.InputLayoutCleanup");
 		// Removes every cached layout that refers to the given group or view by reference; a null
 		// argument matches nothing.
-		PipelineStateKey[] akty = agcd.FirstKeys.__n42825cb2f8ce69d3fd913986();
+		PipelineStateKey[] akty = vertexArrays.FirstKeys.__n42825cb2f8ce69d3fd913986();
 		for (int i = 0; i < akty.Length; i++)
 		{
 			var key = akty[i];
-			if ((group != null && (object)group == (object)key.agcf) || (view != null && (object)view == (object)key.agcg))
+			if ((group != null && (object)group == (object)key.Group) || (view != null && (object)view == (object)key.View))
 			{
-				int programID = agcd.Remove(key, 0);
+				int programID = vertexArrays.Remove(key, 0);
 				if (flag)
 				{
-					__n9f9767fb401b8433df569634(programID);
+					DeleteVertexArray(programID);
 				}
 			}
 		}
 		if (flag)
 		{
-			agca.__n78b255132c3d0cd65db1d638();
+			context.ReleaseCurrent();
 		}
 	}
 }
 
 internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : GraphicsObject2
 {
-	public int ParameterCount => agcz.anty;
+	public int ParameterCount => samplers.anty;
 
 	public override sealed void SetReferenceParameter(int parameter, int index, IGridBuffer value)
 	{
 		int pass;
 		// A pass value of 0 or less means there is no active program, so the binding is ignored.
-		if ((pass = agcv.yxa(activeShaderSet)) <= 0)
+		if ((pass = passPrograms.yxa(activeShaderSet)) <= 0)
 		{
 			return;
 		}
 		int slot;
-		if ((slot = agdd.yxi(parameter, pass)) >= 0)
+		if ((slot = parameterStorageBindings.yxi(parameter, pass)) >= 0)
 		{
-			EffectBase2<T0> effect = this;
 			IReadable readable = value as IReadable;
-			effect.__n5f4627d701b53d267427ee37(readable == null ? 0 : IntPtrExtensions.ToInt32(readable.ajef), slot);
+			BindStorageBuffer(readable == null ? 0 : IntPtrExtensions.ToInt32(readable.Handle), slot);
 		}
 	}
 
 	public override sealed void SetFloatParameter(int parameter, int index, float value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 4)) != null)
@@ -203,7 +202,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetIntParameter(int parameter, int index, int value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 4)) != null)
@@ -215,14 +214,14 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix3x2Parameter(int parameter, int index, Matrix4 value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
 		// This flag picks row-major order; otherwise the values are written transposed, one column
 		// per slice.
-		if (agdk.yxa(parameter))
+		if (rowMajor.yxa(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 8)) != null)
 			{
@@ -252,12 +251,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix3x3Parameter(int parameter, int index, AffineMatrix value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
-		if (agdk.yxa(parameter))
+		if (rowMajor.yxa(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
@@ -303,36 +302,36 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix3x4Parameter(int parameter, int index, BlendMode value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
-		if (agdk.yxa(parameter))
+		if (rowMajor.yxa(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
-				val.PutFloat(value.mgi);
-				val.PutFloat(value.mgj);
-				val.PutFloat(value.mgk);
+				val.PutFloat(value.M11);
+				val.PutFloat(value.M12);
+				val.PutFloat(value.M13);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 12)) != null)
 			{
-				val.PutFloat(value.mgm);
-				val.PutFloat(value.mgn);
-				val.PutFloat(value.mgo);
+				val.PutFloat(value.M21);
+				val.PutFloat(value.M22);
+				val.PutFloat(value.M23);
 			}
 			if ((val = GetParameterSlice(parameter, index, 2, 12)) != null)
 			{
-				val.PutFloat(value.mgq);
-				val.PutFloat(value.mgr);
-				val.PutFloat(value.mgs);
+				val.PutFloat(value.M31);
+				val.PutFloat(value.M32);
+				val.PutFloat(value.M33);
 			}
 			if ((val = GetParameterSlice(parameter, index, 3, 12)) != null)
 			{
-				val.PutFloat(value.mgu);
-				val.PutFloat(value.mgv);
-				val.PutFloat(value.mgw);
+				val.PutFloat(value.M41);
+				val.PutFloat(value.M42);
+				val.PutFloat(value.M43);
 			}
 		}
 		else
@@ -341,95 +340,95 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			// rows.
 			if ((val = GetParameterSlice(parameter, index, 0, 16)) != null)
 			{
-				val.PutFloat(value.mgi);
-				val.PutFloat(value.mgm);
-				val.PutFloat(value.mgq);
-				val.PutFloat(value.mgu);
+				val.PutFloat(value.M11);
+				val.PutFloat(value.M21);
+				val.PutFloat(value.M31);
+				val.PutFloat(value.M41);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 16)) != null)
 			{
-				val.PutFloat(value.mgj);
-				val.PutFloat(value.mgn);
-				val.PutFloat(value.mgr);
-				val.PutFloat(value.mgv);
+				val.PutFloat(value.M12);
+				val.PutFloat(value.M22);
+				val.PutFloat(value.M32);
+				val.PutFloat(value.M42);
 			}
 			if ((val = GetParameterSlice(parameter, index, 2, 16)) != null)
 			{
-				val.PutFloat(value.mgk);
-				val.PutFloat(value.mgo);
-				val.PutFloat(value.mgs);
-				val.PutFloat(value.mgw);
+				val.PutFloat(value.M13);
+				val.PutFloat(value.M23);
+				val.PutFloat(value.M33);
+				val.PutFloat(value.M43);
 			}
 		}
 	}
 
 	public override sealed void SetMatrix4x4Parameter(int parameter, int index, BlendMode value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
-		if (agdk.yxa(parameter))
+		if (rowMajor.yxa(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 16)) != null)
 			{
-				val.PutFloat(value.mgi);
-				val.PutFloat(value.mgj);
-				val.PutFloat(value.mgk);
-				val.PutFloat(value.mgl);
+				val.PutFloat(value.M11);
+				val.PutFloat(value.M12);
+				val.PutFloat(value.M13);
+				val.PutFloat(value.M14);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 16)) != null)
 			{
-				val.PutFloat(value.mgm);
-				val.PutFloat(value.mgn);
-				val.PutFloat(value.mgo);
-				val.PutFloat(value.mgp);
+				val.PutFloat(value.M21);
+				val.PutFloat(value.M22);
+				val.PutFloat(value.M23);
+				val.PutFloat(value.M24);
 			}
 			if ((val = GetParameterSlice(parameter, index, 2, 16)) != null)
 			{
-				val.PutFloat(value.mgq);
-				val.PutFloat(value.mgr);
-				val.PutFloat(value.mgs);
-				val.PutFloat(value.mgt);
+				val.PutFloat(value.M31);
+				val.PutFloat(value.M32);
+				val.PutFloat(value.M33);
+				val.PutFloat(value.M34);
 			}
 			if ((val = GetParameterSlice(parameter, index, 3, 16)) != null)
 			{
-				val.PutFloat(value.mgu);
-				val.PutFloat(value.mgv);
-				val.PutFloat(value.mgw);
-				val.PutFloat(value.mgx);
+				val.PutFloat(value.M41);
+				val.PutFloat(value.M42);
+				val.PutFloat(value.M43);
+				val.PutFloat(value.M44);
 			}
 		}
 		else
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 16)) != null)
 			{
-				val.PutFloat(value.mgi);
-				val.PutFloat(value.mgm);
-				val.PutFloat(value.mgq);
-				val.PutFloat(value.mgu);
+				val.PutFloat(value.M11);
+				val.PutFloat(value.M21);
+				val.PutFloat(value.M31);
+				val.PutFloat(value.M41);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 16)) != null)
 			{
-				val.PutFloat(value.mgj);
-				val.PutFloat(value.mgn);
-				val.PutFloat(value.mgr);
-				val.PutFloat(value.mgv);
+				val.PutFloat(value.M12);
+				val.PutFloat(value.M22);
+				val.PutFloat(value.M32);
+				val.PutFloat(value.M42);
 			}
 			if ((val = GetParameterSlice(parameter, index, 2, 16)) != null)
 			{
-				val.PutFloat(value.mgk);
-				val.PutFloat(value.mgo);
-				val.PutFloat(value.mgs);
-				val.PutFloat(value.mgw);
+				val.PutFloat(value.M13);
+				val.PutFloat(value.M23);
+				val.PutFloat(value.M33);
+				val.PutFloat(value.M43);
 			}
 			if ((val = GetParameterSlice(parameter, index, 3, 16)) != null)
 			{
-				val.PutFloat(value.mgl);
-				val.PutFloat(value.mgp);
-				val.PutFloat(value.mgt);
-				val.PutFloat(value.mgx);
+				val.PutFloat(value.M14);
+				val.PutFloat(value.M24);
+				val.PutFloat(value.M34);
+				val.PutFloat(value.M44);
 			}
 		}
 	}
@@ -443,7 +442,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 		else
 		{
-			BindResource(parameter, index, IntPtrExtensions.ToInt32(readable.ajef), readable.Length);
+			BindResource(parameter, index, IntPtrExtensions.ToInt32(readable.Handle), readable.Length);
 		}
 	}
 
@@ -456,7 +455,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 		else
 		{
-			BindResource(parameter, index, IntPtrExtensions.ToInt32(readable.ajef), readable.Length);
+			BindResource(parameter, index, IntPtrExtensions.ToInt32(readable.Handle), readable.Length);
 		}
 	}
 
@@ -468,23 +467,23 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	public override sealed bool IsResourceUsed(int parameter, int passIndex)
 	{
 		int pass;
-		if ((pass = agcv.yxa(passIndex)) == 0)
+		if ((pass = passPrograms.yxa(passIndex)) == 0)
 		{
 			return false;
 		}
 		int slot;
-		if ((slot = agdm.yxi(parameter, 0)) != -1)
+		if ((slot = uniformSlots.yxi(parameter, 0)) != -1)
 		{
-			slot = agdf.yxa(slot).X;
+			slot = uniformLocations.yxa(slot).X;
 			// Uniform parameters are checked against the block of the given pass; -1 means that
 			// pass does not use it.
-			return !(agcn.yxi(pass, slot) == -1);
+			return !(blockIndices.yxi(pass, slot) == -1);
 		}
-		if (agdm.yxi(parameter, pass) != -1)
+		if (uniformSlots.yxi(parameter, pass) != -1)
 		{
 			return true;
 		}
-		if (agdd.yxi(parameter, pass) != -1)
+		if (parameterStorageBindings.yxi(parameter, pass) != -1)
 		{
 			return true;
 		}
@@ -493,20 +492,20 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetVector2Parameter(int parameter, int index, Vector2f value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 8)) != null)
 			{
-				val.PutFloat(value.mif);
-				val.PutFloat(value.mig);
+				val.PutFloat(value.X);
+				val.PutFloat(value.Y);
 			}
 		}
 	}
 
 	public override sealed void SetVector3Parameter(int parameter, int index, Vector32 value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
@@ -520,7 +519,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetVector4Parameter(int parameter, int index, FloatVector4 value)
 	{
-		if ((parameter = agdm.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 16)) != null)
@@ -539,36 +538,36 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		// and a positive phase turns off whatever is still enabled.
 		if (phase < 0)
 		{
-			__n0aa503ece1697e7ab3e226fa();
-			agcx = 0;
-			agcy = 0;
+			ResetRenderStates();
+			enabledStates = 0;
+			reapplyStates = 0;
 		}
 		else if (phase == 0)
 		{
 			FieldFlags current = source.GetView(activeShaderSet);
 			// Re-enables flags that are new in the view, plus flags already tracked that were
 			// marked for reapply.
-			FieldFlags enabled = current & ~agcx;
-			enabled |= agcx & agcy;
-			FieldFlags disabled = ~current & agcx;
-			agcx = current;
-			agcy = 0;
+			FieldFlags enabled = current & ~enabledStates;
+			enabled |= enabledStates & reapplyStates;
+			FieldFlags disabled = ~current & enabledStates;
+			enabledStates = current;
+			reapplyStates = 0;
 			if (disabled != 0)
 			{
-				__n7306647141a14763c6ef0ad3(disabled, false);
+				SetRenderStates(disabled, false);
 			}
 			if (enabled != 0)
 			{
-				__n7306647141a14763c6ef0ad3(enabled, true);
+				SetRenderStates(enabled, true);
 			}
 		}
-		else if (agcx != 0)
+		else if (enabledStates != 0)
 		{
-			if (agcx != 0)
+			if (enabledStates != 0)
 			{
-				__n7306647141a14763c6ef0ad3(agcx, false);
+				SetRenderStates(enabledStates, false);
 			}
-			agcx = 0;
+			enabledStates = 0;
 		}
 	}
 
@@ -585,17 +584,17 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	{
 		bool flag = false;
 		CompilePasses();
-		for (int i = 0; i < agcv.anty; i++)
+		for (int i = 0; i < passPrograms.anty; i++)
 		{
-			int pass = agcv.yxa(i);
+			int pass = passPrograms.yxa(i);
 			int resource;
-			if ((resource = ((IPairCollection<string, int>)agdj).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
+			if ((resource = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
 			{
 				flag = true;
-				int[] array = agcp.yxi(pass, resource);
+				int[] array = textureUnits.yxi(pass, resource);
 				foreach (int unit in array)
 				{
-					agck.yxi(pass, unit, agcz.yxa(sampler));
+					passSamplers.yxi(pass, unit, samplers.yxa(sampler));
 				}
 			}
 		}
@@ -608,8 +607,8 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	public int AddBuffer([Borrowed] int value)
 	{
 		// The new buffer goes at the end, so its index equals the count before the add.
-		int anty = agcz.anty;
-		agcz.yxa(anty, value);
+		int anty = samplers.anty;
+		samplers.yxa(anty, value);
 		return anty;
 	}
 
@@ -620,23 +619,23 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		int slot;
 		// Samplers are deduplicated per flag value, so each distinct value creates only one
 		// object.
-		if ((slot = agde.GetValueOrDefault(key, -1)) < 0)
+		if ((slot = samplerSlots.GetValueOrDefault(key, -1)) < 0)
 		{
-			slot = __nb38e51c4cd45620eb71bc116();
-			__nea936626896908c1e54d8b7a(slot, value);
+			slot = CreateSampler();
+			SetSamplerModes(slot, value);
 			slot = AddBuffer(slot);
-			agde.Put(key, slot);
+			samplerSlots.Put(key, slot);
 		}
 		return slot;
 	}
 
 	public void DeclareVertexAttribute(string name, int location, Direction2 semantic, int start = 0, int count = 1)
 	{
-		if (agdo.ContainsKey(name))
+		if (declaredAttributes.ContainsKey(name))
 		{
 			throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.Concat("Vertex attribute has already been declared: ", name));
 		}
-		foreach (KeyValuePair2<string, IntVector4> item in agdo)
+		foreach (KeyValuePair2<string, IntVector4> item in declaredAttributes)
 		{
 			IntVector4 pip = item.pip;
 			// Two attributes conflict when they share a semantic and their index ranges [start,
@@ -646,113 +645,113 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.CreateEncoder("Vertex attributes have conflicting semantics: #, #").nji(name, (TextEscaper)null).njh(item.pio, (TextEscaper)null));
 			}
 		}
-		agdo.Put(name, new IntVector4(location, (int)semantic, start, count));
+		declaredAttributes.Put(name, new IntVector4(location, (int)semantic, start, count));
 	}
 
 	protected virtual string CacheKeyPrefix => null;
 
 	protected override void ReleaseResources()
 	{
-		// The context is read before agcr is cleared below, because agcr is needed to make the
+		// The context is read before contextState is cleared below, because contextState is needed to make the
 		// context current.
-		var context = agcr.Context;
-		bool isCurrent = context.__n61a23fd1089f683c00b6f4b9("GLEffect.DisposeResources");
-		if (agcr != null)
+		var context = contextState.Context;
+		bool isCurrent = context.MakeCurrent("GLEffect.DisposeResources");
+		if (contextState != null)
 		{
-			agcr.CleanInputLayouts(null, agdn);
-			agcr = null;
+			contextState.CleanInputLayouts(null, attributeLocations);
+			contextState = null;
 		}
-		if (agcv != null)
+		if (passPrograms != null)
 		{
 			if (isCurrent)
 			{
 				for (int i = 0; i < shaderSetCount; i++)
 				{
-					__n10752c14d0da815c9c97bbac(agcv.yxa(i));
+					DeleteProgram(passPrograms.yxa(i));
 				}
 			}
-			agcv = null;
+			passPrograms = null;
 		}
-		if (agcz != null)
+		if (samplers != null)
 		{
 			if (isCurrent)
 			{
 				for (int j = 0; j < ParameterCount; j++)
 				{
-					__n6d2c6b9d10e2e08100fe5602(agcz.yxa(j));
+					DeleteSampler(samplers.yxa(j));
 				}
 			}
-			agcz = null;
+			samplers = null;
 		}
-		if (agcl != null)
+		if (shaders != null)
 		{
 			if (isCurrent)
 			{
 				for (int k = 0; k < shaderCount; k++)
 				{
-					__nf5d5ccbafdec0f505641d4ab(agcl.yxa(k));
+					DeleteShader(shaders.yxa(k));
 				}
 			}
-			agcl = null;
+			shaders = null;
 		}
-		if (agdg != null)
+		if (uniformData != null)
 		{
-			for (int l = 0; l < agdg.anty; l++)
+			for (int l = 0; l < uniformData.anty; l++)
 			{
-				DisposableHelper<ByteBuffer>.DisposeOne(agdg.yxa(l));
+				DisposableHelper<ByteBuffer>.DisposeOne(uniformData.yxa(l));
 			}
-			agdg = null;
+			uniformData = null;
 		}
-		if (agco != null)
+		if (uniformBuffers != null)
 		{
 			if (isCurrent)
 			{
-				for (int m = 0; m < agco.anty; m++)
+				for (int m = 0; m < uniformBuffers.anty; m++)
 				{
-					__nee3c6023ed5531628196e9b2(agco.yxa(m));
+					DeleteBuffer(uniformBuffers.yxa(m));
 				}
 			}
-			agco = null;
+			uniformBuffers = null;
 		}
 		if (isCurrent)
 		{
-			context.__n78b255132c3d0cd65db1d638();
+			context.ReleaseCurrent();
 		}
-		agcq = null;
-		agcr = null;
-		agct = null;
-		agcu = null;
-		agck = null;
-		agda = null;
-		agcm = null;
-		agdb = null;
-		agdc = null;
-		agdd = null;
-		agde = null;
-		agdf = null;
-		agcn = null;
-		agdh = null;
+		Defines = null;
+		contextState = null;
+		binaryCacheFolder = null;
+		programsByHash = null;
+		passSamplers = null;
+		shaderHashes = null;
+		storageBindings = null;
+		shaderStages = null;
+		storageSlots = null;
+		parameterStorageBindings = null;
+		samplerSlots = null;
+		uniformLocations = null;
+		blockIndices = null;
+		dirtyRanges = null;
 		agdi = null;
-		agdj = null;
-		agdk = null;
-		agdl = null;
-		agdm = null;
-		agcp = null;
-		agdn = null;
-		agdo = null;
+		slotsByName = null;
+		rowMajor = null;
+		uniformLayouts = null;
+		uniformSlots = null;
+		textureUnits = null;
+		attributeLocations = null;
+		declaredAttributes = null;
 		base.ReleaseResources();
 	}
 
 	protected sealed override void UploadChangedParameters()
 	{
-		source.__n54c9847dada28a3798a84517(this, false);
+		source.Upload(this, false);
 		FlushBuffers();
 	}
 
 	protected override void PrepareFirstPass()
 	{
-		agcs = 0;
-		agcr.SetTargetView(agdn);
+		currentProgram = 0;
+		contextState.SetTargetView(attributeLocations);
 		UpdateRenderState(-1);
 	}
 
@@ -791,13 +790,13 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	protected override void OnDeactivate()
 	{
-		if (agcs != 0)
+		if (currentProgram != 0)
 		{
-			agcs = 0;
-			__ne0c747bb814b3de31f5a388a(0);
-			agcr.SetTargetFormat(0);
+			currentProgram = 0;
+			UseProgram(0);
+			contextState.SetTargetFormat(0);
 		}
-		agcr.SetTargetView(null);
+		contextState.SetTargetView(null);
 		UpdateRenderState(1);
 	}
 
@@ -805,37 +804,37 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	{
 		CompilePasses();
 		int slot;
-		if ((slot = ((IPairCollection<string, int>)agdj).GetValueOrDefault(name, -1)) >= 0)
+		if ((slot = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(name, -1)) >= 0)
 		{
 			// The stored array size is at least 1, so a scalar declared with arraySize 0 matches a
 			// stored size of 1.
-			if (MathUtil.lxh(1, arraySize) != agdl.yxa(slot).X)
+			if (MathUtil.lxh(1, arraySize) != uniformLayouts.yxa(slot).X)
 			{
 				throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Mismatching parameter array size: ", name));
 			}
-			if ((int)kind != agdl.yxa(slot).W)
+			if ((int)kind != uniformLayouts.yxa(slot).W)
 			{
 				throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Mismatching parameter type: ", name));
 			}
-			agdm.yxi(parameter, 0, slot);
+			uniformSlots.yxi(parameter, 0, slot);
 		}
 		else
 		{
-			if ((slot = ((IPairCollection<string, int>)agdc).GetValueOrDefault(name, -1)) >= 0)
+			if ((slot = ((IPairCollection<string, int>)storageSlots).GetValueOrDefault(name, -1)) >= 0)
 			{
 				if (arraySize != 0)
 				{
 					throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Buffer arrays are not supported: ", name));
 				}
-				for (int i = 0; i < agcv.anty; i++)
+				for (int i = 0; i < passPrograms.anty; i++)
 				{
 					int pass;
-					if ((pass = agcv.yxa(i)) != 0)
+					if ((pass = passPrograms.yxa(i)) != 0)
 					{
 						int binding;
-						if ((binding = agcm.yxi(pass, slot)) >= 0)
+						if ((binding = storageBindings.yxi(pass, slot)) >= 0)
 						{
-							agdd.yxi(parameter, pass, binding);
+							parameterStorageBindings.yxi(parameter, pass, binding);
 						}
 					}
 				}
@@ -843,17 +842,17 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			else
 			{
 				bool flag = false;
-				for (int j = 0; j < agcv.anty; j++)
+				for (int j = 0; j < passPrograms.anty; j++)
 				{
 					int pass;
-					if ((pass = agcv.yxa(j)) != 0)
+					if ((pass = passPrograms.yxa(j)) != 0)
 					{
 						int value;
 						// Parameters local to a pass are looked up by name and pass, for example
 						// "color.3" for pass 3.
-						if ((value = ((IPairCollection<string, int>)agdj).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
+						if ((value = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
 						{
-							agdm.yxi(parameter, pass, value);
+							uniformSlots.yxi(parameter, pass, value);
 							flag = true;
 						}
 					}
@@ -868,18 +867,18 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	protected sealed override void BeginPass()
 	{
-		int pass = agcv.yxa(activeShaderSet);
-		if (pass != agcs)
+		int pass = passPrograms.yxa(activeShaderSet);
+		if (pass != currentProgram)
 		{
 			// The program and target format are rebound only when the pass changes; the argument
 			// tells whether the pass was switched.
-			__ne0c747bb814b3de31f5a388a(agcs = pass);
-			agcr.SetTargetFormat(pass);
-			source.__n54c9847dada28a3798a84517(this, true);
+			UseProgram(currentProgram = pass);
+			contextState.SetTargetFormat(pass);
+			source.Upload(this, true);
 		}
 		else
 		{
-			source.__n54c9847dada28a3798a84517(this, false);
+			source.Upload(this, false);
 		}
 		FlushBuffers();
 		UpdateRenderState(0);
@@ -892,25 +891,25 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	protected sealed override void CreateShader(int stage, int shader, FilePath path)
 	{
 		int type;
-		if ((type = __nbf581319326c8d5ee91c21ea(stage)) == 0)
+		if ((type = GetDriverShaderType(stage)) == 0)
 		{
 			throw GraphicsException.Create("GLEffect.DoShaderCreate", TextBuilder.CreateParser("Unsupported shader type: #").njh(path.ajnw, (TextEscaper)null));
 		}
 		ShaderImporter importer = new ShaderImporter();
 		ArrayList<string> sources = new ArrayList<string>(1);
-		sources.Add(importer.ahtf(path, agcq));
-		agcl.yxa(shader, __nd0cbf50388715d8b078512d0(type, sources.Items, path));
-		agda.yxa(shader, Guid128.kyu((IEnumerable<string>)sources));
+		sources.Add(importer.Read(path, Defines));
+		shaders.yxa(shader, CompileShader(type, sources.Items, path));
+		shaderHashes.yxa(shader, Guid128.kyu((IEnumerable<string>)sources));
 	}
 
 	[Hook]
-	protected virtual Pair<int, sbyte[]> __nd7f125a072fdfe6c729c513a(int program)
+	protected virtual Pair<int, sbyte[]> GetProgramBinary(int program)
 	{
 		return Pair<int, sbyte[]>.Create(0, null);
 	}
 
 	[Hook]
-	protected virtual int __nd7f125a072fdfe6c729c513a(int format, ByteBuffer binary)
+	protected virtual int LoadProgramBinary(int format, ByteBuffer binary)
 	{
 		return 0;
 	}
@@ -927,37 +926,37 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		bool flag = false;
 		// Only buffers with a non-empty dirty range are uploaded, and each range is cleared before
 		// the upload.
-		for (int i = 0; i < agdg.anty; i++)
+		for (int i = 0; i < uniformData.anty; i++)
 		{
-			Point range = agdh.yxa(i);
+			Point range = dirtyRanges.yxa(i);
 			if (!range.ajjg)
 			{
 				flag = true;
-				agdh.yxa(i, Point.man);
-				__nd2422a4b71d4dd837f7b0569(agco.yxa(i), agdg.yxa(i).SetWindow(range.mat, range.ajjh));
+				dirtyRanges.yxa(i, Point.man);
+				UploadUniformBuffer(uniformBuffers.yxa(i), uniformData.yxa(i).SetWindow(range.mat, range.ajjh));
 			}
 		}
 		if (flag)
 		{
 			// A final call with 0 runs only after at least one upload.
-			__nd2422a4b71d4dd837f7b0569(0, null);
+			UploadUniformBuffer(0, null);
 		}
 	}
 
 	void BindResource(int parameter, int index, int handle, int length)
 	{
 		int pass;
-		if ((pass = agcv.yxa(activeShaderSet)) <= 0)
+		if ((pass = passPrograms.yxa(activeShaderSet)) <= 0)
 		{
 			return;
 		}
 		int slot;
-		if ((slot = agdm.yxi(parameter, pass)) < 0)
+		if ((slot = uniformSlots.yxi(parameter, pass)) < 0)
 		{
 			return;
 		}
 		int[] array;
-		if ((array = agcp.yxi(pass, slot)) == null)
+		if ((array = textureUnits.yxi(pass, slot)) == null)
 		{
 			return;
 		}
@@ -966,12 +965,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			return;
 		}
 		int unit = array[index];
-		__n5653afab787a1f1532a5cd7f(unit, handle, length);
+		BindTexture(unit, handle, length);
 	}
 
 	ByteBuffer GetParameterSlice(int parameter, int index, int row, int size)
 	{
-		IntVector4 layout = agdl.yxa(parameter);
+		IntVector4 layout = uniformLayouts.yxa(parameter);
 		// Returns null when the index, row or element size does not fit the declared layout, so
 		// mistyped setters do nothing.
 		if (index < 0 || index >= layout.X)
@@ -986,9 +985,9 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			return null;
 		}
-		IntVector4 location = agdf.yxa(parameter);
+		IntVector4 location = uniformLocations.yxa(parameter);
 		ByteBuffer val;
-		if ((val = agdg.yxa(location.X)) == null)
+		if ((val = uniformData.yxa(location.X)) == null)
 		{
 			return null;
 		}
@@ -997,7 +996,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		int offset = location.Y + location.Z * index + location.W * row;
 		Point range = Point.may(offset, offset + size);
 		// Widens the buffer's dirty range so FlushBuffers uploads these bytes.
-		agdh.yxa(location.X, agdh.yxa(location.X).__n0c20219ffcc6d3c93d219727(range));
+		dirtyRanges.yxa(location.X, dirtyRanges.yxa(location.X).__n0c20219ffcc6d3c93d219727(range));
 		return val.SetWindow(offset, size);
 	}
 
@@ -1015,7 +1014,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			}
 			else
 			{
-				hashes.Add(agda.yxa(shader).ToString());
+				hashes.Add(shaderHashes.yxa(shader).ToString());
 			}
 		}
 		return Guid128.kyu((IEnumerable<string>)hashes);
@@ -1023,12 +1022,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	void CompilePasses()
 	{
-		if (agcw)
+		if (passesCompiled)
 		{
 			return;
 		}
 		CreateShaders(0);
-		agcw = true;
+		passesCompiled = true;
 		string text = CacheKeyPrefix;
 		agdi = new ConfigHashMap<string, int>(StringUtil.knz, StringUtil.koa, 12);
 		for (int i = 0; i < shaderSetCount; i++)
@@ -1041,25 +1040,25 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			Guid128 platformHash;
 			int program;
 			// Passes with identical shader sources share one program.
-			if ((program = ((IPairCollection<Guid128, int>)agcu).GetValueOrDefault(sourceHash, -1)) >= 0)
+			if ((program = ((IPairCollection<Guid128, int>)programsByHash).GetValueOrDefault(sourceHash, -1)) >= 0)
 			{
-				agcv.yxa(i, program);
+				passPrograms.yxa(i, program);
 				continue;
 			}
-			platformHash = Guid128.kyu((IEnumerable<string>)ArrayUtil2<string>.pgb(__n96acb02e1729d91d43523264()));
+			platformHash = Guid128.kyu((IEnumerable<string>)ArrayUtil2<string>.pgb(GetDriverStrings()));
 			program = 0;
-			bool flag = text != null && agct != null;
+			bool flag = text != null && binaryCacheFolder != null;
 			FilePath jsonPath;
 			FilePath binPath;
 			if (flag)
 			{
-				FilePath basePath = agct.apuo(agcr.anpr).apuo(text)
+				FilePath basePath = binaryCacheFolder.apuo(contextState.DriverName).apuo(text)
 					.apuo(TextBuilder.CreateParser("pass-#").njh((long)i, NumberStyle.Plain));
 				binPath = basePath.apup(".bin");
 				jsonPath = basePath.apup(".json");
 				try
 				{
-					ArrayBuilder metadata = ArrayBuilder.nke(jsonPath);
+					ArrayBuilder metadata = ArrayBuilder.Load(jsonPath);
 					int format = metadata.__n9cc172b43c50670f45051a06("binary-format").__n2339ce7aa8846fd6ca39e4ef(0);
 					string text2 = metadata.__n9cc172b43c50670f45051a06("source-hash").__n3347701ac0437756b274e854(null);
 					string text3 = metadata.__n9cc172b43c50670f45051a06("platform-hash").__n3347701ac0437756b274e854(null);
@@ -1068,7 +1067,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 					if (format != 0 && text2 == sourceHash.ToString() && text3 == platformHash.ToString())
 					{
 						ByteBuffer binary = PathExtensions.ReadAllBytes(binPath);
-						program = __nd7f125a072fdfe6c729c513a(format, binary);
+						program = LoadProgramBinary(format, binary);
 						binary.Dispose();
 					}
 				}
@@ -1090,31 +1089,31 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			}
 			else
 			{
-				program = __n3ee25552f53747067f91f30f(program, i);
+				program = LinkProgram(program, i);
 			}
-			agcv.yxa(i, program);
-			agcu.Put(sourceHash, program);
-			__nab07263c407c0a40810b9306(program);
+			passPrograms.yxa(i, program);
+			programsByHash.Put(sourceHash, program);
+			ReadProgramTables(program);
 			// Only newly compiled programs are cached, and only when a prefix and a cache
 			// directory both exist.
 			if (!flag)
 			{
 				continue;
 			}
-			Pair<int, sbyte[]> compiled = __nd7f125a072fdfe6c729c513a(program);
+			Pair<int, sbyte[]> compiled = GetProgramBinary(program);
 			if (compiled.Second != null)
 			{
 				ArrayBuilder metadata = new ArrayBuilder();
-				metadata.nke("binary-format", (string)null).nkh(compiled.First);
-				metadata.nke("source-hash", (string)null).apwo(sourceHash.ToString());
-				metadata.nke("platform-hash", (string)null).apwo(platformHash.ToString());
+				metadata.GetMember("binary-format", null).SetValue(compiled.First);
+				metadata.GetMember("source-hash", null).SetValue(sourceHash.ToString());
+				metadata.GetMember("platform-hash", null).SetValue(platformHash.ToString());
 				ByteBuffer buffer = ByteBuffer.Wrap(compiled.Second, 0, -1);
 				try
 				{
 					// The binary is written before the metadata, so incomplete metadata never
 					// points at a missing binary.
 					PathExtensions.WriteAllBytes(PathExtensions.CreateParentDirectory(binPath), buffer);
-					metadata.__ncb3fcfc27d041694646bf388(jsonPath);
+					metadata.Save(jsonPath);
 				}
 				catch (ArchiveIoException)
 				{
@@ -1122,9 +1121,9 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				buffer.Dispose();
 			}
 		}
-		agcq = null;
+		Defines = null;
 		agdi = null;
-		agdo = null;
+		declaredAttributes = null;
 	}
 }
 #pragma warning restore 1591

@@ -8,7 +8,7 @@ internal sealed class ShaderImporter
 {
     private readonly ConfigHashMap<string, bool> included = new ConfigHashMap<string, bool>(8);
 
-    public string ahtf(FilePath path, ConfigHashMap<string, bool> defines)
+    public string Read(FilePath path, ConfigHashMap<string, bool> defines)
     {
         StringBuilder source = new StringBuilder();
         Append(source, path, defines);

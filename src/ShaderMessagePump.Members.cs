@@ -6,15 +6,15 @@ internal abstract partial class ShaderMessagePump
     /// Text buffer and per-message arrays (lengths, severities, sources, types) of the debug
     /// message log; sized by the first PollMessages.
     /// </summary>
-    private ByteBuffer agbt;
+    private ByteBuffer messageText;
 
-    private int[] agbu;
+    private int[] messageLengths;
 
-    private int[] agbv;
+    private int[] messageSeverities;
 
-    private int[] agbw;
+    private int[] messageSources;
 
-    private int[] agbx;
+    private int[] messageTypes;
 
     protected ShaderMessagePump()
         : base("OpenGL", null)
@@ -29,24 +29,24 @@ internal abstract partial class ShaderMessagePump
     /// <summary>
     /// The longest debug message the driver may return, or 0 when there is no debug message log.
     /// </summary>
-    protected abstract int __na361c60d9d7401366258c7bd();
+    protected abstract int GetMaxDebugMessageLength();
 
     /// <summary>
     /// Fetches pending debug messages into buffer and the arrays; returns their number.
     /// </summary>
-    protected abstract int __n8c437a4d1d4c7c7e05b7afc6(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types);
+    protected abstract int FetchDebugMessages(ByteBuffer buffer, int[] lengths, int[] severities, int[] sources, int[] types);
 
     /// <summary>
     /// The log channel that debug messages go to.
     /// </summary>
-    protected abstract LogChannel __n32705eb54e125f274c79b94d();
+    protected abstract LogChannel GetDebugLog();
 
     protected abstract string GetVersionString();
 
     /// <summary>
     /// Video memory in megabytes, or 0 where the API has no query for it.
     /// </summary>
-    protected virtual int __n0fc02daebede9f816429b90e()
+    protected virtual int GetVideoMemory()
     {
         return 0;
     }
@@ -67,16 +67,16 @@ internal abstract partial class ShaderMessagePump
     /// <summary>
     /// A new array of count elements for a query result.
     /// </summary>
-    protected int[] agbr(int count)
+    protected int[] NewResultArray(int count)
     {
         return new int[count];
     }
 
     /// <summary>
     /// Starts a group of queries named by label: pending errors and messages are drained first, so
-    /// that agbr() reports on the next query only.
+    /// that QuerySucceeded() reports on the next query only.
     /// </summary>
-    protected void agbr(string label)
+    protected void BeginQueries(string label)
     {
         Start(label, 0);
     }
@@ -86,7 +86,7 @@ internal abstract partial class ShaderMessagePump
     /// "major.minor" number in the version string, so "4.6.0 NVIDIA" and "OpenGL ES 3.2 Mesa"
     /// both parse.
     /// </summary>
-    protected bool agbr(int major, int minor)
+    protected bool IsVersionAtLeast(int major, int minor)
     {
         string text = GetVersionString();
         if (text == null)
@@ -117,7 +117,7 @@ internal abstract partial class ShaderMessagePump
     /// <summary>
     /// True when the last query raised no error (the error is read and cleared).
     /// </summary>
-    protected bool agbr()
+    protected bool QuerySucceeded()
     {
         return GetLastError() == 0;
     }

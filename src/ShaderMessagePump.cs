@@ -8,15 +8,15 @@ internal abstract partial class ShaderMessagePump : ResourceBase2
 	/// </summary>
 	protected override void ReleaseResources()
 	{
-		if (agbt != null)
+		if (messageText != null)
 		{
-			agbt.Dispose();
-			agbt = null;
+			messageText.Dispose();
+			messageText = null;
 		}
-		agbu = null;
-		agbv = null;
-		agbw = null;
-		agbx = null;
+		messageLengths = null;
+		messageSeverities = null;
+		messageSources = null;
+		messageTypes = null;
 		base.ReleaseResources();
 	}
 
@@ -57,50 +57,50 @@ internal abstract partial class ShaderMessagePump : ResourceBase2
 		int count;
 		// The first call sizes the buffers; a non-positive capacity leaves an empty array, which
 		// makes every later call return false right away.
-		if (agbu == null)
+		if (messageLengths == null)
 		{
 			int capacity;
-			if ((capacity = __na361c60d9d7401366258c7bd()) > 0)
+			if ((capacity = GetMaxDebugMessageLength()) > 0)
 			{
 				// The text buffer is at least 65536 bytes, or the reported capacity if larger, and
 				// holds up to 12 messages per fetch.
-				agbt = ByteBuffer.Allocate(MathUtil.lxh(65536, capacity));
-				agbu = new int[12];
-				agbv = new int[12];
-				agbw = new int[12];
-				agbx = new int[12];
+				messageText = ByteBuffer.Allocate(MathUtil.lxh(65536, capacity));
+				messageLengths = new int[12];
+				messageSeverities = new int[12];
+				messageSources = new int[12];
+				messageTypes = new int[12];
 			}
 			else
 			{
-				agbu = new int[0];
+				messageLengths = new int[0];
 			}
 		}
-		if (agbu.Length == 0)
+		if (messageLengths.Length == 0)
 		{
 			return false;
 		}
-		agbt.Rewind();
-		count = __n8c437a4d1d4c7c7e05b7afc6(agbt, agbu, agbv, agbw, agbx);
+		messageText.Rewind();
+		count = FetchDebugMessages(messageText, messageLengths, messageSeverities, messageSources, messageTypes);
 		// With no context the fetched messages are thrown away, but the result still reports
 		// whether anything was drained.
 		if (context == null)
 		{
 			return count > 0;
 		}
-		LogChannel log = __n32705eb54e125f274c79b94d();
+		LogChannel log = GetDebugLog();
 		int offset = 0;
 		for (int i = 0; i < count; i++)
 		{
-			if (IsReportable(agbx[i], agbw[i], agbv[i]))
+			if (IsReportable(messageTypes[i], messageSources[i], messageSeverities[i]))
 			{
 				// Each length includes a trailing terminator, so one byte is dropped from the text
 				// while the offset still advances by the full length.
-				string text = SingleByteEncoding.UsAscii.GetString(agbt.SetWindow(offset, agbu[i] - 1));
+				string text = SingleByteEncoding.UsAscii.GetString(messageText.SetWindow(offset, messageLengths[i] - 1));
 				text = TextBuilder.CreateEncoder("#: #").nji(context, (TextEscaper)null)
 					.njh(text, (TextEscaper)null);
-				log.__n48b2fb1ebbb88bdb96385282((agbv[i] == 37190) ? LogVerbosity.Error : LogVerbosity.Warning, text);
+				log.__n48b2fb1ebbb88bdb96385282((messageSeverities[i] == 37190) ? LogVerbosity.Error : LogVerbosity.Warning, text);
 			}
-			offset += agbu[i];
+			offset += messageLengths[i];
 		}
 		return count > 0;
 	}

@@ -7,17 +7,11 @@ internal sealed partial class ShaderOperand
     /// <summary>The pointer position.</summary>
     public Size2 Position => First;
     public Size2 Location => First;
-    public Size2 adib => First;
-
     /// <summary>The scroll or drag amount of a Range event.</summary>
     public Size2 Delta => Second;
 
     public ProcessingStage Kind => Stage;
     public ProcessingStage Phase => Stage;
-    public ProcessingStage adif => Stage;
-
-    public CodeFlags adia => Flags;
-
     /// <summary>The modifier keys held.</summary>
     public CodeFlags Modifiers => Flags & CodeFlags.ModifierMask;
 

@@ -5,8 +5,5 @@ internal partial struct Size2
     public Size2 Grow(int x, int y) => new Size2(X + x, Y + y);
 
     /// <summary>The size widened to at least x by y.</summary>
-    public Size2 Expand(int x, int y) => mja(x, y);
-
-    /// <summary>The size widened to at least the other size.</summary>
-    public Size2 mja(Size2 other) => mja(other.X, other.Y);
+    public Size2 Expand(int x, int y) => Max(x, y);
 }

@@ -5,8 +5,6 @@ internal partial struct Size2 : IEquatable<Size2>
 {
     public static readonly Size2 Zero = new Size2(0, 0);
     public static readonly Size2 Empty = Zero;
-    public static readonly Size2 miu = Zero;
-
     public int X;
     public int Y;
 
@@ -22,8 +20,6 @@ internal partial struct Size2 : IEquatable<Size2>
     public int Second => Y;
     public int A => X;
     public int B => Y;
-    public int miv => X;
-    public int miw => Y;
     public int LengthSquared => X * X + Y * Y;
 
     public Size2 Add(Size2 s) => new Size2(X + s.X, Y + s.Y);
@@ -35,8 +31,8 @@ internal partial struct Size2 : IEquatable<Size2>
     public Size2 ShiftLeft(int bits) => new Size2(X << bits, Y << bits);
     public int Dot(Size2 s) => X * s.X + Y * s.Y;
     public Size2 Max(Size2 s) => new Size2(Math.Max(X, s.X), Math.Max(Y, s.Y));
-    public Size2 mja(int x, int y) => new Size2(Math.Max(X, x), Math.Max(Y, y));
-    public Size2 mjb(int x, int y) => new Size2(Math.Min(X, x), Math.Min(Y, y));
+    public Size2 Max(int x, int y) => new Size2(Math.Max(X, x), Math.Max(Y, y));
+    public Size2 Min(int x, int y) => new Size2(Math.Min(X, x), Math.Min(Y, y));
 
     public static Size2 operator +(Size2 a, Size2 b) => a.Add(b);
     public static Size2 operator -(Size2 a, Size2 b) => a.Subtract(b);

@@ -6,12 +6,12 @@ internal sealed class SplashScreen : WidgetBase
     /// </summary>
     private static readonly IComparableKey logo = Drawable.FromImage(ImageLoader.Load(ResourcePackage.Instance.GetResourcePath("Resources/logo.pxb"), (ImageDefaults)null, true), LineFlags.None);
 
-    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    public override ConfigValue ToConfig()
     {
         return ConfigValue.EmptyValue;
     }
 
-    public override void __n45854ec348a05bece3375149()
+    public override void Render()
     {
         // The context is disposed in the outer finally, and EndFrame runs in the inner one, so a
         // failing draw still closes the frame before disposal.

@@ -5,8 +5,6 @@ internal sealed class StateStore
 
     public bool IsLocked => depth > 0;
 
-    public bool aizx => IsLocked;
-
     public void BeginUpdate()
     {
         depth++;
@@ -18,8 +16,4 @@ internal sealed class StateStore
         if (depth > 0)
             depth--;
     }
-
-    public void __n61a23fd1089f683c00b6f4b9() => BeginUpdate();
-
-    public void __n78b255132c3d0cd65db1d638() => EndUpdate();
 }

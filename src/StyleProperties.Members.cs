@@ -7,7 +7,7 @@ internal static partial class StyleProperties
     [DebugOnly]
     public static readonly StyleKey<bool> DebugShowCapture = new StyleKey<bool>("DebugShowCapture", false);
 
-    public static readonly StyleKey<Size2> ImageSize = new StyleKey<Size2>("ImageSize", Size2.miu);
+    public static readonly StyleKey<Size2> ImageSize = new StyleKey<Size2>("ImageSize", Size2.Zero);
 
     public static StyleKey<IComparableKey> PrimaryFont => TextFont;
 

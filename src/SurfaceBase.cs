@@ -4,7 +4,7 @@ using System;
 /// <summary>
 ///   Base class for all implementations of render targets and swap chains.
 /// </summary>
-internal abstract partial class SurfaceBase : ResourceBase, IContainerNode, adh, Disposable, IDisposableResource, IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView
+internal abstract partial class SurfaceBase : ResourceBase, IContainerNode, ISurfaceResource, Disposable, IDisposableResource, IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView
 {
 	public SurfaceFlags Usage2
 	{

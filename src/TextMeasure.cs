@@ -21,12 +21,7 @@ internal static class TextMeasure
     public static int GetHeight(ICharClassifier font) => font.LineHeight2;
 
     /// <summary>The top of a line to its baseline: the leading above the text plus the ascent.</summary>
-    public static int abux(ICharClassifier font) => font.Leading + font.Ascent2;
-
-    public static int abuw(ICharClassifier font) => font.LineHeight2;
-
-    /// <summary>The spacing around a run of text: the font's leading.</summary>
-    public static int abuv(ICharClassifier font) => font.Leading;
+    public static int MeasureBaseline(ICharClassifier font) => font.Leading + font.Ascent2;
 
     public static int Measure(ICharClassifier font) => font.Leading;
 
@@ -86,8 +81,6 @@ internal static class TextMeasure
 
     public static int MeasureWidth(ICharClassifier font, string text, int start, int end) => MeasureAdvance(font, text, start, end);
 
-    public static int aqlt(ICharClassifier font, string text, int start, int end) => MeasureAdvance(font, text, start, end);
-
     public static int Measure(ICharClassifier font, string text) => MeasureAdvance(font, text, 0, -1);
 
     /// <summary>The advance of text[start, end) and the font's line height.</summary>
@@ -98,7 +91,7 @@ internal static class TextMeasure
 
     public static Size2 MeasureString(ICharClassifier font, string text, int start, int end) => Measure(font, text, start, end);
 
-    public static TextRun abuv(ICharClassifier font, string text, int start, int end)
+    public static TextRun CreateRun(ICharClassifier font, string text, int start, int end)
     {
         return new TextRun(font, text, start, end);
     }

@@ -11,7 +11,7 @@ internal sealed partial class TextResolver
         }
     }
 
-    public string __nf9ba08839afef3e08267ea9a(string path) => Get(path);
+    public string Resolve(string path) => Get(path);
 
     public void __nf9ba08839afef3e08267ea9a(string key, string value) => Set(key, value);
 }

@@ -4,5 +4,5 @@ internal partial struct TextRun
     public int Indent => this.Glyph.Start;
 
     /// <summary>The space left above and below the ascent and descenders in the run's height, split in half.</summary>
-    public int aotf => MathUtil.Max(0, this.Width - this.Offset - this.Step) >> 1;
+    public int VerticalPadding => MathUtil.Max(0, this.Width - this.Offset - this.Step) >> 1;
 }

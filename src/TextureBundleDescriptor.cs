@@ -4,7 +4,7 @@ internal sealed class TextureBundleDescriptor : ResourceDescriptor
 	{
 		// A directory is created directly. Files without the txb extension give null.
 		if ( PathExtensions.IsDirectory( source ) )
-			return GraphicsContextExtensions.CreateTexture( context.aorf, source );
+			return GraphicsContextExtensions.CreateTexture( context.Graphics, source );
 
 		if ( source.mtf( '.' ) != "txb" )
 			return null;
@@ -32,7 +32,7 @@ internal sealed class TextureBundleDescriptor : ResourceDescriptor
 					return null;
 
 			// The cube is sized from face 0, and this is valid only because of the check above.
-			IRasterNode cube = context.aorf.__n6346719fce46f8ab7f41bee7( list[0].Width, list[0].Format, list[0].LevelCount, list[0].Flag );
+			IRasterNode cube = context.Graphics.CreateRaster( list[0].Width, list[0].Format, list[0].LevelCount, list[0].Flag );
 
 			for ( var face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++ )
 				cube.CopyFace( list[(int) face], face );

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Base for cube textures with a given edge size and layer count.
 /// </summary>
-internal abstract partial class TextureCubeBase : ResourceBase, IRasterNode, IGridRange, adh, Disposable, IDisposableResource, IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView
+internal abstract partial class TextureCubeBase : ResourceBase, IRasterNode, IGridRange, ISurfaceResource, Disposable, IDisposableResource, IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView
 {
 	/// <inheritdoc/>
 	public sealed override ValueKind Usage

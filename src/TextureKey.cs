@@ -9,7 +9,7 @@ internal sealed class TextureKey : IComparableKey, IEquatable<IComparableKey>
 {
 	public IGridCell Create( RenderContext context )
 	{
-		return context.aorf.__ncf56087467f1cbabb0362c46( depth, width, usageFlags, byteOffset, mipBias, height );
+		return context.Graphics.CreateContainer( depth, width, usageFlags, byteOffset, mipBias, height );
 	} // Create()
 
 

@@ -1,8 +1,8 @@
 using System;
 
-internal abstract class ViewportBase : aah, ISliceSource, ConfigBase
+internal abstract class ViewportBase : VersionedViewportBase, ISliceSource, ConfigBase
 {
-    public abstract Rect __n4643cfadde2003194a84ce2b(int width, int height);
+    public abstract Rect GetBounds(int width, int height);
 
     public virtual ISliceSource Slice(int alignLeft, int alignTop, int alignRight, int alignBottom)
     {
@@ -52,7 +52,7 @@ internal sealed class RegionTracker : ISliceSource, ConfigBase
     /// <summary>
     /// Computes the partition to use to position the partition in the current space.
     /// </summary>
-    public Rect __n4643cfadde2003194a84ce2b(int width, int height)
+    public Rect GetBounds(int width, int height)
     {
         Rect parentQuadrant = m_Controller.Content;
         // When IsEmpty holds for the holder's content, the whole surface is used.
@@ -94,7 +94,7 @@ internal sealed class RegionTracker : ISliceSource, ConfigBase
 [Singleton]
 internal sealed class RootViewport : ViewportBase
 {
-    public override Rect __n4643cfadde2003194a84ce2b(int width, int height)
+    public override Rect GetBounds(int width, int height)
     {
         return Rect.FromSize(0, 0, width, height);
     }
@@ -107,9 +107,9 @@ internal sealed class RootViewport : ViewportBase
 /// </summary>
 internal sealed class GridCellViewport : ViewportBase
 {
-    public override Rect __n4643cfadde2003194a84ce2b(int width, int height)
+    public override Rect GetBounds(int width, int height)
     {
-        Rect parent = m_Quadrant.__n4643cfadde2003194a84ce2b(width, height);
+        Rect parent = m_Quadrant.GetBounds(width, height);
         Size2 lower;
         Size2 upper;
         // With direction 0, edges are proportional. For width 100 and divisor 3 the cells start at
@@ -141,14 +141,14 @@ internal sealed class GridCellViewport : ViewportBase
         }
 
         // Cell offsets are relative to the parent's origin.
-        return Rect.FromSize(parent.MinX + lower.miv, parent.MinY + lower.miw, upper.miv - lower.miv, upper.miw - lower.miw);
+        return Rect.FromSize(parent.MinX + lower.X, parent.MinY + lower.Y, upper.X - lower.X, upper.Y - lower.Y);
     }
 
-    protected override int ajas
+    protected override int FollowedSliceVersion
     {
         get
         {
-            return m_Quadrant.ajao;
+            return m_Quadrant.Version;
         }
     }
 
@@ -165,12 +165,12 @@ internal sealed class OffsetViewport : ViewportBase
     /// <summary>
     /// Computes the partition to use to position the partition in the current space.
     /// </summary>
-    public override Rect __n4643cfadde2003194a84ce2b(int width, int height)
+    public override Rect GetBounds(int width, int height)
     {
-        Rect parentQuadrant = m_Quadrant.__n4643cfadde2003194a84ce2b(width, height);
+        Rect parentQuadrant = m_Quadrant.GetBounds(width, height);
         // Note the argument order: top before left, and bottom before right.
-        parentQuadrant = Rect.FromCorners(parentQuadrant.CornerMinXMinY.miz(m_InnerTop, m_InnerLeft),
-            parentQuadrant.CornerMaxXMaxY.mjc(m_InnerBottom, m_InnerRight));
+        parentQuadrant = Rect.FromCorners(parentQuadrant.CornerMinXMinY.AddYX(m_InnerTop, m_InnerLeft),
+            parentQuadrant.CornerMaxXMaxY.SubtractYX(m_InnerBottom, m_InnerRight));
         return parentQuadrant;
     }
 
@@ -200,11 +200,11 @@ internal sealed class OffsetViewport : ViewportBase
         return m_Quadrant.Slice(alignLeft, alignTop, alignRight, alignBottom);
     }
 
-    protected override int ajas
+    protected override int FollowedSliceVersion
     {
         get
         {
-            return m_Quadrant.ajao;
+            return m_Quadrant.Version;
         }
     }
 
@@ -229,31 +229,31 @@ internal sealed class OffsetViewport : ViewportBase
 /// </summary>
 internal sealed class SplitViewport : ViewportBase
 {
-    public override Rect __n4643cfadde2003194a84ce2b(int width, int height)
+    public override Rect GetBounds(int width, int height)
     {
-        Rect parentQuadrant = m_Quadrant.__n4643cfadde2003194a84ce2b(width, height);
+        Rect parentQuadrant = m_Quadrant.GetBounds(width, height);
         // A wide or square parent is split left and right at Center. A tall parent is split top and
         // bottom. The second part includes the far edge, hence the +1.
         if (parentQuadrant.Width >= parentQuadrant.Height)
         {
             if (m_SquaringVertically)
             {
-                return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.MinY, parentQuadrant.Center.miv - parentQuadrant.MinX, parentQuadrant.Height);
+                return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.MinY, parentQuadrant.Center.X - parentQuadrant.MinX, parentQuadrant.Height);
             }
-            return Rect.FromSize(parentQuadrant.Center.miv, parentQuadrant.MinY, parentQuadrant.MaxX - parentQuadrant.Center.miv + 1, parentQuadrant.Height);
+            return Rect.FromSize(parentQuadrant.Center.X, parentQuadrant.MinY, parentQuadrant.MaxX - parentQuadrant.Center.X + 1, parentQuadrant.Height);
         }
         if (m_SquaringVertically)
         {
-            return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.MinY, parentQuadrant.Width, parentQuadrant.Center.miw - parentQuadrant.MinY);
+            return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.MinY, parentQuadrant.Width, parentQuadrant.Center.Y - parentQuadrant.MinY);
         }
-        return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.Center.miw, parentQuadrant.Width, parentQuadrant.MaxY - parentQuadrant.Center.miw + 1);
+        return Rect.FromSize(parentQuadrant.MinX, parentQuadrant.Center.Y, parentQuadrant.Width, parentQuadrant.MaxY - parentQuadrant.Center.Y + 1);
     }
 
-    protected override int ajas
+    protected override int FollowedSliceVersion
     {
         get
         {
-            return m_Quadrant.ajao;
+            return m_Quadrant.Version;
         }
     }
 
@@ -414,10 +414,10 @@ internal sealed class EventSourceBuilder : DisposableBase
                 // Slot 0 is aligned left and slot 1 right. Empty slots are skipped.
                 CheckBox emitBase = (CheckBox)m_EmitBases[i].TryAcquire();
                 widgetEmitter.AddChild(emitBase,
-                    Constraint.abar(i, m_LaneExtent, 1, 1)
-                    .abar(i == 0 ? TextFlags.Left : TextFlags.Right)
-                    .abar(BindMode.Fill)
-                    .aqle(5, 2, 2, 2));
+                    Constraint.Create(i, m_LaneExtent, 1, 1)
+                    .WithAlignment(i == 0 ? TextFlags.Left : TextFlags.Right)
+                    .WithWidth(BindMode.Fill)
+                    .WithPaddingSides(5, 2, 2, 2));
 
                 // Slot i emits signal i+1. Only the Down signal carries m_This.
                 TransitionKind emitType = (TransitionKind)(i + 1);
@@ -462,7 +462,7 @@ internal sealed class EventSourceBuilder : DisposableBase
     public void BuildInto(IPanel owner, OpenMode heedLimits, string order = null)
     {
         // Build disposes this builder before the owner receives the event source.
-        owner.__n68ceed516e8c7cf3d575f60c(Build(), heedLimits, order);
+        owner.Open(Build(), heedLimits, order);
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using System;
 internal sealed partial class WidgetApplication : WidgetBase
 {
 
-    public static readonly LogChannel logger = LogFactory.apub("Solvedex.Engine.Widgets.WidgetApplication");
+    public static readonly LogChannel logger = LogFactory.GetChannel("Solvedex.Engine.Widgets.WidgetApplication");
 
     /// <summary>
     /// Creates an instance of a WidgetApplication.
@@ -16,7 +16,7 @@ internal sealed partial class WidgetApplication : WidgetBase
     public WidgetApplication(int fps = 100)
     {
         m_Fps = fps;
-        m_InputPivot = Size2.miu;
+        m_InputPivot = Size2.Zero;
         m_Widgets = new ArrayList<IDocumentNode>(12);
         m_AdaptToSurface = new WidgetGui();
     }
@@ -35,13 +35,13 @@ internal sealed partial class WidgetApplication : WidgetBase
     /// <summary>
     /// Describes the settings to use for the widget for loading, saving and binding.
     /// </summary>
-    public override ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    public override ConfigValue ToConfig()
     {
         WidgetConfigParser parser = WidgetConfigParser.Factory.GetInstance();
         ConfigValue activeWidgetBindGroup = parser.Schema.DefaultValue();
         for (int i = 0; i < m_Widgets.Length; ++i)
         {
-            activeWidgetBindGroup.Elements.pej().CopyFrom(m_Widgets.GetAt(i).__nc52c5cb159fd21bc7eede5ba());
+            activeWidgetBindGroup.Elements.pej().CopyFrom(m_Widgets.GetAt(i).ToConfig());
         }
 
         return parser.widgetSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
@@ -57,34 +57,34 @@ internal sealed partial class WidgetApplication : WidgetBase
     public override bool Dispatch(ShaderOperand input)
     {
         // Without an input source no input is handled.
-        if (addo == null)
+        if (Window == null)
         {
             return false;
         }
 
         // Save the settings when the application changes state.
-        if (input.adif == ProcessingStage.IdentityChange)
+        if (input.Stage == ProcessingStage.IdentityChange)
         {
             // Settings are saved before the state-change input is dispatched.
             m_Save();
         }
 
         // Keep track of input pivot.
-        if (input.IsSlotOperand && !addo.aphg)
+        if (input.IsSlotOperand && !Window.IsDragging)
         {
-            m_InputPivot = input.adib;
+            m_InputPivot = input.First;
         }
 
         // First translate the input to the widget's local space.
         ShaderOperand localInput;
         // Synchronize input passes through untranslated.
-        if (m_ActiveWidget == null || input.adif == ProcessingStage.IdentitySynchronize)
+        if (m_ActiveWidget == null || input.Stage == ProcessingStage.IdentitySynchronize)
         {
             localInput = input;
         }
         else
         {
-            localInput = input.IsAt(m_ActiveWidget.Data.Center.mjb(input.adib));
+            localInput = input.IsAt(m_ActiveWidget.Data.Center.Min(input.First));
         }
 
         // Pass the input to the GUI panel first.
@@ -125,7 +125,7 @@ internal sealed partial class WidgetApplication : WidgetBase
     {
         base.Attach(targetSurface);
 
-        m_Surface = targetSurface.anqr;
+        m_Surface = targetSurface.Context;
         m_AdaptToSurface.Begin(m_Surface);
         for (int i = 0; i < m_Widgets.Length; ++i)
         {
@@ -140,14 +140,14 @@ internal sealed partial class WidgetApplication : WidgetBase
     /// <summary>
     /// Resets the current surface and resize notification.
     /// </summary>
-    public override void __ndfdf2e7cc9798c8da3debeb5()
+    public override void Detach()
     {
         for (int i = 0; i < m_Widgets.Length; ++i)
         {
-            m_Widgets.GetAt(i).__n5faafe70f8c43d0d5bb5dee1();
+            m_Widgets.GetAt(i).End();
         }
 
-        m_AdaptToSurface.__n5faafe70f8c43d0d5bb5dee1();
+        m_AdaptToSurface.End();
 
         if (m_Surface != null)
         {
@@ -155,7 +155,7 @@ internal sealed partial class WidgetApplication : WidgetBase
             m_Surface = null;
         }
 
-        base.__ndfdf2e7cc9798c8da3debeb5();
+        base.Detach();
     }
 
     /// <summary>
@@ -187,17 +187,17 @@ internal sealed partial class WidgetApplication : WidgetBase
     /// <summary>
     /// Prepares the widgets and passes their state to the surface.
     /// </summary>
-    public override void __n45854ec348a05bece3375149()
+    public override void Render()
     {
-        base.__n45854ec348a05bece3375149();
+        base.Render();
 
         for (int i = 0; i < m_Widgets.Length; ++i)
         {
-            m_Widgets.GetAt(i).__n45854ec348a05bece3375149();
+            m_Widgets.GetAt(i).Render();
         }
 
         // The surface lock pairs with the release in finally, including on exceptions.
-        m_Surface.__n61a23fd1089f683c00b6f4b9();
+        m_Surface.Lock();
         try
         {
             for (int i = 0; i < m_Widgets.Length; ++i)
@@ -206,12 +206,12 @@ internal sealed partial class WidgetApplication : WidgetBase
                 SettingsExtensions.SaveDocument(widget, m_Surface);
             }
 
-            m_Surface.abud();
+            m_Surface.FinishFrame();
             m_AdaptToSurface.Mark(m_Surface);
         }
         finally
         {
-            m_Surface.__n78b255132c3d0cd65db1d638();
+            m_Surface.Unlock();
         }
     }
 
@@ -283,15 +283,15 @@ internal sealed partial class WidgetApplication : WidgetBase
         m_Widgets.Add(widget);
 
         // Send the appropriate context objects.
-        if (addm != null)
+        if (Focus != null)
         {
-            widget.SetStatsTarget(addm);
+            widget.SetStatsTarget(Focus);
         }
 
         // Send the appropriate context objects.
-        if (addn != null)
+        if (Listener != null)
         {
-            widget.Handle(addn);
+            widget.Handle(Listener);
         }
 
         if (m_Surface != null)
@@ -308,7 +308,7 @@ internal sealed partial class WidgetApplication : WidgetBase
     /// <summary>
     /// Passes the layer to the GUI panel and all the widgets.
     /// </summary>
-    public override void __n5dcd20b7d4ce063d0eead2cc(int minLines)
+    public override void SetLayer(int minLines)
     {
         m_AdaptToSurface.Reserve(minLines);
         for (int i = 0; i < m_Widgets.Length; ++i)
@@ -408,7 +408,7 @@ internal sealed partial class WidgetApplication : WidgetBase
         {
             try
             {
-                m_AdaptToSurface.LoadState(ArrayBuilder.nke(path));
+                m_AdaptToSurface.LoadState(ArrayBuilder.Load(path));
             }
             catch (TinmanException e)
             {
@@ -442,7 +442,7 @@ internal sealed partial class WidgetApplication : WidgetBase
             {
                 ArrayBuilder saver = new ArrayBuilder();
                 m_AdaptToSurface.SaveState(saver);
-                saver.__ncb3fcfc27d041694646bf388(path);
+                saver.Save(path);
             }
             catch (TinmanException e)
             {
@@ -472,7 +472,7 @@ internal sealed partial class WidgetApplication : WidgetBase
         // Attach the new widget to the input source.
         if (m_AttachedWidget != null)
         {
-            m_AttachedWidget.__neea83af843232727497c7534(addo);
+            m_AttachedWidget.Connect(Window);
         }
     }
 
@@ -481,7 +481,7 @@ internal sealed partial class WidgetApplication : WidgetBase
         bool changed = false;
 
         // Without an input source there is no focus to update.
-        if (addo == null)
+        if (Window == null)
         {
             return false;
         }
@@ -491,8 +491,8 @@ internal sealed partial class WidgetApplication : WidgetBase
             && !m_ActiveWidget.IsPending)
         {
             // Detach the input from the current widget.
-            addo.aphg = false;
-            addo.aphh = m_ActiveWidget.Resources;
+            Window.IsDragging = false;
+            Window.CursorType = m_ActiveWidget.Resources;
             m_ActiveWidget = null;
 
             changed = true;
@@ -524,7 +524,7 @@ internal sealed partial class WidgetApplication : WidgetBase
                         break;
                     }
 
-                    addo.aphg = true;
+                    Window.IsDragging = true;
                     m_ActiveWidget = widget;
                     // While a widget holds the input, all kinds of input are grabbed.
                     grabMode = ChangeKind.All;
@@ -533,7 +533,7 @@ internal sealed partial class WidgetApplication : WidgetBase
                 }
             }
 
-            addo.aphh = grabMode;
+            Window.CursorType = grabMode;
         }
 
         return changed;

@@ -7,20 +7,20 @@ internal abstract partial class WidgetBase
     /// <summary>Sets the surface to render to: the widget begins rendering on a render context of its own for it.</summary>
     public virtual void Attach(IElementNode surface)
     {
-        Begin(surface.anqr);
+        Begin(surface.Context);
     }
 
     /// <summary>Ends rendering on the attached surface and releases the render context Attach made.</summary>
-    public virtual void __ndfdf2e7cc9798c8da3debeb5()
+    public virtual void Detach()
     {
         RenderContext context = Context;
-        __n5faafe70f8c43d0d5bb5dee1();
+        End();
         if (context != null)
             context.Dispose();
     }
 
     /// <summary>Sets the layer, as Reserve.</summary>
-    public virtual void __n5dcd20b7d4ce063d0eead2cc(int layer)
+    public virtual void SetLayer(int layer)
     {
         Reserve(layer);
     }

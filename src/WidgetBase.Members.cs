@@ -31,14 +31,14 @@ internal abstract partial class WidgetBase
 
     Rect IContentHolder.Content => EffectiveRegion;
 
-    void IRenderEvents.End() => __n5faafe70f8c43d0d5bb5dee1();
+    void IRenderEvents.End() => End();
 
-    ConfigValue IFactory.ToConfig() => __nc52c5cb159fd21bc7eede5ba();
+    ConfigValue IFactory.ToConfig() => ToConfig();
 
     /// <summary>True while a handler of the widget's pipeline still has a change pending (the widget keeps the input).</summary>
     public bool IsPending => Pipeline != null && Pipeline.HasActiveHandlers;
 
-    void IChangeSource.Connect(IDispatchVisitor visitor) => __neea83af843232727497c7534(visitor);
+    void IChangeSource.Connect(IDispatchVisitor visitor) => SetInputSource(visitor);
 
     /// <summary>The repaint request as an input filter (Escape hands the input back to it): asks for a repaint and takes the buffer.</summary>
     private bool MarkDirty(ColorBuffer buffer)

@@ -30,7 +30,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     /// Describes the settings of the widget.
     /// </summary>
     [Hook]
-    public virtual ConfigValue __nc52c5cb159fd21bc7eede5ba()
+    public virtual ConfigValue ToConfig()
     {
         return ConfigValue.EmptyValue;
     }
@@ -67,7 +67,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             m_Quadrant = value;
             // One below the source version, so the next m_UpdateRegion always recomputes the
             // bounds for the new viewport.
-            m_QuadrantVersion = m_Quadrant.ajao - 1;
+            m_QuadrantVersion = m_Quadrant.Version - 1;
 
             if (Context != null)
             {
@@ -177,7 +177,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             ShaderOperand translatedInput = m_InputQueue.Dequeue();
             // A stage of 0 means the queue is drained. The result is true if any input in this
             // batch was handled.
-            if (translatedInput.adif == 0)
+            if (translatedInput.Stage == 0)
             {
                 return invalidated;
             }
@@ -189,11 +189,11 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             // what is still held down.
             if (mouseButtons != 0)
             {
-                if (translatedInput.adif == ProcessingStage.Press)
+                if (translatedInput.Stage == ProcessingStage.Press)
                 {
                     ActiveFlags |= mouseButtons;
                 }
-                if (translatedInput.adif == ProcessingStage.Release)
+                if (translatedInput.Stage == ProcessingStage.Release)
                 {
                     ActiveFlags &= ~mouseButtons;
                 }
@@ -202,7 +202,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             // Keep track of the last pointer position.
             if (translatedInput.IsSlotOperand)
             {
-                LastPointer = translatedInput.adib;
+                LastPointer = translatedInput.First;
             }
 
             // Pass the input to the child handlers.
@@ -241,22 +241,22 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     public virtual void Begin(RenderContext surface)
     {
         Context = surface;
-        Display = surface.aorf;
+        Display = surface.Graphics;
         Pipeline.Begin(surface);
     }
 
     /// <summary>
     /// Clean up rendering resources and release the render target.
     /// </summary>
-    public virtual void __n5faafe70f8c43d0d5bb5dee1()
+    public virtual void End()
     {
-        Pipeline.__n5faafe70f8c43d0d5bb5dee1();
+        Pipeline.End();
 
         // Clearing the bounds makes the next region update count as a change.
         m_Bounds = Rect.Empty;
         Context = null;
 
-        Size = Size2.miu;
+        Size = Size2.Zero;
         Layer = 0;
     }
 
@@ -271,7 +271,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         // alone can move the bounds.
         m_Bounds = Rect.Empty;
 
-        m_QuadrantVersion = m_Quadrant.ajao - 1;
+        m_QuadrantVersion = m_Quadrant.Version - 1;
         m_UpdateRegion();
 
         Pipeline.TrySetSize(size);
@@ -304,7 +304,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     /// <summary>
     /// Sets the input source.
     /// </summary>
-    public virtual void __neea83af843232727497c7534(IDispatchVisitor inputSource)
+    public virtual void SetInputSource(IDispatchVisitor inputSource)
     {
         InputSource = inputSource;
         m_UpdateInterestContext();
@@ -340,16 +340,16 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     /// </summary>
     /// <param name="path">The path of the file.</param>
     /// <returns>The path to use to access the file.</returns>
-    public string __nf9ba08839afef3e08267ea9a(string path)
+    public string Resolve(string path)
     {
         // Resolution order is the local resolver, then the host, then the path unchanged.
         if (m_ObjectResolver != null)
         {
-            return m_ObjectResolver.__nf9ba08839afef3e08267ea9a(path);
+            return m_ObjectResolver.Resolve(path);
         }
         if (Host != null)
         {
-            return ((IPropertyBag)Host).__nf9ba08839afef3e08267ea9a(path);
+            return ((IPropertyBag)Host).Resolve(path);
         }
 
         return path;
@@ -363,7 +363,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     /// <remarks>
     /// Adds an object resolution in the object resolver.
     /// </remarks>
-    public void __nf9ba08839afef3e08267ea9a(string localResource, string remoteResource)
+    public void SetResolution(string localResource, string remoteResource)
     {
         if (m_ObjectResolver == null)
         {
@@ -401,7 +401,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     /// Attaches the widget into the UI.
     /// </summary>
     [Hook]
-    public virtual void __n45854ec348a05bece3375149()
+    public virtual void Render()
     {
         // Do nothing by default.
     }
@@ -518,7 +518,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
 
         invalidated |= m_UpdateRegion();
         // Context is used without a null check, so Begin must have been called before this.
-        invalidated |= Context.aorj.anth;
+        invalidated |= Context.Loader.IsBusy;
         invalidated |= Pipeline.Contains(timeStep);
 
         // While attention is held, time accumulates and every step requests a repaint.
@@ -549,14 +549,14 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
 
         // The finally block releases the lock even when OnRefresh throws, so the widget never
         // stays locked.
-        m_Sealed.__n61a23fd1089f683c00b6f4b9();
+        m_Sealed.BeginUpdate();
         try
         {
             OnRefresh(force);
         }
         finally
         {
-            m_Sealed.__n78b255132c3d0cd65db1d638();
+            m_Sealed.EndUpdate();
         }
     }
 
@@ -592,7 +592,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     {
         get
         {
-            return m_Sealed.aizx;
+            return m_Sealed.IsLocked;
         }
     }
 
@@ -602,8 +602,8 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         m_Quadrant = ViewportBase.Default;
 
         m_InputQueue = new InputQueue();
-        LastPointer = Size2.miu;
-        Size = Size2.miu;
+        LastPointer = Size2.Zero;
+        Size = Size2.Zero;
 
         Pipeline = new CompositeHandler();
         m_Sealed = new StateStore();
@@ -698,7 +698,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             if (!m_FullscreenInterestContext)
             {
                 m_FullscreenInterestContext = true;
-                Pipeline.__neea83af843232727497c7534(InputSource);
+                Pipeline.Connect(InputSource);
             }
         }
         else
@@ -713,7 +713,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
 
     private bool m_UpdateRegion()
     {
-        int version = m_Quadrant.ajao;
+        int version = m_Quadrant.Version;
         // An unchanged version means no work, and false is returned.
         if (m_QuadrantVersion == version)
         {
@@ -722,7 +722,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
 
         m_QuadrantVersion = version;
 
-        Rect newBounds = m_Quadrant.__n4643cfadde2003194a84ce2b(Size.miv, Size.miw);
+        Rect newBounds = m_Quadrant.GetBounds(Size.X, Size.Y);
         // A rectangle for which IsEmpty holds is replaced by the reset value.
         if (newBounds.IsEmpty)
         {
@@ -798,5 +798,5 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
     private float m_InteractionElapsed;
     private FilePath m_SettingsPath;
 
-    public static readonly LogChannel Logger = LogFactory.apub("Solvedex.Engine.Widgets.Widget");
+    public static readonly LogChannel Logger = LogFactory.GetChannel("Solvedex.Engine.Widgets.Widget");
 }

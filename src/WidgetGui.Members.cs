@@ -23,7 +23,7 @@ internal sealed partial class WidgetGui
         slotCollapsed = new bool[2];
     }
 
-    string IPropertyBag.__nf9ba08839afef3e08267ea9a(string path) => Property(path);
+    string IPropertyBag.Resolve(string path) => Property(path);
 
     Rect IContentHolder.Content => ContentBounds;
 

@@ -9,7 +9,7 @@ using System.Xml.Schema;
 /// </summary>
 internal sealed partial class XmlDocFormatter
 {
-    public static readonly LogChannel Log = LogFactory.apub("CodeX.Framework.Tools.XmlDocFormatter");
+    public static readonly LogChannel Log = LogFactory.GetChannel("CodeX.Framework.Tools.XmlDocFormatter");
 
     public char IndentChar { get; set; }
     public int IndentSize { get; set; }

@@ -246,7 +246,7 @@ public class GuiTests
     public void Viewport_SlicesInsetTheParentAndSumWithoutNesting()
     {
         ISliceSource inset = ViewportBase.Default.Slice(10, 5, 20, 15);
-        Rect area = inset.__n4643cfadde2003194a84ce2b(100, 50);
+        Rect area = inset.GetBounds(100, 50);
         Assert.Equal((10, 5, 70, 30), (area.Left, area.Top, area.Width, area.Height));
         Assert.Same(ViewportBase.Default, inset.Slice(-10, -5, -20, -15));
         Assert.Same(ViewportBase.Default, ViewportBase.Default.Slice(0, 0, 0, 0));

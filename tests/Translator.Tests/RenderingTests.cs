@@ -414,7 +414,7 @@ public class RenderingTests
         held.Dispose();
         // A key that is not streamed is created at once, and replaces the cached resource.
         RuntimeTests.EnsureTaskPool();
-        ResourceLoader loader = device.Context.aorj;
+        ResourceLoader loader = device.Context.Loader;
         loader.Enqueue("quad", FullScreenQuad.Factory, cache);
         loader.Flush();
         Assert.False(loader.IsBusy);
