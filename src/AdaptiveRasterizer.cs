@@ -26,7 +26,7 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
 
     /* public methods */
     [Hook]public virtual Interval Next()
-    {return Interval.lzg;}
+    {return Interval.Unbounded;}
 
     [Hook]public virtual Interval NextFor(T buffer)
     {return Next();}
@@ -43,13 +43,13 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
         Interval range = NextFor(buffer);
         if (mapping == null) {
             return Subdivide(buffer, 0, 0, buffer.Top, buffer.Width, region.MinX, region.MinY, 
-                        region.MaxX, region.MaxY, range.lzl / scale, range.lzk / scale, scale, 
+                        region.MaxX, region.MaxY, range.Min / scale, range.Max / scale, scale, 
                         visibility == Visibility.Area ? 1 : 0);
         }
         
         return Subdivide(mapping, buffer, 0, 0, buffer.Top, 
-                    buffer.Width, region.MinX, region.MinY, region.MaxX, region.MaxY, range.lzl / scale, 
-                    range.lzk / scale, scale, mapping.Create(region.MinX, 
+                    buffer.Width, region.MinX, region.MinY, region.MaxX, region.MaxY, range.Min / scale, 
+                    range.Max / scale, scale, mapping.Create(region.MinX, 
                     region.MinY), mapping.Create(region.MaxX, region.MinY), 
                     mapping.Create(region.MinX, region.MaxY), 
                     mapping.Create(region.MaxX, region.MaxY), visibility == Visibility.Area 
@@ -73,27 +73,27 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
         Point2 center = new Point2((minX + maxX) / 2d, (minY + maxY) / 2d);
         // Half the diagonal is the radius of a circle enclosing the cell; for a 3 by 4 cell that
         // is 2.5.
-        double radius = MathUtil.lxx(spanX * spanX + spanY * spanY) / 2d;
+        double radius = MathUtil.Sqrt(spanX * spanX + spanY * spanY) / 2d;
         // The search is capped at radius plus upper; anything farther is treated as out of band.
         double distance = ShapeExtensions.MeasureLength(Field, center, radius + upper);
         
         // The whole cell lies beyond the upper band, so it gets the outer value and reports that
         // nothing was drawn.
         if (distance >= radius + upper) {
-            FillCell(buffer, x, y, width, height, NextFor(buffer).lzk);
+            FillCell(buffer, x, y, width, height, NextFor(buffer).Max);
             
             return false;
         }
 
         // The divisor is clamped to at least 1, so a one-pixel cell cannot divide by zero.
-        double stepX = spanX / MathUtil.lxh(1, width - 1 + centered);
-        double stepY = spanY / MathUtil.lxh(1, height - 1 + centered);
+        double stepX = spanX / MathUtil.Max(1, width - 1 + centered);
+        double stepY = spanY / MathUtil.Max(1, height - 1 + centered);
         
         // The whole cell lies inside the lower band; it is flat-filled only when the rasterizer
         // fills interiors.
         if (distance <= lower - radius) {
             if (fillInside) {
-                FillCell(buffer, x, y, width, height, NextFor(buffer).lzl);
+                FillCell(buffer, x, y, width, height, NextFor(buffer).Min);
                 
                 return true;
             }
@@ -135,9 +135,9 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
     {
         // Any non-finite corner or a degenerate (self-crossing) quad makes the cell invalid; such
         // cells are split until small, then filled with the outer value.
-        bool valid = !p00.ajkk
-                    && !p10.ajkk && !p01.ajkk && !p11.ajkk && 
-                    !GeometryUtil.lwz(p00, p10, p11, p01);
+        bool valid = !p00.IsNaN
+                    && !p10.IsNaN && !p01.IsNaN && !p11.IsNaN && 
+                    !GeometryUtil.IsTwisted(p00, p10, p11, p01);
         bool split = true;
         int columns;
         int rows;
@@ -147,34 +147,34 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
             Point2 center;
             double radiusSquared, radius, distance;
             
-            Point2 temp = p00.mhr(p10);
-            temp = temp.mhr(p01);
-            temp = temp.mhr(p11);
+            Point2 temp = p00.Add(p10);
+            temp = temp.Add(p01);
+            temp = temp.Add(p11);
             // The centre is the mean of the four mapped corners.
-            center = temp.mhr(4d);
+            center = temp.Divide(4d);
             
-            temp = p00.mhu(center);
-            double d00 = temp.ajkm;
-            temp = p10.mhu(center);
-            double d10 = MathUtil.lxg(d00, temp.ajkm);
-            temp = p01.mhu(center);
-            double d01 = temp.ajkm;
-            temp = p11.mhu(center);
+            temp = p00.Subtract(center);
+            double d00 = temp.LengthSquared;
+            temp = p10.Subtract(center);
+            double d10 = MathUtil.Max(d00, temp.LengthSquared);
+            temp = p01.Subtract(center);
+            double d01 = temp.LengthSquared;
+            temp = p11.Subtract(center);
             // The largest squared corner distance gives an enclosing radius for the mapped quad.
-            radiusSquared = MathUtil.lxg(d10, MathUtil.lxg(d01, temp.ajkm));
+            radiusSquared = MathUtil.Max(d10, MathUtil.Max(d01, temp.LengthSquared));
             
-            radius = MathUtil.lxx(radiusSquared);
+            radius = MathUtil.Sqrt(radiusSquared);
             distance = ShapeExtensions.MeasureLength(Field, center, radius + upper);
             
             if (distance >= radius + upper) {
-                FillCell(buffer, x, y, width, height, NextFor(buffer).lzk);
+                FillCell(buffer, x, y, width, height, NextFor(buffer).Max);
                 
                 return false;
             }
 
             if (distance <= lower - radius) {
                 if (fillInside) {
-                    FillCell(buffer, x, y, width, height, NextFor(buffer).lzl);
+                    FillCell(buffer, x, y, width, height, NextFor(buffer).Min);
                     
                     return true;
                 }
@@ -184,17 +184,17 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
                 // here.
                 temp = mapping.Create((minX + maxX) / 2d
                             , (minY + maxY) / 2d);
-                temp = temp.mhu(center);
-                split = temp.ajkm > 1e-08 * radiusSquared;
+                temp = temp.Subtract(center);
+                split = temp.LengthSquared > 1e-08 * radiusSquared;
             }
         } 
 
-        columns = MathUtil.lxh(1, width - 1 + centered);
-        rows = MathUtil.lxh(1, height - 1 + centered);
+        columns = MathUtil.Max(1, width - 1 + centered);
+        rows = MathUtil.Max(1, height - 1 + centered);
         
         // Splitting stops at cells under 4 pixels on the longer side, where even invalid quads get
         // flat-filled.
-        if (split && MathUtil.lxh(width, height) >= 4) {
+        if (split && MathUtil.Max(width, height) >= 4) {
             double stepX = (maxX - minX) / columns;
             double stepY = (maxY - minY) / rows;
             int half;
@@ -243,7 +243,7 @@ internal abstract partial class AdaptiveRasterizer<T> : IRouteQueue<T> where T :
         }
 
         if (!valid) {
-            FillCell(buffer, x, y, width, height, NextFor(buffer).lzk);
+            FillCell(buffer, x, y, width, height, NextFor(buffer).Max);
             
             return false;
         }

@@ -95,11 +95,11 @@ return new ArchiveIoException(source, FileErrorCode.Unknown, TextBuilder.Concat(
 public static void ThrowIfCannotRead(IDataStream stream)
         { if (!stream.ajnc) throw ForNoReadAccess("IOException.ThrowIfNoRead", FilePath.mtf(stream)); }
 public static void ThrowIfCannotSeek(BinaryStream stream)
-        { if (!stream.ajpu) throw ForAccessDenied("IOException.ThrowIfNoSeek", FilePath.mtf(stream)); }
+        { if (!stream.CanSeek) throw ForAccessDenied("IOException.ThrowIfNoSeek", FilePath.mtf(stream)); }
 public static void ThrowIfCannotWrite(IDataStream stream)
         { if (!stream.ajnd) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.mtf(stream)); }
 public static void ThrowIfCannotWriteStream(BinaryStream stream)
-        { if (!stream.ajnd || stream.ajpw) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.mtf(stream)); }
+        { if (!stream.ajnd || stream.IsFinished) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.mtf(stream)); }
 
 /// <summary>
 /// Only unclassified errors show a stack trace. Classified kinds are expected conditions and read

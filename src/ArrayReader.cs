@@ -74,7 +74,6 @@ internal class ArrayReader : IEquatable<ArrayReader>
     public ArrayReader GetMember(string name) => Get(name);
     public ArrayReader Member(string name) => Get(name);
     public ArrayReader Child(string name) => Get(name);
-    public ArrayReader __n9cc172b43c50670f45051a06(string name) => Get(name);
 
     public string AsString(string fallback) =>
         kind == ValueKind.String ? (string)scalar : kind == ValueKind.Number || kind == ValueKind.Boolean ? ScalarText() : fallback;
@@ -89,15 +88,11 @@ internal class ArrayReader : IEquatable<ArrayReader>
 
     public long OptLong(long fallback) => kind == ValueKind.Number ? (long)Math.Round((double)scalar) : fallback;
 
-    public string __n3347701ac0437756b274e854(string fallback) => AsString(fallback);
-
     public bool AsBoolean(bool fallback) => kind == ValueKind.Boolean ? (bool)scalar : fallback;
 
     public bool AsBool(bool fallback) => AsBoolean(fallback);
 
     public int ToInt32(int fallback) => kind == ValueKind.Number ? (int)Math.Round((double)scalar) : fallback;
-
-    public int __n2339ce7aa8846fd6ca39e4ef(int fallback) => ToInt32(fallback);
 
     /// <summary>A builder holding a copy of this value.</summary>
     public ArrayBuilder ToBuilder()

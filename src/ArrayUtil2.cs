@@ -17,8 +17,6 @@ internal static class ArrayUtil2<T>
         return result;
     }
 
-    public static T[] pgb(T[] array, int count, long newLength) => Resize(array, count, newLength);
-
     /// <summary>
     /// The array itself when it holds at least required items, else a larger copy of its first
     /// count items, grown by at least half.
@@ -33,7 +31,6 @@ internal static class ArrayUtil2<T>
         return Resize(array, count, Math.Max(required, length + (length >> 1)));
     }
 
-    public static T[] pgc(T[] array, int count, long required) => Grow(array, count, required);
     public static T[] EnsureCapacity(T[] array, int count, long required) => Grow(array, count, required);
     public static T[] Reserve(T[] array, int count, long required) => Grow(array, count, required);
 
@@ -77,10 +74,6 @@ internal static class ArrayUtil2<T>
     public static ArrayList<T> Wrap(params T[] items) => Wrap(items, -1, null);
 
     public static ArrayList<T> AsSequence(T[] array, int count, Equality<T> equality) => Wrap(array, count, equality);
-
-    public static ArrayList<T> pgb(T[] array, int count, Equality<T> equality) => Wrap(array, count, equality);
-
-    public static IReadOnlyList<T> pgb(T[] array) => Wrap(array, -1, null);
 
     public static IIndexedList<T> ToIndexedList(IEnumerable<T> items)
     {

@@ -35,13 +35,8 @@ internal sealed class AudioChunk
         return chunk;
     }
 
-    public static AudioChunk uxh([Borrowed] IMeasurement image) => Create(image);
-
     public int[] Data => Values;
     public int[] Pixels => Values;
-    public int[] pixels => Values;
-    public int[] uwz => Values;
-    public int uxa => Width;
     public int Length => Width;
     public int Count => Width;
 
@@ -52,7 +47,6 @@ internal sealed class AudioChunk
     private static int To24(int value) => (int)((value * 65793L + 128L) / 257L);
 
     public bool IsEmpty(int index) => Values[index << 2] < 0;
-    public bool aqgg(int index) => IsEmpty(index);
 
     /// <summary>Void, or fully transparent.</summary>
     public bool IsTransparent(int index) => IsEmpty(index) || Values[(index << 2) | 3] <= 0;
@@ -64,7 +58,6 @@ internal sealed class AudioChunk
         Values[i] = Values[i + 1] = Values[i + 2] = Values[i + 3] = -1;
     }
 
-    public void aqgf(int index) => Clear(index);
     public void SetVoid(int index) => Clear(index);
     public void ClearPixel(int index) => Clear(index);
     public void SetTransparent(int index) => Clear(index);
@@ -79,20 +72,18 @@ internal sealed class AudioChunk
     }
 
     public void SetPixel(int index, int gray, int alpha) => SetPixel(index, gray, gray, gray, alpha);
-    public void uxh(int index, int red, int green, int blue, int alpha) => SetPixel(index, red, green, blue, alpha);
     public void SetValue(int index, int value, int alpha = MaxChannel) => SetPixel(index, value, value, value, alpha);
     public void SetGray(int index, int value, int alpha) => SetPixel(index, value, value, value, alpha);
     public void SetColor(int index, int gray, int alpha) => SetPixel(index, gray, gray, gray, alpha);
 
     /// <summary>Sets a pixel from 8-bit sRGB colour and linear 8-bit alpha.</summary>
-    public void uxi(int index, int red, int green, int blue, int alpha) => SetSample(index, PackedColor.FromBytes(red, green, blue, alpha));
-    public void uxi(int index, int gray, int alpha) => uxi(index, gray, gray, gray, alpha);
+    public void SetSrgbBytes(int index, int red, int green, int blue, int alpha) => SetSample(index, PackedColor.FromBytes(red, green, blue, alpha));
+    public void SetSrgbBytes(int index, int gray, int alpha) => SetSrgbBytes(index, gray, gray, gray, alpha);
 
     /// <summary>Sets a pixel from a packed colour (16 bits a channel, linear).</summary>
     public void SetSample(int index, long color) => SetPixel(index, To24(PackedColor.GetRed16(color)), To24(PackedColor.GetGreen16(color)), To24(PackedColor.GetBlue16(color)), To24(PackedColor.GetAlpha16(color)));
     public void SetColor(int index, long color) => SetSample(index, color);
     public void Set(int index, long color) => SetSample(index, color);
-    public void aqgh(int index, long color) => SetSample(index, color);
 
     /// <summary>The packed colour of a pixel, or <paramref name="empty"/> for a void pixel.</summary>
     public long GetSample(int index, long empty)
@@ -104,17 +95,12 @@ internal sealed class AudioChunk
     }
 
     public long GetPixel(int index, long empty) => GetSample(index, empty);
-    public long uxh(int index, long empty) => GetSample(index, empty);
     public long GetColor(int index, long empty) => GetSample(index, empty);
 
     public int GetRed(int index) => Values[index << 2];
     public int GetGreen(int index) => Values[(index << 2) | 1];
     public int GetBlue(int index) => Values[(index << 2) | 2];
     public int GetAlpha(int index) => Values[(index << 2) | 3];
-    public int uxt(int index) => GetRed(index);
-    public int uxn(int index) => GetGreen(index);
-    public int uxk(int index) => GetBlue(index);
-    public int uxh(int index) => GetAlpha(index);
 
     /// <summary>The first channel, which holds the value of a gray or scalar image; negative when void.</summary>
     public int GetValue(int index) => Values[index << 2];
@@ -165,15 +151,13 @@ internal sealed class AudioChunk
     public int Alpha8(int index) => (int)((Values[(index << 2) | 3] * 255L + 8388607L) / MaxChannel);
 
     /// <summary>The 16-bit HSV value (brightness) of a pixel.</summary>
-    public int uxp(int index) => (int)(PackedColor.ToHsv(GetSample(index, 0L)) & 0xFFFFL);
+    public int GetHsvValue(int index) => (int)(PackedColor.ToHsv(GetSample(index, 0L)) & 0xFFFFL);
 
     /// <summary>Copies <paramref name="count"/> pixels to <paramref name="target"/>.</summary>
     public void CopyTo(int index, AudioChunk target, int targetIndex, int count)
     {
         Array.Copy(Values, index << 2, target.Values, targetIndex << 2, count << 2);
     }
-
-    public void uxh(int index, AudioChunk target, int targetIndex, int count) => CopyTo(index, target, targetIndex, count);
 
     /// <summary>
     /// Coverage of the pixels from <paramref name="start"/> to <paramref name="end"/> (the row's end

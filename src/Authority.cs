@@ -37,7 +37,7 @@ internal sealed class Authority : SerializableBase, IEquatable<Authority>
 
 	public override ISerializable Decode(int version, BinaryStream2 stream)
 	{
-		code = stream.__n2a9efabce05585f10f158f39();
+		code = stream.ReadString();
 		return this;
 	}
 
@@ -76,7 +76,7 @@ internal sealed class Authority : SerializableBase, IEquatable<Authority>
 
 	public override void Encode(int version, BinaryStream2 stream)
 	{
-		stream.__n2c226e97af3437782d929fea(code);
+		stream.WriteString(code);
 	}
 
 	[Constructor]

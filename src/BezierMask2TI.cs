@@ -418,7 +418,7 @@ internal static class PartitionUtil
         var triangles = new int[trisEstimate * 3];
         var trianglesNeighs = new int[trisEstimate * 3];
         // Hash size is ceil(sqrt(n)); 10 points give 4 buckets.
-        int hashSize = (int)MathUtil.Ceiling(MathUtil.Sqrt((float)vert_count));
+        int hashSize = MathUtil.Ceiling(MathUtil.Sqrt((float)vert_count));
         var hash = new int[hashSize];
         var hullPrev = new int[vert_count];
         var hullNext = new int[vert_count];
@@ -584,7 +584,7 @@ internal static class PartitionUtil
             // Returned flip result becomes the hull triangle for the new point; hullTri[e] is then
             // set to t-2, the first slot (edge e→id) of the triangle just added, and t++ moves on
             // to the next free triangle. Example: t=5 gives hullTri[e]=3, then t=6.
-            hullTri[id] = flip_triangles(t, points, trianglesNeighs, add_point, hullTri, hullPrev, triangles, idsLast);
+            hullTri[id] = FlipTriangles(t, points, trianglesNeighs, add_point, hullTri, hullPrev, triangles, idsLast);
             hullTri[e] = t++ - 2;
 
             // Walk forward through the hull, adding more triangles and flipping
@@ -605,7 +605,7 @@ internal static class PartitionUtil
                 {
                     trianglesNeighs[hullTri[q]] = t;
                 }
-                hullTri[id] = flip_triangles(t++, points, trianglesNeighs, add_point, hullTri, hullPrev, triangles, idsLast);
+                hullTri[id] = FlipTriangles(t++, points, trianglesNeighs, add_point, hullTri, hullPrev, triangles, idsLast);
                 // A point dropped from the hull is marked by pointing hullNext at itself; the
                 // bucket scan relies on this to skip stale hash entries.
                 hullNext[q] = q;
@@ -631,7 +631,7 @@ internal static class PartitionUtil
                     {
                         trianglesNeighs[hullTri[next]] = t;
                     }
-                    flip_triangles(t, points, trianglesNeighs, add_point, hullTri, hullPrev, triangles, idsLast);
+                    FlipTriangles(t, points, trianglesNeighs, add_point, hullTri, hullPrev, triangles, idsLast);
                     hullTri[next] = t++ - 2;
                     hullNext[e] = e;
                     e = next;
@@ -686,13 +686,13 @@ internal static class PartitionUtil
     }
 
     [HotPath]
-    static Point2 Circumcenter(Point2 trf, Point2 terrain, Point2 a)
+    static Point2 Circumcenter(Point2 a, Point2 b, Point2 c)
     {
-        var dfm = terrain.Subtract(trf);
-        var dfmLength = dfm.LengthSquared;
-        var dnc = a.Subtract(trf);
-        var dncLength = dnc.LengthSquared;
-        return new Point2(dnc.Y * dfmLength - dfm.Y * dncLength, dfm.X * dncLength - dnc.X * dfmLength).Divide(dfm.Cross(dnc) * 2d);
+        var ab = b.Subtract(a);
+        var abLength = ab.LengthSquared;
+        var ac = c.Subtract(a);
+        var acLength = ac.LengthSquared;
+        return new Point2(ac.Y * abLength - ab.Y * acLength, ab.X * acLength - ac.X * abLength).Divide(ab.Cross(ac) * 2d);
     }
 
     [HotPath]
@@ -708,7 +708,7 @@ internal static class PartitionUtil
         return 0;
     }
 
-    static int flip_triangles(int a, [ArrayParam] Point2[] points, [ArrayParam] int[] halfedges, int hullStart, [ArrayParam] int[] hullTri, [ArrayParam] int[] hullPrev, [ArrayParam] int[] triangles, int[] edgeStack)
+    static int FlipTriangles(int a, [ArrayParam] Point2[] points, [ArrayParam] int[] halfedges, int hullStart, [ArrayParam] int[] hullTri, [ArrayParam] int[] hullPrev, [ArrayParam] int[] triangles, int[] edgeStack)
     {
         int i = 0;
         int ar;

@@ -76,10 +76,6 @@ internal sealed partial class BinaryStream2
     public string GetString() => ReadString();
     public void Put(string value) => WriteString(value);
     public void WriteText(string value) => WriteString(value);
-    public string __n2a9efabce05585f10f158f39() => ReadString();
-    public void __n2c226e97af3437782d929fea(string value) => WriteString(value);
-    public bool __n3c31a7d4844bd147f47dc6fc() => ReadBoolean();
-    public void __n11f23541fe1de21079b41ae4(bool value) => WriteBoolean(value);
 
     #endregion
 
@@ -168,10 +164,6 @@ internal sealed partial class BinaryStream2
         var value = (ISerializable)Activator.CreateInstance(type, true);
         return value.Decode(version, this);
     }
-
-    public ISerializable __n2f47e6470f6c3df72bd3d9b7() => ReadObject();
-
-    public void __n1604354d30595b108c61ee26(ISerializable value) => WriteObject(value);
 
     /// <summary>Reads and discards one object.</summary>
     public ISerializable ReadValue() => ReadObject();

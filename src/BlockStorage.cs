@@ -34,10 +34,10 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         file.__n4c4f833397b286e6239c2ee1(offset + 32L + 16384L);
         BlockStorage storage;
         using (BinaryStream header = ((BufferedByteStream)file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(8192, true)) {
-            header.ajpv = ByteOrder.LittleEndian;
+            header.Endianness = ByteOrder.LittleEndian;
             // Header layout, little-endian: 8-byte signature, 2-byte version 1, 8-byte
             // offset-index root, 8-byte extent-index root, 6 pad bytes, 32 bytes in all.
-            header.ajpy = offset;
+            header.Position = offset;
             header.WriteInt64(727905342139351689L);
             header.WriteInt16(1);
             // The offset-index root sits at relative offset 0 and the extent-index root at 8192,
@@ -66,8 +66,8 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         BinaryStream header;
         long indexOffset, extentOffset;
         using (header = ((BufferedByteStream)file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(32, false)) {
-            header.ajpv = ByteOrder.LittleEndian;
-            header.ajpy = offset;
+            header.Endianness = ByteOrder.LittleEndian;
+            header.Position = offset;
             // Each field is checked in turn; a wrong signature or version, or a negative root
             // offset, throws before any block is read.
             if (header.ReadInt64() != 727905342139351689L) {
@@ -86,8 +86,8 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         }
         header = ((BufferedByteStream)file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(8192, false);
         using (header) {
-            header.ajpv = ByteOrder.LittleEndian;
-            header.ajpy = offset;
+            header.Endianness = ByteOrder.LittleEndian;
+            header.Position = offset;
             // Root offsets from the header are relative to origin, so they are added to
             // storage.origin before each root is read.
             BlockStorage storage = new BlockStorage(file, offset + 32L, indexOffset, extentOffset);
@@ -95,11 +95,11 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
             try {
                 BlockIndexNode<long, Extent> indexRoot;
                 storage.OffsetIndex.root = indexRoot = (BlockIndexNode<long, Extent>)storage.OffsetIndex.CreateBlock(storage.OffsetIndex.rootOffset);
-                header.ajpy = storage.origin + indexOffset;
+                header.Position = storage.origin + indexOffset;
                 indexRoot.ReadFrom(header);
                 BlockIndexNode<Extent, Extent> extentRoot;
                 storage.ExtentIndex.root = extentRoot = (BlockIndexNode<Extent, Extent>)storage.ExtentIndex.CreateBlock(storage.ExtentIndex.rootOffset);
-                header.ajpy = storage.origin + extentOffset;
+                header.Position = storage.origin + extentOffset;
                 extentRoot.ReadFrom(header);
                 return storage;
             } finally {
@@ -169,7 +169,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         pendingSeek = -1L;
         io = ((BufferedByteStream)BaseStream.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(8192, true);
         using (io) {
-            io.ajpv = ByteOrder.LittleEndian;
+            io.Endianness = ByteOrder.LittleEndian;
             this.WriteInitialIndexes(io);
             io.Finish();
         }
@@ -442,12 +442,12 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         // The offset index starts with three entries: root block 0, root block 8192, and the free
         // tail.
         indexRoot.InitWithValues(new Extent(0L, 8192L, false), new Extent(8192L, 8192L, false), free);
-        io.ajpy = origin;
+        io.Position = origin;
         indexRoot.WriteTo(io);
         BlockIndexNode<Extent, Extent> extentRoot;
         ExtentIndex.root = extentRoot = (BlockIndexNode<Extent, Extent>)ExtentIndex.CreateBlock(ExtentIndex.rootOffset);
         extentRoot.InitWithValue(free);
-        io.ajpy = origin + 8192L;
+        io.Position = origin + 8192L;
         extentRoot.WriteTo(io);
     }
 

@@ -143,7 +143,7 @@ sealed class BoxShape : ShapeBase
             if ((distanceBias = (y - box.MinY) / dy) < 0.5)
             {
                 edge = new Edge(0, 3, 0);
-                weights = new Vector3((double)(1 - distanceBias), distanceBias, 0);
+                weights = new Vector3(1 - distanceBias, distanceBias, 0);
             }
             else
             {
@@ -170,7 +170,7 @@ sealed class BoxShape : ShapeBase
             if ((distanceBias2 = (y - box.MinY) / dy) < 0.5)
             {
                 edge = new Edge(1, 2, 0);
-                weights = new Vector3((double)(1 - distanceBias2), distanceBias2, 0);
+                weights = new Vector3(1 - distanceBias2, distanceBias2, 0);
             }
             else
             {
@@ -186,7 +186,7 @@ sealed class BoxShape : ShapeBase
             if ((distanceBias3 = (x - box.MinX) / dx) < 0.5)
             {
                 edge = new Edge(0, 1, 0);
-                weights = new Vector3((double)(1 - distanceBias3), distanceBias3, 0);
+                weights = new Vector3(1 - distanceBias3, distanceBias3, 0);
             }
             else
             {
@@ -201,7 +201,7 @@ sealed class BoxShape : ShapeBase
             if ((distanceBias4 = (x - box.MinX) / dx) < 0.5)
             {
                 edge = new Edge(3, 2, 0);
-                weights = new Vector3((double)(1 - distanceBias4), distanceBias4, 0);
+                weights = new Vector3(1 - distanceBias4, distanceBias4, 0);
             }
             else
             {
@@ -226,7 +226,7 @@ sealed class BoxShape : ShapeBase
             else
             {
                 edge = new Edge(0, 3, 0);
-                weights = new Vector3((double)(1 - distanceBias5), distanceBias5, 0);
+                weights = new Vector3(1 - distanceBias5, distanceBias5, 0);
             }
             return -(x - box.MinX);
         }
@@ -241,7 +241,7 @@ sealed class BoxShape : ShapeBase
             else
             {
                 edge = new Edge(3, 2, 0);
-                weights = new Vector3((double)(1 - distanceBias6), distanceBias6, 0);
+                weights = new Vector3(1 - distanceBias6, distanceBias6, 0);
             }
             return -value2;
         }
@@ -256,7 +256,7 @@ sealed class BoxShape : ShapeBase
             else
             {
                 edge = new Edge(1, 2, 0);
-                weights = new Vector3((double)(1 - distanceBias7), distanceBias7, 0);
+                weights = new Vector3(1 - distanceBias7, distanceBias7, 0);
             }
             return -value;
         }
@@ -268,7 +268,7 @@ sealed class BoxShape : ShapeBase
         else
         {
             edge = new Edge(0, 1, 0);
-            weights = new Vector3((double)(1 - distanceBias8), distanceBias8, 0);
+            weights = new Vector3(1 - distanceBias8, distanceBias8, 0);
         }
         return -(y - box.MinY);
     }

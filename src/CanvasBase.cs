@@ -56,7 +56,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     protected CanvasBase(int size, RasterGridPosition position, [Borrowed] IResourceBinder store) : base(false)
     {
         // blockSize is always a power of two because it is rebuilt from a shift count.
-        BlockShift = MathUtil.lxh((long)size);
+        BlockShift = MathUtil.LowestSetBit((long)size);
         blockSize = 1 << BlockShift;
         gridPosition = position;
         Store = store;
@@ -185,7 +185,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         corner = ResolutionUtil.TransformPoint(1L, 0L, ResolutionUtil.Invert(transforms[index]), 0L, 0L);
         // usedFaces has a bit for each of the five faces placed so far. XOR with 63 leaves only
         // the bit of the face still missing.
-        index = MathUtil.lxh((long)(63 ^ usedFaces));
+        index = MathUtil.LowestSetBit((long)(63 ^ usedFaces));
         bounds[index] = FaceBounds.FromSize(threeEdges, edge, size, size);
         transforms[index] = ResolutionUtil.Compose(BuildFaceTransform(size, (int)corner.mjm, (int)corner.mjn, face, out neighbor), transform);
     }
@@ -272,7 +272,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // The step > 0 test also ends the loop if doubling overflows int.
         for (; step > 0; step <<= 1)
         {
-            int blocks = MathUtil.lxf(size.X, step) * MathUtil.lxf(size.Y, step);
+            int blocks = MathUtil.CeilDiv(size.X, step) * MathUtil.CeilDiv(size.Y, step);
             count += blocks;
             if (step == blockSize)
             {
@@ -283,7 +283,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                 break;
             }
         }
-        return MathUtil.lxh(12, (count * 5) / 4);
+        return MathUtil.Max(12, (count * 5) / 4);
     }
     /// <summary>
     /// Runs in three stages: rebuild the layout, recompute the visible block range, then queue
@@ -326,12 +326,12 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             long left = center.mjm - ((long)viewSize.X * zoom / 2L);
             long top = center.mjn - ((long)viewSize.Y * zoom / 2L);
             long span = blockSize << zoomLevel;
-            int minX = (int)MathUtil.lxf(left, span);
-            int minY = (int)MathUtil.lxf(top, span);
+            int minX = (int)MathUtil.FloorDiv(left, span);
+            int minY = (int)MathUtil.FloorDiv(top, span);
             // The last visible pixel is (viewSize - 1) * zoom past the left edge, not viewSize *
             // zoom.
-            int maxX = (int)MathUtil.lxf(left + ((viewSize.X - 1L) * zoom), span);
-            int maxY = (int)MathUtil.lxf(top + ((viewSize.Y - 1L) * zoom), span);
+            int maxX = (int)MathUtil.FloorDiv(left + ((viewSize.X - 1L) * zoom), span);
+            int maxY = (int)MathUtil.FloorDiv(top + ((viewSize.Y - 1L) * zoom), span);
             // The Blocks flag is set and grid lines are rebuilt only when the block range really
             // moved.
             if (minX != minBlockX || minY != minBlockY || maxX != maxBlockX || maxY != maxBlockY)
@@ -371,8 +371,8 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             {
                 Point2 topLeft = BlockToView(0, 0, face);
                 Point2 bottomRight = BlockToView(gridWidth - 1, gridHeight - 1, face);
-                Size2 min = Converter.mhc(topLeft.mht(bottomRight).mhs());
-                Size2 max = Converter.mhc(topLeft.aptm(bottomRight).mhr());
+                Size2 min = Converter.ToSize2(topLeft.Min(bottomRight).Floor());
+                Size2 max = Converter.ToSize2(topLeft.Max(bottomRight).Ceiling());
                 CubeCoord first, last;
                 CubemapRect rect;
                 // A face fully inside the view takes the whole grid and one fully outside is
@@ -398,7 +398,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                         first = first.ClampToSize(gridWidth, gridHeight);
                         last = last.ClampToSize(gridWidth, gridHeight);
                         rect = CubemapRect.FromCorners(first.X, first.Y, last.X, last.Y, first.Face);
-                        regions[(int)face] = CubemapRect.FromCorners(MathUtil.lxg(rect.Left, align) * align, MathUtil.lxg(rect.Top, align) * align, MathUtil.lxf(rect.Right, align) * align, MathUtil.lxf(rect.Bottom, align) * align, first.Face);
+                        regions[(int)face] = CubemapRect.FromCorners(MathUtil.FloorDiv(rect.Left, align) * align, MathUtil.FloorDiv(rect.Top, align) * align, MathUtil.CeilDiv(rect.Right, align) * align, MathUtil.CeilDiv(rect.Bottom, align) * align, first.Face);
                     }
                 }
             }
@@ -483,11 +483,11 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         {
             if (rect.Right >= gridWidth)
             {
-                buffer.__nc1f2b4b3c8d9f1c2cb5cc969(MathUtil.lxh(0, buffer.anbj - ((rect.Right - gridWidth + level) / level)), 0, -1, -1, 1);
+                buffer.Resize(MathUtil.Max(0, buffer.Width4 - ((rect.Right - gridWidth + level) / level)), 0, -1, -1, 1);
             }
             if (rect.Bottom >= gridHeight)
             {
-                buffer.__nc1f2b4b3c8d9f1c2cb5cc969(0, MathUtil.lxh(0, buffer.anaz - ((rect.Bottom - gridHeight + level) / level)), -1, -1, 1);
+                buffer.Resize(0, MathUtil.Max(0, buffer.Height4 - ((rect.Bottom - gridHeight + level) / level)), -1, -1, 1);
             }
         }
         createQueue.Start(Pair<int, ColorBuffer>.Create(block, buffer), null, null, null);

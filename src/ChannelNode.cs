@@ -61,31 +61,25 @@ internal abstract class ChannelNode : ImageNodeBase
     public override int Channels => ((traits & RenderFlags2.Rgb) != 0 ? 3 : 1) + ((traits & RenderFlags2.Alpha) != 0 ? 1 : 0);
 
     public ImageDefaults SourceFormat { get => format; set => format = value; }
-    public ImageDefaults tyb { get => format; set => format = value; }
     public ImageDefaults Settings { get => format; set => format = value; }
     public FilePath SourceName { get => region; set => region = value; }
-    public FilePath tye { get => region; set => region = value; }
     public FilePath SourcePath { get => region; set => region = value; }
     public FilePath Origin { get => region; set => region = value; }
     public Raster Georef { get => transform; set => transform = value; }
 
     /// <summary>The messages of the reader, such as unsupported features of a file.</summary>
     public ErrorCollector Diagnostics => diagnostics ?? (diagnostics = new ErrorCollector());
-    public ErrorCollector tyg => Diagnostics;
     public ErrorCollector Metadata => Diagnostics;
     public ErrorCollector Messages => Diagnostics;
 
     public int RowCount => rowCount;
-    public int tyd => rowCount;
     public int OutputHeight => rowCount;
     public int ScanlineLength => rowWidth;
-    public int tyh => rowWidth;
     public int PixelWidth => rowWidth;
     public int OutputWidth => rowWidth;
 
     /// <summary>A warning for a feature of a file that the reader does not support.</summary>
     public static Diagnostic2 UnsupportedFeature(string feature) => ConfigMessageFactory.kth("Unsupported feature: " + feature, ConfigMessageKind.Warning);
-    public static Diagnostic2 tyz(string feature) => UnsupportedFeature(feature);
 
     /// <summary>Sets the size, and the traits unless <paramref name="flags"/> is None (then those set before stay).</summary>
     protected void SetSize(int width, int height, RenderFlags2 flags)
@@ -100,7 +94,6 @@ internal abstract class ChannelNode : ImageNodeBase
     protected void Setup(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);
     protected void Initialize(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);
     protected void InitializeImage(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);
-    protected void tyz(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);
 
     /// <summary>
     /// Sets how channels map to values; with <paramref name="remap"/> the rows that follow are
@@ -116,28 +109,23 @@ internal abstract class ChannelNode : ImageNodeBase
     protected void SetMapping(ColorMapping value, bool remap = false) => SetColorMapping(value, remap);
     protected void SetMode(ColorMapping value) => SetColorMapping(value);
     protected void Setup(ColorMapping value) => SetColorMapping(value);
-    protected void tyz(ColorMapping value) => SetColorMapping(value);
 
     protected void SetGamma(double value) => gamma = value;
-    protected void tza(double value) => SetGamma(value);
-    protected void tyz(double value) => SetGamma(value);
 
     /// <summary>The value that marks missing data.</summary>
-    protected void tzb(double value) => noData = value;
+    protected void SetNoData(double value) => noData = value;
 
-    protected void tyz(Interval values) => lookup = values;
-    protected void tyz(Visibility value) => coverage = value;
-    public Raster tyc { get => transform; set => transform = value; }
+    protected void SetLookup(Interval values) => lookup = values;
 
     /// <summary>
-    /// How <see cref="tyz(ReadAheadStream2)"/> reads samples: 1 and 2 for unsigned 8- and 16-bit
+    /// How <see cref="ReadColorSample(ReadAheadStream2)"/> reads samples: 1 and 2 for unsigned 8- and 16-bit
     /// integers, -1 and -2 for signed ones, 0 for 32-bit floats; the mapping becomes the range of that type.
     /// </summary>
-    protected void tyz(int mode)
+    protected void SetSampleMode(int mode)
     {
         sampleMode = mode;
         double max = mode == 1 ? 255.0 : mode == -1 ? 127.0 : mode == 2 ? 65535.0 : mode == -2 ? 32767.0 : 1.0;
-        mapping = new ColorMapping(mode < 0 ? -max - 1.0 : 0.0, max, 0.0, 16777215.0);
+        mapping = new ColorMapping(mode < 0 ? -max - 1.0 : 0.0, max, 0.0, AudioChunk.MaxChannel);
     }
 
     private double ReadSample(ReadAheadStream2 stream)
@@ -153,13 +141,13 @@ internal abstract class ChannelNode : ImageNodeBase
     }
 
     /// <summary>Reads a colour sample as a linear 24-bit channel; -1 when it is no number.</summary>
-    protected int tyz(ReadAheadStream2 stream) => ConvertColor(ReadSample(stream));
+    protected int ReadColorSample(ReadAheadStream2 stream) => ConvertColor(ReadSample(stream));
 
     /// <summary>Reads an alpha sample as a 24-bit channel.</summary>
-    protected int tza(ReadAheadStream2 stream) => ConvertAlpha(ReadSample(stream));
+    protected int ReadAlphaSample(ReadAheadStream2 stream) => ConvertAlpha(ReadSample(stream));
 
     /// <summary>Passes over one sample.</summary>
-    protected void aqfk(ReadAheadStream2 stream) => ReadSample(stream);
+    protected void SkipSample(ReadAheadStream2 stream) => ReadSample(stream);
 
     /// <summary>The gamma the file stored its values with (negative for sRGB); readers linearise while decoding.</summary>
     protected void SetSourceGamma(double value) => sourceGamma = value;
@@ -223,9 +211,6 @@ internal abstract class ChannelNode : ImageNodeBase
     }
 
     protected void SetupEncoding(IMeasurement first, IMeasurement second) => InheritMetadata(first, second);
-    protected void tyz(IMeasurement first, IMeasurement second) => InheritGeometry(first, second);
-    protected void tza(IMeasurement first, IMeasurement second) => InheritColor(first, second);
-    protected void tzb(IMeasurement first, IMeasurement second) => InheritMetadata(first, second);
     protected void Publish(ColorMapping value) => SetColorMapping(value);
     protected void Publish(int width, int height, RenderFlags2 flags) => SetSize(width, height, flags);
     protected void Publish(AudioChunk row) => EmitRow(row);
@@ -279,7 +264,6 @@ internal abstract class ChannelNode : ImageNodeBase
         }
     }
 
-    protected void tyz(AudioChunk row) => EmitRow(row);
     protected void Output(AudioChunk row) => EmitRow(row);
     protected void Submit(AudioChunk row) => EmitRow(row);
     protected void WriteRow(AudioChunk row) => EmitRow(row);

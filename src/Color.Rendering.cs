@@ -7,8 +7,5 @@ internal partial struct Color
     public Color Quantize() => FromPacked(ToPacked());
 
     /// <summary>The colour with every channel, alpha included, multiplied by the factor.</summary>
-    public Color apnb(float factor) => new Color(R * factor, G * factor, B * factor, A * factor);
-
-    /// <summary>The packed value of the colour (ToPacked).</summary>
-    public long apnd() => ToPacked();
+    public Color Multiply(float factor) => new Color(R * factor, G * factor, B * factor, A * factor);
 }

@@ -6,16 +6,15 @@ using System;
 internal partial struct ColorMapping
 {
     /// <summary>Channels hold the values themselves.</summary>
-    public static readonly ColorMapping Identity = new ColorMapping(0.0, 16777215.0, 0.0, 16777215.0);
+    public static readonly ColorMapping Identity = new ColorMapping(0.0, AudioChunk.MaxChannel, 0.0, AudioChunk.MaxChannel);
 
     /// <summary>8-bit values, as bitmap files store them.</summary>
-    public static readonly ColorMapping Bitmap = new ColorMapping(0.0, 255.0, 0.0, 16777215.0);
+    public static readonly ColorMapping Bitmap = new ColorMapping(0.0, 255.0, 0.0, AudioChunk.MaxChannel);
 
     public static readonly ColorMapping Default = Bitmap;
-    public static readonly ColorMapping uve = Bitmap;
 
     /// <summary>Values normalised to 0..1.</summary>
-    public static readonly ColorMapping Standard = new ColorMapping(0.0, 1.0, 0.0, 16777215.0);
+    public static readonly ColorMapping Standard = new ColorMapping(0.0, 1.0, 0.0, AudioChunk.MaxChannel);
 
     public static readonly ColorMapping Linear = Standard;
 
@@ -34,9 +33,6 @@ internal partial struct ColorMapping
         Low = low;
         High = high;
     }
-
-    public double uvj => Minimum;
-    public double uvk => Maximum;
 
     /// <summary>The value range as (Minimum, Maximum).</summary>
     public Point2 Range => new Point2(Minimum, Maximum);

@@ -913,7 +913,7 @@ internal abstract partial class CurveBase : SerializableBase, IVectorLike, Syste
             return -Integrate(to, from);
         }
         int first = (int)MathUtil.Floor(from);
-        int last = (int)MathUtil.Ceiling(to);
+        int last = MathUtil.Ceiling(to);
         if (first == last)
         {
             return 0d;
@@ -964,7 +964,7 @@ internal abstract partial class CurveBase : SerializableBase, IVectorLike, Syste
             return position;
         }
         int start = (int)MathUtil.Floor(position);
-        int end = (int)MathUtil.Ceiling(position);
+        int end = MathUtil.Ceiling(position);
         // When the position sits exactly on a key, the neighbor in the direction of travel is
         // taken as the other end of the segment.
         if (start == end)

@@ -23,7 +23,7 @@ internal sealed class PackedColorSetter : ColorSetterBase
 
         var w = MaterialMath.FindChannelIndex(packed, layout.Alpha);
 
-        ((ColorTarget)target).SetColor(s, x, y, w);
+        target.SetColor(s, x, y, w);
     }
     #endregion // SetColorFromPacked
     #endregion // Base overrides
@@ -54,7 +54,7 @@ internal sealed class LongColorSetter : ColorSetterBase
 
         var w = MaterialMath.GetChannel(packed, 3);
 
-        ((ColorTarget)target).SetColor(s, x, y, w);
+        target.SetColor(s, x, y, w);
     }
     #endregion // SetColorFromLongBits
     #endregion // Base overrides

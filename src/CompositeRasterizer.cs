@@ -23,10 +23,10 @@ internal sealed partial class CompositeRasterizer<T> :  IRouteQueue<T> where T :
     public Interval Next()
     {
         // Starts from the interval seed and merges every present face's interval into it.
-        Interval range = Interval.lzf;
+        Interval range = Interval.Empty;
         
         foreach (IRouteQueue<T> face in faces) {
-            if (face != null) range = range.__n0c20219ffcc6d3c93d219727(face.Next());
+            if (face != null) range = range.Union(face.Next());
         }
         
         return range;
@@ -34,11 +34,11 @@ internal sealed partial class CompositeRasterizer<T> :  IRouteQueue<T> where T :
 
     public Interval NextFor(T buffer)
     {
-        Interval range = Interval.lzf;
+        Interval range = Interval.Empty;
         
         foreach (IRouteQueue<T> face in faces) {
             if (face != null) {
-                range = range.__n0c20219ffcc6d3c93d219727(face.NextFor(buffer));
+                range = range.Union(face.NextFor(buffer));
             }
         }
 

@@ -85,7 +85,7 @@ internal static class Converter
     public static Size2 ToSize2(Vector2f v) => new Size2((int)v.X, (int)v.Y);
 
     /// <summary>A point with whole coordinates as a grid position.</summary>
-    public static Size2 mhc(global::Point2 p) => new Size2((int)p.X, (int)p.Y);
+    public static Size2 ToSize2(global::Point2 p) => new Size2((int)p.X, (int)p.Y);
 
     /// <summary>The grid cell that holds <paramref name="v"/> (each component rounded down).</summary>
     public static Edge ToEdge(Vector3 v) => new Edge((int)Math.Floor(v.X), (int)Math.Floor(v.Y), (int)Math.Floor(v.Z));

@@ -138,18 +138,18 @@ internal sealed class CubeFilter
             var bounds = this.faceBounds[i];
             // The box is clipped to this face's bounds on each axis. If any axis comes out empty,
             // the face adds nothing.
-            var fromX = MathUtil.lxh(bounds.MinX, minX);
-            var toX = MathUtil.lxi(bounds.MaxX, maxX);
+            var fromX = MathUtil.Max(bounds.MinX, minX);
+            var toX = MathUtil.Min(bounds.MaxX, maxX);
 
             if (fromX <= toX)
             {
-                var fromY = MathUtil.lxh(bounds.MinY, minY);
-                var toY = MathUtil.lxi(bounds.MaxY, maxY);
+                var fromY = MathUtil.Max(bounds.MinY, minY);
+                var toY = MathUtil.Min(bounds.MaxY, maxY);
 
                 if (fromY <= toY)
                 {
-                    var fromZ = MathUtil.lxh(bounds.MinZ, minZ);
-                    var toZ = MathUtil.lxi(bounds.MaxZ, maxZ);
+                    var fromZ = MathUtil.Max(bounds.MinZ, minZ);
+                    var toZ = MathUtil.Min(bounds.MaxZ, maxZ);
 
                     if (fromZ <= toZ)
                     {
@@ -235,8 +235,8 @@ internal sealed class CubeFilter
                             result = this.SampleFace(x, y, face, mipRes);
                         }
 
-                        var normalized = result.apnb(inverseMipMul);
-                        long normalized2 = normalized.apnd();
+                        var normalized = result.Multiply(inverseMipMul);
+                        long normalized2 = normalized.ToPacked();
 
                         if (flipped)
                         {
@@ -269,7 +269,7 @@ internal sealed class CubeFilter
             int offset6 = offset2 * 3;
             // The shift replaces multiplication by maxCoord. The row index math is right only when
             // maxCoord is a power of two.
-            int shift = MathUtil.lxh((long)this.maxCoord);
+            int shift = MathUtil.LowestSetBit((long)this.maxCoord);
             int position;
             switch (face)
             {
@@ -331,8 +331,8 @@ internal sealed class CubeFilter
                                 // maxCoord - 1, which mirrors x for this face.
                                 samples[position--] =
                                     new Color(red / n, green / n, blue / n, alpha / n)
-                                    .apnb(inverseMipMul)
-                                    .apnd();
+                                    .Multiply(inverseMipMul)
+                                    .ToPacked();
                             }
                         }
                         break;
@@ -389,8 +389,8 @@ internal sealed class CubeFilter
 
                                 samples[position--] =
                                     new Color(red / n, green / n, blue / n, alpha / n)
-                                    .apnb(inverseMipMul)
-                                    .apnd();
+                                    .Multiply(inverseMipMul)
+                                    .ToPacked();
                             }
                         }
                         break;
@@ -442,8 +442,8 @@ internal sealed class CubeFilter
 
                                 samples[position++] =
                                     new Color(red / n, green / n, blue / n, alpha / n)
-                                    .apnb(inverseMipMul)
-                                    .apnd();
+                                    .Multiply(inverseMipMul)
+                                    .ToPacked();
                             }
                         }
                         break;
@@ -500,8 +500,8 @@ internal sealed class CubeFilter
 
                                 samples[position++] =
                                     new Color(red / n, green / n, blue / n, alpha / n)
-                                    .apnb(inverseMipMul)
-                                    .apnd();
+                                    .Multiply(inverseMipMul)
+                                    .ToPacked();
                             }
                         }
                         break;
@@ -551,8 +551,8 @@ internal sealed class CubeFilter
 
                                 samples[position--] =
                                     new Color(red / n, green / n, blue / n, alpha / n)
-                                    .apnb(inverseMipMul)
-                                    .apnd();
+                                    .Multiply(inverseMipMul)
+                                    .ToPacked();
                             }
                         }
                         break;
@@ -602,8 +602,8 @@ internal sealed class CubeFilter
 
                                 samples[position--] =
                                     new Color(red / n, green / n, blue / n, alpha / n)
-                                    .apnb(inverseMipMul)
-                                    .apnd();
+                                    .Multiply(inverseMipMul)
+                                    .ToPacked();
                             }
                         }
                         break;

@@ -41,7 +41,7 @@ internal	struct	DashPattern : System.IEquatable<DashPattern>
 	public DashPattern						Append(int a, int b)
 	{
 		var z	= Count;
-		var w	= ArrayUtil2<int>.pgb(lengths, z, z + 2);
+		var w	= ArrayUtil2<int>.Resize(lengths, z, z + 2);
 		w[z]	= a;
 		w[z+1]	= b;
 		return new DashPattern(w, offset);

@@ -65,8 +65,8 @@ internal sealed class Datum : GeoObject
 		base.Decode(version, stream);
 		// The read order must match the order of Serialize: the ellipsoid first, then the
 		// meridian.
-		ellipsoid = (Ellipsoid)stream.__n2f47e6470f6c3df72bd3d9b7();
-		meridian = (Meridian)stream.__n2f47e6470f6c3df72bd3d9b7();
+		ellipsoid = (Ellipsoid)stream.ReadObject();
+		meridian = (Meridian)stream.ReadObject();
 		return this;
 	}
 
@@ -88,8 +88,8 @@ internal sealed class Datum : GeoObject
 	public override void Encode(int version, BinaryStream2 stream)
 	{
 		base.Encode(version, stream);
-		stream.__n1604354d30595b108c61ee26(ellipsoid);
-		stream.__n1604354d30595b108c61ee26(meridian);
+		stream.WriteObject(ellipsoid);
+		stream.WriteObject(meridian);
 	}
 
 	/// <summary>

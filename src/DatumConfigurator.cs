@@ -13,8 +13,8 @@ internal sealed class DatumConfigurator : GeoObjectConfigurator<Datum>
 			{
 				return datum;
 			}
-			Ellipsoid ellipsoid = Ellipsoid.Provider.__n99e813bd89a9a6a8c69fab4b(value, "ellipsoid");
-			Meridian meridian = Meridian.Catalog.__n99e813bd89a9a6a8c69fab4b(value, "meridian");
+			Ellipsoid ellipsoid = Ellipsoid.Provider.BindMember(value, "ellipsoid");
+			Meridian meridian = Meridian.Catalog.BindMember(value, "meridian");
 			string name = value.GetString("name", false);
 			if (ellipsoid == null)
 			{

@@ -223,7 +223,7 @@ internal sealed class DocComment : SymbolNode {
 			lines.Add( line = syntax.lox( i ).lox( source ) );
 			Point position = StringUtil.kod( line, -1 );
 			if ( !position.ajjg ) {
-				indent = MathUtil.lxi( indent, position.mat );
+				indent = MathUtil.Min( indent, position.mat );
 				}
 			}
 		text = new TextBuilder2( 32 );

@@ -116,13 +116,13 @@ internal sealed class DocCommentWriter : DisposableBase
 
         if (word != null)
         {
-            int charsLeft = MathUtil.lxh(0, mDefaultLine - docLocation);
+            int charsLeft = MathUtil.Max(0, mDefaultLine - docLocation);
             if (charsLeft < word.Length)
             {
                 // If the part of the word past the width is only closing punctuation such as "),"
                 // or ".", no break is made, so it stays on the line. Example: 2 chars left, "ab."
                 // → tail "." → false.
-                switch (word.Substring(MathUtil.lxi(charsLeft, word.Length)))
+                switch (word.Substring(MathUtil.Min(charsLeft, word.Length)))
                 {
                     case @")!":
                     case @"),":
@@ -191,7 +191,7 @@ internal sealed class DocCommentWriter : DisposableBase
     {
         // Trims no further back than the saved column or the line prefix, whichever is larger, so
         // the indent and text before a saved state stay intact.
-        int length = MathUtil.lxh(mDocumentMarkers.Count == 0 ? 0 : mDocumentMarkers.Peek().savedColumn, mDefaultIndent.Length + mCachedIndent.Length);
+        int length = MathUtil.Max(mDocumentMarkers.Count == 0 ? 0 : mDocumentMarkers.Peek().savedColumn, mDefaultIndent.Length + mCachedIndent.Length);
 
         int count = mDocumentLocation - length;
         while (count-- > 0 && char.IsWhiteSpace(mBuilder[mBuilder.Length - 1]))

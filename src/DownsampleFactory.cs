@@ -35,7 +35,7 @@ sealed class DownsampleFactory : ConfiguratorObject<Drawing>
                 filter = PlanTier.Average;
             }
 
-            PyramidSourceData source = PixelPyramidBase.SharedCache.__n99e813bd89a9a6a8c69fab4b(config, "source");
+            PyramidSourceData source = PixelPyramidBase.SharedCache.BindMember(config, "source");
             // The source obtained here is disposed in every case, including when CreateSource
             // throws.
             try

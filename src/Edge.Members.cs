@@ -12,14 +12,6 @@ internal partial struct Edge
 
 internal partial struct Edge
 {
-    // A distance hit keeps its vertices or segment ends in X, Y and Z.
-    public int mlv => X;
-    public int mlw => Y;
-    public int mlx => Z;
-}
-
-internal partial struct Edge
-{
     public Edge Add(int x, int y, int z) => new Edge(X + x, Y + y, Z + z);
 }
 

@@ -17,5 +17,5 @@ internal static partial class ErrorFactory
     public static RenderFlags2 Combine(RenderFlags2 first, RenderFlags2 second) => first | second;
 
     /// <summary>Number of channels of the traits: one for gray or three for RGB, plus one for alpha.</summary>
-    public static int uuf(RenderFlags2 format) => ((format & RenderFlags2.Rgb) != 0 ? 3 : 1) + ((format & RenderFlags2.Alpha) != 0 ? 1 : 0);
+    public static int ChannelCount(RenderFlags2 format) => ((format & RenderFlags2.Rgb) != 0 ? 3 : 1) + ((format & RenderFlags2.Alpha) != 0 ? 1 : 0);
 }

@@ -7,7 +7,4 @@ internal static partial class ErrorFactory
 
     public static ArchiveIoException InvalidData(string operation, string format, ErrorContext context, string detail) =>
         ArchiveIoException.ForInvalidFile(operation, FilePath.FromSource(context), format, detail);
-
-    public static ArchiveIoException uue(string operation, string format, ErrorContext context, string detail) =>
-        ArchiveIoException.ForInvalidFile(operation, FilePath.FromSource(context), format, detail);
 }

@@ -46,7 +46,7 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 			int	a		= 0;
 			if (isComposite)
 				for (IStringLike x = child; x != null; x = x.Empty)
-					a	= MathUtil.lxh(a, x.Length);
+					a	= MathUtil.Max(a, x.Length);
 			return a;
 		}
 	}
@@ -236,7 +236,7 @@ internal static class TransformExtensions
 
 	public static IVectorLike Apply(this IVectorLike a, Point2 b)
 	{
-		return a.Add(b.mhn, b.mho);
+		return a.Add(b.X, b.Y);
 	}
 	public static IVectorLike Apply(this IVectorLike a, Vector3 b)
 	{
@@ -248,7 +248,7 @@ internal static class TransformExtensions
 	}
 	public static IVectorLike Apply(this IVectorLike a, Point2 b, Point2 x)
 	{
-		return a.Append(b.mhn, x.mhn, b.mho, x.mho);
+		return a.Append(b.X, x.X, b.Y, x.Y);
 	}
 	public static IVectorLike Apply(this IVectorLike a, Vector3 b, Vector3 x)
 	{
@@ -286,14 +286,14 @@ internal static class InterpolationFilters
 	public static float CubicInterpolate([ArrayParam] float[] a, int b, int x, int y, int @as, int by)
 	{
 		var c		= @as / 65536d;
-		var d	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		var d	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
 		b += y;
-		var e	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		var e	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
 		b += y;
-		var f	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		var f	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
 		b += y;
-		var w	= MathUtil.lxf((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		return (float)MathUtil.lxf(d, e, f, w, by / 65536d);
+		var w	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		return (float)MathUtil.CatmullRom(d, e, f, w, by / 65536d);
 	}
 	[HotPath]
 	public static int CubicInterpolate([ArrayParam] int[] a, int b, int x, int y, int @as, int by)
@@ -340,36 +340,36 @@ internal static class InterpolationFilters
 
 		// Four 16-bit channels are filtered separately and clamped to 0..65535 so overshoot cannot
 		// bleed into neighbouring channels.
-		long r	= MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),		i), 0, 65535);
+		long r	= MathUtil.Clamp(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),		i), 0, 65535);
 			m0	= m0 >> 16;
 			m1	= m1 >> 16;
 			m2	= m2 >> 16;
 			m3	= m3 >> 16;
-		var z	= r | ((long)MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535)			<< 16);
+		var z	= r | ((long)MathUtil.Clamp(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535)			<< 16);
 			m0	= m0 >> 16;
 			m1	= m1 >> 16;
 			m2	= m2 >> 16;
 			m3	= m3 >> 16;
-		var e	= z | ((long)MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535) << 32);
+		var e	= z | ((long)MathUtil.Clamp(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535) << 32);
 			m0	= m0 >> 16;
 			m1	= m1 >> 16;
 			m2	= m2 >> 16;
 			m3	= m3 >> 16;
-		return e | ((long)MathUtil.lxf(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535) << 48);
+		return e | ((long)MathUtil.Clamp(CubicInterpolate((int)(m0 & 0xFFFFL), (int)(m1 & 0xFFFFL), (int)(m2 & 0xFFFFL), (int)(m3 & 0xFFFFL),	i), 0, 65535) << 48);
 	}
 
 	[HotPath]
 	public static float SplineInterpolate([ArrayParam] float[] a, int b, int x, int y, int @as, int by)
 	{
 		var c		= @as / 65536d;
-		var d	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		var d	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
 		b += y;
-		var e	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		var e	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
 		b += y;
-		var f	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		var f	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
 		b += y;
-		var w	= MathUtil.lxh((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		return (float)MathUtil.lxh(d, e, f, w, by / 65536d);
+		var w	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
+		return (float)MathUtil.BSpline(d, e, f, w, by / 65536d);
 	}
 	[HotPath]
 	public static int SplineInterpolate([ArrayParam] int[] a, int b, int x, int y, int @as, int by)

@@ -22,6 +22,6 @@ internal sealed class FileTextureDescriptor : ResourceDescriptor
 	public override ResolvedTexture CreateLoader()
 	{
 		// The cube faces are prepared from the file during preload and wrapped as a BufferArray.
-		return BufferArray.From( ced.tws( source, (ImageDefaults) null, true ).__n7af777c467ff4abc5e9fd4b5( Orientation.NegativeZ, null, 0, true ) );
+		return BufferArray.From( ImageLoader.Load( source, (ImageDefaults) null, true ).Compute( Orientation.NegativeZ, null, 0, true ) );
 	} // CreateLoader()
 }

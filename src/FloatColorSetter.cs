@@ -40,7 +40,7 @@ internal sealed class FloatColorSetter : ColorSetterBase
             w = channelCount > 3 ? ToUnit(source.GetValue(index, Channel.Alpha)) : 0.0f;
         }
 
-        ((ColorTarget)target).SetColor(s, x, y, w);
+        target.SetColor(s, x, y, w);
     }
     #endregion // SetColorFromFloats
     #endregion // Base overrides

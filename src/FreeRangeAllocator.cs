@@ -49,7 +49,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 		if ((result = runLengths[slot]) <= 0) return 0;
 
 		// The previous entry's end is this range's start. The first slot starts at 0.
-		if (slot > 0) result -= MathUtil.lxf(runLengths[slot - 1]);
+		if (slot > 0) result -= MathUtil.Abs(runLengths[slot - 1]);
 		return result;
 	}
 
@@ -61,7 +61,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 
 		if (runLengths[slot] <= 0) return -1;
 
-		return slot > 0 ? MathUtil.lxf(runLengths[slot - 1]) : 0;
+		return slot > 0 ? MathUtil.Abs(runLengths[slot - 1]) : 0;
 	}
 
 	public bool Free(int size)
@@ -72,7 +72,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 		int bk;
 		if ((bk = runLengths[i]) <= 0) return false;
 
-		if (i > 0) bk -= MathUtil.lxf(runLengths[i - 1]);
+		if (i > 0) bk -= MathUtil.Abs(runLengths[i - 1]);
 
 		// freeLength grows before merging. Merging only changes how free space is recorded, not
 		// how much there is.
@@ -133,7 +133,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 
 		// Used with the blockMask test below: an aligned start is accepted only if it falls low
 		// enough within the block for size to fit.
-		int minBlockSize = MathUtil.lxh(0, blockMask + 1 - size);
+		int minBlockSize = MathUtil.Max(0, blockMask + 1 - size);
 		int start = 0, aligned = -1;
 		for (int i = 0; i < usedCount; i++)
 		{
@@ -186,7 +186,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 	protected virtual void InsertSlots(int index, int count)
 	{
 		if (usedCount == runLengths.Length)
-			runLengths = ArrayUtil2<int>.pgc(runLengths, usedCount, usedCount + count);
+			runLengths = ArrayUtil2<int>.Grow(runLengths, usedCount, usedCount + count);
 
 		usedCount += count;
 
@@ -224,7 +224,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 		while (low <= high)
 		{
 			int mid = low + high >> 1;
-			int tmp = ArrayUtil.IntCompare(offset, MathUtil.lxf(runLengths[mid]));
+			int tmp = ArrayUtil.IntCompare(offset, MathUtil.Abs(runLengths[mid]));
 
 			if (tmp < 0) high = mid - 1;
 			else if (tmp > 0) low = mid + 1;
@@ -233,7 +233,7 @@ internal abstract class FreeRangeAllocator<T0, T1, T2> : IMapper<T0, T1, T2>, IA
 				// An offset equal to a range's end belongs to the next range, so any slots ending
 				// exactly there are skipped.
 				do mid++;
-				while (mid < usedCount && MathUtil.lxf(runLengths[mid]) == offset);
+				while (mid < usedCount && MathUtil.Abs(runLengths[mid]) == offset);
 				return mid;
 			}
 		}

@@ -52,7 +52,7 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 		GeoObjectRef key;
 		try
 		{
-			key = GeoObjectRef.Repository.__n99e813bd89a9a6a8c69fab4b(value, "id");
+			key = GeoObjectRef.Repository.BindMember(value, "id");
 		}
 		catch (ParseException ex)
 		{

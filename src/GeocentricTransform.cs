@@ -114,7 +114,7 @@ internal sealed partial class GeocentricTransform
 	[HotPath]
 	public Vector3 ToGeocentric(Point2 point, double height = 0.0, Corner corner = Corner.None)
 	{
-		return ToGeocentric(point.mho, point.mhn, height, corner);
+		return ToGeocentric(point.Y, point.X, height, corner);
 	}
 
 	[HotPath]
@@ -159,7 +159,7 @@ internal sealed partial class GeocentricTransform
 	[HotPath]
 	public Vector3 ToGeocentric(Point2 point)
 	{
-		return ToGeocentric(point.mho, point.mhn);
+		return ToGeocentric(point.Y, point.X);
 	}
 
 	[HotPath]
@@ -189,8 +189,8 @@ internal sealed partial class GeocentricTransform
 			{
 				double result;
 				// The negated distance to the geocentric point at zero height is the shift. When
-				// aprt rejects the result, the shift is 0.
-				if (!MathUtil.aprt(result = -distanceField.DistanceTo(ToGeocentric(latitude, longitude, 0.0))))
+				// IsNaN rejects the result, the shift is 0.
+				if (!MathUtil.IsNaN(result = -distanceField.DistanceTo(ToGeocentric(latitude, longitude, 0.0))))
 				{
 					return result;
 				}

@@ -58,11 +58,6 @@ internal static partial class GeometryUtil
     /// <summary>True when the quad a, b, c, d (in ring order) crosses itself like a bow tie.</summary>
     public static bool IsTwisted(Point2 a, Point2 b, Point2 c, Point2 d) => SegmentsCross(a, b, c, d) || SegmentsCross(b, c, d, a);
 
-    public static bool lwz(Point2 a, Point2 b, Point2 c, Point2 d) => IsTwisted(a, b, c, d);
-
-    /// <summary>The length of (x, y), e.g. the half diagonal of a cell from its half sides.</summary>
-    public static double lwy(double x, double y) => Length(x, y);
-
     /// <summary>
     /// The point of segment a-b nearest to the origin (callers shift the ends by the query point):
     /// closest.X is its distance, closest.Y the parameter t, 0 at a and 1 at b.

@@ -22,7 +22,7 @@ internal static class GeorefUtil
 		// A precision of 1, 2 or 3 gives a step of 8, 4 or 2 in the 16-entry table, that is 2, 4
 		// or 8 points. A precision of 4 uses all 16.
 		int step = 1 << 4 - precision;
-		int index = step * (int)MathUtil.lxf(LatLon.NormalizeBearing(bearing, true) / (22.5 * step), 0);
+		int index = step * (int)MathUtil.Round(LatLon.NormalizeBearing(bearing, true) / (22.5 * step), 0);
 		// Masking with 0xF wraps an index of 16 back to "N".
 		return compassPoints[index & 0xF];
 	}
@@ -31,7 +31,7 @@ internal static class GeorefUtil
 	public static double AngleDifference(double first, double second)
 	{
 		// The difference of two radian angles is converted to degrees and then normalised.
-		return LatLon.NormalizeLongitude(MathUtil.lxf(first, second) * 57.29577951308232, false);
+		return LatLon.NormalizeLongitude(MathUtil.Difference(first, second) * 57.29577951308232, false);
 	}
 
 	public static ITransformSource CreateProjection(ISourced source, ISourced target, ICopyable options = null)
@@ -53,7 +53,7 @@ internal static class GeorefUtil
 	{
 		if (first.UnitType == second.UnitType)
 		{
-			return MathUtil.apry(first.Factor, second.Factor);
+			return MathUtil.AreClose(first.Factor, second.Factor);
 		}
 		return false;
 	}
@@ -171,7 +171,7 @@ internal static class GeorefUtil
 	[HotPath]
 	internal static DoubleVector4 ConformalSeries(double e2)
 	{
-		double e1 = MathUtil.lxx(1.0 - e2);
+		double e1 = MathUtil.Sqrt(1.0 - e2);
 		e1 = (1.0 - e1) / (1.0 + e1);
 		e2 = e1 * e1;
 		double e1Pow3 = e2 * e1;
@@ -188,7 +188,7 @@ internal static class GeorefUtil
 	{
 		// Values within 5e-15 of ±π snap to ±π and keep their sign, so a rounding error does not
 		// flip a longitude across the seam.
-		if (MathUtil.lxf(MathUtil.lxf(angle) - Math.PI) < 5E-15)
+		if (MathUtil.Abs(MathUtil.Abs(angle) - Math.PI) < 5E-15)
 		{
 			if (angle < 0.0)
 			{
@@ -211,13 +211,13 @@ internal static class GeorefUtil
 	[HotPath]
 	internal static double ApplySeries(double angle, DoubleVector4 series)
 	{
-		return series.Dot(angle, MathUtil.lxt(2.0 * angle), MathUtil.lxt(4.0 * angle), MathUtil.lxt(6.0 * angle));
+		return series.Dot(angle, MathUtil.Sin(2.0 * angle), MathUtil.Sin(4.0 * angle), MathUtil.Sin(6.0 * angle));
 	}
 
 	[HotPath]
 	internal static double ApplyInverseSeries(double angle, DoubleVector4 series)
 	{
-		return angle + series.Dot(MathUtil.lxt(2.0 * angle), MathUtil.lxt(4.0 * angle), MathUtil.lxt(6.0 * angle), MathUtil.lxt(8.0 * angle));
+		return angle + series.Dot(MathUtil.Sin(2.0 * angle), MathUtil.Sin(4.0 * angle), MathUtil.Sin(6.0 * angle), MathUtil.Sin(8.0 * angle));
 	}
 
 	[HotPath]
@@ -227,6 +227,6 @@ internal static class GeorefUtil
 		double eSin = eccentricity * sinLatitude;
 		// A zero eccentricity would divide by zero; using 1 as the divisor keeps the sphere case
 		// finite.
-		return (1.0 - e2) * (sinLatitude / (1.0 - e2 * sinLatitude * sinLatitude) - MathUtil.lxs((1.0 - eSin) / (1.0 + eSin)) / ((eccentricity != 0.0) ? (2.0 * eccentricity) : 1.0));
+		return (1.0 - e2) * (sinLatitude / (1.0 - e2 * sinLatitude * sinLatitude) - MathUtil.Log((1.0 - eSin) / (1.0 + eSin)) / ((eccentricity != 0.0) ? (2.0 * eccentricity) : 1.0));
 	}
 }

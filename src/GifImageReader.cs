@@ -633,10 +633,10 @@ internal sealed class HdrImageReader : ChannelNode
         {
             Size2 source = ResolutionUtil.MapPixel(i, row, orientation, OutputWidth - 1, OutputHeight - 1);
             Vector32 color = Decode(pixels[source.Y * rasterSize.X + source.X]);
-            values[i << 2] = ToFixed((double)color.X);
-            values[i << 2 | 1] = ToFixed((double)color.Y);
-            values[i << 2 | 2] = ToFixed((double)color.Z);
-            values[i << 2 | 3] = 16777215;
+            values[i << 2] = ToFixed(color.X);
+            values[i << 2 | 1] = ToFixed(color.Y);
+            values[i << 2 | 2] = ToFixed(color.Z);
+            values[i << 2 | 3] = AudioChunk.MaxChannel;
         }
     }
     protected override void DiscardRows(int count)

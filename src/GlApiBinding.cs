@@ -2136,7 +2136,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	}
 
 	/// <summary>
-	/// Up to four driver queries are tried. A result is folded in through MathUtil.lxh only when
+	/// Up to four driver queries are tried. A result is folded in through MathUtil.Max only when
 	/// the QuerySucceeded() check after that query passes. Unsupported queries are expected to fail that
 	/// check and are skipped.
 	/// </summary>
@@ -2149,22 +2149,22 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 		this.GetIntegerValue(36936, array = this.NewResultArray(1));
 		if (this.QuerySucceeded())
 		{
-			kilobytes = MathUtil.lxh(kilobytes, array[0]);
+			kilobytes = MathUtil.Max(kilobytes, array[0]);
 		}
 		this.GetIntegerValue(34811, array = this.NewResultArray(1));
 		if (this.QuerySucceeded())
 		{
-			kilobytes = MathUtil.lxh(kilobytes, array[0]);
+			kilobytes = MathUtil.Max(kilobytes, array[0]);
 		}
 		this.GetIntegerValue(34812, array = this.NewResultArray(1));
 		if (this.QuerySucceeded())
 		{
-			kilobytes = MathUtil.lxh(kilobytes, array[0]);
+			kilobytes = MathUtil.Max(kilobytes, array[0]);
 		}
 		this.GetIntegerValue(34813, array = this.NewResultArray(1));
 		if (this.QuerySucceeded())
 		{
-			kilobytes = MathUtil.lxh(kilobytes, array[0]);
+			kilobytes = MathUtil.Max(kilobytes, array[0]);
 		}
 		// Converts kilobytes to megabytes, rounding up. For example, 1025 KB becomes (1025 + 1023)
 		// >> 10 = 2 MB, 1024 KB becomes 1 MB, and 0 stays 0.

@@ -48,16 +48,16 @@ internal sealed class Grid2<T>
             this.Grow(column + 1, row + 1);
         }
 
-        this.usedWidth = MathUtil.lxh(this.usedWidth, column + 1);
-        this.usedHeight = MathUtil.lxh(this.usedHeight, row + 1);
+        this.usedWidth = MathUtil.Max(this.usedWidth, column + 1);
+        this.usedHeight = MathUtil.Max(this.usedHeight, row + 1);
         this.cells[row * this.width + column] = value;
     }
 
     void Grow(int newWidth, int newHeight)
     {
         // Dimensions never shrink: each new size is at least the current one.
-        newWidth = MathUtil.lxh(newWidth, this.width);
-        newHeight = MathUtil.lxh(newHeight, this.height);
+        newWidth = MathUtil.Max(newWidth, this.width);
+        newHeight = MathUtil.Max(newHeight, this.height);
         var c = new T[newWidth * newHeight];
 
         for (int d = 0; d < c.Length; d++)

@@ -19,11 +19,11 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
     public sealed override bool HasLowerBound{get{Interval unit = Ramp.Unit;
         
         return 
-                    !PackedColor.IsTransparent(Ramp.ColorAt(unit.lzk));}}
+                    !PackedColor.IsTransparent(Ramp.ColorAt(unit.Max));}}
     public sealed override bool HasUpperBound{get{Interval unit = Ramp.Unit;
         
         return 
-                    !PackedColor.IsTransparent(Ramp.ColorAt(unit.lzl));}}
+                    !PackedColor.IsTransparent(Ramp.ColorAt(unit.Min));}}
 
     /* public methods */
     public override Interval Next()
@@ -45,7 +45,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
         
         int stride = buffer.RowStride;
         
-        maxDistance = Ramp.Unit.lzk / scale;
+        maxDistance = Ramp.Unit.Max / scale;
         
         int offset = buffer.Offset(x, y);
         
@@ -54,7 +54,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
             halfX = new Point2(stepX * 0.5, 0d);
             halfY = new Point2(0d, stepY * 0.5);
             
-            double radius = GeometryUtil.lwy(halfX.mhn, halfY.mho);
+            double radius = GeometryUtil.Length(halfX.X, halfY.Y);
             double py = startY;
             for (int row = 0;  row < height; row++) {
                 double px = startX;
@@ -96,7 +96,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
         
         int stride = buffer.RowStride;
         
-        maxDistance = Ramp.Unit.lzk / scale;
+        maxDistance = Ramp.Unit.Max / scale;
         
         int offset = buffer.Offset(x, y);
         
@@ -105,12 +105,12 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
                 for (int column = 0; column < width; column++) {
                     Point2 position, axisX, axisY;
                     position = transform.TransformWithDerivatives((double)column, (double)row, out axisX, out axisY);
-                    axisX = axisX.mhs(0.5);
-                    axisY = axisY.mhs(0.5);
+                    axisX = axisX.Multiply(0.5);
+                    axisY = axisY.Multiply(0.5);
                     
-                    double radius = axisX.mhr(axisY).ajkl;
-                    samples[offset + column] = SampleColor(3, position.mhn, 
-                                position.mho, axisX, axisY, radius, scale, maxDistance);
+                    double radius = axisX.Add(axisY).Length;
+                    samples[offset + column] = SampleColor(3, position.X, 
+                                position.Y, axisX, axisY, radius, scale, maxDistance);
                 }
                 
                 offset += stride;
@@ -132,11 +132,11 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
     {
         Ramp = ramp;
         Pattern = pattern;
-        lower = ramp.Unit.lzl;
-        upper = ramp.Unit.lzk;
+        lower = ramp.Unit.Min;
+        upper = ramp.Unit.Max;
         // The background is the ramp colour at its lower end; it is used for pixels at or below
         // zero distance.
-        background = ramp.ColorAt(ramp.Unit.lzl);
+        background = ramp.ColorAt(ramp.Unit.Min);
         // One slot per pattern unit: even segments become gaps and odd segments become dashes.
         dashes = new bool[pattern.TotalLength];
         // Period is the pattern length, one output unit a slot; the offset is a phase, not a scale.
@@ -168,7 +168,7 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
             distance *= scale;
             
             // Inside the band, only points on a dash take the ramp colour.
-            if (distance > lower && IsDash(scale, edge.mlv, edge.mlw, weights.X)) {
+            if (distance > lower && IsDash(scale, edge.X, edge.Y, weights.X)) {
                 return Ramp.ColorAt(distance);
             }
 
@@ -182,22 +182,22 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
         }
         
         depth--;
-        Point2 quarterX = halfX.mhs(0.5);
-        Point2 quarterY = halfY.mhs(0.5);
+        Point2 quarterX = halfX.Multiply(0.5);
+        Point2 quarterY = halfY.Multiply(0.5);
         radius *= 0.5;
         
         return 
-                    PackedColor.Average4(SampleColor(depth, x + quarterX.mhn
-                    + quarterY.mhn, y + quarterX.mho + quarterY.mho, quarterX, quarterY, radius, scale
+                    PackedColor.Average4(SampleColor(depth, x + quarterX.X
+                    + quarterY.X, y + quarterX.Y + quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance), 
-                    SampleColor(depth, x - quarterX.mhn
-                    + quarterY.mhn, y - quarterX.mho + quarterY.mho, quarterX, quarterY, radius, scale
+                    SampleColor(depth, x - quarterX.X
+                    + quarterY.X, y - quarterX.Y + quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance), 
-                    SampleColor(depth, x + quarterX.mhn
-                    - quarterY.mhn, y + quarterX.mho - quarterY.mho, quarterX, quarterY, radius, scale
+                    SampleColor(depth, x + quarterX.X
+                    - quarterY.X, y + quarterX.Y - quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance),
-                    SampleColor(depth, x - quarterX.mhn
-                    - quarterY.mhn, y - quarterX.mho - quarterY.mho, quarterX, quarterY, radius, scale
+                    SampleColor(depth, x - quarterX.X
+                    - quarterY.X, y - quarterX.Y - quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance));
     }
 
@@ -206,12 +206,12 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
         double length;
         int repeats;
         Point2 delta = Field.__n44ad2bcf0abed7199ad028f0(from);
-        delta = delta.mhu(Field.__n44ad2bcf0abed7199ad028f0(to));
+        delta = delta.Subtract(Field.__n44ad2bcf0abed7199ad028f0(to));
         
         // Edge length in output units decides how many whole pattern repeats fit along it.
-        length = delta.ajkl * scale;
+        length = delta.Length * scale;
         // At least one repeat, so edges shorter than one period still show the full pattern once.
-        repeats = MathUtil.lxh(1, (int)MathUtil.lxr(length / period));
+        repeats = MathUtil.Max(1, (int)MathUtil.Floor(length / period));
         
         repeats *= dashes.Length;
         

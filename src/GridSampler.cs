@@ -32,7 +32,7 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
         var mapping = raster.ColorMap;
 
         // The range is the colour map applied to 0 and 16777215.
-        return Interval.FromBounds(mapping.MapValue(0.0), mapping.MapValue(16777215.0));
+        return Interval.FromBounds(mapping.MapValue(0.0), mapping.MapValue(AudioChunk.MaxChannel));
     }
     #endregion // NextFor
 
@@ -90,7 +90,7 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
             for (var j = 0; j < y; j++)
             {
                 // Each sample is the field value times r.
-                samples[index + j] = (float)((double)(Field.Evaluate(fi, fe, scale) * (double)r));
+                samples[index + j] = (float)(Field.Evaluate(fi, fe, scale) * r);
 
                 fi += sx;
             }
@@ -131,10 +131,10 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
             {
                 samples[index + j] =
                     (float)
-                        ((double)ShapeExtensions.MeasureLength(
+                        (ShapeExtensions.MeasureLength(
                             Field,
                             transform.Transform(j, i, 1),
-                            scale) * (double)factor);
+                            scale) * factor);
             }
 
             index += stride;

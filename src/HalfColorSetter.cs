@@ -22,7 +22,7 @@ internal sealed class HalfColorSetter : ColorSetterBase
 
         var w = MaterialMath.GetByte(packed, 3);
 
-        ((ColorTarget)target).SetColor(s, x, y, w);
+        target.SetColor(s, x, y, w);
     }
     #endregion // SetColorFromHalfBits
     #endregion // Base overrides

@@ -59,7 +59,7 @@ internal sealed partial class HeightmapImageLayer : ChannelNode {
                                 // Alpha times coverage over 0xFFFFFF, rounded to nearest; the
                                 // product is done in 64 bits so it cannot overflow. With coverage
                                 // 0x7FFFFF, alpha 255 becomes 128.
-                                buffer.pixels[a] = ((Int32)(((((Int64)(buffer.pixels[a])) * code) + 0x7FFFFFL) / 0xFFFFFFL));
+                                buffer.Pixels[a] = ((Int32)(((((Int64)(buffer.Pixels[a])) * code) + 0x7FFFFFL) / 0xFFFFFFL));
                             }
                         }
                     }

@@ -24,8 +24,6 @@ internal partial interface IBinder<T0>
 
     T0 Decode(ConfigValue config, string member) => BindMember(config, member);
 
-    T0 __n99e813bd89a9a6a8c69fab4b(ConfigValue config, string member) => BindMember(config, member);
-
     T0 FromValue(ConfigValue config) => BindValue(config);
 
     T0[] ReadArray(ConfigValue config) => BindArray(config);

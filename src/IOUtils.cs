@@ -86,11 +86,11 @@ if ((flags & 0x10) != 0) ReadZeroTerminatedString(stream);
 // FHCRC: the 2-byte header CRC is skipped without checking.
 if ((flags & 2) != 0) stream.Skip(2);
 long size;
-if (stream.ajpu)
+if (stream.CanSeek)
 {
 // On seekable streams, the uncompressed size is taken from the trailing ISIZE field (the last 4
 // bytes, modulo 2^32). Unseekable streams pass 0.
-stream.PushPosition(); stream.ajpy = stream.ajpx - 4;
+stream.PushPosition(); stream.Position = stream.Length - 4;
 size = stream.ReadUInt32();
 stream.PopPosition();
 }

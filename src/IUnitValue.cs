@@ -44,6 +44,4 @@ internal interface IUnitValue : IFactory2<IUnitValue>, IFactory, System.IEquatab
 
 	/// <summary>Same as <see cref="Compute"/>: the image read into texels.</summary>
 	SampleLevel ToLevel(Orientation orientation = Orientation.Auto, PixelFormat format = null, int level = 0, bool clamp = true) => Compute(orientation, format, level, clamp);
-
-	SampleLevel __n7af777c467ff4abc5e9fd4b5(Orientation orientation = Orientation.Auto, PixelFormat format = null, int level = 0, bool clamp = true) => Compute(orientation, format, level, clamp);
 }

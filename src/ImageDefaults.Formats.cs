@@ -23,10 +23,10 @@ internal partial class ImageDefaults : FileNode
     public static readonly ImageDefaults Dds = new ImageDefaults("DDS", new[] { "dds" }, new[] { new byte[] { 0x44, 0x44, 0x53, 0x20 } },
         (axes, data) => new DdsFileReader(axes, Orientation.Default, data.OpenStream()), null);
 
-    public static readonly ImageDefaults twy = new ImageDefaults("JPEG", new[] { "jpg", "jpeg" }, new[] { new byte[] { 0xFF, 0xD8, 0xFF } },
+    public static readonly ImageDefaults Jpeg = new ImageDefaults("JPEG", new[] { "jpg", "jpeg" }, new[] { new byte[] { 0xFF, 0xD8, 0xFF } },
         (axes, data) => new JpegImageReader(data.OpenStream(), axes), null);
 
-    public static readonly ImageDefaults txd = new ImageDefaults("TIFF", new[] { "tif", "tiff" }, new[] { new byte[] { 0x49, 0x49, 0x2A, 0x00 }, new byte[] { 0x4D, 0x4D, 0x00, 0x2A } },
+    public static readonly ImageDefaults Tiff = new ImageDefaults("TIFF", new[] { "tif", "tiff" }, new[] { new byte[] { 0x49, 0x49, 0x2A, 0x00 }, new byte[] { 0x4D, 0x4D, 0x00, 0x2A } },
         (axes, data) => new TiffRasterReader(axes, data.OpenStream()), null);
 
     public static readonly ImageDefaults Indexed = new ImageDefaults("GIF", new[] { "gif" }, new[] { new byte[] { 0x47, 0x49, 0x46, 0x38 } },
@@ -35,8 +35,6 @@ internal partial class ImageDefaults : FileNode
     /// <summary>Radiance RGBE files, which start with the line "#?RADIANCE".</summary>
     public static readonly ImageDefaults Hdr = new ImageDefaults("HDR", new[] { "hdr" }, new[] { new byte[] { 0x23, 0x3F, 0x52, 0x41, 0x44, 0x49, 0x41, 0x4E, 0x43, 0x45 } },
         (axes, data) => new HdrImageReader(data, axes), null);
-
-    public static ImageDefaults txc => Tga;
 
     /// <summary>Chooses the format of each file: by extension for writers, by first bytes (then extension) for readers.</summary>
     public static ImageDefaults Default => Formats;
@@ -52,8 +50,8 @@ internal partial class ImageDefaults : FileNode
     public static ImageDefaults Format2 => Tga;
     public static ImageDefaults Format3 => Pxb;
     public static ImageDefaults Format4 => Dds;
-    public static ImageDefaults Format5 => twy;
-    public static ImageDefaults Format6 => txd;
+    public static ImageDefaults Format5 => Jpeg;
+    public static ImageDefaults Format6 => Tiff;
     public static ImageDefaults Format7 => Indexed;
     public static ImageDefaults Format8 => Hdr;
     public static ImageDefaults Format9 => Formats;

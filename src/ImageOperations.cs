@@ -195,7 +195,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			var region=CubemapRect.Descriptor.Get(Element,"region");
 			// The stride is clamped to 1..2^30 and then rounded up to a power of two, so 3 becomes
 			// 4 and 1 stays 1; the upper bound stops the round-up from passing the int range.
-			var stride=(int)MathUtil.RoundUpToPowerOfTwo(MathUtil.Clamp(Element.GetInt("stride"),1,1073741824));
+			var stride=MathUtil.RoundUpToPowerOfTwo(MathUtil.Clamp(Element.GetInt("stride"),1,1073741824));
 			return CellInfoFactory.CreateRegion(heightmap,layer,region,stride);
 		}
 		if(kind==LayerOp)

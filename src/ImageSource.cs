@@ -57,7 +57,7 @@ internal abstract class ImageSource : ImageValue
 
     public static IUnitValue Random(int width, int height, int voidPercent, int seed) => new DitherOperation(seed, width, height, voidPercent);
 
-    public static IUnitValue Raw(IFlagged data, int width, int height, cil layout, long offset, int stride) => new RawImageSource(data, width, height, layout, offset, stride);
+    public static IUnitValue Raw(IFlagged data, int width, int height, RawLayout layout, long offset, int stride) => new RawImageSource(data, width, height, layout, offset, stride);
 
     public static IUnitValue Procedural(IValueMarker function, int width, int height, Matrix3 transform, RenderFlags2 format, BufferOptions layer) => new TileLayout(function, width, height, transform, layer, format);
 }

@@ -33,11 +33,11 @@ sealed class ImageStreamSource:IItemSink<ColorBuffer>
         using (IMutableMeasurement reader = ((IFactory2<IUnitValue>)image).CreateGrid(buffer.Width4, buffer.Height4, 
           0).Normalize((Axes)1))
         {
-          AudioChunk chunk = AudioChunk.uxh(reader);
+          AudioChunk chunk = AudioChunk.Create(reader);
           while (!reader.IsValid) {
             reader.IndexOf(chunk);
             // Rank counts the rows read so far, so Rank − 1 is the index of the row just read.
-            buffer.__ncef64f69f5962cd606721406(reader.Rank - 1, chunk);
+            buffer.AssignRow(reader.Rank - 1, chunk);
           }
         }
       }

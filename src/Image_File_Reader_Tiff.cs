@@ -84,10 +84,10 @@ internal sealed partial class TiffRasterReader : ChannelNode
     /// <param name="chunk">Pixel interleave array.</param>
     protected override void ReadRows(int row, AudioChunk chunk)
     {
-        int[] pixels = chunk.uwz;
-        for (int start = 0; start < tyh; start += chunkWidth)
+        int[] pixels = chunk.Values;
+        for (int start = 0; start < PixelWidth; start += chunkWidth)
         {
-            int end = MathUtil.lxi(tyh, start + chunkWidth);
+            int end = MathUtil.Min(PixelWidth, start + chunkWidth);
             int padding = start + chunkWidth - end;
             int tile = start / chunkWidth;
             TiffStreamBase reader;
@@ -96,18 +96,18 @@ internal sealed partial class TiffRasterReader : ChannelNode
             int plane = 0;
             if (planeCount > 1)
             {
-                if ((tyf & RenderFlags2.ttv) != 0)
+                if ((fileTraits & RenderFlags2.Gray) != 0)
                 {
                     // aaaa
                     reader = this.GetChunkReader(row, plane++, tile);
                     for (int column = start; column < end; column++)
                     {
-                        pixels[column << 2] = pixels[(column << 2) | 1] = pixels[(column << 2) | 2] = this.tyz(reader);
+                        pixels[column << 2] = pixels[(column << 2) | 1] = pixels[(column << 2) | 2] = this.ReadColorSample(reader);
                     }
 
                     for (int skip = 0; skip < padding; skip++)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     reader.MarkPosition();
@@ -118,12 +118,12 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     reader = this.GetChunkReader(row, plane++, tile);
                     for (int column = start; column < end; column++)
                     {
-                        pixels[column << 2] = this.tyz(reader);
+                        pixels[column << 2] = this.ReadColorSample(reader);
                     }
 
                     for (int skip = 0; skip < padding; skip++)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     reader.MarkPosition();
@@ -132,12 +132,12 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     reader = this.GetChunkReader(row, plane++, tile);
                     for (int column = start; column < end; column++)
                     {
-                        pixels[(column << 2) | 1] = this.tyz(reader);
+                        pixels[(column << 2) | 1] = this.ReadColorSample(reader);
                     }
 
                     for (int skip = 0; skip < padding; skip++)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     reader.MarkPosition();
@@ -146,29 +146,29 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     reader = this.GetChunkReader(row, plane++, tile);
                     for (int column = start; column < end; column++)
                     {
-                        pixels[(column << 2) | 2] = this.tyz(reader);
+                        pixels[(column << 2) | 2] = this.ReadColorSample(reader);
                     }
 
                     for (int skip = 0; skip < padding; skip++)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     reader.MarkPosition();
                 }
 
-                if ((tyf & RenderFlags2.ttx) != 0)
+                if ((fileTraits & RenderFlags2.Alpha) != 0)
                 {
                     // tttt
                     reader = this.GetChunkReader(row, plane++, tile);
                     for (int column = start; column < end; column++)
                     {
-                        pixels[(column << 2) | 3] = tza(reader);
+                        pixels[(column << 2) | 3] = ReadAlphaSample(reader);
                     }
 
                     for (int skip = 0; skip < padding; skip++)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     reader.MarkPosition();
@@ -177,7 +177,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 {
                     for (int column = start; column < end; column++)
                     {
-                        pixels[(column << 2) | 3] = 0xFFFFFF;
+                        pixels[(column << 2) | 3] = AudioChunk.MaxChannel;
                     }
                 }
 
@@ -187,13 +187,13 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     reader = this.GetChunkReader(row, plane, tile);
                     for (int column = start; column < end; column++)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     for (int skip = 0; skip < padding; skip++)
                     {
                         // Skip the unused part of a full tile.
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     reader.MarkPosition();
@@ -201,9 +201,9 @@ internal sealed partial class TiffRasterReader : ChannelNode
 
                 for (int column = start; column < end; column++)
                 {
-                    if (chunk.aqgg(column))
+                    if (chunk.IsEmpty(column))
                     {
-                        chunk.aqgf(column);
+                        chunk.Clear(column);
                     }
                 }
             }
@@ -215,40 +215,40 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 for (int column = start; column < end; column++)
                 {
                     int red, green, blue, alpha;
-                    if ((tyf & RenderFlags2.ttv) != 0)
+                    if ((fileTraits & RenderFlags2.Gray) != 0)
                     {
-                        red = this.tyz(reader);
+                        red = this.ReadColorSample(reader);
                         blue = green = alpha = red;
                     }
                     else
                     {
-                        red = this.tyz(reader);
-                        green = this.tyz(reader);
-                        blue = this.tyz(reader);
+                        red = this.ReadColorSample(reader);
+                        green = this.ReadColorSample(reader);
+                        blue = this.ReadColorSample(reader);
                     }
 
-                    if ((tyf & RenderFlags2.ttx) != 0)
+                    if ((fileTraits & RenderFlags2.Alpha) != 0)
                     {
-                        alpha = tza(reader);
+                        alpha = ReadAlphaSample(reader);
                     }
                     else
                     {
-                        alpha = 0xFFFFFF;
+                        alpha = AudioChunk.MaxChannel;
                     }
 
                     if (hasUnusedExtraSample)
                     {
-                        aqfk(reader);
+                        SkipSample(reader);
                     }
 
                     if (red < 0 || green < 0 || blue < 0 || alpha < 0)
                     {
                         // Remember all invalid rows.
-                        chunk.aqgf(column);
+                        chunk.Clear(column);
                     }
                     else
                     {
-                        chunk.uxh(column, red, green, blue, alpha);
+                        chunk.SetPixel(column, red, green, blue, alpha);
                     }
                 }
 
@@ -256,7 +256,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 for (int skip = 0; skip < padding; skip++)
                 {
                     // Skip the unused part of a full tile.
-                    aqfk(reader);
+                    SkipSample(reader);
                 }
 
                 reader.MarkPosition();
@@ -273,7 +273,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
         for (int index = 0; index < rowCount; index++)
         {
             int row = this.Channels + index;
-            for (int start = 0; start < tyh; start += chunkWidth)
+            for (int start = 0; start < PixelWidth; start += chunkWidth)
             {
                 int end = start + chunkWidth;
                 int tile = start / chunkWidth;
@@ -283,13 +283,13 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 int plane = 0;
                 if (planeCount > 1)
                 {
-                    if ((tyf & RenderFlags2.ttv) != 0)
+                    if ((fileTraits & RenderFlags2.Gray) != 0)
                     {
                         // aaaa
                         reader = this.GetChunkReader(row, plane++, tile);
                         for (int column = start; column < end; column++)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         reader.MarkPosition();
@@ -300,7 +300,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         reader = this.GetChunkReader(row, plane++, tile);
                         for (int column = start; column < end; column++)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         reader.MarkPosition();
@@ -309,7 +309,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         reader = this.GetChunkReader(row, plane++, tile);
                         for (int column = start; column < end; column++)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         reader.MarkPosition();
@@ -318,19 +318,19 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         reader = this.GetChunkReader(row, plane++, tile);
                         for (int column = start; column < end; column++)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         reader.MarkPosition();
                     }
 
-                    if ((tyf & RenderFlags2.ttx) != 0)
+                    if ((fileTraits & RenderFlags2.Alpha) != 0)
                     {
                         // tttt
                         reader = this.GetChunkReader(row, plane++, tile);
                         for (int column = start; column < end; column++)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         reader.MarkPosition();
@@ -342,7 +342,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         reader = this.GetChunkReader(row, plane, tile);
                         for (int column = start; column < end; column++)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         reader.MarkPosition();
@@ -355,25 +355,25 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     /* Pixel loop. */
                     for (int column = start; column < end; column++)
                     {
-                        if ((tyf & RenderFlags2.ttv) != 0)
+                        if ((fileTraits & RenderFlags2.Gray) != 0)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
                         else
                         {
-                            aqfk(reader);
-                            aqfk(reader);
-                            aqfk(reader);
+                            SkipSample(reader);
+                            SkipSample(reader);
+                            SkipSample(reader);
                         }
 
-                        if ((tyf & RenderFlags2.ttx) != 0)
+                        if ((fileTraits & RenderFlags2.Alpha) != 0)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
 
                         if (hasUnusedExtraSample)
                         {
-                            aqfk(reader);
+                            SkipSample(reader);
                         }
                     }
 
@@ -393,8 +393,8 @@ internal sealed partial class TiffRasterReader : ChannelNode
     {
         try
         {
-            this.tyb = ImageDefaults.txd;
-            this.tye = source.ajng;
+            this.SourceFormat = ImageDefaults.Tiff;
+            this.SourcePath = source.ajng;
 
             TiffIfdReader ticCollectionInstance;
             int bitsPerSample;
@@ -407,12 +407,12 @@ internal sealed partial class TiffRasterReader : ChannelNode
             double maximum = double.MinValue;
 
             /* Read the header. */
-            tyg.kuu("TIFF", null);
+            Diagnostics.kuu("TIFF", null);
 
             try
             {
                 // AAAARGH! Inhibits streamed reads.
-                if (source.ajpu)
+                if (source.CanSeek)
                 {
                     this.stream = source;
                 }
@@ -427,13 +427,13 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 switch (marker)
                 {
                     case 0x4949:
-                        this.stream.ajpv = ByteOrder.LittleEndian;
+                        this.stream.Endianness = ByteOrder.LittleEndian;
                         break;
                     case 0x4D4D:
-                        this.stream.ajpv = ByteOrder.BigEndian;
+                        this.stream.Endianness = ByteOrder.BigEndian;
                         break;
                     default:
-                        throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "byte order");
+                        throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "byte order");
                 }
 
                 /* Read TIFF magic number. */
@@ -449,11 +449,11 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         bigTiff = true;
                         if (this.stream.ReadInt16() != 8 || this.stream.ReadInt16() != 0)
                         {
-                            throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "43");
+                            throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "43");
                         }
                         break;
                     default:
-                        throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "42");
+                        throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "42");
                 }
 
                 long firstIfdOffset;
@@ -468,7 +468,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     firstIfdOffset = this.stream.ReadUInt32();
                 }
 
-                this.stream.ajpy = firstIfdOffset;
+                this.stream.Position = firstIfdOffset;
 
                 /* Read the image file directory (IFD). */
                 ticCollectionInstance = new TiffIfdReader(this.stream, bigTiff);
@@ -478,7 +478,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 int height = (int)ticCollectionInstance.RequireField(257).ReadSingleLong();
                 if (width <= 0 || height <= 0)
                 {
-                    throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, TextBuilder.CreateEncoder("image size: # x #").nji(width, NumberStyle.Default).Render(height, NumberStyle.Default));
+                    throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, TextBuilder.CreateEncoder("image size: # x #").nji(width, NumberStyle.Default).Render(height, NumberStyle.Default));
                 }
 
                 long[] bitDepths = ticCollectionInstance.RequireField(258).ReadLongs();
@@ -486,12 +486,12 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 {
                     if (bitDepths[i] != 8 && bitDepths[i] != 16 && bitDepths[i] != 32)
                     {
-                        tyg.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("sample bit depth #").Render(bitDepths[i], NumberStyle.Default), ConfigMessageKind.Warning));
+                        Diagnostics.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("sample bit depth #").Render(bitDepths[i], NumberStyle.Default), ConfigMessageKind.Warning));
                     }
 
                     if (i > 0 && bitDepths[i] != bitDepths[0])
                     {
-                        tyg.kut(ChannelNode.tyz("non-uniform sample bit depth"));
+                        Diagnostics.kut(ChannelNode.UnsupportedFeature("non-uniform sample bit depth"));
                     }
                 }
 
@@ -500,17 +500,17 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 int photometric = (int)ticCollectionInstance.RequireField(262).ReadSingleLong();
                 if (photometric == 3)
                 {
-                    tyg.kut(ChannelNode.tyz("palette color"));
+                    Diagnostics.kut(ChannelNode.UnsupportedFeature("palette color"));
                 }
 
                 if (photometric == 4)
                 {
-                    tyg.kut(ChannelNode.tyz("transparency mask"));
+                    Diagnostics.kut(ChannelNode.UnsupportedFeature("transparency mask"));
                 }
 
                 if (photometric != 0 && photometric != 1 && photometric != 2)
                 {
-                    tyg.kut(ChannelNode.tyz(TextBuilder.CreateParser("photometric interpretation #").Render(photometric, NumberStyle.Default)));
+                    Diagnostics.kut(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("photometric interpretation #").Render(photometric, NumberStyle.Default)));
                 }
 
                 /* Decode and set advanced raster tags. */
@@ -533,32 +533,32 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     }
                     else
                     {
-                        tyg.kut(ChannelNode.tyz("more than one extra sample"));
+                        Diagnostics.kut(ChannelNode.UnsupportedFeature("more than one extra sample"));
                     }
                 }
 
                 // Calculate sample count.
-                this.tyf = RenderFlags2.ttu;
+                this.fileTraits = RenderFlags2.None;
                 sampleCount = 0;
                 if (photometric == 2)
                 {
                     sampleCount += 3;
-                    this.tyf |= RenderFlags2.tty;
+                    this.fileTraits |= RenderFlags2.Rgb;
                 }
                 else
                 {
                     sampleCount++;
-                    this.tyf |= RenderFlags2.ttv;
+                    this.fileTraits |= RenderFlags2.Gray;
                 }
 
                 if (hasAlpha)
                 {
                     sampleCount++;
-                    this.tyf |= RenderFlags2.ttx;
+                    this.fileTraits |= RenderFlags2.Alpha;
                 }
 
                 // Create raster.
-                this.tyz(width, height, RenderFlags2.ttu);
+                this.SetSize(width, height, RenderFlags2.None);
 
                 /* Check data compression and set filter chain. */
                 if (ticCollectionInstance.TryFindField(259))
@@ -577,7 +577,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                             packBits = true;
                             break;
                         default:
-                            tyg.kut(ChannelNode.tyz(TextBuilder.CreateParser("compression type #").Render(compression, NumberStyle.Default)));
+                            Diagnostics.kut(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("compression type #").Render(compression, NumberStyle.Default)));
                             break;
                     }
                 }
@@ -601,7 +601,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                             predictor = true;
                             break;
                         default:
-                            tyg.kut(ChannelNode.tyz(TextBuilder.CreateParser("predictor #").Render(predictorValue, NumberStyle.Default)));
+                            Diagnostics.kut(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("predictor #").Render(predictorValue, NumberStyle.Default)));
                             predictor = false;
                             break;
                     }
@@ -625,21 +625,21 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 }
 
                 /* Decode data segment offset tags. */
-                this.planeCount = MathUtil.lxi(planes, ErrorFactory.uuf(this.tyf));
+                this.planeCount = MathUtil.Min(planes, ErrorFactory.ChannelCount(this.fileTraits));
                 int tileWidth, tileHeight;
                 if (ticCollectionInstance.TryFindField(324))
                 {
                     this.chunkOffsets = ticCollectionInstance.ReadLongs();
                     tileWidth = (int)ticCollectionInstance.RequireField(322).ReadSingleLong();
                     tileHeight = (int)ticCollectionInstance.RequireField(323).ReadSingleLong();
-                    this.chunkCount = new Size2(MathUtil.lxf(width, tileWidth), MathUtil.lxf(height, tileHeight));
+                    this.chunkCount = new Size2(MathUtil.CeilDiv(width, tileWidth), MathUtil.CeilDiv(height, tileHeight));
                 }
                 else
                 {
                     this.chunkOffsets = ticCollectionInstance.RequireField(273).ReadLongs();
                     tileWidth = width;
                     tileHeight = (int)ticCollectionInstance.RequireField(278).ReadSingleLong();
-                    this.chunkCount = new Size2(MathUtil.lxf(width, tileWidth), MathUtil.lxf(height, tileHeight));
+                    this.chunkCount = new Size2(MathUtil.CeilDiv(width, tileWidth), MathUtil.CeilDiv(height, tileHeight));
                 }
 
                 this.chunkWidth = tileWidth;
@@ -647,7 +647,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
 
                 if (this.planeCount * this.chunkCount.X * this.chunkCount.Y > this.chunkOffsets.Length)
                 {
-                    throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "invalid tile/row offsets");
+                    throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, "invalid tile/row offsets");
                 }
 
                 /* Decode data sample format tag. */
@@ -658,7 +658,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     {
                         if (formats[k] != formats[0])
                         {
-                            tyg.kut(ChannelNode.tyz("non-uniform sample data format"));
+                            Diagnostics.kut(ChannelNode.UnsupportedFeature("non-uniform sample data format"));
                         }
                     }
                     sampleFormat = (int)formats[0];
@@ -677,17 +677,17 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 /* Check sample type expectations. */
                 if (sampleFormat < 1 || sampleFormat > 4)
                 {
-                    throw ErrorFactory.uue("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, TextBuilder.CreateParser("sample format: ").Render(sampleFormat, NumberStyle.Default));
+                    throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, TextBuilder.CreateParser("sample format: ").Render(sampleFormat, NumberStyle.Default));
                 }
 
                 if (sampleFormat != 3 && bitsPerSample == 32)
                 {
-                    tyg.kut(ChannelNode.tyz("32-bit integer samples"));
+                    Diagnostics.kut(ChannelNode.UnsupportedFeature("32-bit integer samples"));
                 }
 
                 if (sampleFormat == 3 && bitsPerSample != 32)
                 {
-                    tyg.kut(ChannelNode.tyz("non 32-bit floating point samples"));
+                    Diagnostics.kut(ChannelNode.UnsupportedFeature("non 32-bit floating point samples"));
                 }
 
                 /* Decode sample value range. */
@@ -696,18 +696,18 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 if (ticCollectionInstance.TryFindField(340) || ticCollectionInstance.TryFindField(280))
                 {
                     double[] values = ticCollectionInstance.ReadDoubles();
-                    for (int count = MathUtil.lxi(ErrorFactory.uuf(this.tyf), values.Length), k = 0; k < count; k++)
+                    for (int count = MathUtil.Min(ErrorFactory.ChannelCount(this.fileTraits), values.Length), k = 0; k < count; k++)
                     {
-                        minimum = MathUtil.lxh(minimum, values[k]);
+                        minimum = MathUtil.Min(minimum, values[k]);
                     }
                 }
 
                 if (ticCollectionInstance.TryFindField(341) || ticCollectionInstance.TryFindField(281))
                 {
                     double[] values = ticCollectionInstance.ReadDoubles();
-                    for (int count = MathUtil.lxi(ErrorFactory.uuf(tyf), values.Length), k = 0; k < count; k++)
+                    for (int count = MathUtil.Min(ErrorFactory.ChannelCount(fileTraits), values.Length), k = 0; k < count; k++)
                     {
-                        maximum = MathUtil.lxg(maximum, values[k]);
+                        maximum = MathUtil.Max(maximum, values[k]);
                     }
                 }
 
@@ -716,7 +716,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 {
                     if (ticCollectionInstance.ReadSingleLong() == 1)
                     {
-                        this.tyz(-2.2);
+                        this.SetGamma(-2.2);
                     }
                 }
 
@@ -733,37 +733,37 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         }
                         catch (ParseException)
                         {
-                            noDataValue = MathUtil.ajis;
+                            noDataValue = MathUtil.NaN;
                         }
 
-                        if (MathUtil.aprv(noDataValue))
+                        if (MathUtil.IsFinite(noDataValue))
                         {
-                            this.tzb(noDataValue);
+                            this.SetNoData(noDataValue);
                         }
                         else
                         {
-                            tyg.kut(ConfigMessageFactory.kth(new TextLogBuilder("Invalid no-data value: '#'").Render(noDataText, null), ConfigMessageKind.Error));
+                            Diagnostics.kut(ConfigMessageFactory.kth(new TextLogBuilder("Invalid no-data value: '#'").Render(noDataText, null), ConfigMessageKind.Error));
                         }
                     }
                 }
             }
             finally
             {
-                tyg.kut();
+                Diagnostics.kut();
             }
 
             /* Find anything geo-location related. */
             if (this.ReadsInOrder)
             {
-                tyg.kuu("GeoTIFF", null);
+                Diagnostics.kuu("GeoTIFF", null);
 
                 try
                 {
-                    this.tyc = this.ReadGeoReference(ticCollectionInstance, new GeoKeyDirectory(ticCollectionInstance));
+                    this.Georef = this.ReadGeoReference(ticCollectionInstance, new GeoKeyDirectory(ticCollectionInstance));
                 }
                 finally
                 {
-                    tyg.kut();
+                    Diagnostics.kut();
                 }
             }
 
@@ -772,11 +772,11 @@ internal sealed partial class TiffRasterReader : ChannelNode
             {
                 if (sampleFormat == 1)
                 {
-                    this.tyz(1);
+                    this.SetSampleMode(1);
                 }
                 else
                 {
-                    this.tyz(-1);
+                    this.SetSampleMode(-1);
                 }
             }
             else if (bitsPerSample == 16)
@@ -784,17 +784,17 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 sampleCount *= 2;
                 if (sampleFormat == 1)
                 {
-                    this.tyz(2);
+                    this.SetSampleMode(2);
                 }
                 else
                 {
-                    this.tyz(-2);
+                    this.SetSampleMode(-2);
                 }
             }
             else
             {
                 sampleCount *= 4;
-                this.tyz(0);
+                this.SetSampleMode(0);
             }
 
             /* Set proper sample value range. */
@@ -804,15 +804,15 @@ internal sealed partial class TiffRasterReader : ChannelNode
 
                 if (minimum == double.MaxValue)
                 {
-                    minimum = MathUtil.lxh(mapping.uvj, mapping.uvk);
+                    minimum = MathUtil.Min(mapping.Minimum, mapping.Maximum);
                 }
 
                 if (maximum == double.MinValue)
                 {
-                    maximum = MathUtil.lxg(mapping.uvj, mapping.uvk);
+                    maximum = MathUtil.Max(mapping.Minimum, mapping.Maximum);
                 }
 
-                this.tyz(Interval.lzn(minimum, maximum));
+                this.SetLookup(Interval.Create(minimum, maximum));
             }
 
             /* Create the chunk readers. */
@@ -887,7 +887,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
             /* Seek. */
             int chunkRow = row / chunkHeight;
 
-            this.stream.ajpy = this.chunkOffsets[((plane * chunkCount.Y) + chunkRow) * chunkCount.X + tile];
+            this.stream.Position = this.chunkOffsets[((plane * chunkCount.Y) + chunkRow) * chunkCount.X + tile];
             reader.Reset();
         }
 
@@ -925,10 +925,10 @@ internal sealed partial class TiffRasterReader : ChannelNode
             switch (keys.ReadIntValue())
             {
                 case 1:
-                    this.tyz(Visibility.PixelIsArea);
+                    this.SetCoverage(Visibility.PixelIsArea);
                     break;
                 case 2:
-                    this.tyz(Visibility.PixelIsPoint);
+                    this.SetCoverage(Visibility.PixelIsPoint);
                     break;
             }
         }
@@ -1054,7 +1054,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
 
             if (vzo_int != 32767 && ticInfo == null)
             {
-                tyg.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("GeoTIFF coordinate transform code #").Render(vzo_int, NumberStyle.Default), ConfigMessageKind.Warning));
+                Diagnostics.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("GeoTIFF coordinate transform code #").Render(vzo_int, NumberStyle.Default), ConfigMessageKind.Warning));
             }
 
             builder.ProjectionKind = ticInfo;
@@ -1146,16 +1146,16 @@ internal sealed partial class TiffRasterReader : ChannelNode
         }
 
         /* Issue GeoTIFF errors. */
-        tyg.kut(builder.Errors);
+        Diagnostics.kut(builder.Errors);
 
         if (coordinate_system == null)
         {
-            tyg.kut(ConfigMessageFactory.kth("No coordinate system has been specified!", ConfigMessageKind.Warning));
+            Diagnostics.kut(ConfigMessageFactory.kth("No coordinate system has been specified!", ConfigMessageKind.Warning));
         }
 
         if (transform == null)
         {
-            tyg.kut(ConfigMessageFactory.kth("No raster transform has been specified!", ConfigMessageKind.Warning));
+            Diagnostics.kut(ConfigMessageFactory.kth("No raster transform has been specified!", ConfigMessageKind.Warning));
         }
 
         /* Create the composite raster transform. */
@@ -1176,7 +1176,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
     /// <returns>New raster transform or <c>null</c>.</returns>
     private IOrigin ReadRasterTransform(TiffIfdReader ifd)
     {
-        Point2 scale = Point2.mhm;
+        Point2 scale = Point2.Zero;
         if (ifd.TryFindField(33550))
         {
             double[] pixelScale = ifd.ReadDoubles();
@@ -1193,7 +1193,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
             switch (tiepoints.Length / 6)
             {
                 case 1:
-                    if (!scale.aptl(0, 0))
+                    if (!scale.IsAt(0, 0))
                     {
                         return RasterTransform.CreateTiepointScale(new Point2(tiepoints[0], tiepoints[1]), new Point2(tiepoints[3], tiepoints[4]), scale);
                     }
@@ -1203,7 +1203,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     return RasterTransform.CreateBarycentric(new Point2(tiepoints[0], tiepoints[1]), new Point2(tiepoints[3], tiepoints[4]), new Point2(tiepoints[6], tiepoints[7]), new Point2(tiepoints[9], tiepoints[10]), new Point2(tiepoints[12], tiepoints[13]), new Point2(tiepoints[15], tiepoints[16]));
 
                 default:
-                    tyg.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("Invalid number of tiepoints: #").Render(tiepoints.Length / 6, NumberStyle.Default), ConfigMessageKind.Warning));
+                    Diagnostics.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("Invalid number of tiepoints: #").Render(tiepoints.Length / 6, NumberStyle.Default), ConfigMessageKind.Warning));
                     break;
             }
         }
@@ -1349,8 +1349,8 @@ internal sealed class GeoKeyDirectory
         int offset = (int)this.directory[this.currentKey + 3];
         if (location == 34737)
         {
-            offset = MathUtil.lxf(offset, 0, this.asciiValues.Length);
-            count = MathUtil.lxf(count, 0, this.asciiValues.Length - offset);
+            offset = MathUtil.Clamp(offset, 0, this.asciiValues.Length);
+            count = MathUtil.Clamp(count, 0, this.asciiValues.Length - offset);
             if (count == 0)
             {
                 return "";

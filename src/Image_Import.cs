@@ -560,7 +560,7 @@ internal sealed class InvertChannelsReader : ChannelNode
 					{
 						// Channels are 24-bit values (0..16777215), so inversion is max minus
 						// value. Negative samples are void and are left untouched.
-						row.Data[i] = 16777215 - value;
+						row.Data[i] = AudioChunk.MaxChannel - value;
 					}
 				}
 				i++;
@@ -568,7 +568,7 @@ internal sealed class InvertChannelsReader : ChannelNode
 				{
 					if ((value = row.Data[i]) >= 0)
 					{
-						row.Data[i] = 16777215 - value;
+						row.Data[i] = AudioChunk.MaxChannel - value;
 					}
 				}
 				i++;
@@ -576,7 +576,7 @@ internal sealed class InvertChannelsReader : ChannelNode
 				{
 					if ((value = row.Data[i]) >= 0)
 					{
-						row.Data[i] = 16777215 - value;
+						row.Data[i] = AudioChunk.MaxChannel - value;
 					}
 				}
 				i++;

@@ -5,14 +5,14 @@ using Microsoft.Build.Framework;
 /// A <see cref="RawImageSource"/> class specifying an image source for reading
 /// raw file formats.
 /// </summary>
-sealed class RawImageSource:cdw
+sealed class RawImageSource:DataImageValue
 {
 	/// <summary>
 	/// Pixel count per row of the raw data. It is used with the layout's sample count and byte size
 	/// to work out row padding.
 	/// </summary>
 	private readonly int height;
-	private readonly cil layout;
+	private readonly RawLayout layout;
 	/// <summary>
 	/// Byte position of the first pixel. The opened stream is moved here before the reader is
 	/// built.
@@ -24,16 +24,16 @@ sealed class RawImageSource:cdw
 	{
 		// Each reader gets its own stream positioned at the offset, so separate readers do not
 		// share a read position.
-		BinaryStream value = tvz.OpenStream();
-		value.__nde0e4b48e13062abf29378fc(offset);
+		BinaryStream value = sourceData.OpenStream();
+		value.Skip(offset);
 		return new RawImageReader(axes, value, width, height, layout, stride);
 	}
 	/// <summary>
 	/// Records the raw operation with all its settings. The layout is stored as a child value, not
 	/// as a number.
 	/// </summary>
-	protected override ConfigValue __n51644bbefd24ffb89a9e3ae5() => ImageOperations.Factory.lms().RawOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("data", tvz).SetLong("offset", offset).SetLong("width", width).SetLong("height", height).SetChild("layout", cil.amji.ToValue(layout)).SetLong("stride", stride);
-	internal RawImageSource(IFlagged source, int width, int height, cil layout, long offset, int stride): base(source) {
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().RawOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("data", sourceData).SetLong("offset", offset).SetLong("width", width).SetLong("height", height).SetChild("layout", RawLayout.Layouts.ToValue(layout)).SetLong("stride", stride);
+	internal RawImageSource(IFlagged source, int width, int height, RawLayout layout, long offset, int stride): base(source) {
 		this.offset = offset;
 		this.width = width;
 		this.height = height;
@@ -68,29 +68,29 @@ sealed class RawImageReader:ChannelNode
 		base.ReleaseResources();
 	}
 	/// <summary>
-	/// Reads one row. It takes layout.uwh samples per pixel and maps them to red, green, blue and
+	/// Reads one row. It takes layout.Samples samples per pixel and maps them to red, green, blue and
 	/// alpha by the layout's indices.
 	/// </summary>
 	protected override void ReadRows(int row, AudioChunk output) {
 		// Padding lies between rows, so it is skipped before every row except the first. Without
 		// this, later rows would begin inside the padding.
 		if (rowPadding > 0 && row > 0) {
-			stream.__nde0e4b48e13062abf29378fc(rowPadding);
+			stream.Skip(rowPadding);
 		}
 		int count = samples.Length;
-		for (int column = 0; column < tyh; ++column)
+		for (int column = 0; column < PixelWidth; ++column)
 		{
 			bool invalid = false;
 			for (int index = 0; index < count; ++index) {
-				// Alpha is read with tza and colour samples with tyz. One negative sample marks
+				// Alpha is read with ReadAlphaSample and colour samples with ReadColorSample. One negative sample marks
 				// the whole pixel as invalid.
-				if ((samples[index] = index == alphaIndex ? tza(stream) : tyz(stream)) < 0) invalid = true;
+				if ((samples[index] = index == alphaIndex ? ReadAlphaSample(stream) : ReadColorSample(stream)) < 0) invalid = true;
 			}
 			if (invalid) {
-				// Invalid pixels are written through aqgf, not as a colour.
-				output.aqgf(column);
+				// Invalid pixels are written through Clear, not as a colour.
+				output.Clear(column);
 			}
-			else output.uxh(column, (redIndex >= 0 ? samples[redIndex] : 0), (greenIndex >= 0 ? samples[greenIndex] : 0), (blueIndex >= 0 ? samples[blueIndex] : 0), (alphaIndex >= 0 ? samples[alphaIndex] : 16777215));
+			else output.SetPixel(column, (redIndex >= 0 ? samples[redIndex] : 0), (greenIndex >= 0 ? samples[greenIndex] : 0), (blueIndex >= 0 ? samples[blueIndex] : 0), (alphaIndex >= 0 ? samples[alphaIndex] : 16777215));
 		}
 	}
 	/// <summary>
@@ -99,46 +99,46 @@ sealed class RawImageReader:ChannelNode
 	/// </summary>
 	protected override void DiscardRows(int rows)
 	{
-		stream.__nde0e4b48e13062abf29378fc((long)rows * (tyh * samples.Length * bytesPerSample + rowPadding) - (Rank == 0 && rows > 0 ? rowPadding : 0));
+		stream.Skip((long)rows * (PixelWidth * samples.Length * bytesPerSample + rowPadding) - (Rank == 0 && rows > 0 ? rowPadding : 0));
 	}
 
-	internal RawImageReader(Axes axes, [Borrowed] BinaryStream stream, int width, int height, cil layout, int stride):base(axes)
+	internal RawImageReader(Axes axes, [Borrowed] BinaryStream stream, int width, int height, RawLayout layout, int stride):base(axes)
 	{
 		this.stream = stream;
 		// The stream's setting comes from the layout before any sample is read.
-		stream.ajpv = layout.uwe;
-		tyz(width, height, layout.amjp);
-		// The chosen tyz argument depends on the layout: 0 for the amjl case, ±1 for 8-bit and ±2
-		// for 16-bit samples. The sign follows layout.amjo.
-		if (layout.amjl) {
-			tyz(0);
+		stream.Endianness = layout.Order;
+		SetSize(width, height, layout.Traits);
+		// The chosen SetSampleMode argument depends on the layout: 0 for the IsFloat case, ±1 for 8-bit and ±2
+		// for 16-bit samples. The sign follows layout.IsUnsigned.
+		if (layout.IsFloat) {
+			SetSampleMode(0);
 		}
-		else if (layout.amjk == 8) {
-			tyz(layout.amjo ? 1 : -1);
+		else if (layout.Bits == 8) {
+			SetSampleMode(layout.IsUnsigned ? 1 : -1);
 		}
-		else if (layout.amjk == 16) {
-			tyz(layout.amjo ? 2 : -2);
+		else if (layout.Bits == 16) {
+			SetSampleMode(layout.IsUnsigned ? 2 : -2);
 		}
 		else {
 			// Only 8 and 16 bits per sample are accepted. Any other depth is reported as an
 			// unknown item.
-			TinmanException.ReportUnknownItem("Image_Raw_Reader.Image_Raw_Reader", "BitDepth", layout.amjk);
+			TinmanException.ReportUnknownItem("Image_Raw_Reader.Image_Raw_Reader", "BitDepth", layout.Bits);
 		}
 		// Buffers and channel indices are only set up when rows will actually be produced.
 		if (!NeedsBuffer) {
 			return;
 		}
-		alphaIndex = layout.uwf;
-		greenIndex = layout.uwg;
-		blueIndex = layout.uwi;
-		redIndex = layout.uwj;
-		samples = new int[layout.uwh];
+		alphaIndex = layout.Alpha;
+		greenIndex = layout.Green;
+		blueIndex = layout.Blue;
+		redIndex = layout.Red;
+		samples = new int[layout.Samples];
 		// Bytes per sample: 8 bits gives 1 and 16 bits gives 2.
-		bytesPerSample = layout.amjk >> 3;
+		bytesPerSample = layout.Bits >> 3;
 		// A stride of 0 means rows are packed with no gap. Otherwise the padding is the stride
 		// minus the packed row size, and it can only be zero or more if the stride is at least
 		// that size.
-		rowPadding = stride == 0 ? 0 : stride - width * layout.uwh * bytesPerSample;
+		rowPadding = stride == 0 ? 0 : stride - width * layout.Samples * bytesPerSample;
 	}
 }
 
@@ -147,7 +147,7 @@ sealed class RawImageReader:ChannelNode
 /// resizing an image to a specific size, keeping the aspect ratio when one
 /// dimension is zero.
 /// </summary>
-sealed class ImageResizeSource:cdv
+sealed class ImageResizeSource:FilteredImageValue
 {
 	private readonly int targetHeight;
 	private readonly Alignment2 alignment;
@@ -156,31 +156,31 @@ sealed class ImageResizeSource:cdv
 	/// The constant keeps this hash apart from other sources that share the same base.
 	/// </summary>
 	public override int GetHashCode() => HashCodeCombiner.MixInt(base.GetHashCode(), 1542203862);
-	protected override bool __n83fea13a858bd74a10e8e737(ced other) {
+	protected override bool IsSameImage(DescribedImageValue other) {
 		if ((!(other is ImageResizeSource source))) {
 			return false;
 		}
 		// Two resize sources are equal only if target size, interpolation and base all match.
-		return targetHeight == source.targetHeight && alignment == source.alignment && targetWidth == source.targetWidth && base.__n83fea13a858bd74a10e8e737(other);
+		return targetHeight == source.targetHeight && alignment == source.alignment && targetWidth == source.targetWidth && base.IsSameImage(other);
 	}
 	protected override IMutableMeasurement CreateReader(Axes axes)
 	{
-		IMutableMeasurement value = tvy.Normalize(axes);
+		IMutableMeasurement value = sourceImage.Normalize(axes);
 		int width = targetWidth;
 		if (width == 0) {
 			// A zero target width is derived from the height, keeping the source ratio and
 			// rounding. For example, Count 400, Precision 300 and target height 150 give width
 			// 200.
-			width = (int)MathUtil.lxf((double)value.Count * targetHeight / value.Precision, 0);
+			width = (int)MathUtil.Round((double)value.Count * targetHeight / value.Precision, 0);
 		}
 		int height = targetHeight;
 		if (height == 0) {
 			// The same rule applies the other way: a zero target height follows from the width.
-			height = (int)MathUtil.lxf((double)value.Precision * targetWidth / value.Count, 0);
+			height = (int)MathUtil.Round((double)value.Precision * targetWidth / value.Count, 0);
 		}
 		return ((IFactory2<IMutableMeasurement>)value).CreateGrid(width, height, alignment);
 	}
-	protected override ConfigValue __n51644bbefd24ffb89a9e3ae5() => ImageOperations.Factory.lms().ScaleOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("image", tvy).SetLong("width", targetWidth).SetLong("height", targetHeight);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().ScaleOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("image", sourceImage).SetLong("width", targetWidth).SetLong("height", targetHeight);
 	internal ImageResizeSource(IUnitValue image, int width, int height, Alignment2 alignment): base(image)
 	{
 		targetWidth = width;
@@ -214,9 +214,9 @@ abstract class ImageFilterBase:ChannelNode
 	internal ImageFilterBase(Axes axes, [Borrowed] IMutableMeasurement source):base(axes)
 	{
 		input = source;
-		tyz(source, null);
-		tza(source, null);
-		tzb(source, null);
+		InheritGeometry(source, null);
+		InheritColor(source, null);
+		InheritMetadata(source, null);
 	}
 }
 
@@ -238,36 +238,36 @@ sealed class ErrorDiffusionFilter:ImageFilterBase
 	/// </summary>
 	protected override void ReadRows(int row, AudioChunk output) {
 		input.IndexOf(buffer);
-		int limit = buffer.uxa - 1;
+		int limit = buffer.Width - 1;
 		// In mode 1 the end samples line up exactly, so the window starts at sample 0. Otherwise
 		// it starts one sample before, because pixel centres are used.
 		int position = Coverage == (Visibility)1 ? 0 : -1;
 		// Indices are clamped to the row, so taps past either edge repeat the edge sample.
-		int red0 = buffer.uxt(MathUtil.lxf(position - 1, 0, limit));
-		int green0 = buffer.uxn(MathUtil.lxf(position - 1, 0, limit));
-		int blue0 = buffer.uxk(MathUtil.lxf(position - 1, 0, limit));
-		int alpha0 = buffer.uxh(MathUtil.lxf(position - 1, 0, limit));
-		int red1 = buffer.uxt(MathUtil.lxf(position, 0, limit));
-		int green1 = buffer.uxn(MathUtil.lxf(position, 0, limit));
-		int blue1 = buffer.uxk(MathUtil.lxf(position, 0, limit));
-		int alpha1 = buffer.uxh(MathUtil.lxf(position, 0, limit));
-		int red2 = buffer.uxt(MathUtil.lxf(position + 1, 0, limit));
-		int green2 = buffer.uxn(MathUtil.lxf(position + 1, 0, limit));
-		int blue2 = buffer.uxk(MathUtil.lxf(position + 1, 0, limit));
-		int alpha2 = buffer.uxh(MathUtil.lxf(position + 1, 0, limit));
-		int red3 = buffer.uxt(MathUtil.lxf(position + 2, 0, limit));
-		int green3 = buffer.uxn(MathUtil.lxf(position + 2, 0, limit));
-		int blue3 = buffer.uxk(MathUtil.lxf(position + 2, 0, limit));
-		int alpha3 = buffer.uxh(MathUtil.lxf(position + 2, 0, limit));
+		int red0 = buffer.GetRed(MathUtil.Clamp(position - 1, 0, limit));
+		int green0 = buffer.GetGreen(MathUtil.Clamp(position - 1, 0, limit));
+		int blue0 = buffer.GetBlue(MathUtil.Clamp(position - 1, 0, limit));
+		int alpha0 = buffer.GetAlpha(MathUtil.Clamp(position - 1, 0, limit));
+		int red1 = buffer.GetRed(MathUtil.Clamp(position, 0, limit));
+		int green1 = buffer.GetGreen(MathUtil.Clamp(position, 0, limit));
+		int blue1 = buffer.GetBlue(MathUtil.Clamp(position, 0, limit));
+		int alpha1 = buffer.GetAlpha(MathUtil.Clamp(position, 0, limit));
+		int red2 = buffer.GetRed(MathUtil.Clamp(position + 1, 0, limit));
+		int green2 = buffer.GetGreen(MathUtil.Clamp(position + 1, 0, limit));
+		int blue2 = buffer.GetBlue(MathUtil.Clamp(position + 1, 0, limit));
+		int alpha2 = buffer.GetAlpha(MathUtil.Clamp(position + 1, 0, limit));
+		int red3 = buffer.GetRed(MathUtil.Clamp(position + 2, 0, limit));
+		int green3 = buffer.GetGreen(MathUtil.Clamp(position + 2, 0, limit));
+		int blue3 = buffer.GetBlue(MathUtil.Clamp(position + 2, 0, limit));
+		int alpha3 = buffer.GetAlpha(MathUtil.Clamp(position + 2, 0, limit));
 		int count = input.Count;
 		int period;
 		int phase;
 		int step;
 		if (Coverage == (Visibility)1)
 		{
-			// With edges lined up, output column c maps to c·(count−1)/(tyh−1). For example, 5
+			// With edges lined up, output column c maps to c·(count−1)/(PixelWidth−1). For example, 5
 			// source and 3 output samples give step 4 and period 2.
-			period = tyh - 1;
+			period = PixelWidth - 1;
 			phase = 0;
 			step = count - 1;
 		}
@@ -275,17 +275,17 @@ sealed class ErrorDiffusionFilter:ImageFilterBase
 		{
 			// For the centre mapping, both sides are doubled so that half-pixel offsets stay whole
 			// numbers.
-			period = tyh << 1;
-			phase = count + tyh;
+			period = PixelWidth << 1;
+			phase = count + PixelWidth;
 			step = count << 1;
 		}
-		for (int column = 0; column < tyh; ++column) {
+		for (int column = 0; column < PixelWidth; ++column) {
 			// Fixed-point fraction in 16 bits: phase equal to period/2 gives 32768.
 			int fraction = (int)(((long)phase << 16) / period);
 			// Only the red taps are checked for invalid samples. Green, blue and alpha are assumed
 			// valid whenever red is.
 			if (red0 < 0 || red1 < 0 || red2 < 0 || red3 < 0) {
-				output.aqgf(column);
+				output.Clear(column);
 			}
 			else {
 				int red;
@@ -296,31 +296,31 @@ sealed class ErrorDiffusionFilter:ImageFilterBase
 					case (Alignment2)1:
 						// Every result is clamped to 0..16777215, because cubic and spline filters
 						// can overshoot.
-						red = MathUtil.lxf(InterpolationFilters.CubicInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.CubicInterpolate(green0, green1, green2, green3, fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.CubicInterpolate(blue0, blue1, blue2, blue3, fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.CubicInterpolate(alpha0, alpha1, alpha2, alpha3, fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(green0, green1, green2, green3, fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(blue0, blue1, blue2, blue3, fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(alpha0, alpha1, alpha2, alpha3, fraction), 0, 16777215);
 						break;
 					case (Alignment2)2:
-						red = MathUtil.lxf(InterpolationFilters.Lerp(red1, red2, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.Lerp(green1, green2, fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.Lerp(blue1, blue2, fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.Lerp(alpha1, alpha2, fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.Lerp(red1, red2, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.Lerp(green1, green2, fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.Lerp(blue1, blue2, fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.Lerp(alpha1, alpha2, fraction), 0, 16777215);
 						break;
 					case (Alignment2)3:
-						red = MathUtil.lxf(InterpolationFilters.SelectNearest(red1, red2, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.SelectNearest(green1, green2, fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.SelectNearest(blue1, blue2, fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.SelectNearest(alpha1, alpha2, fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.SelectNearest(red1, red2, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.SelectNearest(green1, green2, fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.SelectNearest(blue1, blue2, fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.SelectNearest(alpha1, alpha2, fraction), 0, 16777215);
 						break;
 					default:
-						red = MathUtil.lxf(InterpolationFilters.SplineInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.SplineInterpolate(green0, green1, green2, green3, fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.SplineInterpolate(blue0, blue1, blue2, blue3, fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.SplineInterpolate(alpha0, alpha1, alpha2, alpha3, fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(green0, green1, green2, green3, fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(blue0, blue1, blue2, blue3, fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(alpha0, alpha1, alpha2, alpha3, fraction), 0, 16777215);
 						break;
 				}
-				output.uxh(column, red, green, blue, alpha);
+				output.SetPixel(column, red, green, blue, alpha);
 			}
 			phase += step;
 			// The window moves one sample along once the phase passes a whole source sample.
@@ -341,29 +341,29 @@ sealed class ErrorDiffusionFilter:ImageFilterBase
 				limit = ++position + 2;
 				// Past the end of the row, the last tap keeps its value, which repeats the final
 				// sample.
-				if (limit < buffer.uxa)
+				if (limit < buffer.Width)
 				{
-					red3 = buffer.uxt(limit);
-					green3 = buffer.uxn(limit);
-					blue3 = buffer.uxk(limit);
-					alpha3 = buffer.uxh(limit);
+					red3 = buffer.GetRed(limit);
+					green3 = buffer.GetGreen(limit);
+					blue3 = buffer.GetBlue(limit);
+					alpha3 = buffer.GetAlpha(limit);
 				}
 			}
 		}
-		tyz(output);
+		EmitRow(output);
 	}
 	protected override void DiscardRows(int rows) => input.Resize(rows);
 	internal ErrorDiffusionFilter(Axes axes, [Borrowed] IMutableMeasurement source, int width, Alignment2 alignment): base(axes, source)
 	{
 		this.alignment = alignment;
-		tyz(source, null);
-		tza(source, null);
-		tzb(source, null);
-		tyz(source.Mode);
-		tyz(width, source.Precision, source.Render | (RenderFlags2)8);
+		InheritGeometry(source, null);
+		InheritColor(source, null);
+		InheritMetadata(source, null);
+		SetColorMapping(source.Mode);
+		SetSize(width, source.Precision, source.Render | RenderFlags2.Wide);
 		if (!NeedsBuffer)
 			return;
-		buffer = AudioChunk.uxh(source);
+		buffer = AudioChunk.Create(source);
 	}
 }
 
@@ -380,7 +380,7 @@ sealed class BoxBlurFilter:ImageFilterBase
 		base.ReleaseResources();
 	}
 	/// <summary>
-	/// Shrinks a row by area averaging. In units of 1/tyh of a source sample, each output column
+	/// Shrinks a row by area averaging. In units of 1/PixelWidth of a source sample, each output column
 	/// covers count units.
 	/// </summary>
 	protected override void ReadRows(int row, AudioChunk output) {
@@ -397,33 +397,33 @@ sealed class BoxBlurFilter:ImageFilterBase
 		int remaining = count;
 		int index = 0;
 		bool invalid = false;
-		for (int column = 0; column < tyh; ++column) {
+		for (int column = 0; column < PixelWidth; ++column) {
 			while (remaining > 0) {
-				red = buffer.uxt(index);
-				green = buffer.uxn(index);
-				blue = buffer.uxk(index);
-				alpha = buffer.uxh(index);
+				red = buffer.GetRed(index);
+				green = buffer.GetGreen(index);
+				blue = buffer.GetBlue(index);
+				alpha = buffer.GetAlpha(index);
 				++index;
 				if (red < 0 || green < 0 || blue < 0 || alpha < 0) {
 					invalid = true;
 				}
 				else
 				{
-					// A sample contributes its overlap with the current column: tyh units if fully
+					// A sample contributes its overlap with the current column: PixelWidth units if fully
 					// inside, or whatever is left of the column.
-					sumRed += (long)red * (remaining > tyh ? tyh : remaining);
-					sumGreen += (long)green * (remaining > tyh ? tyh : remaining);
-					sumBlue += (long)blue * (remaining > tyh ? tyh : remaining);
-					sumAlpha += (long)alpha * (remaining > tyh ? tyh : remaining);
+					sumRed += (long)red * (remaining > PixelWidth ? PixelWidth : remaining);
+					sumGreen += (long)green * (remaining > PixelWidth ? PixelWidth : remaining);
+					sumBlue += (long)blue * (remaining > PixelWidth ? PixelWidth : remaining);
+					sumAlpha += (long)alpha * (remaining > PixelWidth ? PixelWidth : remaining);
 				}
 				// A negative remaining value means the last sample extends into the next column by
 				// −remaining units.
-				remaining -= tyh;
+				remaining -= PixelWidth;
 			}
 			if (invalid) {
 				// An invalid column drops its carried-over portion as well, so the next column
 				// starts from zero.
-				output.aqgf(column);
+				output.Clear(column);
 				sumRed = 0L;
 				sumGreen = 0L;
 				sumBlue = 0L;
@@ -433,7 +433,7 @@ sealed class BoxBlurFilter:ImageFilterBase
 				// Total weight per column is count, so dividing by count gives the mean. For
 				// example, 6 source and 4 output samples give weights 4 and 2 for the first
 				// column, with 6 in total.
-				output.uxh(column, (int)(sumRed / count), (int)(sumGreen / count), (int)(sumBlue / count), (int)(sumAlpha / count));
+				output.SetPixel(column, (int)(sumRed / count), (int)(sumGreen / count), (int)(sumBlue / count), (int)(sumAlpha / count));
 				// The part of the last sample that reaches past this column starts the sums for
 				// the next one.
 				sumRed = (long)red * (-remaining);
@@ -444,19 +444,19 @@ sealed class BoxBlurFilter:ImageFilterBase
 			invalid = false;
 			remaining += count;
 		}
-		tyz(output);
+		EmitRow(output);
 	}
 	protected override void DiscardRows(int rows) => input.Resize(rows);
 	internal BoxBlurFilter(Axes axes, [Borrowed] IMutableMeasurement source, int width): base(axes, source)
 	{
-		tyz(input, null);
-		tza(input, null);
-		tzb(input, null);
-		tyz(input.Mode);
-		tyz(width, source.Precision, source.Render | (RenderFlags2)8);
+		InheritGeometry(input, null);
+		InheritColor(input, null);
+		InheritMetadata(input, null);
+		SetColorMapping(input.Mode);
+		SetSize(width, source.Precision, source.Render | RenderFlags2.Wide);
 		if (!NeedsBuffer)
 			return;
-		buffer = AudioChunk.uxh(source);
+		buffer = AudioChunk.Create(source);
 	}
 }
 
@@ -491,13 +491,13 @@ sealed class CubicResampleFilter:ImageFilterBase
 		AudioChunk row2 = ring[ringStart + 2 & 3];
 		AudioChunk row3 = ring[ringStart + 3 & 3];
 		int fraction = (int)(((long)phase << 16) / period);
-		for (int column = 0; column < tyh; ++column) {
-			int red0 = row0.uxt(column);
-			int red1 = row1.uxt(column);
-			int red2 = row2.uxt(column);
-			int red3 = row3.uxt(column);
+		for (int column = 0; column < PixelWidth; ++column) {
+			int red0 = row0.GetRed(column);
+			int red1 = row1.GetRed(column);
+			int red2 = row2.GetRed(column);
+			int red3 = row3.GetRed(column);
 			if (red0 < 0 || red1 < 0 || red2 < 0 || red3 < 0) {
-				output.aqgf(column);
+				output.Clear(column);
 			}
 			else {
 				int red;
@@ -506,31 +506,31 @@ sealed class CubicResampleFilter:ImageFilterBase
 				int alpha;
 				switch (alignment) {
 					case (Alignment2)1:
-						red = MathUtil.lxf(InterpolationFilters.CubicInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.CubicInterpolate(row0.uxn(column), row1.uxn(column), row2.uxn(column), row3.uxn(column), fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.CubicInterpolate(row0.uxk(column), row1.uxk(column), row2.uxk(column), row3.uxk(column), fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.CubicInterpolate(row0.uxh(column), row1.uxh(column), row2.uxh(column), row3.uxh(column), fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(row0.GetGreen(column), row1.GetGreen(column), row2.GetGreen(column), row3.GetGreen(column), fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(row0.GetBlue(column), row1.GetBlue(column), row2.GetBlue(column), row3.GetBlue(column), fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.CubicInterpolate(row0.GetAlpha(column), row1.GetAlpha(column), row2.GetAlpha(column), row3.GetAlpha(column), fraction), 0, 16777215);
 						break;
 					case (Alignment2)2:
-						red = MathUtil.lxf(InterpolationFilters.Lerp(red1, red2, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.Lerp(row1.uxn(column), row2.uxn(column), fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.Lerp(row1.uxk(column), row2.uxk(column), fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.Lerp(row1.uxh(column), row2.uxh(column), fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.Lerp(red1, red2, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.Lerp(row1.GetGreen(column), row2.GetGreen(column), fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.Lerp(row1.GetBlue(column), row2.GetBlue(column), fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.Lerp(row1.GetAlpha(column), row2.GetAlpha(column), fraction), 0, 16777215);
 						break;
 					case (Alignment2)3:
-						red = MathUtil.lxf(InterpolationFilters.SelectNearest(red1, red2, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.SelectNearest(row1.uxn(column), row2.uxn(column), fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.SelectNearest(row1.uxk(column), row2.uxk(column), fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.SelectNearest(row1.uxh(column), row2.uxh(column), fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.SelectNearest(red1, red2, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.SelectNearest(row1.GetGreen(column), row2.GetGreen(column), fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.SelectNearest(row1.GetBlue(column), row2.GetBlue(column), fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.SelectNearest(row1.GetAlpha(column), row2.GetAlpha(column), fraction), 0, 16777215);
 						break;
 					default:
-						red = MathUtil.lxf(InterpolationFilters.SplineInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
-						green = MathUtil.lxf(InterpolationFilters.SplineInterpolate(row0.uxn(column), row1.uxn(column), row2.uxn(column), row3.uxn(column), fraction), 0, 16777215);
-						blue = MathUtil.lxf(InterpolationFilters.SplineInterpolate(row0.uxk(column), row1.uxk(column), row2.uxk(column), row3.uxk(column), fraction), 0, 16777215);
-						alpha = MathUtil.lxf(InterpolationFilters.SplineInterpolate(row0.uxh(column), row1.uxh(column), row2.uxh(column), row3.uxh(column), fraction), 0, 16777215);
+						red = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(red0, red1, red2, red3, fraction), 0, 16777215);
+						green = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(row0.GetGreen(column), row1.GetGreen(column), row2.GetGreen(column), row3.GetGreen(column), fraction), 0, 16777215);
+						blue = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(row0.GetBlue(column), row1.GetBlue(column), row2.GetBlue(column), row3.GetBlue(column), fraction), 0, 16777215);
+						alpha = MathUtil.Clamp(InterpolationFilters.SplineInterpolate(row0.GetAlpha(column), row1.GetAlpha(column), row2.GetAlpha(column), row3.GetAlpha(column), fraction), 0, 16777215);
 						break;
 				}
-				output.uxh(column, red, green, blue, alpha);
+				output.SetPixel(column, red, green, blue, alpha);
 			}
 		}
 		// The phase works as in the horizontal filter, but it moves once per output row.
@@ -543,9 +543,9 @@ sealed class CubicResampleFilter:ImageFilterBase
 			if (!input.IsValid) {
 				input.IndexOf(row0);
 			}
-			else row3.uxh(0, row0, 0, tyh);
+			else row3.CopyTo(0, row0, 0, PixelWidth);
 		}
-		tyz(output);
+		EmitRow(output);
 	}
 	/// <summary>
 	/// Moves the ring and phase forward exactly as ProcessRows does, so later rows line up.
@@ -563,18 +563,18 @@ sealed class CubicResampleFilter:ImageFilterBase
 				if (!input.IsValid) {
 					input.IndexOf(row0);
 				}
-				else row3.uxh(0, row0, 0, tyh);
+				else row3.CopyTo(0, row0, 0, PixelWidth);
 			}
 		}
 	}
 	internal CubicResampleFilter(Axes axes, [Borrowed] IMutableMeasurement source, int height, Alignment2 alignment): base(axes, source)
 	{
 		this.alignment = alignment;
-		tyz(source, null);
-		tza(source, null);
-		tzb(source, null);
-		tyz(source.Mode);
-		tyz(source.Count, height, source.Render | (RenderFlags2)8);
+		InheritGeometry(source, null);
+		InheritColor(source, null);
+		InheritMetadata(source, null);
+		SetColorMapping(source.Mode);
+		SetSize(source.Count, height, source.Render | RenderFlags2.Wide);
 		if (!NeedsBuffer)
 			return;
 		int span;
@@ -598,10 +598,10 @@ sealed class CubicResampleFilter:ImageFilterBase
 		phase = start;
 		step = increment;
 		ring = new AudioChunk[4];
-		ring[0] = AudioChunk.uxh(source);
-		ring[1] = AudioChunk.uxh(source);
-		ring[2] = AudioChunk.uxh(source);
-		ring[3] = AudioChunk.uxh(source);
+		ring[0] = AudioChunk.Create(source);
+		ring[1] = AudioChunk.Create(source);
+		ring[2] = AudioChunk.Create(source);
+		ring[3] = AudioChunk.Create(source);
 	}
 
 	/// <summary>
@@ -613,10 +613,10 @@ sealed class CubicResampleFilter:ImageFilterBase
 		if (Coverage == 0)
 		{
 			input.IndexOf(ring[0]);
-			ring[0].uxh(0, ring[1], 0, tyh);
-			ring[0].uxh(0, ring[2], 0, tyh);
+			ring[0].CopyTo(0, ring[1], 0, PixelWidth);
+			ring[0].CopyTo(0, ring[2], 0, PixelWidth);
 			if (input.IsValid) {
-				ring[0].uxh(0, ring[3], 0, tyh);
+				ring[0].CopyTo(0, ring[3], 0, PixelWidth);
 			}
 			else
 			{
@@ -627,15 +627,15 @@ sealed class CubicResampleFilter:ImageFilterBase
 		else
 		{
 			input.IndexOf(ring[0]);
-			ring[0].uxh(0, ring[1], 0, tyh);
+			ring[0].CopyTo(0, ring[1], 0, PixelWidth);
 			if (input.IsValid) {
-				ring[1].uxh(0, ring[2], 0, tyh);
+				ring[1].CopyTo(0, ring[2], 0, PixelWidth);
 			}
 			else {
 				input.IndexOf(ring[2]);
 			}
 			if (input.IsValid) {
-				ring[2].uxh(0, ring[3], 0, tyh);
+				ring[2].CopyTo(0, ring[3], 0, PixelWidth);
 			}
 			else
 			{
@@ -666,41 +666,41 @@ sealed class AverageShrinkFilter:ImageFilterBase
 	}
 	/// <summary>
 	/// Averages source rows into one output row. The weighting is the same as in BoxBlurFilter, but
-	/// tyd is the unit and input.Precision is the total.
+	/// RowCount is the unit and input.Precision is the total.
 	/// </summary>
 	protected override void ReadRows(int row, AudioChunk output) {
 		while (remaining > 0) {
 			input.IndexOf(buffer);
-			long weight = remaining > tyd ? tyd : remaining;
-			for (int index = 0; index < tyh * 4; ++index) {
+			long weight = remaining > RowCount ? RowCount : remaining;
+			for (int index = 0; index < PixelWidth * 4; ++index) {
 				// The index goes up by 4 each pass: 3 steps inside the loop body and 1 in the
 				// header. Only the first channel decides whether a pixel is invalid.
 				ref bool flag = ref invalid[index >> 2];
-				flag = flag | (samples[index] = buffer.uwz[index]) < 0;
+				flag = flag | (samples[index] = buffer.Values[index]) < 0;
 				sums[index] += samples[index] * weight;
 				++index;
-				samples[index] = buffer.uwz[index];
+				samples[index] = buffer.Values[index];
 				sums[index] += samples[index] * weight;
 				++index;
-				samples[index] = buffer.uwz[index];
+				samples[index] = buffer.Values[index];
 				sums[index] += samples[index] * weight;
 				++index;
-				samples[index] = buffer.uwz[index];
+				samples[index] = buffer.Values[index];
 				sums[index] += samples[index] * weight;
 			}
-			remaining -= tyd;
+			remaining -= RowCount;
 		}
-		for (int index = 0; index < tyh * 4; ++index) {
+		for (int index = 0; index < PixelWidth * 4; ++index) {
 			if (invalid[index >> 2]) {
-				output.aqgf(index >> 2);
+				output.Clear(index >> 2);
 			}
 			else {
 				// Each column's total weight is input.Precision, so dividing by it gives the
 				// average.
-				output.uwz[index] = (int)(sums[index] / input.Precision);
-				output.uwz[++index] = (int)(sums[index] / input.Precision);
-				output.uwz[++index] = (int)(sums[index] / input.Precision);
-				output.uwz[++index] = (int)(sums[index] / input.Precision);
+				output.Values[index] = (int)(sums[index] / input.Precision);
+				output.Values[++index] = (int)(sums[index] / input.Precision);
+				output.Values[++index] = (int)(sums[index] / input.Precision);
+				output.Values[++index] = (int)(sums[index] / input.Precision);
 				index -= 3;
 			}
 			// The last source row carries into the next output row, with its weight and whether it
@@ -713,7 +713,7 @@ sealed class AverageShrinkFilter:ImageFilterBase
 		}
 		// The next output row needs input.Precision more units of source rows.
 		remaining += input.Precision;
-		tyz(output);
+		EmitRow(output);
 	}
 	/// <summary>
 	/// Consumes source rows in the same way without writing anything, so the carried sums stay
@@ -723,24 +723,24 @@ sealed class AverageShrinkFilter:ImageFilterBase
 		for (;rows-- > 0; ) {
 			while (remaining > 0) {
 				input.IndexOf(buffer);
-				long weight = remaining > tyd ? tyd : remaining;
-				for (int index = 0; index < tyh * 4; ++index) {
+				long weight = remaining > RowCount ? RowCount : remaining;
+				for (int index = 0; index < PixelWidth * 4; ++index) {
 					ref bool flag = ref invalid[index >> 2];
-					flag = flag | (samples[index] = buffer.uwz[index]) < 0;
+					flag = flag | (samples[index] = buffer.Values[index]) < 0;
 					sums[index] += samples[index] * weight;
 					++index;
-					samples[index] = buffer.uwz[index];
+					samples[index] = buffer.Values[index];
 					sums[index] += samples[index] * weight;
 					++index;
-					samples[index] = buffer.uwz[index];
+					samples[index] = buffer.Values[index];
 					sums[index] += samples[index] * weight;
 					++index;
-					samples[index] = buffer.uwz[index];
+					samples[index] = buffer.Values[index];
 					sums[index] += samples[index] * weight;
 				}
-				remaining -= tyd;
+				remaining -= RowCount;
 			}
-			for (int index = 0; index < tyh * 4; ++index) {
+			for (int index = 0; index < PixelWidth * 4; ++index) {
 				invalid[index >> 2] = samples[index] < 0;
 				sums[index] = (long)samples[index] * (-remaining);
 				++index;
@@ -755,20 +755,20 @@ sealed class AverageShrinkFilter:ImageFilterBase
 	}
 	internal AverageShrinkFilter(Axes axes, [Borrowed] IMutableMeasurement source, int height): base(axes, source)
 	{
-		tyz(input, null);
-		tza(input, null);
-		tzb(input, null);
-		tyz(input.Mode);
-		tyz(source.Count, height, source.Render | (RenderFlags2)8);
+		InheritGeometry(input, null);
+		InheritColor(input, null);
+		InheritMetadata(input, null);
+		SetColorMapping(input.Mode);
+		SetSize(source.Count, height, source.Render | RenderFlags2.Wide);
 		// Starting with a full output row's share means the first call reads source rows
 		// immediately.
 		remaining = source.Precision;
 		if (!NeedsBuffer)
 			return;
-		buffer = AudioChunk.uxh(source);
-		sums = new long[tyh * 4];
-		samples = new int[tyh * 4];
-		invalid = new bool[tyh];
+		buffer = AudioChunk.Create(source);
+		sums = new long[PixelWidth * 4];
+		samples = new int[PixelWidth * 4];
+		invalid = new bool[PixelWidth];
 	}
 }
 
@@ -776,31 +776,31 @@ sealed class AverageShrinkFilter:ImageFilterBase
 /// A <see cref="UnsharpMaskSource"/> class specifying a source for an image
 /// sharpened by the difference between its detail and a downsampled copy.
 /// </summary>
-sealed class UnsharpMaskSource:cdv
+sealed class UnsharpMaskSource:FilteredImageValue
 {
 	private readonly IUnitValue detail;
 	private readonly int downsample;
 	private readonly float scale;
 	public override int GetHashCode() => HashCodeCombiner.MixInt(base.GetHashCode(), 1521334364);
-	protected override bool __n83fea13a858bd74a10e8e737(ced other) {
+	protected override bool IsSameImage(DescribedImageValue other) {
 		if ((!(other is UnsharpMaskSource source))) {
 			return false;
 		}
-		return detail.Equals(source.detail) && MathUtil.aprz(scale, source.scale) && downsample == source.downsample && tvy.Equals(source.tvy) && base.__n83fea13a858bd74a10e8e737(other);
+		return detail.Equals(source.detail) && MathUtil.AreClose(scale, source.scale) && downsample == source.downsample && sourceImage.Equals(source.sourceImage) && base.IsSameImage(other);
 	}
 	protected override IMutableMeasurement CreateReader(Axes axes)
 	{
-		IMutableMeasurement value = tvy.Normalize(axes);
+		IMutableMeasurement value = sourceImage.Normalize(axes);
 		IMutableMeasurement blurred = detail.Normalize(axes);
 		// A blurred copy comes from shrinking by the downsample factor and enlarging back to full
 		// size. Each shrunk dimension is at least 1.
-		blurred = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)blurred).CreateGrid(MathUtil.lxh(1, blurred.Count / downsample), MathUtil.lxh(1, blurred.Precision / downsample), (Alignment2)0)).CreateGrid(blurred.Count, blurred.Precision, (Alignment2)0);
+		blurred = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)blurred).CreateGrid(MathUtil.Max(1, blurred.Count / downsample), MathUtil.Max(1, blurred.Precision / downsample), (Alignment2)0)).CreateGrid(blurred.Count, blurred.Precision, (Alignment2)0);
 		// A second, separate reader over the detail image. The combiner reads sharp and blurred
 		// versions at the same time.
 		IMutableMeasurement sharp = detail.Normalize(axes);
 		return new SharpenCombineSource(axes, value, sharp, blurred, scale);
 	}
-	protected override ConfigValue __n51644bbefd24ffb89a9e3ae5() => ImageOperations.Factory.lms().SharpenOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("original", tvy).SetConfigured("detail", detail).SetFloat("scale", scale).SetLong("downsample", downsample);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().SharpenOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("original", sourceImage).SetConfigured("detail", detail).SetFloat("scale", scale).SetLong("downsample", downsample);
 	/// <summary>
 	/// With the default factor 6, a 600-wide detail image is blurred through a 100-wide copy.
 	/// </summary>
@@ -855,26 +855,26 @@ sealed class SharpenCombineSource:ChannelNode
 		originalSource.IndexOf(originalRow);
 		detailSource.IndexOf(detailRow);
 		blurredSource.IndexOf(blurredRow);
-		for (int column = 0; column < tyh; ++column) {
-			if (originalRow.aqgg(column)) {
-				output.aqgf(column);
+		for (int column = 0; column < PixelWidth; ++column) {
+			if (originalRow.IsEmpty(column)) {
+				output.Clear(column);
 				continue;
 			}
 			// If detail or blur is missing, the original pixel is copied unchanged.
-			if (detailRow.aqgg(column) || blurredRow.aqgg(column)) {
-				originalRow.uxh(column, output, column, 1);
+			if (detailRow.IsEmpty(column) || blurredRow.IsEmpty(column)) {
+				originalRow.CopyTo(column, output, column, 1);
 				continue;
 			}
-			long color = originalRow.uxh(column, -1L);
+			long color = originalRow.GetSample(column, -1L);
 			long hsv = PackedColor.ToHsv(color);
 			int value = (int)(hsv & 65535L);
 			// Adding 0.5 rounds the scaled difference. The result is then clamped to the 16-bit
 			// range.
-			value = (int)(value + amount * (detailRow.uxp(column) - blurredRow.uxp(column)) + 0.5f);
-			value = MathUtil.lxf(value, 0, 65535);
-			output.aqgh(column, PackedColor.SetAlphaBits(PackedColor.GetAlpha16(color), PackedColor.FromHsvPacked(hsv & -65536L | value)));
+			value = (int)(value + amount * (detailRow.GetHsvValue(column) - blurredRow.GetHsvValue(column)) + 0.5f);
+			value = MathUtil.Clamp(value, 0, 65535);
+			output.SetSample(column, PackedColor.SetAlphaBits(PackedColor.GetAlpha16(color), PackedColor.FromHsvPacked(hsv & -65536L | value)));
 		}
-		tyz(output);
+		EmitRow(output);
 	}
 	protected override void DiscardRows(int rows) {
 		originalSource.Resize(rows);
@@ -884,20 +884,20 @@ sealed class SharpenCombineSource:ChannelNode
 	internal SharpenCombineSource(Axes axes, [Borrowed] IMutableMeasurement original, [Borrowed] IMutableMeasurement detail, [Borrowed] IMutableMeasurement blurred, float amount): base(axes)
 	{
 		this.amount = amount;
-		tyz(original, detail);
-		tzb(original, detail);
+		InheritGeometry(original, detail);
+		InheritMetadata(original, detail);
 		detailSource = ((IFactory2<IMutableMeasurement>)detail).CreateTaggedOrDefault(Coverage, false);
 		blurredSource = ((IFactory2<IMutableMeasurement>)blurred).CreateTaggedOrDefault(Coverage, false);
 		// The original is resampled to the detail's size, so that every column lines up.
 		originalSource = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)original).CreateTaggedOrDefault(Coverage, false)).CreateGrid(detailSource.Count, detailSource.Precision, (Alignment2)0);
-		tye = FilePath.mtf(FilePath.mtf((ErrorContext)detailSource), FilePath.mtf(FilePath.mtf((ErrorContext)originalSource), (FilePath)null));
-		tza(originalSource, detailSource);
-		tyz(originalSource.Count, originalSource.Precision, originalSource.Render | (RenderFlags2)8);
+		SourcePath = FilePath.mtf(FilePath.mtf((ErrorContext)detailSource), FilePath.mtf(FilePath.mtf((ErrorContext)originalSource), (FilePath)null));
+		InheritColor(originalSource, detailSource);
+		SetSize(originalSource.Count, originalSource.Precision, originalSource.Render | RenderFlags2.Wide);
 		if (!NeedsBuffer)
 			return;
-		originalRow = AudioChunk.uxh(originalSource);
-		detailRow = AudioChunk.uxh(detailSource);
-		blurredRow = AudioChunk.uxh(blurredSource);
+		originalRow = AudioChunk.Create(originalSource);
+		detailRow = AudioChunk.Create(detailSource);
+		blurredRow = AudioChunk.Create(blurredSource);
 	}
 }
 
@@ -905,14 +905,14 @@ sealed class SharpenCombineSource:ChannelNode
 /// A <see cref="CloneSource"/> class specifying an image source that yields
 /// a new reader over the normalized source image.
 /// </summary>
-sealed class CloneSource:cdv
+sealed class CloneSource:FilteredImageValue
 {
 	public override int GetHashCode() => HashCodeCombiner.MixInt(base.GetHashCode(), 1579075679);
 	/// <summary>
 	/// Each call returns a new reader, so callers never share a read position.
 	/// </summary>
-	protected override IMutableMeasurement CreateReader(Axes axes) => tvy.Normalize(axes).CreateNew();
-	protected override ConfigValue __n51644bbefd24ffb89a9e3ae5() => ImageOperations.Factory.lms().SmoothOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("image", tvy);
+	protected override IMutableMeasurement CreateReader(Axes axes) => sourceImage.Normalize(axes).CreateNew();
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().SmoothOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("image", sourceImage);
 	internal CloneSource(IUnitValue image): base(image)
 	{
 	}

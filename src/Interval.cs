@@ -24,8 +24,6 @@ internal partial struct Interval : IEquatable<Interval>
     public double Upper => Max;
     public double Minimum => Min;
     public double Maximum => Max;
-    public double lzl => Min;
-    public double lzk => Max;
     public double Length => Max - Min;
     public bool IsEmpty => !(Min <= Max);
 

@@ -41,7 +41,7 @@ internal sealed class ItemList2<T> : ItemSequenceBase<T>
     {
         // Only the first count items are enumerated. When the helper returns null, an empty
         // enumerator is used.
-        var s = ArrayUtil2<T>.pgb(this.items, this.count, (Equality<T>)null);
+        var s = ArrayUtil2<T>.Wrap(this.items, this.count, (Equality<T>)null);
         return s != null ? s.GetEnumerator() : new EmptyEnumerator<T>();
     }
 
@@ -60,14 +60,14 @@ internal sealed class ItemList2<T> : ItemSequenceBase<T>
 
         // Count becomes one past the highest index ever set, so gaps below it hold the default
         // value.
-        this.count = MathUtil.lxh(this.count, index + 1);
+        this.count = MathUtil.Max(this.count, index + 1);
         this.items[index] = value;
     }
 
     void Grow(int size)
     {
         int x = this.capacity;
-        this.items = ArrayUtil2<T>.pgc(this.items, x, size);
+        this.items = ArrayUtil2<T>.Grow(this.items, x, size);
         this.capacity = this.items.Length;
 
         // Slots added by growth are set to the default value, so reads of unset indexes agree with

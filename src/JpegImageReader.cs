@@ -84,17 +84,17 @@ internal sealed class JpegImageReader : ChannelNode {
   ReadRow();
   if (colorMode == 5) {
    for (int d = 0; d < pixelCount; d++) {
-	chunk.uxi(
+	chunk.SetSrgbBytes(
 		d, rowBuffer[d*3]&0xFF,
 		rowBuffer[d*3+1]&0xFF,
 		rowBuffer[d*3+2]&0xFF, 0xFF);
    }
   } else {
    for (int d = 0; d < pixelCount; d++) {
-	chunk.uxi(d, rowBuffer[d]&0xFF, 0xFF);
+	chunk.SetSrgbBytes(d, rowBuffer[d]&0xFF, 0xFF);
    }
   }
-  tyz(chunk);
+  EmitRow(chunk);
  }
 
 
@@ -106,10 +106,10 @@ internal sealed class JpegImageReader : ChannelNode {
 
  internal JpegImageReader([ Borrowed ] BinaryStream stream,  Axes axes) : base(axes) {
   try {
-   tyb = ImageDefaults.twy;
-   tye = stream.ajng;
+   SourceFormat = ImageDefaults.Jpeg;
+   SourcePath = stream.ajng;
    inputStream = stream;
-   inputStream.ajpv = ByteOrder.BigEndian;
+   inputStream.Endianness = ByteOrder.BigEndian;
    scanComponents = new int[4];
    acHuffmanBits = new int[4][];
    acHuffmanValues = new int[4][];
@@ -174,7 +174,7 @@ internal sealed class JpegImageReader : ChannelNode {
 	break;
    }
    colorMode = (colorSpace == 4) ? 4 : 5;
-   int scale=MathUtil.lxf(scaledBlockSize,1,16);
+   int scale=MathUtil.Clamp(scaledBlockSize,1,16);
    pixelCount = (int)DivideRoundUp((long)imageWidth*scale,scaledBlockSize);
    int height=(int)DivideRoundUp((long)imageHeight*scale,scaledBlockSize);
    mcuWidth = scale;
@@ -206,9 +206,9 @@ internal sealed class JpegImageReader : ChannelNode {
     components[i].BlocksPerColumn = (int)DivideRoundUp((long)(imageHeight*components[i].VerticalSampling*components[i].MaxVerticalSampling),(long)(maxVSampling*scaledBlockSize));
    }
    outputChannels = (colorMode != 4) ? 3 : 1;
-   tza(-2.2);
-   tyz(ColorMapping.uve);
-   tyz(pixelCount,height,(colorMode == 4) ? RenderFlags2.Grayscale : RenderFlags2.Rgb);
+   SetGamma(-2.2);
+   SetColorMapping(ColorMapping.Bitmap);
+   SetSize(pixelCount,height,(colorMode == 4) ? RenderFlags2.Grayscale : RenderFlags2.Rgb);
    if ((axes & Axes.X) == 0) {
 	return;
    }
@@ -219,7 +219,7 @@ internal sealed class JpegImageReader : ChannelNode {
    clampTable = new int[1280];
    rowBuffer = new sbyte[pixelCount*outputChannels];
    for(int i=0;i<768;i++) {
-    clampTable[i+512] = MathUtil.lxi(i,255);
+    clampTable[i+512] = MathUtil.Min(i,255);
    }
    bool useBufferedConverter = false;
    if (colorSpace == 6 || colorSpace == 2) {
@@ -278,7 +278,7 @@ internal sealed class JpegImageReader : ChannelNode {
    }
    outputScanNumber=inputScanNumber;
    outputMcuRow=0;
-   mcuWriter.ulm(this);
+   mcuWriter.BuildCosineTables(this);
    colorConverter.Reset();
   } catch(Exception) {
    base.Dispose();
@@ -331,10 +331,10 @@ internal sealed class JpegImageReader : ChannelNode {
   bool reachedMarker= false;
   if (unreadMarker==0) {
    while(bitCount<25) {
-    int value = inputStream.__n7d30d0b2d6366892018320b2();
+    int value = inputStream.ReadUInt8();
     if (value==255) {
      do {
-      value = inputStream.__n7d30d0b2d6366892018320b2();
+      value = inputStream.ReadUInt8();
      } while (value == 255);
  
      if (value==0) {
@@ -780,12 +780,12 @@ internal sealed class JpegImageReader : ChannelNode {
  }
 
  private void ReadAdobeMarker() {
-  int length=inputStream.__n96bd982904fa39f8ed43a7d3();
+  int length=inputStream.ReadUInt16();
   length-=2;
-  int count=MathUtil.lxi( length,14);
+  int count=MathUtil.Min( length,14);
   int[] data=new int[14];
   for(int i=0;i<count;i++) {
-   data[i]=inputStream.__n7d30d0b2d6366892018320b2();
+   data[i]=inputStream.ReadUInt8();
   }
   length-=count;
   if (count>=12&&data[0]==65&&data[1]==100&&
@@ -794,16 +794,16 @@ internal sealed class JpegImageReader : ChannelNode {
    adobeTransform=data[11];
   }
   if (length>0) {
-   inputStream.__nde0e4b48e13062abf29378fc( length);
+   inputStream.Skip( length);
   }
  }
 
  private void ReadDqt() {
-  int length=inputStream.__n96bd982904fa39f8ed43a7d3();
+  int length=inputStream.ReadUInt16();
   length-=2;
   while(length>0) {
    length--;
-   int index=inputStream.__n7d30d0b2d6366892018320b2();
+   int index=inputStream.ReadUInt8();
    int precision=index>>4;
    index&=15;
    if (index>=4) {
@@ -861,9 +861,9 @@ internal sealed class JpegImageReader : ChannelNode {
    for(int i=0;i<count;i++) {
     int value;
     if (precision==0) {
-     value=inputStream.__n7d30d0b2d6366892018320b2();
+     value=inputStream.ReadUInt8();
     } else {
-     value=inputStream.__n96bd982904fa39f8ed43a7d3();
+     value=inputStream.ReadUInt16();
     }
     table[order[i]]= (short)value;
    }
@@ -879,30 +879,30 @@ internal sealed class JpegImageReader : ChannelNode {
  }
 
  private void ReadDri() {
-  if (inputStream.__n96bd982904fa39f8ed43a7d3()!=4) {
+  if (inputStream.ReadUInt16()!=4) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerDRI","bad DRI marker length");
   }
-  restartInterval=inputStream.__n96bd982904fa39f8ed43a7d3();
+  restartInterval=inputStream.ReadUInt16();
  }
 
  private void ReadLse() {
   if (!hasFrameHeader) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerLSE","no SOF marker before LSE marker");
   }
-  if (inputStream.__n96bd982904fa39f8ed43a7d3()!=24) {
+  if (inputStream.ReadUInt16()!=24) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerLSE","bad LSE marker length");
   }
-  if (inputStream.__n7d30d0b2d6366892018320b2()!=13) {
+  if (inputStream.ReadUInt8()!=13) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerLSE","bad LSE marker type");
   }
-  bool unsupported=componentCount<3||inputStream.__n96bd982904fa39f8ed43a7d3()!=255||
-   inputStream.__n7d30d0b2d6366892018320b2()!=3||inputStream.__n7d30d0b2d6366892018320b2()!=components[1].QuantTableId||
-   inputStream.__n7d30d0b2d6366892018320b2()!=components[0].QuantTableId||inputStream.__n7d30d0b2d6366892018320b2()!=components[2].QuantTableId||
-   inputStream.__n7d30d0b2d6366892018320b2()!=128||inputStream.__n96bd982904fa39f8ed43a7d3()!=0||
-   inputStream.__n96bd982904fa39f8ed43a7d3()!=0||inputStream.__n7d30d0b2d6366892018320b2()!=0||
-   inputStream.__n96bd982904fa39f8ed43a7d3()!=1||inputStream.__n96bd982904fa39f8ed43a7d3()!=0||
-   inputStream.__n7d30d0b2d6366892018320b2()!=0||inputStream.__n96bd982904fa39f8ed43a7d3()!=1||
-   inputStream.__n96bd982904fa39f8ed43a7d3()!=0;
+  bool unsupported=componentCount<3||inputStream.ReadUInt16()!=255||
+   inputStream.ReadUInt8()!=3||inputStream.ReadUInt8()!=components[1].QuantTableId||
+   inputStream.ReadUInt8()!=components[0].QuantTableId||inputStream.ReadUInt8()!=components[2].QuantTableId||
+   inputStream.ReadUInt8()!=128||inputStream.ReadUInt16()!=0||
+   inputStream.ReadUInt16()!=0||inputStream.ReadUInt8()!=0||
+   inputStream.ReadUInt16()!=1||inputStream.ReadUInt16()!=0||
+   inputStream.ReadUInt8()!=0||inputStream.ReadUInt16()!=1||
+   inputStream.ReadUInt16()!=0;
   if (unsupported) {
    throw CreateJpegWarningInstance("Image_File_Reader_Jpeg.ReadMarkerLSE","color conversion");
   }
@@ -915,8 +915,8 @@ internal sealed class JpegImageReader : ChannelNode {
     if (hasStartOfImage) {
      NextMarker();
     } else {
-     int first=inputStream.__n7d30d0b2d6366892018320b2();
-     int second=inputStream.__n7d30d0b2d6366892018320b2();
+     int first=inputStream.ReadUInt8();
+     int second=inputStream.ReadUInt8();
      if (first!=255||second!=216) {
       throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkers","missing SOI marker");
      }
@@ -960,10 +960,10 @@ internal sealed class JpegImageReader : ChannelNode {
     case 237:
     case 239:
     case 254:
-     int length=inputStream.__n96bd982904fa39f8ed43a7d3();
+     int length=inputStream.ReadUInt16();
      length-=2;
      if (length>0) {
-      inputStream.__nde0e4b48e13062abf29378fc( length);
+      inputStream.Skip( length);
      }
      break;
     case 216:
@@ -1005,17 +1005,17 @@ internal sealed class JpegImageReader : ChannelNode {
   }
   isBaseline=baseline;
   isProgressive=progressive;
-  int length=inputStream.__n96bd982904fa39f8ed43a7d3();
-  if (inputStream.__n7d30d0b2d6366892018320b2()!=8) {
+  int length=inputStream.ReadUInt16();
+  if (inputStream.ReadUInt8()!=8) {
    throw CreateJpegWarningInstance("Image_File_Reader_Jpeg.ReadMarkerSOF","non 8-bit data precision");
   }
-  imageHeight=inputStream.__n96bd982904fa39f8ed43a7d3();
-  imageWidth=inputStream.__n96bd982904fa39f8ed43a7d3();
+  imageHeight=inputStream.ReadUInt16();
+  imageWidth=inputStream.ReadUInt16();
   if (imageHeight>65500||imageWidth>65500) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerSOF",
     TextBuilder.CreateEncoder("bad image dimensions (# x #)").nji((long)imageHeight,NumberStyle.None).njh((long)imageWidth,NumberStyle.None));
   }
-  componentCount=inputStream.__n7d30d0b2d6366892018320b2();
+  componentCount=inputStream.ReadUInt8();
   if (componentCount>10) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerSOF",
     TextBuilder.CreateParser("bad component count (#)").njh((long)componentCount,NumberStyle.None));
@@ -1034,7 +1034,7 @@ internal sealed class JpegImageReader : ChannelNode {
    components=array;
   }
   for (int i=0;i<componentCount;i++) {
-   int id=inputStream.__n7d30d0b2d6366892018320b2();
+   int id=inputStream.ReadUInt8();
    int slot=0;
    int checkedCount=0;
    while (checkedCount<i) {
@@ -1057,10 +1057,10 @@ internal sealed class JpegImageReader : ChannelNode {
    ComponentInfo component=components[slot];
    component.QuantTableId=id;
    component.DcTableId=i;
-   int sampling=inputStream.__n7d30d0b2d6366892018320b2();
+   int sampling=inputStream.ReadUInt8();
    component.HorizontalSampling=(sampling>>4&15);
    component.VerticalSampling=(sampling&15);
-   component.EndOfBlock=inputStream.__n7d30d0b2d6366892018320b2();
+   component.EndOfBlock=inputStream.ReadUInt8();
   }
   hasFrameHeader = true;
  }
@@ -1081,15 +1081,15 @@ internal sealed class JpegImageReader : ChannelNode {
   if (!hasFrameHeader) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerSOS","no SOF marker before SOS marker");
   }
-  int length=inputStream.__n96bd982904fa39f8ed43a7d3();
-  int count=inputStream.__n7d30d0b2d6366892018320b2();
+  int length=inputStream.ReadUInt16();
+  int count=inputStream.ReadUInt8();
  
   if (length != (count * 2 + 6) ||count > 4||( count == 0&&isProgressive)) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerSOS","bad SOS marker length");
   }
   scanComponentCount=count;
   for(int i = 0; i < count; i++) {
-   int id=inputStream.__n7d30d0b2d6366892018320b2();
+   int id=inputStream.ReadUInt8();
    for (int j=0;j<i;j++) {
     ComponentInfo component=components[scanComponents[j]];
     if (id==component.QuantTableId) {
@@ -1118,14 +1118,14 @@ internal sealed class JpegImageReader : ChannelNode {
      TextBuilder.CreateParser("bad component ID (#)").njh((long)id,NumberStyle.None));
    }
    scanComponents[i]=index;
-   id=inputStream.__n7d30d0b2d6366892018320b2();
+   id=inputStream.ReadUInt8();
    components[index].BlockIndex=(id>>4&15);
    components[index].DcPrediction=(id&15);
   }
 
-  spectralStart=inputStream.__n7d30d0b2d6366892018320b2();
-  spectralEnd=inputStream.__n7d30d0b2d6366892018320b2();
-  int approximation=inputStream.__n7d30d0b2d6366892018320b2();
+  spectralStart=inputStream.ReadUInt8();
+  spectralEnd=inputStream.ReadUInt8();
+  int approximation=inputStream.ReadUInt8();
   successiveHigh=approximation>>4&15;
   successiveLow=(approximation&15);
   nextRestartNumber=0;
@@ -1135,16 +1135,16 @@ internal sealed class JpegImageReader : ChannelNode {
  }
 
  private void ReadDht() {
-  int length=inputStream.__n96bd982904fa39f8ed43a7d3();
+  int length=inputStream.ReadUInt16();
   length-=2;
   int[] bits=new int[17];
   int[] values=new int[256];
   while(length>16) {
-   int index=inputStream.__n7d30d0b2d6366892018320b2();
+   int index=inputStream.ReadUInt8();
    bits[0]=0;
    int count=0;
    for(int i=1;i<=16;i++) {
-    bits[i]=inputStream.__n7d30d0b2d6366892018320b2();
+    bits[i]=inputStream.ReadUInt8();
     count+=bits[i];
    }
    length-= 17;
@@ -1152,7 +1152,7 @@ internal sealed class JpegImageReader : ChannelNode {
     throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarketDHT","bad Huffman table");
    }
    for(int i=0;i<count;i++) {
-    values[i]=inputStream.__n7d30d0b2d6366892018320b2();
+    values[i]=inputStream.ReadUInt8();
    }
 
    length-=count;
@@ -1318,8 +1318,8 @@ internal sealed class JpegImageReader : ChannelNode {
         .njj((long)i,NumberStyle.None).nji((long)components[i].HorizontalSampling,NumberStyle.None)
         .njh((long)components[i].VerticalSampling,NumberStyle.None));
       }
-      maxHSampling = MathUtil.lxh ( maxHSampling , components [ i ] .HorizontalSampling ) ;
-      maxVSampling = MathUtil.lxh ( maxVSampling , components [ i ] .VerticalSampling ) ;
+      maxHSampling = MathUtil.Max ( maxHSampling , components [ i ] .HorizontalSampling ) ;
+      maxVSampling = MathUtil.Max ( maxVSampling , components [ i ] .VerticalSampling ) ;
      }
      if (isBaseline || (isProgressive && scanComponentCount != 0)) {
       scaledBlockSize = 8;
@@ -1668,12 +1668,12 @@ internal sealed class JpegImageReader : ChannelNode {
  private void NextMarker() {
   int marker;
   do {
-   marker=inputStream.__n7d30d0b2d6366892018320b2();
+   marker=inputStream.ReadUInt8();
    while(marker!=255) {
-    marker=inputStream.__n7d30d0b2d6366892018320b2();
+    marker=inputStream.ReadUInt8();
    }
    do {
-    marker=inputStream.__n7d30d0b2d6366892018320b2();
+    marker=inputStream.ReadUInt8();
    } while(marker==255);
   } while(marker==0);
   unreadMarker=marker;
@@ -1727,7 +1727,7 @@ internal sealed class JpegImageReader : ChannelNode {
     for(int row = 0; row < rowCount; row++) {
 	 int outputX = 0;
 	 for(int col = 0; col < component.RunLength; col++) {
-	  mcuWriter.ulm(component.DcTableId, rows[row][col],
+	  mcuWriter.DecodeBlock(component.DcTableId, rows[row][col],
 	   componentPlanes[i], outputX, outputY);
 	  outputX+=component.MaxHorizontalSampling;
 	 }
@@ -1778,7 +1778,7 @@ internal sealed class JpegImageReader : ChannelNode {
 	   if (inputMcuRow < lastRow || y + row < component.PaddedBlocksPerLine) {
 	    int outputX = startX;
 	    for(int col = 0; col < blockCount; col++) {
-	     mcuWriter.ulm(component.DcTableId, mcuBlocks[blockIndex + col],
+	     mcuWriter.DecodeBlock(component.DcTableId, mcuBlocks[blockIndex + col],
 	     componentPlanes[component.DcTableId], outputX, outputY);
 	     outputX+=component.MaxHorizontalSampling;
 	    }

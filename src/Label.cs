@@ -128,7 +128,7 @@ private static object BuildTag(SourceText source, NameSyntax expression, ScopedS
     // The maximum is kept so ArgCount covers every referenced index, even when the tags are out of
     // order.
     var index = (int) NumberParser.ParseInteger(expression.ajfg.lox(source), 0);
-    settings.SetInt("count", MathUtil.lxh(index + 1, settings.GetInt("count", 0)));
+    settings.SetInt("count", MathUtil.Max(index + 1, settings.GetInt("count", 0)));
     NameSyntax choice;
     // For a selection tag the selector has already written its code and lengths, and the index
     // follows them. A plain tag gets code 2 before its index.
@@ -218,7 +218,7 @@ internal void Render(TextBuilder2 result, [ArrayParam] string[] values, [ArrayPa
             case 3:
                 // Counts outside the range are clamped. For example, with 3 choices a count of 7
                 // selects the last choice and a negative count selects the first.
-                index = MathUtil.lxf(counts[index], 0, choices-1);
+                index = MathUtil.Clamp(counts[index], 0, choices-1);
                 break;
             case 4:
                 // With one alternative, index 1 matches no choice, so a count of 1 produces no

@@ -34,7 +34,7 @@ public LabelSession SetArgument(int index, long value, NumberStyle format=0)
     values[values.Length-1] = null;
     // The count is clamped to 0 to int.MaxValue, so negative values behave like 0 in plural and
     // choice selection.
-    counts[index] = (int) MathUtil.lxf(value, 0L, 0x7FFFFFFFL);
+    counts[index] = (int) MathUtil.Clamp(value, 0L, 0x7FFFFFFFL);
     return this;
 }
 
@@ -49,7 +49,7 @@ public LabelSession SetArgument(int index, double value, NumberStyle format=0)
 {
     values[index] = TextBuilder.FormatDouble(value, format);
     values[values.Length-1] = null;
-    counts[index] = (int) MathUtil.lxf(MathUtil.lxf(value, 0), 0d, 2147483647d);
+    counts[index] = (int) MathUtil.Clamp(MathUtil.Round(value, 0), 0d, 2147483647d);
     return this;
 }
 

@@ -44,7 +44,7 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 	#endregion
 
 	[HotPath]
-	internal static int CeilBlockCount(int width, int height, int x, int y) => (int)MathUtil.lxg(MathUtil.lxh((y + height - 1) / height, (x + width - 1) / width));
+	internal static int CeilBlockCount(int width, int height, int x, int y) => (int)MathUtil.Pow10(MathUtil.Max((y + height - 1) / height, (x + width - 1) / width));
 
 	[HotPath]
 	private static int ScaledArea(int width, int height, int shift) => (width << shift) * (height << shift);
@@ -72,10 +72,10 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 		// Both corners are cell origins, so one cell side (2^shift) is added to reach the full
 		// extent.
 		y = 1 << shift;
-		w = MathUtil.lxf(first.X - last.X) + y;
-		h = MathUtil.lxf(first.Y - last.Y) + y;
+		w = MathUtil.Abs(first.X - last.X) + y;
+		h = MathUtil.Abs(first.Y - last.Y) + y;
 
-		return Rect.FromSize(MathUtil.lxi(first.X, last.X), MathUtil.lxi(first.Y, last.Y), w, h);
+		return Rect.FromSize(MathUtil.Min(first.X, last.X), MathUtil.Min(first.Y, last.Y), w, h);
 	}
 
 	[HotPath]
@@ -381,9 +381,9 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 	{
 		if (usedCount == runLengths.Length)
 		{
-			runLengths = ArrayUtil2<int>.pgc(runLengths, usedCount, usedCount + count);
+			runLengths = ArrayUtil2<int>.Grow(runLengths, usedCount, usedCount + count);
 			// Both arrays grow together so that a slot index means the same range in each.
-			slotRects = ArrayUtil2<Rect>.pgc(slotRects, usedCount, usedCount + count);
+			slotRects = ArrayUtil2<Rect>.Grow(slotRects, usedCount, usedCount + count);
 			for (int i = usedCount; i < slotRects.Length; i++)
 				slotRects[i] = Rect.Empty;
 		}

@@ -208,7 +208,7 @@ try {
 catch (ArchiveIoException) {}
 if (Logger.mpd(Log))
   Logger.mpd(Log, TextBuilder.CreateParser("Invalid license key: '# ...'").njh(
-          key.Substring(0, MathUtil.lxi(key.Length, 12)), null));
+          key.Substring(0, MathUtil.Min(key.Length, 12)), null));
 return false;
 }
 private LicenceException CreateException(string source)

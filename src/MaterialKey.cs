@@ -46,9 +46,9 @@ internal	struct	MaterialKey : System.IEquatable<MaterialKey>, System.IComparable
 		if (d <= 0)
 			return 0;
 		d		/= Clamp;
-		d		= d < 1 ? MathUtil.lxv(d) * Weight * 1024 : Weight * 1024;
+		d		= d < 1 ? MathUtil.SmoothStep(d) * Weight * 1024 : Weight * 1024;
 		// Capped at 536870911 so four summed costs stay within int range.
-		return (int)MathUtil.lxh(536870911.0, d + 0.5);
+		return (int)MathUtil.Min(536870911.0, d + 0.5);
 	}
 	/// <summary>
 	/// Clamp is not compared.

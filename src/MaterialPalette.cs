@@ -146,15 +146,15 @@ internal sealed class MaterialPalette : IFactory
 			return defaultColor;
 		// Subtracting one eighth of the total from each drops weak materials, e.g. costs
 		// 800,100,60,40 (total 1000) become 675,0,0,0.
-		Kt								= MathUtil.lxh(0, Kt - (w >> 3));
-		Vt								= MathUtil.lxh(0, Vt - (w >> 3));
-		Ct								= MathUtil.lxh(0, Ct - (w >> 3));
-		Ut								= MathUtil.lxh(0, Ut - (w >> 3));
+		Kt								= MathUtil.Max(0, Kt - (w >> 3));
+		Vt								= MathUtil.Max(0, Vt - (w >> 3));
+		Ct								= MathUtil.Max(0, Ct - (w >> 3));
+		Ut								= MathUtil.Max(0, Ut - (w >> 3));
 		w								= Kt + Vt + Ct + Ut;
 		// Rounded up so later weights are capped by what remains, keeping the sum at exactly 255.
 		Kt								= (int)((255L * Kt + w - 1) / w);
-		Vt								= MathUtil.lxi((int)((255L * Vt + w - 1) / w), 255 - Kt);
-		Ct								= MathUtil.lxi((int)((255L * Ct + w - 1) / w), 255 - Kt - Vt);
+		Vt								= MathUtil.Min((int)((255L * Vt + w - 1) / w), 255 - Kt);
+		Ct								= MathUtil.Min((int)((255L * Ct + w - 1) / w), 255 - Kt - Vt);
 		Ut								= 255 - Kt - Vt - Ct;
 		return MaterialMath.SortWeights(K, V, C, U, Kt, Vt, Ct, Ut);
 	}

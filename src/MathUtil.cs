@@ -11,7 +11,6 @@ internal static class MathUtil
     public const double Undefined = double.NaN;
     public const double InvalidDouble = double.NaN;
     public const float InvalidFloat = float.NaN;
-    public const double ajis = double.NaN;
     public const double Infinity = double.PositiveInfinity;
     public const double PositiveInfinity = double.PositiveInfinity;
     public const double NegativeInfinity = double.NegativeInfinity;
@@ -270,36 +269,7 @@ internal static class MathUtil
         return new Point2(scale, y0 - scale * x0);
     }
 
-    // Obfuscated names of the same operations, one per argument type.
-    public static int lxf(int value) => Abs(value);
-    public static double lxf(double value) => Math.Abs(value);
-    public static double lxf(double a, double b) => a - b;
-    public static double lxf(double value, int digits) => Round(value, digits);
-    public static long lxf(long value, long divisor) => FloorDiv(value, divisor);
-    public static int lxf(int value, int divisor) => CeilDiv(value, divisor);
-    public static int lxf(int value, int min, int max) => Clamp(value, min, max);
-    public static long lxf(long value, long min, long max) => Clamp(value, min, max);
-    public static double lxf(double value, double min, double max) => Clamp(value, min, max);
-    public static double lxf(double p0, double p1, double p2, double p3, double t) => CatmullRom(p0, p1, p2, p3, t);
-    public static double lxg(double a, double b) => Max(a, b);
-    public static long lxg(long a, long b) => Max(a, b);
-    public static int lxg(int value, int divisor) => FloorDiv(value, divisor);
-    public static long lxg(int exponent) => Pow10(exponent);
-    public static int lxh(int a, int b) => Max(a, b);
-    public static double lxh(double a, double b) => Min(a, b);
-    public static int lxh(long value) => value == 0 ? -1 : BitOperations.TrailingZeroCount(value);
-    public static double lxh(double p0, double p1, double p2, double p3, double t) => BSpline(p0, p1, p2, p3, t);
-    public static int lxi(int a, int b) => Min(a, b);
-    public static double lxr(double value) => Math.Floor(value);
-    public static double lxs(double value) => Math.Log(value);
-    public static double lxt(double value) => Math.Sin(value);
-    public static double lxv(double t) => SmoothStep(t);
-    public static double lxx(double value) => Math.Sqrt(value);
-    public static int aprs(long value) => DecimalDigitCount(value) + (value < 0 ? 1 : 0);
-    public static bool aprt(double value) => double.IsNaN(value);
-    public static bool apru(double value) => double.IsNegativeInfinity(value);
-    public static bool aprv(double value) => double.IsFinite(value);
-    public static bool aprw(double value) => double.IsPositiveInfinity(value);
-    public static bool apry(double a, double b) => AreClose(a, b);
-    public static bool aprz(float a, float b) => AreClose(a, b);
+    public static double Difference(double a, double b) => a - b;
+    public static int LowestSetBit(long value) => value == 0 ? -1 : BitOperations.TrailingZeroCount(value);
+    public static int DecimalLength(long value) => DecimalDigitCount(value) + (value < 0 ? 1 : 0);
 }

@@ -17,10 +17,4 @@ internal partial struct Matrix4 : IEquatable<Matrix4>
     public bool Equals(Matrix4 o) => M00 == o.M00 && M01 == o.M01 && M10 == o.M10 && M11 == o.M11;
     public override bool Equals(object obj) => obj is Matrix4 m && Equals(m);
     public override int GetHashCode() => HashCode.Combine(M00, M01, M10, M11);
-
-    // Element names used by the GL effect parameters (row-major).
-    public float mdu => M00;
-    public float mdv => M01;
-    public float mdw => M10;
-    public float mdx => M11;
 }

@@ -17,7 +17,7 @@ sealed class McuWriter
     }
 
     /// <summary>Builds the cosine tables for the output block sizes the components have at the start of output.</summary>
-    internal void ulm(JpegImageReader source)
+    internal void BuildCosineTables(JpegImageReader source)
     {
         ComponentInfo[] components = source.components;
         columnBasis = new double[components.Length][];
@@ -32,7 +32,7 @@ sealed class McuWriter
     }
 
     /// <summary>Decodes one block of the given component into the plane at (x, y).</summary>
-    internal void ulm(int component, short[] coefficients, sbyte[][] plane, int x, int y)
+    internal void DecodeBlock(int component, short[] coefficients, sbyte[][] plane, int x, int y)
     {
         ComponentInfo info = reader.components[component];
         short[] quant = info.QuantTable;

@@ -97,7 +97,7 @@ internal sealed class NamingWordLists
         ByRefRules.Instance,
         QualifiedNameRules.Instance,
         pv.jhm,
-        pw.jhn,
+        pw.Instance,
         pz.Instance,
         qb.jhy,
         qe.jii,

@@ -1424,29 +1424,29 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		// BeginQueries is called with a label string before the queries.
 		BeginQueries("GLES.VideoMemory");
 		int[] values;
-		// total starts at 0 and is only ever changed through MathUtil.lxh.
+		// total starts at 0 and is only ever changed through MathUtil.Max.
 		int total = 0;
 		// A fresh one-element array is taken for each query, so a value left from an earlier query
 		// cannot be mistaken for this one.
 		GetIntegerv(36936, values = NewResultArray(1));
 		if (QuerySucceeded())
 		{
-			total = MathUtil.lxh(total, values[0]);
+			total = MathUtil.Max(total, values[0]);
 		}
 		GetIntegerv(34811, values = NewResultArray(1));
 		if (QuerySucceeded())
 		{
-			total = MathUtil.lxh(total, values[0]);
+			total = MathUtil.Max(total, values[0]);
 		}
 		GetIntegerv(34812, values = NewResultArray(1));
 		if (QuerySucceeded())
 		{
-			total = MathUtil.lxh(total, values[0]);
+			total = MathUtil.Max(total, values[0]);
 		}
 		GetIntegerv(34813, values = NewResultArray(1));
 		if (QuerySucceeded())
 		{
-			total = MathUtil.lxh(total, values[0]);
+			total = MathUtil.Max(total, values[0]);
 		}
 		// Addition binds tighter than the shift, so this is (total + 1023) >> 10, rounding up to
 		// whole units. For example, 1 gives 1, 1024 gives 1, 1025 gives 2, and 2048 gives 2. The

@@ -557,7 +557,7 @@ internal static class PackedColor
         var secondChroma = secondValue * (long)secondSaturation;
         if ((firstChroma == 0L) && (secondChroma == 0L))
         {
-            return distance * ((double)1.0 / 0xFFFF);
+            return distance * (1.0 / 0xFFFF);
         }
         // The hue is rounded to a table index with 256 steps per sextant: adding half of 2^40 and
         // shifting by 40 drops the low 8 bits of the 16-bit-per-sextant hue.
@@ -581,7 +581,7 @@ internal static class PackedColor
         }
         // The result is the larger of the value/saturation distance and the scaled hue-plane
         // distance, normalised by 0xFFFF.
-        return MathUtil.Max((double)distance, MathUtil.Sqrt(deltaX * 4.563759161118999e-08)) * ((double)1.0 / 0xFFFF);
+        return MathUtil.Max((double)distance, MathUtil.Sqrt(deltaX * 4.563759161118999e-08)) * (1.0 / 0xFFFF);
     }
 
     [HotPath]

@@ -6,7 +6,7 @@ internal partial class ParseException
         get
         {
             ErrorCollector errors = new ErrorCollector();
-            errors.Add(kuf);
+            errors.Add(Failure);
             return errors;
         }
     }

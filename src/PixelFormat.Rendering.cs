@@ -35,9 +35,6 @@ internal sealed partial class PixelFormat
     /// <summary>A requested width or height as a texture of this format takes it.</summary>
     public int Map(int size) => ActualWidth(size);
 
-    public int alot => BitsPerPixel;
-    public int alou => BlockSize;
-
     private static IBinder<PixelFormat> CreateConfigurator()
     {
         IBuilder<PixelFormat> builder = EnumFactory<PixelFormat>.Create("Tinman.Texture.Format", (TinmanModule)TerrainCacheConfig.Instance, (Equality<PixelFormat>)null, (ItemAction<PixelFormat>)null, false);

@@ -17,11 +17,11 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
     public sealed override bool HasLowerBound{get{Interval unit = Transform2.Unit;
         
         return 
-                    !PackedColor.IsTransparent(Transform2.ColorAt(unit.lzk));}}
+                    !PackedColor.IsTransparent(Transform2.ColorAt(unit.Max));}}
     public sealed override bool HasUpperBound{get{Interval unit = Transform2.Unit;
         
         return 
-                    !PackedColor.IsTransparent(Transform2.ColorAt(unit.lzl));}}
+                    !PackedColor.IsTransparent(Transform2.ColorAt(unit.Min));}}
 
     /* public methods */
     public override Interval Next()
@@ -47,7 +47,7 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
         
         // Caps the distance search at the ramp's upper end in shape units, because beyond it the
         // colour does not change.
-        maxDistance = Transform2.Unit.lzk / scale;
+        maxDistance = Transform2.Unit.Max / scale;
         
         int offset = buffer.Offset(x, y);
         
@@ -58,7 +58,7 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
             
             // The half-diagonal of one pixel, used to test whether the pixel straddles a ramp
             // boundary.
-            double radius = GeometryUtil.lwy(halfX.mhn, halfY.mho);
+            double radius = GeometryUtil.Length(halfX.X, halfY.Y);
             double py = startY;
             for (int row = 0;  row < height; row++) {
                 double px = startX;
@@ -101,7 +101,7 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
         
         int stride = buffer.RowStride;
         
-        maxDistance = Transform2.Unit.lzk / scale;
+        maxDistance = Transform2.Unit.Max / scale;
         
         int offset = buffer.Offset(x, y);
         
@@ -110,13 +110,13 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
                 for (int column = 0; column < width; column++) {
                     Point2 position, axisX, axisY;
                     position = transform.TransformWithDerivatives((double)column, (double)row, out axisX, out axisY);
-                    axisX = axisX.mhs(0.5);
-                    axisY = axisY.mhs(0.5);
+                    axisX = axisX.Multiply(0.5);
+                    axisY = axisY.Multiply(0.5);
                     
                     // Length of the summed half axes, used as the mapped pixel's bounding radius.
-                    double radius = axisX.mhr(axisY).ajkl;
-                    samples[offset + column] = SampleColor(3, position.mhn, 
-                                position.mho, axisX, axisY, radius, scale, maxDistance);
+                    double radius = axisX.Add(axisY).Length;
+                    samples[offset + column] = SampleColor(3, position.X, 
+                                position.Y, axisX, axisY, radius, scale, maxDistance);
                 }
                 
                 offset += stride;
@@ -137,8 +137,8 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
     internal  PixelIntegralRasterizer(IRouteFactory<ColorBuffer> owner, IVectorShape shape, INumber transform) : base(owner, shape, true)
     {
         Transform2 = transform;
-        lower = transform.Unit.lzl;
-        upper = transform.Unit.lzk;
+        lower = transform.Unit.Min;
+        upper = transform.Unit.Max;
     }
 
     /* private methods */
@@ -168,24 +168,24 @@ internal sealed class PixelIntegralRasterizer : AdaptiveRasterizer<ColorBuffer>
         }
         
         depth--;
-        Point2 quarterX = halfX.mhs(0.5);
-        Point2 quarterY = halfY.mhs(0.5);
+        Point2 quarterX = halfX.Multiply(0.5);
+        Point2 quarterY = halfY.Multiply(0.5);
         radius *= 0.5;
         
         // Averages four quadrant samples whose centres are offset by a quarter pixel along each
         // axis.
         return 
-                    PackedColor.Average4(SampleColor(depth, x + quarterX.mhn
-                    + quarterY.mhn, y + quarterX.mho + quarterY.mho, quarterX, quarterY, radius, scale
+                    PackedColor.Average4(SampleColor(depth, x + quarterX.X
+                    + quarterY.X, y + quarterX.Y + quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance), 
-                    SampleColor(depth, x - quarterX.mhn
-                    + quarterY.mhn, y - quarterX.mho + quarterY.mho, quarterX, quarterY, radius, scale
+                    SampleColor(depth, x - quarterX.X
+                    + quarterY.X, y - quarterX.Y + quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance), 
-                    SampleColor(depth, x + quarterX.mhn
-                    - quarterY.mhn, y + quarterX.mho - quarterY.mho, quarterX, quarterY, radius, scale
+                    SampleColor(depth, x + quarterX.X
+                    - quarterY.X, y + quarterX.Y - quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance),
-                    SampleColor(depth, x - quarterX.mhn
-                    - quarterY.mhn, y - quarterX.mho - quarterY.mho, quarterX, quarterY, radius, scale
+                    SampleColor(depth, x - quarterX.X
+                    - quarterY.X, y - quarterX.Y - quarterY.Y, quarterX, quarterY, radius, scale
                     , maxDistance));
     }
 }

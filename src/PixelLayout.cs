@@ -1,5 +1,5 @@
-/// <summary>The configuration name of the raw image layouts (<see cref="cil"/>).</summary>
+/// <summary>The configuration name of the raw image layouts (<see cref="RawLayout"/>).</summary>
 internal static class PixelLayout
 {
-    public static IBinder<cil> Descriptor => cil.amji;
+    public static IBinder<RawLayout> Descriptor => RawLayout.Layouts;
 }

@@ -42,7 +42,7 @@ internal sealed partial class PixelPyramidDataset
         BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, false);
         try
         {
-            stream.ajpv = ByteOrder.LSB;
+            stream.Endianness = ByteOrder.LSB;
             stream.WriteInt64(727905342106194057L);
             stream.WriteInt16(1);
             stream.WriteByte((sbyte)MathUtil.Log2(size));

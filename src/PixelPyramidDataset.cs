@@ -94,11 +94,11 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     /// </summary>
     public TileEntry2 __neff8cf1c8c7be4f5905ec17b(BinaryStream stream)
     {
-        long key = stream.__ne3a5ff210c78771f85561591();
-        long fileOffset = stream.__ne3a5ff210c78771f85561591();
-        int width = stream.__n9404d796e826097d3e131e25();
-        int height = stream.__n9404d796e826097d3e131e25();
-        int flags = stream.__n9404d796e826097d3e131e25();
+        long key = stream.ReadInt64();
+        long fileOffset = stream.ReadInt64();
+        int width = stream.ReadInt32();
+        int height = stream.ReadInt32();
+        int flags = stream.ReadInt32();
         return new TileEntry2(key, fileOffset, width, height, flags);
     }
 
@@ -109,11 +109,11 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
     public void WriteEntry(BinaryStream stream, TileEntry2 entry)
     {
-        stream.__nf834c053dcc72d8f7aabd6c4(entry.Key);
-        stream.__nf834c053dcc72d8f7aabd6c4(entry.FileOffset);
-        stream.__n6b7be68753a75091b5bf8b15(entry.Width);
-        stream.__n6b7be68753a75091b5bf8b15(entry.Height);
-        stream.__n6b7be68753a75091b5bf8b15(entry.Flags);
+        stream.WriteInt64(entry.Key);
+        stream.WriteInt64(entry.FileOffset);
+        stream.WriteInt32(entry.Width);
+        stream.WriteInt32(entry.Height);
+        stream.WriteInt32(entry.Flags);
     }
 
     protected override void ReleaseTile(PatchKey key)
@@ -199,11 +199,11 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         BinaryStream stream = ((BufferedByteStream)this.file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(65536, true);
         try
         {
-            // stream.ajpy is set to 14 before the revision is written. It must stay in step with
+            // stream.Position is set to 14 before the revision is written. It must stay in step with
             // where Open reads the revision.
-            stream.ajpy = 14L;
-            stream.__n6b7be68753a75091b5bf8b15(revision);
-            stream.__n30c3185ea1a1cf4601c9e0d3();
+            stream.Position = 14L;
+            stream.WriteInt32(revision);
+            stream.Finish();
         }
         finally
         {
@@ -322,24 +322,24 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, false);
         try
         {
-            stream.ajpv = ByteOrder.LSB;
-            if (stream.__ne3a5ff210c78771f85561591() != 727905342106194057L)
+            stream.Endianness = ByteOrder.LSB;
+            if (stream.ReadInt64() != 727905342106194057L)
             {
                 throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
             }
-            if (stream.__n4cb65dc9e1c32db99d49f9c6() != 1)
+            if (stream.ReadInt16() != 1)
             {
                 throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
             }
 
-            if ((size = stream.__n7d30d0b2d6366892018320b2()) > 30)
+            if ((size = stream.ReadUInt8()) > 30)
             {
                 throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
             }
 
             // A shift of 30 is the largest that keeps the int positive.
             size = 1 << size;
-            if ((tileSize = stream.__n7d30d0b2d6366892018320b2()) > 30)
+            if ((tileSize = stream.ReadUInt8()) > 30)
             {
                 throw PixelPyramidDataset.CreateError("PixelPyramid_Dataset.Open", stream);
             }
@@ -352,7 +352,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
             // Header flag bits: 1 cube layout, 2 EagerValidate, 4 KeepData, 8 no saturations, 16
             // depth instead of color, 32 no alpha.
-            int headerFlags = stream.__n96bd982904fa39f8ed43a7d3();
+            int headerFlags = stream.ReadUInt16();
             layout = (((headerFlags & 1) == 0) ? SwitchState.TwoDimensional : SwitchState.Cube);
 
             flags = Fit.Nothing;
@@ -380,26 +380,26 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
                 options &= ~RenderFlags2.AlphaAvailable;
             }
 
-            revision = stream.__n9404d796e826097d3e131e25();
+            revision = stream.ReadInt32();
 
             id = new sbyte[16];
-            stream.__n94bbdb0b4f56e5ce33d4ce92(id, 0, id.Length);
+            stream.ReadSByteArray(id, 0, id.Length);
 
-            stream.__nde0e4b48e13062abf29378fc(8L);
+            stream.Skip(8L);
 
             // Any negative offset is normalized to -1, meaning absent.
-            if ((geoReferenceOffset = stream.__ne3a5ff210c78771f85561591()) < 0L)
+            if ((geoReferenceOffset = stream.ReadInt64()) < 0L)
             {
                 geoReferenceOffset = -1L;
             }
-            if ((metadataOffset = stream.__ne3a5ff210c78771f85561591()) < 0L)
+            if ((metadataOffset = stream.ReadInt64()) < 0L)
             {
                 metadataOffset = -1L;
             }
 
-            padding = stream.__n96bd982904fa39f8ed43a7d3();
+            padding = stream.ReadUInt16();
 
-            stream.__nde0e4b48e13062abf29378fc(4L);
+            stream.Skip(4L);
 
             // Block storage starts after the 64-byte header.
             storage = BlockStorage.Open(file.__na563f54185f098a16a76fcc3(), 64L);

@@ -132,10 +132,10 @@ sealed class PixelPyramidDownsample : Operation
             // Each child shrinks into one quadrant: 0 top-left, 1 top-right, 2 bottom-left, 3
             // bottom-right. Example: Top 256 gives 128-pixel quadrants.
             int half = this.source.Top / 2;
-            first.Downsample((ColorBuffer)(object)tile.__n6e7764f15b5d61d6533bf779(0, 0, half, half), this.filter, true);
-            second.Downsample((ColorBuffer)(object)tile.__n6e7764f15b5d61d6533bf779(half, 0, half, half), this.filter, true);
-            third.Downsample((ColorBuffer)(object)tile.__n6e7764f15b5d61d6533bf779(0, half, half, half), this.filter, true);
-            fourth.Downsample((ColorBuffer)(object)tile.__n6e7764f15b5d61d6533bf779(half, half, half, half), this.filter, true);
+            first.Downsample((ColorBuffer)(object)tile.Crop(0, 0, half, half), this.filter, true);
+            second.Downsample((ColorBuffer)(object)tile.Crop(half, 0, half, half), this.filter, true);
+            third.Downsample((ColorBuffer)(object)tile.Crop(0, half, half, half), this.filter, true);
+            fourth.Downsample((ColorBuffer)(object)tile.Crop(half, half, half, half), this.filter, true);
 
             PyramidExtensions.WriteTile(this.source, key, tile, 0, 0);
         }

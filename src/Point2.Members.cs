@@ -6,16 +6,16 @@ internal partial struct Point2
     public Point2 Scaled(double sx, double sy) => new Point2(X * sx, Y * sy);
 
     /// <summary>The smaller of each coordinate.</summary>
-    public Point2 mht(Point2 p) => new Point2(Math.Min(X, p.X), Math.Min(Y, p.Y));
+    public Point2 Min(Point2 p) => new Point2(Math.Min(X, p.X), Math.Min(Y, p.Y));
 
     /// <summary>The larger of each coordinate.</summary>
-    public Point2 aptm(Point2 p) => new Point2(Math.Max(X, p.X), Math.Max(Y, p.Y));
+    public Point2 Max(Point2 p) => new Point2(Math.Max(X, p.X), Math.Max(Y, p.Y));
 
     /// <summary>Both coordinates rounded down.</summary>
-    public Point2 mhs() => new Point2(Math.Floor(X), Math.Floor(Y));
+    public Point2 Floor() => new Point2(Math.Floor(X), Math.Floor(Y));
 
     /// <summary>Both coordinates rounded up.</summary>
-    public Point2 mhr() => new Point2(Math.Ceiling(X), Math.Ceiling(Y));
+    public Point2 Ceiling() => new Point2(Math.Ceiling(X), Math.Ceiling(Y));
 }
 
 internal partial struct Point2

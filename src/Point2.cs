@@ -19,17 +19,11 @@ internal partial struct Point2 : IEquatable<Point2>
         Y = y;
     }
 
-    public double mhn => X;
-    public double mho => Y;
-
     public double LengthSquared => X * X + Y * Y;
     public double Length => Math.Sqrt(LengthSquared);
-    public double ajkl => Length;
-    public double ajkm => LengthSquared;
     public bool IsNaN => double.IsNaN(X) || double.IsNaN(Y);
     public bool IsInvalid => IsNaN;
     public bool IsEmpty => IsNaN;
-    public bool ajkk => IsNaN;
 
     public Point2 Add(Point2 p) => new Point2(X + p.X, Y + p.Y);
     public Point2 Add(double x, double y) => new Point2(X + x, Y + y);
@@ -61,11 +55,6 @@ internal partial struct Point2 : IEquatable<Point2>
     public bool IsEqual(Point2 p) => X == p.X && Y == p.Y;
     public bool IsCoincident(Point2 p) => MathUtil.AreClose(X, p.X) && MathUtil.AreClose(Y, p.Y);
     public bool ApproxEquals(Point2 p) => IsCoincident(p);
-
-    public Point2 mhr(Point2 p) => Add(p);
-    public Point2 mhr(double s) => Divide(s);
-    public Point2 mhs(double s) => Multiply(s);
-    public Point2 mhu(Point2 p) => Subtract(p);
 
     public static Point2 operator +(Point2 a, Point2 b) => a.Add(b);
     public static Point2 operator -(Point2 a, Point2 b) => a.Subtract(b);

@@ -7,6 +7,6 @@ internal static class PointExtensions
 	[HotPath]
 	public static Point2 Transform(this IVectorFactory factory, Point2 point)
 	{
-		return factory.Create(point.mhn, point.mho);
+		return factory.Create(point.X, point.Y);
 	}
 }

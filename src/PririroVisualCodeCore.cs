@@ -116,7 +116,7 @@ internal sealed partial class Palette
         for (int i = 257; i < 65536; i += 257)
         {
             long num2 = PackedColor.Lerp(highColor, -281474976710656L, i);
-            double num3 = MathUtil.lxf(PackedColor.PerceptualDistance(highColor, num2) -
+            double num3 = MathUtil.Abs(PackedColor.PerceptualDistance(highColor, num2) -
                                   PackedColor.PerceptualDistance(baseColor, num2));
             // Uses "not greater", so on a tie the later, larger step wins.
             if (!(num3 > num))
@@ -127,7 +127,7 @@ internal sealed partial class Palette
         }
         // The best step, scaled by the remaining error, becomes only the alpha of a black colour;
         // the other channels are always zero.
-        return PackedColor.FromChannels(0, 0, 0, (int)(result * MathUtil.lxv(num)));
+        return PackedColor.FromChannels(0, 0, 0, (int)(result * MathUtil.SmoothStep(num)));
     }
 
     /// <summary>
@@ -144,7 +144,7 @@ internal sealed partial class Palette
         for (int k = i; k <= j; k++)
         {
             long c = PackedColor.AdjustChannels(source, k, 0);
-            double num2 = MathUtil.lxf(amount - PackedColor.PerceptualDistance(reference, c));
+            double num2 = MathUtil.Abs(amount - PackedColor.PerceptualDistance(reference, c));
             // Strict less-than keeps the first candidate among equals; if nothing beats MaxValue
             // the source colour is returned unchanged.
             if (num2 < num)
@@ -886,9 +886,9 @@ internal sealed class ContentLayout
         {
             TextRun run = TextMeasure.CreateRun((ICharClassifier)font, title, 0, -1);
             total += run.Advance;
-            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.GetHeight(font));
+            maxHeight = MathUtil.Max(maxHeight, TextMeasure.GetHeight(font));
             count++;
-            spacing = MathUtil.lxh(spacing, TextMeasure.Leading((ICharClassifier)font));
+            spacing = MathUtil.Max(spacing, TextMeasure.Leading((ICharClassifier)font));
             titleSize = new Size2(run.Advance, TextMeasure.GetHeight(font));
             titleBaselineOffset = TextMeasure.MeasureBaseline(font);
         }
@@ -901,9 +901,9 @@ internal sealed class ContentLayout
         {
             TextRun run = TextMeasure.CreateRun((ICharClassifier)font, text, 0, -1);
             total += run.Advance;
-            maxHeight = MathUtil.lxh(maxHeight, TextMeasure.GetHeight(font));
+            maxHeight = MathUtil.Max(maxHeight, TextMeasure.GetHeight(font));
             count++;
-            spacing = MathUtil.lxh(spacing, run.VerticalPadding);
+            spacing = MathUtil.Max(spacing, run.VerticalPadding);
             textSize = new Size2(run.Advance, run.Offset + 2 * run.VerticalPadding);
             textBaselineOffset = -run.Extent;
         }
@@ -917,7 +917,7 @@ internal sealed class ContentLayout
             iconSize = image.Size;
             total += iconSize.X;
             // The icon's height includes spacing above and below it.
-            maxHeight = MathUtil.lxh(maxHeight, iconSize.Y + 2 * spacing);
+            maxHeight = MathUtil.Max(maxHeight, iconSize.Y + 2 * spacing);
             count++;
         }
         else
@@ -926,7 +926,7 @@ internal sealed class ContentLayout
         }
         // Gaps lie only between the items present: with three items there are two gaps, and with
         // none the count stays at zero instead of going negative.
-        count = MathUtil.lxh(0, count - 1);
+        count = MathUtil.Max(0, count - 1);
         // There is one spacing on each outer edge plus one per gap; for example two items with
         // spacing 4 add (2 + 1) × 4 = 12.
         total += (2 + count) * spacing;
@@ -963,7 +963,7 @@ internal sealed class ContentLayout
                 after = slack - before;
                 break;
         }
-        extent = MathUtil.lxh(width, bounds.Y);
+        extent = MathUtil.Max(width, bounds.Y);
         position = spacing;
         // In normal order the leading slack comes before the icon; when reversed, it comes after a
         // leading icon.
@@ -1040,7 +1040,7 @@ internal sealed class ChoiceBox : GuiComponent
         int b = 0;
         for (int x = 0; x < choicesCollection.Length; x++)
         {
-            b = MathUtil.lxh(b, TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, choicesCollection.GetAt(x).ResolveText(this), 0, -1));
+            b = MathUtil.Max(b, TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, choicesCollection.GetAt(x).ResolveText(this), 0, -1));
         }
         if (vertical)
         {
@@ -1052,7 +1052,7 @@ internal sealed class ChoiceBox : GuiComponent
             int y = ChoiceRowMetrics.RowHeight(primaryBuffer);
             choiceRowHeight = y;
             checkPainter = new CheckboxPainter(renderState, y, choicesCollection.Length * choiceRowHeight);
-            b = MathUtil.lxh(b, y);
+            b = MathUtil.Max(b, y);
             a = a.Max(checkPainter.Width + b + 10, checkPainter.Height + 4);
         }
         return a;
@@ -1209,7 +1209,7 @@ internal sealed class ChoiceBox : GuiComponent
         {
             // Clamps into -1 .. Length-1, where -1 means no selection; with an empty list every
             // value collapses to -1.
-            int a = MathUtil.lxf(value, -1, choicesCollection.Length - 1);
+            int a = MathUtil.Clamp(value, -1, choicesCollection.Length - 1);
             if (choice == a)
             {
                 return;
@@ -1426,7 +1426,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         layout.ApplyStyle(this);
         layout.Icon = StyleProperties.Icon.Get(this);
         // Enforces a minimum padding of 4 whatever the style says.
-        layout.Padding = MathUtil.lxh(4, layout.Padding);
+        layout.Padding = MathUtil.Max(4, layout.Padding);
         baseSize = global::Margin.Zero;
         // The caption is resolved after the styles are rebuilt.
         UpdateCaption();

@@ -105,12 +105,12 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
         Result result = ((IRenderSurface<ColorBuffer>)this.wrapped).RenderAt(face, level, x, y, buffer, offsetX, offsetY);
 
         // The region is the TileSize by TileSize area at the given offset.
-        ColorBuffer region = (ColorBuffer)(object)buffer.__n6e7764f15b5d61d6533bf779(offsetX, offsetY, this.TileSize, this.TileSize);
+        ColorBuffer region = (ColorBuffer)(object)buffer.Crop(offsetX, offsetY, this.TileSize, this.TileSize);
         // When the wrapped source returns anything but Something, the region is reset before the
         // callback sees it.
         if (result != Result.Something)
         {
-            region.__nc1f2b4b3c8d9f1c2cb5cc969(0, 0, -1, -1, 1);
+            region.Resize(0, 0, -1, -1, 1);
         }
 
         callback = this.processor;

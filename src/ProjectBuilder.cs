@@ -220,7 +220,7 @@ internal sealed class ProjectBuilder
             if (ex != null)
             {
                 errors.kut((PathExtensions.MakeRelative(entry.Item1, ((ContextHolder)mProject).Context.icv((FilePath)null), false, true) ?? entry.Item1).ToString(), (ExpressionNode)null);
-                errors.kut(ex.kuf);
+                errors.kut(ex.Failure);
                 errors.kut();
                 continue;
             }

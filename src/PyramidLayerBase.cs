@@ -119,7 +119,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
         {
             // The header takes the revision combined from the committed and pending values. The
             // geo-reference and metadata are saved only if they changed since their last save.
-            this.revision = MathUtil.lxh(this.revision, this.pendingRevision);
+            this.revision = MathUtil.Max(this.revision, this.pendingRevision);
             this.WriteHeader(this.revision);
             if (this.geoReferenceChanged)
             {
@@ -148,7 +148,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
 
     /// <summary>
     /// Writes one tile from the buffer, or clears it when the buffer is null. A buffer for which
-    /// xic(0L) is true stores an index entry with no data (ReadOnly).
+    /// IsUniform(0L) is true stores an index entry with no data (ReadOnly).
     /// </summary>
     public override void Draw(Orientation face, int level, int x, int y, ColorBuffer buffer, int offsetX = 0, int offsetY = 0)
     {
@@ -164,7 +164,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
         ByteBuffer data;
         PatchKey key;
 
-        if (!clear && !buffer.xic(0L))
+        if (!clear && !buffer.IsUniform(0L))
         {
             RenderFlags2 format = buffer.Format;
 
@@ -185,7 +185,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
                 stored = stored | RenderFlags2.Depth;
             }
 
-            data = ByteBuffer.Allocate(ErrorFactory.uue(stored) * this.TileSize * this.TileSize);
+            data = ByteBuffer.Allocate(ErrorFactory.GetByteSize(stored) * this.TileSize * this.TileSize);
             // The buffer's format is switched only for Scan and then restored, so the caller's
             // buffer keeps its own format.
             buffer.SetFlags(stored);
@@ -396,7 +396,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
 
         if (data != null)
         {
-            buffer.__ncaf12c721fcd3d71db3293f7(data, offsetX, offsetY);
+            buffer.Decode(data, offsetX, offsetY);
             data.Dispose();
         }
 
@@ -435,7 +435,7 @@ internal abstract partial class PyramidLayerBase : PixelPyramidBase, IPyramidDat
     {
         // The pending revision is combined with the one after the committed revision. Flush folds
         // it into revision.
-        this.pendingRevision = MathUtil.lxh(this.pendingRevision, this.revision + 1);
+        this.pendingRevision = MathUtil.Max(this.pendingRevision, this.revision + 1);
     }
 
     #endregion

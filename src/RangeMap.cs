@@ -21,9 +21,9 @@ internal sealed class RangeMap : FreeRangeAllocator<int, int, Point>
 		if( ( length = runLengths[slot] ) <= 0 )
 			return Point.mar;
 
-		// The start comes from the previous slot's run through lxf, and 0 for the first slot. The
+		// The start comes from the previous slot's run through Abs, and 0 for the first slot. The
 		// second part is this run's length.
-		return Point.may( slot > 0 ? MathUtil.lxf( runLengths[slot - 1] ) : 0, length );
+		return Point.may( slot > 0 ? MathUtil.Abs( runLengths[slot - 1] ) : 0, length );
 	} // GetRect()
 
 

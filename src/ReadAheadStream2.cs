@@ -53,14 +53,9 @@ internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStrea
     void WriteSBytes(sbyte[] values, int offset, int count);
 
     ByteOrder Order { get => Endianness; set => Endianness = value; }
-    ByteOrder ajpv { get => Endianness; set => Endianness = value; }
     bool IDataStream.ajnc => CanRead;
-    bool ajpu => CanSeek;
     bool IsSeekable => CanSeek;
     bool IDataStream.ajnd => CanWrite;
-    bool ajpw => IsFinished;
-    long ajpx => Length;
-    long ajpy { get => Position; set => Position = value; }
     long StreamPosition { get => Position; set => Position = value; }
     FilePath IDataStream.ajng => Name;
     FilePath SourcePath => Name;
@@ -85,16 +80,4 @@ internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStrea
     void StreamCopyTo(BinaryStream target) => CopyTo(target);
     void WriteInt32s(int[] values, int offset, int count) => WriteInt32Array(values, offset, count);
     void WriteIndices(int[] values, int offset, int count) => WriteInt32Array(values, offset, count);
-    int __n7d30d0b2d6366892018320b2() => ReadUInt8();
-    int __nacfed174ab0c127d2c66675f() => ReadSByte();
-    int __n96bd982904fa39f8ed43a7d3() => ReadUInt16();
-    short __n4cb65dc9e1c32db99d49f9c6() => ReadInt16();
-    int __n9404d796e826097d3e131e25() => ReadInt32();
-    long __ne3a5ff210c78771f85561591() => ReadInt64();
-    float __n2512008ae09f4e91d58efa1c() => ReadSingle();
-    void __n94bbdb0b4f56e5ce33d4ce92(sbyte[] values, int offset, int count) => ReadSByteArray(values, offset, count);
-    void __nde0e4b48e13062abf29378fc(long count) => Skip(count);
-    void __n6b7be68753a75091b5bf8b15(int value) => WriteInt32(value);
-    void __nf834c053dcc72d8f7aabd6c4(long value) => WriteInt64(value);
-    void __n30c3185ea1a1cf4601c9e0d3() => Finish();
 }

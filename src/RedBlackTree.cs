@@ -257,11 +257,11 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       rightLeftSize = rightRightSize;
       rightSize = rightRightSize;
     }
-    currentDiff = MathUtil.lxf(leftSize - rightSize);
+    currentDiff = MathUtil.Abs(leftSize - rightSize);
     // A left rotation would make the right-right grandchild the new top of the subtree. These are
     // the terms that decide its balance afterwards.
-    leftRotationDiff = MathUtil.lxf(rightRightSize - 1 - leftSize - rightLeftSize);
-    rightRotationDiff = MathUtil.lxf(leftLeftSize - 1 - rightSize - leftRightSize);
+    leftRotationDiff = MathUtil.Abs(rightRightSize - 1 - leftSize - rightLeftSize);
+    rightRotationDiff = MathUtil.Abs(leftLeftSize - 1 - rightSize - leftRightSize);
     if (leftRotationDiff < rightRotationDiff && leftRotationDiff <= currentDiff) {
       this.RotateLeftUnderLeft(node, parent);
       return;
@@ -299,9 +299,9 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       rightLeftSize = rightRightSize;
       rightSize = rightRightSize;
     }
-    currentDiff = MathUtil.lxf(leftSize - rightSize);
-    leftRotationDiff = MathUtil.lxf(rightRightSize - 1 - leftSize - rightLeftSize);
-    rightRotationDiff = MathUtil.lxf(leftLeftSize - 1 - rightSize - leftRightSize);
+    currentDiff = MathUtil.Abs(leftSize - rightSize);
+    leftRotationDiff = MathUtil.Abs(rightRightSize - 1 - leftSize - rightLeftSize);
+    rightRotationDiff = MathUtil.Abs(leftLeftSize - 1 - rightSize - leftRightSize);
     if (leftRotationDiff < rightRotationDiff && leftRotationDiff < currentDiff) {
       this.RotateLeftUnderRight(node, parent);
       return;
@@ -339,9 +339,9 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       rightLeftSize = rightRightSize;
       rightSize = rightRightSize;
     }
-    currentDiff = MathUtil.lxf(leftSize - rightSize);
-    leftRotationDiff = MathUtil.lxf(rightRightSize - 1 - leftSize - rightLeftSize);
-    rightRotationDiff = MathUtil.lxf(leftLeftSize - 1 - rightSize - leftRightSize);
+    currentDiff = MathUtil.Abs(leftSize - rightSize);
+    leftRotationDiff = MathUtil.Abs(rightRightSize - 1 - leftSize - rightLeftSize);
+    rightRotationDiff = MathUtil.Abs(leftLeftSize - 1 - rightSize - leftRightSize);
     if (leftRotationDiff < rightRotationDiff && leftRotationDiff < currentDiff) {
       this.RotateRootLeft();
       return;
@@ -495,15 +495,15 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// free list from high to low, so the lowest new index is handed out first.
   /// </summary>
   private void EnsureCapacity(long minimum) {
-    int newCapacity = ArrayUtil.Grow(this.capacity, MathUtil.lxg(12L, minimum), 3, 2);
+    int newCapacity = ArrayUtil.Grow(this.capacity, MathUtil.Max(12L, minimum), 3, 2);
     if (newCapacity <= this.capacity) {
       return;
     }
-    this.keys = ArrayUtil2<TKey>.pgb(this.keys, this.capacity, (long)newCapacity);
-    this.values = ArrayUtil2<TValue>.pgb(this.values, this.capacity, (long)newCapacity);
-    this.left = ArrayUtil2<int>.pgb(this.left, this.capacity, (long)newCapacity);
-    this.right = ArrayUtil2<int>.pgb(this.right, this.capacity, (long)newCapacity);
-    this.sizes = ArrayUtil2<int>.pgb(this.sizes, this.capacity, (long)newCapacity);
+    this.keys = ArrayUtil2<TKey>.Resize(this.keys, this.capacity, (long)newCapacity);
+    this.values = ArrayUtil2<TValue>.Resize(this.values, this.capacity, (long)newCapacity);
+    this.left = ArrayUtil2<int>.Resize(this.left, this.capacity, (long)newCapacity);
+    this.right = ArrayUtil2<int>.Resize(this.right, this.capacity, (long)newCapacity);
+    this.sizes = ArrayUtil2<int>.Resize(this.sizes, this.capacity, (long)newCapacity);
     for (int i = newCapacity - 1; i >= this.capacity; i--) {
       this.FreeNode(i);
     }

@@ -39,7 +39,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 		this.context = context;
 		// The budget is derived from 128 MiB (134217728) and half of Total. A budget of 0 turns
 		// trimming off.
-		budgetBytes = MathUtil.lxg( 134217728L, context.Graphics.Factory.Total / 2L );
+		budgetBytes = MathUtil.Max( 134217728L, context.Graphics.Factory.Total / 2L );
 
 		// The arrays and the LRU share this capacity, so a slot index is valid in all of them.
 		int capacity = 16384;

@@ -225,26 +225,26 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 8)) != null)
 			{
-				val.PutFloat(value.mdu);
-				val.PutFloat(value.mdv);
+				val.PutFloat(value.M00);
+				val.PutFloat(value.M01);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 8)) != null)
 			{
-				val.PutFloat(value.mdw);
-				val.PutFloat(value.mdx);
+				val.PutFloat(value.M10);
+				val.PutFloat(value.M11);
 			}
 		}
 		else
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 8)) != null)
 			{
-				val.PutFloat(value.mdu);
-				val.PutFloat(value.mdw);
+				val.PutFloat(value.M00);
+				val.PutFloat(value.M10);
 			}
 			if ((val = GetParameterSlice(parameter, index, 1, 8)) != null)
 			{
-				val.PutFloat(value.mdv);
-				val.PutFloat(value.mdx);
+				val.PutFloat(value.M01);
+				val.PutFloat(value.M11);
 			}
 		}
 	}
@@ -808,7 +808,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			// The stored array size is at least 1, so a scalar declared with arraySize 0 matches a
 			// stored size of 1.
-			if (MathUtil.lxh(1, arraySize) != uniformLayouts.yxa(slot).X)
+			if (MathUtil.Max(1, arraySize) != uniformLayouts.yxa(slot).X)
 			{
 				throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Mismatching parameter array size: ", name));
 			}
@@ -1045,7 +1045,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				passPrograms.yxa(i, program);
 				continue;
 			}
-			platformHash = Guid128.kyu((IEnumerable<string>)ArrayUtil2<string>.pgb(GetDriverStrings()));
+			platformHash = Guid128.kyu((IEnumerable<string>)ArrayUtil2<string>.Wrap(GetDriverStrings()));
 			program = 0;
 			bool flag = text != null && binaryCacheFolder != null;
 			FilePath jsonPath;
@@ -1059,9 +1059,9 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				try
 				{
 					ArrayBuilder metadata = ArrayBuilder.Load(jsonPath);
-					int format = metadata.__n9cc172b43c50670f45051a06("binary-format").__n2339ce7aa8846fd6ca39e4ef(0);
-					string text2 = metadata.__n9cc172b43c50670f45051a06("source-hash").__n3347701ac0437756b274e854(null);
-					string text3 = metadata.__n9cc172b43c50670f45051a06("platform-hash").__n3347701ac0437756b274e854(null);
+					int format = metadata.Get("binary-format").ToInt32(0);
+					string text2 = metadata.Get("source-hash").AsString(null);
+					string text3 = metadata.Get("platform-hash").AsString(null);
 					// The cached binary is used only when its format is nonzero and both the
 					// source hash and the platform hash match.
 					if (format != 0 && text2 == sourceHash.ToString() && text3 == platformHash.ToString())

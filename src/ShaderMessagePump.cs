@@ -64,7 +64,7 @@ internal abstract partial class ShaderMessagePump : ResourceBase2
 			{
 				// The text buffer is at least 65536 bytes, or the reported capacity if larger, and
 				// holds up to 12 messages per fetch.
-				messageText = ByteBuffer.Allocate(MathUtil.lxh(65536, capacity));
+				messageText = ByteBuffer.Allocate(MathUtil.Max(65536, capacity));
 				messageLengths = new int[12];
 				messageSeverities = new int[12];
 				messageSources = new int[12];

@@ -105,7 +105,7 @@ internal abstract class ShapeBase3 : ShapeBase
 
 	public override ISerializable Decode(int version, BinaryStream2 stream) {
 		base.Decode(version, stream);
-		points = ((IDeserializer<Point2>) Point2.Serializer).ReadArray(stream, (version > 1));
+		points = Point2.Serializer.ReadArray(stream, (version > 1));
 		bool hasMeasures = (version >= 2);
 		if ((hasMeasures)) {
 			int count = (int) ArrayUtil.ReadLength(stream);
@@ -129,7 +129,7 @@ internal abstract class ShapeBase3 : ShapeBase
 
 	public override void Encode(int version, BinaryStream2 stream) {
 		base.Encode(version, stream);
-		((IDeserializer<Point2>) Point2.Serializer).WriteArray(stream, points, true);
+		Point2.Serializer.WriteArray(stream, points, true);
 		if ((measures != null)) {
 			ArrayUtil.WriteLength(stream, measures.Length);
 			foreach (double[] values in measures) {

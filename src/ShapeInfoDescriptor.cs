@@ -21,7 +21,7 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
         if ((object)value.ValueType == (object)ShapeInfo) {
             // The "shape" member is declared non-null in the schema, so this lookup relies on that
             // check having passed.
-            return new ShapeFeature(ShapeBase.AllShapes.__n99e813bd89a9a6a8c69fab4b(value, "shape"));
+            return new ShapeFeature(ShapeBase.AllShapes.BindMember(value, "shape"));
         }
         
         return base.Deserialize(value);

@@ -29,8 +29,8 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
         {
             // These keys must match the ones HeightmapSource writes when saving its configuration.
             int block = config.GetInt("block");
-            ILayerCanvas source = BaseLayer.Descriptor.__n99e813bd89a9a6a8c69fab4b(config, "source");
-            ISelector layer = PixelNodeBase.Catalog.__n99e813bd89a9a6a8c69fab4b(config, "layer");
+            ILayerCanvas source = BaseLayer.Descriptor.BindMember(config, "source");
+            ISelector layer = PixelNodeBase.Catalog.BindMember(config, "layer");
             bool smooth = config.GetBool("smooth");
             return new HeightmapSource(source)
             {
@@ -41,10 +41,10 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
         }
         if (type == PyramidSchema)
         {
-            long colorError = PackedColor.BaseColors.__n99e813bd89a9a6a8c69fab4b(config, "colorError");
-            long colorVoid = PackedColor.BaseColors.__n99e813bd89a9a6a8c69fab4b(config, "colorVoid");
+            long colorError = PackedColor.BaseColors.BindMember(config, "colorError");
+            long colorVoid = PackedColor.BaseColors.BindMember(config, "colorVoid");
             // These keys must match the ones PyramidSource writes when saving its configuration.
-            return new PyramidSource(PixelPyramidBase.SharedCache.__n99e813bd89a9a6a8c69fab4b(config, "source"))
+            return new PyramidSource(PixelPyramidBase.SharedCache.BindMember(config, "source"))
             {
                 ColorError = colorError,
                 ColorVoid = colorVoid

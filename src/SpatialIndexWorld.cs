@@ -25,13 +25,13 @@ internal struct VertexProbe : IValueEvaluator<int, Point2>
 	/// </summary>
 	public double Evaluate(Point2 refPoint, double min, int item)
 	{
-		Point2 va = vertices[item], vb = vertices[nextVertex(item)];
+		Point2 va = vertices[item], vb = vertices[NextVertex(item)];
 		return GeometryUtil.CartesianDistance(va.X - refPoint.X, va.Y - refPoint.Y, vb.X - refPoint.X, vb.Y - refPoint.Y);
 	}
 
 	public double Distance(Point2 refPoint, double min, int item, out Edge bestSegment, out Vector3 bestLocation)
 	{
-		int next = nextVertex(item);
+		int next = NextVertex(item);
 		Point2 va = vertices[item], vb = vertices[next];
 		GeometryUtil.CartesianLocation(va.X - refPoint.X, va.Y - refPoint.Y, vb.X - refPoint.X, vb.Y - refPoint.Y, out va);
 		// va is reused as output: X is the distance and Y the fraction along the segment; 1 means
@@ -39,7 +39,7 @@ internal struct VertexProbe : IValueEvaluator<int, Point2>
 		if (va.Y == 1)
 		{
 			// At vb the edge lists vb, then item before it and the vertex after it.
-			bestSegment = new Edge(next, item, nextVertex(next));
+			bestSegment = new Edge(next, item, NextVertex(next));
 			bestLocation = new Vector3(1, 0, 0);
 			return va.X;
 		}
@@ -49,7 +49,7 @@ internal struct VertexProbe : IValueEvaluator<int, Point2>
 		// recorded.
 		if (d >= 1.0)
 		{
-			bestSegment = new Edge(item, previousVertex(item), next);
+			bestSegment = new Edge(item, PreviousVertex(item), next);
 			bestLocation = new Vector3(1, 0, 0);
 		}
 		else if (va.Y <= 0.5)
@@ -71,7 +71,7 @@ internal struct VertexProbe : IValueEvaluator<int, Point2>
 		this.vmax = vertices.Length - 1;
 	}
 
-	private int nextVertex(int item)
+	private int NextVertex(int item)
 	{
 		if (item >= this.vmax)
 		{
@@ -80,7 +80,7 @@ internal struct VertexProbe : IValueEvaluator<int, Point2>
 		return item + 1;
 	}
 
-	private int previousVertex(int item)
+	private int PreviousVertex(int item)
 	{
 		if (item <= 0)
 		{

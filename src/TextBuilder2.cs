@@ -22,7 +22,7 @@ public int Length => length;
 /// <param name="capacity">Inital buffer capacity.</param>
 public TextBuilder2(int capacity=0x20)
 {
-    capacity = MathUtil.lxh(0, capacity);
+    capacity = MathUtil.Max(0, capacity);
     if(capacity>0)
     {
         buffer = new char[capacity];
@@ -139,12 +139,12 @@ public TextBuilder2 Append(long value, NumberStyle format=0)
     default:
         if(zoom == 0)
         {
-            EnsureCapacity(MathUtil.lxh(20, lead+1));
+            EnsureCapacity(MathUtil.Max(20, lead+1));
             AppendDecimal(value, lead);
         }
         else
         {
-            EnsureCapacity(MathUtil.lxh(26, lead+2));
+            EnsureCapacity(MathUtil.Max(26, lead+2));
             AppendScaled(value, lead, zoom);
         }
         break;
@@ -154,17 +154,17 @@ public TextBuilder2 Append(long value, NumberStyle format=0)
 
 public TextBuilder2 Append(double value, NumberStyle format=0)
 {
-    if(MathUtil.aprt(value))
+    if(MathUtil.IsNaN(value))
     {
         Append("NaN");
         return this;
     }
-    if(MathUtil.aprw(value))
+    if(MathUtil.IsPositiveInfinity(value))
     {
         Append("+Inf");
         return this;
     }
-    if(MathUtil.apru(value))
+    if(MathUtil.IsNegativeInfinity(value))
     {
         Append("-Inf");
         return this;
@@ -265,10 +265,10 @@ private void AppendDecimal(long value, int size)
             while(--size>0);
             return;
         }
-        var digits = MathUtil.aprs(value);
-        var divisor = MathUtil.lxg(digits-1);
+        var digits = MathUtil.DecimalLength(value);
+        var divisor = MathUtil.Pow10(digits-1);
         // Zero padding counts only the digits beyond the number's own length.
-        size = MathUtil.lxh(0, size-digits);
+        size = MathUtil.Max(0, size-digits);
         free -= size;
         while(size-->0)
         {
@@ -298,16 +298,16 @@ private void AppendScaled(long value, int size, int exponent)
         }
 
         int zeros;
-        var digits = MathUtil.aprs(magnitude);
+        var digits = MathUtil.DecimalLength(magnitude);
 
         // power is the decimal exponent of the leading digit. For example, 12345 with exponent -2
         // gives power 2, which prints as 123.45.
         var power = exponent + digits - 1;
-        var powerDigits = MathUtil.aprs((long) power);
+        var powerDigits = MathUtil.DecimalLength((long) power);
 
         if((zeros = exponent) < 0)
         {
-            zeros = MathUtil.lxh(0, -power);
+            zeros = MathUtil.Max(0, -power);
         }
 
         if(zeros+digits<=size)
@@ -353,7 +353,7 @@ private void AppendScaled(long value, int size, int exponent)
                 }
                 return;
             }
-            divisor = MathUtil.lxg(-exponent);
+            divisor = MathUtil.Pow10(-exponent);
             digit = magnitude/divisor;
             magnitude -= digit*divisor;
             AppendDecimal(digit, 0);
@@ -379,7 +379,7 @@ private void AppendScaled(long value, int size, int exponent)
             buffer[length++] = '-';
             free--;
         }
-        divisor = MathUtil.lxg(digits-1);
+        divisor = MathUtil.Pow10(digits-1);
         digit = magnitude/divisor;
         magnitude -= digit*divisor;
         AppendDecimal(digit, 0);

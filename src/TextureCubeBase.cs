@@ -37,7 +37,7 @@ internal abstract partial class TextureCubeBase : ResourceBase, IRasterNode, IGr
 	{
 		// The size covers six faces of size by size blocks in the pixel format, across the given
 		// layers.
-		get { return RenderingUtil.ComputeBlockCount( size, size, texture.alot, texture.alou, layers, 6 ); }
+		get { return RenderingUtil.ComputeBlockCount( size, size, texture.BitsPerPixel, texture.BlockSize, layers, 6 ); }
 	} // ByteSize
 
 

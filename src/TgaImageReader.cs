@@ -6,23 +6,23 @@ internal sealed class TgaImageReader : ChannelNode
   {
     try
     {
-      tyb = ImageDefaults.txc;
-      tye = source.ajng;
-      tyg.kuu( "TGA", ( ExpressionNode ) null );
+      SourceFormat = ImageDefaults.Tga;
+      SourcePath = source.ajng;
+      Diagnostics.kuu( "TGA", ( ExpressionNode ) null );
 
-      if ( source.ajpu )
+      if ( source.CanSeek )
         stream = source;
       else
         stream = ( ( BufferedByteStream ) ( ( ReadAheadStream2 ) source ).CopyToStore( true ) ).__n70bd7baafbde7e3934dead33( 65536, true );
 
-      stream.ajpv = ByteOrder.LittleEndian;
+      stream.Endianness = ByteOrder.LittleEndian;
       long extensionOffset = 0L;
       bool noFooter = false;
 
-      if ( stream.ajpx >= FooterSignature.Length + 8L )
+      if ( stream.Length >= FooterSignature.Length + 8L )
       {
         sbyte[] signature = new sbyte[FooterSignature.Length];
-        stream.ajpy = stream.ajpx - signature.Length - 8L;
+        stream.Position = stream.Length - signature.Length - 8L;
         extensionOffset = stream.ReadUInt32();
         stream.Skip( 4L );
         stream.ReadSByteArray( signature, 0, signature.Length );
@@ -31,7 +31,7 @@ internal sealed class TgaImageReader : ChannelNode
           noFooter = true;
       }
 
-      stream.ajpy = 0L;
+      stream.Position = 0L;
       int idLength = stream.ReadUInt8();
       stream.Skip( 1L );
       int imageType = stream.ReadUInt8();
@@ -43,7 +43,7 @@ internal sealed class TgaImageReader : ChannelNode
       switch ( imageType )
       {
         case 1 : case 2 : case 3 : case 9 : case 10 : case 11 : break;
-        default : throw ErrorFactory.uue( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateParser( "image type: #" ).njh( ( double ) imageType, NumberStyle.Default ) );
+        default : throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateParser( "image type: #" ).njh( ( double ) imageType, NumberStyle.Default ) );
       }
 
       colorMapFirstIndex = stream.ReadUInt16();
@@ -53,7 +53,7 @@ internal sealed class TgaImageReader : ChannelNode
       switch ( colorMapBits )
       {
         case 0 : case 15 : case 16 : case 24 : case 32 : break;
-        default : throw ErrorFactory.uue( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateParser( "color map bits: #" ).njh( ( double ) colorMapBits, NumberStyle.Default ) );
+        default : throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateParser( "color map bits: #" ).njh( ( double ) colorMapBits, NumberStyle.Default ) );
       }
 
       stream.Skip( 4L );
@@ -61,11 +61,11 @@ internal sealed class TgaImageReader : ChannelNode
       int height = stream.ReadUInt16();
 
       if ( width <= 0 || height <= 0 )
-        throw ErrorFactory.uue( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateEncoder( "image size: # x #" ).nji( ( long ) width, NumberStyle.Default ).njh( ( long ) height, NumberStyle.Default ) );
+        throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateEncoder( "image size: # x #" ).nji( ( long ) width, NumberStyle.Default ).njh( ( long ) height, NumberStyle.Default ) );
 
       int pixelBits = stream.ReadUInt8();
       if ( isColorMapped && pixelBits > 8 )
-        throw ErrorFactory.uue( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateParser( "index bits: #" ).njh( ( long ) pixelBits, NumberStyle.Default ) );
+        throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateParser( "index bits: #" ).njh( ( long ) pixelBits, NumberStyle.Default ) );
       bytesPerPixel = pixelBits + 7 >> 3;
       int descriptor = stream.ReadUInt8();
       int alphaBits = descriptor & 15;
@@ -80,21 +80,21 @@ internal sealed class TgaImageReader : ChannelNode
         for ( int i = 0; i < colorMapLength; i = i + 1 ) colorMap[i] = ReadPixel();
       }
       ChooseFormat( isColorMapped, pixelBits, alphaBits );
-      dataOffset = stream.ajpy;
+      dataOffset = stream.Position;
 
       if ( !noFooter && extensionOffset != 0L )
       {
-        stream.ajpy = extensionOffset + 494L;
+        stream.Position = extensionOffset + 494L;
         if ( stream.ReadUInt8() == 0 )
         {
           alphaMask = -0x1000000000000L;
           for ( int i = 0; i < colorMapLength; i = i + 1 ) colorMap[i] = colorMap[i] | -0x1000000000000L;
         }
-        stream.ajpy = dataOffset;
+        stream.Position = dataOffset;
       }
-      tza( -2.2 );
-      tyz( ColorMapping.uve );
-      tyz( width, height, ( RenderFlags2 ) ( ( isGray ? 1 : 2 ) | ( alphaBits > 0 && alphaMask == 0L ? 4 : 0 ) ) );
+      SetGamma( -2.2 );
+      SetColorMapping( ColorMapping.Bitmap );
+      SetSize( width, height, ( RenderFlags2 ) ( ( isGray ? 1 : 2 ) | ( alphaBits > 0 && alphaMask == 0L ? 4 : 0 ) ) );
       rowStride = width * bytesPerPixel;
     }
     catch ( SV::Exception ) { Dispose(); throw; }
@@ -111,17 +111,17 @@ internal sealed class TgaImageReader : ChannelNode
       case 24 : pixelFormat = 5; return;
       case 32 : pixelFormat = 6; return;
     }
-    throw ErrorFactory.uue( "Image_File_Reader_Tga.ChooseFormat", "TGA", ( ErrorContext ) stream, TextBuilder.CreateFormatter( "format: # / # pixel / # alpha" ).njj( isIndexed ? "index" : "color", ( TextEscaper ) null ).nji( ( long ) bits, NumberStyle.Default ).njh( ( long ) alphaBits, NumberStyle.Default ) );
+    throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.ChooseFormat", "TGA", ( ErrorContext ) stream, TextBuilder.CreateFormatter( "format: # / # pixel / # alpha" ).njj( isIndexed ? "index" : "color", ( TextEscaper ) null ).nji( ( long ) bits, NumberStyle.Default ).njh( ( long ) alphaBits, NumberStyle.Default ) );
   }
 
   private void DecodeRunLength()
   {
-    int remaining = tyh * tyd, pixelSize = bytesPerPixel;
+    int remaining = PixelWidth * RowCount, pixelSize = bytesPerPixel;
     ByteBuffer buffer = ByteBuffer.Allocate( remaining * pixelSize );
 
     for ( int end = 0; remaining > 0; )
     {
-      int header = stream.__nacfed174ab0c127d2c66675f(), count = ( header & 0x7F ) + 1;
+      int header = stream.ReadSByte(), count = ( header & 0x7F ) + 1;
       if ( count > remaining ) count = remaining;
       remaining -= count;
 
@@ -193,12 +193,12 @@ internal sealed class TgaImageReader : ChannelNode
   protected override void ReadRows( int row, AudioChunk chunk )
   {
     if ( isRunLengthEncoded ) { DecodeRunLength(); isRunLengthEncoded = false; }
-    long position = isBottomUp ? dataOffset + ( tyd - 1 - row ) * rowStride : dataOffset + row * rowStride;
-    stream.ajpy = position;
+    long position = isBottomUp ? dataOffset + ( RowCount - 1 - row ) * rowStride : dataOffset + row * rowStride;
+    stream.Position = position;
 
-    if ( isRightToLeft ) for ( int i = tyh - 1; i >= 0; i = i - 1 ) chunk.aqgh( i, ReadPixel() );
-    else for ( int i = 0; i < tyh; i = i + 1 ) chunk.aqgh( i, ReadPixel() );
-    tyz( chunk );
+    if ( isRightToLeft ) for ( int i = PixelWidth - 1; i >= 0; i = i - 1 ) chunk.SetSample( i, ReadPixel() );
+    else for ( int i = 0; i < PixelWidth; i = i + 1 ) chunk.SetSample( i, ReadPixel() );
+    EmitRow( chunk );
   }
 
   protected override void DiscardRows( int index ) {}

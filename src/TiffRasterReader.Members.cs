@@ -2,5 +2,5 @@
 internal sealed partial class TiffRasterReader
 {
     /// <summary>The samples each pixel of the file has: Gray (ttv) or Rgb (tty), plus Alpha (ttx).</summary>
-    private RenderFlags2 tyf;
+    private RenderFlags2 fileTraits;
 }

@@ -21,7 +21,7 @@ internal abstract class TopologyBase :  ShapeBase3
         base.Decode(version, stream);
         // Inverted is read after the base fields, so it must be written in the same order by
         // Encode.
-        Inverted = stream.__n3c31a7d4844bd147f47dc6fc();
+        Inverted = stream.ReadBoolean();
         
         return this;
     }
@@ -30,7 +30,7 @@ internal abstract class TopologyBase :  ShapeBase3
     {
         base.Encode(version, stream);
         // Written last to mirror the read order in the deserializer.
-        stream.__n11f23541fe1de21079b41ae4(Inverted);
+        stream.WriteBoolean(Inverted);
     }
 
     /* protected methods */
@@ -47,10 +47,10 @@ internal abstract class TopologyBase :  ShapeBase3
         // A weight of exactly 1 means the nearest point sits on a vertex, so the side test uses
         // the neighbouring edges instead of the edge itself.
         if (weights.X == 1d) {
-            if (edge.mlw < 0) {
+            if (edge.Y < 0) {
                 // No neighbour on either side: the sign cannot be resolved, so the distance keeps
                 // only the winding sign.
-                if (edge.mlx < 0) {
+                if (edge.Z < 0) {
                     if (!Inverted) {
                         return distance;
                     }
@@ -58,26 +58,26 @@ internal abstract class TopologyBase :  ShapeBase3
                     return -distance;
                 }
                 
-                index = edge.mlx;
+                index = edge.Z;
             }
             else
             {
-                index = edge.mlw;
+                index = edge.Y;
                 
-                if (edge.mlx < 0) {
+                if (edge.Z < 0) {
                     // With no following vertex the distance is negated before the cross test, and
                     // the test then runs from the query point.
                     distance = -distance;
                 } else {
-                    point = points[edge.mlx];
-                    dx = point.mhn;
-                    dy = point.mho;
+                    point = points[edge.Z];
+                    dx = point.X;
+                    dy = point.Y;
                 }
             }
         } else {
             // A zero multiplier marks an edge with no side information; the winding sign alone is
             // returned.
-            if (edge.mlx == 0) {
+            if (edge.Z == 0) {
                 if (!Inverted) {
                     return distance;
                 }
@@ -86,16 +86,16 @@ internal abstract class TopologyBase :  ShapeBase3
             }
             
             // On a plain edge the multiplier's sign scales the distance before the side test.
-            distance *= edge.mlx;
-            index = edge.mlw;
+            distance *= edge.Z;
+            index = edge.Y;
         }
 
         point = points[index];
-        dx -= ex = point.mhn;
-        dy -= ey = point.mho;
-        point = points[edge.mlv];
-        ex -= point.mhn;
-        ey -= point.mho;
+        dx -= ex = point.X;
+        dy -= ey = point.Y;
+        point = points[edge.X];
+        ex -= point.X;
+        ey -= point.Y;
         // The 2D cross product gives the side of the query point relative to the edge direction;
         // positive means left.
         double cross = ex * dy - dx * ey;
@@ -118,8 +118,8 @@ internal abstract class TopologyBase :  ShapeBase3
         // The second test only runs for vertex hits, checking the point against the other adjacent
         // vertex.
         if (weights.X == 1d) {
-            dx = point.mhn - x;
-            dy = point.mho - y;
+            dx = point.X - x;
+            dy = point.Y - y;
             cross = ex * dy - dx * ey;
             
             if (cross > tolerance) {

@@ -230,6 +230,6 @@ sealed class VariableDeclaration : NamedMember
 		this.initializer = initializer;
 		this.metadata = metadata;
 		this.condition = condition;
-		this.children = ArrayUtil2<VariableDeclaration>.pgb(children);
+		this.children = ArrayUtil2<VariableDeclaration>.Wrap(children);
 	}
 }

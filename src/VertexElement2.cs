@@ -85,7 +85,7 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
         BinaryStream stream = images.GetImage(Slot);
         // Each read repositions the shared stream from the slot to this element's offset, so
         // earlier reads on the same slot do not shift it.
-        stream.ajpy = Offset;
+        stream.Position = Offset;
         if (ComponentType == 1)
         {
             for (int i = 0; i < Count; i++)
@@ -94,14 +94,14 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
                 // stream is already positioned at Offset.
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
-                int r = stream.__n7d30d0b2d6366892018320b2();
-                int g = stream.__n7d30d0b2d6366892018320b2();
-                int bb = stream.__n7d30d0b2d6366892018320b2();
+                int r = stream.ReadUInt8();
+                int g = stream.ReadUInt8();
+                int bb = stream.ReadUInt8();
                 // Without a fourth channel the colour is treated as fully opaque at the byte
                 // maximum, which the 257 factor turns into 65535.
-                int a1 = hasAlpha ? stream.__n7d30d0b2d6366892018320b2() : 255;
+                int a1 = hasAlpha ? stream.ReadUInt8() : 255;
                 // Byte channels are widened to 16 bits by multiplying by 257, so 255 becomes 65535
                 // and 0 stays 0, matching the 16-bit branch's range.
                 values[index] = PackedColor.FromChannels(r * 257, g * 257, bb * 257, a1 * 257);
@@ -114,12 +114,12 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
-                int r = stream.__n96bd982904fa39f8ed43a7d3();
-                int g = stream.__n96bd982904fa39f8ed43a7d3();
-                int bb = stream.__n96bd982904fa39f8ed43a7d3();
-                int a1 = hasAlpha ? stream.__n96bd982904fa39f8ed43a7d3() : 65535;
+                int r = stream.ReadUInt16();
+                int g = stream.ReadUInt16();
+                int bb = stream.ReadUInt16();
+                int a1 = hasAlpha ? stream.ReadUInt16() : 65535;
                 values[index] = PackedColor.FromChannels(r, g, bb, a1);
                 index++;
             }
@@ -130,12 +130,12 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
-                float r = stream.__n2512008ae09f4e91d58efa1c();
-                float g = stream.__n2512008ae09f4e91d58efa1c();
-                float bb = stream.__n2512008ae09f4e91d58efa1c();
-                float a1 = hasAlpha ? stream.__n2512008ae09f4e91d58efa1c() : 1f;
+                float r = stream.ReadSingle();
+                float g = stream.ReadSingle();
+                float bb = stream.ReadSingle();
+                float a1 = hasAlpha ? stream.ReadSingle() : 1f;
                 values[index] = PackedColor.FromFloats(r, g, bb, a1);
                 index++;
             }
@@ -151,16 +151,16 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
     {
         int padding = Padding;
         BinaryStream stream = images.GetImage(Slot);
-        stream.ajpy = Offset;
+        stream.Position = Offset;
         if (ComponentType == 1)
         {
             for (int i = 0; i < Count; i++)
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
-                values[index] = stream.__n7d30d0b2d6366892018320b2();
+                values[index] = stream.ReadUInt8();
                 index++;
             }
         }
@@ -170,9 +170,9 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
-                values[index] = stream.__n96bd982904fa39f8ed43a7d3();
+                values[index] = stream.ReadUInt16();
                 index++;
             }
         }
@@ -182,9 +182,9 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
-                values[index] = stream.__n9404d796e826097d3e131e25();
+                values[index] = stream.ReadInt32();
                 index++;
             }
         }
@@ -199,20 +199,20 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
     {
         int padding = Padding;
         BinaryStream stream = images.GetImage(Slot);
-        stream.ajpy = Offset;
+        stream.Position = Offset;
         for (int i = 0; i < Count; i++)
         {
             if (i > 0)
             {
-                stream.__nde0e4b48e13062abf29378fc(padding);
+                stream.Skip(padding);
             }
-            values[index] = stream.__n2512008ae09f4e91d58efa1c();
+            values[index] = stream.ReadSingle();
             index++;
             // The caller's array must hold enough entries; writes past its end throw rather than
             // being clipped.
-            values[index] = stream.__n2512008ae09f4e91d58efa1c();
+            values[index] = stream.ReadSingle();
             index++;
-            values[index] = stream.__n2512008ae09f4e91d58efa1c();
+            values[index] = stream.ReadSingle();
             index++;
         }
         return index;
@@ -222,21 +222,21 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
     {
         // Values per element come from Shape; byte and 16-bit components are normalised to the
         // 0..1 range by dividing by their maximum.
-        int components = MathUtil.lxf(Shape);
+        int components = MathUtil.Abs(Shape);
         int padding = Padding;
         BinaryStream stream = images.GetImage(Slot);
-        stream.ajpy = Offset;
+        stream.Position = Offset;
         if (ComponentType == 1)
         {
             for (int i = 0; i < Count; i++)
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
                 for (int j = 0; j < components; j++)
                 {
-                    values[index] = stream.__n7d30d0b2d6366892018320b2() / 255f;
+                    values[index] = stream.ReadUInt8() / 255f;
                     index++;
                 }
             }
@@ -247,11 +247,11 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
                 for (int j = 0; j < components; j++)
                 {
-                    values[index] = stream.__n96bd982904fa39f8ed43a7d3() / 65535f;
+                    values[index] = stream.ReadUInt16() / 65535f;
                     index++;
                 }
             }
@@ -262,11 +262,11 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
             {
                 if (i > 0)
                 {
-                    stream.__nde0e4b48e13062abf29378fc(padding);
+                    stream.Skip(padding);
                 }
                 for (int j = 0; j < components; j++)
                 {
-                    values[index] = stream.__n2512008ae09f4e91d58efa1c();
+                    values[index] = stream.ReadSingle();
                     index++;
                 }
             }
@@ -345,7 +345,7 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
         {
             // Stride minus bytes per element gives the gap skipped between consecutive elements;
             // e.g. stride 16 with component size 4 and shape 3 leaves 4 bytes of padding.
-            return Stride - MathUtil.lxf(ComponentType) * MathUtil.lxf(Shape);
+            return Stride - MathUtil.Abs(ComponentType) * MathUtil.Abs(Shape);
         }
     }
 

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class pw : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jhn = new pw();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new pw();
 
     private pw()
     {

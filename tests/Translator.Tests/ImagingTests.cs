@@ -5,12 +5,12 @@ public class ImagingTests
     [Fact]
     public void RenderFlags2_TraitBitsMatchTheReadersCasts()
     {
-        // TgaImageReader casts (isGray ? 1 : 2) | (alpha ? 4 : 0); TiffRasterReader uses ttv/tty/ttx.
+        // TgaImageReader casts (isGray ? 1 : 2) | (alpha ? 4 : 0); TiffRasterReader uses Gray/Rgb/Alpha.
         Assert.Equal(RenderFlags2.Gray, (RenderFlags2)1);
         Assert.Equal(RenderFlags2.Rgb, (RenderFlags2)2);
         Assert.Equal(RenderFlags2.Alpha, (RenderFlags2)4);
-        Assert.Equal(RenderFlags2.Gray, RenderFlags2.ttv);
-        Assert.Equal(RenderFlags2.Rgb | RenderFlags2.Alpha, RenderFlags2.tty | RenderFlags2.ttx);
+        Assert.Equal(RenderFlags2.Gray, RenderFlags2.Gray);
+        Assert.Equal(RenderFlags2.Rgb | RenderFlags2.Alpha, RenderFlags2.Rgb | RenderFlags2.Alpha);
         // ClampedAlpha drops Translucent to mark the image opaque.
         Assert.Equal(RenderFlags2.Rgb, (RenderFlags2.Rgb | RenderFlags2.Alpha) & ~RenderFlags2.Translucent);
     }
@@ -650,7 +650,7 @@ public class ImageReaderTests
     {
         // Four header bytes, then rows of 2 BGR pixels padded to 8 bytes.
         sbyte[] bytes = (sbyte[])(System.Array)new byte[] { 9, 9, 9, 9, 255, 0, 0, 0, 0, 255, 7, 7, 0, 255, 0, 10, 20, 30, 7, 7 };
-        IUnitValue raw = ImageSource.Raw(DataSource.FromBytes(bytes), 2, 2, cil.Bgr8, 4, 8);
+        IUnitValue raw = ImageSource.Raw(DataSource.FromBytes(bytes), 2, 2, RawLayout.Bgr8, 4, 8);
         ColorBuffer image = ColorBuffer.FromSource(raw);
         Assert.Equal((2, 2), (image.Width4, image.Height4));
         Assert.Equal(255, PackedColor.GetBlue8(image.GetPixel(0, 0)));
@@ -665,7 +665,7 @@ public class ImageReaderTests
     {
         // The rows of RawImage_ReadsInterleavedSamplesAfterTheOffsetWithAStride; the crop passes over row 0.
         sbyte[] bytes = (sbyte[])(System.Array)new byte[] { 9, 9, 9, 9, 255, 0, 0, 0, 0, 255, 7, 7, 0, 255, 0, 10, 20, 30, 7, 7 };
-        ColorBuffer image = ColorBuffer.FromSource(ImageSource.Raw(DataSource.FromBytes(bytes), 2, 2, cil.Bgr8, 4, 8).CreateRect(0, 1, 2, 1));
+        ColorBuffer image = ColorBuffer.FromSource(ImageSource.Raw(DataSource.FromBytes(bytes), 2, 2, RawLayout.Bgr8, 4, 8).CreateRect(0, 1, 2, 1));
         Assert.Equal((2, 1), (image.Width4, image.Height4));
         Assert.Equal(255, PackedColor.GetGreen8(image.GetPixel(0, 0)));
         Assert.Equal(30 * 257, PackedColor.GetRed16(image.GetPixel(1, 0)), 2.0);

@@ -562,7 +562,7 @@ public class StreamsTests
         byte[] gif = { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 0, 0 };
         Assert.Same(ImageDefaults.Indexed, ImageDefaults.FromHeader(gif, gif.Length));
         Assert.Same(ImageDefaults.Bmp, ImageDefaults.FromHeader(new byte[] { 0x42, 0x4D, 1 }, 3));
-        Assert.Same(ImageDefaults.twy, ImageDefaults.FromExtension(P("/a/b.JPEG")));
+        Assert.Same(ImageDefaults.Jpeg, ImageDefaults.FromExtension(P("/a/b.JPEG")));
         Assert.Null(ImageDefaults.FromHeader(new byte[10], 10));
     }
 
