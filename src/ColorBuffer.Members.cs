@@ -1,4 +1,4 @@
-/// <summary>The names the canvas code uses for the buffer's size and clearing.</summary>
+/// <summary>The scan members of the buffer and its PXB writer under the name the canvas code calls.</summary>
 internal sealed partial class ColorBuffer
 {
     /// <summary>Number of levels that a scan covers; a colour buffer has no mipmaps.</summary>

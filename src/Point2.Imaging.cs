@@ -1,4 +1,4 @@
-/// <summary>The names the GeoTIFF reader uses for its pixel scale.</summary>
+/// <summary>The position test the GeoTIFF reader uses for its pixel scale.</summary>
 internal partial struct Point2
 {
     /// <summary>True when the point is (x, y).</summary>
