@@ -22,7 +22,7 @@ public static ArchiveIoException ForInvalidPath(string source, string path) =>
 public static ArchiveIoException ForDataFormat(string source, string format, string details = null)
 {
 // The two-part message fills format first and details second, in placeholder order.
-if (details != null) return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateEncoder("Invalid '#' data format: #").nji(format, null)
+if (details != null) return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateEncoder("Invalid '#' data format: #").Append(format, null)
         .njh(details, null), null);
 else return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateParser("Invalid '#' data format").njh(format, null), null);
 }
@@ -31,15 +31,15 @@ else return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuil
 public static ArchiveIoException ForInvalidFile(string source, FilePath path, string format, string details = null)
 {
 // With details present, they go on a new line after the path.
-if (details != null) return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateFormatter("Invalid '#' file: #\n#").njj(format, null)
-        .nji(path).njh(details, null), null);
-else return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateEncoder("Invalid '#' file: #").nji(format, null)
+if (details != null) return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateFormatter("Invalid '#' file: #\n#").AppendValue(format, null)
+        .Append(path).njh(details, null), null);
+else return new ArchiveIoException(source, FileErrorCode.CorruptedData, TextBuilder.CreateEncoder("Invalid '#' file: #").Append(format, null)
         .njh(path), null);
 }
 
 [Factory]
 public static ArchiveIoException ForUnsupported(string source, FilePath path, string format, string feature) => new ArchiveIoException(source, FileErrorCode.UnsupportedData,
-        TextBuilder.CreateFormatter("'#' not supported by '#': #").njj(feature, null).nji(format, null).njh(path), null);
+        TextBuilder.CreateFormatter("'#' not supported by '#': #").AppendValue(feature, null).Append(format, null).njh(path), null);
 
 [Factory]
 public static ArchiveIoException ForFileError(string source, string message) => new ArchiveIoException(source, FileErrorCode.Unknown,
@@ -54,7 +54,7 @@ FileErrorCode kind = ErrorKindFromCode(code);
 if (kind != FileErrorCode.Unknown) return FromKind(source, path, kind);
 // The code is masked to 32 unsigned bits so that negative HRESULTs print as 8 hex digits, not as a
 // sign-extended long.
-return new ArchiveIoException(source, kind, TextBuilder.CreateEncoder("File error (0x#): #").nji(code & 0xFFFFFFFFL, NumberStyle.Hex32).njh(path), null);
+return new ArchiveIoException(source, kind, TextBuilder.CreateEncoder("File error (0x#): #").Append(code & 0xFFFFFFFFL, NumberStyle.Hex32).njh(path), null);
 }
 
 [Factory]
@@ -82,7 +82,7 @@ default: return new ArchiveIoException(source, kind, TextBuilder.ConcatWithValue
 }
 
 [Factory]
-public static ArchiveIoException ForFileErrorText(string source, FilePath path, string message) => new ArchiveIoException(source, FileErrorCode.Unknown, TextBuilder.CreateEncoder("File error (#): #").nji(message, null).njh(path), null);
+public static ArchiveIoException ForFileErrorText(string source, FilePath path, string message) => new ArchiveIoException(source, FileErrorCode.Unknown, TextBuilder.CreateEncoder("File error (#): #").Append(message, null).njh(path), null);
 
 [Factory]
 public static ArchiveIoException ForNetworkError(string source, string message)

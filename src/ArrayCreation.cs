@@ -80,7 +80,7 @@ internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, ICo
     public override SymbolNode Clone()
     {
         if (length == null)
-            return new ArrayCreation(type, (ISequence<Expression>)arguments);
+            return new ArrayCreation(type, arguments);
         else
             return new ArrayCreation((ArrayType)type, length);
     }
@@ -108,13 +108,13 @@ internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, ICo
         base.ApplyRules(collector);
         if (arguments != null)
         {
-            collector.WriteProperty("Arguments", (ExpressionNode)null);
+            collector.WriteProperty("Arguments", null);
             for (int index = 0; index < arguments.Length; index++)
                 collector.WriteItem(index, arguments.GetAt(index));
             collector.EndList();
         }
-        collector.WriteProperty("Length", (IDescribable)length);
-        collector.WriteProperty("Type", (IDescribable)type);
+        collector.WriteProperty("Length", length);
+        collector.WriteProperty("Type", type);
     }
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {

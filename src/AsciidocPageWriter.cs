@@ -1740,7 +1740,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     private void PrintParameter(FilterGroupNode docs, ParameterDeclaration parameter, ParameterSemantics? semantics = null)
     {
       // Hidden parameters are left out of both the signature list and the parameter docs.
-      if (parameter.ParameterKind.Data == lg.This)
+      if (parameter.ParameterKind.Data == ParameterMode.This)
       {
         return;
       }

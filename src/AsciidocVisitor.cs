@@ -232,7 +232,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
     {
         writer.BeginSection();
 
-        section.VisitChildren((IContentVisitor)this, null, lastToken, null);
+        section.VisitChildren(this, null, lastToken, null);
 
         writer.EndSection(argument == lastToken);
     }
@@ -246,7 +246,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
     {
         writer.BeginListItem(item.Kind == ListKind.Ordered);
 
-        item.VisitChildren((IContentVisitor)this, listToken, lastToken, null);
+        item.VisitChildren(this, listToken, lastToken, null);
 
         writer.EndListItem(argument == lastToken);
     }
@@ -265,13 +265,13 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
             // Only a paragraph whose text is blank can be a lone image; exactly one image with
             // optional text nodes qualifies, while a second image or any other inline node cancels
             // it.
-            if (InlineText.GetText((InlineContainer<InlineNode>)paragraph).Trim().Length == 0)
+            if (InlineText.GetText(paragraph).Trim().Length == 0)
             {
                 ImageContentNode singleImage = null;
 
-                for (var index = 0; index < ((InlineContainer<InlineNode>)paragraph).Items.Length; index++)
+                for (var index = 0; index < paragraph.Items.Length; index++)
                 {
-                    var item = ((InlineContainer<InlineNode>)paragraph).Items.Get(index);
+                    var item = paragraph.Items.Get(index);
 
                     if (item is ImageContentNode)
                     {
@@ -303,7 +303,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
 
             if (paragraph.Level == HeadingLevel.Paragraph)
             {
-                paragraph.VisitChildren((IContentVisitor)this, null, lastToken, null);
+                paragraph.VisitChildren(this, null, lastToken, null);
                 return;
             }
 
@@ -315,7 +315,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
                 case HeadingLevel.Header2: output.Append("=== ", false); break;
             }
 
-            output.Append(InlineText.GetText((InlineContainer<InlineNode>)paragraph), false);
+            output.Append(InlineText.GetText(paragraph), false);
         }
         finally
         {
@@ -357,7 +357,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
     {
         writer.BeginNested();
 
-        quote.VisitChildren((IContentVisitor)this, null, lastToken, null);
+        quote.VisitChildren(this, null, lastToken, null);
     }
 
 
@@ -379,7 +379,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
     {
         writer.BeginNested();
 
-        sidebar.VisitChildren((IContentVisitor)this, null, lastToken, null);
+        sidebar.VisitChildren(this, null, lastToken, null);
     }
 
 
@@ -392,7 +392,7 @@ internal sealed partial class AsciidocVisitor : DisposableBase, IListVisitor, IC
     {
         writer.BeginNested();
 
-        example.VisitChildren((IContentVisitor)this, null, lastToken, null);
+        example.VisitChildren(this, null, lastToken, null);
     }
     #endregion // Operations
 

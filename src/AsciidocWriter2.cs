@@ -26,7 +26,7 @@ internal sealed class AsciidocWriter2
     /// </summary>
     public void EndListItem(bool endOfList)
     {
-        writer.lwg();
+        writer.EnsureNewLine();
         // In a nested list a blank line would end the item, so a "+" is queued instead and written
         // only if another block follows.
         if (!endOfList && listState > 1)
@@ -34,7 +34,7 @@ internal sealed class AsciidocWriter2
         else
         {
             pendingContinuation = false;
-            writer.lwa(1);
+            writer.NewLine(1);
         }
 
         tokenizer.MarkPending();
@@ -46,7 +46,7 @@ internal sealed class AsciidocWriter2
     public void WriteThematicBreak(bool endOfList)
     {
         CloseBlock();
-        writer.lvy("'''", false);
+        writer.WriteText("'''", false);
         EndListItem(endOfList);
     }
 
@@ -60,15 +60,15 @@ internal sealed class AsciidocWriter2
         // a language.
         if (language != null)
         {
-            writer.lwc().lvy("source", false);
+            writer.OpenBracket().WriteText("source", false);
             if (language.Length > 0)
-                writer.lvy(",", false).lvy(language, false);
-            writer.lwd().lwa(1);
+                writer.WriteText(",", false).WriteText(language, false);
+            writer.Close().NewLine(1);
         }
 
-        writer.lvy("----", false).lwa(1);
-        writer.lvy(code, WriteMode.Verbatim);
-        writer.lwg().lvy("----", false);
+        writer.WriteText("----", false).NewLine(1);
+        writer.Write(code, WriteMode.Verbatim);
+        writer.EnsureNewLine().WriteText("----", false);
         EndListItem(endOfList);
     }
 
@@ -87,7 +87,7 @@ internal sealed class AsciidocWriter2
     public void WriteAnchor(string id)
     {
         FlushPending();
-        writer.lvy("anchor:", false).lvy(id, false).lvy("[]", false);
+        writer.WriteText("anchor:", false).WriteText(id, false).WriteText("[]", false);
     }
 
     /// <summary>
@@ -98,7 +98,7 @@ internal sealed class AsciidocWriter2
         if (suppress)
             return;
         StartBlock(BlockKind.SpaceBefore);
-        writer.lvy("+", false).lwa(1);
+        writer.WriteText("+", false).NewLine(1);
         tokenizer.MarkPending();
     }
 
@@ -108,7 +108,7 @@ internal sealed class AsciidocWriter2
     public void WriteCrossReference(string id, string text, BlockKind flags)
     {
         StartBlock(flags);
-        writer.lvy("<<", ">>").lvy(id, false).lvz(false).lvy(text, false).lwd();
+        writer.Open("<<", ">>").WriteText(id, false).Comma(false).WriteText(text, false).Close();
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ internal sealed class AsciidocWriter2
     {
         FlushPending();
         if (tokenizer != null && tokenizer.ApplyFlags(flags))
-            writer.lwb();
+            writer.TextSpace();
     }
 
     /// <summary>
@@ -157,16 +157,16 @@ internal sealed class AsciidocWriter2
                 // Passthrough text is wrapped in plus signs, so the constrained single delimiter
                 // is enough; plain text uses the unconstrained double form so it can sit inside
                 // words.
-                writer.lvz(needsPassthrough ? "*" : "**");
+                writer.Open(needsPassthrough ? "*" : "**");
                 break;
             case EmphasisKind.Italic:
-                writer.lvz(needsPassthrough ? "_" : "__");
+                writer.Open(needsPassthrough ? "_" : "__");
                 break;
             case EmphasisKind.Monospace:
-                writer.lvz(needsPassthrough ? "`" : "``");
+                writer.Open(needsPassthrough ? "`" : "``");
                 break;
             case EmphasisKind.Underline:
-                writer.lvy(needsPassthrough ? "[.underline]#" : "[.underline]##", needsPassthrough ? "#" : "##");
+                writer.Open(needsPassthrough ? "[.underline]#" : "[.underline]##", needsPassthrough ? "#" : "##");
                 break;
         }
 
@@ -177,14 +177,14 @@ internal sealed class AsciidocWriter2
             if (text.Contains("+"))
             {
                 if (text.Contains("++"))
-                    writer.lvz("+++");
+                    writer.Open("+++");
                 else
-                    writer.lvz("++");
+                    writer.Open("++");
             }
             else if (tokenizer.Flags != BlockKind.SpaceAround)
-                writer.lvz("++");
+                writer.Open("++");
             else
-                writer.lvz("+");
+                writer.Open("+");
             ++closers;
         }
         else
@@ -194,10 +194,10 @@ internal sealed class AsciidocWriter2
             text = text.Replace("*", "&#42;");
         }
 
-        writer.lvy(text, false);
+        writer.WriteText(text, false);
         // Closes the passthrough first, then the emphasis, in the reverse order they were opened.
         for (; closers-- > 0;)
-            writer.lwd();
+            writer.Close();
     }
 
     /// <summary>
@@ -231,7 +231,7 @@ internal sealed class AsciidocWriter2
             // to each enclosing list item; for listState 6 that is two lines.
             for (var level = 1; (listState >> level) > 0; ++level)
             {
-                writer.lvy("+", false).lwa(1);
+                writer.WriteText("+", false).NewLine(1);
                 tokenizer.MarkPending();
             }
         }
@@ -243,7 +243,7 @@ internal sealed class AsciidocWriter2
     {
         EnsureInList();
         FlushPending(false);
-        writer.lvy(ListMarkers[listState], false).lwb();
+        writer.WriteText(ListMarkers[listState], false).TextSpace();
         tokenizer.MarkPending();
     }
 
@@ -269,7 +269,7 @@ internal sealed class AsciidocWriter2
     public void WriteLineBreak()
     {
         FlushPending();
-        writer.lwb();
+        writer.TextSpace();
         tokenizer.MarkPending();
     }
 
@@ -314,8 +314,8 @@ internal sealed class AsciidocWriter2
             return;
         pendingContinuation = false;
         if (withPlus)
-            writer.lvy("+", false);
-        writer.lwa(1);
+            writer.WriteText("+", false);
+        writer.NewLine(1);
         tokenizer.MarkPending();
     }
 

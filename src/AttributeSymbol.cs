@@ -25,7 +25,7 @@ internal sealed partial class AttributeSymbol : SymbolNode
     {
         base.ApplyRules(errors);
         errors.Set("AttributeType", attributeType);
-        errors.Set("Arguments", (ExpressionNode)null);
+        errors.Set("Arguments", null);
         for (int i = 0; i < arguments.Length; i++)
             errors.Set(i, arguments.GetAt(i));
         errors.Unset();

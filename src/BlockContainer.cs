@@ -39,7 +39,7 @@ internal sealed class BlockContainer : Statement2
     {
         // Children are collected in the same order GetChild exposes them: body first, then
         // statements.
-        collector.iwj(Body);
-        collector.iwj(Statements);
+        collector.Collect(Body);
+        collector.Collect(Statements);
     }
 }

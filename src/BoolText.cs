@@ -5,6 +5,6 @@ internal static class BoolText
     public static bool? Parse(string text)
     {
         bool value;
-        return text != null && bool.TryParse(text.Trim(), out value) ? value : (bool?)null;
+        return text != null && bool.TryParse(text.Trim(), out value) ? value : null;
     }
 }

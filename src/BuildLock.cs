@@ -3,8 +3,8 @@ using System.Text;
 
 /// <summary>
 /// The dictionary rule: splits type and member names into words and notes each word that the
-/// dictionary and abbreviation lists do not hold. The words are reported by <see cref="jjc"/>
-/// once all rules have run, each one once, on the first name that used it; <see cref="jjd"/>
+/// dictionary and abbreviation lists do not hold. The words are reported by <see cref="ReportUnknownWords"/>
+/// once all rules have run, each one once, on the first name that used it; <see cref="Release"/>
 /// then releases what the run held.
 /// </summary>
 internal sealed class BuildLock : Checker<CoreTypeRegistry>
@@ -36,7 +36,7 @@ internal sealed class BuildLock : Checker<CoreTypeRegistry>
     /// <summary>
     /// Reports the unknown words collected since the last release, in order.
     /// </summary>
-    internal void jjc()
+    internal void ReportUnknownWords()
     {
         if (this.reporter == null)
             return;
@@ -47,7 +47,7 @@ internal sealed class BuildLock : Checker<CoreTypeRegistry>
     /// <summary>
     /// Forgets the collected words and the collector of the run.
     /// </summary>
-    internal void jjd()
+    internal void Release()
     {
         this.unknownWords.Clear();
         this.reporter = null;

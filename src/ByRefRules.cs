@@ -12,7 +12,7 @@ internal sealed class ByRefRules : Checker<CoreTypeRegistry>
         ObjectFactory2.Traverse<ClassSymbol3>(a, false, x =>
         {
             // Concrete methods only.
-            if (!((Symbol)x).IsConcrete)
+            if (!x.IsConcrete)
                 return;
 
             ObjectFactory2.Traverse<MemberGroup2>(x, false, y =>

@@ -16,9 +16,9 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
         FilePath cmakeFile;
         // The full variant reads CMakeLists.Full.txt instead, and a missing file leaves nothing to
         // do.
-        if ((cmakeFile = PathExtensions.FindAncestor(((ContextHolder)a).aiei.Load((FilePath)null).ajnn, y ? "CMakeLists.Full.txt" : "CMakeLists.txt")) == null)
+        if ((cmakeFile = PathExtensions.FindAncestor(a.OwnerWorkspace.Load(null).ajnn, y ? "CMakeLists.Full.txt" : "CMakeLists.txt")) == null)
             return;
-        string file = PathExtensions.ReadAllText(cmakeFile, (TextEncoding)null, false);
+        string file = PathExtensions.ReadAllText(cmakeFile, null, false);
         string targetName = a.ProjectPath.aidf.apup(b.Suffix.aidf).ToString();
         int startIndex = 0;
         string t;
@@ -80,7 +80,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 if (file1 == file)
                     break;
 
-                PathExtensions.WriteAllText(cmakeFile, file1, (TextEncoding)SingleByteEncoding.Windows1252, false);
+                PathExtensions.WriteAllText(cmakeFile, file1, SingleByteEncoding.Windows1252, false);
                 break;
             }
         }
@@ -93,7 +93,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
     private static FilePath GetRelativeSourcePath(Project a, BuildTarget b, ElementFilter x, DeclarationBase y, bool primary, bool full)
     {
         FilePath targetDir = b.ResolvePath(a, full);
-        FilePath fileName = primary ? x.kbc(y, false) : x.kbd(y, false);
+        FilePath fileName = primary ? x.HeaderPath(y, false) : x.DefinitionsPath(y, false);
         return targetDir.mtf(PathExtensions.MakeRelative(fileName, targetDir, false, true)).ajnn;
     }
 
@@ -129,10 +129,10 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
         List<string> list = new List<string>();
         DeclarationBase[] items = a.Items;
 
-        FilePath root = ((ContextHolder)a).aiei.Load((FilePath)null).ajnn.apuq();
+        FilePath root = a.OwnerWorkspace.Load(null).ajnn.apuq();
         foreach (DeclarationBase item in items)
         {
-            if (ElementFilter.kbd(item))
+            if (ElementFilter.IsGenerated(item))
             {
                 FilePath path = GetRelativeSourcePath(a, b, filter, item, true, x);
                 // Every generated file must already exist, so generation has to run before this
@@ -143,7 +143,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 // Paths are made relative to the workspace root's parent and use forward slashes
                 // as CMake expects.
                 list.Add(PathExtensions.MakeRelative(path, root, false, true).ToString().Replace('\\', '/'));
-                if (ElementFilter.kbc(item))
+                if (ElementFilter.HasDefinitionsFile(item))
                 {
                     path = GetRelativeSourcePath(a, b, filter, item, false, x);
                     if (!PathExtensions.IsFile(path))
@@ -153,7 +153,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 }
             }
         }
-        foreach (string file in Directory.GetFiles(b.ResolvePath(a, x).ToString(), "*.*", SearchOption.AllDirectories).Where(IsSourceOrHeader).Where(path => !filter.__n994cd444ab4e4fb9fbddbc30(path)).ToArray())
+        foreach (string file in Directory.GetFiles(b.ResolvePath(a, x).ToString(), "*.*", SearchOption.AllDirectories).Where(IsSourceOrHeader).Where(path => !filter.IsNameAllowed(path)).ToArray())
         {
             string str = PathExtensions.MakeRelative(FilePath.mtf(file), root, false, true).ToString().Replace('\\', '/');
             if (!list.Contains(str))

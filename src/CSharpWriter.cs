@@ -456,10 +456,10 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
         switch (_node.ParameterKind.Value)
         {
-            case lg.Out: Writer2.Write("out "); break;
-            case lg.Ref: Writer2.Write("ref "); break;
-            case lg.This: Writer2.Write("this "); break;
-            case lg.Value: break;
+            case ParameterMode.Out: Writer2.Write("out "); break;
+            case ParameterMode.Ref: Writer2.Write("ref "); break;
+            case ParameterMode.This: Writer2.Write("this "); break;
+            case ParameterMode.Value: break;
             default: throw ContextErrors.Unmatched(_node.ParameterKind.Value);
         }
 
@@ -507,8 +507,8 @@ internal sealed partial class CSharpWriter : SourceWriterBase
             {
                 switch (parameter.ParameterKind.Value)
                 {
-                    case lg.Out: Writer2.Write("out "); break;
-                    case lg.Ref: Writer2.Write("ref "); break;
+                    case ParameterMode.Out: Writer2.Write("out "); break;
+                    case ParameterMode.Ref: Writer2.Write("ref "); break;
                 }
             }
         }

@@ -79,7 +79,7 @@ internal abstract class ChannelNode : ImageNodeBase
     public int OutputWidth => rowWidth;
 
     /// <summary>A warning for a feature of a file that the reader does not support.</summary>
-    public static Diagnostic2 UnsupportedFeature(string feature) => ConfigMessageFactory.kth("Unsupported feature: " + feature, ConfigMessageKind.Warning);
+    public static Diagnostic2 UnsupportedFeature(string feature) => ConfigMessageFactory.FromMessage("Unsupported feature: " + feature, ConfigMessageKind.Warning);
 
     /// <summary>Sets the size, and the traits unless <paramref name="flags"/> is None (then those set before stay).</summary>
     protected void SetSize(int width, int height, RenderFlags2 flags)

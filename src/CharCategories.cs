@@ -8,17 +8,12 @@ internal static partial class CharCategories
 
     public static bool IsWhiteSpace(char c) => char.IsWhiteSpace(c);
 
-    /// <summary>Ends a directive name: true for whitespace.</summary>
-    public static bool apwn(char c) => char.IsWhiteSpace(c);
-
     /// <summary>True for characters that draw nothing (whitespace, controls, format characters).</summary>
     public static bool IsInvisible(char c) => char.IsWhiteSpace(c) || char.IsControl(c) || char.GetUnicodeCategory(c) == UnicodeCategory.Format;
 
     /// <summary>The line separator that <paramref name="options"/> asks for ("\n" by default).</summary>
     public static string GetLineSeparator(FormatOptions options) =>
         (options & FormatOptions.CrLf) != 0 ? "\r\n" : (options & FormatOptions.Cr) != 0 ? "\r" : "\n";
-
-    public static string njf(FormatOptions options) => GetLineSeparator(options);
 
     /// <summary>Replaces every line break of <paramref name="text"/> with the separator of <paramref name="options"/>.</summary>
     public static string Normalize(string text, FormatOptions options)
@@ -33,7 +28,7 @@ internal static partial class CharCategories
     public static string Normalize(string text) => Normalize(text, FormatOptions.Default);
 
     /// <summary>Text with control characters replaced by spaces and trimmed (for fixed-size ASCII fields).</summary>
-    public static string njf(string text, FormatOptions options)
+    public static string TrimControls(string text, FormatOptions options)
     {
         var chars = text.ToCharArray();
         for (int i = 0; i < chars.Length; i++)

@@ -86,14 +86,6 @@ internal sealed class ChildCollector
         Add(reference);
     }
 
-    /// <summary>
-    /// Walks the child that a single link holds.
-    /// </summary>
-    public void iwj<T>(ReferenceNode.ObjectReference<T> reference) where T : class
-    {
-        Add(reference);
-    }
-
     public Signature Collect()
     {
         return Build();

@@ -17,5 +17,5 @@ internal static partial class ChildrenCheck<T>
 
     public static bool ResolveAll(T[] a) => Resolve(a);
 
-    public static bool Check(IReadOnlyList<T> a) => lsn(a);
+    public static bool Check(IReadOnlyList<T> a) => AllResolved(a);
 }

@@ -4,7 +4,7 @@ internal static partial class ChildrenCheck<T>
     /// Resolves every element; true when all translator nodes among them resolved. Every element
     /// is asked, even after a false result; a null list counts as resolved.
     /// </summary>
-    public static bool lsn(IReadOnlyList<T> a)
+    public static bool AllResolved(IReadOnlyList<T> a)
     {
         bool ret = true;
         if (a != null)
@@ -16,8 +16,6 @@ internal static partial class ChildrenCheck<T>
         }
         return ret;
     }
-
-    public static bool AllResolved(IReadOnlyList<T> a) => lsn(a);
 
     /// <summary>True when every element is absent or simple; every element is asked, a null list counts as simple.</summary>
     public static bool AllSimple(IReadOnlyList<T> a)

@@ -100,15 +100,15 @@ internal sealed partial class ClassSymbol
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.Set("TypeParameters", (ExpressionNode)null);
+        errors.Set("TypeParameters", null);
         for (int i = 0; i < typeParameters.Length; i++)
             errors.Set(i, typeParameters.GetAt(i));
         errors.Unset();
-        errors.Set("BaseTypes", (ExpressionNode)null);
+        errors.Set("BaseTypes", null);
         for (int i = 0; i < baseTypes.Length; i++)
             errors.Set(i, baseTypes.GetAt(i));
         errors.Unset();
-        errors.Set("MemberGroups", (ExpressionNode)null);
+        errors.Set("MemberGroups", null);
         for (int i = 0; i < memberGroups.Length; i++)
             errors.Set(i, memberGroups.GetAt(i));
         errors.Unset();

@@ -37,7 +37,7 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         get {
             // Static, with a first member whose modifier is This. MemberSet is checked for
             // IsNotDefault first so an empty list is never indexed at 0.
-            return this.IsStatic && this.MemberSet.IsNotDefault && this.MemberSet[0].ParameterKind.Value == lg.This;
+            return this.IsStatic && this.MemberSet.IsNotDefault && this.MemberSet[0].ParameterKind.Value == ParameterMode.This;
         }
     }
     public bool HasTypeParameters {
@@ -133,10 +133,10 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         base.CollectDependencies(collector);
         // When the root carries the g annotation, TaggedType is resolved and added as a required
         // dependency on top of the base dependencies.
-        if (AnnotationExtensions.HasAnnotation<g>((IAnnotatable)this.Root)) {
+        if (AnnotationExtensions.HasAnnotation<g>(Root)) {
             collector.Add(this.Body.Resolve(WellKnownNames.TaggedType, true), Severity2.Required);
         }
-        collector.Add((ReferenceNode.ObjectReference<ExceptionDocumentation>)this.Attributes2);
+        collector.Add(Attributes2);
     }
     /// <summary>
     /// Two class symbols match when their names are equal and their member lists have the same
@@ -374,7 +374,7 @@ internal sealed partial class TypeArgument : CallableSymbol {
                 return;
             }
         }
-        collector.Add(target as IDependencySource);
+        collector.Add(target);
     }
     public override Expression2 GetFallback() {
         return new ChildSequence(this.Argument.Target);
@@ -687,7 +687,7 @@ internal sealed class Forwarder : CallableSymbol {
         return result;
     }
     public override void CollectDependencies(ChildCollector collector) {
-        collector.Add((ReferenceNode.ObjectReference<CallableSymbol>)this.Target);
+        collector.Add(Target);
     }
     public override Expression2 GetFallback() {
         Expression2 fallback;

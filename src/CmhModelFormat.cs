@@ -28,6 +28,6 @@ internal sealed class CmhModelFormat : ConfiguratorObject<IDisposableSession>
     [Constructor]
     public CmhModelFormat()
     {
-        ReaderSchema = ClassType.NewBuilder("Tinman.Model.Cmh", ResourcePackage.Instance).With(ModelTypes.Model.Type).With((IResolverFactory)this).With("path", ConfigType.Path, "# != null").Build();
+        ReaderSchema = ClassType.NewBuilder("Tinman.Model.Cmh", ResourcePackage.Instance).With(ModelTypes.Model.Type).With(this).With("path", ConfigType.Path, "# != null").Build();
     }
 }

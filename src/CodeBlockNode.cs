@@ -34,10 +34,10 @@ internal sealed class CodeBlockNode : InlineNode2 {
 
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
-		writer.lwg().lwa( "code" ).lvz( 1 );
-		for ( int i = 0; i < lines.ajwe; i++ ) {
-			writer.lwa( 1 ).lvy( lines.nne( i ), false );
+		writer.EnsureNewLine().OpenElement( "code" ).Indent( 1 );
+		for ( int i = 0; i < lines.LineCount; i++ ) {
+			writer.NewLine( 1 ).WriteText( lines.GetLine( i ), false );
 			}
-		writer.lwg().lvy( 1 ).lwd();
+		writer.EnsureNewLine().Unindent( 1 ).Close();
 		}
 	}

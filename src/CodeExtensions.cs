@@ -100,7 +100,7 @@ internal static partial class CodeExtensions {
                 // instance is dropped, by reference.
                 if (filter.Invoke(item, exclude)) continue;
             }
-            else if ((object)item == (object)exclude) continue;
+            else if (item == exclude) continue;
 
             selected.Add(item as TItem);
             breaks?.Add(pendingBreak);

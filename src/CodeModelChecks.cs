@@ -499,7 +499,7 @@ internal sealed class StaticTemplateCheck : Checker<CoreTypeRegistry> {
         return AnnotationExtensions.HasAnnotation(type, WellKnownNames.ExtensionName);
     }
     private static bool IsStaticTemplateParameter(TypeReference reference) {
-        DeclarationBase declaration = ((LookupResult)reference).Definition;
+        DeclarationBase declaration = reference.Definition;
         Context name = declaration.Primary.FullName;
         // Equatable and Comparable count as allowed built-ins even without the annotation.
         if (name == WellKnownNames.EquatableName || name == WellKnownNames.ComparableName) {
@@ -515,7 +515,7 @@ internal sealed class StaticTemplateCheck : Checker<CoreTypeRegistry> {
             }
             // A class that implements any [StaticTemplate] interface is an error, since only
             // structs may do so.
-            if (((DeclarationBase)type).Properties.Any<TypeSymbol2>(IsStaticTemplate)) {
+            if (type.Properties.Any<TypeSymbol2>(IsStaticTemplate)) {
                 Reporter.Report(type, true, DiagnosticSeverity.Error, "[StaticTemplate] interfaces may only implemented by struct types!");
             }
         }
@@ -599,7 +599,7 @@ internal sealed class RuntimeGenericTestCheck : Checker<CoreTypeRegistry> {
             if (reference.Elements.IsDefault) {
                 return true;
             }
-            DeclarationBase definition = ((LookupResult)reference).Definition;
+            DeclarationBase definition = reference.Definition;
             // With arguments, the test is only allowed when each argument is exactly the
             // definition's own generic parameter in the same position, as in the open form of the
             // type.
@@ -609,7 +609,7 @@ internal sealed class RuntimeGenericTestCheck : Checker<CoreTypeRegistry> {
             for (int i = 0; i < reference.Elements.Count; i++) {
                 // This compares references, not equality, so an equivalent but separate parameter
                 // object is still rejected.
-                if ((object)reference.Elements[i].GenericParameter != (object)definition.ChildNodes[i]) {
+                if (reference.Elements[i].GenericParameter != definition.ChildNodes[i]) {
                     return false;
                 }
             }
@@ -753,7 +753,7 @@ internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
             if (CodeExtensions.GetConstness(field) != Constness.Literal) {
                 // Scans every symbol inside the initializer; one constant reference is enough to
                 // report the field once.
-                if (ObjectFactory2.Traverse<Symbol>(field.CallableRef.Target, (ReferenceFilter<ContextBase, Symbol>)null).Any<Symbol>(IsConstantReference)) {
+                if (ObjectFactory2.Traverse<Symbol>(field.CallableRef.Target, null).Any<Symbol>(IsConstantReference)) {
                     Reporter.Report(field, true, DiagnosticSeverity.Error, "Initializer of constant must not refer to another constant!");
                 }
             }
@@ -762,7 +762,7 @@ internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
             if (member.IsContained) {
                 return;
             }
-            if (ObjectFactory2.Traverse<EmptyMember>(member.Arguments.Target, (ReferenceFilter<ContextBase, EmptyMember>)null).Any<EmptyMember>(IsConstantReference)) {
+            if (ObjectFactory2.Traverse<EmptyMember>(member.Arguments.Target, null).Any<EmptyMember>(IsConstantReference)) {
                 Reporter.Report(member, true, DiagnosticSeverity.Error, "Initializer of constant must not refer to another constant!");
             }
         }
@@ -789,7 +789,7 @@ internal sealed class IncludeDependencyCheck : Checker<CoreTypeRegistry> {
         // Then strip types with no outgoing dependencies, so only types on or between cycles stay
         // in Remaining.
         while (graph.Sinks.Count > 0) {
-            graph.RemoveSinks((Comparison2<DeclarationBase>)null);
+            graph.RemoveSinks(null);
         }
         // Each ExtractCycle call must take nodes out of Remaining, or this loop would not end; one
         // diagnostic is reported per extracted cycle.
@@ -866,7 +866,7 @@ internal sealed partial class CreationExpressionCheck : Checker<CoreTypeRegistry
         /// One creation can produce both the unused-result warning and the invalid-context error.
         /// </summary>
         internal void CheckCreation(OverloadSet3 creation) {
-            if (!IsResultUsed((CallableSymbol)creation)) {
+            if (!IsResultUsed(creation)) {
                 Reporter.Report(creation, true, DiagnosticSeverity.Warning, "Result of new() must be stored in a variable!");
             }
             if (!IsValidCreationContext(creation)) {

@@ -6,11 +6,6 @@ internal sealed partial class CodeUnit
     public QualifiedName FullName => namespaceName.AppendPart(declaration.Name);
 
     /// <summary>
-    /// Same as <see cref="FullName"/>.
-    /// </summary>
-    internal QualifiedName ajyh => FullName;
-
-    /// <summary>
     /// Writes the unit as C# source: its usings, then its declaration inside a namespace block.
     /// </summary>
     public override void Emit(CodeWriter writer, ScopedSettings settings)

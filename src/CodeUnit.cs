@@ -61,7 +61,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		this.namespaceName = namespaceName;
 		// Usings are copied, so later changes to the caller's sequence do not reach this unit. A
 		// null sequence is passed through as given to CopyOf.
-		this.usings = ArrayList<QualifiedName>.CopyOf(usings, (Equality<QualifiedName>)null);
+		this.usings = ArrayList<QualifiedName>.CopyOf(usings, null);
 	}
 
 	public override void Accept(IVisitor visitor, object context = null)
@@ -81,13 +81,13 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		base.ApplyRules(errors);
 		// A unit without a declaration is reported here as an error instead of failing at
 		// construction.
-		errors.CheckNotNull("Declaration", (IDescribable)this.declaration);
+		errors.CheckNotNull("Declaration", declaration);
 	}
 
 	protected override bool IsTrivial()
 	{
 		// A unit counts as trivial exactly when its declaration does.
-		return ExpressionHelper.IsTrivial((ConfigNode)this.declaration);
+		return ExpressionHelper.IsTrivial(declaration);
 	}
 
 	[Configure]
@@ -466,7 +466,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 			{
 				arguments.Add((Expression)creation.Operand(i).Consume(source, settings));
 			}
-			return new ArrayCreation(type, (ISequence<Expression>)arguments);
+			return new ArrayCreation(type, arguments);
 		}
 		if (creation.RuleName == "ARRAY2")
 		{
@@ -1259,7 +1259,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		try
 		{
 			global::Grammar grammar = DocComment.Grammar.GetInstance();
-			return (DocComment)ParserExtensions.ParseToObjectWithContext(grammar.GetStartSymbol(), context.WithSource(grammar, (SourceText)TokenReader.FromString(text.ToString())));
+			return (DocComment)ParserExtensions.ParseToObjectWithContext(grammar.GetStartSymbol(), context.WithSource(grammar, TokenReader.FromString(text.ToString())));
 		}
 		finally
 		{

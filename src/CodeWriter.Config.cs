@@ -7,11 +7,6 @@ internal partial class CodeWriter
         return this;
     }
 
-    public CodeWriter lvy(CodeNode node, ScopedSettings settings)
-    {
-        return Write(node, settings);
-    }
-
     /// <summary>Ends a statement with a semicolon.</summary>
     public CodeWriter Break(bool breakable) => Semicolon(breakable);
 
@@ -54,9 +49,6 @@ internal partial class CodeWriter
     /// <summary>Opens a group with no brackets; <see cref="Close"/> ends it.</summary>
     public CodeWriter Open() => Open("", "");
 
-    /// <summary>The colon before a declared type.</summary>
-    public CodeWriter lwe() => Write(":", false);
-
-    /// <summary>Opens the braces of a declaration's condition; closed by <see cref="lwd"/>.</summary>
-    public CodeWriter lwf() => Open("{", "}");
+    /// <summary>Opens the braces of a declaration's condition; closed by <see cref="Close"/>.</summary>
+    public CodeWriter OpenBraces() => Open("{", "}");
 }

@@ -7,8 +7,8 @@ internal partial class CodeWriter
     /// <summary>Writes <paramref name="text"/>; see <see cref="Write(string, bool)"/>.</summary>
     public CodeWriter WriteCode(string text, bool breakable) => Write(text, breakable);
 
-    /// <summary>Starts a section written as it is (see <see cref="lvy(bool)"/>); <see cref="WriteSeparator()"/> ends it.</summary>
-    public CodeWriter WriteCode(bool isVerbatim) => lvy(isVerbatim);
+    /// <summary>Starts a section written as it is (see <see cref="BeginVerbatim"/>); <see cref="WriteSeparator()"/> ends it.</summary>
+    public CodeWriter WriteCode(bool isVerbatim) => BeginVerbatim(isVerbatim);
 
     public CodeWriter WriteCode(int levels) => Unindent(levels);
 
@@ -16,7 +16,7 @@ internal partial class CodeWriter
     public CodeWriter WriteCode() => OpenAngle();
 
     /// <summary>Ends the section that the last <see cref="WriteCode(bool)"/> started.</summary>
-    public CodeWriter WriteSeparator() => lvz();
+    public CodeWriter WriteSeparator() => EndVerbatim();
 
     public CodeWriter WriteSeparator(bool breakable) => Comma(breakable);
 
@@ -49,19 +49,14 @@ internal partial class CodeWriter
     public CodeWriter Dot() => Write(".", false);
 
     /// <summary>Starts text that is kept on one line, such as a name with its type arguments; <see cref="EndGroup"/> ends it.</summary>
-    public CodeWriter BeginGroup(bool isVerbatim) => lvy(isVerbatim);
+    public CodeWriter BeginGroup(bool isVerbatim) => BeginVerbatim(isVerbatim);
 
-    public CodeWriter EndGroup() => lvz();
+    public CodeWriter EndGroup() => EndVerbatim();
 
     /// <summary>Starts one token, such as a quoted literal, that no line break splits; <see cref="EndToken"/> ends it.</summary>
-    public CodeWriter BeginToken(bool isVerbatim) => lvy(isVerbatim);
+    public CodeWriter BeginToken(bool isVerbatim) => BeginVerbatim(isVerbatim);
 
-    public CodeWriter EndToken() => lvz();
-
-    /// <summary>Starts text written as it is, such as comment lines; <see cref="EndVerbatim"/> ends it.</summary>
-    public CodeWriter BeginVerbatim(bool isVerbatim) => lvy(isVerbatim);
-
-    public CodeWriter EndVerbatim() => lvz();
+    public CodeWriter EndToken() => EndVerbatim();
 
     /// <summary>Ends an open line (same as <see cref="EnsureNewLine"/>).</summary>
     public CodeWriter FinishLine() => EnsureNewLine();

@@ -36,7 +36,7 @@ internal sealed partial class CommandLineSplitter : DisposableBase, ErrorContext
 
         // The fields are copied out before parts is cleared so the returned array stays valid for
         // the next row.
-        var result = ((ISequence<string>)parts).ToArray();
+        var result = parts.ToArray();
 
         parts.Clear();
 

@@ -19,8 +19,4 @@ internal static class Comparers<T>
     public static bool IdentityHashCode(T left, T right) => ReferenceEquals(left, right);
 
     public static int IdentityHashCode(T value) => RuntimeHelpers.GetHashCode(value);
-
-    public static bool phh(T left, T right) => Default(left, right);
-
-    public static int phh(T value) => Default(value);
 }

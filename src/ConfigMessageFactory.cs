@@ -51,25 +51,8 @@ internal partial class ConfigMessageFactory : Diagnostic2
     /// <summary>The message for a path that names no existing file.</summary>
     public static ConfigMessageFactory FromPath(FilePath path, ConfigMessageKind kind) => FileNotFound(path, kind);
 
-    public static ConfigMessageFactory kth(string text, ConfigMessageKind kind)
-    {
-        return new ConfigMessageFactory(text, kind);
-    }
-
-    /// <summary>The message for a path that names no existing file.</summary>
-    public static ConfigMessageFactory kth(FilePath path, ConfigMessageKind kind)
-    {
-        return FileNotFound(path, kind);
-    }
-
-    /// <summary>The message for a value that must be given but was not.</summary>
-    public static ConfigMessageFactory kti()
-    {
-        return Required();
-    }
-
     /// <summary>The message for a path that names no existing directory.</summary>
-    public static ConfigMessageFactory kti(FilePath path, ConfigMessageKind kind)
+    public static ConfigMessageFactory DirectoryNotFound(FilePath path, ConfigMessageKind kind)
     {
         return new ConfigMessageFactory("Directory not found: " + path, kind);
     }

@@ -107,7 +107,7 @@ internal sealed partial class ConstantSymbol : SymbolNode, PrimitiveType, IKeyed
     /// </summary>
     public RuleFlags GetFlags (Expression expression)
     {
-        if ((object) expression == (object) value)
+        if (expression == value)
         {
             return RuleFlags.ConstantValue;
         }
@@ -117,7 +117,7 @@ internal sealed partial class ConstantSymbol : SymbolNode, PrimitiveType, IKeyed
 
     public Flags2 GetFlags (TypeSymbol typeSymbol)
     {
-        if ((object) typeSymbol == (object) type)
+        if (typeSymbol == type)
         {
             return Flags2.DeclaredType;
         }

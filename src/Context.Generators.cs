@@ -77,8 +77,6 @@ internal sealed partial class Context
     /// </summary>
     public string JoinWith(string separator) => string.Join(separator, Parts());
 
-    public string apjy(string separator) => JoinWith(separator);
-
     public string Join(string separator) => JoinWith(separator);
 
     /// <summary>

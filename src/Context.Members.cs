@@ -9,8 +9,6 @@ internal sealed partial class Context
 
     public int SegmentCount => Depth;
 
-    public int aicl => Depth;
-
     /// <summary>The dotted part at <paramref name="index"/>: in "::System.IO" part 1 is "IO".</summary>
     public string this[int index] => Parts()[index];
 
@@ -45,10 +43,10 @@ internal sealed partial class Context
         return new Context(IsRoot ? (StartsGlobal ? GlobalPrefix : "") + part : text + "." + part);
     }
 
-    public Context hsm(Context other) => other is null ? this : Append(other.ToKey().text);
+    public Context Concat(Context other) => other is null ? this : Append(other.ToKey().text);
 
     /// <summary>The parts from <paramref name="start"/> on, <paramref name="count"/> of them; the global marker stays only with the first part.</summary>
-    public Context hsm(int start, int count)
+    public Context SubName(int start, int count)
     {
         string prefix = start == 0 && StartsGlobal ? GlobalPrefix : "";
         return new Context(prefix + string.Join(".", Parts(), start, count));
@@ -56,8 +54,6 @@ internal sealed partial class Context
 
     /// <summary>The name as a global name: "A.B" gives "::A.B".</summary>
     public Context ToGlobal() => StartsGlobal ? this : new Context(GlobalPrefix + text);
-
-    public Context hso() => ToGlobal();
 
     /// <summary>The name itself, so that joins such as <see cref="Append"/> read as names.</summary>
     public Context ToContext() => this;

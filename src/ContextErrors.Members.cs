@@ -65,7 +65,7 @@ internal sealed partial class ContextErrors
     /// <summary>
     /// Thrown where a node lacks the owner or value its caller needs.
     /// </summary>
-    public static ContextErrors htj(object node)
+    public static ContextErrors UnexpectedState(object node)
     {
         return new ContextErrors("Unexpected state or value: '{0}'!", Describe(node));
     }

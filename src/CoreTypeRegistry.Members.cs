@@ -4,11 +4,6 @@ using System.Linq;
 internal sealed partial class CoreTypeRegistry
 {
     /// <summary>
-    /// The partial declarations, which EnumeratePartials matches against their primary part.
-    /// </summary>
-    internal DeclarationBase[] aieh => StaticMembers;
-
-    /// <summary>
     /// True when a type <paramref name="name"/> is declared in namespace <paramref name="ns"/>.
     /// </summary>
     public bool ContainsType(string ns, string name)
@@ -40,11 +35,6 @@ internal sealed partial class CoreTypeRegistry
         return Resolve(name, required);
     }
 
-    internal IEnumerable<DeclarationBase> hyt(Context name)
-    {
-        return FindDeclarations(name);
-    }
-
     /// <summary>
     /// The declarations whose full name is <paramref name="name"/> (global marker ignored). A name
     /// set holds the declarations of one source file under their namespace name, which a full type
@@ -60,7 +50,7 @@ internal sealed partial class CoreTypeRegistry
     /// then brings the model into canonical form (a setter gets its value parameter), once the
     /// sources and core types are in.
     /// </summary>
-    internal void __n71394a12a41de5bfdcc1a7e6()
+    internal void ApplyDefaults()
     {
         foreach (HeaderNode header in Entries)
             foreach (DeclarationBase declaration in header.Modifiers.Target.Items)

@@ -39,7 +39,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         }
 
         base.WriteAttributes(declaringNode.Attributes, true, null);
-        this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
+        this.WriteTemplateHeader(declaringNode.RequiredOwner.ChildNodes);
         Writer2.WriteText("const");
         Writer2.Space();
         // ConstTypeContext lets the type be rendered in its constant form, unlike other members,
@@ -49,7 +49,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         Writer2.WriteText(Style.FormatName(declaringNode.RequiredOwner, false));
         // Template arguments follow the owner name so the constant is qualified against the
         // specialised owner, as in Owner<T>::Name.
-        WriteTemplateArgs((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
+        WriteTemplateArgs(declaringNode.RequiredOwner.ChildNodes);
         Writer2.WriteText("::");
         Writer2.WriteText(Style.FormatName(declaringNode));
         Writer2.WriteLines(" = ", true);
@@ -73,7 +73,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         }
 
         base.WriteAttributes(declaringNode.Attributes, true, null);
-        this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
+        this.WriteTemplateHeader(declaringNode.RequiredOwner.ChildNodes);
         WriteBaseTypeList(declaringNode.RequiredOwner);
         Writer2.WriteText("::");
         Writer2.WriteText(Style.FormatName(declaringNode.RequiredOwner, false));
@@ -111,8 +111,8 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         base.WriteAttributes(declaringNode.Attributes, true, null);
         // The owner's template header comes first, then the method's own, giving nested
         // template<...> lines for member templates of class templates.
-        this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
-        this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.TypeParameters2);
+        this.WriteTemplateHeader(declaringNode.RequiredOwner.ChildNodes);
+        this.WriteTemplateHeader(declaringNode.TypeParameters2);
         declaringNode.Scope4.Value.Accept(this, null);
         Writer2.Space();
         WriteBaseTypeList(declaringNode.RequiredOwner);
@@ -146,7 +146,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
             // The getter filters out the FlagsName attribute, while the setter below filters out
             // MarshalName; each accessor drops a different attribute.
             this.WriteAttributes(declaringNode.Attributes, true, attribute => attribute.AttributeTable.Value != WellKnownNames.FlagsName);
-            this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
+            this.WriteTemplateHeader(declaringNode.RequiredOwner.ChildNodes);
             declaringNode.Scope4.Value.Accept(this, null);
             Writer2.Space();
             WriteBaseTypeList(declaringNode.RequiredOwner);
@@ -162,7 +162,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         }
         else if (declaringNode.LeftBinding.HasValue) {
             this.WriteAttributes(declaringNode.Attributes, true, attribute => attribute.AttributeTable.Value != WellKnownNames.FlagsName);
-            this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
+            this.WriteTemplateHeader(declaringNode.RequiredOwner.ChildNodes);
             declaringNode.Scope4.Value.Accept(this, null);
             Writer2.Space();
             WriteBaseTypeList(declaringNode.RequiredOwner);
@@ -184,7 +184,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
             }
 
             this.WriteAttributes(declaringNode.Attributes, true, attribute => attribute.AttributeTable.Value != WellKnownNames.MarshalName);
-            this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaringNode.RequiredOwner.ChildNodes);
+            this.WriteTemplateHeader(declaringNode.RequiredOwner.ChildNodes);
             Writer2.WriteText("void");
             Writer2.Space();
             WriteBaseTypeList(declaringNode.RequiredOwner);
@@ -244,7 +244,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
             Writer2.CurrentLine = null;
         }
 
-        ClassSymbol3[] methods = ((IEnumerable<ClassSymbol3>)declaration.Fields).ToArray();
+        ClassSymbol3[] methods = declaration.Fields.ToArray();
         for (int index = 0; index < methods.Length; index++) {
             ClassSymbol3 extensionMethod = methods[index];
             // The first method gets a blank line after the banner; later ones get theirs from the
@@ -252,7 +252,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
             if (index == 0) Writer2.EndLine();
 
             base.WriteAttributes(extensionMethod.Attributes, true, null);
-            this.WriteTemplateHeader((ItemList<NamespaceNode2>)declaration.RequiredOwner.ChildNodes);
+            this.WriteTemplateHeader(declaration.RequiredOwner.ChildNodes);
             WriteApiMacro(extensionMethod);
             extensionMethod.Scope4.Value.Accept(this, null);
             Writer2.Space();
@@ -385,13 +385,13 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
 
         foreach (OwnerScope field in initializers) {
             Writer2.EndLine();
-            this.WriteTemplateHeader((ItemList<NamespaceNode2>)field.RequiredOwner.ChildNodes);
+            this.WriteTemplateHeader(field.RequiredOwner.ChildNodes);
             // Each initializer returns an Object::ptr built from the field's callable and is named
             // StaticInitializer_ plus the field name.
             Writer2.WriteText(MapRuntimeTypeName("Object") + "::ptr");
             Writer2.Space();
             Writer2.WriteText(Style.FormatName(field.RequiredOwner, false));
-            WriteTemplateArgs((ItemList<NamespaceNode2>)field.RequiredOwner.ChildNodes);
+            WriteTemplateArgs(field.RequiredOwner.ChildNodes);
             Writer2.WriteFormat("::StaticInitializer_{0}", new object[] { Style.FormatName(field) });
             Writer2.Write("()");
             Writer2.BeginBraceGroup();

@@ -69,7 +69,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
             return;
         }
 
-        PassingMode mode = options as PassingMode? ?? ((LookupResult)type).Mode;
+        PassingMode mode = options as PassingMode? ?? type.Mode;
         if(mode == PassingMode.In)
         {
             Writer2.Write("const");
@@ -142,11 +142,11 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
     public sealed override void Visit(TypeReference type, object options)
     {
-        PassingMode mode = options is PassingMode ? (PassingMode)options : ((LookupResult)type).Mode;
+        PassingMode mode = options is PassingMode ? (PassingMode)options : type.Mode;
 
         // Generic parameters go through CodeX::TypeOf<T>::In, ::Ref or ::Out, so the runtime
         // chooses the passing form per type argument; value mode uses the bare name.
-        if(((LookupResult)type).IsGenericParameter)
+        if(type.IsGenericParameter)
         {
             string name = (string)type.Reference.Value.LastPart;
             switch(mode)
@@ -276,7 +276,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
                 {
                     // The typename keyword is needed before a dependent ::ptr whenever any nested
                     // type argument is a generic parameter.
-                    if(((IEnumerable<LookupResult>)type.Elements).Any(ContainsGenericParameter))
+                    if(type.Elements.Any(ContainsGenericParameter))
                         Writer2.Write("typename ");
                     WriteTypeName(type);
                     Writer2.Write("::ptr");
@@ -303,13 +303,13 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
         bool isSelf = options is PassingMode && (PassingMode)options == PassingMode.Self;
 
-        if(((LookupResult)type).IsByValue || isSelf)
+        if(type.IsByValue || isSelf)
         {
             WritePrimitiveName(type);
             return;
         }
 
-        if(((LookupResult)type).Mode == PassingMode.Ref)
+        if(type.Mode == PassingMode.Ref)
         {
             WritePrimitiveName(type);
             Writer2.Write("&");
@@ -326,7 +326,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
     public override void Visit(ParameterDeclaration parameter, object options)
     {
-        WriteAttributeMacros((IEnumerable<AttributedSymbol>)parameter.Attributes, false, null);
+        WriteAttributeMacros(parameter.Attributes, false, null);
 
         if(parameter.HasRawAttributeValue && parameter.Type.Raw is ArrayTypeReference)
         {
@@ -382,8 +382,8 @@ internal abstract partial class CppWriterBase : SourceWriterBase
     protected static List<TypeReference> GetEmittedBaseTypes(TypeSymbol2 type)
     {
         var result = new List<TypeReference>(type.BaseTypes.Count);
-        result.AddRange(((IEnumerable<TypeReference>)type.BaseTypes)
-            .Where(t => ((LookupResult)t).GenericParameter == null
+        result.AddRange(type.BaseTypes
+            .Where(t => t.GenericParameter == null
                         && !t.IsEquivalentTo(WellKnownNames.DisposableName)
                         && !t.IsEquivalentTo(WellKnownNames.ObjectName)));
         return result;
@@ -415,7 +415,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
             if(ShouldEmit(member))
             {
                 var field = member as OwnerScope;
-                if(field != null && CodeExtensions.GetMemberKind((Symbol)field) == MemberKind.Field)
+                if(field != null && CodeExtensions.GetMemberKind(field) == MemberKind.Field)
                     result.Add(field);
             }
 
@@ -455,7 +455,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         {
             if(method.TypeParameters2.HasValue)
                 return false;
-            if(!((Symbol)method).IsConcrete)
+            if(!method.IsConcrete)
                 return false;
         }
 
@@ -536,7 +536,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         foreach(AttributedSymbol attribute in attributes)
             if(attribute.AttributeTable.Definition != null)
                 if(filter == null || filter(attribute))
-                    if(!AnnotationExtensions.HasAnnotation((IAnnotatable)attribute.AttributeTable.Resolved, WellKnownNames.IteratorName))
+                    if(!AnnotationExtensions.HasAnnotation(attribute.AttributeTable.Resolved, WellKnownNames.IteratorName))
                     {
                         Writer2.Write(ToMacroName(attribute.AttributeTable.Value));
                         if(newLine)
@@ -559,7 +559,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         IDictionaryBase<OwnerScope, string> initializers = new CountSet<OwnerScope, string>(12);
         // CollectFieldInitializers fills both skippedStatements and initializers, so the two stay
         // in step with each other.
-        CollectFieldInitializers((Statement2)constructor.Attributes2.Value, skippedStatements, initializers);
+        CollectFieldInitializers(constructor.Attributes2.Value, skippedStatements, initializers);
 
         // A field is listed if it got an initializer, or if the constructor does not assign it;
         // such fields are value-initialized with "()" below.
@@ -601,10 +601,10 @@ internal abstract partial class CppWriterBase : SourceWriterBase
                     first = false;
                 }
 
-                Writer2.Write(Style.GetName((Symbol)field));
+                Writer2.Write(Style.GetName(field));
 
                 string value;
-                if((value = ((IPairCollection<OwnerScope, string>)initializers).GetValueOrDefault(field, null)) != null)
+                if((value = initializers.GetValueOrDefault(field, null)) != null)
                 {
                     Writer2.OpenParen();
                     Writer2.Write(value);
@@ -671,7 +671,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         Writer2.Indent();
         Writer2.NewLine();
 
-        Writer2.Write(Style.GetName((DeclarationBase)type, false));
+        Writer2.Write(Style.GetName(type, false));
         Writer2.OpenParen();
         Writer2.Write("const");
         Writer2.WriteSpace();
@@ -738,7 +738,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         {
             isOverride = false;
             bool getter = accessor == true;
-            for(var p = b as ValueNode2; p != null; p = ((Symbol)p).OverriddenMember as ValueNode2)
+            for(var p = b as ValueNode2; p != null; p = p.OverriddenMember as ValueNode2)
                 if(getter ? p.LeftBinding.HasValue : p.RightBinding.HasValue)
                 {
                     isOverride = true;
@@ -970,7 +970,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
         var tryStatement = statement as TryNode;
         if(tryStatement != null)
-            return CollectFieldInitializers((Statement2)tryStatement.Body.Value, skipped, initializers);
+            return CollectFieldInitializers(tryStatement.Body.Value, skipped, initializers);
 
         var block = statement as ExceptionDocumentation;
         if(block != null)
@@ -1007,7 +1007,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
         if(!ReferenceEquals(symbol.RequiredOwner, scope))
         {
-            WriteQualifiedName((DeferredMember)symbol.RequiredOwner, scope);
+            WriteQualifiedName(symbol.RequiredOwner, scope);
             Writer2.Write("::");
         }
         else
@@ -1039,7 +1039,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
     private void WriteQualifier(NamedReference reference)
     {
-        MemberGroup2 group = ((CallableSymbol)reference).OwningGroup;
+        MemberGroup2 group = reference.OwningGroup;
         if(group == null)
             return;
 
@@ -1063,7 +1063,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         Writer2.Write(Style.GetName(qualifier, false));
 
         var type = reference.Qualifier.Value.ReturnType as TypeReference;
-        if(type != null && ((IEnumerable<LookupResult>)type.Elements).Any(ContainsGenericParameter))
+        if(type != null && type.Elements.Any(ContainsGenericParameter))
         {
             Writer2.OpenAngle(true);
             bool first = true;
@@ -1131,7 +1131,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
                 Writer2.WriteSpace();
             }
             Writer2.Write(name);
-            WriteTypeArgs((ItemList<LookupResult>)type.Elements);
+            WriteTypeArgs(type.Elements);
         }
 
         // ::Self is appended in both the generic-macro form and the plain form.
@@ -1186,7 +1186,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
             {
                 // The width is the longest parameter name, so that the descriptions of all @param
                 // lines start in the same column.
-                int width = ((IEnumerable<NamedItemNode>)node.NamedItems).Select(GetParameterNameLength).Max();
+                int width = node.NamedItems.Select(GetParameterNameLength).Max();
 
                 Writer2.EnsureBlankLines(1);
                 EmitEach<NamedItemNode>(node.NamedItems, width);

@@ -56,7 +56,7 @@ internal abstract class ContractExpression : SymbolNode
 			.With("CONTRACT-EXPR-NAME", new ConsumeCallback(ConsumeName))
 			.With("CONTRACT-INTERVAL", new ConsumeCallback(ConsumeInterval))
 			.With("CONTRACT-SIMPLE", new ConsumeCallback(ConsumeSimple))
-			.With((bbo<GrammarSymbol>)null);
+			.With((IEdgeSink<GrammarSymbol>)null);
 	}
 	
 	internal static readonly SingletonBase<Grammar> Parser = new FactorySingleton<Grammar>(new FactoryMethod<Grammar>(CreateGrammar));

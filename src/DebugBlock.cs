@@ -28,7 +28,7 @@ internal sealed class DebugBlock : Statement, IMaskedSource, IStatementFlags, IC
 	public override void ApplyRules(ErrorCollector collector)
 	{
 		base.ApplyRules(collector);
-		collector.Set("Statements", (ExpressionNode)null);
+		collector.Set("Statements", null);
 		for (int x = 0; x < statements.Length; x++)
 			collector.Set(x, statements.GetAt(x));
 		collector.Unset();

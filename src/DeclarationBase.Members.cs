@@ -25,7 +25,7 @@ internal abstract partial class DeclarationBase
     /// <summary>
     /// The naming style of the project that holds this declaration.
     /// </summary>
-    private NameProvider aple()
+    private NameProvider FindNamingStyle()
     {
         Workspace workspace = OwnerWorkspace;
         return workspace == null ? null : workspace.GetNamingStyle(this);
@@ -34,7 +34,7 @@ internal abstract partial class DeclarationBase
     /// <summary>
     /// A stable id made from the full name, so the same declaration gets the same id in every run.
     /// </summary>
-    private Guid aplf()
+    private Guid MakeUniqueId()
     {
         byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(FullName.ToString()));
         return new Guid(hash);
@@ -48,7 +48,7 @@ internal abstract partial class DeclarationBase
     /// </summary>
     public virtual DeclarationBase Instantiate(CoreTypeRegistry registry, IEnumerable<LookupResult> arguments)
     {
-        return arguments.Count() == ChildNodes.aicg ? this : null;
+        return arguments.Count() == ChildNodes.Count ? this : null;
     }
 
     /// <summary>The outermost declaration that this one is nested in; itself for a top-level declaration.</summary>
@@ -66,7 +66,7 @@ internal abstract partial class DeclarationBase
     /// <summary>
     /// The declaration of that full name as seen from this declaration (see <see cref="IsDerivedFrom"/>).
     /// </summary>
-    private DeclarationBase apla(Context name)
+    private DeclarationBase FindDeclaration(Context name)
     {
         return FilterQueries.SingleOrNull(FilterQueries.EnumerateMembers(this, name));
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBase, System.IEquatable<ContextBase>, IPersistenceListener, IFactory, ArgumentInfo, IAnnotatable, jk
+internal abstract partial class DeclarationBase : DeferredMember, IDisplayNamed, ContextBase, System.IEquatable<ContextBase>, IPersistenceListener, IFactory, ArgumentInfo, IAnnotatable, ITypeDeclaration
 {
     public readonly ItemList<AttributedSymbol>.ChildListSlot Attributes;
     public readonly ReferenceNode.SingleReference<FilterGroupNode>.NonCreatingSingleReference ImplementsList;
@@ -177,7 +177,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool HasChildren
     {
-        get { return ChildNodes.aicg > 0; }
+        get { return ChildNodes.Count > 0; }
     }
 
     public bool IsInternal
@@ -253,7 +253,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
             {
                 // Reading ContainingType on a top-level declaration throws; use airt directly
                 // where a null container is expected.
-                throw ContextErrors.htj(this);
+                throw ContextErrors.UnexpectedState(this);
             }
 
             return containing;
@@ -267,7 +267,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
         {
             if (namingStyle.CanClaim)
             {
-                namingStyle.Set(aple(), null);
+                namingStyle.Set(FindNamingStyle(), null);
             }
 
             return namingStyle.Value;
@@ -280,7 +280,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
         {
             if (uniqueId.CanClaim)
             {
-                uniqueId.Set(aplf(), null);
+                uniqueId.Set(MakeUniqueId(), null);
             }
 
             return uniqueId.Value;
@@ -345,12 +345,12 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public virtual IEnumerable<ClassSymbol3> FindMembers(string name, DeferredMember owner)
     {
-        return Fields.Where(field => field.Name.__n7251274eafa01bbf49e54d46(name) && owner.ihk(field));
+        return Fields.Where(field => field.Name.ValueEquals(name) && owner.CanAccess(field));
     }
 
     public AttributedSymbol FindAttribute(string name)
     {
-        return Attributes.FirstOrDefault(attribute => attribute.AttributeTable.__n7251274eafa01bbf49e54d46(name));
+        return Attributes.FirstOrDefault(attribute => attribute.AttributeTable.ValueEquals(name));
     }
 
     /// <summary>
@@ -395,7 +395,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     public bool IsDerivedFrom(Context name)
     {
-        var baseType = apla(name);
+        var baseType = FindDeclaration(name);
         return baseType != null && IsSameTypeAs(baseType);
     }
 
@@ -426,11 +426,11 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
         // added.
         documentation.IsDocumented.StoredValue = false;
         ListNode3 list = null;
-        foreach (DeclarationBase type in signature.aiqf)
+        foreach (DeclarationBase type in signature.Types)
         {
             // Only types whose severity is Info become entries; the list node is created lazily on
             // the first such type.
-            if (signature.iwf(type) != Severity2.Info)
+            if (signature.GetSeverity(type) != Severity2.Info)
             {
                 continue;
             }
@@ -438,14 +438,14 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
             if (list == null)
             {
                 list = new ListNode3();
-                documentation.Children.hrm(list);
+                documentation.Children.Add(list);
             }
 
             var statement = new lv();
             var leaf = new LeafNode();
             leaf.Reference.Target = new TypeReference(type.FullName);
-            statement.iwk.Target = leaf;
-            list.Children.hrm(statement);
+            statement.Value.Target = leaf;
+            list.Children.Add(statement);
         }
 
         // With no qualifying types the documentation has no children and is marked as documented.
@@ -467,7 +467,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
         return FullName.Equals((other as DeclarationBase)?.FullName);
     }
 
-    string ct.DisplayName
+    string IDisplayNamed.DisplayName
     {
         get { return Name.Target; }
     }
@@ -496,7 +496,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
         // Any other result is rewritten as a plain TypeReference to its resolved declaration's
         // full name, unless it already is one with that exact name.
-        return result is TypeReference reference && reference.Reference.Target == result.aiqq.FullName ? reference : new TypeReference(result.aiqq.FullName);
+        return result is TypeReference reference && reference.Reference.Target == result.ResolvedType.FullName ? reference : new TypeReference(result.ResolvedType.FullName);
     }
 
     private IEnumerable<ClassSymbol3> EnumerateExtensions()
@@ -518,7 +518,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
         var containing = airt;
         // Without a containing type the bare name is used; otherwise the container's names are
         // joined with this name.
-        return containing == null ? ((Context)Name.Target).hso() : containing.Names.Target.hsm(Name.Target).hso();
+        return containing == null ? ((Context)Name.Target).ToGlobal() : containing.Names.Target.Concat(Name.Target).ToGlobal();
     }
 
     protected abstract IEnumerable<Symbol> EnumerateMethods();
@@ -527,7 +527,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
 
     private bool ComputeIsPrerelease()
     {
-        return Attributes.Any(attribute => attribute.AttributeTable.__n7251274eafa01bbf49e54d46("Beta"));
+        return Attributes.Any(attribute => attribute.AttributeTable.ValueEquals("Beta"));
     }
 
     private bool ComputeHasEntryMethod()
@@ -558,12 +558,12 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
             return Enumerable.Empty<DeclarationBase>();
         }
 
-        return Body.aieh.Where(IsPartOfThis);
+        return Body.StaticMembers.Where(IsPartOfThis);
     }
 
     private IEnumerable<DeclarationBase> FindDeclarations(Context name)
     {
-        return Body.hyt(name);
+        return Body.FindDeclarations(name);
     }
 
     private IEnumerable<ClassSymbol3> GetExtensionsIn(DeclarationBase type)
@@ -575,7 +575,7 @@ internal abstract partial class DeclarationBase : DeferredMember, ct, ContextBas
     {
         // An extension for this type is static, has at least one parameter, and that first
         // parameter is a This parameter whose type resolves to this declaration.
-        return method.IsStatic && method.MemberSet.aicg > 0 && method.MemberSet[0].ParameterKind.StoredValue == lg.This && method.MemberSet[0].Type.Target.aiqq == this && ihk(method);
+        return method.IsStatic && method.MemberSet.Count > 0 && method.MemberSet[0].ParameterKind.StoredValue == ParameterMode.This && method.MemberSet[0].Type.Target.ResolvedType == this && CanAccess(method);
     }
 
     private bool IsPartOfThis(DeclarationBase other)

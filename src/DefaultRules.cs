@@ -2,7 +2,7 @@
 internal static class DefaultRules
 {
     /// <summary>Reports a model object whose slots hold an invalid link or whose state is inconsistent.</summary>
-    public static readonly Checker<ContextBase> jir = new StructureRule();
+    public static readonly Checker<ContextBase> Structure = new StructureRule();
 
     private sealed class StructureRule : Checker<ContextBase>
     {

@@ -53,16 +53,6 @@ internal abstract partial class DeferredMember : IDependencySource
         return false;
     }
 
-    /// <summary>
-    /// The parent node of this one.
-    /// </summary>
-    protected ContextBase aicu => Parent;
-
-    /// <summary>
-    /// The parent's slot that holds this node.
-    /// </summary>
-    protected Child aicq => Container;
-
     protected T0 FindAncestor<T0>() where T0 : class
     {
         for (ContextBase node = Parent; node != null; node = node.Parent)
@@ -133,7 +123,7 @@ internal abstract partial class DeferredMember : IDependencySource
     /// True when <paramref name="member"/> can be used from this node: it is public or internal,
     /// or it belongs to the declaration that this node is or belongs to.
     /// </summary>
-    internal bool ihk(Symbol member)
+    internal bool CanAccess(Symbol member)
     {
         if (member == null)
             return false;

@@ -240,7 +240,7 @@ internal sealed partial class NamedNode : Statement2
 
         // Out-of-memory types and declarations annotated with the value or serializable names
         // count as minor dependencies. Every other resolved type counts as major.
-        collector.Collect(declaration, (declaration.FullName == WellKnownNames.OutOfMemoryType || AnnotationExtensions.HasAnnotation((IAnnotatable)declaration, WellKnownNames.ValueName) || AnnotationExtensions.HasAnnotation((IAnnotatable)declaration, WellKnownNames.SerializableName)) ? Severity2.Minor : Severity2.Major);
+        collector.Collect(declaration, (declaration.FullName == WellKnownNames.OutOfMemoryType || AnnotationExtensions.HasAnnotation(declaration, WellKnownNames.ValueName) || AnnotationExtensions.HasAnnotation(declaration, WellKnownNames.SerializableName)) ? Severity2.Minor : Severity2.Major);
     }
 }
 
@@ -304,7 +304,7 @@ internal sealed class HeaderNode : DeferredMember
     /// </summary>
     protected override Child FilterChild(Child child, ref int pass)
     {
-        if ((pass == 2) && (object)child == (object)Signature)
+        if ((pass == 2) && child == Signature)
         {
             return null;
         }
@@ -690,7 +690,7 @@ internal sealed class ConstructorInitializer : ClassSymbol3
     {
         if (pass == 2)
         {
-            if ((object)child == (object)Initializer || (object)child == (object)BaseArguments)
+            if (child == Initializer || child == BaseArguments)
             {
                 return null;
             }
@@ -715,7 +715,7 @@ internal sealed class ConstructorInitializer : ClassSymbol3
         }
 
         ConstructorInitializer result = null;
-        foreach (Symbol member in ((DeclarationBase)scope).Methods)
+        foreach (Symbol member in scope.Methods)
         {
             var candidate = member as ConstructorInitializer;
             // A candidate matches only when it has as many parameters as there are base arguments

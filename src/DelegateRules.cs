@@ -178,7 +178,7 @@ internal sealed class DelegateRules : Checker<CoreTypeRegistry>
             TypeSymbol3 f;
             // The cast to CallableSymbol assumes every MaxSizeExpression is one; otherwise this
             // throws rather than skipping.
-            if ((f = ((CallableSymbol)x).ReturnType.Declaration as TypeSymbol3) != null)
+            if ((f = x.ReturnType.Declaration as TypeSymbol3) != null)
                 DelegateRules.CheckThrownExceptions(Reporter, x, f, x.Bound.Value);
         }
 

@@ -28,11 +28,11 @@ internal sealed class DelegateSymbol : SymbolModifier
     {
         base.ApplyRules(errors);
         errors.Set("ReturnType", returnType);
-        errors.Set("TypeParameters", (ExpressionNode)null);
+        errors.Set("TypeParameters", null);
         for (int i = 0; i < typeParameters.Length; i++)
             errors.Set(i, typeParameters.GetAt(i));
         errors.Unset();
-        errors.Set("Parameters", (ExpressionNode)null);
+        errors.Set("Parameters", null);
         for (int i = 0; i < parameters.Length; i++)
             errors.Set(i, parameters.GetAt(i));
         errors.Unset();

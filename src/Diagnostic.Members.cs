@@ -39,7 +39,7 @@ internal sealed partial class Diagnostic
 
     public bool Equals(Diagnostic other)
     {
-        if ((object)other == this) return true;
+        if (other == this) return true;
         if (other == null) return false;
         return this.Category == other.Category && this.Section == other.Section && this.Name == other.Name
             && this.Description == other.Description && this.Body == other.Body && this.Source.Equals(other.Source);

@@ -275,7 +275,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
 
   static ClassSymbol3 FindOwnerClass(ClassSymbol2 node)
   {
-    return node.FindMethods(null, false).FirstOrDefault(x => x is ClassSymbol3 && AnnotationExtensions.HasAnnotation((IAnnotatable)x.Root, WellKnownNames.InternalsName)) as ClassSymbol3;
+    return node.FindMethods(null, false).FirstOrDefault(x => x is ClassSymbol3 && AnnotationExtensions.HasAnnotation(x.Root, WellKnownNames.InternalsName)) as ClassSymbol3;
   }
 
   static IEnumerable<string> ClearedFields(ClassSymbol3 node)
@@ -368,7 +368,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
         return;
       // A parameter whose root carries MarshalName takes ownership. Any other parameter only
       // borrows.
-      AssignmentInspectionImpl(Results, TransferredObjects, node, node.ValueRef.Value, node.ValueRef.Value.Visibility, AnnotationExtensions.HasAnnotation((IAnnotatable)node.Parameter.Root, WellKnownNames.MarshalName) ? ExprKind.Transferred : ExprKind.Borrowed);
+      AssignmentInspectionImpl(Results, TransferredObjects, node, node.ValueRef.Value, node.ValueRef.Value.Visibility, AnnotationExtensions.HasAnnotation(node.Parameter.Root, WellKnownNames.MarshalName) ? ExprKind.Transferred : ExprKind.Borrowed);
     }
 
     internal void VisitArrayCreation(OverloadSet3 node)

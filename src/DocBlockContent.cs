@@ -29,11 +29,11 @@ internal sealed class DocBlockContent : SymbolNode {
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Content", (ExpressionNode)null );
+		errors.SelectPart( "Content", null);
 		for ( int i = 0; i < blocks.Length; i++ ) {
-			errors.kut( i, blocks.GetAt( i ) );
+			errors.SelectItem( i, blocks.GetAt( i ) );
 			}
-		errors.kut();
+		errors.Leave();
 		}
 
 	/// <summary>Renders this instance using the specified writer.</summary>
@@ -55,6 +55,6 @@ internal sealed class DocBlockContent : SymbolNode {
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ChildrenCheck<ParaNode>.lsn( blocks );
+		return ChildrenCheck<ParaNode>.AllResolved( blocks );
 		}
 	}

@@ -106,51 +106,51 @@ internal sealed class DocComment : SymbolNode {
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Exceptions", (ExpressionNode)null );
+		errors.SelectPart( "Exceptions", null);
 		for ( int i = 0; i < exceptions.Length; i++ ) {
 			ExceptionNode exception = exceptions.GetAt( i );
-			errors.kut( exception.Cref.ToString(), exception );
+			errors.SelectItem( exception.Cref.ToString(), exception );
 			}
-		errors.kut();
+		errors.Leave();
 
-		errors.kuu( "Parameters", (ExpressionNode)null );
+		errors.SelectPart( "Parameters", null);
 		for ( int i = 0; i < parameters.Length; i++ ) {
 			ParamNode parameter = parameters.GetAt( i );
-			errors.kut( parameter.Name.ToString(), parameter );
+			errors.SelectItem( parameter.Name.ToString(), parameter );
 			}
-		errors.kut();
+		errors.Leave();
 
-		errors.kuu( "Remarks", remarks );
+		errors.SelectPart( "Remarks", remarks );
 
-		errors.kuu( "SeeAlso", (ExpressionNode)null );
+		errors.SelectPart( "SeeAlso", null);
 		for ( int i = 0; i < seeAlso.Length; i++ ) {
-			errors.kut( i, seeAlso.GetAt( i ) );
+			errors.SelectItem( i, seeAlso.GetAt( i ) );
 			}
-		errors.kut();
+		errors.Leave();
 
-		errors.kuu( "Summary", summary );
+		errors.SelectPart( "Summary", summary );
 
-		errors.kuu( "TypeParameters", (ExpressionNode)null );
+		errors.SelectPart( "TypeParameters", null);
 		for ( int i = 0; i < typeParameters.Length; i++ ) {
 			TypeParamNode typeParameter = typeParameters.GetAt( i );
-			errors.kut( typeParameter.Name.ToString(), typeParameter );
+			errors.SelectItem( typeParameter.Name.ToString(), typeParameter );
 			}
-		errors.kut();
+		errors.Leave();
 
-		errors.kuu( "Value", valueNode );
+		errors.SelectPart( "Value", valueNode );
 		}
 
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
-		writer.lvy( true );
-		writer.lwa( "summary" ).lwa( 1 ).lvz( 1 );
+		writer.BeginVerbatim( true );
+		writer.OpenElement( "summary" ).NewLine( 1 ).Indent( 1 );
 		summary.Emit( writer, settings );
-		writer.lwg().lvy( 1 ).lwd();
+		writer.EnsureNewLine().Unindent( 1 ).Close();
 
 		if ( remarks != null ) {
-			writer.lwa( 1 ).lwa( "remarks" ).lwa( 1 ).lvz( 1 );
+			writer.NewLine( 1 ).OpenElement( "remarks" ).NewLine( 1 ).Indent( 1 );
 			remarks.Emit( writer, settings );
-			writer.lwg().lvy( 1 ).lwd();
+			writer.EnsureNewLine().Unindent( 1 ).Close();
 			}
 
 		for ( int i = 0; i < typeParameters.Length; i++ ) {
@@ -173,24 +173,24 @@ internal sealed class DocComment : SymbolNode {
 			seeAlso.GetAt( i ).Emit( writer, settings );
 			}
 
-		writer.lvz();
+		writer.EndVerbatim();
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return	ChildrenCheck<ExceptionNode>.lsn( exceptions )		&
-				ChildrenCheck<ParamNode>.lsn( parameters )		&
-				ExpressionHelper.lsl( remarks, summary, valueNode )	&
-				ChildrenCheck<SeeAlsoNode>.lsn( seeAlso )		&
-				ChildrenCheck<TypeParamNode>.lsn( typeParameters );
+		return	ChildrenCheck<ExceptionNode>.AllResolved( exceptions )		&
+				ChildrenCheck<ParamNode>.AllResolved( parameters )		&
+				ExpressionHelper.Resolve( remarks, summary, valueNode )	&
+				ChildrenCheck<SeeAlsoNode>.AllResolved( seeAlso )		&
+				ChildrenCheck<TypeParamNode>.AllResolved( typeParameters );
 		}
 
 	private static object BuildBlock( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
 		IIndexedList<ParaNode> paragraphs = new ArrayList<ParaNode>( 12 );
-		for ( int i = 0; i < syntax.ajfe; i++ ) {
-			NameSyntax child = syntax.lox( i );
-			if ( child.ajfm == "PARA" ) {
-				paragraphs.Add( (ParaNode)child.lox( source, settings ) );
+		for ( int i = 0; i < syntax.ChildCount; i++ ) {
+			NameSyntax child = syntax.GetChild( i );
+			if ( child.Kind == "PARA" ) {
+				paragraphs.Add( (ParaNode)child.Evaluate( source, settings ) );
 				}
 			}
 		return new DocBlockContent( paragraphs );
@@ -203,24 +203,24 @@ internal sealed class DocComment : SymbolNode {
 	private static object BuildCode( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
 		BlockKind kind;
 		int start;
-		if ( syntax.ajfg.ajfm == "WS" ) {
+		if ( syntax.Head.Kind == "WS" ) {
 			kind = BlockKind.LeadingSpace;
-			start = syntax.ajfj.ajfi.mat;
+			start = syntax.Second.Range.mat;
 			}
 		else {
 			kind = default( BlockKind );
-			start = syntax.ajfg.ajfi.mat;
+			start = syntax.Head.Range.mat;
 			}
-		return new TextNode2( TextRangeExtensions.GetTextRange( source, start, syntax.ajfh.ajfi.ajjf ), true, true, kind );
+		return new TextNode2( TextRangeExtensions.GetTextRange( source, start, syntax.Tail.Range.ajjf ), true, true, kind );
 		}
 
 	private static object BuildCodeBlock( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
 		IIndexedList<string> lines = new ArrayList<string>( 12 );
 		TextBuilder2 text;
 		int indent = int.MaxValue;
-		for ( int i = 0; i < syntax.ajfe; i++ ) {
+		for ( int i = 0; i < syntax.ChildCount; i++ ) {
 			string line;
-			lines.Add( line = syntax.lox( i ).lox( source ) );
+			lines.Add( line = syntax.GetChild( i ).GetText( source ) );
 			Point position = StringUtil.kod( line, -1 );
 			if ( !position.ajjg ) {
 				indent = MathUtil.Min( indent, position.mat );
@@ -236,11 +236,11 @@ internal sealed class DocComment : SymbolNode {
 				text.Append( line.Substring( indent ) );
 				}
 			}
-		return new CodeBlockNode( DocCommentParser.nne( text.ToString() ) );
+		return new CodeBlockNode( DocCommentParser.FromText( text.ToString() ) );
 		}
 
 	private static object BuildException( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		QualifiedName cref = new QualifiedName( source, syntax.ajfg );
+		QualifiedName cref = new QualifiedName( source, syntax.Head );
 		DocBlockContent content = (DocBlockContent)BuildBlock( source, syntax, settings );
 		return new ExceptionNode( cref, content );
 		}
@@ -248,31 +248,31 @@ internal sealed class DocComment : SymbolNode {
 	private static object BuildList( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
 		IIndexedList<DocBlockContent> items = new ArrayList<DocBlockContent>( 12 );
 		bool isNumbered;
-		for ( int i = 1; i < syntax.ajfe; i++ ) {
-			items.Add( (DocBlockContent)syntax.lox( i ).lox( source, settings ) );
+		for ( int i = 1; i < syntax.ChildCount; i++ ) {
+			items.Add( (DocBlockContent)syntax.GetChild( i ).Evaluate( source, settings ) );
 			}
-		isNumbered = syntax.ajfg.ajfm == "NUMBER";
+		isNumbered = syntax.Head.Kind == "NUMBER";
 		return new ListNode( items, isNumbered );
 		}
 
 	private static object BuildPara( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
 		IIndexedList<InlineNode2> nodes = new ArrayList<InlineNode2>( 12 );
-		for ( int i = 0; i < syntax.ajfe; i++ ) {
-			nodes.Add( (InlineNode2)syntax.lox( i ).lox( source, settings ) );
+		for ( int i = 0; i < syntax.ChildCount; i++ ) {
+			nodes.Add( (InlineNode2)syntax.GetChild( i ).Evaluate( source, settings ) );
 			}
 		return new ParaNode( nodes );
 		}
 
 	private static object BuildParam( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		MethodName name = new MethodName( syntax.ajfg.lox( source ) );
+		MethodName name = new MethodName( syntax.Head.GetText( source ) );
 		DocBlockContent content;
 		ContractExpression contract;
-		if ( syntax.ajfj.ajfm != "PARA" ) {
-			ParserContext context = ParserContext.lrk( settings );
+		if ( syntax.Second.Kind != "PARA" ) {
+			ParserContext context = ParserContext.FromSettings( settings );
 			try {
 				Grammar grammar = ContractExpression.Parser.GetInstance();
-				contract = (ContractExpression)ParserExtensions.ParseToObjectWithContext( grammar.lpp(),
-								context.lrk( grammar, (SourceText)TokenReader.lpd( TextBuilder.ConcatThree( "[", syntax.ajfj.lox( source ), "]" ) ) ) );
+				contract = (ContractExpression)ParserExtensions.ParseToObjectWithContext( grammar.GetStartSymbol(),
+								context.Reset( grammar, TokenReader.FromString(TextBuilder.ConcatThree("[", syntax.Second.GetText(source), "]"))) );
 				}
 			finally {
 				context.Dispose();
@@ -286,69 +286,69 @@ internal sealed class DocComment : SymbolNode {
 		}
 
 	private static object BuildParamRef( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		return new ParamRefNode( new MethodName( syntax.ajfh.lox( source ) ),
+		return new ParamRefNode( new MethodName( syntax.Tail.GetText( source ) ),
 					false,
-					syntax.ajfg.ajfm == "WS" ? BlockKind.LeadingSpace : default( BlockKind ) );
+					syntax.Head.Kind == "WS" ? BlockKind.LeadingSpace : default( BlockKind ) );
 		}
 
 	private static object BuildRef( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		QualifiedName member = new QualifiedName( source, syntax.ajfg );
-		NameSyntax part = syntax.lox( "REF-ARGUMENTS" );
-		int index = part == null ? 0 : part.ajfe;
+		QualifiedName member = new QualifiedName( source, syntax.Head );
+		NameSyntax part = syntax.Operand( "REF-ARGUMENTS" );
+		int index = part == null ? 0 : part.ChildCount;
 		IIndexedList<TypeSymbol> signature;
-		if ( ( part = syntax.lox( "REF-SIGNATURE" ) ) != null ) {
+		if ( ( part = syntax.Operand( "REF-SIGNATURE" ) ) != null ) {
 			signature = new ArrayList<TypeSymbol>( 12 );
-			for ( int i = 0; i < part.ajfe; i++ ) {
-				signature.Add( (TypeSymbol)part.lox( i ).lox( source, settings ) );
+			for ( int i = 0; i < part.ChildCount; i++ ) {
+				signature.Add( (TypeSymbol)part.GetChild( i ).Evaluate( source, settings ) );
 				}
 			}
 		else {
 			signature = null;
 			}
-		if ( ( part = syntax.lox( "REF-MEMBER" ) ) != null ) {
+		if ( ( part = syntax.Operand( "REF-MEMBER" ) ) != null ) {
 			index *= -1;
-			member = member.AppendPart( new MethodName( part.lox( source ) ) );
+			member = member.AppendPart( new MethodName( part.GetText( source ) ) );
 			}
 		return new MemberRefNode( member, index, signature );
 		}
 
 	private static object BuildSee( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		return new SeeNode( (MemberRefNode)syntax.ajfh.lox( source, settings ),
-					syntax.ajfg.ajfm == "WS" ? BlockKind.LeadingSpace : default( BlockKind ) );
+		return new SeeNode( (MemberRefNode)syntax.Tail.Evaluate( source, settings ),
+					syntax.Head.Kind == "WS" ? BlockKind.LeadingSpace : default( BlockKind ) );
 		}
 
 	private static object BuildSeeAlso( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		return new SeeAlsoNode( (MemberRefNode)syntax.ajfg.lox( source, settings ) );
+		return new SeeAlsoNode( (MemberRefNode)syntax.Head.Evaluate( source, settings ) );
 		}
 
 	private static object BuildText( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		return new TextNode2( syntax.lox( source ), true, false, default( BlockKind ) );
+		return new TextNode2( syntax.GetText( source ), true, false, default( BlockKind ) );
 		}
 
 	private static object BuildTypeParam( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		MethodName name = new MethodName( syntax.ajfg.lox( source ) );
+		MethodName name = new MethodName( syntax.Head.GetText( source ) );
 		DocBlockContent content = (DocBlockContent)BuildBlock( source, syntax, settings );
 		return new TypeParamNode( name, content );
 		}
 
 	private static object BuildTypeParamRef( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		return new ParamRefNode( new MethodName( syntax.ajfh.lox( source ) ),
+		return new ParamRefNode( new MethodName( syntax.Tail.GetText( source ) ),
 					true,
-					syntax.ajfg.ajfm == "WS" ? BlockKind.LeadingSpace : default( BlockKind ) );
+					syntax.Head.Kind == "WS" ? BlockKind.LeadingSpace : default( BlockKind ) );
 		}
 
 	private static object BuildDocComment( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
-		DocBlockContent summary = (DocBlockContent)BuildBlock( source, syntax.lox( "SUMMARY" ), settings );
-		NameSyntax remarksSyntax = syntax.lox( "REMARKS" );
+		DocBlockContent summary = (DocBlockContent)BuildBlock( source, syntax.Operand( "SUMMARY" ), settings );
+		NameSyntax remarksSyntax = syntax.Operand( "REMARKS" );
 		DocBlockContent remarks = (DocBlockContent)( remarksSyntax == null ? null : BuildBlock( source, remarksSyntax, settings ) );
 
 		IIndexedList<TypeParamNode> typeParameters;
-		if ( syntax.lox( "TYPE-PARAM" ) != null ) {
+		if ( syntax.Operand( "TYPE-PARAM" ) != null ) {
 			typeParameters = new ArrayList<TypeParamNode>( 12 );
-			for ( int i = 0; i < syntax.ajfe; i++ ) {
-				NameSyntax child = syntax.lox( i );
-				if ( child.ajfm == "TYPE-PARAM" ) {
-					typeParameters.Add( (TypeParamNode)child.lox( source, settings ) );
+			for ( int i = 0; i < syntax.ChildCount; i++ ) {
+				NameSyntax child = syntax.GetChild( i );
+				if ( child.Kind == "TYPE-PARAM" ) {
+					typeParameters.Add( (TypeParamNode)child.Evaluate( source, settings ) );
 					}
 				}
 			}
@@ -357,12 +357,12 @@ internal sealed class DocComment : SymbolNode {
 			}
 
 		IIndexedList<ParamNode> parameters;
-		if ( syntax.lox( "PARAM" ) != null ) {
+		if ( syntax.Operand( "PARAM" ) != null ) {
 			parameters = new ArrayList<ParamNode>( 12 );
-			for ( int i = 0; i < syntax.ajfe; i++ ) {
-				NameSyntax child = syntax.lox( i );
-				if ( child.ajfm == "PARAM" ) {
-					parameters.Add( (ParamNode)child.lox( source, settings ) );
+			for ( int i = 0; i < syntax.ChildCount; i++ ) {
+				NameSyntax child = syntax.GetChild( i );
+				if ( child.Kind == "PARAM" ) {
+					parameters.Add( (ParamNode)child.Evaluate( source, settings ) );
 					}
 				}
 			}
@@ -372,28 +372,28 @@ internal sealed class DocComment : SymbolNode {
 
 		ValueNode valueNode;
 		NameSyntax valueSyntax;
-		if ( ( valueSyntax = syntax.lox( "RETURNS" ) ) != null || ( valueSyntax = syntax.lox( "VALUE" ) ) != null ) {
+		if ( ( valueSyntax = syntax.Operand( "RETURNS" ) ) != null || ( valueSyntax = syntax.Operand( "VALUE" ) ) != null ) {
 			DocBlockContent content = (DocBlockContent)BuildBlock( source, valueSyntax, settings );
 			ContractExpression contract;
-			if ( valueSyntax.ajfg.ajfm != "PARA" ) {
-				contract = (ContractExpression)valueSyntax.ajfg.lox( source, settings );
+			if ( valueSyntax.Head.Kind != "PARA" ) {
+				contract = (ContractExpression)valueSyntax.Head.Evaluate( source, settings );
 				}
 			else {
 				contract = null;
 				}
-			valueNode = new ValueNode( content, valueSyntax.ajfm == "RETURNS", contract );
+			valueNode = new ValueNode( content, valueSyntax.Kind == "RETURNS", contract );
 			}
 		else {
 			valueNode = null;
 			}
 
 		IIndexedList<ExceptionNode> exceptions;
-		if ( syntax.lox( "EXCEPTION" ) != null ) {
+		if ( syntax.Operand( "EXCEPTION" ) != null ) {
 			exceptions = new ArrayList<ExceptionNode>( 12 );
-			for ( int i = 0; i < syntax.ajfe; i++ ) {
-				NameSyntax child = syntax.lox( i );
-				if ( child.ajfm == "EXCEPTION" ) {
-					exceptions.Add( (ExceptionNode)child.lox( source, settings ) );
+			for ( int i = 0; i < syntax.ChildCount; i++ ) {
+				NameSyntax child = syntax.GetChild( i );
+				if ( child.Kind == "EXCEPTION" ) {
+					exceptions.Add( (ExceptionNode)child.Evaluate( source, settings ) );
 					}
 				}
 			}
@@ -402,12 +402,12 @@ internal sealed class DocComment : SymbolNode {
 			}
 
 		IIndexedList<SeeAlsoNode> seeAlso;
-		if ( syntax.lox( "SEE-ALSO" ) != null ) {
+		if ( syntax.Operand( "SEE-ALSO" ) != null ) {
 			seeAlso = new ArrayList<SeeAlsoNode>( 12 );
-			for ( int i = 0; i < syntax.ajfe; i++ ) {
-				NameSyntax child = syntax.lox( i );
-				if ( child.ajfm == "SEE-ALSO" ) {
-					seeAlso.Add( (SeeAlsoNode)child.lox( source, settings ) );
+			for ( int i = 0; i < syntax.ChildCount; i++ ) {
+				NameSyntax child = syntax.GetChild( i );
+				if ( child.Kind == "SEE-ALSO" ) {
+					seeAlso.Add( (SeeAlsoNode)child.Evaluate( source, settings ) );
 					}
 				}
 			}
@@ -421,28 +421,28 @@ internal sealed class DocComment : SymbolNode {
 	/// <summary>Creates the grammar for this type.</summary>
 	[Configure]
 	private static Grammar CreateGrammar() {
-		return global::Grammar.lpp( 148 )
-			.lpu( "root" )
-			.lpu( CodeUnit.Grammar.GetInstance().appz( "type" ) )
-			.lpu( CodeUnit.Grammar.GetInstance().appz( "name" ) )
-			.lpu( ContractExpression.Parser.GetInstance().appz( "contract" ) )
-			.lpu( "BR", new afb( BuildBreak ) )
-			.lpu( "C", new afb( BuildCode ) )
-			.lpu( "CODE", new afb( BuildCodeBlock ) )
-			.lpu( "EXCEPTION", new afb( BuildException ) )
-			.lpu( "LIST", new afb( BuildList ) )
-			.lpu( "LIST-ITEM", new afb( BuildBlock ) )
-			.lpu( "PARA", new afb( BuildPara ) )
-			.lpu( "PARAM", new afb( BuildParam ) )
-			.lpu( "PARAM-REF", new afb( BuildParamRef ) )
-			.lpu( "REF", new afb( BuildRef ) )
-			.lpu( "SEE", new afb( BuildSee ) )
-			.lpu( "SEE-ALSO", new afb( BuildSeeAlso ) )
-			.lpu( "TEXT", new afb( BuildText ) )
-			.lpu( "TYPE-PARAM", new afb( BuildTypeParam ) )
-			.lpu( "TYPE-PARAM-REF", new afb( BuildTypeParamRef ) )
-			.lpu( "XMLDOC", new afb( BuildDocComment ) )
-			.lpu( (bbo<GrammarSymbol>)null );
+		return global::Grammar.Create( 148 )
+			.SetStartSymbol( "root" )
+			.AddRule( CodeUnit.Grammar.GetInstance().FindRule( "type" ) )
+			.AddRule( CodeUnit.Grammar.GetInstance().FindRule( "name" ) )
+			.AddRule( ContractExpression.Parser.GetInstance().FindRule( "contract" ) )
+			.Add( "BR", new PsiCreator( BuildBreak ) )
+			.Add( "C", new PsiCreator( BuildCode ) )
+			.Add( "CODE", new PsiCreator( BuildCodeBlock ) )
+			.Add( "EXCEPTION", new PsiCreator( BuildException ) )
+			.Add( "LIST", new PsiCreator( BuildList ) )
+			.Add( "LIST-ITEM", new PsiCreator( BuildBlock ) )
+			.Add( "PARA", new PsiCreator( BuildPara ) )
+			.Add( "PARAM", new PsiCreator( BuildParam ) )
+			.Add( "PARAM-REF", new PsiCreator( BuildParamRef ) )
+			.Add( "REF", new PsiCreator( BuildRef ) )
+			.Add( "SEE", new PsiCreator( BuildSee ) )
+			.Add( "SEE-ALSO", new PsiCreator( BuildSeeAlso ) )
+			.Add( "TEXT", new PsiCreator( BuildText ) )
+			.Add( "TYPE-PARAM", new PsiCreator( BuildTypeParam ) )
+			.Add( "TYPE-PARAM-REF", new PsiCreator( BuildTypeParamRef ) )
+			.Add( "XMLDOC", new PsiCreator( BuildDocComment ) )
+			.Complete(null);
 		}
 
 	internal static readonly SingletonBase<Grammar> Grammar = new FactorySingleton<Grammar>( new FactoryMethod<Grammar>( CreateGrammar ) );

@@ -17,20 +17,14 @@ internal partial class DocCommentParser : IEnumerable<string>
 
     public static DocCommentParser Parse(string text) => new DocCommentParser(text);
 
-    public static DocCommentParser nne(string text) => new DocCommentParser(text);
-
     public int LineCount => lines.Length;
 
     public int Count => lines.Length;
-
-    public int ajwe => lines.Length;
 
     public string GetLine(int index) => lines[index];
 
     /// <summary>The text the lines were read from, with its line breaks as \n.</summary>
     public string Source => string.Join("\n", lines);
-
-    public string nne(int index) => lines[index];
 
     public int MaxLineLength
     {

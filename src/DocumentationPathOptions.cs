@@ -17,11 +17,11 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
         // This path is required, and the other relative paths are resolved against it.
         if (antoraYmlPath == null)
         {
-            errors.kuu("PathAntoraYml", ConfigMessageFactory.kti(), null);
+            errors.ReportPart("PathAntoraYml", ConfigMessageFactory.Required(), null);
         }
         else if (!PathExtensions.IsFile(antoraYmlPath))
         {
-            errors.kuu("PathAntoraYml", ConfigMessageFactory.kth(antoraYmlPath, ConfigMessageKind.NotFound), null);
+            errors.ReportPart("PathAntoraYml", ConfigMessageFactory.FileNotFound(antoraYmlPath, ConfigMessageKind.NotFound), null);
         }
 
         if (apiTypesPaths != null)
@@ -29,30 +29,30 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
             // Opens a nested error scope per array and per element, so messages are reported under
             // the property name and index; every element's scope is closed again, even when
             // nothing is wrong with it.
-            errors.kuu("PathApiTypes", null);
+            errors.SelectPart("PathApiTypes", null);
             for (var index = 0; index < apiTypesPaths.Length; index++)
             {
-                errors.kut(index, null);
+                errors.SelectItem(index, null);
                 if (apiTypesPaths[index] == null)
                 {
-                    errors.kut(ConfigMessageFactory.kti());
+                    errors.Warn(ConfigMessageFactory.Required());
                 }
                 else if (!PathExtensions.IsDirectory(apiTypesPaths[index].mtg(antoraYmlPath)))
                 {
-                    errors.kut(ConfigMessageFactory.kti(apiTypesPaths[index], ConfigMessageKind.NotFound));
+                    errors.Warn(ConfigMessageFactory.DirectoryNotFound(apiTypesPaths[index], ConfigMessageKind.NotFound));
                 }
 
-                errors.kut();
+                errors.Leave();
             }
 
-            errors.kut();
+            errors.Leave();
         }
 
         if (bcdPath != null)
         {
             if (!PathExtensions.IsFile(bcdPath.mtg(antoraYmlPath)))
             {
-                errors.kuu("PathBcd", ConfigMessageFactory.kth(bcdPath, ConfigMessageKind.NotFound), null);
+                errors.ReportPart("PathBcd", ConfigMessageFactory.FileNotFound(bcdPath, ConfigMessageKind.NotFound), null);
             }
         }
 
@@ -60,7 +60,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
         {
             if (!PathExtensions.IsFile(documentRootPath.mtg(antoraYmlPath)))
             {
-                errors.kuu("PathDocumentRoot", ConfigMessageFactory.kth(documentRootPath, ConfigMessageKind.NotFound), null);
+                errors.ReportPart("PathDocumentRoot", ConfigMessageFactory.FileNotFound(documentRootPath, ConfigMessageKind.NotFound), null);
             }
         }
 
@@ -70,7 +70,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
             // rather than against antora.yml.
             if (!PathExtensions.IsDirectory(documentIndexPath.mtg(documentRootPath?.mtg(antoraYmlPath))))
             {
-                errors.kuu("PathDocumentIndex", ConfigMessageFactory.kti(documentIndexPath, ConfigMessageKind.NotFound), null);
+                errors.ReportPart("PathDocumentIndex", ConfigMessageFactory.DirectoryNotFound(documentIndexPath, ConfigMessageKind.NotFound), null);
             }
         }
 
@@ -78,14 +78,14 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
         // is an error.
         if (documentIndexPath == null ^ documentRootPath == null)
         {
-            errors.kuu("PathDocument(Index|Root)", ConfigMessageFactory.kth("Should specify either none or both properties.", ConfigMessageKind.Invalid), null);
+            errors.ReportPart("PathDocument(Index|Root)", ConfigMessageFactory.FromMessage("Should specify either none or both properties.", ConfigMessageKind.Invalid), null);
         }
 
         if (nativeLibrariesPath != null)
         {
             if (!PathExtensions.IsDirectory(nativeLibrariesPath.mtg(antoraYmlPath)))
             {
-                errors.kuu("PathNativeLibraries", ConfigMessageFactory.kti(nativeLibrariesPath, ConfigMessageKind.NotFound), null);
+                errors.ReportPart("PathNativeLibraries", ConfigMessageFactory.DirectoryNotFound(nativeLibrariesPath, ConfigMessageKind.NotFound), null);
             }
         }
     }

@@ -290,7 +290,7 @@ internal static class DoubleFormatter
 
         // Determine the value of the trailing exponent.
         int curTrailingZeroCount = MathUtil.DecimalDigitCount(significand) - 1;
-        int decimalExponentCurrentDigitCount = MathUtil.DecimalDigitCount((long)(decimalExponent + curTrailingZeroCount));
+        int decimalExponentCurrentDigitCount = MathUtil.DecimalDigitCount(decimalExponent + curTrailingZeroCount);
         // Compares the length of plain digits with the length of exponent notation to choose
         // between them.
         int actualDigitCount = decimalExponent >= 0
@@ -385,7 +385,7 @@ internal static class DoubleFormatter
                 destination.Append('+', 1);
             }
 
-            destination.Append((long)decimalExponent, NumberStyle.Default);
+            destination.Append(decimalExponent, NumberStyle.Default);
         }
     }
 

@@ -64,10 +64,10 @@ sealed class DownsampleFactory : ConfiguratorObject<Drawing>
             .pdv("Maximum", "maximum")
             .pdu();
         this.schemaObject = ClassType.NewBuilder("Tinman.Pyramid.Downsample", (TinmanModule)TerrainCacheConfig.Instance)
-            .otg((IResolverFactory)this)
-            .otg((INamed)Operation.Registry)
-            .otg("source", (INamed)PixelPyramidBase.SharedCache, "# != null")
-            .otg("filter", (ConfigType)filterType, filterType.__n4fece3d9314ac69cb1d255c9(), (string)null)
+            .WithConfigurator((IResolverFactory)this)
+            .WithSuperClass((INamed)Operation.Registry)
+            .Field("source", (INamed)PixelPyramidBase.SharedCache, "# != null")
+            .Field("filter", (ConfigType)filterType, filterType.__n4fece3d9314ac69cb1d255c9(), (string)null)
             .apxh();
     }
 

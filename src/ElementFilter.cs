@@ -25,13 +25,13 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// <summary>
     /// With internals split off, headers of non-public types are included from the internals folder.
     /// </summary>
-    public bool UsesInternalsFolder => aivq;
+    public bool UsesInternalsFolder => SplitsInternals;
 
     /// <summary>
     /// True for a declaration that gets generated files: not the secondary part of a partial type
     /// and not a static class holding extension methods only.
     /// </summary>
-    public static bool kbd(DeclarationBase item)
+    public static bool IsGenerated(DeclarationBase item)
     {
         return !item.IsPartial && !item.AllMethodsFlagged;
     }
@@ -40,20 +40,20 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// True for a declaration that also gets a definitions file: a class (but not one marked
     /// special, which gets a header only), a struct or an interface.
     /// </summary>
-    public static bool kbc(DeclarationBase item)
+    public static bool HasDefinitionsFile(DeclarationBase item)
     {
-        return kbd(item) && (item is ClassSymbol2 && !item.IsMarkedSpecial || item is StructDeclaration || item is AnnotatedNode);
+        return IsGenerated(item) && (item is ClassSymbol2 && !item.IsMarkedSpecial || item is StructDeclaration || item is AnnotatedNode);
     }
 
     /// <summary>
     /// True for a type whose header takes part in the include graph.
     /// </summary>
-    public static bool IsIncluded(DeclarationBase type) => kbd(type);
+    public static bool IsIncluded(DeclarationBase type) => IsGenerated(type);
 
     /// <summary>
     /// True for a type that has a definitions file; for a generic type that is its template header.
     /// </summary>
-    public static bool Matches(DeclarationBase type) => kbc(type);
+    public static bool Matches(DeclarationBase type) => HasDefinitionsFile(type);
 
     /// <summary>
     /// True for a member that the definitions file defines: not an extension method (written with
@@ -72,7 +72,7 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// The header of a declaration; relative to the output folder when <paramref name="relative"/>
     /// is set, else full.
     /// </summary>
-    public FilePath kbc(DeclarationBase item, bool relative)
+    public FilePath HeaderPath(DeclarationBase item, bool relative)
     {
         return GetPath(item, ".h", relative);
     }
@@ -81,15 +81,10 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// The definitions file of a declaration; relative to the output folder when
     /// <paramref name="relative"/> is set, else full.
     /// </summary>
-    public FilePath kbd(DeclarationBase item, bool relative)
+    public FilePath DefinitionsPath(DeclarationBase item, bool relative)
     {
         return GetPath(item, item.HasChildren ? ".hpp" : ".cpp", relative);
     }
-
-    /// <summary>
-    /// Same as <see cref="IsNameAllowed"/>.
-    /// </summary>
-    public bool __n994cd444ab4e4fb9fbddbc30(string fileName) => IsNameAllowed(fileName);
 
     /// <summary>
     /// True for a file this generator writes; a relative name is taken from the output folder.
@@ -99,11 +94,11 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
         string full = FullPath(fileName);
         foreach (DeclarationBase item in Types)
         {
-            if (!kbd(item))
+            if (!IsGenerated(item))
                 continue;
-            if (PathEquals(FullPath(kbc(item, true).ToString()), full))
+            if (PathEquals(FullPath(HeaderPath(item, true).ToString()), full))
                 return true;
-            if (kbc(item) && PathEquals(FullPath(kbd(item, true).ToString()), full))
+            if (HasDefinitionsFile(item) && PathEquals(FullPath(DefinitionsPath(item, true).ToString()), full))
                 return true;
         }
         return false;
@@ -170,14 +165,14 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     public override void Generate(GenerationContext c)
     {
         WriterCache cache = new WriterCache(null, this);
-        string includeName = aivv == null || aivv.aicl == 0 ? Scope.ProjectName : aivv.JoinWith("/");
+        string includeName = TargetNamespace == null || TargetNamespace.Depth == 0 ? Scope.ProjectName : TargetNamespace.JoinWith("/");
         foreach (DeclarationBase e in Types)
         {
-            if (!kbd(e))
+            if (!IsGenerated(e))
                 continue;
-            WriteFile(kbc(e, false).ToString(), c, includeName, false, e, cache);
-            if (kbc(e))
-                WriteFile(kbd(e, false).ToString(), c, includeName, true, e, cache);
+            WriteFile(HeaderPath(e, false).ToString(), c, includeName, false, e, cache);
+            if (HasDefinitionsFile(e))
+                WriteFile(DefinitionsPath(e, false).ToString(), c, includeName, true, e, cache);
         }
         FinishOutput();
     }
@@ -213,7 +208,7 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     {
         EnsureDirectory(fileName);
         StringWriter writer = new StringWriter();
-        using (CppWriterBase markup = definitions ? (CppWriterBase)new CppHeaderWriter(writer, c, includeName) : new CodexHeaderWriter(writer, c, includeName))
+        using (CppWriterBase markup = definitions ? new CppHeaderWriter(writer, c, includeName) : new CodexHeaderWriter(writer, c, includeName))
         {
             ConfigureEmitter(markup);
             markup.Scope = Scope;
@@ -233,23 +228,23 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// </summary>
     private FilePath GetPath(DeclarationBase item, string extension, bool relative)
     {
-        Context space = item.ContainingType.irs.aidf;
-        int start = aivv == null || !space.Includes(aivv) ? 0 : aivv.aicl;
+        Context space = item.ContainingType.Names.aidf;
+        int start = TargetNamespace == null || !space.Includes(TargetNamespace) ? 0 : TargetNamespace.Depth;
         StringBuilder path = new StringBuilder();
-        if (space.aicl > start)
-            path.Append(space.hsm(start, space.aicl - start).apjy("/")).Append('/');
+        if (space.Depth > start)
+            path.Append(space.SubName(start, space.Depth - start).JoinWith("/")).Append('/');
         if (UsesInternalsFolder && InternalsHelper.IsInternal(item))
             path.Append(InternalsFolder).Append('/');
         path.Append(GetTypeName(item)).Append(extension);
         FilePath file = FilePath.mtf(path.ToString());
-        return relative ? file : FilePath.mtf(aivo).mtf(file);
+        return relative ? file : FilePath.mtf(OutputFolder).mtf(file);
     }
 
     private string GetTypeName(DeclarationBase item) => ((NameProvider)this).GetTypeName(item, false);
 
     private string FullPath(string fileName)
     {
-        return Path.GetFullPath(Path.Combine(aivo.Replace('\\', '/'), fileName.Replace('\\', '/')));
+        return Path.GetFullPath(Path.Combine(OutputFolder.Replace('\\', '/'), fileName.Replace('\\', '/')));
     }
 
     private static bool PathEquals(string a, string b)

@@ -36,7 +36,7 @@ internal sealed partial class EmptyTypeReference : LookupResult
         return false;
     }
 
-    public override bool IsOfKind(li kind)
+    public override bool IsOfKind(TypeReferenceKind kind)
     {
         return false;
     }

@@ -133,7 +133,7 @@ internal sealed class EnumFactory<T> : DescriptorBase<T>, IBuilder<T>
     protected override T Deserialize(ConfigValue value)
     {
         EnumType enumType = (EnumType)Schema;
-        if ((object)value.ValueType == enumType)
+        if (value.ValueType == enumType)
         {
             return values[names.IndexOf(enumType.GetMember((int)value.AsNumber).Name)];
         }

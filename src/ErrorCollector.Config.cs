@@ -43,7 +43,7 @@ internal partial class ErrorCollector
     /// <summary>Starts a check of the script read from <paramref name="source"/>; <see cref="End"/> finishes it.</summary>
     public void Begin(SourceText source)
     {
-        Add((object)source);
+        Add(source);
         begun.Push(scope.Count);
     }
 
@@ -61,13 +61,13 @@ internal partial class ErrorCollector
     }
 
     /// <summary>Checks <paramref name="node"/> under the part <paramref name="name"/>.</summary>
-    public void Describe(string name, object node) => kuu(name, node);
+    public void Describe(string name, object node) => SelectPart(name, node);
 
     /// <summary>Checks <paramref name="node"/> under the item <paramref name="index"/>.</summary>
-    public void Report(int index, object node) => kut(index, node);
+    public void Report(int index, object node) => SelectItem(index, node);
 
     /// <summary>Checks <paramref name="node"/> under the part <paramref name="name"/>.</summary>
-    public void Report(string name, object node) => kut(name, node);
+    public void Report(string name, object node) => SelectItem(name, node);
 }
 
 /// <summary>ErrorCollector members for the fields of config objects.</summary>
@@ -90,6 +90,6 @@ internal partial class ErrorCollector
         if (node is Diagnostic2 diagnostic)
             Add(name, diagnostic, null);
         else
-            kuu(name, node);
+            SelectPart(name, node);
     }
 }

@@ -1,5 +1,5 @@
 internal partial class ErrorCollector
 {
     /// <summary>Keeps <paramref name="source"/> as the input the collected messages refer to.</summary>
-    public void AttachSource(SourceText source) => Add((object)source);
+    public void AttachSource(SourceText source) => Add(source);
 }

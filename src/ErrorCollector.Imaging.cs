@@ -7,7 +7,7 @@ internal partial class ErrorCollector
     public void Warn(Diagnostic2 diagnostic) => Collect(CurrentPath, diagnostic);
 
     /// <summary>Selects the part for the file format being read, such as "GIF".</summary>
-    public void SetFormat(string name, object node) => kuu(name, node);
+    public void SetFormat(string name, object node) => SelectPart(name, node);
 
     /// <summary>Reports every diagnostic of <paramref name="other"/> under the part now selected.</summary>
     public void Append(ErrorCollector other)
@@ -21,7 +21,7 @@ internal partial class ErrorCollector
     }
 
     /// <summary>Reports every diagnostic under the part now selected.</summary>
-    public void kut(System.Collections.Generic.IEnumerable<Diagnostic2> diagnostics)
+    public void WarnAll(System.Collections.Generic.IEnumerable<Diagnostic2> diagnostics)
     {
         foreach (Diagnostic2 diagnostic in diagnostics)
             Warn(diagnostic);

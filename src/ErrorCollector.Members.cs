@@ -10,8 +10,8 @@ internal partial class ErrorCollector
 
 /// <summary>
 /// The scopes of ErrorCollector: a diagnostic is reported under the part (and item) of the node
-/// being checked. <see cref="kuu(string, object)"/> selects a part, <see cref="kut(int, object)"/> an
-/// item of it, <see cref="kut()"/> leaves the innermost; a node given with either is checked under it.
+/// being checked. <see cref="SelectPart(string, object)"/> selects a part, <see cref="SelectItem(int, object)"/> an
+/// item of it, <see cref="Leave"/> leaves the innermost; a node given with either is checked under it.
 /// </summary>
 internal partial class ErrorCollector
 {
@@ -46,7 +46,7 @@ internal partial class ErrorCollector
     }
 
     /// <summary>Selects the part <paramref name="name"/> of the node being checked and checks <paramref name="node"/> under it.</summary>
-    public void kuu(string name, object node)
+    public void SelectPart(string name, object node)
     {
         Truncate(FrameStart);
         scope.Add(name);
@@ -54,24 +54,24 @@ internal partial class ErrorCollector
     }
 
     /// <summary>Reports <paramref name="diagnostic"/> under the part <paramref name="name"/>.</summary>
-    public void kuu(string name, Diagnostic2 diagnostic, ExpressionNode at)
+    public void ReportPart(string name, Diagnostic2 diagnostic, ExpressionNode at)
     {
         Truncate(FrameStart);
         Collect(scope.Count == 0 ? name : CurrentPath + "/" + name, diagnostic);
     }
 
     /// <summary>Selects the item <paramref name="key"/> of the selected part and checks <paramref name="node"/> under it.</summary>
-    public void kut(string key, object node)
+    public void SelectItem(string key, object node)
     {
         Truncate(Math.Min(scope.Count, FrameStart + 1));
         scope.Add(key);
         CheckNode(node);
     }
 
-    public void kut(int index, object node) => kut(index.ToString(), node);
+    public void SelectItem(int index, object node) => SelectItem(index.ToString(), node);
 
     /// <summary>Leaves the innermost item or part selected in the node being checked.</summary>
-    public void kut()
+    public void Leave()
     {
         if (scope.Count > FrameStart)
             scope.RemoveAt(scope.Count - 1);

@@ -43,8 +43,6 @@ internal partial class ErrorCollector
                 Collect(null, diagnostic);
     }
 
-    public void kut(Diagnostic2 diagnostic) => Collect(CurrentPath, diagnostic);
-
     public void Report(Diagnostic2 diagnostic) => Collect(null, diagnostic);
 
     /// <summary>Reports <paramref name="diagnostic"/> under the part named <paramref name="name"/>.</summary>

@@ -1018,11 +1018,11 @@ internal static class ErrorFactory2
         // The this modifier takes priority, so RefKind is ignored for extension receivers.
         if (parameter.IsThis)
         {
-            result.ParameterKind.Value = lg.This;
+            result.ParameterKind.Value = ParameterMode.This;
         }
         else
         {
-            result.ParameterKind.Value = parameter.RefKind < 0 ? lg.Out : parameter.RefKind > 0 ? lg.Ref : lg.Value;
+            result.ParameterKind.Value = parameter.RefKind < 0 ? ParameterMode.Out : parameter.RefKind > 0 ? ParameterMode.Ref : ParameterMode.Value;
         }
 
         result.Type.Target = ConvertName(parameter.Type);

@@ -1,5 +1,5 @@
 /// <summary>Represents an <c>exception</c> entry of a documentation comment.</summary>
-internal sealed partial class ExceptionNode : SymbolNode, asw {
+internal sealed partial class ExceptionNode : SymbolNode, ICrefNode {
 	private readonly DocBlockContent	content;
 	private readonly QualifiedName	cref;
 
@@ -38,11 +38,11 @@ internal sealed partial class ExceptionNode : SymbolNode, asw {
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Content", content );
+		errors.SelectPart( "Content", content );
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ExpressionHelper.lsl( content );
+		return ExpressionHelper.Resolve( content );
 		}
 	}

@@ -41,7 +41,7 @@ internal static partial class ExpressionHelper
     /// Resolves each given node; true when every one that is present and a translator node
     /// resolved (every node is asked, non-short-circuit &amp;).
     /// </summary>
-    public static bool lsl(ConfigNode a, ConfigNode b = null, ConfigNode c = null)
+    public static bool Resolve(ConfigNode a, ConfigNode b = null, ConfigNode c = null)
     {
         return IsResolved(a) & IsResolved(b) & IsResolved(c);
     }

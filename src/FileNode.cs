@@ -146,7 +146,7 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	protected static ArchiveIoException CreateError(string a, FilePath b, string x, bool y, string z)
 	{
 		return StringUtil.koe(z) ? ArchiveIoException.ForUnsupported(a, b, x, y ? "[directory]" : "[file]") :
-							ArchiveIoException.ForUnsupported(a, b, x, TextBuilder.CreateEncoder("[#:#]").nji(y ? "directory" : "file").njh(z));
+							ArchiveIoException.ForUnsupported(a, b, x, TextBuilder.CreateEncoder("[#:#]").Append(y ? "directory" : "file").njh(z));
 	}
 
 	/// <summary>

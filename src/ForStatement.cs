@@ -60,7 +60,7 @@ internal sealed class ForStatement : Statement, IDescriptorSource, IConverter<Co
 		base.ApplyRules(collector);
 		collector.Set("Statement", statement);
 		collector.Set("Condition", condition);
-		collector.Set("Increment", (ExpressionNode)null);
+		collector.Set("Increment", null);
 		for (int x = 0; x < increments.Length; x++)
 			collector.Set(x, increments.GetAt(x));
 		collector.Unset();

@@ -45,18 +45,18 @@ internal abstract class GeneratorBase : FileContext, NameProvider
     /// <summary>
     /// Non-public declarations are split off in the second pass, unless the output is for an IDE.
     /// </summary>
-    internal sealed override void __nddb2ee5d167e3970d20fedf3()
+    internal sealed override void ApplySettings()
     {
-        aivq = aivn && !aivr.Has(BuildFlags.jus);
+        SplitsInternals = IsSecondPass && !Settings.Has(BuildFlags.jus);
         ValidateSettings();
     }
 
-    internal sealed override void __n5cc8e732b5631df299ce9016(BuildTarget target)
+    internal sealed override void WriteFiles(BuildTarget target)
     {
         Generate(target);
     }
 
-    internal sealed override void __n975e9af3745c3aacf3f48ae9(BlockHandler writer, ReportHandler p)
+    internal sealed override void ReportNativeBlocks(BlockHandler writer, ReportHandler p)
     {
         EmitUnit(writer, p);
     }
@@ -64,19 +64,19 @@ internal abstract class GeneratorBase : FileContext, NameProvider
     /// <summary>
     /// The generator settings.
     /// </summary>
-    protected BuildFlags.Values Arguments => aivr;
+    protected BuildFlags.Values Arguments => Settings;
 
     /// <summary>
     /// The directory generated files go to.
     /// </summary>
-    protected string ExecutionDirectory => aivo;
+    protected string ExecutionDirectory => OutputFolder;
 
     /// <summary>
     /// The declarations of the project.
     /// </summary>
-    protected IEnumerable<DeclarationBase> Types => aivt;
+    protected IEnumerable<DeclarationBase> Types => Declarations;
 
-    protected Scope Scope => aivp;
+    protected Scope Scope => ProjectScope;
 
     /// <summary>
     /// Marks every file matching the pattern below the given subfolder of the output directory as
@@ -97,7 +97,7 @@ internal abstract class GeneratorBase : FileContext, NameProvider
     /// </summary>
     protected void ConfigureEmitter(SourceWriterBase emitter)
     {
-        emitter.HasStyle = aivq;
+        emitter.HasStyle = SplitsInternals;
     }
 
     /// <summary>

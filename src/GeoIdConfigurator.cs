@@ -15,7 +15,7 @@ internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
 			// reported as an error.
 			if (text != null && GeoObjectRef.Parse(text) == null)
 			{
-				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Invalid #: '#'").nji(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(text, null), ConfigMessageKind.Error));
+				errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Invalid #: '#'").Append(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(text, null), ConfigMessageKind.Error));
 			}
 		}
 	}

@@ -12,14 +12,14 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 		{
 			// The id child is pushed as the error context, and the finally block pops it even when
 			// ReadObject throws.
-			errors.kuu("id", value.GetChild("id", false));
+			errors.SelectPart("id", value.GetChild("id", false));
 			try
 			{
 				GeoObjectConfigurator<T>.ReadObject(value, errors);
 			}
 			finally
 			{
-				errors.kut();
+				errors.Leave();
 			}
 		}
 	}
@@ -79,12 +79,12 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 			}
 			if (errors != null)
 			{
-				errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Mismatching #: '#'").nji(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
+				errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Mismatching #: '#'").Append(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
 			}
 		}
 		else if (errors != null)
 		{
-			errors.kut(ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Unknown #: '#'").nji(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
+			errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Unknown #: '#'").Append(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
 		}
 		return null;
 	}

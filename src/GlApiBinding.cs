@@ -596,14 +596,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 		// This is the pattern for each extension. The flag starts true and is ANDed with every
 		// load result, so it ends true only if every listed function resolved. When the extension
 		// string is absent, the block is skipped and the flag keeps its default of false.
-		if (this.agbs("GL_AMD_framebuffer_multisample_advanced"))
+		if (this.HasExtension("GL_AMD_framebuffer_multisample_advanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.feh>("glNamedRenderbufferStorageMultisampleAdvancedAMD", -1, out this.afhf, false);
 			supported &= this.llo<GlApiBinding.fko>("glRenderbufferStorageMultisampleAdvancedAMD", -1, out this.afnm, false);
 			this.aebo = supported;
 		}
-		if (this.agbs("GL_AMD_performance_monitor"))
+		if (this.HasExtension("GL_AMD_performance_monitor"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eeg>("glBeginPerfMonitorAMD", -1, out this.aehe, false);
@@ -619,7 +619,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fli>("glSelectPerfMonitorCountersAMD", -1, out this.afog, false);
 			this.aebp = supported;
 		}
-		if (this.agbs("GL_ARB_base_instance"))
+		if (this.HasExtension("GL_ARB_base_instance"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ema>("glDrawArraysInstancedBaseInstance", -1, out this.aeoy, false);
@@ -627,7 +627,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.emn>("glDrawElementsInstancedBaseVertexBaseInstance", -1, out this.aepl, false);
 			this.aebq = supported;
 		}
-		if (this.agbs("GL_ARB_bindless_texture"))
+		if (this.HasExtension("GL_ARB_bindless_texture"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqp>("glGetImageHandleARB", -1, out this.aetn, false);
@@ -648,33 +648,33 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fwp>("glVertexAttribL1ui64vARB", -1, out this.afzm, false);
 			this.aebr = supported;
 		}
-		if (this.agbs("GL_ARB_buffer_storage"))
+		if (this.HasExtension("GL_ARB_buffer_storage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.egc>("glBufferStorage", -1, out this.aeja, false);
 			this.aebs = supported;
 		}
-		if (this.agbs("GL_ARB_cl_event"))
+		if (this.HasExtension("GL_ARB_cl_event"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ekb>("glCreateSyncFromCLeventARB", -1, out this.aemz, false);
 			this.aebt = supported;
 		}
-		if (this.agbs("GL_ARB_clear_buffer_object"))
+		if (this.HasExtension("GL_ARB_clear_buffer_object"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.egk>("glClearBufferData", -1, out this.aeji, false);
 			supported &= this.llo<GlApiBinding.ego>("glClearBufferSubData", -1, out this.aejm, false);
 			this.aebu = supported;
 		}
-		if (this.agbs("GL_ARB_clear_texture"))
+		if (this.HasExtension("GL_ARB_clear_texture"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ehd>("glClearTexImage", -1, out this.aekb, false);
 			supported &= this.llo<GlApiBinding.ehe>("glClearTexSubImage", -1, out this.aekc, false);
 			this.aebv = supported;
 		}
-		if (this.agbs("GL_ARB_clip_control"))
+		if (this.HasExtension("GL_ARB_clip_control"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ehh>("glClipControl", -1, out this.aekf, false);
@@ -682,29 +682,29 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 		}
 		// Some extensions add no new functions. For those, the flag is simply whether the name is
 		// advertised.
-		this.aebx = this.agbs("GL_ARB_compressed_texture_pixel_storage");
-		if (this.agbs("GL_ARB_compute_shader"))
+		this.aebx = this.HasExtension("GL_ARB_compressed_texture_pixel_storage");
+		if (this.HasExtension("GL_ARB_compute_shader"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.elu>("glDispatchCompute", -1, out this.aeos, false);
 			supported &= this.llo<GlApiBinding.elw>("glDispatchComputeIndirect", -1, out this.aeou, false);
 			this.aeby = supported;
 		}
-		if (this.agbs("GL_ARB_compute_variable_group_size"))
+		if (this.HasExtension("GL_ARB_compute_variable_group_size"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.elv>("glDispatchComputeGroupSizeARB", -1, out this.aeot, false);
 			this.aebz = supported;
 		}
-		this.aeca = this.agbs("GL_ARB_conditional_render_inverted");
-		if (this.agbs("GL_ARB_copy_image"))
+		this.aeca = this.HasExtension("GL_ARB_conditional_render_inverted");
+		if (this.HasExtension("GL_ARB_copy_image"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ein>("glCopyImageSubData", -1, out this.aell, false);
 			this.aecb = supported;
 		}
-		this.aecc = this.agbs("GL_ARB_cull_distance");
-		if (this.agbs("GL_ARB_debug_output"))
+		this.aecc = this.HasExtension("GL_ARB_cull_distance");
+		if (this.HasExtension("GL_ARB_debug_output"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ekg>("glDebugMessageCallbackARB", -1, out this.aene, false);
@@ -713,7 +713,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eqb>("glGetDebugMessageLogARB", -1, out this.aesz, false);
 			this.aecd = supported;
 		}
-		if (this.agbs("GL_ARB_direct_state_access"))
+		if (this.HasExtension("GL_ARB_direct_state_access"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efe>("glBindTextureUnit", -1, out this.aeic, false);
@@ -815,29 +815,29 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ftw>("glVertexArrayVertexBuffers", -1, out this.afwt, false);
 			this.aece = supported;
 		}
-		this.aecf = this.agbs("GL_ARB_enhanced_layouts");
-		if (this.agbs("GL_ARB_ES3_1_compatibility"))
+		this.aecf = this.HasExtension("GL_ARB_enhanced_layouts");
+		if (this.HasExtension("GL_ARB_ES3_1_compatibility"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbe>("glMemoryBarrierByRegion", -1, out this.afec, false);
 			this.aecg = supported;
 		}
-		if (this.agbs("GL_ARB_ES3_2_compatibility"))
+		if (this.HasExtension("GL_ARB_ES3_2_compatibility"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ffw>("glPrimitiveBoundingBoxARB", -1, out this.afiu, false);
 			this.aech = supported;
 		}
-		this.aeci = this.agbs("GL_ARB_ES3_compatibility");
-		this.aecj = this.agbs("GL_ARB_explicit_uniform_location");
-		if (this.agbs("GL_ARB_framebuffer_no_attachments"))
+		this.aeci = this.HasExtension("GL_ARB_ES3_compatibility");
+		this.aecj = this.HasExtension("GL_ARB_explicit_uniform_location");
+		if (this.HasExtension("GL_ARB_framebuffer_no_attachments"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eoa>("glFramebufferParameteri", -1, out this.aeqy, false);
 			supported &= this.llo<GlApiBinding.eql>("glGetFramebufferParameteriv", -1, out this.aetj, false);
 			this.aeck = supported;
 		}
-		if (this.agbs("GL_ARB_geometry_shader4"))
+		if (this.HasExtension("GL_ARB_geometry_shader4"))
 		{
 			bool supported = true;
 			// These three names write into the same fields as core glFramebufferTexture and
@@ -848,20 +848,20 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eok>("glFramebufferTextureLayerARB", -1, out this.aeri, false);
 			this.aecl = supported;
 		}
-		if (this.agbs("GL_ARB_get_texture_sub_image"))
+		if (this.HasExtension("GL_ARB_get_texture_sub_image"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.epz>("glGetCompressedTextureSubImage", -1, out this.aesx, false);
 			supported &= this.llo<GlApiBinding.ewl>("glGetTextureSubImage", -1, out this.aezj, false);
 			this.aecm = supported;
 		}
-		if (this.agbs("GL_ARB_gl_spirv"))
+		if (this.HasExtension("GL_ARB_gl_spirv"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fls>("glSpecializeShaderARB", -1, out this.afoq, false);
 			this.aecn = supported;
 		}
-		if (this.agbs("GL_ARB_gpu_shader_int64"))
+		if (this.HasExtension("GL_ARB_gpu_shader_int64"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.est>("glGetnUniformi64vARB", -1, out this.aevr, false);
@@ -902,27 +902,27 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.frm>("glUniform4ui64vARB", -1, out this.afuj, false);
 			this.aeco = supported;
 		}
-		if (this.agbs("GL_ARB_indirect_parameters"))
+		if (this.HasExtension("GL_ARB_indirect_parameters"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbk>("glMultiDrawArraysIndirectCountARB", -1, out this.afei, false);
 			supported &= this.llo<GlApiBinding.fbq>("glMultiDrawElementsIndirectCountARB", -1, out this.afeo, false);
 			this.aecp = supported;
 		}
-		if (this.agbs("GL_ARB_internalformat_query"))
+		if (this.HasExtension("GL_ARB_internalformat_query"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqy>("glGetInternalformativ", -1, out this.aetw, false);
 			this.aecq = supported;
 		}
-		if (this.agbs("GL_ARB_internalformat_query2"))
+		if (this.HasExtension("GL_ARB_internalformat_query2"))
 		{
 			// The load result is ignored, so the flag is set true whenever the name is advertised,
 			// even if the function failed to resolve.
 			this.llo<GlApiBinding.eqx>("glGetInternalformati64v", -1, out this.aetv, false);
 			this.aecr = true;
 		}
-		if (this.agbs("GL_ARB_invalidate_subdata"))
+		if (this.HasExtension("GL_ARB_invalidate_subdata"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.exy>("glInvalidateBufferData", -1, out this.afaw, false);
@@ -933,8 +933,8 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eyf>("glInvalidateTexSubImage", -1, out this.afbd, false);
 			this.aecs = supported;
 		}
-		this.aect = this.agbs("GL_ARB_map_buffer_alignment");
-		if (this.agbs("GL_ARB_multi_bind"))
+		this.aect = this.HasExtension("GL_ARB_map_buffer_alignment");
+		if (this.HasExtension("GL_ARB_multi_bind"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eep>("glBindBuffersBase", -1, out this.aehn, false);
@@ -945,27 +945,27 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.efi>("glBindVertexBuffers", -1, out this.aeig, false);
 			this.aecu = supported;
 		}
-		if (this.agbs("GL_ARB_multi_draw_indirect"))
+		if (this.HasExtension("GL_ARB_multi_draw_indirect"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbh>("glMultiDrawArraysIndirect", -1, out this.afef, false);
 			supported &= this.llo<GlApiBinding.fbn>("glMultiDrawElementsIndirect", -1, out this.afel, false);
 			this.aecv = supported;
 		}
-		if (this.agbs("GL_ARB_parallel_shader_compile"))
+		if (this.HasExtension("GL_ARB_parallel_shader_compile"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbc>("glMaxShaderCompilerThreadsARB", -1, out this.afea, false);
 			this.aecw = supported;
 		}
-		this.aecx = this.agbs("GL_ARB_pipeline_statistics_query");
-		if (this.agbs("GL_ARB_polygon_offset_clamp"))
+		this.aecx = this.HasExtension("GL_ARB_pipeline_statistics_query");
+		if (this.HasExtension("GL_ARB_polygon_offset_clamp"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fft>("glPolygonOffsetClamp", -1, out this.afir, false);
 			this.aecy = supported;
 		}
-		if (this.agbs("GL_ARB_program_interface_query"))
+		if (this.HasExtension("GL_ARB_program_interface_query"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eua>("glGetProgramInterfaceiv", -1, out this.aewy, false);
@@ -976,8 +976,8 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.euj>("glGetProgramResourceName", -1, out this.aexh, false);
 			this.aecz = supported;
 		}
-		this.aeda = this.agbs("GL_ARB_query_buffer_object");
-		if (this.agbs("GL_ARB_robustness"))
+		this.aeda = this.HasExtension("GL_ARB_query_buffer_object");
+		if (this.HasExtension("GL_ARB_robustness"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqo>("glGetGraphicsResetStatusARB", -1, out this.aetm, false);
@@ -990,7 +990,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkj>("glReadnPixelsARB", -1, out this.afnh, false);
 			this.aedb = supported;
 		}
-		if (this.agbs("GL_ARB_sample_locations"))
+		if (this.HasExtension("GL_ARB_sample_locations"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eno>("glEvaluateDepthValuesARB", -1, out this.aeqm, false);
@@ -998,26 +998,26 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fdi>("glNamedFramebufferSampleLocationsfvARB", -1, out this.afgg, false);
 			this.aedc = supported;
 		}
-		if (this.agbs("GL_ARB_shader_atomic_counters"))
+		if (this.HasExtension("GL_ARB_shader_atomic_counters"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.epb>("glGetActiveAtomicCounterBufferiv", -1, out this.aerz, false);
 			this.aedd = supported;
 		}
-		if (this.agbs("GL_ARB_shader_image_load_store"))
+		if (this.HasExtension("GL_ARB_shader_image_load_store"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eeu>("glBindImageTexture", -1, out this.aehs, false);
 			supported &= this.llo<GlApiBinding.fbd>("glMemoryBarrier", -1, out this.afeb, false);
 			this.aede = supported;
 		}
-		if (this.agbs("GL_ARB_shader_storage_buffer_object"))
+		if (this.HasExtension("GL_ARB_shader_storage_buffer_object"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fll>("glShaderStorageBlockBinding", -1, out this.afoj, false);
 			this.aedf = supported;
 		}
-		if (this.agbs("GL_ARB_shading_language_include"))
+		if (this.HasExtension("GL_ARB_shading_language_include"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eho>("glCompileShaderIncludeARB", -1, out this.aekm, false);
@@ -1028,7 +1028,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fek>("glNamedStringARB", -1, out this.afhi, false);
 			this.aedg = supported;
 		}
-		if (this.agbs("GL_ARB_sparse_buffer"))
+		if (this.HasExtension("GL_ARB_sparse_buffer"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ega>("glBufferPageCommitmentARB", -1, out this.aeiy, false);
@@ -1038,21 +1038,21 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.fcw>("glNamedBufferPageCommitmentEXT", -1, out this.affu, false);
 			this.aedh = supported;
 		}
-		if (this.agbs("GL_ARB_sparse_texture"))
+		if (this.HasExtension("GL_ARB_sparse_texture"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fms>("glTexPageCommitmentARB", -1, out this.afpq, false);
 			this.aedi = supported;
 		}
-		this.aedj = this.agbs("GL_ARB_spirv_extensions");
-		this.aedk = this.agbs("GL_ARB_stencil_texturing");
-		if (this.agbs("GL_ARB_texture_barrier"))
+		this.aedj = this.HasExtension("GL_ARB_spirv_extensions");
+		this.aedk = this.HasExtension("GL_ARB_stencil_texturing");
+		if (this.HasExtension("GL_ARB_texture_barrier"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fnj>("glTextureBarrier", -1, out this.afqh, false);
 			this.aedl = supported;
 		}
-		if (this.agbs("GL_ARB_texture_buffer_object"))
+		if (this.HasExtension("GL_ARB_texture_buffer_object"))
 		{
 			bool supported = true;
 			// This shares its field with core glTexBuffer, which was loaded earlier. A successful
@@ -1060,18 +1060,18 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fmk>("glTexBufferARB", -1, out this.afpi, false);
 			this.aedm = supported;
 		}
-		if (this.agbs("GL_ARB_texture_buffer_range"))
+		if (this.HasExtension("GL_ARB_texture_buffer_range"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fml>("glTexBufferRange", -1, out this.afpj, false);
 			this.aedn = supported;
 		}
-		this.aedo = this.agbs("GL_ARB_texture_compression_bptc");
-		this.aedp = this.agbs("GL_ARB_texture_filter_anisotropic");
-		this.aedq = this.agbs("GL_ARB_texture_filter_minmax");
-		this.aedr = this.agbs("GL_ARB_texture_gather");
-		this.aeds = this.agbs("GL_ARB_texture_mirror_clamp_to_edge");
-		if (this.agbs("GL_ARB_texture_storage"))
+		this.aedo = this.HasExtension("GL_ARB_texture_compression_bptc");
+		this.aedp = this.HasExtension("GL_ARB_texture_filter_anisotropic");
+		this.aedq = this.HasExtension("GL_ARB_texture_filter_minmax");
+		this.aedr = this.HasExtension("GL_ARB_texture_gather");
+		this.aeds = this.HasExtension("GL_ARB_texture_mirror_clamp_to_edge");
+		if (this.HasExtension("GL_ARB_texture_storage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fna>("glTexStorage1D", -1, out this.afpy, false);
@@ -1079,28 +1079,28 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fnd>("glTexStorage3D", -1, out this.afqb, false);
 			this.aedt = supported;
 		}
-		if (this.agbs("GL_ARB_texture_storage_multisample"))
+		if (this.HasExtension("GL_ARB_texture_storage_multisample"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fnc>("glTexStorage2DMultisample", -1, out this.afqa, false);
 			supported &= this.llo<GlApiBinding.fne>("glTexStorage3DMultisample", -1, out this.afqc, false);
 			this.aedu = supported;
 		}
-		if (this.agbs("GL_ARB_texture_view"))
+		if (this.HasExtension("GL_ARB_texture_view"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.foy>("glTextureView", -1, out this.afrv, false);
 			this.aedv = supported;
 		}
-		if (this.agbs("GL_ARB_transform_feedback_instanced"))
+		if (this.HasExtension("GL_ARB_transform_feedback_instanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.emt>("glDrawTransformFeedbackInstanced", -1, out this.aepr, false);
 			supported &= this.llo<GlApiBinding.emv>("glDrawTransformFeedbackStreamInstanced", -1, out this.aept, false);
 			this.aedw = supported;
 		}
-		this.aedx = this.agbs("GL_ARB_transform_feedback_overflow_query");
-		if (this.agbs("GL_ARB_vertex_attrib_binding"))
+		this.aedx = this.HasExtension("GL_ARB_transform_feedback_overflow_query");
+		if (this.HasExtension("GL_ARB_vertex_attrib_binding"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efh>("glBindVertexBuffer", -1, out this.aeif, false);
@@ -1111,7 +1111,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fxv>("glVertexBindingDivisor", -1, out this.agas, false);
 			this.aedy = supported;
 		}
-		if (this.agbs("GL_ARB_viewport_array"))
+		if (this.HasExtension("GL_ARB_viewport_array"))
 		{
 			bool supported = true;
 			// The two NV-suffixed depth-range functions are loaded optionally and left out of the
@@ -1132,14 +1132,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fya>("glViewportIndexedfv", -1, out this.agax, false);
 			this.aedz = supported;
 		}
-		if (this.agbs("GL_EXT_debug_label"))
+		if (this.HasExtension("GL_EXT_debug_label"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eta>("glGetObjectLabelEXT", -1, out this.aevy, false);
 			supported &= this.llo<GlApiBinding.ezg>("glLabelObjectEXT", -1, out this.afce, false);
 			this.aeea = supported;
 		}
-		if (this.agbs("GL_EXT_debug_marker"))
+		if (this.HasExtension("GL_EXT_debug_marker"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.exw>("glInsertEventMarkerEXT", -1, out this.afau, false);
@@ -1147,7 +1147,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkf>("glPushGroupMarkerEXT", -1, out this.afnd, false);
 			this.aeeb = supported;
 		}
-		if (this.agbs("GL_EXT_direct_state_access"))
+		if (this.HasExtension("GL_EXT_direct_state_access"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eew>("glBindMultiTextureEXT", -1, out this.aehu, false);
@@ -1374,7 +1374,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ftx>("glVertexArrayVertexOffsetEXT", -1, out this.afwu, false);
 			this.aeec = supported;
 		}
-		if (this.agbs("GL_EXT_EGL_image_storage"))
+		if (this.HasExtension("GL_EXT_EGL_image_storage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.emy>("glEGLImageTargetTexStorageEXT", -1, out this.aepw, false);
@@ -1383,19 +1383,19 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.emz>("glEGLImageTargetTextureStorageEXT", -1, out this.aepx, false);
 			this.aeed = supported;
 		}
-		if (this.agbs("GL_EXT_polygon_offset_clamp"))
+		if (this.HasExtension("GL_EXT_polygon_offset_clamp"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fft>("glPolygonOffsetClampEXT", -1, out this.afir, false);
 			this.aeee = supported;
 		}
-		if (this.agbs("GL_EXT_raster_multisample"))
+		if (this.HasExtension("GL_EXT_raster_multisample"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fkh>("glRasterSamplesEXT", -1, out this.afnf, false);
 			this.aeef = supported;
 		}
-		if (this.agbs("GL_EXT_separate_shader_objects"))
+		if (this.HasExtension("GL_EXT_separate_shader_objects"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eea>("glActiveProgramEXT", -1, out this.aegy, false);
@@ -1403,20 +1403,20 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fsu>("glUseShaderProgramEXT", -1, out this.afvr, false);
 			this.aeeg = supported;
 		}
-		this.aeeh = this.agbs("GL_EXT_shader_framebuffer_fetch");
-		if (this.agbs("GL_EXT_shader_framebuffer_fetch_non_coherent"))
+		this.aeeh = this.HasExtension("GL_EXT_shader_framebuffer_fetch");
+		if (this.HasExtension("GL_EXT_shader_framebuffer_fetch_non_coherent"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.enz>("glFramebufferFetchBarrierEXT", -1, out this.aeqx, false);
 			this.aeei = supported;
 		}
-		this.aeej = this.agbs("GL_EXT_texture_compression_s3tc");
-		this.aeek = this.agbs("GL_EXT_texture_filter_minmax");
-		this.aeel = this.agbs("GL_EXT_texture_sRGB");
-		this.aeem = this.agbs("GL_EXT_texture_sRGB_decode");
-		this.aeen = this.agbs("GL_EXT_texture_sRGB_R8");
-		this.aeeo = this.agbs("GL_EXT_texture_sRGB_RG8");
-		if (this.agbs("GL_EXT_texture_storage"))
+		this.aeej = this.HasExtension("GL_EXT_texture_compression_s3tc");
+		this.aeek = this.HasExtension("GL_EXT_texture_filter_minmax");
+		this.aeel = this.HasExtension("GL_EXT_texture_sRGB");
+		this.aeem = this.HasExtension("GL_EXT_texture_sRGB_decode");
+		this.aeen = this.HasExtension("GL_EXT_texture_sRGB_R8");
+		this.aeeo = this.HasExtension("GL_EXT_texture_sRGB_RG8");
+		if (this.HasExtension("GL_EXT_texture_storage"))
 		{
 			bool supported = true;
 			// This writes the same fields as GL_ARB_texture_storage, and the 4.2 block below
@@ -1429,21 +1429,21 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.foo>("glTextureStorage3DEXT", -1, out this.afrm, false);
 			this.aeep = supported;
 		}
-		if (this.agbs("GL_EXT_window_rectangles"))
+		if (this.HasExtension("GL_EXT_window_rectangles"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fyg>("glWindowRectanglesEXT", -1, out this.agbd, false);
 			this.aeeq = supported;
 		}
-		this.aeer = this.agbs("GL_INTEL_blackhole_render");
-		this.aees = this.agbs("GL_INTEL_conservative_rasterization");
-		if (this.agbs("GL_INTEL_framebuffer_CMAA"))
+		this.aeer = this.HasExtension("GL_INTEL_blackhole_render");
+		this.aees = this.HasExtension("GL_INTEL_conservative_rasterization");
+		if (this.HasExtension("GL_INTEL_framebuffer_CMAA"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eed>("glApplyFramebufferAttachmentCMAAINTEL", -1, out this.aehb, false);
 			this.aeet = supported;
 		}
-		if (this.agbs("GL_INTEL_performance_query"))
+		if (this.HasExtension("GL_INTEL_performance_query"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eeh>("glBeginPerfQueryINTEL", -1, out this.aehf, false);
@@ -1458,15 +1458,15 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.etu>("glGetPerfQueryInfoINTEL", -1, out this.aews, false);
 			this.aeeu = supported;
 		}
-		if (this.agbs("GL_KHR_blend_equation_advanced"))
+		if (this.HasExtension("GL_KHR_blend_equation_advanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efj>("glBlendBarrierKHR", -1, out this.aeih, false);
 			this.aeev = supported;
 		}
-		this.aeew = this.agbs("GL_KHR_blend_equation_advanced_coherent");
-		this.aeex = this.agbs("GL_KHR_context_flush_control");
-		if (this.agbs("GL_KHR_debug"))
+		this.aeew = this.HasExtension("GL_KHR_blend_equation_advanced_coherent");
+		this.aeex = this.HasExtension("GL_KHR_context_flush_control");
+		if (this.HasExtension("GL_KHR_debug"))
 		{
 			bool supported = true;
 			// Uses the same delegate types and fields as GL_ARB_debug_output, so the unsuffixed
@@ -1483,14 +1483,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fke>("glPushDebugGroup", -1, out this.afnc, false);
 			this.aeey = supported;
 		}
-		this.aeez = this.agbs("GL_KHR_no_error");
-		if (this.agbs("GL_KHR_parallel_shader_compile"))
+		this.aeez = this.HasExtension("GL_KHR_no_error");
+		if (this.HasExtension("GL_KHR_parallel_shader_compile"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbc>("glMaxShaderCompilerThreadsKHR", -1, out this.afea, false);
 			this.aefa = supported;
 		}
-		if (this.agbs("GL_KHR_robustness"))
+		if (this.HasExtension("GL_KHR_robustness"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqn>("glGetGraphicsResetStatus", -1, out this.aetl, false);
@@ -1500,24 +1500,24 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkj>("glReadnPixels", -1, out this.afnh, false);
 			this.aefb = supported;
 		}
-		this.aefc = this.agbs("GL_KHR_shader_subgroup");
-		this.aefd = this.agbs("GL_KHR_texture_compression_astc_hdr");
-		this.aefe = this.agbs("GL_KHR_texture_compression_astc_ldr");
-		if (this.agbs("GL_NV_bindless_multi_draw_indirect"))
+		this.aefc = this.HasExtension("GL_KHR_shader_subgroup");
+		this.aefd = this.HasExtension("GL_KHR_texture_compression_astc_hdr");
+		this.aefe = this.HasExtension("GL_KHR_texture_compression_astc_ldr");
+		if (this.HasExtension("GL_NV_bindless_multi_draw_indirect"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbj>("glMultiDrawArraysIndirectBindlessNV", -1, out this.afeh, false);
 			supported &= this.llo<GlApiBinding.fbp>("glMultiDrawElementsIndirectBindlessNV", -1, out this.afen, false);
 			this.aeff = supported;
 		}
-		if (this.agbs("GL_NV_bindless_multi_draw_indirect_count"))
+		if (this.HasExtension("GL_NV_bindless_multi_draw_indirect_count"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbi>("glMultiDrawArraysIndirectBindlessCountNV", -1, out this.afeg, false);
 			supported &= this.llo<GlApiBinding.fbo>("glMultiDrawElementsIndirectBindlessCountNV", -1, out this.afem, false);
 			this.aefg = supported;
 		}
-		if (this.agbs("GL_NV_bindless_texture"))
+		if (this.HasExtension("GL_NV_bindless_texture"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqq>("glGetImageHandleNV", -1, out this.aeto, false);
@@ -1535,22 +1535,22 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.frt>("glUniformHandleui64vNV", -1, out this.afuq, false);
 			this.aefh = supported;
 		}
-		if (this.agbs("GL_NV_blend_equation_advanced"))
+		if (this.HasExtension("GL_NV_blend_equation_advanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efk>("glBlendBarrierNV", -1, out this.aeii, false);
 			supported &= this.llo<GlApiBinding.efu>("glBlendParameteriNV", -1, out this.aeis, false);
 			this.aefi = supported;
 		}
-		this.aefj = this.agbs("GL_NV_blend_equation_advanced_coherent");
-		this.aefk = this.agbs("GL_NV_blend_minmax_factor");
-		if (this.agbs("GL_NV_clip_space_w_scaling"))
+		this.aefj = this.HasExtension("GL_NV_blend_equation_advanced_coherent");
+		this.aefk = this.HasExtension("GL_NV_blend_minmax_factor");
+		if (this.HasExtension("GL_NV_clip_space_w_scaling"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fyb>("glViewportPositionWScaleNV", -1, out this.agay, false);
 			this.aefl = supported;
 		}
-		if (this.agbs("GL_NV_command_list"))
+		if (this.HasExtension("GL_NV_command_list"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ege>("glCallCommandListNV", -1, out this.aejc, false);
@@ -1572,26 +1572,26 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.flt>("glStateCaptureNV", -1, out this.afor, false);
 			this.aefm = supported;
 		}
-		if (this.agbs("GL_NV_conservative_raster"))
+		if (this.HasExtension("GL_NV_conservative_raster"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fmi>("glSubpixelPrecisionBiasNV", -1, out this.afpg, false);
 			this.aefn = supported;
 		}
-		if (this.agbs("GL_NV_conservative_raster_dilate"))
+		if (this.HasExtension("GL_NV_conservative_raster_dilate"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eik>("glConservativeRasterParameterfNV", -1, out this.aeli, false);
 			this.aefo = supported;
 		}
-		this.aefp = this.agbs("GL_NV_conservative_raster_pre_snap");
-		if (this.agbs("GL_NV_conservative_raster_pre_snap_triangles"))
+		this.aefp = this.HasExtension("GL_NV_conservative_raster_pre_snap");
+		if (this.HasExtension("GL_NV_conservative_raster_pre_snap_triangles"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eil>("glConservativeRasterParameteriNV", -1, out this.aelj, false);
 			this.aefq = supported;
 		}
-		if (this.agbs("GL_NV_depth_buffer_float"))
+		if (this.HasExtension("GL_NV_depth_buffer_float"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.egs>("glClearDepthdNV", -1, out this.aejq, false);
@@ -1599,7 +1599,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.elh>("glDepthRangedNV", -1, out this.aeof, false);
 			this.aefr = supported;
 		}
-		if (this.agbs("GL_NV_draw_vulkan_image"))
+		if (this.HasExtension("GL_NV_draw_vulkan_image"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.emw>("glDrawVkImageNV", -1, out this.aepu, false);
@@ -1609,14 +1609,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fye>("glWaitVkSemaphoreNV", -1, out this.agbb, false);
 			this.aefs = supported;
 		}
-		this.aeft = this.agbs("GL_NV_fill_rectangle");
-		if (this.agbs("GL_NV_fragment_coverage_to_color"))
+		this.aeft = this.HasExtension("GL_NV_fill_rectangle");
+		if (this.HasExtension("GL_NV_fragment_coverage_to_color"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.enw>("glFragmentCoverageColorNV", -1, out this.aequ, false);
 			this.aefu = supported;
 		}
-		if (this.agbs("GL_NV_framebuffer_mixed_samples"))
+		if (this.HasExtension("GL_NV_framebuffer_mixed_samples"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eji>("glCoverageModulationNV", -1, out this.aemg, false);
@@ -1627,13 +1627,13 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkh>("glRasterSamplesEXT", -1, out this.afnf, false);
 			this.aefv = supported;
 		}
-		if (this.agbs("GL_NV_framebuffer_multisample_coverage"))
+		if (this.HasExtension("GL_NV_framebuffer_multisample_coverage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fkp>("glRenderbufferStorageMultisampleCoverageNV", -1, out this.afnn, false);
 			this.aefw = supported;
 		}
-		if (this.agbs("GL_NV_gpu_shader5"))
+		if (this.HasExtension("GL_NV_gpu_shader5"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ewu>("glGetUniformi64vNV", -1, out this.aezs, false);
@@ -1673,13 +1673,13 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.frn>("glUniform4ui64vNV", -1, out this.afuk, false);
 			this.aefx = supported;
 		}
-		if (this.agbs("GL_NV_internalformat_sample_query"))
+		if (this.HasExtension("GL_NV_internalformat_sample_query"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqz>("glGetInternalformatSampleivNV", -1, out this.aetx, false);
 			this.aefy = supported;
 		}
-		if (this.agbs("GL_NV_memory_attachment"))
+		if (this.HasExtension("GL_NV_memory_attachment"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efy>("glBufferAttachMemoryNV", -1, out this.aeiw, false);
@@ -1691,7 +1691,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.fni>("glTextureAttachMemoryNV", -1, out this.afqg, false);
 			this.aefz = supported;
 		}
-		if (this.agbs("GL_NV_memory_object_sparse"))
+		if (this.HasExtension("GL_NV_memory_object_sparse"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.egb>("glBufferPageCommitmentMemNV", -1, out this.aeiz, false);
@@ -1702,7 +1702,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.fnt>("glTexturePageCommitmentMemNV", -1, out this.afqr, false);
 			this.aega = supported;
 		}
-		if (this.agbs("GL_NV_mesh_shader"))
+		if (this.HasExtension("GL_NV_mesh_shader"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.emo>("glDrawMeshTasksIndirectNV", -1, out this.aepm, false);
@@ -1711,7 +1711,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fbs>("glMultiDrawMeshTasksIndirectNV", -1, out this.afeq, false);
 			this.aegb = supported;
 		}
-		if (this.agbs("GL_NV_path_rendering"))
+		if (this.HasExtension("GL_NV_path_rendering"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eiu>("glCopyPathNV", -1, out this.aels, false);
@@ -1794,10 +1794,10 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fyf>("glWeightPathsNV", -1, out this.agbc, false);
 			this.aegc = supported;
 		}
-		this.aegd = this.agbs("GL_NV_path_rendering_shared_edge");
-		this.aege = this.agbs("GL_NV_primitive_shading_rate");
-		this.aegf = this.agbs("GL_NV_representative_fragment_test");
-		if (this.agbs("GL_NV_sample_locations"))
+		this.aegd = this.HasExtension("GL_NV_path_rendering_shared_edge");
+		this.aege = this.HasExtension("GL_NV_primitive_shading_rate");
+		this.aegf = this.HasExtension("GL_NV_representative_fragment_test");
+		if (this.HasExtension("GL_NV_sample_locations"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eoe>("glFramebufferSampleLocationsfvNV", -1, out this.aerc, false);
@@ -1805,14 +1805,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkr>("glResolveDepthValuesNV", -1, out this.afnp, false);
 			this.aegg = supported;
 		}
-		if (this.agbs("GL_NV_scissor_exclusive"))
+		if (this.HasExtension("GL_NV_scissor_exclusive"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fld>("glScissorExclusiveArrayvNV", -1, out this.afob, false);
 			supported &= this.llo<GlApiBinding.fle>("glScissorExclusiveNV", -1, out this.afoc, false);
 			this.aegh = supported;
 		}
-		if (this.agbs("GL_NV_shader_buffer_load"))
+		if (this.HasExtension("GL_NV_shader_buffer_load"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.epr>("glGetBufferParameterui64vNV", -1, out this.aesp, false);
@@ -1831,10 +1831,10 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fso>("glUniformui64vNV", -1, out this.afvl, false);
 			this.aegi = supported;
 		}
-		this.aegj = this.agbs("GL_NV_shader_buffer_store");
-		this.aegk = this.agbs("GL_NV_shader_subgroup_partitioned");
-		this.aegl = this.agbs("GL_NV_shader_thread_group");
-		if (this.agbs("GL_NV_shading_rate_image"))
+		this.aegj = this.HasExtension("GL_NV_shader_buffer_store");
+		this.aegk = this.HasExtension("GL_NV_shader_subgroup_partitioned");
+		this.aegl = this.HasExtension("GL_NV_shader_thread_group");
+		if (this.HasExtension("GL_NV_shading_rate_image"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efb>("glBindShadingRateImageNV", -1, out this.aehz, false);
@@ -1846,14 +1846,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.flp>("glShadingRateSampleOrderNV", -1, out this.afon, false);
 			this.aegm = supported;
 		}
-		if (this.agbs("GL_NV_texture_barrier"))
+		if (this.HasExtension("GL_NV_texture_barrier"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fnk>("glTextureBarrierNV", -1, out this.afqi, false);
 			this.aegn = supported;
 		}
-		this.aego = this.agbs("GL_NV_uniform_buffer_unified_memory");
-		if (this.agbs("GL_NV_vertex_attrib_integer_64bit"))
+		this.aego = this.HasExtension("GL_NV_uniform_buffer_unified_memory");
+		if (this.HasExtension("GL_NV_vertex_attrib_integer_64bit"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.exp>("glGetVertexAttribLi64vNV", -1, out this.afan, false);
@@ -1877,7 +1877,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fxk>("glVertexAttribLFormatNV", -1, out this.agah, false);
 			this.aegp = supported;
 		}
-		if (this.agbs("GL_NV_vertex_buffer_unified_memory"))
+		if (this.HasExtension("GL_NV_vertex_buffer_unified_memory"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efx>("glBufferAddressRangeNV", -1, out this.aeiv, false);
@@ -1894,7 +1894,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fxw>("glVertexFormatNV", -1, out this.agat, false);
 			this.aegq = supported;
 		}
-		if (this.agbs("GL_NV_viewport_swizzle"))
+		if (this.HasExtension("GL_NV_viewport_swizzle"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fyc>("glViewportSwizzleNV", -1, out this.agaz, false);

@@ -165,10 +165,10 @@ internal sealed partial class GlesApi : ShaderMessagePump {
         this.llo<GlesApi.ViewportProc>("glViewport", -1, out viewport, true);
         // Each optional feature is stored as a separate flag, so one missing extension does not
         // affect the others.
-        hasTextureCompressionS3tc = agbs("GL_EXT_texture_compression_s3tc");
-        hasDepth24 = agbs("GL_OES_depth24");
-        hasDepth32 = agbs("GL_OES_depth32");
-        hasStandardDerivatives = agbs("GL_OES_standard_derivatives");
+        hasTextureCompressionS3tc = HasExtension("GL_EXT_texture_compression_s3tc");
+        hasDepth24 = HasExtension("GL_OES_depth24");
+        hasDepth32 = HasExtension("GL_OES_depth32");
+        hasStandardDerivatives = HasExtension("GL_OES_standard_derivatives");
     }
 
     /// <summary>

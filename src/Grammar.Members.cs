@@ -66,7 +66,7 @@ internal sealed partial class Grammar
                 NamedRule rule = this.FindRule(name) as NamedRule;
                 if (rule != null)
                 {
-                    rule.Flags |= ((IPairCollection<string, RuleInfo>)this.Options).GetValueOrDefault(name, null).Flags;
+                    rule.Flags |= Options.GetValueOrDefault(name, null).Flags;
                 }
             }
         }
@@ -81,17 +81,6 @@ internal sealed partial class Grammar
 /// <summary>The short-named Grammar calls of the documentation and label grammars.</summary>
 internal sealed partial class Grammar
 {
-    /// <summary>Same as <see cref="Create(int)"/>.</summary>
-    public static GrammarBuilder lpp(int text) => Create(text);
-
-    /// <summary>Same as <see cref="Create(string)"/>.</summary>
-    public static GrammarBuilder lpp(string text) => Create(text);
-
-    /// <summary>Same as <see cref="GetStartSymbol"/>.</summary>
-    public GrammarSymbol lpp() => GetStartSymbol();
-
-    /// <summary>The rule named <paramref name="name"/>, for use in another grammar.</summary>
-    public GrammarSymbol appz(string name) => FindRule(name);
 }
 
 /// <summary>The Grammar calls of the C#, contract, version, WKT and config grammars.</summary>

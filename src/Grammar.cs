@@ -20,7 +20,7 @@ internal sealed partial class Grammar : DisposableBase
                     }
                 }
                 sortedRules.TrimExcess();
-                ArrayUtil2<GrammarSymbol>.Sort((IIndexedList<GrammarSymbol>)sortedRules, new Comparison2<GrammarSymbol>(Grammar.CompareRules));
+                ArrayUtil2<GrammarSymbol>.Sort(sortedRules, new Comparison2<GrammarSymbol>(Grammar.CompareRules));
             }
             return sortedRules;
         }
@@ -54,7 +54,7 @@ internal sealed partial class Grammar : DisposableBase
     }
     public GrammarSymbol StartRule()
     {
-        return ((IPairCollection<string, GrammarSymbol>)RuleMap).GetValueOrDefault(this.StartRuleName, null);
+        return RuleMap.GetValueOrDefault(this.StartRuleName, null);
     }
     public GrammarSymbol GetRule(string a)
     {
@@ -69,9 +69,9 @@ internal sealed partial class Grammar : DisposableBase
     {
         if (a == null)
         {
-            return ((IPairCollection<string, GrammarSymbol>)RuleMap).GetValueOrDefault(this.StartRuleName, null);
+            return RuleMap.GetValueOrDefault(this.StartRuleName, null);
         }
-        return ((IPairCollection<string, GrammarSymbol>)RuleMap).GetValueOrDefault(a, null);
+        return RuleMap.GetValueOrDefault(a, null);
     }
     protected override void ReleaseResources()
     {
@@ -123,7 +123,7 @@ internal sealed partial class Grammar : DisposableBase
         while (a.Roots.Length > 0)
         {
             string[] items;
-            ArrayUtil2<string>.Sort(items = a.TakeRoots((Comparison2<string>)null), StringUtil.CompareOrdinal);
+            ArrayUtil2<string>.Sort(items = a.TakeRoots(null), StringUtil.CompareOrdinal);
             list.Insert(fi, null);
             for (int i = items.Length - 1; i >= 0; i--)
             {
@@ -141,14 +141,14 @@ internal sealed partial class Grammar : DisposableBase
             }
         }
         a.Dispose();
-        return ((ISequence<string>)list).ToArray();
+        return list.ToArray();
     }
     private static string[] CollectOrder([Borrowed] DirectedGraph<string> a)
     {
         IIndexedList<string> list = new ArrayList<string>(12);
         while (a.Roots.Length > 0)
         {
-            string[] items = a.TakeRoots((Comparison2<string>)null);
+            string[] items = a.TakeRoots(null);
             ArrayUtil2<string>.Sort(items, StringUtil.CompareOrdinal);
             foreach (string item in items)
             {
@@ -166,7 +166,7 @@ internal sealed partial class Grammar : DisposableBase
             }
         }
         a.Dispose();
-        return ((ISequence<string>)list).ToArray();
+        return list.ToArray();
     }
     [HotPath]
     internal static string EscapeChar(C a, bool q, bool b)
@@ -411,7 +411,7 @@ internal sealed partial class Grammar : DisposableBase
             }
             else
             {
-                r = PatternNode.CharClass((ISequence<C>)chars);
+                r = PatternNode.CharClass(chars);
             }
             if (t == "CHAR_SET_INV")
             {
@@ -447,7 +447,7 @@ internal sealed partial class Grammar : DisposableBase
             {
                 string s = cstRule.GetText(context);
                 symbolTable.AddEdge(ruleName, s);
-                GrammarSymbol r = ((IPairCollection<string, GrammarSymbol>)this.RuleMap).GetValueOrDefault(s, null);
+                GrammarSymbol r = RuleMap.GetValueOrDefault(s, null);
                 if (r != null)
                 {
                     return r;
@@ -609,11 +609,11 @@ internal sealed partial class Grammar : DisposableBase
                 }
                 if (cstRule.Children.Length != 2)
                 {
-                    throw ParseFailure.InvalidNode(cstRule, (string)null).WithContext("Grammar.ConsumeAstGrammar", context);
+                    throw ParseFailure.InvalidNode(cstRule, null).WithContext("Grammar.ConsumeAstGrammar", context);
                 }
                 string ruleName = cstRule.Head.GetText(context);
                 GrammarRule ruleDef = this.ConsumeExpression(context, cstRule.Tail, ruleName, implicitRules, symbolTable);
-                RuleReference implicitRule = ((IPairCollection<string, RuleReference>)implicitRules).GetValueOrDefault(ruleName, null);
+                RuleReference implicitRule = implicitRules.GetValueOrDefault(ruleName, null);
                 if (implicitRule != null)
                 {
                     implicitRule.Bind(ruleDef, flags);
@@ -634,7 +634,7 @@ internal sealed partial class Grammar : DisposableBase
                 ErrorCollector patie = new ErrorCollector();
                 foreach (string key in implicitRules.FirstKeys)
                 {
-                    patie.Add(key, (Diagnostic2)ConfigMessageFactory.UnresolvedRule(), (ExpressionNode)null);
+                    patie.Add(key, ConfigMessageFactory.UnresolvedRule(), null);
                 }
                 throw patie.State.ToException("Grammar.ConsumeAstGrammar", "Unresolved rule(s)");
             }
@@ -647,7 +647,7 @@ internal sealed partial class Grammar : DisposableBase
                     GraphNode<string> scope = symbolTable.GetNode(rule.Name);
                     if (scope.Value != this.StartRuleName && scope.Value != "#")
                     {
-                        NamedRule rulef = (NamedRule)((IPairCollection<string, GrammarSymbol>)this.RuleMap).GetValueOrDefault(scope.Value, null);
+                        NamedRule rulef = (NamedRule)RuleMap.GetValueOrDefault(scope.Value, null);
                         if ((rulef.Flags & RuleFlags2.Terminal) == 0)
                         {
                             IReadOnlyList<GraphEdge<string>> children = scope.Outgoing;
@@ -655,7 +655,7 @@ internal sealed partial class Grammar : DisposableBase
                             for (int i = 0; i < children.Length; i++)
                             {
                                 GraphNode<string> s = children.GetAt(i).To;
-                                GrammarSymbol subRule = ((IPairCollection<string, GrammarSymbol>)this.RuleMap).GetValueOrDefault(s.Value, null);
+                                GrammarSymbol subRule = RuleMap.GetValueOrDefault(s.Value, null);
                                 if ((subRule.RuleFlags & RuleFlags2.Terminal) == 0)
                                 {
                                     hasRef = true;
@@ -740,7 +740,7 @@ internal sealed partial class Grammar : DisposableBase
             outmost = false;
         }
         GrammarAction grammarPsiNode;
-        if (this.PsiCreators == null || (grammarPsiNode = (GrammarAction)((IPairCollection<string, GrammarAction>)this.PsiCreators).GetValueOrDefault(cs.Kind, null)) == null)
+        if (this.PsiCreators == null || (grammarPsiNode = PsiCreators.GetValueOrDefault(cs.Kind, null)) == null)
         {
             throw ParseFailure.InvalidNode(cs).WithContext("Grammar.CreatePsi", c);
         }

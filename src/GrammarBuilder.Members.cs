@@ -1,14 +1,8 @@
 /// <summary>The short-named GrammarBuilder calls of the documentation and label grammars.</summary>
 internal sealed partial class GrammarBuilder
 {
-    /// <summary>Same as <see cref="SetStartSymbol"/>.</summary>
-    public GrammarBuilder lpu(string name) => SetStartSymbol(name);
-
-    /// <summary>Same as <see cref="AddRule"/>.</summary>
-    public GrammarBuilder lpu(GrammarSymbol rule) => AddRule(rule);
-
     /// <summary>Binds <paramref name="creator"/> to the syntax nodes of the kind <paramref name="name"/> (see Grammar.CreatePsi).</summary>
-    public GrammarBuilder lpu(string name, afb creator) => Add(name, new GrammarAction(creator));
+    public GrammarBuilder Add(string name, PsiCreator creator) => Add(name, new GrammarAction(creator));
 
     /// <summary>Binds <paramref name="creator"/> to the syntax nodes of the kind <paramref name="name"/> (see Grammar.CreatePsi).</summary>
     public GrammarBuilder Add(string name, GrammarAction creator)
@@ -25,7 +19,7 @@ internal sealed partial class GrammarBuilder
     /// Builds the grammar and disposes the builder; the references between rules are added to
     /// <paramref name="mapping"/> when it is not null.
     /// </summary>
-    public Grammar lpu(bbo<GrammarSymbol> mapping)
+    public Grammar Complete(IEdgeSink<GrammarSymbol> mapping)
     {
         if (mapping == null)
         {
@@ -59,28 +53,28 @@ internal sealed partial class GrammarBuilder
 
     public GrammarBuilder Add(GrammarSymbol rule) => AddRule(rule);
 
-    /// <summary>Builds the grammar; the references between rules go to <paramref name="mapping"/> when it is a <see cref="bbo{T}"/>.</summary>
-    public Grammar Add<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+    /// <summary>Builds the grammar; the references between rules go to <paramref name="mapping"/> when it is a <see cref="IEdgeSink{T}"/>.</summary>
+    public Grammar Add<TGraph>(TGraph mapping) where TGraph : class => Complete(mapping as IEdgeSink<GrammarSymbol>);
 
     public GrammarBuilder With(string name) => SetStartSymbol(name);
 
     public GrammarBuilder With(GrammarSymbol rule) => AddRule(rule);
 
-    public Grammar With<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+    public Grammar With<TGraph>(TGraph mapping) where TGraph : class => Complete(mapping as IEdgeSink<GrammarSymbol>);
 
     public GrammarBuilder Bind(string name) => SetStartSymbol(name);
 
     public GrammarBuilder Bind(string name, GrammarAction creator) => Add(name, creator);
 
-    public Grammar Bind<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+    public Grammar Bind<TGraph>(TGraph mapping) where TGraph : class => Complete(mapping as IEdgeSink<GrammarSymbol>);
 
     public GrammarBuilder Select(string name) => SetStartSymbol(name);
 
-    public Grammar Select<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+    public Grammar Select<TGraph>(TGraph mapping) where TGraph : class => Complete(mapping as IEdgeSink<GrammarSymbol>);
 
     public GrammarBuilder PutData(string name) => SetStartSymbol(name);
 
     public GrammarBuilder PutData(GrammarSymbol rule) => AddRule(rule);
 
-    public Grammar PutData<TGraph>(TGraph mapping) where TGraph : class => lpu(mapping as bbo<GrammarSymbol>);
+    public Grammar PutData<TGraph>(TGraph mapping) where TGraph : class => Complete(mapping as IEdgeSink<GrammarSymbol>);
 }

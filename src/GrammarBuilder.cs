@@ -29,13 +29,13 @@ internal sealed partial class GrammarBuilder : DisposableBase {
                     while (queue.Length > 0) {
                         // Snapshot and clear so that rules added while iterating land in the next
                         // round rather than altering this loop.
-                        GrammarSymbol[] items = ((ISequence<GrammarSymbol>)queue).ToArray();
+                        GrammarSymbol[] items = queue.ToArray();
                         queue.Clear();
                         foreach (GrammarSymbol rule in items) {
                             GrammarSymbol existing;
                             // A name maps to one rule object; meeting the same object again is
                             // allowed, a different object under a taken name throws.
-                            if ((existing = ((IPairCollection<string, GrammarSymbol>)_grammar.RuleMap).GetValueOrDefault(rule.RuleName, null)) == null) {
+                            if ((existing = _grammar.RuleMap.GetValueOrDefault(rule.RuleName, null)) == null) {
                                 _grammar.RuleMap.SetValue(rule.RuleName, rule);
                                 _grammar.Dependents.IndexOf(rule.ParentGrammar, true);
                             } else if (!ReferenceEquals(existing, rule)) {

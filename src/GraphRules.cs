@@ -2,7 +2,7 @@
 internal static class GraphRules
 {
     /// <summary>Reports a workspace that lists its own project ID among the projects it depends on.</summary>
-    public static readonly Checker<Workspace> jhh = new SelfDependencyRule();
+    public static readonly Checker<Workspace> SelfDependency = new SelfDependencyRule();
 
     private sealed class SelfDependencyRule : Checker<Workspace>
     {

@@ -8,7 +8,7 @@ sealed partial class HeaderDependencyWriter
     /// </summary>
     string GetIncludeDirectory(DeclarationBase target)
     {
-        string folder = target.ContainingType.irs.aidf.GetSegments().JoinWith("/");
+        string folder = target.ContainingType.Names.aidf.GetSegments().JoinWith("/");
         return string.IsNullOrEmpty(basePath) ? folder : basePath + "/" + folder;
     }
 

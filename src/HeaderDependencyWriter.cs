@@ -204,7 +204,7 @@ sealed partial class HeaderDependencyWriter
         // The template header is only chosen when this type is not itself generic, the target is
         // generic and passes the element filter, and a property of this type has the target as its
         // primary declaration.
-        var useTemplateHeader = type.HasChildren == false && target.HasChildren == true && ElementFilter.Matches(target) && type is TypeSymbol2 && type.Properties.Any(property => ((DeclarationBase)property).Primary == target);
+        var useTemplateHeader = type.HasChildren == false && target.HasChildren == true && ElementFilter.Matches(target) && type is TypeSymbol2 && type.Properties.Any(property => property.Primary == target);
         var useInternals = names.UsesInternalsFolder && InternalsHelper.IsInternal(target);
         return $"#include \"{this.GetIncludeDirectory(target)}{(useInternals ? "/__internals__" : "")}/{names.GetTypeName(target, false)}.{(useTemplateHeader ? "hpp" : "h")}\"";
     }

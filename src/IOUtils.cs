@@ -116,7 +116,7 @@ int version = stream.ReadUInt16();
 // Versions are stored times ten, so 20 means 2.0. Anything newer is rejected.
 if (version > 20)
     throw ArchiveIoException.ForUnsupported("IOUtils.OpenStreamZip", path, "ZIP",
-            TextBuilder.CreateEncoder("ZIP specification version #.#").nji(version / 10, NumberStyle.Decimal)
+            TextBuilder.CreateEncoder("ZIP specification version #.#").Append(version / 10, NumberStyle.Decimal)
             .njh(version % 10, NumberStyle.Decimal));
 int purpose = stream.ReadInt16();
 int method = stream.ReadInt16();
@@ -165,7 +165,7 @@ while (stream.ReadUInt16() == 0x0403)
 int version = stream.ReadUInt16();
 if (version > 20)
     throw ArchiveIoException.ForUnsupported("IOUtils.OpenStreamZip", path, "ZIP",
-        TextBuilder.CreateEncoder("ZIP specification version #.#").nji(version / 10, NumberStyle.Decimal)
+        TextBuilder.CreateEncoder("ZIP specification version #.#").Append(version / 10, NumberStyle.Decimal)
         .njh(version % 10, NumberStyle.Decimal));
 int purpose = stream.ReadInt16();
 int method = stream.ReadInt16();

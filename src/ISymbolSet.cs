@@ -1,4 +1,4 @@
 /// <summary>A set of grammar symbols, handed to a grammar builder as the graph of its rules.</summary>
-internal interface ISymbolSet<T> : bbo<T>
+internal interface ISymbolSet<T> : IEdgeSink<T>
 {
 }

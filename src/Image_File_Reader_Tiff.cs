@@ -407,7 +407,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
             double maximum = double.MinValue;
 
             /* Read the header. */
-            Diagnostics.kuu("TIFF", null);
+            Diagnostics.SelectPart("TIFF", null);
 
             try
             {
@@ -478,7 +478,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 int height = (int)ticCollectionInstance.RequireField(257).ReadSingleLong();
                 if (width <= 0 || height <= 0)
                 {
-                    throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, TextBuilder.CreateEncoder("image size: # x #").nji(width, NumberStyle.Default).Render(height, NumberStyle.Default));
+                    throw ErrorFactory.InvalidFormat("Image_File_Reader_Tiff.Image_File_Reader_Tiff", "TIFF", this.stream, TextBuilder.CreateEncoder("image size: # x #").Append(width, NumberStyle.Default).Render(height, NumberStyle.Default));
                 }
 
                 long[] bitDepths = ticCollectionInstance.RequireField(258).ReadLongs();
@@ -486,12 +486,12 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 {
                     if (bitDepths[i] != 8 && bitDepths[i] != 16 && bitDepths[i] != 32)
                     {
-                        Diagnostics.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("sample bit depth #").Render(bitDepths[i], NumberStyle.Default), ConfigMessageKind.Warning));
+                        Diagnostics.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateParser("sample bit depth #").Render(bitDepths[i], NumberStyle.Default), ConfigMessageKind.Warning));
                     }
 
                     if (i > 0 && bitDepths[i] != bitDepths[0])
                     {
-                        Diagnostics.kut(ChannelNode.UnsupportedFeature("non-uniform sample bit depth"));
+                        Diagnostics.Warn(ChannelNode.UnsupportedFeature("non-uniform sample bit depth"));
                     }
                 }
 
@@ -500,17 +500,17 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 int photometric = (int)ticCollectionInstance.RequireField(262).ReadSingleLong();
                 if (photometric == 3)
                 {
-                    Diagnostics.kut(ChannelNode.UnsupportedFeature("palette color"));
+                    Diagnostics.Warn(ChannelNode.UnsupportedFeature("palette color"));
                 }
 
                 if (photometric == 4)
                 {
-                    Diagnostics.kut(ChannelNode.UnsupportedFeature("transparency mask"));
+                    Diagnostics.Warn(ChannelNode.UnsupportedFeature("transparency mask"));
                 }
 
                 if (photometric != 0 && photometric != 1 && photometric != 2)
                 {
-                    Diagnostics.kut(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("photometric interpretation #").Render(photometric, NumberStyle.Default)));
+                    Diagnostics.Warn(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("photometric interpretation #").Render(photometric, NumberStyle.Default)));
                 }
 
                 /* Decode and set advanced raster tags. */
@@ -533,7 +533,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     }
                     else
                     {
-                        Diagnostics.kut(ChannelNode.UnsupportedFeature("more than one extra sample"));
+                        Diagnostics.Warn(ChannelNode.UnsupportedFeature("more than one extra sample"));
                     }
                 }
 
@@ -577,7 +577,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                             packBits = true;
                             break;
                         default:
-                            Diagnostics.kut(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("compression type #").Render(compression, NumberStyle.Default)));
+                            Diagnostics.Warn(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("compression type #").Render(compression, NumberStyle.Default)));
                             break;
                     }
                 }
@@ -601,7 +601,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                             predictor = true;
                             break;
                         default:
-                            Diagnostics.kut(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("predictor #").Render(predictorValue, NumberStyle.Default)));
+                            Diagnostics.Warn(ChannelNode.UnsupportedFeature(TextBuilder.CreateParser("predictor #").Render(predictorValue, NumberStyle.Default)));
                             predictor = false;
                             break;
                     }
@@ -658,7 +658,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     {
                         if (formats[k] != formats[0])
                         {
-                            Diagnostics.kut(ChannelNode.UnsupportedFeature("non-uniform sample data format"));
+                            Diagnostics.Warn(ChannelNode.UnsupportedFeature("non-uniform sample data format"));
                         }
                     }
                     sampleFormat = (int)formats[0];
@@ -682,12 +682,12 @@ internal sealed partial class TiffRasterReader : ChannelNode
 
                 if (sampleFormat != 3 && bitsPerSample == 32)
                 {
-                    Diagnostics.kut(ChannelNode.UnsupportedFeature("32-bit integer samples"));
+                    Diagnostics.Warn(ChannelNode.UnsupportedFeature("32-bit integer samples"));
                 }
 
                 if (sampleFormat == 3 && bitsPerSample != 32)
                 {
-                    Diagnostics.kut(ChannelNode.UnsupportedFeature("non 32-bit floating point samples"));
+                    Diagnostics.Warn(ChannelNode.UnsupportedFeature("non 32-bit floating point samples"));
                 }
 
                 /* Decode sample value range. */
@@ -742,20 +742,20 @@ internal sealed partial class TiffRasterReader : ChannelNode
                         }
                         else
                         {
-                            Diagnostics.kut(ConfigMessageFactory.kth(new TextLogBuilder("Invalid no-data value: '#'").Render(noDataText, null), ConfigMessageKind.Error));
+                            Diagnostics.Warn(ConfigMessageFactory.FromMessage(new TextLogBuilder("Invalid no-data value: '#'").Render(noDataText, null), ConfigMessageKind.Error));
                         }
                     }
                 }
             }
             finally
             {
-                Diagnostics.kut();
+                Diagnostics.Leave();
             }
 
             /* Find anything geo-location related. */
             if (this.ReadsInOrder)
             {
-                Diagnostics.kuu("GeoTIFF", null);
+                Diagnostics.SelectPart("GeoTIFF", null);
 
                 try
                 {
@@ -763,7 +763,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 }
                 finally
                 {
-                    Diagnostics.kut();
+                    Diagnostics.Leave();
                 }
             }
 
@@ -1054,7 +1054,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
 
             if (vzo_int != 32767 && ticInfo == null)
             {
-                Diagnostics.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("GeoTIFF coordinate transform code #").Render(vzo_int, NumberStyle.Default), ConfigMessageKind.Warning));
+                Diagnostics.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateParser("GeoTIFF coordinate transform code #").Render(vzo_int, NumberStyle.Default), ConfigMessageKind.Warning));
             }
 
             builder.ProjectionKind = ticInfo;
@@ -1146,16 +1146,16 @@ internal sealed partial class TiffRasterReader : ChannelNode
         }
 
         /* Issue GeoTIFF errors. */
-        Diagnostics.kut(builder.Errors);
+        Diagnostics.WarnAll(builder.Errors);
 
         if (coordinate_system == null)
         {
-            Diagnostics.kut(ConfigMessageFactory.kth("No coordinate system has been specified!", ConfigMessageKind.Warning));
+            Diagnostics.Warn(ConfigMessageFactory.FromMessage("No coordinate system has been specified!", ConfigMessageKind.Warning));
         }
 
         if (transform == null)
         {
-            Diagnostics.kut(ConfigMessageFactory.kth("No raster transform has been specified!", ConfigMessageKind.Warning));
+            Diagnostics.Warn(ConfigMessageFactory.FromMessage("No raster transform has been specified!", ConfigMessageKind.Warning));
         }
 
         /* Create the composite raster transform. */
@@ -1203,7 +1203,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                     return RasterTransform.CreateBarycentric(new Point2(tiepoints[0], tiepoints[1]), new Point2(tiepoints[3], tiepoints[4]), new Point2(tiepoints[6], tiepoints[7]), new Point2(tiepoints[9], tiepoints[10]), new Point2(tiepoints[12], tiepoints[13]), new Point2(tiepoints[15], tiepoints[16]));
 
                 default:
-                    Diagnostics.kut(ConfigMessageFactory.kth(TextBuilder.CreateParser("Invalid number of tiepoints: #").Render(tiepoints.Length / 6, NumberStyle.Default), ConfigMessageKind.Warning));
+                    Diagnostics.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateParser("Invalid number of tiepoints: #").Render(tiepoints.Length / 6, NumberStyle.Default), ConfigMessageKind.Warning));
                     break;
             }
         }
@@ -1363,7 +1363,7 @@ internal sealed class GeoKeyDirectory
             {
                 return "";
             }
-            return CharCategories.njf(this.asciiValues.Substring(offset, count), FormatOptions.None);
+            return CharCategories.TrimControls(this.asciiValues.Substring(offset, count), FormatOptions.None);
         }
         TinmanException.ReportUnknownItem("Image_File_Reader_Tiff_Gkd.ReadOneString", "KeyType", location);
         return null;

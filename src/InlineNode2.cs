@@ -15,7 +15,7 @@ internal abstract class InlineNode2 : SymbolNode {
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
 		if ( SymbolNode.GetWhitespaceItem( settings ).ApplyFlags( Flags ) ) {
-			writer.lwb( true );
+			writer.TextSpace( true );
 			}
 		}
 

@@ -75,7 +75,7 @@ internal sealed class InvocationExpression : Expression, IRuleSource, IExpressio
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.AtMember("Arguments", (ExpressionNode)null);
+        errors.AtMember("Arguments", null);
         for (int i = 0; i < arguments.Length; i++)
         {
             errors.AtItem(i, arguments.GetAt(i));
@@ -145,7 +145,7 @@ internal sealed class InvocationExpression : Expression, IRuleSource, IExpressio
                     break;
                 }
 
-                oExpressionTypeResolved = ((IPairCollection<MethodName, OverloadSet>)oExpressionType.Overloads).GetValueOrDefault(oExpressionTypeResolved.OverloadName, null);
+                oExpressionTypeResolved = oExpressionType.Overloads.GetValueOrDefault(oExpressionTypeResolved.OverloadName, null);
             }
             while (oExpressionTypeResolved != null);
         }

@@ -18,8 +18,6 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
 
     public int Count => items.Count;
 
-    public int aicg => items.Count;
-
     public bool IsEmpty => items.Count == 0;
 
     /// <summary>
@@ -59,10 +57,6 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
         Adopt(item);
         items.Add(item);
     }
-
-    public void hrm(T item) => Add(item);
-
-    public int hrm(Predicate<T> match) => RemoveAll(match);
 
     /// <summary>
     /// Removes every item that matches; returns how many were removed.
@@ -135,8 +129,6 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
 
         return -1;
     }
-
-    public int apjw(T item) => IndexOf(item);
 
     public T[] ToArray()
     {

@@ -1013,7 +1013,7 @@ internal sealed class JpegImageReader : ChannelNode {
   imageWidth=inputStream.ReadUInt16();
   if (imageHeight>65500||imageWidth>65500) {
    throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.ReadMarkerSOF",
-    TextBuilder.CreateEncoder("bad image dimensions (# x #)").nji((long)imageHeight,NumberStyle.None).njh((long)imageWidth,NumberStyle.None));
+    TextBuilder.CreateEncoder("bad image dimensions (# x #)").Append((long)imageHeight,NumberStyle.None).njh((long)imageWidth,NumberStyle.None));
   }
   componentCount=inputStream.ReadUInt8();
   if (componentCount>10) {
@@ -1315,7 +1315,7 @@ internal sealed class JpegImageReader : ChannelNode {
         || components[i].VerticalSampling <= 0 || components[i].VerticalSampling > 4) {
        throw CreateJpegErrorInstance("Image_File_Reader_Jpeg.InputConsume",
         TextBuilder.CreateFormatter("bad sampling factors (# x #) for component #")
-        .njj((long)i,NumberStyle.None).nji((long)components[i].HorizontalSampling,NumberStyle.None)
+        .AppendValue((long)i,NumberStyle.None).Append((long)components[i].HorizontalSampling,NumberStyle.None)
         .njh((long)components[i].VerticalSampling,NumberStyle.None));
       }
       maxHSampling = MathUtil.Max ( maxHSampling , components [ i ] .HorizontalSampling ) ;

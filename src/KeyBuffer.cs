@@ -29,7 +29,7 @@ internal sealed class KeyBuffer<T> : MutableSetBase<T>
     {
         items = new List<T>(capacity);
         // Without a hash function only the equality is known, so every item lands in one bucket.
-        index = new HashSet<T>(new DelegateComparer(equality, hash ?? (equality != null ? (Selector<T>)(item => 0) : null)));
+        index = new HashSet<T>(new DelegateComparer(equality, hash ?? (equality != null ? (item => 0) : null)));
     }
 
     public KeyBuffer(Selector<T> hash, Equality<T> equality, int capacity) : this(equality, hash, capacity)
@@ -49,7 +49,7 @@ internal sealed class KeyBuffer<T> : MutableSetBase<T>
     {
     }
 
-    public KeyBuffer(int capacity) : this((Equality<T>)null, (Selector<T>)null, capacity)
+    public KeyBuffer(int capacity) : this((Equality<T>)null, null, capacity)
     {
     }
 
@@ -85,10 +85,6 @@ internal sealed class KeyBuffer<T> : MutableSetBase<T>
     }
 
     public void Reset() => Clear();
-
-    public bool __n721693c4b27aaf0c57b5a4f3(IEnumerable<T> values) => AddRange(values);
-
-    public T[] __n42825cb2f8ce69d3fd913986() => ToArray();
 
     public override IEnumerator<T> GetEnumerator() => items.GetEnumerator();
 }

@@ -22,7 +22,7 @@ public LabelSession Session => new LabelSession(this, ArgCount);
 /// <param name="format">A format pattern.</param>
 /// <returns>Message format instance.</returns>
 public static Label Compile(string format)
-=> (Label) ParserExtensions.ParseToObject(Parser.GetInstance().lpp(), format);
+=> (Label) ParserExtensions.ParseToObject(Parser.GetInstance().GetStartSymbol(), format);
 
 public override string ToString() => pattern;
 
@@ -36,9 +36,9 @@ private Label(string format, int count, int[] commands, string[] strings)
 
 private static object BuildArgument(SourceText source, NameSyntax expression, ScopedSettings settings)
 {
-    for(var i=0; i<expression.ajfe; i++)
+    for(var i=0; i<expression.ChildCount; i++)
     {
-        expression.lox(i).lox(source, settings);
+        expression.GetChild(i).Evaluate(source, settings);
     }
     return null;
 }
@@ -49,11 +49,11 @@ private static object BuildArgument(SourceText source, NameSyntax expression, Sc
 /// </summary>
 private static void AppendArguments(SourceText source, NameSyntax expression, ScopedSettings settings, IIndexedList<string> arguments, IIndexedList<int> commands)
 {
-    commands.Add(expression.ajfe);
+    commands.Add(expression.ChildCount);
     var before = arguments.Length;
-    for(var i=0; i<expression.ajfe; i++)
+    for(var i=0; i<expression.ChildCount; i++)
     {
-        expression.lox(i).lox(source, settings);
+        expression.GetChild(i).Evaluate(source, settings);
         var after = arguments.Length;
         commands.Add(after - before);
         before = after;
@@ -99,19 +99,19 @@ private static object BuildLabel(SourceText source, NameSyntax expression, Scope
     IIndexedList<string> arguments = new ArrayList<string>(12);
     settings.Set("commands", commands);
     settings.Set("arguments", arguments);
-    for(var i=0; i<expression.ajfe; i++)
+    for(var i=0; i<expression.ChildCount; i++)
     {
-        expression.lox(i).lox(source, settings);
+        expression.GetChild(i).Evaluate(source, settings);
     }
     // The last argument is the original pattern text, and the argument count is one above the
     // highest tag index seen. For example, "{0} of {3}" gives a count of 4.
-    return new Label(expression.lox(source), settings.GetInt("count", 0), ((ISequence<int>) commands).__n42825cb2f8ce69d3fd913986(), ((ISequence<string>) arguments).__n42825cb2f8ce69d3fd913986());
+    return new Label(expression.GetText(source), settings.GetInt("count", 0), commands.__n42825cb2f8ce69d3fd913986(), arguments.__n42825cb2f8ce69d3fd913986());
 }
 
 private static object BuildString(SourceText source, NameSyntax expression, ScopedSettings settings)
 {
     var arguments = (IIndexedList<string>) settings.Find("arguments");
-    string value = expression.lox(source);
+    string value = expression.GetText(source);
     // Unescapes in this order so that an escaped backslash is turned into a single backslash last.
     // Otherwise a "\\#" sequence would lose both escapes.
     value = StringUtil.kod(value, "\\#", "#", 0);
@@ -127,14 +127,14 @@ private static object BuildTag(SourceText source, NameSyntax expression, ScopedS
     var commands = (IIndexedList<int>) settings.Find("commands");
     // The maximum is kept so ArgCount covers every referenced index, even when the tags are out of
     // order.
-    var index = (int) NumberParser.ParseInteger(expression.ajfg.lox(source), 0);
+    var index = (int) NumberParser.ParseInteger(expression.Head.GetText(source), 0);
     settings.SetInt("count", MathUtil.Max(index + 1, settings.GetInt("count", 0)));
     NameSyntax choice;
     // For a selection tag the selector has already written its code and lengths, and the index
     // follows them. A plain tag gets code 2 before its index.
-    if((choice = expression.ajfj) != null)
+    if((choice = expression.Second) != null)
     {
-        choice.lox(source, settings);
+        choice.Evaluate(source, settings);
     }
     else
     {
@@ -151,7 +151,7 @@ private static object BuildText(SourceText source, NameSyntax expression, Scoped
     var commands = (IIndexedList<int>) settings.Find("commands");
     var arguments = (IIndexedList<string>) settings.Find("arguments");
     commands.Add(1);
-    arguments.Add(StringUtil.kod(expression.lox(source), "{{", "{", 0));
+    arguments.Add(StringUtil.kod(expression.GetText(source), "{{", "{", 0));
     return null;
 }
 
@@ -173,7 +173,7 @@ private static Label CreateDefault()
 }
 
 [Configure]
-private static Grammar CreateGrammar() => Grammar.lpp(
+private static Grammar CreateGrammar() => Grammar.Create(
         "\r\n" +
         "char          := ]}#\\\\|[ | '\\\\' [}#\\\\|] ;\n" +
         "text-char     := '{{' | ]{[ ;\n" +
@@ -185,17 +185,17 @@ private static Grammar CreateGrammar() => Grammar.lpp(
         "!expr         := expr-choice | expr-plural | expr-singular ;\n" +
         "!tag          := { TAG : '{' { IDX : '0'..'9'+ } expr? '}' } ;\n" +
         "label         := { LABEL : (text | tag)* } ;\r\n")
-    .lpu("label")
-    .lpu("LABEL", new afb(BuildLabel))
-    .lpu("TEXT", new afb(BuildText))
-    .lpu("STR", new afb(BuildString))
-    .lpu("TAG", new afb(BuildTag))
-    .lpu("VALUE", new afb(BuildValue))
-    .lpu("EXPR_CHOICE", new afb(BuildChoice))
-    .lpu("EXPR_SINGULAR", new afb(BuildSingular))
-    .lpu("EXPR_PLURAL", new afb(BuildPlural))
-    .lpu("ARG", new afb(BuildArgument))
-    .lpu((bbo<GrammarSymbol>) null);
+    .SetStartSymbol("label")
+    .Add("LABEL", new PsiCreator(BuildLabel))
+    .Add("TEXT", new PsiCreator(BuildText))
+    .Add("STR", new PsiCreator(BuildString))
+    .Add("TAG", new PsiCreator(BuildTag))
+    .Add("VALUE", new PsiCreator(BuildValue))
+    .Add("EXPR_CHOICE", new PsiCreator(BuildChoice))
+    .Add("EXPR_SINGULAR", new PsiCreator(BuildSingular))
+    .Add("EXPR_PLURAL", new PsiCreator(BuildPlural))
+    .Add("ARG", new PsiCreator(BuildArgument))
+    .Complete(null);
 
 internal void Render(TextBuilder2 result, [ArrayParam] string[] values, [ArrayParam] int[] counts)
 {

@@ -39,40 +39,40 @@ internal sealed class ListNode : InlineNode2 {
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Items", (ExpressionNode)null );
+		errors.SelectPart( "Items", null);
 		for ( int i = 0; i < items.Length; i++ ) {
-			errors.kut( i, items.GetAt( i ) );
+			errors.SelectItem( i, items.GetAt( i ) );
 			}
-		errors.kut();
+		errors.Leave();
 		}
 
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
-		writer.lwg();
-		writer.lvy( "<list", "</list>" )
-			.lwb( true )
-			.lvy( "type", false )
-			.lvy( "=", false )
-			.lvz( "\"" )
-			.lvy( isNumbered ? "number" : "bullet", false )
-			.lwd()
-			.lvy( ">", false )
-			.lwa( 1 )
-			.lvz( 1 );
+		writer.EnsureNewLine();
+		writer.Open( "<list", "</list>" )
+			.TextSpace( true )
+			.WriteText( "type", false )
+			.WriteText( "=", false )
+			.Open( "\"" )
+			.WriteText( isNumbered ? "number" : "bullet", false )
+			.Close()
+			.WriteText( ">", false )
+			.NewLine( 1 )
+			.Indent( 1 );
 
 		for ( int i = 0; i < items.Length; i++ ) {
-			writer.lwg();
-			writer.lwa( "item" ).lvz( 1 ).lwa( 1 );
+			writer.EnsureNewLine();
+			writer.OpenElement( "item" ).Indent( 1 ).NewLine( 1 );
 			SymbolNode.GetWhitespaceItem( settings ).MarkPending();
 			items.GetAt( i ).Emit( writer, settings );
-			writer.lwg().lvy( 1 ).lwd();
+			writer.EnsureNewLine().Unindent( 1 ).Close();
 			}
-		writer.lwg().lvy( 1 ).lwd().lwa( 1 );
+		writer.EnsureNewLine().Unindent( 1 ).Close().NewLine( 1 );
 		SymbolNode.GetWhitespaceItem( settings ).MarkPending();
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ChildrenCheck<DocBlockContent>.lsn( items );
+		return ChildrenCheck<DocBlockContent>.AllResolved( items );
 		}
 	}

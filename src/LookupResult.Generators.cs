@@ -42,9 +42,9 @@ internal abstract partial class LookupResult
                 return PassingMode.Out;
             switch (parameter.ParameterKind.StoredValue)
             {
-                case lg.Ref: return PassingMode.Ref;
-                case lg.Out: return PassingMode.Out;
-                case lg.This: return PassingMode.Self;
+                case ParameterMode.Ref: return PassingMode.Ref;
+                case ParameterMode.Out: return PassingMode.Out;
+                case ParameterMode.This: return PassingMode.Self;
                 default: return PassingMode.In;
             }
         }

@@ -22,9 +22,6 @@ internal abstract partial class LookupResult
     /// <summary>The declaration this reference stands for; an array reference gives the instantiated array type.</summary>
     public DeclarationBase ResolvedType => CreateArrayType();
 
-    /// <summary>Same as <see cref="ResolvedType"/>.</summary>
-    public DeclarationBase aiqq => ResolvedType;
-
     protected virtual DeclarationBase CreateArrayType() => GetDeclaredType();
 
     /// <summary>
@@ -105,13 +102,13 @@ internal abstract partial class LookupResult
     public virtual bool IsOfKind() => HasDeclaration;
 
     /// <summary>True when the reference is of that kind (a named type, an array, a type parameter, a built-in type).</summary>
-    public virtual bool IsOfKind(li kind)
+    public virtual bool IsOfKind(TypeReferenceKind kind)
     {
         switch (kind)
         {
-            case li.Array: return this is ArrayTypeReference;
-            case li.Primitive: return this is Defaults;
-            case li.TypeParameter: return TypeParameter != null;
+            case TypeReferenceKind.Array: return this is ArrayTypeReference;
+            case TypeReferenceKind.Primitive: return this is Defaults;
+            case TypeReferenceKind.TypeParameter: return TypeParameter != null;
             default: return this is TypeReference && TypeParameter == null;
         }
     }

@@ -8,11 +8,11 @@ internal sealed class MaterialKeySerializer : DescriptorBase<MaterialKey>
 	public						MaterialKeySerializer()
 	{
 		schema = ClassType.NewBuilder("Tinman.Material.Key", TerrainCacheConfig.Instance)
-					.otg("material",	ConfigType.pak,	"# >= 0 && # <= 255")
-					.otg("color",		PackedColor.BaseColors)
-					.otg("distance",	ConfigType.pak,		ConfigValue.OneValue)
-					.otg("weight",		ConfigType.pak,		ConfigValue.OneValue)
-					.otg("clamp",		ConfigType.pak,		ConfigValue.OneValue)
+					.Field("material",	ConfigType.pak,	"# >= 0 && # <= 255")
+					.Field("color",		PackedColor.BaseColors)
+					.Field("distance",	ConfigType.pak,		ConfigValue.OneValue)
+					.Field("weight",		ConfigType.pak,		ConfigValue.OneValue)
+					.Field("clamp",		ConfigType.pak,		ConfigValue.OneValue)
 					.apxh();
 	}
 	

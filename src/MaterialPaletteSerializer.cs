@@ -8,9 +8,9 @@ internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPal
 	public						MaterialPaletteSerializer()
 	{
 		schema = ClassType.NewBuilder("Tinman.Material.Keys", TerrainCacheConfig.Instance)
-					.otg(this)
-					.otg("default", MaterialMath.Materials, MaterialMath.Materials.ToValue(MaterialMath.ReplicateByte(0, 255)))
-					.otg("keys", MaterialKey.Descriptor.Name.ToListType(), ConfigValue.NullValue)
+					.WithConfigurator(this)
+					.Field("default", MaterialMath.Materials, MaterialMath.Materials.ToValue(MaterialMath.ReplicateByte(0, 255)))
+					.Field("keys", MaterialKey.Descriptor.Name.ToListType(), ConfigValue.NullValue)
 					.apxh();
 	}
 	

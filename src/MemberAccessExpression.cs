@@ -121,7 +121,7 @@ internal sealed class MemberAccessExpression : Expression, IExpressionFlags, ICo
             {
                 var oMemberSearch = oVariablesToSearch.Nodes;
                 var ctx = oVariableType.Members.GetAt(i).Name;
-                NamespaceNode oMember = ((IPairCollection<QualifiedName, NamespaceNode>)oMemberSearch).GetValueOrDefault(ctx.AppendPart(name.SymbolName), null);
+                NamespaceNode oMember = oMemberSearch.GetValueOrDefault(ctx.AppendPart(name.SymbolName), null);
                 if (oMember != null)
                 {
                     if (oFilteredResult == null)
@@ -135,7 +135,7 @@ internal sealed class MemberAccessExpression : Expression, IExpressionFlags, ICo
                 }
             }
 
-            CodeUnit oNamespaceSearch = ((IPairCollection<QualifiedName, CodeUnit>)oVariablesToSearch.Units).GetValueOrDefault(oSearchNS, null);
+            CodeUnit oNamespaceSearch = oVariablesToSearch.Units.GetValueOrDefault(oSearchNS, null);
             if (oNamespaceSearch != null && oFilteredResult == null)
             {
                 node = oNamespaceSearch.Declaration;

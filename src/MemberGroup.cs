@@ -25,7 +25,7 @@ internal sealed partial class MemberGroup : SymbolNode
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.Set("Members", (ExpressionNode)null);
+        errors.Set("Members", null);
         for (int i = 0; i < members.Length; i++)
             errors.Set(i, members.GetAt(i));
         errors.Unset();

@@ -19,7 +19,7 @@ internal sealed partial class MemberGroup2 : CallExpression
 	{
 		get
 		{
-			if (!AnnotationExtensions.HasAnnotation((IAnnotatable)Scope5.RequiredItem.Declaration, WellKnownNames.MarshalName))
+			if (!AnnotationExtensions.HasAnnotation(Scope5.RequiredItem.Declaration, WellKnownNames.MarshalName))
 			{
 				return ExprKind.None;
 			}
@@ -92,7 +92,7 @@ internal sealed partial class MemberGroup2 : CallExpression
 				}
 				// Async-annotated return types add the well-known exception type as an error-level
 				// reference.
-				if (AnnotationExtensions.HasAnnotation((IAnnotatable)type, WellKnownNames.AsyncName))
+				if (AnnotationExtensions.HasAnnotation(type, WellKnownNames.AsyncName))
 				{
 					collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), Severity2.Error);
 				}
@@ -100,8 +100,8 @@ internal sealed partial class MemberGroup2 : CallExpression
 			return;
 		}
 		// Members and candidates are collected only once a class symbol was chosen.
-		collector.Add<CallableSymbol>((ReferenceNode.ObjectReference<CallableSymbol>)Members);
-		collector.Add<CallableSymbol>((IEnumerable<CallableSymbol>)Children);
+		collector.Add<CallableSymbol>(Members);
+		collector.Add<CallableSymbol>(Children);
 		collector.Add((IReferenceSource)classSymbol);
 	}
 

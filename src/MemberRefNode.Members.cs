@@ -8,19 +8,19 @@ internal sealed partial class MemberRefNode
     /// <summary>Renders the referenced name, with its signature in parentheses when it has one.</summary>
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {
-        writer.lvy(member.ToString(), false);
+        writer.WriteText(member.ToString(), false);
         if (hasSignature)
         {
-            writer.lvy("(", ")");
+            writer.Open("(", ")");
             for (int i = 0; i < signature.Length; i++)
             {
                 if (i > 0)
                 {
-                    writer.lvz(false);
+                    writer.Comma(false);
                 }
                 signature.GetAt(i).Emit(writer, settings);
             }
-            writer.lwd();
+            writer.Close();
         }
     }
 }

@@ -1,5 +1,5 @@
 /// <summary>Represents a reference to a type or member in a <c>cref</c> attribute.</summary>
-internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>, asw {
+internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>, ICrefNode {
 	private readonly int			index;
 	private readonly bool			hasSignature;
 	private readonly QualifiedName	member;
@@ -77,11 +77,11 @@ internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBuffer
 		base.ApplyRules( errors );
 
 		if ( signature != null ) {
-			errors.kuu( "Signature", (ExpressionNode)null );
+			errors.SelectPart( "Signature", null);
 			for ( int i = 0; i < signature.Length; i++ ) {
-				errors.kut( i, signature.GetAt( i ) );
+				errors.SelectItem( i, signature.GetAt( i ) );
 				}
-			errors.kut();
+			errors.Leave();
 			}
 		}
 	}

@@ -19,7 +19,7 @@ internal abstract class MethodGroupBase<TKey, TMember> : SymbolNode where TKey :
 
     public override string ToString() { 
         // The text shows only the group key, not the members.
-        return TextBuilder.CreateParser("CxMethodGroup{#}").Format(((object) key).ToString(), ((TextEscaper) null)); 
+        return TextBuilder.CreateParser("CxMethodGroup{#}").Format(key.ToString(), null); 
     }
     
     public override void Emit(CodeWriter writer, ScopedSettings settings) { }
@@ -28,8 +28,8 @@ internal abstract class MethodGroupBase<TKey, TMember> : SymbolNode where TKey :
         key = groupKey; 
         // Capacity starts at the initial member count, or zero when no sequence is given.
         members = new ArrayList<TMember>((initialMembers == null ? 0 : initialMembers.Length)); 
-        if ((initialMembers != null)) { 
-            ((IMutableList<TMember>) (members)).AddRange(((System.Collections.Generic.IEnumerable<TMember>) (initialMembers))); 
+        if ((initialMembers != null)) {
+            members.AddRange(initialMembers); 
         } 
     }
     

@@ -35,11 +35,11 @@ internal sealed partial class MethodSymbol : MemberEntry
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.Set("Parameters", (ExpressionNode)null);
+        errors.Set("Parameters", null);
         for (int i = 0; i < parameters.Length; i++)
             errors.Set(i, parameters.GetAt(i));
         errors.Unset();
-        errors.Set("BaseArguments", (ExpressionNode)null);
+        errors.Set("BaseArguments", null);
         for (int i = 0; i < baseArguments.Length; i++)
             errors.Set(i, baseArguments.GetAt(i));
         errors.Unset();

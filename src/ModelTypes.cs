@@ -30,6 +30,6 @@ internal sealed class ModelTypes : ConfiguratorObject<IDisposableSession>
     [Constructor]
     public ModelTypes()
     {
-        schema = ClassType.NewBuilder("Tinman.Model", ResourcePackage.Instance).With().With((IResolverFactory)this).Build();
+        schema = ClassType.NewBuilder("Tinman.Model", ResourcePackage.Instance).With().With(this).Build();
     }
 }

@@ -322,7 +322,7 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
     static IEnumerable<XmlElement> GetNodes (XmlElement element, string path)
     {
         var list = element.SelectNodes (path);
-        var i    = list == null ? (IEnumerable<XmlElement>) null : list.Cast <XmlElement> ();
+        var i    = list == null ? null : list.Cast <XmlElement> ();
 
         if (i == null)
             i = Enumerable.Empty <XmlElement> ();

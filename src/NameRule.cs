@@ -52,7 +52,7 @@ internal sealed class NameRule : ModelRule
 
                 // The null expression only opens the Usings member. Each AtItem call below must be
                 // closed by EndItems, even when the list is empty.
-                errors.AtMember("Usings", (ExpressionNode)null);
+                errors.AtMember("Usings", null);
                 for (int i = 0; i < element.Usings.Length; i++)
                 {
                     if (element.Usings.GetAt(i).IsUnknown)

@@ -1,11 +1,6 @@
 internal sealed partial class NameSet
 {
     /// <summary>
-    /// The namespace name; same as <see cref="Names"/>.
-    /// </summary>
-    internal ReferenceNode.ClassReference<Context>.SetClassReference irs => Names;
-
-    /// <summary>
     /// The unit the Java and C# generators place files by: the namespace itself, so that
     /// Unit.Name.GetFullName() is the dotted namespace name.
     /// </summary>

@@ -2,11 +2,6 @@ using System.Collections.Generic;
 
 internal sealed partial class NameSet
 {
-    /// <summary>
-    /// The declarations of this namespace; same as <see cref="Items"/>.
-    /// </summary>
-    internal ItemList<DeclarationBase>.ReferenceSlot irt => Items;
-
     /// <summary>The declarations of this namespace, as a header's member list reads them.</summary>
     internal IEnumerable<DeclarationBase> Members => Items;
 

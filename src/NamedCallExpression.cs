@@ -75,7 +75,7 @@ internal sealed partial class NamedCallExpression : Expression, PrimitiveType, I
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.AtMember("Arguments", (ExpressionNode)null);
+        errors.AtMember("Arguments", null);
         for (int i = 0; i < arguments.Length; i++)
         {
             errors.AtItem(i, arguments.GetAt(i));

@@ -34,7 +34,7 @@ internal sealed partial class NamedReference : CallableSymbol
 			// the owner's root.
 			if (TypeTestExtensions.IsLocalScope(owner) && !IsExported)
 			{
-				if (!AnnotationExtensions.HasAnnotation((IAnnotatable)((ValueNode2)owner).Root, WellKnownNames.MarshalName))
+				if (!AnnotationExtensions.HasAnnotation(((ValueNode2)owner).Root, WellKnownNames.MarshalName))
 				{
 					return ExprKind.None;
 				}
@@ -149,7 +149,7 @@ internal sealed partial class NamedReference : CallableSymbol
 		{
 			// Type arguments are applied before member lookup; a failed instantiation yields
 			// nothing.
-			declaration = declaration.Instantiate(Body, (IEnumerable<LookupResult>)Arguments);
+			declaration = declaration.Instantiate(Body, Arguments);
 			if (declaration == null)
 			{
 				yield break;

@@ -12,7 +12,7 @@ internal sealed class NamespaceGroup : MethodGroupBase<QualifiedName, NamespaceN
 
     public override string ToString()
         => TextBuilder.CreateEncoder("CxNamespaceGroup{#,#}")
-                .Bind(Name.ToString(), (TextEscaper)null)
+                .Bind(Name.ToString(), null)
                 .Format(Members.Length, NumberStyle.Default);
 
     internal NamespaceGroup(QualifiedName path, ISequence<NamespaceNode> members = null)

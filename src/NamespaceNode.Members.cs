@@ -13,7 +13,7 @@ internal sealed partial class NamespaceNode
     /// </summary>
     internal NamespaceNode AddNamespace(MethodName part)
     {
-        NamespaceNode child = ((IPairCollection<MethodName, NamespaceNode>)namespaces).GetValueOrDefault(part, null);
+        NamespaceNode child = namespaces.GetValueOrDefault(part, null);
         if (child == null)
         {
             // The root's name is unknown, and appending to it would leave every name unknown.

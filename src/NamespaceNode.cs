@@ -23,7 +23,7 @@ internal sealed partial class NamespaceNode : SymbolNode, PrimitiveType, ICxName
     public override SymbolNode Clone() => this;
 
     public override string ToString()
-        => TextBuilder.CreateParser("CxNamespace{#}").Format(DisplayName.ToString(), (TextEscaper)null);
+        => TextBuilder.CreateParser("CxNamespace{#}").Format(DisplayName.ToString(), null);
 
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {

@@ -21,19 +21,19 @@ internal sealed class NamespaceNode2 : DeferredMember
         {
             // Returns -1 both when there is no parent and when the node is not held in a
             // NamespaceNode2 list.
-            var parent = aicu;
+            var parent = Parent;
             if (parent == null)
             {
                 return -1;
             }
 
             ItemList<NamespaceNode2> list;
-            if ((list = aicq as ItemList<NamespaceNode2>) == null)
+            if ((list = Container as ItemList<NamespaceNode2>) == null)
             {
                 return -1;
             }
 
-            return list.apjw(this);
+            return list.IndexOf(this);
         }
     }
 
@@ -46,7 +46,7 @@ internal sealed class NamespaceNode2 : DeferredMember
 
     public DeclarationBase OwnerDeclaration
     {
-        get { return aicu as DeclarationBase; }
+        get { return Parent as DeclarationBase; }
     }
 
     public NamespaceNode2()

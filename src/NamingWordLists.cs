@@ -4,7 +4,7 @@ using System.Linq;
 
 internal sealed class NamingWordLists
 {
-    private pq reservedWordSet;
+    private ReservedWordRule reservedWordSet;
     private BuildLock dictionaryWordSet;
     private readonly KeyBuffer<string> abbreviationWords;
     private readonly KeyBuffer<string> dictionaryWords;
@@ -21,7 +21,7 @@ internal sealed class NamingWordLists
         this.reservedWords = new KeyBuffer<string>(12);
         if (a == null)
             return;
-        foreach (WordListEntry entry in a.ico)
+        foreach (WordListEntry entry in a.WordLists)
             this.LoadWordList(a.ResolvePath(entry.Path.aidf), entry.Kind.aidi);
         a.VerifyProjectIds();
         a.ResolveProjects();
@@ -53,16 +53,16 @@ internal sealed class NamingWordLists
             default:
                 return;
         }
-        words.__n721693c4b27aaf0c57b5a4f3(((IEnumerable<string>)DocCommentParser.nne(PathExtensions.ReadAllText(a, TextEncoding.Utf8, false))).Select(line => line.Trim()).Where(line => line.Length > 0));
+        words.AddRange(DocCommentParser.FromText(PathExtensions.ReadAllText(a, TextEncoding.Utf8, false)).Select(line => line.Trim()).Where(line => line.Length > 0));
     }
 
     public ProjectBuilder CreateSession(Workspace a)
     {
-        a.__nc1f2b4b3c8d9f1c2cb5cc969();
+        a.PrepareSession();
         return new ProjectBuilder(this, a);
     }
 
-    internal pq ReservedWordSet => this.reservedWordSet ?? (this.reservedWordSet = new pq(this.reservedWords));
+    internal ReservedWordRule ReservedWordSet => this.reservedWordSet ?? (this.reservedWordSet = new ReservedWordRule(this.reservedWords));
 
     /// <summary>
     /// Built lazily on first use; both dictionary and abbreviation words are matched without regard

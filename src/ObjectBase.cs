@@ -67,11 +67,6 @@ internal abstract class ObjectBase : ContextBase, IEquatable<ContextBase>, IPers
         }
     }
 
-    /// <summary>
-    /// Same as <see cref="OwnerWorkspace"/>.
-    /// </summary>
-    public Workspace aiei => OwnerWorkspace;
-
     public virtual Child GetSlot(int i)
     {
         return null;

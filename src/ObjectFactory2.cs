@@ -89,13 +89,11 @@ internal static class ObjectFactory2
     /// <summary>
     /// Runs the checkers on <paramref name="root"/> and on every <typeparamref name="T"/> below it.
     /// </summary>
-    public static void hql<T>(ContextBase root, DiagnosticCollector result, params Checker<T>[] checkers) where T : class, ContextBase
+    public static void RunCheckers<T>(ContextBase root, DiagnosticCollector result, params Checker<T>[] checkers) where T : class, ContextBase
     {
         var runner = new RuleRunner<T>().AddRules(checkers);
         Traverse<T>(root, true, node => runner.RunRules(node, result, false));
     }
-
-    public static ContextBase hql(ContextBase item, PersistenceContext context) => Clone(item, context);
 
     public static ContextBase Create(ContextBase item, PersistenceContext context) => Clone(item, context);
 

@@ -329,16 +329,16 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		this.llo<gxs>("glVertexAttribPointer", -1, out ahjk, true);
 		this.llo<gxu>("glViewport", -1, out ahjm, true);
 		this.llo<gye>("glWaitSync", -1, out ahjw, true);
-		// Feature flags for extensions that add no entry points take the agbs result directly.
+		// Feature flags for extensions that add no entry points take the HasExtension result directly.
 		// Extensions that add entry points follow the pattern below.
-		agdt = agbs("GL_AMD_compressed_3DC_texture");
-		agdu = agbs("GL_AMD_compressed_ATC_texture");
-		// The same pattern repeats for each extension: flag starts as the agbs result, and each
+		agdt = HasExtension("GL_AMD_compressed_3DC_texture");
+		agdu = HasExtension("GL_AMD_compressed_ATC_texture");
+		// The same pattern repeats for each extension: flag starts as the HasExtension result, and each
 		// llo result is ANDed in. The feature field is assigned only inside the if, so an
 		// extension the driver does not list leaves its field untouched. When it is listed, the
 		// field is true only if every entry point in the group loaded.
 		bool flag;
-		if (flag = agbs("GL_AMD_framebuffer_multisample_advanced"))
+		if (flag = HasExtension("GL_AMD_framebuffer_multisample_advanced"))
 		{
 			// The non-short-circuit &= on bool still evaluates the right side after a failure.
 			// Every function in the group is looked up even when an earlier one is missing.
@@ -346,7 +346,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<grn>("glRenderbufferStorageMultisampleAdvancedAMD", -1, out ahdf, false);
 			agdv = flag;
 		}
-		if (flag = agbs("GL_AMD_performance_monitor"))
+		if (flag = HasExtension("GL_AMD_performance_monitor"))
 		{
 			flag &= this.llo<fyw>("glBeginPerfMonitorAMD", -1, out agkp, false);
 			flag &= this.llo<gcr>("glDeletePerfMonitorsAMD", -1, out agok, false);
@@ -361,84 +361,84 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gsj>("glSelectPerfMonitorCountersAMD", -1, out aheb, false);
 			agdw = flag;
 		}
-		agdx = agbs("GL_AMD_program_binary_Z400");
-		agdy = agbs("GL_ANGLE_depth_texture");
-		if (flag = agbs("GL_ANGLE_framebuffer_blit"))
+		agdx = HasExtension("GL_AMD_program_binary_Z400");
+		agdy = HasExtension("GL_ANGLE_depth_texture");
+		if (flag = HasExtension("GL_ANGLE_framebuffer_blit"))
 		{
 			flag &= this.llo<gae>("glBlitFramebufferANGLE", -1, out aglx, false);
 			agdz = flag;
 		}
-		if (flag = agbs("GL_ANGLE_framebuffer_multisample"))
+		if (flag = HasExtension("GL_ANGLE_framebuffer_multisample"))
 		{
 			flag &= this.llo<gro>("glRenderbufferStorageMultisampleANGLE", -1, out ahdg, false);
 			agea = flag;
 		}
-		ageb = agbs("GL_ANGLE_pack_reverse_row_order");
-		agec = agbs("GL_ANGLE_program_binary");
-		aged = agbs("GL_ANGLE_texture_compression_dxt3");
-		agee = agbs("GL_ANGLE_texture_compression_dxt5");
-		agef = agbs("GL_ANGLE_texture_usage");
-		if (flag = agbs("GL_ANGLE_translated_shader_source"))
+		ageb = HasExtension("GL_ANGLE_pack_reverse_row_order");
+		agec = HasExtension("GL_ANGLE_program_binary");
+		aged = HasExtension("GL_ANGLE_texture_compression_dxt3");
+		agee = HasExtension("GL_ANGLE_texture_compression_dxt5");
+		agef = HasExtension("GL_ANGLE_texture_usage");
+		if (flag = HasExtension("GL_ANGLE_translated_shader_source"))
 		{
 			flag &= this.llo<gkp>("glGetTranslatedShaderSourceANGLE", -1, out agwh, false);
 			ageg = flag;
 		}
-		if (flag = agbs("GL_EXT_base_instance"))
+		if (flag = HasExtension("GL_EXT_base_instance"))
 		{
 			flag &= this.llo<gdx>("glDrawArraysInstancedBaseInstanceEXT", -1, out agpq, false);
 			flag &= this.llo<gef>("glDrawElementsInstancedBaseInstanceEXT", -1, out agpy, false);
 			flag &= this.llo<geh>("glDrawElementsInstancedBaseVertexBaseInstanceEXT", -1, out agqa, false);
 			agej = flag;
 		}
-		if (flag = agbs("GL_EXT_blend_func_extended"))
+		if (flag = HasExtension("GL_EXT_blend_func_extended"))
 		{
 			flag &= this.llo<fzf>("glBindFragDataLocationEXT", -1, out agky, false);
 			flag &= this.llo<fzg>("glBindFragDataLocationIndexedEXT", -1, out agkz, false);
 			flag &= this.llo<ghe>("glGetFragDataIndexEXT", -1, out agsw, false);
 			agek = flag;
 		}
-		if (flag = agbs("GL_EXT_buffer_storage"))
+		if (flag = HasExtension("GL_EXT_buffer_storage"))
 		{
 			flag &= this.llo<gak>("glBufferStorageEXT", -1, out agmd, false);
 			agel = flag;
 		}
-		if (flag = agbs("GL_EXT_clear_texture"))
+		if (flag = HasExtension("GL_EXT_clear_texture"))
 		{
 			flag &= this.llo<gay>("glClearTexImageEXT", -1, out agmr, false);
 			flag &= this.llo<gaz>("glClearTexSubImageEXT", -1, out agms, false);
 			agem = flag;
 		}
-		if (flag = agbs("GL_EXT_clip_control"))
+		if (flag = HasExtension("GL_EXT_clip_control"))
 		{
 			flag &= this.llo<gbb>("glClipControlEXT", -1, out agmu, false);
 			agen = flag;
 		}
-		ageo = agbs("GL_EXT_clip_cull_distance");
-		if (flag = agbs("GL_EXT_copy_image"))
+		ageo = HasExtension("GL_EXT_clip_cull_distance");
+		if (flag = HasExtension("GL_EXT_copy_image"))
 		{
 			flag &= this.llo<gbn>("glCopyImageSubDataEXT", -1, out agng, false);
 			agep = flag;
 		}
-		if (flag = agbs("GL_EXT_debug_label"))
+		if (flag = HasExtension("GL_EXT_debug_label"))
 		{
 			flag &= this.llo<gib>("glGetObjectLabelEXT", -1, out agtt, false);
 			flag &= this.llo<gmo>("glLabelObjectEXT", -1, out agyg, false);
 			ageq = flag;
 		}
-		if (flag = agbs("GL_EXT_debug_marker"))
+		if (flag = HasExtension("GL_EXT_debug_marker"))
 		{
 			flag &= this.llo<glm>("glInsertEventMarkerEXT", -1, out agxe, false);
 			flag &= this.llo<gpm>("glPopGroupMarkerEXT", -1, out ahbe, false);
 			flag &= this.llo<grb>("glPushGroupMarkerEXT", -1, out ahct, false);
 			ager = flag;
 		}
-		ages = agbs("GL_EXT_depth_clamp");
-		if (flag = agbs("GL_EXT_discard_framebuffer"))
+		ages = HasExtension("GL_EXT_depth_clamp");
+		if (flag = HasExtension("GL_EXT_discard_framebuffer"))
 		{
 			flag &= this.llo<gdr>("glDiscardFramebufferEXT", -1, out agpk, false);
 			aget = flag;
 		}
-		if (flag = agbs("GL_EXT_disjoint_timer_query"))
+		if (flag = HasExtension("GL_EXT_disjoint_timer_query"))
 		{
 			// The query fields agks, agoq, agqs, agrv, agvd, agvh and agxw are shared with
 			// GL_EXT_occlusion_query_boolean below. Whichever group loads later leaves its pointer
@@ -455,7 +455,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<grc>("glQueryCounterEXT", -1, out ahcu, false);
 			ageu = flag;
 		}
-		if (flag = agbs("GL_EXT_draw_buffers_indexed"))
+		if (flag = HasExtension("GL_EXT_draw_buffers_indexed"))
 		{
 			flag &= this.llo<fzv>("glBlendEquationiEXT", -1, out aglo, false);
 			flag &= this.llo<fzx>("glBlendEquationSeparateiEXT", -1, out aglq, false);
@@ -467,32 +467,32 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gls>("glIsEnablediEXT", -1, out agxk, false);
 			agev = flag;
 		}
-		if (flag = agbs("GL_EXT_draw_elements_base_vertex"))
+		if (flag = HasExtension("GL_EXT_draw_elements_base_vertex"))
 		{
 			flag &= this.llo<gec>("glDrawElementsBaseVertexEXT", -1, out agpv, false);
 			flag &= this.llo<geg>("glDrawElementsInstancedBaseVertexEXT", -1, out agpz, false);
 			flag &= this.llo<gel>("glDrawRangeElementsBaseVertexEXT", -1, out agqe, false);
 			agew = flag;
 		}
-		if (flag = agbs("GL_EXT_draw_transform_feedback"))
+		if (flag = HasExtension("GL_EXT_draw_transform_feedback"))
 		{
 			flag &= this.llo<gem>("glDrawTransformFeedbackEXT", -1, out agqf, false);
 			flag &= this.llo<gen>("glDrawTransformFeedbackInstancedEXT", -1, out agqg, false);
 			agex = flag;
 		}
-		if (flag = agbs("GL_EXT_EGL_image_storage"))
+		if (flag = HasExtension("GL_EXT_EGL_image_storage"))
 		{
 			flag &= this.llo<geq>("glEGLImageTargetTexStorageEXT", -1, out agqj, false);
 			agey = flag;
 		}
-		agez = agbs("GL_EXT_EGL_image_storage_compression");
-		if (flag = agbs("GL_EXT_external_buffer"))
+		agez = HasExtension("GL_EXT_EGL_image_storage_compression");
+		if (flag = HasExtension("GL_EXT_external_buffer"))
 		{
 			flag &= this.llo<gal>("glBufferStorageExternalEXT", -1, out agme, false);
 			flag &= this.llo<goh>("glNamedBufferStorageExternalEXT", -1, out agzz, false);
 			agfa = flag;
 		}
-		if (flag = agbs("GL_EXT_fragment_shading_rate"))
+		if (flag = HasExtension("GL_EXT_fragment_shading_rate"))
 		{
 			flag &= this.llo<gfn>("glFramebufferShadingRateEXT", -1, out agrf, false);
 			flag &= this.llo<ghg>("glGetFragmentShadingRatesEXT", -1, out agsy, false);
@@ -500,18 +500,18 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gsq>("glShadingRateEXT", -1, out ahei, false);
 			agfb = flag;
 		}
-		if (flag = agbs("GL_EXT_framebuffer_blit_layers"))
+		if (flag = HasExtension("GL_EXT_framebuffer_blit_layers"))
 		{
 			flag &= this.llo<gaf>("glBlitFramebufferLayerEXT", -1, out agly, false);
 			flag &= this.llo<gag>("glBlitFramebufferLayersEXT", -1, out aglz, false);
 			agfc = flag;
 		}
-		if (flag = agbs("GL_EXT_geometry_shader"))
+		if (flag = HasExtension("GL_EXT_geometry_shader"))
 		{
 			flag &= this.llo<gfo>("glFramebufferTextureEXT", -1, out agrg, false);
 			agfd = flag;
 		}
-		if (flag = agbs("GL_EXT_memory_object"))
+		if (flag = HasExtension("GL_EXT_memory_object"))
 		{
 			flag &= this.llo<gam>("glBufferStorageMemEXT", -1, out agmf, false);
 			flag &= this.llo<gcb>("glCreateMemoryObjectsEXT", -1, out agnu, false);
@@ -529,43 +529,43 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gum>("glTexStorageMem3DMultisampleEXT", -1, out ahge, false);
 			agfe = flag;
 		}
-		if (flag = agbs("GL_EXT_memory_object_fd"))
+		if (flag = HasExtension("GL_EXT_memory_object_fd"))
 		{
 			flag &= this.llo<glg>("glImportMemoryFdEXT", -1, out agwy, false);
 			agff = flag;
 		}
-		if (flag = agbs("GL_EXT_memory_object_win32"))
+		if (flag = HasExtension("GL_EXT_memory_object_win32"))
 		{
 			flag &= this.llo<glh>("glImportMemoryWin32HandleEXT", -1, out agwz, false);
 			flag &= this.llo<gli>("glImportMemoryWin32NameEXT", -1, out agxa, false);
 			agfg = flag;
 		}
-		if (flag = agbs("GL_EXT_multi_draw_arrays"))
+		if (flag = HasExtension("GL_EXT_multi_draw_arrays"))
 		{
 			flag &= this.llo<gob>("glMultiDrawArraysEXT", -1, out agzt, false);
 			flag &= this.llo<god>("glMultiDrawElementsEXT", -1, out agzv, false);
 			agfh = flag;
 		}
-		if (flag = agbs("GL_EXT_multi_draw_indirect"))
+		if (flag = HasExtension("GL_EXT_multi_draw_indirect"))
 		{
 			flag &= this.llo<goc>("glMultiDrawArraysIndirectEXT", -1, out agzu, false);
 			flag &= this.llo<goe>("glMultiDrawElementsIndirectEXT", -1, out agzw, false);
 			agfi = flag;
 		}
-		agfj = agbs("GL_EXT_multisampled_compatibility");
-		if (flag = agbs("GL_EXT_multisampled_render_to_texture"))
+		agfj = HasExtension("GL_EXT_multisampled_compatibility");
+		if (flag = HasExtension("GL_EXT_multisampled_render_to_texture"))
 		{
 			flag &= this.llo<gfq>("glFramebufferTexture2DMultisampleEXT", -1, out agri, false);
 			agfk = flag;
 		}
-		if (flag = agbs("GL_EXT_multiview_draw_buffers"))
+		if (flag = HasExtension("GL_EXT_multiview_draw_buffers"))
 		{
 			flag &= this.llo<gdz>("glDrawBuffersIndexedEXT", -1, out agps, false);
 			flag &= this.llo<ghp>("glGetIntegeri_vEXT", -1, out agth, false);
 			flag &= this.llo<grf>("glReadBufferIndexedEXT", -1, out ahcx, false);
 			agfl = flag;
 		}
-		if (flag = agbs("GL_EXT_occlusion_query_boolean"))
+		if (flag = HasExtension("GL_EXT_occlusion_query_boolean"))
 		{
 			// These rebind the same fields as GL_EXT_disjoint_timer_query under the same names.
 			// agfm depends only on these seven, while ageu also needs the 64-bit and counter
@@ -579,26 +579,26 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gme>("glIsQueryEXT", -1, out agxw, false);
 			agfm = flag;
 		}
-		if (flag = agbs("GL_EXT_polygon_offset_clamp"))
+		if (flag = HasExtension("GL_EXT_polygon_offset_clamp"))
 		{
 			flag &= this.llo<gpk>("glPolygonOffsetClampEXT", -1, out ahbc, false);
 			agfn = flag;
 		}
-		if (flag = agbs("GL_EXT_primitive_bounding_box"))
+		if (flag = HasExtension("GL_EXT_primitive_bounding_box"))
 		{
 			flag &= this.llo<gpn>("glPrimitiveBoundingBoxEXT", -1, out ahbf, false);
 			agfo = flag;
 		}
-		agfp = agbs("GL_EXT_protected_textures");
-		agfq = agbs("GL_EXT_pvrtc_sRGB");
-		if (flag = agbs("GL_EXT_raster_multisample"))
+		agfp = HasExtension("GL_EXT_protected_textures");
+		agfq = HasExtension("GL_EXT_pvrtc_sRGB");
+		if (flag = HasExtension("GL_EXT_raster_multisample"))
 		{
 			flag &= this.llo<grd>("glRasterSamplesEXT", -1, out ahcv, false);
 			agfr = flag;
 		}
-		agfs = agbs("GL_EXT_read_format_bgra");
-		agft = agbs("GL_EXT_render_snorm");
-		if (flag = agbs("GL_EXT_robustness"))
+		agfs = HasExtension("GL_EXT_read_format_bgra");
+		agft = HasExtension("GL_EXT_render_snorm");
+		if (flag = HasExtension("GL_EXT_robustness"))
 		{
 			// agtc, agtp, agtq and ahcz are shared with GL_KHR_robustness and the IsVersionAtLeast(3, 2)
 			// group. A later successful load overwrites the pointer bound here.
@@ -608,7 +608,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<grh>("glReadnPixelsEXT", -1, out ahcz, false);
 			agfu = flag;
 		}
-		if (flag = agbs("GL_EXT_semaphore"))
+		if (flag = HasExtension("GL_EXT_semaphore"))
 		{
 			flag &= this.llo<gda>("glDeleteSemaphoresEXT", -1, out agot, false);
 			flag &= this.llo<ggg>("glGenSemaphoresEXT", -1, out agry, false);
@@ -621,18 +621,18 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gyd>("glWaitSemaphoreEXT", -1, out ahjv, false);
 			agfv = flag;
 		}
-		if (flag = agbs("GL_EXT_semaphore_fd"))
+		if (flag = HasExtension("GL_EXT_semaphore_fd"))
 		{
 			flag &= this.llo<glj>("glImportSemaphoreFdEXT", -1, out agxb, false);
 			agfw = flag;
 		}
-		if (flag = agbs("GL_EXT_semaphore_win32"))
+		if (flag = HasExtension("GL_EXT_semaphore_win32"))
 		{
 			flag &= this.llo<glk>("glImportSemaphoreWin32HandleEXT", -1, out agxc, false);
 			flag &= this.llo<gll>("glImportSemaphoreWin32NameEXT", -1, out agxd, false);
 			agfx = flag;
 		}
-		if (flag = agbs("GL_EXT_separate_shader_objects"))
+		if (flag = HasExtension("GL_EXT_separate_shader_objects"))
 		{
 			flag &= this.llo<fyr>("glActiveShaderProgramEXT", -1, out agkk, false);
 			flag &= this.llo<fzk>("glBindProgramPipelineEXT", -1, out agld, false);
@@ -679,33 +679,33 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gxa>("glValidateProgramPipelineEXT", -1, out ahis, false);
 			agfy = flag;
 		}
-		agfz = agbs("GL_EXT_shader_framebuffer_fetch");
-		if (flag = agbs("GL_EXT_shader_framebuffer_fetch_non_coherent"))
+		agfz = HasExtension("GL_EXT_shader_framebuffer_fetch");
+		if (flag = HasExtension("GL_EXT_shader_framebuffer_fetch_non_coherent"))
 		{
 			flag &= this.llo<gfi>("glFramebufferFetchBarrierEXT", -1, out agra, false);
 			agga = flag;
 		}
-		aggb = agbs("GL_EXT_shader_pixel_local_storage");
-		if (flag = agbs("GL_EXT_shader_pixel_local_storage2"))
+		aggb = HasExtension("GL_EXT_shader_pixel_local_storage");
+		if (flag = HasExtension("GL_EXT_shader_pixel_local_storage2"))
 		{
 			flag &= this.llo<gaw>("glClearPixelLocalStorageuiEXT", -1, out agmp, false);
 			flag &= this.llo<gfk>("glFramebufferPixelLocalStorageSizeEXT", -1, out agrc, false);
 			flag &= this.llo<ghj>("glGetFramebufferPixelLocalStorageSizeEXT", -1, out agtb, false);
 			aggc = flag;
 		}
-		if (flag = agbs("GL_EXT_sparse_texture"))
+		if (flag = HasExtension("GL_EXT_sparse_texture"))
 		{
 			flag &= this.llo<gtu>("glTexPageCommitmentEXT", -1, out ahfm, false);
 			aggd = flag;
 		}
-		agge = agbs("GL_EXT_sRGB");
-		aggf = agbs("GL_EXT_sRGB_write_control");
-		if (flag = agbs("GL_EXT_tessellation_shader"))
+		agge = HasExtension("GL_EXT_sRGB");
+		aggf = HasExtension("GL_EXT_sRGB_write_control");
+		if (flag = HasExtension("GL_EXT_tessellation_shader"))
 		{
 			flag &= this.llo<gom>("glPatchParameteriEXT", -1, out ahae, false);
 			aggg = flag;
 		}
-		if (flag = agbs("GL_EXT_texture_border_clamp"))
+		if (flag = HasExtension("GL_EXT_texture_border_clamp"))
 		{
 			flag &= this.llo<gjs>("glGetSamplerParameterIivEXT", -1, out agvk, false);
 			flag &= this.llo<gjt>("glGetSamplerParameterIuivEXT", -1, out agvl, false);
@@ -717,64 +717,64 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gua>("glTexParameterIuivEXT", -1, out ahfs, false);
 			aggh = flag;
 		}
-		if (flag = agbs("GL_EXT_texture_buffer"))
+		if (flag = HasExtension("GL_EXT_texture_buffer"))
 		{
 			flag &= this.llo<gtp>("glTexBufferEXT", -1, out ahfh, false);
 			flag &= this.llo<gtq>("glTexBufferRangeEXT", -1, out ahfi, false);
 			aggi = flag;
 		}
-		aggj = agbs("GL_EXT_texture_compression_astc_decode_mode");
-		aggk = agbs("GL_EXT_texture_compression_bptc");
-		aggl = agbs("GL_EXT_texture_compression_dxt1");
-		aggm = agbs("GL_EXT_texture_compression_rgtc");
-		aggn = agbs("GL_EXT_texture_compression_s3tc");
-		aggo = agbs("GL_EXT_texture_compression_s3tc_srgb");
-		aggp = agbs("GL_EXT_texture_cube_map_array");
-		aggq = agbs("GL_EXT_texture_filter_anisotropic");
-		aggr = agbs("GL_EXT_texture_filter_minmax");
-		aggs = agbs("GL_EXT_texture_format_BGRA8888");
-		aggt = agbs("GL_EXT_texture_format_sRGB_override");
-		aggu = agbs("GL_EXT_texture_mirror_clamp_to_edge");
-		aggv = agbs("GL_EXT_texture_norm16");
-		aggw = agbs("GL_EXT_texture_sRGB_decode");
-		aggx = agbs("GL_EXT_texture_sRGB_R8");
-		aggy = agbs("GL_EXT_texture_sRGB_RG8");
-		if (flag = agbs("GL_EXT_texture_storage"))
+		aggj = HasExtension("GL_EXT_texture_compression_astc_decode_mode");
+		aggk = HasExtension("GL_EXT_texture_compression_bptc");
+		aggl = HasExtension("GL_EXT_texture_compression_dxt1");
+		aggm = HasExtension("GL_EXT_texture_compression_rgtc");
+		aggn = HasExtension("GL_EXT_texture_compression_s3tc");
+		aggo = HasExtension("GL_EXT_texture_compression_s3tc_srgb");
+		aggp = HasExtension("GL_EXT_texture_cube_map_array");
+		aggq = HasExtension("GL_EXT_texture_filter_anisotropic");
+		aggr = HasExtension("GL_EXT_texture_filter_minmax");
+		aggs = HasExtension("GL_EXT_texture_format_BGRA8888");
+		aggt = HasExtension("GL_EXT_texture_format_sRGB_override");
+		aggu = HasExtension("GL_EXT_texture_mirror_clamp_to_edge");
+		aggv = HasExtension("GL_EXT_texture_norm16");
+		aggw = HasExtension("GL_EXT_texture_sRGB_decode");
+		aggx = HasExtension("GL_EXT_texture_sRGB_R8");
+		aggy = HasExtension("GL_EXT_texture_sRGB_RG8");
+		if (flag = HasExtension("GL_EXT_texture_storage"))
 		{
 			flag &= this.llo<guc>("glTexStorage1DEXT", -1, out ahfu, false);
 			aggz = flag;
 		}
-		if (flag = agbs("GL_EXT_texture_storage_compression"))
+		if (flag = HasExtension("GL_EXT_texture_storage_compression"))
 		{
 			flag &= this.llo<guh>("glTexStorageAttribs2DEXT", -1, out ahfz, false);
 			flag &= this.llo<gui>("glTexStorageAttribs3DEXT", -1, out ahga, false);
 			agha = flag;
 		}
-		if (flag = agbs("GL_EXT_texture_view"))
+		if (flag = HasExtension("GL_EXT_texture_view"))
 		{
 			flag &= this.llo<guq>("glTextureViewEXT", -1, out ahgi, false);
 			aghb = flag;
 		}
-		if (flag = agbs("GL_EXT_win32_keyed_mutex"))
+		if (flag = HasExtension("GL_EXT_win32_keyed_mutex"))
 		{
 			flag &= this.llo<fyp>("glAcquireKeyedMutexWin32EXT", -1, out agki, false);
 			flag &= this.llo<grj>("glReleaseKeyedMutexWin32EXT", -1, out ahdb, false);
 			aghc = flag;
 		}
-		if (flag = agbs("GL_EXT_window_rectangles"))
+		if (flag = HasExtension("GL_EXT_window_rectangles"))
 		{
 			flag &= this.llo<gyh>("glWindowRectanglesEXT", -1, out ahjz, false);
 			aghd = flag;
 		}
-		aghe = agbs("GL_EXT_YUV_target");
-		aghf = agbs("GL_INTEL_blackhole_render");
-		aghg = agbs("GL_INTEL_conservative_rasterization");
-		if (flag = agbs("GL_INTEL_framebuffer_CMAA"))
+		aghe = HasExtension("GL_EXT_YUV_target");
+		aghf = HasExtension("GL_INTEL_blackhole_render");
+		aghg = HasExtension("GL_INTEL_conservative_rasterization");
+		if (flag = HasExtension("GL_INTEL_framebuffer_CMAA"))
 		{
 			flag &= this.llo<fyt>("glApplyFramebufferAttachmentCMAAINTEL", -1, out agkm, false);
 			aghh = flag;
 		}
-		if (flag = agbs("GL_INTEL_performance_query"))
+		if (flag = HasExtension("GL_INTEL_performance_query"))
 		{
 			flag &= this.llo<fyx>("glBeginPerfQueryINTEL", -1, out agkq, false);
 			flag &= this.llo<gcc>("glCreatePerfQueryINTEL", -1, out agnv, false);
@@ -788,14 +788,14 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<giv>("glGetPerfQueryInfoINTEL", -1, out agun, false);
 			aghi = flag;
 		}
-		if (flag = agbs("GL_KHR_blend_equation_advanced"))
+		if (flag = HasExtension("GL_KHR_blend_equation_advanced"))
 		{
 			flag &= this.llo<fzs>("glBlendBarrierKHR", -1, out agll, false);
 			aghj = flag;
 		}
-		aghk = agbs("GL_KHR_blend_equation_advanced_coherent");
-		aghl = agbs("GL_KHR_context_flush_control");
-		if (flag = agbs("GL_KHR_debug"))
+		aghk = HasExtension("GL_KHR_blend_equation_advanced_coherent");
+		aghl = HasExtension("GL_KHR_context_flush_control");
+		if (flag = HasExtension("GL_KHR_debug"))
 		{
 			// These fields are shared with the unsuffixed debug functions in the IsVersionAtLeast(3, 2) group,
 			// which run later and rebind them when that gate passes. aghm alone still lets
@@ -813,13 +813,13 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gra>("glPushDebugGroupKHR", -1, out ahcs, false);
 			aghm = flag;
 		}
-		aghn = agbs("GL_KHR_no_error");
-		if (flag = agbs("GL_KHR_parallel_shader_compile"))
+		aghn = HasExtension("GL_KHR_no_error");
+		if (flag = HasExtension("GL_KHR_parallel_shader_compile"))
 		{
 			flag &= this.llo<gnw>("glMaxShaderCompilerThreadsKHR", -1, out agzo, false);
 			agho = flag;
 		}
-		if (flag = agbs("GL_KHR_robustness"))
+		if (flag = HasExtension("GL_KHR_robustness"))
 		{
 			flag &= this.llo<ghk>("glGetGraphicsResetStatusKHR", -1, out agtc, false);
 			flag &= this.llo<ghx>("glGetnUniformfvKHR", -1, out agtp, false);
@@ -828,10 +828,10 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<grh>("glReadnPixelsKHR", -1, out ahcz, false);
 			aghp = flag;
 		}
-		aghq = agbs("GL_KHR_shader_subgroup");
-		aghr = agbs("GL_KHR_texture_compression_astc_hdr");
-		aghs = agbs("GL_KHR_texture_compression_astc_ldr");
-		if (flag = agbs("GL_NV_bindless_texture"))
+		aghq = HasExtension("GL_KHR_shader_subgroup");
+		aghr = HasExtension("GL_KHR_texture_compression_astc_hdr");
+		aghs = HasExtension("GL_KHR_texture_compression_astc_ldr");
+		if (flag = HasExtension("GL_NV_bindless_texture"))
 		{
 			flag &= this.llo<ghl>("glGetImageHandleNV", -1, out agtd, false);
 			flag &= this.llo<gkm>("glGetTextureHandleNV", -1, out agwe, false);
@@ -848,7 +848,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gwk>("glUniformHandleui64vNV", -1, out ahic, false);
 			aght = flag;
 		}
-		if (flag = agbs("GL_NV_blend_equation_advanced"))
+		if (flag = HasExtension("GL_NV_blend_equation_advanced"))
 		{
 			// agll is also bound by GL_KHR_blend_equation_advanced and by glBlendBarrier in the
 			// IsVersionAtLeast(3, 2) group. The last successful lookup wins.
@@ -856,43 +856,43 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gac>("glBlendParameteriNV", -1, out aglv, false);
 			aghu = flag;
 		}
-		aghv = agbs("GL_NV_blend_equation_advanced_coherent");
-		aghw = agbs("GL_NV_blend_minmax_factor");
-		if (flag = agbs("GL_NV_clip_space_w_scaling"))
+		aghv = HasExtension("GL_NV_blend_equation_advanced_coherent");
+		aghw = HasExtension("GL_NV_blend_minmax_factor");
+		if (flag = HasExtension("GL_NV_clip_space_w_scaling"))
 		{
 			flag &= this.llo<gyb>("glViewportPositionWScaleNV", -1, out ahjt, false);
 			aghx = flag;
 		}
-		if (flag = agbs("GL_NV_conditional_render"))
+		if (flag = HasExtension("GL_NV_conditional_render"))
 		{
 			flag &= this.llo<fyv>("glBeginConditionalRenderNV", -1, out agko, false);
 			flag &= this.llo<gew>("glEndConditionalRenderNV", -1, out agqo, false);
 			aghy = flag;
 		}
-		if (flag = agbs("GL_NV_conservative_raster"))
+		if (flag = HasExtension("GL_NV_conservative_raster"))
 		{
 			flag &= this.llo<gtm>("glSubpixelPrecisionBiasNV", -1, out ahfe, false);
 			aghz = flag;
 		}
-		agia = agbs("GL_NV_conservative_raster_pre_snap");
-		if (flag = agbs("GL_NV_conservative_raster_pre_snap_triangles"))
+		agia = HasExtension("GL_NV_conservative_raster_pre_snap");
+		if (flag = HasExtension("GL_NV_conservative_raster_pre_snap_triangles"))
 		{
 			flag &= this.llo<gbl>("glConservativeRasterParameteriNV", -1, out agne, false);
 			agib = flag;
 		}
-		if (flag = agbs("GL_NV_coverage_sample"))
+		if (flag = HasExtension("GL_NV_coverage_sample"))
 		{
 			flag &= this.llo<gbt>("glCoverageMaskNV", -1, out agnm, false);
 			flag &= this.llo<gbw>("glCoverageOperationNV", -1, out agnp, false);
 			agic = flag;
 		}
-		agid = agbs("GL_NV_depth_nonlinear");
-		if (flag = agbs("GL_NV_draw_buffers"))
+		agid = HasExtension("GL_NV_depth_nonlinear");
+		if (flag = HasExtension("GL_NV_draw_buffers"))
 		{
 			flag &= this.llo<gea>("glDrawBuffersNV", -1, out agpt, false);
 			agie = flag;
 		}
-		if (flag = agbs("GL_NV_draw_vulkan_image"))
+		if (flag = HasExtension("GL_NV_draw_vulkan_image"))
 		{
 			flag &= this.llo<geo>("glDrawVkImageNV", -1, out agqh, false);
 			flag &= this.llo<gle>("glGetVkProcAddrNV", -1, out agww, false);
@@ -901,7 +901,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gyf>("glWaitVkSemaphoreNV", -1, out ahjx, false);
 			agif = flag;
 		}
-		if (flag = agbs("GL_NV_fence"))
+		if (flag = HasExtension("GL_NV_fence"))
 		{
 			flag &= this.llo<gcn>("glDeleteFencesNV", -1, out agog, false);
 			flag &= this.llo<gfe>("glFinishFenceNV", -1, out agqw, false);
@@ -912,13 +912,13 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gtn>("glTestFenceNV", -1, out ahff, false);
 			agig = flag;
 		}
-		agih = agbs("GL_NV_fill_rectangle");
-		if (flag = agbs("GL_NV_fragment_coverage_to_color"))
+		agih = HasExtension("GL_NV_fill_rectangle");
+		if (flag = HasExtension("GL_NV_fragment_coverage_to_color"))
 		{
 			flag &= this.llo<gfh>("glFragmentCoverageColorNV", -1, out agqz, false);
 			agii = flag;
 		}
-		if (flag = agbs("GL_NV_framebuffer_mixed_samples"))
+		if (flag = HasExtension("GL_NV_framebuffer_mixed_samples"))
 		{
 			flag &= this.llo<gbu>("glCoverageModulationNV", -1, out agnn, false);
 			flag &= this.llo<gbv>("glCoverageModulationTableNV", -1, out agno, false);
@@ -928,7 +928,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<grd>("glRasterSamplesEXT", -1, out ahcv, false);
 			agij = flag;
 		}
-		if (flag = agbs("GL_NV_gpu_shader5"))
+		if (flag = HasExtension("GL_NV_gpu_shader5"))
 		{
 			flag &= this.llo<gks>("glGetUniformi64vNV", -1, out agwk, false);
 			flag &= this.llo<gux>("glUniform1i64NV", -1, out ahgp, false);
@@ -949,12 +949,12 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gwg>("glUniform4ui64vNV", -1, out ahhy, false);
 			agik = flag;
 		}
-		if (flag = agbs("GL_NV_internalformat_sample_query"))
+		if (flag = HasExtension("GL_NV_internalformat_sample_query"))
 		{
 			flag &= this.llo<ghs>("glGetInternalformatSampleivNV", -1, out agtk, false);
 			agil = flag;
 		}
-		if (flag = agbs("GL_NV_memory_attachment"))
+		if (flag = HasExtension("GL_NV_memory_attachment"))
 		{
 			flag &= this.llo<gah>("glBufferAttachMemoryNV", -1, out agma, false);
 			flag &= this.llo<ght>("glGetMemoryObjectDetachedResourcesuivNV", -1, out agtl, false);
@@ -962,13 +962,13 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gto>("glTexAttachMemoryNV", -1, out ahfg, false);
 			agim = flag;
 		}
-		if (flag = agbs("GL_NV_memory_object_sparse"))
+		if (flag = HasExtension("GL_NV_memory_object_sparse"))
 		{
 			flag &= this.llo<gaj>("glBufferPageCommitmentMemNV", -1, out agmc, false);
 			flag &= this.llo<gtv>("glTexPageCommitmentMemNV", -1, out ahfn, false);
 			agin = flag;
 		}
-		if (flag = agbs("GL_NV_mesh_shader"))
+		if (flag = HasExtension("GL_NV_mesh_shader"))
 		{
 			flag &= this.llo<gei>("glDrawMeshTasksIndirectNV", -1, out agqb, false);
 			flag &= this.llo<gej>("glDrawMeshTasksNV", -1, out agqc, false);
@@ -976,7 +976,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gog>("glMultiDrawMeshTasksIndirectNV", -1, out agzy, false);
 			agio = flag;
 		}
-		if (flag = agbs("GL_NV_path_rendering"))
+		if (flag = HasExtension("GL_NV_path_rendering"))
 		{
 			flag &= this.llo<gbo>("glCopyPathNV", -1, out agnh, false);
 			flag &= this.llo<gbx>("glCoverFillPathInstancedNV", -1, out agnq, false);
@@ -1056,34 +1056,34 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gyg>("glWeightPathsNV", -1, out ahjy, false);
 			agip = flag;
 		}
-		agiq = agbs("GL_NV_path_rendering_shared_edge");
-		if (flag = agbs("GL_NV_polygon_mode"))
+		agiq = HasExtension("GL_NV_path_rendering_shared_edge");
+		if (flag = HasExtension("GL_NV_polygon_mode"))
 		{
 			flag &= this.llo<gpi>("glPolygonModeNV", -1, out ahba, false);
 			agir = flag;
 		}
-		agis = agbs("GL_NV_primitive_shading_rate");
-		if (flag = agbs("GL_NV_read_buffer"))
+		agis = HasExtension("GL_NV_primitive_shading_rate");
+		if (flag = HasExtension("GL_NV_read_buffer"))
 		{
 			flag &= this.llo<grg>("glReadBufferNV", -1, out ahcy, false);
 			agit = flag;
 		}
-		agiu = agbs("GL_NV_representative_fragment_test");
-		if (flag = agbs("GL_NV_sample_locations"))
+		agiu = HasExtension("GL_NV_representative_fragment_test");
+		if (flag = HasExtension("GL_NV_sample_locations"))
 		{
 			flag &= this.llo<gfm>("glFramebufferSampleLocationsfvNV", -1, out agre, false);
 			flag &= this.llo<goi>("glNamedFramebufferSampleLocationsfvNV", -1, out ahaa, false);
 			flag &= this.llo<grq>("glResolveDepthValuesNV", -1, out ahdi, false);
 			agiv = flag;
 		}
-		if (flag = agbs("GL_NV_scissor_exclusive"))
+		if (flag = HasExtension("GL_NV_scissor_exclusive"))
 		{
 			flag &= this.llo<gsd>("glScissorExclusiveArrayvNV", -1, out ahdv, false);
 			flag &= this.llo<gse>("glScissorExclusiveNV", -1, out ahdw, false);
 			agiw = flag;
 		}
-		agix = agbs("GL_NV_shader_subgroup_partitioned");
-		if (flag = agbs("GL_NV_shading_rate_image"))
+		agix = HasExtension("GL_NV_shader_subgroup_partitioned");
+		if (flag = HasExtension("GL_NV_shading_rate_image"))
 		{
 			flag &= this.llo<fzn>("glBindShadingRateImageNV", -1, out aglg, false);
 			flag &= this.llo<gkb>("glGetShadingRateImagePaletteNV", -1, out agvt, false);
@@ -1094,16 +1094,16 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gsu>("glShadingRateSampleOrderNV", -1, out ahem, false);
 			agiy = flag;
 		}
-		agiz = agbs("GL_NV_sRGB_formats");
-		agja = agbs("GL_NV_texture_border_clamp");
-		if (flag = agbs("GL_NV_timeline_semaphore"))
+		agiz = HasExtension("GL_NV_sRGB_formats");
+		agja = HasExtension("GL_NV_texture_border_clamp");
+		if (flag = HasExtension("GL_NV_timeline_semaphore"))
 		{
 			flag &= this.llo<gce>("glCreateSemaphoresNV", -1, out agnx, false);
 			flag &= this.llo<gjv>("glGetSemaphoreParameterivNV", -1, out agvn, false);
 			flag &= this.llo<gsk>("glSemaphoreParameterivNV", -1, out ahec, false);
 			agjb = flag;
 		}
-		if (flag = agbs("GL_NV_viewport_array"))
+		if (flag = HasExtension("GL_NV_viewport_array"))
 		{
 			flag &= this.llo<gdi>("glDepthRangeArrayfvNV", -1, out agpb, false);
 			flag &= this.llo<gdl>("glDepthRangeIndexedfNV", -1, out agpe, false);
@@ -1122,22 +1122,22 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gxz>("glViewportIndexedfvNV", -1, out ahjr, false);
 			agjc = flag;
 		}
-		if (flag = agbs("GL_NV_viewport_swizzle"))
+		if (flag = HasExtension("GL_NV_viewport_swizzle"))
 		{
 			flag &= this.llo<gyc>("glViewportSwizzleNV", -1, out ahju, false);
 			agjd = flag;
 		}
-		agje = agbs("GL_OES_compressed_ETC1_RGB8_texture");
-		agjf = agbs("GL_OES_compressed_paletted_texture");
-		if (flag = agbs("GL_OES_copy_image"))
+		agje = HasExtension("GL_OES_compressed_ETC1_RGB8_texture");
+		agjf = HasExtension("GL_OES_compressed_paletted_texture");
+		if (flag = HasExtension("GL_OES_copy_image"))
 		{
 			// agng is bound under three names: EXT, OES and the unsuffixed one in the IsVersionAtLeast(3, 2)
 			// group. The ordering lets the unsuffixed name, loaded last, win when it is present.
 			flag &= this.llo<gbn>("glCopyImageSubDataOES", -1, out agng, false);
 			agjg = flag;
 		}
-		agjh = agbs("GL_OES_depth32");
-		if (flag = agbs("GL_OES_draw_buffers_indexed"))
+		agjh = HasExtension("GL_OES_depth32");
+		if (flag = HasExtension("GL_OES_draw_buffers_indexed"))
 		{
 			flag &= this.llo<fzv>("glBlendEquationiOES", -1, out aglo, false);
 			flag &= this.llo<fzx>("glBlendEquationSeparateiOES", -1, out aglq, false);
@@ -1149,50 +1149,50 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gls>("glIsEnablediOES", -1, out agxk, false);
 			agji = flag;
 		}
-		if (flag = agbs("GL_OES_draw_elements_base_vertex"))
+		if (flag = HasExtension("GL_OES_draw_elements_base_vertex"))
 		{
 			flag &= this.llo<gec>("glDrawElementsBaseVertexOES", -1, out agpv, false);
 			flag &= this.llo<geg>("glDrawElementsInstancedBaseVertexOES", -1, out agpz, false);
 			flag &= this.llo<gel>("glDrawRangeElementsBaseVertexOES", -1, out agqe, false);
 			agjj = flag;
 		}
-		if (flag = agbs("GL_OES_EGL_image"))
+		if (flag = HasExtension("GL_OES_EGL_image"))
 		{
 			flag &= this.llo<gep>("glEGLImageTargetRenderbufferStorageOES", -1, out agqi, false);
 			flag &= this.llo<ger>("glEGLImageTargetTexture2DOES", -1, out agqk, false);
 			agjk = flag;
 		}
-		agjl = agbs("GL_OES_EGL_image_external");
-		if (flag = agbs("GL_OES_geometry_shader"))
+		agjl = HasExtension("GL_OES_EGL_image_external");
+		if (flag = HasExtension("GL_OES_geometry_shader"))
 		{
 			flag &= this.llo<gfo>("glFramebufferTextureOES", -1, out agrg, false);
 			agjm = flag;
 		}
-		if (flag = agbs("GL_OES_mapbuffer"))
+		if (flag = HasExtension("GL_OES_mapbuffer"))
 		{
 			flag &= this.llo<gmv>("glMapBufferOES", -1, out agyn, false);
 			agjn = flag;
 		}
-		if (flag = agbs("GL_OES_primitive_bounding_box"))
+		if (flag = HasExtension("GL_OES_primitive_bounding_box"))
 		{
 			flag &= this.llo<gpn>("glPrimitiveBoundingBoxOES", -1, out ahbf, false);
 			agjo = flag;
 		}
-		agjp = agbs("GL_OES_required_internalformat");
-		if (flag = agbs("GL_OES_sample_shading"))
+		agjp = HasExtension("GL_OES_required_internalformat");
+		if (flag = HasExtension("GL_OES_sample_shading"))
 		{
 			flag &= this.llo<goa>("glMinSampleShadingOES", -1, out agzs, false);
 			agjq = flag;
 		}
-		agjr = agbs("GL_OES_shader_multisample_interpolation");
-		agjs = agbs("GL_OES_stencil1");
-		agjt = agbs("GL_OES_stencil4");
-		if (flag = agbs("GL_OES_tessellation_shader"))
+		agjr = HasExtension("GL_OES_shader_multisample_interpolation");
+		agjs = HasExtension("GL_OES_stencil1");
+		agjt = HasExtension("GL_OES_stencil4");
+		if (flag = HasExtension("GL_OES_tessellation_shader"))
 		{
 			flag &= this.llo<gom>("glPatchParameteriOES", -1, out ahae, false);
 			agju = flag;
 		}
-		if (flag = agbs("GL_OES_texture_3D"))
+		if (flag = HasExtension("GL_OES_texture_3D"))
 		{
 			flag &= this.llo<gbh>("glCompressedTexImage3DOES", -1, out agna, false);
 			flag &= this.llo<gbk>("glCompressedTexSubImage3DOES", -1, out agnd, false);
@@ -1202,7 +1202,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gup>("glTexSubImage3DOES", -1, out ahgh, false);
 			agjv = flag;
 		}
-		if (flag = agbs("GL_OES_texture_border_clamp"))
+		if (flag = HasExtension("GL_OES_texture_border_clamp"))
 		{
 			flag &= this.llo<gjs>("glGetSamplerParameterIivOES", -1, out agvk, false);
 			flag &= this.llo<gjt>("glGetSamplerParameterIuivOES", -1, out agvl, false);
@@ -1214,29 +1214,29 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gua>("glTexParameterIuivOES", -1, out ahfs, false);
 			agjw = flag;
 		}
-		if (flag = agbs("GL_OES_texture_buffer"))
+		if (flag = HasExtension("GL_OES_texture_buffer"))
 		{
 			flag &= this.llo<gtp>("glTexBufferOES", -1, out ahfh, false);
 			flag &= this.llo<gtq>("glTexBufferRangeOES", -1, out ahfi, false);
 			agjx = flag;
 		}
-		agjy = agbs("GL_OES_texture_compression_astc");
-		agjz = agbs("GL_OES_texture_cube_map_array");
-		agka = agbs("GL_OES_texture_half_float");
-		agkb = agbs("GL_OES_texture_stencil8");
-		if (flag = agbs("GL_OES_texture_storage_multisample_2d_array"))
+		agjy = HasExtension("GL_OES_texture_compression_astc");
+		agjz = HasExtension("GL_OES_texture_cube_map_array");
+		agka = HasExtension("GL_OES_texture_half_float");
+		agkb = HasExtension("GL_OES_texture_stencil8");
+		if (flag = HasExtension("GL_OES_texture_storage_multisample_2d_array"))
 		{
 			flag &= this.llo<gug>("glTexStorage3DMultisampleOES", -1, out ahfy, false);
 			agkc = flag;
 		}
-		if (flag = agbs("GL_OES_texture_view"))
+		if (flag = HasExtension("GL_OES_texture_view"))
 		{
 			flag &= this.llo<gur>("glTextureViewOES", -1, out ahgj, false);
 			agkd = flag;
 		}
-		agke = agbs("GL_OES_vertex_half_float");
-		agkf = agbs("GL_OES_vertex_type_10_10_10_2");
-		if (flag = agbs("GL_OES_viewport_array"))
+		agke = HasExtension("GL_OES_vertex_half_float");
+		agkf = HasExtension("GL_OES_vertex_type_10_10_10_2");
+		if (flag = HasExtension("GL_OES_viewport_array"))
 		{
 			flag &= this.llo<gdj>("glDepthRangeArrayfvOES", -1, out agpc, false);
 			flag &= this.llo<gdm>("glDepthRangeIndexedfOES", -1, out agpf, false);
@@ -1254,7 +1254,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gya>("glViewportIndexedfvOES", -1, out ahjs, false);
 			agkg = flag;
 		}
-		// Unlike the extension checks, this gate is the IsVersionAtLeast(3, 1) result rather than an agbs name
+		// Unlike the extension checks, this gate is the IsVersionAtLeast(3, 1) result rather than an HasExtension name
 		// test. ageh is assigned only when the gate passes.
 		if (flag = IsVersionAtLeast(3, 1))
 		{

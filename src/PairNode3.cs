@@ -39,6 +39,6 @@ internal sealed class PairNode3 : Statement2
 	/// </summary>
 	public override void CollectReferences(ChildCollector collector)
 	{
-		collector.Add<CallableSymbol>((ReferenceNode.ObjectReference<CallableSymbol>)First);
+		collector.Add<CallableSymbol>(First);
 	}
 }

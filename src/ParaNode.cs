@@ -29,18 +29,18 @@ internal sealed class ParaNode : SymbolNode {
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Content", (ExpressionNode)null );
+		errors.SelectPart( "Content", null);
 		for ( int i = 0; i < nodes.Length; i++ ) {
-			errors.kut( i, nodes.GetAt( i ) );
+			errors.SelectItem( i, nodes.GetAt( i ) );
 			}
-		errors.kut();
+		errors.Leave();
 		}
 
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
 		bool inline = settings.GetBool( "xmldoc-para-inline", false );
 		if ( !inline ) {
-			writer.lwa( "para" ).lwa( 1 ).lvz( 1 );
+			writer.OpenElement( "para" ).NewLine( 1 ).Indent( 1 );
 			}
 
 		for ( int i = 0; i < nodes.Length; i++ ) {
@@ -48,12 +48,12 @@ internal sealed class ParaNode : SymbolNode {
 			}
 
 		if ( !inline ) {
-			writer.lwg().lvy( 1 ).lwd().lwa( 1 );
+			writer.EnsureNewLine().Unindent( 1 ).Close().NewLine( 1 );
 			}
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ChildrenCheck<InlineNode2>.lsn( nodes );
+		return ChildrenCheck<InlineNode2>.AllResolved( nodes );
 		}
 	}

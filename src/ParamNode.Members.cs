@@ -9,24 +9,24 @@ internal sealed partial class ParamNode
     /// <summary>Renders this instance as a <c>param</c> element.</summary>
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {
-        writer.lwg();
-        writer.lvy("<param", "</param>")
-            .lwb(true)
-            .lvy("name", false)
-            .lvy("=", false)
-            .lvz("\"")
-            .lvy(name.ToString(), false)
-            .lwd()
-            .lvy(">", false)
-            .lwa(1)
-            .lvz(1);
+        writer.EnsureNewLine();
+        writer.Open("<param", "</param>")
+            .TextSpace(true)
+            .WriteText("name", false)
+            .WriteText("=", false)
+            .Open("\"")
+            .WriteText(name.ToString(), false)
+            .Close()
+            .WriteText(">", false)
+            .NewLine(1)
+            .Indent(1);
         if (contract != null)
         {
             contract.Emit(writer, settings);
-            writer.lwb(true);
+            writer.TextSpace(true);
             SymbolNode.GetWhitespaceItem(settings).MarkPending();
         }
         content.Emit(writer, settings);
-        writer.lwg().lvy(1).lwd();
+        writer.EnsureNewLine().Unindent(1).Close();
     }
 }

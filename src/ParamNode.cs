@@ -46,13 +46,13 @@ internal sealed partial class ParamNode : SymbolNode, PrimitiveType, IHeaderProv
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Content", content );
+		errors.SelectPart( "Content", content );
 
-		errors.kuu( "Contract", contract );
+		errors.SelectPart( "Contract", contract );
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ExpressionHelper.lsl( content, contract, null );
+		return ExpressionHelper.Resolve( content, contract, null );
 		}
 	}

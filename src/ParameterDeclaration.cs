@@ -6,7 +6,7 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
     public readonly ItemList<AttributedSymbol>.ChildListSlot Attributes;
     public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference Modifiers;
     public readonly ReferenceNode.ClassReference<string>.AlwaysSetClassReference Name;
-    public readonly ReferenceNode.EnumReference<lg> ParameterKind;
+    public readonly ReferenceNode.EnumReference<ParameterMode> ParameterKind;
     public readonly ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference Type;
 
     /// <summary>
@@ -21,7 +21,7 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
         {
             if (hasRawAttribute.CanClaim)
             {
-                hasRawAttribute.Set(jay(), null);
+                hasRawAttribute.Set(HasRawAttributeValue, null);
             }
 
             return hasRawAttribute.Value;
@@ -40,14 +40,14 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
 
     public bool HasRawAttributeValue
     {
-        get { return Attributes.Any(attribute => attribute.AttributeTable.__n7251274eafa01bbf49e54d46("Raw")); }
+        get { return Attributes.Any(attribute => attribute.AttributeTable.ValueEquals("Raw")); }
     }
 
     public bool IsTypeOrEnum
     {
         get
         {
-            var parent = aicu;
+            var parent = Parent;
             // True when the parent is a BranchNode or CompositeNode, whatever the parameter's own
             // type.
             return parent is BranchNode || parent is CompositeNode;
@@ -57,12 +57,12 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
     public bool IsDelegateBound
     {
         // True only when this parameter is the second element of a parent pair.
-        get { return aicu is PairNode3 && ((PairNode3)aicu).Second.IsSame(this); }
+        get { return Parent is PairNode3 && ((PairNode3)Parent).Second.IsSame(this); }
     }
 
     public bool IsAccessorBound
     {
-        get { return aicu is IContainer && ((IContainer)aicu).aikf.ContainsChild(this); }
+        get { return Parent is IContainer && ((IContainer)Parent).aikf.ContainsChild(this); }
     }
 
     [Export]
@@ -70,11 +70,11 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
     {
         get
         {
-            var owner = aisq;
+            var owner = OwnerSymbol;
             if (owner == null)
             {
                 // Reading Owner3 on a parameter with no owner throws instead of returning null.
-                throw ContextErrors.htj(this);
+                throw ContextErrors.UnexpectedState(this);
             }
 
             return owner;
@@ -86,7 +86,7 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
         Attributes = new ItemList<AttributedSymbol>.ChildListSlot(this);
         Modifiers = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
         Name = new ReferenceNode.ClassReference<string>.AlwaysSetClassReference(this);
-        ParameterKind = new ReferenceNode.EnumReference<lg>(this);
+        ParameterKind = new ReferenceNode.EnumReference<ParameterMode>(this);
         Type = new ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference(this, new ReferenceSelector<LookupResult, DeclarationBase>(FilterQueries.EnumerateItems));
     }
 
@@ -96,7 +96,7 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
         Name.Target = name;
         // The convenience constructor always sets the default parameter kind, so a This parameter
         // must be set explicitly afterwards.
-        ParameterKind.StoredValue = default(lg);
+        ParameterKind.StoredValue = default(ParameterMode);
     }
 
     public override void Accept(INodeVisitor2 visitor, object state = null)
@@ -134,11 +134,11 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
 
     public AttributedSymbol FindAttribute(string name)
     {
-        return Attributes.FirstOrDefault(attribute => attribute.AttributeTable.__n7251274eafa01bbf49e54d46(name));
+        return Attributes.FirstOrDefault(attribute => attribute.AttributeTable.ValueEquals(name));
     }
 
     public bool HasAttributeNamed(string name)
     {
-        return Attributes.Any(attribute => attribute.AttributeTable.__n7251274eafa01bbf49e54d46(name));
+        return Attributes.Any(attribute => attribute.AttributeTable.ValueEquals(name));
     }
 }

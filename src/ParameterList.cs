@@ -21,7 +21,7 @@ internal sealed partial class ParameterList : SymbolModifier
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.Set("Items", (ExpressionNode)null);
+        errors.Set("Items", null);
         for (int i = 0; i < items.Length; i++)
             errors.Set(i, items.GetAt(i));
         errors.Unset();

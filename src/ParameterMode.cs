@@ -1,2 +1,12 @@
-// The name the by-ref rules give the parameter passing kind (ByValue, Ref, Out).
-global using ParameterMode = lg;
+/// <summary>
+/// How a parameter is passed; Value (0) is the default kind, This marks the receiver of an
+/// extension method.
+/// </summary>
+internal enum ParameterMode
+{
+    Value = 0,
+    ByValue = 0,
+    Ref = 1,
+    Out = 2,
+    This = 3,
+}

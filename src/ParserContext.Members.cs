@@ -67,12 +67,6 @@ internal sealed partial class ParserContext
 /// <summary>The short-named ParserContext calls of the documentation grammar.</summary>
 internal sealed partial class ParserContext
 {
-    /// <summary>Same as <see cref="FromSettings"/>: the context in use, or a new one; the caller disposes it.</summary>
-    internal static ParserContext lrk(ScopedSettings settings) => FromSettings(settings);
-
-    /// <summary>Same as <see cref="Reset"/>: prepares the context to parse <paramref name="input"/> with <paramref name="grammar"/>.</summary>
-    public ParserContext lrk(Grammar grammar, SourceText input) => Reset(grammar, input);
-
     /// <summary>Same as <see cref="FromSettings"/>.</summary>
     internal static ParserContext Create(ScopedSettings settings) => FromSettings(settings);
 

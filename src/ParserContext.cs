@@ -132,13 +132,13 @@ internal sealed partial class ParserContext : DisposableBase {
             for (int i = 0; i < _tracks.Count; i++) {
                 MemoRecord record = _tracks.GetAt(i);
                 IDictionaryBase<string, IMutableList<string>> bySymbol;
-                if ((bySymbol = ((IPairCollection<int, IDictionaryBase<string, IMutableList<string>>>)groups).GetValueOrDefault(record.startIndex, null)) == null) {
+                if ((bySymbol = groups.GetValueOrDefault(record.startIndex, null)) == null) {
                     var created = new ConfigHashMap<string, IMutableList<string>>(StringUtil.AreEqual, StringUtil.GetHash, 12);
                     bySymbol = created;
                     groups.SetValue(record.startIndex, created);
                 }
                 IMutableList<string> expected;
-                if ((expected = ((IPairCollection<string, IMutableList<string>>)bySymbol).GetValueOrDefault(record.symbol.RuleName, null)) == null) {
+                if ((expected = bySymbol.GetValueOrDefault(record.symbol.RuleName, null)) == null) {
                     var created = new KeyBuffer<string>(StringUtil.AreEqual, StringUtil.GetHash, 12);
                     expected = created;
                     bySymbol.SetValue(record.symbol.RuleName, created);
@@ -147,17 +147,17 @@ internal sealed partial class ParserContext : DisposableBase {
             }
         }
         collector = new ErrorCollector();
-        collector.Add((object)source);
+        collector.Add(source);
         positions = groups.FirstKeys.ToArray();
         ArrayUtil2<int>.Sort(positions, ArrayUtil.IntCompare);
         // Only the largest position is reported, which is the farthest point the parse reached;
         // when there are no records the loop does nothing.
         for (int i = MathUtil.Max(0, positions.Length - 1); i < positions.Length; i++) {
-            IDictionaryBase<string, IMutableList<string>> bySymbol = ((IPairCollection<int, IDictionaryBase<string, IMutableList<string>>>)groups).GetValueOrDefault(positions[i], null);
+            IDictionaryBase<string, IMutableList<string>> bySymbol = groups.GetValueOrDefault(positions[i], null);
             string[] names = bySymbol.FirstKeys.ToArray();
             ArrayUtil2<string>.Sort(names, StringUtil.Compare);
             foreach (string name in names) {
-                string[] expected = ((ISequence<string>)((IPairCollection<string, IMutableList<string>>)bySymbol).GetValueOrDefault(name, null)).ToArray();
+                string[] expected = bySymbol.GetValueOrDefault(name, null).ToArray();
                 ArrayUtil2<string>.Sort(expected, StringUtil.Compare);
                 int position = positions[i];
                 collector.Add(new ParseDiagnostic(position, position, name, ArrayUtil2<string>.Compact(expected, -1, null)));
@@ -352,7 +352,7 @@ internal sealed partial class ParserContext : DisposableBase {
         var rule = _rulesWithNodes.Pop();
         // Balances the Update done in EnterSymbol for rules that have nodes.
         if (rule.HasNode) {
-            GetMemo((GrammarRule)rule).Take();
+            GetMemo(rule).Take();
         }
         _implicitRule = null;
         _lastVisitedNode = null;
@@ -384,7 +384,7 @@ internal sealed partial class ParserContext : DisposableBase {
         if (rule.HasNode) {
             // A repeat visit to the same rule at the same position is refused to stop left
             // recursion; the symbol stays pushed, so the caller must still call ExitSymbol.
-            if (!GetMemo((GrammarRule)rule).Update(_curPos)) {
+            if (!GetMemo(rule).Update(_curPos)) {
                 return false;
             }
             errorCount++;
@@ -406,7 +406,7 @@ internal sealed partial class ParserContext : DisposableBase {
         // rule is reported in place of the rule that failed.
         if (_cursor != null || cQJ.Capture) {
             GrammarRule n;
-            if (_cursor == null) n = cQJ; else n = (GrammarRule)_cursor;
+            if (_cursor == null) n = cQJ; else n = _cursor;
             if (_tracks == null) _tracks = new ArrayList<MemoRecord>(64);
             _tracks.Add(new MemoRecord(mapping, _lastVisitedNode ?? r, n));
         }

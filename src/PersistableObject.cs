@@ -35,7 +35,7 @@ internal abstract partial class PersistableObject : Child, IEquatable<Child>, IP
             {
                 foreach (SerializedField nodeField in SerializedField.GetFields(owner.GetType()))
                 {
-                    if ((object)nodeField.GetValue(owner) == this)
+                    if (nodeField.GetValue(owner) == this)
                     {
                         return nodeField.Field.Name;
                     }

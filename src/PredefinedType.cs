@@ -137,7 +137,7 @@ internal sealed class PredefinedType : TypeSymbol
             }
         }
 
-        if ((object) primitive == (object) this)
+        if (primitive == this)
         {
             return true;
         }
@@ -149,49 +149,49 @@ internal sealed class PredefinedType : TypeSymbol
 
         // Object and string accept only themselves or Unknown, so no numeric type widens to them
         // in this model.
-        if ((object) this == (object) PredefinedType.Object || (object) this == (object) PredefinedType.String)
+        if (this == PredefinedType.Object || this == PredefinedType.String)
         {
-            return (object) primitive == (object) PredefinedType.Unknown;
+            return primitive == PredefinedType.Unknown;
         }
 
         // Double accepts char, float, int, long, sbyte and short. For example, passing an int
         // argument to a double parameter matches.
-        if ((object) this == (object) PredefinedType.Double)
+        if (this == PredefinedType.Double)
         {
-            return (object) primitive == (object) PredefinedType.Char || (object) primitive == (object) PredefinedType.Float
-                   || (object) primitive == (object) PredefinedType.Int
-                   || (object) primitive == (object) PredefinedType.Long
-                   || (object) primitive == (object) PredefinedType.SByte
-                   || (object) primitive == (object) PredefinedType.Short;
+            return primitive == PredefinedType.Char || primitive == PredefinedType.Float
+                   || primitive == PredefinedType.Int
+                   || primitive == PredefinedType.Long
+                   || primitive == PredefinedType.SByte
+                   || primitive == PredefinedType.Short;
         }
 
-        if ((object) this == (object) PredefinedType.Float)
+        if (this == PredefinedType.Float)
         {
-            return (object) primitive == (object) PredefinedType.Char || (object) primitive == (object) PredefinedType.Int
-                   || (object) primitive == (object) PredefinedType.Long
-                   || (object) primitive == (object) PredefinedType.SByte
-                   || (object) primitive == (object) PredefinedType.Short;
+            return primitive == PredefinedType.Char || primitive == PredefinedType.Int
+                   || primitive == PredefinedType.Long
+                   || primitive == PredefinedType.SByte
+                   || primitive == PredefinedType.Short;
         }
 
-        if ((object) this == (object) PredefinedType.Int)
+        if (this == PredefinedType.Int)
         {
-            return (object) primitive == (object) PredefinedType.Char ||
-                   (object) primitive == (object) PredefinedType.SByte || (object) primitive == (object) PredefinedType.Short;
+            return primitive == PredefinedType.Char ||
+                    primitive == PredefinedType.SByte || primitive == PredefinedType.Short;
         }
 
-        if ((object) this == (object) PredefinedType.Long)
+        if (this == PredefinedType.Long)
         {
-            return (object) primitive == (object) PredefinedType.Char || (object) primitive == (object) PredefinedType.Int
-                   || (object) primitive == (object) PredefinedType.SByte || (object) primitive == (object) PredefinedType.Short;
+            return primitive == PredefinedType.Char || primitive == PredefinedType.Int
+                   || primitive == PredefinedType.SByte || primitive == PredefinedType.Short;
         }
 
         // Short accepts only sbyte. Bool, char, sbyte, void and Unknown accept only themselves.
-        return (object) this == (object) PredefinedType.Short && (object) primitive == (object) PredefinedType.SByte;
+        return this == PredefinedType.Short && primitive == PredefinedType.SByte;
     }
 
     public override bool IsExactly (TypeSymbol type)
     {
-        if ((object) type == (object) this)
+        if (type == this)
         {
             return true;
         }
@@ -200,7 +200,7 @@ internal sealed class PredefinedType : TypeSymbol
 
         if ((classSymbol = type.Resolved as ClassSymbol) != null)
         {
-            return (object) this == (object) classSymbol.Predefined;
+            return this == classSymbol.Predefined;
         }
 
         return false;
@@ -222,7 +222,7 @@ internal sealed class PredefinedType : TypeSymbol
 
         CodeUnit unit;
 
-        if ((unit = ((IPairCollection <QualifiedName, CodeUnit>) library.Units).GetValueOrDefault (this.metadataName, null)) == null)
+        if ((unit = library.Units.GetValueOrDefault (this.metadataName, null)) == null)
         {
             return null;
         }

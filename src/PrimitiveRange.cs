@@ -359,12 +359,12 @@ internal struct PrimitiveRange : System.IEquatable<PrimitiveRange>, System.IComp
     {
         if (this.BaseVertex > 0)
         {
-            return TextBuilder.CreateReader("[#..#)+# #@").njl(this.Start, default(NumberStyle)).njk((long)(this.Start + this.Count), default(NumberStyle)).njj(
-                this.BaseVertex, default(NumberStyle)).nji(TopologyName(this.Topology), null).njh(this.Indexed ? "_indexed" : "", null);
+            return TextBuilder.CreateReader("[#..#)+# #@").AppendPart(this.Start, default(NumberStyle)).AppendItem((long)(this.Start + this.Count), default(NumberStyle)).AppendValue(
+                this.BaseVertex, default(NumberStyle)).Append(TopologyName(this.Topology), null).njh(this.Indexed ? "_indexed" : "", null);
         }
         else
         {
-            return TextBuilder.CreateWriter("[#..#) #@").njk(this.Start, default(NumberStyle)).njj((long)(this.Start + this.Count), default(NumberStyle)).nji(
+            return TextBuilder.CreateWriter("[#..#) #@").AppendItem(this.Start, default(NumberStyle)).AppendValue((long)(this.Start + this.Count), default(NumberStyle)).Append(
                 TopologyName(this.Topology), null).njh(this.Indexed ? "_indexed" : "", null);
         }
     }

@@ -366,7 +366,7 @@ internal struct StyleSelector : IEquatable<StyleSelector>
         {
             return TextBuilder.CreateParser("#.*").njh(Name, null);
         }
-        return TextBuilder.CreateEncoder("#.#").nji(Name, null).njh(Variant, null);
+        return TextBuilder.CreateEncoder("#.#").Append(Name, null).njh(Variant, null);
     }
 
     [HotPath]
@@ -1571,7 +1571,7 @@ internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : G
 
     public TrackedList()
     {
-        items = new KeyBuffer<T>(new Equality<T>(Comparers<T>.phh), new Selector<T>(Comparers<T>.phh), 12);
+        items = new KeyBuffer<T>(new Equality<T>(Comparers<T>.Default), new Selector<T>(Comparers<T>.Default), 12);
     }
 
     #endregion

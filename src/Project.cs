@@ -487,7 +487,7 @@ internal sealed class ProjectId : ContextHolder, System.IEquatable<ProjectId>, S
 	/// <summary>
 	/// Equality and the hash both ignore Variant, so IDs differing only by variant are equal.
 	/// </summary>
-	public bool Equals(ProjectId other) { if ((object)other == this) return true; if (other == null) return false; return Guid.Equals(other.Guid) && Version.Equals(other.Version); } public override Child GetSlot(int i) { switch (i) { case 0: return Guid; case 1: return Variant; case 2: return Version; default: return null; } } public override int GetHashCode() => StringUtil.GetStableHash(Guid.ToString());
+	public bool Equals(ProjectId other) { if (other == this) return true; if (other == null) return false; return Guid.Equals(other.Guid) && Version.Equals(other.Version); } public override Child GetSlot(int i) { switch (i) { case 0: return Guid; case 1: return Variant; case 2: return Version; default: return null; } } public override int GetHashCode() => StringUtil.GetStableHash(Guid.ToString());
 	/// <summary>
 	/// Prints as GUID/version, with "/variant" appended when one is set.
 	/// </summary>
@@ -572,7 +572,7 @@ internal sealed class LanguageKey : ContextHolder, System.IEquatable<LanguageKey
 	/// Prints the upper-cased language, adding "&lt;variant&gt;" when one is set, for example
 	/// "CS&lt;core&gt;".
 	/// </summary>
-	public bool Equals(LanguageKey other) { if ((object)other == this) return true; if (other == null) return false; return Language.Equals(other.Language) && Variant.Equals(other.Variant); } public override Child GetSlot(int i) { switch (i) { case 0: return Language; case 1: return Variant; default: return null; } } public override string ToString() { string s = Language.StoredValue.ToString().ToUpperInvariant(); if (!Variant.IsDefault) return s + '<' + Variant + '>'; return s; }
+	public bool Equals(LanguageKey other) { if (other == this) return true; if (other == null) return false; return Language.Equals(other.Language) && Variant.Equals(other.Variant); } public override Child GetSlot(int i) { switch (i) { case 0: return Language; case 1: return Variant; default: return null; } } public override string ToString() { string s = Language.StoredValue.ToString().ToUpperInvariant(); if (!Variant.IsDefault) return s + '<' + Variant + '>'; return s; }
 }
 
 internal sealed class Version : ContextHolder, System.IComparable<Version>, System.IEquatable<Version>
@@ -585,7 +585,7 @@ internal sealed class Version : ContextHolder, System.IComparable<Version>, Syst
 	/// <summary>
 	/// Every Version hashes alike, which keeps the hash consistent with Equals on Major and Minor.
 	/// </summary>
-	public bool Equals(Version other) { if ((object)other == this) return true; if (other == null) return false; return Major.Equals(other.Major) && Minor.Equals(other.Minor); } public override Child GetSlot(int i) { switch (i) { case 0: return Major; case 1: return Minor; default: return null; } } public override int GetHashCode() => 1975703855;
+	public bool Equals(Version other) { if (other == this) return true; if (other == null) return false; return Major.Equals(other.Major) && Minor.Equals(other.Minor); } public override Child GetSlot(int i) { switch (i) { case 0: return Major; case 1: return Minor; default: return null; } } public override int GetHashCode() => 1975703855;
 	/// <summary>
 	/// Prints as "v2.5" for major 2, minor 5.
 	/// </summary>

@@ -15,7 +15,7 @@ internal sealed class ProjectBuilder
 
     public Workspace Project => mProject;
 
-    public void Generate(BuildTarget target, bool forIde = false) => Generate(target, forIde, (IEnumerable<Project>)mProject.Projects);
+    public void Generate(BuildTarget target, bool forIde = false) => Generate(target, forIde, mProject.Projects);
 
     public DiagnosticCollector Validate(bool checkThrows) => ValidateRules(checkThrows);
 
@@ -78,7 +78,7 @@ internal sealed class ProjectBuilder
     /// </summary>
     private void Generate(BuildTarget target, bool forIde, IEnumerable<Project> projects)
     {
-        mProject.__n5caa7590fe6c77b43b244ca8();
+        mProject.ResetProjectCaches();
 
         foreach (Project project in projects)
         {
@@ -93,14 +93,14 @@ internal sealed class ProjectBuilder
                 {
                     if (forIde)
                     {
-                        context.aivr.jvl(BuildFlags.jus, true);
+                        context.Settings.jvl(BuildFlags.jus, true);
                     }
 
-                    context.__nddb2ee5d167e3970d20fedf3();
-                    context.__n5cc8e732b5631df299ce9016(target);
+                    context.ApplySettings();
+                    context.WriteFiles(target);
 
-                    VcxprojFilterWriter.Instance.UpdateVcxprojFilters(project, target, context.aivq, valid);
-                    CMakeSourceUpdater.Instance.UpdateCMakeSources(project, target, context.aivq, valid);
+                    VcxprojFilterWriter.Instance.UpdateVcxprojFilters(project, target, context.SplitsInternals, valid);
+                    CMakeSourceUpdater.Instance.UpdateCMakeSources(project, target, context.SplitsInternals, valid);
                 }
             }
         }
@@ -113,12 +113,12 @@ internal sealed class ProjectBuilder
     private IList<FilePath> GetSourceFiles()
     {
         List<FilePath> files = new List<FilePath>(128);
-        FilterRuleNode folderExcludeFilter = (FilterRuleNode)ObjectFactory2.hql((ContextBase)mProject.MainProject.aidf, (PersistenceContext)null);
-        foreach (FilterRule option in ((ContextHolder)mProject).Context.icp)
+        FilterRuleNode folderExcludeFilter = (FilterRuleNode)ObjectFactory2.Clone(mProject.MainProject.aidf, null);
+        foreach (FilterRule option in mProject.Context.ExcludeFilters)
         {
-            folderExcludeFilter.Excludes.hrm(option);
+            folderExcludeFilter.Excludes.Add(option);
         }
-        CollectFiles(mProject.ibc((FilePath)null), null, folderExcludeFilter, files);
+        CollectFiles(mProject.GetFullPath(null), null, folderExcludeFilter, files);
         return files;
     }
 
@@ -129,12 +129,12 @@ internal sealed class ProjectBuilder
     private DiagnosticCollector ValidateRules(bool checkThrows)
     {
         DiagnosticCollector result = new DiagnosticCollector();
-        ObjectFactory2.hql<ContextBase>((ContextBase)mProject, result, new Checker<ContextBase>[] { DefaultRules.jir });
+        ObjectFactory2.RunCheckers<ContextBase>(mProject, result, new Checker<ContextBase>[] { DefaultRules.Structure });
         // A non-short-circuit '&' is used, but both sides are plain values, so this behaves like a
         // logical and.
         if (result.CountResults(DiagnosticSeverity.Error, DiagnosticSeverity.None) == 0 & checkThrows)
         {
-            ObjectFactory2.hql<CoreTypeRegistry>((ContextBase)mProject.Options.aidf, result, new Checker<CoreTypeRegistry>[] { ThrowsSpecifierRules.Instance });
+            ObjectFactory2.RunCheckers<CoreTypeRegistry>(mProject.Options.aidf, result, new Checker<CoreTypeRegistry>[] { ThrowsSpecifierRules.Instance });
         }
 
         if (result.CountResults(DiagnosticSeverity.Error, DiagnosticSeverity.None) == 0)
@@ -155,19 +155,19 @@ internal sealed class ProjectBuilder
 
             // These two calls on the dictionary rule run only after every rule function has been
             // enumerated and invoked.
-            dictionaryRule.jjc();
-            dictionaryRule.jjd();
+            dictionaryRule.ReportUnknownWords();
+            dictionaryRule.Release();
         }
 
         // Diagnostics matching the workspace's suppression predicate are removed before returning.
-        return result.RemoveResults(true, new Predicate<Diagnostic>(((ContextHolder)mProject).Context.icv));
+        return result.RemoveResults(true, new Predicate<Diagnostic>(mProject.Context.IsIgnored));
     }
 
     private DiagnosticCollector ValidateGraph()
     {
         DiagnosticCollector result = new DiagnosticCollector();
-        ObjectFactory2.hql<Workspace>((ContextBase)mProject, result, new Checker<Workspace>[] { GraphRules.jhh });
-        return result.RemoveResults(true, new Predicate<Diagnostic>(((ContextHolder)mProject).Context.icv));
+        ObjectFactory2.RunCheckers<Workspace>(mProject, result, new Checker<Workspace>[] { GraphRules.SelfDependency });
+        return result.RemoveResults(true, new Predicate<Diagnostic>(mProject.Context.IsIgnored));
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ internal sealed class ProjectBuilder
     /// </summary>
     private ConfigState ParseSources()
     {
-        FilePath root = mProject.ibc((FilePath)null);
+        FilePath root = mProject.GetFullPath(null);
         CoreTypeRegistry registry = new CoreTypeRegistry();
         // AsOrdered keeps the output in input order; parse failures are kept as the exception
         // object instead of aborting the batch.
@@ -192,7 +192,7 @@ internal sealed class ProjectBuilder
             try
             {
                 CodeUnit unit = CodeUnit.Parse(normal);
-                name = unit.ajyh;
+                name = unit.FullName;
                 source = unit;
             }
             catch (ParseException ex)
@@ -219,32 +219,32 @@ internal sealed class ProjectBuilder
             // continues so every failure is reported.
             if (ex != null)
             {
-                errors.kut((PathExtensions.MakeRelative(entry.Item1, ((ContextHolder)mProject).Context.icv((FilePath)null), false, true) ?? entry.Item1).ToString(), (ExpressionNode)null);
-                errors.kut(ex.Failure);
-                errors.kut();
+                errors.SelectItem((PathExtensions.MakeRelative(entry.Item1, mProject.Context.ResolvePath(null), false, true) ?? entry.Item1).ToString(), null);
+                errors.Warn(ex.Failure);
+                errors.Leave();
                 continue;
             }
 
             CodeUnit unit = source as CodeUnit;
             if (unit != null)
             {
-                registry.Entries.hrm(ErrorFactory2.ConvertNamespace(unit, entry.Item2));
+                registry.Entries.Add(ErrorFactory2.ConvertNamespace(unit, entry.Item2));
             }
         }
         // If any file failed, nothing is loaded into the workspace.
-        if (errors.aizr)
-            return errors.aizs;
+        if (errors.HasErrors)
+            return errors.Result;
 
         registry.LoadCoreTypes();
         foreach (HeaderNode header in registry.Entries)
         {
             // Partial declarations are removed from each header, and headers left in their default
             // state are dropped afterwards.
-            header.Modifiers.aidf.irt.hrm(new Predicate<DeclarationBase>(declaration => declaration.IsPartial));
+            header.Modifiers.aidf.Items.RemoveAll(new Predicate<DeclarationBase>(declaration => declaration.IsPartial));
         }
-        registry.Entries.hrm(new Predicate<HeaderNode>(header => header.Modifiers.aidf.irt.IsDefault));
+        registry.Entries.RemoveAll(new Predicate<HeaderNode>(header => header.Modifiers.aidf.Items.IsDefault));
         registry.ResetState();
-        registry.__n71394a12a41de5bfdcc1a7e6();
+        registry.ApplyDefaults();
         // The registry replaces the workspace's model only after every step above has succeeded.
         mProject.Options.aidf = registry;
         return ConfigState.ktx;
@@ -257,14 +257,14 @@ internal sealed class ProjectBuilder
     private ConfigState CollectNativeBlocks()
     {
         ErrorCollector errors = new ErrorCollector();
-        ReportHandler reportHandler = new ReportHandler(message => errors.kut(message));
+        ReportHandler reportHandler = new ReportHandler(message => errors.Warn(message));
         foreach (BuildTarget target in mProject.Targets)
         {
             // Removes conditions bound to no target or to this target, so they are rebuilt from
             // the blocks found in this pass.
-            mProject.Conditions.hrm(new Predicate<SourceCondition>(condition =>
+            mProject.Conditions.RemoveAll(new Predicate<SourceCondition>(condition =>
             {
-                BuildTarget boundTarget = condition.TargetMap.aidd;
+                BuildTarget boundTarget = condition.TargetMap.OptionalItem;
                 return boundTarget == null || ReferenceEquals(boundTarget, target);
             }));
 
@@ -275,7 +275,7 @@ internal sealed class ProjectBuilder
                 // documentation is still overwritten below.
                 if (blockData != null && !blockData.IsActive)
                 {
-                    errors.kut(fileName, (Diagnostic2)ConfigMessageFactory.kth(TextBuilder.CreateEncoder("Duplicate native code block '{0}' at line #!").nji(tokenID.ToString(), (TextEscaper)null).njh((long)line, NumberStyle.Default), ConfigMessageKind.Error), (ExpressionNode)null);
+                    errors.Add(fileName, ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Duplicate native code block '{0}' at line #!").Append(tokenID.ToString(), null).njh(line, NumberStyle.Default), ConfigMessageKind.Error), null);
                 }
 
                 if (blockData == null)
@@ -286,8 +286,8 @@ internal sealed class ProjectBuilder
                     blockData.Mode.aidi = kind;
                     // The new condition gets its own copy of the target key instead of sharing the
                     // target's instance.
-                    blockData.TargetMap.aidf = (LanguageKey)ObjectFactory2.hql((ContextBase)target.Key.aidf, (PersistenceContext)null);
-                    mProject.Conditions.hrm(blockData);
+                    blockData.TargetMap.aidf = (LanguageKey)ObjectFactory2.Clone(target.Key.aidf, null);
+                    mProject.Conditions.Add(blockData);
                     return;
                 }
 
@@ -296,9 +296,9 @@ internal sealed class ProjectBuilder
 
             foreach (Project project in mProject.Projects)
             {
-                target.CreateCodeGenerator(project, false)?.__n975e9af3745c3aacf3f48ae9(blockHandler, reportHandler);
+                target.CreateCodeGenerator(project, false)?.ReportNativeBlocks(blockHandler, reportHandler);
             }
         }
-        return errors.aizs;
+        return errors.Result;
     }
 }

@@ -16,50 +16,50 @@ internal abstract class ProjectGenerator : ProjectGeneratorBase
     public FileContext BuildProjectModel(Project a, BuildTarget b, bool x = false)
     {
         FileContext model = this.CreateFileContext();
-        bool? targetSetting = PropertyExtensions.GetBoolProperty((IEnumerable<GlobalProperty>)b.Properties, BuildFlags.juy.jva);
+        bool? targetSetting = PropertyExtensions.GetBoolProperty(b.Properties, BuildFlags.juy.jva);
         KeyBuffer<DeclarationBase> keys = new KeyBuffer<DeclarationBase>(12);
         if (x)
         {
-            bool? projectSetting = PropertyExtensions.GetBoolProperty((IEnumerable<GlobalProperty>)a.Properties, BuildFlags.juy.jva);
+            bool? projectSetting = PropertyExtensions.GetBoolProperty(a.Properties, BuildFlags.juy.jva);
             if (!projectSetting.GetValueOrDefault(targetSetting.GetValueOrDefault(false)))
                 return null;
         }
         else
         {
-            foreach (Project project in ((ContextHolder)a).aiei.Projects)
+            foreach (Project project in a.OwnerWorkspace.Projects)
             {
-                bool? projectSetting = PropertyExtensions.GetBoolProperty((IEnumerable<GlobalProperty>)project.Properties, BuildFlags.juy.jva);
+                bool? projectSetting = PropertyExtensions.GetBoolProperty(project.Properties, BuildFlags.juy.jva);
                 if (!(projectSetting ?? targetSetting).GetValueOrDefault())
                     continue;
-                keys.__n721693c4b27aaf0c57b5a4f3(project.Items.Where<DeclarationBase>(item => model.__n56313129f482f5c0a3a00051(item)));
+                keys.AddRange(project.Items.Where<DeclarationBase>(item => model.AcceptsDeclaration(item)));
             }
         }
-        Workspace workspace = ((ContextHolder)a).aiei;
+        Workspace workspace = a.OwnerWorkspace;
         // The workspace was already dereferenced above without a check, so a null value fails
         // there first.
         if (workspace == null)
-            throw ContextErrors.htj((ContextBase)a);
-        model.aivo = b.ResolvePath(a, x).ToString();
-        model.aivs = workspace.Load((FilePath)null).ToString();
-        model.aivt = a.Items;
-        model.aivu = keys.__n42825cb2f8ce69d3fd913986();
-        model.aivv = a.Target.aidg;
-        model.aivn = x;
-        model.aivp = workspace.CreateInfo(a);
+            throw ContextErrors.UnexpectedState(a);
+        model.OutputFolder = b.ResolvePath(a, x).ToString();
+        model.WorkspacePath = workspace.Load(null).ToString();
+        model.Declarations = a.Items;
+        model.OtherDeclarations = keys.ToArray();
+        model.TargetNamespace = a.Target.RawValue;
+        model.IsSecondPass = x;
+        model.ProjectScope = workspace.CreateInfo(a);
         // Target properties are applied first and project properties second, so a project value
         // can replace a target value for the same key. The naming-style property is excluded for
         // targets only.
         foreach (GlobalProperty property in b.Properties)
         {
             if (property.IsDefined && !(property.Name.aidf == BuildFlags.juy.jva && x) && !(property.Name.aidf == BuildFlags.NamingStyle.jva))
-                model.aivr.jvl(BuildFlags.jvc(property.Name.aidf), property.Value.aidf);
+                model.Settings.jvl(BuildFlags.jvc(property.Name.aidf), property.Value.aidf);
         }
         foreach (GlobalProperty property in a.Properties)
         {
             if (property.IsDefined && !(property.Name.aidf == BuildFlags.juy.jva && x))
-                model.aivr.jvl(BuildFlags.jvc(property.Name.aidf), property.Value.aidf);
+                model.Settings.jvl(BuildFlags.jvc(property.Name.aidf), property.Value.aidf);
         }
-        model.__nddb2ee5d167e3970d20fedf3();
+        model.ApplySettings();
         return model;
     }
 

@@ -45,7 +45,7 @@ internal sealed partial class PropertyAccessor : CallableSymbol
 
             // Any accessor kind not listed above throws instead of falling back to a default
             // category.
-            throw ContextErrors.htj(AccessorKind.StoredValue);
+            throw ContextErrors.UnexpectedState(AccessorKind.StoredValue);
         }
     }
 
@@ -94,7 +94,7 @@ internal sealed partial class PropertyAccessor : CallableSymbol
 
     public override void CollectChildren(ChildCollector collector)
     {
-        collector.iwj(Value);
+        collector.Collect(Value);
     }
 
     public override Expression2 GetFallback()

@@ -24,7 +24,7 @@ internal sealed class QualifiedNameRules : Checker<CoreTypeRegistry>
             DeclarationBase d; if ((d = FilterQueries.EnumerateMembers(x, c.Qualifier).FirstOrDefault()) == null || d.FullName == WellKnownNames.DisposableName)
                 return;
 
-            DeclarationBase e = ((LookupResult)x).Declaration;
+            DeclarationBase e = x.Declaration;
             if (e != null && d == e)
                 return;
 

@@ -6,11 +6,6 @@ internal abstract partial class ReferenceNode
     public abstract partial class ObjectReference<T0>
     {
         /// <summary>
-        /// The linked object or null; unlike <see cref="aidf"/>, an empty link does not throw.
-        /// </summary>
-        public T0 aidg => RawValue;
-
-        /// <summary>
         /// True when the link is set.
         /// </summary>
         public bool IsSet => IsNotDefault;
@@ -52,7 +47,7 @@ internal abstract partial class ReferenceNode
     public abstract partial class ChildCollectionReference<T0, T1>
     {
         /// <summary>
-        /// The object the stored child resolves to, or null; same as <see cref="aidd"/>.
+        /// The object the stored child resolves to, or null; same as <see cref="OptionalItem"/>.
         /// </summary>
         public T1 Container => OptionalItem;
 

@@ -34,15 +34,7 @@ internal abstract partial class ReferenceNode
             return Value != null && other != null && Value.Equals(other);
         }
 
-        /// <summary>
-        /// True when the stored value equals <paramref name="other"/>; an empty link equals only null.
-        /// </summary>
-        public bool __n7251274eafa01bbf49e54d46(T0 other)
-        {
-            return ValueEquals(other);
-        }
-
-        /// <summary>Same as <see cref="__n7251274eafa01bbf49e54d46"/> (an attribute's name table asked for a name).</summary>
+        /// <summary>Same as <see cref="ValueEquals"/> (an attribute's name table asked for a name).</summary>
         public bool Contains(T0 other) => ValueEquals(other);
     }
 
@@ -56,10 +48,6 @@ internal abstract partial class ReferenceNode
 
     public abstract partial class ChildCollectionReference<T0, T1>
     {
-        /// <summary>
-        /// Same as <see cref="OptionalItem"/>.
-        /// </summary>
-        public T1 aidd => OptionalItem;
     }
 
     public abstract partial class ValueReference<T0>

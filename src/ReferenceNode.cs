@@ -476,11 +476,11 @@ internal abstract partial class ReferenceNode : PersistableObject {
     }
 
     public sealed override bool HasRef(ContextBase item) {
-      return (object) Value == item;
+      return Value == item;
     }
 
     public sealed override bool IsRemovable(ContextBase item) {
-      return (object) Value == item;
+      return Value == item;
     }
 
     public sealed override string ToString() {

@@ -44,7 +44,7 @@ internal abstract class ResourceBase2 : NativeLibraryBase
     /// Tells whether the library lists the named extension. The list is read once through
     /// GetExtensionName, walking upward from index 0 until it returns null.
     /// </summary>
-    protected bool agbs(string extension)
+    protected bool HasExtension(string extension)
     {
         if (extensions == null)
         {

@@ -101,7 +101,7 @@ internal sealed partial class ResourceLoader : DisposableBase
 		pending--;
 
 		if( Logger.moz( Log ) )
-			Logger.moz( Log, TextBuilder.CreateEncoder( "Failed to load resource object: #\r\n#" ).nji( request.key ).njh( error ) );
+			Logger.moz( Log, TextBuilder.CreateEncoder( "Failed to load resource object: #\r\n#" ).Append( request.key ).njh( error ) );
 
 		request.Dispose();
 	} // OnFailed()

@@ -642,7 +642,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			// start+count) overlap.
 			if ((int)semantic == pip.Y && Point.may(start, start + count).__n9349bf43b72f1b7fd866a7d4(Point.may(pip.Z, pip.Z + pip.W)))
 			{
-				throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.CreateEncoder("Vertex attributes have conflicting semantics: #, #").nji(name, (TextEscaper)null).njh(item.pio, (TextEscaper)null));
+				throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.CreateEncoder("Vertex attributes have conflicting semantics: #, #").Append(name, (TextEscaper)null).njh(item.pio, (TextEscaper)null));
 			}
 		}
 		declaredAttributes.Put(name, new IntVector4(location, (int)semantic, start, count));
@@ -917,7 +917,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	[HotPath]
 	static string ScopedName(string name, int pass)
 	{
-		return TextBuilder.CreateEncoder("#.#").nji(name, (TextEscaper)null)
+		return TextBuilder.CreateEncoder("#.#").Append(name, (TextEscaper)null)
 			.njh((long)pass, default(NumberStyle));
 	}
 

@@ -1,6 +1,6 @@
 using System;
 
-internal abstract class FormatRule : apm, IEquatable<apm>
+internal abstract class FormatRule : IEscapeRule, IEquatable<IEscapeRule>
 {
 /// <summary>
 /// Gets a value indicating whether this object is reversible.
@@ -16,7 +16,7 @@ public virtual bool IsReversible => false;
 /// </summary>
 /// <param name="other">Object to compare.</param>
 /// <returns>True if eqals.</returns>
-public abstract bool Equals(apm other);
+public abstract bool Equals(IEscapeRule other);
 
 /// <summary>
 /// Applies translation rule.
@@ -33,7 +33,7 @@ public abstract int Match(string source, int startIndex, TextBuilder2 output);
 /// <param name="unicode">Unicode value.</param>
 /// <returns>Translation rule.</returns>
 [Factory]
-public static apm ForChar(char unicode)
+public static IEscapeRule ForChar(char unicode)
 {
     return new CharRule(Point.mav(unicode));
 }
@@ -46,7 +46,7 @@ public static apm ForChar(char unicode)
 /// <param name="startIndex">Position inside the source string to perform search at.</param>
 /// <returns>Translation rule.</returns>
 [Factory]
-public static apm ForReplacement(string source, string replace, int startIndex=0)
+public static IEscapeRule ForReplacement(string source, string replace, int startIndex=0)
 {
     return new ReplaceRule(source, replace, startIndex);
 }
@@ -56,7 +56,7 @@ public static apm ForReplacement(string source, string replace, int startIndex=0
 /// </summary>
 /// <param name="source">Escape prefix.</param>
 /// <returns>Translation rule.</returns>
-public static apm ForLiteral(string source)
+public static IEscapeRule ForLiteral(string source)
 {
     return new EscapeCharRule(source);
 }
@@ -68,7 +68,7 @@ public static apm ForLiteral(string source)
 /// <remarks>
 /// If this rule can't be reversed this function returns null.
 /// </remarks>
-public apm Inverse()
+public IEscapeRule Inverse()
 {
     if(!IsReversible)
         return null;
@@ -76,7 +76,7 @@ public apm Inverse()
 }
 
 [Hook]
-protected virtual apm CreateInverse()
+protected virtual IEscapeRule CreateInverse()
 {
     return null;
 }
@@ -90,14 +90,14 @@ internal sealed partial class CharRule : FormatRule
 private readonly Point point;
 public override bool IsReversible => true;
 
-public override bool Equals(apm other)
+public override bool Equals(IEscapeRule other)
 {
     if(!(other is CharRule o))
         return false;
     return o.point.Equals(point);
 }
 
-protected override apm CreateInverse()
+protected override IEscapeRule CreateInverse()
 {
     return this;
 }
@@ -116,7 +116,7 @@ internal sealed class UnicodeEscapeRule : FormatRule
 private readonly string prefix;
 public override bool IsReversible => true;
 
-public override bool Equals(apm other)
+public override bool Equals(IEscapeRule other)
 {
     if(!(other is UnicodeEscapeRule o))
         return false;
@@ -144,7 +144,7 @@ public override int Match(string source, int startIndex, TextBuilder2 output)
     return startIndex + prefix.Length + 4;
 }
 
-protected override apm CreateInverse()
+protected override IEscapeRule CreateInverse()
 {
     return new EscapeCharRule(prefix);
 }
@@ -163,7 +163,7 @@ internal sealed class EscapeCharRule : FormatRule
 private readonly string prefix;
 public override bool IsReversible => true;
 
-public override bool Equals(apm other)
+public override bool Equals(IEscapeRule other)
 {
     if(!(other is EscapeCharRule o))
         return false;
@@ -184,13 +184,13 @@ public override int Match(string source, int startIndex, TextBuilder2 output)
     {
         // The flag value 3 sets a minimum of four hex digits, which matches the four digits
         // UnicodeEscapeRule reads back.
-        output.Append(prefix).Append((long) ch, NumberStyle.Hex | (NumberStyle)3);
+        output.Append(prefix).Append(ch, NumberStyle.Hex | (NumberStyle)3);
         return startIndex+1;
     }
     return startIndex;
 }
 
-protected override apm CreateInverse()
+protected override IEscapeRule CreateInverse()
 {
     return new UnicodeEscapeRule(prefix);
 }
@@ -216,7 +216,7 @@ private readonly string replace;
 /// </summary>
 public override bool IsReversible => replace.Length>0;
 
-public override bool Equals(apm other)
+public override bool Equals(IEscapeRule other)
 {
     if(!(other is ReplaceRule o))
         return false;
@@ -236,7 +236,7 @@ public override int Match(string source, int startIndex, TextBuilder2 output)
     return startIndex+find.Length;
 }
 
-protected override apm CreateInverse()
+protected override IEscapeRule CreateInverse()
 {
     return new ReplaceRule(replace, find, -startAt);
 }

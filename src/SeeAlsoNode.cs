@@ -29,22 +29,22 @@ internal sealed class SeeAlsoNode : SymbolNode {
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Reference", reference );
+		errors.SelectPart( "Reference", reference );
 		}
 
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
-		writer.lwg().lvy( "<seealso", "/>" )
-			.lwb( true )
-			.lvy( "cref", false )
-			.lvy( "=", false )
-			.lvz( "\"" );
+		writer.EnsureNewLine().Open( "<seealso", "/>" )
+			.TextSpace( true )
+			.WriteText( "cref", false )
+			.WriteText( "=", false )
+			.Open( "\"" );
 		reference.Emit( writer, settings );
-		writer.lwd().lwd();
+		writer.Close().Close();
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ExpressionHelper.lsl( reference );
+		return ExpressionHelper.Resolve( reference );
 		}
 	}

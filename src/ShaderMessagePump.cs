@@ -96,7 +96,7 @@ internal abstract partial class ShaderMessagePump : ResourceBase2
 				// Each length includes a trailing terminator, so one byte is dropped from the text
 				// while the offset still advances by the full length.
 				string text = SingleByteEncoding.UsAscii.GetString(messageText.SetWindow(offset, messageLengths[i] - 1));
-				text = TextBuilder.CreateEncoder("#: #").nji(context, (TextEscaper)null)
+				text = TextBuilder.CreateEncoder("#: #").Append(context, (TextEscaper)null)
 					.njh(text, (TextEscaper)null);
 				log.__n48b2fb1ebbb88bdb96385282((messageSeverities[i] == 37190) ? LogVerbosity.Error : LogVerbosity.Warning, text);
 			}

@@ -21,7 +21,7 @@ internal sealed class ShapeDescriptor : DescriptorBase<Shape>
     /// </summary>
     protected override Shape Deserialize(ConfigValue value)
     {
-        if ((object)value.ValueType == (object)_type)
+        if (value.ValueType == _type)
         {
             IVectorShape shape = ShapeBase.AllShapes.ReadChild(value, "shape");
             double falloff = value.GetNumber("falloff");
@@ -58,11 +58,11 @@ internal sealed class ShapeDescriptor : DescriptorBase<Shape>
     [Constructor]
     public ShapeDescriptor()
     {
-        _type = ClassType.NewBuilder("Tinman.Heightmap.Shape", (TinmanModule)TerrainCacheConfig.Instance)
+        _type = ClassType.NewBuilder("Tinman.Heightmap.Shape", TerrainCacheConfig.Instance)
             .With("shape", ShapeBase.AllShapes, "# != null")
             .With("falloff", ConfigType.Number, ConfigValue.ZeroValue, "# >= 0")
             .With("layer", ConfigType.Number, ConfigValue.ZeroValue)
-            .With("samples", (ConfigType)Sample.Serializer.Name.MakeArray())
+            .With("samples", Sample.Serializer.Name.MakeArray())
             .Build();
     }
 

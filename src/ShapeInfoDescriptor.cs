@@ -36,17 +36,17 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
         ValueKinds = CreateValueKinds();
         // The builder registers this descriptor as resolver factory first, then one member per
         // field; the final call seals the class, so members cannot be added afterwards.
-        ShapeInfo = ClassType.NewBuilder("Tinman.Shape.Info", (TinmanModule)TerrainCacheConfig.Instance).otg((IResolverFactory)this)
-                    .otg("shape", ConfigType.CreateDeferred("Tinman.Shape"), "# != null")
-                    .otg("type", ShapeTypes.Name, new Handler(ReadType), 
+        ShapeInfo = ClassType.NewBuilder("Tinman.Shape.Info", (TinmanModule)TerrainCacheConfig.Instance).WithConfigurator((IResolverFactory)this)
+                    .Field("shape", ConfigType.CreateDeferred("Tinman.Shape"), "# != null")
+                    .Field("type", ShapeTypes.Name, new Handler(ReadType), 
                         ShapeTypes.ToValue(Alignment.Implicit))
-                    .otg("georef", CoordinateSystem.Factory.Name, new Handler(ReadGeoref), (ConfigValue)null)
-                    .otg("metadata", ConfigType.pam, new Handler(ReadMetadata), ConfigValue.NullValue)
-                    .otg("vertices", ConfigType.pak, new Handler(ReadVertices), ConfigValue.ZeroValue)
-                    .otg("edges", ConfigType.pak, new Handler(ReadEdges), ConfigValue.ZeroValue)
-                    .otg("parity", ConfigType.pak, new Handler(ReadParity), ConfigValue.ZeroValue)
-                    .otg("triangles", ConfigType.pak, new Handler(ReadTriangles), ConfigValue.ZeroValue)
-                    .otg("values", ValueKinds.Name, new Handler(ReadValues), 
+                    .Field("georef", CoordinateSystem.Factory.Name, new Handler(ReadGeoref), (ConfigValue)null)
+                    .Field("metadata", ConfigType.pam, new Handler(ReadMetadata), ConfigValue.NullValue)
+                    .Field("vertices", ConfigType.pak, new Handler(ReadVertices), ConfigValue.ZeroValue)
+                    .Field("edges", ConfigType.pak, new Handler(ReadEdges), ConfigValue.ZeroValue)
+                    .Field("parity", ConfigType.pak, new Handler(ReadParity), ConfigValue.ZeroValue)
+                    .Field("triangles", ConfigType.pak, new Handler(ReadTriangles), ConfigValue.ZeroValue)
+                    .Field("values", ValueKinds.Name, new Handler(ReadValues), 
                         ValueKinds.ToValue(StyleFlags2.None))
                     .apxh();
     }

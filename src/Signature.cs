@@ -20,8 +20,6 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
 
     public DeclarationBase[] Targets => types;
 
-    public DeclarationBase[] aiqf => types;
-
     public DeclarationBase[] ThrownTypes => types;
 
     /// <summary>
@@ -49,15 +47,10 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
     /// <summary>
     /// The severity of one type; None for a type that is not in the signature.
     /// </summary>
-    public Severity2 iwf(DeclarationBase type)
+    public Severity2 GetSeverity(DeclarationBase type)
     {
         Severity2 level;
         return type != null && levels.TryGetValue(type, out level) ? level : Severity2.None;
-    }
-
-    public Severity2 GetSeverity(DeclarationBase type)
-    {
-        return iwf(type);
     }
 
     public IEnumerator<DeclarationBase> GetEnumerator()

@@ -41,7 +41,7 @@ internal sealed class SwitchCase : SymbolNode, IMaskedSource, IStatementFlags, I
 	public override void ApplyRules(ErrorCollector collector)
 	{
 		base.ApplyRules(collector);
-		collector.Set("Statements", (ExpressionNode)null);
+		collector.Set("Statements", null);
 		for (int i = 0; i < statements.Length; i++)
 			collector.Set(i, statements.GetAt(i));
 		collector.Unset();

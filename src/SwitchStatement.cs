@@ -28,7 +28,7 @@ internal sealed class SwitchStatement : Statement, IRuleSource, IExpressionFlags
 	public override void ApplyRules(ErrorCollector collector)
 	{
 		base.ApplyRules(collector);
-		collector.Set("Cases", (ExpressionNode)null);
+		collector.Set("Cases", null);
 		for (int i = 0; i < cases.Length; i++)
 			collector.Set(i, cases.GetAt(i));
 		collector.Unset();

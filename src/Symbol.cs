@@ -253,7 +253,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 
 	public AttributedSymbol FindAttribute(string name)
 	{
-		return ((IEnumerable<AttributedSymbol>)Attributes).FirstOrDefault(attribute => attribute.AttributeTable.Contains(name));
+		return Attributes.FirstOrDefault(attribute => attribute.AttributeTable.Contains(name));
 	}
 
 	public override void CollectReferences(ChildCollector collector)
@@ -264,7 +264,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 		Symbol current = this;
 		do
 		{
-			if (AnnotationExtensions.HasAnnotation((IAnnotatable)current, WellKnownNames.AsyncName))
+			if (AnnotationExtensions.HasAnnotation(current, WellKnownNames.AsyncName))
 			{
 				collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), Severity2.Error);
 			}
@@ -365,7 +365,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 		{
 			return true;
 		}
-		if (((IEnumerable<AttributedSymbol>)Attributes).Any(attribute => attribute.AttributeTable.Contains(WellKnownNames.ObsoleteName)))
+		if (Attributes.Any(attribute => attribute.AttributeTable.Contains(WellKnownNames.ObsoleteName)))
 		{
 			return true;
 		}

@@ -20,7 +20,7 @@ internal static class SymbolFinder <T>
 
             if ((match = current as T) != null)
             {
-                if (includeSelf || (object) match != (object) node)
+                if (includeSelf || match != node)
                 {
                     return match;
                 }
@@ -48,7 +48,7 @@ internal static class SymbolFinder <T>
     internal static ArrayList <T> SubstituteAll (
         ISequence <T> nodes, SymbolNode parent)
     {
-        ArrayList <T> copies = ArrayList <T>.Create (nodes, (Equality <T>) null);
+        ArrayList <T> copies = ArrayList <T>.Create (nodes, null);
 
         for (int i = 0; i < copies.Count; i++)
         {

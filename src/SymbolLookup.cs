@@ -39,7 +39,7 @@ internal static partial class SymbolLookup
     [HotPath]
     private static SymbolNode FindClassMember (MethodName name, ClassSymbol classSymbol)
     {
-        OverloadSet overloads = ((IPairCollection <MethodName, OverloadSet>) classSymbol.MemberTable).GetValueOrDefault (name, null);
+        OverloadSet overloads = classSymbol.MemberTable.GetValueOrDefault (name, null);
         SymbolNode foundMember = overloads;
 
         if (overloads != null)
@@ -147,7 +147,7 @@ internal static partial class SymbolLookup
                 // name is also tried as a top-level namespace.
                 for (int count = unit.Usings.Length, i = 0; i <= count; i++)
                 {
-                    NamespaceNode node = ((IPairCollection <QualifiedName, NamespaceNode>) library.Nodes).GetValueOrDefault (
+                    NamespaceNode node = library.Nodes.GetValueOrDefault (
                         i < count ? unit.Usings.GetAt (i).AppendPart (name) : name.ToSet (false), null);
 
                     if (node != null)
@@ -474,7 +474,7 @@ internal static partial class SymbolLookup
             {
                 CodeUnit match;
 
-                if ((match = ((IPairCollection <QualifiedName, CodeUnit>) library.Units).GetValueOrDefault (name, null)) != null)
+                if ((match = library.Units.GetValueOrDefault (name, null)) != null)
                 {
                     return match.Declaration;
                 }

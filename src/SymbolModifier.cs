@@ -36,7 +36,7 @@ internal abstract partial class SymbolModifier : SymbolNode
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.Set("Attributes", (ExpressionNode)null);
+        errors.Set("Attributes", null);
         for (int i = 0; i < attributes.Length; i++)
             errors.Set(i, attributes.GetAt(i));
         errors.Unset();

@@ -4,7 +4,7 @@ using System;
 /// Base of syntax tree nodes that can print themselves as source and report the nodes found at a
 /// position.
 /// </summary>
-abstract class SyntaxNode : afc, CodeNode
+abstract class SyntaxNode : ScriptNode, CodeNode
 {
 	public abstract void WriteTo(CodeWriter writer, ScopedSettings settings);
 	
@@ -28,7 +28,7 @@ abstract class SyntaxNode : afc, CodeNode
 		
 		foreach (VariableDeclaration m in v.Fields)
 		{
-			if (((NamedMember)m).Name == s) {return m;}
+			if (m.Name == s) {return m;}
 		}
 		
 		var n = v.AsEnum();
@@ -48,7 +48,7 @@ abstract class SyntaxNode : afc, CodeNode
 	public virtual void CollectNodes(Point position, IMatchTest<ConfigNode> results)
 	{
 		// A node adds only itself; subclasses that have child nodes visit them as well.
-		if (ajgp.__n2f2b7bc4b75684a0974ef782(position))
+		if (Span.__n2f2b7bc4b75684a0974ef782(position))
 		{
 			results.Add(this);
 		}

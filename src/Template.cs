@@ -204,52 +204,52 @@ private static TextEncoding GetEncoding(TextEncoding encoding)
 
 private ConfigMessageFactory BadDeclaration(string why)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) bad block declaration: #").nji((long) position, 0).njh(why, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) bad block declaration: #").Append(position, 0).njh(why, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory MismatchingBegin(string expected, string but)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateFormatter("(#) mismatching block begin: # != #").njj((long) position, 0).nji(expected, (TextEscaper) null).njh(but, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateFormatter("(#) mismatching block begin: # != #").AppendValue(position, 0).Append(expected, null).njh(but, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory MismatchingEnd(string expected, string but)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateFormatter("(#) mismatching block end: # != #").njj((long) position, 0).nji(expected, (TextEscaper) null).njh(but, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateFormatter("(#) mismatching block end: # != #").AppendValue(position, 0).Append(expected, null).njh(but, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory MissingBegin(string block)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) missing block begin: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) missing block begin: #").Append(position, 0).njh(block, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory MissingEnd(string block)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) missing block end: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) missing block end: #").Append(position, 0).njh(block, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory MissingValue(string variable)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) missing value: #").nji((long) position, 0).njh(variable, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) missing value: #").Append(position, 0).njh(variable, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory NoEnclosingBlock()
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateParser("(#) no enclosing block").njh((long) position, 0), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateParser("(#) no enclosing block").njh(position, 0), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory NoSuchValue(string variable)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) no such value: #").nji((long) position, 0).njh(variable, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) no such value: #").Append(position, 0).njh(variable, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory UnexpectedBegin(string block)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) unexpected block begin: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) unexpected block begin: #").Append(position, 0).njh(block, null), ConfigMessageKind.Error);
 }
 
 private ConfigMessageFactory UnexpectedEnd(string block)
 {
-    return ConfigMessageFactory.kth(TextBuilder.CreateEncoder("(#) unexpected block end: #").nji((long) position, 0).njh(block, (TextEscaper) null), ConfigMessageKind.Error);
+    return ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("(#) unexpected block end: #").Append(position, 0).njh(block, null), ConfigMessageKind.Error);
 }
 
 private void ProcessBegin(string expected, bool directivesOnly)
@@ -258,11 +258,11 @@ private void ProcessBegin(string expected, bool directivesOnly)
     string source;
     for(;;)
     {
-        if(position>=text.ajwe)
+        if(position>=text.LineCount)
         {
             throw MissingBegin(expected).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
         }
-        source = text.nne(line = position).Trim();
+        source = text.GetLine(line = position).Trim();
         // An END marker before the wanted BEGIN means the blocks are wrongly nested.
         if(source.StartsWith(activeEnd))
         {
@@ -314,7 +314,7 @@ private void ProcessEnd(bool skip, bool rewind)
 {
     if(frames.Length==0)
     {
-        while(position<text.ajwe)
+        while(position<text.LineCount)
         {
             if(skip)
             {
@@ -338,11 +338,11 @@ private void ProcessEnd(bool skip, bool rewind)
     int line;
     for(;;)
     {
-        if(position>=text.ajwe)
+        if(position>=text.LineCount)
         {
             throw MissingEnd(expected).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
         }
-        source = text.nne(line = position).Trim();
+        source = text.GetLine(line = position).Trim();
         if(source.StartsWith(activeBegin))
         {
             // A nested block is pushed without emitting anything. When not skipping this is an
@@ -367,9 +367,9 @@ private void ProcessEnd(bool skip, bool rewind)
     }
     directive = source.Substring(activeEnd.Length).Trim();
     line = 0;
-    // The END name is cut at the first character that apwn accepts, so trailing text after the
+    // The END name is cut at the first character that IsWhiteSpace accepts, so trailing text after the
     // name is ignored.
-    while(line<directive.Length && !CharCategories.apwn(directive[line]))
+    while(line<directive.Length && !CharCategories.IsWhiteSpace(directive[line]))
     {
         line++;
     }
@@ -389,7 +389,7 @@ private void ProcessEnd(bool skip, bool rewind)
 
 private void ProcessLine(int line)
 {
-    var source = text.nne(line);
+    var source = text.GetLine(line);
     // Values are substituted from the innermost frame outward, so inner blocks override outer
     // names. A value containing a marker may be replaced again by an outer frame.
     for(var c = frames.Length-1; c>=0; c--)
@@ -400,7 +400,7 @@ private void ProcessLine(int line)
             {
                 throw MissingValue(whatWith.pio).__n9cbfda62d4c52c99db7d31c5("Template.ProcessLine");
             }
-            string what = TextBuilder.CreateParser(activePlaceholder).njh(whatWith.pio, (TextEscaper) null);
+            string what = TextBuilder.CreateParser(activePlaceholder).njh(whatWith.pio, null);
             source = StringUtil.kod(source, what, whatWith.pip, 0);
         }
     }

@@ -190,14 +190,14 @@ public TextBuilder2 AppendRepeated(FormatOptions ch, int count=1)
 {
     while(count-->0)
     {
-        Append(CharCategories.njf(ch));
+        Append(CharCategories.GetLineSeparator(ch));
     }
     return this;
 }
 
-public api BeginSpan(string source)
+public SpanTemplate BeginSpan(string source)
 {
-    return new api(source, this);
+    return new SpanTemplate(source, this);
 }
 
 public void Remove(int startIndex, int count)

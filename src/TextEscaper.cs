@@ -5,19 +5,19 @@ using System;
 [Singleton]
 internal sealed class TextEscaper
 {
-private readonly apm[] rules;
+private readonly IEscapeRule[] rules;
 
 /// <summary>
 /// Adds another rule.
 /// </summary>
 /// <param name="rule">Rule to add.</param>
 /// <returns>New table instance.</returns>
-public TextEscaper WithRule(apm rule)
+public TextEscaper WithRule(IEscapeRule rule)
 {
     var oldLength = (rules == null) ? 0 : rules.Length;
     // Rules are stored in pairs: the even slot holds the forward rule and the odd slot its
     // inverse, which is null when the rule is irreversible.
-    var newArray = new apm[oldLength+2];
+    var newArray = new IEscapeRule[oldLength+2];
     if(rules != null)
     {
         Array.Copy(rules, newArray, oldLength);
@@ -72,7 +72,7 @@ public static readonly TextEscaper ControlEscaper = new TextEscaper().WithReplac
 
 public static readonly TextEscaper Empty = new TextEscaper();
 
-private TextEscaper(apm[] rules = null)
+private TextEscaper(IEscapeRule[] rules = null)
 {
     this.rules = rules;
 }

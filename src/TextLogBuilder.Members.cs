@@ -153,11 +153,6 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public TextLogBuilder Next(string value, TextEscaper escaper = null) => Append(value, escaper);
         public TextLogBuilder NextArg(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
         public TextLogBuilder NextArg(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
-        public TextLogBuilder nji(char value, int count = 1) => Append(value, count);
-        public TextLogBuilder nji(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
-        public TextLogBuilder nji(double value, NumberStyle style = NumberStyle.Default) => Append(value, style);
-        public TextLogBuilder nji(object value) => Append(value);
-        public TextLogBuilder nji(string value, TextEscaper escaper = null) => Append(value, escaper);
         public TextLogBuilder PutNext(string value, TextEscaper escaper = null) => Append(value, escaper);
         public TextLogBuilder ReplaceEncoded(string value, TextEscaper escaper = null) => Append(value, escaper);
         public TextLogBuilder Third(long value, NumberStyle style = NumberStyle.Default) => Append(value, style);
@@ -196,10 +191,6 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public TextLogBuilderLevel2 Fill3(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
         public TextLogBuilderLevel2 FillFirst(long value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public TextLogBuilderLevel2 FillFirst(double value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
-        public TextLogBuilderLevel2 njj(char value, int count = 1) => AppendValue(value, count);
-        public TextLogBuilderLevel2 njj(long value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
-        public TextLogBuilderLevel2 njj(double value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
-        public TextLogBuilderLevel2 njj(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
         public TextLogBuilderLevel2 Put(string value, TextEscaper escaper = null) => AppendValue(value, escaper);
         public TextLogBuilderLevel2 Second(long value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
         public TextLogBuilderLevel2 Second(double value, NumberStyle style = NumberStyle.Default) => AppendValue(value, style);
@@ -233,8 +224,6 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public TextLogBuilderLevel3 Fill4(string value, TextEscaper escaper = null) => AppendItem(value, escaper);
         public TextLogBuilderLevel3 First(long value, NumberStyle style = NumberStyle.Default) => AppendItem(value, style);
         public TextLogBuilderLevel3 First(double value, NumberStyle style = NumberStyle.Default) => AppendItem(value, style);
-        public TextLogBuilderLevel3 njk(long value, NumberStyle style = NumberStyle.Default) => AppendItem(value, style);
-        public TextLogBuilderLevel3 njk(double value, NumberStyle style = NumberStyle.Default) => AppendItem(value, style);
         public new TextLogBuilderLevel3 With(string value, TextEscaper escaper = null) => AppendItem(value, escaper);
         public TextLogBuilderLevel3 With4(long value, NumberStyle style = NumberStyle.Default) => AppendItem(value, style);
         public TextLogBuilderLevel3 With4(double value, NumberStyle style = NumberStyle.Default) => AppendItem(value, style);
@@ -254,8 +243,6 @@ namespace Dalreza.Builds.Analytics.Module.Tasks.Common
         public new TextLogBuilderLevel4 Arg5(long value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public new TextLogBuilderLevel4 Arg5(double value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
         public TextLogBuilderLevel4 Arg5(string value, TextEscaper escaper = null) => AppendPart(value, escaper);
-        public TextLogBuilderLevel4 njl(long value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
-        public TextLogBuilderLevel4 njl(double value, NumberStyle style = NumberStyle.Default) => AppendPart(value, style);
     }
 
     partial class TextLogBuilderLevel6

@@ -31,7 +31,7 @@ internal sealed partial class TextNode : ContentNode, ISpacingSource, InlineNode
 			// Words are recorded as ranges into the collapsed text, not the input, so GetWord can
 			// cut them from the stored text directly.
 			var split = WordTokenizer.Split(normalized, wordList);
-			words = ((ISequence<Point>)wordList).ToArray();
+			words = wordList.ToArray();
 			text = split.First;
 			flags = split.Second;
 		}
@@ -65,7 +65,7 @@ internal sealed partial class TextNode : ContentNode, ISpacingSource, InlineNode
 		// A run made only of whitespace has empty text but a spacing flag, so it still counts as
 		// present.
 		if(text.Length == 0 && flags == 0) {
-			errors.Add("Text", (Diagnostic2)ConfigMessageFactory.Required(), (ExpressionNode)null);
+			errors.Add("Text", ConfigMessageFactory.Required(), null);
 		}
 	}
 

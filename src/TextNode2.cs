@@ -48,11 +48,11 @@ internal sealed class TextNode2 : InlineNode2 {
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
 		base.Emit( writer, settings );
 		if ( isCode ) {
-			writer.lwa( "c" );
+			writer.OpenElement( "c" );
 			}
-		writer.lvy( EscapeMap.Escape( text ), false );
+		writer.WriteText( EscapeMap.Escape( text ), false );
 		if ( isCode ) {
-			writer.lwd();
+			writer.Close();
 			}
 		}
 

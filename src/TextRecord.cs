@@ -14,10 +14,10 @@ internal sealed class TextRecord
     /// </summary>
     public override string ToString() =>
         TextBuilder.CreateWriter("#;#;#;#")
-            .Arg((long)code, NumberStyle.None)
-            .Arg(title, (TextEscaper)null)
-            .Arg((long)rank, NumberStyle.None)
-            .Arg(description, (TextEscaper)null);
+            .Arg(code, NumberStyle.None)
+            .Arg(title, null)
+            .Arg(rank, NumberStyle.None)
+            .Arg(description, null);
 
     internal TextRecord(int code, string title, int rank, string description)
     {

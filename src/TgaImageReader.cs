@@ -8,7 +8,7 @@ internal sealed class TgaImageReader : ChannelNode
     {
       SourceFormat = ImageDefaults.Tga;
       SourcePath = source.ajng;
-      Diagnostics.kuu( "TGA", ( ExpressionNode ) null );
+      Diagnostics.SelectPart( "TGA", ( ExpressionNode ) null );
 
       if ( source.CanSeek )
         stream = source;
@@ -61,7 +61,7 @@ internal sealed class TgaImageReader : ChannelNode
       int height = stream.ReadUInt16();
 
       if ( width <= 0 || height <= 0 )
-        throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateEncoder( "image size: # x #" ).nji( ( long ) width, NumberStyle.Default ).njh( ( long ) height, NumberStyle.Default ) );
+        throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.Image_File_Reader_Tga", "TGA", ( ErrorContext ) stream, TextBuilder.CreateEncoder( "image size: # x #" ).Append( ( long ) width, NumberStyle.Default ).njh( ( long ) height, NumberStyle.Default ) );
 
       int pixelBits = stream.ReadUInt8();
       if ( isColorMapped && pixelBits > 8 )
@@ -111,7 +111,7 @@ internal sealed class TgaImageReader : ChannelNode
       case 24 : pixelFormat = 5; return;
       case 32 : pixelFormat = 6; return;
     }
-    throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.ChooseFormat", "TGA", ( ErrorContext ) stream, TextBuilder.CreateFormatter( "format: # / # pixel / # alpha" ).njj( isIndexed ? "index" : "color", ( TextEscaper ) null ).nji( ( long ) bits, NumberStyle.Default ).njh( ( long ) alphaBits, NumberStyle.Default ) );
+    throw ErrorFactory.InvalidFormat( "Image_File_Reader_Tga.ChooseFormat", "TGA", ( ErrorContext ) stream, TextBuilder.CreateFormatter( "format: # / # pixel / # alpha" ).AppendValue( isIndexed ? "index" : "color", ( TextEscaper ) null ).Append( ( long ) bits, NumberStyle.Default ).njh( ( long ) alphaBits, NumberStyle.Default ) );
   }
 
   private void DecodeRunLength()

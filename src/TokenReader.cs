@@ -10,6 +10,4 @@ internal partial class TokenReader : SourceText
     public static TokenReader FromString(string text) => new TokenReader(text);
 
     public static TokenReader Load(string text) => new TokenReader(text);
-
-    public static TokenReader lpd(string text) => new TokenReader(text);
 }

@@ -46,7 +46,7 @@ internal sealed class TransformConfigurator : ConfiguratorObject<ICopyable>
         CompoundType = ClassType.NewBuilder("Tinman.Georef.Transform.Compound", TerrainCacheConfig.Instance).Extend(transformType)
             .AddField("first", transformType, null, "# != null").AddField("second", transformType, null, "# != null").Build();
         HelmertType = ClassType.NewBuilder("Tinman.Georef.Transform.Helmert", TerrainCacheConfig.Instance).Extend(transformType)
-            .AddField("source", (INamed)Datum.Definition, null, "# != null").AddField("target", (INamed)Datum.Definition, null, "# != null")
+            .AddField("source", Datum.Definition, null, "# != null").AddField("target", Datum.Definition, null, "# != null")
             .AddField("dx", ConfigType.Number, ConfigValue.ZeroValue).AddField("dy", ConfigType.Number, ConfigValue.ZeroValue).AddField("dz", ConfigType.Number, ConfigValue.ZeroValue)
             .AddField("rx", ConfigType.Number, ConfigValue.ZeroValue).AddField("ry", ConfigType.Number, ConfigValue.ZeroValue).AddField("rz", ConfigType.Number, ConfigValue.ZeroValue)
             .AddField("scale", ConfigType.Number, ConfigValue.ZeroValue).Build();

@@ -8,6 +8,6 @@ internal static class TypeNames
     /// </summary>
     public static Context GetQualifiedName(NameProvider names, DeclarationBase declaration)
     {
-        return declaration.ContainingType.irs.aidf.Append(names.GetTypeName(declaration, false));
+        return declaration.ContainingType.Names.aidf.Append(names.GetTypeName(declaration, false));
     }
 }

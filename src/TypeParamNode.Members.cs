@@ -7,18 +7,18 @@ internal sealed partial class TypeParamNode
     /// <summary>Renders this instance as a <c>typeparam</c> element.</summary>
     public override void Emit(CodeWriter writer, ScopedSettings settings)
     {
-        writer.lwg();
-        writer.lvy("<typeparam", "</typeparam>")
-            .lwb(true)
-            .lvy("name", false)
-            .lvy("=", false)
-            .lvz("\"")
-            .lvy(name.ToString(), false)
-            .lwd()
-            .lvy(">", false)
-            .lwa(1)
-            .lvz(1);
+        writer.EnsureNewLine();
+        writer.Open("<typeparam", "</typeparam>")
+            .TextSpace(true)
+            .WriteText("name", false)
+            .WriteText("=", false)
+            .Open("\"")
+            .WriteText(name.ToString(), false)
+            .Close()
+            .WriteText(">", false)
+            .NewLine(1)
+            .Indent(1);
         content.Emit(writer, settings);
-        writer.lwg().lvy(1).lwd();
+        writer.EnsureNewLine().Unindent(1).Close();
     }
 }

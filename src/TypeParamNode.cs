@@ -37,11 +37,11 @@ internal sealed partial class TypeParamNode : SymbolNode, PrimitiveType, IMarker
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Content", content );
+		errors.SelectPart( "Content", content );
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ExpressionHelper.lsl( content );
+		return ExpressionHelper.Resolve( content );
 		}
 	}

@@ -44,7 +44,7 @@ internal sealed partial class TypeParameterConstraint : SymbolNode
     public override void ApplyRules(ErrorCollector errors)
     {
         base.ApplyRules(errors);
-        errors.Set("Constraints", (ExpressionNode)null);
+        errors.Set("Constraints", null);
         for (int i = 0; i < constraints.Length; i++)
             errors.Set(i, constraints.GetAt(i));
         errors.Unset();

@@ -25,12 +25,12 @@ internal abstract partial class TypeSymbol : SymbolNode
     /// <summary>True when both types denote the same declaration.</summary>
     public virtual bool IsExactly(TypeSymbol type)
     {
-        if ((object)type == (object)this)
+        if (type == this)
             return true;
         if (type == null)
             return false;
         SymbolNode declaration = Resolved;
-        return declaration != null && (object)declaration == (object)type.Resolved;
+        return declaration != null && declaration == type.Resolved;
     }
 
     /// <summary>True when a value of <paramref name="type"/> can be passed where this type is expected; without conversions, only the same type.</summary>

@@ -55,7 +55,7 @@ internal sealed class UnaryExpression : Expression, IRuleSource, IExpressionFlag
     public override void ApplyRules(ErrorCollector collector)
     {
         base.ApplyRules(collector);
-        collector.WriteProperty("Expression", (IDescribable)operand);
+        collector.WriteProperty("Expression", operand);
     }
     /// <summary>
     /// Prefix operators are written before the operand and postfix ones after; each kind matches at

@@ -39,27 +39,27 @@ internal sealed partial class ValueNode : SymbolNode, IHeaderProvider, IMarkerSo
 	public override void ApplyRules( ErrorCollector errors ) {
 		base.ApplyRules( errors );
 
-		errors.kuu( "Content", content );
+		errors.SelectPart( "Content", content );
 
-		errors.kuu( "Contract", contract );
+		errors.SelectPart( "Contract", contract );
 		}
 
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
-		writer.lwg();
-		writer.lwa( isReturns ? "returns" : "value" ).lwa( 1 ).lvz( 1 );
+		writer.EnsureNewLine();
+		writer.OpenElement( isReturns ? "returns" : "value" ).NewLine( 1 ).Indent( 1 );
 		if ( contract != null ) {
 			contract.Emit( writer, settings );
-			writer.lwb( true );
+			writer.TextSpace( true );
 			SymbolNode.GetWhitespaceItem( settings ).MarkPending();
 			}
 
 		content.Emit( writer, settings );
-		writer.lwg().lvy( 1 ).lwd();
+		writer.EnsureNewLine().Unindent( 1 ).Close();
 		}
 
 	/// <summary>Checks the content of this instance.</summary>
 	protected override bool ResolveSelf() {
-		return ExpressionHelper.lsl( content, contract, null );
+		return ExpressionHelper.Resolve( content, contract, null );
 		}
 	}

@@ -133,8 +133,8 @@ internal sealed partial class ValueNode2 : Symbol, IOwner, IAnnotatable, Context
   public override void CollectChildren(ChildCollector collector)
   {
     base.CollectChildren(collector);
-    collector.Collect<ExceptionDocumentation>((ReferenceNode.ObjectReference<ExceptionDocumentation>)LeftBinding);
-    collector.Collect<ExceptionDocumentation>((ReferenceNode.ObjectReference<ExceptionDocumentation>)RightBinding);
+    collector.Collect<ExceptionDocumentation>(LeftBinding);
+    collector.Collect<ExceptionDocumentation>(RightBinding);
   }
   /// <summary>
   /// Fills ValueSlot with a parameter named "value" in Scope4's target scope only when the slot is
@@ -145,7 +145,7 @@ internal sealed partial class ValueNode2 : Symbol, IOwner, IAnnotatable, Context
   {
     if (ValueSlot.IsDefault)
     {
-      ValueSlot.Target = new ParameterDeclaration((LookupResult)((object)ObjectFactory2.Create((ContextBase)Scope4.Target, (PersistenceContext)null)), "value");
+      ValueSlot.Target = new ParameterDeclaration((LookupResult)((object)ObjectFactory2.Create(Scope4.Target, null)), "value");
     }
     return base.Normalize();
   }

@@ -100,58 +100,58 @@ sealed class VariableDeclaration : NamedMember
 		// when the source is read back.
 		if (docComment != null)
 		{
-			writer.lvy("` ");
-			writer.lvy(docComment, default(WriteMode));
-			writer.lvy((string)null);
-			writer.lwa(1);
+			writer.SetLinePrefix("` ");
+			writer.Write(docComment, default(WriteMode));
+			writer.SetLinePrefix((string)null);
+			writer.NewLine(1);
 		}
 		
 		if (IsInterned)
 		{
-			writer.lvy("intern", false).lwb(true);
+			writer.WriteText("intern", false).TextSpace(true);
 		}
 		
 		if (IsExtern)
 		{
-			writer.lvy("extern", false).lwb(true);
+			writer.WriteText("extern", false).TextSpace(true);
 		}
 		
-		writer.lvy(((NamedMember)this).Name, false);
+		writer.WriteText(((NamedMember)this).Name, false);
 		
 		// Child declarations are written only when there is at least one, so an empty list prints
 		// the same as no list.
 		if (children != null && children.Length > 0)
 		{
-			writer.lwb();
-			writer.lvz(1);
+			writer.TextSpace();
+			writer.Indent(1);
 			
 			for (int i = 0; i < children.Length; i++)
 			{
 				if (i > 0)
 				{
-					writer.lvz(true).lwb(true);
+					writer.Comma(true).TextSpace(true);
 				}
 				var k = children.GetAt(i);
 				// A child with its own doc comment gets a separator first, keeping that comment
 				// off the previous child's line.
-				if (k.Name2 != null) {writer.lwg();}
-				writer.lvy((CodeNode)k, settings);
+				if (k.Name2 != null) {writer.EnsureNewLine();}
+				writer.Write((CodeNode)k, settings);
 			}
 			
-			writer.lvy(1);
-			writer.lwd();
+			writer.Unindent(1);
+			writer.Close();
 		}
 		
 		// An implicitly typed variable takes its type from the initializer, so printing that type
 		// would change the source.
 		if (!implicitType)
 		{
-			writer.lwb(true).lwe().lwb(true).lvy((CodeNode)ResolvedType, settings);
+			writer.TextSpace(true).TypeSeparator().TextSpace(true).Write((CodeNode)ResolvedType, settings);
 		}
 		
 		if (condition != null)
 		{
-			writer.lwb(true).lwf().lwb(true).lvy((CodeNode)condition, settings).lwb(true).lwd();
+			writer.TextSpace(true).OpenBraces().TextSpace(true).Write((CodeNode)condition, settings).TextSpace(true).Close();
 		}
 		
 		if (initializer != null)
@@ -165,7 +165,7 @@ sealed class VariableDeclaration : NamedMember
 				ConfigContextExtensions.pbi(settings, ResolvedType);
 			}
 			
-			writer.lwb(true).lvy("=", false).lwb(true).lvy((CodeNode)initializer, settings);
+			writer.TextSpace(true).WriteText("=", false).TextSpace(true).Write((CodeNode)initializer, settings);
 			
 			settings.Pop();
 		}
@@ -177,8 +177,8 @@ sealed class VariableDeclaration : NamedMember
 	protected override bool Resolve()
 	{
 		bool f = base.Resolve();
-		f &= ExpressionHelper.lsl(initializer, condition, (ConfigNode)null);
-		f &= ChildrenCheck<VariableDeclaration>.lsn(children);
+		f &= ExpressionHelper.Resolve(initializer, condition, (ConfigNode)null);
+		f &= ChildrenCheck<VariableDeclaration>.AllResolved(children);
 		
 		// The type is inferred only after the initializer has resolved, since it is read from the
 		// initializer's ResultType.

@@ -79,17 +79,17 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         foreach (DeclarationBase item in items)
         {
-            if (ElementFilter.kbd(item))
+            if (ElementFilter.IsGenerated(item))
             {
-                int start = a.Target.aidf.aicl;
+                int start = a.Target.aidf.Depth;
                 string str2;
                 // With x set, non-public items go under "_Internals" and their primary file is
                 // left out of the project.
                 if (!x || item.IsPublic)
                 {
-                    Context path = item.ContainingType.irs.aidf;
-                    path = path.hsm(start, path.aicl - start);
-                    str2 = path.apjy("\\");
+                    Context path = item.ContainingType.Names.aidf;
+                    path = path.SubName(start, path.Depth - start);
+                    str2 = path.JoinWith("\\");
                 }
                 else
                     str2 = "_Internals";
@@ -98,11 +98,11 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 {
                     // The substring drops the target directory and its separator, so keys are
                     // relative to it.
-                    string key = filter.kbc(item, false).ToString().Substring(str1.Length + 1);
+                    string key = filter.HeaderPath(item, false).ToString().Substring(str1.Length + 1);
                     dictionary[key] = str2;
                     items1.Add(key);
                 }
-                if (ElementFilter.kbc(item))
+                if (ElementFilter.HasDefinitionsFile(item))
                 {
                     if (x)
                     {
@@ -112,7 +112,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                             continue;
                         str2 = "_Internals";
                     }
-                    string key = filter.kbd(item, false).ToString().Substring(str1.Length + 1);
+                    string key = filter.DefinitionsPath(item, false).ToString().Substring(str1.Length + 1);
                     dictionary[key] = str2;
                     if (item.HasChildren)
                         items1.Add(key);
@@ -125,7 +125,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
         {
             // Copies are passed because UpdateVcxprojItems adds existing entries to the sets it
             // receives.
-            UpdateVcxprojItems(file, new SortedSet<string>(items2), new SortedSet<string>(items1), path => !filter.__n994cd444ab4e4fb9fbddbc30(path));
+            UpdateVcxprojItems(file, new SortedSet<string>(items2), new SortedSet<string>(items1), path => !filter.IsNameAllowed(path));
             WriteFiltersDocument(file + ".filters", set, dictionary);
         }
     }

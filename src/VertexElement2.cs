@@ -332,11 +332,11 @@ internal struct VertexElement2 : IEquatable<VertexElement2>, IComparable<VertexE
                 break;
         }
         // Produces text of the form (slot:offset/stride:shape.type), for example (0:12/32:v3.f).
-        return TextBuilder.CreateReader("(#:#/#:#.#)").njl((long)Slot, default(NumberStyle))
-        .njk((long)Offset, default(NumberStyle))
-        .njj((long)Stride, default(NumberStyle))
-        .nji(tok1, null)
-        .njh(tok2, null);
+        return TextBuilder.CreateReader("(#:#/#:#.#)").AppendPart((long)Slot, default(NumberStyle))
+        .AppendItem((long)Offset, default(NumberStyle))
+        .AppendValue((long)Stride, default(NumberStyle))
+        .Append(tok1, (TextEscaper)null)
+        .njh(tok2, (TextEscaper)null);
     }
 
     private int Padding

@@ -281,9 +281,9 @@ internal sealed class WidgetDefinition : ConfiguratorObject<IDocumentNode>
     public WidgetDefinition()
     {
         m_Schema = ClassType.NewBuilder("Solvedex.Widget", (TinmanModule)ResourcePackage.Instance)
-            .otg()
-            .otg((IResolverFactory)this)
-            .otg("settings", ConfigType.pal, (string)null)
+            .With()
+            .WithConfigurator((IResolverFactory)this)
+            .Field("settings", ConfigType.pal, (string)null)
             .apxh();
     }
 

@@ -789,7 +789,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
         // entry point lookup, so the flag is true only if the name is listed and every function of
         // that extension resolved. The non-short-circuit &= still attempts every lookup after one
         // fails.
-        if ((supported = agbs("WGL_AMD_gpu_association")))
+        if ((supported = HasExtension("WGL_AMD_gpu_association")))
         {
             supported &= this.TryGetStdcallDelegate("wglBlitContextFramebufferAMD", -1, out blitContextFramebufferAmd, false);
             supported &= this.TryGetStdcallDelegate("wglCreateAssociatedContextAMD", -1, out createAssociatedContextAmd, false);
@@ -807,7 +807,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsAmdGpuAssociation = supported;
         }
 
-        if ((supported = agbs("WGL_ARB_buffer_region")))
+        if ((supported = HasExtension("WGL_ARB_buffer_region")))
         {
             supported &= this.TryGetStdcallDelegate("wglCreateBufferRegionARB", -1, out createBufferRegionArb, false);
             supported &= this.TryGetStdcallDelegate("wglDeleteBufferRegionARB", -1, out deleteBufferRegionArb, false);
@@ -817,40 +817,40 @@ internal sealed class WglExtensionsLoader : ResourceBase2
         }
 
         // Extensions that add only tokens and no functions need just the name check.
-        SupportsArbContextFlushControl = agbs("WGL_ARB_context_flush_control");
+        SupportsArbContextFlushControl = HasExtension("WGL_ARB_context_flush_control");
 
         // wglCreateContextAttribsARB is the only entry point of this extension, so the flag
         // depends on that one lookup.
-        if ((supported = agbs("WGL_ARB_create_context")))
+        if ((supported = HasExtension("WGL_ARB_create_context")))
         {
             supported &= this.TryGetStdcallDelegate("wglCreateContextAttribsARB", -1, out createContextAttribsArb, false);
             SupportsArbCreateContext = supported;
         }
 
-        SupportsArbCreateContextNoError = agbs("WGL_ARB_create_context_no_error");
-        SupportsArbCreateContextProfile = agbs("WGL_ARB_create_context_profile");
-        SupportsArbCreateContextRobustness = agbs("WGL_ARB_create_context_robustness");
+        SupportsArbCreateContextNoError = HasExtension("WGL_ARB_create_context_no_error");
+        SupportsArbCreateContextProfile = HasExtension("WGL_ARB_create_context_profile");
+        SupportsArbCreateContextRobustness = HasExtension("WGL_ARB_create_context_robustness");
 
         // getExtensionsStringArb may already be set by GetExtensionsString; it is looked up again
         // here so the flag reflects the resolution.
-        if ((supported = agbs("WGL_ARB_extensions_string")))
+        if ((supported = HasExtension("WGL_ARB_extensions_string")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetExtensionsStringARB", -1, out getExtensionsStringArb, false);
             SupportsArbExtensionsString = supported;
         }
 
-        SupportsArbFramebufferSrgb = agbs("WGL_ARB_framebuffer_sRGB");
+        SupportsArbFramebufferSrgb = HasExtension("WGL_ARB_framebuffer_sRGB");
 
-        if ((supported = agbs("WGL_ARB_make_current_read")))
+        if ((supported = HasExtension("WGL_ARB_make_current_read")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetCurrentReadDCARB", -1, out getCurrentReadDcArb, false);
             supported &= this.TryGetStdcallDelegate("wglMakeContextCurrentARB", -1, out makeContextCurrentArb, false);
             SupportsArbMakeCurrentRead = supported;
         }
 
-        SupportsArbMultisample = agbs("WGL_ARB_multisample");
+        SupportsArbMultisample = HasExtension("WGL_ARB_multisample");
 
-        if ((supported = agbs("WGL_ARB_pbuffer")))
+        if ((supported = HasExtension("WGL_ARB_pbuffer")))
         {
             supported &= this.TryGetStdcallDelegate("wglCreatePbufferARB", -1, out createPbufferArb, false);
             supported &= this.TryGetStdcallDelegate("wglDestroyPbufferARB", -1, out destroyPbufferArb, false);
@@ -860,7 +860,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsArbPbuffer = supported;
         }
 
-        if ((supported = agbs("WGL_ARB_pixel_format")))
+        if ((supported = HasExtension("WGL_ARB_pixel_format")))
         {
             supported &= this.TryGetStdcallDelegate("wglChoosePixelFormatARB", -1, out choosePixelFormatArb, false);
             supported &= this.TryGetStdcallDelegate("wglGetPixelFormatAttribfvARB", -1, out getPixelFormatAttribFvArb, false);
@@ -868,9 +868,9 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsArbPixelFormat = supported;
         }
 
-        SupportsArbPixelFormatFloat = agbs("WGL_ARB_pixel_format_float");
+        SupportsArbPixelFormatFloat = HasExtension("WGL_ARB_pixel_format_float");
 
-        if ((supported = agbs("WGL_ARB_render_texture")))
+        if ((supported = HasExtension("WGL_ARB_render_texture")))
         {
             supported &= this.TryGetStdcallDelegate("wglBindTexImageARB", -1, out bindTexImageArb, false);
             supported &= this.TryGetStdcallDelegate("wglReleaseTexImageARB", -1, out releaseTexImageArb, false);
@@ -878,16 +878,16 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsArbRenderTexture = supported;
         }
 
-        SupportsArbRobustnessApplicationIsolation = agbs("WGL_ARB_robustness_application_isolation");
-        SupportsArbRobustnessShareGroupIsolation = agbs("WGL_ARB_robustness_share_group_isolation");
-        SupportsAtiPixelFormatFloat = agbs("WGL_ATI_pixel_format_float");
-        SupportsAtiRenderTextureRectangle = agbs("WGL_ATI_render_texture_rectangle");
-        SupportsExtColorspace = agbs("WGL_EXT_colorspace");
-        SupportsExtCreateContextEsProfile = agbs("WGL_EXT_create_context_es_profile");
-        SupportsExtCreateContextEs2Profile = agbs("WGL_EXT_create_context_es2_profile");
-        SupportsExtDepthFloat = agbs("WGL_EXT_depth_float");
+        SupportsArbRobustnessApplicationIsolation = HasExtension("WGL_ARB_robustness_application_isolation");
+        SupportsArbRobustnessShareGroupIsolation = HasExtension("WGL_ARB_robustness_share_group_isolation");
+        SupportsAtiPixelFormatFloat = HasExtension("WGL_ATI_pixel_format_float");
+        SupportsAtiRenderTextureRectangle = HasExtension("WGL_ATI_render_texture_rectangle");
+        SupportsExtColorspace = HasExtension("WGL_EXT_colorspace");
+        SupportsExtCreateContextEsProfile = HasExtension("WGL_EXT_create_context_es_profile");
+        SupportsExtCreateContextEs2Profile = HasExtension("WGL_EXT_create_context_es2_profile");
+        SupportsExtDepthFloat = HasExtension("WGL_EXT_depth_float");
 
-        if ((supported = agbs("WGL_EXT_display_color_table")))
+        if ((supported = HasExtension("WGL_EXT_display_color_table")))
         {
             supported &= this.TryGetStdcallDelegate("wglBindDisplayColorTableEXT", -1, out bindDisplayColorTableExt, false);
             supported &= this.TryGetStdcallDelegate("wglCreateDisplayColorTableEXT", -1, out createDisplayColorTableExt, false);
@@ -897,24 +897,24 @@ internal sealed class WglExtensionsLoader : ResourceBase2
         }
 
         // Same as the ARB extensions string block, for the variant that takes no device context.
-        if ((supported = agbs("WGL_EXT_extensions_string")))
+        if ((supported = HasExtension("WGL_EXT_extensions_string")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetExtensionsStringEXT", -1, out getExtensionsStringExt, false);
             SupportsExtExtensionsString = supported;
         }
 
-        SupportsExtFramebufferSrgb = agbs("WGL_EXT_framebuffer_sRGB");
+        SupportsExtFramebufferSrgb = HasExtension("WGL_EXT_framebuffer_sRGB");
 
-        if ((supported = agbs("WGL_EXT_make_current_read")))
+        if ((supported = HasExtension("WGL_EXT_make_current_read")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetCurrentReadDCEXT", -1, out getCurrentReadDcExt, false);
             supported &= this.TryGetStdcallDelegate("wglMakeContextCurrentEXT", -1, out makeContextCurrentExt, false);
             SupportsExtMakeCurrentRead = supported;
         }
 
-        SupportsExtMultisample = agbs("WGL_EXT_multisample");
+        SupportsExtMultisample = HasExtension("WGL_EXT_multisample");
 
-        if ((supported = agbs("WGL_EXT_pbuffer")))
+        if ((supported = HasExtension("WGL_EXT_pbuffer")))
         {
             supported &= this.TryGetStdcallDelegate("wglCreatePbufferEXT", -1, out createPbufferExt, false);
             supported &= this.TryGetStdcallDelegate("wglDestroyPbufferEXT", -1, out destroyPbufferExt, false);
@@ -924,7 +924,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsExtPbuffer = supported;
         }
 
-        if ((supported = agbs("WGL_EXT_pixel_format")))
+        if ((supported = HasExtension("WGL_EXT_pixel_format")))
         {
             supported &= this.TryGetStdcallDelegate("wglChoosePixelFormatEXT", -1, out choosePixelFormatExt, false);
             supported &= this.TryGetStdcallDelegate("wglGetPixelFormatAttribfvEXT", -1, out getPixelFormatAttribFvExt, false);
@@ -932,30 +932,30 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsExtPixelFormat = supported;
         }
 
-        SupportsExtPixelFormatPackedFloat = agbs("WGL_EXT_pixel_format_packed_float");
+        SupportsExtPixelFormatPackedFloat = HasExtension("WGL_EXT_pixel_format_packed_float");
 
         // InvokeSwapInterval calls this delegate directly, so it should only be used when
         // SupportsExtSwapControl is true.
-        if ((supported = agbs("WGL_EXT_swap_control")))
+        if ((supported = HasExtension("WGL_EXT_swap_control")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetSwapIntervalEXT", -1, out getSwapIntervalExt, false);
             supported &= this.TryGetStdcallDelegate("wglSwapIntervalEXT", -1, out swapIntervalExt, false);
             SupportsExtSwapControl = supported;
         }
 
-        if ((supported = agbs("WGL_NV_copy_image")))
+        if ((supported = HasExtension("WGL_NV_copy_image")))
         {
             supported &= this.TryGetStdcallDelegate("wglCopyImageSubDataNV", -1, out copyImageSubDataNv, false);
             SupportsNvCopyImage = supported;
         }
 
-        if ((supported = agbs("WGL_NV_delay_before_swap")))
+        if ((supported = HasExtension("WGL_NV_delay_before_swap")))
         {
             supported &= this.TryGetStdcallDelegate("wglDelayBeforeSwapNV", -1, out delayBeforeSwapNv, false);
             SupportsNvDelayBeforeSwap = supported;
         }
 
-        if ((supported = agbs("WGL_NV_DX_interop")))
+        if ((supported = HasExtension("WGL_NV_DX_interop")))
         {
             supported &= this.TryGetStdcallDelegate("wglDXCloseDeviceNV", -1, out dxCloseDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglDXLockObjectsNV", -1, out dxLockObjectsNv, false);
@@ -968,9 +968,9 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsNvDxInterop = supported;
         }
 
-        SupportsNvFloatBuffer = agbs("WGL_NV_float_buffer");
+        SupportsNvFloatBuffer = HasExtension("WGL_NV_float_buffer");
 
-        if ((supported = agbs("WGL_NV_gpu_affinity")))
+        if ((supported = HasExtension("WGL_NV_gpu_affinity")))
         {
             supported &= this.TryGetStdcallDelegate("wglCreateAffinityDCNV", -1, out createAffinityDcNv, false);
             supported &= this.TryGetStdcallDelegate("wglDeleteDCNV", -1, out deleteDcNv, false);
@@ -980,10 +980,10 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsNvGpuAffinity = supported;
         }
 
-        SupportsNvMultigpuContext = agbs("WGL_NV_multigpu_context");
-        SupportsNvMultisampleCoverage = agbs("WGL_NV_multisample_coverage");
+        SupportsNvMultigpuContext = HasExtension("WGL_NV_multigpu_context");
+        SupportsNvMultisampleCoverage = HasExtension("WGL_NV_multisample_coverage");
 
-        if ((supported = agbs("WGL_NV_present_video")))
+        if ((supported = HasExtension("WGL_NV_present_video")))
         {
             supported &= this.TryGetStdcallDelegate("wglBindVideoDeviceNV", -1, out bindVideoDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglEnumerateVideoDevicesNV", -1, out enumerateVideoDevicesNv, false);
@@ -991,10 +991,10 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsNvPresentVideo = supported;
         }
 
-        SupportsNvRenderDepthTexture = agbs("WGL_NV_render_depth_texture");
-        SupportsNvRenderTextureRectangle = agbs("WGL_NV_render_texture_rectangle");
+        SupportsNvRenderDepthTexture = HasExtension("WGL_NV_render_depth_texture");
+        SupportsNvRenderTextureRectangle = HasExtension("WGL_NV_render_texture_rectangle");
 
-        if ((supported = agbs("WGL_NV_swap_group")))
+        if ((supported = HasExtension("WGL_NV_swap_group")))
         {
             supported &= this.TryGetStdcallDelegate("wglBindSwapBarrierNV", -1, out bindSwapBarrierNv, false);
             supported &= this.TryGetStdcallDelegate("wglJoinSwapGroupNV", -1, out joinSwapGroupNv, false);
@@ -1005,14 +1005,14 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsNvSwapGroup = supported;
         }
 
-        if ((supported = agbs("WGL_NV_vertex_array_range")))
+        if ((supported = HasExtension("WGL_NV_vertex_array_range")))
         {
             supported &= this.TryGetStdcallDelegate("wglAllocateMemoryNV", -1, out allocateMemoryNv, false);
             supported &= this.TryGetStdcallDelegate("wglFreeMemoryNV", -1, out freeMemoryNv, false);
             SupportsNvVertexArrayRange = supported;
         }
 
-        if ((supported = agbs("WGL_NV_video_capture")))
+        if ((supported = HasExtension("WGL_NV_video_capture")))
         {
             supported &= this.TryGetStdcallDelegate("wglBindVideoCaptureDeviceNV", -1, out bindVideoCaptureDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglEnumerateVideoCaptureDevicesNV", -1, out enumerateVideoCaptureDevicesNv, false);
@@ -1022,7 +1022,7 @@ internal sealed class WglExtensionsLoader : ResourceBase2
             SupportsNvVideoCapture = supported;
         }
 
-        if ((supported = agbs("WGL_NV_video_output")))
+        if ((supported = HasExtension("WGL_NV_video_output")))
         {
             supported &= this.TryGetStdcallDelegate("wglBindVideoImageNV", -1, out bindVideoImageNv, false);
             supported &= this.TryGetStdcallDelegate("wglGetVideoDeviceNV", -1, out getVideoDeviceNv, false);

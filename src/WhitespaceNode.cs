@@ -21,7 +21,7 @@ internal sealed class WhitespaceNode : InlineNode2 {
 	/// <summary>Renders this instance using the specified writer.</summary>
 	public override void Emit( CodeWriter writer, ScopedSettings settings ) {
 		base.Emit( writer, settings );
-		writer.lvy( "\n", false ).lwa( 1 );
+		writer.WriteText( "\n", false ).NewLine( 1 );
 		SymbolNode.GetWhitespaceItem( settings ).MarkPending();
 		}
 

@@ -375,7 +375,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         m_ObjectResolver.__nf9ba08839afef3e08267ea9a(localResource, remoteResource);
 
         // See if we can erase the resolver if it isn't being used anymore.
-        if (m_ObjectResolver.aoko == 0)
+        if (m_ObjectResolver.CacheCount == 0)
         {
             m_ObjectResolver = null;
         }
@@ -569,7 +569,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         if (m_ObjectResolver != null)
         {
             // The resolver's fallback follows the host on both bind and unbind.
-            m_ObjectResolver.aokp = (IPropertyBag)quadrant;
+            m_ObjectResolver.Fallback = (IPropertyBag)quadrant;
         }
     }
 
@@ -581,7 +581,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         Host = null;
         if (m_ObjectResolver != null)
         {
-            m_ObjectResolver.aokp = null;
+            m_ObjectResolver.Fallback = null;
         }
     }
 

@@ -25,14 +25,6 @@ internal sealed partial class Workspace
     }
 
     /// <summary>
-    /// Same as <see cref="GetFullPath"/>.
-    /// </summary>
-    internal FilePath ibc(FilePath path)
-    {
-        return GetFullPath(path);
-    }
-
-    /// <summary>
     /// Finishes a workspace read from a file: drops what was cached while reading and brings the
     /// model into canonical form.
     /// </summary>
@@ -45,7 +37,7 @@ internal sealed partial class Workspace
     /// <summary>
     /// Drops the cached item lists of every project, so that generation sees the current model.
     /// </summary>
-    internal void __n5caa7590fe6c77b43b244ca8()
+    internal void ResetProjectCaches()
     {
         foreach (Project project in Projects.ToArray())
             project.ResetCache();
@@ -57,8 +49,8 @@ internal sealed partial class Workspace
     /// <summary>
     /// Readies the workspace for a new translator session: drops what earlier runs cached.
     /// </summary>
-    internal void __nc1f2b4b3c8d9f1c2cb5cc969()
+    internal void PrepareSession()
     {
-        __n5caa7590fe6c77b43b244ca8();
+        ResetProjectCaches();
     }
 }

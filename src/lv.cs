@@ -4,16 +4,16 @@
 /// </summary>
 internal sealed class lv : Statement2
 {
-    public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference iwk;
+    public readonly ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference value;
 
     public override int ChildCount => 1;
 
     /// <summary>The thrown value, as the converter and the visitors name it.</summary>
-    public ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference Value => iwk;
+    public ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference Value => value;
 
     public lv()
     {
-        iwk = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
+        value = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
     public override void Accept(INodeVisitor2 visitor, object state = null)
@@ -24,12 +24,12 @@ internal sealed class lv : Statement2
 
     public override Child GetChild(int index)
     {
-        return index == 0 ? iwk : null;
+        return index == 0 ? value : null;
     }
 
     public override void CollectChildren(ChildCollector collector)
     {
-        collector.iwj(iwk);
-        collector.Add(iwk.RawValue?.ReturnType?.Declaration, Severity2.Throws);
+        collector.Collect(value);
+        collector.Add(value.RawValue?.ReturnType?.Declaration, Severity2.Throws);
     }
 }

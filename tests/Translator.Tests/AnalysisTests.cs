@@ -221,7 +221,7 @@ public class AnalysisTests
     {
         ProjectBuilder session = Session(TranslatorModelTests.EnumUnit(1, 2));
         session.Project.Options.Target.ResetState();
-        session.Project.Options.Target.__n71394a12a41de5bfdcc1a7e6();
+        session.Project.Options.Target.ApplyDefaults();
 
         string[] found = session.Validate(false).AllResults.Select(d => d.Description).ToArray();
 
@@ -320,7 +320,7 @@ public class AnalysisTests
         System.IO.File.Delete(path);
         BuildLock rule = lists.DictionaryWordSet;
         DiagnosticCollector found = CxModel.Analyze(CxModel.Registry(Class("Demo", RenderFlags.Public, 0, "Foo", null, Field(RenderFlags.Private, "Foo", "xmlWidgetz"))), rule);
-        rule.jjc();
+        rule.ReportUnknownWords();
 
         string[] words = found.AllResults.Select(d => d.Description).ToArray();
         Assert.Contains("Word 'Widgetz' is not in the dictionary.", words);

@@ -634,7 +634,7 @@ public class GeneratorTests
         ItemList<Statement2> body = CxStatements.BodyOf(registry, "Demo.Calc", "Grow");
         foreach ((int at, long value) in new[] { (0, 3L), (2, 2L), (4, 3L) })
             ((MaxSizeExpression)((ReferenceNode2)body[at]).TargetRef.Target).Bound.Target = CxStatements.Integer(value);
-        registry.__n71394a12a41de5bfdcc1a7e6();
+        registry.ApplyDefaults();
         ProjectBuilder session = new NamingWordLists(file).CreateSession(workspace);
         foreach (BuildTarget target in workspace.Targets)
             session.Generate(target);

@@ -505,7 +505,7 @@ public class TranslatorModelTests
         foreach (AttributeSection section in CxModel.All<AttributeSection>(registry))
             section.Name.Target = "Members";
         registry.ResetState();
-        registry.__n71394a12a41de5bfdcc1a7e6();
+        registry.ApplyDefaults();
         return registry;
     }
 

@@ -1,5 +1,5 @@
 /// <summary>A declaration shown under a name of its own (the plain declared name).</summary>
-internal interface ct
+internal interface IDisplayNamed
 {
     string DisplayName { get; }
 }

@@ -1,6 +1,6 @@
 /// <summary>
 /// Marks the documentation nodes that name a type or member by a cref.
 /// </summary>
-internal interface asw
+internal interface ICrefNode
 {
 }

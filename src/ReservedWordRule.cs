@@ -4,11 +4,11 @@ using System.Collections.Generic;
 /// The reserved-word rule: a type or member name that is one of the project's reserved words
 /// (matched with its exact casing) cannot be carried into the generated code.
 /// </summary>
-internal sealed class pq : Checker<CoreTypeRegistry>
+internal sealed class ReservedWordRule : Checker<CoreTypeRegistry>
 {
     private readonly HashSet<string> words;
 
-    public pq(IEnumerable<string> reservedWords)
+    public ReservedWordRule(IEnumerable<string> reservedWords)
     {
         this.words = new HashSet<string>(reservedWords);
     }

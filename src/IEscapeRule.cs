@@ -1,7 +1,7 @@
 /// <summary>
 /// A text translation rule of a <see cref="TextEscaper"/>.
 /// </summary>
-internal interface apm
+internal interface IEscapeRule
 {
     /// <summary>
     /// Writes the translation of the text at startIndex to output and returns the position after
@@ -12,5 +12,5 @@ internal interface apm
     /// <summary>
     /// The rule that undoes this one, or null when it can't be undone.
     /// </summary>
-    apm Inverse();
+    IEscapeRule Inverse();
 }

@@ -1,4 +1,4 @@
 /// <summary>Marks the declarations (types) of the PSI code model.</summary>
-internal interface jk
+internal interface ITypeDeclaration
 {
 }

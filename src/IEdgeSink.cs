@@ -1,7 +1,7 @@
 /// <summary>
 /// Receives the references between the items of a graph, such as the rules of a grammar.
 /// </summary>
-internal interface bbo<T>
+internal interface IEdgeSink<T>
 {
     void AddEdge(T from, T to);
 }

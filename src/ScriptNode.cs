@@ -2,11 +2,8 @@
 /// Base of the config language's syntax nodes: a translator node that stands at a place in the
 /// script, checked through <see cref="Validate"/> and resolved through <see cref="Resolve"/>.
 /// </summary>
-internal abstract class afc : DomItem, ExpressionNode
+internal abstract class ScriptNode : DomItem, ExpressionNode
 {
-    /// <summary>The source range the node covers.</summary>
-    protected Point ajgp => Span;
-
     /// <summary>Where the node stands in its script; the same range as <see cref="DomItem.Location"/>.</summary>
     public Point Position => Span;
 

@@ -2,4 +2,4 @@
 /// Makes the object for a syntax node of a grammar (the creators that GrammarBuilder binds to node
 /// kinds; the same as <see cref="GrammarAction"/>).
 /// </summary>
-internal delegate object afb(SourceText source, NameSyntax node, ScopedSettings settings);
+internal delegate object PsiCreator(SourceText source, NameSyntax node, ScopedSettings settings);
