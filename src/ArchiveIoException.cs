@@ -43,7 +43,7 @@ public static ArchiveIoException ForUnsupported(string source, FilePath path, st
 
 [Factory]
 public static ArchiveIoException ForFileError(string source, string message) => new ArchiveIoException(source, FileErrorCode.Unknown,
-        StringUtil.koe(message) ? "File error" :
+        StringUtil.IsEmptyText(message) ? "File error" :
         TextBuilder.Concat("File error: ", message), null);
 
 [Factory] public static ArchiveIoException FromLastError(string source, FilePath path) => FromErrorCode(source, path, TinmanException.GetLastError());
@@ -87,19 +87,19 @@ public static ArchiveIoException ForFileErrorText(string source, FilePath path, 
 [Factory]
 public static ArchiveIoException ForNetworkError(string source, string message)
 {
-if (StringUtil.koe(message))
+if (StringUtil.IsEmptyText(message))
 return new ArchiveIoException(source, FileErrorCode.Unknown, "Network error", null);
 return new ArchiveIoException(source, FileErrorCode.Unknown, TextBuilder.Concat("Network error: ", message), null);
 }
 
 public static void ThrowIfCannotRead(IDataStream stream)
-        { if (!stream.ajnc) throw ForNoReadAccess("IOException.ThrowIfNoRead", FilePath.mtf(stream)); }
+        { if (!stream.Readable) throw ForNoReadAccess("IOException.ThrowIfNoRead", FilePath.PathOf(stream)); }
 public static void ThrowIfCannotSeek(BinaryStream stream)
-        { if (!stream.CanSeek) throw ForAccessDenied("IOException.ThrowIfNoSeek", FilePath.mtf(stream)); }
+        { if (!stream.CanSeek) throw ForAccessDenied("IOException.ThrowIfNoSeek", FilePath.PathOf(stream)); }
 public static void ThrowIfCannotWrite(IDataStream stream)
-        { if (!stream.ajnd) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.mtf(stream)); }
+        { if (!stream.Writable) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.PathOf(stream)); }
 public static void ThrowIfCannotWriteStream(BinaryStream stream)
-        { if (!stream.ajnd || stream.IsFinished) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.mtf(stream)); }
+        { if (!stream.Writable || stream.IsFinished) throw ForNoWriteAccess("IOException.ThrowIfNoWrite", FilePath.PathOf(stream)); }
 
 /// <summary>
 /// Only unclassified errors show a stack trace. Classified kinds are expected conditions and read

@@ -83,7 +83,7 @@ internal sealed class ArrayExpression : ConfigExpression
     protected override bool Resolve()
     {
         bool resolved = ChildrenCheck<ConfigExpression>.Resolve(this.Operands);
-        resolved &= ExpressionHelper.Resolve((ConfigNode)base.ResultType);
+        resolved &= ExpressionHelper.Resolve(base.ResultType);
         // Operands are coerced to the element type only after the type has resolved. Coercion
         // replaces them in place, so later evaluation and writing use the converted nodes.
         if (this.resultType.IsResolved)

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 internal static class ArrayMath<T>
 {
     public static bool AreEqual(T a, T b) => EqualityComparer<T>.Default.Equals(a, b);
-    public static bool lnu(T a, T b) => AreEqual(a, b);
+    public static bool Same(T a, T b) => AreEqual(a, b);
     public static bool SamePredDefault(T a, T b) => AreEqual(a, b);
     public static int HashingDefault(T item) => item == null ? 0 : EqualityComparer<T>.Default.GetHashCode(item);
 

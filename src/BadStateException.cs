@@ -7,7 +7,7 @@ sealed class BadStateException : TinmanException {
     public static BadStateException CreateBadState(string f, string s=null) {
         if (s==null)
             return new BadStateException(f, "Bad state");
-        return new BadStateException(f, TextBuilder.CreateParser("Bad state: #").LastArg(s, (TextEscaper)null));
+        return new BadStateException(f, TextBuilder.CreateParser("Bad state: #").LastArg(s, null));
     }
 
     BadStateException(string f, string x) : base(f, x, null){

@@ -27,8 +27,8 @@ internal interface Base85Encoding : Disposable, IDataStream
     void Pipe(Base85Encoding target);
 
     FilePath Name => Kind;
-    bool IDataStream.ajnc => CanRead;
-    bool IDataStream.ajnd => CanWrite;
+    bool IDataStream.Readable => CanRead;
+    bool IDataStream.Writable => CanWrite;
     FilePath IDataStream.ajng => Kind;
     void StreamFlush() => Flush();
     string ReadAll() => ReadToEnd();

@@ -9,7 +9,7 @@ internal partial class BlockMap<T0, T1>
     public override void Commit()
     {
         slots.UnregisterSource(slotIndex, true);
-        slotIndex = slots.RegisterSource((IBitWriter)dataCache);
+        slotIndex = slots.RegisterSource(dataCache);
         root = null;
         long offset = ReferenceEquals(this, storage.OffsetIndex) ? 0L : ReferenceEquals(this, storage.ExtentIndex) ? 8192L : -1L;
         rootOffset = savedRootOffset = offset;

@@ -70,7 +70,7 @@ internal partial class BlockMap<T0, T1>: BlockMapBase
 	[MemberFlag]
 	public void Remove(T0 key)
 	{
-		ArchiveIoException.ThrowIfCannotWrite((IDataStream)this);
+		ArchiveIoException.ThrowIfCannotWrite(this);
 		var node = GetRoot();
 		if(node==null)  return;
 		// The root is pinned so it stays in the cache while removal and any root collapse run.
@@ -122,7 +122,7 @@ internal partial class BlockMap<T0, T1>: BlockMapBase
 	[MemberFlag]
 	public void Add(T1 value)
 	{
-		ArchiveIoException.ThrowIfCannotWrite((IDataStream)this);
+		ArchiveIoException.ThrowIfCannotWrite(this);
 		var node = GetRoot();
 		if(node==null) {
 			node = (BlockIndexNode<T0, T1>)CreateBlock();
@@ -148,7 +148,7 @@ internal partial class BlockMap<T0, T1>: BlockMapBase
 			try {
 				slots.UnregisterSource(slotIndex, false);
 			} catch(ArchiveIoException ex) {
-				if(Logger.IsEnabled(DisposableBase.TypeTag))  Logger.LogError(DisposableBase.TypeTag, (TinmanException)ex);
+				if(Logger.IsEnabled(DisposableBase.TypeTag))  Logger.LogError(DisposableBase.TypeTag, ex);
 			} finally {  slots.ExitLock();  }
 			slots = null;
 		}
@@ -176,7 +176,7 @@ internal partial class BlockMap<T0, T1>: BlockMapBase
 		capacity = count;
 		savedRootOffset = offset;
 		dataCache = new BlockIndexDataCache<T0, T1>(storage, this, nodeArray, blockPool);
-		slotIndex = nodeArray.RegisterSource((IBitWriter)dataCache);
+		slotIndex = nodeArray.RegisterSource(dataCache);
 	 } catch(System.Exception) {  Dispose();  throw;  }
 	}
 

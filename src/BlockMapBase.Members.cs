@@ -1,8 +1,8 @@
 internal abstract partial class BlockMapBase
 {
-    public bool ajnc => IsAlive;
+    public bool Readable => IsAlive;
 
-    public bool ajnd => IsOpen;
+    public bool Writable => IsOpen;
 
     public FilePath ajng => LockMode;
 }

@@ -5,9 +5,9 @@
 /// </summary>
 internal sealed partial class BlockStorage
 {
-    public bool ajnc => IsWritable;
+    public bool Readable => IsWritable;
 
-    public bool ajnd => IsModified;
+    public bool Writable => IsModified;
 
     public FilePath ajng => Context;
 
@@ -17,11 +17,11 @@ internal sealed partial class BlockStorage
 
     public void Exit() => ExitLock();
 
-    internal long AllocateBlock(long length) => ntr(length);
+    internal long AllocateBlock(long length) => AllocateBestFit(length);
 
-    internal long Allocate(long length) => ntr(length);
+    internal long Allocate(long length) => AllocateBestFit(length);
 
-    internal void Free(long block) => apxc(block);
+    internal void Free(long block) => FreeBlock(block);
 
     /// <summary>Writes the buffer as the data of a block (a new one unless block fits) and returns its offset.</summary>
     internal long Create(ByteBuffer buffer, long block) => WriteBlock(buffer, block);
@@ -31,7 +31,7 @@ internal sealed partial class BlockStorage
     /// Entries are added before the old ones are removed, so no index empties and recycles its root
     /// (which would queue a new root whose allocation comes back here).
     /// </summary>
-    internal long ntr(long length)
+    internal long AllocateBestFit(long length)
     {
         Extent free = ExtentIndex.Ceiling(new Extent(0L, length, false), default(Extent));
         if (free.Length < length)
@@ -56,7 +56,7 @@ internal sealed partial class BlockStorage
     /// <summary>
     /// Frees the block at the given offset, merging it with free neighbours on either side.
     /// </summary>
-    internal void apxc(long block)
+    internal void FreeBlock(long block)
     {
         Extent used = OffsetIndex.Find(block, default(Extent));
         if (!used.HasLength || used.IsPositive)

@@ -22,7 +22,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
 
     public bool IsWritable => true;
 
-    public bool IsModified => BaseStream.ajnd;
+    public bool IsModified => BaseStream.Writable;
 
     public FilePath Context => BaseStream.ajng;
 
@@ -31,9 +31,9 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         ArchiveIoException.ThrowIfCannotWrite(file);
         // Reserves the 32-byte header plus two 8192-byte root blocks, 16384 bytes past origin, so
         // both initial index roots fit before the first free byte.
-        file.__n4c4f833397b286e6239c2ee1(offset + 32L + 16384L);
+        file.Resize(offset + 32L + 16384L);
         BlockStorage storage;
-        using (BinaryStream header = ((BufferedByteStream)file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(8192, true)) {
+        using (BinaryStream header = file.AcquireFile().GetBufferedStream(8192, true)) {
             header.Endianness = ByteOrder.LittleEndian;
             // Header layout, little-endian: 8-byte signature, 2-byte version 1, 8-byte
             // offset-index root, 8-byte extent-index root, 6 pad bytes, 32 bytes in all.
@@ -65,7 +65,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         ArchiveIoException.ThrowIfCannotRead(file);
         BinaryStream header;
         long indexOffset, extentOffset;
-        using (header = ((BufferedByteStream)file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(32, false)) {
+        using (header = file.AcquireFile().GetBufferedStream(32, false)) {
             header.Endianness = ByteOrder.LittleEndian;
             header.Position = offset;
             // Each field is checked in turn; a wrong signature or version, or a negative root
@@ -84,7 +84,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
             }
             header.Skip(6L);
         }
-        header = ((BufferedByteStream)file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(8192, false);
+        header = file.AcquireFile().GetBufferedStream(8192, false);
         using (header) {
             header.Endianness = ByteOrder.LittleEndian;
             header.Position = offset;
@@ -163,11 +163,11 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         // Truncates the file back to the two root blocks, dropping all allocated data. Indexes and
         // pages are committed first, and pending queues are cleared, so nothing writes past the
         // new end.
-        BaseStream.__n4c4f833397b286e6239c2ee1(origin + 16384L);
+        BaseStream.Resize(origin + 16384L);
         // The truncation is already done, so a deferred seek from an earlier flush must not
         // lengthen the file again.
         pendingSeek = -1L;
-        io = ((BufferedByteStream)BaseStream.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(8192, true);
+        io = BaseStream.AcquireFile().GetBufferedStream(8192, true);
         using (io) {
             io.Endianness = ByteOrder.LittleEndian;
             this.WriteInitialIndexes(io);
@@ -206,10 +206,10 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
         ExtentIndex.SaveRootOffset();
         // Applies a deferred length change relative to origin once; -1 means none.
         if (pendingSeek >= 0L) {
-            BaseStream.__n4c4f833397b286e6239c2ee1(origin + pendingSeek);
+            BaseStream.Resize(origin + pendingSeek);
             pendingSeek = -1L;
         }
-        BaseStream.__nc9438e1adc54fa320145363e();
+        BaseStream.FlushNow();
     }
 
     [Configure][MemberTag]
@@ -280,7 +280,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
             // A block whose recorded length differs from the new data is freed and reallocated, so
             // a rewrite may return a different block offset.
             if (block != -1L && LookupOffset(block) != length) {
-                apxc(block);
+                FreeBlock(block);
                 block = -1L;
             }
             if (block == -1L) {
@@ -289,7 +289,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
                 if (!buffer.HasRemaining) {
                     return -1L;
                 }
-                block = ntr((long)length);
+                block = AllocateBestFit(length);
             }
             PageBuffer.cacheLock.ExitLock();
             try {
@@ -365,7 +365,7 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
             }
             catch(TinmanException ex) {
                 if (Logger.moz(TypeTag)) {
-                    Logger.mox(TypeTag, ex);
+                    Logger.ReportError(TypeTag, ex);
                 }
             }
         }
@@ -459,11 +459,11 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
             // full pass changes nothing.
             while (pendingFrees.Length > 0 || pendingWrites.Length > 0) {
                 while (pendingFrees.Length > 0) {
-                    apxc(pendingFrees.__n8c2822fbe1e89967aa334ea5());
+                    FreeBlock(pendingFrees.TakeOldest());
                     changed = true;
                 }
                 if (pendingWrites.Length > 0) {
-                    CacheNodeBase node = pendingWrites.__n8c2822fbe1e89967aa334ea5();
+                    CacheNodeBase node = pendingWrites.TakeOldest();
                     // Only nodes that are still cached and have no offset yet (negative) need a
                     // block.
                     if (node.BlockCache != null && node.Offset < 0L) {
@@ -481,11 +481,11 @@ internal sealed partial class BlockStorage : DisposableBase, IBlockStorage, Cach
     internal void ReadRaw(long block, long position, ByteBuffer buffer, int start, int count) {
         // Block and position are relative to origin; the absolute file offset is origin + block +
         // position.
-        BaseStream.__n61d9464c03ce779de432cf09(origin + block + position, buffer, start, count);
+        BaseStream.ReadRange(origin + block + position, buffer, start, count);
     }
 
     internal void WriteRaw(long block, long position, ByteBuffer buffer, int start, int count) {
-        BaseStream.__n0ab6e139475f28f495351a72(origin + block + position, buffer, start, count);
+        BaseStream.WriteRange(origin + block + position, buffer, start, count);
     }
 
     private void WaitForReaders() {

@@ -19,7 +19,7 @@ internal sealed class BorderHeightmap : HeightmapBase
 
     public override ConfigValue ToConfig()
     {
-        return HeightmapFactory.Serializer.Get().BorderOp.CreateConfig().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetLong("falloff", falloff).SetChild("sample", Sample.Serializer.ToValue(sample)).Resolve(this);
+        return HeightmapFactory.Serializer.Get().BorderOp.CreateConfig().NewInstance().SetConfigured("heightmap", Source).SetLong("falloff", falloff).SetChild("sample", Sample.Serializer.ToValue(sample)).Resolve(this);
     }
 
     public override BufferOptions Flags => Source.Options | sample.Mask;

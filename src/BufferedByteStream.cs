@@ -12,5 +12,5 @@ internal interface BufferedByteStream
     BinaryStream ToBufferedStream(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
     BinaryStream WithBuffer(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
     BinaryStream Buffered(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
-    BinaryStream __n70bd7baafbde7e3934dead33(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
+    BinaryStream GetBufferedStream(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
 }

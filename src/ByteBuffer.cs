@@ -89,7 +89,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
     public static ByteBuffer Allocate(int capacity) {
         var buffer = TryAllocate(capacity);
         if (buffer == null) {
-            TinmanException.Report("ByteBuffer.Allocate", (string) null);
+            TinmanException.Report("ByteBuffer.Allocate", null);
             return null;
         }
         return buffer;
@@ -181,7 +181,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
         if (count == 0){
             return;
         }
-        NativeMethods2.MemCopy((IntPtr) (other.data + otherIndex), (IntPtr) (data + index), (IntPtr) count);
+        NativeMethods2.MemCopy((IntPtr) (other.data + otherIndex), (IntPtr) (data + index), count);
     }
     public unsafe ByteBuffer Flip() {
         limit = cursor;
@@ -206,7 +206,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
         if (length == 0){
             return;
         }
-        NativeMethods2.MemCopy((IntPtr) destination.cursor, (IntPtr) cursor, (IntPtr) length);
+        NativeMethods2.MemCopy((IntPtr) destination.cursor, (IntPtr) cursor, length);
         cursor += length;
         destination.cursor += length;
     }
@@ -215,7 +215,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
             return;
         }
         fixed (sbyte* destinationPtr = &destination[offset]) {
-            NativeMethods2.MemCopy((IntPtr) destinationPtr, (IntPtr) cursor, (IntPtr) count);
+            NativeMethods2.MemCopy((IntPtr) destinationPtr, (IntPtr) cursor, count);
         }
         cursor += count;
     }
@@ -342,7 +342,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
         if (length == 0){
             return;
         }
-        NativeMethods2.MemCopy((IntPtr) cursor, (IntPtr) source.cursor, (IntPtr) length);
+        NativeMethods2.MemCopy((IntPtr) cursor, (IntPtr) source.cursor, length);
         cursor += length;
         source.cursor += length;
     }
@@ -351,7 +351,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
             return;
         }
         fixed (sbyte* sourcePtr = &source[offset]) {
-            NativeMethods2.MemCopy((IntPtr) cursor, (IntPtr) sourcePtr, (IntPtr) count);
+            NativeMethods2.MemCopy((IntPtr) cursor, (IntPtr) sourcePtr, count);
         }
         cursor += count;
     }
@@ -464,7 +464,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
         if (count <= 0) {
             return this;
         }
-        NativeMethods2.MemSet(Address + position, 0, (IntPtr) count);
+        NativeMethods2.MemSet(Address + position, 0, count);
         return this;
     }
     /// <summary>
@@ -512,7 +512,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
         }
     }
     private static IBinder<ByteOrder> PrepareLazy() {
-        var byteOrder = EnumFactory<ByteOrder>.Create("Tinman.ByteOrder", (TinmanModule) DiagnosticsModule.Instance, null, null, false);
+        var byteOrder = EnumFactory<ByteOrder>.Create("Tinman.ByteOrder", DiagnosticsModule.Instance, null, null, false);
         byteOrder.RegisterDefault("BigEndian", ByteOrder.BigEndian, null);
         byteOrder.Register("LittleEndian", ByteOrder.LittleEndian, null);
         return byteOrder.Prepare(false, false);
@@ -579,7 +579,7 @@ internal sealed class ByteBuffer : DisposableBase, IAcquirable<ByteBuffer>, Disp
             return this;
         }
         fixed (byte* sourcePtr = &source[offset]) {
-            NativeMethods2.MemCopy((IntPtr) cursor, (IntPtr) sourcePtr, (IntPtr) count);
+            NativeMethods2.MemCopy((IntPtr) cursor, (IntPtr) sourcePtr, count);
         }
         cursor += count;
         return this;

@@ -16,10 +16,10 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
         FilePath cmakeFile;
         // The full variant reads CMakeLists.Full.txt instead, and a missing file leaves nothing to
         // do.
-        if ((cmakeFile = PathExtensions.FindAncestor(a.OwnerWorkspace.Load(null).ajnn, y ? "CMakeLists.Full.txt" : "CMakeLists.txt")) == null)
+        if ((cmakeFile = PathExtensions.FindAncestor(a.OwnerWorkspace.Load(null).NormalForm, y ? "CMakeLists.Full.txt" : "CMakeLists.txt")) == null)
             return;
         string file = PathExtensions.ReadAllText(cmakeFile, null, false);
-        string targetName = a.ProjectPath.aidf.apup(b.Suffix.aidf).ToString();
+        string targetName = a.ProjectPath.aidf.AppendToName(b.Suffix.aidf).ToString();
         int startIndex = 0;
         string t;
         // Only the first call whose target name matches is rewritten; the loop breaks after it
@@ -94,7 +94,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
     {
         FilePath targetDir = b.ResolvePath(a, full);
         FilePath fileName = primary ? x.HeaderPath(y, false) : x.DefinitionsPath(y, false);
-        return targetDir.mtf(PathExtensions.MakeRelative(fileName, targetDir, false, true)).ajnn;
+        return targetDir.AppendPath(PathExtensions.MakeRelative(fileName, targetDir, false, true)).NormalForm;
     }
 
     [HotPath]
@@ -129,7 +129,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
         List<string> list = new List<string>();
         DeclarationBase[] items = a.Items;
 
-        FilePath root = a.OwnerWorkspace.Load(null).ajnn.apuq();
+        FilePath root = a.OwnerWorkspace.Load(null).NormalForm.GetParentFolder();
         foreach (DeclarationBase item in items)
         {
             if (ElementFilter.IsGenerated(item))
@@ -155,7 +155,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
         }
         foreach (string file in Directory.GetFiles(b.ResolvePath(a, x).ToString(), "*.*", SearchOption.AllDirectories).Where(IsSourceOrHeader).Where(path => !filter.IsNameAllowed(path)).ToArray())
         {
-            string str = PathExtensions.MakeRelative(FilePath.mtf(file), root, false, true).ToString().Replace('\\', '/');
+            string str = PathExtensions.MakeRelative(FilePath.ParseText(file), root, false, true).ToString().Replace('\\', '/');
             if (!list.Contains(str))
                 list.Add(str);
         }

@@ -37,7 +37,7 @@ sealed partial class CachedFile : FileBase, IBitWriter {
         }
         int offset = unit << nbuffer_shift;
         long file_offset = file_position << nbuffer_shift;
-        nbacking.Write(file_offset, npage_buffer, offset, (int)Math.Min(nsize - file_offset, (long)nbuffer_length));
+        nbacking.Write(file_offset, npage_buffer, offset, (int)Math.Min(nsize - file_offset, nbuffer_length));
     }
 
     public override void Flush() {
@@ -64,7 +64,7 @@ sealed partial class CachedFile : FileBase, IBitWriter {
         count = ResolveLength(buffer, count);
         ncache.EnterLock();
         try {
-            count = (int)Math.Min(nsize - position, (long)count);
+            count = (int)Math.Min(nsize - position, count);
             if (count <= 0) { return 0; }
             long document_floor = position >> nbuffer_shift;
             long document_ceiling = ((position + count) - 1) >> nbuffer_shift;

@@ -100,10 +100,10 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         CanvasContext = new IContext("Canvas");
         // All four queues run in CanvasContext. The create and update stages run at High priority,
         // ahead of the load and collect stages that feed them.
-        loadQueue = JobFactory<BlockLoadJob<int, CubemapRect, BlockKey>>.lfi(new JobStartHandler<BlockLoadJob<int, CubemapRect, BlockKey>>(LoadBlock), "BlockLoad", JobPriority.Normal, CanvasContext, new JobCompleteHandler<BlockLoadJob<int, CubemapRect, BlockKey>>(OnBlockLoaded), new JobFailHandler<BlockLoadJob<int, CubemapRect, BlockKey>>(OnBlockLoadFailed));
-        createQueue = JobFactory<Pair<int, ColorBuffer>>.lfi(new JobStartHandler<Pair<int, ColorBuffer>>(BindBlock), "BlockCreate", JobPriority.High, CanvasContext, new JobCompleteHandler<Pair<int, ColorBuffer>>(OnBlockCreated), new JobFailHandler<Pair<int, ColorBuffer>>(OnBlockCreateFailed));
-        collectQueue = JobFactory<BlockLoadJob<CubemapRect[], int, TileCoverage>>.lfi(new JobStartHandler<BlockLoadJob<CubemapRect[], int, TileCoverage>>(CollectRegions), "RegionsCollect", JobPriority.Normal, CanvasContext, null, null);
-        updateQueue = JobFactory<TileCoverage>.lfi(new JobStartHandler<TileCoverage>(ApplyRegions), "RegionsUpdate", JobPriority.High, CanvasContext, null, null);
+        loadQueue = JobFactory<BlockLoadJob<int, CubemapRect, BlockKey>>.CreateQueue(new JobStartHandler<BlockLoadJob<int, CubemapRect, BlockKey>>(LoadBlock), "BlockLoad", JobPriority.Normal, CanvasContext, new JobCompleteHandler<BlockLoadJob<int, CubemapRect, BlockKey>>(OnBlockLoaded), new JobFailHandler<BlockLoadJob<int, CubemapRect, BlockKey>>(OnBlockLoadFailed));
+        createQueue = JobFactory<Pair<int, ColorBuffer>>.CreateQueue(new JobStartHandler<Pair<int, ColorBuffer>>(BindBlock), "BlockCreate", JobPriority.High, CanvasContext, new JobCompleteHandler<Pair<int, ColorBuffer>>(OnBlockCreated), new JobFailHandler<Pair<int, ColorBuffer>>(OnBlockCreateFailed));
+        collectQueue = JobFactory<BlockLoadJob<CubemapRect[], int, TileCoverage>>.CreateQueue(new JobStartHandler<BlockLoadJob<CubemapRect[], int, TileCoverage>>(CollectRegions), "RegionsCollect", JobPriority.Normal, CanvasContext, null, null);
+        updateQueue = JobFactory<TileCoverage>.CreateQueue(new JobStartHandler<TileCoverage>(ApplyRegions), "RegionsUpdate", JobPriority.High, CanvasContext, null, null);
     }
     [Synchronized]
     protected abstract ColorBuffer RenderTile(CubemapRect rect, int level, ErrorCode transform);
@@ -168,7 +168,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // side.
         for (int i = 0; i < 6; i++)
         {
-            if (bounds[i].MinCorner.aptq(twoEdges, edge))
+            if (bounds[i].MinCorner.IsAt(twoEdges, edge))
             {
                 index = i;
                 break;
@@ -254,12 +254,12 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     void OnBlockCreated(Pair<int, ColorBuffer> job)
     {
         pendingJobs--;
-        BlockCache.__nfebe80285d9374d28bd037a9(job.First);
+        BlockCache.EvictSlot(job.First);
     }
     void OnBlockLoaded(BlockLoadJob<int, CubemapRect, BlockKey> job)
     {
         pendingJobs--;
-        BlockCache.__nfebe80285d9374d28bd037a9(job.kzw);
+        BlockCache.EvictSlot(job.kzw);
     }
     /// <summary>
     /// Counts the blocks needed to cover size at each level, doubling the step until one block
@@ -351,7 +351,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                     // still finishes.
                     if (global::Logger.moz(Logger))
                     {
-                        global::Logger.mox(Logger, e);
+                        global::Logger.ReportError(Logger, e);
                     }
                     gridLines = null;
                 }
@@ -420,14 +420,14 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             // Set before queueing, so a second collection cannot start while this one is in
             // flight.
             regionsPending = true;
-            collectQueue.Schedule(BlockLoadJob<CubemapRect[], int, TileCoverage>.kzz(regions, (blockSize >> 3) * zoom, target), null, null, null);
+            collectQueue.Schedule(BlockLoadJob<CubemapRect[], int, TileCoverage>.Of(regions, (blockSize >> 3) * zoom, target), null, null, null);
         }
     }
     void OnBlockCreateFailed(Pair<int, ColorBuffer> job, ErrorInfo error)
     {
         if (global::Logger.moz(Logger))
         {
-            global::Logger.mox(Logger, error);
+            global::Logger.ReportError(Logger, error);
         }
         pendingJobs--;
     }
@@ -435,7 +435,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     {
         if (global::Logger.moz(Logger))
         {
-            global::Logger.mox(Logger, error);
+            global::Logger.ReportError(Logger, error);
         }
         pendingJobs--;
     }
@@ -647,7 +647,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     public virtual AccessFlags Refresh()
     {
         UpdateView();
-        CanvasContext.lde();
+        CanvasContext.RunQueued();
         // Flags gathered since the last call are returned once and then cleared.
         AccessFlags flags = ChangeFlags;
         ChangeFlags = 0;
@@ -658,7 +658,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
             int candidate = BlockCache.EvictionCandidate;
             if (candidate >= 0 && blockVersions[candidate] == loadedVersions[candidate])
             {
-                BlockCache.__nfebe80285d9374d28bd037a9(candidate);
+                BlockCache.EvictSlot(candidate);
             }
         }
         return flags;
@@ -671,7 +671,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         // Clamps to the face's sample range before offsetting into the layout, so results never
         // leave the face's bounds.
         CubeCoord clamped = new CubeCoord((int)local.mjm, (int)local.mjn, coord.Face).ClampToFace(faceSamples - 1);
-        return faceBounds[face].MinCorner.mjo((long)clamped.X, (long)clamped.Y);
+        return faceBounds[face].MinCorner.Offset((long)clamped.X, (long)clamped.Y);
     }
     public LongVector2 BlockCornerToPixel(int x, int y, Orientation face = FlatFace)
     {
@@ -690,7 +690,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         long scale = zoom;
         // BlockToPixel brings the layout up to date, so this conversion always uses current face
         // bounds.
-        return this.BlockToPixel(viewCenter).mjo(scale * (x - viewOrigin.X), scale * (y - viewOrigin.Y));
+        return this.BlockToPixel(viewCenter).Offset(scale * (x - viewOrigin.X), scale * (y - viewOrigin.Y));
     }
     public bool TryFindBlockAt(Size2 point, Orientation face, out CubeCoord coord)
     {

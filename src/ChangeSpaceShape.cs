@@ -13,7 +13,7 @@ sealed class ChangeSpaceShape : ShapeBase
 
     public override ConfigValue ToConfig()
     {
-        return ShapeCodec.Holder.Get().GeorefShape.Create().NewInstance().SetConfigured("shape", (IFactory)inner).SetChild("georef", ShapeCodec.WriteGeoref(Space)).SetNumber("accuracy", accuracy).Resolve(this);
+        return ShapeCodec.Holder.Get().GeorefShape.Create().NewInstance().SetConfigured("shape", inner).SetChild("georef", ShapeCodec.WriteGeoref(Space)).SetNumber("accuracy", accuracy).Resolve(this);
     }
 
     public override Rect2d Bounds
@@ -67,9 +67,9 @@ sealed class ChangeSpaceShape : ShapeBase
     /// <summary>Another system maps from the inner shape directly, not through this one.</summary>
     public override IVectorShape Translate(CoordinateSystem space, double height = 0)
     {
-        if (space.Equals((INamedItem)Space))
+        if (space.Equals(Space))
             return this;
-        return ((IVectorTransforms)inner).Translate(space, height);
+        return inner.Translate(space, height);
     }
 
     public override ISerializable Decode(int version, BinaryStream2 stream)
@@ -84,7 +84,7 @@ sealed class ChangeSpaceShape : ShapeBase
     public override void Encode(int version, BinaryStream2 stream)
     {
         base.Encode(version, stream);
-        stream.WriteObject((ISerializable)inner);
+        stream.WriteObject(inner);
         stream.WriteDouble(accuracy);
     }
 
@@ -95,7 +95,7 @@ sealed class ChangeSpaceShape : ShapeBase
 
     protected override IVectorShape TransformByLabel(ArrayReader filter)
     {
-        return new ChangeSpaceShape(((IVectorTransforms)inner).ClipBy(filter), Space, accuracy, null, false);
+        return new ChangeSpaceShape(inner.ClipBy(filter), Space, accuracy, null, false);
     }
 
     /// <summary>

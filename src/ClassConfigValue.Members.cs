@@ -1,7 +1,7 @@
 internal sealed partial class ClassConfigValue
 {
     /// <summary>The revision of the field table, the same number as <see cref="Version"/>.</summary>
-    public int ajao
+    public int NodeRevision
     {
         get { return Version; }
     }

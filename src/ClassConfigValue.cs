@@ -63,7 +63,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
         get
         {
             if (this.table != null)
-                return this.table.ajao;
+                return this.table.NodeRevision;
 
             return 0;
         }
@@ -100,7 +100,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
         return VariableScope.Empty;
     }
     public VariableDeclaration GetSchema(string name) => null;
-    public ConfigType __n876f3919e19ca9bbad33e883(string name)
+    public ConfigType FindType(string name)
     {
         VariableDeclaration field = this.actualType.FindField(name, true);
         if (field == null)

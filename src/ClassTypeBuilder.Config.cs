@@ -57,5 +57,5 @@ internal sealed partial class ClassTypeBuilder
 
     public ClassTypeBuilder Implement(IResolverFactory configurator) => this.WithConfigurator(configurator);
 
-    public ClassType apxh() => this.Build();
+    public ClassType BuildClass() => this.Build();
 }

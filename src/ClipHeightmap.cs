@@ -19,7 +19,7 @@ internal sealed class ClipHeightmap : HeightmapBase
 
     public override ConfigValue ToConfig()
     {
-        return HeightmapFactory.Serializer.Get().ClipOp.CreateConfig().NewInstance().SetConfigured("first", (IFactory)Source).SetConfigured("second", (IFactory)mask).SetBool("inverse", inverse).Resolve(this);
+        return HeightmapFactory.Serializer.Get().ClipOp.CreateConfig().NewInstance().SetConfigured("first", Source).SetConfigured("second", mask).SetBool("inverse", inverse).Resolve(this);
     }
 
     public override BufferOptions Flags => Source.Options | BufferOptions.Coverage;

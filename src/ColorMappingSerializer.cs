@@ -31,9 +31,9 @@ internal sealed class ColorMappingSerializer : DescriptorBase<ColorMapping>
     public ColorMappingSerializer()
     {
         // Low and high default to the full 24-bit channel range that every standard mapping uses.
-        schema = ClassType.NewBuilder("Tinman.Image.ColorMapping", (TinmanModule)TerrainCacheConfig.Instance)
-            .Field("minimum", ConfigType.Number, (string)null).Field("maximum", ConfigType.Number, (string)null)
-            .Field("low", ConfigType.Number, ConfigValue.ZeroValue, (string)null)
-            .Field("high", ConfigType.Number, new NumberConfigValue(16777215.0), (string)null).Build();
+        schema = ClassType.NewBuilder("Tinman.Image.ColorMapping", TerrainCacheConfig.Instance)
+            .Field("minimum", ConfigType.Number, null).Field("maximum", ConfigType.Number, null)
+            .Field("low", ConfigType.Number, ConfigValue.ZeroValue, null)
+            .Field("high", ConfigType.Number, new NumberConfigValue(16777215.0), null).Build();
     }
 }

@@ -22,7 +22,7 @@ internal sealed class CombineHeightmap : HeightmapBase
     public override ConfigValue ToConfig()
     {
         HeightmapFactory factory = HeightmapFactory.Serializer.Get();
-        return factory.CombineOp.CreateConfig().NewInstance().SetConfigured("first", (IFactory)Source).SetConfigured("second", (IFactory)second).SetChild("textureOp", PackedColor.ColorOperations.ToValue(textureOp)).SetChild("scalarOp", factory.ScalarOps.ToValue(scalarOp)).Resolve(this);
+        return factory.CombineOp.CreateConfig().NewInstance().SetConfigured("first", Source).SetConfigured("second", second).SetChild("textureOp", PackedColor.ColorOperations.ToValue(textureOp)).SetChild("scalarOp", factory.ScalarOps.ToValue(scalarOp)).Resolve(this);
     }
 
     public override BufferOptions Flags => Source.Options | second.Options;

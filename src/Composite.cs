@@ -49,7 +49,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
     {
         foreach (T view in snapshot)
         {
-            if (StateExtensions.IsStarted((IDisposableResource)view))
+            if (StateExtensions.IsStarted(view))
             {
                 view.AcquireLock();
             }
@@ -60,7 +60,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
     {
         foreach (T view in snapshot)
         {
-            if (StateExtensions.IsStarted((IDisposableResource)view))
+            if (StateExtensions.IsStarted(view))
             {
                 view.ReleaseLock();
             }
@@ -82,7 +82,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
                     // them.
                     items.RemoveAt(index);
                     snapshotStale = true;
-                    ((Disposable)view).Dispose();
+                    view.Dispose();
                 }
             }
         }
@@ -114,7 +114,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
 
         foreach (T view in snapshot)
         {
-            if (StateExtensions.IsStarted((IDisposableResource)view))
+            if (StateExtensions.IsStarted(view))
             {
                 result &= view.ReadCount();
             }

@@ -6,6 +6,6 @@ internal partial interface ConfigBase
     /// </summary>
     int Revision
     {
-        get { return this is ConfigValue value ? value.Version : this is IStringNode node ? node.ajao : 0; }
+        get { return this is ConfigValue value ? value.Version : this is IStringNode node ? node.NodeRevision : 0; }
     }
 }

@@ -181,8 +181,8 @@ internal sealed class ConfigBinaryExpression : ConfigExpression
             return ConfigValue.EmptyValue;
         }
         // Both operands are always evaluated. Logical and/or here do not short-circuit.
-        ConfigValue leftValue = this.left.Evaluate(scope, (ConfigValue)null);
-        ConfigValue rightValue = this.right.Evaluate(scope, (ConfigValue)null);
+        ConfigValue leftValue = this.left.Evaluate(scope, null);
+        ConfigValue rightValue = this.right.Evaluate(scope, null);
         switch (this.operation)
         {
             case Stage.Add:
@@ -385,7 +385,7 @@ internal sealed class ConfigBinaryExpression : ConfigExpression
     }
     protected override bool Resolve()
     {
-        return ExpressionHelper.Resolve((ConfigNode)this.left, (ConfigNode)this.right, (ConfigNode)null);
+        return ExpressionHelper.Resolve(this.left, this.right, null);
     }
 
     protected override void WriteSourceCore(CodeWriter writer, ScopedSettings settings)

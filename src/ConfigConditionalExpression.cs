@@ -50,7 +50,7 @@ internal sealed class ConfigConditionalExpression : ConfigExpression
     protected override ConfigValue EvaluateCore(IStringNode scope, ConfigValue target)
     {
         // Only the chosen branch is evaluated, and it writes straight into the caller's target.
-        if (this.condition.Evaluate(scope, (ConfigValue)null).AsBool)
+        if (this.condition.Evaluate(scope, null).AsBool)
         {
             return this.whenTrue.Evaluate(scope, target);
         }
@@ -63,7 +63,7 @@ internal sealed class ConfigConditionalExpression : ConfigExpression
         this.whenTrue.CollectCalls(scope, calls);
         this.whenFalse.CollectCalls(scope, calls);
     }
-    protected override bool Resolve() => ExpressionHelper.Resolve((ConfigNode)this.condition, (ConfigNode)this.whenTrue, (ConfigNode)this.whenFalse);
+    protected override bool Resolve() => ExpressionHelper.Resolve(this.condition, this.whenTrue, this.whenFalse);
     protected override void WriteSourceCore(CodeWriter writer, ScopedSettings settings)
     {
         writer.Write(this.condition, settings);

@@ -17,12 +17,12 @@ internal static partial class ConfigContextExtensions
         SetExpectedType(settings, type);
     }
 
-    public static void pbi(ScopedSettings settings, ConfigType type)
+    public static void ExpectType(ScopedSettings settings, ConfigType type)
     {
         SetExpectedType(settings, type);
     }
 
-    public static string pbi(string name)
+    public static string NamespaceOf(string name)
     {
         return GetNamespace(name);
     }

@@ -8,7 +8,7 @@ internal static partial class ConfigEnumerable<T0>
         return Sum(items);
     }
 
-    public static int laf(IEnumerable<T0> items)
+    public static int Total(IEnumerable<T0> items)
     {
         return Sum(items);
     }

@@ -24,7 +24,7 @@ internal sealed class ConfigException : TinmanException
     [Factory]
     public static ConfigException InfiniteLoop(string activityId, ConfigExpression expression) => new ConfigException(activityId, TextBuilder.CreateParser("Expression causes an infinite loop: #").FillLast(expression), null);
     [Factory]
-    public static ConfigException FunctionCallNotAllowed(string activityId, VariableDeclaration function, string errorMessage) => new ConfigException(activityId, TextBuilder.CreateEncoder("Cannot call function '#': #").FillNext(((NamedMember)function).Name).FillLast(errorMessage), null);
+    public static ConfigException FunctionCallNotAllowed(string activityId, VariableDeclaration function, string errorMessage) => new ConfigException(activityId, TextBuilder.CreateEncoder("Cannot call function '#': #").FillNext(function.Name).FillLast(errorMessage), null);
     [Factory]
     public static ConfigException NoConfigurator(string activityId, ConfigType configType) => new ConfigException(activityId, TextBuilder.CreateParser("Type has no configurator: '#'").FillLast(configType.ToSourceString(null, null)), null);
     [Factory]
@@ -56,7 +56,7 @@ internal sealed class ConfigException : TinmanException
     /// 5, first 0 and end 5, it reads "Index 5 is out of range [0..5[".
     /// </summary>
     [Factory]
-    public static ConfigException IndexOutOfRange(string activityId, int index, int first, int end) => new ConfigException(activityId, TextBuilder.CreateFormatter("Index # is out of range [#..#[").FillFirst((long)index, NumberStyle.Default).FillNext((long)first, NumberStyle.Default).FillLast((long)end, NumberStyle.Default), null);
+    public static ConfigException IndexOutOfRange(string activityId, int index, int first, int end) => new ConfigException(activityId, TextBuilder.CreateFormatter("Index # is out of range [#..#[").FillFirst(index, NumberStyle.Default).FillNext(first, NumberStyle.Default).FillLast(end, NumberStyle.Default), null);
     [Factory]
     public static ConfigException TypeAlreadyExists(string activityId, string name) => new ConfigException(activityId, TextBuilder.CreateParser("Type already exists: '#'").FillLast(name), null);
     /// <summary>

@@ -48,7 +48,7 @@ internal sealed class ConfigList
     }
 
     /// <summary>The number of elements (the same as <see cref="Count"/>).</summary>
-    public int aksi => Count;
+    public int Size => Count;
 
     public ConfigValue Get(int index) => GetAt(index);
 
@@ -61,5 +61,5 @@ internal sealed class ConfigList
 
     public ConfigValue Append() => AddNew();
 
-    public ConfigValue pej() => AddNew();
+    public ConfigValue AddEntry() => AddNew();
 }

@@ -11,6 +11,6 @@ internal static class ConfigResolver
     /// <summary>The type of the name in the named script (or the scope itself), or null when unknown.</summary>
     public static ConfigType ResolveType(IStringContainer scope, string scriptName, string name)
     {
-        return scope.GetSubset(scriptName).__n876f3919e19ca9bbad33e883(name);
+        return scope.GetSubset(scriptName).FindType(name);
     }
 }

@@ -14,7 +14,7 @@ internal static class ConfigResolver2
         return value;
     }
 
-    public static ConfigValue pee(IStringNode scope, string name, ConfigValue[] arguments)
+    public static ConfigValue Find(IStringNode scope, string name, ConfigValue[] arguments)
     {
         return Lookup(scope, name, arguments);
     }
@@ -36,7 +36,7 @@ internal static class ConfigResolver2
         ArrayList<ConfigValue> values = new ArrayList<ConfigValue>(parameters.Length);
         for (int i = 0; i < parameters.Length; i++)
         {
-            values.Add(Lookup(locals, ((NamedMember)parameters.GetAt(i)).Name, null));
+            values.Add(Lookup(locals, parameters.GetAt(i).Name, null));
         }
         return values;
     }

@@ -13,7 +13,7 @@ internal static class ConfigRevision
         return Interlocked.Increment(ref counter);
     }
 
-    public static int kzb(object owner)
+    public static int NextFor(object owner)
     {
         return Next(owner);
     }

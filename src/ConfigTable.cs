@@ -33,9 +33,9 @@ internal sealed class ConfigTable : IStringNode, IStringContainer, ConfigBase
 			return entries.FirstKeys;
 		}
 	}
-	public int ajao
+	public int NodeRevision
 	{
-		get { return revision + ConfigEnumerable<ConfigValue>.SumRevisions(entries.SecondValues) + (parent == null ? 0 : parent.ajao); }
+		get { return revision + ConfigEnumerable<ConfigValue>.SumRevisions(entries.SecondValues) + (parent == null ? 0 : parent.NodeRevision); }
 	}
 
 	public ConfigTable(IStringNode parentNode = null)
@@ -63,7 +63,7 @@ internal sealed class ConfigTable : IStringNode, IStringContainer, ConfigBase
 	{
 		return null;
 	}
-	public ConfigType __n876f3919e19ca9bbad33e883(string name)
+	public ConfigType FindType(string name)
 	{
 		ConfigValue value;
 		if ((value = Find(name)) == null)

@@ -65,7 +65,7 @@ internal abstract partial class ConfigType
         get { return IsNumber || IsValueEnum; }
     }
 
-    public static ConfigType pax(string name, IReadOnlyList<string> imports, ClassType baseType)
+    public static ConfigType LookupType(string name, IReadOnlyList<string> imports, ClassType baseType)
     {
         return TryGet(name, imports, baseType);
     }
@@ -75,7 +75,7 @@ internal abstract partial class ConfigType
         return TryGet(name, imports, baseType);
     }
 
-    public ConfigValue __n4fece3d9314ac69cb1d255c9()
+    public ConfigValue MakeValue()
     {
         return CreateValue();
     }
@@ -196,47 +196,47 @@ internal abstract partial class ConfigType
     }
 
     /// <summary>The type a constraint's result must convert to: bool.</summary>
-    public static ConfigType pai
+    public static ConfigType ConditionType
     {
         get { return Bool; }
     }
 
     /// <summary>The type of counts and indices: number.</summary>
-    public static ConfigType pak
+    public static ConfigType CountType
     {
         get { return Number; }
     }
 
     /// <summary>The type of file and folder paths.</summary>
-    public static ConfigType pal
+    public static ConfigType FilePathType
     {
         get { return Path; }
     }
 
     /// <summary>The type of names and identifiers: string.</summary>
-    public static ConfigType pam
+    public static ConfigType NameType
     {
         get { return Text; }
     }
 
-    public string __n484a6faa015631815fedf69a(IReadOnlyList<string> imports, ClassType baseType)
+    public string DisplayNameFor(IReadOnlyList<string> imports, ClassType baseType)
     {
         return GetDisplayName(imports, baseType);
     }
 
     /// <summary>The type of a declaration with neither a type nor an initializer: the placeholder.</summary>
-    public static ConfigType paj
+    public static ConfigType UndeclaredType
     {
         get { return Unknown; }
     }
 
-    public ClassType __n445d762989e4e473dabaee6c()
+    public ClassType AsClassOrNull()
     {
         return TryAsClass();
     }
 
     /// <summary>The expression converted to this type, as <see cref="Coerce(ConfigExpression)"/>.</summary>
-    public ConfigExpression pax(ConfigExpression expression)
+    public ConfigExpression CoerceExpression(ConfigExpression expression)
     {
         return Convert(expression);
     }

@@ -23,7 +23,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
     }
     public int NextIndex {
         get {
-            return ScopeOffset + Values.ajao;
+            return ScopeOffset + Values.NodeRevision;
         }
     }
     /// <summary>
@@ -35,10 +35,10 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
         // offset plus the table depth.
         ScopeOffset = ConfigRevision.GetOffset(this);
         Declarations.Add(declaration);
-        DeclarationsByName.SetValue(((NamedMember)declaration).Name, declaration);
+        DeclarationsByName.SetValue(declaration.Name, declaration);
         // Stores NextIndex - 1, one below what Find compares against, so a freshly declared name
         // reads as stale and is evaluated on first lookup.
-        ScopeLevels.SetValue(((NamedMember)declaration).Name, NextIndex - 1);
+        ScopeLevels.SetValue(declaration.Name, NextIndex - 1);
     }
     public bool ContainsField(string name) {
         return GetSchema(name) != null;
@@ -68,7 +68,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
     /// </summary>
     public VariableDeclaration GetSchema(string name) {
         VariableDeclaration declaration;
-        if ((declaration = ((IPairCollection<string, VariableDeclaration>)DeclarationsByName).GetValueOrDefault(name, null)) != null) {
+        if ((declaration = DeclarationsByName.GetValueOrDefault(name, null)) != null) {
             return declaration;
         }
         for (int i = 0; i < imports.Length; i++) {
@@ -78,7 +78,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
         }
         return null;
     }
-    public ConfigType __n876f3919e19ca9bbad33e883(string name) {
+    public ConfigType FindType(string name) {
         VariableDeclaration declaration;
         if ((declaration = GetSchema(name)) == null) {
             return null;
@@ -98,7 +98,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
             // matches NextIndex and its version has not moved since it was cached; && binds
             // tighter than ||, so a null cache always rebuilds. A value changed through
             // SetVariable keeps its new version and so is not overwritten.
-            if (cached == null || ((IPairCollection<string, int>)ScopeLevels).GetValueOrDefault(name, 0) != NextIndex && ((IPairCollection<string, int>)ValueVersions).GetValueOrDefault(name, 0) == value.Version) {
+            if (cached == null || ScopeLevels.GetValueOrDefault(name, 0) != NextIndex && ValueVersions.GetValueOrDefault(name, 0) == value.Version) {
                 VariableDeclaration declaration;
                 if ((declaration = GetSchema(name)) == null) {
                     return null;
@@ -111,7 +111,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
                 // replace.
                 value = declaration.ResolvedType.CreateValue();
                 if (declaration.Initializer != null) {
-                    value = declaration.Initializer.Evaluate((IStringNode)this, value);
+                    value = declaration.Initializer.Evaluate(this, value);
                 }
                 Values.Add(name, value);
                 // Version and level are recorded together so the staleness test above sees this
@@ -128,7 +128,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
             // Without a script body the function must have a native producer registered on the
             // scope that owns its reference.
             if (function.Initializer == null) {
-                producer = ((IPairCollection<string, Producer>)((ConfigScope)(object)function.Reference.Symbols).Functions).GetValueOrDefault(name, null);
+                producer = ((ConfigScope)(object)function.Reference.Symbols).Functions.GetValueOrDefault(name, null);
                 if (producer == null) {
                     throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, "Function has no implementation.");
                 }
@@ -156,10 +156,10 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
                     // An unconvertible argument is still accepted when it is null and the
                     // parameter type is a reference type.
                     if (!argument.IsNull || !parameter.ResolvedType.IsReference) {
-                        throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, TextBuilder.CreateFormatter("Bad parameter '#': expected '#', got '#'!").AddText(((NamedMember)parameter).Name, (TextEscaper)null).AddValue((object)parameter.ResolvedType).FinishWith((object)argumentType));
+                        throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, TextBuilder.CreateFormatter("Bad parameter '#': expected '#', got '#'!").AddText(parameter.Name, null).AddValue((object)parameter.ResolvedType).FinishWith((object)argumentType));
                     }
                 }
-                locals.BindSymbol(((NamedMember)parameter).Name, parameter.ResolvedType).CopyFrom(argument);
+                locals.BindSymbol(parameter.Name, parameter.ResolvedType).CopyFrom(argument);
             }
             // Constraints run only after every supplied argument is bound, so a constraint may
             // refer to other parameters. Defaulted parameters are not checked here.
@@ -167,7 +167,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
                 VariableDeclaration parameter = function.ChildrenOrEmpty.GetAt(i);
                 ConfigValue argument = arguments[i];
                 if (parameter.HasValue && !parameter.CheckCondition(argument, locals)) {
-                    throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, TextBuilder.CreateFormatter("Bad parameter '#': value '#' violates constraint '#'!").AddText(((NamedMember)parameter).Name, (TextEscaper)null).AddValue((object)argument).FinishWith((object)parameter.Value));
+                    throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, TextBuilder.CreateFormatter("Bad parameter '#': value '#' violates constraint '#'!").AddText(parameter.Name, null).AddValue((object)argument).FinishWith((object)parameter.Value));
                 }
             }
             // Each remaining parameter needs a default; it is evaluated in this scope, not in
@@ -175,14 +175,14 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
             for (; index < function.ChildrenOrEmpty.Length; index++) {
                 VariableDeclaration parameter = function.ChildrenOrEmpty.GetAt(index);
                 if (parameter.Initializer == null) {
-                    throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, TextBuilder.CreateParser("Missing parameter: '#'").FinishWith(((NamedMember)parameter).Name, (TextEscaper)null));
+                    throw ConfigException.FunctionCallNotAllowed("ConfigScript_Scope.GetValueNull", function, TextBuilder.CreateParser("Missing parameter: '#'").FinishWith(parameter.Name, null));
                 }
-                parameter.Initializer.Evaluate((IStringNode)this, locals.BindSymbol(((NamedMember)parameter).Name, parameter.ResolvedType));
+                parameter.Initializer.Evaluate(this, locals.BindSymbol(parameter.Name, parameter.ResolvedType));
             }
             if (producer != null) {
-                value = ConfigValueWrap.CallExternal(producer, function, ConfigResolver2.CreateArguments((IStringNode)locals, function.ChildrenOrEmpty));
+                value = ConfigValueWrap.CallExternal(producer, function, ConfigResolver2.CreateArguments(locals, function.ChildrenOrEmpty));
             } else {
-                value = function.Initializer.Evaluate((IStringNode)locals, (ConfigValue)null);
+                value = function.Initializer.Evaluate(locals, null);
             }
             // The return constraint is checked against this scope, not locals.
             if (function.HasValue && !function.CheckCondition(value, this)) {
@@ -192,16 +192,16 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
         return value;
     }
     public ConfigType LookupSymbol(string name) {
-        return ConfigType.TryGet(name, (IReadOnlyList<string>)imports, (ClassType)null);
+        return ConfigType.TryGet(name, imports, null);
     }
     /// <summary>
     /// Assigns into an existing value. A name with no value yet is only accepted if declared here
     /// (imports are not searched) and IsDirectReference holds.
     /// </summary>
-    public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value) {
+    public void SetVariable(string name, ConfigValue value) {
         ConfigValue current;
         if ((current = Values.Find(name, null)) == null) {
-            VariableDeclaration declaration = ((IPairCollection<string, VariableDeclaration>)DeclarationsByName).GetValueOrDefault(name, null);
+            VariableDeclaration declaration = DeclarationsByName.GetValueOrDefault(name, null);
             if (declaration == null || !declaration.IsDirectReference) {
                 throw ConfigException.UnresolvedIdentifier("ConfigScript_Scope.SetVariable", name);
             }
@@ -348,7 +348,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
     }
     [Factory]
     public static ConfigType Get(string name) {
-        ConfigType type = TryGet(name, (IReadOnlyList<string>)null, (ClassType)null);
+        ConfigType type = TryGet(name, null, null);
         if (type == null) {
             throw ConfigException.NoSuchType("ConfigType.Get", name);
         }
@@ -379,7 +379,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
         try {
             found = null;
             if (registry != null) {
-                if ((found = ((IPairCollection<string, ConfigType>)registry).GetValueOrDefault(name, null)) != null) {
+                if ((found = registry.GetValueOrDefault(name, null)) != null) {
                     return found;
                 }
                 if (imports != null) {
@@ -394,7 +394,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
                         } else {
                             fullName = TextBuilder.ConcatThree(prefix, ".", name);
                         }
-                        if ((found = ((IPairCollection<string, ConfigType>)registry).GetValueOrDefault(fullName, null)) != null) {
+                        if ((found = registry.GetValueOrDefault(fullName, null)) != null) {
                             return found;
                         }
                     }
@@ -473,7 +473,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
             return false;
         }
         HexLiteralExpression literal = new HexLiteralExpression(value, false);
-        ConfigExpression converted = this.Convert((ConfigExpression)literal, new TypeVisitSet());
+        ConfigExpression converted = this.Convert(literal, new TypeVisitSet());
         if (converted == null || (object)converted == (object)literal || requiredType != null && !converted.ResultType.IsSameOrSubtype(requiredType)) {
             return false;
         }
@@ -523,7 +523,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
             if (shortName != null && shortNameVersion == registryVersion) {
                 return shortName;
             }
-            shortName = ShortenName(fullName, (IReadOnlyList<string>)null, (ClassType)null);
+            shortName = ShortenName(fullName, null, null);
             shortNameVersion = registryVersion;
             return shortName;
         } finally {
@@ -546,7 +546,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
         return created;
     }
     public override string ToString() {
-        return SourceCodeExtensions.ToSourceCode((CodeNode)this, 100, "  ", FormatOptions.None);
+        return SourceCodeExtensions.ToSourceCode(this, 100, "  ", FormatOptions.None);
     }
     protected ConfigType() {
         Origin = DiagnosticsModule.Instance;
@@ -901,7 +901,7 @@ internal sealed class DeferredType : ConfigType {
                 if (typeName != null) {
                     // Retries on every access until the name is registered; the name is then
                     // dropped.
-                    if ((resolved = ConfigType.TryGet(typeName, (IReadOnlyList<string>)null, (ClassType)null)) != null) {
+                    if ((resolved = ConfigType.TryGet(typeName, null, null)) != null) {
                         typeName = null;
                     }
                 } else if (expression != null) {
@@ -1084,7 +1084,7 @@ internal abstract class ConfiguratorObject<T> : DescriptorBase<T>, IResolverFact
             if (converted == null) {
                 throw ConfigException.NotAssignable("ConfiguratorObject.FromValue", source.ValueType, TargetType);
             }
-            source = converted.Evaluate((IStringNode)null, (ConfigValue)null);
+            source = converted.Evaluate(null, null);
             if (!source.ValueType.IsSameOrSubtype(TargetType)) {
                 throw ConfigException.NotAssignable("ConfiguratorObject.FromValue", source.ValueType, TargetType);
             }
@@ -1105,7 +1105,7 @@ internal abstract class ConfiguratorObject<T> : DescriptorBase<T>, IResolverFact
         return result;
     }
     public IFactory BuildConfig(ConfigValue value) {
-        return (IFactory)FromValue(value);
+        return FromValue(value);
     }
     public sealed override ConfigValue Serialize(T instance) {
         if ((object)instance == null) {
@@ -1248,11 +1248,11 @@ internal static partial class ConfigContextExtensions {
     /// </summary>
     public static bool WriteType(CodeWriter writer, ConfigType type, ConfigType expectedType, ScopedSettings settings) {
         if (expectedType == null) {
-            writer.Write((CodeNode)type, settings);
+            writer.Write(type, settings);
         } else if (!expectedType.Equals(type)) {
             settings.ResetScope();
             SetExpectedType(settings, expectedType);
-            writer.Write((CodeNode)type, settings);
+            writer.Write(type, settings);
             settings.Pop();
         } else {
             return false;

@@ -466,7 +466,7 @@ internal sealed partial class ArrayType3 : ConfigType
 	}
 	
 	public override void WriteTo(CodeWriter writer, ScopedSettings settings)
-	{	writer.Write((CodeNode)this.element, settings).Write("[]", false);
+	{	writer.Write(this.element, settings).Write("[]", false);
 	}
 	
 	internal override void ClearCache()
@@ -770,7 +770,7 @@ internal sealed partial class ClassType : ConfigType
 		index = 0;
 		while (index < count){
 			field = this.GetFieldAt(index);
-			if (((NamedMember)field).Name.Equals(name)){
+			if (field.Name.Equals(name)){
 				return field;
 			}
 			index++;
@@ -827,7 +827,7 @@ internal sealed partial class ClassType : ConfigType
 			return;
 		}
 		foreach (VariableDeclaration field in this.fields){
-			collector.Add(((NamedMember)field).Name, field);
+			collector.Add(field.Name, field);
 		}
 	}
 	
@@ -998,7 +998,7 @@ internal sealed partial class ClassTypeBuilder
 		}
 		// With no superclass given, the type derives from the root object type.
 		parent = this.superClass == null ? ClassType.ObjectType : this.superClass;
-		type = new ClassType(this.name, ((ISequence<VariableDeclaration>)this.fields).ToArray(), 
+		type = new ClassType(this.name, this.fields.ToArray(), 
 			parent, this.isSealed, this.configurator){Origin = this.module};
 		ConfigType.Register(type);
 		// The builder state is cleared after registration, so a builder builds only one type.
@@ -1089,7 +1089,7 @@ internal sealed partial class ClassTypeBuilder
 		this.superClass = superClass;
 		if (this.superClass != null){
 			for (index = 0; index < this.fields.Length; index++){
-				fieldName = ((NamedMember)this.fields.GetAt(index)).Name;
+				fieldName = this.fields.GetAt(index).Name;
 				if (this.superClass.FindField(fieldName, false) != null){
 					throw ConfigException.CannotBuildType("ClassTypeBuilder.SuperClass", this.name, TextBuilder.CreateParser("A field named '#' is already inherited from super class!").Fill(fieldName, null));
 				}
@@ -1121,20 +1121,20 @@ internal sealed partial class ClassTypeBuilder
 	private void AddFieldInternal(VariableDeclaration field)
 	{	int index;
 		
-		if (this.superClass != null && this.superClass.FindField(((NamedMember)field).Name, false) != null){
-			throw ConfigException.CannotBuildType("ClassTypeBuilder.FieldInternal", this.name, TextBuilder.CreateParser("Field '#' is already inherited from super class!").Fill(((NamedMember)field).Name, null));
+		if (this.superClass != null && this.superClass.FindField(field.Name, false) != null){
+			throw ConfigException.CannotBuildType("ClassTypeBuilder.FieldInternal", this.name, TextBuilder.CreateParser("Field '#' is already inherited from super class!").Fill(field.Name, null));
 		}
 		// A default that does not fit the field type is accepted only when it is a null literal
 		// and the field is a reference type.
 		if (field.Initializer != null && !field.Initializer.IsAssignableTo(field.ResolvedType)){
 			if (!field.ResolvedType.IsReference || !field.Initializer.IsNullLiteral){
-				throw ConfigException.CannotBuildType("ClassTypeBuilder.FieldInternal", this.name, TextBuilder.CreateParser("Field '#' has bad default value!").Fill(((NamedMember)field).Name, null));
+				throw ConfigException.CannotBuildType("ClassTypeBuilder.FieldInternal", this.name, TextBuilder.CreateParser("Field '#' has bad default value!").Fill(field.Name, null));
 			}
 		}
 		for (index = 0; index < this.fields.Length; index++){
-			if (((NamedMember)this.fields.GetAt(index)).Name == 
-				((NamedMember)field).Name){
-				throw ConfigException.CannotBuildType("ClassTypeBuilder.FieldInternal", this.name, TextBuilder.CreateParser("A field named '#' has already been declared!").Fill(((NamedMember)field).Name, null));
+			if (this.fields.GetAt(index).Name == 
+				field.Name){
+				throw ConfigException.CannotBuildType("ClassTypeBuilder.FieldInternal", this.name, TextBuilder.CreateParser("A field named '#' has already been declared!").Fill(field.Name, null));
 			}
 		}
 		// Records whether any field is extern so Build can require a configurator.
@@ -1254,7 +1254,7 @@ internal static class CompileErrors
 		
 		// The type shown in the message comes from the field's ResolvedType2.
 		type = field.ResolvedType2;
-		return new ParseFailure(position, TextBuilder.CreateEncoder("The required field '#' of type '#' is not set!").Fill2(((NamedMember)field).Name, null).Fill(type.GetDisplayName(null, null), 
+		return new ParseFailure(position, TextBuilder.CreateEncoder("The required field '#' of type '#' is not set!").Fill2(field.Name, null).Fill(type.GetDisplayName(null, null), 
 			null), false);
 	}
 	
@@ -1268,7 +1268,7 @@ internal static class CompileErrors
 	}
 	
 	public static ParseFailure InvalidFieldValue(ExpressionNode node, VariableDeclaration declaration, ConfigType actual, ConfigType expected)
-	{	return new ParseFailure(node.Location, TextBuilder.CreateWriter("Invalid value for # '#': expected '#', got '#'!").Fill4(declaration.IsReadOnly ? "field" : "parameter", null).Fill3(((NamedMember)declaration).Name, 
+	{	return new ParseFailure(node.Location, TextBuilder.CreateWriter("Invalid value for # '#': expected '#', got '#'!").Fill4(declaration.IsReadOnly ? "field" : "parameter", null).Fill3(declaration.Name, 
 			null).Fill2(expected.GetDisplayName(null, null), null).Fill(actual.GetDisplayName(null, null), 
 			null), false);
 	}

@@ -382,7 +382,7 @@ CacheObject {
         throw ArchiveIoException.ForFileError("DataCache.SourceIdAllocate",
         TextBuilder.CreateParser(
         "Maximum number of source data objects reached (#).")
-        .Substitute((long)(_source_param.Length - 1), NumberStyle.Default));
+        .Substitute(_source_param.Length - 1, NumberStyle.Default));
     }
 
     /// <summary>
@@ -554,7 +554,7 @@ CacheObject {
         }
         throw ArchiveIoException.FromInner("DataCache.ThrowOnError",
         TextBuilder.CreateParser("Cache page I/O error for source ID #.")
-        .Substitute((long)source_tag, NumberStyle.Default), error);
+        .Substitute(source_tag, NumberStyle.Default), error);
     }
 
     [MemberTag]

@@ -372,7 +372,7 @@ internal abstract class DataStreamBase
             handle.Preallocate(
                 length);
         using BinaryStream source = CreateReadAhead();
-        using BinaryStream target = ((BufferedByteStream)handle.ToDataStream()).OpenWriter(65536, true);
+        using BinaryStream target = handle.ToDataStream().OpenWriter(65536, true);
         source.CopyTo(
             target);
         // Finish must run before disposal so buffered output reaches the file before the handle is

@@ -28,7 +28,7 @@ internal sealed partial class DatasetFileCache
         {
             Entries.Remove(key);
             Index.Remove(old.ToIndexEntry());
-            Storage.apxc(old.Address);
+            Storage.FreeBlock(old.Address);
         }
         ByteBuffer copy = ByteBuffer.Allocate(count);
         buffer.CopyRange(offset, copy, 0, count);

@@ -25,7 +25,7 @@ internal sealed class Datum : GeoObject
 		{
 			meridianOrNull = null;
 		}
-		return DatumConfigurator.Factory.GetInstance().geoSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
+		return DatumConfigurator.Factory.GetInstance().geoSchema.MakeValue().NewInstance()
 			.SetConfigured("id", GeoObjectRef.FromObject(this))
 			.SetString("name", Name)
 			.SetConfigured("ellipsoid", ellipsoidOrNull)

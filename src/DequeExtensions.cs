@@ -7,17 +7,17 @@ internal static class DequeExtensions
     /// <summary>
     /// Pushes item on top of the stack.
     /// </summary>
-    public static void __nda994ae702706699db344975<T>(this IDeque<T> deque, T item) => deque.PushLast(item);
+    public static void StackPush<T>(this IDeque<T> deque, T item) => deque.PushLast(item);
 
     /// <summary>
     /// The item on top of the stack, left in place.
     /// </summary>
-    public static T __nd50d2feda83fe20b09b1fd1f<T>(this IDeque<T> deque) => deque.PeekLast();
+    public static T StackPeek<T>(this IDeque<T> deque) => deque.PeekLast();
 
     /// <summary>
     /// Removes and returns the item on top of the stack.
     /// </summary>
-    public static T __n3eed82450cf60153ca904fd6<T>(this IDeque<T> deque) => deque.PopLast();
+    public static T StackPop<T>(this IDeque<T> deque) => deque.PopLast();
 
     /// <summary>
     /// The items as a new array.

@@ -9,7 +9,7 @@ internal static class DequeQueueExtensions
     /// <summary>
     /// Removes and returns the oldest queued item.
     /// </summary>
-    public static T __n8c2822fbe1e89967aa334ea5<T>(this IDeque<T> deque) => deque.PopFirst();
+    public static T TakeOldest<T>(this IDeque<T> deque) => deque.PopFirst();
 
     public static T Dequeue<T>(this IDeque<T> deque) => deque.PopFirst();
 

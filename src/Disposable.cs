@@ -43,7 +43,7 @@ internal abstract class DisposableBase : Disposable, IDisposableResource, IDispo
         ThreadLock.Enter();
         try {
             if (state >= DisposeState.Disposing){
-                throw TinmanException.Create("Disposable.AcquireThrow", "Object is no longer valid.", (ErrorInfo) null);
+                throw TinmanException.Create("Disposable.AcquireThrow", "Object is no longer valid.", null);
             }
             acquireCount ++;
             acquired = true;
@@ -215,7 +215,7 @@ internal static class DictionaryDisposer<T0, T1> where T1 : class, Disposable {
         if (pairs == null){
             return;
         }
-        DisposableHelper<T1>.DisposeAll((IEnumerable<T1>) pairs.SecondValues);
+        DisposableHelper<T1>.DisposeAll(pairs.SecondValues);
     }
 }
 [ApiId("E2C023D3-9574-427D-AC4A-E096057B9375")]

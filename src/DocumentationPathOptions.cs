@@ -37,7 +37,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
                 {
                     errors.Warn(ConfigMessageFactory.Required());
                 }
-                else if (!PathExtensions.IsDirectory(apiTypesPaths[index].mtg(antoraYmlPath)))
+                else if (!PathExtensions.IsDirectory(apiTypesPaths[index].ResolveBeside(antoraYmlPath)))
                 {
                     errors.Warn(ConfigMessageFactory.DirectoryNotFound(apiTypesPaths[index], ConfigMessageKind.NotFound));
                 }
@@ -50,7 +50,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
 
         if (bcdPath != null)
         {
-            if (!PathExtensions.IsFile(bcdPath.mtg(antoraYmlPath)))
+            if (!PathExtensions.IsFile(bcdPath.ResolveBeside(antoraYmlPath)))
             {
                 errors.ReportPart("PathBcd", ConfigMessageFactory.FileNotFound(bcdPath, ConfigMessageKind.NotFound), null);
             }
@@ -58,7 +58,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
 
         if (documentRootPath != null)
         {
-            if (!PathExtensions.IsFile(documentRootPath.mtg(antoraYmlPath)))
+            if (!PathExtensions.IsFile(documentRootPath.ResolveBeside(antoraYmlPath)))
             {
                 errors.ReportPart("PathDocumentRoot", ConfigMessageFactory.FileNotFound(documentRootPath, ConfigMessageKind.NotFound), null);
             }
@@ -68,7 +68,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
         {
             // Unlike the other paths, the index folder is resolved against the document root
             // rather than against antora.yml.
-            if (!PathExtensions.IsDirectory(documentIndexPath.mtg(documentRootPath?.mtg(antoraYmlPath))))
+            if (!PathExtensions.IsDirectory(documentIndexPath.ResolveBeside(documentRootPath?.ResolveBeside(antoraYmlPath))))
             {
                 errors.ReportPart("PathDocumentIndex", ConfigMessageFactory.DirectoryNotFound(documentIndexPath, ConfigMessageKind.NotFound), null);
             }
@@ -83,7 +83,7 @@ internal sealed class DocumentationPathOptions : DisposableBase, IDescribable
 
         if (nativeLibrariesPath != null)
         {
-            if (!PathExtensions.IsDirectory(nativeLibrariesPath.mtg(antoraYmlPath)))
+            if (!PathExtensions.IsDirectory(nativeLibrariesPath.ResolveBeside(antoraYmlPath)))
             {
                 errors.ReportPart("PathNativeLibraries", ConfigMessageFactory.DirectoryNotFound(nativeLibrariesPath, ConfigMessageKind.NotFound), null);
             }

@@ -59,16 +59,16 @@ sealed class DownsampleFactory : ConfiguratorObject<Drawing>
     public DownsampleFactory()
     {
         EnumType filterType = EnumType.Create("Tinman.Pyramid.Downsample.Type", (TinmanModule)TerrainCacheConfig.Instance)
-            .pdu("Average", "average")
-            .pdv("Minimum", "minimum")
-            .pdv("Maximum", "maximum")
-            .pdu();
+            .AddDefault("Average", "average")
+            .AddState("Minimum", "minimum")
+            .AddState("Maximum", "maximum")
+            .BuildEnum();
         this.schemaObject = ClassType.NewBuilder("Tinman.Pyramid.Downsample", (TinmanModule)TerrainCacheConfig.Instance)
             .WithConfigurator((IResolverFactory)this)
             .WithSuperClass((INamed)Operation.Registry)
             .Field("source", (INamed)PixelPyramidBase.SharedCache, "# != null")
-            .Field("filter", (ConfigType)filterType, filterType.__n4fece3d9314ac69cb1d255c9(), (string)null)
-            .apxh();
+            .Field("filter", (ConfigType)filterType, filterType.MakeValue(), (string)null)
+            .BuildClass();
     }
 
     internal static readonly SingletonBase<DownsampleFactory> Factory = new DefaultSingleton<DownsampleFactory>();

@@ -97,7 +97,7 @@ internal abstract class EffectCore<T0> : DisposableBase, IEventSource<T0>, ITabl
             {
                 throw GraphicsException.Create(source, "Malformed shader declaration: " + shader);
             }
-            AddShader(pass, stage, FilePath.mtf(parts[2].Trim()).apuo(parts[1].Trim()));
+            AddShader(pass, stage, FilePath.ParseText(parts[2].Trim()).ChildPath(parts[1].Trim()));
         }
     }
 

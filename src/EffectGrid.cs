@@ -27,9 +27,9 @@ internal sealed class EffectGrid<T>
         cells[Key(row, column)] = value;
     }
 
-    public T yxi(int row, int column) => Get(row, column);
+    public T GetCell(int row, int column) => Get(row, column);
 
-    public void yxi(int row, int column, T value) => Set(row, column, value);
+    public void SetCell(int row, int column, T value) => Set(row, column, value);
 
     /// <summary>Tells whether some cell holds the value.</summary>
     public bool Contains(T value)

@@ -19,7 +19,7 @@ internal sealed class EffectList<T> : IEnumerable<T>
 
     public int Count => count;
 
-    public int anty => count;
+    public int Length => count;
 
     public T Get(int index)
     {
@@ -45,9 +45,9 @@ internal sealed class EffectList<T> : IEnumerable<T>
         }
     }
 
-    public T yxa(int index) => Get(index);
+    public T GetSlot(int index) => Get(index);
 
-    public void yxa(int index, T value) => Set(index, value);
+    public void SetSlot(int index, T value) => Set(index, value);
 
     /// <summary>Tells whether some slot holds the value.</summary>
     public bool Contains(T value)

@@ -236,8 +236,8 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
         if (UsesInternalsFolder && InternalsHelper.IsInternal(item))
             path.Append(InternalsFolder).Append('/');
         path.Append(GetTypeName(item)).Append(extension);
-        FilePath file = FilePath.mtf(path.ToString());
-        return relative ? file : FilePath.mtf(OutputFolder).mtf(file);
+        FilePath file = FilePath.ParseText(path.ToString());
+        return relative ? file : FilePath.ParseText(OutputFolder).AppendPath(file);
     }
 
     private string GetTypeName(DeclarationBase item) => ((NameProvider)this).GetTypeName(item, false);

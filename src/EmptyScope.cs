@@ -1,6 +1,6 @@
 /// <summary>
 /// Scope with no names: every lookup misses, but type lookup still reaches the global types through
-/// pax.
+/// LookupType.
 /// </summary>
 [Singleton]
 sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
@@ -12,7 +12,7 @@ sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
 	public ISequence<string> Keys {get{return NoKeys;}}
 	
 	
-	public int ajao
+	public int NodeRevision
 	{
 		get
 		{
@@ -39,7 +39,7 @@ sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
 		return null;
 	}
 	
-	public ConfigType __n876f3919e19ca9bbad33e883(string name)
+	public ConfigType FindType(string name)
 	{
 		return null;
 	}
@@ -51,10 +51,10 @@ sealed class EmptyScope : IResolver, IStringNode, IStringContainer, ConfigBase
 	
 	public ConfigType LookupSymbol(string name)
 	{
-		return ConfigType.pax(name, null, null);
+		return ConfigType.LookupType(name, null, null);
 	}
 	
-	public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value)
+	public void SetVariable(string name, ConfigValue value)
 	{
 		// Nothing can be stored in the empty scope, so assigning a variable throws an unresolved
 		// identifier error naming the variable.

@@ -478,7 +478,7 @@ internal partial interface IGridSource
 	bool Contains(VertexElement element);
 	/// <summary>A vertex array of count vertices in the layout (GetView).</summary>
 	VertexArray CreateCell(VertexLayout layout, int count, ShapeFlags flags) => GetView(layout, count, flags);
-	VertexArray __n847689c6482491a0f6d50587(VertexLayout layout, int count, ShapeFlags flags) => GetView(layout, count, flags);
+	VertexArray MakeView(VertexLayout layout, int count, ShapeFlags flags) => GetView(layout, count, flags);
 }
 
 internal interface IGridBuffer : IAllocator, IBufferOwner, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView
@@ -541,8 +541,8 @@ internal interface IGridState
 	void Draw(int start, int count) => SetRange(start, count);
 	/// <summary>Draws count indices from start (InsertRange).</summary>
 	void AssignIndices(int start, int count, int value = 0) => InsertRange(start, count, value);
-	void __naff1a9371d73361247787105(int start, int count, int baseVertex) => InsertRange(start, count, baseVertex);
-	void __ndeaa7981a3cce96012ce9acb(int start, int count) => SetRange(start, count);
+	void DrawIndices(int start, int count, int baseVertex) => InsertRange(start, count, baseVertex);
+	void DrawVertices(int start, int count) => SetRange(start, count);
 }
 
 internal partial interface IGridCell : IAcquirable<IGridCell>, Disposable, IDisposableResource, System.IDisposable, IBufferView
@@ -791,7 +791,7 @@ internal interface PyramidSourceData : IRenderSurface<ColorBuffer>, IRenderTarge
 	PyramidSourceData SaveWith(PyramidCache cache, int id);
 	/// <summary>An acquired reference to this pyramid that the caller must dispose.</summary>
 	PyramidSourceData AsPyramid();
-	PyramidSourceData __na563f54185f098a16a76fcc3() => AsPyramid();
+	PyramidSourceData AcquirePyramid() => AsPyramid();
 	/// <summary>The tile padding (Left), as passed on when resampling.</summary>
 	int RenderTarget => Left;
 	ConfigValue __nc52c5cb159fd21bc7eede5ba() => ToConfig();

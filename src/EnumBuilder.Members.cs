@@ -4,14 +4,14 @@ internal sealed partial class EnumBuilder
     /// <summary>Adds a state and makes it the default, as <see cref="AddMember"/>.</summary>
     public EnumBuilder Add(string name, string displayName) => AddMember(name, displayName);
 
-    public EnumBuilder pdu(string name, string displayName) => AddMember(name, displayName);
+    public EnumBuilder AddDefault(string name, string displayName) => AddMember(name, displayName);
 
     /// <summary>Adds a further state; the default stays where it is, as <see cref="EnsureMember"/>.</summary>
     public EnumBuilder AddNext(string name, string displayName) => EnsureMember(name, displayName);
 
-    public EnumBuilder pdv(string name, string displayName) => EnsureMember(name, displayName);
+    public EnumBuilder AddState(string name, string displayName) => EnsureMember(name, displayName);
 
     public EnumBuilder Member(string name, string displayName) => EnsureMember(name, displayName);
 
-    public EnumType pdu() => Build();
+    public EnumType BuildEnum() => Build();
 }

@@ -111,7 +111,7 @@ internal sealed class ErrorDump : ElementBase
         }
 
         this.sectionStream = new MemoryDataStream(65536);
-        return ShapeFormat.OpenWriter((BinaryStream)this.sectionStream);
+        return ShapeFormat.OpenWriter(this.sectionStream);
     }
 
     public override void Encode(int version, BinaryStream2 stream)

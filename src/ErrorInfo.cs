@@ -29,13 +29,13 @@ internal sealed class ErrorInfo : CodeNode
             return new ErrorInfo(component, message, stackTrace, ArrayUtil2<ErrorInfo>.Of(cause));
         }
 
-        return new ErrorInfo(component, message, stackTrace, (IReadOnlyList<ErrorInfo>)null);
+        return new ErrorInfo(component, message, stackTrace, null);
     }
 
     [Factory]
     public static ErrorInfo Create(string component, string message, IReadOnlyList<ErrorInfo> causes)
     {
-        return new ErrorInfo(component, message, (string)null, causes);
+        return new ErrorInfo(component, message, null, causes);
     }
 
     public readonly string Message;
@@ -88,7 +88,7 @@ internal sealed class ErrorInfo : CodeNode
 
         // Causes are numbered from 1 as "n/total", e.g. "Cause 2/3".
         for (int index = 0; index < this.Causes.Length; index++) {
-            writer.NewLine(1).Write("Cause", false).Space(true).BeginStrong().Write(TextBuilder.FormatLong((long)(index + 1), NumberStyle.Default), false).Write("/", false).Write(TextBuilder.FormatLong((long)this.Causes.Length, NumberStyle.Default), false).End().Colon().NewLine(1).BeginBlock().Indent(1).NewLine(1).Write((CodeNode)this.Causes.GetAt(index), settings).Unindent(1).NewLine(1).End();
+            writer.NewLine(1).Write("Cause", false).Space(true).BeginStrong().Write(TextBuilder.FormatLong(index + 1, NumberStyle.Default), false).Write("/", false).Write(TextBuilder.FormatLong(this.Causes.Length, NumberStyle.Default), false).End().Colon().NewLine(1).BeginBlock().Indent(1).NewLine(1).Write(this.Causes.GetAt(index), settings).Unindent(1).NewLine(1).End();
         }
     }
 

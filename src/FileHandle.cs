@@ -23,8 +23,8 @@ internal interface FileHandle : Disposable, BufferedByteStream, FlushTarget, IDa
     FileHandle AsReadOnly();
     BinaryStream OpenBuffered(string character_set = null);
 
-    bool IDataStream.ajnc => CanRead;
-    bool IDataStream.ajnd => CanWrite;
+    bool IDataStream.Readable => CanRead;
+    bool IDataStream.Writable => CanWrite;
     FilePath IDataStream.ajng => Path;
     FilePath Location => Path;
     int ReadInto(long position, ByteBuffer buffer, int offset = -1, int count = -1) => Read(position, buffer, offset, count);
@@ -32,11 +32,11 @@ internal interface FileHandle : Disposable, BufferedByteStream, FlushTarget, IDa
     BinaryStream StreamCreate(int capacity, bool shareable) => AcquireBuffered(capacity, shareable);
     bool IsClosed => State >= DisposeState.Disposing;
     FileHandle ToDataStream() => AsFile();
-    FileHandle __na563f54185f098a16a76fcc3() => AsFile();
+    FileHandle AcquireFile() => AsFile();
     FileHandle SkipTo(long position) => Slice(position);
     void Preallocate(long length) => SetLength(length);
-    void __n4c4f833397b286e6239c2ee1(long length) => SetLength(length);
+    void Resize(long length) => SetLength(length);
     void WriteAt(long position, ByteBuffer buffer, int offset = -1, int count = -1) => Write(position, buffer, offset, count);
-    void __n0ab6e139475f28f495351a72(long position, ByteBuffer buffer, int offset, int count) => Write(position, buffer, offset, count);
-    void __n61d9464c03ce779de432cf09(long position, ByteBuffer buffer, int offset, int count) => ReadAll(position, buffer, offset, count);
+    void WriteRange(long position, ByteBuffer buffer, int offset, int count) => Write(position, buffer, offset, count);
+    void ReadRange(long position, ByteBuffer buffer, int offset, int count) => ReadAll(position, buffer, offset, count);
 }

@@ -145,7 +145,7 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	private static readonly	IIndexedList<FileNode>	registry	= new ArrayList<FileNode>(12);
 	protected static ArchiveIoException CreateError(string a, FilePath b, string x, bool y, string z)
 	{
-		return StringUtil.koe(z) ? ArchiveIoException.ForUnsupported(a, b, x, y ? "[directory]" : "[file]") :
+		return StringUtil.IsEmptyText(z) ? ArchiveIoException.ForUnsupported(a, b, x, y ? "[directory]" : "[file]") :
 							ArchiveIoException.ForUnsupported(a, b, x, TextBuilder.CreateEncoder("[#:#]").Append(y ? "directory" : "file").njh(z));
 	}
 
@@ -187,9 +187,9 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	[HotPath]
 	public	static string NormalizeMimeType(string a)
 	{
-		if (StringUtil.koe(a))
+		if (StringUtil.IsEmptyText(a))
 			return null;
-		var n	= StringUtil.apms(a.Trim());
+		var n	= StringUtil.LowerCase(a.Trim());
 		// The aliases are compared against the untrimmed input, so padded aliases fall through to
 		// the normalized value.
 		return a == "image/jpg" || a == "image/jpe" ? "image/jpeg" : a == "image/tif" ? "image/tiff" : n;

@@ -3,15 +3,15 @@ internal sealed partial class FilePath
     /// <summary>
     /// The path with the text appended to its last part: "a/lib" and "_cs" give "a/lib_cs".
     /// </summary>
-    public FilePath apup(string suffix) => Append(suffix);
+    public FilePath AppendToName(string suffix) => Append(suffix);
 
     /// <summary>
     /// The folder that holds this path, or null at the root.
     /// </summary>
-    public FilePath apuq() => GetParent();
+    public FilePath GetParentFolder() => GetParent();
 
     /// <summary>
-    /// The path with text appended to its last part, as <see cref="apup"/>: "a/b" and ".glsl"
+    /// The path with text appended to its last part, as <see cref="AppendToName"/>: "a/b" and ".glsl"
     /// give "a/b.glsl".
     /// </summary>
     public FilePath AppendSuffix(string suffix) => Append(suffix);

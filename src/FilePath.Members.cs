@@ -28,7 +28,7 @@ internal sealed partial class FilePath
     /// <summary>A path that names nothing: empty text or the unresolved marker.</summary>
     public bool IsVoid => string.IsNullOrEmpty(Text) || IsUnresolved;
 
-    public bool ajnu => IsVoid;
+    public bool NamesNothing => IsVoid;
 
     /// <summary>A path whose last segment names a file rather than a folder.</summary>
     public bool IsFilePath => !TrailingSeparator && lastSegmentStart < BodyEnd && LastSegment != "." && LastSegment != "..";
@@ -61,7 +61,7 @@ internal sealed partial class FilePath
 
     public FilePath PathChild(string name) => Append(new FilePath(name, false));
 
-    public FilePath apuo(string name) => PathChild(name);
+    public FilePath ChildPath(string name) => PathChild(name);
 
     public FilePath GetRelativePath(FilePath basePath, FilePath fallback = null, bool ignoreCase = true) => GetRelative(basePath, fallback, ignoreCase);
 
@@ -100,10 +100,10 @@ internal sealed partial class FilePath
     public FilePath MakeRelative(FilePath basePath, FilePath fallback, bool ignoreCase) => GetRelative(basePath, fallback, ignoreCase);
 
     /// <summary>The folder a recursive scan starts from when none is given: the root itself.</summary>
-    public static FilePath msj => CurrentDirectory;
+    public static FilePath ScanRoot => CurrentDirectory;
 
     /// <summary>The current directory, where a screenshot goes when no settings folder is set.</summary>
-    public static FilePath ajnl => CurrentDirectory;
+    public static FilePath ScreenshotFolder => CurrentDirectory;
 
     /// <summary>This path resolved against basePath: an absolute path stays as it is, a relative one is appended.</summary>
     public FilePath ResolveAgainst(FilePath basePath) => isAbsolute ? this : basePath.Append(this);
@@ -121,5 +121,5 @@ internal sealed partial class FilePath
     public bool Covers(string name, bool ignoreCase) => MatchesPattern(name, LastSegment, ignoreCase);
 
     /// <summary>The path text, as shown in messages.</summary>
-    public string ajnw => Text;
+    public string DisplayText => Text;
 }

@@ -1,5 +1,5 @@
 internal sealed partial class FilePath
 {
     /// <summary>The path without the text after the last marker (RemoveExtension).</summary>
-    public FilePath apuu(char marker) => RemoveExtension(marker);
+    public FilePath StripExtension(char marker) => RemoveExtension(marker);
 }

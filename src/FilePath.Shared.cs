@@ -18,40 +18,40 @@ internal sealed partial class FilePath
     /// <summary>The path without the extension that starts at the last marker of its last segment.</summary>
     public FilePath RemoveExtension(char marker = '.') => GetDirectoryName(marker);
 
-    public FilePath ajnn => Normalized;
+    public FilePath NormalForm => Normalized;
 
     public FilePath Child(string name) => Append(new FilePath(name, false));
 
     public IFileSystem GetFileSystem() => ResolveSource();
 
-    public static FilePath mtf(IDataStream stream) => stream == null ? Unresolved : stream.ajng;
+    public static FilePath PathOf(IDataStream stream) => stream == null ? Unresolved : stream.ajng;
 
-    public static FilePath mtf(ErrorContext context) => FromSource(context);
+    public static FilePath PathOf(ErrorContext context) => FromSource(context);
 
-    public static FilePath mtf(string text) => Parse(text);
+    public static FilePath ParseText(string text) => Parse(text);
 
     /// <summary>The path of an archive entry name; null for a null or empty name.</summary>
-    public static FilePath mtg(string name) => TryParse(name);
+    public static FilePath FromEntryName(string name) => TryParse(name);
 
     /// <summary>This path, made absolute against the folder of <paramref name="basePath"/> when it is relative.</summary>
-    public FilePath mtg(FilePath basePath) => MakeAbsolute(basePath?.ContainingFolder);
+    public FilePath ResolveBeside(FilePath basePath) => MakeAbsolute(basePath?.ContainingFolder);
 
-    public static FilePath mtf(FilePath first, FilePath second) => Coalesce(first, second);
+    public static FilePath OrElse(FilePath first, FilePath second) => Coalesce(first, second);
 
-    public static FilePath mtf(object value, FilePath fallback) => value != null && FromObject(value) is FilePath path && !path.IsUnresolved ? path : fallback;
+    public static FilePath FromValueOr(object value, FilePath fallback) => value != null && FromObject(value) is FilePath path && !path.IsUnresolved ? path : fallback;
 
     /// <summary>This path with other appended.</summary>
-    public FilePath mtf(FilePath other) => Append(other);
+    public FilePath AppendPath(FilePath other) => Append(other);
 
-    public FilePath mtf(bool trailingSeparator) => WithTrailingSeparator(trailingSeparator);
+    public FilePath WithTrailing(bool trailingSeparator) => WithTrailingSeparator(trailingSeparator);
 
     /// <summary>The extension after the last marker of the last segment.</summary>
-    public string mtf(char marker) => GetExtension(marker);
+    public string ExtensionAfter(char marker) => GetExtension(marker);
 
     /// <summary>Same as <see cref="GetExtension"/>.</summary>
     public string GetSuffix(char marker) => GetExtension(marker);
 
-    public FilePath mtf(char separator, string text) => AppendWithSeparator(separator, text);
+    public FilePath AppendSeparated(char separator, string text) => AppendWithSeparator(separator, text);
 
-    public bool mtf(string suffix, bool ignoreCase) => EndsWith(suffix, ignoreCase);
+    public bool HasSuffix(string suffix, bool ignoreCase) => EndsWith(suffix, ignoreCase);
 }

@@ -167,7 +167,7 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
     {
         FilePath path = TryParse(text);
         if (path == null)
-            throw ArchiveIoException.ForFileError("Path.From", TextBuilder.CreateParser("Malformed path name: #").With(text, (TextEscaper)null));
+            throw ArchiveIoException.ForFileError("Path.From", TextBuilder.CreateParser("Malformed path name: #").With(text, null));
         return path;
     }
 
@@ -472,7 +472,7 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
         // A path with an empty body is returned unchanged either way.
         if (TrailingSeparator == enabled || BodyStart == BodyEnd) return this;
         if (enabled)
-            return new FilePath(TextBuilder.CreateEncoder("#@").WithRaw(Text, (TextEscaper)null).With(SeparatorChar, 1), false);
+            return new FilePath(TextBuilder.CreateEncoder("#@").WithRaw(Text, null).With(SeparatorChar, 1), false);
         return new FilePath(Text.Substring(0, BodyEnd), false);
     }
 

@@ -3,5 +3,5 @@ internal interface FlushTarget
 {
     void Flush();
 
-    void __nc9438e1adc54fa320145363e() => Flush();
+    void FlushNow() => Flush();
 }

@@ -15,7 +15,7 @@ internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
 			// reported as an error.
 			if (text != null && GeoObjectRef.Parse(text) == null)
 			{
-				errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Invalid #: '#'").Append(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(text, null), ConfigMessageKind.Error));
+				errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Invalid #: '#'").Append(GeoObjectRef.Repository.Name.DisplayNameFor(null, null), null).njh(text, null), ConfigMessageKind.Error));
 			}
 		}
 	}
@@ -33,7 +33,7 @@ internal sealed class GeoIdConfigurator : ConfiguratorObject<GeoObjectRef>
 	[Constructor]
 	public GeoIdConfigurator()
 	{
-		idSchema = ClassType.NewBuilder("Tinman.Georef.Id", TerrainCacheConfig.Instance).WithConfigurator(this).AddFieldWithDefault("id", ConfigType.pam, null)
+		idSchema = ClassType.NewBuilder("Tinman.Georef.Id", TerrainCacheConfig.Instance).WithConfigurator(this).AddFieldWithDefault("id", ConfigType.NameType, null)
 			.Build();
 	}
 }

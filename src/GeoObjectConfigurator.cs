@@ -29,7 +29,7 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 		try
 		{
 			return ClassType.NewBuilder(name, TerrainCacheConfig.Instance).WithConfigurator(this).AddTypedField("id", GeoObjectRef.Repository, null, null)
-				.AddField("name", ConfigType.pam, null, null);
+				.AddField("name", ConfigType.NameType, null, null);
 		}
 		catch (ParseException ex)
 		{
@@ -79,12 +79,12 @@ internal abstract class GeoObjectConfigurator<T> : ConfiguratorObject<T> where T
 			}
 			if (errors != null)
 			{
-				errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Mismatching #: '#'").Append(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
+				errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Mismatching #: '#'").Append(GeoObjectRef.Repository.Name.DisplayNameFor(null, null), null).njh(key), ConfigMessageKind.Error));
 			}
 		}
 		else if (errors != null)
 		{
-			errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Unknown #: '#'").Append(GeoObjectRef.Repository.Name.__n484a6faa015631815fedf69a(null, null), null).njh(key), ConfigMessageKind.Error));
+			errors.Warn(ConfigMessageFactory.FromMessage(TextBuilder.CreateEncoder("Unknown #: '#'").Append(GeoObjectRef.Repository.Name.DisplayNameFor(null, null), null).njh(key), ConfigMessageKind.Error));
 		}
 		return null;
 	}

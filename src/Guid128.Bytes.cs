@@ -15,5 +15,5 @@ internal partial struct Guid128
     /// <summary>Same as <see cref="FromBytes"/>.</summary>
     public static Guid128 Parse(sbyte[] bytes, int offset) => FromBytes(bytes, offset);
 
-    public static Guid128 kyu(sbyte[] bytes, int offset) => FromBytes(bytes, offset);
+    public static Guid128 FromSignedBytes(sbyte[] bytes, int offset) => FromBytes(bytes, offset);
 }

@@ -8,7 +8,7 @@ internal partial struct Guid128
     /// The MD5 digest of the strings, each one ended by a zero byte so that ["ab", "c"] and
     /// ["a", "bc"] differ. Null strings hash like empty ones.
     /// </summary>
-    public static Guid128 kyu(IEnumerable<string> texts)
+    public static Guid128 HashStrings(IEnumerable<string> texts)
     {
         using (IncrementalHash md5 = IncrementalHash.CreateHash(HashAlgorithmName.MD5))
         {

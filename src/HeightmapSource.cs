@@ -8,7 +8,7 @@ sealed class HeightmapSource : CanvasSource
 	{
 		// Writes the same keys that SourceSchemas reads back, so any key added here must also be
 		// read there.
-		return SourceSchemas.Instance.GetInstance().HeightmapSchema.__n4fece3d9314ac69cb1d255c9().NewInstance().SetLong("block", Resolution).SetConfigured("source", source).SetConfigured("layer", layer).SetBool("smooth", smooth).Resolve(this);
+		return SourceSchemas.Instance.GetInstance().HeightmapSchema.MakeValue().NewInstance().SetLong("block", Resolution).SetConfigured("source", source).SetConfigured("layer", layer).SetBool("smooth", smooth).Resolve(this);
 	}
     public override Raster Format
     {

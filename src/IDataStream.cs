@@ -4,10 +4,10 @@
 internal interface IDataStream : ErrorContext
 {
     /// <summary>Whether the store can be read.</summary>
-    bool ajnc { get; }
+    bool Readable { get; }
 
     /// <summary>Whether the store can be written.</summary>
-    bool ajnd { get; }
+    bool Writable { get; }
 
     /// <summary>The path of the store.</summary>
     new FilePath ajng { get; }

@@ -9,8 +9,8 @@ public static sbyte[] FromBase85(string text) =>
         Base85Codec.nab(MemoryTextStream.FromString(text)).ToBuffer().ToArrayAndDispose();
 
 public static JobQueue<FlushTarget> CreateFlushTask(bool parallel) => parallel ?
-        JobFactory<FlushTarget>.lfi(new JobStartHandler<FlushTarget>(FlushParallel), "FlushParallel", JobPriority.Normal, null, null, null) :
-        JobFactory<FlushTarget>.lfi(new JobStartHandler<FlushTarget>(Flush), "Flush", JobPriority.Normal, null, null, null);
+        JobFactory<FlushTarget>.CreateQueue(new JobStartHandler<FlushTarget>(FlushParallel), "FlushParallel", JobPriority.Normal, null, null, null) :
+        JobFactory<FlushTarget>.CreateQueue(new JobStartHandler<FlushTarget>(Flush), "Flush", JobPriority.Normal, null, null, null);
 
 public static string ToBase85(sbyte[] data, int offset, int length)
 {
@@ -23,20 +23,20 @@ using (BinaryStream encoder = Base85Codec.nab(stream.Clone(), 0, FormatOptions.C
 return stream.SwitchToRead().ReadToEnd(); } }
 catch (ArchiveIoException exception) { TinmanException.ReportImpossible("IOUtils.ToBase85", exception); return null; } }
 
-private static void Flush(FlushTarget target) => target.__nc9438e1adc54fa320145363e();
+private static void Flush(FlushTarget target) => target.FlushNow();
 
 private static void FlushParallel(FlushTarget target)
 {
 // With one thread or fewer, the flush runs inline and no tasks are created.
 int threads = TaskPool.ThreadCount;
-if (threads <= 1) { target.__nc9438e1adc54fa320145363e(); return; }
+if (threads <= 1) { target.FlushNow(); return; }
 using (IContext data = new IContext("IOUtils")) {
                 // Creates threads minus 1 workers because the calling thread does one flush
                 // itself. The target's flush method must therefore tolerate concurrent calls.
                 TaskItemVoid[] tasks = new TaskItemVoid[threads - 1];
                 for (int i = 0; i < tasks.Length; ++i)
                     tasks[i] = CreateFlushTask(false).Schedule(target, data, null, null);
-                target.__nc9438e1adc54fa320145363e();
+                target.FlushNow();
                 // Every worker is waited on before the context is disposed, so no task outlives
                 // it.
                 foreach (TaskItemVoid t in tasks) t.Finish(false);
@@ -95,9 +95,9 @@ size = stream.ReadUInt32();
 stream.PopPosition();
 }
 else size = 0;
-return name == null || stream.ajng.ajnu ?
+return name == null || stream.ajng.NamesNothing ?
         BufferedStreamFactory.naa(stream, true, stream.ajng, "GZIP", size) :
-        BufferedStreamFactory.naa(stream, true, stream.ajng.apuo(name), "GZIP", size);
+        BufferedStreamFactory.naa(stream, true, stream.ajng.ChildPath(name), "GZIP", size);
 }
 
 /// <summary>
@@ -154,7 +154,7 @@ string fileString;
 // Requests are normalized to '/' so they compare with names normalized the same way.
 if (entryName != null)
 {
-rel = FilePath.mtg(entryName);
+rel = FilePath.FromEntryName(entryName);
 if (rel == null)
     throw ArchiveIoException.ForFileErrorText("IOUtils.OpenStreamZip", stream.ajng, TextBuilder.CreateParser("Invalid archive entry: #").njh(entryName, null));
 fileString = entryName.Replace('\\', '/');
@@ -187,14 +187,14 @@ using (ByteBuffer buffer = ByteBuffer.Allocate(nameLength))
 stream.Skip(extraLength);
 if (fileString == null || name.Equals(fileString))
     return method == 8 ?
-            BufferedStreamFactory.naa(stream, true, path.mtf(rel ?? FilePath.mtg(name)), "ZIP", size) : ReadStored(stream, compressedSize);
+            BufferedStreamFactory.naa(stream, true, path.AppendPath(rel ?? FilePath.FromEntryName(name)), "ZIP", size) : ReadStored(stream, compressedSize);
 stream.Skip(compressedSize);
 if ((purpose & 8) != 0) stream.Skip(
         stream.ReadInt32() == 0x8074B50 ? 12 : 8);
 if (stream.ReadUInt16() != 0x4B50) break;
 }
 // The stream is disposed only when no entry matched, even though it is borrowed.
-stream.Dispose(); throw ArchiveIoException.FromKind("IOUtils.OpenStreamZip", path.mtf(rel), FileErrorCode.NotFound);
+stream.Dispose(); throw ArchiveIoException.FromKind("IOUtils.OpenStreamZip", path.AppendPath(rel), FileErrorCode.NotFound);
 }
 
 /// <summary>

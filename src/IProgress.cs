@@ -17,9 +17,9 @@ internal interface IProgress
     void Begin(long total) => AddTotal(total);
     void SetTotal(long total) => AddTotal(total);
     void ReportMaximum(long total) => AddTotal(total);
-    void __nc420d1252095271668ebd66b(long total) => AddTotal(total);
+    void IncreaseTotal(long total) => AddTotal(total);
     void Advance(long done) => AddDone(done);
     void Report(long done) => AddDone(done);
     void ReportIncrement(long done) => AddDone(done);
-    void __ne5a562cc9e64373bd411eec8(long done) => AddDone(done);
+    void IncreaseDone(long done) => AddDone(done);
 }

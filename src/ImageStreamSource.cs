@@ -45,7 +45,7 @@ sealed class ImageStreamSource:IItemSink<ColorBuffer>
         // A failed render is logged if enabled, and the slot is emptied instead of the error being
         // passed on.
         if (Logger.moz(LogKey)) {
-          Logger.mox(LogKey, ex);
+          Logger.ReportError(LogKey, ex);
         }
         buffer.Resize(0, 0, -1, -1, 1);
       }

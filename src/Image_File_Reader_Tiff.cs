@@ -418,7 +418,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 }
                 else
                 {
-                    this.stream = ((BufferedByteStream)((ReadAheadStream2)source).CopyToStore(true)).__n70bd7baafbde7e3934dead33(65536, true);
+                    this.stream = ((BufferedByteStream)((ReadAheadStream2)source).CopyToStore(true)).GetBufferedStream(65536, true);
                 }
 
                 /* Read header to check byte order. */
@@ -724,7 +724,7 @@ internal sealed partial class TiffRasterReader : ChannelNode
                 if (ticCollectionInstance.TryFindField(42113))
                 {
                     string noDataText = ticCollectionInstance.ReadFirstString();
-                    if (!StringUtil.koe(noDataText))
+                    if (!StringUtil.IsEmptyText(noDataText))
                     {
                         double noDataValue;
                         try

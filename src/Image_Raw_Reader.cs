@@ -32,7 +32,7 @@ sealed class RawImageSource:DataImageValue
 	/// Records the raw operation with all its settings. The layout is stored as a child value, not
 	/// as a number.
 	/// </summary>
-	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().RawOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("data", sourceData).SetLong("offset", offset).SetLong("width", width).SetLong("height", height).SetChild("layout", RawLayout.Layouts.ToValue(layout)).SetLong("stride", stride);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().RawOp.MakeValue().NewInstance().SetConfigured("data", sourceData).SetLong("offset", offset).SetLong("width", width).SetLong("height", height).SetChild("layout", RawLayout.Layouts.ToValue(layout)).SetLong("stride", stride);
 	internal RawImageSource(IFlagged source, int width, int height, RawLayout layout, long offset, int stride): base(source) {
 		this.offset = offset;
 		this.width = width;
@@ -180,7 +180,7 @@ sealed class ImageResizeSource:FilteredImageValue
 		}
 		return ((IFactory2<IMutableMeasurement>)value).CreateGrid(width, height, alignment);
 	}
-	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().ScaleOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("image", sourceImage).SetLong("width", targetWidth).SetLong("height", targetHeight);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().ScaleOp.MakeValue().NewInstance().SetConfigured("image", sourceImage).SetLong("width", targetWidth).SetLong("height", targetHeight);
 	internal ImageResizeSource(IUnitValue image, int width, int height, Alignment2 alignment): base(image)
 	{
 		targetWidth = width;
@@ -800,7 +800,7 @@ sealed class UnsharpMaskSource:FilteredImageValue
 		IMutableMeasurement sharp = detail.Normalize(axes);
 		return new SharpenCombineSource(axes, value, sharp, blurred, scale);
 	}
-	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().SharpenOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("original", sourceImage).SetConfigured("detail", detail).SetFloat("scale", scale).SetLong("downsample", downsample);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().SharpenOp.MakeValue().NewInstance().SetConfigured("original", sourceImage).SetConfigured("detail", detail).SetFloat("scale", scale).SetLong("downsample", downsample);
 	/// <summary>
 	/// With the default factor 6, a 600-wide detail image is blurred through a 100-wide copy.
 	/// </summary>
@@ -890,7 +890,7 @@ sealed class SharpenCombineSource:ChannelNode
 		blurredSource = ((IFactory2<IMutableMeasurement>)blurred).CreateTaggedOrDefault(Coverage, false);
 		// The original is resampled to the detail's size, so that every column lines up.
 		originalSource = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)original).CreateTaggedOrDefault(Coverage, false)).CreateGrid(detailSource.Count, detailSource.Precision, (Alignment2)0);
-		SourcePath = FilePath.mtf(FilePath.mtf((ErrorContext)detailSource), FilePath.mtf(FilePath.mtf((ErrorContext)originalSource), (FilePath)null));
+		SourcePath = FilePath.OrElse(FilePath.PathOf((ErrorContext)detailSource), FilePath.OrElse(FilePath.PathOf((ErrorContext)originalSource), (FilePath)null));
 		InheritColor(originalSource, detailSource);
 		SetSize(originalSource.Count, originalSource.Precision, originalSource.Render | RenderFlags2.Wide);
 		if (!NeedsBuffer)
@@ -912,7 +912,7 @@ sealed class CloneSource:FilteredImageValue
 	/// Each call returns a new reader, so callers never share a read position.
 	/// </summary>
 	protected override IMutableMeasurement CreateReader(Axes axes) => sourceImage.Normalize(axes).CreateNew();
-	protected override ConfigValue CreateConfig() => ImageOperations.Factory.lms().SmoothOp.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("image", sourceImage);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().SmoothOp.MakeValue().NewInstance().SetConfigured("image", sourceImage);
 	internal CloneSource(IUnitValue image): base(image)
 	{
 	}

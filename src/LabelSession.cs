@@ -66,7 +66,7 @@ public LabelSession SetArgument(int index, string value, TextEscaper culture=nul
     values[values.Length-1] = null;
     // A string counts as 1 unless the helper reports it as empty or null, in which case it counts
     // as 0.
-    counts[index] = StringUtil.koe(value) ? 0 : 1;
+    counts[index] = StringUtil.IsEmptyText(value) ? 0 : 1;
     return this;
 }
 

@@ -147,14 +147,14 @@ sealed class LineShape : ShapeBase
         stream.WriteDouble(accuracy);
         stream.WriteInt32(shapes.Count);
         for (int i = 0; i < shapes.Count; i++)
-            stream.WriteObject((ISerializable)shapes[i]);
+            stream.WriteObject(shapes[i]);
     }
 
     protected override IVectorShape TransformByFace(CoordinateSystem space)
     {
         LineShape group = new LineShape(space, FillBrush, accuracy);
         for (int i = 0; i < shapes.Count; i++)
-            group.Union(((IVectorTransforms)shapes[i]).Clip(space));
+            group.Union(shapes[i].Clip(space));
         return group;
     }
 
@@ -162,7 +162,7 @@ sealed class LineShape : ShapeBase
     {
         LineShape group = new LineShape(StrokeColor, filter, accuracy);
         for (int i = 0; i < shapes.Count; i++)
-            group.Union(((IVectorTransforms)shapes[i]).ClipBy(filter));
+            group.Union(shapes[i].ClipBy(filter));
         return group;
     }
 

@@ -341,7 +341,7 @@ internal sealed class LocalFile : FileBase
 				if ( PlatformInfo.IsPosix )
 				{
 					// The flag and mode constants for each platform are passed through unchanged.
-					handle = (IntPtr)NativeMethods2.Open( str, 0, 0 );
+					handle = NativeMethods2.Open( str, 0, 0 );
 					stream = null;
 				}
 				else if ( PlatformInfo.IsWindowsApi )
@@ -351,7 +351,7 @@ internal sealed class LocalFile : FileBase
 				}
 				else
 				{
-					handle = (IntPtr)( -1 );
+					handle = -1;
 					try
 					{
 						stream     = new System.IO.FileStream( str, FileMode.Open, System.IO.FileAccess.Read, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read | System.IO.FileShare.Write, 4096, true );
@@ -384,7 +384,7 @@ internal sealed class LocalFile : FileBase
 				noShare    = ( flags & FileFlags.NoShare )    != 0;
 				if ( PlatformInfo.IsPosix )
 				{
-					handle = (IntPtr)NativeMethods2.Open( str, 2, 0 );
+					handle = NativeMethods2.Open( str, 2, 0 );
 					stream = null;
 				}
 				else if ( PlatformInfo.IsWindowsApi )
@@ -394,7 +394,7 @@ internal sealed class LocalFile : FileBase
 				}
 				else
 				{
-					handle = (IntPtr)( -1 );
+					handle = -1;
 					try
 					{
 						stream = new System.IO.FileStream( str, FileMode.Open, System.IO.FileAccess.ReadWrite, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read, 4096, true );
@@ -426,7 +426,7 @@ internal sealed class LocalFile : FileBase
 				noShare    = ( flags & FileFlags.NoShare )    != 0;
 				if ( PlatformInfo.IsPosix )
 				{
-					handle = (IntPtr)NativeMethods2.Open( str, 578, 438 );
+					handle = NativeMethods2.Open( str, 578, 438 );
 					stream = null;
 				}
 				else if ( PlatformInfo.IsWindowsApi )
@@ -437,7 +437,7 @@ internal sealed class LocalFile : FileBase
 				}
 				else
 				{
-					handle = (IntPtr)( -1 );
+					handle = -1;
 					try
 					{
 						stream = new System.IO.FileStream( str, FileMode.Create, System.IO.FileAccess.ReadWrite, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read, 4096, true );

@@ -74,7 +74,7 @@ internal sealed partial class LockRetryFileTarget : LogTargetBase
 
                 if (lineEnding == FormatOptions.CrLf)
                 {
-                    buffer.PutByte((sbyte)13);
+                    buffer.PutByte(13);
                 }
 
                 buffer.PutByte((sbyte)(lineEnding == FormatOptions.Cr ? 13 : 10));

@@ -31,7 +31,7 @@ internal sealed class LogChannel
     }
 
     /// <summary>Writes a message at the given verbosity.</summary>
-    public void __n48b2fb1ebbb88bdb96385282(LogVerbosity verbosity, object message)
+    public void Write(LogVerbosity verbosity, object message)
     {
         int level = verbosity == LogVerbosity.Error ? Logger.LevelError : verbosity == LogVerbosity.Warning ? Logger.LevelWarning : Logger.LevelInfo;
         Logger.WriteLevel(this, level, message);

@@ -36,7 +36,7 @@ internal sealed class LogMessage
     /// </summary>
     public void Write(object argument)
     {
-        channel.__n48b2fb1ebbb88bdb96385282(verbosity, string.Format(format, argument));
+        channel.Write(verbosity, string.Format(format, argument));
     }
 }
 

@@ -51,8 +51,8 @@ internal static class Logger
     public static void Debug(LogChannel channel, object message) => WriteLevel(channel, LevelDebug, message);
     public static bool IsDebug(LogChannel channel) => IsLevelEnabled(channel, LevelDebug);
     public static bool IsDebugEnabled(LogChannel channel) => IsLevelEnabled(channel, LevelDebug);
-    public static bool mpc(LogChannel channel) => IsLevelEnabled(channel, LevelDebug);
-    public static void mpc(LogChannel channel, object message) => WriteLevel(channel, LevelDebug, message);
+    public static bool LogDebug(LogChannel channel) => IsLevelEnabled(channel, LevelDebug);
+    public static void LogDebug(LogChannel channel, object message) => WriteLevel(channel, LevelDebug, message);
     public static bool mpd(LogChannel channel) => IsLevelEnabled(channel, LevelDebug);
     public static void mpd(LogChannel channel, object message) => WriteLevel(channel, LevelDebug, message);
 
@@ -73,9 +73,9 @@ internal static class Logger
     public static bool IsWarnEnabled(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
     public static bool IsWarningEnabled(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
     public static bool CanWarn(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
-    public static bool moy(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
-    public static void moy(LogChannel channel, object message) => WriteLevel(channel, LevelWarning, message);
-    public static void moy(LogChannel channel, object message, Exception error) => WriteLevel(channel, LevelWarning, error == null ? message : message + Environment.NewLine + error);
+    public static bool LogWarning(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
+    public static void LogWarning(LogChannel channel, object message) => WriteLevel(channel, LevelWarning, message);
+    public static void LogWarning(LogChannel channel, object message, Exception error) => WriteLevel(channel, LevelWarning, error == null ? message : message + Environment.NewLine + error);
     public static bool moz(LogChannel channel) => IsLevelEnabled(channel, LevelWarning);
     public static void moz(LogChannel channel, object message) => WriteLevel(channel, LevelWarning, message);
 
@@ -91,6 +91,6 @@ internal static class Logger
     public static void ErrorDetails(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);
     public static void Report(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);
     public static void AssertFailed(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);
-    public static bool mox(LogChannel channel) => IsLevelEnabled(channel, LevelError);
-    public static void mox(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);
+    public static bool ReportError(LogChannel channel) => IsLevelEnabled(channel, LevelError);
+    public static void ReportError(LogChannel channel, object message) => WriteLevel(channel, LevelError, message);
 }

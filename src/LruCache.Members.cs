@@ -28,7 +28,7 @@ internal sealed partial class LruCache<TData>
     }
 
     /// <summary>Evicts the key of a slot (see <see cref="RemoveAt"/>).</summary>
-    public void __nfebe80285d9374d28bd037a9(int entryIndex)
+    public void EvictSlot(int entryIndex)
     {
         RemoveAt(entryIndex);
     }

@@ -40,7 +40,7 @@ internal abstract class ResourceCache<T> : DisposableBase, CacheObject where T :
                     }
                     finally
                     {
-                        ((Disposable)item).Dispose();
+                        item.Dispose();
                     }
                 }
 
@@ -196,7 +196,7 @@ internal abstract class ResourceCache<T> : DisposableBase, CacheObject where T :
                     }
                     finally
                     {
-                        ((Disposable)item).Dispose();
+                        item.Dispose();
                     }
                 }
             }
@@ -250,7 +250,7 @@ internal abstract class ResourceCache<T> : DisposableBase, CacheObject where T :
         }
         finally
         {
-            ((Disposable)item).Dispose();
+            item.Dispose();
         }
     }
 
@@ -478,7 +478,7 @@ internal sealed partial class DatasetFileCache : DisposableBase, FlushTarget
         BlockStorage storage;
         try
         {
-            BinaryStream stream = ((BufferedByteStream)file.AsFile()).CreateStream(65536, true);
+            BinaryStream stream = file.AsFile().CreateStream(65536, true);
             try
             {
                 // The header occupies 64 bytes: 8 (magic) + 2 (version 1) + 8 (stamp) + 22 zero
@@ -545,7 +545,7 @@ internal sealed partial class DatasetFileCache : DisposableBase, FlushTarget
         long stamp;
         try
         {
-            BinaryStream stream = ((BufferedByteStream)file.AsFile()).CreateStream(65536, true);
+            BinaryStream stream = file.AsFile().CreateStream(65536, true);
             try
             {
                 // Magic, version 1 and a non-negative stamp must all match, or the file is

@@ -62,7 +62,7 @@ internal abstract class MapBase<TKey, TValue> : CollectionView<KeyValuePair2<TKe
     /// <summary>
     /// Compares two keys with the map's key order.
     /// </summary>
-    protected int pim(TKey left, TKey right)
+    protected int CompareKeys(TKey left, TKey right)
     {
         return keyComparison(left, right);
     }

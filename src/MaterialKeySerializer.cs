@@ -8,12 +8,12 @@ internal sealed class MaterialKeySerializer : DescriptorBase<MaterialKey>
 	public						MaterialKeySerializer()
 	{
 		schema = ClassType.NewBuilder("Tinman.Material.Key", TerrainCacheConfig.Instance)
-					.Field("material",	ConfigType.pak,	"# >= 0 && # <= 255")
+					.Field("material",	ConfigType.CountType,	"# >= 0 && # <= 255")
 					.Field("color",		PackedColor.BaseColors)
-					.Field("distance",	ConfigType.pak,		ConfigValue.OneValue)
-					.Field("weight",		ConfigType.pak,		ConfigValue.OneValue)
-					.Field("clamp",		ConfigType.pak,		ConfigValue.OneValue)
-					.apxh();
+					.Field("distance",	ConfigType.CountType,		ConfigValue.OneValue)
+					.Field("weight",		ConfigType.CountType,		ConfigValue.OneValue)
+					.Field("clamp",		ConfigType.CountType,		ConfigValue.OneValue)
+					.BuildClass();
 	}
 	
 	public override ConfigValue			Serialize(MaterialKey a)

@@ -19,7 +19,7 @@ internal sealed class MaterialPalette : IFactory
 			var w	= z.GetChild("keys", false);
 			w.NewInstance();
 			for (var i = 0; i < activeKeys.Count; i++)
-				w.Elements.pej().CopyFrom(MaterialKey.Descriptor.Write(activeKeys.GetAt(i)));
+				w.Elements.AddEntry().CopyFrom(MaterialKey.Descriptor.Write(activeKeys.GetAt(i)));
 		}
 		return z;
 	}

@@ -11,7 +11,7 @@ internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPal
 					.WithConfigurator(this)
 					.Field("default", MaterialMath.Materials, MaterialMath.Materials.ToValue(MaterialMath.ReplicateByte(0, 255)))
 					.Field("keys", MaterialKey.Descriptor.Name.ToListType(), ConfigValue.NullValue)
-					.apxh();
+					.BuildClass();
 	}
 	
 	protected override MaterialPalette Deserialize(ConfigValue a)
@@ -23,12 +23,12 @@ internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPal
 			ConfigList k;
 			// A missing or empty key list yields the default palette, and the stored default
 			// colour is ignored.
-			if (v.IsNull || (k = v.Elements).aksi == 0)
+			if (v.IsNull || (k = v.Elements).Size == 0)
 				z	= MaterialPalette.CreateDefault();
 			else
 			{
 				z	= new MaterialPalette(MaterialMath.Materials.GetValue(a, "default"));
-				for (var n = 0; n < k.aksi; n++)
+				for (var n = 0; n < k.Size; n++)
 					z.SetKey(MaterialKey.Descriptor.FromValue(k.GetAt(n)));
 			}
 			return z;

@@ -17,7 +17,7 @@ internal sealed class MergeHeightmap : HeightmapBase
 
     public override ConfigValue ToConfig()
     {
-        return HeightmapFactory.Serializer.Get().MergeOp.CreateConfig().NewInstance().SetConfigured("first", (IFactory)Source).SetConfigured("second", (IFactory)below).Resolve(this);
+        return HeightmapFactory.Serializer.Get().MergeOp.CreateConfig().NewInstance().SetConfigured("first", Source).SetConfigured("second", below).Resolve(this);
     }
 
     public override BufferOptions Flags => Source.Options | below.Options;

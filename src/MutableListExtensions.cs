@@ -17,13 +17,13 @@ internal static class MutableListExtensions
     }
 
     /// <summary>Removes the item (the name the style and component code calls Remove by).</summary>
-    public static bool __ne8e1f3a369195a4364dec018<T>(this IMutableList<T> list, T item)
+    public static bool RemoveItem<T>(this IMutableList<T> list, T item)
     {
         return list.Remove(item);
     }
 
     /// <summary>Removes the key; returns its value, or fallback when it was absent.</summary>
-    public static TValue __ne8e1f3a369195a4364dec018<TKey, TValue>(this IDictionaryBase<TKey, TValue> map, TKey key, TValue fallback)
+    public static TValue RemoveOr<TKey, TValue>(this IDictionaryBase<TKey, TValue> map, TKey key, TValue fallback)
     {
         return map.Remove(key, fallback);
     }

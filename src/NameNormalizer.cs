@@ -122,17 +122,17 @@ internal sealed class NameNormalizer : SyntaxNode
 		// with '_' as the replacement.
 		if (((GrammarRule)start).MatchesChar(value[0]))
 		{
-			return TextBuilder.CreateEncoder("#@").Arg(value[0], 1).LastArg(ParserExtensions.ToIdentifier((GrammarRule)part, value.Substring(1), '_', true), (TextEscaper)null);
+			return TextBuilder.CreateEncoder("#@").Arg(value[0], 1).LastArg(ParserExtensions.ToIdentifier(part, value.Substring(1), '_', true), null);
 		}
 		// A character that may appear inside an identifier but not start one gets a "_" prefix,
 		// and the whole value is then converted, so "1a" becomes "_1a".
 		if (((GrammarRule)part).MatchesChar(value[0]))
 		{
-			return TextBuilder.Concat("_", ParserExtensions.ToIdentifier((GrammarRule)part, value, '_', true));
+			return TextBuilder.Concat("_", ParserExtensions.ToIdentifier(part, value, '_', true));
 		}
 		// Here the first character matches neither rule, so the start test is always false and the
 		// character becomes '_'.
-		return TextBuilder.CreateEncoder("#@").Arg(((GrammarRule)start).MatchesChar(value[0]) ? value[0] : '_', 1).LastArg(ParserExtensions.ToIdentifier((GrammarRule)part, value.Substring(1), '_', true), (TextEscaper)null);
+		return TextBuilder.CreateEncoder("#@").Arg(((GrammarRule)start).MatchesChar(value[0]) ? value[0] : '_', 1).LastArg(ParserExtensions.ToIdentifier(part, value.Substring(1), '_', true), null);
 	}
 
 	public override void CollectNodes(Point range, IMatchTest<ConfigNode> nodes)
@@ -562,7 +562,7 @@ internal sealed class NameNormalizer : SyntaxNode
 			itemScope.DefineSymbol("#", result.Convert(new Transform(GetElementType)));
 			itemScope.DefineSymbol("@", ConfigType.Number);
 			settings.ResetScope();
-			ConfigContextExtensions.SetScope(settings, (IResolver)itemScope);
+			ConfigContextExtensions.SetScope(settings, itemScope);
 			ConfigContextExtensions.SetExpectedType(settings, expected);
 			body = (ConfigExpression)node.Child(i).Consume(source, settings);
 			settings.Pop();
@@ -930,7 +930,7 @@ internal sealed class NameNormalizer : SyntaxNode
 			{
 				if (declarations[j].Name == parameterName)
 				{
-					throw CompileErrors.DuplicateParameterName((ExpressionNode)parameter, parameterName).Raise("ConfigScript.Consume_FUNCTION", source);
+					throw CompileErrors.DuplicateParameterName(parameter, parameterName).Raise("ConfigScript.Consume_FUNCTION", source);
 				}
 			}
 			type = ParseType(out typeRange, source, parameter.Third, settings);
@@ -951,15 +951,15 @@ internal sealed class NameNormalizer : SyntaxNode
 		}
 		for (int k = 0; k < parameters.ChildCount; k++)
 		{
-			declarations[k].condition = ParseConstraint(source, parameters.Child(k).Child(3), settings, null, (IStringNode)parameterScope, declarations[k].declaredType, declarations[k].initializer);
+			declarations[k].condition = ParseConstraint(source, parameters.Child(k).Child(3), settings, null, parameterScope, declarations[k].declaredType, declarations[k].initializer);
 		}
 		returnType = ParseType(out returnRange, source, node.Child(4), settings);
 		inferred = returnType == null;
 		// The function body sees the parameters, but the return constraint is parsed against the
 		// script environment, with "#" bound to the result.
-		body = ParseValue(source, node.Child(6), settings, returnType, (IResolver)parameterScope);
+		body = ParseValue(source, node.Child(6), settings, returnType, parameterScope);
 		returnType = InferType(returnType, body, false);
-		condition = ParseConstraint(source, node.Child(5), settings, null, (IStringNode)owner.environment, returnType, body);
+		condition = ParseConstraint(source, node.Child(5), settings, null, owner.environment, returnType, body);
 		// A clashing name gets a diagnostic and a numbered suffix, so parsing continues.
 		name = owner.MakeUniqueName(node, owner, name);
 		function = new VariableDeclaration(name, node.Third.Range, returnType, returnRange, inferred, behavior, comment, body, null, condition, declarations);
@@ -1067,7 +1067,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		// Variables may stay untyped (null) when they have neither a type nor a value, while
 		// functions and parameters fall back to Any.
 		type = InferType(type, value, true);
-		condition = ParseConstraint(source, node.Child(4), settings, null, (IStringNode)owner.environment, type, value);
+		condition = ParseConstraint(source, node.Child(4), settings, null, owner.environment, type, value);
 		name = owner.MakeUniqueName(node, owner, name);
 		VariableDeclaration variable = new VariableDeclaration(name, node.Third.Range, type, typeRange, inferred, behavior, comment, value, null, condition, null);
 		variable.Owner = owner;
@@ -1151,7 +1151,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		{
 			constraintScope.DefineSymbol("#", ConfigType.Any);
 		}
-		return ParseValue(source, node, settings, type, (IResolver)constraintScope);
+		return ParseValue(source, node, settings, type, constraintScope);
 	}
 
 	private static Behavior ParseModifiers(SourceText source, NameSyntax node)
@@ -1537,12 +1537,12 @@ internal sealed class NameNormalizer : SyntaxNode
 		{
 			return name;
 		}
-		diagnostics.Add(CompileErrors.DuplicateMemberName((ExpressionNode)node.Third, name));
+		diagnostics.Add(CompileErrors.DuplicateMemberName(node.Third, name));
 		int counter = 1;
 		string unique;
 		// Renaming tries name_1, name_2 and so on until the name is free, so a third "x" becomes
 		// "x_2" when "x_1" is already taken.
-		while (declarations.ContainsKey(unique = TextBuilder.CreateEncoder("#_#").Arg(name, (TextEscaper)null).LastArg(counter, NumberStyle.None)))
+		while (declarations.ContainsKey(unique = TextBuilder.CreateEncoder("#_#").Arg(name, null).LastArg(counter, NumberStyle.None)))
 		{
 			counter++;
 		}

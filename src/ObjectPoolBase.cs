@@ -67,11 +67,11 @@ internal abstract class ObjectPoolBase : DisposableBase
         .Arg8(AllocCount, NumberStyle.Grouped)
         .Arg7(DiscardCount, NumberStyle.Grouped)
         .Arg6(ReuseCount, NumberStyle.Grouped)
-        .Arg5((long)ReturnCount, NumberStyle.Grouped)
-        .Arg4((long)PeakCount, NumberStyle.Grouped)
-        .Arg3((long)MaxItems, NumberStyle.Grouped)
-        .Arg2((long)((PeakBytes + 1023) >> 10), NumberStyle.Grouped)
-        .Arg2b((long)((MaxBytes + 1023) >> 10), NumberStyle.Grouped)
+        .Arg5(ReturnCount, NumberStyle.Grouped)
+        .Arg4(PeakCount, NumberStyle.Grouped)
+        .Arg3(MaxItems, NumberStyle.Grouped)
+        .Arg2((PeakBytes + 1023) >> 10, NumberStyle.Grouped)
+        .Arg2b((MaxBytes + 1023) >> 10, NumberStyle.Grouped)
         .Arg1(name, null));
     }
 

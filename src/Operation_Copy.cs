@@ -67,7 +67,7 @@ internal sealed class FileCopyOperation
 
 		FileHandle targetFile = PathExtensions.CreateFile(this.target, (this.resume == true ? FileFlags.Support : FileFlags.Create) | FileFlags.Share);
 
-		using (BinaryStream targetStream = ((BufferedByteStream)targetFile).OpenWriteStream(TransferBlockSize, true))
+		using (BinaryStream targetStream = targetFile.OpenWriteStream(TransferBlockSize, true))
 		{
 			// When resuming, writing continues at the current end of the target, and the source is
 			// read from the same offset. Those bytes count as done so that progress matches the
@@ -81,7 +81,7 @@ internal sealed class FileCopyOperation
 			try
 			{
 				sourceStream.Position = offset;
-				sourceStream = ((ReadAheadStream2)sourceStream).ReadAhead(TransferBlockSize, 8);
+				sourceStream = sourceStream.ReadAhead(TransferBlockSize, 8);
 
 				using (ByteBuffer transferBlock = ByteBuffer.Allocate(TransferBlockSize))
 				{
@@ -308,14 +308,14 @@ internal sealed class Md5Operation : Operation
 		}
 		catch (ArchiveIoException ex)
 		{
-			a.Add((Diagnostic2)ConfigMessageFactory.FromMessage(ex.Message, ConfigMessageKind.Error));
+			a.Add(ConfigMessageFactory.FromMessage(ex.Message, ConfigMessageKind.Error));
 
 			return;
 		}
 
 		if (notDirectory == true)
 		{
-			a.Add((Diagnostic2)ConfigMessageFactory.FromPath(this.path, ConfigMessageKind.Error));
+			a.Add(ConfigMessageFactory.FromPath(this.path, ConfigMessageKind.Error));
 		}
 	}
 
@@ -335,7 +335,7 @@ internal sealed class Md5Operation : Operation
 				return;
 			}
 
-			using (BinaryStream fileStream = ((ReadAheadStream2)PathExtensions.OpenStream(this.path, FileFlags.Sequential, 64 * 1024)).ReadAhead(64 * 1024, 16))
+			using (BinaryStream fileStream = PathExtensions.OpenStream(this.path, FileFlags.Sequential, 64 * 1024).ReadAhead(64 * 1024, 16))
 			{
 				Int64 dataSize = fileStream.Length;
 
@@ -360,7 +360,7 @@ internal sealed class Md5Operation : Operation
 
 						// Credit is capped at the length still expected, so a file that grows
 						// while being read never counts more than was measured.
-						a.AddDone(MathUtil.Min(dataSize, (Int64)num));
+						a.AddDone(MathUtil.Min(dataSize, num));
 
 						dataSize = MathUtil.Max(0L, dataSize - num);
 					}
@@ -569,7 +569,7 @@ internal sealed class ProgressAggregator : IProgress
 				return this.errors.GetAt(0);
 			}
 
-			return ErrorInfo.Create("Operation_Parallel_Progress.GetError", "One or more suboperations have failed!", (IReadOnlyList<ErrorInfo>)this.errors);
+			return ErrorInfo.Create("Operation_Parallel_Progress.GetError", "One or more suboperations have failed!", this.errors);
 		}
 	}
 

@@ -18,7 +18,7 @@ internal sealed class OutlineShape : Operation
     {
         return OutlineShapeFactory.Instance.GetInstance().definition.AsValue().NewInstance()
             .SetPath("file", path)
-            .SetConfigured("shape", (IFactory)shape)
+            .SetConfigured("shape", shape)
             .Resolve(this);
     }
 
@@ -63,11 +63,11 @@ internal sealed class OutlineShapeFactory : ConfiguratorObject<Drawing>
     [Constructor]
     public OutlineShapeFactory()
     {
-        definition = ClassType.NewBuilder("Tinman.Shape.Save", (TinmanModule)TerrainCacheConfig.Instance)
-            .Add((IResolverFactory)this)
-            .Add((INamed)Operation.Registry)
+        definition = ClassType.NewBuilder("Tinman.Shape.Save", TerrainCacheConfig.Instance)
+            .Add(this)
+            .Add(Operation.Registry)
             .Add("file", ConfigType.Path, "# != null")
-            .Add("shape", (INamed)ShapeBase.AllShapes, "# != null")
+            .Add("shape", ShapeBase.AllShapes, "# != null")
             .Build();
     }
 

@@ -3,7 +3,7 @@ sealed class OutlineShape2 : HeightmapDecorator
 {
     public override ConfigValue ToConfig()
     {
-        return ShapeCodec.Holder.Get().InvertShape.Create().NewInstance().SetConfigured("shape", (IFactory)inner).Resolve(this);
+        return ShapeCodec.Holder.Get().InvertShape.Create().NewInstance().SetConfigured("shape", inner).Resolve(this);
     }
 
     public override double Offset(double x, double y, double maxDistance = double.MaxValue)

@@ -29,7 +29,7 @@ internal abstract class PageGenerator<T> where T : class
         var titles = new Dictionary<string, string>();
         foreach (T item in items)
         {
-            FilePath path = folder.Combine(FilePath.mtf(GetPagePath(item) + extension));
+            FilePath path = folder.Combine(FilePath.ParseText(GetPagePath(item) + extension));
             var text = new MemoryTextStream(1024L);
             string id;
             try

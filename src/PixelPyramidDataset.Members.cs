@@ -39,7 +39,7 @@ internal sealed partial class PixelPyramidDataset
             idBytes[8 + i] = (sbyte)(id.Low >> (56 - 8 * i));
         }
 
-        BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, false);
+        BinaryStream stream = file.GetBufferedStream(64, false);
         try
         {
             stream.Endianness = ByteOrder.LSB;
@@ -63,8 +63,8 @@ internal sealed partial class PixelPyramidDataset
             stream.Dispose();
         }
 
-        BlockStorage storage = BlockStorage.Create(file.__na563f54185f098a16a76fcc3(), 64L);
-        PixelPyramidDataset dataset = new PixelPyramidDataset((CachedStream)file.__na563f54185f098a16a76fcc3(), layout, tileSize, size, padding, id, flags, options);
+        BlockStorage storage = BlockStorage.Create(file.AcquireFile(), 64L);
+        PixelPyramidDataset dataset = new PixelPyramidDataset((CachedStream)file.AcquireFile(), layout, tileSize, size, padding, id, flags, options);
         dataset.Store = storage;
         dataset.Initialize(null, null, 0);
         // BlockMap.Create takes the storage's exclusive lock itself.

@@ -15,7 +15,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     public override ConfigValue ToConfig()
     {
         Severity mode = this.IsSparse ? Severity.ReadWrite : Severity.ReadOnly;
-        return PyramidNodeSchema.Instance.GetInstance().DatasetSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
+        return PyramidNodeSchema.Instance.GetInstance().DatasetSchema.MakeValue().NewInstance()
             .SetPath("path", this.Path)
             .SetChild("mode", ModeCatalog.Modes.ToValue(mode))
             .SetLong("size", this.Extent)
@@ -119,14 +119,14 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     protected override void ReleaseTile(PatchKey key)
     {
         long tileKey = key.Pack();
-        // A missing key yields Empty with offset -1, so no block is handed to apxc.
+        // A missing key yields Empty with offset -1, so no block is handed to FreeBlock.
         TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
 
         this.index.Remove(tileKey);
 
         if (entry.FileOffset >= 0L)
         {
-            this.Store.apxc(entry.FileOffset);
+            this.Store.FreeBlock(entry.FileOffset);
         }
     }
 
@@ -175,7 +175,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         {
             if (entry.FileOffset >= 0L)
             {
-                this.Store.apxc(entry.FileOffset);
+                this.Store.FreeBlock(entry.FileOffset);
             }
 
             entry = new TileEntry2(tileKey, -1L, 0, info.Slot, info.Refs);
@@ -196,7 +196,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     {
         #region Write
 
-        BinaryStream stream = ((BufferedByteStream)this.file.__na563f54185f098a16a76fcc3()).__n70bd7baafbde7e3934dead33(65536, true);
+        BinaryStream stream = ((BufferedByteStream)this.file.AcquireFile()).GetBufferedStream(65536, true);
         try
         {
             // stream.Position is set to 14 before the revision is written. It must stay in step with
@@ -215,9 +215,9 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
     protected override void ReleaseResources()
     {
-        if (Logger.moy(PixelPyramidDataset.Log))
+        if (Logger.LogWarning(PixelPyramidDataset.Log))
         {
-            Logger.moy(PixelPyramidDataset.Log, TextBuilder.ConcatWithValue("Disposing pyramid dataset: ", this.file.Path));
+            Logger.LogWarning(PixelPyramidDataset.Log, TextBuilder.ConcatWithValue("Disposing pyramid dataset: ", this.file.Path));
         }
 
         PyramidDatasetLoader loader = PixelPyramidBase.DatasetCache;
@@ -245,13 +245,13 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         {
             try
             {
-                IOUtils.CreateFlushTask(true).Schedule(this, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+                IOUtils.CreateFlushTask(true).Schedule(this, null, null, null).Wait(true);
             }
             catch (TaskFailedException exception)
             {
                 if (Logger.moz(PixelPyramidDataset.Log))
                 {
-                    Logger.mox(PixelPyramidDataset.Log, (TinmanException)exception);
+                    Logger.ReportError(PixelPyramidDataset.Log, (TinmanException)exception);
                 }
             }
         }
@@ -299,9 +299,9 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     [Configure]
     internal static PixelPyramidDataset Open([Borrowed] CachedStream file)
     {
-        if (Logger.moy(PixelPyramidDataset.Log))
+        if (Logger.LogWarning(PixelPyramidDataset.Log))
         {
-            Logger.moy(PixelPyramidDataset.Log, TextBuilder.ConcatWithValue("Opening pyramid dataset: ", file.Path));
+            Logger.LogWarning(PixelPyramidDataset.Log, TextBuilder.ConcatWithValue("Opening pyramid dataset: ", file.Path));
         }
 
         int size;
@@ -319,7 +319,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
         #region Validate
 
-        BinaryStream stream = file.__n70bd7baafbde7e3934dead33(64, false);
+        BinaryStream stream = file.GetBufferedStream(64, false);
         try
         {
             stream.Endianness = ByteOrder.LSB;
@@ -402,7 +402,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
             stream.Skip(4L);
 
             // Block storage starts after the 64-byte header.
-            storage = BlockStorage.Open(file.__na563f54185f098a16a76fcc3(), 64L);
+            storage = BlockStorage.Open(file.AcquireFile(), 64L);
         }
         finally
         {
@@ -416,12 +416,12 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         try
         {
             PixelPyramidDataset dataset = new PixelPyramidDataset(
-                (CachedStream)file.__na563f54185f098a16a76fcc3(),
+                (CachedStream)file.AcquireFile(),
                 layout,
                 tileSize,
                 size,
                 padding,
-                Guid128.kyu(id, 0),
+                Guid128.FromSignedBytes(id, 0),
                 flags,
                 options
             );

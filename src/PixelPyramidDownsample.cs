@@ -20,7 +20,7 @@ sealed class PixelPyramidDownsample : Operation
     public override ConfigValue ToConfig()
     {
         string filterName = (this.filter == PlanTier.Maximum) ? "maximum" : ((this.filter == PlanTier.Minimum) ? "minimum" : "average");
-        return DownsampleFactory.Factory.GetInstance().Schema.__n4fece3d9314ac69cb1d255c9().NewInstance()
+        return DownsampleFactory.Factory.GetInstance().Schema.MakeValue().NewInstance()
             .SetConfigured("source", (IFactory)this.source)
             .SetString("filter", filterName)
             .Resolve(this);
@@ -54,7 +54,7 @@ sealed class PixelPyramidDownsample : Operation
         // The first 1024 visits are announced up front. Once that budget is used up, each further
         // visit announces one more.
         this.budget = 1024;
-        progress.__nc420d1252095271668ebd66b(this.budget + 1);
+        progress.IncreaseTotal(this.budget + 1);
 
         if (this.source.IsVisible)
         {
@@ -67,7 +67,7 @@ sealed class PixelPyramidDownsample : Operation
             this.source.Flush();
         }
 
-        progress.__ne5a562cc9e64373bd411eec8(this.budget + 1);
+        progress.IncreaseDone(this.budget + 1);
     }
 
     internal PixelPyramidDownsample([Borrowed] PyramidSourceData source, PlanTier filter)
@@ -89,7 +89,7 @@ sealed class PixelPyramidDownsample : Operation
         }
         else
         {
-            progress.__nc420d1252095271668ebd66b(1L);
+            progress.IncreaseTotal(1L);
         }
 
         ColorBuffer tile = ColorBuffer.Create(this.source.Top, this.source.Top);
@@ -140,7 +140,7 @@ sealed class PixelPyramidDownsample : Operation
             PyramidExtensions.WriteTile(this.source, key, tile, 0, 0);
         }
 
-        progress.__ne5a562cc9e64373bd411eec8(1L);
+        progress.IncreaseDone(1L);
         return tile;
     }
 

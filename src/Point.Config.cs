@@ -5,7 +5,7 @@ internal partial struct Point
     public static readonly Point Internal = new Point(-1, -1);
 
     /// <summary>True when this (non-empty) range covers the whole of <paramref name="position"/>.</summary>
-    public bool __n2f2b7bc4b75684a0974ef782(Point position)
+    public bool Covers(Point position)
     {
         return !IsEmpty && position.Start >= Start && position.End <= End;
     }

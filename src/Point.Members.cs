@@ -3,7 +3,7 @@ internal partial struct Point
     /// <summary>
     /// The range holding just the code of one character.
     /// </summary>
-    public static Point mav(char value) => new Point(value, value + 1);
+    public static Point OfChar(char value) => new Point(value, value + 1);
 
     /// <summary>Same as <see cref="IsEmpty"/>.</summary>
     public bool ajjg => IsEmpty;
@@ -41,7 +41,7 @@ internal partial struct Point
     public bool Contains(Size2 size) => Contains(size.X) && Contains(size.Y);
 
     /// <summary>The empty range a dirty range is reset to.</summary>
-    public static Point man => Empty;
+    public static Point Cleared => Empty;
 
     /// <summary>Same as <see cref="Length"/>.</summary>
     public int ajjh => Length;

@@ -1,8 +1,8 @@
 internal partial struct Point
 {
     /// <summary>The empty range, returned where no range is found.</summary>
-    public static Point mar => Empty;
+    public static Point NotFound => Empty;
 
     /// <summary>The range from start to end.</summary>
-    public static Point may(int start, int end) => new Point(start, end);
+    public static Point FromBounds(int start, int end) => new Point(start, end);
 }

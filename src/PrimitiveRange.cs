@@ -348,11 +348,11 @@ internal struct PrimitiveRange : System.IEquatable<PrimitiveRange>, System.IComp
 
         if (this.Indexed)
         {
-            state.__naff1a9371d73361247787105(this.Start, this.Count, this.BaseVertex);
+            state.DrawIndices(this.Start, this.Count, this.BaseVertex);
             return;
         }
 
-        state.__ndeaa7981a3cce96012ce9acb(this.Start, this.Count);
+        state.DrawVertices(this.Start, this.Count);
     }
 
     public override string ToString()

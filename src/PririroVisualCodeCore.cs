@@ -331,7 +331,7 @@ internal struct StyleSelector : IEquatable<StyleSelector>
 
     #region Methods
 
-    public bool Equals(StyleSelector other) => StringUtil.apmu(Name, other.Name) && StringUtil.apmu(Variant, other.Variant);
+    public bool Equals(StyleSelector other) => StringUtil.SameOrdinal(Name, other.Name) && StringUtil.SameOrdinal(Variant, other.Variant);
 
     [HotPath]
     public override int GetHashCode() => hash;
@@ -373,7 +373,7 @@ internal struct StyleSelector : IEquatable<StyleSelector>
     public StyleSelector WithVariant(string a)
     {
         // An empty variant is treated as no variant, so it matches the plain-name selector.
-        if (StringUtil.apmq(a))
+        if (StringUtil.HasNoText(a))
         {
             return new StyleSelector(Name);
         }
@@ -563,10 +563,10 @@ internal sealed class StyleStore
             {
                 return;
             }
-            values.__ne8e1f3a369195a4364dec018(key.Label, null);
+            values.RemoveOr(key.Label, null);
             if (values.Length == 0)
             {
-                entries.__ne8e1f3a369195a4364dec018(style, null);
+                entries.RemoveOr(style, null);
                 if (entries.Length == 0)
                 {
                     entries = null;
@@ -684,8 +684,8 @@ internal sealed class ContentLayout
         set
         {
             // Assigning the same value does nothing, so layout is not invalidated needlessly.
-            string a = StringUtil.koe(value, null);
-            if (StringUtil.apmu(a, text))
+            string a = StringUtil.OrFallback(value, null);
+            if (StringUtil.SameOrdinal(a, text))
             {
                 return;
             }
@@ -786,8 +786,8 @@ internal sealed class ContentLayout
         }
         set
         {
-            string a = StringUtil.koe(value, null);
-            if (StringUtil.apmu(a, title))
+            string a = StringUtil.OrFallback(value, null);
+            if (StringUtil.SameOrdinal(a, title))
             {
                 return;
             }
@@ -882,7 +882,7 @@ internal sealed class ContentLayout
         FontHandle font;
         Drawable image;
         // A title whose font cannot be resolved is measured as empty.
-        if (title != null && (font = (FontHandle)context.Resources.__n5e72055f480b72df27fff8a3(textFont, null)) != null)
+        if (title != null && (font = (FontHandle)context.Resources.Lookup(textFont, null)) != null)
         {
             TextRun run = TextMeasure.CreateRun((ICharClassifier)font, title, 0, -1);
             total += run.Advance;
@@ -897,7 +897,7 @@ internal sealed class ContentLayout
             titleBaselineOffset = 0;
             titleSize = Size2.Zero;
         }
-        if (text != null && (font = (FontHandle)context.Resources.__n5e72055f480b72df27fff8a3(hintFont, null)) != null)
+        if (text != null && (font = (FontHandle)context.Resources.Lookup(hintFont, null)) != null)
         {
             TextRun run = TextMeasure.CreateRun((ICharClassifier)font, text, 0, -1);
             total += run.Advance;
@@ -912,7 +912,7 @@ internal sealed class ContentLayout
             textBaselineOffset = 0;
             textSize = Size2.Zero;
         }
-        if (icon != null && (image = (Drawable)context.Resources.__n5e72055f480b72df27fff8a3(icon, null)) != null)
+        if (icon != null && (image = (Drawable)context.Resources.Lookup(icon, null)) != null)
         {
             iconSize = image.Size;
             total += iconSize.X;
@@ -1264,7 +1264,7 @@ internal sealed class ChoiceItem : ITaggedText
             // Null is stored as the empty string; a change drops the resolved text so it is looked
             // up again.
             string a = StringUtil.kof(value, "");
-            if (StringUtil.apmu(text, a))
+            if (StringUtil.SameOrdinal(text, a))
             {
                 return;
             }
@@ -1399,7 +1399,7 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         {
             Size2 ab = layout.ArrowPosition;
             int offset = shadow.Offset;
-            Drawable by = (Drawable)a.Resources.__n5e72055f480b72df27fff8a3(layout.Icon, null);
+            Drawable by = (Drawable)a.Resources.Lookup(layout.Icon, null);
             // A negative shadow offset means no shadow is drawn.
             if (offset >= 0)
             {
@@ -1613,7 +1613,7 @@ internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : G
 
     public override bool Remove(T a)
     {
-        if (!items.__ne8e1f3a369195a4364dec018(a))
+        if (!items.RemoveItem(a))
         {
             return false;
         }

@@ -67,7 +67,7 @@ internal sealed class ProceduralHeightmap : BaseLayer
             .SetLong("height", Topology == SwitchState.Off ? Height : 0)
             .SetLong("scale", (long)scale)
             .SetChild("seed", Converter.Descriptor.ToValue(seed))
-            .SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView(this));
+            .SetConfigured("georef", ZoomLevelExtensions.GetFullResolutionView(this));
         if (coverage != null)
             config.SetChild("coverage", functions.ToValue(coverage));
         if (elevation != null)
@@ -97,7 +97,7 @@ internal sealed class ProceduralHeightmap : BaseLayer
         double py = y * scale + seed.Y;
         double pz = z * scale + seed.Z;
         int cover = coverage == null ? Full : (int)(MathUtil.Clamp(coverage.Evaluate(px, py, pz), 0d, 1d) * Full);
-        long color = texture == null ? 0L : ((INumericValue<long>)texture).Evaluate(px, py, pz);
+        long color = texture == null ? 0L : texture.Evaluate(px, py, pz);
         return new Sample(ToHeight(elevation, px, py, pz), color, Materials(px, py, pz), cover, ToHeight(displacement, px, py, pz));
     }
 

@@ -62,7 +62,7 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
             return this;
         }
 
-        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Clip(value), this.processor, this.userState);
+        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.AcquirePyramid().Clip(value), this.processor, this.userState);
         this.Dispose();
         return result;
     }
@@ -74,7 +74,7 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
             return this;
         }
 
-        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Rotate(value), this.processor, this.userState);
+        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.AcquirePyramid().Rotate(value), this.processor, this.userState);
         this.Dispose();
         return result;
     }
@@ -86,7 +86,7 @@ sealed partial class ProcessingTileSource : DelegatingLayer<PyramidSourceData>, 
             return this;
         }
 
-        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.__na563f54185f098a16a76fcc3().Scale(value), this.processor, this.userState);
+        IProcessingView result = PyramidExtensions.CreateView(this.wrapped.AcquirePyramid().Scale(value), this.processor, this.userState);
         this.Dispose();
         return result;
     }

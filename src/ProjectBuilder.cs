@@ -39,34 +39,34 @@ internal sealed class ProjectBuilder
     {
         if (folder != null)
         {
-            if (folderExcludeFilter.Evaluate(folder.mtf(true)) == FilterResult.Exclude)
+            if (folderExcludeFilter.Evaluate(folder.WithTrailing(true)) == FilterResult.Exclude)
             {
-                if (Logger.moy(Log)) Logger.moy(Log, $"Skipping excluded directory: {folder}");
+                if (Logger.LogWarning(Log)) Logger.LogWarning(Log, $"Skipping excluded directory: {folder}");
                 return;
             }
         }
         else
         {
-            folder = FilePath.msj;
+            folder = FilePath.ScanRoot;
         }
 
-        if (Logger.moy(Log)) Logger.moy(Log, $"Scanning directory: {folder}");
+        if (Logger.LogWarning(Log)) Logger.LogWarning(Log, $"Scanning directory: {folder}");
 
         // Only files directly in this folder are listed here; subfolders are handled by the
         // recursion below, so each file is added once.
-        foreach (FilePath file in PathExtensions.ListFiles(root.mtf(folder), null, true))
+        foreach (FilePath file in PathExtensions.ListFiles(root.AppendPath(folder), null, true))
         {
             // Paths are stored relative to root, so the filter sees the same form for files and
             // folders.
             FilePath relative = PathExtensions.MakeRelative(file, root, false, true);
             if (folderExcludeFilter.Evaluate(relative) == FilterResult.Include)
             {
-                if (Logger.mpc(Log)) Logger.mpc(Log, $"Found input file: '{relative}'");
+                if (Logger.LogDebug(Log)) Logger.LogDebug(Log, $"Found input file: '{relative}'");
                 outputFiles.Add(relative);
             }
         }
 
-        foreach (FilePath directory in PathExtensions.ListDirectories(root.mtf(folder), null, true))
+        foreach (FilePath directory in PathExtensions.ListDirectories(root.AppendPath(folder), null, true))
         {
             CollectFiles(root, PathExtensions.MakeRelative(directory, root, false, true), folderExcludeFilter, outputFiles);
         }
@@ -183,9 +183,9 @@ internal sealed class ProjectBuilder
         Tuple<FilePath, FilePath, QualifiedName, object>[] files = GetSourceFiles().AsParallel().AsOrdered().Select(file =>
         {
             // Any file not ending in .cs stops the whole parse with an IOException.
-            if (!file.mtf(".cs", true))
+            if (!file.HasSuffix(".cs", true))
                 throw new IOException("Unknown input source file: " + file);
-            FilePath normal = root.mtf(file).ajnn;
+            FilePath normal = root.AppendPath(file).NormalForm;
             FilePath subFileName = PathExtensions.MakeRelative(normal, root, false, true);
             QualifiedName name;
             object source;

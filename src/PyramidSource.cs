@@ -12,7 +12,7 @@ sealed class PyramidSource : CanvasSource
     {
         // Only the source and the two configurable colours are saved. The grid colour always takes
         // its fixed default.
-        return SourceSchemas.Instance.GetInstance().PyramidSchema.__n4fece3d9314ac69cb1d255c9().NewInstance().SetConfigured("source", source).SetChild("colorError", PackedColor.BaseColors.ToValue(colorError)).SetChild("colorVoid", PackedColor.BaseColors.ToValue(colorVoid)).Resolve(this);
+        return SourceSchemas.Instance.GetInstance().PyramidSchema.MakeValue().NewInstance().SetConfigured("source", source).SetChild("colorError", PackedColor.BaseColors.ToValue(colorError)).SetChild("colorVoid", PackedColor.BaseColors.ToValue(colorVoid)).Resolve(this);
     }
     /// <summary>
     /// The region is taken from the source once, on first read, and cached until release.

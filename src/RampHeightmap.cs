@@ -16,7 +16,7 @@ internal sealed class RampHeightmap : HeightmapBase
 
     public override ConfigValue ToConfig()
     {
-        return HeightmapFactory.Serializer.Get().RampOp.CreateConfig().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetConfigured("ramp", (IFactory)ramp).Resolve(this);
+        return HeightmapFactory.Serializer.Get().RampOp.CreateConfig().NewInstance().SetConfigured("heightmap", Source).SetConfigured("ramp", ramp).Resolve(this);
     }
 
     public override BufferOptions Flags => Source.Options | BufferOptions.Texture;

@@ -26,7 +26,7 @@ internal sealed class RangeHeightmap : HeightmapBase
 
     public override ConfigValue ToConfig()
     {
-        ConfigValue config = HeightmapFactory.Serializer.Get().RangeOp.CreateConfig().NewInstance().SetConfigured("heightmap", (IFactory)Source).SetChild("range", VerticalRange.Descriptor.ToValue(range)).SetBool("reinterpret", reinterpret);
+        ConfigValue config = HeightmapFactory.Serializer.Get().RangeOp.CreateConfig().NewInstance().SetConfigured("heightmap", Source).SetChild("range", VerticalRange.Descriptor.ToValue(range)).SetBool("reinterpret", reinterpret);
         if (unit != null)
             config.SetChild("unit", UnitOfMeasure.Descriptor.ToValue(unit));
         return config.Resolve(this);

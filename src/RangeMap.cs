@@ -15,15 +15,15 @@ internal sealed class RangeMap : FreeRangeAllocator<int, int, Point>
 	{
 		int slot;
 		if( ( slot = FindSlot( value ) ) < 0 )
-			return Point.mar;
+			return Point.NotFound;
 
 		int length;
 		if( ( length = runLengths[slot] ) <= 0 )
-			return Point.mar;
+			return Point.NotFound;
 
 		// The start comes from the previous slot's run through Abs, and 0 for the first slot. The
 		// second part is this run's length.
-		return Point.may( slot > 0 ? MathUtil.Abs( runLengths[slot - 1] ) : 0, length );
+		return Point.FromBounds( slot > 0 ? MathUtil.Abs( runLengths[slot - 1] ) : 0, length );
 	} // GetRect()
 
 

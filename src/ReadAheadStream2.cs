@@ -53,9 +53,9 @@ internal interface ReadAheadStream2 : Disposable, ByteReader, ISerializableStrea
     void WriteSBytes(sbyte[] values, int offset, int count);
 
     ByteOrder Order { get => Endianness; set => Endianness = value; }
-    bool IDataStream.ajnc => CanRead;
+    bool IDataStream.Readable => CanRead;
     bool IsSeekable => CanSeek;
-    bool IDataStream.ajnd => CanWrite;
+    bool IDataStream.Writable => CanWrite;
     long StreamPosition { get => Position; set => Position = value; }
     FilePath IDataStream.ajng => Name;
     FilePath SourcePath => Name;

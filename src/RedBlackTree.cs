@@ -112,7 +112,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
     this.freeHead = -1;
     // The capacity is raised to at least 12 slots whatever initialCapacity is, so every slot is on
     // the free list before the first insert.
-    this.EnsureCapacity((long)initialCapacity);
+    this.EnsureCapacity(initialCapacity);
   }
   #endregion
 
@@ -158,7 +158,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   public TValue SetValue(TKey key, TValue value) {
     int rootNode = this.root;
     if (rootNode >= 0) {
-      int comparison = this.pim(key, this.keys[rootNode]);
+      int comparison = this.CompareKeys(key, this.keys[rootNode]);
       int node;
       if (comparison < 0) {
         node = this.InsertLeftOfRoot(this.left[rootNode], key);
@@ -377,7 +377,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// failed search leaves every count unchanged.
   /// </summary>
   private int RemoveFromLeft(int node, int parent, TKey key) {
-    int comparison = this.pim(key, this.keys[node]);
+    int comparison = this.CompareKeys(key, this.keys[node]);
     int removed;
     if (comparison < 0) {
       if (this.left[node] >= 0) {
@@ -405,7 +405,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
     return -1;
   }
   private int RemoveFromRight(int node, int parent, TKey key) {
-    int comparison = this.pim(key, this.keys[node]);
+    int comparison = this.CompareKeys(key, this.keys[node]);
     int removed;
     if (comparison < 0) {
       if (this.left[node] >= 0) {
@@ -436,7 +436,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// </summary>
   private int RemoveNode(TKey key) {
     int rootNode = this.root;
-    int comparison = this.pim(key, this.keys[rootNode]);
+    int comparison = this.CompareKeys(key, this.keys[rootNode]);
     int removed;
     if (comparison < 0) {
       if (this.left[rootNode] >= 0) {
@@ -466,7 +466,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       if (node < 0) {
         return -1;
       }
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       if (comparison < 0) {
         node = this.left[node];
       } else {
@@ -485,7 +485,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
     if (node < 0) {
       return false;
     }
-    if (ArrayMath<TValue>.lnu(value, this.values[node])) {
+    if (ArrayMath<TValue>.Same(value, this.values[node])) {
       return true;
     }
     return this.ContainsValue(this.left[node], value) || this.ContainsValue(this.right[node], value);
@@ -516,7 +516,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// </summary>
   private int InsertLeftOfLeft(int node, int parent, int grandparent, TKey key) {
     if (node >= 0) {
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       int result;
       if (comparison < 0) {
         result = this.InsertLeftOfLeft(this.left[node], node, parent, key);
@@ -537,7 +537,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   }
   private int InsertRightOfLeft(int node, int parent, int grandparent, TKey key) {
     if (node >= 0) {
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       int result;
       if (comparison < 0) {
         result = this.InsertLeftOfRight(this.left[node], node, parent, key);
@@ -563,7 +563,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   }
   private int InsertLeftOfRight(int node, int parent, int grandparent, TKey key) {
     if (node >= 0) {
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       int result;
       if (comparison < 0) {
         result = this.InsertLeftOfLeft(this.left[node], node, parent, key);
@@ -587,7 +587,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   }
   private int InsertRightOfRight(int node, int parent, int grandparent, TKey key) {
     if (node >= 0) {
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       int result;
       if (comparison < 0) {
         result = this.InsertLeftOfRight(this.left[node], node, parent, key);
@@ -608,7 +608,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   }
   private int InsertLeftOfRoot(int node, TKey key) {
     if (node >= 0) {
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       int result;
       if (comparison < 0) {
         result = this.InsertLeftOfLeft(this.left[node], node, this.root, key);
@@ -629,7 +629,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   }
   private int InsertRightOfRoot(int node, TKey key) {
     if (node >= 0) {
-      int comparison = this.pim(key, this.keys[node]);
+      int comparison = this.CompareKeys(key, this.keys[node]);
       int result;
       if (comparison < 0) {
         result = this.InsertLeftOfRight(this.left[node], node, this.root, key);
@@ -883,11 +883,11 @@ internal sealed class TreeEnumerator<TKey, TValue> : EnumeratorBase<KeyValuePair
     if ((child = this.right[this.next]) >= 0) {
       this.next = child;
       while ((child = this.left[this.next]) >= 0) {
-        this.stack.__nda994ae702706699db344975(this.next);
+        this.stack.StackPush(this.next);
         this.next = child;
       }
     } else {
-      this.next = this.stack.__n3eed82450cf60153ca904fd6();
+      this.next = this.stack.StackPop();
     }
     return true;
   }
@@ -902,14 +902,14 @@ internal sealed class TreeEnumerator<TKey, TValue> : EnumeratorBase<KeyValuePair
     this.stack = new Deque<int>(12);
     // The -1 sentinel pushed at the bottom of the stack is what gets popped after the last node,
     // which ends iteration without an empty-stack check.
-    this.stack.__nda994ae702706699db344975(-1);
+    this.stack.StackPush(-1);
     this.current = -1;
     // Descends to the leftmost node, so the first MoveNext yields the smallest key. An empty map
     // leaves next at -1.
     if ((this.next = root) >= 0) {
       int child;
       while ((child = left[this.next]) >= 0) {
-        this.stack.__nda994ae702706699db344975(this.next);
+        this.stack.StackPush(this.next);
         this.next = child;
       }
     }

@@ -84,7 +84,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 
 		errors[index] = error;
 		if( error != null && Logger.mpd( Log ) )
-			Logger.moy( Log, error );
+			Logger.LogWarning( Log, error );
 
 		Trim();
 		dirty = true;
@@ -99,7 +99,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 				continue;
 
 			// Only loaded entries are evicted. Entries that are borrowed or empty stay in the LRU.
-			cache.__nfebe80285d9374d28bd037a9( index );
+			cache.EvictSlot( index );
 			ClearSlot( index );
 		}
 	} // Flush()
@@ -131,7 +131,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 		if( key == null || ( index = cache.IndexOf( key, false ) ) < 0 )
 			return;
 
-		cache.__nfebe80285d9374d28bd037a9( index );
+		cache.EvictSlot( index );
 		ClearSlot( index );
 		// Removing one entry also sweeps out stale entries and entries that failed.
 		EvictStale();
@@ -228,7 +228,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 					// retrying.
 					errors[index] = e.Info;
 					if( Logger.mpd( Log ) )
-						Logger.moy( Log, e );
+						Logger.LogWarning( Log, e );
 				}
 
 				resources[index] = created;
@@ -282,7 +282,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 			created = null;
 			errors[index] = e.Info;
 			if( Logger.mpd( Log ) )
-				Logger.moy( Log, e );
+				Logger.LogWarning( Log, e );
 		}
 
 		resources[index] = created;
@@ -330,7 +330,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 		while( usedBytes > budgetBytes )
 		{
 			int index = cache.EvictionCandidate;
-			cache.__nfebe80285d9374d28bd037a9( index );
+			cache.EvictSlot( index );
 			ClearSlot( index );
 		}
 	} // Trim()
@@ -352,7 +352,7 @@ internal sealed partial class ResourceCache2 : DisposableBase, IResourceSet, Dis
 
 			if( errors[index] != null || !StateExtensions.IsStarted( disposable ) )
 			{
-				cache.__nfebe80285d9374d28bd037a9( index );
+				cache.EvictSlot( index );
 				ClearSlot( index );
 			}
 		}

@@ -20,14 +20,14 @@ internal sealed partial class ResourceLoader : DisposableBase
 		jobContext = new IContext( "ResourceLoader" );
 		// Loading runs in two stages. A low-priority preload prepares the data, then a
 		// normal-priority job creates the resource.
-		preloadQueue = JobFactory<LoadRequest>.lfi( new JobStartHandler<LoadRequest>( OnPreload ), "PreloadResource", JobPriority.Low, jobContext, new JobCompleteHandler<LoadRequest>( OnCompleted ), new JobFailHandler<LoadRequest>( OnFailed ) );
-		createQueue = JobFactory<LoadRequest>.lfi( new JobStartHandler<LoadRequest>( OnCreate ), "CreateResource", JobPriority.Normal, jobContext, new JobCompleteHandler<LoadRequest>( OnCompleted ), new JobFailHandler<LoadRequest>( OnFailed ) );
+		preloadQueue = JobFactory<LoadRequest>.CreateQueue( new JobStartHandler<LoadRequest>( OnPreload ), "PreloadResource", JobPriority.Low, jobContext, new JobCompleteHandler<LoadRequest>( OnCompleted ), new JobFailHandler<LoadRequest>( OnFailed ) );
+		createQueue = JobFactory<LoadRequest>.CreateQueue( new JobStartHandler<LoadRequest>( OnCreate ), "CreateResource", JobPriority.Normal, jobContext, new JobCompleteHandler<LoadRequest>( OnCompleted ), new JobFailHandler<LoadRequest>( OnFailed ) );
 	} // ResourceLoader()
 
 
 	public void Flush()
 	{
-		jobContext.lde();
+		jobContext.RunQueued();
 	} // Flush()
 
 
@@ -56,7 +56,7 @@ internal sealed partial class ResourceLoader : DisposableBase
 			catch( TinmanException e )
 			{
 				if( Logger.mpd( Log ) )
-					Logger.moy( Log, e );
+					Logger.LogWarning( Log, e );
 
 				resource = null;
 			}
@@ -75,7 +75,7 @@ internal sealed partial class ResourceLoader : DisposableBase
 		{
 			// Outstanding jobs are waited for before the context is disposed, so no callback runs
 			// against released state.
-			jobContext.lde( true );
+			jobContext.EndWork( true );
 			jobContext.Dispose();
 			jobContext = null;
 		}

@@ -2,7 +2,7 @@
 internal static class ResourceSetLookup
 {
     /// <summary>The resource of the key, made on first use, or of the fallback key when it cannot be made.</summary>
-    public static IGridCell __n5e72055f480b72df27fff8a3(this IResourceSet resources, IComparableKey key, IComparableKey fallback)
+    public static IGridCell Lookup(this IResourceSet resources, IComparableKey key, IComparableKey fallback)
     {
         return resources.GetOrCreate(key, fallback);
     }

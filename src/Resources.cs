@@ -170,18 +170,18 @@ internal abstract partial class GlContextState : GraphicsObject, IHolder2
 
 internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : GraphicsObject2
 {
-	public int ParameterCount => samplers.anty;
+	public int ParameterCount => samplers.Length;
 
 	public override sealed void SetReferenceParameter(int parameter, int index, IGridBuffer value)
 	{
 		int pass;
 		// A pass value of 0 or less means there is no active program, so the binding is ignored.
-		if ((pass = passPrograms.yxa(activeShaderSet)) <= 0)
+		if ((pass = passPrograms.GetSlot(activeShaderSet)) <= 0)
 		{
 			return;
 		}
 		int slot;
-		if ((slot = parameterStorageBindings.yxi(parameter, pass)) >= 0)
+		if ((slot = parameterStorageBindings.GetCell(parameter, pass)) >= 0)
 		{
 			IReadable readable = value as IReadable;
 			BindStorageBuffer(readable == null ? 0 : IntPtrExtensions.ToInt32(readable.Handle), slot);
@@ -190,7 +190,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetFloatParameter(int parameter, int index, float value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 4)) != null)
@@ -202,7 +202,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetIntParameter(int parameter, int index, int value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 4)) != null)
@@ -214,14 +214,14 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix3x2Parameter(int parameter, int index, Matrix4 value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
 		// This flag picks row-major order; otherwise the values are written transposed, one column
 		// per slice.
-		if (rowMajor.yxa(parameter))
+		if (rowMajor.GetSlot(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 8)) != null)
 			{
@@ -251,12 +251,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix3x3Parameter(int parameter, int index, AffineMatrix value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
-		if (rowMajor.yxa(parameter))
+		if (rowMajor.GetSlot(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
@@ -302,12 +302,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix3x4Parameter(int parameter, int index, BlendMode value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
-		if (rowMajor.yxa(parameter))
+		if (rowMajor.GetSlot(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
 			{
@@ -364,12 +364,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetMatrix4x4Parameter(int parameter, int index, BlendMode value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) < 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) < 0)
 		{
 			return;
 		}
 		ByteBuffer val;
-		if (rowMajor.yxa(parameter))
+		if (rowMajor.GetSlot(parameter))
 		{
 			if ((val = GetParameterSlice(parameter, index, 0, 16)) != null)
 			{
@@ -467,23 +467,23 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	public override sealed bool IsResourceUsed(int parameter, int passIndex)
 	{
 		int pass;
-		if ((pass = passPrograms.yxa(passIndex)) == 0)
+		if ((pass = passPrograms.GetSlot(passIndex)) == 0)
 		{
 			return false;
 		}
 		int slot;
-		if ((slot = uniformSlots.yxi(parameter, 0)) != -1)
+		if ((slot = uniformSlots.GetCell(parameter, 0)) != -1)
 		{
-			slot = uniformLocations.yxa(slot).X;
+			slot = uniformLocations.GetSlot(slot).X;
 			// Uniform parameters are checked against the block of the given pass; -1 means that
 			// pass does not use it.
-			return !(blockIndices.yxi(pass, slot) == -1);
+			return !(blockIndices.GetCell(pass, slot) == -1);
 		}
-		if (uniformSlots.yxi(parameter, pass) != -1)
+		if (uniformSlots.GetCell(parameter, pass) != -1)
 		{
 			return true;
 		}
-		if (parameterStorageBindings.yxi(parameter, pass) != -1)
+		if (parameterStorageBindings.GetCell(parameter, pass) != -1)
 		{
 			return true;
 		}
@@ -492,7 +492,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetVector2Parameter(int parameter, int index, Vector2f value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 8)) != null)
@@ -505,7 +505,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetVector3Parameter(int parameter, int index, Vector32 value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 12)) != null)
@@ -519,7 +519,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	public override sealed void SetVector4Parameter(int parameter, int index, FloatVector4 value)
 	{
-		if ((parameter = uniformSlots.yxi(parameter, 0)) >= 0)
+		if ((parameter = uniformSlots.GetCell(parameter, 0)) >= 0)
 		{
 			ByteBuffer val;
 			if ((val = GetParameterSlice(parameter, index, 0, 16)) != null)
@@ -584,17 +584,17 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	{
 		bool flag = false;
 		CompilePasses();
-		for (int i = 0; i < passPrograms.anty; i++)
+		for (int i = 0; i < passPrograms.Length; i++)
 		{
-			int pass = passPrograms.yxa(i);
+			int pass = passPrograms.GetSlot(i);
 			int resource;
 			if ((resource = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
 			{
 				flag = true;
-				int[] array = textureUnits.yxi(pass, resource);
+				int[] array = textureUnits.GetCell(pass, resource);
 				foreach (int unit in array)
 				{
-					passSamplers.yxi(pass, unit, samplers.yxa(sampler));
+					passSamplers.SetCell(pass, unit, samplers.GetSlot(sampler));
 				}
 			}
 		}
@@ -607,9 +607,9 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	public int AddBuffer([Borrowed] int value)
 	{
 		// The new buffer goes at the end, so its index equals the count before the add.
-		int anty = samplers.anty;
-		samplers.yxa(anty, value);
-		return anty;
+		int Length = samplers.Length;
+		samplers.SetSlot(Length, value);
+		return Length;
 	}
 
 	[Configure]
@@ -640,7 +640,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			IntVector4 pip = item.pip;
 			// Two attributes conflict when they share a semantic and their index ranges [start,
 			// start+count) overlap.
-			if ((int)semantic == pip.Y && Point.may(start, start + count).__n9349bf43b72f1b7fd866a7d4(Point.may(pip.Z, pip.Z + pip.W)))
+			if ((int)semantic == pip.Y && Point.FromBounds(start, start + count).Overlaps(Point.FromBounds(pip.Z, pip.Z + pip.W)))
 			{
 				throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.CreateEncoder("Vertex attributes have conflicting semantics: #, #").Append(name, (TextEscaper)null).njh(item.pio, (TextEscaper)null));
 			}
@@ -667,7 +667,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			{
 				for (int i = 0; i < shaderSetCount; i++)
 				{
-					DeleteProgram(passPrograms.yxa(i));
+					DeleteProgram(passPrograms.GetSlot(i));
 				}
 			}
 			passPrograms = null;
@@ -678,7 +678,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			{
 				for (int j = 0; j < ParameterCount; j++)
 				{
-					DeleteSampler(samplers.yxa(j));
+					DeleteSampler(samplers.GetSlot(j));
 				}
 			}
 			samplers = null;
@@ -689,16 +689,16 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			{
 				for (int k = 0; k < shaderCount; k++)
 				{
-					DeleteShader(shaders.yxa(k));
+					DeleteShader(shaders.GetSlot(k));
 				}
 			}
 			shaders = null;
 		}
 		if (uniformData != null)
 		{
-			for (int l = 0; l < uniformData.anty; l++)
+			for (int l = 0; l < uniformData.Length; l++)
 			{
-				DisposableHelper<ByteBuffer>.DisposeOne(uniformData.yxa(l));
+				DisposableHelper<ByteBuffer>.DisposeOne(uniformData.GetSlot(l));
 			}
 			uniformData = null;
 		}
@@ -706,9 +706,9 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			if (isCurrent)
 			{
-				for (int m = 0; m < uniformBuffers.anty; m++)
+				for (int m = 0; m < uniformBuffers.Length; m++)
 				{
-					DeleteBuffer(uniformBuffers.yxa(m));
+					DeleteBuffer(uniformBuffers.GetSlot(m));
 				}
 			}
 			uniformBuffers = null;
@@ -808,15 +808,15 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			// The stored array size is at least 1, so a scalar declared with arraySize 0 matches a
 			// stored size of 1.
-			if (MathUtil.Max(1, arraySize) != uniformLayouts.yxa(slot).X)
+			if (MathUtil.Max(1, arraySize) != uniformLayouts.GetSlot(slot).X)
 			{
 				throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Mismatching parameter array size: ", name));
 			}
-			if ((int)kind != uniformLayouts.yxa(slot).W)
+			if ((int)kind != uniformLayouts.GetSlot(slot).W)
 			{
 				throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Mismatching parameter type: ", name));
 			}
-			uniformSlots.yxi(parameter, 0, slot);
+			uniformSlots.SetCell(parameter, 0, slot);
 		}
 		else
 		{
@@ -826,15 +826,15 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				{
 					throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("Buffer arrays are not supported: ", name));
 				}
-				for (int i = 0; i < passPrograms.anty; i++)
+				for (int i = 0; i < passPrograms.Length; i++)
 				{
 					int pass;
-					if ((pass = passPrograms.yxa(i)) != 0)
+					if ((pass = passPrograms.GetSlot(i)) != 0)
 					{
 						int binding;
-						if ((binding = storageBindings.yxi(pass, slot)) >= 0)
+						if ((binding = storageBindings.GetCell(pass, slot)) >= 0)
 						{
-							parameterStorageBindings.yxi(parameter, pass, binding);
+							parameterStorageBindings.SetCell(parameter, pass, binding);
 						}
 					}
 				}
@@ -842,17 +842,17 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			else
 			{
 				bool flag = false;
-				for (int j = 0; j < passPrograms.anty; j++)
+				for (int j = 0; j < passPrograms.Length; j++)
 				{
 					int pass;
-					if ((pass = passPrograms.yxa(j)) != 0)
+					if ((pass = passPrograms.GetSlot(j)) != 0)
 					{
 						int value;
 						// Parameters local to a pass are looked up by name and pass, for example
 						// "color.3" for pass 3.
 						if ((value = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
 						{
-							uniformSlots.yxi(parameter, pass, value);
+							uniformSlots.SetCell(parameter, pass, value);
 							flag = true;
 						}
 					}
@@ -867,7 +867,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	protected sealed override void BeginPass()
 	{
-		int pass = passPrograms.yxa(activeShaderSet);
+		int pass = passPrograms.GetSlot(activeShaderSet);
 		if (pass != currentProgram)
 		{
 			// The program and target format are rebound only when the pass changes; the argument
@@ -893,13 +893,13 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		int type;
 		if ((type = GetDriverShaderType(stage)) == 0)
 		{
-			throw GraphicsException.Create("GLEffect.DoShaderCreate", TextBuilder.CreateParser("Unsupported shader type: #").njh(path.ajnw, (TextEscaper)null));
+			throw GraphicsException.Create("GLEffect.DoShaderCreate", TextBuilder.CreateParser("Unsupported shader type: #").njh(path.DisplayText, (TextEscaper)null));
 		}
 		ShaderImporter importer = new ShaderImporter();
 		ArrayList<string> sources = new ArrayList<string>(1);
 		sources.Add(importer.Read(path, Defines));
-		shaders.yxa(shader, CompileShader(type, sources.Items, path));
-		shaderHashes.yxa(shader, Guid128.kyu((IEnumerable<string>)sources));
+		shaders.SetSlot(shader, CompileShader(type, sources.Items, path));
+		shaderHashes.SetSlot(shader, Guid128.HashStrings((IEnumerable<string>)sources));
 	}
 
 	[Hook]
@@ -926,14 +926,14 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		bool flag = false;
 		// Only buffers with a non-empty dirty range are uploaded, and each range is cleared before
 		// the upload.
-		for (int i = 0; i < uniformData.anty; i++)
+		for (int i = 0; i < uniformData.Length; i++)
 		{
-			Point range = dirtyRanges.yxa(i);
+			Point range = dirtyRanges.GetSlot(i);
 			if (!range.ajjg)
 			{
 				flag = true;
-				dirtyRanges.yxa(i, Point.man);
-				UploadUniformBuffer(uniformBuffers.yxa(i), uniformData.yxa(i).SetWindow(range.mat, range.ajjh));
+				dirtyRanges.SetSlot(i, Point.Cleared);
+				UploadUniformBuffer(uniformBuffers.GetSlot(i), uniformData.GetSlot(i).SetWindow(range.mat, range.ajjh));
 			}
 		}
 		if (flag)
@@ -946,17 +946,17 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	void BindResource(int parameter, int index, int handle, int length)
 	{
 		int pass;
-		if ((pass = passPrograms.yxa(activeShaderSet)) <= 0)
+		if ((pass = passPrograms.GetSlot(activeShaderSet)) <= 0)
 		{
 			return;
 		}
 		int slot;
-		if ((slot = uniformSlots.yxi(parameter, pass)) < 0)
+		if ((slot = uniformSlots.GetCell(parameter, pass)) < 0)
 		{
 			return;
 		}
 		int[] array;
-		if ((array = textureUnits.yxi(pass, slot)) == null)
+		if ((array = textureUnits.GetCell(pass, slot)) == null)
 		{
 			return;
 		}
@@ -970,7 +970,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	ByteBuffer GetParameterSlice(int parameter, int index, int row, int size)
 	{
-		IntVector4 layout = uniformLayouts.yxa(parameter);
+		IntVector4 layout = uniformLayouts.GetSlot(parameter);
 		// Returns null when the index, row or element size does not fit the declared layout, so
 		// mistyped setters do nothing.
 		if (index < 0 || index >= layout.X)
@@ -985,18 +985,18 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			return null;
 		}
-		IntVector4 location = uniformLocations.yxa(parameter);
+		IntVector4 location = uniformLocations.GetSlot(parameter);
 		ByteBuffer val;
-		if ((val = uniformData.yxa(location.X)) == null)
+		if ((val = uniformData.GetSlot(location.X)) == null)
 		{
 			return null;
 		}
 		// Offset is base + stride*index + rowStride*row; for example base 16, stride 64, index 2,
 		// row stride 16, row 1 gives 160.
 		int offset = location.Y + location.Z * index + location.W * row;
-		Point range = Point.may(offset, offset + size);
+		Point range = Point.FromBounds(offset, offset + size);
 		// Widens the buffer's dirty range so FlushBuffers uploads these bytes.
-		dirtyRanges.yxa(location.X, dirtyRanges.yxa(location.X).__n0c20219ffcc6d3c93d219727(range));
+		dirtyRanges.SetSlot(location.X, dirtyRanges.GetSlot(location.X).Cover(range));
 		return val.SetWindow(offset, size);
 	}
 
@@ -1014,10 +1014,10 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			}
 			else
 			{
-				hashes.Add(shaderHashes.yxa(shader).ToString());
+				hashes.Add(shaderHashes.GetSlot(shader).ToString());
 			}
 		}
-		return Guid128.kyu((IEnumerable<string>)hashes);
+		return Guid128.HashStrings((IEnumerable<string>)hashes);
 	}
 
 	void CompilePasses()
@@ -1042,20 +1042,20 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			// Passes with identical shader sources share one program.
 			if ((program = ((IPairCollection<Guid128, int>)programsByHash).GetValueOrDefault(sourceHash, -1)) >= 0)
 			{
-				passPrograms.yxa(i, program);
+				passPrograms.SetSlot(i, program);
 				continue;
 			}
-			platformHash = Guid128.kyu((IEnumerable<string>)ArrayUtil2<string>.Wrap(GetDriverStrings()));
+			platformHash = Guid128.HashStrings((IEnumerable<string>)ArrayUtil2<string>.Wrap(GetDriverStrings()));
 			program = 0;
 			bool flag = text != null && binaryCacheFolder != null;
 			FilePath jsonPath;
 			FilePath binPath;
 			if (flag)
 			{
-				FilePath basePath = binaryCacheFolder.apuo(contextState.DriverName).apuo(text)
-					.apuo(TextBuilder.CreateParser("pass-#").njh((long)i, NumberStyle.Plain));
-				binPath = basePath.apup(".bin");
-				jsonPath = basePath.apup(".json");
+				FilePath basePath = binaryCacheFolder.ChildPath(contextState.DriverName).ChildPath(text)
+					.ChildPath(TextBuilder.CreateParser("pass-#").njh((long)i, NumberStyle.Plain));
+				binPath = basePath.AppendToName(".bin");
+				jsonPath = basePath.AppendToName(".json");
 				try
 				{
 					ArrayBuilder metadata = ArrayBuilder.Load(jsonPath);
@@ -1091,7 +1091,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			{
 				program = LinkProgram(program, i);
 			}
-			passPrograms.yxa(i, program);
+			passPrograms.SetSlot(i, program);
 			programsByHash.Put(sourceHash, program);
 			ReadProgramTables(program);
 			// Only newly compiled programs are cached, and only when a prefix and a cache

@@ -35,7 +35,7 @@ public abstract int Match(string source, int startIndex, TextBuilder2 output);
 [Factory]
 public static IEscapeRule ForChar(char unicode)
 {
-    return new CharRule(Point.mav(unicode));
+    return new CharRule(Point.OfChar(unicode));
 }
 
 /// <summary>

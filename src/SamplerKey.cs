@@ -20,7 +20,7 @@ internal sealed class SamplerKey : IComparableKey, IEquatable<IComparableKey>
 	/// <inheritdoc/>
 	public IGridCell Create( RenderContext context )
 	{
-		return context.Graphics.GridSource.__n847689c6482491a0f6d50587( layout, size, flags );
+		return context.Graphics.GridSource.MakeView( layout, size, flags );
 	} // Create()
 
 

@@ -10,7 +10,7 @@ sealed class ScopeProxy : IResolver, IStringNode, IStringContainer, ConfigBase
 	
 	public int Count {get{return inner.Count;}}
 	public ISequence<string> Keys {get{return inner.Keys;}}
-	public int ajao {get{return inner.ajao;}}
+	public int NodeRevision {get{return inner.NodeRevision;}}
 	
 	public bool ContainsField(string name)
 	{
@@ -27,16 +27,16 @@ sealed class ScopeProxy : IResolver, IStringNode, IStringContainer, ConfigBase
 		return inner.GetSchema(name);
 	}
 	
-	public ConfigType __n876f3919e19ca9bbad33e883(string name)
+	public ConfigType FindType(string name)
 	{
-		return inner.__n876f3919e19ca9bbad33e883(name);
+		return inner.FindType(name);
 	}
 	
 	public ConfigValue Find(string name, ConfigValue[] arguments = null)
 	{
 		// The cast picks the IStringNode overload of Find, the same one the other scopes
 		// implement.
-		return ((IStringNode)inner).Find(name, arguments);
+		return inner.Find(name, arguments);
 	}
 	
 	public ConfigType LookupSymbol(string name)
@@ -44,8 +44,8 @@ sealed class ScopeProxy : IResolver, IStringNode, IStringContainer, ConfigBase
 		return inner.LookupSymbol(name);
 	}
 	
-	public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value)
+	public void SetVariable(string name, ConfigValue value)
 	{
-		inner.__n44eb6066f6a64165dbebab16(name, value);
+		inner.SetVariable(name, value);
 	}
 }

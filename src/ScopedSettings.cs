@@ -72,7 +72,7 @@ internal sealed class ScopedSettings : CacheObject
             // ContainsKey is checked first so that a key stored with a null value still stops the
             // search and hides outer scopes.
             if (dictionary.ContainsKey(name)) {
-                return ((IPairCollection<string, object>)dictionary).GetValueOrDefault(name, null);
+                return dictionary.GetValueOrDefault(name, null);
             }
         }
 

@@ -17,7 +17,7 @@ internal sealed class ShaderImporter
 
     private void Append(StringBuilder source, FilePath path, ConfigHashMap<string, bool> defines)
     {
-        included.Put(path.ajnw, true);
+        included.Put(path.DisplayText, true);
         foreach (string line in path.ReadAllText().Split('\n'))
         {
             string text = line.Trim();
@@ -25,7 +25,7 @@ internal sealed class ShaderImporter
             {
                 string name = text.Substring(8).Trim().Trim('"', '<', '>');
                 FilePath file = path.WithName(name);
-                if (!included.ContainsKey(file.ajnw))
+                if (!included.ContainsKey(file.DisplayText))
                 {
                     Append(source, file, null);
                 }

@@ -98,7 +98,7 @@ internal abstract partial class ShaderMessagePump : ResourceBase2
 				string text = SingleByteEncoding.UsAscii.GetString(messageText.SetWindow(offset, messageLengths[i] - 1));
 				text = TextBuilder.CreateEncoder("#: #").Append(context, (TextEscaper)null)
 					.njh(text, (TextEscaper)null);
-				log.__n48b2fb1ebbb88bdb96385282((messageSeverities[i] == 37190) ? LogVerbosity.Error : LogVerbosity.Warning, text);
+				log.Write((messageSeverities[i] == 37190) ? LogVerbosity.Error : LogVerbosity.Warning, text);
 			}
 			offset += messageLengths[i];
 		}

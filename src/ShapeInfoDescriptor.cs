@@ -41,14 +41,14 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
                     .Field("type", ShapeTypes.Name, new Handler(ReadType), 
                         ShapeTypes.ToValue(Alignment.Implicit))
                     .Field("georef", CoordinateSystem.Factory.Name, new Handler(ReadGeoref), (ConfigValue)null)
-                    .Field("metadata", ConfigType.pam, new Handler(ReadMetadata), ConfigValue.NullValue)
-                    .Field("vertices", ConfigType.pak, new Handler(ReadVertices), ConfigValue.ZeroValue)
-                    .Field("edges", ConfigType.pak, new Handler(ReadEdges), ConfigValue.ZeroValue)
-                    .Field("parity", ConfigType.pak, new Handler(ReadParity), ConfigValue.ZeroValue)
-                    .Field("triangles", ConfigType.pak, new Handler(ReadTriangles), ConfigValue.ZeroValue)
+                    .Field("metadata", ConfigType.NameType, new Handler(ReadMetadata), ConfigValue.NullValue)
+                    .Field("vertices", ConfigType.CountType, new Handler(ReadVertices), ConfigValue.ZeroValue)
+                    .Field("edges", ConfigType.CountType, new Handler(ReadEdges), ConfigValue.ZeroValue)
+                    .Field("parity", ConfigType.CountType, new Handler(ReadParity), ConfigValue.ZeroValue)
+                    .Field("triangles", ConfigType.CountType, new Handler(ReadTriangles), ConfigValue.ZeroValue)
                     .Field("values", ValueKinds.Name, new Handler(ReadValues), 
                         ValueKinds.ToValue(StyleFlags2.None))
-                    .apxh();
+                    .BuildClass();
     }
 
     /* static declarations */
@@ -63,13 +63,13 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
     {
         IBuilder<Alignment> builder = EnumFactory<Alignment>.pfb("Tinman.Shape.Type", 
                     (TinmanModule)TerrainCacheConfig.Instance);
-        builder.__n420da12aa88e2e25483af6dd("Implicit", Alignment.Implicit, null);
-        builder.__n420da12aa88e2e25483af6dd("Group", Alignment.Group, null);
-        builder.__n420da12aa88e2e25483af6dd("Cube", Alignment.Cube, null);
-        builder.__n420da12aa88e2e25483af6dd("Points", Alignment.Points, null);
-        builder.__n420da12aa88e2e25483af6dd("Graph", Alignment.Graph, null);
-        builder.__n420da12aa88e2e25483af6dd("Polygon", Alignment.Polygon, null);
-        builder.__n420da12aa88e2e25483af6dd("Mesh", Alignment.Mesh, null);
+        builder.Define("Implicit", Alignment.Implicit, null);
+        builder.Define("Group", Alignment.Group, null);
+        builder.Define("Cube", Alignment.Cube, null);
+        builder.Define("Points", Alignment.Points, null);
+        builder.Define("Graph", Alignment.Graph, null);
+        builder.Define("Polygon", Alignment.Polygon, null);
+        builder.Define("Mesh", Alignment.Mesh, null);
         // Both flags are passed as false, exactly as in CreateValueKinds.
         return builder.__n30c3185ea1a1cf4601c9e0d3(false, false);
     }
@@ -82,10 +82,10 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
     {
         IBuilder<StyleFlags2> builder = EnumFactory<StyleFlags2>.pfb("Tinman.Shape.Value", 
                     (TinmanModule)TerrainCacheConfig.Instance);
-        builder.__n420da12aa88e2e25483af6dd("Custom", StyleFlags2.Custom, null);
-        builder.__n420da12aa88e2e25483af6dd("Vertical", StyleFlags2.Vertical, null);
+        builder.Define("Custom", StyleFlags2.Custom, null);
+        builder.Define("Vertical", StyleFlags2.Vertical, null);
         return builder.__n30c3185ea1a1cf4601c9e0d3(false, false)
-                    .__n58f7625200e238e260a70b56(new EnumNameComparer<StyleFlags2>());
+                    .SortedBy(new EnumNameComparer<StyleFlags2>());
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ internal abstract partial class SingletonBase<T>
     }
 
     /// <summary>Same as <see cref="GetInstance"/>.</summary>
-    public T lms() => GetInstance();
+    public T GetShared() => GetInstance();
 
     /// <summary>Same as <see cref="GetInstance"/>.</summary>
     public T Types() => GetInstance();

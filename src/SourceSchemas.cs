@@ -8,11 +8,11 @@ sealed class SourceSchemas : ConfiguratorObject<IDataSession>
     public SourceSchemas()
     {
         // Both source schemas extend this base, which is also what Schema reports.
-        baseSchema = ClassType.NewBuilder("Tinman.Canvas", TerrainCacheConfig.Instance).With().WithConfigurator(this).apxh();
+        baseSchema = ClassType.NewBuilder("Tinman.Canvas", TerrainCacheConfig.Instance).With().WithConfigurator(this).BuildClass();
         // "source" must be non-null and "block" must be positive, defaulting to 128. "smooth"
         // defaults to false.
-        HeightmapSchema = ClassType.NewBuilder("Tinman.Canvas.HeightmapSource", TerrainCacheConfig.Instance).SetSuperClass(baseSchema).Field("source", BaseLayer.Descriptor, "# != null").Field("layer", PixelNodeBase.Catalog).Field("smooth", ConfigType.pai, ConfigValue.FalseValue).Field("block", ConfigType.pak, ConfigValue.NewNumber(128), "# > 0").apxh();
-        PyramidSchema = ClassType.NewBuilder("Tinman.Canvas.PyramidSource", TerrainCacheConfig.Instance).SetSuperClass(baseSchema).Field("source", PixelPyramidBase.SharedCache, "# != null").Field("colorError", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294967296L)).Field("colorVoid", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294901761L)).apxh();
+        HeightmapSchema = ClassType.NewBuilder("Tinman.Canvas.HeightmapSource", TerrainCacheConfig.Instance).SetSuperClass(baseSchema).Field("source", BaseLayer.Descriptor, "# != null").Field("layer", PixelNodeBase.Catalog).Field("smooth", ConfigType.ConditionType, ConfigValue.FalseValue).Field("block", ConfigType.CountType, ConfigValue.NewNumber(128), "# > 0").BuildClass();
+        PyramidSchema = ClassType.NewBuilder("Tinman.Canvas.PyramidSource", TerrainCacheConfig.Instance).SetSuperClass(baseSchema).Field("source", PixelPyramidBase.SharedCache, "# != null").Field("colorError", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294967296L)).Field("colorVoid", PackedColor.BaseColors, PackedColor.BaseColors.ToValue(-4294901761L)).BuildClass();
     }
     public override ConfigType Schema
     {

@@ -30,7 +30,7 @@ internal sealed partial class StreamCloser : DisposableBase, FlushTarget
         {
             if (Logger.IsErrorEnabled(TypeTag))
             {
-                Logger.Error(TypeTag, (TinmanException) error);
+                Logger.Error(TypeTag, error);
             }
         }
 

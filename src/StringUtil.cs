@@ -16,9 +16,9 @@ internal static partial class StringUtil
 
     public static bool IsEmpty(string value) => string.IsNullOrEmpty(value);
 
-    public static bool koe(string value) => string.IsNullOrEmpty(value);
+    public static bool IsEmptyText(string value) => string.IsNullOrEmpty(value);
 
-    public static bool apmq(string value) => string.IsNullOrEmpty(value);
+    public static bool HasNoText(string value) => string.IsNullOrEmpty(value);
 
     public static bool IsBlank(string value) => string.IsNullOrWhiteSpace(value);
 
@@ -79,7 +79,7 @@ internal static partial class StringUtil
 
     public static int OrdinalComparison(string left, string right) => string.CompareOrdinal(left, right);
 
-    public static int kny(string left, string right) => string.CompareOrdinal(left, right);
+    public static int OrdinalCompare(string left, string right) => string.CompareOrdinal(left, right);
 
     public static bool AreEqual(string left, string right) => string.Equals(left, right, StringComparison.Ordinal);
 
@@ -99,7 +99,7 @@ internal static partial class StringUtil
 
     public static bool knz(string left, string right) => string.Equals(left, right, StringComparison.Ordinal);
 
-    public static bool apmu(string left, string right) => string.Equals(left, right, StringComparison.Ordinal);
+    public static bool SameOrdinal(string left, string right) => string.Equals(left, right, StringComparison.Ordinal);
 
     /// <summary>FNV-1a hash of the UTF-16 code units; the same in every process (0 for null).</summary>
     public static int GetStableHash(string value)
@@ -136,7 +136,7 @@ internal static partial class StringUtil
 
     public static string ToLowerCase(string value) => value?.ToLowerInvariant();
 
-    public static string apms(string value) => value?.ToLowerInvariant();
+    public static string LowerCase(string value) => value?.ToLowerInvariant();
 
     public static string ToUpper(string value) => value?.ToUpperInvariant();
 

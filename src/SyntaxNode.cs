@@ -18,10 +18,10 @@ abstract class SyntaxNode : ScriptNode, CodeNode
 	{
 		if (name == null) {return null;}
 		
-		var v = ConfigType.pax(name, null, null);
+		var v = ConfigType.LookupType(name, null, null);
 		if (v != null) {return v;}
 		
-		v = ConfigType.pax(ConfigContextExtensions.pbi(name), null, null);
+		v = ConfigType.LookupType(ConfigContextExtensions.NamespaceOf(name), null, null);
 		if (v == null) {return null;}
 		
 		var s = ConfigContextExtensions.GetSimpleName(name);
@@ -48,7 +48,7 @@ abstract class SyntaxNode : ScriptNode, CodeNode
 	public virtual void CollectNodes(Point position, IMatchTest<ConfigNode> results)
 	{
 		// A node adds only itself; subclasses that have child nodes visit them as well.
-		if (Span.__n2f2b7bc4b75684a0974ef782(position))
+		if (Span.Covers(position))
 		{
 			results.Add(this);
 		}

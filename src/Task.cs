@@ -469,7 +469,7 @@ internal sealed class VoidTask<T0> : TaskItemVoid
 		// item is released here.
 		if ((error != null) && Logger.Warning(VoidResultType))
 		{
-			Logger.Warning(VoidResultType, TextBuilder.CreateEncoder("Task '#' has failed:\n'#'").Arg(Definition.Name, (TextEscaper)null).Arg((object)error));
+			Logger.Warning(VoidResultType, TextBuilder.CreateEncoder("Task '#' has failed:\n'#'").Arg(Definition.Name, null).Arg((object)error));
 		}
 
 		JobFactory<T0>.Release(this);
@@ -1123,7 +1123,7 @@ internal sealed class CopyOperation : Operation
 			}
 			catch (ArchiveIoException ex)
 			{
-				var exceptionResult = ((TinmanException)ex).Info;
+				var exceptionResult = ex.Info;
 				_exceptions.Add(exceptionResult);
 
 				if (Logger.IsDebug(CopyTypeInfo))

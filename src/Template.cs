@@ -123,9 +123,9 @@ public string RewindBlock()
 {
     if(frames.Length==0)
     {
-        throw NoEnclosingBlock().__n9cbfda62d4c52c99db7d31c5("Template.Rewind");
+        throw NoEnclosingBlock().CreateException("Template.Rewind");
     }
-    var name = frames.__nd50d2feda83fe20b09b1fd1f().Name;
+    var name = frames.StackPeek().Name;
     ProcessEnd(false, true);
     return name;
 }
@@ -145,7 +145,7 @@ public void Skip()
 {
     if(frames.Length==0)
     {
-        throw NoEnclosingBlock().__n9cbfda62d4c52c99db7d31c5("Template.Skip");
+        throw NoEnclosingBlock().CreateException("Template.Skip");
     }
     ProcessEnd(true, false);
 }
@@ -166,12 +166,12 @@ public BlockTemplate SetValue(string name, string value, TextEscaper culture=nul
 {
     if(frames.Length==0)
     {
-        throw NoEnclosingBlock().__n9cbfda62d4c52c99db7d31c5("Template.Value");
+        throw NoEnclosingBlock().CreateException("Template.Value");
     }
-    var variables = frames.__nd50d2feda83fe20b09b1fd1f().Values;
+    var variables = frames.StackPeek().Values;
     if(!variables.ContainsKey(name))
     {
-        throw NoSuchValue(name).__n9cbfda62d4c52c99db7d31c5("Template.Value");
+        throw NoSuchValue(name).CreateException("Template.Value");
     }
     if(culture == null)
         culture = escaper;
@@ -260,13 +260,13 @@ private void ProcessBegin(string expected, bool directivesOnly)
     {
         if(position>=text.LineCount)
         {
-            throw MissingBegin(expected).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+            throw MissingBegin(expected).CreateException("Template.ProcessBegin");
         }
         source = text.GetLine(line = position).Trim();
         // An END marker before the wanted BEGIN means the blocks are wrongly nested.
         if(source.StartsWith(activeEnd))
         {
-            throw UnexpectedEnd(source.Substring(activeEnd.Length).Trim()).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+            throw UnexpectedEnd(source.Substring(activeEnd.Length).Trim()).CreateException("Template.ProcessBegin");
         }
         position++;
         if(source.StartsWith(activeBegin))
@@ -285,12 +285,12 @@ private void ProcessBegin(string expected, bool directivesOnly)
     // "// BEGIN: Name()".
     if((openSite = directive.IndexOf("(")) < 0 || (closeSite = directive.IndexOf(")", openSite)) < 0)
     {
-        throw BadDeclaration(directive).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+        throw BadDeclaration(directive).CreateException("Template.ProcessBegin");
     }
     var areas = new BlockFrame(directive.Substring(0, openSite), line);
     if(expected != null && areas.Name != expected)
     {
-        throw MismatchingBegin(expected, areas.Name).__n9cbfda62d4c52c99db7d31c5("Template.ProcessBegin");
+        throw MismatchingBegin(expected, areas.Name).CreateException("Template.ProcessBegin");
     }
     var cursor = openSite+1;
     while(cursor<closeSite)
@@ -307,7 +307,7 @@ private void ProcessBegin(string expected, bool directivesOnly)
         }
         cursor = commaSite+1;
     }
-    frames.__nda994ae702706699db344975(areas);
+    frames.StackPush(areas);
 }
 
 private void ProcessEnd(bool skip, bool rewind)
@@ -331,7 +331,7 @@ private void ProcessEnd(bool skip, bool rewind)
         }
         return;
     }
-    var areas = frames.__nd50d2feda83fe20b09b1fd1f();
+    var areas = frames.StackPeek();
     var expected = areas.Name;
     string source;
     string directive;
@@ -340,7 +340,7 @@ private void ProcessEnd(bool skip, bool rewind)
     {
         if(position>=text.LineCount)
         {
-            throw MissingEnd(expected).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
+            throw MissingEnd(expected).CreateException("Template.ProcessEnd");
         }
         source = text.GetLine(line = position).Trim();
         if(source.StartsWith(activeBegin))
@@ -350,7 +350,7 @@ private void ProcessEnd(bool skip, bool rewind)
             ProcessBegin(null, true);
             if(!skip)
             {
-                throw UnexpectedBegin(frames.__nd50d2feda83fe20b09b1fd1f().Name).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
+                throw UnexpectedBegin(frames.StackPeek().Name).CreateException("Template.ProcessEnd");
             }
             ProcessEnd(true, false);
             continue;
@@ -376,9 +376,9 @@ private void ProcessEnd(bool skip, bool rewind)
     directive = directive.Substring(0, line);
     if(directive != expected)
     {
-        throw MismatchingEnd(expected, directive).__n9cbfda62d4c52c99db7d31c5("Template.ProcessEnd");
+        throw MismatchingEnd(expected, directive).CreateException("Template.ProcessEnd");
     }
-    frames.__n3eed82450cf60153ca904fd6();
+    frames.StackPop();
     if(rewind)
     {
         // Rewinding returns to the BEGIN line itself, so Block(name) can parse the declaration
@@ -398,7 +398,7 @@ private void ProcessLine(int line)
         {
             if(whatWith.pip == null)
             {
-                throw MissingValue(whatWith.pio).__n9cbfda62d4c52c99db7d31c5("Template.ProcessLine");
+                throw MissingValue(whatWith.pio).CreateException("Template.ProcessLine");
             }
             string what = TextBuilder.CreateParser(activePlaceholder).njh(whatWith.pio, null);
             source = StringUtil.kod(source, what, whatWith.pip, 0);
@@ -433,6 +433,6 @@ internal BlockFrame(string name, int mark)
 {
     Line = mark;
     Name = name;
-    Values = new RankedTreeMap<string, string>(StringUtil.kny, 12);
+    Values = new RankedTreeMap<string, string>(StringUtil.OrdinalCompare, 12);
 }
 }

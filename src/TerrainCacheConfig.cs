@@ -328,10 +328,10 @@ internal sealed class TerrainCacheConfig : TinmanModule {
     protected override void WriteDiagnostics(CodeWriter writer) {
 
         // Write cache size information
-        writer.WriteLine(TextBuilder.CreateParser("Heightmap.Cache : # MB").Format((long)LayerSet.CacheSizeMb, NumberStyle.Default));
+        writer.WriteLine(TextBuilder.CreateParser("Heightmap.Cache : # MB").Format(LayerSet.CacheSizeMb, NumberStyle.Default));
         // Cache sizes are cast to long to match the numeric overload of Format. The # in each
         // pattern is replaced by the value.
-        writer.WriteLine(TextBuilder.CreateParser("Pyramid.Cache   : # MB").Format((long)PyramidCache.CacheSizeMb, NumberStyle.Default));
+        writer.WriteLine(TextBuilder.CreateParser("Pyramid.Cache   : # MB").Format(PyramidCache.CacheSizeMb, NumberStyle.Default));
         writer.NewLine(1);
 
         // Write the registered image formats

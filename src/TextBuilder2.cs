@@ -214,7 +214,7 @@ public override string ToString()
 {
     if(buffer == null)
         return "";
-    return StringUtil.koe(buffer, 0, length);
+    return StringUtil.StringOf(buffer, 0, length);
 }
 
 private void AppendDecimal(long value, int size)

@@ -6,10 +6,10 @@ internal sealed class TextureBundleDescriptor : ResourceDescriptor
 		if ( PathExtensions.IsDirectory( source ) )
 			return GraphicsContextExtensions.CreateTexture( context.Graphics, source );
 
-		if ( source.mtf( '.' ) != "txb" )
+		if ( source.ExtensionAfter( '.' ) != "txb" )
 			return null;
 
-		var basePath = source.apuu( '.' );
+		var basePath = source.StripExtension( '.' );
 		SampleLevel[] list;
 		using ( var builder = new DisposableCollection() )
 		{
@@ -18,7 +18,7 @@ internal sealed class TextureBundleDescriptor : ResourceDescriptor
 			list = new SampleLevel[6];
 			for ( var face = Orientation.PositiveX; face <= Orientation.NegativeZ; face++ )
 			{
-				var level = SampleLevel.LoadFile( basePath.mtf( '.', CubemapMath.FaceName( face ) ).apup( ".txb" ), true );
+				var level = SampleLevel.LoadFile( basePath.AppendSeparated( '.', CubemapMath.FaceName( face ) ).AppendToName( ".txb" ), true );
 				builder.Add( level );
 				list[(int) face] = level;
 			}

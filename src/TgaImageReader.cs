@@ -13,7 +13,7 @@ internal sealed class TgaImageReader : ChannelNode
       if ( source.CanSeek )
         stream = source;
       else
-        stream = ( ( BufferedByteStream ) ( ( ReadAheadStream2 ) source ).CopyToStore( true ) ).__n70bd7baafbde7e3934dead33( 65536, true );
+        stream = ( ( BufferedByteStream ) ( ( ReadAheadStream2 ) source ).CopyToStore( true ) ).GetBufferedStream( 65536, true );
 
       stream.Endianness = ByteOrder.LittleEndian;
       long extensionOffset = 0L;

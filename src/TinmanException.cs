@@ -90,7 +90,7 @@ internal class TinmanException : System.Exception
 
     public static void ReportUnknownItem(string component, string type, int item)
     {
-        Report(component, TextBuilder.CreateEncoder("Enumeration item is unknown: '(#) #'").With(type, default(TextEscaper)).Format((long)item, NumberStyle.Default));
+        Report(component, TextBuilder.CreateEncoder("Enumeration item is unknown: '(#) #'").With(type, default(TextEscaper)).Format(item, NumberStyle.Default));
     }
 
     public static void SetHandler(ErrorHandler newHandler)

@@ -26,8 +26,8 @@ internal sealed class ToWgs84TransformConfigurator : GeoObjectConfigurator<ToWgs
     [Constructor]
     public ToWgs84TransformConfigurator()
     {
-        geoSchema = BuildSchema("Tinman.Georef.DatumOperation").AddField("source", (INamed)CoordinateSystem.Factory, null, "# != null")
-            .AddField("target", (INamed)CoordinateSystem.Factory, null, "# != null").AddField("transform", (INamed)ProjectionFactory.Registry, null, "# != null")
+        geoSchema = BuildSchema("Tinman.Georef.DatumOperation").AddField("source", CoordinateSystem.Factory, null, "# != null")
+            .AddField("target", CoordinateSystem.Factory, null, "# != null").AddField("transform", ProjectionFactory.Registry, null, "# != null")
             .AddField("accuracy", ConfigType.Number, ConfigValue.ZeroValue)
             .AddField("east", ConfigType.Number, ConfigValue.NewNumber(180d)).AddField("north", ConfigType.Number, ConfigValue.NewNumber(90d))
             .AddField("west", ConfigType.Number, ConfigValue.NewNumber(-180d)).AddField("south", ConfigType.Number, ConfigValue.NewNumber(-90d)).Build();

@@ -8,7 +8,7 @@ sealed class UnionShape : HeightmapCombiner
 {
     public override ConfigValue ToConfig()
     {
-        return ShapeCodec.Holder.Get().MaximumShape.Create().NewInstance().SetConfigured("first", (IFactory)left).SetConfigured("second", (IFactory)right).Resolve(this);
+        return ShapeCodec.Holder.Get().MaximumShape.Create().NewInstance().SetConfigured("first", left).SetConfigured("second", right).Resolve(this);
     }
 
     public override Rect2d Bounds

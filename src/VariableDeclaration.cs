@@ -24,7 +24,7 @@ sealed class VariableDeclaration : NamedMember
 	*/
 	public string Name2 {get{return docComment;}}
 	public ConfigExpression Value {get{return condition;}}
-	public ClassType ResolvedType2 {get{return ClassType.FromType(Owner as ConfigType) ?? (Owner as ConfigExpression)?.ResultType.__n445d762989e4e473dabaee6c();}}
+	public ClassType ResolvedType2 {get{return ClassType.FromType(Owner as ConfigType) ?? (Owner as ConfigExpression)?.ResultType.AsClassOrNull();}}
 	public NameNormalizer Reference {get{return Owner as NameNormalizer;}}
 	public bool HasValue {get{return condition != null;}}
 	public bool IsReadOnly {get{return (Owner as ConfigType)?.IsClass == true;}}
@@ -47,7 +47,7 @@ sealed class VariableDeclaration : NamedMember
 			// Only a variable owned by a NameNormalizer can look up a value; every other owner,
 			// and a name that is not found, yields EmptyValue rather than null.
 			var q = Reference; if (q == null) {return ConfigValue.EmptyValue;}
-			var w = ((IStringNode)q.Symbols).Find(((NamedMember)this).Name, null); if (w == null) {return ConfigValue.EmptyValue;}
+			var w = q.Symbols.Find(this.Name, null); if (w == null) {return ConfigValue.EmptyValue;}
 			return w;
 		}
 	}
@@ -60,10 +60,10 @@ sealed class VariableDeclaration : NamedMember
 		// to it without changing the caller's scope.
 		var q = new VariableScope(context);
 		q.BindSymbol("#", ResolvedType).CopyFrom(value);
-		var w = condition.Evaluate(q, (ConfigValue)null);
+		var w = condition.Evaluate(q, null);
 		// A result that cannot convert to that type counts as failure and is never thrown as an
 		// error.
-		if (!w.ValueType.IsConvertibleTo(ConfigType.pai, false)) {return false;}
+		if (!w.ValueType.IsConvertibleTo(ConfigType.ConditionType, false)) {return false;}
 		return w.AsBool;
 	}
 	
@@ -162,7 +162,7 @@ sealed class VariableDeclaration : NamedMember
 			
 			if (!implicitType)
 			{
-				ConfigContextExtensions.pbi(settings, ResolvedType);
+				ConfigContextExtensions.ExpectType(settings, ResolvedType);
 			}
 			
 			writer.TextSpace(true).WriteText("=", false).TextSpace(true).Write((CodeNode)initializer, settings);
@@ -184,14 +184,14 @@ sealed class VariableDeclaration : NamedMember
 		// initializer's ResultType.
 		if (declaredType == null)
 		{
-			declaredType = (initializer != null ? initializer.ResultType : ConfigType.paj);
+			declaredType = (initializer != null ? initializer.ResultType : ConfigType.UndeclaredType);
 		}
 		
-		// The initializer is replaced by the result of pax on the declared type, which is done
+		// The initializer is replaced by the result of CoerceExpression on the declared type, which is done
 		// only once that type is resolved.
 		if (declaredType != null && declaredType.IsResolved && initializer != null)
 		{
-			initializer = declaredType.pax(initializer);
+			initializer = declaredType.CoerceExpression(initializer);
 		}
 		
 		return f;

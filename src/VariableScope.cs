@@ -27,7 +27,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	/// The sum of parent and local revisions changes whenever either side changes, which is what
 	/// allows names to be cached.
 	/// </summary>
-	public int ajao {get{return (parent == null ? 0 : parent.ajao) + LocalRevision;}}
+	public int NodeRevision {get{return (parent == null ? 0 : parent.NodeRevision) + LocalRevision;}}
 	
 	
 	public VariableScope(IStringNode parent = null)
@@ -45,7 +45,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 		// The value is set to null on purpose: Find later creates the value from the stored type
 		// on first read.
 		values.SetValue(name, null);
-		revision = ConfigRevision.kzb(this);
+		revision = ConfigRevision.NextFor(this);
 	}
 	
 	public void DefineDeclaration(string name, ConfigExpression expression)
@@ -69,7 +69,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public ConfigValue BindSymbol(string name, ConfigType type)
 	{
-		var v = type.__n4fece3d9314ac69cb1d255c9();
+		var v = type.MakeValue();
 		types.SetValue(name, type);
 		values.SetValue(name, v);
 		return v;
@@ -95,9 +95,9 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 		return parent.GetSchema(name);
 	}
 	
-	public ConfigType __n876f3919e19ca9bbad33e883(string name)
+	public ConfigType FindType(string name)
 	{
-		var v = ((IPairCollection<string, ConfigType>)types).GetValueOrDefault(name, null);
+		var v = types.GetValueOrDefault(name, null);
 		if (v == null)
 		{
 			if (pendingDeclarations != null)
@@ -110,14 +110,14 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}
 					var x = z.ResultType;
 					types.SetValue(name, x);
-					values.SetValue(name, x.__n4fece3d9314ac69cb1d255c9());
+					values.SetValue(name, x.MakeValue());
 					return x;
 				}
 			}
 			
 			if (parent != null)
 			{
-				v = parent.__n876f3919e19ca9bbad33e883(name);
+				v = parent.FindType(name);
 			}
 		}
 		return v;
@@ -127,14 +127,14 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	{
 		// A call with arguments skips the local value and goes on to the pending declarations and
 		// the parent.
-		ConfigValue v = (arguments == null ? ((IPairCollection<string, ConfigValue>)values).GetValueOrDefault(name, null) : null);
+		ConfigValue v = (arguments == null ? values.GetValueOrDefault(name, null) : null);
 		if (v == null)
 		{
 			// A key that is present with a null value was defined without a value, so a value is
 			// created from its type and stored.
 			if (arguments == null && values.ContainsKey(name))
 			{
-				v = ((IPairCollection<string, ConfigType>)types).GetValueOrDefault(name, null).__n4fece3d9314ac69cb1d255c9();
+				v = types.GetValueOrDefault(name, null).MakeValue();
 				values.SetValue(name, v);
 				return v;
 			}
@@ -148,7 +148,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 					var x = z.ResultType;
 					types.SetValue(name, x);
 					ConfigValue y;
-					values.SetValue(name, y = x.__n4fece3d9314ac69cb1d255c9());
+					values.SetValue(name, y = x.MakeValue());
 					return y;
 				}
 			}
@@ -165,21 +165,21 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public ConfigType LookupSymbol(string name)
 	{
-		return ConfigType.pax(name, null, null);
+		return ConfigType.LookupType(name, null, null);
 	}
 	
-	public void __n44eb6066f6a64165dbebab16(string name, ConfigValue value)
+	public void SetVariable(string name, ConfigValue value)
 	{
-		var v = ConfigResolver2.pee((IStringNode)this, name, (ConfigValue[])null);
+		var v = ConfigResolver2.Find(this, name, null);
 		// An equal value is skipped, so the revision moves only on a real change and the cached
 		// names stay valid.
 		if (v.Equals(value)) {return;}
 		v.CopyFrom(value);
-		revision = ConfigRevision.kzb(this);
+		revision = ConfigRevision.NextFor(this);
 	}
 	
 
-    private int LocalRevision{get{return (revision + ConfigEnumerable<ConfigValue>.laf(values.SecondValues));}}
+    private int LocalRevision{get{return (revision + ConfigEnumerable<ConfigValue>.Total(values.SecondValues));}}
     
     private void EnsureNames()
     {
@@ -188,7 +188,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
             int v;
 			// Names are rebuilt whenever the parent's revision or the local revision differs from
 			// the values cached at the last rebuild.
-			if (parent != null && (v = parent.ajao) != cachedParentRevision)
+			if (parent != null && (v = parent.NodeRevision) != cachedParentRevision)
 			{
 				names = null;
 				cachedParentRevision = v;

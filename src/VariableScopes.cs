@@ -4,6 +4,6 @@ internal static class VariableScopes
     /// <summary>Sets a number variable of the scope; an unchanged value leaves the scope's revision alone.</summary>
     public static void SetValue(VariableScope scope, string name, double value)
     {
-        scope.__n44eb6066f6a64165dbebab16(name, ConfigValue.NewNumber(value));
+        scope.SetVariable(name, ConfigValue.NewNumber(value));
     }
 }

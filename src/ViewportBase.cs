@@ -283,8 +283,8 @@ internal sealed class WidgetDefinition : ConfiguratorObject<IDocumentNode>
         m_Schema = ClassType.NewBuilder("Solvedex.Widget", (TinmanModule)ResourcePackage.Instance)
             .With()
             .WithConfigurator((IResolverFactory)this)
-            .Field("settings", ConfigType.pal, (string)null)
-            .apxh();
+            .Field("settings", ConfigType.FilePathType, (string)null)
+            .BuildClass();
     }
 
     private readonly ClassType m_Schema;

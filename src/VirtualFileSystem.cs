@@ -66,7 +66,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             if (global::Logger.Debug(Logger)) global::Logger.Debug( Logger, TextBuilder.CreateParser("Ignoring virtual path mapping: #").Finish(mapping));
         }
         // The configured order is kept, so earlier mappings take priority over later ones.
-        mappings = ((ISequence<VirtualPathMapping>)valid).ToArray();
+        mappings = valid.ToArray();
         // The current directory starts at the root of the virtual volume, which is also the only
         // root reported.
         currentDirectory = FilePath.Root.WithVolume(root);
@@ -297,7 +297,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             }
         }
         // Entries merged from several mappings are returned sorted.
-        return DefaultComparers<FilePath>.Sort(((ISequence<FilePath>)result).ToArray(), 0, -1);
+        return DefaultComparers<FilePath>.Sort(result.ToArray(), 0, -1);
     }
 
     public override FilePath[] ListFiles(FilePath path, string pattern = null, bool recursive = true)
@@ -326,7 +326,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
                 }
             }
         }
-        return DefaultComparers<FilePath>.Sort(((ISequence<FilePath>)result).ToArray(), 0, -1);
+        return DefaultComparers<FilePath>.Sort(result.ToArray(), 0, -1);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ internal sealed class VirtualFileSystemFactory : ConfiguratorObject<VirtualFileS
     {
         // The schema has a string "root" and a child "paths" of the mapping type. Neither child
         // has a check expression.
-        SchemaDescriptor = ClassType.NewBuilder("Tinman.Filesystem", DiagnosticsModule.Instance).ChildAdd( this).ChildAdd("root", ConfigType.String, (string) null).ChildAdd( "paths", (ConfigType) VirtualPathMapping.Factory.Name.GetValue(), (string) null).Done();
+        SchemaDescriptor = ClassType.NewBuilder("Tinman.Filesystem", DiagnosticsModule.Instance).ChildAdd( this).ChildAdd("root", ConfigType.String, null).ChildAdd( "paths", VirtualPathMapping.Factory.Name.GetValue(), null).Done();
     }
 
     internal readonly static SingletonBase<VirtualFileSystemFactory> FactoryProvider = new DefaultSingleton<VirtualFileSystemFactory>();

@@ -15,7 +15,7 @@ internal sealed class VirtualPathMappingFactory : ConfiguratorObject<VirtualPath
     public VirtualPathMappingFactory() {
         // Mapped defaults to the root and usage defaults to Read. Both path and mapped must be
         // non-null.
-        schemaDescriptor = ClassType.NewBuilder("Tinman.Filesystem.Mapping", DiagnosticsModule.Instance).ChildAdd( this).ChildAdd( "path", ConfigType.Path, "# != null").ChildAdd( "mapped", ConfigType.Path, ConfigValue.NewPath( FilePath.Parse("\\")), "# != null").ChildAdd( "usage", VirtualPathMapping.UsageFactory, VirtualPathMapping.UsageFactory.ToValue(VirtualPathUsage.Read), (string) null).Done();
+        schemaDescriptor = ClassType.NewBuilder("Tinman.Filesystem.Mapping", DiagnosticsModule.Instance).ChildAdd( this).ChildAdd( "path", ConfigType.Path, "# != null").ChildAdd( "mapped", ConfigType.Path, ConfigValue.NewPath( FilePath.Parse("\\")), "# != null").ChildAdd( "usage", VirtualPathMapping.UsageFactory, VirtualPathMapping.UsageFactory.ToValue(VirtualPathUsage.Read), null).Done();
     }
 
     internal readonly static SingletonBase<VirtualPathMappingFactory> MappingFactoryProvider = new DefaultSingleton<VirtualPathMappingFactory>();

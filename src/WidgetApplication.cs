@@ -41,10 +41,10 @@ internal sealed partial class WidgetApplication : WidgetBase
         ConfigValue activeWidgetBindGroup = parser.Schema.DefaultValue();
         for (int i = 0; i < m_Widgets.Length; ++i)
         {
-            activeWidgetBindGroup.Elements.pej().CopyFrom(m_Widgets.GetAt(i).ToConfig());
+            activeWidgetBindGroup.Elements.AddEntry().CopyFrom(m_Widgets.GetAt(i).ToConfig());
         }
 
-        return parser.widgetSchema.__n4fece3d9314ac69cb1d255c9().NewInstance()
+        return parser.widgetSchema.MakeValue().NewInstance()
             .SetLong("fps", DefaultPriority)
             .SetChild("widget", activeWidgetBindGroup)
             .Resolve(this);
@@ -382,7 +382,7 @@ internal sealed partial class WidgetApplication : WidgetBase
 
             if (settingsPath != null)
             {
-                return settingsPath.apuo("WidgetGui.json");
+                return settingsPath.ChildPath("WidgetGui.json");
             }
             return null;
         }
@@ -414,7 +414,7 @@ internal sealed partial class WidgetApplication : WidgetBase
             {
                 if (global::Logger.mpd(logger))
                 {
-                    global::Logger.moy(logger, "Failed to load settings.", (Exception)e);
+                    global::Logger.LogWarning(logger, "Failed to load settings.", (Exception)e);
                 }
             }
         }
@@ -448,7 +448,7 @@ internal sealed partial class WidgetApplication : WidgetBase
             {
                 if (global::Logger.mpd(logger))
                 {
-                    global::Logger.moy(logger, "Failed to save settings.", (Exception)e);
+                    global::Logger.LogWarning(logger, "Failed to save settings.", (Exception)e);
                 }
             }
         }

@@ -137,10 +137,10 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
                 return;
             }
 
-            FilePath path = FilePath.mtf(value, null);
-            // A path for which ajnu holds is stored as null, and ResolveSettings then throws for
+            FilePath path = FilePath.OrElse(value, null);
+            // A path for which NamesNothing holds is stored as null, and ResolveSettings then throws for
             // it.
-            path = path.ajnu ? null : path.ajnn;
+            path = path.NamesNothing ? null : path.NormalForm;
             m_SettingsPath = path;
         }
     }
@@ -471,7 +471,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         {
             if (global::Logger.moz(Logger))
             {
-                global::Logger.mox(Logger, e);
+                global::Logger.ReportError(Logger, e);
             }
         }
         return false;
@@ -500,7 +500,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         {
             if (global::Logger.mpd(Logger))
             {
-                global::Logger.moy(Logger, e);
+                global::Logger.LogWarning(Logger, e);
             }
         }
         return false;
@@ -658,7 +658,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
 
     protected FilePath ResolveSettings(string fileName)
     {
-        return ResolveSettings(FilePath.mtf(fileName));
+        return ResolveSettings(FilePath.ParseText(fileName));
     }
 
     protected FilePath ResolveSettings(FilePath path)
@@ -670,11 +670,11 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         }
 
         FilePath effectivePath = m_SettingsPath
-            .mtf(path)
-            .ajnn;
+            .AppendPath(path)
+            .NormalForm;
         FilePath directory;
         // The parent directory is created so that the caller can write the file straight away.
-        if ((directory = effectivePath.apuq()) != null)
+        if ((directory = effectivePath.GetParentFolder()) != null)
         {
             PathExtensions.CreateDirectory(directory);
         }
@@ -760,7 +760,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             }
             else
             {
-                settingsPath = FilePath.ajnl.apuo(screenshotFile).ajnn;
+                settingsPath = FilePath.ScreenshotFolder.ChildPath(screenshotFile).NormalForm;
             }
 
             if (settingsPath != null)

@@ -134,7 +134,7 @@ internal sealed partial class XmlDocFormatter
         // content changes count as formatting.
         if (d.Replace("\r\n", "\n") == tokenid.Replace("\r\n", "\n").Replace("\r", "\n").Trim()) return null;
 
-        if (Logger.mox(Log)) Logger.mox(Log, $"Formatted XmlDoc blocks in file: {fileid}");
+        if (Logger.ReportError(Log)) Logger.ReportError(Log, $"Formatted XmlDoc blocks in file: {fileid}");
         return d;
     }
 

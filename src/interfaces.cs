@@ -265,7 +265,7 @@ internal interface IHeaderProvider
 internal interface IResolver : IStringNode, IStringContainer, ConfigBase
 {
     ConfigType LookupSymbol(string name);
-    void __n44eb6066f6a64165dbebab16(string name, ConfigValue value);
+    void SetVariable(string name, ConfigValue value);
 }
 
 internal interface IStringContainer : ConfigBase
@@ -274,14 +274,14 @@ internal interface IStringContainer : ConfigBase
     ISequence<string> Keys { get; }
     bool ContainsField(string name);
     IStringNode GetSubset(string name);
-    ConfigType __n876f3919e19ca9bbad33e883(string name);
+    ConfigType FindType(string name);
 }
 
 internal interface IStringNode : IStringContainer, ConfigBase
 {
     VariableDeclaration GetSchema(string name);
     /// <summary>Changes whenever a value in this node or its parents changes.</summary>
-    int ajao { get; }
+    int NodeRevision { get; }
     /// <summary>
     /// The arguments default to null, so a lookup without arguments passes null rather than an
     /// empty array.
@@ -341,14 +341,14 @@ internal partial interface IBuilder<T0> : IBinder<T0>, INamed, IDirectoryProvide
     IBuilder<T0> WithComparer(System.Collections.Generic.IComparer<T0> comparer);
     void Add(string name, T0 value, string description = null) => Register(name, value, description);
     void AddItem(string name, T0 value, string description = null) => Register(name, value, description);
-    void __n420da12aa88e2e25483af6dd(string name, T0 value, string description = null) => Register(name, value, description);
+    void Define(string name, T0 value, string description = null) => Register(name, value, description);
     void AddDefault(string name, T0 value, string description = null) => RegisterDefault(name, value, description);
     IBuilder<T0> Build(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> Finish(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> Prepare(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> Complete(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
     IBuilder<T0> __n30c3185ea1a1cf4601c9e0d3(bool strict = false, bool lenient = false) => WithOptions(strict, lenient);
-    IBuilder<T0> __n58f7625200e238e260a70b56(System.Collections.Generic.IComparer<T0> comparer) => WithComparer(comparer);
+    IBuilder<T0> SortedBy(System.Collections.Generic.IComparer<T0> comparer) => WithComparer(comparer);
 }
 
 internal interface IResolverFactory : INamed, IDirectoryProvider

@@ -708,9 +708,9 @@ public class StreamsTests
     {
         RuntimeTests.EnsureTaskPool();
         var target = new FlushCount();
-        IOUtils.CreateFlushTask(false).Schedule(target, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+        IOUtils.CreateFlushTask(false).Schedule(target, null, null, null).Wait(true);
         Assert.Equal(1, target.Count);
-        IOUtils.CreateFlushTask(true).Schedule(target, null, null, null).__n56a9bff1966bb2640c87a1d7(true);
+        IOUtils.CreateFlushTask(true).Schedule(target, null, null, null).Wait(true);
         Assert.Equal(1 + Math.Max(1, TaskPool.ThreadCount), target.Count);
     }
 
