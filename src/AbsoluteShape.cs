@@ -78,7 +78,7 @@ sealed class AbsoluteShape : HeightmapDecorator
         else return inner.Transform(matrix).ToAbsolute();
     }
 
-    public override IVectorShape Extrude(CoordinateOperation2 operation, double tolerance = 0.0, GeocentricTransform geocentric = null, Corner corner = Corner.None)
+    public override IVectorShape Extrude(CoordinateTransformation operation, double tolerance = 0.0, GeocentricTransform geocentric = null, Corner corner = Corner.None)
     {
         IVectorShape extruded;
         // A null from the inner extrusion means it failed, and that null is passed on unchanged.

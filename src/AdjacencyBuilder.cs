@@ -74,9 +74,9 @@ internal sealed class AdjacencyBuilder
         normals.Clear();
         triangles.Clear();
         points.Clear();
-        pointIndex = new ConfigHashMap<Vector3, int>(new Equality<Vector3>(DefaultComparers2<Vector3>.Default), 12);
-        edgeIndex = new ConfigHashMap<Size2, int>(new Equality<Size2>(DefaultComparers2<Size2>.Default), 12);
-        triangleIndex = new ConfigHashMap<Edge, int>(new Equality<Edge>(DefaultComparers2<Edge>.Default), 12);
+        pointIndex = new ConfigHashMap<Vector3, int>(new Equality<Vector3>(DefaultEquality<Vector3>.Default), 12);
+        edgeIndex = new ConfigHashMap<Size2, int>(new Equality<Size2>(DefaultEquality<Size2>.Default), 12);
+        triangleIndex = new ConfigHashMap<Edge, int>(new Equality<Edge>(DefaultEquality<Edge>.Default), 12);
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// An 'Albers' projection.
 /// </summary>
-internal sealed class AlbersEqualArea : ProjectionBase2
+internal sealed class AlbersEqualArea : ProjectionMethodBase
 {
    readonly double A;
    readonly DoubleVector4 series;

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// An 'Albers_Sphere' projection.
 /// </summary>
-internal sealed class AlbersSphere : ProjectionBase2
+internal sealed class AlbersSphere : ProjectionMethodBase
 {
    readonly double A;
    readonly double C;

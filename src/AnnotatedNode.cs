@@ -5,7 +5,7 @@ internal sealed class AnnotatedNode : TypeSymbol2
 {
     public override SymbolKind TypeKind => this.HasAnnotation(WellKnownNames.ExtensionName) ? SymbolKind.Extension : base.TypeKind;
     public override int NodeKind => 7;
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

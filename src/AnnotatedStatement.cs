@@ -35,7 +35,7 @@ internal sealed partial class AnnotatedStatement : Statement
 	public override SymbolNode Clone()
 	{
 		var p = new AnnotatedStatement(origin);
-		foreach (KeyValuePair2<string, string> kv in annotations)
+		foreach (MapEntry<string, string> kv in annotations)
 			p.annotations.SetValue(kv.Key, kv.Value);
 		return p;
 	}

@@ -1,4 +1,4 @@
-internal sealed class AnyShapeFormat : ShapeFormat2
+internal sealed class AnyShapeFormat : ShapeFileFormat
 {
     // Fields
 
@@ -24,8 +24,8 @@ internal sealed class AnyShapeFormat : ShapeFormat2
 
         // Walks the registered formats in child order and uses the first one whose IsFlagged
         // accepts the suffix.
-        for (ShapeFormat2 format = (ShapeFormat2)this.FirstChild; format != null;
-            format = (ShapeFormat2)format.FirstChild)
+        for (ShapeFileFormat format = (ShapeFileFormat)this.FirstChild; format != null;
+            format = (ShapeFileFormat)format.FirstChild)
         {
             // The suffix is lowercased first, so "GeoJSON" and "geojson" both match.
             if (format.Matches(pathName, isDir))

@@ -4,7 +4,7 @@ using System;
 /// Node for "new T[n]" or for an initializer list "new T { a, b }" / constructor call "new T(a,
 /// b)"; exactly one of arguments and length is set, depending on the constructor used.
 /// </summary>
-internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, Flags2>, IExpressionFlags, IConverter<Expression, RuleFlags>
+internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, TypeUsageFlags>, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
     private readonly IIndexedList<Expression> arguments;
     private readonly Expression length;
@@ -94,10 +94,10 @@ internal sealed class ArrayCreation : Expression, IKeyedSource, Describable, ICo
         return 0;
     }
 
-    public Flags2 GetFlags(TypeSymbol symbol)
+    public TypeUsageFlags GetFlags(TypeSymbol symbol)
     {
         if (symbol == type)
-            return Flags2.CreatedType;
+            return TypeUsageFlags.CreatedType;
         return 0;
     }
     /// <summary>

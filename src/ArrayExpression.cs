@@ -6,7 +6,7 @@ internal sealed class ArrayExpression : ConfigExpression
 {
     internal readonly ConfigExpression[] Operands;
     private readonly bool isInfixOperator;
-    private ArrayType3 resultType;
+    private ConfigArrayType resultType;
     private readonly bool inferElementType;
     private readonly Point position;
     public override int Precedence => 14;
@@ -127,7 +127,7 @@ internal sealed class ArrayExpression : ConfigExpression
         settings.Pop();
         writer.Outdent(1).Close();
     }
-    internal ArrayExpression(ArrayType3 resultType, Point srcPosition, bool resultIsReadonly, ConfigExpression[] values, bool isInfixOperator)
+    internal ArrayExpression(ConfigArrayType resultType, Point srcPosition, bool resultIsReadonly, ConfigExpression[] values, bool isInfixOperator)
     {
         this.resultType = resultType;
         this.position = srcPosition;

@@ -1,16 +1,16 @@
 /// <summary>
 /// Writes the blocks of documentation content as Asciidoc: paragraphs, list items, sections and
-/// nested blocks, with list continuations handled by <see cref="AsciidocWriter2"/>.
+/// nested blocks, with list continuations handled by <see cref="AsciidocListWriter"/>.
 /// </summary>
 internal sealed class AsciidocContentWriter
 {
     private readonly CodeWriter output;
-    private readonly AsciidocWriter2 blocks;
+    private readonly AsciidocListWriter blocks;
 
     internal AsciidocContentWriter(CodeWriter output)
     {
         this.output = output;
-        blocks = new AsciidocWriter2(output);
+        blocks = new AsciidocListWriter(output);
     }
 
     /// <summary>Applies the spacing flags of an inline element about to be written.</summary>
@@ -48,7 +48,7 @@ internal sealed class AsciidocContentWriter
     /// <summary>Starts a paragraph, writing any pending list continuation.</summary>
     public void BeginParagraph() => blocks.CloseBlock();
 
-    /// <summary>Ends a paragraph (see <see cref="AsciidocWriter2.EndListItem"/>).</summary>
+    /// <summary>Ends a paragraph (see <see cref="AsciidocListWriter.EndListItem"/>).</summary>
     public void EndParagraph(bool last) => blocks.EndListItem(last);
 
     /// <summary>Writes a line break; a break that ends its paragraph needs none.</summary>

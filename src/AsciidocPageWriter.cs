@@ -4,9 +4,9 @@ using System.Collections.Generic;
 /// <summary>
 /// Asciidoc API reference page writer.
 /// </summary>
-internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase>, INodeVisitor2
+internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase>, ICodeModelVisitor
 {
-    private AsciidocWriter2 AdocHelper;
+    private AsciidocListWriter AdocHelper;
     private readonly Action<Context, CodeWriter> _extraContent;
     private readonly Predicate<DeclarationBase> _isIncluded;
     private DeclarationBase Module;
@@ -234,7 +234,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       {
         Adoc.Write("+", false).NewLine(1);
       }
-      AdocHelper.WriteSourceBlock(XmlDocFormatter.Format(DecodeEntities(node.Text.Value), ". ", ""), ObjectFactory2.IsLast(node, IsDefaultNode), null);
+      AdocHelper.WriteSourceBlock(XmlDocFormatter.Format(DecodeEntities(node.Text.Value), ". ", ""), ObjectTreeUtil.IsLast(node, IsDefaultNode), null);
     }
 
     public void Visit(NamedNode node, object context)
@@ -356,7 +356,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
           foreach (TypeLookupNode type in node.Types)
           {
             type.Lookup.Definition.Accept(this, Link);
-            if (!ObjectFactory2.IsLast(type, null))
+            if (!ObjectTreeUtil.IsLast(type, null))
             {
               Adoc.Write(" +", false).NewLine(1);
             }
@@ -423,7 +423,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
 
     public void Visit(TextStyleNode node, object context)
     {
-      TextBuilder2 text = new TextBuilder2(32);
+      CharArrayBuilder text = new CharArrayBuilder(32);
       EmphasisKind emphasis;
       switch (node.Style.Data)
       {
@@ -552,7 +552,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         Errors.Report(ConfigMessageFactory.Create("Consecutive inline line breaks: " + CurrentName, ConfigMessageKind.Warning));
         return;
       }
-      AdocHelper.WriteListContinuation(ObjectFactory2.IsLast(node, IsDefaultNode));
+      AdocHelper.WriteListContinuation(ObjectTreeUtil.IsLast(node, IsDefaultNode));
     }
 
     public void Visit(ContextNode node, object context)
@@ -562,7 +562,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       VisitAll<FilterNodeBase>(node.Scope2, Link);
       AdocHelper.EndListItem(true);
       // Whether the list is still open is checked using whether this is the last item.
-      AdocHelper.CheckInList(ObjectFactory2.IsLast(node, null));
+      AdocHelper.CheckInList(ObjectTreeUtil.IsLast(node, null));
     }
 
     public void Visit(ScopeNode node, object context)
@@ -570,7 +570,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       Adoc.EnsureLineStart().NewLine(1);
       AdocHelper.BeginList(node.ContextValue.Data == ListStyle.Ordered);
       VisitAll<ContextNode>(node.Contexts, Link);
-      AdocHelper.EndList(ObjectFactory2.IsLast(node, IsDefaultNode));
+      AdocHelper.EndList(ObjectTreeUtil.IsLast(node, IsDefaultNode));
       Adoc.EnsureLineStart();
       AdocHelper.CurrentBlock.Clear();
     }
@@ -846,7 +846,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         Adoc.OpenAngle();
         foreach (LookupResult element in node.Elements)
         {
-          if (!ObjectFactory2.IsFirst(element))
+          if (!ObjectTreeUtil.IsFirst(element))
           {
             Adoc.Comma(true).Space(true);
           }
@@ -905,7 +905,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     {
       AdocHelper.CloseBlock();
       VisitAll<FilterNodeBase>(node.Child, Link);
-      AdocHelper.EndListItem(ObjectFactory2.IsLast(node, null));
+      AdocHelper.EndListItem(ObjectTreeUtil.IsLast(node, null));
     }
 
     public void Visit(NamedItemNode node, object context)
@@ -963,7 +963,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       AdocHelper.CloseBlock();
       Adoc.Write("See also::", false).NewLine(1);
       PrintSeeAlsoTarget(node.Lookup.Definition, node.RequiredOwner);
-      AdocHelper.EndListItem(ObjectFactory2.IsLast(node, null));
+      AdocHelper.EndListItem(ObjectTreeUtil.IsLast(node, null));
     }
 
     public void Visit(TypeFilterNode node, object context)
@@ -1389,7 +1389,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
     }
 
     /// <summary>
-    /// Only one AsciidocWriter2 may be active at a time; entering twice or exiting without entering
+    /// Only one AsciidocListWriter may be active at a time; entering twice or exiting without entering
     /// throws, so every EnterHelper must be paired with ExitHelper.
     /// </summary>
     private void EnterHelper()
@@ -1398,7 +1398,7 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
       {
         throw new Exception("Bad AsciidocHelper usage.");
       }
-      AdocHelper = new AsciidocWriter2(Adoc);
+      AdocHelper = new AsciidocListWriter(Adoc);
     }
 
     private void ExitHelper()

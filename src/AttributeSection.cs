@@ -21,7 +21,7 @@ internal sealed class AttributeSection : DeferredMember
         Name = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -13,7 +13,7 @@ internal abstract partial class BaseLayer
         return Wrap(new ClipHeightmap(this, canvas, inverse));
     }
 
-    public ILayerCanvas Blend([Borrowed] ILayerCanvas canvas, BlendMode4 mode = BlendMode4.SourceOver, BlendMode2 blend = BlendMode2.Normal)
+    public ILayerCanvas Blend([Borrowed] ILayerCanvas canvas, ColorOperation mode = ColorOperation.SourceOver, ScalarOperation blend = ScalarOperation.Normal)
     {
         return Wrap(new CombineHeightmap(this, canvas, mode, blend));
     }

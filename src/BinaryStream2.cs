@@ -170,8 +170,8 @@ internal sealed partial class BinaryStream2
 
     private static int SchemaVersion(ReadContext schema)
     {
-        ComponentBase2 component;
-        return (component = schema as ComponentBase2) != null ? component.Version : 0;
+        ComponentFormatBase component;
+        return (component = schema as ComponentFormatBase) != null ? component.Version : 0;
     }
 
     #endregion

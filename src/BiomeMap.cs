@@ -20,10 +20,10 @@ internal sealed class BiomeMap : BaseLayer
     private readonly IScalarFunction secondary;
     private readonly IScalarFunction tertiary;
     private readonly FieldModifier modifier;
-    private readonly KeyValuePair2<int, IScalarFunction>[] biomes;
+    private readonly MapEntry<int, IScalarFunction>[] biomes;
 
     internal BiomeMap(SwitchState topology, int size, int detail, Raster georef, VerticalRange range, double scale, Vector3 offset,
-        IScalarFunction primary, IScalarFunction secondary, IScalarFunction tertiary, FieldModifier modifier, KeyValuePair2<int, IScalarFunction>[] biomes)
+        IScalarFunction primary, IScalarFunction secondary, IScalarFunction tertiary, FieldModifier modifier, MapEntry<int, IScalarFunction>[] biomes)
     {
         this.detail = MathUtil.Clamp(detail, 1, 4);
         this.georef = georef;
@@ -34,7 +34,7 @@ internal sealed class BiomeMap : BaseLayer
         this.secondary = secondary;
         this.tertiary = tertiary;
         this.modifier = modifier;
-        this.biomes = biomes ?? new KeyValuePair2<int, IScalarFunction>[0];
+        this.biomes = biomes ?? new MapEntry<int, IScalarFunction>[0];
         Initialize(topology, size, size, size);
     }
 

@@ -43,7 +43,7 @@ sealed class BiomeMapBuilder
     public ILayerCanvas Build()
     {
         // Without biomes the map gets null entries rather than an empty array.
-        KeyValuePair2<int, IScalarFunction>[] entries = this.biomes == null ? null : this.biomes.ToArray();
+        MapEntry<int, IScalarFunction>[] entries = this.biomes == null ? null : this.biomes.ToArray();
         return new BiomeMap(this.state, this.size, this.detail, this.raster, this.verticalRange,
         this.scale, this.offset, this.primary, this.secondary, this.tertiary, this.modifier, entries);
     }

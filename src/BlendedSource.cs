@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
 {
-    private readonly BlendMode4 mode;
+    private readonly ColorOperation mode;
     private readonly Toggle toggle;
     [Borrowed]
     private PyramidSourceData second;
@@ -27,12 +27,12 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
                 format |= this.second.Surface;
             }
 
-            if (this.mode == BlendMode4.Mask && (this.second.Surface & Fit.Transparent) != 0)
+            if (this.mode == ColorOperation.Mask && (this.second.Surface & Fit.Transparent) != 0)
             {
                 format |= Fit.Transparent;
             }
 
-            if (this.mode == BlendMode4.Erase)
+            if (this.mode == ColorOperation.Erase)
             {
                 format |= Fit.Transparent;
             }
@@ -147,7 +147,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
                 }
                 return Result.Empty;
             case Result.Transparent:
-                if (mode == BlendMode4.Mask)
+                if (mode == ColorOperation.Mask)
                 {
                     return Result.Transparent;
                 }
@@ -164,7 +164,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
             default:
                 // With Normal mode and no pixel of the second in the 0–65534 range, the first is
                 // hidden under the second, so it is skipped.
-                if (mode == BlendMode4.Normal && !buffer.HasPixelsInRange(offsetX, offsetY, TileSize, TileSize, 0, 65534))
+                if (mode == ColorOperation.Normal && !buffer.HasPixelsInRange(offsetX, offsetY, TileSize, TileSize, 0, 65534))
                 {
                     return Result.Filled;
                 }
@@ -185,7 +185,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
                         return toggle != Toggle.Union ? Result.Empty : Result.Filled;
                     case Result.Transparent:
                         first.MarkDirty();
-                        return mode != BlendMode4.Mask ? Result.Filled : Result.Transparent;
+                        return mode != ColorOperation.Mask ? Result.Filled : Result.Transparent;
                     default:
                         buffer.Composite(first, buffer, mode, offsetX, offsetY, 0, 0, offsetX, offsetY, -1, -1);
                         first.MarkDirty();
@@ -219,7 +219,7 @@ internal sealed class BlendedSource : DelegatingLayer<PyramidSourceData>
         return ((IRenderTarget)wrapped).Contains(orientation, level, x, y);
     }
 
-    internal BlendedSource([Borrowed] PyramidSourceData first, [Borrowed] PyramidSourceData second, BlendMode4 mode, Toggle toggle, int scale) : base(first, first.Layer.Shape, first.Top, first.Width, first.Left)
+    internal BlendedSource([Borrowed] PyramidSourceData first, [Borrowed] PyramidSourceData second, ColorOperation mode, Toggle toggle, int scale) : base(first, first.Layer.Shape, first.Top, first.Width, first.Left)
     {
         this.second = second;
         this.mode = mode;

@@ -16,7 +16,7 @@ internal sealed class BlockContainer : Statement2
         Body = new ReferenceNode.SingleReference<Statement2>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -4,7 +4,7 @@ using System;
 /// A box blur of one integer layer (elevation or displacement) of a block: each cell becomes the
 /// mean of the cells within radius along x, then along y. Edge cells repeat outwards.
 /// </summary>
-internal sealed class BlurKernel : IRenderTarget2
+internal sealed class BlurKernel : ICubemapRenderOp
 {
     private readonly int radius;
     private readonly BufferOptions layers;
@@ -16,7 +16,7 @@ internal sealed class BlurKernel : IRenderTarget2
     }
 
     [Factory]
-    public static IRenderTarget2 Create(int radius, BufferOptions layers)
+    public static ICubemapRenderOp Create(int radius, BufferOptions layers)
     {
         return radius <= 0 ? RenderOps.None : new BlurKernel(radius, layers);
     }

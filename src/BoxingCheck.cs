@@ -12,8 +12,8 @@ internal sealed class BoxingCheck : Checker<CoreTypeRegistry>
 	{
 		BoxingContext context = new BoxingContext();
 		context.Reporter = b;
-		ObjectFactory2.VisitAll<MaxSizeExpression>(a, false, context.CheckBoxing);
-		ObjectFactory2.VisitAll<ReturnNode>(a, false, context.CheckBoxing);
+		ObjectTreeUtil.VisitAll<MaxSizeExpression>(a, false, context.CheckBoxing);
+		ObjectTreeUtil.VisitAll<ReturnNode>(a, false, context.CheckBoxing);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

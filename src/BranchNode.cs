@@ -20,7 +20,7 @@ internal sealed class BranchNode : Statement2
         Condition = new ReferenceNode.SingleReference<Statement2>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -55,7 +55,7 @@ internal abstract partial class Brush : DisposableBase, ILayerState, IAcquirable
     return new NormalizedBrush(this);
   }
   public ILayerState Blend
-    (ILayerState other, BlendMode4 mode = BlendMode4.Normal, BlendMode2 blending = BlendMode2.Default)
+    (ILayerState other, ColorOperation mode = ColorOperation.Normal, ScalarOperation blending = ScalarOperation.Default)
   {
     return new CompositeBrush(this, other, mode, blending);
   }
@@ -292,8 +292,8 @@ internal sealed class NormalizedBrush : BrushWrapper
 }
 internal sealed class CompositeBrush : BrushPair
 {
-  private readonly BlendMode4 mode;
-  private readonly BlendMode2 blending;
+  private readonly ColorOperation mode;
+  private readonly ScalarOperation blending;
   
   public override BufferOptions WriteLayers => first.DefaultFlags;
 
@@ -317,7 +317,7 @@ internal sealed class CompositeBrush : BrushPair
     // modes.
     target.Canvas.MergeFrom(derived.Canvas, options, target.Canvas.CurveMap, mode, blending);
   }
-  internal CompositeBrush([Borrowed] ILayerState first, [Borrowed] ILayerState second, BlendMode4 mode, BlendMode2 blending) : base(first, second)
+  internal CompositeBrush([Borrowed] ILayerState first, [Borrowed] ILayerState second, ColorOperation mode, ScalarOperation blending) : base(first, second)
   {
     this.mode = mode;
     this.blending = blending;

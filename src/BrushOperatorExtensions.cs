@@ -9,7 +9,7 @@ internal static class BrushOperatorExtensions
     }
     return new AdjustNode(selector, dx, dy, wrap);
   }
-  public static ISelector Blend(this ISelector selector, ISelector other, BlendMode4 mode = BlendMode4.Normal)
+  public static ISelector Blend(this ISelector selector, ISelector other, ColorOperation mode = ColorOperation.Normal)
   {
     return new CombineNode(selector, other, mode);
   }

@@ -21,12 +21,12 @@ internal sealed class BuildLock : Checker<CoreTypeRegistry>
     public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
     {
         this.reporter = b;
-        ObjectFactory2.Traverse<DeclarationBase>(a, false, x =>
+        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x =>
         {
             if (!x.IsPartial)
                 Collect(x, x.Name.Target);
         });
-        ObjectFactory2.Traverse<Symbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<Symbol>(a, false, x =>
         {
             if (!x.IsContained)
                 Collect(x, x.Name.Target);

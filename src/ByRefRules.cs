@@ -9,13 +9,13 @@ internal sealed class ByRefRules : Checker<CoreTypeRegistry>
 
     public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
     {
-        ObjectFactory2.Traverse<ClassSymbol3>(a, false, x =>
+        ObjectTreeUtil.Traverse<ClassSymbol3>(a, false, x =>
         {
             // Concrete methods only.
             if (!x.IsConcrete)
                 return;
 
-            ObjectFactory2.Traverse<MemberGroup2>(x, false, y =>
+            ObjectTreeUtil.Traverse<MemberGroup2>(x, false, y =>
             {
                 // Only calls whose target resolves to a ClassSymbol3 are checked.
                 if (!(y.Scope5.ValueOrNull is ClassSymbol3 z))

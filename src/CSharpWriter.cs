@@ -193,7 +193,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         Writer2.Write(Style.GetName(_node));
         Writer2.Append(" = ", true);
         Writer2.Write(_node.IntValue.Value.ToString());
-        if (!ObjectFactory2.IsLast(_node, null))
+        if (!ObjectTreeUtil.IsLast(_node, null))
             Writer2.Append(",");
 
         endLine();
@@ -386,7 +386,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         var members = _node.Members.Where(isUnstyled).ToArray();
         if (members.Length == 0) return;
 
-        if (!ObjectFactory2.IsFirst(_node))
+        if (!ObjectTreeUtil.IsFirst(_node))
         {
             Writer2.NewLine();
             Writer2.EndLine();
@@ -769,7 +769,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     public override void Visit(SingleChildNode _node, object data)
     {
-        if (ObjectFactory2.IsFirst(_node) && ObjectFactory2.IsLast(_node, null))
+        if (ObjectTreeUtil.IsFirst(_node) && ObjectTreeUtil.IsLast(_node, null))
         {
             EmitAll<FilterNodeBase>(_node.Child);
             return;
@@ -888,7 +888,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
 
     void startNewLine(Symbol _node)
     {
-        if (!ObjectFactory2.IsFirst(_node))
+        if (!ObjectTreeUtil.IsFirst(_node))
             Writer2.EndLine();
 
         currentScope = _node.Root;
@@ -983,7 +983,7 @@ internal sealed partial class CSharpWriter : SourceWriterBase
         if (!(_node is StructDeclaration) || AnnotationExtensions.HasAnnotation<InlineAttribute>(_node))
         {
             var id = _node.UniqueId;
-            if (id.Equals(Guid.Empty) || NameResolver.Resolve(id, BlockKind2.Default) == null)
+            if (id.Equals(Guid.Empty) || NameResolver.Resolve(id, NativeBlockPlacement.Default) == null)
                 return;
         }
 

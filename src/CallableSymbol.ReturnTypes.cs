@@ -70,7 +70,7 @@ internal sealed partial class CompositeExpression
     {
         if (Result.IsDefault)
             return null;
-        LookupResult type = (LookupResult)ObjectFactory2.Clone(Result.Target, null);
+        LookupResult type = (LookupResult)ObjectTreeUtil.Clone(Result.Target, null);
         for (int rank = 0; rank <= Position.StoredValue; rank++)
             type = new ArrayTypeReference(type);
         type.Container = Result;

@@ -27,7 +27,7 @@ internal abstract partial class CallableSymbol
         get
         {
             Statement2 statement = FindAncestor<Statement2>();
-            return statement == null ? null : ObjectFactory2.PreviousSibling(statement) as NamedNode;
+            return statement == null ? null : ObjectTreeUtil.PreviousSibling(statement) as NamedNode;
         }
     }
 }

@@ -140,7 +140,7 @@ internal abstract partial class CallableSymbol : DeferredMember, ISignatureSourc
     public bool IsConversion => this.Parent is ReferenceExpression;
     public virtual ExprKind Visibility => default;
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }

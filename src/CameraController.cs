@@ -128,7 +128,7 @@ internal sealed class CameraController : CameraMode
             }
             // In free mode, any wheel-phase slot operand or Escape register operand leaves free
             // mode when orbit does not consume it.
-            if (operand.Phase == ProcessingStage.Wheel && (operand.IsSlotOperand || operand.IsRegisterOperand && operand.Register == TokenKind2.Escape))
+            if (operand.Phase == ProcessingStage.Wheel && (operand.IsSlotOperand || operand.IsRegisterOperand && operand.Register == KeyCode.Escape))
             {
                 this.EndTransition();
                 return true;

@@ -88,7 +88,7 @@ internal abstract partial class CameraMode : IGeometryNode, IChangeSource, IDisp
             {
                 return 0.0;
             }
-            return ground.Bounds.Radius / MathUtil.Sin((double)ProjectionExtensions4.GetDefaultScale(camera) / 2 * 0.017453292519943295);
+            return ground.Bounds.Radius / MathUtil.Sin((double)CameraViewExtensions.GetDefaultScale(camera) / 2 * 0.017453292519943295);
         }
     }
     /// <summary>

@@ -88,12 +88,12 @@ internal sealed class CameraOrbitMode : CameraMode
         double roll;
         if (context != null)
         {
-            num2 = (context.MatchesRegister(TokenKind2.D) ? 1 : 0) + (context.MatchesRegister(invertControls ? TokenKind2.A : TokenKind2.S) ? -1 : 0);
-            num3 = (context.MatchesRegister(TokenKind2.E) ? 1 : 0) + (context.MatchesRegister(TokenKind2.F) ? -1 : 0);
-            num4 = (context.MatchesRegister(invertControls ? TokenKind2.I : TokenKind2.W) ? 1 : 0) + (context.MatchesRegister(TokenKind2.B) ? -1 : 0);
-            flag2 = context.MatchesRegister(TokenKind2.C);
+            num2 = (context.MatchesRegister(KeyCode.D) ? 1 : 0) + (context.MatchesRegister(invertControls ? KeyCode.A : KeyCode.S) ? -1 : 0);
+            num3 = (context.MatchesRegister(KeyCode.E) ? 1 : 0) + (context.MatchesRegister(KeyCode.F) ? -1 : 0);
+            num4 = (context.MatchesRegister(invertControls ? KeyCode.I : KeyCode.W) ? 1 : 0) + (context.MatchesRegister(KeyCode.B) ? -1 : 0);
+            flag2 = context.MatchesRegister(KeyCode.C);
             flag3 = PressedStateExtensions.HasPressedFlag(context, CodeFlags.Down);
-            roll = (context.MatchesRegister(invertControls ? TokenKind2.S : TokenKind2.A) ? 1 : 0) + (context.MatchesRegister(TokenKind2.T) ? -1 : 0);
+            roll = (context.MatchesRegister(invertControls ? KeyCode.S : KeyCode.A) ? 1 : 0) + (context.MatchesRegister(KeyCode.T) ? -1 : 0);
             // Roll rate is 1200 times |rotationSpeed| degrees per second, converted to radians.
             roll *= elapsed * 1200f * num * 0.017453292519943295;
         }

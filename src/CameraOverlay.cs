@@ -74,7 +74,7 @@ internal sealed class CameraOverlay : IMarker
             }
             else
             {
-                screen = Converter.ToVector32(ProjectionExtensions4.ToScreen(controller.Rig, controller.Offset), 0f);
+                screen = Converter.ToVector32(CameraViewExtensions.ToScreen(controller.Rig, controller.Offset), 0f);
             }
             if (!screen.IsInvalid)
             {

@@ -2,7 +2,7 @@
 /// Five components: height 0, latitude 1, longitude 2, pitch 3 (the key), heading 4.
 /// </summary>
 [Flag, Inline]
-internal struct CameraPoseAccessor : IGridLayout3<CameraPose>
+internal struct CameraPoseAccessor : IComponentLayout<CameraPose>
 {
     public int ComponentCount => 5;
 

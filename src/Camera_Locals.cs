@@ -219,7 +219,7 @@ internal sealed partial class SkyViewport : IMathOpsExt, IMathOps, IFlagA
 		secondaryTransform = depthProjection.Multiply(originView);
 		// Pixels per unit of tangent at the vertical scale angle, inverted; ProjectWithDepth
 		// multiplies the depth bias by this, so a bias shrinks as the viewport grows taller.
-		depthFactor = 1.0 / (0.5 * (double)height / MathUtil.Tan(ProjectionExtensions4.GetScale(this, Choice.Vertical) * 0.017453292519943295 * 0.5));
+		depthFactor = 1.0 / (0.5 * (double)height / MathUtil.Tan(CameraViewExtensions.GetScale(this, Choice.Vertical) * 0.017453292519943295 * 0.5));
 	}
 
 	private void Invalidate()
@@ -229,7 +229,7 @@ internal sealed partial class SkyViewport : IMathOpsExt, IMathOps, IFlagA
 		cachedVersion = camera.Version - 1;
 	}
 }
-internal abstract class ProjectionBase3 : ObservableBase, IScalar2, ConfigBase, IRectangle, IComparableKey, IEquatable<IComparableKey>
+internal abstract class SkySourceBase : ObservableBase, ISkySource, ConfigBase, IRectangle, IComparableKey, IEquatable<IComparableKey>
 {
 	private readonly int hashCode;
 
@@ -257,7 +257,7 @@ internal abstract class ProjectionBase3 : ObservableBase, IScalar2, ConfigBase, 
 	}
 
 	[Hook]
-	public virtual IScalar2 Snapshot()
+	public virtual ISkySource Snapshot()
 	{
 		return this;
 	}
@@ -284,12 +284,12 @@ internal abstract class ProjectionBase3 : ObservableBase, IScalar2, ConfigBase, 
 	{
 	}
 
-	protected ProjectionBase3()
+	protected SkySourceBase()
 	{
 		hashCode = HashCodeCombiner.MixObject(this, 0);
 	}
 }
-internal sealed partial class ImageProjection : ProjectionBase3
+internal sealed partial class ImageProjection : SkySourceBase
 {
 	private double left;
 
@@ -336,7 +336,7 @@ internal sealed class EnvironmentMapRenderer : ResourceBase, IHitTest, IRectangl
 
 	private double size;
 
-	private IScalar2 source;
+	private ISkySource source;
 
 	private int version;
 
@@ -525,7 +525,7 @@ internal sealed class EnvironmentMapRenderer : ResourceBase, IHitTest, IRectangl
 		base.ReleaseResources();
 	}
 
-	internal EnvironmentMapRenderer(IScalar2 source, IElementNode elementNode)
+	internal EnvironmentMapRenderer(ISkySource source, IElementNode elementNode)
 	{
 		this.source = source;
 		this.elementNode = elementNode;
@@ -590,7 +590,7 @@ internal sealed class EnvironmentMapRenderer : ResourceBase, IHitTest, IRectangl
 
 	private void ProcessRasterize([Borrowed] FaceTarget target)
 	{
-		GridExtensions2.FillGrid(target.source, target.buffer, (float)target.scale);
+		CubeFilterExtensions.FillGrid(target.source, target.buffer, (float)target.scale);
 		createQueue.Enqueue(target, null, null, null);
 	}
 
@@ -620,7 +620,7 @@ internal sealed class FaceTarget : DisposableBase
 
 	internal double size;
 
-	internal IScalar2 source;
+	internal ISkySource source;
 
 	internal double scale;
 
@@ -628,7 +628,7 @@ internal sealed class FaceTarget : DisposableBase
 
 	internal bool isUnitScale;
 
-	public void BindSource(IScalar2 source, int resolution, IElementNode elementNode)
+	public void BindSource(ISkySource source, int resolution, IElementNode elementNode)
 	{
 		this.source = source;
 		this.resolution = resolution;
@@ -695,7 +695,7 @@ internal sealed class FaceTarget : DisposableBase
 		this.faceIndex = faceIndex;
 	}
 }
-internal sealed partial class AtmosphereProjection : ProjectionBase3
+internal sealed partial class AtmosphereProjection : SkySourceBase
 {
 	private long groundColor;
 
@@ -821,7 +821,7 @@ internal sealed partial class AtmosphereProjection : ProjectionBase3
 		return PackedColor.LerpPrecise(color, sunColor, sunWeight);
 	}
 
-	public override IScalar2 Snapshot()
+	public override ISkySource Snapshot()
 	{
 		// Copies the pending values into the ones SamplePixel reads, so sampling sees one
 		// consistent set for the whole build.
@@ -864,7 +864,7 @@ internal sealed partial class AtmosphereProjection : ProjectionBase3
 		return PackedColor.SetAlphaBits(65535, PackedColor.Scale(color, 1.0 / zoom));
 	}
 }
-internal sealed partial class OffsetProjection : ProjectionBase3
+internal sealed partial class OffsetProjection : SkySourceBase
 {
 	private bool flipped;
 
@@ -874,7 +874,7 @@ internal sealed partial class OffsetProjection : ProjectionBase3
 
 	private double activeOffset;
 
-	private readonly IScalar2 inner;
+	private readonly ISkySource inner;
 
 	public double Offset
 	{
@@ -923,7 +923,7 @@ internal sealed partial class OffsetProjection : ProjectionBase3
 		return inner.SamplePixel(activeFlipped ? (0.0 - elevation) : elevation, LatLon.NormalizeLongitude(activeOffset + azimuth, true));
 	}
 
-	public override IScalar2 Snapshot()
+	public override ISkySource Snapshot()
 	{
 		inner.Snapshot();
 		activeFlipped = flipped;
@@ -941,7 +941,7 @@ internal sealed partial class OffsetProjection : ProjectionBase3
 
 	protected override int Depth => inner.Version;
 }
-internal static class ProjectionExtensions4
+internal static class CameraViewExtensions
 {
 	[HotPath]
 	public static double GetDefaultScale(this IMathOps view)
@@ -1034,9 +1034,9 @@ internal static class HorizonExtensions
 		return true;
 	}
 }
-internal static class GridExtensions2
+internal static class CubeFilterExtensions
 {
-	public static void FillGrid(this IScalar2 source, CubeFilter filter, float scale = 0f)
+	public static void FillGrid(this ISkySource source, CubeFilter filter, float scale = 0f)
 	{
 		// The filter size is odd, so half is the center index, e.g. size 257 gives last 256 and
 		// half 128.
@@ -1122,7 +1122,7 @@ internal static class DirectionExtensions
 	[HotPath]
 	public static Vector3 GetDirection(this IRectangle rect)
 	{
-		return ProjectionBase3.ComputeDirection(rect.Left, rect.Top);
+		return SkySourceBase.ComputeDirection(rect.Left, rect.Top);
 	}
 }
 internal sealed class ColorSettings
@@ -1237,7 +1237,7 @@ internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IP
 		}
 		else
 		{
-			horizon = ProjectionExtensions2.MeasureExtent(source.Model, range, (UnitOfMeasure)null);
+			horizon = MathModelExtensions.MeasureExtent(source.Model, range, (UnitOfMeasure)null);
 		}
 	}
 
@@ -1260,7 +1260,7 @@ internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IP
 			{
 				direction = hit.Direction;
 				normal = Converter.ToWorldNormal(hit.Normal);
-				up = ProjectionExtensions2.Normal(job.Model, hit.Position.Multiply((double)LayerSet.GetElevation(job.Layout.Count)));
+				up = MathModelExtensions.Normal(job.Model, hit.Position.Multiply((double)LayerSet.GetElevation(job.Layout.Count)));
 				return true;
 			}
 		}
@@ -1275,7 +1275,7 @@ internal sealed partial class HorizonTracker : Attachment, IProgressReporter, IP
 		PlantTransform hit = intersector.IntersectWorld(point, Flags3.All);
 		if (hit != null)
 		{
-			up = ProjectionExtensions2.Normal(job.Model, hit.Position.Multiply((double)LayerSet.GetElevation(job.Layout.Count)));
+			up = MathModelExtensions.Normal(job.Model, hit.Position.Multiply((double)LayerSet.GetElevation(job.Layout.Count)));
 			return true;
 		}
 		up = Vector3.NaN;

@@ -82,7 +82,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
         currentCoverage = TileCoverage.Create(position);
         visibleRegions = new CubemapRect[6];
         cachePolicy = new BlockCachePolicy(store);
-        BlockCache = new LruCache<BlockKey>(blockCapacity, cachePolicy, BlockKey.Empty, new Equality<BlockKey>(DefaultComparers2<BlockKey>.Default), null);
+        BlockCache = new LruCache<BlockKey>(blockCapacity, cachePolicy, BlockKey.Empty, new Equality<BlockKey>(DefaultEquality<BlockKey>.Default), null);
         requestedVersions = new int[blockCapacity];
         loadedVersions = new int[blockCapacity];
         blockVersions = new int[blockCapacity];

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// A 'Cassini' projection.
 /// </summary>
-internal sealed class CassiniProjection : ProjectionBase2
+internal sealed class CassiniProjection : ProjectionMethodBase
 {
    readonly double A;
    readonly DoubleVector4 series;

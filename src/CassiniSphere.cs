@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// A 'Cassini_Sphere' projection.
 /// </summary>
-internal sealed class CassiniSphere : ProjectionBase2
+internal sealed class CassiniSphere : ProjectionMethodBase
 {
    readonly double A;
    readonly double x0;

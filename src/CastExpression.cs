@@ -1,4 +1,4 @@
-internal sealed class CastExpression : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, Flags2>, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
+internal sealed class CastExpression : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, TypeUsageFlags>, IRuleSource, IExpressionFlags, IConverter<Expression, RuleFlags>
 {
     private readonly Expression expression;
     Expression IRuleSource.Rule => expression;
@@ -60,14 +60,14 @@ internal sealed class CastExpression : Expression, IKeyedSource, Describable, IC
         return RuleFlags.None;
     }
 
-    public Flags2 GetFlags(TypeSymbol child)
+    public TypeUsageFlags GetFlags(TypeSymbol child)
     {
         if (child == type)
         {
-            return Flags2.CastType;
+            return TypeUsageFlags.CastType;
         }
 
-        return Flags2.None;
+        return TypeUsageFlags.None;
     }
 
     public override void ApplyRules(ErrorCollector errors)

@@ -1,4 +1,4 @@
-internal abstract class CellFactoryBase<TSource, TItem> : IOffsetMap where TSource : class, IItemSource3<TItem>
+internal abstract class CellFactoryBase<TSource, TItem> : IOffsetMap where TSource : class, IRowItemSource<TItem>
 {
     private readonly int columnCount;
 

@@ -29,7 +29,7 @@ static partial class CellInfoFactory
 
     /// <summary>The copy operation as its config record lists the arguments (see <see cref="Export"/>).</summary>
     [Releases]
-    public static Drawing CopySamples(ILayerCanvas source, FilePath target, INameLookup info, IRenderTarget2 op, RenderFlags2 options, bool create)
+    public static Drawing CopySamples(ILayerCanvas source, FilePath target, INameLookup info, ICubemapRenderOp op, RenderFlags2 options, bool create)
     {
         return new CopySamplesOperation(source, target, info, options, op == null ? RenderTargets.Default : op, create);
     }

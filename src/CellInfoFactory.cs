@@ -5,7 +5,7 @@ static partial class CellInfoFactory
     /// </summary>
     [Releases]
     [Configure]
-    public static Drawing Export(this ILayerCanvas canvas, FilePath path, INameLookup names = null, IRenderTarget2 target = null, RenderFlags2
+    public static Drawing Export(this ILayerCanvas canvas, FilePath path, INameLookup names = null, ICubemapRenderOp target = null, RenderFlags2
     flags = RenderFlags2.Texture | RenderFlags2.Material | RenderFlags2.Displacement, bool overwrite = true)
     {
         return new CopySamplesOperation(canvas, path, names, flags, target == null ? RenderTargets.Default : target, overwrite);

@@ -19,7 +19,7 @@ internal sealed class CellularNoise : ScalarNodeBase
     /// </summary>
     private int _type;
 
-    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().CellularType.AsConfigValue().NewInstance()
+    public override ConfigValue ToConfigValue() => ScalarFunctionSchema.Holder.GetInstance().CellularType.AsConfigValue().NewInstance()
         .SetNumber("b0", _b0).SetNumber("b1", _b1).SetNumber("b2", _b2).SetNumber("b3", _b3).SetNumber("a0", _a0)
         .SetNumber("a1", _a1).SetNumber("a2", _a2).SetNumber("a3", _a3).SetNumber("c", _c).Resolve(this);
 

@@ -8,8 +8,8 @@ sealed class ChangeSpaceShape : ShapeBase
 {
     private IVectorShape inner;
     private double accuracy;
-    private CoordinateOperation2 forward;
-    private CoordinateOperation2 backward;
+    private CoordinateTransformation forward;
+    private CoordinateTransformation backward;
 
     public override ConfigValue ToConfig()
     {
@@ -104,7 +104,7 @@ sealed class ChangeSpaceShape : ShapeBase
     /// </summary>
     private void Connect(ICopyable transform, bool strict)
     {
-        forward = new CoordinateOperation2(inner.Anchor, Space, transform, !strict);
+        forward = new CoordinateTransformation(inner.Anchor, Space, transform, !strict);
         backward = forward.Inverse();
     }
 

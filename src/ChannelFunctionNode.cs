@@ -21,7 +21,7 @@ internal sealed class ChannelFunctionNode : UnaryImageExpression
 
 	protected override IMutableMeasurement CreateNode(Axes axes)
 	{
-		return ((IFactory2<IMutableMeasurement>)Operand.Normalize(axes)).CreateFromName(mFunctionName, mChannel);
+		return ((ISelfFactory<IMutableMeasurement>)Operand.Normalize(axes)).CreateFromName(mFunctionName, mChannel);
 	}
 
 	protected override ConfigValue DescribeCore()

@@ -39,7 +39,7 @@ internal class CharClassNode : PatternNode
         return true;
     }
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         bool open = !inverse;
         s.Append(open ? '[' : ']', 1);

@@ -26,7 +26,7 @@ internal sealed class CharRangeNode : PatternNode
         return true;
     }
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         s.Append("'" + Grammar.EscapeChar(first, true, false) + "'");
         if (last != first)

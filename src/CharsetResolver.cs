@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal sealed class CharsetResolver : TextProcessor
 {
-	public bool DecodeInto(ByteBuffer buffer, string contentType, TextBuilder2 output)
+	public bool DecodeInto(ByteBuffer buffer, string contentType, CharArrayBuilder output)
 	{
 		// The lines are rejoined below, so the output's line endings are always those of
 		// FormatOptions.Default, whatever the input used.

@@ -68,9 +68,9 @@ sealed class CheckerBoardShape : ShapeBase
         else return new CheckerBoardShape(size * TransformShape.ScaleFactor(matrix), matrix.Apply(offset, 1d), StrokeColor, FillBrush);
     }
 
-    public override IVectorShape Extrude(CoordinateOperation2 operation, double tolerance = 0.0, GeocentricTransform geocentric = null, Corner corner = Corner.None)
+    public override IVectorShape Extrude(CoordinateTransformation operation, double tolerance = 0.0, GeocentricTransform geocentric = null, Corner corner = Corner.None)
     {
-        CoordinateOperation2 resolved;
+        CoordinateTransformation resolved;
         if ((resolved = this.ResolveOperation(operation, geocentric)) == null) return null;
         Point2 origin = PointExtensions.Transform(resolved, offset);
         double value = resolved.Scale(size);

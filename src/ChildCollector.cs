@@ -8,7 +8,7 @@ using System.Collections.Generic;
 internal sealed class ChildCollector
 {
     private readonly List<DeclarationBase> order = new List<DeclarationBase>();
-    private readonly Dictionary<DeclarationBase, Severity2> levels = new Dictionary<DeclarationBase, Severity2>();
+    private readonly Dictionary<DeclarationBase, ThrowSeverity> levels = new Dictionary<DeclarationBase, ThrowSeverity>();
     private readonly HashSet<object> visited;
 
     /// <summary>
@@ -22,11 +22,11 @@ internal sealed class ChildCollector
 
     public int Count => order.Count;
 
-    public void Add(DeclarationBase type, Severity2 severity)
+    public void Add(DeclarationBase type, ThrowSeverity severity)
     {
-        if (type == null || severity == Severity2.None)
+        if (type == null || severity == ThrowSeverity.None)
             return;
-        Severity2 old;
+        ThrowSeverity old;
         if (!levels.TryGetValue(type, out old))
         {
             order.Add(type);
@@ -76,7 +76,7 @@ internal sealed class ChildCollector
         member.CollectExceptions(this);
     }
 
-    public void Collect(DeclarationBase declaration, Severity2 severity)
+    public void Collect(DeclarationBase declaration, ThrowSeverity severity)
     {
         Add(declaration, severity);
     }
@@ -93,6 +93,6 @@ internal sealed class ChildCollector
 
     public Signature Build()
     {
-        return new Signature(order.ToArray(), new Dictionary<DeclarationBase, Severity2>(levels));
+        return new Signature(order.ToArray(), new Dictionary<DeclarationBase, ThrowSeverity>(levels));
     }
 }

@@ -105,7 +105,7 @@ internal sealed class ChoiceNode : PatternNode
         return ret;
     }
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         for (int i = 0; i < alternatives.Length; i++)
         {

@@ -84,9 +84,9 @@ sealed class CircleShape : ShapeBase
         else return new CircleShape(matrix.Apply(center, 1d), radius * TransformShape.ScaleFactor(matrix), StrokeColor, FillBrush);
     }
 
-    public override IVectorShape Extrude(CoordinateOperation2 operation, double tolerance = 0.0, GeocentricTransform geocentric = null, Corner corner = Corner.None)
+    public override IVectorShape Extrude(CoordinateTransformation operation, double tolerance = 0.0, GeocentricTransform geocentric = null, Corner corner = Corner.None)
     {
-        CoordinateOperation2 resolved;
+        CoordinateTransformation resolved;
         if ((resolved = this.ResolveOperation(operation, geocentric)) == null) return null; Point2 origin;
         if ((origin = PointExtensions.Transform(resolved, center)).IsInvalid) return null; double value;
         // The radius is scaled by the operation at the new center's system; if the center cannot

@@ -6,7 +6,7 @@ internal sealed class ClampNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     private double _maximum;
     private double _minimum;
 
-    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().ClampType.AsConfigValue().NewInstance()
+    public override ConfigValue ToConfigValue() => ScalarFunctionSchema.Holder.GetInstance().ClampType.AsConfigValue().NewInstance()
         .SetConfigured("noise", (IFactory)Noise).SetNumber("minimum", _minimum).SetNumber("maximum", _maximum)
         .Resolve(this);
 

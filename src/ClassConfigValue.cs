@@ -502,7 +502,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             return false;
 
         foreach (string name in this.table.Keys)
-            if (!ConfigResolver2.Lookup(this, name, null).Equals(ConfigResolver2.Lookup(other, name, null)))
+            if (!ConfigLookup.Lookup(this, name, null).Equals(ConfigLookup.Lookup(other, name, null)))
                 return false;
 
         return true;
@@ -529,7 +529,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             ConfigValue value;
             try
             {
-                value = ConfigResolver2.Lookup(this.table, name, null);
+                value = ConfigLookup.Lookup(this.table, name, null);
             }
             catch (ConfigException e)
             {
@@ -588,7 +588,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
         ConfigValue value;
         try
         {
-            value = ConfigResolver2.Lookup(this, field.Name, null);
+            value = ConfigLookup.Lookup(this, field.Name, null);
         }
         catch (ConfigException)
         {
@@ -678,7 +678,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             ConfigValue value;
             try
             {
-                value = ConfigResolver2.Lookup(this, field.Name, null);
+                value = ConfigLookup.Lookup(this, field.Name, null);
             }
             catch (ConfigException)
             {

@@ -80,7 +80,7 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         this.MemberSet = new ItemList<ParameterDeclaration>.ChildListSlot(this);
         this.TypeParameters2 = new ItemList<NamespaceNode2>.ChildListSlot(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -134,7 +134,7 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         // When the root carries the g annotation, TaggedType is resolved and added as a required
         // dependency on top of the base dependencies.
         if (AnnotationExtensions.HasAnnotation<g>(Root)) {
-            collector.Add(this.Body.Resolve(WellKnownNames.TaggedType, true), Severity2.Required);
+            collector.Add(this.Body.Resolve(WellKnownNames.TaggedType, true), ThrowSeverity.Required);
         }
         collector.Add(Attributes2);
     }
@@ -173,13 +173,13 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         Symbol current = this;
         // Walks back over adjacent siblings that share this symbol's name; each step lowers
         // 'before', so it ends as minus the count of same-named predecessors.
-        while ((current = ObjectFactory2.GetPrevious(current) as Symbol) != null && current.Name.Target == this.Name.Target) {
+        while ((current = ObjectTreeUtil.GetPrevious(current) as Symbol) != null && current.Name.Target == this.Name.Target) {
             before--;
         }
         current = this;
         // Counts same-named siblings after this one; the walk stops at the first sibling with a
         // different name, so only the contiguous run is counted.
-        while ((current = ObjectFactory2.GetNext(current) as Symbol) != null && current.Name.Target == this.Name.Target) {
+        while ((current = ObjectTreeUtil.GetNext(current) as Symbol) != null && current.Name.Target == this.Name.Target) {
             after++;
         }
         // Result is (position within the same-named run, run length). Example: two same-named
@@ -191,7 +191,7 @@ internal class ClassSymbol3 : Symbol, IContainer, ArgumentInfo, IAnnotatable, Co
         // count starts at -1 and only rises to 0 or 1, so the result is true exactly when at least
         // one descendant statement has IsOverride set; with no statements it stays -1 and gives
         // false.
-        ObjectFactory2.VisitDescendants<Statement2>(this, false, (Statement2 statement) => count = MathUtil.Max(count, statement.IsOverride ? 1 : 0));
+        ObjectTreeUtil.VisitDescendants<Statement2>(this, false, (Statement2 statement) => count = MathUtil.Max(count, statement.IsOverride ? 1 : 0));
         return count > 0;
     }
 }
@@ -222,7 +222,7 @@ internal sealed class TypeReference : LookupResult {
     public TypeReference(Context name) : this() {
         this.Reference.Target = name;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -346,7 +346,7 @@ internal sealed partial class TypeArgument : CallableSymbol {
         this.Argument = new ReferenceNode.MultiReference<Context, DeferredMember>.MultiReferenceBase.CountedMultiReference(this, new ReferenceSelector<Context, DeferredMember>(FilterQueries.EnumerateNodes));
         this.Arguments = new ItemList<LookupResult>.ChildListSlot(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -498,7 +498,7 @@ internal sealed partial class NameSet : DeferredMember, ITextSource, ContextBase
         this.Names = new ReferenceNode.ClassReference<Context>.SetClassReference(this, null);
         this.Items = new ItemList<DeclarationBase>.ReferenceSlot(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         visitor.Visit(this, state);
     }
     public override void ResetState() {
@@ -534,7 +534,7 @@ internal sealed partial class NameSet : DeferredMember, ITextSource, ContextBase
     }
 }
 internal sealed partial class EmptyNode4 : ReferenceBase {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -589,7 +589,7 @@ internal sealed class OverloadSet3 : CallableSymbol {
         this.Source = new ReferenceNode.SingleReference<TypeReference>.NullableSingleReference(this);
         this.Alternatives = new ItemList<CallableSymbol>.ChildListSlot(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -620,7 +620,7 @@ internal sealed class OverloadSet3 : CallableSymbol {
     public override void CollectDependencies(ChildCollector collector) {
         // A reference-type source adds OutOfMemoryType as an optional dependency.
         if (this.Source.Target.SatisfiesConstraint(SymbolKind.ReferenceType)) {
-            collector.Add(this.Body.Resolve(WellKnownNames.OutOfMemoryType, true), Severity2.Optional);
+            collector.Add(this.Body.Resolve(WellKnownNames.OutOfMemoryType, true), ThrowSeverity.Optional);
         }
         collector.Add<CallableSymbol>(this.Alternatives);
         collector.Add((IDependencySource)this.Candidate);
@@ -673,7 +673,7 @@ internal sealed class Forwarder : CallableSymbol {
     public Forwarder() {
         this.Target = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }

@@ -46,7 +46,7 @@ internal sealed class CmhModelReader : ModelReaderBase
         base.ReleaseResources();
     }
 
-    protected override IElementNode2 ReadModel()
+    protected override IModelNode ReadModel()
     {
         if (!Source.IsFlagged)
             throw ArchiveIoException.ForInvalidPath("ModelFormat_Cmh_Reader.DoReadModel", Source.Path.ToString());
@@ -251,7 +251,7 @@ internal sealed class CmhModelReader : ModelReaderBase
         parameter.Value = new Color(red, green, blue, alpha);
     }
 
-    private IElementNode2 ReadNode(long offset)
+    private IModelNode ReadNode(long offset)
     {
         ModelNode node;
         if ((node = nodes.GetOrDefault(offset, null)) != null)
@@ -338,7 +338,7 @@ internal sealed class CmhModelReader : ModelReaderBase
         {
             for (int i = 0; i < count; i++)
             {
-                IElementNode2 child = ReadNode(stream.ReadInt64());
+                IModelNode child = ReadNode(stream.ReadInt64());
                 BlendMode encoded = BlendMode.Serializer.Read(valueReader);
                 node.Add(child, Affine3d.Decompose(MatrixCodec.Decode(encoded)));
             }
@@ -348,7 +348,7 @@ internal sealed class CmhModelReader : ModelReaderBase
             count = -count;
             for (int i = 0; i < count; i++)
             {
-                IElementNode2 child = ReadNode(stream.ReadInt64());
+                IModelNode child = ReadNode(stream.ReadInt64());
                 Vector3 translation = Vector3.Serializer.Read(valueReader);
                 Matrix3 rotation = Matrix3.Serializer.Read(valueReader);
                 double scale = stream.ReadDouble();

@@ -21,7 +21,7 @@ internal sealed class ConditionalExpression2 : Expression2 {
         Separator.StoredValue = separator;
         Alternative.Target = alternative;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -64,7 +64,7 @@ internal sealed class BinaryExpression3 : Statement3 {
         Operator.StoredValue = op;
         Operand.Target = operand;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -101,7 +101,7 @@ internal sealed class UnaryExpression3 : Expression2 {
     public UnaryExpression3(Expression2 operand) : this() {
         Operand.Target = operand;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -116,7 +116,7 @@ internal sealed class UnaryExpression3 : Expression2 {
     }
 }
 internal abstract partial class Statement3 : DeferredMember {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         visitor.Visit(this, state);
     }
     /// <summary>
@@ -131,7 +131,7 @@ internal abstract partial class Statement3 : DeferredMember {
     }
 }
 internal abstract partial class Expression2 : DeferredMember {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         visitor.Visit(this, state);
     }
     /// <summary>
@@ -145,7 +145,7 @@ internal abstract partial class Expression2 : DeferredMember {
     }
 }
 internal sealed class NoopStatement : Statement3 {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -163,7 +163,7 @@ internal sealed class NamedString : DeferredMember {
         Value = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
         Value.Target = value;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         visitor.Visit(this, state);
     }
     public override Child GetChild(int index) {
@@ -189,7 +189,7 @@ internal sealed partial class ChildSequence : Expression2 {
     public ChildSequence(Context items) : this() {
         Items.Target = items;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -216,7 +216,7 @@ internal sealed class IntegerExpression : Expression2 {
     public IntegerExpression(int value) : this() {
         Value.StoredValue = value;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -246,7 +246,7 @@ internal sealed class Sequence : Statement3 {
         First.Target = first;
         Second.Target = second;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -282,7 +282,7 @@ internal sealed class TypedExpression : Expression2 {
         Expression.Target = expression;
         TypeRef.Target = type;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -307,25 +307,25 @@ internal sealed class TypedExpression : Expression2 {
     }
 }
 internal sealed class BreakStatement : Statement3 {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
 }
 internal sealed class ContinueStatement : Statement3 {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
 }
 internal sealed class ReturnStatement2 : Statement3 {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
 }
 internal sealed class ThrowStatement2 : Statement3 {
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -346,7 +346,7 @@ internal sealed class IndexedExpression : Expression2 {
         Target.Target = target;
         Index.StoredValue = index;
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null) {
+    public override void Accept(ICodeModelVisitor visitor, object state = null) {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
     }
@@ -391,8 +391,8 @@ internal sealed partial class NonPublicConstructorCheck : Checker<CoreTypeRegist
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         NonPublicConstructorVisitor visitor = new NonPublicConstructorVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.VisitType));
-        ObjectFactory2.Traverse<Symbol>(registry, false, new Action<Symbol>(visitor.VisitType));
+        ObjectTreeUtil.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.VisitType));
+        ObjectTreeUtil.Traverse<Symbol>(registry, false, new Action<Symbol>(visitor.VisitType));
     }
     private NonPublicConstructorCheck() {
     }
@@ -422,9 +422,9 @@ internal sealed partial class AssertionAttributeCheck : Checker<CoreTypeRegistry
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         AssertionAttributeVisitor visitor = new AssertionAttributeVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<ClassSymbol3>(registry, false, new Action<ClassSymbol3>(visitor.CheckAttributeUsage));
-        ObjectFactory2.Traverse<Statement2>(registry, false, new Action<Statement2>(visitor.CheckAttributeUsage));
-        ObjectFactory2.Traverse<ClassSymbol3>(registry, false, new Action<ClassSymbol3>(visitor.CheckAssertionBody));
+        ObjectTreeUtil.Traverse<ClassSymbol3>(registry, false, new Action<ClassSymbol3>(visitor.CheckAttributeUsage));
+        ObjectTreeUtil.Traverse<Statement2>(registry, false, new Action<Statement2>(visitor.CheckAttributeUsage));
+        ObjectTreeUtil.Traverse<ClassSymbol3>(registry, false, new Action<ClassSymbol3>(visitor.CheckAssertionBody));
     }
     private AssertionAttributeCheck() {
     }
@@ -475,7 +475,7 @@ internal sealed partial class DelegateUsageCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         DelegateUsageVisitor visitor = new DelegateUsageVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<MaxSizeExpression>(registry, false, new Action<MaxSizeExpression>(visitor.CheckDelegateUsage));
+        ObjectTreeUtil.Traverse<MaxSizeExpression>(registry, false, new Action<MaxSizeExpression>(visitor.CheckDelegateUsage));
     }
     private DelegateUsageCheck() {
     }
@@ -488,9 +488,9 @@ internal sealed class StaticTemplateCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         StaticTemplateVisitor visitor = new StaticTemplateVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<ClassSymbol2>(registry, false, new Action<ClassSymbol2>(visitor.CheckInterfaceImplementation));
-        ObjectFactory2.Traverse<StructDeclaration>(registry, false, new Action<StructDeclaration>(visitor.CheckStructImplementation));
-        ObjectFactory2.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.CheckBaseType));
+        ObjectTreeUtil.Traverse<ClassSymbol2>(registry, false, new Action<ClassSymbol2>(visitor.CheckInterfaceImplementation));
+        ObjectTreeUtil.Traverse<StructDeclaration>(registry, false, new Action<StructDeclaration>(visitor.CheckStructImplementation));
+        ObjectTreeUtil.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.CheckBaseType));
     }
     private StaticTemplateCheck() {
     }
@@ -558,7 +558,7 @@ internal sealed partial class UnknownTypeCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         UnknownTypeVisitor visitor = new UnknownTypeVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<TypeReference>(registry, false, new Action<TypeReference>(visitor.CheckTypeNode));
+        ObjectTreeUtil.Traverse<TypeReference>(registry, false, new Action<TypeReference>(visitor.CheckTypeNode));
     }
     private UnknownTypeCheck() {
     }
@@ -571,7 +571,7 @@ internal sealed partial class AttributeTargetCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         AttributeTargetVisitor visitor = new AttributeTargetVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<BinaryExpression2>(registry, false, new Action<BinaryExpression2>(visitor.CheckAttributeTarget));
+        ObjectTreeUtil.Traverse<BinaryExpression2>(registry, false, new Action<BinaryExpression2>(visitor.CheckAttributeTarget));
     }
     private AttributeTargetCheck() {
     }
@@ -584,8 +584,8 @@ internal sealed class RuntimeGenericTestCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         RuntimeGenericTestVisitor visitor = new RuntimeGenericTestVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<WrappedExpression>(registry, false, new Action<WrappedExpression>(visitor.CheckTypeTest));
-        ObjectFactory2.Traverse<ForwardingSymbol>(registry, false, new Action<ForwardingSymbol>(visitor.CheckTypeCast));
+        ObjectTreeUtil.Traverse<WrappedExpression>(registry, false, new Action<WrappedExpression>(visitor.CheckTypeTest));
+        ObjectTreeUtil.Traverse<ForwardingSymbol>(registry, false, new Action<ForwardingSymbol>(visitor.CheckTypeCast));
     }
     private RuntimeGenericTestCheck() {
     }
@@ -642,8 +642,8 @@ internal sealed class NativeRegionCheck : Checker<CoreTypeRegistry> {
         visitor.SeenGuids = new Dictionary<Guid, IdentifiedNode>(128);
         // Type GUIDs must be recorded before regions are checked, because CheckRegion relies on
         // SeenGuids already holding them.
-        ObjectFactory2.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.CheckGuid));
-        ObjectFactory2.Traverse<IdentifiedNode>(registry, false, new Action<IdentifiedNode>(visitor.CheckRegion));
+        ObjectTreeUtil.Traverse<DeclarationBase>(registry, false, new Action<DeclarationBase>(visitor.CheckGuid));
+        ObjectTreeUtil.Traverse<IdentifiedNode>(registry, false, new Action<IdentifiedNode>(visitor.CheckRegion));
     }
     private NativeRegionCheck() {
     }
@@ -679,7 +679,7 @@ internal sealed class NativeRegionCheck : Checker<CoreTypeRegistry> {
             }
             // A missing previous sibling, or one that is not a NamedNode, is reported as a warning
             // and ends the check for this region.
-            NamedNode comment = ObjectFactory2.PreviousSibling(region) as NamedNode;
+            NamedNode comment = ObjectTreeUtil.PreviousSibling(region) as NamedNode;
             if (comment == null) {
                 Reporter.Report(region, true, DiagnosticSeverity.Warning, "Code regions must be preceded by a comment!");
                 return;
@@ -692,7 +692,7 @@ internal sealed class NativeRegionCheck : Checker<CoreTypeRegistry> {
                     found = true;
                     break;
                 }
-                comment = ObjectFactory2.PreviousSibling(comment) as NamedNode;
+                comment = ObjectTreeUtil.PreviousSibling(comment) as NamedNode;
             } while (comment != null);
             if (!found) {
                 Reporter.Report(region, true, DiagnosticSeverity.Info, "Code region comment must start with: 'NATIVE:'");
@@ -704,8 +704,8 @@ internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         ConstantInitializerVisitor visitor = new ConstantInitializerVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<OwnerScope>(registry, false, new Action<OwnerScope>(visitor.CheckFieldInitializer));
-        ObjectFactory2.Traverse<EmptyMember>(registry, false, new Action<EmptyMember>(visitor.CheckConstantInitializer));
+        ObjectTreeUtil.Traverse<OwnerScope>(registry, false, new Action<OwnerScope>(visitor.CheckFieldInitializer));
+        ObjectTreeUtil.Traverse<EmptyMember>(registry, false, new Action<EmptyMember>(visitor.CheckConstantInitializer));
     }
     private ConstantInitializerCheck() {
     }
@@ -753,7 +753,7 @@ internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
             if (CodeExtensions.GetConstness(field) != Constness.Literal) {
                 // Scans every symbol inside the initializer; one constant reference is enough to
                 // report the field once.
-                if (ObjectFactory2.Traverse<Symbol>(field.CallableRef.Target, null).Any<Symbol>(IsConstantReference)) {
+                if (ObjectTreeUtil.Traverse<Symbol>(field.CallableRef.Target, null).Any<Symbol>(IsConstantReference)) {
                     Reporter.Report(field, true, DiagnosticSeverity.Error, "Initializer of constant must not refer to another constant!");
                 }
             }
@@ -762,7 +762,7 @@ internal sealed class ConstantInitializerCheck : Checker<CoreTypeRegistry> {
             if (member.IsContained) {
                 return;
             }
-            if (ObjectFactory2.Traverse<EmptyMember>(member.Arguments.Target, null).Any<EmptyMember>(IsConstantReference)) {
+            if (ObjectTreeUtil.Traverse<EmptyMember>(member.Arguments.Target, null).Any<EmptyMember>(IsConstantReference)) {
                 Reporter.Report(member, true, DiagnosticSeverity.Error, "Initializer of constant must not refer to another constant!");
             }
         }
@@ -818,8 +818,8 @@ internal sealed partial class CreationExpressionCheck : Checker<CoreTypeRegistry
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         CreationExpressionVisitor visitor = new CreationExpressionVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<OverloadSet3>(registry, false, new Action<OverloadSet3>(visitor.CheckCreation));
-        ObjectFactory2.Traverse<CompositeExpression>(registry, false, new Action<CompositeExpression>(visitor.CheckCreation));
+        ObjectTreeUtil.Traverse<OverloadSet3>(registry, false, new Action<OverloadSet3>(visitor.CheckCreation));
+        ObjectTreeUtil.Traverse<CompositeExpression>(registry, false, new Action<CompositeExpression>(visitor.CheckCreation));
     }
     private CreationExpressionCheck() {
     }
@@ -879,7 +879,7 @@ internal sealed class DebugStatementCheck : Checker<CoreTypeRegistry> {
     public void Analyze(CoreTypeRegistry registry, DiagnosticCollector diagnostics) {
         DebugStatementVisitor visitor = new DebugStatementVisitor();
         visitor.Reporter = diagnostics;
-        ObjectFactory2.Traverse<ListNode3>(registry, false, new Action<ListNode3>(visitor.CheckDebugStatement));
+        ObjectTreeUtil.Traverse<ListNode3>(registry, false, new Action<ListNode3>(visitor.CheckDebugStatement));
     }
     private DebugStatementCheck() {
     }

@@ -159,7 +159,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 
 	private static object Consume_COMMENT(SourceText source, NameSyntax node, ScopedSettings settings)
 	{
-		TextBuilder2 text = new TextBuilder2(32);
+		CharArrayBuilder text = new CharArrayBuilder(32);
 		for (int i = 0; i < node.OperandCount; i++)
 		{
 			if (i > 0)
@@ -181,7 +181,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		IIndexedList<AttributeSymbol> attributes = (attributesNode != null) ? ((IIndexedList<AttributeSymbol>)attributesNode.Consume(source, settings)) : null;
 		// Modifiers always sit second from last, right before the body, whether or not the
 		// optional XMLDOC and ATTRIBS come first. A null result unboxes to RenderFlags.None.
-		RenderFlags modifiers = Cast2<RenderFlags>.Unbox(node.Operand(node.OperandCount - 2).Consume(source, settings), RenderFlags.None);
+		RenderFlags modifiers = ValueBox<RenderFlags>.Unbox(node.Operand(node.OperandCount - 2).Consume(source, settings), RenderFlags.None);
 		NameSyntax body = node.LastChunk;
 		string ruleName = body.RuleName;
 		if (ruleName == "CLASS" || ruleName == "INTERFACE" || ruleName == "STRUCT")
@@ -653,7 +653,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		NameSyntax attributesNode = node.Operand("ATTRIBS");
 		IIndexedList<AttributeSymbol> attributes = (attributesNode != null) ? ((IIndexedList<AttributeSymbol>)attributesNode.Consume(source, settings)) : null;
 		// Modifiers sit second from last, as in Consume_DECL.
-		RenderFlags modifiers = Cast2<RenderFlags>.Unbox(node.Operand(node.OperandCount - 2).Consume(source, settings), RenderFlags.None);
+		RenderFlags modifiers = ValueBox<RenderFlags>.Unbox(node.Operand(node.OperandCount - 2).Consume(source, settings), RenderFlags.None);
 		NameSyntax member = node.LastChunk;
 		if (member.RuleName == "CONSTANT")
 		{
@@ -916,7 +916,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		}
 		// Boxed so it fits the object-returning consumer signature; callers unbox it with a None
 		// default.
-		return Cast2<RenderFlags>.Box(modifiers);
+		return ValueBox<RenderFlags>.Box(modifiers);
 	}
 
 	private static object Consume_PARAM(SourceText source, NameSyntax node, ScopedSettings settings)
@@ -1144,7 +1144,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 		{
 			typeArguments.Add((TypeSymbol)node.Operand(i).Consume(source, settings));
 		}
-		return new ArrayType2(new QualifiedName(source, node.Chunk), typeArguments);
+		return new GenericTypeReference(new QualifiedName(source, node.Chunk), typeArguments);
 	}
 
 	private static object Consume_TYPE_NAME(SourceText source, NameSyntax node, ScopedSettings settings)
@@ -1241,7 +1241,7 @@ internal sealed partial class CodeUnit : SymbolNode, ICompilationUnit
 
 	private static object Consume_XMLDOC(SourceText source, NameSyntax node, ScopedSettings settings)
 	{
-		TextBuilder2 text = new TextBuilder2(256);
+		CharArrayBuilder text = new CharArrayBuilder(256);
 		ParserContext context;
 		for (int i = 0; i < node.OperandCount; i++)
 		{

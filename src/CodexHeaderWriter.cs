@@ -65,7 +65,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         {
             Writer2.FlushPending();
             Writer2.EndLine();
-            EmitCustomCode(node.UniqueId, BlockKind2.ClassBody, styled);
+            EmitCustomCode(node.UniqueId, NativeBlockPlacement.ClassBody, styled);
         }
         if (node.IsDerivedFrom(WellKnownNames.ExceptionType))
         {
@@ -112,7 +112,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             return;
         }
         WriteAccess(CodeExtensions.GetAccessKind(node));
-        if (ObjectFactory2.IsFirstMatching<Symbol>(node, ShouldEmit))
+        if (ObjectTreeUtil.IsFirstMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -140,7 +140,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             ExitNoRename();
         }
         Writer2.Write(";");
-        if (!ObjectFactory2.IsLastMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsLastMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -153,7 +153,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             return;
         }
         WriteAccess(CodeExtensions.GetAccessKind(node));
-        if (ObjectFactory2.IsFirstMatching<Symbol>(node, ShouldEmit))
+        if (ObjectTreeUtil.IsFirstMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -171,7 +171,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         Writer2.EndGroup();
         EmitMemberSuffix(node, true);
         Writer2.Write(";");
-        if (!ObjectFactory2.IsLastMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsLastMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -263,7 +263,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
     {
         // An enum member gets a line break before it unless it is the first emitted member. Every
         // member except the last gets a trailing comma.
-        if (!ObjectFactory2.IsFirstMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsFirstMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -273,7 +273,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         // The raw integer value is written as the enumerator's value, so enum members are not
         // renumbered on the C++ side.
         Writer2.WriteText(node.IntValue.RawValue.ToString());
-        if (!ObjectFactory2.IsLastMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsLastMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.WriteText(",");
         }
@@ -287,7 +287,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             return;
         }
         WriteAccess(CodeExtensions.GetAccessKind(node));
-        if (ObjectFactory2.IsFirstMatching<Symbol>(node, ShouldEmit))
+        if (ObjectTreeUtil.IsFirstMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -315,7 +315,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             node.CallableRef.Value.Accept(this, null);
         }
         Writer2.Write(";");
-        if (!ObjectFactory2.IsLastMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsLastMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -352,7 +352,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         {
             Writer2.FlushPending();
             Writer2.EndLine();
-            EmitCustomCode(node.UniqueId, BlockKind2.ClassBody, styled);
+            EmitCustomCode(node.UniqueId, NativeBlockPlacement.ClassBody, styled);
         }
         Writer2.Outdent();
         Writer2.EndGroup();
@@ -377,7 +377,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             return;
         }
         WriteAccess(CodeExtensions.GetAccessKind(node));
-        if (ObjectFactory2.IsFirstMatching<Symbol>(node, ShouldEmit))
+        if (ObjectTreeUtil.IsFirstMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -412,7 +412,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         {
             Writer2.Write(";");
         }
-        if (!ObjectFactory2.IsLastMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsLastMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -456,7 +456,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             return;
         }
         WriteAccess(CodeExtensions.GetAccessKind(node));
-        if (ObjectFactory2.IsFirstMatching<Symbol>(node, ShouldEmit))
+        if (ObjectTreeUtil.IsFirstMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -510,7 +510,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             EmitMemberSuffix(node, true, false);
             Writer2.Write(";");
         }
-        if (!ObjectFactory2.IsLastMatching<Symbol>(node, ShouldEmit))
+        if (!ObjectTreeUtil.IsLastMatching<Symbol>(node, ShouldEmit))
         {
             Writer2.EndLine();
         }
@@ -554,7 +554,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         {
             Writer2.FlushPending();
             Writer2.EndLine();
-            EmitCustomCode(node.UniqueId, BlockKind2.ClassBody, styled);
+            EmitCustomCode(node.UniqueId, NativeBlockPlacement.ClassBody, styled);
         }
         Writer2.Outdent();
         Writer2.EndGroup();
@@ -674,7 +674,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
             isTemplateInstance = true;
             foreach (TypeReference baseType in baseTypes)
             {
-                if (!ObjectFactory2.IsFirst(baseType))
+                if (!ObjectTreeUtil.IsFirst(baseType))
                 {
                     Writer2.WriteLines(", ", true);
                 }
@@ -850,7 +850,7 @@ internal sealed class CodexHeaderWriter : CppWriterBase
         bool styled = IsStyledNode(node);
         if (node.UniqueId != Guid.Empty)
         {
-            EmitCustomCode(node.UniqueId, BlockKind2.FilePrologue, styled);
+            EmitCustomCode(node.UniqueId, NativeBlockPlacement.FilePrologue, styled);
             Writer2.EndLine();
         }
         HeaderDependencyWriter dependencies = currentScope.GetDependencies(node);

@@ -58,7 +58,7 @@ internal struct ColliderGroupKey : System.IEquatable<ColliderGroupKey>
 		{
 			return false;
 		}
-		if (!DefaultComparers2<PrimitiveRange>.SequenceEqual(ranges, other.ranges))
+		if (!DefaultEquality<PrimitiveRange>.SequenceEqual(ranges, other.ranges))
 		{
 			return false;
 		}

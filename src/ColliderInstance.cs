@@ -4,24 +4,24 @@
 /// </summary>
 internal sealed class ColliderInstance : IMeasureCalculator
 {
-    public ColliderInstance(IElementNode2 element, Affine3d placement, DrawFlags2 flags)
+    public ColliderInstance(IModelNode element, Affine3d placement, ObjectDrawFlags flags)
     {
         Element = element;
         Placement = placement;
         Flags = flags;
     }
 
-    public IElementNode2 Element { get; }
+    public IModelNode Element { get; }
 
     public Affine3d Placement { get; }
 
-    public DrawFlags2 Flags { get; }
+    public ObjectDrawFlags Flags { get; }
 
     private IMeasureCalculator Shape
     {
         get
         {
-            return Element == null || (Flags & DrawFlags2.Collidable) == 0 ? null : Element.Container as IMeasureCalculator;
+            return Element == null || (Flags & ObjectDrawFlags.Collidable) == 0 ? null : Element.Container as IMeasureCalculator;
         }
     }
 

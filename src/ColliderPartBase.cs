@@ -1,16 +1,16 @@
-internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, IMeasureSource
+internal partial class ColliderPartBase : ICollisionShape, IMeasureCalculator, IMeasureSource
 {
 	/// <summary>
 	/// Union of the own bounds and every transformed child bounds, filled in by Rebuild.
 	/// </summary>
 	private Bounds32 bounds;
-	private readonly IContainerNode2[] children;
+	private readonly ICollisionShape[] children;
 	/// <summary>
 	/// Weighted centroid over the part and its children. Each child is weighted by its sphere
 	/// radius.
 	/// </summary>
 	private Vector3 center;
-	private readonly IContainerNode2 inner;
+	private readonly ICollisionShape inner;
 	private readonly bool enabled;
 	/// <summary>
 	/// Bounding sphere of the part and all children, in this part's space.
@@ -141,7 +141,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 			Affine3d relative;
 			if (other is ColliderInstance instance)
 			{
-				if (instance.Element == null || (instance.Flags & DrawFlags2.Collidable) == 0)
+				if (instance.Element == null || (instance.Flags & ObjectDrawFlags.Collidable) == 0)
 				{
 					return maxDistance;
 				}
@@ -238,7 +238,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 	/// and the current child placements. When attributes are given, they add a per-child
 	/// orientation applied after the node's own child transform.
 	/// </summary>
-	protected void Rebuild(IElementNode2 node, ModelAttributes attributes)
+	protected void Rebuild(IModelNode node, ModelAttributes attributes)
 	{
 		bounds = inner.Primary;
 		extent = inner.Bounds;
@@ -271,7 +271,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 			center = samples.GetCentroid();
 		}
 	}
-	internal ColliderPartBase(IElementNode2 node, IContainerNode2 inner)
+	internal ColliderPartBase(IModelNode node, ICollisionShape inner)
 	{
 		this.inner = inner;
 		bounds = Bounds32.Empty;
@@ -281,7 +281,7 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 		if (node.Index > 0)
 		{
 			// node.Index is used here as the child count.
-			children = new IContainerNode2[node.Index];
+			children = new ICollisionShape[node.Index];
 			childTransforms = new Affine3d[children.Length];
 			for (int i = 0; i < children.Length; i++)
 			{
@@ -296,14 +296,14 @@ internal partial class ColliderPartBase : IContainerNode2, IMeasureCalculator, I
 	/// Builds a view of an existing part under different attributes. It shares the inner container
 	/// and wraps each child part in a DeferredColliderPart. Non-part children become EmptyCollider.
 	/// </summary>
-	internal ColliderPartBase(ColliderPartBase original, IElementNode2 node, ModelAttributes attributes)
+	internal ColliderPartBase(ColliderPartBase original, IModelNode node, ModelAttributes attributes)
 	{
 		bounds = Bounds32.Empty;
 		center = Vector3.Zero;
 		extent = Bounds3.Empty;
 		if (original.children != null)
 		{
-			children = new IContainerNode2[original.children.Length];
+			children = new ICollisionShape[original.children.Length];
 			for (int i = 0; i < children.Length; i++)
 			{
 				if (original.children[i] is ColliderPartBase part)

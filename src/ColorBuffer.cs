@@ -404,7 +404,7 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 			+ (bottomRight >> 16 & 0xffff0000ffffL) * both & unchecked((long) 0xffff0000ffff0000L);
 	}
 
-	public void Composite(ColorBuffer first, ColorBuffer second, BlendMode4 mode, int x = 0, int y = 0, int firstX = 0, int firstY = 0, int secondX = 0, int secondY = 0, int width = -1, int height = -1) {
+	public void Composite(ColorBuffer first, ColorBuffer second, ColorOperation mode, int x = 0, int y = 0, int firstX = 0, int firstY = 0, int secondX = 0, int secondY = 0, int width = -1, int height = -1) {
 		if(width < 0)
 			width = MathUtil.Min(first.Width4, second.Width4, Width4 - x);
 		if(width <= 0)
@@ -419,25 +419,25 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 			int secondIndex = second.Offset(secondX, secondY + row);
 			int index = Offset(x, y + row);
 			switch(mode) {
-				case BlendMode4.Add:
+				case ColorOperation.Add:
 					for(int column = 0; column < width; column++) {
 						Storage[index + column] = PackedColor.AddChannels(first.Storage[firstIndex + column], second.Storage[secondIndex + column]);
 					}
 
 					break;
-				case BlendMode4.Subtract:
+				case ColorOperation.Subtract:
 					for(int column = 0; column < width; column++) {
 						Storage[index + column] = PackedColor.SubtractSaturated(first.Storage[firstIndex + column], second.Storage[secondIndex + column]);
 					}
 
 					break;
-				case BlendMode4.Multiply:
+				case ColorOperation.Multiply:
 					for(int column = 0; column < width; column++) {
 						Storage[index + column] = PackedColor.Multiply(first.Storage[firstIndex + column], second.Storage[secondIndex + column]);
 					}
 
 					break;
-				case BlendMode4.Blend:
+				case ColorOperation.Blend:
 					for(int column = 0; column < width; column++) {
 						Storage[index + column] = PackedColor.Blend(first.Storage[firstIndex + column], second.Storage[secondIndex + column]);
 					}
@@ -754,7 +754,7 @@ internal sealed partial class ColorBuffer : LongSampleBuffer, IScanner, IFactory
 			return this;
 
 		try {
-			return ColorBuffer.FromImage(((IFactory2<IMutableMeasurement>) RasterExtensions2.OpenCursor(this)).CreateGrid(width, height, Alignment2.Center));
+			return ColorBuffer.FromImage(((ISelfFactory<IMutableMeasurement>) RasterExtensions2.OpenCursor(this)).CreateGrid(width, height, Alignment2.Center));
 		} catch(ArchiveIoException e) {
 			TinmanException.ReportImpossible("ColorBuffer.Scale", e);
 			return null;

@@ -20,7 +20,7 @@ internal sealed class ColorWidthKey : SourceKey
 
 	protected override IMutableMeasurement CreateResource(Axes axes)
 	{
-		return ((IFactory2<IMutableMeasurement>)Source.Normalize(axes)).CreateFromTicks(color, width);
+		return ((ISelfFactory<IMutableMeasurement>)Source.Normalize(axes)).CreateFromTicks(color, width);
 	}
 
 	protected override ConfigValue ToConfig()

@@ -7,10 +7,10 @@ using System;
 internal sealed class CombineHeightmap : HeightmapBase
 {
     private ILayerCanvas second;
-    private readonly BlendMode4 textureOp;
-    private readonly BlendMode2 scalarOp;
+    private readonly ColorOperation textureOp;
+    private readonly ScalarOperation scalarOp;
 
-    internal CombineHeightmap([Borrowed] ILayerCanvas first, [Borrowed] ILayerCanvas second, BlendMode4 textureOp, BlendMode2 scalarOp)
+    internal CombineHeightmap([Borrowed] ILayerCanvas first, [Borrowed] ILayerCanvas second, ColorOperation textureOp, ScalarOperation scalarOp)
         : base(first)
     {
         Link(first);

@@ -20,7 +20,7 @@ internal sealed partial class CommandLineSplitter
     /// <summary>
     /// The field being read.
     /// </summary>
-    private TextBuilder2 current;
+    private CharArrayBuilder current;
 
     private string[] pending;
 
@@ -41,7 +41,7 @@ internal sealed partial class CommandLineSplitter
         parts = new ArrayList<string>(12);
         lookahead = new int[3];
         position = -1;
-        current = new TextBuilder2(32);
+        current = new CharArrayBuilder(32);
         this.separator = separator;
         this.quote = quote;
         this.commentChar = commentChar;

@@ -1,7 +1,7 @@
 /// <summary>
 /// The new() constraint guarantees T has a public parameterless constructor.
 /// </summary>
-internal sealed class ComponentFormatOf<T> : ComponentBase2 where T : class, ISerializable, new()
+internal sealed class ComponentFormatOf<T> : ComponentFormatBase where T : class, ISerializable, new()
 {
 	public ComponentFormatOf(string prefix, string suffix) : base(prefix, suffix)
 	{

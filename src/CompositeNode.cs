@@ -13,7 +13,7 @@ internal sealed class CompositeNode : Statement2
         Argument = new ReferenceNode.SingleReference<ParameterDeclaration>.NullableSingleReference(this);
         Callee = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -38,6 +38,6 @@ internal sealed class CompositeNode : Statement2
     {
         collector.Add(Body);
         collector.Add(Callee);
-        collector.Add(((DeferredMember)this).Body.FindByName(WellKnownNames.ExceptionType, true), Severity2.Warning);
+        collector.Add(((DeferredMember)this).Body.FindByName(WellKnownNames.ExceptionType, true), ThrowSeverity.Warning);
     }
 }

@@ -13,7 +13,7 @@ internal sealed class ConditionNode : Statement2
         Alternative = new ReferenceNode.SingleReference<Statement2>.NonCreatingSingleReference(this);
         Expression = new ReferenceNode.SingleReference<Statement2>.NullableSingleReference(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

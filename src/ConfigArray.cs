@@ -3,7 +3,7 @@ using System;
 internal sealed class ConfigArray : ConfigValue
 {
 	private ConfigList elements;
-	private readonly ArrayType3 arrayType;
+	private readonly ConfigArrayType arrayType;
 	private int changeCount;
 	public override bool AsBool
 	{
@@ -34,7 +34,7 @@ internal sealed class ConfigArray : ConfigValue
 			{
 				return null;
 			}
-			var builder = new TextBuilder2(32);
+			var builder = new CharArrayBuilder(32);
 			for (int i = 0; i < elements.Count; i++)
 			{
 				if (i > 0)
@@ -221,7 +221,7 @@ internal sealed class ConfigArray : ConfigValue
 			errors.Add(i, elements.GetAt(i));
 		}
 	}
-	internal ConfigArray(ArrayType3 type)
+	internal ConfigArray(ConfigArrayType type)
 	{
 		arrayType = type;
 	}

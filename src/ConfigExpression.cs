@@ -84,7 +84,7 @@ internal abstract class ConfigExpression : SyntaxNode
             ArrayList<string> arr = new ArrayList<string>(12);
             IIndexedList<string> values = arr;
             this.TryGetIdentifier(arr);
-            TextBuilder2 str = new TextBuilder2(32);
+            CharArrayBuilder str = new CharArrayBuilder(32);
             for (int i = 0; i < values.Length; i++)
             {
                 if (i > 0)

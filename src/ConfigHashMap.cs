@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// A hash map whose keys are compared by the given equality and hash delegates (or the defaults).
 /// </summary>
-internal sealed partial class ConfigHashMap<TKey, TValue> : CollectionView<KeyValuePair2<TKey, TValue>>, IDictionaryBase<TKey, TValue>
+internal sealed partial class ConfigHashMap<TKey, TValue> : CollectionView<MapEntry<TKey, TValue>>, IDictionaryBase<TKey, TValue>
 {
     private sealed class KeyComparer : IEqualityComparer<TKey>
     {
@@ -158,11 +158,11 @@ internal sealed partial class ConfigHashMap<TKey, TValue> : CollectionView<KeyVa
         map.Clear();
     }
 
-    public override IEnumerator<KeyValuePair2<TKey, TValue>> GetEnumerator()
+    public override IEnumerator<MapEntry<TKey, TValue>> GetEnumerator()
     {
         foreach (KeyValuePair<TKey, TValue> pair in map)
         {
-            yield return new KeyValuePair2<TKey, TValue>(pair.Key, pair.Value);
+            yield return new MapEntry<TKey, TValue>(pair.Key, pair.Value);
         }
     }
 }

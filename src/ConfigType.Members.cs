@@ -101,37 +101,37 @@ internal abstract partial class ConfigType
         return TryAsClass();
     }
 
-    public ArrayType3 GetArrayType()
+    public ConfigArrayType GetArrayType()
     {
         return AsArray2();
     }
 
-    public ArrayType3 MakeArrayType()
+    public ConfigArrayType MakeArrayType()
     {
         return MakeArray();
     }
 
-    public ArrayType3 AsType()
+    public ConfigArrayType AsType()
     {
         return MakeArray();
     }
 
-    public ArrayType3 ToListType()
+    public ConfigArrayType ToListType()
     {
         return MakeArray();
     }
 
-    public ArrayType3 ArrayOf()
+    public ConfigArrayType ArrayOf()
     {
         return MakeArray();
     }
 
-    public ArrayType3 ToArray()
+    public ConfigArrayType ToArray()
     {
         return MakeArray();
     }
 
-    public ArrayType3 ToArrayType()
+    public ConfigArrayType ToArrayType()
     {
         return MakeArray();
     }

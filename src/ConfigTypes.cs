@@ -180,7 +180,7 @@ internal sealed partial class ConfigScope : IResolver, IStringNode, IStringConta
                 parameter.Initializer.Evaluate(this, locals.BindSymbol(parameter.Name, parameter.ResolvedType));
             }
             if (producer != null) {
-                value = ConfigValueWrap.CallExternal(producer, function, ConfigResolver2.CreateArguments(locals, function.ChildrenOrEmpty));
+                value = ConfigValueWrap.CallExternal(producer, function, ConfigLookup.CreateArguments(locals, function.ChildrenOrEmpty));
             } else {
                 value = function.Initializer.Evaluate(locals, null);
             }
@@ -236,7 +236,7 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
     private static ConfigType[] sortedTypes;
     [Allocated]
     private static int registryVersion;
-    private ArrayType3 arrayType;
+    private ConfigArrayType arrayType;
     [Expression]
     internal TinmanModule Origin;
     private string shortName;
@@ -422,15 +422,15 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
     public static ConfigType CreateDeferred(string name) {
         return new DeferredType(name);
     }
-    public ArrayType3 AsArray2() {
-        ArrayType3 array = AsArray();
+    public ConfigArrayType AsArray2() {
+        ConfigArrayType array = AsArray();
         if (array == null) {
             throw ConfigException.NotArrayType("ConfigType.AsArray", this);
         }
         return array;
     }
     [Hook]
-    public virtual ArrayType3 AsArray() {
+    public virtual ConfigArrayType AsArray() {
         return null;
     }
     public ClassType AsClass() {
@@ -531,15 +531,15 @@ internal abstract partial class ConfigType : SyntaxNode, System.IEquatable<Confi
         }
     }
     [HotPath]
-    public virtual ArrayType3 MakeArray() {
-        ArrayType3 cached = arrayType;
+    public virtual ConfigArrayType MakeArray() {
+        ConfigArrayType cached = arrayType;
         if (cached != null) {
             return cached;
         }
         ThreadLock.Enter();
-        ArrayType3 created;
+        ConfigArrayType created;
         try {
-            arrayType = created = new ArrayType3(this);
+            arrayType = created = new ConfigArrayType(this);
         } finally {
             ThreadLock.Exit();
         }
@@ -760,8 +760,8 @@ internal sealed class UnresolvedType : ConfigType {
     public override string GetShortName(IReadOnlyList<string> imports = null, ClassType baseType = null) {
         return name;
     }
-    public override ArrayType3 MakeArray() {
-        return new ArrayType3(this);
+    public override ConfigArrayType MakeArray() {
+        return new ConfigArrayType(this);
     }
     public override ConfigValue CreateValue() {
         return ConfigValue.EmptyValue;
@@ -852,7 +852,7 @@ internal sealed class DeferredType : ConfigType {
             return Target.TypeName;
         }
     }
-    public override ArrayType3 AsArray() {
+    public override ConfigArrayType AsArray() {
         return Target.AsArray();
     }
     public override ClassType TryAsClass() {
@@ -880,8 +880,8 @@ internal sealed class DeferredType : ConfigType {
     public override string GetShortName(IReadOnlyList<string> imports = null, ClassType baseType = null) {
         return Target.GetShortName(imports, baseType);
     }
-    public override ArrayType3 MakeArray() {
-        return new ArrayType3(this);
+    public override ConfigArrayType MakeArray() {
+        return new ConfigArrayType(this);
     }
     public override string ToString() {
         return Target.ToString();
@@ -1145,8 +1145,8 @@ internal static partial class ConfigContextExtensions {
         settings.Set("expected-type", (object)type);
     }
     public static bool IsPlainArray(ConfigType type) {
-        ArrayType3 arrayType;
-        if ((arrayType = ArrayType3.FromType(type)) == null) {
+        ConfigArrayType arrayType;
+        if ((arrayType = ConfigArrayType.FromType(type)) == null) {
             return false;
         }
         return arrayType.Element.IsPlain;

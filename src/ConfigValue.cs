@@ -288,7 +288,7 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	}
 	public ConfigValue GetChild(string name, bool required = false)
 	{
-		ConfigValue child = ConfigResolver2.Lookup(Fields, name, null);
+		ConfigValue child = ConfigLookup.Lookup(Fields, name, null);
 		if (required)
 		{
 			child.RequireNonNull();
@@ -297,21 +297,21 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	}
 	public bool GetBool(string name)
 	{
-		return ConfigResolver2.Lookup(Fields, name, null).AsBool;
+		return ConfigLookup.Lookup(Fields, name, null).AsBool;
 	}
 	public double GetNumber(string name)
 	{
-		return ConfigResolver2.Lookup(Fields, name, null).AsNumber;
+		return ConfigLookup.Lookup(Fields, name, null).AsNumber;
 	}
 	public int GetInt(string name)
 	{
 		// The number is truncated through long before narrowing, so 3.9 gives 3. Values outside
 		// the int range wrap rather than throw.
-		return (int)(long)ConfigResolver2.Lookup(Fields, name, null).AsNumber;
+		return (int)(long)ConfigLookup.Lookup(Fields, name, null).AsNumber;
 	}
 	public FilePath GetPath(string name, bool required = false)
 	{
-		ConfigValue child = ConfigResolver2.Lookup(Fields, name, null);
+		ConfigValue child = ConfigLookup.Lookup(Fields, name, null);
 		if (required)
 		{
 			child.RequireNonNull();
@@ -320,7 +320,7 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	}
 	public string GetString(string name, bool required = false)
 	{
-		ConfigValue child = ConfigResolver2.Lookup(Fields, name, null);
+		ConfigValue child = ConfigLookup.Lookup(Fields, name, null);
 		if (required)
 		{
 			child.RequireNonNull();
@@ -371,22 +371,22 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	}
 	public ConfigValue SetChild(string name, ConfigValue value)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).CopyFrom(value);
+		ConfigLookup.Lookup(Fields, name, null).CopyFrom(value);
 		return this;
 	}
 	public ConfigValue SetConfigured(string name, IFactory factory)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).CopyFrom(factory == null ? NullValue : factory.ToConfig());
+		ConfigLookup.Lookup(Fields, name, null).CopyFrom(factory == null ? NullValue : factory.ToConfig());
 		return this;
 	}
 	public ConfigValue SetBool(string name, bool flag)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).AsBool = flag;
+		ConfigLookup.Lookup(Fields, name, null).AsBool = flag;
 		return this;
 	}
 	public ConfigValue SetLong(string name, long number)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).AsNumber = number;
+		ConfigLookup.Lookup(Fields, name, null).AsNumber = number;
 		return this;
 	}
 	public ConfigValue SetFloat(string name, float number)
@@ -394,22 +394,22 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 		// The float is formatted at single precision and parsed back, so the stored double is the
 		// shortest decimal form, for example 0.1f gives 0.1 rather than 0.100000001490116.
 		string text = TextBuilder.FormatDouble(number, NumberStyle.RoundTrip | NumberStyle.SinglePrecision);
-		ConfigResolver2.Lookup(Fields, name, null).AsNumber = NumberParser.ParseDoubleOrDefault(text, number);
+		ConfigLookup.Lookup(Fields, name, null).AsNumber = NumberParser.ParseDoubleOrDefault(text, number);
 		return this;
 	}
 	public ConfigValue SetNumber(string name, double number)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).AsNumber = number;
+		ConfigLookup.Lookup(Fields, name, null).AsNumber = number;
 		return this;
 	}
 	public ConfigValue SetPath(string name, FilePath path)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).AsPath = path;
+		ConfigLookup.Lookup(Fields, name, null).AsPath = path;
 		return this;
 	}
 	public ConfigValue SetString(string name, string text)
 	{
-		ConfigResolver2.Lookup(Fields, name, null).AsString = text;
+		ConfigLookup.Lookup(Fields, name, null).AsString = text;
 		return this;
 	}
 	public override string ToString()

@@ -52,7 +52,7 @@ internal sealed partial class ConstantBuffer : ICloneable<ConstantBuffer>
 
     public override string ToString()
     {
-        TextBuilder2 dest = new TextBuilder2(32);
+        CharArrayBuilder dest = new CharArrayBuilder(32);
 
         dest.Append("cbuffer ").Append(Name).Append(1).Append('{', 1);
         for (int i = 0; i < variables.Length; i++)

@@ -23,7 +23,7 @@ internal sealed class ConstantExpression : Symbol
         IntValue = new ReferenceNode.EquatableValueReference<int>(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -2,7 +2,7 @@
 /// Constant symbol is a named, typed symbol with an optional value.
 /// </summary>
 internal sealed partial class ConstantSymbol : SymbolNode, PrimitiveType, IKeyedSource, Describable,
-    IConverter <TypeSymbol, Flags2>, IValueHolder <ResolutionState>, IExpressionFlags, IConverter <Expression, RuleFlags>
+    IConverter <TypeSymbol, TypeUsageFlags>, IValueHolder <ResolutionState>, IExpressionFlags, IConverter <Expression, RuleFlags>
 {
     private readonly MethodName name;
     private readonly TypeSymbol type;
@@ -115,14 +115,14 @@ internal sealed partial class ConstantSymbol : SymbolNode, PrimitiveType, IKeyed
         return default(RuleFlags);
     }
 
-    public Flags2 GetFlags (TypeSymbol typeSymbol)
+    public TypeUsageFlags GetFlags (TypeSymbol typeSymbol)
     {
         if (typeSymbol == type)
         {
-            return Flags2.DeclaredType;
+            return TypeUsageFlags.DeclaredType;
         }
 
-        return default(Flags2);
+        return default(TypeUsageFlags);
     }
 
     public override void ApplyRules (ErrorCollector errors)

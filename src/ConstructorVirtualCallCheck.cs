@@ -12,7 +12,7 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 	{
 		TypeCheckContext context = new TypeCheckContext();
 		context.Reporter = b;
-		ObjectFactory2.VisitAll<ConstructorInitializer>(a, false, context.CheckType);
+		ObjectTreeUtil.VisitAll<ConstructorInitializer>(a, false, context.CheckType);
 	}
 
 	/// <summary>
@@ -51,7 +51,7 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 			{
 				return;
 			}
-			ObjectFactory2.VisitAll<MemberGroup2>(scanner.TypeDef, false, scanner.CheckMethod);
+			ObjectTreeUtil.VisitAll<MemberGroup2>(scanner.TypeDef, false, scanner.CheckMethod);
 		}
 	}
 

@@ -1,7 +1,7 @@
 //Axis-sensitive part of container layout, one instance for horisontal and one for vertical axis.
 //All logic that may be axis-dependent is implemented here, e.g. size calculations and alignment functions.
 
-internal abstract class LayoutMode2 : IIndexMap<GuiComponent>
+internal abstract class LayoutAxis : IIndexMap<GuiComponent>
 {
     /// <summary>
     /// Axis bit this instance tests against the component's per-axis flag fields and uses to pick
@@ -9,7 +9,7 @@ internal abstract class LayoutMode2 : IIndexMap<GuiComponent>
     /// </summary>
     private readonly BindMode flag;
 
-    internal LayoutMode2(BindMode flag)
+    internal LayoutAxis(BindMode flag)
     {
         this.flag = flag;
     }
@@ -72,7 +72,7 @@ internal abstract class LayoutMode2 : IIndexMap<GuiComponent>
 /// <summary>
 /// Horizontal axis: reads left/right edges, X coordinates and width.
 /// </summary>
-internal sealed class AutoSizeMode : LayoutMode2
+internal sealed class AutoSizeMode : LayoutAxis
 {
     public override int MeasureWidth(GuiComponent c)
     {
@@ -122,7 +122,7 @@ internal sealed class AutoSizeMode : LayoutMode2
 /// <summary>
 /// Vertical axis: reads top/bottom edges, Y coordinates and height.
 /// </summary>
-internal sealed class FixedSizeMode : LayoutMode2
+internal sealed class FixedSizeMode : LayoutAxis
 {
     public override int MeasureWidth(GuiComponent c)
     {

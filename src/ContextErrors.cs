@@ -6,11 +6,11 @@ internal sealed partial class ContextErrors : System.Exception
     }
     public static ContextErrors ForBadReference(ContextBase parent, Child reference)
     {
-        return new ContextErrors("Bad reference '{0}.{1}' at '{2}':\r\n{3}", parent.GetType().Name, reference.Name, ObjectFactory2.DescribeOrDefault(parent, "?"), parent.ToString());
+        return new ContextErrors("Bad reference '{0}.{1}' at '{2}':\r\n{3}", parent.GetType().Name, reference.Name, ObjectTreeUtil.DescribeOrDefault(parent, "?"), parent.ToString());
     }
     public static ContextErrors ForCorruptModelNode(ContextBase parent)
     {
-        return new ContextErrors("Corrupt PSI model: {0}\r\n{1}", ObjectFactory2.Describe(parent), parent.ToString());
+        return new ContextErrors("Corrupt PSI model: {0}\r\n{1}", ObjectTreeUtil.Describe(parent), parent.ToString());
     }
     public static ContextErrors ForCorruptModelText(string diagnostic)
     {
@@ -34,7 +34,7 @@ internal sealed partial class ContextErrors : System.Exception
         }
         else
         {
-            parentDescription = ObjectFactory2.DescribeOrDefault(instance.Parent, "?");
+            parentDescription = ObjectTreeUtil.DescribeOrDefault(instance.Parent, "?");
             // A non-null instance must have a non-null Parent here.
             instanceType = instance.Parent.GetType().Name;
             referenceName = instance.Name;

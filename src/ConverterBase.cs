@@ -1,7 +1,7 @@
 /// <summary>
 /// Convenience base class for specific trajectory converters.
 /// </summary>
-internal abstract class ConverterBase<TInput, TInputLayout, TOutput> : IFunction<TInput, TOutput> where TInput : struct where TInputLayout : struct, IGridLayout3<TInput> where TOutput : struct {
+internal abstract class ConverterBase<TInput, TInputLayout, TOutput> : IFunction<TInput, TOutput> where TInput : struct where TInputLayout : struct, IComponentLayout<TInput> where TOutput : struct {
 
     /// <summary>
     /// Declared point type.

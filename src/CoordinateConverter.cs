@@ -17,7 +17,7 @@ using System;
 /// </typeparam>
 internal sealed class CoordinateConverter<TInput, TInputLayout, TOutput, TOutputLayout> :
 IConverterMap<TInput, TOutput>
-where TInput : struct where TInputLayout : struct, IGridLayout3<TInput> where TOutput : struct where TOutputLayout : struct, IGridLayout3<TOutput> {
+where TInput : struct where TInputLayout : struct, IComponentLayout<TInput> where TOutput : struct where TOutputLayout : struct, IComponentLayout<TOutput> {
 
     /// <summary>
     /// Transforms and the datum shift work in radians; the layouts hold degrees.

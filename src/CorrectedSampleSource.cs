@@ -1,7 +1,7 @@
 /// <summary>
 /// Evaluator used to change the vertical reference of the evaluated trajectory.
 /// </summary>
-internal sealed class CorrectedSampleSource<TPoint, TLayout> : SampleSource<TPoint, TLayout> where TPoint : struct where TLayout : struct, IGridLayout3<TPoint> {
+internal sealed class CorrectedSampleSource<TPoint, TLayout> : SampleSource<TPoint, TLayout> where TPoint : struct where TLayout : struct, IComponentLayout<TPoint> {
 
     /// <summary>
     /// Degrees to radians, for the vertical-shift calls.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// A hash map from keys to values that keeps its pairs in insertion order. Keys compare with their
 /// default equality.
 /// </summary>
-internal sealed class CountSet<TKey, TValue> : CollectionView<KeyValuePair2<TKey, TValue>>, IDictionaryBase<TKey, TValue>
+internal sealed class CountSet<TKey, TValue> : CollectionView<MapEntry<TKey, TValue>>, IDictionaryBase<TKey, TValue>
 {
     private readonly Dictionary<TKey, TValue> map;
     private readonly List<TKey> order;
@@ -71,11 +71,11 @@ internal sealed class CountSet<TKey, TValue> : CollectionView<KeyValuePair2<TKey
         order.Clear();
     }
 
-    public override IEnumerator<KeyValuePair2<TKey, TValue>> GetEnumerator()
+    public override IEnumerator<MapEntry<TKey, TValue>> GetEnumerator()
     {
         foreach (TKey key in order)
         {
-            yield return new KeyValuePair2<TKey, TValue>(key, map[key]);
+            yield return new MapEntry<TKey, TValue>(key, map[key]);
         }
     }
 }

@@ -34,7 +34,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         // Members are separated by one blank line. A blank line is written before a member only
         // when an emittable symbol precedes it, and one after it only when none follows, so there
         // is never a doubled gap.
-        if (ObjectFactory2.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (ObjectTreeUtil.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
 
@@ -56,7 +56,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         this.EmitOptional<CallableSymbol>(declaringNode.Arguments, null);
         Writer2.Write(";");
 
-        if (!ObjectFactory2.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (!ObjectTreeUtil.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
     }
@@ -68,7 +68,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
     public override void Visit(ConstructorInitializer declaringNode, object context) {
         if (!ShouldEmit(declaringNode)) return;
 
-        if (ObjectFactory2.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (ObjectTreeUtil.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
 
@@ -83,7 +83,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         this.WriteTrailingQualifiers(declaringNode, true);
         this.WriteConstructorBody(declaringNode);
 
-        if (!ObjectFactory2.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (!ObjectTreeUtil.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
     }
@@ -104,7 +104,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         if (declaringNode is ConstructorInitializer) return;
         if (!ShouldEmit(declaringNode)) return;
 
-        if (ObjectFactory2.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (ObjectTreeUtil.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
 
@@ -128,7 +128,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         this.EmitOptional<ExceptionDocumentation>(declaringNode.Attributes2, null);
         if (HasStyle) EndMinify();
 
-        if (!ObjectFactory2.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (!ObjectTreeUtil.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
     }
@@ -136,7 +136,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
     public override void Visit(ValueNode2 declaringNode, object context) {
         if (!ShouldEmit(declaringNode)) return;
 
-        if (ObjectFactory2.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (ObjectTreeUtil.IsPrecededBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
 
@@ -202,7 +202,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
             if (HasStyle) EndMinify();
         }
 
-        if (!ObjectFactory2.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
+        if (!ObjectTreeUtil.IsFollowedBy<Symbol>(declaringNode, ShouldEmit)) {
             Writer2.EndLine();
         }
     }
@@ -347,7 +347,7 @@ internal sealed partial class CppHeaderWriter : CppWriterBase {
         dependencies.EmitFriendIncludes(Writer2, compact, currentScope);
         // A GUID block is written only for declarations with a non-empty UniqueId.
         if (declaration.UniqueId != Guid.Empty) {
-            this.WriteGuid(declaration.UniqueId, BlockKind2.Declaration, compact);
+            this.WriteGuid(declaration.UniqueId, NativeBlockPlacement.Declaration, compact);
             Writer2.EndLine();
         }
 

@@ -93,12 +93,12 @@ internal abstract partial class CppWriterBase
     /// <summary>
     /// Writes the native code block of a declaration; compact output gets no banner comment.
     /// </summary>
-    protected void EmitCustomCode(Guid id, BlockKind2 kind, bool compact)
+    protected void EmitCustomCode(Guid id, NativeBlockPlacement kind, bool compact)
     {
         WriteNativeBlock(id, kind, compact);
     }
 
-    protected void WriteGuid(Guid id, BlockKind2 kind, bool compact)
+    protected void WriteGuid(Guid id, NativeBlockPlacement kind, bool compact)
     {
         WriteNativeBlock(id, kind, compact);
     }

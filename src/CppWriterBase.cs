@@ -491,7 +491,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
         // Failing every earlier rule, a symbol is still exported when it refers to some deferred
         // member that is not a ClassSymbol3.
-        return ObjectFactory2.FindAll<DeferredMember>(symbol, x => !(x is ClassSymbol3)).Any();
+        return ObjectTreeUtil.FindAll<DeferredMember>(symbol, x => !(x is ClassSymbol3)).Any();
     }
 
     protected virtual bool ShouldEmit(Symbol symbol)
@@ -802,7 +802,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         Writer2.CloseBracket();
     }
 
-    protected void WriteNativeBlock(Guid what, BlockKind2 how, bool continued)
+    protected void WriteNativeBlock(Guid what, NativeBlockPlacement how, bool continued)
     {
         PauseMinify();
 
@@ -818,8 +818,8 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         }
 
         ResumeMinify();
-        EmitGuidElement(what, how, (how == BlockKind2.Include) ? "NATIVE_INCLUDE_BEGIN (\"{0}\")" : "NATIVE_BLOCK_BEGIN (\"{0}\")",
-                                   (how == BlockKind2.Include) ? "NATIVE_INCLUDE_END   (\"{0}\")" : "NATIVE_BLOCK_END   (\"{0}\")",
+        EmitGuidElement(what, how, (how == NativeBlockPlacement.Include) ? "NATIVE_INCLUDE_BEGIN (\"{0}\")" : "NATIVE_BLOCK_BEGIN (\"{0}\")",
+                                   (how == NativeBlockPlacement.Include) ? "NATIVE_INCLUDE_END   (\"{0}\")" : "NATIVE_BLOCK_END   (\"{0}\")",
                                    "// Nothing to do here.");
     }
 
@@ -849,13 +849,13 @@ internal abstract partial class CppWriterBase : SourceWriterBase
     /// </summary>
     protected bool WriteNoexcept(Symbol member, bool needSpace)
     {
-        if(member.References.ThrowLevel == Severity2.None)
+        if(member.References.ThrowLevel == ThrowSeverity.None)
         {
             Writer2.WriteSpaceIf(needSpace);
             Writer2.Write("noexcept");
             return false;
         }
-        if(member.References.ThrowLevel == Severity2.Debug)
+        if(member.References.ThrowLevel == ThrowSeverity.Debug)
         {
             Writer2.WriteSpaceIf(needSpace);
             Writer2.Write("CODEX_RELEASE(noexcept)");
@@ -900,7 +900,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
     private static bool IsAssignedIn(OwnerScope field, ConstructorInitializer constructor)
     {
-        return field.Evaluate(constructor) == ResultKind2.Assigned;
+        return field.Evaluate(constructor) == OwnerReferenceKind.Assigned;
     }
 
     private static bool ContainsGenericParameter(LookupResult type)
@@ -1030,7 +1030,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         Writer2.OpenParen();
         foreach(ParameterDeclaration parameter in method.MemberSet)
         {
-            if(!ObjectFactory2.IsFirst(parameter))
+            if(!ObjectTreeUtil.IsFirst(parameter))
                 Writer2.Write(",");
             EmitOptional<LookupResult>(parameter.Type, null);
         }
@@ -1323,18 +1323,18 @@ internal abstract partial class CppWriterBase : SourceWriterBase
 
     public sealed override void Visit(ScopeNode node, object options)
     {
-        if(!ObjectFactory2.IsFirst(node))
+        if(!ObjectTreeUtil.IsFirst(node))
             Writer2.EnsureBlankLines(1);
 
         EmitAll<ContextNode>(node.Contexts);
 
-        if(!ObjectFactory2.IsLast(node, null))
+        if(!ObjectTreeUtil.IsLast(node, null))
             Writer2.EnsureBlankLines(1);
     }
 
     public sealed override void Visit(SingleChildNode node, object options)
     {
-        if(!ObjectFactory2.IsFirst(node))
+        if(!ObjectTreeUtil.IsFirst(node))
             Writer2.EnsureBlankLines(1);
         EmitAll<FilterNodeBase>(node.Child);
     }

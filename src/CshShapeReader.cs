@@ -2,7 +2,7 @@
 /// Holds a single compiled shape, so it yields at most one result; the data is dropped once the
 /// shape is taken or skipped.
 /// </summary>
-internal sealed class CshShapeReader : ShapeBase4
+internal sealed class CshShapeReader : ShapeReaderBase
 {
     // Attributes
 

@@ -1,6 +1,6 @@
 internal sealed partial class CsvTableReader<T0, T1> : TableReaderBase<T0, T1>
     where T0 : struct
-    where T1 : struct, IGridLayout3<T0>
+    where T1 : struct, IComponentLayout<T0>
 {
     IReadOnlyList<string> _columnNames;
     int _rowIndex;

@@ -158,7 +158,7 @@ internal sealed class CubeShape : ShapeBase
     {
       try
       {
-        amount = new CoordinateOperation2(Space, shape.Anchor).Scale(amount);
+        amount = new CoordinateTransformation(Space, shape.Anchor).Scale(amount);
       }
       catch (GeorefException ex)
       {
@@ -201,7 +201,7 @@ internal sealed class CubeShape : ShapeBase
   public override IVectorShape Rotate(double value = 0)
     => shape == null || accuracy == value ? this : ((IVectorTransforms)shape).Rotate(value);
 
-  public override IVectorShape Extrude(CoordinateOperation2 operation, double value = 0,
+  public override IVectorShape Extrude(CoordinateTransformation operation, double value = 0,
     GeocentricTransform transform = null, Corner corner = default(Corner))
   {
     if (shape == null) return null;
@@ -246,7 +246,7 @@ internal sealed class CubeShape : ShapeBase
     if (fresh && shape != null)
       for (int i = 0; i < faces.Length; i++)
         faces[i] = ((IVectorTransforms)shape).Extrude(
-          new CoordinateOperation2(shape.Anchor, shape.Anchor.WithProjection((Orientation)i)), accuracy);
+          new CoordinateTransformation(shape.Anchor, shape.Anchor.WithProjection((Orientation)i)), accuracy);
     for (int i = 0; i < faces.Length; i++)
       if (faces[i] != null)
         indices.Add(i);

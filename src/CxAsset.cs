@@ -363,7 +363,7 @@ internal sealed class ContractSimple : ContractExpression
 		this.text = text;
 	}
 }
-internal sealed partial class ArrayType3 : ConfigType
+internal sealed partial class ConfigArrayType : ConfigType
 {	private ConfigType element;
 	
 	public override bool IsReference
@@ -402,18 +402,18 @@ internal sealed partial class ArrayType3 : ConfigType
 		}
 	}
 	
-	internal ArrayType3(ConfigType element)
+	internal ConfigArrayType(ConfigType element)
 	{	this.element = element;
 	}
 	
-	[Factory] public static ArrayType3 FromType(ConfigType type)
+	[Factory] public static ConfigArrayType FromType(ConfigType type)
 	{	if (type != null){
 			return type.AsArray();
 		}
 		return null;
 	}
 	
-	public override ArrayType3 AsArray()
+	public override ConfigArrayType AsArray()
 	{	return this;
 	}
 	

@@ -58,7 +58,7 @@ internal	struct	DashPattern : System.IEquatable<DashPattern>
 	public override string			ToString()
 	{
 		int			z	= Count;
-		var			o	= new TextBuilder2(32);
+		var			o	= new CharArrayBuilder(32);
 		o.Append('[', 1);
 		if (z == 0)
 			o.Append('-', 1);

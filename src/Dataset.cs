@@ -131,7 +131,7 @@ internal sealed class DatasetSerializer : ConfiguratorObject<IDictionaryStore>
 [Tag]
 [Flag]
 [Inline]
-internal struct TileLayout2
+internal struct LodTile
 {
     public readonly int Depth;
     public readonly int Step;
@@ -155,7 +155,7 @@ internal struct TileLayout2
     }
 
     [Constructor]
-    public TileLayout2(int originX, int originY, int step, int extent, int depth)
+    public LodTile(int originX, int originY, int step, int extent, int depth)
     {
         OriginX = originX;
         OriginY = originY;
@@ -189,14 +189,14 @@ internal static class LodCodec
     /// Bits 44 and up hold the level. Bits 22 to 43 and 0 to 21 hold two 22-bit tile indices.
     /// </summary>
     [HotPath, Factory]
-    public static TileLayout2 DecodeTile(long lod, int rows = 1073741824, int cols = 1073741824)
+    public static LodTile DecodeTile(long lod, int rows = 1073741824, int cols = 1073741824)
     {
         int mip = (int)(lod >> 44);
         if (mip == 0)
         {
             // Level 0 uses cells of 2^23, so with the default 2^30 rows there are (2^30 >> 23) + 1
             // = 129 of them.
-            return new TileLayout2(0, 0, 8388608, (rows >> 23) + 1, (cols >> 23) + 1);
+            return new LodTile(0, 0, 8388608, (rows >> 23) + 1, (cols >> 23) + 1);
         }
         --mip;
         int hStart, wStart;
@@ -226,7 +226,7 @@ internal static class LodCodec
         // colSize 4194304 and h = 2097152, and the count is clamped to 256.
         int nh = MathUtil.Clamp((rows - h) / colSize + 1, 0, 256);
         int ncol = MathUtil.Clamp((cols - w) / colSize + 1, 0, 256);
-        return new TileLayout2(h, w, colSize, nh, ncol);
+        return new LodTile(h, w, colSize, nh, ncol);
     }
 
     /// <summary>

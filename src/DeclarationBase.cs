@@ -308,7 +308,7 @@ internal abstract partial class DeclarationBase : DeferredMember, IDisplayNamed,
         get { return primary ?? this; }
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }
@@ -430,7 +430,7 @@ internal abstract partial class DeclarationBase : DeferredMember, IDisplayNamed,
         {
             // Only types whose severity is Info become entries; the list node is created lazily on
             // the first such type.
-            if (signature.GetSeverity(type) != Severity2.Info)
+            if (signature.GetSeverity(type) != ThrowSeverity.Info)
             {
                 continue;
             }

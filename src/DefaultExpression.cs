@@ -1,4 +1,4 @@
-internal sealed class DefaultExpression : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, Flags2>
+internal sealed class DefaultExpression : Expression, IKeyedSource, Describable, IConverter<TypeSymbol, TypeUsageFlags>
 {
     private readonly TypeSymbol type;
     TypeSymbol IKeyedSource.Key => type;
@@ -36,14 +36,14 @@ internal sealed class DefaultExpression : Expression, IKeyedSource, Describable,
         return new DefaultExpression(type);
     }
 
-    public Flags2 GetFlags(TypeSymbol child)
+    public TypeUsageFlags GetFlags(TypeSymbol child)
     {
         if (child == type)
         {
-            return Flags2.DefaultType;
+            return TypeUsageFlags.DefaultType;
         }
 
-        return Flags2.None;
+        return TypeUsageFlags.None;
     }
 
     public override void ApplyRules(ErrorCollector errors)

@@ -60,7 +60,7 @@ internal sealed class Defaults : LookupResult
         Kind.StoredValue = kind;
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -1,6 +1,6 @@
 internal sealed class DeferredColliderPart : ColliderPartBase
 {
-	private readonly IElementNode2 element;
+	private readonly IModelNode element;
 	private readonly ModelAttributes attributes;
 	private int version;
 	public override Bounds32 Transform
@@ -34,7 +34,7 @@ internal sealed class DeferredColliderPart : ColliderPartBase
 			if (base.IsEnabled)
 			{
 				// Hidden elements are excluded on every call, with no rebuild needed.
-				return (attributes.GetMode(element) & StyleFlags3.Hidden) == 0;
+				return (attributes.GetMode(element) & ElementDisplayFlags.Hidden) == 0;
 			}
 			return false;
 		}
@@ -47,7 +47,7 @@ internal sealed class DeferredColliderPart : ColliderPartBase
 			return base.ChildTransforms;
 		}
 	}
-	internal DeferredColliderPart(ColliderPartBase original, IElementNode2 element, ModelAttributes attributes)
+	internal DeferredColliderPart(ColliderPartBase original, IModelNode element, ModelAttributes attributes)
 		: base(original, element, attributes)
 	{
 		this.element = element;

@@ -4,7 +4,7 @@ internal abstract partial class DeferredMember : IDependencySource
     /// Visits the node at its most general levels; node types call this through base.Accept and
     /// then visit their own level.
     /// </summary>
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit((VisitableNode)this, state);
         visitor.Visit(this, state);

@@ -147,7 +147,7 @@ internal sealed class IdentifiedNode : Statement2
         Name = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -201,7 +201,7 @@ internal sealed partial class NamedNode : Statement2
         Name.Target = name;
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -240,7 +240,7 @@ internal sealed partial class NamedNode : Statement2
 
         // Out-of-memory types and declarations annotated with the value or serializable names
         // count as minor dependencies. Every other resolved type counts as major.
-        collector.Collect(declaration, (declaration.FullName == WellKnownNames.OutOfMemoryType || AnnotationExtensions.HasAnnotation(declaration, WellKnownNames.ValueName) || AnnotationExtensions.HasAnnotation(declaration, WellKnownNames.SerializableName)) ? Severity2.Minor : Severity2.Major);
+        collector.Collect(declaration, (declaration.FullName == WellKnownNames.OutOfMemoryType || AnnotationExtensions.HasAnnotation(declaration, WellKnownNames.ValueName) || AnnotationExtensions.HasAnnotation(declaration, WellKnownNames.SerializableName)) ? ThrowSeverity.Minor : ThrowSeverity.Major);
     }
 }
 
@@ -267,7 +267,7 @@ internal sealed class HeaderNode : DeferredMember
         Signature = new ReferenceNode.ClassReference<FilePath>.AlwaysSetClassReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }
@@ -364,7 +364,7 @@ internal sealed partial class TernaryOperation : CallableSymbol
         ThenPart = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -461,7 +461,7 @@ internal sealed class EmptyMember : Symbol
         Arguments = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -578,7 +578,7 @@ internal sealed class ConstructorInitializer : ClassSymbol3
         Scope4.Target = Defaults.VoidType;
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit((ClassSymbol3)this, state);
         visitor.Visit(this, state);
@@ -749,7 +749,7 @@ internal sealed class ConstructorInitializer : ClassSymbol3
 
 internal sealed class EmptyNode3 : Statement2
 {
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -777,7 +777,7 @@ internal sealed class ListNode3 : Statement2
         Children = new ItemList<Statement2>.ChildListSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -810,7 +810,7 @@ internal sealed class ListNode3 : Statement2
 
         foreach (DeclarationBase declaration in inner.Collect().Types)
         {
-            collector.Collect(declaration, Severity2.Minor);
+            collector.Collect(declaration, ThrowSeverity.Minor);
         }
     }
 }
@@ -856,7 +856,7 @@ internal sealed class LeafNode : CallableSymbol
         Reference = new ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference(this, new ReferenceSelector<LookupResult, DeclarationBase>(FilterQueries.EnumerateItems));
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -996,7 +996,7 @@ internal sealed class TypeSymbol3 : DeclarationBase, IContainer, ArgumentInfo, I
         modifiers = new ItemList<ParameterDeclaration>.ChildListSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -1087,7 +1087,7 @@ internal sealed class PairNode2 : Statement2
         Statement = new ReferenceNode.SingleReference<Statement2>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -1188,7 +1188,7 @@ internal sealed partial class BinaryOperation : CallableSymbol
         RightOperand = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -1255,7 +1255,7 @@ internal sealed class OverloadSet2 : DeclarationBase
         Overloads = new ItemList<ConstantExpression>.ChildListSet(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -42,7 +42,7 @@ internal sealed class DelegateRules : Checker<CoreTypeRegistry>
         // Exempt exceptions (disposable, serializable or value-annotated) never produce a report,
         // even when x does not allow them.
         foreach (DeclarationBase aa in by)
-            if (!ExceptionDocumentation2.IsExceptionExempt(aa) && !zz.Contains(aa))
+            if (!ExceptionDocumentationRules.IsExceptionExempt(aa) && !zz.Contains(aa))
                 a.Report(b, true, DiagnosticSeverity.Suggestion, "{0} does not allow exception {1} thrown by: {2}", x.Name, aa.Name, y.ToSourceText());
     }
 
@@ -80,11 +80,11 @@ internal sealed class DelegateRules : Checker<CoreTypeRegistry>
     {
         DelegateChecks x = new DelegateChecks();
         x.Reporter = b;
-        ObjectFactory2.Traverse<TypeSymbol3>(a, false, x.CheckDelegateType);
-        ObjectFactory2.Traverse<DeclarationBase>(a, false, x.CheckOverloadedDelegateParams);
-        ObjectFactory2.Traverse<MaxSizeExpression>(a, false, x.CheckDelegateEventSignature);
-        ObjectFactory2.Traverse<MemberGroup2>(a, false, x.CheckDelegateCallArguments);
-        ObjectFactory2.Traverse<OverloadSet3>(a, false, x.CheckDelegateInvokeArguments);
+        ObjectTreeUtil.Traverse<TypeSymbol3>(a, false, x.CheckDelegateType);
+        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x.CheckOverloadedDelegateParams);
+        ObjectTreeUtil.Traverse<MaxSizeExpression>(a, false, x.CheckDelegateEventSignature);
+        ObjectTreeUtil.Traverse<MemberGroup2>(a, false, x.CheckDelegateCallArguments);
+        ObjectTreeUtil.Traverse<OverloadSet3>(a, false, x.CheckDelegateInvokeArguments);
     }
 
     [Serializable]

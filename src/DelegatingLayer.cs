@@ -3,7 +3,7 @@ using System;
 /// Forwards format, geo-reference, flushing and tile queries to the wrapped target. The target's
 /// tile visits are passed on to observers with this layer as their source.
 /// </summary>
-internal abstract partial class DelegatingLayer<TTarget> : PixelPyramidBase, IHandler2<TileVisit> where TTarget : class, IRenderTarget {
+internal abstract partial class DelegatingLayer<TTarget> : PixelPyramidBase, ITypedChangeHandler<TileVisit> where TTarget : class, IRenderTarget {
     [Borrowed]
     protected TTarget wrapped;
     public override Fit PixelFormat {

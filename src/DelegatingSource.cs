@@ -3,7 +3,7 @@ using System;
 /// Same wrapping as the layer variant, but over a converting source built with a pixel format and a
 /// level limit.
 /// </summary>
-internal abstract partial class DelegatingSource<TTarget> : ConvertingSourceBase, IHandler2<TileVisit> where TTarget : class, IRenderTarget {
+internal abstract partial class DelegatingSource<TTarget> : ConvertingSourceBase, ITypedChangeHandler<TileVisit> where TTarget : class, IRenderTarget {
     [Borrowed]
     protected TTarget wrapped;
     public override Fit PixelFormat {

@@ -19,25 +19,25 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
   {
     var context = new DisposeContext();
     context.Results = results;
-    ObjectFactory2.ForEach<ClassSymbol2>(registry, false, context.VisitClass);
-    ObjectFactory2.ForEach<MemberGroup2>(registry, false, context.VisitDisposeCall);
-    ObjectFactory2.ForEach<MaxSizeExpression>(registry, false, context.VisitAssignment);
-    ObjectFactory2.ForEach<IAnnotatable>(registry, false, context.VisitOwnedMember);
+    ObjectTreeUtil.ForEach<ClassSymbol2>(registry, false, context.VisitClass);
+    ObjectTreeUtil.ForEach<MemberGroup2>(registry, false, context.VisitDisposeCall);
+    ObjectTreeUtil.ForEach<MaxSizeExpression>(registry, false, context.VisitAssignment);
+    ObjectTreeUtil.ForEach<IAnnotatable>(registry, false, context.VisitOwnedMember);
     // Must be set before VisitOwnershipExpression runs, since every later visitor reads or writes
     // this buffer.
     context.TransferredObjects = new KeyBuffer<CallableSymbol>(12);
-    ObjectFactory2.ForEach<CallableSymbol>(registry, false, context.VisitOwnershipExpression);
-    ObjectFactory2.ForEach<MaxSizeExpression>(registry, false, context.VisitOwnershipAssignment);
-    ObjectFactory2.ForEach<ReturnNode>(registry, false, context.VisitArgument);
-    ObjectFactory2.ForEach<CallableSymbol>(registry, false, context.VisitArgument);
-    ObjectFactory2.ForEach<PairNode3>(registry, false, context.VisitLocal);
-    ObjectFactory2.ForEach<MemberGroup2>(registry, false, context.VisitDisposeTransfer);
-    ObjectFactory2.ForEach<OverloadSet3>(registry, false, context.VisitArrayCreation);
-    ObjectFactory2.ForEach<ConstructorInitializer>(registry, false, context.VisitInitializer);
-    ObjectFactory2.ForEach<OwnerScope>(registry, false, context.VisitField);
-    ObjectFactory2.ForEach<ReferenceExpression>(registry, false, context.VisitReturn);
-    ObjectFactory2.ForEach<WrappedExpression>(registry, false, context.VisitThrow);
-    ObjectFactory2.ForEach<Forwarder>(registry, false, context.VisitYield);
+    ObjectTreeUtil.ForEach<CallableSymbol>(registry, false, context.VisitOwnershipExpression);
+    ObjectTreeUtil.ForEach<MaxSizeExpression>(registry, false, context.VisitOwnershipAssignment);
+    ObjectTreeUtil.ForEach<ReturnNode>(registry, false, context.VisitArgument);
+    ObjectTreeUtil.ForEach<CallableSymbol>(registry, false, context.VisitArgument);
+    ObjectTreeUtil.ForEach<PairNode3>(registry, false, context.VisitLocal);
+    ObjectTreeUtil.ForEach<MemberGroup2>(registry, false, context.VisitDisposeTransfer);
+    ObjectTreeUtil.ForEach<OverloadSet3>(registry, false, context.VisitArrayCreation);
+    ObjectTreeUtil.ForEach<ConstructorInitializer>(registry, false, context.VisitInitializer);
+    ObjectTreeUtil.ForEach<OwnerScope>(registry, false, context.VisitField);
+    ObjectTreeUtil.ForEach<ReferenceExpression>(registry, false, context.VisitReturn);
+    ObjectTreeUtil.ForEach<WrappedExpression>(registry, false, context.VisitThrow);
+    ObjectTreeUtil.ForEach<Forwarder>(registry, false, context.VisitYield);
     // Snapshot is taken so the report loop does not walk the live buffer. Each entry still here
     // was created, needs disposal, and was never assigned, passed, returned, thrown or yielded.
     foreach (var n in context.TransferredObjects.Snapshot())
@@ -78,7 +78,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
               var owner = container.DeclaringSymbol as ClassSymbol3;
               if (owner != null && AnnotationExtensions.HasAnnotation(owner, WellKnownNames.NonSerializedName))
               {
-                if (tryCatch.TryBody.Value.ControlFlow.Outcome == Severity2.Throws)
+                if (tryCatch.TryBody.Value.ControlFlow.Outcome == ThrowSeverity.Throws)
                   return;
               }
             }
@@ -88,7 +88,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
     }
     // Any other shape is reported only when the whole body can throw. A non-throwing body without
     // the wrapper passes.
-    if (node.Attributes2.Value.ControlFlow.Outcome != Severity2.Throws)
+    if (node.Attributes2.Value.ControlFlow.Outcome != ThrowSeverity.Throws)
       return;
     result.CreateInspectionError(node, true, DiagnosticSeverity.Error);
   }
@@ -118,7 +118,7 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
     if (((Symbol)owner).IsReadonly)
       return;
     // The parent of the call, once unwrapped, must be a null assignment to the same owner field.
-    if (IsNullAssignmentOf(ObjectFactory2.Unwrap(node.Parent) as ReferenceNode2, owner))
+    if (IsNullAssignmentOf(ObjectTreeUtil.Unwrap(node.Parent) as ReferenceNode2, owner))
       return;
     result.CreateInspectionError(node, true, DiagnosticSeverity.Error);
   }

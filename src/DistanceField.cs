@@ -35,7 +35,7 @@ internal sealed partial class DistanceField : Attachment, IProgressReporter, IPa
             return MathUtil.Infinity;
         }
         // The sign is flipped so points above the surface come out positive along the normal.
-        return -ProjectionExtensions2.Normal(this.model, follow).Dot(y.Subtract(a, b, x));
+        return -MathModelExtensions.Normal(this.model, follow).Dot(y.Subtract(a, b, x));
     }
     [HotPath]
     public double DistanceAndNormalAt(double a, double b, double x, out Vector3 y) {
@@ -46,7 +46,7 @@ internal sealed partial class DistanceField : Attachment, IProgressReporter, IPa
         Vector3 follow;
         Vector3 share;
         this.model.Solve(a, b, x, out share);
-        y = ProjectionExtensions2.Normal(this.model, share);
+        y = MathModelExtensions.Normal(this.model, share);
         follow = this.intersector.Intersect(share.Multiply((double)LayerSet.ScaleForCount(job.Layout.Count)));
         if (follow.IsInvalid) {
             return MathUtil.Infinity;

@@ -216,7 +216,7 @@ internal sealed class DocComment : SymbolNode {
 
 	private static object BuildCodeBlock( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
 		IIndexedList<string> lines = new ArrayList<string>( 12 );
-		TextBuilder2 text;
+		CharArrayBuilder text;
 		int indent = int.MaxValue;
 		for ( int i = 0; i < syntax.ChildCount; i++ ) {
 			string line;
@@ -226,7 +226,7 @@ internal sealed class DocComment : SymbolNode {
 				indent = MathUtil.Min( indent, position.mat );
 				}
 			}
-		text = new TextBuilder2( 32 );
+		text = new CharArrayBuilder( 32 );
 		for ( int i = 0; i < lines.Length; i++ ) {
 			if ( i > 0 ) {
 				text.Append( '\n', 1 );

@@ -172,7 +172,7 @@ internal static class DoubleFormatter
     /// <param name="destination">The destination buffer.</param>
     /// <param name="maxDigitCount">The maximum number of significant decimal digits to keep.</param>
     /// <param name="singlePrecision">If <b>true</b>, specifies that the argument is considered to be single-precision.</param>
-    public static void FormatDouble(double value, TextBuilder2 destination, int maxDigitCount = 17, bool singlePrecision = false)
+    public static void FormatDouble(double value, CharArrayBuilder destination, int maxDigitCount = 17, bool singlePrecision = false)
     {
         if (singlePrecision)
         {
@@ -1111,12 +1111,12 @@ internal class ChangeNotifier : DisposableBase, INotifySource, Disposable, IDisp
     #endregion
 }
 
-internal sealed class TypedChangeNotifier<T0> : ChangeNotifier, ITypedNotifier<T0>, INotifySource, Disposable, IDisposableResource, IHandler2<T0> where T0 : class
+internal sealed class TypedChangeNotifier<T0> : ChangeNotifier, ITypedNotifier<T0>, INotifySource, Disposable, IDisposableResource, ITypedChangeHandler<T0> where T0 : class
 {
     #region Fields
 
     private ConfigHashMap<TypedCallback<T0>, int> typedHandlerCounts;
-    private CountSet<IHandler2<T0>, int> typedObserverCounts;
+    private CountSet<ITypedChangeHandler<T0>, int> typedObserverCounts;
 
     #endregion
     #region Methods
@@ -1144,13 +1144,13 @@ internal sealed class TypedChangeNotifier<T0> : ChangeNotifier, ITypedNotifier<T
     /// <summary>
     /// Adds a typed change observer.
     /// </summary>
-    public void AddTypedObserver(IHandler2<T0> observer)
+    public void AddTypedObserver(ITypedChangeHandler<T0> observer)
     {
         ThreadLock.Enter();
         try
         {
             if (typedObserverCounts == null)
-                typedObserverCounts = new CountSet<IHandler2<T0>, int>(12);
+                typedObserverCounts = new CountSet<ITypedChangeHandler<T0>, int>(12);
 
             if (typedObserverCounts.SetValue(observer, typedObserverCounts.GetValueOrDefault(observer, 0) + 1) == 0)
                 Composite = null;
@@ -1210,7 +1210,7 @@ internal sealed class TypedChangeNotifier<T0> : ChangeNotifier, ITypedNotifier<T
     /// <summary>
     /// Removes a typed change observer.
     /// </summary>
-    public void RemoveTypedObserver(IHandler2<T0> observer)
+    public void RemoveTypedObserver(ITypedChangeHandler<T0> observer)
     {
         ThreadLock.Enter();
         try
@@ -1301,7 +1301,7 @@ internal sealed class TypedCompositeObserver<T0> : CompositeObserver
     #region Fields
 
     private readonly TypedCallback<T0>[] typedHandlerArray;
-    private readonly IHandler2<T0>[] typedObserverArray;
+    private readonly ITypedChangeHandler<T0>[] typedObserverArray;
 
     #endregion
     #region Methods
@@ -1327,7 +1327,7 @@ internal sealed class TypedCompositeObserver<T0> : CompositeObserver
         if (typedObserverArray != null)
         {
             T0 typedValue = (T0)value;
-            foreach (IHandler2<T0> observer in typedObserverArray)
+            foreach (ITypedChangeHandler<T0> observer in typedObserverArray)
                 if (CompositeObserver.IsActive(observer))
                     observer.NotifyTyped(typedValue);
         }
@@ -1339,7 +1339,7 @@ internal sealed class TypedCompositeObserver<T0> : CompositeObserver
     /// <summary>
     /// Creates an <see cref="T:System.Object" /> instance.
     /// </summary>
-    internal TypedCompositeObserver(ISequence<Callback2> handlers, ISequence<IObserver> observers, ISequence<TypedCallback<T0>> typedHandlers, ISequence<IHandler2<T0>> typedObservers)
+    internal TypedCompositeObserver(ISequence<Callback2> handlers, ISequence<IObserver> observers, ISequence<TypedCallback<T0>> typedHandlers, ISequence<ITypedChangeHandler<T0>> typedObservers)
         : base(handlers, observers)
     {
         typedHandlerArray = typedHandlers == null ? null : typedHandlers.ToArray();

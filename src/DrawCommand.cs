@@ -24,7 +24,7 @@ internal sealed class DrawCommand : IComparable<DrawCommand>
         this.view         = view;
         this.layer        = layer;
         // Only texture layers sample their three slots; the view skips nodes without selectors.
-        this.selectors    = layer.Kind == Priority4.Imagery
+        this.selectors    = layer.Kind == TerrainLayerKind.Imagery
                 ? new LodSelector[] { new LodSelector(), new LodSelector(), new LodSelector() }
                 : null;
         this.colorLayer   = new LodSelector();
@@ -52,16 +52,16 @@ internal sealed class DrawCommand : IComparable<DrawCommand>
 
         switch(this.layer.Kind)
         {
-            case Priority4.Color:
+            case TerrainLayerKind.Color:
                 this.colorLayer.Flush();
                 break;
-            case Priority4.Terrain:
+            case TerrainLayerKind.Terrain:
                 this.edgeLayer.Flush();
                 break;
-            case Priority4.Imagery:
+            case TerrainLayerKind.Imagery:
                 this.imageryLayer.Flush();
                 break;
-            case Priority4.Overlay:
+            case TerrainLayerKind.Overlay:
                 this.overlayLayer.Flush();
                 break;
         }

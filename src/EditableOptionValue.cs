@@ -1,6 +1,6 @@
 using System;
 
-internal abstract partial class EditableOptionValue<T, TOption> : EditableValue<T>, IPairHolder<T, TOption>, IValueHolder3<T>
+internal abstract partial class EditableOptionValue<T, TOption> : EditableValue<T>, IPairHolder<T, TOption>, IValueEditor<T>
 {
     public TOption Option
     {

@@ -1,6 +1,6 @@
 using System;
 
-internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
+internal abstract partial class EditableValue<T> : InputField, IValueEditor<T>
 {
     public string Text
     {
@@ -98,7 +98,7 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
 
     protected override bool TryHandleInput(ShaderOperand input)
     {
-        if (input.IsRegister(TokenKind2.Enter, CodeFlags.Primary))
+        if (input.IsRegister(KeyCode.Enter, CodeFlags.Primary))
         {
             bool unchanged = StringUtil.AreEqual(EditText, formattedText);
 
@@ -116,7 +116,7 @@ internal abstract partial class EditableValue<T> : InputField, IValueHolder3<T>
             }
         }
 
-        if (input.IsRegister(TokenKind2.Escape, CodeFlags.Primary))
+        if (input.IsRegister(KeyCode.Escape, CodeFlags.Primary))
         {
             // Escape restores the formatted text only when there is something to undo; otherwise
             // the base class handles it.

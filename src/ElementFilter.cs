@@ -17,9 +17,9 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
 
     private readonly NameProvider names = new DefaultNameProvider();
 
-    public override BlockKind2[] ReferencedTypes
+    public override NativeBlockPlacement[] ReferencedTypes
     {
-        get { return new BlockKind2[] { BlockKind2.Default, BlockKind2.Declaration, BlockKind2.ClassBody, BlockKind2.FilePrologue }; }
+        get { return new NativeBlockPlacement[] { NativeBlockPlacement.Default, NativeBlockPlacement.Declaration, NativeBlockPlacement.ClassBody, NativeBlockPlacement.FilePrologue }; }
     }
 
     /// <summary>
@@ -122,7 +122,7 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
             HashSet<Guid> seen = new HashSet<Guid>();
             StringBuilder text = new StringBuilder();
             string endMarker = null;
-            BlockKind2 kind = BlockKind2.Default;
+            NativeBlockPlacement kind = NativeBlockPlacement.Default;
             Guid id = Guid.Empty;
             int lineNumber = 0, startLine = 0;
             foreach (string line in File.ReadLines(file))
@@ -135,11 +135,11 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
                     if (!TryParseMarker(trimmed, "_BEGIN", out name, out id))
                         continue;
                     if (name == "NATIVE_REGION")
-                        kind = BlockKind2.Default;
+                        kind = NativeBlockPlacement.Default;
                     else if (name == "NATIVE_INCLUDE")
-                        kind = BlockKind2.Include;
+                        kind = NativeBlockPlacement.Include;
                     else if (name == "NATIVE_BLOCK")
-                        kind = !header ? BlockKind2.Declaration : seen.Add(id) ? BlockKind2.FilePrologue : BlockKind2.ClassBody;
+                        kind = !header ? NativeBlockPlacement.Declaration : seen.Add(id) ? NativeBlockPlacement.FilePrologue : NativeBlockPlacement.ClassBody;
                     else
                         continue;
                     endMarker = name + "_END";

@@ -48,7 +48,7 @@ internal abstract partial class PatternNode:GrammarRule, System.IEquatable<Gramm
    public abstract Precedence Precedence{get;}
    public abstract bool Equals(GrammarRule other);
    protected abstract bool TryMatch(ParserContext context);
-   protected abstract void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None);
+   protected abstract void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None);
 
    public virtual bool CanMatchEmpty => false;
    public virtual bool IsEndMarker => false;
@@ -64,7 +64,7 @@ internal abstract partial class PatternNode:GrammarRule, System.IEquatable<Gramm
    }
 
    public static RuleReference Reference(string name, Grammar grammar = null)
-      => new RuleReferenceNode(null, name, grammar, RuleFlags2.None);
+      => new RuleReferenceNode(null, name, grammar, GrammarRuleFlags.None);
 
    public static GrammarRule Literal(string chars)
       => new CharSetNode(ToCharSet(chars, null), false, false);
@@ -120,7 +120,7 @@ internal abstract partial class PatternNode:GrammarRule, System.IEquatable<Gramm
    }
 
    public virtual GrammarRule Named(string name)
-      => new NamedNode2(this, name);
+      => new NamedPatternNode(this, name);
 
    public virtual GrammarRule UnionWith(GrammarRule predicate, string name)
       => new UnionNode(this, predicate, name);
@@ -216,7 +216,7 @@ internal abstract partial class PatternNode:GrammarRule, System.IEquatable<Gramm
       return matched;
    }
 
-   public GrammarSymbol CreateReference(string name, RuleFlags2 flags, Grammar grammar = null)
+   public GrammarSymbol CreateReference(string name, GrammarRuleFlags flags, Grammar grammar = null)
       => new RuleReferenceNode(this, name, grammar, flags);
 
    public virtual GrammarRule Lookahead()
@@ -250,7 +250,7 @@ internal abstract partial class PatternNode:GrammarRule, System.IEquatable<Gramm
    /// Parentheses are added only when the surrounding context binds tighter than this node. Inside
    /// them, the precedence starts again from None.
    /// </summary>
-   public virtual void WriteWithPrecedence(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   public virtual void WriteWithPrecedence(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       if(precedence > Precedence)
       {
@@ -264,7 +264,7 @@ internal abstract partial class PatternNode:GrammarRule, System.IEquatable<Gramm
 
    public override string ToString()
    {
-      var sb = new TextBuilder2(32);
+      var sb = new CharArrayBuilder(32);
       WriteWithPrecedence(sb, FormatFlags.None, Precedence.None);
       return sb.ToString();
    }
@@ -415,7 +415,7 @@ internal sealed class SequenceNode:PatternNode{
       return ret;
    }
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       for(int i = 0; i < contents.Length; ++i)
       {
@@ -432,7 +432,7 @@ internal sealed class SequenceNode:PatternNode{
    }
 }
 
-internal sealed class NamedNode2:PatternNode{
+internal sealed class NamedPatternNode:PatternNode{
    private readonly GrammarRule base_instance;
    private readonly string name;
 
@@ -458,7 +458,7 @@ internal sealed class NamedNode2:PatternNode{
    public override bool Equals(GrammarRule other)
    {
       if(object.ReferenceEquals(other, this)) return true;
-      if(!(other is NamedNode2 x)) return false;
+      if(!(other is NamedPatternNode x)) return false;
       return this.base_instance.Equals(x.base_instance)
          && this.name == x.name;
    }
@@ -482,7 +482,7 @@ internal sealed class NamedNode2:PatternNode{
       return Text(name, true);
    }
 
-   public override void WriteWithPrecedence(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   public override void WriteWithPrecedence(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       // With OmitNames the braces and name are dropped, and the inner rule is written at the
       // caller's precedence.
@@ -513,7 +513,7 @@ internal sealed class NamedNode2:PatternNode{
    protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
       => base_instance.Analyze(breadcrumb).Merge(RuleAnalysis.Capture);
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       s.Append("{ ");
       s.Append(this.name);
@@ -522,7 +522,7 @@ internal sealed class NamedNode2:PatternNode{
       s.Append(" }");
    }
 
-   internal NamedNode2(GrammarRule inst, string name)
+   internal NamedPatternNode(GrammarRule inst, string name)
    {
       this.base_instance = inst;
       this.name = name;
@@ -627,7 +627,7 @@ internal sealed class UnionNode:PatternNode{
       return ret.Merge(base_instance.Analyze(breadcrumb).Combine(ret));
    }
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       if((flags & FormatFlags.OmitNames) != 0)
       {
@@ -754,7 +754,7 @@ internal sealed class DifferenceNode:PatternNode{
       return ret.Merge(predicate.Analyze(breadcrumb).Combine(ret));
    }
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       if((flags & FormatFlags.OmitNames) != 0)
       {
@@ -799,7 +799,7 @@ internal sealed class EndOfInputNode:PatternNode{
 
    protected override bool TryMatch(ParserContext context) => context.AtEnd;
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       s.Append("<EOF>");
    }
@@ -861,7 +861,7 @@ internal sealed class ExceptNode:PatternNode{
    protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
       => rule.Analyze(breadcrumb);
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       // Writes rule \ excluded, with both sides at except precedence.
       rule.WriteWithPrecedence(s, flags, Precedence);
@@ -965,7 +965,7 @@ internal sealed class RepeatUntilNode:PatternNode{
    protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
       => item.Analyze(breadcrumb).Combine(separator.Analyze(breadcrumb));
 
-   protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+   protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
    {
       item.WriteWithPrecedence(s, flags, Precedence);
       s.Append(" .. ");

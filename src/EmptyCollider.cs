@@ -1,5 +1,5 @@
 /// <summary>A collision shape with nothing in it: it is never hit and has no extent.</summary>
-internal sealed class EmptyCollider : IContainerNode2, IMeasureCalculator, IMeasureSource
+internal sealed class EmptyCollider : ICollisionShape, IMeasureCalculator, IMeasureSource
 {
     internal static readonly EmptyCollider Instance = new EmptyCollider();
 

@@ -10,7 +10,7 @@ internal sealed partial class EmptyTypeReference : LookupResult
         get { return true; }
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

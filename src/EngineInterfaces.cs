@@ -261,7 +261,7 @@ internal interface IVectorTransforms
 	/// <summary>
 	/// transform defaults to null and corner to default(Corner); depth defaults to zero.
 	/// </summary>
-	IVectorShape Extrude(CoordinateOperation2 operation, double depth = 0d, GeocentricTransform transform = null, Corner corner = default(Corner));
+	IVectorShape Extrude(CoordinateTransformation operation, double depth = 0d, GeocentricTransform transform = null, Corner corner = default(Corner));
 	IVectorShape Clip(CoordinateSystem system);
 	IVectorShape ClipBy(ArrayReader reader);
 }
@@ -904,7 +904,7 @@ internal enum Result : int
 	Aborted = -2,
 	/// <summary>A tile drawn with data: the pyramid layers' Something, ConstantPyramid's Complete,
 	/// BlendedSource's and WriteBuffer's Filled, the Ok that DownsampleTileSource, CopyTilesTask and
-	/// HttpTilePyramid give and the Success that TileLayer2 tests are one outcome.</summary>
+	/// HttpTilePyramid give and the Success that UrlTilePyramid tests are one outcome.</summary>
 	Ok = 0,
 	Complete = 0,
 	Something = 0,

@@ -107,6 +107,6 @@ internal sealed partial class EnumBuilder
         this._name = name;
         this._module = module;
         // Uses the member equality comparer, so Contains and IndexOf match by Name.
-        this._strings = new ArrayList<EnumMember>(new Equality<EnumMember>(DefaultComparers2<EnumMember>.Instance), 12);
+        this._strings = new ArrayList<EnumMember>(new Equality<EnumMember>(DefaultEquality<EnumMember>.Instance), 12);
     }
 }

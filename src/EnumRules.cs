@@ -11,7 +11,7 @@ internal sealed class EnumRules : Checker<CoreTypeRegistry>
 
     public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
     {
-        ObjectFactory2.Traverse<OverloadSet2>(a, false, x =>
+        ObjectTreeUtil.Traverse<OverloadSet2>(a, false, x =>
         {
             if (x.IsPartial)
                 return;
@@ -43,7 +43,7 @@ internal sealed class EnumRules : Checker<CoreTypeRegistry>
                     a2 = item.IntValue.Raw;
                     // Items the traversal selects are treated as the all-flags item; when several
                     // are selected, the last one wins. Every other item is OR-ed into ib.
-                    if (ObjectFactory2.Traverse(item, null))
+                    if (ObjectTreeUtil.Traverse(item, null))
                         ix = item;
                     else
                         ib |= a2;

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// An 'Equirectangular_Sphere' projection.
 /// </summary>
-internal sealed class EquirectangularSphere : ProjectionBase2
+internal sealed class EquirectangularSphere : ProjectionMethodBase
 {
    readonly double a;
    readonly double x0;

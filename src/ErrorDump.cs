@@ -121,7 +121,7 @@ internal sealed class ErrorDump : ElementBase
         Guid128.Serializer.Write(stream, this.id);
         stream.WriteString(this.timestamp);
         stream.WriteInt32(this.sections.Length);
-        foreach (KeyValuePair2<string, ByteBuffer> entry in sections) {
+        foreach (MapEntry<string, ByteBuffer> entry in sections) {
             // Rewinds each buffer so Remaining is its full length.
             ByteBuffer buffer = entry.Value.Rewind();
             stream.WriteString(entry.Key);

@@ -1274,7 +1274,7 @@ internal static class ErrorFactory2
     private static TypeReference Convert(this ValueTypeNode valueType)
     {
         var result = new TypeReference();
-        if (valueType is ArrayType2 generic)
+        if (valueType is GenericTypeReference generic)
         {
             foreach (var argument in generic.TypeArguments)
             {

@@ -13,8 +13,8 @@ internal sealed partial class ExceptionFactoryRules : Checker<CoreTypeRegistry>
     {
         ExceptionFactoryCheck x = new ExceptionFactoryCheck();
         x.Reporter = b;
-        ObjectFactory2.Traverse<ClassSymbol3>(a, false, x.CheckFactoryMethod);
-        ObjectFactory2.Traverse<MemberGroup2>(a, false, x.CheckFactoryMethod);
+        ObjectTreeUtil.Traverse<ClassSymbol3>(a, false, x.CheckFactoryMethod);
+        ObjectTreeUtil.Traverse<MemberGroup2>(a, false, x.CheckFactoryMethod);
     }
 
     private sealed partial class ExceptionFactoryCheck

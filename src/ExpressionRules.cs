@@ -12,8 +12,8 @@ internal sealed partial class ExpressionRules : Checker<CoreTypeRegistry>
         x.Reporter = b;
         // The same ExpressionCheck instance handles both callables and statements, so it must not
         // keep state between visits.
-        ObjectFactory2.Traverse<CallableSymbol>(a, false, x.CheckExpression);
-        ObjectFactory2.Traverse<Statement2>(a, false, x.CheckExpression);
+        ObjectTreeUtil.Traverse<CallableSymbol>(a, false, x.CheckExpression);
+        ObjectTreeUtil.Traverse<Statement2>(a, false, x.CheckExpression);
     }
 
     private sealed partial class ExpressionCheck

@@ -8,7 +8,7 @@ internal sealed partial class FeatureSampler
     /// The query runs the ray listener over the session, so Intersect sets the ray in the holder
     /// and takes the nearest value the listener reports.
     /// </summary>
-    internal FeatureSampler([Borrowed] IDocumentSession view, IValueHolder2<Box> rayHolder)
+    internal FeatureSampler([Borrowed] IDocumentSession view, IListeningValueHolder<Box> rayHolder)
     {
         this.view = view;
         this.rayHolder = rayHolder;

@@ -11,7 +11,7 @@ internal sealed partial class FeatureSampler : ICalculator
 
     private IQueryBuilder query;
 
-    private readonly IValueHolder2<Box> rayHolder;
+    private readonly IListeningValueHolder<Box> rayHolder;
 
     private long sampleStep;
 

@@ -86,7 +86,7 @@ internal sealed partial class FilePath : SerializableBase, IEquatable<FilePath>,
                 catch (ArchiveIoException) { basePath = TryParse(SeparatorChar + "").WithRoot(path.RootPart); }
                 path = path.RebaseOnto(basePath);
             }
-            var r = new TextBuilder2(256);
+            var r = new CharArrayBuilder(256);
             if (path.RootPart is object)
             {
                 r.Append(path.RootPart);

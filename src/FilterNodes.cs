@@ -18,7 +18,7 @@ internal sealed class TextFilterNode : FilterNodeBase
     /// Runs the base visit first, so a visitor sees this node through both the base overload and
     /// its own.
     /// </summary>
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -44,7 +44,7 @@ internal sealed class ItemListNode : FilterNodeBase
         Items = new ReferenceNode.SingleReference<Statement3>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -95,7 +95,7 @@ internal sealed partial class FilterGroupNode : DeferredMember
     /// <summary>
     /// Visits only this node's own overload, without the base call that filter nodes make.
     /// </summary>
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -157,7 +157,7 @@ internal sealed class MemberSourceNode : DeferredMember
         Nested = new ItemList<FilterNodeBase>.ChildListSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -199,7 +199,7 @@ internal sealed class TextStyleNode : FilterNodeBase
         Child = new ItemList<FilterNodeBase>.ChildSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -221,7 +221,7 @@ internal sealed class TextStyleNode : FilterNodeBase
 /// </summary>
 internal sealed class EmptyNode : FilterNodeBase
 {
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -257,7 +257,7 @@ internal sealed class ContextNode : DeferredMember
         Scope2 = new ItemList<FilterNodeBase>.ChildSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -284,7 +284,7 @@ internal sealed class ScopeNode : FilterNodeBase
         Contexts = new ItemList<ContextNode>.ChildSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -315,7 +315,7 @@ internal sealed class SingleChildNode : DeferredMember
         Child = new ItemList<FilterNodeBase>.ChildSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -344,7 +344,7 @@ internal sealed class NamedItemNode : DeferredMember
         Child = new ItemList<FilterNodeBase>.ChildListSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -400,7 +400,7 @@ internal sealed class NameLookupNode : FilterNodeBase
         Lookup = new ReferenceNode.MultiReference<string, ParameterDeclaration>.MultiReferenceBase.RequiredMultiReference(this, new ReferenceSelector<string, ParameterDeclaration>(FilterQueries.EnumerateByName));
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -428,7 +428,7 @@ internal sealed class PairNode : DeferredMember
         Second = new ItemList<FilterNodeBase>.ChildSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -458,7 +458,7 @@ internal sealed class TypeLookupNode : DeferredMember
         Lookup = new ReferenceNode.MultiReference<Context, DeferredMember>.MultiReferenceBase.RequiredMultiReference(this, new ReferenceSelector<Context, DeferredMember>(FilterQueries.EnumerateNodes));
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -483,7 +483,7 @@ internal sealed class TypeFilterNode : FilterNodeBase
         TypeFilter = new ReferenceNode.MultiReference<Context, DeferredMember>.MultiReferenceBase.RequiredMultiReference(this, new ReferenceSelector<Context, DeferredMember>(FilterQueries.EnumerateNodes));
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -506,7 +506,7 @@ internal sealed class SingleTextNode : FilterNodeBase
         Text = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -524,7 +524,7 @@ internal sealed class SingleTextNode : FilterNodeBase
 /// </summary>
 internal abstract class FilterNodeBase : DeferredMember
 {
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         visitor.Visit(this, context);
     }
@@ -532,7 +532,7 @@ internal abstract class FilterNodeBase : DeferredMember
 
 internal sealed class DefaultNode : FilterNodeBase
 {
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);
@@ -550,7 +550,7 @@ internal sealed class TextNode3 : FilterNodeBase
         Text = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object context = null)
+    public override void Accept(ICodeModelVisitor visitor, object context = null)
     {
         base.Accept(visitor, context);
         visitor.Visit(this, context);

@@ -1,7 +1,7 @@
 using System;
 
 
-internal sealed class FlippedProjection : ProjectionBase2
+internal sealed class FlippedProjection : ProjectionMethodBase
 {
    readonly Boolean swap;
    readonly Boolean inv;

@@ -35,14 +35,14 @@ internal sealed class FluentWriter : TextBuilder
       return this;
     }
 
-    public TextBuilder2 Build()
+    public CharArrayBuilder Build()
     {
       // Flushes pending text before handing back the buffer.
       this.AppendRemaining();
       return this.Buffer;
     }
 
-    internal FluentWriter(string name, TextBuilder2 target)
+    internal FluentWriter(string name, CharArrayBuilder target)
       : base(name, target)
     {
     }

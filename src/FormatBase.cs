@@ -33,7 +33,7 @@ internal abstract class FormatBase : FileNode
     protected abstract IDisposableSession CreateReader(IFlagged source);
 
     /// <summary>Formats that can be written override this; the others are read-only.</summary>
-    protected virtual Drawing CreateWriter(FilePath path, IElementNode2 model)
+    protected virtual Drawing CreateWriter(FilePath path, IModelNode model)
     {
         throw ArchiveIoException.ForUnsupported("ModelFormat.CreateWriter", path, Key, "writing");
     }

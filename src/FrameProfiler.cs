@@ -1,4 +1,4 @@
-sealed partial class FrameProfiler : DisposableBase, IHandler2<ShaderOperand>
+sealed partial class FrameProfiler : DisposableBase, ITypedChangeHandler<ShaderOperand>
 {
 	public int ActiveIndex
 	{

@@ -87,7 +87,7 @@ internal sealed class FunctionCallExpression : ConfigExpression
         }
         this.ResolveFunction();
         IStringNode typeScope = scope.GetSubset(this.typeName);
-        target.CopyFrom(ConfigResolver2.Call(typeScope, this.memberName, this.convertedArguments, scope));
+        target.CopyFrom(ConfigLookup.Call(typeScope, this.memberName, this.convertedArguments, scope));
         return target;
     }
 

@@ -8,8 +8,8 @@
 internal sealed class PageLayoutCache : DisposableBase
 {
 	internal IDictionaryBase<string, LayoutEntry> TextLayouts;
-	internal ResourceCache2 ResourceLoader;
-	private IConverter2 m_converter;
+	internal GpuResourceCache ResourceLoader;
+	private IPageKeyConverter m_converter;
 	internal Palette Colors;
 	private DocumentView m_view;
 	[Borrowed]
@@ -20,7 +20,7 @@ internal sealed class PageLayoutCache : DisposableBase
 	internal readonly int LineHeight;
 	internal readonly int SpaceWidth;
 
-	internal PageLayoutCache(DocumentView view, ResourceCache2 loader, IConverter2 converter) : base(false)
+	internal PageLayoutCache(DocumentView view, GpuResourceCache loader, IPageKeyConverter converter) : base(false)
 	{
 		m_view = view;
 		ResourceLoader = loader;
@@ -704,7 +704,7 @@ internal static class PaneTreeExtensions
 	/// </summary>
 	/// <param name="tv">The tree to walk down and configure.</param>
 	/// <param name="cfg">The configuration element holding the state.</param>
-	public static void ExtractConfiguration(this ICursor2 tv, ArrayReader cfg)
+	public static void ExtractConfiguration(this ITreeRowCursor tv, ArrayReader cfg)
 	{
 		// The configuration is read positionally: the child at index ix takes the element at the
 		// same index. Expanded nodes recurse into their "panes" element, and all others are
@@ -715,7 +715,7 @@ internal static class PaneTreeExtensions
 			if (cfgChild.Member("expanded").AsBoolean(false))
 			{
 				tv.Seek (ix);
-				ICursor2 tsChild = tv.Advance (ix);
+				ITreeRowCursor tsChild = tv.Advance (ix);
 				if (tsChild != null)
 				{
 					tsChild.ExtractConfiguration (cfgChild.Member("panes"));
@@ -732,7 +732,7 @@ internal static class PaneTreeExtensions
 	/// </summary>
 	/// <param name="tv">The tree to walk down and extract.</param>
 	/// <param name="mdl">The builder to serialize the tree to.</param>
-	public static void ExtractConfiguration(this ICursor2 tv, ArrayBuilder mdl)
+	public static void ExtractConfiguration(this ITreeRowCursor tv, ArrayBuilder mdl)
 	{
 		for (int ix = 0; ix < tv.Length; ++ix)
 		{
@@ -763,14 +763,14 @@ internal static class PaneTreeExtensions
 	/// <param name="expandSubTree">If set to <c>true</c> expand any sub-tree 
 	/// that does not currently contain the found tree; otherwise the 
 	/// sub-tree will be left as configured. Default: <c>true</c>.</param>
-	public static ICursor2 WalkObjectModelPath(this ICursor2 ts, TreePath path, bool expandSubTree = true)
+	public static ITreeRowCursor WalkObjectModelPath(this ITreeRowCursor ts, TreePath path, bool expandSubTree = true)
 	{
 		if (path == null) return null;
 		TreePath[] locs = path.ToSegments();
 		// A path whose root comes from a different data source does not belong to this tree, and
 		// null is returned.
 		if ((object)locs[0].Source != (object)ts.DataSource) return null;
-		ICursor2 tsCurrent = ts;
+		ITreeRowCursor tsCurrent = ts;
 		// The last segment is not walked: the cursor returned is the one that holds the target,
 		// not the target itself.
 		for (int iLoc = 0; iLoc < locs.Length - 1; ++iLoc) {
@@ -779,7 +779,7 @@ internal static class PaneTreeExtensions
 			{
 				return null;
 			}
-			ICursor2 tsFound;
+			ITreeRowCursor tsFound;
 			bool bWasExpanded = tsCurrent.TryPeek (ix);
 			tsCurrent.Seek (ix);
 			tsFound = tsCurrent.Advance (ix);
@@ -802,7 +802,7 @@ internal static class PaneTreeExtensions
 	/// Returns the path of the given direct child tree, or null if it is not
 	/// a child of this tree.
 	/// </summary>
-	public static TreePath LocateChild(this ICursor2 ts, ICursor2 tsChild)
+	public static TreePath LocateChild(this ITreeRowCursor ts, ITreeRowCursor tsChild)
 	{
 		for (int ix = 0; ix < ts.Length; ++ix)
 		{
@@ -824,7 +824,7 @@ internal static class PaneTreeExtensions
 	/// Focuses on the last visible descendant of the given node, or on the
 	/// node itself when it has no expanded children.
 	/// </summary>
-	public static void FocusLastDescendant(this ICursor2 ts, int ix = -1)
+	public static void FocusLastDescendant(this ITreeRowCursor ts, int ix = -1)
 	{
 		if (ix < 0)
 		{
@@ -836,7 +836,7 @@ internal static class PaneTreeExtensions
 		}
 		if (ts.TryPeek(ix))
 		{
-			ICursor2 tsChild = ts.Advance(ix);
+			ITreeRowCursor tsChild = ts.Advance(ix);
 			if (tsChild != null && tsChild.Length > 0)
 			{
 				// The descent always goes through the last child, so focus ends on the deepest
@@ -851,7 +851,7 @@ internal static class PaneTreeExtensions
 	/// <summary>
 	/// Moves the focus to the next visible node after the given one.
 	/// </summary>
-	public static void FocusNext(this ICursor2 ts, int ix = -1, bool descend = true)
+	public static void FocusNext(this ITreeRowCursor ts, int ix = -1, bool descend = true)
 	{
 		if (ix < 0)
 		{
@@ -861,10 +861,10 @@ internal static class PaneTreeExtensions
 		{
 			return;
 		}
-		ICursor2 tsParent;
+		ITreeRowCursor tsParent;
 		if (descend && ts.TryPeek(ix))
 		{
-			ICursor2 tsChild = ts.Advance(ix);
+			ITreeRowCursor tsChild = ts.Advance(ix);
 			if (tsChild != null && tsChild.Length > 0)
 			{
 				tsChild.Position2 = 0;
@@ -889,9 +889,9 @@ internal static class PaneTreeExtensions
 	/// Changes the parent's focus cursor to this tree node.
 	/// </summary>
 	/// <param name="ts">The tree whose parent focuses on it.</param>
-	public static void PromoteToParent(this ICursor2 ts)
+	public static void PromoteToParent(this ITreeRowCursor ts)
 	{
-		ICursor2 tsParent;
+		ITreeRowCursor tsParent;
 		if ((tsParent = ts.Clone()) != null)
 		{
 			tsParent.Position2 = tsParent.Compare(ts);
@@ -902,7 +902,7 @@ internal static class PaneTreeExtensions
 	/// Moves the focus to the visible node before the given one, or to the
 	/// parent when it is the first child.
 	/// </summary>
-	public static void FocusPrevious(this ICursor2 ts, int ix = -1)
+	public static void FocusPrevious(this ITreeRowCursor ts, int ix = -1)
 	{
 		if (ix < 0)
 		{

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal interface GenerationContext
 {
-    string GetConditionText(Guid id, BlockKind2 mode);
+    string GetConditionText(Guid id, NativeBlockPlacement mode);
 
-    string Resolve(Guid id, BlockKind2 mode) => GetConditionText(id, mode);
+    string Resolve(Guid id, NativeBlockPlacement mode) => GetConditionText(id, mode);
 }

@@ -17,7 +17,7 @@ internal abstract class GeneratorBase : FileContext, NameProvider
     /// <summary>
     /// The kinds of native code block this generator's output can hold.
     /// </summary>
-    public abstract BlockKind2[] ReferencedTypes { get; }
+    public abstract NativeBlockPlacement[] ReferencedTypes { get; }
 
     /// <summary>
     /// False for an existing file that the generator does not own.

@@ -249,14 +249,14 @@ internal sealed class GeoRegistry : SerializableBase, IItemCatalog, ISerializabl
    public override void Encode(int version, BinaryStream2 stream)
    {
       stream.WriteString(this.name);
-      KeyValuePair2<GeoObjectRef, INamedItem>[] objectEntries = this.objects.ToArray();
+      MapEntry<GeoObjectRef, INamedItem>[] objectEntries = this.objects.ToArray();
       stream.WriteInt32(objectEntries.Length);
       for (int i = 0; i < objectEntries.Length; i++)
       {
          stream.WriteObject(objectEntries[i].Key);
          stream.WriteObject(objectEntries[i].Value);
       }
-      KeyValuePair2<GeoObjectRef, GeoObjectRef>[] aliasEntries = this.aliases.ToArray();
+      MapEntry<GeoObjectRef, GeoObjectRef>[] aliasEntries = this.aliases.ToArray();
       stream.WriteInt32(aliasEntries.Length);
       for (int j = 0; j < aliasEntries.Length; j++)
       {

@@ -386,7 +386,7 @@ internal abstract partial class GeometryBase : ITypeRef, IComparableKey, IEquata
 	public static IQualifiedTypeRef CreateIcosphere(Vector3 center, double radius, int subdivisions, int lineSubdivisions = 0, bool textured = false)
 	{
 		GeometryBuilder builder = NewBuilder();
-		ConfigHashMap<Vector3, int> lookup = new ConfigHashMap<Vector3, int>(new Equality<Vector3>(DefaultComparers2<Vector3>.Default), 12);
+		ConfigHashMap<Vector3, int> lookup = new ConfigHashMap<Vector3, int>(new Equality<Vector3>(DefaultEquality<Vector3>.Default), 12);
 
 		// Triangles are subdivided at least as deep as the outline, so every midpoint the lines
 		// need already exists in the lookup.

@@ -137,7 +137,7 @@ internal sealed partial class GeometryCache : BatchedElementBase<CellEntry>, IFl
             }
             if (mapped.X >= 0d && mapped.Y >= 0d && mapped.X <= 1d && mapped.Y <= 1d) {
                 outside = false;
-                sample = ProjectionExtensions2.SampleAt(job.Model, CubemapMath.FaceCoordToVector(rect.MinX + mapped.X * (rect.MaxX - rect.MinX), rect.MinY + mapped.Y * (rect.MaxY - rect.MinY), currentEdge, FaceResolution).ScaleBy((double)layerScale), 0d);
+                sample = MathModelExtensions.SampleAt(job.Model, CubemapMath.FaceCoordToVector(rect.MinX + mapped.X * (rect.MaxX - rect.MinX), rect.MinY + mapped.Y * (rect.MaxY - rect.MinY), currentEdge, FaceResolution).ScaleBy((double)layerScale), 0d);
                 reference = currentState.corners[i];
                 // If a sample lands more than one unit from its reference after projection, the
                 // single transform is too coarse for this cell.
@@ -153,8 +153,8 @@ internal sealed partial class GeometryCache : BatchedElementBase<CellEntry>, IFl
             }
             if (mapped.X >= 0d && mapped.Y >= 0d && mapped.X <= 1d && mapped.Y <= 1d) {
                 outside = false;
-                sample = ProjectionExtensions2.SampleAt(job.Model, GridExtensions.FromGridPoint(currentState.projector, currentState.boundingQuad.Map(mapped.X, mapped.Y, 1d)), 0d);
-                reference = ProjectionExtensions2.SampleAt(job.Model, CubemapMath.FaceCoordToVector(rect.MinX + u * (rect.MaxX - rect.MinX), rect.MinY + v * (rect.MaxY - rect.MinY), currentEdge, FaceResolution).ScaleBy((double)layerScale), 0d);
+                sample = MathModelExtensions.SampleAt(job.Model, GridExtensions.FromGridPoint(currentState.projector, currentState.boundingQuad.Map(mapped.X, mapped.Y, 1d)), 0d);
+                reference = MathModelExtensions.SampleAt(job.Model, CubemapMath.FaceCoordToVector(rect.MinX + u * (rect.MaxX - rect.MinX), rect.MinY + v * (rect.MaxY - rect.MinY), currentEdge, FaceResolution).ScaleBy((double)layerScale), 0d);
                 if (camera.ProjectLength(sample.Minus(reference).Length, frame.Distance(reference), false) > 1d) {
                     refine = true;
                     break;

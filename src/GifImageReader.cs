@@ -652,7 +652,7 @@ internal sealed class HdrImageReader : ChannelNode
                 stream = ((BufferedByteStream)((ReadAheadStream2)stream).CopyToStore(true)).ToSeekableStream(65536, true);
             }
             stream.Order = ByteOrder.BigEndian;
-            TextBuilder2 text = new TextBuilder2(32);
+            CharArrayBuilder text = new CharArrayBuilder(32);
             bool previousNewline = false;
             string[] lines;
             string format;

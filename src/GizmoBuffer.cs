@@ -40,13 +40,13 @@ internal sealed class GizmoBuffer : IMarker
         float ring = (float)Math.Clamp(16d + 6d * Math.Log2(zoom), 8d, 30d);
         context.DrawCircle(0f, 0f, ring, Outline, Unlit);
         float offset = ring + 8f;
-        DrawKey(context, 0f, inverted ? offset : -offset, TokenKind2.W);
-        DrawKey(context, 0f, inverted ? -offset : offset, TokenKind2.S);
-        DrawKey(context, -offset, 0f, TokenKind2.A);
-        DrawKey(context, offset, 0f, TokenKind2.D);
+        DrawKey(context, 0f, inverted ? offset : -offset, KeyCode.W);
+        DrawKey(context, 0f, inverted ? -offset : offset, KeyCode.S);
+        DrawKey(context, -offset, 0f, KeyCode.A);
+        DrawKey(context, offset, 0f, KeyCode.D);
     }
 
-    private void DrawKey(RenderContext context, float x, float y, TokenKind2 key)
+    private void DrawKey(RenderContext context, float x, float y, KeyCode key)
     {
         bool held = keys != null && keys.MatchesRegister(key);
         context.DrawCircle(x, y, 5f, Outline, held ? Lit : Unlit);

@@ -622,12 +622,12 @@ float gxFace(bool frontFacing)
 
             switch (AttributeArgumentExtensions.WrapAsValue(b.Parameters.GetAt(i)).SystemValue)
             {
-            case Category2.DispatchGroupID:
+            case ShaderSystemValue.DispatchGroupID:
                 Writer.Write("ivec3(gl_WorkGroupID)", false);
                 comma = true;
                 break;
 
-            case Category2.DispatchThreadID:
+            case ShaderSystemValue.DispatchThreadID:
                 Writer.Write("ivec3(gl_GlobalInvocationID)", false);
                 comma = true;
                 break;
@@ -642,7 +642,7 @@ float gxFace(bool frontFacing)
         // The geometry entry point must take an array of input vertices first and a generic stream
         // second. Its type argument becomes the output vertex type.
         var type = ((ArrayType)b.Parameters.GetAt(0).ParameterType).ElementType;
-        var type2 = ((ArrayType2)b.Parameters.GetAt(1).ParameterType).TypeArguments.GetAt(0);
+        var type2 = ((GenericTypeReference)b.Parameters.GetAt(1).ParameterType).TypeArguments.GetAt(0);
 
         // ..
         // Emit the method declaration.
@@ -745,22 +745,22 @@ float gxFace(bool frontFacing)
 
             switch (field.SystemValue)
             {
-            case Category2.DepthGreaterEqual:
+            case ShaderSystemValue.DepthGreaterEqual:
                 Writer.Write("layout(depth_greater) out float gl_FragDepth;", false).NewLine(1);
                 m_extDepth = true;
                 break;
 
-            case Category2.DepthLessEqual:
+            case ShaderSystemValue.DepthLessEqual:
                 Writer.Write("layout(depth_less) out float gl_FragDepth;", false).NewLine(1);
                 m_extDepth = true;
                 break;
 
-            case Category2.DepthUnchanged:
+            case ShaderSystemValue.DepthUnchanged:
                 Writer.Write("layout(depth_unchanged) out float gl_FragDepth;", false).NewLine(1);
                 m_extDepth = true;
                 break;
 
-            case Category2.Render:
+            case ShaderSystemValue.Render:
                 Writer.Write("layout", false).OpenParen().Write("location", false).Space(true).Write("=", false).Space(true)
                    .Write(field.Binding.ToString(), false).Close()
                    .Space(true).Write("out", false).Space(true); binding.Type.Accept(this, null);
@@ -784,15 +784,15 @@ float gxFace(bool frontFacing)
 
             switch (field.SystemValue)
             {
-            case Category2.DepthGreaterEqual:
-            case Category2.DepthLessEqual:
-            case Category2.DepthUnchanged:
+            case ShaderSystemValue.DepthGreaterEqual:
+            case ShaderSystemValue.DepthLessEqual:
+            case ShaderSystemValue.DepthUnchanged:
                 // The depth output is written from the field of the returned struct with the same
                 // name.
                 Writer.Write("gl_FragDepth", false).Space(true).Write("=", false).Space(true).Write("result", false).Dot().Write(binding.Name.DisplayText, false).Semicolon(true).NewLine(1);
                 break;
 
-            case Category2.Render:
+            case ShaderSystemValue.Render:
                 Writer.Write("gx_" + binding.Name.ToString(), false).Space(true).Write("=", false).Space(true).Write("result", false).Dot().Write(binding.Name.DisplayText, false).Semicolon(true).NewLine(1);
                 break;
             }
@@ -876,10 +876,10 @@ float gxFace(bool frontFacing)
 
             switch (sem.SystemValue)
             {
-            case Category2.TessLevelInside:
-            case Category2.TessLevelOutside:
+            case ShaderSystemValue.TessLevelInside:
+            case ShaderSystemValue.TessLevelOutside:
                 {
-                    var prefix = sem.SystemValue == Category2.TessLevelInside ? "gl_TessLevelInner" : "gl_TessLevelOuter";
+                    var prefix = sem.SystemValue == ShaderSystemValue.TessLevelInside ? "gl_TessLevelInner" : "gl_TessLevelOuter";
 
                     if (sem.LengthArg == null)
                     {
@@ -1167,7 +1167,7 @@ float gxFace(bool frontFacing)
             if (!x.EndsWith("_RW")) Writer.Write("readonly", false).Space(true);
             // Typed buffers use their single type argument as the element type. Anything else
             // falls back to an int array.
-            var arrayType = a.Type as ArrayType2;
+            var arrayType = a.Type as GenericTypeReference;
             if (arrayType != null) arrayType.TypeArguments.GetAt(0).Accept(this, null);
             else Writer.Write("int", false);
             Writer.Write(" " + b + "[]; }", false);
@@ -1250,7 +1250,7 @@ float gxFace(bool frontFacing)
             if (type is ArrayType)
                 type = ((ArrayType)type).ElementType;
 
-            var generic = type as ArrayType2;
+            var generic = type as GenericTypeReference;
 
             if (generic != null && generic.TypeArguments.Length == 1)
             {
@@ -1350,7 +1350,7 @@ float gxFace(bool frontFacing)
     {
         foreach (var field in fields)
         {
-            if (AttributeArgumentExtensions.WrapAsValue(field).SystemValue == Category2.Position)
+            if (AttributeArgumentExtensions.WrapAsValue(field).SystemValue == ShaderSystemValue.Position)
             {
                 Writer.Write("gl_Position", false).Space(true).Write("=", false).Space(true).Write(source, false).Dot().Write(field.Name.DisplayText, false).Semicolon(true).NewLine(1);
                 // Negates clip-space Y after every position write, so all stages that emit

@@ -26,7 +26,7 @@ internal sealed class GltfModelBuilder
     }
 
     /// <summary>Reads the whole model; the stream is only used during this call.</summary>
-    public IElementNode2 Build()
+    public IModelNode Build()
     {
         ArrayReader nodes = root.Get("nodes");
         buffers = new byte[root.Get("buffers").Count][];

@@ -2,7 +2,7 @@ internal sealed class GltfModelReader : ModelReaderBase
 {
   public override ConfigValue GetConfigValue() => ConfigValue.EmptyValue;
 
-  protected override IElementNode2 DoReadModel()
+  protected override IModelNode DoReadModel()
   {
     ArrayReader rootNode;
     try

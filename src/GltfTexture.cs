@@ -40,7 +40,7 @@ internal sealed class GltfTexture : TextureSource
           .CreateFromScale(_colorSpaceSrgb ? -2.2 : 1d).ToMutable();
 
         if (_pixelFormat != null)
-          image = ((IFactory2<IMutableMeasurement>) image).CreateGrid(_pixelFormat.Map(image.Count),
+          image = ((ISelfFactory<IMutableMeasurement>) image).CreateGrid(_pixelFormat.Map(image.Count),
             _pixelFormat.Map(image.Precision), Alignment2.Default);
 
         return image.Resolve();

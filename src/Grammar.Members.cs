@@ -72,7 +72,7 @@ internal sealed partial class Grammar
         }
         if (!this.RuleMap.ContainsKey("#"))
         {
-            this.PutRule(SpecialRules.Whitespace.CreateReference("#", RuleFlags2.Transparent, this));
+            this.PutRule(SpecialRules.Whitespace.CreateReference("#", GrammarRuleFlags.Transparent, this));
         }
         this.LinkRules();
     }

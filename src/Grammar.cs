@@ -82,7 +82,7 @@ internal sealed partial class Grammar : DisposableBase
                 RuleReference rulef = rule as RuleReference;
                 if (rulef != null && rulef.Owner == this)
                 {
-                    rulef.Bind(null, RuleFlags2.None);
+                    rulef.Bind(null, GrammarRuleFlags.None);
                 }
             }
             this.RuleMap = null;
@@ -589,17 +589,17 @@ internal sealed partial class Grammar : DisposableBase
             for (int r = 0; r < cstGrammar.Children.Length; r++)
             {
                 NameSyntax cstRule = cstGrammar.Children.GetAt(r);
-                RuleFlags2 flags = RuleFlags2.None;
+                GrammarRuleFlags flags = GrammarRuleFlags.None;
                 if (cstRule.Kind == "RULE_FLAGS")
                 {
                     string g = cstRule.Head.GetText(context);
                     if (g == "!")
                     {
-                        flags |= RuleFlags2.Atomic;
+                        flags |= GrammarRuleFlags.Atomic;
                     }
                     if (g == "?")
                     {
-                        flags |= RuleFlags2.Transparent;
+                        flags |= GrammarRuleFlags.Transparent;
                     }
                     cstRule = cstRule.Tail;
                 }
@@ -648,7 +648,7 @@ internal sealed partial class Grammar : DisposableBase
                     if (scope.Value != this.StartRuleName && scope.Value != "#")
                     {
                         NamedRule rulef = (NamedRule)RuleMap.GetValueOrDefault(scope.Value, null);
-                        if ((rulef.Flags & RuleFlags2.Terminal) == 0)
+                        if ((rulef.Flags & GrammarRuleFlags.Terminal) == 0)
                         {
                             IReadOnlyList<GraphEdge<string>> children = scope.Outgoing;
                             bool hasRef = false;
@@ -656,7 +656,7 @@ internal sealed partial class Grammar : DisposableBase
                             {
                                 GraphNode<string> s = children.GetAt(i).To;
                                 GrammarSymbol subRule = RuleMap.GetValueOrDefault(s.Value, null);
-                                if ((subRule.RuleFlags & RuleFlags2.Terminal) == 0)
+                                if ((subRule.RuleFlags & GrammarRuleFlags.Terminal) == 0)
                                 {
                                     hasRef = true;
                                     break;
@@ -664,7 +664,7 @@ internal sealed partial class Grammar : DisposableBase
                             }
                             if (!hasRef)
                             {
-                                rulef.Flags |= RuleFlags2.Terminal;
+                                rulef.Flags |= GrammarRuleFlags.Terminal;
                                 modified = true;
                             }
                         }
@@ -676,7 +676,7 @@ internal sealed partial class Grammar : DisposableBase
         }
     }
     [Configure]
-    private GrammarRule DefineRule(string g, GrammarRule d, RuleFlags2 f = RuleFlags2.None)
+    private GrammarRule DefineRule(string g, GrammarRule d, GrammarRuleFlags f = GrammarRuleFlags.None)
     {
         GrammarSymbol r = d.CreateReference(g, f, this);
         this.PutRule(r);
@@ -689,43 +689,43 @@ internal sealed partial class Grammar : DisposableBase
         GrammarRule obrackt = PatternNode.Char('[');
         GrammarRule cbrackt = PatternNode.Char(']');
         GrammarRule bualt = PatternNode.Char('#');
-        GrammarRule u = this.DefineRule("letter", PatternNode.CharRange('a', 'z').Or(PatternNode.CharRange('A', 'Z').Or(PatternNode.CharClassFromString("_-"), false), false), RuleFlags2.None);
-        GrammarRule decdigit = this.DefineRule("digit", PatternNode.CharRange('0', '9'), RuleFlags2.None);
-        GrammarRule hexdigit = this.DefineRule("hexdigit", decdigit.Or(PatternNode.CharRange('a', 'f'), false).Or(PatternNode.CharRange('A', 'F'), false), RuleFlags2.None);
+        GrammarRule u = this.DefineRule("letter", PatternNode.CharRange('a', 'z').Or(PatternNode.CharRange('A', 'Z').Or(PatternNode.CharClassFromString("_-"), false), false), GrammarRuleFlags.None);
+        GrammarRule decdigit = this.DefineRule("digit", PatternNode.CharRange('0', '9'), GrammarRuleFlags.None);
+        GrammarRule hexdigit = this.DefineRule("hexdigit", decdigit.Or(PatternNode.CharRange('a', 'f'), false).Or(PatternNode.CharRange('A', 'F'), false), GrammarRuleFlags.None);
         GrammarRule rulesnd = PatternNode.Char('\\');
         GrammarRule oparen = PatternNode.Char('(');
         GrammarRule cparen = PatternNode.Char(')');
         GrammarRule semicolon = PatternNode.Char(';');
         GrammarRule char0 = PatternNode.CharClassFromString("\\'rnt0[]").Or(PatternNode.Char('x').Sequence(hexdigit.Repeat(1, 4), false), false);
-        GrammarRule esc = this.DefineRule("char-esc", rulesnd.Sequence(char0, false).Named("CHAR_ESC"), RuleFlags2.None);
-        GrammarRule number = this.DefineRule("number", decdigit.OneOrMore().Named("NUMBER"), RuleFlags2.None);
-        GrammarRule ident = this.DefineRule("identifier", u.Sequence(u.Or(decdigit, false).ZeroOrMore(), false), RuleFlags2.None);
+        GrammarRule esc = this.DefineRule("char-esc", rulesnd.Sequence(char0, false).Named("CHAR_ESC"), GrammarRuleFlags.None);
+        GrammarRule number = this.DefineRule("number", decdigit.OneOrMore().Named("NUMBER"), GrammarRuleFlags.None);
+        GrammarRule ident = this.DefineRule("identifier", u.Sequence(u.Or(decdigit, false).ZeroOrMore(), false), GrammarRuleFlags.None);
         RuleReference rphi = PatternNode.Reference("rule-char", this);
         GrammarRule esa = esc.Or(PatternNode.Literal("'\\"), false);
-        GrammarRule char1 = this.DefineRule("char-one", PatternNode.Surround(esa, squote).Named("CHAR_ONE"), RuleFlags2.None);
-        GrammarRule char1r = this.DefineRule("char-range", char1.SuffixWith(dotdot.Tagged().Sequence(char1, false), "CHAR_RANGE"), RuleFlags2.None);
-        GrammarRule charset = this.DefineRule("char-set", PatternNode.Between(esc.Or(PatternNode.Literal("]\\").Named("CHAR_ONE"), false).OneOrMore(), obrackt, cbrackt).Named("CHAR_SET"), RuleFlags2.None).Or(this.DefineRule("char-set-inv", PatternNode.Between(esc.Or(PatternNode.Literal("[\\").Named("CHAR_ONE"), false).OneOrMore(), cbrackt, obrackt).Named("CHAR_SET_INV"), RuleFlags2.None), false);
-        GrammarRule eof = this.DefineRule("char-eof", PatternNode.Text("<eof>", false).Named("CHAR_EOF"), RuleFlags2.None);
-        rphi.Bind(char1r.Or(charset, false).Or(eof, false), RuleFlags2.None);
+        GrammarRule char1 = this.DefineRule("char-one", PatternNode.Surround(esa, squote).Named("CHAR_ONE"), GrammarRuleFlags.None);
+        GrammarRule char1r = this.DefineRule("char-range", char1.SuffixWith(dotdot.Tagged().Sequence(char1, false), "CHAR_RANGE"), GrammarRuleFlags.None);
+        GrammarRule charset = this.DefineRule("char-set", PatternNode.Between(esc.Or(PatternNode.Literal("]\\").Named("CHAR_ONE"), false).OneOrMore(), obrackt, cbrackt).Named("CHAR_SET"), GrammarRuleFlags.None).Or(this.DefineRule("char-set-inv", PatternNode.Between(esc.Or(PatternNode.Literal("[\\").Named("CHAR_ONE"), false).OneOrMore(), cbrackt, obrackt).Named("CHAR_SET_INV"), GrammarRuleFlags.None), false);
+        GrammarRule eof = this.DefineRule("char-eof", PatternNode.Text("<eof>", false).Named("CHAR_EOF"), GrammarRuleFlags.None);
+        rphi.Bind(char1r.Or(charset, false).Or(eof, false), GrammarRuleFlags.None);
         this.PutRule(rphi);
         RuleReference rtoken = PatternNode.Reference("rule", this);
-        GrammarRule sname = this.DefineRule("rule-token", PatternNode.Text("@", true).UnionWith(PatternNode.Surround(esa.ZeroOrMore(), squote).Named("EXPR_TOKEN"), "EXPR_TOKEN_NOCASE"), RuleFlags2.None);
-        GrammarRule rast = this.DefineRule("rule-ast", PatternNode.Char('{').Ignored().Sequence(ident.Named("NAME"), false).Sequence(PatternNode.Char(':').Tagged(), false).Sequence(rtoken, false).Sequence(PatternNode.Text("<!", true).Named("IF_LEFT").Or(PatternNode.Text("!>", true).Named("IF_RIGHT"), false).Tagged().Sequence(rtoken, false).Optional(), false).Sequence(PatternNode.Char('}').Untagged(), false).Named("EXPR_AST"), RuleFlags2.None);
-        GrammarRule label2 = this.DefineRule("rule-primary", rphi.Or(sname, false).Or(this.DefineRule("rule-name", ident.Named("EXPR_SUBRULE"), RuleFlags2.None), false).Or(this.DefineRule("rule-brace", PatternNode.Between(rtoken.Tagged(), oparen, cparen).Named("EXPR_BRACE"), RuleFlags2.None), false).Or(rast, false).Or(this.DefineRule("rule-peek-yes", PatternNode.SurroundChars(rtoken.Tagged(), '<', '>').Named("EXPR_PEEK_YES"), RuleFlags2.None), false).Or(this.DefineRule("rule-peek-no", PatternNode.SurroundChars(rtoken.Tagged(), '>', '<').Named("EXPR_PEEK_NO"), RuleFlags2.None), false), RuleFlags2.None);
-        GrammarRule label1 = this.DefineRule("rule-not", PatternNode.Char('~').UnionWith(label2, "EXPR_NOT"), RuleFlags2.None);
-        GrammarRule label0 = this.DefineRule("rule-except", label1.SuffixWith(PatternNode.Char('\\').Tagged().Sequence(label1, false), "EXPR_EXCEPT"), RuleFlags2.None);
+        GrammarRule sname = this.DefineRule("rule-token", PatternNode.Text("@", true).UnionWith(PatternNode.Surround(esa.ZeroOrMore(), squote).Named("EXPR_TOKEN"), "EXPR_TOKEN_NOCASE"), GrammarRuleFlags.None);
+        GrammarRule rast = this.DefineRule("rule-ast", PatternNode.Char('{').Ignored().Sequence(ident.Named("NAME"), false).Sequence(PatternNode.Char(':').Tagged(), false).Sequence(rtoken, false).Sequence(PatternNode.Text("<!", true).Named("IF_LEFT").Or(PatternNode.Text("!>", true).Named("IF_RIGHT"), false).Tagged().Sequence(rtoken, false).Optional(), false).Sequence(PatternNode.Char('}').Untagged(), false).Named("EXPR_AST"), GrammarRuleFlags.None);
+        GrammarRule label2 = this.DefineRule("rule-primary", rphi.Or(sname, false).Or(this.DefineRule("rule-name", ident.Named("EXPR_SUBRULE"), GrammarRuleFlags.None), false).Or(this.DefineRule("rule-brace", PatternNode.Between(rtoken.Tagged(), oparen, cparen).Named("EXPR_BRACE"), GrammarRuleFlags.None), false).Or(rast, false).Or(this.DefineRule("rule-peek-yes", PatternNode.SurroundChars(rtoken.Tagged(), '<', '>').Named("EXPR_PEEK_YES"), GrammarRuleFlags.None), false).Or(this.DefineRule("rule-peek-no", PatternNode.SurroundChars(rtoken.Tagged(), '>', '<').Named("EXPR_PEEK_NO"), GrammarRuleFlags.None), false), GrammarRuleFlags.None);
+        GrammarRule label1 = this.DefineRule("rule-not", PatternNode.Char('~').UnionWith(label2, "EXPR_NOT"), GrammarRuleFlags.None);
+        GrammarRule label0 = this.DefineRule("rule-except", label1.SuffixWith(PatternNode.Char('\\').Tagged().Sequence(label1, false), "EXPR_EXCEPT"), GrammarRuleFlags.None);
         GrammarRule repfix = PatternNode.Char('?').Named("ZERO_OR_ONE").Or(PatternNode.Char('*').Named("ZERO_OR_MORE"), false).Or(PatternNode.Char('+').Named("ONE_OR_MORE"), false).Or(PatternNode.Between(number.Tagged().Sequence(dotdot.Sequence(number.Tagged(), false).Optional(), false), obrackt, cbrackt).Named("MIN_MAX"), false);
-        GrammarRule label0_3 = this.DefineRule("rule-repeat", label0.SuffixWith(repfix.Untagged(), "EXPR_REPEAT"), RuleFlags2.None);
-        GrammarRule label0_2 = this.DefineRule("rule-trim", bualt.Ignored().UnionWith(label0_3.SuffixWith(bualt.Untagged(), "EXPR_TRIM_RIGHT"), "EXPR_TRIM_LEFT"), RuleFlags2.None);
-        GrammarRule label0_1 = this.DefineRule("rule-sequence", label0_2.SuffixWith(label0_2.Untagged().OneOrMore(), "EXPR_SEQUENCE"), RuleFlags2.None);
-        GrammarRule label0_ = this.DefineRule("rule-choice", label0_1.SuffixWith(PatternNode.Char('|').Tagged().Sequence(label0_1, false).OneOrMore(), "EXPR_CHOICE"), RuleFlags2.None);
-        GrammarRule expr = this.DefineRule("rule-list", label0_.SuffixWith(dotdot.Untagged().Sequence(label0_.Untagged(), false), "EXPR_LIST"), RuleFlags2.None);
-        rtoken.Bind(expr, RuleFlags2.None);
+        GrammarRule label0_3 = this.DefineRule("rule-repeat", label0.SuffixWith(repfix.Untagged(), "EXPR_REPEAT"), GrammarRuleFlags.None);
+        GrammarRule label0_2 = this.DefineRule("rule-trim", bualt.Ignored().UnionWith(label0_3.SuffixWith(bualt.Untagged(), "EXPR_TRIM_RIGHT"), "EXPR_TRIM_LEFT"), GrammarRuleFlags.None);
+        GrammarRule label0_1 = this.DefineRule("rule-sequence", label0_2.SuffixWith(label0_2.Untagged().OneOrMore(), "EXPR_SEQUENCE"), GrammarRuleFlags.None);
+        GrammarRule label0_ = this.DefineRule("rule-choice", label0_1.SuffixWith(PatternNode.Char('|').Tagged().Sequence(label0_1, false).OneOrMore(), "EXPR_CHOICE"), GrammarRuleFlags.None);
+        GrammarRule expr = this.DefineRule("rule-list", label0_.SuffixWith(dotdot.Untagged().Sequence(label0_.Untagged(), false), "EXPR_LIST"), GrammarRuleFlags.None);
+        rtoken.Bind(expr, GrammarRuleFlags.None);
         this.PutRule(rtoken);
-        GrammarRule label1_ = this.DefineRule("decl-rule", PatternNode.CharClassFromString("!?").Named("RULE_FLAG").Ignored().UnionWith(ident.Named("NAME").Sequence(PatternNode.Text(":=", true).Tagged(), false).Sequence(rtoken, false).Sequence(semicolon.Untagged(), false).Named("RULE"), "RULE_FLAGS"), RuleFlags2.None);
-        GrammarRule decl = this.DefineRule("decl-skip", bualt.Named("SKIP").Sequence(PatternNode.Text(":=", true).Tagged(), false).Sequence(rtoken, false).Sequence(semicolon.Untagged(), false).Named("RULE"), RuleFlags2.None);
+        GrammarRule label1_ = this.DefineRule("decl-rule", PatternNode.CharClassFromString("!?").Named("RULE_FLAG").Ignored().UnionWith(ident.Named("NAME").Sequence(PatternNode.Text(":=", true).Tagged(), false).Sequence(rtoken, false).Sequence(semicolon.Untagged(), false).Named("RULE"), "RULE_FLAGS"), GrammarRuleFlags.None);
+        GrammarRule decl = this.DefineRule("decl-skip", bualt.Named("SKIP").Sequence(PatternNode.Text(":=", true).Tagged(), false).Sequence(rtoken, false).Sequence(semicolon.Untagged(), false).Named("RULE"), GrammarRuleFlags.None);
         this.StartRuleName = "grammar";
-        this.PutRule(decl.Or(label1_, false).Untagged().OneOrMore().Ignored().Named("GRAMMAR").CreateReference(this.StartRuleName, RuleFlags2.None, this));
+        this.PutRule(decl.Or(label1_, false).Untagged().OneOrMore().Ignored().Named("GRAMMAR").CreateReference(this.StartRuleName, GrammarRuleFlags.None, this));
     }
     internal object CreatePsi(SourceText c, NameSyntax cs, ScopedSettings s)
     {

@@ -18,7 +18,7 @@ internal interface GrammarRule : IEquatable<GrammarRule>
     void CollectTerminals(IMatchTest<GrammarSymbol> terminals, bool deep = true);
     RuleAnalysis Analyze(IMutableList<GrammarRule> breadcrumb);
     GrammarRule FirstSet();
-    void WriteWithPrecedence(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None);
+    void WriteWithPrecedence(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None);
     GrammarRule Sequence(GrammarRule next, bool prepend = false);
     GrammarRule Or(GrammarRule other, bool prepend = false);
     GrammarRule Named(string name);
@@ -35,5 +35,5 @@ internal interface GrammarRule : IEquatable<GrammarRule>
     GrammarRule Tagged();
     GrammarRule Untagged();
     GrammarRule Ignored();
-    GrammarSymbol CreateReference(string name, RuleFlags2 flags, Grammar grammar = null);
+    GrammarSymbol CreateReference(string name, GrammarRuleFlags flags, Grammar grammar = null);
 }

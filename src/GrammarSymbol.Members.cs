@@ -10,7 +10,7 @@ internal abstract partial class GrammarSymbol : PatternNode
     public abstract GrammarRule Expression { get; }
     public abstract GrammarRule ParentRule { get; }
     public abstract Grammar ParentGrammar { get; }
-    public abstract RuleFlags2 RuleFlags { get; }
+    public abstract GrammarRuleFlags RuleFlags { get; }
     public abstract RuleType NodeType { get; }
     public abstract bool HasNode { get; }
 }

@@ -3,6 +3,6 @@ internal static class GrammarSymbolExtensions {
         // Rules flagged Add or TopLevel and the rule named "#" never count as rule symbols.
         if ((rule.NodeType & (RuleType.Add | RuleType.TopLevel)) != 0) return false;
         var name = rule.RuleName; if (name == "#") return false;
-        var parent = rule.ParentRule; return (parent is GrammarSymbol || parent is NamedNode2);
+        var parent = rule.ParentRule; return (parent is GrammarSymbol || parent is NamedPatternNode);
     }
 }

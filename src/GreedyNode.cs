@@ -33,7 +33,7 @@ internal sealed class GreedyNode : PatternNode
     protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
         => rule.Analyze(breadcrumb);
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         s.Append(greedy ? '<' : '>', 1);
         rule.WriteWithPrecedence(s, flags, Precedence.None);

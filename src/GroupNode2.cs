@@ -14,7 +14,7 @@ internal sealed partial class GroupNode2 : DeferredMember
         Items = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }

@@ -599,33 +599,33 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		return false;
 	}
 	protected bool HandleArrowKeys(ShaderOperand a, CodeFlags b = CodeFlags.Pressed) {
-		if (a.IsRegisterOrOther(TokenKind2.Right, b)) {
+		if (a.IsRegisterOrOther(KeyCode.Right, b)) {
 			// Arrow keys step by the font's line height, so primaryBuffer must already be built.
 			// Page keys step by the component height.
 			ScrollX += primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegisterOrOther(TokenKind2.Left, b)) {
+		if (a.IsRegisterOrOther(KeyCode.Left, b)) {
 			ScrollX -= primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegister(TokenKind2.PageDown, b)) {
+		if (a.IsRegister(KeyCode.PageDown, b)) {
 			ScrollY += Height;
 			return true;
 		}
-		if (a.IsRegister(TokenKind2.PageUp, b)) {
+		if (a.IsRegister(KeyCode.PageUp, b)) {
 			ScrollY -= Height;
 			return true;
 		}
-		if (a.IsRegisterOrOther(TokenKind2.Down, b)) {
+		if (a.IsRegisterOrOther(KeyCode.Down, b)) {
 			ScrollY += primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegisterOrOther(TokenKind2.Up, b)) {
+		if (a.IsRegisterOrOther(KeyCode.Up, b)) {
 			ScrollY -= primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegister(TokenKind2.Home, b)) {
+		if (a.IsRegister(KeyCode.Home, b)) {
 			// Home resets X first, then Y on a second press. End goes to the bottom first, then
 			// far right; Int32.MaxValue relies on the setter's clamp.
 			if (ScrollX != 0)
@@ -634,7 +634,7 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 				ScrollY = 0;
 			return true;
 		}
-		if (a.IsRegister(TokenKind2.End, b)) {
+		if (a.IsRegister(KeyCode.End, b)) {
 			if (ScrollY < ContentHeight - Height)
 				ScrollY = Int32.MaxValue;
 			else

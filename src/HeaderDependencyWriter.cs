@@ -179,7 +179,7 @@ sealed partial class HeaderDependencyWriter
     }
     string FormatFriendDeclaration(DeclarationBase target)
     {
-        var builder = new TextBuilder2(32);
+        var builder = new CharArrayBuilder(32);
         if (target.ChildNodes.IsEmpty == false)
         {
             builder.Append("template<");
@@ -263,7 +263,7 @@ sealed partial class WriterCache
     }
 }
 
-sealed partial class DependencyCollector : NodeVisitor2
+sealed partial class DependencyCollector : CodeModelVisitor
 {
     readonly KeyBuffer<DeclarationBase> dependencies;
     readonly bool hasTemplateDependency;

@@ -20,7 +20,7 @@ internal sealed class CopySamplesFactory : ConfiguratorObject<Drawing>
             FilePath target = record.GetPath("target", false);
             INameLookup info = DatasetInfo.Serializer.Decode(record, "info");
             RenderFlags2 options = ErrorFactory.RenderFlagsType.Decode(record, "format");
-            IRenderTarget2 op = RenderOps.Serializer.Decode(record, "op");
+            ICubemapRenderOp op = RenderOps.Serializer.Decode(record, "op");
             bool create = record.GetBool("create");
 
             // The options and op arguments are passed in a different order here than in the

@@ -177,7 +177,7 @@ internal sealed class CopySamplesOperation : Operation
     }
 
     internal CopySamplesOperation([Borrowed] ILayerCanvas retrieve, FilePath target, INameLookup info,
-        RenderFlags2 options, IRenderTarget2 op, bool create)
+        RenderFlags2 options, ICubemapRenderOp op, bool create)
     {
         this.retrieve_ = retrieve;
         target_ = target.Canonical;
@@ -221,7 +221,7 @@ internal sealed class CopySamplesOperation : Operation
 
     private readonly bool create_;
     private INameLookup info_;
-    private IRenderTarget2 operation_;
+    private ICubemapRenderOp operation_;
     private readonly RenderFlags2 options_;
     [Borrowed]
     private ILayerCanvas retrieve_;

@@ -23,7 +23,7 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
     /// <summary>
     /// Only Add and Sub are registered, and Combine defaults to Add.
     /// </summary>
-    internal readonly IBuilder<BlendMode2> ScalarOps;
+    internal readonly IBuilder<ScalarOperation> ScalarOps;
     internal readonly ClassType ScaleOp;
     internal readonly ClassType MapShapesOp;
     internal readonly ClassType SplitOp;
@@ -89,8 +89,8 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         {
             ILayerCanvas first = FromValue(value.GetChild("first", false));
             ILayerCanvas second = FromValue(value.GetChild("second", false));
-            BlendMode4 textureOp = PackedColor.ColorOperations.GetValue(value, "textureOp");
-            BlendMode2 scalarOp = ScalarOps.GetValue(value, "scalarOp");
+            ColorOperation textureOp = PackedColor.ColorOperations.GetValue(value, "textureOp");
+            ScalarOperation scalarOp = ScalarOps.GetValue(value, "scalarOp");
             return first.Blend(second, textureOp, scalarOp);
         }
         // Constant, Dataset, Memory and MapShapes collect their size and mode problems in a local
@@ -271,9 +271,9 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
     [Constructor]
     public HeightmapFactory()
     {
-        IBuilder<BlendMode2> scalarOps = EnumFactory<BlendMode2>.Create("Tinman.Heightmap.ScalarOp", (TinmanModule)TerrainCacheConfig.Instance, null, null, false);
-        scalarOps.Add("Add", BlendMode2.Add, null);
-        scalarOps.Add("Sub", BlendMode2.Sub, null);
+        IBuilder<ScalarOperation> scalarOps = EnumFactory<ScalarOperation>.Create("Tinman.Heightmap.ScalarOp", (TinmanModule)TerrainCacheConfig.Instance, null, null, false);
+        scalarOps.Add("Add", ScalarOperation.Add, null);
+        scalarOps.Add("Sub", ScalarOperation.Sub, null);
         ScalarOps = scalarOps.Build(false, false);
         // This is the read-only "info" record. DescribeInfo fills it from a live canvas; it is not
         // used as input.
@@ -288,8 +288,8 @@ internal sealed class HeightmapFactory : ConfiguratorObject<ILayerCanvas>
         ClipOp = ClassType.NewBuilder("Tinman.Heightmap.Clip", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", heightmapType, "# != null").Field("second", heightmapType, "# != null")
             .Field("inverse", ConfigType.Boolean, ConfigValue.FalseValue, null).Build();
         RampOp = ClassType.NewBuilder("Tinman.Heightmap.Ramp", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("heightmap", heightmapType, "# != null").Field("ramp", ColorRamp.Descriptor, "# != null").Build();
-        CombineOp = ClassType.NewBuilder("Tinman.Heightmap.Combine", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", heightmapType, "# != null").Field("second", heightmapType, "# != null").Field("textureOp", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(BlendMode4.Replace), null)
-            .Field("scalarOp", ScalarOps, ScalarOps.ToValue(BlendMode2.Add), null).Build();
+        CombineOp = ClassType.NewBuilder("Tinman.Heightmap.Combine", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("first", heightmapType, "# != null").Field("second", heightmapType, "# != null").Field("textureOp", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(ColorOperation.Replace), null)
+            .Field("scalarOp", ScalarOps, ScalarOps.ToValue(ScalarOperation.Add), null).Build();
         // For Constant, Dataset, Memory and MapShapes, width, height and size all default to 0,
         // meaning not given. The creators require either both width and height, or size.
         ConstantOp = ClassType.NewBuilder("Tinman.Heightmap.Constant", (TinmanModule)TerrainCacheConfig.Instance).Extends(heightmapType).Field("sample", Sample.Serializer, null)

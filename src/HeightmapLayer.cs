@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Canvas layer that renders heightmap tiles through a selector and re-renders cached blocks when
 /// region changes arrive through AddDirtyRegion.
 /// </summary>
-sealed class HeightmapLayer : CanvasBase, IHandler2<RegionChange> {
+sealed class HeightmapLayer : CanvasBase, ITypedChangeHandler<RegionChange> {
     [Borrowed]
     private ObjectPool<RenderTarget> targetPool;
     private IIndexedList<CubemapRect> dirtyRects;

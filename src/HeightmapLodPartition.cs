@@ -306,7 +306,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 				ReadBlockBegin(part.Key);
 				try
 				{
-					TileLayout2 layout = LodCodec.DecodeTile(LodCodec.StripLevel(part.Key), LimitX, LimitY);
+					LodTile layout = LodCodec.DecodeTile(LodCodec.StripLevel(part.Key), LimitX, LimitY);
 					MirrorMode sourceMode;
 					// Without the Coverage option, the source is treated as fully covering the
 					// part.
@@ -492,7 +492,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		// slot the cache hands out.
 		slotBlocks = new LongKeyLruCache(8192, -1L);
 		contextCoveragesCache = new MirrorMode[slotBlocks.Capacity3];
-		readLockedBlocks = new ArrayList<CubeBounds>(new Equality<CubeBounds>(DefaultComparers2<CubeBounds>.Default), 12);
+		readLockedBlocks = new ArrayList<CubeBounds>(new Equality<CubeBounds>(DefaultEquality<CubeBounds>.Default), 12);
 		partListPool = new SimplePool<LodPartList>(DefaultPoolPolicy<LodPartList>.Instance, 16);
 	}
 
@@ -500,7 +500,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	/// Returns None when the rectangle misses every grid line of the layout, including the case of
 	/// a single column or row whose edge lies off the step grid.
 	/// </summary>
-	private static MirrorMode MeasureCell(CubemapRect rect, TileLayout2 layout, bool partial)
+	private static MirrorMode MeasureCell(CubemapRect rect, LodTile layout, bool partial)
 	{
 		int val = MathUtil.Max(0, MathUtil.FloorDiv(rect.Left - layout.OriginX, layout.Step));
 		int val2 = MathUtil.Max(0, MathUtil.FloorDiv(rect.Top - layout.OriginY, layout.Step));
@@ -528,7 +528,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	[MemberTag]
 	internal int ComputeLod(long key)
 	{
-		TileLayout2 layout;
+		LodTile layout;
 		int coveredBlocks = BlockCount(key);
 		// Counts of 8, or below 2, are returned unchanged. Other counts are raised to 8 when the
 		// children that are missing are exactly those that fall outside LimitX or LimitY.
@@ -621,7 +621,7 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 			return MirrorMode.None;
 		}
 		MirrorMode contextCoverage;
-		TileLayout2 layout;
+		LodTile layout;
 		int val = MathUtil.Min(minCoordsX, LimitX);
 		int val2 = MathUtil.Min(minCoordsY, LimitY);
 		int val3 = rect.Left;

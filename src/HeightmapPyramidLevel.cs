@@ -2,7 +2,7 @@
 /// Renders heightmap tiles from a layer canvas through the selector. It rebuilds itself when the
 /// size, padding or tile size changes.
 /// </summary>
-internal sealed class HeightmapPyramidLevel : PixelPyramidBase, IHandler2<RegionChange>
+internal sealed class HeightmapPyramidLevel : PixelPyramidBase, ITypedChangeHandler<RegionChange>
 {
     [Borrowed]
     private ObjectPool<RenderTarget> targetPool;

@@ -1025,7 +1025,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
     /// through their curve maps, and masks and materials blend by mode. Both regions must have the
     /// same size.
     /// </summary>
-    internal void MergeFrom(HeightmapRegion other, BufferOptions options, VerticalRange range, BlendMode4 colorMode, BlendMode2 mode)
+    internal void MergeFrom(HeightmapRegion other, BufferOptions options, VerticalRange range, ColorOperation colorMode, ScalarOperation mode)
     {
         if ((options & BufferOptions.Height) != 0)
         {
@@ -1061,7 +1061,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
                 for (int column = 0; column < width; column++)
                 {
                     double delta = incoming.ValueAt(otherSlopes[otherIndex++]);
-                    if (mode == BlendMode2.Subtract)
+                    if (mode == ScalarOperation.Subtract)
                     {
                         delta *= -1d;
                     }
@@ -1081,7 +1081,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
                 for (int column = 0; column < width; column++)
                 {
                     double delta = incoming.ValueAt(otherTints[otherIndex++]);
-                    if (mode == BlendMode2.Subtract)
+                    if (mode == ScalarOperation.Subtract)
                     {
                         delta *= -1d;
                     }
@@ -1099,7 +1099,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
                 int otherIndex = other.Offset(row);
                 switch (colorMode)
                 {
-                    case BlendMode4.Add:
+                    case ColorOperation.Add:
                         for (int column = 0; column < width; column++)
                         {
                             maskValues[index] = PackedColor.AddChannels(maskValues[index], otherMasks[otherIndex++]);
@@ -1107,7 +1107,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
                         }
                         break;
 
-                    case BlendMode4.Subtract:
+                    case ColorOperation.Subtract:
                         for (int column = 0; column < width; column++)
                         {
                             maskValues[index] = PackedColor.SubtractSaturated(maskValues[index], otherMasks[otherIndex++]);
@@ -1115,7 +1115,7 @@ internal sealed partial class HeightmapRegion : IBoundedLayout, IBufferView, IBu
                         }
                         break;
 
-                    case BlendMode4.Multiply:
+                    case ColorOperation.Multiply:
                         for (int column = 0; column < width; column++)
                         {
                             maskValues[index] = PackedColor.Multiply(maskValues[index], otherMasks[otherIndex++]);

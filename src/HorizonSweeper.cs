@@ -99,9 +99,9 @@ internal sealed partial class HorizonSweeper : TileSearchBase, IResettable, ISca
         }
         double a;
         Vector3 b;
-        a = ProjectionExtensions2.ProjectPoint(model, frame.Center, out b);
+        a = MathModelExtensions.ProjectPoint(model, frame.Center, out b);
         Vector3 x;
-        ProjectionExtensions2.SamplePair(model, b, a, out x, out up);
+        MathModelExtensions.SamplePair(model, b, a, out x, out up);
         Vector3 y = frame.AxisX;
         y = y.Cross(up);
         axisU = y.Normalized();

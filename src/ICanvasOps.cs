@@ -14,7 +14,7 @@ internal interface ICanvasOps
 	/// The default blend is SourceOver with Normal.
 	/// </summary>
 	[Configure, Releases]
-	ILayerCanvas Blend([Borrowed] ILayerCanvas canvas, BlendMode4 mode = BlendMode4.SourceOver, BlendMode2 blend = BlendMode2.Normal);
+	ILayerCanvas Blend([Borrowed] ILayerCanvas canvas, ColorOperation mode = ColorOperation.SourceOver, ScalarOperation blend = ScalarOperation.Normal);
 
 	[Configure, Releases]
 	ILayerCanvas Invert([Borrowed] ILayerCanvas canvas);

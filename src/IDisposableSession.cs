@@ -3,8 +3,8 @@ internal interface IDisposableSession : Disposable, IFactory
 {
     new IDisposableSession Acquire();
 
-    IElementNode2 GetRoot();
+    IModelNode GetRoot();
 
     /// <summary>The model's root node (GetRoot).</summary>
-    IElementNode2 GetValue() => GetRoot();
+    IModelNode GetValue() => GetRoot();
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Document session with a scene, model and canvas; the geometry members are marked HotPath.
 /// </summary>
-internal partial interface IDocumentSession : IDocumentStore, Disposable, IDisposableResource, System.IDisposable, IDrawSession, IAcquirable2, ISampler
+internal partial interface IDocumentSession : IDocumentStore, Disposable, IDisposableResource, System.IDisposable, IDrawSession, ICanvasProvider, ISampler
 {
 	[Indexed]
 	DatasetFileCache Callback { get; }

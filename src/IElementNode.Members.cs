@@ -19,7 +19,7 @@ internal partial interface IElementNode
 
     void ResetTargets();
 
-    ResourceCache2 Resources => Cache;
+    GpuResourceCache Resources => Cache;
 
     bool IsSupported(GraphicsObject2 technique) => Supports(technique);
 

@@ -7,7 +7,7 @@ internal interface IEscapeRule
     /// Writes the translation of the text at startIndex to output and returns the position after
     /// it, or returns startIndex unchanged when the rule does not apply there.
     /// </summary>
-    int Match(string source, int startIndex, TextBuilder2 output);
+    int Match(string source, int startIndex, CharArrayBuilder output);
 
     /// <summary>
     /// The rule that undoes this one, or null when it can't be undone.

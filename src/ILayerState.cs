@@ -25,7 +25,7 @@ internal interface ILayerState : IAcquirable<ILayerState>, Disposable, IDisposab
 	ILayerState Copy();
 
 	[Releases, Configure]
-	ILayerState Blend([Borrowed] ILayerState other, BlendMode4 mode = BlendMode4.SourceOver, BlendMode2 blend = BlendMode2.Normal);
+	ILayerState Blend([Borrowed] ILayerState other, ColorOperation mode = ColorOperation.SourceOver, ScalarOperation blend = ScalarOperation.Normal);
 
 	/// <summary>
 	/// options defaults to BufferOptions.Default; the call is marked Synchronized.

@@ -2,7 +2,7 @@
 /// Measurement that can also be changed, resized, reset and disposed, and can build further
 /// instances of itself through its factory.
 /// </summary>
-internal interface IMutableMeasurement : IFactory2<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable
+internal interface IMutableMeasurement : ISelfFactory<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable
 {
 	bool IsValid { get; }
 

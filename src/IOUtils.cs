@@ -215,7 +215,7 @@ return MemoryDataStream.FromBytes(data);
 /// </summary>
 private static string ReadZeroTerminatedString(BinaryStream stream)
 {
-TextBuilder2 data = new TextBuilder2(32);
+CharArrayBuilder data = new CharArrayBuilder(32);
 while (true) { int x = stream.ReadUInt8(); if (x == 0) break; data.Append((char)x, 1); }
 return data.ToString();
 }

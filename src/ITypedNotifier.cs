@@ -5,18 +5,18 @@ internal interface ITypedNotifier<T>
 
     void RemoveTypedHandler(TypedCallback<T> handler);
 
-    void AddTypedObserver(IHandler2<T> observer);
+    void AddTypedObserver(ITypedChangeHandler<T> observer);
 
-    void RemoveTypedObserver(IHandler2<T> observer);
+    void RemoveTypedObserver(ITypedChangeHandler<T> observer);
 
     void NotifyTyped(T value);
 
     void Add(TypedCallback<T> handler) => AddTypedHandler(handler);
     void Remove(TypedCallback<T> handler) => RemoveTypedHandler(handler);
-    void Add(IHandler2<T> observer) => AddTypedObserver(observer);
-    void Register(IHandler2<T> observer) => AddTypedObserver(observer);
-    void Subscribe(IHandler2<T> observer) => AddTypedObserver(observer);
-    void Remove(IHandler2<T> observer) => RemoveTypedObserver(observer);
-    void Unregister(IHandler2<T> observer) => RemoveTypedObserver(observer);
-    void Unsubscribe(IHandler2<T> observer) => RemoveTypedObserver(observer);
+    void Add(ITypedChangeHandler<T> observer) => AddTypedObserver(observer);
+    void Register(ITypedChangeHandler<T> observer) => AddTypedObserver(observer);
+    void Subscribe(ITypedChangeHandler<T> observer) => AddTypedObserver(observer);
+    void Remove(ITypedChangeHandler<T> observer) => RemoveTypedObserver(observer);
+    void Unregister(ITypedChangeHandler<T> observer) => RemoveTypedObserver(observer);
+    void Unsubscribe(ITypedChangeHandler<T> observer) => RemoveTypedObserver(observer);
 }

@@ -2,7 +2,7 @@
 /// Unit value that can normalise itself, present itself as a measurement, compute a sample level or
 /// convert to a drawing.
 /// </summary>
-internal interface IUnitValue : IFactory2<IUnitValue>, IFactory, System.IEquatable<IUnitValue>
+internal interface IUnitValue : ISelfFactory<IUnitValue>, IFactory, System.IEquatable<IUnitValue>
 {
 	[Configure]
 	IMutableMeasurement Normalize();

@@ -1,5 +1,5 @@
 [Singleton]
-internal sealed class IdentityProjection : ProjectionBase2
+internal sealed class IdentityProjection : ProjectionMethodBase
 {
    internal static readonly IRangeValue Instance = new IdentityProjection();
 

@@ -28,8 +28,8 @@ internal abstract partial class ImageNodeBase
     Raster ISourced.Source => Transform;
     RasterGridPosition ILayerInfo.Layer => ColorModel;
 
-    IMutableMeasurement IFactory2<IMutableMeasurement>.CreateOfKind(ElementKind kind) => ExtractChannel(kind);
-    IMutableMeasurement IFactory2<IMutableMeasurement>.CreateVariant(ElementKind kind) => InjectChannel(kind);
-    IMutableMeasurement IFactory2<IMutableMeasurement>.CreateVariant(ElementKind kind, IMutableMeasurement template) => InjectChannel(kind, template);
-    IMutableMeasurement IFactory2<IMutableMeasurement>.CreateFromMapping(ColorMapping mapping, bool invert) => WithColorMapping(mapping, invert);
+    IMutableMeasurement ISelfFactory<IMutableMeasurement>.CreateOfKind(ElementKind kind) => ExtractChannel(kind);
+    IMutableMeasurement ISelfFactory<IMutableMeasurement>.CreateVariant(ElementKind kind) => InjectChannel(kind);
+    IMutableMeasurement ISelfFactory<IMutableMeasurement>.CreateVariant(ElementKind kind, IMutableMeasurement template) => InjectChannel(kind, template);
+    IMutableMeasurement ISelfFactory<IMutableMeasurement>.CreateFromMapping(ColorMapping mapping, bool invert) => WithColorMapping(mapping, invert);
 }

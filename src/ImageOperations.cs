@@ -77,7 +77,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			// lets through still lands inside it.
 			var brightness=MathUtil.Clamp(Element.GetInt("brightness"),-1000,1000);
 			var saturation=MathUtil.Clamp(Element.GetInt("saturation"),-1000,1000);
-			return ((IFactory2<IUnitValue>)image).CreateFromCount(brightness,saturation);
+			return ((ISelfFactory<IUnitValue>)image).CreateFromCount(brightness,saturation);
 		}
 		if(kind==AlphaToCoverageOp)
 		{
@@ -103,9 +103,9 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			// single-argument IntensityTo overload when it is absent.
 			if(first==null)
 			{
-				return ((IFactory2<IUnitValue>)second).IntensityTo(channel);
+				return ((ISelfFactory<IUnitValue>)second).IntensityTo(channel);
 			}
-			return ((IFactory2<IUnitValue>)second).IntensityTo(channel,first);
+			return ((ISelfFactory<IUnitValue>)second).IntensityTo(channel,first);
 		}
 		if(kind==IntensityFromOp)
 		{
@@ -140,7 +140,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			long color=PackedColor.BaseColors.Get(Element,"color");
 			// The "width" field here is an integer count with a default of one, not a pixel width.
 			var amount=Element.GetInt("width");
-			return ((IFactory2<IUnitValue>)image).CreateFromTicks(color,amount);
+			return ((ISelfFactory<IUnitValue>)image).CreateFromTicks(color,amount);
 		}
 		if(kind==EncodeNormalsOp)
 		{
@@ -161,7 +161,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			}
 			// CoverageImage.ToConfig writes op back as 1 or 2 from its wrap flag, matching this
 			// mapping.
-			return ((IFactory2<IUnitValue>)image).CreateTaggedOrDefault(coverage,op!=1);
+			return ((ISelfFactory<IUnitValue>)image).CreateTaggedOrDefault(coverage,op!=1);
 		}
 		if(kind==FileOp)
 		{
@@ -174,7 +174,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			var image=Get(Element,"image");
 			var function=Element.GetString("function",false);
 			var channel=ErrorFactory.ChannelType.Get(Element,"channel");
-			return ((IFactory2<IUnitValue>)image).CreateFromName(function,channel);
+			return ((ISelfFactory<IUnitValue>)image).CreateFromName(function,channel);
 		}
 		if(kind==GeorefOp)
 		{
@@ -203,14 +203,14 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			var image=Get(Element,"image");
 			var layer=LayerSet.Descriptor.Get(Element,"layer");
 			var format=ErrorFactory.FormatType.Get(Element,"format");
-			return ((IFactory2<IUnitValue>)image).CreateWithFlags(layer,format);
+			return ((ISelfFactory<IUnitValue>)image).CreateWithFlags(layer,format);
 		}
 		if(kind==RangeOp)
 		{
 			var image=Get(Element,"image");
 			var range=ColorMapping.Descriptor.Get(Element,"range");
 			var reinterpret=Element.GetBool("reinterpret");
-			return ((IFactory2<IUnitValue>)image).WithRange(range,reinterpret);
+			return ((ISelfFactory<IUnitValue>)image).WithRange(range,reinterpret);
 		}
 		if(kind==NoDataOp)
 		{
@@ -228,7 +228,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 		{
 			var image=Get(Element,"image");
 			var amount=Element.GetInt("amount");
-			return ((IFactory2<IUnitValue>)image).CreateSized(amount);
+			return ((ISelfFactory<IUnitValue>)image).CreateSized(amount);
 		}
 		if(kind==PyramidRegionOp)
 		{

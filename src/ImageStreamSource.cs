@@ -30,7 +30,7 @@ sealed class ImageStreamSource:IItemSink<ColorBuffer>
       try {
         // The image is resampled to the buffer's size, and all rows are copied in order until the
         // reader reports the end.
-        using (IMutableMeasurement reader = ((IFactory2<IUnitValue>)image).CreateGrid(buffer.Width4, buffer.Height4, 
+        using (IMutableMeasurement reader = ((ISelfFactory<IUnitValue>)image).CreateGrid(buffer.Width4, buffer.Height4, 
           0).Normalize((Axes)1))
         {
           AudioChunk chunk = AudioChunk.Create(reader);

@@ -74,7 +74,7 @@ internal abstract class ImageValue : IUnitValue
         return new InvertChannelsOperation(this, kind == ElementKind.Red || kind == ElementKind.Intensity, kind == ElementKind.Green || kind == ElementKind.Intensity, kind == ElementKind.Blue || kind == ElementKind.Intensity, kind == ElementKind.Alpha);
     }
 
-    public virtual IUnitValue Merge(IUnitValue other, BlendMode4 mode) => new BlendOperation(this, other, mode);
+    public virtual IUnitValue Merge(IUnitValue other, ColorOperation mode) => new BlendOperation(this, other, mode);
 
     public virtual IUnitValue CreateSized(int size = 1) => size == 0 ? this : new BrightnessOperation(this, size);
 

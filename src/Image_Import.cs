@@ -226,7 +226,7 @@ internal sealed class TileCacheReader : ChannelNode
 		IMutableMeasurement surface = _Blocks[index].Materialize();
 		// Every block is forced to the nominal block size, so that the offsets in ReadScanline
 		// hold even for smaller blocks.
-		surface = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)surface).CreateTaggedOrDefault(Coverage, false)).CreateGrid(_BlockWidth, _BlockHeight, Alignment2.None);
+		surface = ((ISelfFactory<IMutableMeasurement>)((ISelfFactory<IMutableMeasurement>)surface).CreateTaggedOrDefault(Coverage, false)).CreateGrid(_BlockWidth, _BlockHeight, Alignment2.None);
 		if (_CacheEnabled)
 		{
 			surface = surface.CreateBlank();
@@ -617,7 +617,7 @@ internal sealed class InvertChannelsReader : ChannelNode
 
 internal sealed class BlendOperation : ImageFilterNode
 {
-	private readonly BlendMode4 _Mode;
+	private readonly ColorOperation _Mode;
 	private readonly IUnitValue _Second;
 
 	public override int GetHashCode()
@@ -647,7 +647,7 @@ internal sealed class BlendOperation : ImageFilterNode
 		return ImageOperations.Factory.GetInstance().BinaryOp.CreateValue().NewInstance().SetConfigured("first", (IFactory)Parent).SetConfigured("second", (IFactory)_Second).SetChild("op", PackedColor.ColorOperations.ToValue(_Mode));
 	}
 
-	internal BlendOperation(IUnitValue first, IUnitValue second, BlendMode4 mode)
+	internal BlendOperation(IUnitValue first, IUnitValue second, ColorOperation mode)
 		: base(first)
 	{
 		_Second = second;
@@ -657,7 +657,7 @@ internal sealed class BlendOperation : ImageFilterNode
 
 internal sealed class BlendReader : ChannelNode
 {
-	private readonly BlendMode4 _Mode;
+	private readonly ColorOperation _Mode;
 	[Borrowed]
 	private IMutableMeasurement _First;
 	private AudioChunk _Buffer;
@@ -696,7 +696,7 @@ internal sealed class BlendReader : ChannelNode
 		int count = PixelWidth << 2;
 		switch (_Mode)
 		{
-			case BlendMode4.Add:
+			case ColorOperation.Add:
 				for (int i = 0; i < count; i++)
 				{
 					target[i] = Add(source[i], target[i]);
@@ -708,7 +708,7 @@ internal sealed class BlendReader : ChannelNode
 					target[i] = Add(source[i], target[i]);
 				}
 				break;
-			case BlendMode4.Subtract:
+			case ColorOperation.Subtract:
 				for (int i = 0; i < count; i++)
 				{
 					target[i] = Subtract(source[i], target[i]);
@@ -720,7 +720,7 @@ internal sealed class BlendReader : ChannelNode
 					target[i] = Subtract(source[i], target[i]);
 				}
 				break;
-			case BlendMode4.Multiply:
+			case ColorOperation.Multiply:
 				for (int i = 0; i < count; i++)
 				{
 					target[i] = Multiply(source[i], target[i]);
@@ -732,7 +732,7 @@ internal sealed class BlendReader : ChannelNode
 					target[i] = Multiply(source[i], target[i]);
 				}
 				break;
-			case BlendMode4.Blend:
+			case ColorOperation.Blend:
 				{
 					int i = 0;
 					while (i < count)
@@ -817,7 +817,7 @@ internal sealed class BlendReader : ChannelNode
 		_Second.Resize(count);
 	}
 
-	internal BlendReader(Axes axes, [Borrowed] IMutableMeasurement first, [Borrowed] IMutableMeasurement second, BlendMode4 mode)
+	internal BlendReader(Axes axes, [Borrowed] IMutableMeasurement first, [Borrowed] IMutableMeasurement second, ColorOperation mode)
 		: base(axes)
 	{
 		_First = first;
@@ -827,14 +827,14 @@ internal sealed class BlendReader : ChannelNode
 		this.InheritExtent(first, second);
 		InheritTransform(first, second);
 		InheritAttributes(first, second);
-		_First = ((IFactory2<IMutableMeasurement>)_First).CreateTaggedOrDefault(Coverage, false);
-		_Second = ((IFactory2<IMutableMeasurement>)_Second).CreateTaggedOrDefault(Coverage, false);
+		_First = ((ISelfFactory<IMutableMeasurement>)_First).CreateTaggedOrDefault(Coverage, false);
+		_Second = ((ISelfFactory<IMutableMeasurement>)_Second).CreateTaggedOrDefault(Coverage, false);
 		// Both inputs are gridded to the larger width and height, so the two rows line up pixel
 		// for pixel.
 		int width = MathUtil.Max(_First.Count, _Second.Count);
 		int height = MathUtil.Max(_First.Precision, _Second.Precision);
-		_First = ((IFactory2<IMutableMeasurement>)_First).CreateGrid(width, height, Alignment2.None);
-		_Second = ((IFactory2<IMutableMeasurement>)_Second).CreateGrid(width, height, Alignment2.None);
+		_First = ((ISelfFactory<IMutableMeasurement>)_First).CreateGrid(width, height, Alignment2.None);
+		_Second = ((ISelfFactory<IMutableMeasurement>)_Second).CreateGrid(width, height, Alignment2.None);
 		this.SetDimensions(width, height, ErrorFactory.Combine(first.Render, second.Render));
 		_Buffer = AudioChunk.Create(this);
 	}
@@ -897,7 +897,7 @@ internal sealed class BrightnessOperation : ImageFilterNode
 		}
 		// A second padding is folded into this one by adding the amounts, rather than stacking two
 		// nodes.
-		return ((IFactory2<IUnitValue>)Parent).CreateSized(_Amount + count);
+		return ((ISelfFactory<IUnitValue>)Parent).CreateSized(_Amount + count);
 	}
 
 	protected override bool IsEqualTo(ImageNode other)
@@ -947,7 +947,7 @@ internal sealed class PadReader : ChannelNode
 		{
 			return this;
 		}
-		IMutableMeasurement result = ((IFactory2<IMutableMeasurement>)_Source.Materialize()).CreateSized(_Amount + count);
+		IMutableMeasurement result = ((ISelfFactory<IMutableMeasurement>)_Source.Materialize()).CreateSized(_Amount + count);
 		Dispose();
 		return result;
 	}

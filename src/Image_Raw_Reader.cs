@@ -178,7 +178,7 @@ sealed class ImageResizeSource:FilteredImageValue
 			// The same rule applies the other way: a zero target height follows from the width.
 			height = (int)MathUtil.Round((double)value.Precision * targetWidth / value.Count, 0);
 		}
-		return ((IFactory2<IMutableMeasurement>)value).CreateGrid(width, height, alignment);
+		return ((ISelfFactory<IMutableMeasurement>)value).CreateGrid(width, height, alignment);
 	}
 	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().ScaleOp.MakeValue().NewInstance().SetConfigured("image", sourceImage).SetLong("width", targetWidth).SetLong("height", targetHeight);
 	internal ImageResizeSource(IUnitValue image, int width, int height, Alignment2 alignment): base(image)
@@ -794,7 +794,7 @@ sealed class UnsharpMaskSource:FilteredImageValue
 		IMutableMeasurement blurred = detail.Normalize(axes);
 		// A blurred copy comes from shrinking by the downsample factor and enlarging back to full
 		// size. Each shrunk dimension is at least 1.
-		blurred = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)blurred).CreateGrid(MathUtil.Max(1, blurred.Count / downsample), MathUtil.Max(1, blurred.Precision / downsample), (Alignment2)0)).CreateGrid(blurred.Count, blurred.Precision, (Alignment2)0);
+		blurred = ((ISelfFactory<IMutableMeasurement>)((ISelfFactory<IMutableMeasurement>)blurred).CreateGrid(MathUtil.Max(1, blurred.Count / downsample), MathUtil.Max(1, blurred.Precision / downsample), (Alignment2)0)).CreateGrid(blurred.Count, blurred.Precision, (Alignment2)0);
 		// A second, separate reader over the detail image. The combiner reads sharp and blurred
 		// versions at the same time.
 		IMutableMeasurement sharp = detail.Normalize(axes);
@@ -886,10 +886,10 @@ sealed class SharpenCombineSource:ChannelNode
 		this.amount = amount;
 		InheritGeometry(original, detail);
 		InheritMetadata(original, detail);
-		detailSource = ((IFactory2<IMutableMeasurement>)detail).CreateTaggedOrDefault(Coverage, false);
-		blurredSource = ((IFactory2<IMutableMeasurement>)blurred).CreateTaggedOrDefault(Coverage, false);
+		detailSource = ((ISelfFactory<IMutableMeasurement>)detail).CreateTaggedOrDefault(Coverage, false);
+		blurredSource = ((ISelfFactory<IMutableMeasurement>)blurred).CreateTaggedOrDefault(Coverage, false);
 		// The original is resampled to the detail's size, so that every column lines up.
-		originalSource = ((IFactory2<IMutableMeasurement>)((IFactory2<IMutableMeasurement>)original).CreateTaggedOrDefault(Coverage, false)).CreateGrid(detailSource.Count, detailSource.Precision, (Alignment2)0);
+		originalSource = ((ISelfFactory<IMutableMeasurement>)((ISelfFactory<IMutableMeasurement>)original).CreateTaggedOrDefault(Coverage, false)).CreateGrid(detailSource.Count, detailSource.Precision, (Alignment2)0);
 		SourcePath = FilePath.OrElse(FilePath.PathOf((ErrorContext)detailSource), FilePath.OrElse(FilePath.PathOf((ErrorContext)originalSource), (FilePath)null));
 		InheritColor(originalSource, detailSource);
 		SetSize(originalSource.Count, originalSource.Precision, originalSource.Render | RenderFlags2.Wide);

@@ -237,12 +237,12 @@ internal partial class InputField : TextWidget
 		// editing and navigation keys are claimed here before the general handling below.
 		if (flag)
 		{
-			if (input.IsRegister(TokenKind2.Enter, CodeFlags.None))
+			if (input.IsRegister(KeyCode.Enter, CodeFlags.None))
 			{
 				Close();
 				return true;
 			}
-			if (input.IsRegister(TokenKind2.Escape, CodeFlags.None))
+			if (input.IsRegister(KeyCode.Escape, CodeFlags.None))
 			{
 				if (HasSelection)
 				{
@@ -264,7 +264,7 @@ internal partial class InputField : TextWidget
 			}
 			// When editing, these keys return here without acting, so the caret and delete
 			// handling further down never runs for them in that mode.
-			if (input.IsRegister(TokenKind2.Backspace, CodeFlags.None) || input.IsRegister(TokenKind2.Delete, CodeFlags.None) || input.IsRegister(TokenKind2.Left, CodeFlags.None) || input.IsRegister(TokenKind2.Right, CodeFlags.None) || input.IsRegister(TokenKind2.Home, CodeFlags.None) || input.IsRegister(TokenKind2.PageUp, CodeFlags.None) || input.IsRegister(TokenKind2.End, CodeFlags.None) || input.IsRegister(TokenKind2.PageDown, CodeFlags.None))
+			if (input.IsRegister(KeyCode.Backspace, CodeFlags.None) || input.IsRegister(KeyCode.Delete, CodeFlags.None) || input.IsRegister(KeyCode.Left, CodeFlags.None) || input.IsRegister(KeyCode.Right, CodeFlags.None) || input.IsRegister(KeyCode.Home, CodeFlags.None) || input.IsRegister(KeyCode.PageUp, CodeFlags.None) || input.IsRegister(KeyCode.End, CodeFlags.None) || input.IsRegister(KeyCode.PageDown, CodeFlags.None))
 			{
 				return true;
 			}
@@ -274,18 +274,18 @@ internal partial class InputField : TextWidget
 		{
 			if (input.Kind == ProcessingStage.KeyDown || input.Kind == ProcessingStage.KeyRepeat)
 			{
-				TokenKind2 key = input.Register;
+				KeyCode key = input.Register;
 				if (input.HasFlagFour)
 				{
 					switch (key)
 					{
-					case TokenKind2.A:
+					case KeyCode.A:
 						SelectRange();
 						return true;
-					case TokenKind2.C:
+					case KeyCode.C:
 						InputNames.ClipboardText = SelectedText;
 						return true;
-					case TokenKind2.V:
+					case KeyCode.V:
 					{
 						string text;
 						if (flag)
@@ -301,7 +301,7 @@ internal partial class InputField : TextWidget
 						}
 						break;
 					}
-					case TokenKind2.X:
+					case KeyCode.X:
 						if (flag)
 						{
 							InputNames.ClipboardText = SelectedText;
@@ -315,31 +315,31 @@ internal partial class InputField : TextWidget
 				{
 					switch (key)
 					{
-					case TokenKind2.Left:
+					case KeyCode.Left:
 						// Without shift, Left or Right over a selection jumps to that edge rather
 						// than moving a character. MoveCaretTo clamps -1 or Length+1 back into
 						// range.
 						MoveCaretTo((!extendSelection && HasSelection) ? selectionStart : (CaretPosition - 1), extendSelection);
 						return true;
-					case TokenKind2.Right:
+					case KeyCode.Right:
 						MoveCaretTo((!extendSelection && HasSelection) ? selectionEnd : (CaretPosition + 1), extendSelection);
 						return true;
-					case TokenKind2.Home:
-					case TokenKind2.PageUp:
+					case KeyCode.Home:
+					case KeyCode.PageUp:
 						MoveCaretTo(0, extendSelection);
 						return true;
-					case TokenKind2.End:
-					case TokenKind2.PageDown:
+					case KeyCode.End:
+					case KeyCode.PageDown:
 						MoveCaretTo(Text.Length, extendSelection);
 						return true;
-					case TokenKind2.Delete:
+					case KeyCode.Delete:
 						if (flag)
 						{
 							RemoveCharacter(false);
 							return true;
 						}
 						break;
-					case TokenKind2.Backspace:
+					case KeyCode.Backspace:
 						if (flag)
 						{
 							RemoveCharacter(true);

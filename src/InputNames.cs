@@ -11,15 +11,15 @@ internal static class InputNames
     private static string clipboard = "";
 
     /// <summary>The modifier flag a key sets while held (0 for other keys).</summary>
-    public static CodeFlags KeyModifierFlag(TokenKind2 key)
+    public static CodeFlags KeyModifierFlag(KeyCode key)
     {
         switch (key)
         {
-            case TokenKind2.Control:
+            case KeyCode.Control:
                 return CodeFlags.Control;
-            case TokenKind2.Shift:
+            case KeyCode.Shift:
                 return CodeFlags.Shift;
-            case TokenKind2.Alt:
+            case KeyCode.Alt:
                 return CodeFlags.Alt;
             default:
                 return CodeFlags.None;
@@ -42,25 +42,25 @@ internal static class InputNames
         }
     }
 
-    public static string KeyName(TokenKind2 key)
+    public static string KeyName(KeyCode key)
     {
-        if (key >= TokenKind2.D0 && key <= TokenKind2.D9)
-            return ((char)('0' + (key - TokenKind2.D0))).ToString();
-        if (key >= TokenKind2.NumPad0 && key <= TokenKind2.NumPad9)
-            return "Num " + (key - TokenKind2.NumPad0);
+        if (key >= KeyCode.D0 && key <= KeyCode.D9)
+            return ((char)('0' + (key - KeyCode.D0))).ToString();
+        if (key >= KeyCode.NumPad0 && key <= KeyCode.NumPad9)
+            return "Num " + (key - KeyCode.NumPad0);
         switch (key)
         {
-            case TokenKind2.Control:
+            case KeyCode.Control:
                 return "Ctrl";
-            case TokenKind2.Escape:
+            case KeyCode.Escape:
                 return "Esc";
-            case TokenKind2.Delete:
+            case KeyCode.Delete:
                 return "Del";
-            case TokenKind2.Insert:
+            case KeyCode.Insert:
                 return "Ins";
-            case TokenKind2.PageUp:
+            case KeyCode.PageUp:
                 return "PgUp";
-            case TokenKind2.PageDown:
+            case KeyCode.PageDown:
                 return "PgDn";
             default:
                 return key.ToString();

@@ -83,7 +83,7 @@ internal sealed class InputQueue
                 {
                     if (this.keyStates[y])
                     {
-                        this.queue.AddLast(ShaderOperand.CreateRegisterAlt((TokenKind2) y,
+                        this.queue.AddLast(ShaderOperand.CreateRegisterAlt((KeyCode) y,
                             this.lastPosition, 0));
                     }
                 }
@@ -112,7 +112,7 @@ internal sealed class InputQueue
             {
                 if (this.keyStates[aa])
                 {
-                    this.queue.AddLast(ShaderOperand.CreateRegisterWide((TokenKind2) aa,
+                    this.queue.AddLast(ShaderOperand.CreateRegisterWide((KeyCode) aa,
                         this.lastPosition, 0));
                 }
             }
@@ -145,7 +145,7 @@ internal sealed class InputQueue
             this.buttonStates[(int) a.Slot] = a.Stage == ProcessingStage.Pressed;
         }
 
-        if (a.Register != TokenKind2.None)
+        if (a.Register != KeyCode.None)
         {
             this.keyStates[(int) a.Register] = a.Stage == ProcessingStage.Pressed;
         }

@@ -15,7 +15,7 @@ internal sealed partial class InputRouter : Panel
 		{
 			return true;
 		}
-		if (focusedChild != null && input.IsRegister(TokenKind2.Escape, CodeFlags.None))
+		if (focusedChild != null && input.IsRegister(KeyCode.Escape, CodeFlags.None))
 		{
 			ClearFocus();
 			return true;

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Implementation of the trajectory interface class, allowing for interpolation of successive trajectory points
 /// </summary>
-internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPoint>, IBoundedReference, IReadOnlyReference, IMatchTest<TPoint> where TPoint : struct where TLayout : struct, IGridLayout3<TPoint> {
+internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPoint>, IBoundedReference, IReadOnlyReference, IMatchTest<TPoint> where TPoint : struct where TLayout : struct, IComponentLayout<TPoint> {
 
 	/// <summary>
 	/// Degrees-to-radians factor, pi / 180; GetVerticalShift is always given radians, so every
@@ -183,8 +183,8 @@ internal sealed class InterpolatedTrajectory<TPoint, TLayout> : IVectorValue<TPo
 	public IBoundedReference Resample(GeocentricTransform transform, Interval altitudeRange, Interval excludedTimes, double speedLimit, bool alignStart = true, bool alignEnd = true) {
 		// The offsets are negated elevations at the two ends. They are spread linearly over the
 		// points so the ends can be aligned.
-		double startOffset = alignStart ? -ProjectionExtensions3.ElevationAt(this, transform, TimeRange.Start, true) : 0;
-		double endOffset = alignEnd ? -ProjectionExtensions3.ElevationAt(this, transform, TimeRange.End, true) : 0;
+		double startOffset = alignStart ? -BoundedReferenceExtensions.ElevationAt(this, transform, TimeRange.Start, true) : 0;
+		double endOffset = alignEnd ? -BoundedReferenceExtensions.ElevationAt(this, transform, TimeRange.End, true) : 0;
 
 		var result = new InterpolatedTrajectory<TPoint, TLayout>(datum);
 

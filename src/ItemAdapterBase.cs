@@ -1,6 +1,6 @@
 using System;
 
-internal abstract class ItemAdapterBase<T0> : DisposableBase, IItemSource3<T0>, IEnumerableSource, Disposable, IDisposableResource, IDisposable
+internal abstract class ItemAdapterBase<T0> : DisposableBase, IRowItemSource<T0>, IEnumerableSource, Disposable, IDisposableResource, IDisposable
 {
     [Borrowed]
     private TypedChangeNotifier<LayoutEntry> changes;

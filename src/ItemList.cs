@@ -166,7 +166,7 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
         {
             if (node.Container == this)
                 return;
-            ObjectFactory2.DetachFromParent(node);
+            ObjectTreeUtil.DetachFromParent(node);
         }
         else if (node.Container != null)
         {
@@ -248,7 +248,7 @@ internal abstract class ItemList<T> : PersistableObject, IEnumerable<T> where T 
             if (!Owns)
                 Add(item);
             else if (context == null || context(item, Element, source))
-                Add((T)ObjectFactory2.Clone(item, context));
+                Add((T)ObjectTreeUtil.Clone(item, context));
         }
     }
 

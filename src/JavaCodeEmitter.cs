@@ -138,7 +138,7 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 		this.Writer2.EndGroup();
 
 		// The last constant ends with ";" so the field and constructor that follow are legal Java.
-		this.Writer2.WriteText(ObjectFactory2.IsLast(e, null) ? ";" : ",");
+		this.Writer2.WriteText(ObjectTreeUtil.IsLast(e, null) ? ";" : ",");
 		this.Writer2.EndLine();
 		this.Writer2.EndLine();
 	}

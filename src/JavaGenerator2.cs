@@ -11,11 +11,11 @@ internal sealed class JavaGenerator2 : GeneratorBase
 	/// <summary>
 	/// Gets the referenced block kinds.
 	/// </summary>
-	public override BlockKind2[] ReferencedTypes
+	public override NativeBlockPlacement[] ReferencedTypes
 	{
 		get
 		{
-			return new BlockKind2[0];
+			return new NativeBlockPlacement[0];
 		}
 	}
 

@@ -7,7 +7,7 @@ using System.Threading;
 /// </summary>
 // Thread
 [ApiId( "BDF344E4-1B69-4D52-9852-B27CC8C132EB" )]
-internal sealed partial class Job : DisposableBase, IStartable2, Disposable, IDisposableResource, IDisposable
+internal sealed partial class Job : DisposableBase, IJoinable, Disposable, IDisposableResource, IDisposable
 {
   public static readonly LogChannel LogChannel = LogFactory.GetChannel( "Tinman.Core.Threading.Thread" );
   [Expression]

@@ -1,4 +1,4 @@
-internal sealed class JsonShapeFormat : ShapeFormat2
+internal sealed class JsonShapeFormat : ShapeFileFormat
 {
     // Constructors
 
@@ -7,7 +7,7 @@ internal sealed class JsonShapeFormat : ShapeFormat2
     {
         // Registers this format as a child of the Any format so that automatic detection can find
         // it.
-        this.AddChild(ShapeFormat2.AnyFormat);
+        this.AddChild(ShapeFileFormat.AnyFormat);
     }
 
     // Methods

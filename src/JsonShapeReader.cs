@@ -5,7 +5,7 @@ using System;
 /// of consecutive features that share a coordinate system, alignment, origin and style, and merges
 /// them into one shape.
 /// </summary>
-internal sealed class JsonShapeReader : ShapeBase4
+internal sealed class JsonShapeReader : ShapeReaderBase
 {
     // Attributes
 

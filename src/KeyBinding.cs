@@ -9,7 +9,7 @@ internal partial struct KeyBinding
 {
     public static readonly KeyBinding Empty;
     public readonly SearchDirection Button;
-    public readonly TokenKind2 Key;
+    public readonly KeyCode Key;
     public readonly CodeFlags Modifiers;
     private readonly string text;
 
@@ -18,7 +18,7 @@ internal partial struct KeyBinding
         get { return this.text == null; }
     }
 
-    public KeyBinding(TokenKind2 a, CodeFlags b = CodeFlags.None)
+    public KeyBinding(KeyCode a, CodeFlags b = CodeFlags.None)
     {
         this.Button = SearchDirection.None;
         this.Key = a;
@@ -38,7 +38,7 @@ internal partial struct KeyBinding
             return false;
         }
 
-        if (this.Key == TokenKind2.None || a.Register != this.Key)
+        if (this.Key == KeyCode.None || a.Register != this.Key)
         {
             if (this.Button == SearchDirection.None || a.Slot != this.Button)
             {
@@ -59,34 +59,34 @@ internal partial struct KeyBinding
         return "";
     }
 
-    private static string Describe(TokenKind2 a, SearchDirection b, CodeFlags x)
+    private static string Describe(KeyCode a, SearchDirection b, CodeFlags x)
     {
-        if (a == TokenKind2.None && b == SearchDirection.None)
+        if (a == KeyCode.None && b == SearchDirection.None)
         {
             return null;
         }
 
         // Modifiers are always written in the order Control, Alt, Shift, each followed by '+'.
-        TextBuilder2 c = new TextBuilder2(32);
+        CharArrayBuilder c = new CharArrayBuilder(32);
         if ((x & CodeFlags.Control) != 0)
         {
-            c.Append(InputNames.KeyName(TokenKind2.Control));
+            c.Append(InputNames.KeyName(KeyCode.Control));
             c.Append('+', 1);
         }
 
         if ((x & CodeFlags.Alt) != 0)
         {
-            c.Append(InputNames.KeyName(TokenKind2.Alt));
+            c.Append(InputNames.KeyName(KeyCode.Alt));
             c.Append('+', 1);
         }
 
         if ((x & CodeFlags.Shift) != 0)
         {
-            c.Append(InputNames.KeyName(TokenKind2.Shift));
+            c.Append(InputNames.KeyName(KeyCode.Shift));
             c.Append('+', 1);
         }
 
-        if (a != TokenKind2.None)
+        if (a != KeyCode.None)
         {
             c.Append(InputNames.KeyName(a));
         }

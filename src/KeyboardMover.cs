@@ -50,33 +50,33 @@ internal sealed class KeyboardMover : IChangeSource, IDispatcher, IHitTest
         }
         int horizontal = 0;
         int vertical = 0;
-        if (visitor.MatchesRegister(TokenKind2.Left) || visitor.MatchesRegister(TokenKind2.NumPad4)) {
+        if (visitor.MatchesRegister(KeyCode.Left) || visitor.MatchesRegister(KeyCode.NumPad4)) {
             horizontal--;
         }
-        if (visitor.MatchesRegister(TokenKind2.Right) || visitor.MatchesRegister(TokenKind2.NumPad6)) {
+        if (visitor.MatchesRegister(KeyCode.Right) || visitor.MatchesRegister(KeyCode.NumPad6)) {
             horizontal++;
         }
-        if (visitor.MatchesRegister(TokenKind2.Down) || visitor.MatchesRegister(TokenKind2.NumPad2)) {
+        if (visitor.MatchesRegister(KeyCode.Down) || visitor.MatchesRegister(KeyCode.NumPad2)) {
             vertical--;
         }
-        if (visitor.MatchesRegister(TokenKind2.Up) || visitor.MatchesRegister(TokenKind2.NumPad8)) {
+        if (visitor.MatchesRegister(KeyCode.Up) || visitor.MatchesRegister(KeyCode.NumPad8)) {
             vertical++;
         }
         // Diagonal keys add to the straight keys, so holding NumPad7 together with Left gives
         // horizontal -2.
-        if (visitor.MatchesRegister(TokenKind2.NumPad7)) {
+        if (visitor.MatchesRegister(KeyCode.NumPad7)) {
             horizontal--;
             vertical++;
         }
-        if (visitor.MatchesRegister(TokenKind2.NumPad9)) {
+        if (visitor.MatchesRegister(KeyCode.NumPad9)) {
             horizontal++;
             vertical++;
         }
-        if (visitor.MatchesRegister(TokenKind2.NumPad1)) {
+        if (visitor.MatchesRegister(KeyCode.NumPad1)) {
             horizontal--;
             vertical--;
         }
-        if (visitor.MatchesRegister(TokenKind2.NumPad3)) {
+        if (visitor.MatchesRegister(KeyCode.NumPad3)) {
             horizontal++;
             vertical--;
         }

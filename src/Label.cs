@@ -197,7 +197,7 @@ private static Grammar CreateGrammar() => Grammar.Create(
     .Add("ARG", new PsiCreator(BuildArgument))
     .Complete(null);
 
-internal void Render(TextBuilder2 result, [ArrayParam] string[] values, [ArrayParam] int[] counts)
+internal void Render(CharArrayBuilder result, [ArrayParam] string[] values, [ArrayParam] int[] counts)
 {
     var pc = 0;
     var textIndex = 0;

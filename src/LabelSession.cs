@@ -16,7 +16,7 @@ public virtual string Render() => values[values.Length-1] ?? Build();
 
 private string Build()
 {
-    var result = new TextBuilder2(0x20);
+    var result = new CharArrayBuilder(0x20);
     label.Render(result, values, counts);
     return values[values.Length-1] = result.ToString();
 }

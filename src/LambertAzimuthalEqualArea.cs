@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// A 'Lambert_Azimuthal_Equa_Area' projection.
 /// </summary>
-internal sealed class LambertAzimuthalEqualArea : ProjectionBase2
+internal sealed class LambertAzimuthalEqualArea : ProjectionMethodBase
 {
    readonly double A;
    readonly DoubleVector4 series;

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// A 'Lambert_Azimuthal_Equa_Area_Sphere' projection.
 /// </summary>
-internal sealed class LambertAzimuthalEqualAreaSphere : ProjectionBase2
+internal sealed class LambertAzimuthalEqualAreaSphere : ProjectionMethodBase
 {
    readonly double a;
    readonly double K2;

@@ -4,7 +4,7 @@ using static System.Math;
 /// Lambert conformal conic on the ellipsoid; the one-parallel form is used unless both standard
 /// parallels are supplied.
 /// </summary>
-internal sealed class LambertConformalConic : ProjectionBase2
+internal sealed class LambertConformalConic : ProjectionMethodBase
 {
     private readonly double _radiusFactor;
     private readonly double _eccentricity;

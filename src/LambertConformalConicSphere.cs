@@ -3,7 +3,7 @@ using static System.Math;
 /// <summary>
 /// Spherical form of the Lambert conformal conic: the same formulas with zero eccentricity.
 /// </summary>
-internal sealed class LambertConformalConicSphere : ProjectionBase2
+internal sealed class LambertConformalConicSphere : ProjectionMethodBase
 {
     private readonly double _radiusFactor;
     private readonly double _falseEasting;

@@ -4,7 +4,7 @@ using static System.Math;
 /// Lambert cylindrical equal-area on the ellipsoid. It has no range override, so the base class
 /// decides range.
 /// </summary>
-internal sealed class LambertCylindrical : ProjectionBase2
+internal sealed class LambertCylindrical : ProjectionMethodBase
 {
     private readonly double _semiMajorAxis;
     private readonly DoubleVector4 _latitudeSeries;

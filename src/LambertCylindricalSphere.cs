@@ -3,7 +3,7 @@ using static System.Math;
 /// <summary>
 /// Spherical Lambert cylindrical equal-area; the base class decides range.
 /// </summary>
-internal sealed class LambertCylindricalSphere : ProjectionBase2
+internal sealed class LambertCylindricalSphere : ProjectionMethodBase
 {
     private readonly double _radius;
     private readonly double _falseEasting;

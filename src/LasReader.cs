@@ -25,7 +25,7 @@ internal sealed class LasReader : MeshReaderBase
     base.ReleaseResources();
   }
 
-  protected override IElementNode2 DoReadModel()
+  protected override IModelNode DoReadModel()
   {
     var stream = ((ReadAheadStream2) Source.OpenStream()).CreateReadAhead(65536, 16);
     try

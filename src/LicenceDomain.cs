@@ -52,7 +52,7 @@ if (Base85DecodeStream.Base85Digit(c) < 0)
 if (unmodified && key.Length == 100)
 return key;
 // The capacity is only an initial size; the builder grows to hold all 100 characters.
-TextBuilder2 output = new TextBuilder2(32);
+CharArrayBuilder output = new CharArrayBuilder(32);
 foreach (char c in key)
 {
 char character = c;

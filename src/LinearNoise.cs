@@ -13,7 +13,7 @@ internal sealed class LinearNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     /// </summary>
     public override ConfigValue ToConfigValue()
     {
-        var runtime = Runtime2.Holder.GetInstance();
+        var runtime = ScalarFunctionSchema.Holder.GetInstance();
         ConfigValue config;
         if (_scale == 0)
         {

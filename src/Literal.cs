@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Literals are immutable values, so Clone returns the same instance and they take no parent.
 /// </summary>
-internal abstract class Literal : SymbolNode, Describable, IConverter<TypeSymbol, Flags2>
+internal abstract class Literal : SymbolNode, Describable, IConverter<TypeSymbol, TypeUsageFlags>
 {
     [Indexed]
     public abstract PredefinedType Kind { get; }
@@ -16,10 +16,10 @@ internal abstract class Literal : SymbolNode, Describable, IConverter<TypeSymbol
         return this;
     }
 
-    public Flags2 GetFlags(TypeSymbol symbol)
+    public TypeUsageFlags GetFlags(TypeSymbol symbol)
     {
         if (symbol == Kind)
-            return Flags2.LiteralType;
+            return TypeUsageFlags.LiteralType;
         return 0;
     }
 }

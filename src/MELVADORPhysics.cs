@@ -186,7 +186,7 @@ internal sealed class TiledProjection : ProjectedGeometryFactory
     /// <inheritdoc />
     public override Vector3 Solve(LatLon coordinates)
     {
-        return ViewportExtensions.ProjectToGeo(this._origin, PointExtensions2.ProjectCoords(this._range, coordinates));
+        return ViewportExtensions.ProjectToGeo(this._origin, ProjectionMethodExtensions.ProjectCoords(this._range, coordinates));
     }
 
     /// <inheritdoc />
@@ -201,7 +201,7 @@ internal sealed class TiledProjection : ProjectedGeometryFactory
 
         // Grid coordinates are capped at the last sample index so that positions past the far edge
         // reuse the edge sample.
-        return LatLon.FromPoint(PointExtensions2.ProjectPoint(this._range, this._origin.Project(MathUtil.Min(x, (double)this._maxX), MathUtil.Min(y, (double)this._maxY), 0d)));
+        return LatLon.FromPoint(ProjectionMethodExtensions.ProjectPoint(this._range, this._origin.Project(MathUtil.Min(x, (double)this._maxX), MathUtil.Min(y, (double)this._maxY), 0d)));
     }
 
     /// <inheritdoc />
@@ -213,7 +213,7 @@ internal sealed class TiledProjection : ProjectedGeometryFactory
             return new Vector3(0d, 0d, -1d);
         }
 
-        Point2 geo = PointExtensions2.ProjectPoint(this._range, this._origin.Project(MathUtil.Min(x, (double)this._maxX), MathUtil.Min(y, (double)this._maxY), 0d));
+        Point2 geo = ProjectionMethodExtensions.ProjectPoint(this._range, this._origin.Project(MathUtil.Min(x, (double)this._maxX), MathUtil.Min(y, (double)this._maxY), 0d));
         Vector3 up = this._transform.ToGeocentric(geo);
         // North is taken as the direction toward the pole, then flattened onto the tangent plane
         // by the two cross products below.
@@ -237,7 +237,7 @@ internal sealed class TiledProjection : ProjectedGeometryFactory
             return;
         }
 
-        point = PointExtensions2.ProjectPoint(this._range, point);
+        point = ProjectionMethodExtensions.ProjectPoint(this._range, point);
         position = this._transform.ToGeocentric(point, height, Corner.Default);
         normal = this._transform.GetVerticalShift(point.Y, point.X);
     }
@@ -250,7 +250,7 @@ internal sealed class TiledProjection : ProjectedGeometryFactory
             return new Vector3(0d, 1d, 0d);
         }
 
-        Point2 geo = PointExtensions2.ProjectPoint(this._range, this._origin.Project(MathUtil.Min(x, (double)this._maxX), MathUtil.Min(y, (double)this._maxY), 0d));
+        Point2 geo = ProjectionMethodExtensions.ProjectPoint(this._range, this._origin.Project(MathUtil.Min(x, (double)this._maxX), MathUtil.Min(y, (double)this._maxY), 0d));
         return this._transform.GetVerticalShift(geo.Y, geo.X);
     }
 
@@ -588,7 +588,7 @@ internal sealed partial class CompositeProjection : ProjectedGeometry
     }
 }
 
-internal static class ProjectionExtensions2
+internal static class MathModelExtensions
 {
     [HotPath]
     public static Bounds3 Statistics(this IMathModel model, double minimum = 0d, double maximum = 0d)

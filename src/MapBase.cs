@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Base of the ordered maps: a read-only view of key/value pairs whose keys are ordered by the
 /// comparison given to the constructor.
 /// </summary>
-internal abstract class MapBase<TKey, TValue> : CollectionView<KeyValuePair2<TKey, TValue>>
+internal abstract class MapBase<TKey, TValue> : CollectionView<MapEntry<TKey, TValue>>
 {
     private readonly Comparison2<TKey> keyComparison;
 
@@ -27,7 +27,7 @@ internal abstract class MapBase<TKey, TValue> : CollectionView<KeyValuePair2<TKe
         get { return Values; }
     }
 
-    public KeyValuePair2<TKey, TValue> FirstPair
+    public MapEntry<TKey, TValue> FirstPair
     {
         get { return First(); }
     }
@@ -37,7 +37,7 @@ internal abstract class MapBase<TKey, TValue> : CollectionView<KeyValuePair2<TKe
         get { return First().Key; }
     }
 
-    public KeyValuePair2<TKey, TValue> LastPair
+    public MapEntry<TKey, TValue> LastPair
     {
         get { return Last(); }
     }
@@ -54,7 +54,7 @@ internal abstract class MapBase<TKey, TValue> : CollectionView<KeyValuePair2<TKe
     /// <summary>
     /// A pair is contained when its key is present with an equal value.
     /// </summary>
-    public override bool Contains(KeyValuePair2<TKey, TValue> pair)
+    public override bool Contains(MapEntry<TKey, TValue> pair)
     {
         return ContainsKey(pair.Key) && EqualityComparer<TValue>.Default.Equals(GetValueOrDefault(pair.Key), pair.Value);
     }

@@ -1,6 +1,6 @@
 using System;
 
-internal sealed partial class MapController : DisposableBase, IDocumentSession, IDocumentStore, Disposable, IDisposableResource, System.IDisposable, IDrawSession, IAcquirable2, ISampler, IHitTest
+internal sealed partial class MapController : DisposableBase, IDocumentSession, IDocumentStore, Disposable, IDisposableResource, System.IDisposable, IDrawSession, ICanvasProvider, ISampler, IHitTest
 {
     public ResourceTracker PageRegistry
     {
@@ -282,8 +282,8 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     {
         IMathModel model = scene.Bounds.Model;
         Vector3 projected;
-        ProjectionExtensions2.ProjectPoint(model, from, out projected);
-        Matrix3 rotation = ProjectionExtensions2.Frame(model, projected).Inverse;
+        MathModelExtensions.ProjectPoint(model, from, out projected);
+        Matrix3 rotation = MathModelExtensions.Frame(model, projected).Inverse;
         Vector3 direction = rotation.Transform(to).Normalize();
         double east = model.Axis == Axis.ZUp ? direction.X : -direction.X;
         double north = direction.Z;
@@ -372,7 +372,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
     {
         Vector3 origin = Compositor.ToGeocentric(position);
         IMathModel model = scene.Bounds.Model;
-        Matrix3 rotation = ProjectionExtensions2.Frame(model, model.Solve(position.Coordinates));
+        Matrix3 rotation = MathModelExtensions.Frame(model, model.Solve(position.Coordinates));
         rotation = rotation.Multiply(RotationUtil.FromEuler(orientation, model.Axis == Axis.YUp));
         return new Affine3d(origin, rotation);
     }
@@ -383,7 +383,7 @@ internal sealed partial class MapController : DisposableBase, IDocumentSession, 
         // The clamp flag picks the corner passed to the geocentric conversion.
         Vector3 origin = transform.ToGeocentric(location, 0d, clampToGround ? Corner.BottomLeft : Corner.BottomRight);
         IMathModel model = scene.Bounds.Model;
-        Matrix3 rotation = ProjectionExtensions2.Frame(model, model.Solve(location));
+        Matrix3 rotation = MathModelExtensions.Frame(model, model.Solve(location));
         Vector3 orientation = placement.ComputeOrientation(transform, new Affine3d(origin, rotation), height, clampToGround);
         return new Affine3d(origin, rotation.Multiply(RotationUtil.FromEuler(orientation, model.Axis == Axis.YUp)));
     }

@@ -12,7 +12,7 @@ internal sealed partial class MapShape : IItemFactory<MapShape>, IColumnItem, IF
     private readonly int layer;
     private readonly Point range;
     private readonly IVectorShape shape;
-    private readonly BlendMode4 operation;
+    private readonly ColorOperation operation;
     private readonly IRouteQueue<ColorBuffer> ramp;
 
     public static IBinder<MapShape> Instance => MapShapeCodec.Provider.GetInstance();
@@ -36,14 +36,14 @@ internal sealed partial class MapShape : IItemFactory<MapShape>, IColumnItem, IF
     public IVectorShape Shape3 => shape;
 
     /// <summary>The evaluation operator.</summary>
-    public BlendMode4 Operation => operation;
+    public ColorOperation Operation => operation;
 
     /// <summary>The palette.</summary>
     public IRouteQueue<ColorBuffer> Ramp => ramp;
 
     /// <summary>Creates a map shape from the specified <paramref name="shape"/>.</summary>
     [Factory]
-    public static MapShape Create(IVectorShape shape, int layer = 0) => new(shape, layer, Point.Of(0, int.MaxValue), Interval.Default, default, BlendMode4.Normal);
+    public static MapShape Create(IVectorShape shape, int layer = 0) => new(shape, layer, Point.Of(0, int.MaxValue), Interval.Default, default, ColorOperation.Normal);
 
     /// <summary>Returns a copy with the specified <paramref name="gradient"/>.</summary>
     public MapShape WithGradient(Interval gradient) => new(shape, layer, range, gradient, ramp, operation);
@@ -81,10 +81,10 @@ internal sealed partial class MapShape : IItemFactory<MapShape>, IColumnItem, IF
     public MapShape CreateDefault() => CreateRamped(ColorRamp.FromEdgeBands(0, 4629700416936869888, -1, 1E-5));
 
     /// <summary>Returns a copy that is coloured by the specified <paramref name="values"/>.</summary>
-    public MapShape CreateRamped(INumber values, long color = -1, double min = 0, double max = 1, BlendMode4 mode = BlendMode4.Normal) => CreateRampedWithMode(values, DashPattern.Solid, color, min, max, mode);
+    public MapShape CreateRamped(INumber values, long color = -1, double min = 0, double max = 1, ColorOperation mode = ColorOperation.Normal) => CreateRampedWithMode(values, DashPattern.Solid, color, min, max, mode);
 
     /// <summary>Returns a copy that is coloured by the specified <paramref name="values"/> and <paramref name="pattern"/>.</summary>
-    public MapShape CreateRampedWithMode(INumber values, DashPattern pattern, long color = -1, double min = 0, double max = 1, BlendMode4 mode = BlendMode4.Normal)
+    public MapShape CreateRampedWithMode(INumber values, DashPattern pattern, long color = -1, double min = 0, double max = 1, ColorOperation mode = ColorOperation.Normal)
     {
         // The values are rescaled from [min, max] before the colour is applied, then bound to the
         // current shape; the mode passed in replaces the current operation.
@@ -94,7 +94,7 @@ internal sealed partial class MapShape : IItemFactory<MapShape>, IColumnItem, IF
     /// <summary>
     /// The constructor accepts anything, including a null ramp, which means no colouring.
     /// </summary>
-    internal MapShape(IVectorShape shape, int layer, Point range, Interval gsd, IRouteQueue<ColorBuffer> ramp, BlendMode4 operation)
+    internal MapShape(IVectorShape shape, int layer, Point range, Interval gsd, IRouteQueue<ColorBuffer> ramp, ColorOperation operation)
     {
         this.layer = layer;
         this.range = range;

@@ -48,7 +48,7 @@ internal sealed class MapShapeCodec : ConfiguratorObject<MapShape>
             .With("layer", ConfigType.Integer, ConfigValue.ZeroValue)
             .With("from", ConfigType.Integer, ConfigValue.ZeroValue)
             .With("to", ConfigType.Integer, ConfigValue.NewNumber(int.MaxValue))
-            .With("op", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(BlendMode4.Normal))
+            .With("op", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(ColorOperation.Normal))
             .With("gsd", IntervalUtil.IntervalOperations, IntervalUtil.IntervalOperations.ToValue(Interval.Default))
             .Build();
     }

@@ -1,4 +1,4 @@
-internal sealed partial class MapTransform : ProjectionBase2, IPointEvaluator, IRangeValue, IHasOpenState
+internal sealed partial class MapTransform : ProjectionMethodBase, IPointEvaluator, IRangeValue, IHasOpenState
 {
     protected readonly GeorefBinding DatasetSpace;
     protected readonly Rect2d Outline;
@@ -7,8 +7,8 @@ internal sealed partial class MapTransform : ProjectionBase2, IPointEvaluator, I
     private readonly IRangeValue forward;
     private readonly IRangeValue inverse;
     private readonly int resolution;
-    private readonly CoordinateOperation2 forwardOperation;
-    private readonly CoordinateOperation2 inverseOperation;
+    private readonly CoordinateTransformation forwardOperation;
+    private readonly CoordinateTransformation inverseOperation;
     private readonly IOrigin rasterTransform;
 
     public ISourced Dataset => DatasetSpace;
@@ -42,7 +42,7 @@ internal sealed partial class MapTransform : ProjectionBase2, IPointEvaluator, I
         if (raster.Dimension != DatasetSpace.Transform.Shape)
             throw GeorefException.Create("MapTransform.MapTransform", "inconsistent map type");
 
-        CoordinateOperation2 toMap, fromMap;
+        CoordinateTransformation toMap, fromMap;
 
         // A local (empty) system cannot be reprojected; it is allowed only when both sides are the
         // same system, and then no operation is used.
@@ -56,7 +56,7 @@ internal sealed partial class MapTransform : ProjectionBase2, IPointEvaluator, I
         }
         else
         {
-            toMap = new(raster.CoordSystem, MapSpace, CoordinateOperation2.ResolveMath(raster.CoordSystem, MapSpace, options, exact), false);
+            toMap = new(raster.CoordSystem, MapSpace, CoordinateTransformation.ResolveMath(raster.CoordSystem, MapSpace, options, exact), false);
             fromMap = toMap.Inverse();
         }
 
@@ -75,7 +75,7 @@ internal sealed partial class MapTransform : ProjectionBase2, IPointEvaluator, I
 
 
     public Point2 Evaluate(double x, double y, double z) =>
-        forward != null ? PointExtensions2.ProjectPoint(forward, rasterTransform.Project(x, y, z)) : Point2.Invalid;
+        forward != null ? ProjectionMethodExtensions.ProjectPoint(forward, rasterTransform.Project(x, y, z)) : Point2.Invalid;
 
     public Point2 Evaluate(double u, double v, Orientation face = Orientation.Front) =>
         GridExtensions.ToGridPoint(this, CubemapMath.FaceUvToVector(u, v, face, resolution));

@@ -59,7 +59,7 @@ internal sealed partial class MemberGroup2 : CallExpression
 		Scope5 = new ReferenceNode.ChildCollectionReference<GroupNode2, IContainer>.PresentChildReference(this, new ReferenceSelector<GroupNode2, IContainer>(SelectCandidates));
 	}
 
-	public override void Accept(INodeVisitor2 visitor, object data = null)
+	public override void Accept(ICodeModelVisitor visitor, object data = null)
 	{
 		base.Accept(visitor, data);
 		visitor.Visit(this, data);
@@ -87,14 +87,14 @@ internal sealed partial class MemberGroup2 : CallExpression
 				{
 					foreach (MemberSourceNode source in type.ImplementsList.Target.Members)
 					{
-						collector.Add(source.Members.RequiredItem, Severity2.Error);
+						collector.Add(source.Members.RequiredItem, ThrowSeverity.Error);
 					}
 				}
 				// Async-annotated return types add the well-known exception type as an error-level
 				// reference.
 				if (AnnotationExtensions.HasAnnotation(type, WellKnownNames.AsyncName))
 				{
-					collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), Severity2.Error);
+					collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), ThrowSeverity.Error);
 				}
 			}
 			return;

@@ -9,7 +9,7 @@ internal sealed class MemberNameRules : Checker<CoreTypeRegistry>
 
     public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
     {
-        ObjectFactory2.Traverse<Symbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<Symbol>(a, false, x =>
         {
             if (x.IsContained)
                 return;

@@ -1,5 +1,5 @@
 /// <summary>Represents a reference to a type or member in a <c>cref</c> attribute.</summary>
-internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>, ICrefNode {
+internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBufferedSource, Describable, IConverter<TypeSymbol, TypeUsageFlags>, ICrefNode {
 	private readonly int			index;
 	private readonly bool			hasSignature;
 	private readonly QualifiedName	member;
@@ -65,11 +65,11 @@ internal sealed partial class MemberRefNode : SymbolNode, IRootProvider, IBuffer
 		}
 
 	/// <summary>Returns the flags for the specified child type.</summary>
-	public Flags2 GetFlags( TypeSymbol symbol ) {
+	public TypeUsageFlags GetFlags( TypeSymbol symbol ) {
 		if ( signature.Contains( symbol ) ) {
-			return Flags2.InSignature;
+			return TypeUsageFlags.InSignature;
 			}
-		return default( Flags2 );
+		return default( TypeUsageFlags );
 		}
 
 	/// <summary>Applies the checking rules to this instance and its descendants.</summary>

@@ -4,7 +4,7 @@ using static System.Math;
 /// Mercator on the ellipsoid: variant A takes a scale factor, variant B takes a standard parallel,
 /// and the caller can also pass a radius.
 /// </summary>
-internal sealed class Mercator : ProjectionBase2
+internal sealed class Mercator : ProjectionMethodBase
 {
     private readonly double _scaledRadius;
     private readonly DoubleVector4 _latitudeSeries;

@@ -3,7 +3,7 @@ using static System.Math;
 /// <summary>
 /// Spherical Mercator; the variant and radius rules are the same as in the ellipsoidal form.
 /// </summary>
-internal sealed class MercatorSphere : ProjectionBase2
+internal sealed class MercatorSphere : ProjectionMethodBase
 {
     private readonly double _scaledRadius;
     private readonly double _falseEasting;

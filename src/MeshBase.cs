@@ -1,4 +1,4 @@
-internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDataSource, Disposable, IDisposableResource, System.IDisposable, ConfigBase, IMatchTest<CubemapRect>, IHandler2<RegionChange>
+internal abstract partial class MeshBase : DisposableBase, IPlaybackSource, IDataSource, Disposable, IDisposableResource, System.IDisposable, ConfigBase, IMatchTest<CubemapRect>, ITypedChangeHandler<RegionChange>
 {
 	public bool IsEnabled
 	{

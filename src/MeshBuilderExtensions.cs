@@ -6,7 +6,7 @@ internal static class MeshBuilderExtensions
 	/// A new builder is used when none is passed. Triangles from entries are added before edges
 	/// from items, and a null collection is skipped.
 	/// </summary>
-	public static AdjacencyBuilder BuildMesh(this IContainerNode2 node, AdjacencyBuilder builder = null)
+	public static AdjacencyBuilder BuildMesh(this ICollisionShape node, AdjacencyBuilder builder = null)
 	{
 		AdjacencyBuilder result = builder ?? new AdjacencyBuilder();
 		IReadOnlyArray<Edge> entries = node.Entries;

@@ -83,7 +83,7 @@ internal abstract class MeshReaderBase : ModelReaderBase
     /// Appends the characters of one text line to line (a byte is a character) and returns the first
     /// character of the next line, or -1 at the end of the stream. Empty lines are skipped.
     /// </summary>
-    protected static int ReadLine(BinaryStream stream, TextBuilder2 line)
+    protected static int ReadLine(BinaryStream stream, CharArrayBuilder line)
     {
         int c;
         while ((c = stream.ReadByte()) >= 0 && c != '\n' && c != '\r')

@@ -166,7 +166,7 @@ internal abstract partial class MeshSolver : MeshBase
 		{
 			Vector3 surfacePoint;
 			Vector3 surfaceNormal;
-			ProjectionExtensions2.SamplePair(this.model, this.coordinates.Get(vertex).ToVector(this.cubeScale), 0.0, out surfacePoint, out surfaceNormal);
+			MathModelExtensions.SamplePair(this.model, this.coordinates.Get(vertex).ToVector(this.cubeScale), 0.0, out surfacePoint, out surfaceNormal);
 			normalX = surfaceNormal.X;
 			normalY = surfaceNormal.Y;
 			normalZ = surfaceNormal.Z;
@@ -674,7 +674,7 @@ internal abstract partial class MeshSolver : MeshBase
 	{
 		Vector3 surfacePoint;
 		Vector3 surfaceNormal;
-		ProjectionExtensions2.SamplePair(this.model, this.coordinates.Get(vertex).ToVector(this.cubeScale), 0.0, out surfacePoint, out surfaceNormal);
+		MathModelExtensions.SamplePair(this.model, this.coordinates.Get(vertex).ToVector(this.cubeScale), 0.0, out surfacePoint, out surfaceNormal);
 		return Converter.ToVector32(surfaceNormal);
 	}
 

@@ -39,7 +39,7 @@ internal static class MeshUtil
     /// The vertex writer of a format: the position (with DoublePrecision, then the float remainders of
     /// the position), then normal, tangent, bitangent, colour and the two texture coordinates present.
     /// </summary>
-    public static IUpdatable2 BuildVertexFormat(NameFlags format)
+    public static IVertexWriter BuildVertexFormat(NameFlags format)
     {
         VertexLayoutBuilder builder = new VertexLayoutBuilder();
         builder.Add(new MeshAttributeWriter(VertexAttribute.Position, Direction2.Position, ColorIndex.Float));

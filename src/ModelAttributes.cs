@@ -5,28 +5,28 @@ using System;
 /// </summary>
 sealed class ModelAttributes: AttributeBase{
   // Models' model info:
-  CountSet<IElementNode2,StyleFlags3> modes;
+  CountSet<IModelNode,ElementDisplayFlags> modes;
   // Models' materials:
-  CountSet<IElementNode2,IStyleSheet> materials;
+  CountSet<IModelNode,IStyleSheet> materials;
   // Models' root children indices:
-  CountSet<IElementNode2,int> childIndices;
+  CountSet<IModelNode,int> childIndices;
   // Models' orientations:
-  CountSet<IElementNode2,Affine3d> orientations;
+  CountSet<IModelNode,Affine3d> orientations;
 
   // Methods:
 
   [HotPath]
-  public StyleFlags3 GetMode(IElementNode2 model){
-    return modes==null?default(StyleFlags3):modes.GetOrDefault(model,default(StyleFlags3));
+  public ElementDisplayFlags GetMode(IModelNode model){
+    return modes==null?default(ElementDisplayFlags):modes.GetOrDefault(model,default(ElementDisplayFlags));
   }
 
   [HotPath]
-  public IStyleSheet GetMaterial(IElementNode2 model){
+  public IStyleSheet GetMaterial(IModelNode model){
     return materials==null?null:materials.GetOrDefault(model,null);
   }
 
   [HotPath]
-  public int FindChildIndex(IElementNode2 model){
+  public int FindChildIndex(IModelNode model){
     // A child index applies only to group models.
     if((childIndices!=null)&&((model.Options&ScanFlags.Group)!=0)){
       int index=childIndices.GetOrDefault(model,-1);
@@ -39,7 +39,7 @@ sealed class ModelAttributes: AttributeBase{
   }
 
   [HotPath]
-  public Affine3d GetOrientation(IElementNode2 model){
+  public Affine3d GetOrientation(IModelNode model){
     return orientations==null?Affine3d.Identity:orientations.GetOrDefault(model,Affine3d.Identity);
   }
 }

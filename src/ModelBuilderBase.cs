@@ -2,5 +2,5 @@
 internal abstract class ModelBuilderBase
 {
     /// <summary>The node for the model under the attributes; passed is the node of an earlier call to update, or null.</summary>
-    public abstract ModelNode CreateDrawData(IElementNode2 model, ModelAttributes attributes, ModelNode passed);
+    public abstract ModelNode CreateDrawData(IModelNode model, ModelAttributes attributes, ModelNode passed);
 }

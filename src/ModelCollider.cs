@@ -1,4 +1,4 @@
-internal sealed partial class ModelCollider : SerializableBase, IContainerNode2, IMeasureCalculator, IMeasureSource
+internal sealed partial class ModelCollider : SerializableBase, ICollisionShape, IMeasureCalculator, IMeasureSource
 {
 	private Bounds32 bounds;
 	private SegmentTree segments;

@@ -4,7 +4,7 @@ internal sealed class ModelGeometryBuffer : ResourceBase, IRangeSink {
 	/// <summary>Source geometry</summary>
 	private IMutableTypeRef source;
 	/// <summary>Vertex writer</summary>
-	private IUpdatable2 vertexWriter;
+	private IVertexWriter vertexWriter;
 	/// <summary>Geometry buffers</summary>
 	[Borrowed] private IRenderGroup renderGroup;
 	/// <summary>Current flags</summary>

@@ -4,10 +4,10 @@ using System;
 /// A node of a model read from a file: a name, scan flags, the drawn parts, and child nodes each
 /// placed by a transform.
 /// </summary>
-internal sealed class ModelNode : IElementNode2
+internal sealed class ModelNode : IModelNode
 {
     private readonly ArrayList<IMemberSymbol> parts = new ArrayList<IMemberSymbol>(4);
-    private readonly ArrayList<IElementNode2> children = new ArrayList<IElementNode2>(4);
+    private readonly ArrayList<IModelNode> children = new ArrayList<IModelNode>(4);
     private readonly ArrayList<Affine3d> transforms = new ArrayList<Affine3d>(4);
 
     /// <summary>The type descriptor that the resource package sets up at start.</summary>
@@ -33,7 +33,7 @@ internal sealed class ModelNode : IElementNode2
 
     public string Name { get; set; }
 
-    string IElementNode2.Text => Name;
+    string IModelNode.Text => Name;
 
     /// <summary>The number of drawn parts.</summary>
     public int Count => parts.Count;
@@ -55,7 +55,7 @@ internal sealed class ModelNode : IElementNode2
     public UnitOfMeasure Unit { get; set; } = UnitOfMeasure.Metre;
 
     /// <summary>The collision shape of the node; the empty collider unless one is set.</summary>
-    public IContainerNode2 Container { get; set; } = EmptyCollider.Instance;
+    public ICollisionShape Container { get; set; } = EmptyCollider.Instance;
 
     /// <summary>The fade-in range; Impossible (the default) for none.</summary>
     public UnitMap SourceUnits { get; set; } = UnitMap.Impossible;
@@ -63,21 +63,21 @@ internal sealed class ModelNode : IElementNode2
     /// <summary>The fade-out range; Everything (the default) for none.</summary>
     public UnitMap TargetUnits { get; set; } = UnitMap.Everything;
 
-    UnitMap IElementNode2.FadeIn => SourceUnits;
+    UnitMap IModelNode.FadeIn => SourceUnits;
 
-    UnitMap IElementNode2.FadeOut => TargetUnits;
+    UnitMap IModelNode.FadeOut => TargetUnits;
 
-    ScanFlags IElementNode2.Options => Flags;
+    ScanFlags IModelNode.Options => Flags;
 
-    UnitOfMeasure IElementNode2.Metadata => Unit;
+    UnitOfMeasure IModelNode.Metadata => Unit;
 
-    int IElementNode2.Flags => parts.Count;
+    int IModelNode.Flags => parts.Count;
 
     public int Index => children.Count;
 
     public IMemberSymbol GetPart(int index) => parts.GetAt(index);
 
-    public IElementNode2 GetChild(int index) => children.GetAt(index);
+    public IModelNode GetChild(int index) => children.GetAt(index);
 
     public Affine3d GetChildTransform(int index) => transforms.GetAt(index);
 
@@ -93,7 +93,7 @@ internal sealed class ModelNode : IElementNode2
         return this;
     }
 
-    public void Add(IElementNode2 child, Affine3d transform)
+    public void Add(IModelNode child, Affine3d transform)
     {
         children.Add(child);
         transforms.Add(transform);

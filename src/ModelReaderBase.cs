@@ -6,7 +6,7 @@ internal abstract class ModelReaderBase : DisposableBase, IDisposableSession
 {
     private readonly IFlagged source;
     private readonly ParseOptions options;
-    private IElementNode2 root;
+    private IModelNode root;
 
     protected ModelReaderBase(IFlagged source, ParseOptions options)
     {
@@ -22,7 +22,7 @@ internal abstract class ModelReaderBase : DisposableBase, IDisposableSession
     public ParseOptions Options => options;
 
     /// <summary>The model, read on the first call.</summary>
-    public IElementNode2 GetRoot()
+    public IModelNode GetRoot()
     {
         if (root == null)
         {
@@ -36,13 +36,13 @@ internal abstract class ModelReaderBase : DisposableBase, IDisposableSession
         return (IDisposableSession)Acquire();
     }
 
-    protected virtual IElementNode2 ReadModel()
+    protected virtual IModelNode ReadModel()
     {
         return DoReadModel();
     }
 
     /// <summary>Readers that override neither hook read nothing: the format is reported unsupported.</summary>
-    protected virtual IElementNode2 DoReadModel()
+    protected virtual IModelNode DoReadModel()
     {
         throw ArchiveIoException.ForUnsupported("ModelReader.DoReadModel", source.Path, GetType().Name, "reading");
     }

@@ -136,7 +136,7 @@ internal sealed class ScanOperation : Operation
         // Provisional maximum while the bounds are computed; it is replaced once the size is
         // known.
         jobProgress.ReportMaximum(4);
-        IContainerNode2 root = model.GetValue().Root;
+        ICollisionShape root = model.GetValue().Root;
         Vector3 origin = root.Secondary;
         Interval bounds = Interval.Empty;
         IReadOnlyArray<Vector3> positions = root.GetPositions(0);
@@ -324,7 +324,7 @@ internal sealed partial class RegionTask
     /// <summary>
     /// The model.
     /// </summary>
-    readonly IContainerNode2 model;
+    readonly ICollisionShape model;
 
     /// <summary>
     /// Whether this region reads from source layers.
@@ -384,7 +384,7 @@ internal sealed partial class RegionTask
         Vector3 origin,
         VerticalRange range,
         double w,
-        IContainerNode2 model)
+        ICollisionShape model)
     {
         this.region = region;
         this.target = target;
@@ -416,7 +416,7 @@ internal sealed partial class RegionTask
         IMathModel geometry,
         Vector3 origin,
         VerticalRange range,
-        IContainerNode2 model)
+        ICollisionShape model)
     {
         this.region = region;
         this.source = source;

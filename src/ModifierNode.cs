@@ -14,7 +14,7 @@ internal sealed partial class ModifierNode : ReferenceBase
         IsReadOnly = new ReferenceNode.EquatableValueReference<bool>(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -59,7 +59,7 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
     {
         get
         {
-            var graph = new DependencyGraph <ProjectId> (new Equality <ProjectId> (DefaultComparers2 <ProjectId>.Default));
+            var graph = new DependencyGraph <ProjectId> (new Equality <ProjectId> (DefaultEquality <ProjectId>.Default));
 
             foreach (Workspace workspace in Projects)
             {

@@ -391,7 +391,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		NameSyntax list = node.Second;
 		if (list.Name.Equals("LIST"))
 		{
-			ArrayType3 arrayType;
+			ConfigArrayType arrayType;
 			// A declared non-array type falls back to an array of Any rather than failing.
 			if ((arrayType = type.AsArray()) == null)
 			{
@@ -853,10 +853,10 @@ internal sealed class NameNormalizer : SyntaxNode
 			switch (suffix.Name)
 			{
 			case "SUFFIX_OP_MEMBER":
-				result = new MemberAccessExpression2(ConfigContextExtensions.GetScope(settings), suffix.First.GetText(source), suffix.First.Range, result, false);
+				result = new ConfigMemberAccessExpression(ConfigContextExtensions.GetScope(settings), suffix.First.GetText(source), suffix.First.Range, result, false);
 				break;
 			case "SUFFIX_OP_MEMBER_CONFIGURED":
-				result = new MemberAccessExpression2(ConfigContextExtensions.GetScope(settings), suffix.First.GetText(source), suffix.First.Range, result, true);
+				result = new ConfigMemberAccessExpression(ConfigContextExtensions.GetScope(settings), suffix.First.GetText(source), suffix.First.Range, result, true);
 				break;
 			case "SUFFIX_OP_ELEMENT":
 			{
@@ -895,7 +895,7 @@ internal sealed class NameNormalizer : SyntaxNode
 			throw ParseFailure.UnexpectedNode(node.First, null).Raise("ConfigScript.Consume_EXPR_UNARY", source);
 		}
 		operand = (ConfigExpression)node.Second.Consume(source, settings);
-		return new UnaryExpression2(op, operand);
+		return new ConfigUnaryExpression(op, operand);
 	}
 
 	private static object Consume_FUNCTION(SourceText source, NameSyntax node, ScopedSettings settings)
@@ -1085,7 +1085,7 @@ internal sealed class NameNormalizer : SyntaxNode
 		{
 			return null;
 		}
-		TextBuilder2 text = new TextBuilder2(32);
+		CharArrayBuilder text = new CharArrayBuilder(32);
 		for (int i = 0; i < node.ChildCount; i++)
 		{
 			if (i > 0)

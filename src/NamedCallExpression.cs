@@ -2,7 +2,7 @@
 /// A name, optionally with type arguments. When it is the name part of a member access, the parent
 /// does the resolving.
 /// </summary>
-internal sealed partial class NamedCallExpression : Expression, PrimitiveType, IBufferedSource, Describable, IConverter<TypeSymbol, Flags2>
+internal sealed partial class NamedCallExpression : Expression, PrimitiveType, IBufferedSource, Describable, IConverter<TypeSymbol, TypeUsageFlags>
 {
     private MethodName symbolName;
 
@@ -62,14 +62,14 @@ internal sealed partial class NamedCallExpression : Expression, PrimitiveType, I
         return new NamedCallExpression(symbolName, arguments);
     }
 
-    public Flags2 GetFlags(TypeSymbol child)
+    public TypeUsageFlags GetFlags(TypeSymbol child)
     {
         if (arguments.Contains(child))
         {
-            return Flags2.TypeArgument;
+            return TypeUsageFlags.TypeArgument;
         }
 
-        return Flags2.None;
+        return TypeUsageFlags.None;
     }
 
     public override void ApplyRules(ErrorCollector errors)

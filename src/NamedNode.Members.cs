@@ -12,7 +12,7 @@ internal sealed partial class NamedNode
     /// </summary>
     public bool HasMarker(string marker)
     {
-        for (NamedNode comment = this; comment != null; comment = ObjectFactory2.PreviousSibling(comment) as NamedNode)
+        for (NamedNode comment = this; comment != null; comment = ObjectTreeUtil.PreviousSibling(comment) as NamedNode)
         {
             if (comment.Name.Target != null && comment.Name.Target.Contains(marker))
                 return true;

@@ -74,7 +74,7 @@ internal sealed partial class NamedReference : CallableSymbol
 		MemberArguments = new ItemList<LookupResult>.ChildListSlot(this);
 	}
 
-	public override void Accept(INodeVisitor2 visitor, object data = null)
+	public override void Accept(ICodeModelVisitor visitor, object data = null)
 	{
 		base.Accept(visitor, data);
 		visitor.Visit(this, data);

@@ -3,5 +3,5 @@
 /// </summary>
 internal interface NamedRule
 {
-    RuleFlags2 Flags { get; set; }
+    GrammarRuleFlags Flags { get; set; }
 }

@@ -60,7 +60,7 @@ internal sealed class NamespaceNode2 : DeferredMember
         IsFlagged.StoredValue = false;
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }

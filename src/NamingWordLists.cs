@@ -88,7 +88,7 @@ internal sealed class NamingWordLists
         CreationExpressionCheck.Instance,
         DebugStatementCheck.Instance,
         DelegateRules.Instance,
-        ExceptionDocumentation2.Instance,
+        ExceptionDocumentationRules.Instance,
         EnumRules.Instance,
         ExceptionFactoryRules.Instance,
         ExpressionRules.Instance,

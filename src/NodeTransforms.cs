@@ -2,12 +2,12 @@
 internal static class NodeTransforms
 {
     /// <summary>The transform from the child's space into the node's.</summary>
-    public static Affine3d GetChildTransform(IElementNode2 node, int index)
+    public static Affine3d GetChildTransform(IModelNode node, int index)
     {
         return node.GetChildTransform(index);
     }
 
-    public static Affine3d GetLocal(IElementNode2 node, int index)
+    public static Affine3d GetLocal(IModelNode node, int index)
     {
         return GetChildTransform(node, index);
     }

@@ -118,7 +118,7 @@ internal partial class NodeVisitor : IVisitor
     [Hook]
     public virtual void Visit(ArrayType node, object context) { }
     [Hook]
-    public virtual void Visit(ArrayType2 node, object context) { }
+    public virtual void Visit(GenericTypeReference node, object context) { }
     [Hook]
     public virtual void Visit(ValueTypeNode node, object context) { }
     [Hook]

@@ -90,7 +90,7 @@ internal sealed class NormalMapFilter : ChannelNode
 		this.normal = normal;
 		if (map != null)
 		{
-			this.map = ((IFactory2<IMutableMeasurement>)map).CreateGrid(normal.Count, normal.Precision, Alignment2.None);
+			this.map = ((ISelfFactory<IMutableMeasurement>)map).CreateGrid(normal.Count, normal.Precision, Alignment2.None);
 		}
 		SetSize(normal.Count, normal.Precision, RenderFlags2.Rgb);
 		if ((axes & Axes.X) != 0)

@@ -52,7 +52,7 @@ internal sealed class NumberParser {
     [HotPath]
     public static double ParseDoubleOrDefault(string text, double defaultValue = 0d) {
         if (StringUtil.IsNullOrEmpty(text)) return defaultValue;
-        var sb = new TextBuilder2(32);
+        var sb = new CharArrayBuilder(32);
         // The later of '.' and ',' is taken as the decimal mark. "1.234,5" gives a<b, so dots are
         // dropped and the comma becomes '.', giving 1234.5. "1,234.5" drops commas and gives
         // 1234.5.

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Number formatting style. Bits 0-5 hold the minimum digit count minus one, bits 6-7 the radix,
 /// bits 8-9 the floating-point notation and bits 10-25 a biased scale exponent (see
-/// TextBuilder2.Append); the remaining bits are independent options.
+/// CharArrayBuilder.Append); the remaining bits are independent options.
 /// </summary>
 [Flags]
 internal enum NumberStyle : long

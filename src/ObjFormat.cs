@@ -15,7 +15,7 @@ internal sealed class ObjFormat : FormatBase
     return new ObjReader(source);
   }
 
-  protected override Drawing CreateWriter(FilePath path, IElementNode2 model)
+  protected override Drawing CreateWriter(FilePath path, IModelNode model)
   {
     return new ObjModelWriter(path, model);
   }

@@ -5,9 +5,9 @@ internal sealed class ObjModelWriter : Operation
 	private FilePath file;
 	private IDictionaryBase<ITypeRef, Edge> offsets;
 	private IDictionaryBase<ITypeRef, int> formats;
-	private IElementNode2 model;
+	private IModelNode model;
 
-	internal ObjModelWriter(FilePath file, IElementNode2 model)
+	internal ObjModelWriter(FilePath file, IModelNode model)
 	{
 		this.file = file;
 		this.model = model;
@@ -147,7 +147,7 @@ internal sealed class ObjModelWriter : Operation
 		code.Write("\n");
 	}
 
-	private void ObjTriangle(Base85Encoding code, IElementNode2 geometry)
+	private void ObjTriangle(Base85Encoding code, IModelNode geometry)
 	{
 		for (int i = 0; i < geometry.Flags; i++)
 		{
@@ -201,7 +201,7 @@ internal sealed class ObjModelWriter : Operation
 	/// and format mask. Geometry shared by several parts is written only once, because of the
 	/// ContainsKey check.
 	/// </summary>
-	private void Normalise(Base85Encoding data, IElementNode2 geometry)
+	private void Normalise(Base85Encoding data, IModelNode geometry)
 	{
 		// X, Y and Z count v, vt and vn records separately, starting at 1 as OBJ requires. For
 		// example, after a first mesh of 8 vertices with normals but no texture coordinates, next

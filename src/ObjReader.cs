@@ -21,7 +21,7 @@ internal sealed class ObjReader : MeshReaderBase
     base.ReleaseResources();
   }
 
-  protected override IElementNode2 DoReadModel()
+  protected override IModelNode DoReadModel()
   {
     var smoothUngrouped = (Options & ParseOptions.SmoothUngrouped) != 0;
 
@@ -34,7 +34,7 @@ internal sealed class ObjReader : MeshReaderBase
     var indices = new ArrayList<int>(1024);
 
     _vertexMap = new ConfigHashMap<IntVector4, int>(
-      new Equality<IntVector4>(DefaultComparers2<IntVector4>.Default), 1024);
+      new Equality<IntVector4>(DefaultEquality<IntVector4>.Default), 1024);
     _builder = new MeshBuilder();
 
     var materialRanges = new ArrayList<Pair<int, IStyleSheet>>(12);
@@ -46,7 +46,7 @@ internal sealed class ObjReader : MeshReaderBase
       IStyleSheet material = null;
       var smoothingGroup = 0;
       var facetGroup = 0;
-      var line = new TextBuilder2(256);
+      var line = new CharArrayBuilder(256);
       var parser = new NumberParser();
 
       while (true)

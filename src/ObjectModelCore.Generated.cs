@@ -25,7 +25,7 @@ internal sealed class AttributedSymbol : DeferredMember
 		AttributeTable = new ReferenceNode.MultiReference<string, DeclarationBase>.MultiReferenceBase.PresentMultiReference(this, new ReferenceSelector<string, DeclarationBase>(ResolveAttribute));
 		Members = new ItemList<CallableSymbol>.ChildListSlot(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		visitor.Visit(this, state);
 	}
@@ -123,7 +123,7 @@ internal sealed partial class CompositeExpression : CallableSymbol
 		Position = new ReferenceNode.EquatableValueReference<int>(this);
 		Result = new ReferenceNode.SingleReference<LookupResult>.NullableSingleReference(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -157,7 +157,7 @@ internal sealed partial class CompositeExpression : CallableSymbol
 	/// </summary>
 	public override void CollectExceptions(ChildCollector collector)
 	{
-		collector.Add(Body.GetMembersOf(WellKnownNames.OutOfMemoryType, true), Severity2.Possible);
+		collector.Add(Body.GetMembersOf(WellKnownNames.OutOfMemoryType, true), ThrowSeverity.Possible);
 		collector.Add(Receiver);
 		collector.Add(Arguments);
 	}
@@ -185,7 +185,7 @@ internal sealed class ArrayTypeReference : LookupResult
 	{
 		Element.Target = element;
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -301,7 +301,7 @@ internal sealed class MaxSizeExpression : CallableSymbol
 		Sizes = new ReferenceNode.EnumReference<AssignOperator>(this);
 		Bound = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -389,7 +389,7 @@ internal sealed partial class LazyEvaluatedExpression : CallableSymbol
 	public LazyEvaluatedExpression()
 	{
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -503,7 +503,7 @@ internal sealed partial class BinaryExpression2 : CallableSymbol
 		Operator = new ReferenceNode.EnumReference<BinaryOperator>(this);
 		Right = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -591,7 +591,7 @@ internal sealed partial class ExceptionDocumentation : Statement2
 		Children = new ItemList<Statement2>.ChildListSlot(this);
 		IsDocumented = new ReferenceNode.EquatableValueReference<bool>(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -629,11 +629,11 @@ internal sealed partial class ExceptionDocumentation : Statement2
 			// Uses the initializer's signature when this node's parent is a constructor
 			// initializer, else the default signature.
 			Signature source = initializer != null ? initializer.References : DefaultSignature;
-			Severity2 kind = source.OverallSeverity;
+			ThrowSeverity kind = source.OverallSeverity;
 			ItemList<Statement2> result = null;
 			// A merely possible severity produces one generic line naming System.Exception inside
 			// a nested list.
-			if (kind == Severity2.Possible)
+			if (kind == ThrowSeverity.Possible)
 			{
 				result = new ItemList<Statement2>.ChildListSlot(this);
 				ListNode3 list = new ListNode3();
@@ -642,7 +642,7 @@ internal sealed partial class ExceptionDocumentation : Statement2
 			}
 			// Declared severity lists each thrown type whose own severity is Declared,
 			// deduplicated by full name and sorted so the output is stable.
-			if (kind == Severity2.Declared)
+			if (kind == ThrowSeverity.Declared)
 			{
 				if (result == null)
 				{

@@ -18,7 +18,7 @@ internal sealed partial class BoolFlagNode : ReferenceBase
 	{
 		Enabled = new ReferenceNode.EquatableValueReference<bool>(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -38,7 +38,7 @@ internal sealed class EmptyNode2 : Statement2
 	public EmptyNode2()
 	{
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -96,7 +96,7 @@ internal sealed class ReferenceExpression : CallableSymbol
 		Reference = new ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference(this, new ReferenceSelector<LookupResult, DeclarationBase>(FilterQueries.EnumerateItems));
 		Inner = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -126,7 +126,7 @@ internal sealed class ReferenceExpression : CallableSymbol
 	{
 		if (Reference.Target.SatisfiesConstraint(SymbolKind.Interface))
 		{
-			collector.Add(Body.GetMembersOf(WellKnownNames.InvalidCastType, true), Severity2.Possible);
+			collector.Add(Body.GetMembersOf(WellKnownNames.InvalidCastType, true), ThrowSeverity.Possible);
 		}
 		collector.Add(Inner);
 	}
@@ -191,7 +191,7 @@ internal sealed class WrappedExpression : CallableSymbol
 		Inner = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
 		Reference = new ReferenceNode.ChildCollectionReference<LookupResult, DeclarationBase>.PresentChildReference(this, new ReferenceSelector<LookupResult, DeclarationBase>(FilterQueries.EnumerateItems));
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -244,7 +244,7 @@ internal sealed partial class NameHolder : ReferenceBase
 	{
 		Names = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -271,7 +271,7 @@ internal sealed class ClassSymbol2 : TypeSymbol2
 	public ClassSymbol2()
 	{
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);
@@ -396,7 +396,7 @@ internal abstract partial class TypeSymbol2 : DeclarationBase
 	{
 		return HashCodeCombiner.CombineString(name.ToString(), 0, true);
 	}
-	public override void Accept(INodeVisitor2 visitor, object state = null)
+	public override void Accept(ICodeModelVisitor visitor, object state = null)
 	{
 		base.Accept(visitor, state);
 		visitor.Visit(this, state);

@@ -4,7 +4,7 @@ using static System.Math;
 /// Hotine oblique Mercator on the ellipsoid. Variant 0 measures u from the natural origin; variants
 /// 1 and 2 measure it from the projection centre.
 /// </summary>
-internal sealed class ObliqueMercator : ProjectionBase2
+internal sealed class ObliqueMercator : ProjectionMethodBase
 {
     private readonly double _scaledRadius;
     private readonly double _bConstant;

@@ -3,7 +3,7 @@ using static System.Math;
 /// <summary>
 /// Spherical Hotine oblique Mercator; B = 1, so the constant drops out of all formulas.
 /// </summary>
-internal sealed class ObliqueMercatorSphere : ProjectionBase2
+internal sealed class ObliqueMercatorSphere : ProjectionMethodBase
 {
     private readonly double _scaledRadius;
     private readonly double _cosGridAngle;

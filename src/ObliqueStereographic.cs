@@ -4,7 +4,7 @@ using static System.Math;
 /// Oblique stereographic, double projection: the ellipsoid is mapped onto a conformal sphere, then
 /// projected stereographically.
 /// </summary>
-internal sealed class ObliqueStereographic : ProjectionBase2
+internal sealed class ObliqueStereographic : ProjectionMethodBase
 {
     private readonly double _conformalC;
     private readonly double _chi0;

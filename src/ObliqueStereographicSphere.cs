@@ -3,7 +3,7 @@ using static System.Math;
 /// <summary>
 /// Spherical oblique stereographic; the same double-projection formulas with e = 0 and n = 1.
 /// </summary>
-internal sealed class ObliqueStereographicSphere : ProjectionBase2
+internal sealed class ObliqueStereographicSphere : ProjectionMethodBase
 {
     private readonly double _conformalC;
     private readonly double _chi0;

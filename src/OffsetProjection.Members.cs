@@ -1,7 +1,7 @@
 internal sealed partial class OffsetProjection
 {
 	/// <summary>The source <paramref name="inner"/> turned by an azimuth offset, and flipped upside down when asked.</summary>
-	public OffsetProjection(IScalar2 inner)
+	public OffsetProjection(ISkySource inner)
 	{
 		this.inner = inner;
 	}

@@ -375,7 +375,7 @@ internal sealed class Md5Operation : Operation
 					return;
 				}
 
-				TextBuilder2 byteList = new TextBuilder2(32);
+				CharArrayBuilder byteList = new CharArrayBuilder(32);
 
 				for (Int32 k = 0; k < 16; ++k)
 				{

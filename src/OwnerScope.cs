@@ -24,7 +24,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
         CallableRef = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -34,7 +34,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
     /// Returns default for a null member. Otherwise it walks the member and reports Self,
     /// ExportedSelf or Mixed, or default when no reference to this owner is found.
     /// </summary>
-    public ResultKind2 Evaluate(DeferredMember member)
+    public OwnerReferenceKind Evaluate(DeferredMember member)
     {
         if (member == null)
         {
@@ -107,11 +107,11 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
     /// Accumulates one result. A second finding of any kind turns it into Mixed, and IsDone stops
     /// loops early once anything is found.
     /// </summary>
-    private sealed class OwnerVisitor : NodeVisitor2
+    private sealed class OwnerVisitor : CodeModelVisitor
     {
-        private ResultKind2 result;
+        private OwnerReferenceKind result;
         private readonly OwnerScope owner;
-        public ResultKind2 Result => result;
+        public OwnerReferenceKind Result => result;
 
         public OwnerVisitor(OwnerScope owner)
         {
@@ -127,13 +127,13 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
         {
             if (ReferenceEquals(node.Argument.ResolvedTarget, owner))
             {
-                Combine(node.IsExported ? ResultKind2.ExportedSelf : ResultKind2.Self);
+                Combine(node.IsExported ? OwnerReferenceKind.ExportedSelf : OwnerReferenceKind.Self);
                 return;
             }
 
             if (node.Argument.ResolvedTarget is ValueNode2 value && ReferenceEquals(value.RequiredOwner, owner.RequiredOwner))
             {
-                Combine(ResultKind2.Mixed);
+                Combine(OwnerReferenceKind.Mixed);
                 return;
             }
         }
@@ -145,7 +145,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
                 return;
             }
 
-            Combine(node.IsExported ? ResultKind2.ExportedSelf : ResultKind2.Self);
+            Combine(node.IsExported ? OwnerReferenceKind.ExportedSelf : OwnerReferenceKind.Self);
             return;
         }
 
@@ -170,7 +170,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
         /// </summary>
         public override void Visit(IdentifiedNode node, object state)
         {
-            Combine(ResultKind2.Mixed);
+            Combine(OwnerReferenceKind.Mixed);
         }
 
         public override void Visit(ConstructorInitializer node, object state)
@@ -183,7 +183,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
 
         public override void Visit(EmptyNode3 node, object state)
         {
-            Combine(ResultKind2.Mixed);
+            Combine(OwnerReferenceKind.Mixed);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
 
                 if (owner.Evaluate(child) != default)
                 {
-                    Combine(ResultKind2.Mixed);
+                    Combine(OwnerReferenceKind.Mixed);
                     break;
                 }
             }
@@ -209,24 +209,24 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
 
         public override void Visit(PairNode2 node, object state)
         {
-            Combine(ResultKind2.Mixed);
+            Combine(OwnerReferenceKind.Mixed);
         }
 
         public override void Visit(BranchNode node, object state)
         {
-            Combine(ResultKind2.Mixed);
+            Combine(OwnerReferenceKind.Mixed);
         }
 
         public override void Visit(CompositeNode node, object state)
         {
-            Combine(ResultKind2.Mixed);
+            Combine(OwnerReferenceKind.Mixed);
         }
 
         public override void Visit(ConditionNode node, object state)
         {
             if (owner.Evaluate(node.Expression.Target) != default || (node.Alternative.IsNotDefault && owner.Evaluate(node.Alternative.Target) != default))
             {
-                Combine(ResultKind2.Mixed);
+                Combine(OwnerReferenceKind.Mixed);
                 return;
             }
         }
@@ -251,7 +251,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
 
             if (result == default)
             {
-                Combine(ResultKind2.Mixed);
+                Combine(OwnerReferenceKind.Mixed);
             }
         }
 
@@ -279,7 +279,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
 
                     if (owner.Evaluate(statement) != default)
                     {
-                        Combine(ResultKind2.Mixed);
+                        Combine(OwnerReferenceKind.Mixed);
                         return;
                     }
                 }
@@ -306,7 +306,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
             {
                 if (owner.Evaluate(node.Result.Target) != default)
                 {
-                    Combine(ResultKind2.Mixed);
+                    Combine(OwnerReferenceKind.Mixed);
                     return;
                 }
             }
@@ -314,7 +314,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
 
         public override void Visit(BlockContainer node, object state)
         {
-            Combine(ResultKind2.Mixed);
+            Combine(OwnerReferenceKind.Mixed);
         }
 
         private bool IsDone => result != default;
@@ -322,7 +322,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
         /// <summary>
         /// The first finding is kept as is; any later finding becomes Mixed.
         /// </summary>
-        private void Combine(ResultKind2 kind)
+        private void Combine(OwnerReferenceKind kind)
         {
             if (result == default)
             {
@@ -330,7 +330,7 @@ internal sealed partial class OwnerScope : Symbol, IOwner, IAnnotatable, Context
             }
             else
             {
-                result = ResultKind2.Mixed;
+                result = OwnerReferenceKind.Mixed;
             }
         }
     }

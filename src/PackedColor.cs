@@ -16,7 +16,7 @@ internal static class PackedColor
         }
     }
 
-    public static IBinder<BlendMode4> ColorOperations
+    public static IBinder<ColorOperation> ColorOperations
     {
         get
         {
@@ -1573,19 +1573,19 @@ internal static class PackedColor
         return colors.Build(false, false);
     }
 
-    private static IBinder<BlendMode4> CreateColorOperations()
+    private static IBinder<ColorOperation> CreateColorOperations()
     {
-        IBuilder<BlendMode4> operations = EnumFactory<BlendMode4>.Create("Tinman.ColorOp", (TinmanModule)DiagnosticsModule.Instance, (Equality<BlendMode4>)null, (ItemAction<BlendMode4>)null, false);
-        operations.Add("Blend", BlendMode4.Blend, null);
-        operations.Add("Mul", BlendMode4.Multiply, null);
-        operations.Add("Add", BlendMode4.Add, null);
-        operations.Add("Sub", BlendMode4.Subtract, null);
+        IBuilder<ColorOperation> operations = EnumFactory<ColorOperation>.Create("Tinman.ColorOp", (TinmanModule)DiagnosticsModule.Instance, (Equality<ColorOperation>)null, (ItemAction<ColorOperation>)null, false);
+        operations.Add("Blend", ColorOperation.Blend, null);
+        operations.Add("Mul", ColorOperation.Multiply, null);
+        operations.Add("Add", ColorOperation.Add, null);
+        operations.Add("Sub", ColorOperation.Subtract, null);
         return operations.Build(false, false);
     }
 
     private static readonly SingletonBase<IBinder<long>> namedColorsInstance = new FactorySingleton<IBinder<long>>(new FactoryMethod<IBinder<long>>(PackedColor.CreateNamedColors));
 
-    private static readonly SingletonBase<IBinder<BlendMode4>> colorOperationsInstance = new FactorySingleton<IBinder<BlendMode4>>(new FactoryMethod<IBinder<BlendMode4>>(PackedColor.CreateColorOperations));
+    private static readonly SingletonBase<IBinder<ColorOperation>> colorOperationsInstance = new FactorySingleton<IBinder<ColorOperation>>(new FactoryMethod<IBinder<ColorOperation>>(PackedColor.CreateColorOperations));
 
     /// <summary>
     /// The palette entries are 24-bit RGB values, expanded through FromRgb24 in FromPaletteIndex.

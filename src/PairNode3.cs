@@ -15,7 +15,7 @@ internal sealed class PairNode3 : Statement2
 		First = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
 	}
 
-	public override void Accept(INodeVisitor2 visitor, object data = null)
+	public override void Accept(ICodeModelVisitor visitor, object data = null)
 	{
 		base.Accept(visitor, data);
 		visitor.Visit(this, data);

@@ -99,7 +99,7 @@ internal sealed partial class ParameterDeclaration : DeferredMember, IOwner, IAn
         ParameterKind.StoredValue = default(ParameterMode);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }

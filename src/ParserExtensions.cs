@@ -90,7 +90,7 @@ internal static class ParserExtensions {
         if (text == null) {
             return "";
         }
-        var sb = new TextBuilder2(32);
+        var sb = new CharArrayBuilder(32);
         // Pending marks a run of non-matching chars; it becomes one separator before the next
         // matching char. With trim, leading and trailing runs are dropped: " a  b " gives "a_b";
         // without trim it gives "_a_b_".

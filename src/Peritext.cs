@@ -1,4 +1,4 @@
-internal abstract partial class ImageNodeBase : DisposableBase, IMutableMeasurement, IFactory2<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable {
+internal abstract partial class ImageNodeBase : DisposableBase, IMutableMeasurement, ISelfFactory<IMutableMeasurement>, IMeasurement, ErrorContext, ISourced, ILayerInfo, IFactory, IDescribable, IAcquirable<IMutableMeasurement>, Disposable, IDisposableResource, System.IDisposable {
     protected readonly Axes flags;
     public abstract Visibility Coverage { get; }
     public abstract double Scale2 { get; }
@@ -109,7 +109,7 @@ internal abstract partial class ImageNodeBase : DisposableBase, IMutableMeasurem
         return new InvertChannelsReader(this.flags, this, channel == ElementKind.Red || channel == ElementKind.Intensity, channel == ElementKind.Green || channel == ElementKind.Intensity, channel == ElementKind.Blue || channel == ElementKind.Intensity, channel == ElementKind.Alpha);
     }
 
-    public virtual IMutableMeasurement Merge(IMutableMeasurement other, BlendMode4 mode)
+    public virtual IMutableMeasurement Merge(IMutableMeasurement other, ColorOperation mode)
     {
         return new BlendReader(this.flags, this, other, mode);
     }
@@ -396,7 +396,7 @@ internal sealed class ColorAdjustment : ImageValueDecorator {
 
     protected override IMutableMeasurement Realize(Axes axes)
     {
-        return ((IFactory2<IMutableMeasurement>) this.source.Normalize(axes)).CreateFromCount(this.brightness, this.saturation);
+        return ((ISelfFactory<IMutableMeasurement>) this.source.Normalize(axes)).CreateFromCount(this.brightness, this.saturation);
     }
 
     protected override ConfigValue BuildConfig()
@@ -991,9 +991,9 @@ internal sealed class ChannelMix : ChannelNode {
         this.region = FilePath.Combine(FilePath.FromContext((ErrorContext) this.source), FilePath.Combine(FilePath.FromContext((ErrorContext) this.other), null));
         // Both inputs are brought to this node's coverage and then grown to the larger of their
         // sizes, so the two rows line up pixel for pixel when they are combined.
-        this.source = ((IFactory2<IMutableMeasurement>) this.source).CreateTaggedOrDefault(this.Coverage, false);
+        this.source = ((ISelfFactory<IMutableMeasurement>) this.source).CreateTaggedOrDefault(this.Coverage, false);
         if (this.other != null) {
-            this.other = ((IFactory2<IMutableMeasurement>) this.other).CreateTaggedOrDefault(this.Coverage, false);
+            this.other = ((ISelfFactory<IMutableMeasurement>) this.other).CreateTaggedOrDefault(this.Coverage, false);
         }
         int width = this.source.Count;
         int height = this.source.Precision;
@@ -1001,9 +1001,9 @@ internal sealed class ChannelMix : ChannelNode {
             width = MathUtil.Max(width, this.other.Count);
             height = MathUtil.Max(height, this.other.Precision);
         }
-        this.source = ((IFactory2<IMutableMeasurement>) this.source).CreateGrid(width, height);
+        this.source = ((ISelfFactory<IMutableMeasurement>) this.source).CreateGrid(width, height);
         if (this.other != null) {
-            this.other = ((IFactory2<IMutableMeasurement>) this.other).CreateGrid(width, height);
+            this.other = ((ISelfFactory<IMutableMeasurement>) this.other).CreateGrid(width, height);
         }
         this.InheritTransform(((IMeasurement) this.source), ((IMeasurement) this.other));
         this.SetDimensions(width, height, RenderFlags2.None);

@@ -132,12 +132,12 @@ internal abstract partial class PersistableObject : Child, IEquatable<Child>, IP
         serializers = new Dictionary<Type, object>();
         // Serializers exist only for these field types; GetSerializer returns null for any other
         // type.
-        serializers[typeof(bool)] = new BoolSerializer2();
-        serializers[typeof(double)] = new DoubleSerializer2();
-        serializers[typeof(float)] = new FloatSerializer2();
+        serializers[typeof(bool)] = new BoolFieldSerializer();
+        serializers[typeof(double)] = new DoubleFieldSerializer();
+        serializers[typeof(float)] = new FloatFieldSerializer();
         serializers[typeof(Guid)] = new GuidSerializer();
-        serializers[typeof(int)] = new IntSerializer2();
-        serializers[typeof(long)] = new LongSerializer2();
+        serializers[typeof(int)] = new IntFieldSerializer();
+        serializers[typeof(long)] = new LongFieldSerializer();
         serializers[typeof(Context)] = new EnumSerializer();
         serializers[typeof(string)] = new StringSerializer();
         serializers[typeof(FilePath)] = new FilePathSerializer();

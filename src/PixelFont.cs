@@ -298,7 +298,7 @@ internal sealed class PixelFont : ICharClassifier
             }
             font.glyphs[index] = glyph;
         }
-        foreach (KeyValuePair2<int, int> pair in kerning)
+        foreach (MapEntry<int, int> pair in kerning)
         {
             // The low half of the key is the second character and the high half the first, as
             // PackPair packs them.

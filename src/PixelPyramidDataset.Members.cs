@@ -2,14 +2,14 @@ using System;
 
 internal sealed partial class PixelPyramidDataset
 {
-    // The tile index stores TileEntry2 records keyed by the packed patch key.
-    int IEntrySerializer<long, TileEntry2>.Compare(long key, TileEntry2 entry) => CompareKey(key, entry);
+    // The tile index stores TileIndexEntry records keyed by the packed patch key.
+    int IEntrySerializer<long, TileIndexEntry>.Compare(long key, TileIndexEntry entry) => CompareKey(key, entry);
 
-    long IEntrySerializer<long, TileEntry2>.GetKey(TileEntry2 entry) => __n5989eab3da2adea1147e80bd(entry);
+    long IEntrySerializer<long, TileIndexEntry>.GetKey(TileIndexEntry entry) => __n5989eab3da2adea1147e80bd(entry);
 
-    TileEntry2 IKeyComparer<TileEntry2>.Read(BinaryStream stream) => __neff8cf1c8c7be4f5905ec17b(stream);
+    TileIndexEntry IKeyComparer<TileIndexEntry>.Read(BinaryStream stream) => __neff8cf1c8c7be4f5905ec17b(stream);
 
-    void IKeyComparer<TileEntry2>.Write(BinaryStream stream, TileEntry2 entry) => WriteEntry(stream, entry);
+    void IKeyComparer<TileIndexEntry>.Write(BinaryStream stream, TileIndexEntry entry) => WriteEntry(stream, entry);
 
     /// <summary>
     /// Creates a new, empty dataset in the file: writes the 64-byte header that the one-argument
@@ -68,7 +68,7 @@ internal sealed partial class PixelPyramidDataset
         dataset.Store = storage;
         dataset.Initialize(null, null, 0);
         // BlockMap.Create takes the storage's exclusive lock itself.
-        dataset.index = BlockMap<long, TileEntry2>.Create(storage, dataset, dataset, BlockPointer.FromAbsolute(34L));
+        dataset.index = BlockMap<long, TileIndexEntry>.Create(storage, dataset, dataset, BlockPointer.FromAbsolute(34L));
         return dataset;
     }
 }

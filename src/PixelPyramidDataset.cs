@@ -2,7 +2,7 @@
 /// Pyramid stored in a block file. A 64-byte header comes first, then block storage, with the tile
 /// index as a BlockMap keyed by the packed patch key.
 /// </summary>
-internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<long, TileEntry2>, IKeyComparer<TileEntry2>
+internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySerializer<long, TileIndexEntry>, IKeyComparer<TileIndexEntry>
 {
     [Borrowed]
     private CachedStream file;
@@ -10,7 +10,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     long metadataAddress;
     [Borrowed]
     internal BlockStorage Store;
-    internal BlockMap<long, TileEntry2> index;
+    internal BlockMap<long, TileIndexEntry> index;
 
     public override ConfigValue ToConfig()
     {
@@ -84,7 +84,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
         this.file.Attach(this.Address, cache);
     }
 
-    public int CompareKey(long key, TileEntry2 entry)
+    public int CompareKey(long key, TileIndexEntry entry)
     {
         return ArrayUtil.LongComparison(key, entry.Key);
     }
@@ -92,22 +92,22 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     /// <summary>
     /// Field order must match WriteEntry: key, file offset, width, height, flags.
     /// </summary>
-    public TileEntry2 __neff8cf1c8c7be4f5905ec17b(BinaryStream stream)
+    public TileIndexEntry __neff8cf1c8c7be4f5905ec17b(BinaryStream stream)
     {
         long key = stream.ReadInt64();
         long fileOffset = stream.ReadInt64();
         int width = stream.ReadInt32();
         int height = stream.ReadInt32();
         int flags = stream.ReadInt32();
-        return new TileEntry2(key, fileOffset, width, height, flags);
+        return new TileIndexEntry(key, fileOffset, width, height, flags);
     }
 
-    public long __n5989eab3da2adea1147e80bd(TileEntry2 entry)
+    public long __n5989eab3da2adea1147e80bd(TileIndexEntry entry)
     {
         return entry.Key;
     }
 
-    public void WriteEntry(BinaryStream stream, TileEntry2 entry)
+    public void WriteEntry(BinaryStream stream, TileIndexEntry entry)
     {
         stream.WriteInt64(entry.Key);
         stream.WriteInt64(entry.FileOffset);
@@ -120,7 +120,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     {
         long tileKey = key.Pack();
         // A missing key yields Empty with offset -1, so no block is handed to FreeBlock.
-        TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
+        TileIndexEntry entry = this.index.Find(tileKey, TileIndexEntry.Empty);
 
         this.index.Remove(tileKey);
 
@@ -141,13 +141,13 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     /// </summary>
     protected override TileInfo LookupTile(PatchKey key)
     {
-        TileEntry2 entry = this.index.Find(key.Pack(), TileEntry2.Empty);
+        TileIndexEntry entry = this.index.Find(key.Pack(), TileIndexEntry.Empty);
         return new TileInfo(entry.Flags, entry.Kind, entry.Height);
     }
 
     protected override ByteBuffer LookupTile(PatchKey key, out TileInfo info)
     {
-        TileEntry2 entry = this.index.Find(key.Pack(), TileEntry2.Empty);
+        TileIndexEntry entry = this.index.Find(key.Pack(), TileIndexEntry.Empty);
         ByteBuffer data = this.Store.ReadBlock(entry.FileOffset, null);
         info = new TileInfo(entry.Flags, entry.Kind, entry.Height);
         return data;
@@ -167,7 +167,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
     protected override void StoreTile(PatchKey key, TileInfo info, ByteBuffer data = null)
     {
         long tileKey = key.Pack();
-        TileEntry2 entry = this.index.Find(tileKey, TileEntry2.Empty);
+        TileIndexEntry entry = this.index.Find(tileKey, TileIndexEntry.Empty);
 
         // Any state other than Something drops the existing block and keeps an entry with offset
         // -1, which Kind reads back as ReadOnly.
@@ -178,7 +178,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
                 this.Store.FreeBlock(entry.FileOffset);
             }
 
-            entry = new TileEntry2(tileKey, -1L, 0, info.Slot, info.Refs);
+            entry = new TileIndexEntry(tileKey, -1L, 0, info.Slot, info.Refs);
         }
         else if (data != null)
         {
@@ -186,7 +186,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
             // the entry keeps the offset it returns.
             int length = data.Remaining;
             long fileOffset = this.Store.WriteBlock(data.AsByteBuffer(), entry.FileOffset);
-            entry = new TileEntry2(tileKey, fileOffset, length, info.Slot, info.Refs);
+            entry = new TileIndexEntry(tileKey, fileOffset, length, info.Slot, info.Refs);
         }
 
         this.index.Add(entry);
@@ -479,7 +479,7 @@ internal sealed partial class PixelPyramidDataset : PyramidLayerBase, IEntrySeri
 
             dataset.Initialize(geoReference, metadata, revision);
             // The index is loaded after Initialize, still under the storage lock.
-            dataset.index = BlockMap<long, TileEntry2>.Load(
+            dataset.index = BlockMap<long, TileIndexEntry>.Load(
                 dataset.Store,
                 dataset,
                 dataset,

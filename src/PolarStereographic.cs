@@ -2,7 +2,7 @@
 /// Ellipsoidal polar stereographic projection; the hemisphere is fixed by the sign of the latitude
 /// of origin, and the projection centre is that pole.
 /// </summary>
-internal sealed class PolarStereographic : ProjectionBase2 {
+internal sealed class PolarStereographic : ProjectionMethodBase {
     private readonly double semiMajorAxis;
     private readonly DoubleVector4 inverseSeries;
     private readonly double eccentricity;
@@ -16,7 +16,7 @@ internal sealed class PolarStereographic : ProjectionBase2 {
     public override bool
     IsInRange(double latitude, double longitude)
     {
-        return ProjectionBase2.IsOutOfLatitude(latitude,
+        return ProjectionMethodBase.IsOutOfLatitude(latitude,
           this.isNorth ? 1.5707963267948966 : -1.5707963267948966,
           1.5707963267948966);
     }

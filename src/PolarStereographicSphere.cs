@@ -2,7 +2,7 @@
 /// Spherical form of the polar stereographic projection; the radius is the semi-major axis, and the
 /// eccentricity terms drop out.
 /// </summary>
-internal sealed class PolarStereographicSphere : ProjectionBase2 {
+internal sealed class PolarStereographicSphere : ProjectionMethodBase {
     private readonly double radius;
     private readonly double falseEasting;
     private readonly double falseNorthing;
@@ -13,7 +13,7 @@ internal sealed class PolarStereographicSphere : ProjectionBase2 {
     public override bool
       IsInRange(double latitude, double longitude)
     {
-        return ProjectionBase2.IsOutOfLatitude(latitude,
+        return ProjectionMethodBase.IsOutOfLatitude(latitude,
           this.isNorth ? 1.5707963267948966
             : -1.5707963267948966,
           1.5707963267948966);

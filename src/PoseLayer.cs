@@ -68,7 +68,7 @@ internal abstract class PoseLayer<T> : PresentationLayer where T : struct
             return Affine3d.Identity;
         FillSample(pose, position, orientation);
         IMathModel model = Model;
-        Matrix3 rotation = ProjectionExtensions2.Frame(model, position.ModelPoint);
+        Matrix3 rotation = MathModelExtensions.Frame(model, position.ModelPoint);
         rotation = rotation.Multiply(RotationUtil.FromEuler(orientation.ToRadians(), model.Axis == Axis.YUp));
         return new Affine3d(position.Geocentric, rotation);
     }

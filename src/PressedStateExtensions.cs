@@ -7,17 +7,17 @@ internal static class PressedStateExtensions
     public static CodeFlags GetPressedFlags(this IDispatchVisitor a)
     {
         CodeFlags b = CodeFlags.None;
-        if (a.MatchesRegister(TokenKind2.Shift))
+        if (a.MatchesRegister(KeyCode.Shift))
         {
             b |= CodeFlags.Shift;
         }
 
-        if (a.MatchesRegister(TokenKind2.Control))
+        if (a.MatchesRegister(KeyCode.Control))
         {
             b |= CodeFlags.Control;
         }
 
-        if (a.MatchesRegister(TokenKind2.Alt))
+        if (a.MatchesRegister(KeyCode.Alt))
         {
             b |= CodeFlags.Alt;
         }

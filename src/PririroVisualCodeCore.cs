@@ -411,7 +411,7 @@ internal struct StyleSelector : IEquatable<StyleSelector>
 }
 
 [Singleton]
-internal sealed partial class StyleKey<T> : INamed2
+internal sealed partial class StyleKey<T> : ILabeledKey
 {
     #region Constructors
 
@@ -426,13 +426,13 @@ internal sealed partial class StyleKey<T> : INamed2
     #region Indexer
 
     [HotPath]
-    public T Get(GuiComponent widget) => Cast2<T>.Unbox(Lookup(widget, widget.ResolvedStyle), defaultValue);
+    public T Get(GuiComponent widget) => ValueBox<T>.Unbox(Lookup(widget, widget.ResolvedStyle), defaultValue);
 
     [HotPath]
-    public T GetOr(GuiComponent widget, T fallback) => Cast2<T>.Unbox(Lookup(widget, widget.ResolvedStyle), fallback);
+    public T GetOr(GuiComponent widget, T fallback) => ValueBox<T>.Unbox(Lookup(widget, widget.ResolvedStyle), fallback);
 
     [HotPath]
-    public T GetFor(GuiComponent a, T b, StyleSelector x) => Cast2<T>.Unbox(Lookup(a, x), b);
+    public T GetFor(GuiComponent a, T b, StyleSelector x) => ValueBox<T>.Unbox(Lookup(a, x), b);
     #endregion
 
     #region Methods
@@ -454,7 +454,7 @@ internal sealed partial class StyleKey<T> : INamed2
         }
         // The value is boxed to object; a null box would delete the entry, because Write treats
         // null as removal.
-        widget.Cursor.Write(this, Cast2<T>.Box(value), style);
+        widget.Cursor.Write(this, ValueBox<T>.Box(value), style);
         widget.MarkLayoutDirty();
     }
 
@@ -530,7 +530,7 @@ internal sealed class StyleStore
     /// <summary>
     /// Gets the local value of a parameter in this widget.
     /// </summary>
-    public object Read(INamed2 which, StyleSelector style)
+    public object Read(ILabeledKey which, StyleSelector style)
     {
         if (entries == null)
         {
@@ -547,7 +547,7 @@ internal sealed class StyleStore
     /// <summary>
     /// Sets the local value of a parameter in this widget. A null value removes it.
     /// </summary>
-    public void Write(INamed2 key, object what, StyleSelector style)
+    public void Write(ILabeledKey key, object what, StyleSelector style)
     {
         IDictionaryBase<string, object> values;
         // Removing the last value drops its selector map, and removing the last selector drops the
@@ -577,7 +577,7 @@ internal sealed class StyleStore
         if (entries == null)
         {
             // Selector maps are created on the first write only.
-            entries = new ConfigHashMap<StyleSelector, IDictionaryBase<string, object>>(new Equality<StyleSelector>(DefaultComparers2<StyleSelector>.Default), 12);
+            entries = new ConfigHashMap<StyleSelector, IDictionaryBase<string, object>>(new Equality<StyleSelector>(DefaultEquality<StyleSelector>.Default), 12);
         }
         values = ((IPairCollection<StyleSelector, IDictionaryBase<string, object>>)entries).GetValueOrDefault(style, null);
         if (values == null)
@@ -1064,37 +1064,37 @@ internal sealed class ChoiceBox : GuiComponent
         {
             switch (a.Register)
             {
-                case TokenKind2.Up:
-                case TokenKind2.Left:
+                case KeyCode.Up:
+                case KeyCode.Left:
                     SelectedIndex = choice - 1;
                     return true;
-                case TokenKind2.Down:
-                case TokenKind2.Right:
+                case KeyCode.Down:
+                case KeyCode.Right:
                     SelectedIndex = choice + 1;
                     return true;
-                case TokenKind2.Home:
+                case KeyCode.Home:
                     SelectedIndex = 0;
                     return true;
-                case TokenKind2.End:
+                case KeyCode.End:
                     SelectedIndex = choicesCollection.Length - 1;
                     return true;
                 // D0 selects the tenth choice (index 9), following the 1-9-0 keyboard row; with
                 // fewer choices the setter clamps it to the last one.
-                case TokenKind2.D0:
+                case KeyCode.D0:
                     SelectedIndex = 9;
                     return true;
-                case TokenKind2.D1:
-                case TokenKind2.D2:
-                case TokenKind2.D3:
-                case TokenKind2.D4:
-                case TokenKind2.D5:
-                case TokenKind2.D6:
-                case TokenKind2.D7:
-                case TokenKind2.D8:
-                case TokenKind2.D9:
+                case KeyCode.D1:
+                case KeyCode.D2:
+                case KeyCode.D3:
+                case KeyCode.D4:
+                case KeyCode.D5:
+                case KeyCode.D6:
+                case KeyCode.D7:
+                case KeyCode.D8:
+                case KeyCode.D9:
                     // D1 through D9 are assumed to be consecutive enum values, so D1 selects index
                     // 0 and D9 selects index 8; the setter clamps indices past the last choice.
-                    SelectedIndex = (int)a.Register - (int)TokenKind2.D1;
+                    SelectedIndex = (int)a.Register - (int)KeyCode.D1;
                     return true;
             }
         }
@@ -1334,15 +1334,15 @@ internal sealed class CheckBox : ToggleView, ITaggedText
 
     protected override bool TryHandleInput(ShaderOperand a)
     {
-        if ((a.IsRegisterKind(TokenKind2.Space) || a.IsRegisterKind(TokenKind2.Enter)) && Activate(-1))
+        if ((a.IsRegisterKind(KeyCode.Space) || a.IsRegisterKind(KeyCode.Enter)) && Activate(-1))
         {
             return true;
         }
-        if ((a.IsRegisterAlt(TokenKind2.Space) || a.IsRegisterAlt(TokenKind2.Enter)) && Activate(1))
+        if ((a.IsRegisterAlt(KeyCode.Space) || a.IsRegisterAlt(KeyCode.Enter)) && Activate(1))
         {
             return true;
         }
-        if ((a.IsRegister(TokenKind2.Space, CodeFlags.None) || a.IsRegister(TokenKind2.Enter, CodeFlags.None)) && Activate(0))
+        if ((a.IsRegister(KeyCode.Space, CodeFlags.None) || a.IsRegister(KeyCode.Enter, CodeFlags.None)) && Activate(0))
         {
             return true;
         }

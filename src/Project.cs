@@ -112,7 +112,7 @@ internal sealed class ScopeEntry : ValueFilter<Context>
 internal sealed partial class SourceCondition : ContextHolder
 {
 	public readonly ReferenceNode.ClassReference<string>.AlwaysSetClassReference Condition;
-	public readonly ReferenceNode.EnumReference<BlockKind2> Mode;
+	public readonly ReferenceNode.EnumReference<NativeBlockPlacement> Mode;
 
 	public readonly ReferenceNode.EquatableValueReference<System.Guid> Identifier;
 	public readonly ReferenceNode.ChildCollectionReference<LanguageKey, BuildTarget>.PresentChildReference TargetMap;
@@ -123,7 +123,7 @@ internal sealed partial class SourceCondition : ContextHolder
 	public SourceCondition()
 	{
 		Condition = new ReferenceNode.ClassReference<string>.AlwaysSetClassReference(this);
-		Mode = new ReferenceNode.EnumReference<BlockKind2>(this);
+		Mode = new ReferenceNode.EnumReference<NativeBlockPlacement>(this);
 		Identifier = new ReferenceNode.EquatableValueReference<System.Guid>(this);
 		TargetMap = new ReferenceNode.ChildCollectionReference<LanguageKey, BuildTarget>.PresentChildReference(this, new ReferenceSelector<LanguageKey, BuildTarget>(SelectTargets));
 	}
@@ -295,7 +295,7 @@ internal sealed partial class Workspace : ContextHolder
 		}
 	}
 
-	public SourceCondition FindCondition(System.Guid id, BlockKind2 mode, BuildTarget target)
+	public SourceCondition FindCondition(System.Guid id, NativeBlockPlacement mode, BuildTarget target)
 	{
 		// The target is matched by reference, not by equality.
 		return Conditions.FirstOrDefault(c => c.Identifier.ValueEquals(id) && c.Mode.StoredValue == mode && ReferenceEquals(c.TargetMap.OptionalItem, target));
@@ -425,7 +425,7 @@ internal sealed partial class Workspace : ContextHolder
 					string style;
 					// Projects without a naming-style property use the default style.
 					if (!PropertyExtensions.TryGetProperty(project.Properties, BuildFlags.NamingStyle.Name, out style))
-						return Defaults2.DefaultNamingStyle;
+						return ProjectDefaults.DefaultNamingStyle;
 					// The property value names a type by convention: a style "Camel" becomes
 					// "<namespace of NameProvider>.CamelNamingStyle".
 					style = typeof(NameProvider).Namespace + "." + style + "NamingStyle";
@@ -441,7 +441,7 @@ internal sealed partial class Workspace : ContextHolder
 			}
 		}
 		// Items not found in any project also get the default style.
-		return Defaults2.DefaultNamingStyle;
+		return ProjectDefaults.DefaultNamingStyle;
 	}
 
 	internal void MergeFrom(Workspace other)
@@ -514,7 +514,7 @@ internal sealed class BuildTarget : ContextHolder, GenerationContext
 
 	public override Child GetSlot(int i) { switch (i) { case 0: return Prefix; case 1: return Key; case 2: return Properties; case 3: return Suffix; default: return null; } }
 
-	public string GetConditionText(System.Guid id, BlockKind2 mode)
+	public string GetConditionText(System.Guid id, NativeBlockPlacement mode)
 	{ return OwnerWorkspace.Conditions.Where(condition => condition.Identifier.ValueEquals(id) && condition.Mode.StoredValue == mode && ReferenceEquals(condition.TargetMap.OptionalItem, this)).Select(x => x.Condition.RawValue).FirstOrDefault(); }
 
 	[HotPath] public FilePath ResolvePath(Project project, bool withPrefix = false)

@@ -113,7 +113,7 @@ internal sealed class ProjectBuilder
     private IList<FilePath> GetSourceFiles()
     {
         List<FilePath> files = new List<FilePath>(128);
-        FilterRuleNode folderExcludeFilter = (FilterRuleNode)ObjectFactory2.Clone(mProject.MainProject.aidf, null);
+        FilterRuleNode folderExcludeFilter = (FilterRuleNode)ObjectTreeUtil.Clone(mProject.MainProject.aidf, null);
         foreach (FilterRule option in mProject.Context.ExcludeFilters)
         {
             folderExcludeFilter.Excludes.Add(option);
@@ -129,12 +129,12 @@ internal sealed class ProjectBuilder
     private DiagnosticCollector ValidateRules(bool checkThrows)
     {
         DiagnosticCollector result = new DiagnosticCollector();
-        ObjectFactory2.RunCheckers<ContextBase>(mProject, result, new Checker<ContextBase>[] { DefaultRules.Structure });
+        ObjectTreeUtil.RunCheckers<ContextBase>(mProject, result, new Checker<ContextBase>[] { DefaultRules.Structure });
         // A non-short-circuit '&' is used, but both sides are plain values, so this behaves like a
         // logical and.
         if (result.CountResults(DiagnosticSeverity.Error, DiagnosticSeverity.None) == 0 & checkThrows)
         {
-            ObjectFactory2.RunCheckers<CoreTypeRegistry>(mProject.Options.aidf, result, new Checker<CoreTypeRegistry>[] { ThrowsSpecifierRules.Instance });
+            ObjectTreeUtil.RunCheckers<CoreTypeRegistry>(mProject.Options.aidf, result, new Checker<CoreTypeRegistry>[] { ThrowsSpecifierRules.Instance });
         }
 
         if (result.CountResults(DiagnosticSeverity.Error, DiagnosticSeverity.None) == 0)
@@ -166,7 +166,7 @@ internal sealed class ProjectBuilder
     private DiagnosticCollector ValidateGraph()
     {
         DiagnosticCollector result = new DiagnosticCollector();
-        ObjectFactory2.RunCheckers<Workspace>(mProject, result, new Checker<Workspace>[] { GraphRules.SelfDependency });
+        ObjectTreeUtil.RunCheckers<Workspace>(mProject, result, new Checker<Workspace>[] { GraphRules.SelfDependency });
         return result.RemoveResults(true, new Predicate<Diagnostic>(mProject.Context.IsIgnored));
     }
 
@@ -286,7 +286,7 @@ internal sealed class ProjectBuilder
                     blockData.Mode.aidi = kind;
                     // The new condition gets its own copy of the target key instead of sharing the
                     // target's instance.
-                    blockData.TargetMap.aidf = (LanguageKey)ObjectFactory2.Clone(target.Key.aidf, null);
+                    blockData.TargetMap.aidf = (LanguageKey)ObjectTreeUtil.Clone(target.Key.aidf, null);
                     mProject.Conditions.Add(blockData);
                     return;
                 }

@@ -40,7 +40,7 @@ internal sealed class ElementAccessExpression : ConfigExpression
 		{
 			// A non-array object makes the result invalid rather than throwing. Validate reports
 			// the type error separately.
-			ArrayType3 array = myObject.ResultType.AsArray();
+			ConfigArrayType array = myObject.ResultType.AsArray();
 			if (array == null)
 				return ConfigType.Invalid;
 
@@ -347,12 +347,12 @@ internal sealed class IdentifierExpression : ConfigExpression
 
 			if (equals == null)
 			{
-				ConfigValue value = ConfigResolver2.Lookup(scope, myIn, null);
+				ConfigValue value = ConfigLookup.Lookup(scope, myIn, null);
 				myVisited = false;
 				return value;
 			}
 
-			equals.CopyFrom(ConfigResolver2.Lookup(scope, myIn, null));
+			equals.CopyFrom(ConfigLookup.Lookup(scope, myIn, null));
 			myVisited = false;
 			return equals;
 		}
@@ -439,7 +439,7 @@ internal sealed class HexLiteralExpression : ConfigExpression
 		myHex = hex;
 	}
 }
-internal sealed class MemberAccessExpression2 : ConfigExpression
+internal sealed class ConfigMemberAccessExpression : ConfigExpression
 {
 	private readonly bool myDeref;
 	private ConfigValue myValue;
@@ -567,13 +567,13 @@ internal sealed class MemberAccessExpression2 : ConfigExpression
 		{
 			if ((objectValue.ValueType.IsComposite) && (myName == "length"))
 				return ConfigValue.NewNumber(objectValue.IsNull ? 0 : objectValue.Elements.Count);
-			return ConfigResolver2.Lookup(objectValue.Fields, myName, null);
+			return ConfigLookup.Lookup(objectValue.Fields, myName, null);
 		}
 
         if((objectValue.ValueType.IsComposite)&&(myName == "length"))
             equals.AsNumber = (objectValue.IsNull ? 0 : objectValue.Elements.Count);
         else 
-		    equals.CopyFrom(ConfigResolver2.Lookup(objectValue.Fields, myName, null));
+		    equals.CopyFrom(ConfigLookup.Lookup(objectValue.Fields, myName, null));
 		return equals;
 	}
 	protected override void CollectFunctionCalls(IStringNode values, IIndexedList<VariableDeclaration> res)
@@ -655,7 +655,7 @@ internal sealed class MemberAccessExpression2 : ConfigExpression
 		wr.Write(field.Name, false);
 	}
 
-	internal MemberAccessExpression2(IResolver resolver, string name, Point position, ConfigExpression obj, bool deref)
+	internal ConfigMemberAccessExpression(IResolver resolver, string name, Point position, ConfigExpression obj, bool deref)
 	{
 		myObject = obj;
 		myName = name;
@@ -713,7 +713,7 @@ internal sealed class ObjectExpression : ConfigExpression
 		// The base value fills the first declared field. Positional elements then start at field 1
 		// instead of 0; for example, with a base, Elements[0] goes to field 1.
 		if (Base != null)
-			Base.Evaluate(values, ConfigResolver2.Lookup(equals.Fields, myClass.GetFieldAt(0).Name, null));
+			Base.Evaluate(values, ConfigLookup.Lookup(equals.Fields, myClass.GetFieldAt(0).Name, null));
 
 		// Named initializers take priority: when present they are the only members evaluated, and
 		// positional elements are ignored.
@@ -983,7 +983,7 @@ internal sealed class HeaderNameExpression : ConfigExpression
 		myBase = basePath;
 	}
 }
-internal sealed class UnaryExpression2 : ConfigExpression
+internal sealed class ConfigUnaryExpression : ConfigExpression
 {
 	private readonly ConfigExpression myObject;
 	private readonly Direction myOp;
@@ -997,7 +997,7 @@ internal sealed class UnaryExpression2 : ConfigExpression
             // A unary operand that is itself unary reports a negative precedence, which sets
             // nested operators such as "- -x" apart from a single one when the writer handles
             // precedence.
-            if (!(myObject is UnaryExpression2))
+            if (!(myObject is ConfigUnaryExpression))
                 return 13;
             return -13;
         }
@@ -1141,7 +1141,7 @@ internal sealed class UnaryExpression2 : ConfigExpression
 		wr.Write(myObject, annotations);
 	}
 
-	internal UnaryExpression2(Direction Op, ConfigExpression Expression)
+	internal ConfigUnaryExpression(Direction Op, ConfigExpression Expression)
 	{
 		myOp = Op;
 		myObject = Expression;

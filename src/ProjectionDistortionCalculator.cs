@@ -47,9 +47,9 @@ internal sealed class ProjectionDistortionCalculator
             // component is Maximum.
             return DoubleVector4.Maximum;
          }
-         center = this.geocentric.ToGeocentric(PointExtensions2.ProjectPoint(this.transform, ViewportExtensions.ToViewCoords(this.origin, point)), 0.0, Corner.Default);
-         stepX = this.geocentric.ToGeocentric(PointExtensions2.ProjectPoint(this.transform, ViewportExtensions.ToViewCoords(this.origin, point.Add(1.0, 0.0))), 0.0, Corner.Default).Subtract(center);
-         stepY = this.geocentric.ToGeocentric(PointExtensions2.ProjectPoint(this.transform, ViewportExtensions.ToViewCoords(this.origin, point.Add(0.0, 1.0))), 0.0, Corner.Default).Subtract(center);
+         center = this.geocentric.ToGeocentric(ProjectionMethodExtensions.ProjectPoint(this.transform, ViewportExtensions.ToViewCoords(this.origin, point)), 0.0, Corner.Default);
+         stepX = this.geocentric.ToGeocentric(ProjectionMethodExtensions.ProjectPoint(this.transform, ViewportExtensions.ToViewCoords(this.origin, point.Add(1.0, 0.0))), 0.0, Corner.Default).Subtract(center);
+         stepY = this.geocentric.ToGeocentric(ProjectionMethodExtensions.ProjectPoint(this.transform, ViewportExtensions.ToViewCoords(this.origin, point.Add(0.0, 1.0))), 0.0, Corner.Default).Subtract(center);
          sourceUnit = this.geocentric.Unit;
       }
       // 57.29577951308232 is 180/pi, turning the Acos result from radians into degrees.

@@ -73,7 +73,7 @@ internal sealed partial class PropertyAccessor : CallableSymbol
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -1,7 +1,7 @@
 internal static partial class PyramidExtensions {
     [Configure]
     [Releases]
-    public static PyramidSourceData Blend(this PyramidSourceData first, [Borrowed] PyramidSourceData second, BlendMode4 mode = BlendMode4.Alpha, Toggle toggle = Toggle.Off, int bias = 0) {
+    public static PyramidSourceData Blend(this PyramidSourceData first, [Borrowed] PyramidSourceData second, ColorOperation mode = ColorOperation.Alpha, Toggle toggle = Toggle.Off, int bias = 0) {
         int width = MathUtil.Max(first.Width, second.Width);
         int top = MathUtil.Max(first.Top, second.Top);
         int left = MathUtil.Max(first.Left, second.Left);

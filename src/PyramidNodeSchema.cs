@@ -309,7 +309,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
             var flags  = PyramidOptions.Flags.Read(value, "flags");
             var geo    = Raster.TypeInfo.Read(value, "georef");
 
-            return new TileLayer2(uri, tile, levels, mode, flags, geo, null, true);
+            return new UrlTilePyramid(uri, tile, levels, mode, flags, geo, null, true);
         }
 
         return base.Deserialize(value);
@@ -363,7 +363,7 @@ internal sealed class PyramidNodeSchema : ConfiguratorObject<PyramidSourceData>
             .Base(pyramidSchema)
             .Field("first", (ConfigType) pyramidSchema, "# != null")
             .Field("second", (ConfigType) pyramidSchema, "# != null")
-            .Field("op", (INamed) PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(BlendMode4.Replace), (string) null)
+            .Field("op", (INamed) PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(ColorOperation.Replace), (string) null)
             .Field("union", ConfigType.Bool, ConfigValue.FalseValue, (string) null)
             .Field("scale", ConfigType.Number, ConfigValue.ZeroValue, (string) null)
             .Build();

@@ -150,7 +150,7 @@ internal sealed class PyramidTileCache : PyramidLayerBase
     {
         threadLock = new ThreadLock();
         // Both maps share one equality so keys match across them.
-        Equality<PatchKey> equality = new Equality<PatchKey>(DefaultComparers2<PatchKey>.Default);
+        Equality<PatchKey> equality = new Equality<PatchKey>(DefaultEquality<PatchKey>.Default);
         tiles = new ConfigHashMap<PatchKey, TileInfo>(equality, 12);
         buffers = new ConfigHashMap<PatchKey, ByteBuffer>(equality, 12);
         Initialize(raster, null, 0);

@@ -1,7 +1,7 @@
 using System;
 
 
-internal sealed class QuadTreeProjection : ProjectionBase2
+internal sealed class QuadTreeProjection : ProjectionMethodBase
 {
    /// <summary>
    /// Face resolution of 2^30. Half is Size/2 and moves face coordinates to centre on zero.

@@ -94,7 +94,7 @@ internal struct QualifiedName : IEquatable<QualifiedName>, IComparable<Qualified
     }
 
     public bool Equals(QualifiedName other)
-        => global == other.global && DefaultComparers2<MethodName>.ArrayEquals(parts, other.parts);
+        => global == other.global && DefaultEquality<MethodName>.ArrayEquals(parts, other.parts);
 
     [HotPath]
     public MethodName GetPart(int i) => parts != null ? parts[i] : MethodName.Empty;
@@ -126,7 +126,7 @@ internal struct QualifiedName : IEquatable<QualifiedName>, IComparable<Qualified
         // Unknown names print as "?". Otherwise, for example, "global::A.B".
         if (parts is null)
             return "?";
-        var sb = new TextBuilder2(32);
+        var sb = new CharArrayBuilder(32);
         if (global)
             sb.Append("global::");
         for (int i = 0; i < parts.Length; ++i) {

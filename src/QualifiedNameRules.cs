@@ -11,7 +11,7 @@ internal sealed class QualifiedNameRules : Checker<CoreTypeRegistry>
 
     public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
     {
-        ObjectFactory2.Traverse<TypeReference>(a, false, x =>
+        ObjectTreeUtil.Traverse<TypeReference>(a, false, x =>
         {
             // Invalid qualified type.
             Context c = x.Reference.Value;

@@ -250,11 +250,11 @@ internal sealed class Raster : GeoObject
 					return false;
 				}
 				// 57.29577951308232 is 180/pi, which turns the projection's radians into degrees.
-				left = (right = GeoBox.Include(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project(centerX, centerY, 0.0)).X * 57.29577951308232));
+				left = (right = GeoBox.Include(0.0, ProjectionMethodExtensions.ProjectPoint(projection, this.transform.Project(centerX, centerY, 0.0)).X * 57.29577951308232));
 				for (int i = 0; i < samples; i++)
 				{
-					left = left.ExtendTo(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project(i, centerY, 0.0)).X * 57.29577951308232);
-					right = right.ExtendTo(0.0, PointExtensions2.ProjectPoint(projection, this.transform.Project(width - i, centerY, 0.0)).X * 57.29577951308232);
+					left = left.ExtendTo(0.0, ProjectionMethodExtensions.ProjectPoint(projection, this.transform.Project(i, centerY, 0.0)).X * 57.29577951308232);
+					right = right.ExtendTo(0.0, ProjectionMethodExtensions.ProjectPoint(projection, this.transform.Project(width - i, centerY, 0.0)).X * 57.29577951308232);
 				}
 			}
 			else

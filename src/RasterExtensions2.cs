@@ -13,7 +13,7 @@ internal static class RasterExtensions2
     {
         // The grid is borrowed from the source and disposed here even when a row assignment
         // throws.
-        var c = ((IFactory2<IMutableMeasurement>) b).CreateGrid(a.Top, a.Width, Alignment2.None);
+        var c = ((ISelfFactory<IMutableMeasurement>) b).CreateGrid(a.Top, a.Width, Alignment2.None);
 
         try
         {

@@ -16,7 +16,7 @@ internal sealed class RealLiteralNode : ReferenceBase
         Value = new ReferenceNode.EquatableValueReference<double>(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

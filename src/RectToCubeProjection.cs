@@ -9,7 +9,7 @@ internal sealed class RectToCubeProjection : RasterProjectionBase {
     protected override Vector3 ProjectToCube(double x, double y, double z) {
         // The pixel goes through the raster, then the projection. Z is not used for the planar
         // position.
-        Point2 point = PointExtensions2.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
+        Point2 point = ProjectionMethodExtensions.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
         // When pixel-centred, points reported by IsInRange are rejected before the transform runs.
         if (PixelCentered && sourceProjection.IsInRange(point.Y, point.X)) {
             return Vector3.Undefined;
@@ -18,7 +18,7 @@ internal sealed class RectToCubeProjection : RasterProjectionBase {
         return CubemapMath.SphericalToCubeVector(result.X, result.Y, TargetGrid.Extent);
     }
     protected override DoubleVector4 ProjectToCubeWithValue(double x, double y, double z, double height) {
-        Point2 point = PointExtensions2.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
+        Point2 point = ProjectionMethodExtensions.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
         if (PixelCentered && sourceProjection.IsInRange(point.Y, point.X)) {
             return DoubleVector4.Maximum;
         }

@@ -9,7 +9,7 @@ internal sealed class RectToRectProjection : RasterProjectionBase {
     private readonly IRangeValue targetProjection;
     private readonly IOrigin targetRaster;
     protected override Vector3 ProjectToCube(double x, double y, double z) {
-        Point2 point = PointExtensions2.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
+        Point2 point = ProjectionMethodExtensions.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
         // The range check runs on both sides, before and after the transform; either one can
         // reject the point.
         if (PixelCentered && sourceProjection.IsInRange(point.Y, point.X)) {
@@ -23,7 +23,7 @@ internal sealed class RectToRectProjection : RasterProjectionBase {
         return ViewportExtensions.ProjectToGeo(targetRaster, targetProjection.Interpolate(result.Y, result.X));
     }
     protected override DoubleVector4 ProjectToCubeWithValue(double x, double y, double z, double height) {
-        Point2 point = PointExtensions2.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
+        Point2 point = ProjectionMethodExtensions.ProjectPoint(sourceProjection, sourceRaster.Project(x, y, 0d));
         if (PixelCentered && sourceProjection.IsInRange(point.Y, point.X)) {
             return DoubleVector4.Maximum;
         }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// rooted at n, including n itself. Balance is kept by comparing subtree sizes, not colours or
 /// heights.
 /// </summary>
-internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPairDeque<TKey, TValue>, IDictionaryBase<TKey, TValue>, IPairCollection<TKey, TValue>, ISequence<KeyValuePair2<TKey, TValue>>, System.Collections.Generic.IEnumerable<KeyValuePair2<TKey, TValue>>, System.Collections.IEnumerable, IPairView<TKey, TValue> {
+internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPairDeque<TKey, TValue>, IDictionaryBase<TKey, TValue>, IPairCollection<TKey, TValue>, ISequence<MapEntry<TKey, TValue>>, System.Collections.Generic.IEnumerable<MapEntry<TKey, TValue>>, System.Collections.IEnumerable, IPairView<TKey, TValue> {
   internal TKey[] keys;
   private KeyCollection<TKey, TValue> keyCollection;
   internal int[] left;
@@ -36,7 +36,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       return this.keyCollection;
     }
   }
-  public KeyValuePair2<TKey, TValue> LastEntry {
+  public MapEntry<TKey, TValue> LastEntry {
     get {
       int node;
       int last = -1;
@@ -49,9 +49,9 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       // On an empty map this returns a default pair, which cannot be told apart from a stored
       // default key and value.
       if (last < 0) {
-        return default(KeyValuePair2<TKey, TValue>);
+        return default(MapEntry<TKey, TValue>);
       }
-      return new KeyValuePair2<TKey, TValue>(this.keys[last], this.values[last]);
+      return new MapEntry<TKey, TValue>(this.keys[last], this.values[last]);
     }
   }
   public TKey LastKey {
@@ -68,7 +68,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
       return default(TKey);
     }
   }
-  public KeyValuePair2<TKey, TValue> FirstEntry {
+  public MapEntry<TKey, TValue> FirstEntry {
     get {
       int node;
       int first = -1;
@@ -77,9 +77,9 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
         node = this.left[first = node];
       }
       if (first < 0) {
-        return default(KeyValuePair2<TKey, TValue>);
+        return default(MapEntry<TKey, TValue>);
       }
-      return new KeyValuePair2<TKey, TValue>(this.keys[first], this.values[first]);
+      return new MapEntry<TKey, TValue>(this.keys[first], this.values[first]);
     }
   }
   public TKey FirstKey {
@@ -146,7 +146,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// The enumerator holds references to the arrays as they are now. Changing the map while
   /// enumerating is not handled here.
   /// </summary>
-  public override System.Collections.Generic.IEnumerator<KeyValuePair2<TKey, TValue>> GetEnumerator() {
+  public override System.Collections.Generic.IEnumerator<MapEntry<TKey, TValue>> GetEnumerator() {
     return new TreeEnumerator<TKey, TValue>(this.root, this.left, this.right, this.keys, this.values);
   }
   /// <summary>
@@ -195,27 +195,27 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
     }
     return result;
   }
-  public KeyValuePair2<TKey, TValue> RemoveLast() {
+  public MapEntry<TKey, TValue> RemoveLast() {
     // When the map is empty, LastKey is default and Remove finds nothing, so the result is a
     // default pair.
     TKey key = this.LastKey;
-    return new KeyValuePair2<TKey, TValue>(key, this.Remove(key, default(TValue)));
+    return new MapEntry<TKey, TValue>(key, this.Remove(key, default(TValue)));
   }
   public TKey RemoveLastKey() {
     TKey key = this.LastKey;
     this.Remove(key, default(TValue));
     return key;
   }
-  public KeyValuePair2<TKey, TValue> RemoveFirst() {
+  public MapEntry<TKey, TValue> RemoveFirst() {
     TKey key = this.FirstKey;
-    return new KeyValuePair2<TKey, TValue>(key, this.Remove(key, default(TValue)));
+    return new MapEntry<TKey, TValue>(key, this.Remove(key, default(TValue)));
   }
   public TKey RemoveFirstKey() {
     TKey key = this.FirstKey;
     this.Remove(key, default(TValue));
     return key;
   }
-  public override KeyValuePair2<TKey, TValue>[] CopyTo(KeyValuePair2<TKey, TValue>[] array, int index = 0) {
+  public override MapEntry<TKey, TValue>[] CopyTo(MapEntry<TKey, TValue>[] array, int index = 0) {
     this.CopyEntriesTo(array, this.root, index);
     return array;
   }
@@ -819,10 +819,10 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
   /// In-order copy starting at index. It returns the index just past the last written entry. array
   /// must have room for Count entries from index on.
   /// </summary>
-  internal int CopyEntriesTo(KeyValuePair2<TKey, TValue>[] array, int node, int index) {
+  internal int CopyEntriesTo(MapEntry<TKey, TValue>[] array, int node, int index) {
     if (node >= 0) {
       index = this.CopyEntriesTo(array, this.left[node], index);
-      array[index++] = new KeyValuePair2<TKey, TValue>(this.keys[node], this.values[node]);
+      array[index++] = new MapEntry<TKey, TValue>(this.keys[node], this.values[node]);
       index = this.CopyEntriesTo(array, this.right[node], index);
     }
     return index;
@@ -848,7 +848,7 @@ internal sealed class RankedTreeMap<TKey, TValue> : MapBase<TKey, TValue>, IPair
 /// <summary>
 /// In-order walk using an explicit stack of ancestors whose left side is still pending.
 /// </summary>
-internal sealed class TreeEnumerator<TKey, TValue> : EnumeratorBase<KeyValuePair2<TKey, TValue>> {
+internal sealed class TreeEnumerator<TKey, TValue> : EnumeratorBase<MapEntry<TKey, TValue>> {
   private int current;
   private TKey[] keys;
   private int[] left;
@@ -857,9 +857,9 @@ internal sealed class TreeEnumerator<TKey, TValue> : EnumeratorBase<KeyValuePair
   private IDeque<int> stack;
   private TValue[] values;
   #region Properties
-  public override KeyValuePair2<TKey, TValue> Current {
+  public override MapEntry<TKey, TValue> Current {
     get {
-      return new KeyValuePair2<TKey, TValue>(this.keys[this.current], this.values[this.current]);
+      return new MapEntry<TKey, TValue>(this.keys[this.current], this.values[this.current]);
     }
   }
   #endregion

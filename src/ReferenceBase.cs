@@ -6,7 +6,7 @@ internal abstract class ReferenceBase : DeferredMember
 	[Export]
 	public abstract LookupResult Target { get; }
 
-	public override void Accept(INodeVisitor2 visitor, object data = null)
+	public override void Accept(ICodeModelVisitor visitor, object data = null)
 	{
 		visitor.Visit(this, data);
 	}

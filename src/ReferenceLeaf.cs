@@ -18,7 +18,7 @@ internal sealed class ReferenceLeaf : CallableSymbol
 		target = new ReferenceNode.SingleReference<ReferenceBase>.NullableSingleReference(this);
 	}
 
-	public override void Accept(INodeVisitor2 visitor, object data = null)
+	public override void Accept(ICodeModelVisitor visitor, object data = null)
 	{
 		base.Accept(visitor, data);
 		visitor.Visit(this, data);

@@ -234,7 +234,7 @@ internal abstract partial class ReferenceNode : PersistableObject {
         ContextBase item;
         // Order matters: detach the incoming item from its old parent, release the outgoing child,
         // then adopt the new one.
-        if ((item = value) != null) ObjectFactory2.DetachFromParent(item);
+        if ((item = value) != null) ObjectTreeUtil.DetachFromParent(item);
         if ((item = Value) != null) ((ObjectBase) item).Container = null;
         Value = value;
         if ((item = Value) != null) ((ObjectBase) item).Container = this;
@@ -255,7 +255,7 @@ internal abstract partial class ReferenceNode : PersistableObject {
       if (item != null) {
         // A context callback may veto copying a child; a vetoed child leaves this link empty
         // instead of pointing at the source's object.
-        if (context == null || context(item, Element, source)) value = (T0) ObjectFactory2.Clone(item, context);
+        if (context == null || context(item, Element, source)) value = (T0) ObjectTreeUtil.Clone(item, context);
         else value = default(T0);
       }
 

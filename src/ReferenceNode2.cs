@@ -9,7 +9,7 @@ internal sealed class ReferenceNode2 : Statement2
     {
         TargetRef = new ReferenceNode.SingleReference<CallableSymbol>.NullableSingleReference(this);
     }
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

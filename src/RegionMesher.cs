@@ -3,7 +3,7 @@
 /// chunk's cube-map region so that fully empty regions are skipped and fully covered ones are
 /// emitted whole.
 /// </summary>
-internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, IHandler2<RegionChange>
+internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloatScalar, IPathHolder, IHasPrimary, IHasTertiary, ITypedChangeHandler<RegionChange>
 {
 	private float[] errors;
 
@@ -72,7 +72,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 		this.minSize = 512;
 		// The arrays regionModes and regionFlags run in parallel with the cache slots, so all
 		// three must share Capacity2.
-		this.regionCache = new LruCache<CubemapRect>(8192, null, CubemapRect.Empty, new Equality<CubemapRect>(DefaultComparers2<CubemapRect>.AreEqual), null);
+		this.regionCache = new LruCache<CubemapRect>(8192, null, CubemapRect.Empty, new Equality<CubemapRect>(DefaultEquality<CubemapRect>.AreEqual), null);
 		this.regionModes = new MirrorMode[this.regionCache.Capacity2];
 		this.regionFlags = new sbyte[this.regionCache.Capacity2];
 		IWorkBuilder<Pair<ILayerCanvas, CubemapRect>, Pair<CubemapRect, MirrorMode>> builder = WorkFactory<Pair<ILayerCanvas, CubemapRect>, Pair<CubemapRect, MirrorMode>>.Create(new WorkCallback<Pair<ILayerCanvas, CubemapRect>, Pair<CubemapRect, MirrorMode>>(RegionMesher.CheckRegion), "CheckRegion", JobPriority.Normal, null, null, null);

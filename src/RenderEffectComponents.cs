@@ -60,7 +60,7 @@ internal struct ShaderSpec : IComparable<ShaderSpec>, IEquatable<ShaderSpec>
   /// </summary>
   public override string ToString()
   {
-    TextBuilder2 builder = new TextBuilder2(32);
+    CharArrayBuilder builder = new CharArrayBuilder(32);
 
     switch (Stage)
     {
@@ -136,7 +136,7 @@ internal struct ShaderDefinition : IEquatable<ShaderDefinition>
 [TestHook]
 [Inline]
 [Flag]
-internal struct VertexAttribute2 : IEquatable<VertexAttribute2>
+internal struct VertexAttributeBinding : IEquatable<VertexAttributeBinding>
 {
   public readonly int Count;
 
@@ -148,12 +148,12 @@ internal struct VertexAttribute2 : IEquatable<VertexAttribute2>
 
   public readonly Direction2 Format;
 
-  public bool Equals(VertexAttribute2 other)
+  public bool Equals(VertexAttributeBinding other)
   {
     return Count == other.Count && Stream == other.Stream && Offset == other.Offset && Name == other.Name && Format == other.Format;
   }
 
-  internal VertexAttribute2(string name, int stream, Direction2 format, int offset, int count)
+  internal VertexAttributeBinding(string name, int stream, Direction2 format, int offset, int count)
   {
     Name = name;
     Stream = stream;

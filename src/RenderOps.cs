@@ -4,9 +4,9 @@ using System;
 internal static class RenderOps
 {
     /// <summary>Leaves blocks as they are; written as a null config value.</summary>
-    public static readonly IRenderTarget2 None = new NoRenderOp();
+    public static readonly ICubemapRenderOp None = new NoRenderOp();
 
-    public static IBinder<IRenderTarget2> Serializer
+    public static IBinder<ICubemapRenderOp> Serializer
     {
         get
         {
@@ -14,7 +14,7 @@ internal static class RenderOps
         }
     }
 
-    private sealed class NoRenderOp : IRenderTarget2
+    private sealed class NoRenderOp : ICubemapRenderOp
     {
         public int Length => 0;
 
@@ -33,10 +33,10 @@ internal static class RenderOps
 /// <summary>The render targets a heightmap export uses when the caller names none.</summary>
 internal static class RenderTargets
 {
-    public static IRenderTarget2 Default => RenderOps.None;
+    public static ICubemapRenderOp Default => RenderOps.None;
 }
 
-internal sealed class RenderOpSerializer : ConfiguratorObject<IRenderTarget2>
+internal sealed class RenderOpSerializer : ConfiguratorObject<ICubemapRenderOp>
 {
     private readonly ClassType opType;
     internal readonly ClassType BlurType;
@@ -44,12 +44,12 @@ internal sealed class RenderOpSerializer : ConfiguratorObject<IRenderTarget2>
     public override ConfigType Schema => opType;
 
     /// <summary>A missing op is <see cref="RenderOps.None"/>.</summary>
-    protected override IRenderTarget2 NullInstance()
+    protected override ICubemapRenderOp NullInstance()
     {
         return RenderOps.None;
     }
 
-    protected override IRenderTarget2 Deserialize(ConfigValue value)
+    protected override ICubemapRenderOp Deserialize(ConfigValue value)
     {
         if ((object)value.ValueType == (object)BlurType)
         {

@@ -124,7 +124,7 @@ internal sealed partial class RenderPass : RenderPassBase
         }
 
         this.surfaces.Begin();
-        this.surfaces.State = ToggleState2.Off;
+        this.surfaces.State = ShadowCasterToggle.Off;
     }
 
     public override void Draw(CascadedShadowMap map, RenderOptions options = null)
@@ -164,7 +164,7 @@ internal sealed partial class RenderPass : RenderPassBase
             }
 
             this.surfaces.Begin();
-            this.surfaces.State = ToggleState2.On;
+            this.surfaces.State = ShadowCasterToggle.On;
         }
     }
 

@@ -8,7 +8,7 @@ internal partial class RenderSurfaceManager
     /// </summary>
     internal struct Submission
     {
-        public IElementNode2 Model;
+        public IModelNode Model;
         public bool DoubleSided;
         public Affine3d Transform;
         public CheckFlags CheckFlags;
@@ -20,7 +20,7 @@ internal partial class RenderSurfaceManager
     }
 
     private readonly List<Submission> submissions = new List<Submission>();
-    private IElementNode2 model;
+    private IModelNode model;
     private bool doubleSided;
     private Affine3d transform;
 
@@ -55,7 +55,7 @@ internal partial class RenderSurfaceManager
         this.transform = transform;
     }
 
-    public void SetModel(IElementNode2 model, bool doubleSided)
+    public void SetModel(IModelNode model, bool doubleSided)
     {
         this.model = model;
         this.doubleSided = doubleSided;

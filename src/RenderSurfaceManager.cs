@@ -32,7 +32,7 @@ internal partial class RenderSurfaceManager : DisposableBase
         set { options = value ?? new RenderOptions(); }
     }
 
-    public ToggleState2 State { get; set; }
+    public ShadowCasterToggle State { get; set; }
 
     public ShadowSelection Shadows => shadows;
 
@@ -74,7 +74,7 @@ internal partial class RenderSurfaceManager : DisposableBase
     public void End()
     {
         active = false;
-        State = ToggleState2.Off;
+        State = ShadowCasterToggle.Off;
         shadows.Select(null, -1);
         dirty = true;
     }

@@ -73,7 +73,7 @@ internal sealed class RepeatNode : PatternNode
     protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
         => item.Analyze(breadcrumb);
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         item.WriteWithPrecedence(s, flags, Precedence.Atom);
         if (min == 0 && max == 1) s.Append('?', 1);

@@ -17,12 +17,12 @@ internal sealed class ReservedWordRule : Checker<CoreTypeRegistry>
     {
         if (this.words.Count == 0)
             return;
-        ObjectFactory2.Traverse<DeclarationBase>(a, false, x =>
+        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x =>
         {
             if (!x.IsPartial)
                 Check(b, x, x.Name.Target);
         });
-        ObjectFactory2.Traverse<Symbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<Symbol>(a, false, x =>
         {
             if (!x.IsContained)
                 Check(b, x, x.Name.Target);

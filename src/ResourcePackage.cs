@@ -36,10 +36,10 @@ internal sealed class ResourcePackage : TinmanModule
 		activeCount++;
 		EngineApi.Log.Touch();
 		GlApiBinding.Api.Touch();
-		ResourceBase2.Api.Touch();
+		GraphicsApiLibrary.Api.Touch();
 		OpenGlesApi.Api.Touch();
 		PlatformApi.Api.Touch();
-		PlatformApi2.Api.Touch();
+		NativeApi.Api.Touch();
 		
 		FrameProfiler.Log.Touch();
 		FrameProfiler.Section01.Touch();
@@ -302,7 +302,7 @@ internal sealed class ResourcePackage : TinmanModule
 		GraphicsObject.TypeInfo.Touch();
 		GraphicsResource.Registry.Touch();
 		Multisample.Registry.Touch();
-		ResourceCache2.Log.Touch();
+		GpuResourceCache.Log.Touch();
 		ResourceLoader.Log.Touch();
 		SceneDataFormat.Automatic.Touch();
 		SceneDataFormat.Cdb.Touch();

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 #pragma warning disable 1591
-internal abstract partial class GlContextState : GraphicsObject, IHolder2
+internal abstract partial class GlContextState : GraphicsObject, IDriverContextHolder
 {
 	public override sealed bool HasPendingWork
 	{
@@ -635,7 +635,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		{
 			throw GraphicsException.Create("GLEffect.VertexAttributeDeclare", TextBuilder.Concat("Vertex attribute has already been declared: ", name));
 		}
-		foreach (KeyValuePair2<string, IntVector4> item in declaredAttributes)
+		foreach (MapEntry<string, IntVector4> item in declaredAttributes)
 		{
 			IntVector4 pip = item.pip;
 			// Two attributes conflict when they share a semantic and their index ranges [start,

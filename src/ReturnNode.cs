@@ -32,7 +32,7 @@ internal sealed class ReturnNode : Statement2
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

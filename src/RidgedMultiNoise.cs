@@ -7,7 +7,7 @@ internal sealed class RidgedMultiNoise : OctaveNoiseBase
     private double _gain;
     private double _offset;
 
-    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().MultiRidgedType.AsConfigValue()
+    public override ConfigValue ToConfigValue() => ScalarFunctionSchema.Holder.GetInstance().MultiRidgedType.AsConfigValue()
         .NewInstance().SetConfigured("noise", (IFactory)Noise).SetLong("octaves", Octaves)
         .SetNumber("amplitude", Amplitude).SetNumber("frequency", Frequency).SetNumber("offset", _offset)
         .SetNumber("gain", _gain).Resolve(this);

@@ -4,9 +4,9 @@
 /// </summary>
 internal sealed class RuleInfo
 {
-    public readonly RuleFlags2 Flags;
+    public readonly GrammarRuleFlags Flags;
 
-    internal RuleInfo(RuleFlags2 flags)
+    internal RuleInfo(GrammarRuleFlags flags)
     {
         Flags = flags;
     }

@@ -4,5 +4,5 @@
 internal abstract class RuleReference : GrammarSymbol
 {
     public abstract Grammar Owner { get; }
-    public abstract void Bind(GrammarRule expression, RuleFlags2 flags);
+    public abstract void Bind(GrammarRule expression, GrammarRuleFlags flags);
 }

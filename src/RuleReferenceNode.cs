@@ -7,7 +7,7 @@ internal sealed class RuleReferenceNode : RuleReference, NamedRule
     private GrammarRule expression;
     private readonly string name;
     private Grammar grammar;
-    private RuleFlags2 flags;
+    private GrammarRuleFlags flags;
     // Guards the walks that follow references against cycles between rules.
     private bool visiting;
 
@@ -16,9 +16,9 @@ internal sealed class RuleReferenceNode : RuleReference, NamedRule
     public override GrammarRule ParentRule => expression;
     public override Grammar ParentGrammar => grammar;
     public override Grammar Owner => grammar;
-    public override RuleFlags2 RuleFlags => flags;
+    public override GrammarRuleFlags RuleFlags => flags;
 
-    public RuleFlags2 Flags
+    public GrammarRuleFlags Flags
     {
         get { return flags; }
         set { flags = value; }
@@ -32,21 +32,21 @@ internal sealed class RuleReferenceNode : RuleReference, NamedRule
     {
         get
         {
-            if ((flags & RuleFlags2.Atomic) != 0) return RuleType.TopLevel;
-            return (flags & RuleFlags2.Transparent) != 0 ? RuleType.None : RuleType.Add;
+            if ((flags & GrammarRuleFlags.Atomic) != 0) return RuleType.TopLevel;
+            return (flags & GrammarRuleFlags.Transparent) != 0 ? RuleType.None : RuleType.Add;
         }
     }
 
     /// <summary>
     /// Non-terminal rules are tracked per input position, which stops left recursion.
     /// </summary>
-    public override bool HasNode => (flags & RuleFlags2.Terminal) == 0;
+    public override bool HasNode => (flags & GrammarRuleFlags.Terminal) == 0;
 
     public override Precedence Precedence => Precedence.Atom;
 
     public override bool CanMatchEmpty => Follow(() => expression.MatchesEmpty, false);
 
-    public override void Bind(GrammarRule expression, RuleFlags2 flags)
+    public override void Bind(GrammarRule expression, GrammarRuleFlags flags)
     {
         this.expression = expression;
         this.flags = flags;
@@ -111,7 +111,7 @@ internal sealed class RuleReferenceNode : RuleReference, NamedRule
     protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
         => expression == null ? RuleAnalysis.None : expression.Analyze(breadcrumb);
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         s.Append(name);
     }
@@ -133,7 +133,7 @@ internal sealed class RuleReferenceNode : RuleReference, NamedRule
         }
     }
 
-    internal RuleReferenceNode(GrammarRule expression, string name, Grammar grammar, RuleFlags2 flags)
+    internal RuleReferenceNode(GrammarRule expression, string name, Grammar grammar, GrammarRuleFlags flags)
     {
         this.expression = expression;
         this.name = name;

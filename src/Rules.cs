@@ -25,7 +25,7 @@ public abstract bool Equals(IEscapeRule other);
 /// <param name="startIndex">Start position inside the source string.</param>
 /// <param name="output">Output character handler.</param>
 /// <returns>Updated position inside the source string.</returns>
-public abstract int Match(string source, int startIndex, TextBuilder2 output);
+public abstract int Match(string source, int startIndex, CharArrayBuilder output);
 
 /// <summary>
 /// Creates universal translation rule.
@@ -123,7 +123,7 @@ public override bool Equals(IEscapeRule other)
     return o.prefix == prefix;
 }
 
-public override int Match(string source, int startIndex, TextBuilder2 output)
+public override int Match(string source, int startIndex, CharArrayBuilder output)
 {
     if(!StringUtil.kod(source, startIndex, prefix))
         return startIndex;
@@ -170,7 +170,7 @@ public override bool Equals(IEscapeRule other)
     return o.prefix == prefix;
 }
 
-public override int Match(string source, int startIndex, TextBuilder2 output)
+public override int Match(string source, int startIndex, CharArrayBuilder output)
 {
     if(startIndex == source.Length)
         return startIndex;
@@ -224,7 +224,7 @@ public override bool Equals(IEscapeRule other)
         && o.replace == replace;
 }
 
-public override int Match(string source, int startIndex, TextBuilder2 output)
+public override int Match(string source, int startIndex, CharArrayBuilder output)
 {
     // A negative startAt disables matching. An inverse made from a rule with a positive startAt is
     // disabled this way.

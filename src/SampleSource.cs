@@ -5,7 +5,7 @@ using System.Linq;
 /// <summary>
 /// Abstract base class for trajectory iterators.
 /// </summary>
-internal abstract class SampleSource<TPoint, TLayout> : DisposableBase, IBufferSource<TPoint>, IIndexedSource2, Disposable, IDisposableResource, IDisposable where TPoint : struct where TLayout : struct, IGridLayout3<TPoint> {
+internal abstract class SampleSource<TPoint, TLayout> : DisposableBase, IBufferSource<TPoint>, IIndexedSource2, Disposable, IDisposableResource, IDisposable where TPoint : struct where TLayout : struct, IComponentLayout<TPoint> {
 
     /// <summary>
     /// Reads the next trajectory point.

@@ -13,7 +13,7 @@ internal sealed class NanFunction : ScalarFunctionBaseGeneric<IScalarFunction>
 
     public override ConfigValue ToConfigValue()
     {
-        return Runtime2.Holder.GetInstance().NanType
+        return ScalarFunctionSchema.Holder.GetInstance().NanType
             .CreateValue()
             .NewInstance()
             .SetConfigured("noise", (IFactory)Noise)

@@ -10,11 +10,11 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
 
     public override ConfigValue ToConfigValue()
     {
-        return Runtime2.Holder.GetInstance().OpType
+        return ScalarFunctionSchema.Holder.GetInstance().OpType
             .CreateValue()
             .NewInstance()
             .SetConfigured("noise", (IFactory)Noise)
-            .SetChild("op", Runtime2.Holder.GetInstance().OpCodes.ToValue(_op))
+            .SetChild("op", ScalarFunctionSchema.Holder.GetInstance().OpCodes.ToValue(_op))
             .SetConfigured("other", (IFactory)Other)
             .Resolve(this);
     }

@@ -9,7 +9,7 @@ internal sealed class PerlinFunction : ScalarNodeBase
 
     public override ConfigValue ToConfigValue()
     {
-        return Runtime2.Holder.GetInstance().PerlinType
+        return ScalarFunctionSchema.Holder.GetInstance().PerlinType
             .CreateValue()
             .NewInstance()
             .Resolve(this);

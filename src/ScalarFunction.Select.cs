@@ -13,7 +13,7 @@ internal sealed class SelectFunction : ScalarNodeBase
 
     public override ConfigValue ToConfigValue()
     {
-        var t = Runtime2.Holder.GetInstance().SelectType
+        var t = ScalarFunctionSchema.Holder.GetInstance().SelectType
             .CreateValue()
             .NewInstance()
             .SetConfigured("index", (IFactory)_index);

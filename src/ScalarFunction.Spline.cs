@@ -14,7 +14,7 @@ internal sealed class SplineFunction : ScalarFunctionBaseGeneric<IScalarFunction
 
     public override ConfigValue ToConfigValue()
     {
-        return Runtime2.Holder.GetInstance().SplineType
+        return ScalarFunctionSchema.Holder.GetInstance().SplineType
             .CreateValue()
             .NewInstance()
             .SetConfigured("noise", (IFactory)Noise)

@@ -8,7 +8,7 @@ internal sealed class TransformFunction : BinaryFunctionBase<IScalarFunction, IV
 
     public override ConfigValue ToConfigValue()
     {
-        return Runtime2.Holder.GetInstance().TransformType
+        return ScalarFunctionSchema.Holder.GetInstance().TransformType
             .CreateValue()
             .NewInstance()
             .SetChild("noise", Noise.ToConfig())

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal abstract partial class ScalarNodeBase : ValueFunctionBase<double>, IScalarFunction, IGenericArithmetic<double, IScalarFunction>, INumericValue<double>, IValueMarker, ISerializable, IFactory, IEquatable<IValueMarker>
 {
-    public static IBinder<IScalarFunction> NodeRegistry => Runtime2.Holder.GetInstance();
+    public static IBinder<IScalarFunction> NodeRegistry => ScalarFunctionSchema.Holder.GetInstance();
 
     /// <summary>
     /// Parameters are b0..b3, then a0..a3, then c, while the constructor takes them as interleaved

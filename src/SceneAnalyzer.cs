@@ -34,7 +34,7 @@ internal sealed class SceneAnalyzer
         _slicing = slicing;
         // Uses the given projection if there is one, otherwise builds one from the reference's
         // datum.
-        _projection = ProjectionExtensions3.CreateProjection(slicing, projection);
+        _projection = BoundedReferenceExtensions.CreateProjection(slicing, projection);
         _lowerLimit = 65536.0;
 
         _slices = new RankedTreeMap<double, PointBounds2>(ArrayUtil.DoubleOrder, 256);

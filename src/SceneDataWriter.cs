@@ -28,7 +28,7 @@ internal abstract partial class SceneDataWriter : DisposableBase, IDocumentNode2
     // Read:
     public abstract IVectorShape ReadCustomShape(IProgress handler = null);
     public abstract IUnitValue ReadModel(IProgress handler = null);
-    public abstract IElementNode2 ReadLayer(IProgress handler = null);
+    public abstract IModelNode ReadLayer(IProgress handler = null);
     public abstract PyramidSourceData ReadPyramid(IProgress handler = null);
     public abstract MapShape ReadPyramidShape(IProgress handler = null);
     public abstract ILayerCanvas ReadRaster(IProgress handler = null);

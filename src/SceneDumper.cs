@@ -29,7 +29,7 @@ sealed partial class SceneDumper: DisposableBase{
 
   // Methods:
 
-  public void WriteModel(IElementNode2 model){
+  public void WriteModel(IModelNode model){
     // The root is written as position 0 of 1 with the identity transform, so its header reads "- 1
     // of 1".
     WriteModel(model,0,1,Affine3d.Identity);
@@ -164,7 +164,7 @@ sealed partial class SceneDumper: DisposableBase{
   /// <summary>
   /// Writes nothing when box, mass and sphere are all empty or zero.
   /// </summary>
-  void WriteCollider(IContainerNode2 container){
+  void WriteCollider(ICollisionShape container){
     Bounds32 box=container.Primary;
     Vector3 mass=container.Secondary;
     Bounds3 sphere=container.Bounds;
@@ -301,7 +301,7 @@ sealed partial class SceneDumper: DisposableBase{
     WriteParameter(name,value,parameter);
   }
 
-  void WriteModel(IElementNode2 model,int position,int count,Affine3d transform){
+  void WriteModel(IModelNode model,int position,int count,Affine3d transform){
     int id;
     // A repeated model is written as a reference, which also stops recursion through cyclic
     // children.

@@ -77,7 +77,7 @@ internal interface IQueryBuilder {
 internal interface IChangeListener {
     void OnChanged(IDocumentSession p0, ISceneGraphNode p1, IValueMatcher p2);
 }
-internal interface IValueHolder2<T0> : IChangeListener {
+internal interface IListeningValueHolder<T0> : IChangeListener {
     T0 Value { get; set; }
 }
 internal interface INamedValue {
@@ -215,7 +215,7 @@ internal interface IMetricsSource {
 /// Original is readonly, so its reference cannot be reassigned after construction, while Current
 /// can be replaced at any time. Readonly does not stop the referenced object from being mutated.
 /// </summary>
-internal sealed class ResourceHolder2 {
+internal sealed class MapShapeHolder {
     public MapShape Current;
     public readonly MapShape Original;
 }
@@ -349,7 +349,7 @@ internal interface IFunction<in T0, out T1> where T0 : struct where T1 : struct 
     T1 Compose(T0 p0, double p1, double p2, double p3);
 }
 [ValueLayout]
-internal interface IGridLayout3<T0> where T0 : struct {
+internal interface IComponentLayout<T0> where T0 : struct {
     int ComponentCount { get; }
     SlotKind Kind { get; }
     [HotPath]
@@ -387,7 +387,7 @@ internal interface IDocumentNode2 : Disposable, IDisposableResource, System.IDis
     [Synchronized]
     IUnitValue ReadModel(IProgress p0 = null);
     [Synchronized]
-    IElementNode2 ReadLayer(IProgress p0 = null);
+    IModelNode ReadLayer(IProgress p0 = null);
     [Configure]
     [Synchronized]
     PyramidSourceData ReadPyramid(IProgress p0 = null);
@@ -474,7 +474,7 @@ internal partial interface IElementNode : CacheObject, IResourceHandle, Disposab
     [Indexed]
     IGridSource GridSource { get; }
     [Indexed]
-    ResourceCache2 Cache { get; }
+    GpuResourceCache Cache { get; }
     Rect Viewport { get; }
     [Indexed]
     string Name { get; }

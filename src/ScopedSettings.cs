@@ -101,7 +101,7 @@ internal sealed class ScopedSettings : CacheObject
     [HotPath]
     public int GetInt(string name, int defaultValue = 0)
     {
-        return Cast2<int>.Convert(Find(name), defaultValue);
+        return ValueBox<int>.Convert(Find(name), defaultValue);
     }
 
     /// <summary>
@@ -155,7 +155,7 @@ internal sealed class ScopedSettings : CacheObject
     /// <returns>The current state manager.</returns>
     public ScopedSettings SetInt(string name, int value)
     {
-        Set(name, Cast2<int>.Convert(value));
+        Set(name, ValueBox<int>.Convert(value));
         return this;
     }
 }

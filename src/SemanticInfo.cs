@@ -14,7 +14,7 @@ sealed class SemanticInfo<T0> where T0 : SymbolNode
 	public readonly T0 Source;
 	public readonly int Order;
 	public readonly int PipelineIndex;
-	public readonly Category2 SystemValue;
+	public readonly ShaderSystemValue SystemValue;
 	public readonly Direction2 Category;
 	public SemanticInfo(T0 source)
 	{
@@ -24,7 +24,7 @@ sealed class SemanticInfo<T0> where T0 : SymbolNode
 		// int.MaxValue means no Order attribute was given; Validate checks for this value.
 		int order = int.MaxValue;
 		int pipelineIndex = 0;
-		Category2 systemValue = Category2.None;
+		ShaderSystemValue systemValue = ShaderSystemValue.None;
 		Direction2 category = Direction2.None;
 		int binding = 0;
 		string condition = null;

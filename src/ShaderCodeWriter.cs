@@ -149,7 +149,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 					FilePath entryFile = OutputFile.TrimFromLast('.').AppendSuffix(string.Concat(".", entry.Source.Name.DisplayText)).AppendSuffix(extension);
 					AddBucketEntry(entryFile, currentMapping.TargetName, 0, null);
 					WriteEntryPoint(entryFile, (PrimitiveType)node, method, entry, (IRuleSetSource)attribute);
-					foreach (KeyValuePair2<string, string[]> suffix in Suffixes) {
+					foreach (MapEntry<string, string[]> suffix in Suffixes) {
 						// A suffix lists the "Type.Method" names it excludes. A variant file is
 						// written only when the entry point is not on that list.
 						if (Array.IndexOf(suffix.Value, string.Format("{0}.{1}", ((SymbolNode)entry.Source).AsAlias.TypeName, entry.Source.Name)) < 0) {
@@ -231,7 +231,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 						if (array != null) {
 							type = array.ElementType;
 						}
-						ArrayType2 generic = type as ArrayType2;
+						GenericTypeReference generic = type as GenericTypeReference;
 						if (generic != null) {
 							string name = generic.Name.ToString();
 							// These resource type names are accepted with any type arguments.
@@ -539,10 +539,10 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 			if (info.Kind != Attributes.None) {
 				throw CreateNotSupported(node);
 			}
-			// The cast runs before the ArrayType2 test, so the field type must be a ValueTypeNode
+			// The cast runs before the GenericTypeReference test, so the field type must be a ValueTypeNode
 			// or this throws an InvalidCastException.
 			var valueType = (ValueTypeNode)type;
-			ArrayType2 generic = type as ArrayType2;
+			GenericTypeReference generic = type as GenericTypeReference;
 			if (generic != null) {
 				TypeSymbol argument = generic.TypeArguments.GetAt(0);
 				if (argument.IsResolved && AttributeArgumentExtensions.WrapAsValue<SymbolNode>(argument.Symbol).Stage == CodeKind.StageData) {
@@ -577,31 +577,31 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 				break;
 			default:
 				switch (info.SystemValue) {
-				case Category2.Position:
+				case ShaderSystemValue.Position:
 					semantic = "SYSTEM_POSITION";
 					break;
-				case Category2.Target:
+				case ShaderSystemValue.Target:
 					semantic = "SYSTEM_TARGET";
 					break;
-				case Category2.Depth:
+				case ShaderSystemValue.Depth:
 					semantic = "SYSTEM_DEPTH";
 					break;
-				case Category2.DepthLessEqual:
+				case ShaderSystemValue.DepthLessEqual:
 					semantic = "SYSTEM_DEPTH_LESS_EQUAL";
 					break;
-				case Category2.DepthGreaterEqual:
+				case ShaderSystemValue.DepthGreaterEqual:
 					semantic = "SYSTEM_DEPTH_GREATER_EQUAL";
 					break;
-				case Category2.DispatchId:
+				case ShaderSystemValue.DispatchId:
 					semantic = "SYSTEM_DISPATCH_ID";
 					break;
-				case Category2.ThreadId:
+				case ShaderSystemValue.ThreadId:
 					semantic = "SYSTEM_THREAD_ID";
 					break;
-				case Category2.TessellateFactorInner:
+				case ShaderSystemValue.TessellateFactorInner:
 					semantic = "SYSTEM_TESSELLATE_FACTOR_INNER";
 					break;
-				case Category2.TessellateFactorOuter:
+				case ShaderSystemValue.TessellateFactorOuter:
 					semantic = "SYSTEM_TESSELLATE_FACTOR_OUTER";
 					break;
 				default:
@@ -620,7 +620,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 			// Only fields in a category, or system Position or Target, take an index from Binding.
 			// Other system values print without an index.
 			if (info.Category == Direction2.None) {
-				semanticIndex = info.SystemValue == Category2.Position || info.SystemValue == Category2.Target ? info.Binding : -1;
+				semanticIndex = info.SystemValue == ShaderSystemValue.Position || info.SystemValue == ShaderSystemValue.Target ? info.Binding : -1;
 			} else {
 				semanticIndex = info.Binding;
 			}
@@ -690,7 +690,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 	public sealed override void Visit(ParameterInfo node, object state)
 	{
 		SemanticInfo<ParameterInfo> info = AttributeArgumentExtensions.WrapAsValue<ParameterInfo>(node);
-		if (info.Kind != Attributes.None || info.SystemValue != Category2.None) {
+		if (info.Kind != Attributes.None || info.SystemValue != ShaderSystemValue.None) {
 			throw CreateNotSupported(node);
 		}
 		// A negative Direction is written as out, zero as inout, and a positive value as a plain
@@ -1416,7 +1416,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 		FilePath directory = RootNode.TrimFromLast('.').AppendSuffix(string.Concat(".", suffix)).Combine(currentMapping.TargetName);
 		FilePath baseFile = OutputFile.TrimFromLast('.');
 		FilePath file = directory.Combine(baseFile.AppendSuffix(string.Concat(".", entry.Source.Name.DisplayText)).AppendSuffix(extension).Name);
-		var text = new TextBuilder2(32);
+		var text = new CharArrayBuilder(32);
 		string registerSuffix;
 		if ((registerSuffix = GetRegisterSuffix(suffix)) != null) {
 			text.Append(registerSuffix).Append(2);
@@ -1511,7 +1511,7 @@ internal abstract class ShaderCodeWriter : ShaderGeneratorBase
 			if (input == null || !input.ElementType.IsResolved || AttributeArgumentExtensions.WrapAsValue<SymbolNode>(input.ElementType.Symbol).Stage != CodeKind.StageParameters) {
 				throw CreateNotSupportedWithDetail(method, "Incorrect Geometry Shader signature.");
 			}
-			ArrayType2 stream = parameters.GetAt(1).Type as ArrayType2;
+			GenericTypeReference stream = parameters.GetAt(1).Type as GenericTypeReference;
 			// The stream must be a STREAM type with one type argument that resolves to a parameter
 			// struct.
 			if (stream == null || (stream.Name.ToString() != "STREAM" || stream.TypeArguments.Length != 1 || !stream.TypeArguments.GetAt(0).IsResolved || AttributeArgumentExtensions.WrapAsValue<SymbolNode>(stream.TypeArguments.GetAt(0).Symbol).Stage != CodeKind.StageParameters)) {

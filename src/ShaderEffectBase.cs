@@ -5,7 +5,7 @@ internal abstract partial class ShaderEffectBase : ILogSink
   private readonly IArrayList<int> _passes;
   private readonly IIndexedList<ShaderDefinition> _definitions;
   private readonly IPairDeque<ShaderSpec, int> _shaderIndices;
-  private readonly IIndexedList<VertexAttribute2> _vertexAttributes;
+  private readonly IIndexedList<VertexAttributeBinding> _vertexAttributes;
 
   protected abstract string EffectName
   {
@@ -78,7 +78,7 @@ internal abstract partial class ShaderEffectBase : ILogSink
   [Hook]
   public void AddVertexAttribute(string name, int stream, Direction2 format, int offset = 0, int count = 1)
   {
-    _vertexAttributes.Add(new VertexAttribute2(name, stream, format, offset, count));
+    _vertexAttributes.Add(new VertexAttributeBinding(name, stream, format, offset, count));
   }
 
   protected ShaderEffectBase(EffectHost host)
@@ -89,7 +89,7 @@ internal abstract partial class ShaderEffectBase : ILogSink
     _passes = new OrderedTreeSet<int>(ArrayUtil.IntComparer, 12);
     _definitions = new ArrayList<ShaderDefinition>(12);
     _shaderIndices = new RankedTreeMap<ShaderSpec, int>(new Comparison2<ShaderSpec>(DefaultComparers<ShaderSpec>.Default), 12);
-    _vertexAttributes = new ArrayList<VertexAttribute2>(12);
+    _vertexAttributes = new ArrayList<VertexAttributeBinding>(12);
   }
 
   private static GraphicsException CreateShaderException(string source, ShaderSpec spec, string detail)

@@ -51,7 +51,7 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 		// write.
 		if ( NamespaceRoot != null )
 		{
-			foreach ( KeyValuePair2<string, IArrayList<BindingEntry>> bucket in buckets )
+			foreach ( MapEntry<string, IArrayList<BindingEntry>> bucket in buckets )
 			{
 				// Relative to the fallback root when one is set, otherwise to the root node.
 				FilePath target = FilePath.Empty.Combine(PathExtensions.MakeRelative(FallbackRoot ?? RootNode, NamespaceRoot, false, true));
@@ -156,7 +156,7 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 	{
 		throw CreateNotSupported(node);
 	}
-	public sealed override void Visit(ArrayType2 node, Object state)
+	public sealed override void Visit(GenericTypeReference node, Object state)
 	{
 		throw CreateNotSupported(node);
 	}
@@ -191,8 +191,8 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 			{
 				throw CreateNotSupported(method);
 			}
-			Category2 systemValue = info.SystemValue;
-			if ( systemValue != Category2.DispatchThreadId && systemValue != Category2.GroupThreadId )
+			ShaderSystemValue systemValue = info.SystemValue;
+			if ( systemValue != ShaderSystemValue.DispatchThreadId && systemValue != ShaderSystemValue.GroupThreadId )
 			{
 				throw CreateNotSupported(method);
 			}
@@ -332,7 +332,7 @@ abstract class ShaderGeneratorBase : NodeVisitor, IShaderGenerator
 			// For each stage, creates the stage folder and deletes files inside it that ShouldEmit
 			// accepts; folders always pass the filter so the walk goes into them.
 			PathExtensions.DeleteRecursive(PathExtensions.CreateDirectory(root.Child(stage.TargetName)), false, new PathFilter(AcceptStageFile), null);
-			foreach ( KeyValuePair2<string, string[]> suffix in Suffixes )
+			foreach ( MapEntry<string, string[]> suffix in Suffixes )
 			{
 				// The same cleanup runs in a sibling root per suffix, e.g. root "Shaders.gen" with
 				// suffix "x" becomes "Shaders.x".

@@ -34,7 +34,7 @@ internal sealed class ShaderImporter
             source.Append(line.TrimEnd('\r')).Append('\n');
             if (defines != null && text.StartsWith("#version"))
             {
-                foreach (KeyValuePair2<string, bool> define in defines)
+                foreach (MapEntry<string, bool> define in defines)
                 {
                     source.Append("#define ").Append(define.pio).Append(define.pip ? " 1\n" : " 0\n");
                 }

@@ -1,6 +1,6 @@
 
 
-internal abstract partial class ShaderMessagePump : ResourceBase2
+internal abstract partial class ShaderMessagePump : GraphicsApiLibrary
 {
 	/// <summary>
 	/// Disposes the shared message buffer first, then drops the per-message arrays so a later

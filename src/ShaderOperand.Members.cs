@@ -1,8 +1,8 @@
 /// <summary>Readings of an input event under the names the widgets use, and the copies moved by an offset.</summary>
 internal sealed partial class ShaderOperand
 {
-    public static readonly ShaderOperand CloseRequest = new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, Size2.Zero, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Close, CodeFlags.None);
-    public static readonly ShaderOperand Exit = new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, Size2.Zero, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Exit, CodeFlags.None);
+    public static readonly ShaderOperand CloseRequest = new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, Size2.Zero, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Close, CodeFlags.None);
+    public static readonly ShaderOperand Exit = new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, Size2.Zero, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Exit, CodeFlags.None);
 
     /// <summary>The pointer position.</summary>
     public Size2 Position => First;

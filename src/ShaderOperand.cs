@@ -7,17 +7,17 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     /// Marker operands carry only a ProcessingStage and the process time at class load; every other
     /// field is empty, so they are told apart by Stage alone.
     /// </summary>
-    public static readonly ShaderOperand Start = new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, new Size2(0, 0), new Size2(0, 0), 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Start, CodeFlags.None);
-    public static readonly ShaderOperand Terminator = new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, new Size2(0, 0), new Size2(0, 0), 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Terminator, CodeFlags.None);
-    public static readonly ShaderOperand Separator = new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, new Size2(0, 0), new Size2(0, 0), 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Separator, CodeFlags.None);
+    public static readonly ShaderOperand Start = new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, new Size2(0, 0), new Size2(0, 0), 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Start, CodeFlags.None);
+    public static readonly ShaderOperand Terminator = new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, new Size2(0, 0), new Size2(0, 0), 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Terminator, CodeFlags.None);
+    public static readonly ShaderOperand Separator = new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, new Size2(0, 0), new Size2(0, 0), 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Separator, CodeFlags.None);
     /// <summary>
     /// Unlike the markers, Default has Time 0 and Stage None, so it never compares as a freshly
     /// built operand.
     /// </summary>
-    public static readonly ShaderOperand Default = new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, new Size2(0, 0), new Size2(0, 0), 0, 0, ProcessingStage.None, CodeFlags.None);
+    public static readonly ShaderOperand Default = new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, new Size2(0, 0), new Size2(0, 0), 0, 0, ProcessingStage.None, CodeFlags.None);
     public readonly SearchDirection Slot;
     public readonly char Symbol;
-    public readonly TokenKind2 Register;
+    public readonly KeyCode Register;
     public readonly CodeFlags Flags;
     public readonly Size2 First;
     public readonly Size2 Second;
@@ -30,11 +30,11 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     {
         // Flags are masked to SymbolMask, so modifier bits passed here never survive on a Symbol
         // operand.
-        return new ShaderOperand(SearchDirection.None, symbol, TokenKind2.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Symbol, flags & CodeFlags.SymbolMask);
+        return new ShaderOperand(SearchDirection.None, symbol, KeyCode.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Symbol, flags & CodeFlags.SymbolMask);
     }
 
     [Factory]
-    public static ShaderOperand CreateRegister(TokenKind2 register, Size2 value, CodeFlags flags)
+    public static ShaderOperand CreateRegister(KeyCode register, Size2 value, CodeFlags flags)
     {
         return new ShaderOperand(SearchDirection.None, '\0', register, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Single, flags);
     }
@@ -42,29 +42,29 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     [Factory]
     public static ShaderOperand CreateSlot(SearchDirection slot, Size2 value, CodeFlags flags)
     {
-        return new ShaderOperand(slot, '\0', TokenKind2.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Single, flags);
+        return new ShaderOperand(slot, '\0', KeyCode.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Single, flags);
     }
 
     [Factory]
     public static ShaderOperand CreateRange(Size2 address, Size2 value, int size, CodeFlags flags)
     {
-        return new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, address, value, size, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Range, flags);
+        return new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, address, value, size, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Range, flags);
     }
 
     [Factory]
     public static ShaderOperand CreateWithFirst(Size2 address)
     {
-        return new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, address, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.First, CodeFlags.None);
+        return new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, address, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.First, CodeFlags.None);
     }
 
     [Factory]
     public static ShaderOperand CreateWithSecond(Size2 address)
     {
-        return new ShaderOperand(SearchDirection.None, '\0', TokenKind2.None, address, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Second, CodeFlags.None);
+        return new ShaderOperand(SearchDirection.None, '\0', KeyCode.None, address, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Second, CodeFlags.None);
     }
 
     [Factory]
-    public static ShaderOperand CreateRegisterAlt(TokenKind2 register, Size2 value, CodeFlags flags)
+    public static ShaderOperand CreateRegisterAlt(KeyCode register, Size2 value, CodeFlags flags)
     {
         return new ShaderOperand(SearchDirection.None, '\0', register, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Alt, flags);
     }
@@ -72,11 +72,11 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     [Factory]
     public static ShaderOperand CreateSlotAlt(SearchDirection slot, Size2 value, CodeFlags flags)
     {
-        return new ShaderOperand(slot, '\0', TokenKind2.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Alt, flags);
+        return new ShaderOperand(slot, '\0', KeyCode.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Alt, flags);
     }
 
     [Factory]
-    public static ShaderOperand CreateRegisterWide(TokenKind2 register, Size2 value, CodeFlags flags)
+    public static ShaderOperand CreateRegisterWide(KeyCode register, Size2 value, CodeFlags flags)
     {
         return new ShaderOperand(SearchDirection.None, '\0', register, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Wide, flags);
     }
@@ -84,11 +84,11 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     [Factory]
     public static ShaderOperand CreateSlotWide(SearchDirection slot, Size2 value, CodeFlags flags)
     {
-        return new ShaderOperand(slot, '\0', TokenKind2.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Wide, flags);
+        return new ShaderOperand(slot, '\0', KeyCode.None, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Wide, flags);
     }
 
     [Factory]
-    public static ShaderOperand CreateRegisterFinal(TokenKind2 register, Size2 value, CodeFlags flags)
+    public static ShaderOperand CreateRegisterFinal(KeyCode register, Size2 value, CodeFlags flags)
     {
         return new ShaderOperand(SearchDirection.None, '\0', register, value, Size2.Zero, 0, PlatformInfo.ElapsedMilliseconds, ProcessingStage.Final, flags);
     }
@@ -114,7 +114,7 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     /// </summary>
     public bool IsRegisterOperand
     {
-        get { return Stage == ProcessingStage.Symbol || ((Stage == ProcessingStage.Alt || Stage == ProcessingStage.Wide || Stage == ProcessingStage.Single || Stage == ProcessingStage.Final) && Register != TokenKind2.None); }
+        get { return Stage == ProcessingStage.Symbol || ((Stage == ProcessingStage.Alt || Stage == ProcessingStage.Wide || Stage == ProcessingStage.Single || Stage == ProcessingStage.Final) && Register != KeyCode.None); }
     }
 
     /// <summary>
@@ -146,7 +146,7 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     }
 
     [HotPath]
-    public bool IsRegister(TokenKind2 register, CodeFlags modifiers = CodeFlags.None)
+    public bool IsRegister(KeyCode register, CodeFlags modifiers = CodeFlags.None)
     {
         // Modifier bits must match exactly, so an operand with extra modifiers fails even when the
         // wanted ones are present.
@@ -164,7 +164,7 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     /// this operand carries; a register with no modifier flag gives 0 and falls through to false.
     /// </summary>
     [HotPath]
-    public bool MatchesRegister(TokenKind2 register)
+    public bool MatchesRegister(KeyCode register)
     {
         CodeFlags modifier;
         if (IsRegisterKind(register))
@@ -189,7 +189,7 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     }
 
     [HotPath]
-    public bool IsRegisterKind(TokenKind2 register)
+    public bool IsRegisterKind(KeyCode register)
     {
         return Stage == ProcessingStage.Alt && this.Register == register;
     }
@@ -205,13 +205,13 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     /// modifier bits.
     /// </summary>
     [HotPath]
-    public bool IsRegisterOrOther(TokenKind2 register, CodeFlags modifiers = CodeFlags.None)
+    public bool IsRegisterOrOther(KeyCode register, CodeFlags modifiers = CodeFlags.None)
     {
         return (IsRegisterKind(register) && (Flags & CodeFlags.ModifierMask) == modifiers) || IsRegisterWithFlags(register, modifiers);
     }
 
     [HotPath]
-    public bool IsRegisterAlt(TokenKind2 register)
+    public bool IsRegisterAlt(KeyCode register)
     {
         return Stage == ProcessingStage.Wide && this.Register == register;
     }
@@ -223,7 +223,7 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     }
 
     [HotPath]
-    public bool IsRegisterWithFlags(TokenKind2 register, CodeFlags modifiers = CodeFlags.None)
+    public bool IsRegisterWithFlags(KeyCode register, CodeFlags modifiers = CodeFlags.None)
     {
         return Stage == ProcessingStage.Final && this.Register == register && (Flags & CodeFlags.ModifierMask) == modifiers;
     }
@@ -237,7 +237,7 @@ internal sealed partial class ShaderOperand : IEquatable<ShaderOperand>, IDispat
     /// <summary>
     /// Every field is set once here and then read-only; new values come only from the factories.
     /// </summary>
-    private ShaderOperand(SearchDirection slot, char symbol, TokenKind2 register, Size2 first, Size2 second, int count, int time, ProcessingStage stage, CodeFlags flags)
+    private ShaderOperand(SearchDirection slot, char symbol, KeyCode register, Size2 first, Size2 second, int count, int time, ProcessingStage stage, CodeFlags flags)
     {
         this.Slot = slot;
         this.Symbol = symbol;

@@ -34,7 +34,7 @@ internal sealed class ShaderReflection
     /// </summary>
     public override string ToString()
     {
-        TextBuilder2 dest = new TextBuilder2(32);
+        CharArrayBuilder dest = new CharArrayBuilder(32);
 
         if (this.constantBuffers.Length > 0)
         {

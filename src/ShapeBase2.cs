@@ -446,9 +446,9 @@ abstract partial class ShapeBase2: SerializableBase, IVectorShape, ILayoutInfo, 
 		return new CubeShape(this, angle, Space.WithProjection(Orientation.Planar), Filter, null);
 	}
 
-	public virtual IVectorShape Extrude(CoordinateOperation2 operation, double offset = 0, GeocentricTransform transform = null, Corner corner = Corner.None)
+	public virtual IVectorShape Extrude(CoordinateTransformation operation, double offset = 0, GeocentricTransform transform = null, Corner corner = Corner.None)
 	{
-		CoordinateOperation2 resolved;
+		CoordinateTransformation resolved;
 		if ((resolved = ResolveOperation(operation, transform)) == null)
 		{
 			return null;
@@ -540,15 +540,15 @@ abstract partial class ShapeBase2: SerializableBase, IVectorShape, ILayoutInfo, 
 		stream.WriteObject((filter == null || filter.IsEmpty) ? null : (object)filter as ISerializable);
 	}
 
-	protected CoordinateOperation2 ResolveOperation(CoordinateOperation2 operation, GeocentricTransform transform = null)
+	protected CoordinateTransformation ResolveOperation(CoordinateTransformation operation, GeocentricTransform transform = null)
 	{
-		CoordinateOperation2 result = operation;
+		CoordinateTransformation result = operation;
 		if (result == null && transform != null)
 		{
 			try
 			{
 				// A failed georeference yields null, so Extrude returns null instead of throwing.
-				result = new CoordinateOperation2(Space, transform.GeoReference, null, true);
+				result = new CoordinateTransformation(Space, transform.GeoReference, null, true);
 			}
 			catch (GeorefException)
 			{

@@ -84,7 +84,7 @@ internal sealed class ShapeCodec : ConfiguratorObject<IVectorShape>
     if (type == FileShape)
     {
       var data = DataSource.Schema.ReadChild(config, "data");
-      ShapeFormat2 format = ShapeFormat2.Resolve(config.GetString("format", false));
+      ShapeFileFormat format = ShapeFileFormat.Resolve(config.GetString("format", false));
       RouteKind kinds = 0;
       if (config.GetBool("georef"))
         kinds |= RouteKind.Georef;
@@ -251,7 +251,7 @@ internal sealed class ShapeCodec : ConfiguratorObject<IVectorShape>
       .With(RootShape)
 
       .With("data", DataSource.Schema.Name, "# != null")
-      .With("format", ConfigType.Text, ConfigValue.NewString(ShapeFormat2.AnyFormat.Title))
+      .With("format", ConfigType.Text, ConfigValue.NewString(ShapeFileFormat.AnyFormat.Title))
       .With("georef", ConfigType.Boolean, ConfigValue.TrueValue)
       .With("merge", ConfigType.Boolean, ConfigValue.FalseValue)
       .With("metadata", ConfigType.Boolean, ConfigValue.FalseValue)

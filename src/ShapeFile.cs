@@ -5,7 +5,7 @@
 sealed class ShapeFile : HeightmapDecorator
 {
     private readonly IFlagged data;
-    private readonly ShapeFormat2 format;
+    private readonly ShapeFileFormat format;
     private readonly RouteKind kinds;
     private readonly IRouteKey modifier;
     private readonly IRouteChecker filter;
@@ -40,7 +40,7 @@ sealed class ShapeFile : HeightmapDecorator
         return value;
     }
 
-    internal ShapeFile(IFlagged data, ShapeFormat2 format, RouteKind kinds, IRouteKey modifier, IRouteChecker filter)
+    internal ShapeFile(IFlagged data, ShapeFileFormat format, RouteKind kinds, IRouteKey modifier, IRouteChecker filter)
         : base(null, Load(data, format, kinds, modifier, filter))
     {
         this.data = data;
@@ -51,7 +51,7 @@ sealed class ShapeFile : HeightmapDecorator
     }
 
     /// <summary>Reads every shape the filter accepts, after the modifier, merged into one.</summary>
-    private static IVectorShape Load(IFlagged data, ShapeFormat2 format, RouteKind kinds, IRouteKey modifier, IRouteChecker filter)
+    private static IVectorShape Load(IFlagged data, ShapeFileFormat format, RouteKind kinds, IRouteKey modifier, IRouteChecker filter)
     {
         IRouteSession session = format.ReadShapes(data, kinds);
         if (modifier != null)

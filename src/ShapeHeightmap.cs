@@ -90,7 +90,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	{
 		Orientation face = LodCodec.LevelOf(tile_id);
 
-		TileLayout2 tile_bounds_on_lod = LodCodec.DecodeTile(LodCodec.StripLevel(tile_id), LimitX, LimitY);
+		LodTile tile_bounds_on_lod = LodCodec.DecodeTile(LodCodec.StripLevel(tile_id), LimitX, LimitY);
 
 		HeightmapRegion height_Load_Info;
 
@@ -715,7 +715,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			if ((num2 = Height_Infos.FindPageKey(Store_Index, num)) != -1)
 			{
 				// 1073741824 is 2^30, the full tile extent used to decode a page key.
-				TileLayout2 current = LodCodec.DecodeTile(LodCodec.StripLevel(num2), 1073741824, 1073741824);
+				LodTile current = LodCodec.DecodeTile(LodCodec.StripLevel(num2), 1073741824, 1073741824);
 
 				CubemapRect[] array = hzmps_bounds;
 

@@ -438,7 +438,7 @@ internal sealed class ColorRampRenderer : AdaptiveRasterizer<HeightmapRegion>
         MaterialMath.BlendFour(first, second, third, 0L, (int)(weights.X * 255.0), (int)(weights.Y * 255.0), (int)(weights.Z * 255.0), 0);
 }
 
-internal abstract partial class ShapeBase4 : DisposableBase, IRouteSession, IAcquirable<IRouteSession>, Disposable, IDisposableResource, IDisposable, IRouteInfo, IDescribable
+internal abstract partial class ShapeReaderBase : DisposableBase, IRouteSession, IAcquirable<IRouteSession>, Disposable, IDisposableResource, IDisposable, IRouteInfo, IDescribable
 {
     protected ErrorCollector Items;
     private readonly RouteKind _kind;
@@ -491,9 +491,9 @@ internal abstract partial class ShapeBase4 : DisposableBase, IRouteSession, IAcq
     #region Protected
 
     /// <summary>
-    /// Initialize a new instance of the <see cref="ShapeBase4" /> object.
+    /// Initialize a new instance of the <see cref="ShapeReaderBase" /> object.
     /// </summary>
-    protected ShapeBase4(RouteKind kind = RouteKind.All) : base(false)
+    protected ShapeReaderBase(RouteKind kind = RouteKind.All) : base(false)
     {
         _kind = kind;
         Items = new ErrorCollector();

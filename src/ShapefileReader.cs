@@ -1,7 +1,7 @@
 using System;
 
 
-internal sealed class ShapefileReader : ShapeBase4
+internal sealed class ShapefileReader : ShapeReaderBase
 {
 	[Borrowed]
 	private ByteBuffer textBuffer;

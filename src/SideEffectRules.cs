@@ -10,7 +10,7 @@ internal sealed class SideEffectRules : Checker<CoreTypeRegistry>
     public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
     {
         // Expressions with multiple side effects.
-        ObjectFactory2.Traverse<CallableSymbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<CallableSymbol>(a, false, x =>
         {
             // An arity above 1 is taken to mean more than one side effect in a nested expression;
             // that is reported as an error.

@@ -8,9 +8,9 @@ using System.Collections.Generic;
 internal sealed class Signature : IEnumerable<DeclarationBase>
 {
     private readonly DeclarationBase[] types;
-    private readonly Dictionary<DeclarationBase, Severity2> levels;
+    private readonly Dictionary<DeclarationBase, ThrowSeverity> levels;
 
-    public Signature(DeclarationBase[] types, Dictionary<DeclarationBase, Severity2> levels)
+    public Signature(DeclarationBase[] types, Dictionary<DeclarationBase, ThrowSeverity> levels)
     {
         this.types = types;
         this.levels = levels;
@@ -25,12 +25,12 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
     /// <summary>
     /// The strongest severity of all types; None when there are none.
     /// </summary>
-    public Severity2 OverallSeverity
+    public ThrowSeverity OverallSeverity
     {
         get
         {
-            Severity2 result = Severity2.None;
-            foreach (Severity2 level in levels.Values)
+            ThrowSeverity result = ThrowSeverity.None;
+            foreach (ThrowSeverity level in levels.Values)
             {
                 if (level > result)
                     result = level;
@@ -39,18 +39,18 @@ internal sealed class Signature : IEnumerable<DeclarationBase>
         }
     }
 
-    public Severity2 ThrowLevel => OverallSeverity;
+    public ThrowSeverity ThrowLevel => OverallSeverity;
 
     /// <summary>Same as <see cref="OverallSeverity"/>: Throws when the code certainly throws.</summary>
-    public Severity2 Outcome => OverallSeverity;
+    public ThrowSeverity Outcome => OverallSeverity;
 
     /// <summary>
     /// The severity of one type; None for a type that is not in the signature.
     /// </summary>
-    public Severity2 GetSeverity(DeclarationBase type)
+    public ThrowSeverity GetSeverity(DeclarationBase type)
     {
-        Severity2 level;
-        return type != null && levels.TryGetValue(type, out level) ? level : Severity2.None;
+        ThrowSeverity level;
+        return type != null && levels.TryGetValue(type, out level) ? level : ThrowSeverity.None;
     }
 
     public IEnumerator<DeclarationBase> GetEnumerator()

@@ -2,7 +2,7 @@
 /// Ellipsoidal sinusoidal projection: x uses the parallel radius, y uses the meridian arc from the
 /// series.
 /// </summary>
-internal sealed class Sinusoidal : ProjectionBase2 {
+internal sealed class Sinusoidal : ProjectionMethodBase {
     private readonly double semiMajorAxis;
     private readonly DoubleVector4 meridianSeries;
     private readonly double eccentricitySquared;
@@ -14,8 +14,8 @@ internal sealed class Sinusoidal : ProjectionBase2 {
     public override bool
        IsInRange(double latitude, double longitude)
     {
-        return ProjectionBase2.IsOutOfLatitude(latitude, 0d, 1.5707963267948966) ||
-            ProjectionBase2.IsOutOfLongitude(longitude, this.centralMeridian, 1.5707963267948966);
+        return ProjectionMethodBase.IsOutOfLatitude(latitude, 0d, 1.5707963267948966) ||
+            ProjectionMethodBase.IsOutOfLongitude(longitude, this.centralMeridian, 1.5707963267948966);
     }
 
     public override Point2

@@ -1,7 +1,7 @@
 /// <summary>
 /// Spherical sinusoidal projection: y is the arc length R*phi and x is R*lambda*cos(phi).
 /// </summary>
-internal sealed class SinusoidalSphere : ProjectionBase2 {
+internal sealed class SinusoidalSphere : ProjectionMethodBase {
     private readonly double radius;
     private readonly double falseEasting;
     private readonly double falseNorthing;
@@ -10,8 +10,8 @@ internal sealed class SinusoidalSphere : ProjectionBase2 {
     public override bool
     IsInRange(double latitude, double longitude)
     {
-        return ProjectionBase2.IsOutOfLatitude(latitude, 0d,
-          1.5707963267948966) || ProjectionBase2.IsOutOfLongitude(longitude, this.centralMeridian,
+        return ProjectionMethodBase.IsOutOfLatitude(latitude, 0d,
+          1.5707963267948966) || ProjectionMethodBase.IsOutOfLongitude(longitude, this.centralMeridian,
             1.5707963267948966);
     }
 

@@ -1,7 +1,7 @@
 internal static class SliceExtensions
 {
 	[HotPath]
-	public static Affine3d GetSlice(this IElementNode2 node, int index)
+	public static Affine3d GetSlice(this IModelNode node, int index)
 	{
 		return node.GetTransform(index).Scaled(ComputeRatio(node.GetElement(index), node.Metadata));
 	}
@@ -11,7 +11,7 @@ internal static class SliceExtensions
 	/// factor, so 1000 over 10 gives 100.
 	/// </summary>
 	[HotPath]
-	public static double ComputeRatio(this IElementNode2 node, UnitOfMeasure unit = null)
+	public static double ComputeRatio(this IModelNode node, UnitOfMeasure unit = null)
 	{
 		if (unit == null)
 		{

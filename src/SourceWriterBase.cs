@@ -8,7 +8,7 @@ using System.Linq;
 /// names declarations through its <see cref="Style"/> and, with <see cref="HasStyle"/> on, writes
 /// non-public declarations minified (without line breaks).
 /// </summary>
-internal abstract class SourceWriterBase : NodeVisitor2
+internal abstract class SourceWriterBase : CodeModelVisitor
 {
     /// <summary>
     /// Width at which generated lines are wrapped.
@@ -37,7 +37,7 @@ internal abstract class SourceWriterBase : NodeVisitor2
     /// <summary>
     /// Gives the names of declarations, fields and members in the written code.
     /// </summary>
-    public NameProvider Style { get; set; } = Defaults2.DefaultNamingStyle;
+    public NameProvider Style { get; set; } = ProjectDefaults.DefaultNamingStyle;
 
     public Scope Scope { get; set; }
 
@@ -211,7 +211,7 @@ internal abstract class SourceWriterBase : NodeVisitor2
     /// </summary>
     protected void EmitGuidTag(IdentifiedNode node, string beginFormat, string endFormat, string fallback)
     {
-        EmitGuidElement(node.Identifier.StoredValue, BlockKind2.Default, beginFormat, endFormat, fallback);
+        EmitGuidElement(node.Identifier.StoredValue, NativeBlockPlacement.Default, beginFormat, endFormat, fallback);
     }
 
     protected void EmitAll<T>(IEnumerable<T> items) where T : VisitableNode
@@ -407,7 +407,7 @@ internal abstract class SourceWriterBase : NodeVisitor2
     /// Writes the native code block the target holds for an id between a begin and an end marker
     /// line, or the fallback line when the target has none.
     /// </summary>
-    protected void EmitGuidElement(Guid id, BlockKind2 kind, string beginFormat, string endFormat, string fallback)
+    protected void EmitGuidElement(Guid id, NativeBlockPlacement kind, string beginFormat, string endFormat, string fallback)
     {
         string text = context == null ? null : context.GetConditionText(id, kind);
         PauseMinify();

@@ -3,7 +3,7 @@
 /// </summary>
 internal sealed class SpanTemplate : TextBuilder
 {
-    internal SpanTemplate(string source, TextBuilder2 buffer) : base(source, buffer)
+    internal SpanTemplate(string source, CharArrayBuilder buffer) : base(source, buffer)
     {
     }
 }

@@ -1,5 +1,5 @@
 [Flag, Inline]
-internal struct StateVectorAccessor : IGridLayout3<AircraftState>
+internal struct StateVectorAccessor : IComponentLayout<AircraftState>
 {
     /// <summary>
     /// Seven components, indexed 0..6: altitude 0, latitude 1, longitude 2, pitch 3, roll 4, key

@@ -3,7 +3,7 @@ internal sealed partial class StructDeclaration : TypeSymbol2
 {
     public override SymbolKind TypeKind => SymbolKind.Struct;
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

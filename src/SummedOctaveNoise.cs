@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class SummedOctaveNoise : OctaveNoiseBase
 {
-    public override ConfigValue ToConfigValue() => Runtime2.Holder.GetInstance().MultiSumType.AsConfigValue()
+    public override ConfigValue ToConfigValue() => ScalarFunctionSchema.Holder.GetInstance().MultiSumType.AsConfigValue()
         .NewInstance().SetConfigured("noise", (IFactory)Noise).SetLong("octaves", Octaves)
         .SetNumber("amplitude", Amplitude).SetNumber("frequency", Frequency).Resolve(this);
 

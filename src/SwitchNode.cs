@@ -14,7 +14,7 @@ internal sealed class SwitchNode : Statement2
         Sections = new ItemList<SwitchSection>.ChildListSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -47,7 +47,7 @@ internal sealed class SwitchSection : DeferredMember
         Statements = new ItemList<Statement2>.ChildListSlot(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -78,7 +78,7 @@ internal sealed class CaseLabel : DeferredMember
         Value = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -229,7 +229,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 		Name = new ReferenceNode.ClassReference<string>.SetClassReference(this, null);
 	}
 
-	public override void Accept(INodeVisitor2 visitor, object data = null)
+	public override void Accept(ICodeModelVisitor visitor, object data = null)
 	{
 		visitor.Visit(this, data);
 	}
@@ -266,7 +266,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 		{
 			if (AnnotationExtensions.HasAnnotation(current, WellKnownNames.AsyncName))
 			{
-				collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), Severity2.Error);
+				collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), ThrowSeverity.Error);
 			}
 			// Declarations are collected only at the root or on contained symbols, avoiding
 			// repeats along the chain.
@@ -274,7 +274,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 			{
 				foreach (MemberSourceNode source in current.Declarations.Target.Members)
 				{
-					collector.Add(source.Members.OptionalItem, Severity2.Error);
+					collector.Add(source.Members.OptionalItem, ThrowSeverity.Error);
 				}
 			}
 			if (exposed)
@@ -287,7 +287,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 		// Exported but unexposed symbols also reference the exception type, at info level.
 		if (IsExported && !exposed)
 		{
-			collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), Severity2.Info);
+			collector.Add(Body.Resolve(WellKnownNames.ExceptionType, true), ThrowSeverity.Info);
 		}
 	}
 
@@ -381,7 +381,7 @@ internal abstract partial class Symbol : DeferredMember, IReferenceSource, Conte
 	{
 		bool found = false;
 		// Referenced when at least one identified node is found for this symbol.
-		ObjectFactory2.ForEach<IdentifiedNode>(this, false, node => found = true);
+		ObjectTreeUtil.ForEach<IdentifiedNode>(this, false, node => found = true);
 		return found;
 	}
 

@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal abstract class TableReaderBase<T0, T1> : SampleSource<T0, T1>, IRangeSource<T0>, ICountedSource, IIndexedSource2, Disposable, IDisposableResource, IDisposable, IBufferSource<T0>
     where T0 : struct
-    where T1 : struct, IGridLayout3<T0>
+    where T1 : struct, IComponentLayout<T0>
 {
     readonly T1 _point;
     double[] _deviceValueArray;

@@ -10,7 +10,7 @@ private string placeholderPrefix;
 
 private int position;
 
-private readonly TextBuilder2 output;
+private readonly CharArrayBuilder output;
 
 private readonly DocCommentParser text;
 
@@ -76,7 +76,7 @@ public BlockTemplate(DocCommentParser txt)
     endPrefix = "// END:";
     placeholderPrefix = "$#$";
     frames = new Deque<BlockFrame>(12);
-    output = new TextBuilder2();
+    output = new CharArrayBuilder();
     Reset();
 }
 
@@ -394,7 +394,7 @@ private void ProcessLine(int line)
     // names. A value containing a marker may be replaced again by an outer frame.
     for(var c = frames.Length-1; c>=0; c--)
     {
-        foreach(KeyValuePair2<string, string> whatWith in frames.GetAt(c).Values)
+        foreach(MapEntry<string, string> whatWith in frames.GetAt(c).Values)
         {
             if(whatWith.pip == null)
             {

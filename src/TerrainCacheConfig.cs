@@ -270,10 +270,10 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         PolygonShape.PolygonSimpleDescriptor.Initialize();
         // AnyFormat is the head of the shape format list that WriteDiagnostics walks, so it is set
         // up before the other shape formats.
-        ShapeFormat2.AnyFormat.Initialize();
-        ShapeFormat2.CshFormat.Initialize();
-        ShapeFormat2.JsonFormat.Initialize();
-        ShapeFormat2.ShpFormat.Initialize();
+        ShapeFileFormat.AnyFormat.Initialize();
+        ShapeFileFormat.CshFormat.Initialize();
+        ShapeFileFormat.JsonFormat.Initialize();
+        ShapeFileFormat.ShpFormat.Initialize();
         AnyShapeFormat.Log.Initialize();
         ShapeFeature.FeatureCache.Initialize();
         ShapeFeature.GeometryTypeSet.Initialize();
@@ -348,7 +348,7 @@ internal sealed class TerrainCacheConfig : TinmanModule {
         // Write the registered shape formats
         writer.Write("ShapeFormat", false).Indent(1).NewLine(2);
         // Same list walk as for the image formats, starting from AnyFormat.
-        for (IStringLike format = ShapeFormat2.AnyFormat; format != null; format = format.Empty) {
+        for (IStringLike format = ShapeFileFormat.AnyFormat; format != null; format = format.Empty) {
             writer.Write("'", false).Write(format.Suffix, false).Write("' : ", false).WriteLine(format.Text);
         }
         writer.Unindent(1).Flush();

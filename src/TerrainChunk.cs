@@ -95,7 +95,7 @@ internal sealed partial class TerrainChunk : DisposableBase, IComparableKey, IEq
         {
             TerrainLayer2 layer = layers.GetAt(i);
 
-            if (layer.Kind == Priority4.Texture)
+            if (layer.Kind == TerrainLayerKind.Texture)
             {
                 for (int j = 0; j < 3; j++)
                 {

@@ -10,7 +10,7 @@ using System;
 /// <summary>
 /// Terrain data settings with a disk cache that opens on first Acquire.
 /// </summary>
-internal sealed class TerrainLayer : DisposableBase, IDescribable, IAcquirable2
+internal sealed class TerrainLayer : DisposableBase, IDescribable, ICanvasProvider
 {
     #region Constructor
 
@@ -98,7 +98,7 @@ internal sealed class TerrainLayer : DisposableBase, IDescribable, IAcquirable2
     }
 
     #endregion
-    #region IAcquirable2 Members
+    #region ICanvasProvider Members
 
     public ISurfaceCanvas Acquire(FilePath path, bool shared = true)
     {

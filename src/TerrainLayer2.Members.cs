@@ -6,14 +6,14 @@ internal sealed partial class TerrainLayer2 : IComparable<TerrainLayer2>
 
     internal TerrainTile tile;
 
-    private Priority4 kind;
+    private TerrainLayerKind kind;
 
     /// <summary>The sort order; -1000 marks layer alpha.</summary>
     private float opacity;
 
     private string label;
 
-    private Visibility2 flags;
+    private TerrainLayerFlags flags;
 
     private LayerMask mask;
 

@@ -10,7 +10,7 @@ internal sealed partial class TerrainLayer2 : DisposableBase
         log = LogFactory.GetLogger("Solvedex.Engine.Components.TerrainLayer");
     }
 
-    public Visibility2 Flags
+    public TerrainLayerFlags Flags
     {
         get
         {
@@ -89,22 +89,22 @@ internal sealed partial class TerrainLayer2 : DisposableBase
     {
         get
         {
-            if (kind == Priority4.Base && !HasLayerAlpha)
+            if (kind == TerrainLayerKind.Base && !HasLayerAlpha)
             {
                 return true;
             }
 
-            if (kind == Priority4.Color && !HasMask)
+            if (kind == TerrainLayerKind.Color && !HasMask)
             {
                 return true;
             }
 
-            if (kind == Priority4.Texture && !HasTextures)
+            if (kind == TerrainLayerKind.Texture && !HasTextures)
             {
                 return true;
             }
 
-            if (kind == Priority4.Transition && !HasOverlay)
+            if (kind == TerrainLayerKind.Transition && !HasOverlay)
             {
                 return true;
             }
@@ -144,7 +144,7 @@ internal sealed partial class TerrainLayer2 : DisposableBase
     {
         get
         {
-            if ((flags & Visibility2.Critical) != 0)
+            if ((flags & TerrainLayerFlags.Critical) != 0)
             {
                 return 0;
             }
@@ -240,7 +240,7 @@ internal sealed partial class TerrainLayer2 : DisposableBase
         }
     }
 
-    public Priority4 Kind
+    public TerrainLayerKind Kind
     {
         get
         {
@@ -335,23 +335,23 @@ internal sealed partial class TerrainLayer2 : DisposableBase
     /// Opacity doubles as the sort order; each kind gets only its own part: mask for color,
     /// bindings for texture, overlay for transition.
     /// </summary>
-    internal TerrainLayer2(TerrainTile owner, float layerOpacity, Priority4 layerKind) : base(false)
+    internal TerrainLayer2(TerrainTile owner, float layerOpacity, TerrainLayerKind layerKind) : base(false)
     {
         tile = owner;
         opacity = layerOpacity;
         kind = layerKind;
 
-        if (layerKind == Priority4.Color)
+        if (layerKind == TerrainLayerKind.Color)
         {
             mask = new LayerMask();
         }
 
-        if (layerKind == Priority4.Texture)
+        if (layerKind == TerrainLayerKind.Texture)
         {
             textures = new TerrainLayerBindings(this);
         }
 
-        if (layerKind == Priority4.Transition)
+        if (layerKind == TerrainLayerKind.Transition)
         {
             overlay = new LayerOverlay();
         }

@@ -5,11 +5,11 @@ using System;
 /// </summary>
 internal sealed partial class TerrainObject : Attachment
 {
-    private DrawFlags2 flags = DrawFlags2.MainPass | DrawFlags2.ShadowPass | DrawFlags2.Shaded;
+    private ObjectDrawFlags flags = ObjectDrawFlags.MainPass | ObjectDrawFlags.ShadowPass | ObjectDrawFlags.Shaded;
     private long passMask = -1L;
     private int animationCount;
 
-    public DrawFlags2 Flags
+    public ObjectDrawFlags Flags
     {
         get { return this.flags; }
         set { this.flags = value; }
@@ -24,12 +24,12 @@ internal sealed partial class TerrainObject : Attachment
         set { this.passMask = value; }
     }
 
-    public IElementNode2 Model { get; set; }
+    public IModelNode Model { get; set; }
 
     /// <summary>
     /// A second model drawn with the first in the main pass, or null.
     /// </summary>
-    public IElementNode2 Secondary { get; set; }
+    public IModelNode Secondary { get; set; }
 
     public ModelAttributes Attributes { get; set; }
 
@@ -49,7 +49,7 @@ internal sealed partial class TerrainObject : Attachment
         get { return this.animationCount; }
     }
 
-    public bool IsVisible(long viewMask, DrawFlags2 pass)
+    public bool IsVisible(long viewMask, ObjectDrawFlags pass)
     {
         return (this.passMask & viewMask) != 0L && (this.flags & pass) != 0;
     }

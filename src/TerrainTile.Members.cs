@@ -65,7 +65,7 @@ internal sealed partial class TerrainTile
         AttachExtensions.TryAttach(decals, bounds);
         AttachExtensions.TryAttach(occluder, bounds);
 
-        activeLayer = new TerrainLayer2(this, -1000f, Priority4.Color);
+        activeLayer = new TerrainLayer2(this, -1000f, TerrainLayerKind.Color);
         layers.Add(activeLayer);
         chunk.layers.Add(activeLayer);
     }

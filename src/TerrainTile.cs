@@ -159,7 +159,7 @@ internal sealed partial class TerrainTile : DisposableBase
         primitive.Detach();
     }
 
-    public TerrainLayer2 CreateLayer(int order, Priority4 kind)
+    public TerrainLayer2 CreateLayer(int order, TerrainLayerKind kind)
     {
         // Order is clamped to ±999 so it never reaches the layer alpha marker -1000.
         TerrainLayer2 layer = new TerrainLayer2(this, MathUtil.Clamp(order, -999f, 999f), kind);
@@ -178,7 +178,7 @@ internal sealed partial class TerrainTile : DisposableBase
     public void RemoveLayer(TerrainLayer2 layer)
     {
         // Only texture layers can be removed; others are kept for the life of the tile.
-        if (layer.Kind != Priority4.Texture || !layers.Remove(layer))
+        if (layer.Kind != TerrainLayerKind.Texture || !layers.Remove(layer))
         {
             return;
         }

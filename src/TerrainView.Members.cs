@@ -71,11 +71,11 @@ internal sealed partial class TerrainView
     private int qualityLevel;
     private long passMask;
     private int primitiveStamp;
-    private LayoutFlags2 layoutFlags;
+    private TerrainViewFlags layoutFlags;
 
     private TerrainTile tile;
     private IRenderContext renderer;
-    private IScalar2 terrainData;
+    private ISkySource terrainData;
     private IAudioSource statsTarget;
 
     private IStreamSource effect;
@@ -158,7 +158,7 @@ internal sealed partial class TerrainView
         this.lodLevel     = Edge2.High;
         this.qualityLevel = 1;
         this.passMask     = -1L;
-        this.layoutFlags  = LayoutFlags2.Objects | LayoutFlags2.Attachments | LayoutFlags2.Primitives;
+        this.layoutFlags  = TerrainViewFlags.Objects | TerrainViewFlags.Attachments | TerrainViewFlags.Primitives;
         this.primitiveStamp = tile.ChangeStamp - 1;
 
         this.camera         = new CameraState2();
@@ -293,20 +293,20 @@ internal sealed partial class TerrainView
     /// </summary>
     private void VisitShadowCaster(ICursor cursor, MarchingTetrahedra algorithm)
     {
-        if((this.layoutFlags & LayoutFlags2.Objects) != 0)
+        if((this.layoutFlags & TerrainViewFlags.Objects) != 0)
         {
             for(int index = 0; index < this.tile.ObjectCount; ++index)
             {
                 TerrainObject item = this.tile.GetObject(index);
 
-                if(item.IsVisible(this.passMask, DrawFlags2.ShadowPass))
+                if(item.IsVisible(this.passMask, ObjectDrawFlags.ShadowPass))
                 {
                     item.AddBounds(algorithm);
                 }
             }
         }
 
-        if((this.layoutFlags & LayoutFlags2.Attachments) != 0 && this.attachmentQuery != null)
+        if((this.layoutFlags & TerrainViewFlags.Attachments) != 0 && this.attachmentQuery != null)
         {
             for(int index = 0; index < this.attachmentQuery.Count; ++index)
             {

@@ -132,12 +132,12 @@ internal sealed partial class TerrainView
         surfaces.Reset();
         surfaces.Units = this.tile.Bounds.MathModel.Options;
 
-        bool attachments = (this.layoutFlags & LayoutFlags2.Attachments) != 0
+        bool attachments = (this.layoutFlags & TerrainViewFlags.Attachments) != 0
                 && this.tile.AttachmentCount > 0
                 && this.attachmentQuery != null;
-        bool objects   = (this.layoutFlags & LayoutFlags2.Objects) != 0 && this.tile.ObjectCount > 0;
-        bool wireframe = (this.layoutFlags & LayoutFlags2.Wireframe) != 0;
-        bool frozen    = (this.layoutFlags & LayoutFlags2.FrozenView) != 0;
+        bool objects   = (this.layoutFlags & TerrainViewFlags.Objects) != 0 && this.tile.ObjectCount > 0;
+        bool wireframe = (this.layoutFlags & TerrainViewFlags.Wireframe) != 0;
+        bool frozen    = (this.layoutFlags & TerrainViewFlags.FrozenView) != 0;
 
         long started = PlatformInfo.ElapsedMicroseconds;
         this.PrepareIndices();
@@ -214,9 +214,9 @@ internal sealed partial class TerrainView
 
         this.renderer.End();
 
-        bool shadowBounds = (this.layoutFlags & LayoutFlags2.ShadowBounds) != 0;
+        bool shadowBounds = (this.layoutFlags & TerrainViewFlags.ShadowBounds) != 0;
         bool sceneBounds  = (this.layoutFlags
-                & (LayoutFlags2.ObjectBounds | LayoutFlags2.AttachmentBounds)) != 0;
+                & (TerrainViewFlags.ObjectBounds | TerrainViewFlags.AttachmentBounds)) != 0;
 
         if(shadowBounds | sceneBounds)
         {
@@ -250,7 +250,7 @@ internal sealed partial class TerrainView
                     this.boundsMesh.Clear();
                 }
 
-                if((this.layoutFlags & LayoutFlags2.ObjectBounds) != 0)
+                if((this.layoutFlags & TerrainViewFlags.ObjectBounds) != 0)
                 {
                     TerrainObject[] items = this.tile.Objects.Items;
 
@@ -258,14 +258,14 @@ internal sealed partial class TerrainView
                     {
                         TerrainObject item = items[index];
 
-                        if((item.Flags & (DrawFlags2.ShowBounds | DrawFlags2.DoubleSided)) != 0)
+                        if((item.Flags & (ObjectDrawFlags.ShowBounds | ObjectDrawFlags.DoubleSided)) != 0)
                         {
                             item.AddBounds(this.boundsMesh);
                         }
                     }
                 }
 
-                if((this.layoutFlags & LayoutFlags2.AttachmentBounds) != 0 && this.attachmentQuery != null)
+                if((this.layoutFlags & TerrainViewFlags.AttachmentBounds) != 0 && this.attachmentQuery != null)
                 {
                     for(int index = 0; index < this.attachmentQuery.Count; ++index)
                     {
@@ -311,7 +311,7 @@ internal sealed partial class TerrainView
 
         // A frozen view keeps the last camera and culling position so what was culled can be
         // inspected from elsewhere.
-        if((this.layoutFlags & LayoutFlags2.FrozenView) == 0)
+        if((this.layoutFlags & TerrainViewFlags.FrozenView) == 0)
         {
             this.camera.Update(this.viewCamera);
             this.camera.Update(this.cameraSettings);
@@ -322,7 +322,7 @@ internal sealed partial class TerrainView
 
         this.UpdateView();
 
-        bool frozen = (this.layoutFlags & LayoutFlags2.FrozenView) != 0;
+        bool frozen = (this.layoutFlags & TerrainViewFlags.FrozenView) != 0;
 
         this.renderer.Geometry.ClipRect = this.Viewpoint;
         this.LoadCamera(this.renderer.Geometry.CurrentSettings.Camera, frozen);
@@ -440,7 +440,7 @@ internal sealed partial class TerrainView
             changed |= this.chunkResources.Update();
         }
 
-        if(this.environmentMap != null && (this.layoutFlags & LayoutFlags2.FrozenEnvironment) == 0)
+        if(this.environmentMap != null && (this.layoutFlags & TerrainViewFlags.FrozenEnvironment) == 0)
         {
             this.environmentMap.SampleCount = this.qualityLevel;
             changed |= this.environmentMap.Contains(elapsed);
@@ -457,7 +457,7 @@ internal sealed partial class TerrainView
             changed |= this.attachmentQuery.HasChanges;
         }
 
-        if((this.layoutFlags & LayoutFlags2.FrozenView) == 0)
+        if((this.layoutFlags & TerrainViewFlags.FrozenView) == 0)
         {
             this.camera.Update(this.viewCamera);
             this.camera.Update(this.cameraSettings);

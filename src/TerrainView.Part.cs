@@ -24,9 +24,9 @@ internal sealed partial class TerrainView
         // position projected on the math model.
         if(this.lightDirection.Equals(DoubleVector4.Zero))
         {
-            ProjectionExtensions2.ProjectPoint(model, this.camera.Position, out direction);
+            MathModelExtensions.ProjectPoint(model, this.camera.Position, out direction);
 
-            return ProjectionExtensions2.ComputeDistortion(model, direction);
+            return MathModelExtensions.ComputeDistortion(model, direction);
         }
 
         // W of zero marks a directional light; otherwise the vector is a homogeneous point scaled
@@ -178,7 +178,7 @@ internal sealed partial class TerrainView
 
             // Low quality falls back to CPU indices for wireframe, and for high quality with an
             // active layer in use.
-            if(this.indexGenerator.Quality == Quality.Low && this.HasFlag(LayoutFlags2.Wireframe))
+            if(this.indexGenerator.Quality == Quality.Low && this.HasFlag(TerrainViewFlags.Wireframe))
             {
                 this.cpuIndices = true;
             }
@@ -353,7 +353,7 @@ internal sealed partial class TerrainView
                         drawn |= this.DrawObjects(
                                 (ICursor)cascade.Viewport,
                                 this.cameraSettings,
-                                DrawFlags2.ShadowPass,
+                                ObjectDrawFlags.ShadowPass,
                                 false,
                                 false);
                     }
@@ -457,7 +457,7 @@ internal sealed partial class TerrainView
                     LightingState environment = this.technique.Environment;
                     int shadows;
 
-                    if(!this.shadowsEnabled || (node.layer.Flags & Visibility2.NoShadows) != 0)
+                    if(!this.shadowsEnabled || (node.layer.Flags & TerrainLayerFlags.NoShadows) != 0)
                     {
                         shadows = 0;
                     }
@@ -470,7 +470,7 @@ internal sealed partial class TerrainView
 
                     switch(node.layer.Kind)
                     {
-                        case Priority4.Color:
+                        case TerrainLayerKind.Color:
                             if(node.colorLayer.Count > 0)
                             {
                                 this.technique.HighlightColor = 0L;
@@ -479,10 +479,10 @@ internal sealed partial class TerrainView
                             }
                             break;
 
-                        case Priority4.Terrain:
+                        case TerrainLayerKind.Terrain:
                             if(node.edgeLayer.Count > 0)
                             {
-                                this.technique.Terrain.GridLines = (this.layoutFlags & LayoutFlags2.GridLines) == 0
+                                this.technique.Terrain.GridLines = (this.layoutFlags & TerrainViewFlags.GridLines) == 0
                                         ? 0f
                                         : (float)node.layer.Mask.GridSpacing;
                                 // Version 3 is set only while high-quality terrain batches are
@@ -493,7 +493,7 @@ internal sealed partial class TerrainView
                             }
                             break;
 
-                        case Priority4.Imagery:
+                        case TerrainLayerKind.Imagery:
                             if(node.imageryLayer.Count > 0)
                             {
                                 this.technique.Highlight.Color = node.layer.Textures.HighlightColor;
@@ -502,7 +502,7 @@ internal sealed partial class TerrainView
                             }
                             break;
 
-                        case Priority4.Overlay:
+                        case TerrainLayerKind.Overlay:
                             if(node.overlayLayer.Count > 0)
                             {
                                 this.technique.HighlightColor = node.layer.Overlay.Color;
@@ -553,7 +553,7 @@ internal sealed partial class TerrainView
         Interval range;
 
         // A limiter distance of zero means no limit, as does a cleared DistanceLimit flag.
-        if((this.layoutFlags & LayoutFlags2.DistanceLimit) == 0 || this.distanceLimiter.Distance == 0d)
+        if((this.layoutFlags & TerrainViewFlags.DistanceLimit) == 0 || this.distanceLimiter.Distance == 0d)
         {
             range = Interval.Create(0d, double.MaxValue);
         }
@@ -571,7 +571,7 @@ internal sealed partial class TerrainView
 
         if(objects)
         {
-            drawn |= this.DrawObjects((ICursor)this.viewState, this.cameraSettings, DrawFlags2.MainPass, this.shadowsEnabled, true);
+            drawn |= this.DrawObjects((ICursor)this.viewState, this.cameraSettings, ObjectDrawFlags.MainPass, this.shadowsEnabled, true);
         }
 
         this.renderer.End();
@@ -634,7 +634,7 @@ internal sealed partial class TerrainView
         geometry.Zoom = 1f;
     }
 
-    private bool DrawObjects(ICursor cursor, CameraSettings settings, DrawFlags2 pass, bool shadows, bool secondary)
+    private bool DrawObjects(ICursor cursor, CameraSettings settings, ObjectDrawFlags pass, bool shadows, bool secondary)
     {
         TerrainObject[] items = this.tile.Objects.Items;
         int count = this.tile.Objects.Count;
@@ -652,23 +652,23 @@ internal sealed partial class TerrainView
 
             if(item.IsVisible(this.passMask, pass))
             {
-                DrawFlags2 flags = item.Flags;
-                DrawFlags2 shadowMode = flags & (DrawFlags2.ForceShadow | DrawFlags2.NoShadow);
+                ObjectDrawFlags flags = item.Flags;
+                ObjectDrawFlags shadowMode = flags & (ObjectDrawFlags.ForceShadow | ObjectDrawFlags.NoShadow);
                 CheckFlags check = CheckFlags.None;
 
-                if((flags & DrawFlags2.Highlighted) != 0)
+                if((flags & ObjectDrawFlags.Highlighted) != 0)
                 {
                     check |= CheckFlags.Highlight;
                 }
 
                 // NoShadow always wins; otherwise shadows follow the pass setting unless
                 // ForceShadow is set.
-                if(shadowMode == DrawFlags2.NoShadow || !shadows && shadowMode != DrawFlags2.ForceShadow)
+                if(shadowMode == ObjectDrawFlags.NoShadow || !shadows && shadowMode != ObjectDrawFlags.ForceShadow)
                 {
                     check |= CheckFlags.NoShadow;
                 }
 
-                if((flags & DrawFlags2.Shaded) == 0)
+                if((flags & ObjectDrawFlags.Shaded) == 0)
                 {
                     check |= CheckFlags.Unshaded;
                 }
@@ -678,7 +678,7 @@ internal sealed partial class TerrainView
                     check |= CheckFlags.Animated;
                 }
 
-                bool doubleSided = (flags & DrawFlags2.DoubleSided) != 0;
+                bool doubleSided = (flags & ObjectDrawFlags.DoubleSided) != 0;
                 Affine3d transform = item.Transform;
 
                 surfaces.SetTransform(transform);
@@ -690,7 +690,7 @@ internal sealed partial class TerrainView
 
                 if(secondary)
                 {
-                    IElementNode2 model = item.Secondary;
+                    IModelNode model = item.Secondary;
 
                     if(model != null)
                     {
@@ -772,11 +772,11 @@ internal sealed partial class TerrainView
                 this.backgroundRenderer.Technique.Lighting.Elevation);
 
         if(this.shadowsEnabled && (this.renderer.Features & BlendMode3.Shadows) != 0
-                || (this.layoutFlags & LayoutFlags2.ShadowBounds) != 0)
+                || (this.layoutFlags & TerrainViewFlags.ShadowBounds) != 0)
         {
             VisitorAction visitor;
 
-            if((this.layoutFlags & (LayoutFlags2.Objects | LayoutFlags2.Attachments)) != 0)
+            if((this.layoutFlags & (TerrainViewFlags.Objects | TerrainViewFlags.Attachments)) != 0)
             {
                 visitor = this.shadowVisitor;
             }
@@ -827,14 +827,14 @@ internal sealed partial class TerrainView
                 changed = true;
             }
 
-            if(layer.Kind == Priority4.Imagery)
+            if(layer.Kind == TerrainLayerKind.Imagery)
             {
                 for(int texture = 0; texture < 3; ++texture)
                 {
                     this.chunkResources.Bind(layer.Textures.Get(texture), node.selectors[texture]);
                 }
             }
-            else if(layer.Kind == Priority4.Terrain)
+            else if(layer.Kind == TerrainLayerKind.Terrain)
             {
                 // Low-level effects use three components per terrain vertex, the rest four.
                 node.edgeLayer.VertexSize = this.effect.Level == Edge2.Low ? 3 : 4;
@@ -842,7 +842,7 @@ internal sealed partial class TerrainView
 
             node.Start();
 
-            if(layer.Kind == Priority4.Terrain && node.edgeLayer.Count != 0)
+            if(layer.Kind == TerrainLayerKind.Terrain && node.edgeLayer.Count != 0)
             {
                 this.tileGeometry.Bind(this.technique.Terrain);
             }
@@ -862,7 +862,7 @@ internal sealed partial class TerrainView
             this.layerNodeArray = null;
         }
 
-        if((this.layoutFlags & LayoutFlags2.Primitives) != 0)
+        if((this.layoutFlags & TerrainViewFlags.Primitives) != 0)
         {
             if(this.primitiveStamp != this.tile.ChangeStamp)
             {

@@ -69,7 +69,7 @@ internal sealed partial class TerrainView :
         }
     }
 
-    public IScalar2 TerrainData
+    public ISkySource TerrainData
     {
         get
         {
@@ -258,7 +258,7 @@ internal sealed partial class TerrainView :
     }
 
     [HotPath]
-    public bool HasFlag(LayoutFlags2 flag)
+    public bool HasFlag(TerrainViewFlags flag)
     {
         return (this.layoutFlags & flag) != 0;
     }

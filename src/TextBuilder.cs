@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal class TextBuilder
 {
-	protected readonly TextBuilder2 Buffer;
+	protected readonly CharArrayBuilder Buffer;
 
 	private readonly string template;
 
@@ -15,16 +15,16 @@ internal class TextBuilder
 	internal TextBuilder()
 	{
 		template = null;
-		Buffer = new TextBuilder2(32);
+		Buffer = new CharArrayBuilder(32);
 	}
 
 	internal TextBuilder(string template)
 	{
 		this.template = template;
-		this.Buffer = new TextBuilder2(32);
+		this.Buffer = new CharArrayBuilder(32);
 	}
 
-	internal TextBuilder(string template, TextBuilder2 buffer)
+	internal TextBuilder(string template, CharArrayBuilder buffer)
 	{
 		this.template = template;
 		this.Buffer = buffer;

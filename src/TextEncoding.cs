@@ -18,7 +18,7 @@ internal abstract class TextEncoding {
         {
             return fallback;
         }
-        TextBuilder2 builder = new TextBuilder2(32);
+        CharArrayBuilder builder = new CharArrayBuilder(32);
         for (int index = 0; index < name.Length; index++)
         {
             char character = name[ index];

@@ -89,7 +89,7 @@ private string Translate(string value, bool useNormalRules)
         return null;
     if(rules == null)
         return value;
-    var result = new TextBuilder2(0x20);
+    var result = new CharArrayBuilder(0x20);
     if(value.Length == 0)
     {
         // On empty input each rule still gets a chance to emit output, for rules that produce text

@@ -127,10 +127,10 @@ internal sealed partial class WordTokenizer
 	/// </summary>
 	public static Pair<string, BlockKind> Split(string text, IMatchTest<Point> words=null)
 	{
-		TextBuilder2 sb;
+		CharArrayBuilder sb;
 		int length;
 		if((length=text.Length)==0)  return Pair<string, BlockKind>.Create("", 0);
-		sb = new TextBuilder2(32);
+		sb = new CharArrayBuilder(32);
 		int start, pos;
 		start = pos=0;
 		BlockKind result = 0;

@@ -6,5 +6,5 @@ internal interface TextProcessor
     /// <summary>
     /// Decodes buffer into output and tells whether it could.
     /// </summary>
-    bool DecodeInto(ByteBuffer buffer, string contentType, TextBuilder2 output);
+    bool DecodeInto(ByteBuffer buffer, string contentType, CharArrayBuilder output);
 }

@@ -35,7 +35,7 @@ internal sealed class TextRuleNode : PatternNode
         return true;
     }
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         if (!caseSensitive)
         {

@@ -49,7 +49,7 @@ internal sealed partial class TextVisual : VisualElement, INamedNode, IVisitable
         }
     }
 
-    public TextStyle2 Style
+    public TextRunStyle Style
     {
         get
         {
@@ -140,7 +140,7 @@ internal sealed partial class TextVisual : VisualElement, INamedNode, IVisitable
     [Expression]
     private RenderContext layoutContext;
     private int layoutVersion;
-    private TextStyle2 style;
+    private TextRunStyle style;
     private DocCommentParser font;
     private Size2 size;
 }

@@ -161,7 +161,7 @@ internal sealed partial class ThreadLock : DisposableBase, IPagedStorage, CacheO
         lastReport = now;
         elapsed += now;
 
-        KeyValuePair2<string, int>[] entries = counts.ToArray();
+        MapEntry<string, int>[] entries = counts.ToArray();
 
         System.Console.Out.WriteLine( "{0} : {1:#,##0} ({2:#,##0}/s)", title, total,
                                       elapsed == 0
@@ -172,7 +172,7 @@ internal sealed partial class ThreadLock : DisposableBase, IPagedStorage, CacheO
 
         for( int i = 0; i < entries.Length; i++ )
         {
-          KeyValuePair2<string, int> entry = entries[i];
+          MapEntry<string, int> entry = entries[i];
 
           // Past the top 12 entries, listing stops at the first entry under 1% of the total.
           if( i >= 12 && (entry.Value * 100L) / total < 1 )

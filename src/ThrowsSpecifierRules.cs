@@ -8,7 +8,7 @@ internal sealed class ThrowsSpecifierRules : Checker<CoreTypeRegistry>
   {
   }
 
-  public void Analyze(CoreTypeRegistry context, DiagnosticCollector result) => ObjectFactory2.ForEach<NamedNode>(context, false, node => Inspect(result, node));
+  public void Analyze(CoreTypeRegistry context, DiagnosticCollector result) => ObjectTreeUtil.ForEach<NamedNode>(context, false, node => Inspect(result, node));
 
   [MethodImpl(MethodImplOptions.NoInlining)]
   [Rule("020B03C1-60C1-46BE-BA98-45889251FF59", "Unresolved throws specifier in comment.", RuleLevel.Warning)]

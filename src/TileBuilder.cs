@@ -34,7 +34,7 @@ sealed class TileBuilder<T> where T : IColumnItem
                     }
                 }
                 Point2 scale, origin;
-                CoordinateOperation2 operation;
+                CoordinateTransformation operation;
                 IOrigin viewport;
                 double range;
 
@@ -70,7 +70,7 @@ sealed class TileBuilder<T> where T : IColumnItem
                     // Scales from layer units to the 2^30 grid.
                     scale = scale.Scale(layer.Layer.Extent / 1073741824.0);
                 }
-                operation = CoordinateOperation2.Create(system, shape.Anchor);
+                operation = CoordinateTransformation.Create(system, shape.Anchor);
                 if (tables[i] == null)
                 {
                     tables[i] = new TransformTable();

@@ -236,8 +236,8 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
                                                 // act on until something has painted, so it is
                                                 // skipped while the tile is still empty.
                                                 if (empty) {
-                                                    BlendMode4 blend = shape.Operation;
-                                                    if (blend == BlendMode4.Subtract || blend == BlendMode4.Intersect) {
+                                                    ColorOperation blend = shape.Operation;
+                                                    if (blend == ColorOperation.Subtract || blend == ColorOperation.Intersect) {
                                                         continue;
                                                     }
                                                 }
@@ -356,8 +356,8 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
                                             untouched = false;
                                             if (levels.Matches(level) && range.Overlaps(shape.Gradient)) {
                                                 if (empty) {
-                                                    BlendMode4 blend = shape.Operation;
-                                                    if (blend == BlendMode4.Subtract || blend == BlendMode4.Intersect) {
+                                                    ColorOperation blend = shape.Operation;
+                                                    if (blend == ColorOperation.Subtract || blend == ColorOperation.Intersect) {
                                                         continue;
                                                     }
                                                 }

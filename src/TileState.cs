@@ -77,7 +77,7 @@ internal sealed class TileState {
                 int row = i / 3;
                 // Nine reference points in row-major order at steps of 0.5, indexed the same way
                 // GeometryCache.Select reads them.
-                corners[i] = ProjectionExtensions2.SampleAt(model, GridExtensions.FromGridPoint(projector, boundingQuad.Map(column / 2d, row / 2d, 1d)), 0d);
+                corners[i] = MathModelExtensions.SampleAt(model, GridExtensions.FromGridPoint(projector, boundingQuad.Map(column / 2d, row / 2d, 1d)), 0d);
             }
         }
         level = ProjectionMath.ComputeLevel(projector.Source.Layer.ZoomIndex);

@@ -255,7 +255,7 @@ internal abstract partial class TinmanModule : IDirectoryProvider, IComparable<T
         bool release = (PlatformInfo.Flags & PlatformFlags.Release) != 0;
         if (debug & release) {
             if (global::Logger.IsWarnEnabled(Logger)) {
-                TextBuilder2 text = new TextBuilder2(32);
+                CharArrayBuilder text = new CharArrayBuilder(32);
                 text.Append("Using mixed DEBUG / RELEASE binaries:").Append(1);
                 foreach (TinmanModule module in Modules) {
                     text.Append("- ").Append(module).Append(" : ").Append(module.isDebug ? "DEBUG" : "RELEASE").Append(1);

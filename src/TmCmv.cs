@@ -212,13 +212,13 @@ sealed class CombineNode: PixelNodeBase
         // result.
         temp.MarkDirty();
     }
-    internal CombineNode(ISelector first, ISelector second, BlendMode4 op)
+    internal CombineNode(ISelector first, ISelector second, ColorOperation op)
     {
         this.first = first;
         this.second = second;
         this.op = op;
     }
-    private readonly BlendMode4 op;
+    private readonly ColorOperation op;
     private readonly ISelector first;
     private readonly ISelector second;
 }
@@ -249,7 +249,7 @@ sealed class PixelSchema:
         {
             ISelector first = this.ReadField(value, "first");
             ISelector second = this.ReadField(value, "second");
-            BlendMode4 op = PackedColor.ColorOperations.ReadField(value, "op");
+            ColorOperation op = PackedColor.ColorOperations.ReadField(value, "op");
             return BrushOperatorExtensions.Blend(first, second, op);
         }
         else if (ReferenceEquals(type, this.ContourSchema))
@@ -364,7 +364,7 @@ sealed class PixelSchema:
         this.CombineSchema = ClassType.NewBuilder("Tinman.Pixel.Combine", TerrainCacheConfig.Instance).Define(this.baseSchema)
             .Define("first", this.baseSchema, "# != null")
             .Define("second", this.baseSchema, "# != null")
-            .Define("op", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(BlendMode4.Normal)).Build();
+            .Define("op", PackedColor.ColorOperations, PackedColor.ColorOperations.ToValue(ColorOperation.Normal)).Build();
         this.ContourSchema = ClassType.NewBuilder("Tinman.Pixel.Contour", TerrainCacheConfig.Instance).Define(this.baseSchema)
             .Define("source", this.baseSchema, "# != null")
             .Define("value", ContourRange.EnumDescriptor).Define("range", ContourRange.Descriptor)

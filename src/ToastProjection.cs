@@ -2,7 +2,7 @@
 /// Octahedral projection, in degrees, onto a square whose centre is the north pole and whose
 /// corners are the south pole; each quadrant folds one longitude range.
 /// </summary>
-internal sealed class ToastProjection : ProjectionBase2 {
+internal sealed class ToastProjection : ProjectionMethodBase {
     private readonly double rotation;
 
     public override Point2

@@ -2,7 +2,7 @@
 /// Octahedral projection through a mesh of (2^level + 1)^2 unit vectors; the square spans -90..90
 /// in each axis.
 /// </summary>
-internal sealed class ToastQuadtree : ProjectionBase2 {
+internal sealed class ToastQuadtree : ProjectionMethodBase {
     private readonly Vector3[] vertices;
     private readonly int half;
     private readonly double cellsPerDegree;

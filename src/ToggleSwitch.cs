@@ -73,16 +73,16 @@ internal sealed partial class ToggleSwitch : ToggleView, ITaggedText
         {
             switch (input.Register)
             {
-                case TokenKind2.Enter:
-                case TokenKind2.Space:
+                case KeyCode.Enter:
+                case KeyCode.Space:
                     IsChecked = !IsChecked;
                     return true;
 
-                case TokenKind2.Right:
+                case KeyCode.Right:
                     IsChecked = true;
                     return true;
 
-                case TokenKind2.Left:
+                case KeyCode.Left:
                     IsChecked = false;
                     return true;
             }

@@ -14,7 +14,7 @@ internal sealed class TopLevelWindow : ApplicationWindow
         get { return true; }
     }
 
-    public override Level3 WindowState
+    public override WindowShowState WindowState
     {
         get { return state; }
     }
@@ -106,16 +106,16 @@ internal sealed class TopLevelWindow : ApplicationWindow
     /// </summary>
     public override void Resize(Size2 a)
     {
-        Level3 b = this.WindowState;
+        WindowShowState b = this.WindowState;
         bool fullScreen;
         bool maximize = a.X < 0 || a.Y < 0;
-        if (maximize && b == Level3.Maximized)
+        if (maximize && b == WindowShowState.Maximized)
         {
             return;
         }
 
         fullScreen = !maximize && (a.X == 0 || a.Y == 0);
-        if (fullScreen && b == Level3.FullScreen)
+        if (fullScreen && b == WindowShowState.FullScreen)
         {
             return;
         }
@@ -158,21 +158,21 @@ internal sealed class TopLevelWindow : ApplicationWindow
     /// </summary>
     public override void Save()
     {
-        Level3 a = this.WindowState;
-        if (a == Level3.FullScreen)
+        WindowShowState a = this.WindowState;
+        if (a == WindowShowState.FullScreen)
         {
-            if (this.savedState == Level3.Maximized)
+            if (this.savedState == WindowShowState.Maximized)
             {
                 this.Resize(new Size2(-1, -1));
                 return;
             }
 
-            if (this.savedState != Level3.Normal)
+            if (this.savedState != WindowShowState.Normal)
             {
                 return;
             }
         }
-        else if (a == Level3.Normal)
+        else if (a == WindowShowState.Normal)
         {
             return;
         }
@@ -215,12 +215,12 @@ internal sealed class TopLevelWindow : ApplicationWindow
     {
         base.OnWindowPosChanging();
         this.state = this.QueryState();
-        if (this.state == Level3.Normal)
+        if (this.state == WindowShowState.Normal)
         {
             this.savedBounds = this.CurrentBounds;
         }
 
-        if (this.state == Level3.Normal || this.state == Level3.Maximized)
+        if (this.state == WindowShowState.Normal || this.state == WindowShowState.Maximized)
         {
             this.savedState = this.state;
         }
@@ -270,7 +270,7 @@ internal sealed class TopLevelWindow : ApplicationWindow
         return a;
     }
 
-    private Level3 QueryState()
+    private WindowShowState QueryState()
     {
         if (PlatformInfo.IsWindowsApi)
         {
@@ -282,21 +282,21 @@ internal sealed class TopLevelWindow : ApplicationWindow
                 // before the maximized and minimized checks.
                 if ((a.Style & 8388608) == 0)
                 {
-                    return Level3.FullScreen;
+                    return WindowShowState.FullScreen;
                 }
 
                 if ((a.Style & 16777216) != 0)
                 {
-                    return Level3.Maximized;
+                    return WindowShowState.Maximized;
                 }
 
                 if ((a.Style & 536870912) != 0)
                 {
-                    return Level3.Minimized;
+                    return WindowShowState.Minimized;
                 }
             }
 
-            return Level3.Normal;
+            return WindowShowState.Normal;
         }
 
         throw PlatformInfo.UnsupportedPlatformError("ApplicationWindow_TopLevel.State");
@@ -306,7 +306,7 @@ internal sealed class TopLevelWindow : ApplicationWindow
         LogFactory.GetLog("Solvedex.Engine.Application.ApplicationWindow_TopLevel");
 
     [Skip] private Rect savedBounds;
-    [Skip] private Level3 savedState;
+    [Skip] private WindowShowState savedState;
     private TypedCallback<IDocumentModel> updateCallback;
-    private Level3 state;
+    private WindowShowState state;
 }

@@ -1,7 +1,7 @@
 using System;
 
 
-internal sealed class TransverseMercator : ProjectionBase2
+internal sealed class TransverseMercator : ProjectionMethodBase
 {
    readonly double a;
    readonly double x0;

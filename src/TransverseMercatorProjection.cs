@@ -6,7 +6,7 @@ using static System.Math;
 /// to order n⁴, which stays within a millimetre for a few thousand kilometres from the central
 /// meridian. The south-orientated form measures westing and southing.
 /// </summary>
-internal sealed class TransverseMercatorProjection : ProjectionBase2
+internal sealed class TransverseMercatorProjection : ProjectionMethodBase
 {
     readonly double scaledRadius;
     readonly double e;

@@ -5,7 +5,7 @@ using static System.Math;
 /// Spherical Transverse Mercator with the semi-major axis as radius. The south-orientated form
 /// measures westing and southing.
 /// </summary>
-internal sealed class TransverseMercatorSphere : ProjectionBase2
+internal sealed class TransverseMercatorSphere : ProjectionMethodBase
 {
     readonly double scaledRadius;
     readonly double originLatitude;

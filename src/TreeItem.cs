@@ -132,7 +132,7 @@ internal sealed class TreeItem
 
     public TreePath GetPath(TreeView treeView)
     {
-        ICursor2 cursor = treeView.Root;
+        ITreeRowCursor cursor = treeView.Root;
         IDeque<TreeItem> chain = new Deque<TreeItem>(12);
 
         // The root itself is not a segment; a root item returns null below.

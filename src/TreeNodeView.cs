@@ -1,4 +1,4 @@
-internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEntry>
+internal sealed partial class TreeNodeView : Panel, ITreeRowCursor, ITypedChangeHandler<LayoutEntry>
 {
     /// <summary>
     /// Cells are keyed by (column, row); column -1 holds the expand icon looked up by Rewind and
@@ -70,9 +70,9 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
         }
     }
 
-    int ICursor2.Length { get { return Count; } }
+    int ITreeRowCursor.Length { get { return Count; } }
 
-    int ICursor2.Position2
+    int ITreeRowCursor.Position2
     {
         get { return RowIndex; }
         set { RowIndex = value; }
@@ -81,7 +81,7 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
     /// <summary>
     /// Returns the child node under the row, or null when that row was never expanded.
     /// </summary>
-    public ICursor2 Advance(int row = -1)
+    public ITreeRowCursor Advance(int row = -1)
     {
         if (row < 0)
         {
@@ -178,14 +178,14 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
     /// Returns the row under which the cursor hangs, only when that cursor's parent is this node;
     /// otherwise -1.
     /// </summary>
-    public int Compare(ICursor2 cursor)
+    public int Compare(ITreeRowCursor cursor)
     {
         if (cursor.Clone() != this)
         {
             return -1;
         }
 
-        foreach (KeyValuePair2<int, TreeNodeView> entry in children)
+        foreach (MapEntry<int, TreeNodeView> entry in children)
         {
             if (entry.Value == cursor)
             {
@@ -218,9 +218,9 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
     /// <summary>
     /// Returns the parent node, or null for the root, whose parent is not a cursor.
     /// </summary>
-    public ICursor2 Clone()
+    public ITreeRowCursor Clone()
     {
-        return Parent as ICursor2;
+        return Parent as ITreeRowCursor;
     }
 
     public TreePath GetPath(int row = -1)
@@ -235,7 +235,7 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
             return null;
         }
 
-        ICursor2 owner = Clone();
+        ITreeRowCursor owner = Clone();
         // The path chains up through the parents, so the root yields a path with a null parent.
         return new TreePath(owner != null ? PaneTreeExtensions.LocateChild(owner, this) : null, model, row);
     }
@@ -390,7 +390,7 @@ internal sealed partial class TreeNodeView : Panel, ICursor2, IHandler2<LayoutEn
         this.treeView = treeView;
         this.model = model;
         this.cellFactory = cellFactory;
-        cells = new ConfigHashMap<Size2, GuiComponent>(new Equality<Size2>(DefaultComparers2<Size2>.Default), 12);
+        cells = new ConfigHashMap<Size2, GuiComponent>(new Equality<Size2>(DefaultEquality<Size2>.Default), 12);
         children = new ConfigHashMap<int, TreeNodeView>(ArrayUtil.HashInt32, ArrayUtil.EqualsInt32, 12);
         hoverRect = Rect.Empty;
         hoverRow = -1;

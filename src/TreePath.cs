@@ -15,7 +15,7 @@ internal sealed class TreePath : IEquatable<TreePath>
     public int Index { get { return index; } }
 
     [Factory]
-    public static TreePath Resolve(ArrayReader indices, ICursor2 root)
+    public static TreePath Resolve(ArrayReader indices, ITreeRowCursor root)
     {
         // Any empty, invalid or missing input gives null.
         if (root == null || !indices.IsValid(-1) || indices.Length < 1)
@@ -23,7 +23,7 @@ internal sealed class TreePath : IEquatable<TreePath>
             return null;
         }
 
-        ICursor2 cursor = root;
+        ITreeRowCursor cursor = root;
         int row = indices.GetItem(0).ToInt32(-1);
         int depth = 0;
 
@@ -118,8 +118,8 @@ internal sealed class TreePath : IEquatable<TreePath>
 
     public override string ToString()
     {
-        var builder = default(TextBuilder2);
-        ToStringBuilder(builder = new TextBuilder2(32));
+        var builder = default(CharArrayBuilder);
+        ToStringBuilder(builder = new CharArrayBuilder(32));
         return builder.ToString();
     }
 
@@ -130,7 +130,7 @@ internal sealed class TreePath : IEquatable<TreePath>
         this.index = index;
     }
 
-    void ToStringBuilder(TextBuilder2 builder)
+    void ToStringBuilder(CharArrayBuilder builder)
     {
         if (parent != null)
         {

@@ -23,7 +23,7 @@ internal sealed class TreeView : Panel
     [Owned]
     public IEnumerableSource Source { set { SetSource(value, cellFactory); } }
 
-    public ICursor2 Root { get { return rootNode; } }
+    public ITreeRowCursor Root { get { return rootNode; } }
 
     public TreePath Cursor2
     {
@@ -60,7 +60,7 @@ internal sealed class TreeView : Panel
 
             // Reveal expands the ancestors of the path; setting Position2 then routes through
             // RowIndex to SetCursorNode.
-            ICursor2 target = PaneTreeExtensions.WalkObjectModelPath(rootNode, value, true);
+            ITreeRowCursor target = PaneTreeExtensions.WalkObjectModelPath(rootNode, value, true);
             if (target != null)
             {
                 target.Position2 = value.Index;
@@ -112,7 +112,7 @@ internal sealed class TreeView : Panel
 
         bool hasRow = cursorNode != null && !(cursorNode.RowIndex < 0);
 
-        if (input.IsRegisterOrOther(TokenKind2.Down, CodeFlags.None))
+        if (input.IsRegisterOrOther(KeyCode.Down, CodeFlags.None))
         {
             if (hasRow)
             {
@@ -126,7 +126,7 @@ internal sealed class TreeView : Panel
             return true;
         }
 
-        if (input.IsRegisterOrOther(TokenKind2.Up, CodeFlags.None))
+        if (input.IsRegisterOrOther(KeyCode.Up, CodeFlags.None))
         {
             if (hasRow)
             {
@@ -140,7 +140,7 @@ internal sealed class TreeView : Panel
             return true;
         }
 
-        if (input.IsRegister(TokenKind2.Right, CodeFlags.None))
+        if (input.IsRegister(KeyCode.Right, CodeFlags.None))
         {
             if (hasRow)
             {
@@ -162,7 +162,7 @@ internal sealed class TreeView : Panel
             return true;
         }
 
-        if (input.IsRegister(TokenKind2.Left, CodeFlags.None))
+        if (input.IsRegister(KeyCode.Left, CodeFlags.None))
         {
             if (hasRow)
             {
@@ -184,13 +184,13 @@ internal sealed class TreeView : Panel
             return true;
         }
 
-        if (input.IsRegister(TokenKind2.Home, CodeFlags.None))
+        if (input.IsRegister(KeyCode.Home, CodeFlags.None))
         {
             Root.Position2 = 0;
             return true;
         }
 
-        if (input.IsRegister(TokenKind2.End, CodeFlags.None))
+        if (input.IsRegister(KeyCode.End, CodeFlags.None))
         {
             PaneTreeExtensions.FocusLastDescendant(Root, Root.Length - 1);
             return true;

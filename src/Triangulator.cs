@@ -22,7 +22,7 @@ internal sealed class Triangulator
     private CoordinateSystem _coordinateSystem;
     private int[] _sourceIndices;
     private ArrayReader _settings;
-    private CoordinateOperation2 _surface;
+    private CoordinateTransformation _surface;
     private readonly ArrayList<Edge> _faces;
     private ConfigHashMap<int, ArrayList<double>> _attributes;
     private int _checkpoint;
@@ -36,16 +36,16 @@ internal sealed class Triangulator
         _faces = new ArrayList<Edge>(faceCapacity);
         _points = new ArrayList<Point2>(pointCapacity);
         _edgeScratch = new ArrayList<Size2>(12);
-        _edgeIndexMap = new ConfigHashMap<Size2, int>(new Equality<Size2>(DefaultComparers2<Size2>.Default), 12);
-        _edgeSet = new KeyBuffer<Size2>(new Equality<Size2>(DefaultComparers2<Size2>.Default), 12);
+        _edgeIndexMap = new ConfigHashMap<Size2, int>(new Equality<Size2>(DefaultEquality<Size2>.Default), 12);
+        _edgeSet = new KeyBuffer<Size2>(new Equality<Size2>(DefaultEquality<Size2>.Default), 12);
         _usedIndices = new KeyBuffer<int>(ArrayUtil.IntHasher, ArrayUtil.IntEquality, 12);
         _indexScratch = new ArrayList<int>(12);
         _faceScratch = new ArrayList<Edge>(12);
-        _faceSet = new KeyBuffer<Edge>(new Equality<Edge>(DefaultComparers2<Edge>.Default), 12);
+        _faceSet = new KeyBuffer<Edge>(new Equality<Edge>(DefaultEquality<Edge>.Default), 12);
         _sourceIndexScratch = GetIndexBuffer(0);
         _pointScratch = new ArrayList<Point2>(12);
-        _pointSet = new KeyBuffer<Point2>(new Equality<Point2>(DefaultComparers2<Point2>.Default), 12);
-        _pointIndexMap = new ConfigHashMap<Point2, int>(new Equality<Point2>(DefaultComparers2<Point2>.Default), 12);
+        _pointSet = new KeyBuffer<Point2>(new Equality<Point2>(DefaultEquality<Point2>.Default), 12);
+        _pointIndexMap = new ConfigHashMap<Point2, int>(new Equality<Point2>(DefaultEquality<Point2>.Default), 12);
     }
 
     public IReadOnlyArray<Size2> Edges => _edges;
@@ -865,7 +865,7 @@ internal sealed class Triangulator
     /// faces, because they were not projected. If the geocentric transforms cannot be created,
     /// deviation falls back to 2D projected units.
     /// </summary>
-    public Triangulator SetSurface(CoordinateOperation2 surface, double maxDeviation = 0d, bool geocentric = false, Corner corner = default(Corner))
+    public Triangulator SetSurface(CoordinateTransformation surface, double maxDeviation = 0d, bool geocentric = false, Corner corner = default(Corner))
     {
         _surface = surface;
         _maxDeviation = maxDeviation;
@@ -1545,6 +1545,6 @@ internal sealed class Triangulator
     {
         // Requires SetSurface to have been called with geocentric set and the transforms created,
         // since `_projection` must be non-null here.
-        return _projection.ToGeocentric(PointExtensions2.ProjectPoint(_rangeTransform, point), 0d, _corner);
+        return _projection.ToGeocentric(ProjectionMethodExtensions.ProjectPoint(_rangeTransform, point), 0d, _corner);
     }
 }

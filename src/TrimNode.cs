@@ -44,7 +44,7 @@ internal abstract class TrimNode : PatternNode
     protected override RuleAnalysis ComputeAnalysis(IMutableList<GrammarRule> breadcrumb)
         => rule.Analyze(breadcrumb);
 
-    protected override void WriteTo(TextBuilder2 s, FormatFlags flags, Precedence precedence = Precedence.None)
+    protected override void WriteTo(CharArrayBuilder s, FormatFlags flags, Precedence precedence = Precedence.None)
     {
         if (before) s.Append('#', 1);
         rule.WriteWithPrecedence(s, flags, Precedence.Atom);

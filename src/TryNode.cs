@@ -29,7 +29,7 @@ internal sealed class TryNode : Statement2
         FinallyBody = new ReferenceNode.SingleReference<ExceptionDocumentation>.NonCreatingSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);

@@ -15,7 +15,7 @@ internal sealed class TypeOperand : DeferredMember
         Operand = new ReferenceNode.ClassReference<Context>.SetClassReference(this, null);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         visitor.Visit(this, state);
     }

@@ -12,7 +12,7 @@ internal abstract partial class TypeSymbol2
         CoreTypeRegistry registry = Body;
         if (registry == null)
             return result;
-        ObjectFactory2.ForEach<TypeSymbol2>(registry, false, type =>
+        ObjectTreeUtil.ForEach<TypeSymbol2>(registry, false, type =>
         {
             foreach (TypeReference baseType in type.BaseTypes)
             {

@@ -1,4 +1,4 @@
-internal sealed class UnitScaledProjection : ProjectionBase2
+internal sealed class UnitScaledProjection : ProjectionMethodBase
 {
    readonly UnitOfMeasure unit;
 

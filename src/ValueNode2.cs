@@ -77,7 +77,7 @@ internal sealed partial class ValueNode2 : Symbol, IOwner, IAnnotatable, Context
   /// <summary>
   /// The base visit runs before this node's own visit.
   /// </summary>
-  public override void Accept(INodeVisitor2 visitor, object state = null)
+  public override void Accept(ICodeModelVisitor visitor, object state = null)
   {
     base.Accept(visitor, state);
     visitor.Visit(this, state);
@@ -145,7 +145,7 @@ internal sealed partial class ValueNode2 : Symbol, IOwner, IAnnotatable, Context
   {
     if (ValueSlot.IsDefault)
     {
-      ValueSlot.Target = new ParameterDeclaration((LookupResult)((object)ObjectFactory2.Create(Scope4.Target, null)), "value");
+      ValueSlot.Target = new ParameterDeclaration((LookupResult)((object)ObjectTreeUtil.Create(Scope4.Target, null)), "value");
     }
     return base.Normalize();
   }

@@ -170,7 +170,7 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public void SetVariable(string name, ConfigValue value)
 	{
-		var v = ConfigResolver2.Find(this, name, null);
+		var v = ConfigLookup.Find(this, name, null);
 		// An equal value is skipped, so the revision moves only on a real change and the cached
 		// names stay valid.
 		if (v.Equals(value)) {return;}

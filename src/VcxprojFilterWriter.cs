@@ -43,7 +43,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
             b.Save(memoryStream);
             memoryStream.Flush();
             array = memoryStream.ToArray();
-            if (DefaultComparers2<byte>.ArrayEquals(a1, array))
+            if (DefaultEquality<byte>.ArrayEquals(a1, array))
                 return;
         }
         File.WriteAllBytes(a, array);

@@ -42,7 +42,7 @@ public abstract class ModuleVersion : IEquatable<ModuleVersion>, IComparable<Mod
 	}
 
 	public string Describe(bool withName, bool withVersion=true, bool withDate=true) {
-		var y = new TextBuilder2(32);
+		var y = new CharArrayBuilder(32);
 
 		if (withName) {
 			y.Append(ModuleName);

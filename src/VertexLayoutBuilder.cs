@@ -15,7 +15,7 @@ internal sealed class VertexLayoutBuilder
     /// Attributes are stored in the order they were added; alignment is passed through to
     /// InterleavedFormat.
     /// </summary>
-    public IUpdatable2 Build(int alignment = 4)
+    public IVertexWriter Build(int alignment = 4)
     {
         // The list is copied to an array, so later calls to Add do not affect formats already
         // built.

@@ -165,7 +165,7 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		// The top is the chunk's maximum height plus the view-dependent padding, and each corner
 		// is lifted along one shared direction.
 		float top = (float)(this.ranges[a << 1 | 1] + distance);
-		Vector3 direction = ProjectionExtensions2.DirectionAt(this.model, this.corners.GetVec3(a).ShiftRight(this.shift));
+		Vector3 direction = MathModelExtensions.DirectionAt(this.model, this.corners.GetVec3(a).ShiftRight(this.shift));
 		Vector3 p0Top = p0.Add(direction.Multiply((double)(top - h0)));
 		Vector3 p1Top = p1.Add(direction.Multiply((double)(top - h1)));
 		Vector3 p2Top = p2.Add(direction.Multiply((double)(top - h2)));
@@ -214,7 +214,7 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 			float bottom = this.ranges[a << 1];
 			float top = (float)(this.ranges[a << 1 | 1] + extra);
 			IntVector4 corner = this.chunkData.GetCorners(a);
-			Vector3 direction = ProjectionExtensions2.DirectionAt(this.model, this.corners.GetVec3(a).ShiftRight(this.shift));
+			Vector3 direction = MathModelExtensions.DirectionAt(this.model, this.corners.GetVec3(a).ShiftRight(this.shift));
 			Vector3 p0 = this.positions.GetVector(corner.X).Add(direction.Multiply((double)(bottom - this.heights[corner.X])));
 			Vector3 p0Top = p0.Add(direction.Multiply((double)(top - bottom)));
 			Vector3 p1 = this.positions.GetVector(corner.Y).Add(direction.Multiply((double)(bottom - this.heights[corner.Y])));

@@ -1,7 +1,7 @@
 /// <summary>
 /// Base class for writers that emit interleaved vertices into a byte buffer.
 /// </summary>
-internal abstract class VertexWriterBase : IUpdatable2, IVisitable, IBoundsProvider
+internal abstract class VertexWriterBase : IVertexWriter, IVisitable, IBoundsProvider
 {
     protected ByteBuffer Writer;
 

@@ -7,7 +7,7 @@ internal sealed class ViewTransform : IVectorFactory
     /// <summary>
     /// The coordinate operation applied last, or <see langword="null"/>.
     /// </summary>
-    private readonly CoordinateOperation2 operation;
+    private readonly CoordinateTransformation operation;
 
     /// <summary>
     /// The magnitude of this value divides results of <see cref="ScaleValue"/> on request.
@@ -141,7 +141,7 @@ internal sealed class ViewTransform : IVectorFactory
     }
 
     internal ViewTransform
-        (Point2 scale, Point2 translation, IOrigin origin, CoordinateOperation2 operation, double unitScale
+        (Point2 scale, Point2 translation, IOrigin origin, CoordinateTransformation operation, double unitScale
         = 0d)
     {
         this.operation = operation;

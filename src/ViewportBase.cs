@@ -522,7 +522,7 @@ internal sealed class EventSourceBuilder : DisposableBase
 /// Describes a listener that converts component signals
 /// to events of the event source.
 /// </summary>
-internal sealed class EventForwarder : IHandler2<GuiComponent>
+internal sealed class EventForwarder : ITypedChangeHandler<GuiComponent>
 {
     /// <summary>
     /// Posts the widget event based on the event signal.

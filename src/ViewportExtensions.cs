@@ -63,7 +63,7 @@ internal static class ViewportExtensions
       }
       Point2 center = new Point2(size.X, size.Y).Divide(2.0);
       IOrigin result = origin;
-      Point2 geo = PointExtensions2.ProjectPoint(transform, origin.ToViewCoords(center));
+      Point2 geo = ProjectionMethodExtensions.ProjectPoint(transform, origin.ToViewCoords(center));
       // Interpolate takes latitude first, so the geographic Y is passed before X.
       Vector3 screen = origin.ProjectToGeo(transform.Interpolate(geo.Y, geo.X));
       double offset = screen.X - center.X;

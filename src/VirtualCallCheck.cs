@@ -14,7 +14,7 @@ internal sealed partial class VirtualCallCheck : Checker<CoreTypeRegistry>
 		context.Reporter = b;
 		// Each Analyze call gets its own context, so the visitor callback reports to this run's
 		// collector only.
-		ObjectFactory2.VisitAll<CallExpression>(a, false, context.CheckCall);
+		ObjectTreeUtil.VisitAll<CallExpression>(a, false, context.CheckCall);
 	}
 
 	private sealed partial class ReporterContext

@@ -136,7 +136,7 @@ internal sealed class WebClient : DisposableBase, IWebClient
         {
             return null;
         }
-        TextBuilder2 output = new TextBuilder2();
+        CharArrayBuilder output = new CharArrayBuilder();
         return text.DecodeInto(ByteBuffer.WrapBytes(bytes), contentType, output) ? output.ToString() : null;
     }
 

@@ -6,7 +6,7 @@ using System.Security;
 /// Represents the Windows Extensions to OpenGL (WGL).
 /// </summary>
 [ApiId("FD3467BA-987D-4AC4-824A-C8A344581D8B")]
-internal sealed class WglExtensionsLoader : ResourceBase2
+internal sealed class WglExtensionsLoader : GraphicsApiLibrary
 {
     #region Delegates
 

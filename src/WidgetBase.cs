@@ -220,7 +220,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
             }
 
             // A key press without modifiers drops the focus.
-            if (translatedInput.IsRegister(TokenKind2.Escape, 0))
+            if (translatedInput.IsRegister(KeyCode.Escape, 0))
             {
                 if (m_HasFocus)
                 {

@@ -168,7 +168,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
         handled = root.Dispatch(input);
         if (!handled && this.dialogName != null)
         {
-            if (input.IsRegister(TokenKind2.Escape, CodeFlags.None))
+            if (input.IsRegister(KeyCode.Escape, CodeFlags.None))
             {
                 this.Describe();
                 return true;
@@ -404,7 +404,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
             {
                 case SelectionMode.Controls:
                     created = new Panel2("Controls", true);
-                    ((GuiComponent) (created)).InputFilter = new KeyBinding(TokenKind2.F1, CodeFlags.None);
+                    ((GuiComponent) (created)).InputFilter = new KeyBinding(KeyCode.F1, CodeFlags.None);
                     Panel2 controls = created;
                     constraint = Constraint.Define(2, 0, 1, 2);
                     constraint = constraint.Weight(0);
@@ -419,7 +419,7 @@ internal sealed partial class WidgetGui : DisposableBase, IPanel, Disposable, ID
                     // the Editor slot is created again.
                     this.editorGroup = new TrackedList<Panel2>();
                     created = new Panel2("Editor", true);
-                    ((GuiComponent) (created)).InputFilter = new KeyBinding(TokenKind2.F9, CodeFlags.None);
+                    ((GuiComponent) (created)).InputFilter = new KeyBinding(KeyCode.F9, CodeFlags.None);
                     Panel2 editor = created;
                     constraint = Constraint.Define(0, 0, 1, 2);
                     constraint = constraint.Weight(0);

@@ -41,7 +41,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     protected WindowBase() : base(false)
     {
         this.keyStates = new bool[98];
-        this.keyMap = new ConfigHashMap<int, TokenKind2>(ArrayUtil.IntComparer, ArrayUtil.IntHasher, 12);
+        this.keyMap = new ConfigHashMap<int, KeyCode>(ArrayUtil.IntComparer, ArrayUtil.IntHasher, 12);
         this.buttonStates = new bool[3];
         this.events = new TypedChangeNotifier<ShaderOperand>();
         this.stateStore = new StateStore();
@@ -51,7 +51,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         this.currentPosition = Size2.Zero;
         this.cursorType = ChangeKind.Default;
         this.timing = LayoutMetrics.Defaults;
-        this.repeatKey = TokenKind2.None;
+        this.repeatKey = KeyCode.None;
         this.dpi = 96;
     }
 
@@ -139,9 +139,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     }
 
     [Hook]
-    public virtual Level3 WindowState
+    public virtual WindowShowState WindowState
     {
-        get { return Level3.Normal; }
+        get { return WindowShowState.Normal; }
     }
 
     [Hook]
@@ -168,7 +168,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
             return true;
         }
 
-        if (this.repeatKey != TokenKind2.None)
+        if (this.repeatKey != KeyCode.None)
         {
             int currentTime = PlatformInfo.ElapsedMilliseconds;
             if (currentTime >= this.repeatTime)
@@ -183,7 +183,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         return false;
     }
 
-    public bool MatchesRegister(TokenKind2 a)
+    public bool MatchesRegister(KeyCode a)
     {
         int n = (int) a;
         if (n < 0 || n >= this.keyStates.Length)
@@ -309,7 +309,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     protected abstract void OnShown();
     private void ResetRepeat()
     {
-        this.repeatKey = TokenKind2.None;
+        this.repeatKey = KeyCode.None;
         this.repeatTime = 0;
         this.repeatFlags = CodeFlags.None;
     }
@@ -385,7 +385,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     {
         this.repositioning = true;
         this.WindowBounds = this.savedBounds;
-        if (this.WindowState != Level3.Minimized)
+        if (this.WindowState != WindowShowState.Minimized)
         {
             this.WindowPosition = this.dragOrigin.Add(this.CurrentBounds.Location);
         }
@@ -446,12 +446,12 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
                 if (this.keyStates[a])
                 {
                     this.keyStates[a] = false;
-                    this.Post(ShaderOperand.CreateRegisterWide((TokenKind2) a, this.currentPosition, this.PressedFlags));
+                    this.Post(ShaderOperand.CreateRegisterWide((KeyCode) a, this.currentPosition, this.PressedFlags));
                 }
             }
         }
 
-        this.clickKey = TokenKind2.None;
+        this.clickKey = KeyCode.None;
     }
 
     private void ReleaseButtons()
@@ -710,8 +710,8 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// </summary>
     protected void SetKey(int a, bool b)
     {
-        TokenKind2 c = ((IPairCollection<int, TokenKind2>) this.keyMap).GetValueOrDefault(a, TokenKind2.None);
-        if (c == TokenKind2.None)
+        KeyCode c = ((IPairCollection<int, KeyCode>) this.keyMap).GetValueOrDefault(a, KeyCode.None);
+        if (c == KeyCode.None)
         {
             return;
         }
@@ -783,12 +783,12 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         if (a.Stage == ProcessingStage.Released && a.Register == this.clickKey && a.Slot == this.clickButton &&
             a.Time - this.clickTime <= this.timing.ClickThreshold)
         {
-            if (this.clickKey != TokenKind2.None)
+            if (this.clickKey != KeyCode.None)
             {
                 this.events.NotifyTyped(ShaderOperand.CreateRegister(this.clickKey, this.clickPosition,
                     this.clickFlags));
 
-                this.clickKey = TokenKind2.None;
+                this.clickKey = KeyCode.None;
             }
 
             if (this.clickButton != SearchDirection.None)
@@ -819,16 +819,16 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
 
     private SearchDirection clickButton;
     private Size2 clickPosition;
-    private TokenKind2 clickKey;
+    private KeyCode clickKey;
     private CodeFlags clickFlags;
     private int clickTime;
 
     private bool shown;
     private LayoutMetrics timing;
-    private IDictionaryBase<int, TokenKind2> keyMap;
+    private IDictionaryBase<int, KeyCode> keyMap;
     private bool[] keyStates;
 
-    private TokenKind2 repeatKey;
+    private KeyCode repeatKey;
     private CodeFlags repeatFlags;
     private long repeatTime;
 

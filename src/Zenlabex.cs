@@ -600,7 +600,7 @@ internal sealed class CubeTable : ReadOnlyIndexedListBase<CubeNode>
 
     public override string ToString()
     {
-        TextBuilder2 text = new TextBuilder2(32);
+        CharArrayBuilder text = new CharArrayBuilder(32);
         for (int i = 0; i < nodes.Length; i++)
         {
             text.Append((long)i, NumberStyle.Decimal).Append(" = ").Append(nodes[i].Format(depth));
@@ -614,7 +614,7 @@ internal sealed class CubeTable : ReadOnlyIndexedListBase<CubeNode>
         return text.ToString();
     }
 
-    internal CubeTable(sbyte[] data) : base(new Equality<CubeNode>(DefaultComparers2<CubeNode>.Default))
+    internal CubeTable(sbyte[] data) : base(new Equality<CubeNode>(DefaultEquality<CubeNode>.Default))
     {
         // Each node takes 11 sbytes: six neighbour links, origin, depth, then x, y, z. Trailing
         // bytes that do not fill a record are ignored.

@@ -80,7 +80,7 @@ sealed class CoverageImage:DerivedImage
 		{
 			return this;
 		}
-		return ((IFactory2<IUnitValue>)Source).CreateTaggedOrDefault(a,b);
+		return ((ISelfFactory<IUnitValue>)Source).CreateTaggedOrDefault(a,b);
 	}
 	protected override bool IsEqualTo(ImageSource other)
 	{
@@ -92,7 +92,7 @@ sealed class CoverageImage:DerivedImage
 	}
 	protected override IMutableMeasurement CreateTile(Axes axes)
 	{
-		return ((IFactory2<IMutableMeasurement>)Source.Normalize(axes)).CreateTaggedOrDefault(coverage,wrap);
+		return ((ISelfFactory<IMutableMeasurement>)Source.Normalize(axes)).CreateTaggedOrDefault(coverage,wrap);
 	}
 	protected override ConfigValue ToConfig()
 	{

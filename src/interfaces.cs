@@ -60,7 +60,7 @@ internal interface IVisitor
     void Visit(VariableStatement node, object state);
     void Visit(WhileStatement node, object state);
     void Visit(ArrayType node, object state);
-    void Visit(ArrayType2 node, object state);
+    void Visit(GenericTypeReference node, object state);
     void Visit(ValueTypeNode node, object state);
     void Visit(TypeParameterConstraint node, object state);
     void Visit(PredefinedType node, object state);
@@ -110,9 +110,9 @@ internal interface IIndexed
 }
 
 /// <summary>
-/// GetFlags, inherited from IConverter, maps a type symbol to its Flags2 value.
+/// GetFlags, inherited from IConverter, maps a type symbol to its TypeUsageFlags value.
 /// </summary>
-internal interface IKeyedSource : Describable, IConverter<TypeSymbol, Flags2>
+internal interface IKeyedSource : Describable, IConverter<TypeSymbol, TypeUsageFlags>
 {
     [Indexed]
     TypeSymbol Key { get; }
@@ -144,7 +144,7 @@ internal interface IMatcher
     bool IsExactly(TypeParameterConstraint constraint);
 }
 
-internal interface IBufferedSource : Describable, IConverter<TypeSymbol, Flags2>
+internal interface IBufferedSource : Describable, IConverter<TypeSymbol, TypeUsageFlags>
 {
     [Indexed]
     IReadOnlyList<TypeSymbol> Buffer { get; }
@@ -436,7 +436,7 @@ internal interface IBiMap<T0, T1> : IMapView<T0, T1>
 internal interface IMapView<T0, T1>
 {
     int Size { get; }
-    ISequence<KeyValuePair2<T0, T1>> Pairs { get; }
+    ISequence<MapEntry<T0, T1>> Pairs { get; }
     ISequence<T0> Keys { get; }
     ISequence<T1> Values { get; }
     bool ContainsKey(T0 key);
@@ -475,7 +475,7 @@ internal interface IDeque<T0> : IReadOnlyList<T0>, ISequence<T0>, System.Collect
     void PushLast(T0 item);
 }
 
-internal interface IDictionaryBase<T0, T1> : IPairCollection<T0, T1>, ISequence<KeyValuePair2<T0, T1>>, System.Collections.Generic.IEnumerable<KeyValuePair2<T0, T1>>, System.Collections.IEnumerable
+internal interface IDictionaryBase<T0, T1> : IPairCollection<T0, T1>, ISequence<MapEntry<T0, T1>>, System.Collections.Generic.IEnumerable<MapEntry<T0, T1>>, System.Collections.IEnumerable
 {
     void Clear();
     T1 SetValue(T0 key, T1 value);
@@ -485,7 +485,7 @@ internal interface IDictionaryBase<T0, T1> : IPairCollection<T0, T1>, ISequence<
     T1 Remove(T0 key, T1 fallback = default);
 }
 
-internal interface IPairCollection<T0, T1> : ISequence<KeyValuePair2<T0, T1>>, System.Collections.Generic.IEnumerable<KeyValuePair2<T0, T1>>, System.Collections.IEnumerable
+internal interface IPairCollection<T0, T1> : ISequence<MapEntry<T0, T1>>, System.Collections.Generic.IEnumerable<MapEntry<T0, T1>>, System.Collections.IEnumerable
 {
     ISequence<T0> FirstKeys { get; }
     ISequence<T1> SecondValues { get; }
@@ -493,19 +493,19 @@ internal interface IPairCollection<T0, T1> : ISequence<KeyValuePair2<T0, T1>>, S
     T1 GetValueOrDefault(T0 key, T1 fallback = default);
 }
 
-internal interface IPairDeque<T0, T1> : IDictionaryBase<T0, T1>, IPairCollection<T0, T1>, ISequence<KeyValuePair2<T0, T1>>, System.Collections.Generic.IEnumerable<KeyValuePair2<T0, T1>>, System.Collections.IEnumerable, IPairView<T0, T1>
+internal interface IPairDeque<T0, T1> : IDictionaryBase<T0, T1>, IPairCollection<T0, T1>, ISequence<MapEntry<T0, T1>>, System.Collections.Generic.IEnumerable<MapEntry<T0, T1>>, System.Collections.IEnumerable, IPairView<T0, T1>
 {
-    KeyValuePair2<T0, T1> RemoveLast();
+    MapEntry<T0, T1> RemoveLast();
     T0 RemoveLastKey();
-    KeyValuePair2<T0, T1> RemoveFirst();
+    MapEntry<T0, T1> RemoveFirst();
     T0 RemoveFirstKey();
 }
 
-internal interface IPairView<T0, T1> : IPairCollection<T0, T1>, ISequence<KeyValuePair2<T0, T1>>, System.Collections.Generic.IEnumerable<KeyValuePair2<T0, T1>>, System.Collections.IEnumerable
+internal interface IPairView<T0, T1> : IPairCollection<T0, T1>, ISequence<MapEntry<T0, T1>>, System.Collections.Generic.IEnumerable<MapEntry<T0, T1>>, System.Collections.IEnumerable
 {
-    KeyValuePair2<T0, T1> FirstPair { get; }
+    MapEntry<T0, T1> FirstPair { get; }
     T0 FirstItem { get; }
-    KeyValuePair2<T0, T1> LastPair { get; }
+    MapEntry<T0, T1> LastPair { get; }
     T0 LastItem { get; }
 }
 
@@ -711,7 +711,7 @@ internal interface IUpdatable : IVisitable
     void Write(int index);
 }
 
-internal interface IUpdatable2 : IVisitable, IBoundsProvider
+internal interface IVertexWriter : IVisitable, IBoundsProvider
 {
     /// <summary>
     /// The grid defaults to null, so a call may omit it.

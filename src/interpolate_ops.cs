@@ -35,7 +35,7 @@ internal sealed class ColorFunctionSchema : ConfiguratorObject<IColorFunction>
 		else if ((object)a == OpType)
 		{
 			IColorFunction a2 = ReadChild(d, "noise");
-			BlendMode4 b2 = PackedColor.ColorOperations.ReadChild(d, "op");
+			ColorOperation b2 = PackedColor.ColorOperations.ReadChild(d, "op");
 			IColorFunction a3 = ReadChild(d, "other");
 			return ColorFunctionExtensions.ApplyOp(a2, b2, a3);
 		}
@@ -67,16 +67,16 @@ internal abstract partial class ColorFunctionBase : ValueFunctionBase<long>, ICo
 	/// A constant colour is a linear function with a zero scale and no input.
 	/// </summary>
 	[Factory] public static IColorFunction Constant(long value) { return new LinearColorFunction(null, default, value); }
-	public virtual IColorFunction Add(IColorFunction other) => new ColorOpFunction(this, BlendMode4.Add, other).Unit();
-	public virtual IColorFunction Subtract(IColorFunction other) => new ColorOpFunction(this, BlendMode4.Subtract, other).Unit();
+	public virtual IColorFunction Add(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Add, other).Unit();
+	public virtual IColorFunction Subtract(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Subtract, other).Unit();
 	public IColorFunction Sum(long b, long a) => (IColorFunction)(object)Combine(b, a);
 	/// <summary>
 	/// Combine wraps this function in a linear scale and offset, then simplifies the result.
 	/// </summary>
 	public override INumericValue<long> Combine(long b, long a) => new LinearColorFunction(this, b, a).Zero();
-	public virtual IColorFunction Multiply(IColorFunction other) => new ColorOpFunction(this, BlendMode4.Multiply, other).Unit();
+	public virtual IColorFunction Multiply(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Multiply, other).Unit();
 	public IColorFunction Unit() => (IColorFunction)(object)Zero();
-	public virtual IColorFunction Divide(IColorFunction other) => new ColorOpFunction(this, BlendMode4.Divide, other).Unit();
+	public virtual IColorFunction Divide(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Divide, other).Unit();
 	public virtual IColorFunction Transform(IVectorFunction transform) => new ColorTransformFunction(this, transform).Unit();
 	protected ColorFunctionBase(ReadContext t) : base(t, false, 0, -1) { }
 	protected sealed override bool ValuesEqual(long a, long b) => a == b;
@@ -95,7 +95,7 @@ internal sealed class LinearColorFunction : SingleInputFunction<IColorFunction>
 	/// otherwise it is the inner function, multiplied only when the scale is not -1 and then added
 	/// only when the offset is not 0.
 	/// </summary>
-	public override ConfigValue ToConfigValue() { ConfigValue a; if (p_a_nmp == 0) a = ColorFunctionSchema.Instance.GetInstance().ConstantType.CreateValue().NewInstance().SetChild("value", PackedColor.BaseColors.ToValue(p_b_nmp)); else { a = inner.ToConfigValue(); if (p_a_nmp != -1) a = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", a).SetChild("op", PackedColor.ColorOperations.ToValue(BlendMode4.Multiply)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_a_nmp)); if (p_b_nmp != 0) a = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", a).SetChild("op", PackedColor.ColorOperations.ToValue(BlendMode4.Add)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_b_nmp)); } return a.Resolve(this); }
+	public override ConfigValue ToConfigValue() { ConfigValue a; if (p_a_nmp == 0) a = ColorFunctionSchema.Instance.GetInstance().ConstantType.CreateValue().NewInstance().SetChild("value", PackedColor.BaseColors.ToValue(p_b_nmp)); else { a = inner.ToConfigValue(); if (p_a_nmp != -1) a = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", a).SetChild("op", PackedColor.ColorOperations.ToValue(ColorOperation.Multiply)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_a_nmp)); if (p_b_nmp != 0) a = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", a).SetChild("op", PackedColor.ColorOperations.ToValue(ColorOperation.Add)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_b_nmp)); } return a.Resolve(this); }
 	public override bool IsConstant => p_a_nmp == 0 || base.IsConstant;
 	public override IColorFunction Add(IColorFunction other) { if (other.IsNumeric) return Sum(-1, other.Value); return base.Add(other); }
 	/// <summary>
@@ -124,7 +124,7 @@ internal sealed class LinearColorFunction : SingleInputFunction<IColorFunction>
 
 internal sealed class ColorOpFunction : DualInputFunction<IColorFunction, IColorFunction>
 {
-	private BlendMode4 p_op_nmp;
+	private ColorOperation p_op_nmp;
 	public override ConfigValue ToConfigValue() => ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetConfigured("noise", (IFactory)first).SetChild("op", PackedColor.ColorOperations.ToValue(p_op_nmp)).SetConfigured("other", (IFactory)second).Resolve(this);
 	public override long Evaluate(double x, double y, double z)
 	{
@@ -132,24 +132,24 @@ internal sealed class ColorOpFunction : DualInputFunction<IColorFunction, IColor
 		     valueB = ((INumericValue<long>)second).Evaluate(x, y, z);
 		switch (p_op_nmp)
 		{
-			case BlendMode4.Add: return PackedColor.AddChannels(valueA, valueB);
+			case ColorOperation.Add: return PackedColor.AddChannels(valueA, valueB);
 			// The Subtract and Divide cases map to Blend and SubtractSaturated respectively. The
 			// schema and the simplifier depend on this mapping.
-			case BlendMode4.Subtract: return PackedColor.Blend(valueA, valueB);
-			case BlendMode4.Multiply: return PackedColor.Multiply(valueA, valueB);
-			case BlendMode4.Divide: return PackedColor.SubtractSaturated(valueA, valueB);
+			case ColorOperation.Subtract: return PackedColor.Blend(valueA, valueB);
+			case ColorOperation.Multiply: return PackedColor.Multiply(valueA, valueB);
+			case ColorOperation.Divide: return PackedColor.SubtractSaturated(valueA, valueB);
 			default: TinmanException.ReportUnknownItem("ColorFunction_Op.ComputeValue", "ColorFunctionOpCode", (int)p_op_nmp); return 0;
 		}
 	}
-	public override ISerializable Decode(int s, BinaryStream2 v) { base.Decode(s, v); p_op_nmp = (BlendMode4)v.ReadInt(); return this; }
+	public override ISerializable Decode(int s, BinaryStream2 v) { base.Decode(s, v); p_op_nmp = (ColorOperation)v.ReadInt(); return this; }
 	public override bool Equals(IValueMarker o) { if (!(o is ColorOpFunction a)) return false; return p_op_nmp == a.p_op_nmp && base.Equals(o); }
 	public override void Encode(int s, BinaryStream2 v) { base.Encode(s, v); v.WriteInt((int)p_op_nmp); }
 	/// <summary>
 	/// Add, Multiply and Divide try an algebraic shortcut first. If none applies, the op is kept
 	/// unless it is constant, in which case it folds to a constant.
 	/// </summary>
-	public override INumericValue<long> Zero() { IColorFunction result; switch (p_op_nmp) { case BlendMode4.Add: if ((result = (IColorFunction)(object)SimplifyAdd(first, second)) != null) return result; break; case BlendMode4.Multiply: if ((result = (IColorFunction)(object)SimplifyMultiply(first, second)) != null) return result; break; case BlendMode4.Divide: if ((result = (IColorFunction)(object)SimplifyMin(first, second)) != null) return result; break; } return base.Zero(); }
-	internal ColorOpFunction(IColorFunction a, BlendMode4 o, IColorFunction b) : base(Descriptor, a, b) => p_op_nmp = o;
+	public override INumericValue<long> Zero() { IColorFunction result; switch (p_op_nmp) { case ColorOperation.Add: if ((result = (IColorFunction)(object)SimplifyAdd(first, second)) != null) return result; break; case ColorOperation.Multiply: if ((result = (IColorFunction)(object)SimplifyMultiply(first, second)) != null) return result; break; case ColorOperation.Divide: if ((result = (IColorFunction)(object)SimplifyMin(first, second)) != null) return result; break; } return base.Zero(); }
+	internal ColorOpFunction(IColorFunction a, ColorOperation o, IColorFunction b) : base(Descriptor, a, b) => p_op_nmp = o;
 
 	[Constructor] public ColorOpFunction() : base(Descriptor) { }
 	public static readonly ReadContext Descriptor = new ComponentFormatOf<ColorOpFunction>("ColorFunction_Op", 72);
@@ -175,14 +175,14 @@ internal sealed class ColorTransformFunction : DualInputFunction<IColorFunction,
 
 internal static class ColorFunctionExtensions
 {
-	public static IColorFunction ApplyOp(this IColorFunction x, BlendMode4 o, IColorFunction l = null)
+	public static IColorFunction ApplyOp(this IColorFunction x, ColorOperation o, IColorFunction l = null)
 	{
 		switch (o)
 		{
-			case BlendMode4.Add: return x.Add(l);
-			case BlendMode4.Subtract: return x.Subtract(l);
-			case BlendMode4.Multiply: return x.Multiply(l);
-			case BlendMode4.Divide: return x.Divide(l);
+			case ColorOperation.Add: return x.Add(l);
+			case ColorOperation.Subtract: return x.Subtract(l);
+			case ColorOperation.Multiply: return x.Multiply(l);
+			case ColorOperation.Divide: return x.Divide(l);
 			default: TinmanException.ReportUnknownItem("IColorFunctionExtensions.Op", "ColorFunctionOpCode", (int)o); return null;
 		}
 	}

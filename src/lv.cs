@@ -16,7 +16,7 @@ internal sealed class lv : Statement2
         value = new ReferenceNode.SingleReference<CallableSymbol>.NonCreatingSingleReference(this);
     }
 
-    public override void Accept(INodeVisitor2 visitor, object state = null)
+    public override void Accept(ICodeModelVisitor visitor, object state = null)
     {
         base.Accept(visitor, state);
         visitor.Visit(this, state);
@@ -30,6 +30,6 @@ internal sealed class lv : Statement2
     public override void CollectChildren(ChildCollector collector)
     {
         collector.Collect(value);
-        collector.Add(value.RawValue?.ReturnType?.Declaration, Severity2.Throws);
+        collector.Add(value.RawValue?.ReturnType?.Declaration, ThrowSeverity.Throws);
     }
 }

@@ -10,9 +10,9 @@ internal sealed class ta : GeneratorBase
 {
     private readonly NameProvider names = new DefaultNameProvider();
 
-    public override BlockKind2[] ReferencedTypes
+    public override NativeBlockPlacement[] ReferencedTypes
     {
-        get { return new BlockKind2[] { BlockKind2.Default }; }
+        get { return new NativeBlockPlacement[] { NativeBlockPlacement.Default }; }
     }
 
     public override bool IsNameAllowed(string fileName)
@@ -47,7 +47,7 @@ internal sealed class ta : GeneratorBase
                         text.AppendLine(line);
                         break;
                     case LineState.End:
-                        writer(file, startLine, parser.NativeGuid, BlockKind2.Default, text.ToString());
+                        writer(file, startLine, parser.NativeGuid, NativeBlockPlacement.Default, text.ToString());
                         break;
                 }
             }

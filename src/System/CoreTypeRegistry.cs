@@ -10,7 +10,7 @@ internal sealed partial class CoreTypeRegistry : DeferredMember
   /// </summary>
   /// <value>The constant <c>1</c>.</value>
   public override int KindCode => 1;
-  public override void Accept (INodeVisitor2 visitor, object argument = null) { visitor.Visit(this, argument); }
+  public override void Accept (ICodeModelVisitor visitor, object argument = null) { visitor.Visit(this, argument); }
 
   /// <summary>
   ///   The constituent direct member elements.
@@ -978,7 +978,7 @@ namespace System
   private System.Collections.Generic.IEnumerable<NameSet> CollectNameSets()
   {
     System.Collections.Generic.List<NameSet> result = new System.Collections.Generic.List<NameSet>(12);
-    ObjectFactory2.CollectDescendants<NameSet>(this, false, (nameSet) => result.Add(nameSet));
+    ObjectTreeUtil.CollectDescendants<NameSet>(this, false, (nameSet) => result.Add(nameSet));
     return result;
   }
 

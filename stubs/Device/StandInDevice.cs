@@ -27,7 +27,7 @@ internal sealed class StandInDevice : DisposableBase, IElementNode
     private readonly List<IFilterRule> filters = new List<IFilterRule>();
     private readonly Stack<SavedState> saved = new Stack<SavedState>();
     private RenderContext context;
-    private ResourceCache2 cache;
+    private GpuResourceCache cache;
     private ResourceBindings bindings = ResourceBindings.Empty;
     private IRenderGroup group;
     private Rect viewport;
@@ -44,7 +44,7 @@ internal sealed class StandInDevice : DisposableBase, IElementNode
         textures = new StandInTextureFactory(this);
         state = new StandInDrawState(this);
         context = new RenderContext(this);
-        cache = new ResourceCache2(context);
+        cache = new GpuResourceCache(context);
         context.WidgetCanvas = screen;
     }
 
@@ -69,7 +69,7 @@ internal sealed class StandInDevice : DisposableBase, IElementNode
 
     public IGridSource GridSource => buffers;
 
-    public ResourceCache2 Cache => cache;
+    public GpuResourceCache Cache => cache;
 
     public Rect Viewport => viewport;
 

@@ -76,10 +76,10 @@ public class AnalysisTests
     {
         CodeUnit publicEnum = TranslatorModelTests.EnumUnit(RenderFlags.Public, new[] { "None" }, new long[] { 0 });
 
-        Diagnostic found = Assert.Single(Analyze(ExceptionDocumentation2.Instance, publicEnum).AllResults);
+        Diagnostic found = Assert.Single(Analyze(ExceptionDocumentationRules.Instance, publicEnum).AllResults);
         Assert.Equal("Type has no documentation.", found.Description);
         Assert.EndsWith("Demo.Model.Color", found.Section);
-        Assert.Empty(Analyze(ExceptionDocumentation2.Instance, TranslatorModelTests.EnumUnit(0)).AllResults);
+        Assert.Empty(Analyze(ExceptionDocumentationRules.Instance, TranslatorModelTests.EnumUnit(0)).AllResults);
     }
 
     [Fact]

@@ -132,9 +132,9 @@ public class ConfigTests
     [Fact]
     public void UnaryOperatorsAsTheParserBuildsThem()
     {
-        Assert.Equal(-5, new UnaryExpression2(Direction.Minus, new HexLiteralExpression(ConfigValue.NewNumber(5), false)).Evaluate().AsNumber);
-        Assert.Equal(-6, new UnaryExpression2(Direction.Inv, new HexLiteralExpression(ConfigValue.NewNumber(5), false)).Evaluate().AsNumber);
-        Assert.Equal(FilePath.Parse("/a"), new UnaryExpression2(Direction.Plus, new HexLiteralExpression(ConfigValue.NewPath(FilePath.Parse("/a/b.txt")), false)).Evaluate().AsPath);
+        Assert.Equal(-5, new ConfigUnaryExpression(Direction.Minus, new HexLiteralExpression(ConfigValue.NewNumber(5), false)).Evaluate().AsNumber);
+        Assert.Equal(-6, new ConfigUnaryExpression(Direction.Inv, new HexLiteralExpression(ConfigValue.NewNumber(5), false)).Evaluate().AsNumber);
+        Assert.Equal(FilePath.Parse("/a"), new ConfigUnaryExpression(Direction.Plus, new HexLiteralExpression(ConfigValue.NewPath(FilePath.Parse("/a/b.txt")), false)).Evaluate().AsPath);
     }
 
     // Defining a symbol advances the scope's local revision, so its cached names are rebuilt.

@@ -72,7 +72,7 @@ internal static class CxModel
     internal static System.Collections.Generic.List<T> All<T>(ContextBase root) where T : class
     {
         var found = new System.Collections.Generic.List<T>();
-        ObjectFactory2.Traverse<T>(root, false, found.Add);
+        ObjectTreeUtil.Traverse<T>(root, false, found.Add);
         return found;
     }
 

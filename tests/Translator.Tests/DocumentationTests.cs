@@ -129,7 +129,7 @@ public class DocumentationTests
     {
         var stream = new MemoryTextStream(64L);
         var code = new CodeWriter(stream, 100, "  ", FormatOptions.None);
-        new AsciidocWriter2(code).WriteCrossReference("id", "text", BlockKind.None);
+        new AsciidocListWriter(code).WriteCrossReference("id", "text", BlockKind.None);
         code.Flush();
         Assert.Equal("<<id,text>>", stream.ToString());
     }

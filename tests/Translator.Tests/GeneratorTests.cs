@@ -54,7 +54,7 @@ public class GeneratorTests
 
     private sealed class NoNativeBlocks : GenerationContext
     {
-        public string GetConditionText(Guid id, BlockKind2 mode) => null;
+        public string GetConditionText(Guid id, NativeBlockPlacement mode) => null;
     }
 
     /// <summary>Puts the declaration in namespace Demo of a registry, as the source conversion does.</summary>
@@ -74,9 +74,9 @@ public class GeneratorTests
         var text = new StringWriter();
         using (SourceWriterBase writer = create(text))
         {
-            writer.Style = Defaults2.DefaultNamingStyle;
+            writer.Style = ProjectDefaults.DefaultNamingStyle;
             if (writer is CppWriterBase cpp)
-                cpp.CurrentScope = new WriterCache("out", Defaults2.DefaultNamingStyle);
+                cpp.CurrentScope = new WriterCache("out", ProjectDefaults.DefaultNamingStyle);
             declaration.Accept(writer, null);
         }
         return text.ToString().Replace("\r\n", "\n");
@@ -97,7 +97,7 @@ public class GeneratorTests
     {
         var foo = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
         var again = Declare(new CoreTypeRegistry(), new ClassSymbol2(), "Foo", Modifiers.Public);
-        var cache = new WriterCache("out", Defaults2.DefaultNamingStyle);
+        var cache = new WriterCache("out", ProjectDefaults.DefaultNamingStyle);
 
         HeaderDependencyWriter dependencies = cache.GetOrCreateWriter(foo);
         var text = new StringWriter();
@@ -513,7 +513,7 @@ public class GeneratorTests
             ArrayUtil2<ParameterInfo>.Wrap(CxModel.Param("U", "value")), CxModel.Body(new ReturnStatement(CxModel.Ref("value"))));
         var holder = new ClassSymbol(RenderFlags.Public, 0, new MethodName("Holder"), null, new ArrayList<AttributeSymbol>(1), Parameter("T"), new ArrayList<ValueTypeNode>(1),
             new ArrayList<MemberGroup>(1) { new MemberGroup(null, ArrayUtil2<MemberEntry>.Wrap(CxModel.Field(RenderFlags.Public, "T", "item"), keep)) });
-        ValueTypeNode HolderOfCalc() => new ArrayType2(CxModel.Name("Holder"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")));
+        ValueTypeNode HolderOfCalc() => new GenericTypeReference(CxModel.Name("Holder"), ArrayUtil2<TypeSymbol>.Wrap(CxModel.Type("Calc")));
         workspace.Options.Target = CxModel.Registry(new CodeUnit(null, CxModel.Name("Demo"), holder), CxModel.Class("Demo", RenderFlags.Public, 0, "Calc", null,
             new StructField(RenderFlags.Private, CxStatements.Variable(HolderOfCalc(), "h"), null, new ArrayList<AttributeSymbol>(1)),
             CxModel.Method(RenderFlags.Public, "void", "Use", new ParameterInfo[0], CxStatements.Assign(CxModel.Ref("h"), CxStatements.New(HolderOfCalc())))));

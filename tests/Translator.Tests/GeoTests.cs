@@ -242,8 +242,8 @@ public class GeoTests
     [Fact]
     public void CoordinateOperation2_ProjectsGeographicPointsToWebMercatorAndBack()
     {
-        Assert.Null(CoordinateOperation2.Create(CoordinateSystem.WGS84, CoordinateSystem.WGS84));
-        CoordinateOperation2 op = CoordinateOperation2.Create(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator);
+        Assert.Null(CoordinateTransformation.Create(CoordinateSystem.WGS84, CoordinateSystem.WGS84));
+        CoordinateTransformation op = CoordinateTransformation.Create(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator);
         Point2 en = op.Create(180, 0);
         Assert.Equal(20037508.34, en.X, 2);
         Assert.Equal(0, en.Y, 6);
@@ -418,7 +418,7 @@ public class GeoTests
         // NTF (Paris) in grads to NTF (Greenwich) in degrees: 0.5 gr east of Paris is 0.45 + 2.33722917 degrees.
         var ntf = new CoordinateSystem(new Datum(Ellipsoid.Clarke1880IGN, Meridian.Paris), null, null, UnitOfMeasure.Grad);
         var greenwich = new CoordinateSystem(new Datum(Ellipsoid.Clarke1880IGN));
-        var op = new CoordinateOperation2(ntf, greenwich, ProjectionFactory.CreateHelmert(ntf.Geographic, greenwich.Geographic, Vector3.Zero, Vector3.Zero, 0));
+        var op = new CoordinateTransformation(ntf, greenwich, ProjectionFactory.CreateHelmert(ntf.Geographic, greenwich.Geographic, Vector3.Zero, Vector3.Zero, 0));
         Point2 p = op.Create(0.5, 53.5);
         Assert.Equal(2.78722917, p.X, 6);
         Assert.Equal(48.15, p.Y, 9);

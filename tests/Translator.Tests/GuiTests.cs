@@ -4,7 +4,7 @@ public class GuiTests
 {
     private sealed class HeldInputs : IDispatchVisitor
     {
-        public bool MatchesRegister(TokenKind2 register) => register == TokenKind2.Control;
+        public bool MatchesRegister(KeyCode register) => register == KeyCode.Control;
 
         public bool MatchesSlot(SearchDirection slot) => slot == SearchDirection.Right;
     }
@@ -178,11 +178,11 @@ public class GuiTests
     public void GuiComponent_DispatchHandlesClicksMatchingItsInputFilterExactly()
     {
         Panel panel = new Panel();
-        panel.InputFilter = new KeyBinding(TokenKind2.F1);
-        Assert.True(panel.Dispatch(ShaderOperand.CreateRegister(TokenKind2.F1, Size2.Zero, CodeFlags.None)));
-        Assert.False(panel.Dispatch(ShaderOperand.CreateRegister(TokenKind2.F1, Size2.Zero, CodeFlags.Control)));
-        Assert.False(panel.Dispatch(ShaderOperand.CreateRegisterAlt(TokenKind2.F1, Size2.Zero, CodeFlags.None)));
-        Assert.Equal("Ctrl+Shift+F1", new KeyBinding(TokenKind2.F1, CodeFlags.Control | CodeFlags.Shift).ToString());
+        panel.InputFilter = new KeyBinding(KeyCode.F1);
+        Assert.True(panel.Dispatch(ShaderOperand.CreateRegister(KeyCode.F1, Size2.Zero, CodeFlags.None)));
+        Assert.False(panel.Dispatch(ShaderOperand.CreateRegister(KeyCode.F1, Size2.Zero, CodeFlags.Control)));
+        Assert.False(panel.Dispatch(ShaderOperand.CreateRegisterAlt(KeyCode.F1, Size2.Zero, CodeFlags.None)));
+        Assert.Equal("Ctrl+Shift+F1", new KeyBinding(KeyCode.F1, CodeFlags.Control | CodeFlags.Shift).ToString());
     }
 
     [Fact]
@@ -262,7 +262,7 @@ public class GuiTests
         TreeView view = new TreeView(new TreeItemAdapter(root), new TreeCellFactory());
         Assert.True(view.EnsureCursor());
         Assert.False(view.EnsureCursor());
-        Assert.True(view.Dispatch(ShaderOperand.CreateRegisterAlt(TokenKind2.Down, Size2.Zero, CodeFlags.None)));
+        Assert.True(view.Dispatch(ShaderOperand.CreateRegisterAlt(KeyCode.Down, Size2.Zero, CodeFlags.None)));
         Assert.Equal(1, view.Cursor2.Index);
         ArrayBuilder indices = new ArrayBuilder();
         indices.AddItem().SetValue(1);
@@ -286,7 +286,7 @@ public class GuiTests
         Assert.Equal(("hXlo", 2), (field.Text, field.CaretPosition));
         field.MoveCaretTo(0, true);
         Assert.Equal("hX", field.SelectedText);
-        Assert.True(field.Dispatch(ShaderOperand.CreateRegister(TokenKind2.Escape, Size2.Zero, CodeFlags.None)));
+        Assert.True(field.Dispatch(ShaderOperand.CreateRegister(KeyCode.Escape, Size2.Zero, CodeFlags.None)));
         Assert.Equal("", field.SelectedText);
     }
 

@@ -91,7 +91,7 @@ public class HeightmapTests
     [Fact]
     public void LodCodec_LevelsNestByThreeAndParentsUndoChildren()
     {
-        TileLayout2 root = LodCodec.DecodeTile(0);
+        LodTile root = LodCodec.DecodeTile(0);
         Assert.Equal(8388608, LodCodec.CellSize(0));
         long child = LodCodec.ParentKey(0, 3);
         Assert.Equal(3L << 44 | 1L << 22 | 1L, child);

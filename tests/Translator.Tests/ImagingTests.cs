@@ -127,7 +127,7 @@ public class ImagingTests
         ColorBuffer a = ColorBuffer.Create(2, 1), b = ColorBuffer.Create(2, 1), sum = ColorBuffer.Create(2, 1);
         a.FillRect(0, 0, 2, 1, PackedColor.FromChannels(40000, 100, 0));
         b.FillRect(0, 0, 2, 1, PackedColor.FromChannels(40000, 200, 0));
-        sum.Composite(a, b, BlendMode4.Add);
+        sum.Composite(a, b, ColorOperation.Add);
         Assert.Equal(65535, PackedColor.GetRed16(sum.GetPixel(1, 0)));
         Assert.Equal(300, PackedColor.GetGreen16(sum.GetPixel(1, 0)));
 
@@ -555,7 +555,7 @@ public class ImageReaderTests
         ColorBuffer crop = ColorBuffer.FromSource(a.CreateRect(1, 0, 2, 1));
         Assert.Equal((2, 1), (crop.Width4, crop.Height4));
 
-        long sum = ColorBuffer.FromSource(a.Merge(b, BlendMode4.Add)).GetPixel(2, 1);
+        long sum = ColorBuffer.FromSource(a.Merge(b, ColorOperation.Add)).GetPixel(2, 1);
         Assert.Equal(40000, PackedColor.GetRed16(sum), 2.0);
         Assert.Equal(30000, PackedColor.GetBlue16(sum), 2.0);
 

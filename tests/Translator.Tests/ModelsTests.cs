@@ -4,9 +4,9 @@ using Xunit;
 
 public class ModelsTests
 {
-    private static IElementNode2 ReadObj(string file) => new ObjReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
+    private static IModelNode ReadObj(string file) => new ObjReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
 
-    private static int CountIndices(IElementNode2 node)
+    private static int CountIndices(IModelNode node)
     {
         int count = 0;
         for (int i = 0; i < node.Flags; i++)
@@ -24,7 +24,7 @@ public class ModelsTests
         {
             string source = Path.Combine(dir.FullName, "quad.obj"), copy = Path.Combine(dir.FullName, "copy.obj");
             File.WriteAllText(source, "# quad\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvn 0 0 1\nf 1//1 2//1 3//1 4//1\n");
-            IElementNode2 model = ReadObj(source);
+            IModelNode model = ReadObj(source);
             Assert.Equal(6, CountIndices(model));
 
             Drawing writer = new ObjModelWriter(FilePath.Parse(copy), model);
@@ -59,7 +59,7 @@ public class ModelsTests
                 "\"bufferViews\":[{\"buffer\":0,\"byteOffset\":0,\"byteLength\":36},{\"buffer\":0,\"byteOffset\":36,\"byteLength\":6}]," +
                 "\"accessors\":[{\"bufferView\":0,\"componentType\":5126,\"count\":3,\"type\":\"VEC3\",\"min\":[0,0,0],\"max\":[1,1,0]}," +
                 "{\"bufferView\":1,\"componentType\":5123,\"count\":3,\"type\":\"SCALAR\"}]}");
-            IElementNode2 model = new GltfModelReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
+            IModelNode model = new GltfModelReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
             Assert.Equal(3, CountIndices(model));
             Assert.Equal(1, model.Index);
             Assert.Equal(5.0, model.GetChildTransform(0).TransformPoint(0, 0, 0).X, 9);
@@ -190,7 +190,7 @@ public class ModelsTests
         {
             string source = Path.Combine(dir.FullName, "tri.obj");
             File.WriteAllText(source, "v 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
-            IElementNode2 model = ReadObj(source);
+            IModelNode model = ReadObj(source);
             MemoryDataStream stream = new MemoryDataStream(4096);
             Base85Encoding text = stream.WriteByteOrderMark(TextEncoding.Utf8);
             SceneDumper dumper = new SceneDumper(text);
@@ -315,7 +315,7 @@ public class ModelsTests
             ErrorProgress progress = new ErrorProgress();
             new ModelExporter(new ObjReader(DataSource.FromPath(FilePath.Parse(source))), FilePath.Parse(cmh)).Execute(progress);
             Assert.Null(progress.Error);
-            IElementNode2 model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
+            IModelNode model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
             Assert.Equal(1, model.Flags);
             ITypeRef geometry = model.GetPart(0).Geometry;
             Assert.Equal(new[] { 0, 1, 2 }, geometry.GetIndices());
@@ -366,7 +366,7 @@ public class ModelsTests
         Mesh mesh = MeshUtil.CreateMesh(NameFlags.Normal, 2);
         new double[] { 1, 2, 3, 4, 5, 6 }.CopyTo(mesh.GetDoubles(VertexAttribute.Position), 0);
         new float[] { 0, 0, 1, 0, 1, 0 }.CopyTo(mesh.GetFloats(VertexAttribute.Normal), 0);
-        IUpdatable2 format = MeshUtil.BuildVertexFormat(NameFlags.Normal);
+        IVertexWriter format = MeshUtil.BuildVertexFormat(NameFlags.Normal);
         ByteBuffer bytes = ByteBuffer.Allocate(48);
         format.Visit(mesh);
         format.Begin(bytes);
@@ -528,7 +528,7 @@ public class ModelsTests
                 "\"bufferViews\":[{\"buffer\":0,\"byteLength\":36}],\"accessors\":[{\"bufferView\":0,\"componentType\":5126,\"count\":3,\"type\":\"VEC3\"}]}");
             new ModelExporter(new GltfModelReader(DataSource.FromPath(FilePath.Parse(gltf))), FilePath.Parse(cmh)).Execute(new ErrorProgress());
             // The glTF root only groups the mesh node, so it has no part of its own.
-            IElementNode2 model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
+            IModelNode model = new CmhModelReader(DataSource.FromPath(FilePath.Parse(cmh))).GetRoot();
             Assert.Equal((0, 1, 1), (model.Flags, model.Index, model.GetChild(0).Flags));
         }
         finally

@@ -137,7 +137,7 @@ public class PyramidTests
         long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
         PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
         PyramidSourceData b = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue);
-        PyramidSourceData blended = a.Blend(b, BlendMode4.Add);
+        PyramidSourceData blended = a.Blend(b, ColorOperation.Add);
         ColorBuffer tile = ColorBuffer.Create(256, 256);
         Assert.Equal(Result.Filled, blended.Render(new PatchKey(Orientation.PosZ, 1, 1, 0), tile));
         long pixel = tile.GetPixel(10, 10);
@@ -253,7 +253,7 @@ public class PyramidTests
     {
         long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
         PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
-        PyramidSourceData cached = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), BlendMode4.Add).Save();
+        PyramidSourceData cached = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), ColorOperation.Add).Save();
         Assert.IsType<WriteBuffer>(cached);
         ColorBuffer tile = ColorBuffer.Create(256, 256);
         Assert.Equal(Result.Filled, cached.Render(new PatchKey(Orientation.PosX, 1, 1, 0), tile));
@@ -302,7 +302,7 @@ public class PyramidTests
         try
         {
             // Without a client of its own the pyramid uses the program's default web client.
-            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
+            PyramidSourceData tiles = new UrlTilePyramid(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
             ColorBuffer tile = ColorBuffer.Create(16, 16);
             Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 1, 1, 0), tile));
             Assert.Equal(65535, PackedColor.GetRed16(tile.GetPixel(5, 5)));
@@ -326,7 +326,7 @@ public class PyramidTests
         probe.Start();
         int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile("http://127.0.0.1:" + port + "/{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
+        PyramidSourceData tiles = new UrlTilePyramid(UrlTemplate.Compile("http://127.0.0.1:" + port + "/{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled);
         Assert.Equal(Result.Error, tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), ColorBuffer.Create(16, 16)));
     }
 
@@ -341,7 +341,7 @@ public class PyramidTests
         }, out string root);
         try
         {
-            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "wms?bbox={1},{2},{3},{4}"), 16, 3, Priority2.BoundingBox, default(Fit), Raster.WebMercator);
+            PyramidSourceData tiles = new UrlTilePyramid(UrlTemplate.Compile(root + "wms?bbox={1},{2},{3},{4}"), 16, 3, Priority2.BoundingBox, default(Fit), Raster.WebMercator);
             tiles.Render(new PatchKey(Orientation.NegZ, 1, 0, 0), ColorBuffer.Create(16, 16));
             Assert.Equal(new[] { "?bbox=-20037508.342789244,0,0,20037508.342789244" }, queries.ToArray());
         }
@@ -458,7 +458,7 @@ public class PyramidTests
         b.WriteTile(key, ColorBuffer.Create(256, 256));
         // The blend PyramidNodeSchema builds for a Combine entry with union: false (its schema
         // needs the licence-locked config language).
-        Assert.Equal(Result.Empty, a.Blend(b, BlendMode4.Replace, Toggle.Intersect).Render(key, ColorBuffer.Create(256, 256)));
+        Assert.Equal(Result.Empty, a.Blend(b, ColorOperation.Replace, Toggle.Intersect).Render(key, ColorBuffer.Create(256, 256)));
     }
 
     [Fact]
@@ -475,7 +475,7 @@ public class PyramidTests
         }, out string root);
         try
         {
-            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.TiledFromLevelOne);
+            PyramidSourceData tiles = new UrlTilePyramid(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.TiledFromLevelOne);
             ColorBuffer tile = ColorBuffer.Create(16, 16);
             // The server's first level has 2x2 tiles; each shrinks into one quadrant of level 0.
             Assert.Equal(Result.Ok, tiles.Render(new PatchKey(Orientation.NegZ, 0, 0, 0), tile));
@@ -496,7 +496,7 @@ public class PyramidTests
     {
         long red = PackedColor.FromChannels(20000, 0, 0), blue = PackedColor.FromChannels(0, 0, 30000);
         PyramidSourceData a = PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(red);
-        PyramidSourceData blended = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), BlendMode4.Add);
+        PyramidSourceData blended = a.Blend(PixelPyramidBase.Create().WithExtent(512).WithTileSize(256).BuildTile(blue), ColorOperation.Add);
         // Merged from four blended tiles, and cut from a blended tile: both hold the sum.
         ColorBuffer big = ColorBuffer.Create(512, 512);
         Assert.Equal(Result.Ok, new DownsampleTileSource(blended, 512).Render(new PatchKey(Orientation.PosX, 0, 0, 0), big));
@@ -513,7 +513,7 @@ public class PyramidTests
         var http = LocalHttp.Serve(context => context.Response.OutputStream.Write(current), out string root);
         try
         {
-            PyramidSourceData tiles = new TileLayer2(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled, default(Fit), null, null, false).Save();
+            PyramidSourceData tiles = new UrlTilePyramid(UrlTemplate.Compile(root + "{0}/{1}/{2}.bmp"), 16, 3, Priority2.Tiled, default(Fit), null, null, false).Save();
             ColorBuffer tile = ColorBuffer.Create(16, 16);
             PatchKey key = new PatchKey(Orientation.NegZ, 1, 1, 0);
             tiles.Render(key, tile);

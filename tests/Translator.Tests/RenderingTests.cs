@@ -407,7 +407,7 @@ public class RenderingTests
     public void ResourceCache_StoresAcquiresAndFlushes_AndTheLoaderStoresWhatItCreates()
     {
         StandInDevice device = Device();
-        ResourceCache2 cache = device.Cache;
+        GpuResourceCache cache = device.Cache;
         FullScreenQuad quad = (FullScreenQuad)cache.GetOrCreate(FullScreenQuad.Factory);
         IGridCell held = cache.Acquire(FullScreenQuad.Factory);
         Assert.Same(quad, held);
@@ -450,7 +450,7 @@ public class RenderingTests
     [Fact]
     public void ResourceCache_CreatesARemovedKeyAgain()
     {
-        ResourceCache2 cache = Device().Cache;
+        GpuResourceCache cache = Device().Cache;
         cache.GetOrCreate(FullScreenQuad.Factory);
         cache.Remove(FullScreenQuad.Factory);
         Assert.IsType<FullScreenQuad>(cache.GetOrCreate(FullScreenQuad.Factory));
@@ -458,7 +458,7 @@ public class RenderingTests
     [Fact]
     public void ResourceCache_OverTheBudgetEvictsTheLeastRecentlyUsedUnboundEntry()
     {
-        ResourceCache2 cache = Device(memory: 128).Cache;
+        GpuResourceCache cache = Device(memory: 128).Cache;
         for (int i = 0; i < 4; i++)
             cache.GetOrCreate(new Block(i));
         Assert.Null(cache.TryGetValue(new Block(0)));
@@ -742,7 +742,7 @@ public class RenderingTests
     {
         var controller = new CameraController();
         controller.IsTransitioning = true;
-        Assert.True(controller.Dispatch(ShaderOperand.CreateRegister(TokenKind2.Escape, Size2.Zero, CodeFlags.None)));
+        Assert.True(controller.Dispatch(ShaderOperand.CreateRegister(KeyCode.Escape, Size2.Zero, CodeFlags.None)));
         Assert.False(controller.IsTransitioning);
     }
 

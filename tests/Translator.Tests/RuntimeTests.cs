@@ -515,12 +515,12 @@ public class RuntimeTests
             CxModel.Field(RenderFlags.None, "int", "count"),
             CxModel.Method(RenderFlags.Public, "int", "Get", new ParameterInfo[0], new ExpressionStatement(CxModel.Ref("count")))));
         var fields = new List<OwnerScope>();
-        ObjectFactory2.Traverse<OwnerScope>(registry, false, fields.Add);
+        ObjectTreeUtil.Traverse<OwnerScope>(registry, false, fields.Add);
         var methods = new List<ClassSymbol3>();
-        ObjectFactory2.Traverse<ClassSymbol3>(registry, false, methods.Add);
-        Assert.StartsWith("CoreTypeRegistry/Entries[", ObjectFactory2.Describe(fields[0]));
-        Assert.EndsWith("/Members[0]:OwnerScope", ObjectFactory2.Describe(fields[0]));
-        Assert.EndsWith("/Members[1]:ClassSymbol3", ObjectFactory2.Describe(methods[0]));
+        ObjectTreeUtil.Traverse<ClassSymbol3>(registry, false, methods.Add);
+        Assert.StartsWith("CoreTypeRegistry/Entries[", ObjectTreeUtil.Describe(fields[0]));
+        Assert.EndsWith("/Members[0]:OwnerScope", ObjectTreeUtil.Describe(fields[0]));
+        Assert.EndsWith("/Members[1]:ClassSymbol3", ObjectTreeUtil.Describe(methods[0]));
     }
 
     // A rotation at the root while adding keeps the count.

@@ -29,8 +29,8 @@ public class ShapesTests
                 "{\"type\":\"Feature\",\"properties\":{},\"geometry\":{\"type\":\"Polygon\",\"coordinates\":[[[0,0],[4,0],[4,2],[0,2],[0,0]]]}}," +
                 "{\"type\":\"Feature\",\"properties\":{},\"geometry\":{\"type\":\"Point\",\"coordinates\":[10,5]}}]}");
             // No format of that name: the automatic format picks GeoJSON by the extension.
-            ShapeFormat2 format = ShapeFormat2.Resolve("auto");
-            Assert.Same(ShapeFormat2.AnyFormat, format);
+            ShapeFileFormat format = ShapeFileFormat.Resolve("auto");
+            Assert.Same(ShapeFileFormat.AnyFormat, format);
             IVectorShape shape = format.ReadShapes(DataSource.FromPath(FilePath.Parse(file))).ReadShapes();
             Rect2d bounds = shape.GetBounds();
             Assert.Equal((0.0, 0.0, 10.0, 5.0), (bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY));
@@ -47,7 +47,7 @@ public class ShapesTests
         byte[] json = System.Text.Encoding.UTF8.GetBytes("{\"type\":\"FeatureCollection\",\"features\":[" +
             "{\"type\":\"Feature\",\"properties\":{\"name\":\"a\"},\"geometry\":{\"type\":\"Point\",\"coordinates\":[1,2]}}," +
             "{\"type\":\"Feature\",\"properties\":{\"name\":\"b\"},\"geometry\":{\"type\":\"Point\",\"coordinates\":[10,5]}}]}");
-        using (IRouteSession session = ShapeFormat2.JsonFormat.ReadShapes(DataSource.FromBytes((sbyte[])(System.Array)json)))
+        using (IRouteSession session = ShapeFileFormat.JsonFormat.ReadShapes(DataSource.FromBytes((sbyte[])(System.Array)json)))
         {
             // The second feature's own properties end the run of the first.
             Point2 first = session.GetShape().GetBounds().Center;
@@ -93,7 +93,7 @@ public class ShapesTests
                 }
             }
             IFlagged data = DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")));
-            IVectorShape shape = ShapeFormat2.AnyFormat.ReadShapes(data).ReadShapes();
+            IVectorShape shape = ShapeFileFormat.AnyFormat.ReadShapes(data).ReadShapes();
             Rect2d bounds = shape.GetBounds();
             Assert.Equal((1.0, 2.0, 7.0, 3.0), (bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY));
         }
@@ -156,9 +156,9 @@ public class ShapesTests
     [Fact]
     public void Resolve_FindsAFormatByItsNameIgnoringCase()
     {
-        Assert.Same(ShapeFormat2.JsonFormat, ShapeFormat2.Resolve("json"));
-        Assert.Same(ShapeFormat2.ShpFormat, ShapeFormat2.Resolve("SHP"));
-        Assert.Same(ShapeFormat2.AnyFormat, ShapeFormat2.Resolve(ShapeFormat2.AnyFormat.Title));
+        Assert.Same(ShapeFileFormat.JsonFormat, ShapeFileFormat.Resolve("json"));
+        Assert.Same(ShapeFileFormat.ShpFormat, ShapeFileFormat.Resolve("SHP"));
+        Assert.Same(ShapeFileFormat.AnyFormat, ShapeFileFormat.Resolve(ShapeFileFormat.AnyFormat.Title));
     }
 
     [Fact]
@@ -181,7 +181,7 @@ public class ShapesTests
     [Fact]
     public void Triangulator_KeepsItsSurfaceAcrossAReset()
     {
-        var triangulator = new Triangulator(0, 0, 0).SetSurface(CoordinateOperation2.Create(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator));
+        var triangulator = new Triangulator(0, 0, 0).SetSurface(CoordinateTransformation.Create(CoordinateSystem.WGS84, CoordinateSystem.PseudoMercator));
         triangulator.AddPoint(0, 0).Reset().AddPoint(0, 0).AddPoint(0.001, 0);
         Assert.Equal(2, triangulator.PointCount);
     }
@@ -202,7 +202,7 @@ public class ShapesTests
     public void Resample_OfAGeoJsonGroupResamplesItsMembers()
     {
         byte[] json = System.Text.Encoding.UTF8.GetBytes("{\"type\":\"Polygon\",\"coordinates\":[[[0,0],[4,0],[4,2],[0,2],[0,0]]]}");
-        IVectorShape group = ShapeFormat2.JsonFormat.ReadShapes(DataSource.FromBytes((sbyte[])(System.Array)json)).ReadShapes();
+        IVectorShape group = ShapeFileFormat.JsonFormat.ReadShapes(DataSource.FromBytes((sbyte[])(System.Array)json)).ReadShapes();
         // The polygon's ring, resampled to segments: 1 from the top edge.
         Assert.Equal(1.0, ((IVectorTransforms)group).Resample(Alignment.Segments).Offset(2, 3), 6);
     }
@@ -252,7 +252,7 @@ public class ShapesTests
                     w.Write((short)-1); w.Write((short)0); w.Write((short)0);
                 }
             }
-            IElementNode2 model = new LasReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
+            IModelNode model = new LasReader(DataSource.FromPath(FilePath.Parse(file))).GetRoot();
             Assert.Equal(1, model.Flags);
             Assert.Equal(2, model.GetPart(0).Geometry.ComponentSize);
         }
@@ -345,7 +345,7 @@ public class ShapesTests
                 foreach (double v in ring)
                     shp.Write(v);
             }
-            IVectorShape shape = ShapeFormat2.ShpFormat.ReadShapes(DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")))).ReadShapes();
+            IVectorShape shape = ShapeFileFormat.ShpFormat.ReadShapes(DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")))).ReadShapes();
             Rect2d bounds = shape.GetBounds();
             Assert.Equal((0.0, 0.0, 4.0, 4.0), (bounds.MinX, bounds.MinY, bounds.MaxX, bounds.MaxY));
             Assert.Equal(2.0, shape.Offset(6, 2), 6);
@@ -467,7 +467,7 @@ public class ShapesTests
             FilePath file = FilePath.Parse(Path.Combine(dir.FullName, "c.csh"));
             ShapeBase.Create(new Point2(3, 4), 2.0).ToPath(file).Execute(null);
             // The automatic format picks the compiled shape format by its extension.
-            IVectorShape shape = ShapeFormat2.AnyFormat.ReadShapes(DataSource.FromPath(file)).ReadShapes();
+            IVectorShape shape = ShapeFileFormat.AnyFormat.ReadShapes(DataSource.FromPath(file)).ReadShapes();
             Assert.Equal(3.0, shape.Offset(8, 4), 6);
             Assert.Equal(-2.0, shape.Offset(3, 4), 6);
         }
@@ -525,7 +525,7 @@ public class ShapesTests
         {
             FilePath file = FilePath.Parse(Path.Combine(dir.FullName, "cube.csh"));
             Cube().ToPath(file).Execute(null);
-            IVectorShape cube = ShapeFormat2.AnyFormat.ReadShapes(DataSource.FromPath(file)).GetShape();
+            IVectorShape cube = ShapeFileFormat.AnyFormat.ReadShapes(DataSource.FromPath(file)).GetShape();
             Assert.Equal(Alignment.Cubemap, cube.Mode);
             Assert.Equal(3.0, cube.WithMode(Orientation.NegativeX).Offset(10, 5), 6);
             Assert.Null(cube.WithMode(Orientation.PositiveX));
@@ -583,7 +583,7 @@ public class ShapesTests
                 foreach (double v in new double[] { 1, 2, 5, 0 })
                     shp.Write(v);
             }
-            IVectorShape shape = ShapeFormat2.ShpFormat.ReadShapes(DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")))).GetShape();
+            IVectorShape shape = ShapeFileFormat.ShpFormat.ReadShapes(DataSource.FromPath(FilePath.Parse(Path.Combine(dir.FullName, "p.shp")))).GetShape();
             Assert.Equal(5.0, shape.Weight(0, StyleFlags2.Elevation));
         }
         finally

@@ -661,10 +661,10 @@ public class StreamsTests
     public void FallbackDecoderReadsCharsetOfTextContentTypes()
     {
         byte[] utf8 = System.Text.Encoding.UTF8.GetBytes("h\u00e9\nx");
-        var output = new TextBuilder2(16);
+        var output = new CharArrayBuilder(16);
         Assert.True(TextEncoding.Fallback.DecodeInto(ByteBuffer.WrapBytes(utf8), "Text/Plain; Charset=UTF-8", output));
         Assert.Equal("h\u00e9" + CharCategories.GetLineSeparator(FormatOptions.Default) + "x", output.ToString());
-        output = new TextBuilder2(16);
+        output = new CharArrayBuilder(16);
         TextEncoding.Fallback.DecodeInto(ByteBuffer.WrapBytes(utf8), "application/json; charset=UTF-8", output);
         Assert.StartsWith("h\u00c3\u00a9", output.ToString());
     }

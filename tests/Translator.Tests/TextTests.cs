@@ -28,7 +28,7 @@ public class TextTests
     [Fact]
     public void FormatsNegativeOctal()
     {
-        Assert.Equal(Convert.ToString(-1L, 8), new TextBuilder2(32).Append(-1L, NumberStyle.Oct).ToString());
+        Assert.Equal(Convert.ToString(-1L, 8), new CharArrayBuilder(32).Append(-1L, NumberStyle.Oct).ToString());
     }
 
     // Bits 10 to 25 of the style hold the scale exponent biased by 0x8000: 5 scaled by 10^-3.
@@ -36,8 +36,8 @@ public class TextTests
     public void FormatsAScaledNumberWithANegativePowerPlain()
     {
         NumberStyle milli = (NumberStyle)((0x8000L - 3) << 10);
-        Assert.Equal("0.005", new TextBuilder2(32).Append(5L, milli).ToString());
-        Assert.Equal("-0.005", new TextBuilder2(32).Append(-5L, milli).ToString());
+        Assert.Equal("0.005", new CharArrayBuilder(32).Append(5L, milli).ToString());
+        Assert.Equal("-0.005", new CharArrayBuilder(32).Append(-5L, milli).ToString());
     }
 
     [Fact]
@@ -81,7 +81,7 @@ public class TextTests
     [Fact]
     public void FormatsShortestRoundTripDouble()
     {
-        var output = new TextBuilder2(32);
+        var output = new CharArrayBuilder(32);
         DoubleFormatter.FormatDouble(0.1, output);
         Assert.Equal("0.1", output.ToString());
         output.Clear();

@@ -300,7 +300,7 @@ public class TranslatorModelTests
             var registry = new CoreTypeRegistry();
             registry.Entries.Add(ErrorFactory2.ConvertNamespace(EnumUnit(RenderFlags.Public, new[] { "None" }, new long[] { 0 }), FilePath.Parse("/src/Color.cs")));
             var diagnostics = new DiagnosticCollector();
-            ExceptionDocumentation2.Instance.Analyze(registry, diagnostics);
+            ExceptionDocumentationRules.Instance.Analyze(registry, diagnostics);
             Assert.True(file.IsIgnored(Assert.Single(diagnostics.AllResults)));
         }
         finally
@@ -321,7 +321,7 @@ public class TranslatorModelTests
             CxModel.Method(RenderFlags.Public, "void", "Use", new[] { CxModel.Param("Foo", "f"), CxModel.Param("object", "o") }, exact, loose, none)));
 
         var calls = new System.Collections.Generic.List<MemberGroup2>();
-        ObjectFactory2.Traverse<MemberGroup2>(registry, false, calls.Add);
+        ObjectTreeUtil.Traverse<MemberGroup2>(registry, false, calls.Add);
         Assert.Equal(3, calls.Count);
         string ParameterType(MemberGroup2 call) => ((ClassSymbol3)call.Scope5.OptionalItem)?.MemberSet[0].Type.Target.Declaration.FullName.ToString();
         Assert.EndsWith("Demo.Foo", ParameterType(calls[0]));
@@ -419,14 +419,14 @@ public class TranslatorModelTests
             CxModel.Method(RenderFlags.Public, "int", "Get", new ParameterInfo[0], new ExpressionStatement(CxModel.Ref("count"))),
             CxModel.Method(RenderFlags.Public, "int", "Sum", new ParameterInfo[0], new ReturnStatement(new BinaryExpression(CxModel.Ref("count"), Level.Add, CxModel.Ref("count"))))));
         var fields = new System.Collections.Generic.List<OwnerScope>();
-        ObjectFactory2.Traverse<OwnerScope>(registry, false, fields.Add);
+        ObjectTreeUtil.Traverse<OwnerScope>(registry, false, fields.Add);
         var methods = new System.Collections.Generic.List<ClassSymbol3>();
-        ObjectFactory2.Traverse<ClassSymbol3>(registry, false, methods.Add);
+        ObjectTreeUtil.Traverse<ClassSymbol3>(registry, false, methods.Add);
         OwnerScope count = Assert.Single(fields);
 
-        Assert.Equal(ResultKind2.Self, count.Evaluate(((ReferenceNode2)methods[0].Attributes2.Target.Children.Single()).TargetRef.Target));
-        Assert.Equal(ResultKind2.None, count.Evaluate(methods[1].Attributes2.Target));
-        Assert.Equal(ResultKind2.None, count.Evaluate(null));
+        Assert.Equal(OwnerReferenceKind.Self, count.Evaluate(((ReferenceNode2)methods[0].Attributes2.Target.Children.Single()).TargetRef.Target));
+        Assert.Equal(OwnerReferenceKind.None, count.Evaluate(methods[1].Attributes2.Target));
+        Assert.Equal(OwnerReferenceKind.None, count.Evaluate(null));
     }
 
     [Fact]
@@ -468,7 +468,7 @@ public class TranslatorModelTests
                 operators.Select(op => (Statement)new ExpressionStatement(new BinaryExpression(CxModel.Ref("a"), op, CxModel.Ref("a")))).ToArray())));
 
         var converted = new System.Collections.Generic.List<BinaryExpression2>();
-        ObjectFactory2.Traverse<BinaryExpression2>(registry, false, converted.Add);
+        ObjectTreeUtil.Traverse<BinaryExpression2>(registry, false, converted.Add);
         Assert.Equal(new[] { BinaryOperator.LessThan, BinaryOperator.GreaterThanOrEqual, BinaryOperator.RightShift, BinaryOperator.ExclusiveOr },
             converted.Select(binary => binary.Operator.Value));
     }

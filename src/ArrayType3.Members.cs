@@ -1,5 +1,0 @@
-internal sealed partial class ArrayType3
-{
-    /// <summary>The type of the array's elements (the same as <see cref="Element"/>).</summary>
-    public ConfigType ElementType => Element;
-}

@@ -1,0 +1,5 @@
+/// <summary>An object that holds a driver context.</summary>
+internal interface IDriverContextHolder
+{
+    IGlContext Context { get; }
+}

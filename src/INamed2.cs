@@ -1,5 +1,0 @@
-/// <summary>A key with a label (style and settings lookups use the label).</summary>
-internal interface INamed2
-{
-    string Label { get; }
-}

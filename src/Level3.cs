@@ -1,8 +1,0 @@
-/// <summary>Show state of a top-level window.</summary>
-internal enum Level3
-{
-    Normal = 0,
-    Minimized = 1,
-    Maximized = 2,
-    FullScreen = 3
-}

@@ -1,5 +1,0 @@
-/// <summary>The log channel of the native platform bindings.</summary>
-internal static class PlatformApi2
-{
-    public static readonly LogChannel Api = LogFactory.Create("Tinman.Engine.API.Native");
-}

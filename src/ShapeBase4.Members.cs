@@ -1,7 +1,0 @@
-/// <summary>The route-info names of the session's members.</summary>
-internal abstract partial class ShapeBase4
-{
-    RouteKind IRouteInfo.Kind => Flags;
-
-    bool IRouteInfo.IsResolved => IsEmpty;
-}

@@ -1,6 +1,0 @@
-/// <summary>Whether the surfaces draw the shadow-caster state (On) or the scene state (Off).</summary>
-internal enum ToggleState2
-{
-    Off = 0,
-    On = 1,
-}
