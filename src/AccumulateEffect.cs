@@ -6,28 +6,28 @@ internal sealed class AccumulateEffect : ChannelEffectBase
 	/// </summary>
 	public override void ProcessRange(int start, int count)
 	{
-		int num = start * 3;
+		int offset = start * 3;
 		if (inputX != null)
 		{
 			for (int i = 0; i < count; i++)
 			{
-				forces[num] += inputX[num] * timeStep;
-				num++;
-				forces[num] += inputX[num] * timeStep;
-				num++;
-				forces[num] += inputX[num] * timeStep;
-				num++;
+				forces[offset] += inputX[offset] * timeStep;
+				offset++;
+				forces[offset] += inputX[offset] * timeStep;
+				offset++;
+				forces[offset] += inputX[offset] * timeStep;
+				offset++;
 			}
 		}
-		num = start * 3;
+		offset = start * 3;
 		for (int j = 0; j < count; j++)
 		{
-			accumulator[num] += forces[num] * timeStep;
-			num++;
-			accumulator[num] += forces[num] * timeStep;
-			num++;
-			accumulator[num] += forces[num] * timeStep;
-			num++;
+			accumulator[offset] += forces[offset] * timeStep;
+			offset++;
+			accumulator[offset] += forces[offset] * timeStep;
+			offset++;
+			accumulator[offset] += forces[offset] * timeStep;
+			offset++;
 		}
 	}
 

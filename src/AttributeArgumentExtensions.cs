@@ -4,9 +4,9 @@ internal static class AttributeArgumentExtensions
 	/// Reads an argument that must be a literal integer or a named constant.
 	/// </summary>
 	[HotPath]
-	internal static int ReadIntArgument(this IRuleSetSource a, int index)
+	internal static int ReadIntArgument(this IRuleSetSource source, int index)
 	{
-		Expression value = a.Rules.GetAt(index);
+		Expression value = source.Rules.GetAt(index);
 		NamedCallExpression predicate = value as NamedCallExpression;
 
 		LiteralExpression literal;
@@ -69,16 +69,16 @@ internal static class AttributeArgumentExtensions
 		}
 
 		// Anything but a listed name or an integer literal is rejected.
-		throw ShaderGeneratorBase.CreateNotSupportedWithDetail(a, "Must be a literal integer expression.");
+		throw ShaderGeneratorBase.CreateNotSupportedWithDetail(source, "Must be a literal integer expression.");
 	}
 
 	/// <summary>
 	/// Reads an argument that must be a literal string.
 	/// </summary>
 	[HotPath]
-	internal static string ReadStringArgument(this IRuleSetSource a, int index)
+	internal static string ReadStringArgument(this IRuleSetSource source, int index)
 	{
-		LiteralExpression literal = a.Rules.GetAt(index) as LiteralExpression;
+		LiteralExpression literal = source.Rules.GetAt(index) as LiteralExpression;
 
 		if (literal != null)
 		{
@@ -91,7 +91,7 @@ internal static class AttributeArgumentExtensions
 		}
 
 		// Only a string literal is accepted; other expressions throw.
-		throw ShaderGeneratorBase.CreateNotSupportedWithDetail(a, "Must be a literal string expression.");
+		throw ShaderGeneratorBase.CreateNotSupportedWithDetail(source, "Must be a literal string expression.");
 	}
 
 	/// <summary>
@@ -100,8 +100,8 @@ internal static class AttributeArgumentExtensions
 	/// <typeparam name="T0">The type of node to wrap.</typeparam>
 	/// <param name="a">The node to wrap.</param>
 	/// <returns>The wrapped node.</returns>
-	internal static SemanticInfo<T0> WrapAsValue<T0>(this T0 a) where T0 : SymbolNode
+	internal static SemanticInfo<T0> WrapAsValue<T0>(this T0 symbol) where T0 : SymbolNode
 	{
-		return new SemanticInfo<T0>(a);
+		return new SemanticInfo<T0>(symbol);
 	}
 }

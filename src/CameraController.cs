@@ -167,34 +167,34 @@ internal sealed class CameraController : CameraMode
 
     public override bool Contains(float elapsed)
     {
-        bool flag = false;
+        bool changed = false;
         if (transitioning || (pendingFlags & 1) != 0)
         {
-            int num = PlatformInfo.ElapsedMilliseconds;
+            int now = PlatformInfo.ElapsedMilliseconds;
             if (transitioning && orbit.IsOrbiting)
             {
-                lastOrbitTime = num;
+                lastOrbitTime = now;
             }
             if (ground.TryProject(camera.State.Position, out Vector3 groundUp))
             {
                 Vector3 up = camera.State.Up;
-                double num2;
+                double levelWeight;
                 if (transitioning)
                 {
                     // Re-levelling stays off for 1 s after the last orbit, then ramps in smoothly
                     // over the next 2 s, weighted by how close up or right already are to ground
                     // up.
-                    num2 = MathUtil.SmoothStep(MathUtil.Clamp((double)(num - lastOrbitTime - 1000) / 2000.0, 0.0, 1.0));
-                    num2 *= MathUtil.Max(AlignmentWeight(groundUp, up), AlignmentWeight(groundUp, camera.State.Right));
+                    levelWeight = MathUtil.SmoothStep(MathUtil.Clamp((double)(now - lastOrbitTime - 1000) / 2000.0, 0.0, 1.0));
+                    levelWeight *= MathUtil.Max(AlignmentWeight(groundUp, up), AlignmentWeight(groundUp, camera.State.Right));
                 }
                 else
                 {
-                    num2 = 0.4;
+                    levelWeight = 0.4;
                 }
                 // 0.4 to the power of elapsed seconds: over a 1 s frame the weight is multiplied
                 // by 0.4, shorter frames keep more of it.
-                num2 *= MathUtil.Clamp(MathUtil.Pow(0.4, elapsed), 0.0, 1.0);
-                camera.State.SetOrientation(camera.State.Target, up.Multiply(1.0 - num2).Add(groundUp.Multiply(num2)));
+                levelWeight *= MathUtil.Clamp(MathUtil.Pow(0.4, elapsed), 0.0, 1.0);
+                camera.State.SetOrientation(camera.State.Target, up.Multiply(1.0 - levelWeight).Add(groundUp.Multiply(levelWeight)));
                 // Once up has moved by essentially nothing (cosine above 0.99999), the level bit
                 // is cleared.
                 if (MathUtil.Abs(up.Dot(camera.State.Up)) > 0.99999)
@@ -202,25 +202,25 @@ internal sealed class CameraController : CameraMode
                     pendingFlags &= ~1;
                 }
             }
-            flag = true;
+            changed = true;
         }
         if (!transitioning && (pendingFlags & 2) != 0)
         {
             // Zoom decays toward 1 as 0.001 to the power of elapsed seconds; it snaps to 1 below
             // 1.001 and clears bit 2.
-            double num3 = MathUtil.Clamp(MathUtil.Pow(0.001, elapsed), 0.0, 1.0);
-            double num4 = camera.State.Zoom * num3 + (1.0 - num3);
-            if (num4 < 1.001)
+            double blend = MathUtil.Clamp(MathUtil.Pow(0.001, elapsed), 0.0, 1.0);
+            double zoom = camera.State.Zoom * blend + (1.0 - blend);
+            if (zoom < 1.001)
             {
-                num4 = 1.0;
+                zoom = 1.0;
                 pendingFlags &= ~2;
-                flag = true;
+                changed = true;
             }
-            camera.State.Zoom = num4;
+            camera.State.Zoom = zoom;
         }
         if (pendingFlags != 0)
         {
-            flag = true;
+            changed = true;
         }
         // Any orbit activity forces free mode, resetting follow first so no drag survives the
         // switch.
@@ -235,7 +235,7 @@ internal sealed class CameraController : CameraMode
         }
         if (!transitioning && pendingFlags == 0)
         {
-            flag |= follow.Contains(elapsed);
+            changed |= follow.Contains(elapsed);
         }
         // idleTime goes negative as time passes; about 3 s after entering free mode it ends on its
         // own.
@@ -243,9 +243,9 @@ internal sealed class CameraController : CameraMode
         if (transitioning && idleTime < -3f)
         {
             this.EndTransition();
-            flag = true;
+            changed = true;
         }
-        return flag;
+        return changed;
     }
 
     [HotPath]
@@ -253,8 +253,8 @@ internal sealed class CameraController : CameraMode
     {
         // Angle in degrees between the absolute-aligned vectors; 0 degrees gives weight 1, 90
         // degrees gives 0.
-        double num = MathUtil.Acos(MathUtil.Clamp(MathUtil.Abs(lhs.Dot(rhs)), -1.0, 1.0)) * 57.29577951308232;
-        return 1.0 - MathUtil.SmoothStep(num / 90.0);
+        double angle = MathUtil.Acos(MathUtil.Clamp(MathUtil.Abs(lhs.Dot(rhs)), -1.0, 1.0)) * 57.29577951308232;
+        return 1.0 - MathUtil.SmoothStep(angle / 90.0);
     }
     private void BeginTransition()
     {

@@ -85,13 +85,13 @@ internal sealed class CameraFollowMode : CameraMode
     }
     public override bool Contains(float elapsed)
     {
-        bool flag = base.Contains(elapsed);
+        bool changed = base.Contains(elapsed);
         if (moveTimer > 0f)
         {
             moveTimer = MathUtil.Max(0f, moveTimer - elapsed);
-            flag = true;
+            changed = true;
         }
-        return flag;
+        return changed;
     }
 
     private void UpdateAlignment()
@@ -118,10 +118,10 @@ internal sealed class CameraFollowMode : CameraMode
             Vector3 forward = camera.State.Forward;
             // Roll correction weight fades to zero as forward nears ground up; the 0.05 keeps it
             // zero within roughly 13 degrees of straight up or down.
-            double num = MathUtil.Clamp(1.0 - (MathUtil.Square(forward.Dot(groundUp)) + 0.05), 0.0, 1.0);
-            if (num > 0.0)
+            double roll = MathUtil.Clamp(1.0 - (MathUtil.Square(forward.Dot(groundUp)) + 0.05), 0.0, 1.0);
+            if (roll > 0.0)
             {
-                num *= num;
+                roll *= roll;
                 Vector3 side = (plane.ProjectVector(forward.Cross(groundUp).Cross(forward))).Normalize();
                 Vector3 rhs2 = (plane.ProjectVector(camera.State.Up)).Normalize();
                 Vector3 axis2 = (rhs2.Cross(side)).Normalize();
@@ -129,9 +129,9 @@ internal sealed class CameraFollowMode : CameraMode
                 {
                     // Sign decides roll direction about the radial axis; the angle is then scaled
                     // by the squared weight.
-                    num *= MathUtil.Sign((double)axis2.Dot(radial));
-                    num *= MathUtil.Acos(MathUtil.Clamp(rhs2.Dot(side), -1.0, 1.0));
-                    camera.State.ApplyTransform(Matrix42.Rotation(radial, num), camera.State.Position);
+                    roll *= MathUtil.Sign((double)axis2.Dot(radial));
+                    roll *= MathUtil.Acos(MathUtil.Clamp(rhs2.Dot(side), -1.0, 1.0));
+                    camera.State.ApplyTransform(Matrix42.Rotation(radial, roll), camera.State.Position);
                 }
             }
         }

@@ -99,31 +99,31 @@ internal abstract partial class CameraMode : IGeometryNode, IChangeSource, IDisp
     {
         get
         {
-            int num = 0;
+            int edgeFlags = 0;
             Bounds3 bounds = ground.Bounds;
-            double num2 = ScreenScale;
+            double threshold = ScreenScale;
             Vector3 rhs = camera.State.Position.Subtract(bounds.Center);
             double length = rhs.Length;
             if (ground.HasBounds)
             {
-                double val = MathUtil.Sqrt(num2 - bounds.Radius);
-                val = (rhs.Length - bounds.Radius - val) / (num2 - bounds.Radius - val);
+                double val = MathUtil.Sqrt(threshold - bounds.Radius);
+                val = (rhs.Length - bounds.Radius - val) / (threshold - bounds.Radius - val);
                 val = (val - 0.1) / 0.9;
                 if (val > 0.0)
                 {
-                    num |= 1;
+                    edgeFlags |= 1;
                 }
-                num2 *= 1.1;
+                threshold *= 1.1;
             }
             else
             {
-                num2 *= 2;
+                threshold *= 2;
             }
-            if (length > num2 || MathUtil.ApproxEquals(length, num2))
+            if (length > threshold || MathUtil.ApproxEquals(length, threshold))
             {
-                num |= 2;
+                edgeFlags |= 2;
             }
-            return num;
+            return edgeFlags;
         }
     }
     /// <summary>

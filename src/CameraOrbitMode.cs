@@ -78,35 +78,34 @@ internal sealed class CameraOrbitMode : CameraMode
         {
             return false;
         }
-        double num = MathUtil.Abs(rotationSpeed);
-        bool flag = false;
-        int num2;
-        int num3;
-        int num4;
-        bool flag2;
-        bool flag3;
+        double turnRate = MathUtil.Abs(rotationSpeed);
+        bool changed = false;
+        int moveX;
+        int moveY;
+        int moveZ;
+        bool boost;
+        bool slow;
         double roll;
         if (context != null)
         {
-            num2 = (context.MatchesRegister(KeyCode.D) ? 1 : 0) + (context.MatchesRegister(invertControls ? KeyCode.A : KeyCode.S) ? -1 : 0);
-            num3 = (context.MatchesRegister(KeyCode.E) ? 1 : 0) + (context.MatchesRegister(KeyCode.F) ? -1 : 0);
-            num4 = (context.MatchesRegister(invertControls ? KeyCode.I : KeyCode.W) ? 1 : 0) + (context.MatchesRegister(KeyCode.B) ? -1 : 0);
-            flag2 = context.MatchesRegister(KeyCode.C);
-            flag3 = PressedStateExtensions.HasPressedFlag(context, CodeFlags.Down);
+            moveX = (context.MatchesRegister(KeyCode.D) ? 1 : 0) + (context.MatchesRegister(invertControls ? KeyCode.A : KeyCode.S) ? -1 : 0);
+            moveY = (context.MatchesRegister(KeyCode.E) ? 1 : 0) + (context.MatchesRegister(KeyCode.F) ? -1 : 0);
+            moveZ = (context.MatchesRegister(invertControls ? KeyCode.I : KeyCode.W) ? 1 : 0) + (context.MatchesRegister(KeyCode.B) ? -1 : 0);
+            boost = context.MatchesRegister(KeyCode.C);
+            slow = PressedStateExtensions.HasPressedFlag(context, CodeFlags.Down);
             roll = (context.MatchesRegister(invertControls ? KeyCode.S : KeyCode.A) ? 1 : 0) + (context.MatchesRegister(KeyCode.T) ? -1 : 0);
             // Roll rate is 1200 times |rotationSpeed| degrees per second, converted to radians.
-            roll *= elapsed * 1200f * num * 0.017453292519943295;
+            roll *= elapsed * 1200f * turnRate * 0.017453292519943295;
         }
         else
         {
-            int num5 = 0;
-            num4 = num5;
-            num3 = num5;
-            num2 = num5;
-            flag3 = (flag2 = false);
+            moveZ = 0;
+            moveY = 0;
+            moveX = 0;
+            slow = (boost = false);
             roll = 0.0;
         }
-        double yaw = this.pendingYaw * num * 0.017453292519943295;
+        double yaw = this.pendingYaw * turnRate * 0.017453292519943295;
         this.pendingYaw = 0.0;
         double pitch = this.pendingPitch * rotationSpeed * 0.017453292519943295;
         this.pendingPitch = 0.0;
@@ -121,7 +120,7 @@ internal sealed class CameraOrbitMode : CameraMode
             // Friction 0.5 halves velocity every 0.01 s; values outside (0,1) stop instantly.
             velocity = velocity.Multiply(MathUtil.Pow(1.0 - friction, elapsed * 100f));
         }
-        velocity = velocity.Add(new Vector3(num2, num3, num4));
+        velocity = velocity.Add(new Vector3(moveX, moveY, moveZ));
         if (Converter.ToVector32(velocity).ApproxEquals(Vector32.Zero))
         {
             velocity = Vector3.Zero;
@@ -131,32 +130,32 @@ internal sealed class CameraOrbitMode : CameraMode
             groundDistance = ground.MeasureDistance(camera.State.Position);
             // Speed = (distance / Y)^Z * X; with defaults 1,1,0.8 a distance of 100 gives about
             // 39.8 per second.
-            double num6 = MathUtil.Pow(groundDistance / axisScale.Y, axisScale.Z) * axisScale.X;
-            if (flag2)
+            double speed = MathUtil.Pow(groundDistance / axisScale.Y, axisScale.Z) * axisScale.X;
+            if (boost)
             {
-                num6 *= boostFactor;
+                speed *= boostFactor;
             }
-            if (flag3)
+            if (slow)
             {
-                num6 /= boostFactor;
+                speed /= boostFactor;
             }
-            double num7 = velocity.Length;
+            double inputLength = velocity.Length;
             // Diagonal input is normalised so pressing two keys is not faster than one.
-            if (num7 > 1.0)
+            if (inputLength > 1.0)
             {
-                num6 /= num7;
+                speed /= inputLength;
             }
-            Vector3 step = velocity.Multiply(num6 * elapsed);
+            Vector3 step = velocity.Multiply(speed * elapsed);
             // Velocity X, Y, Z map to right, up and forward movement.
             camera.State.Translate(step.Z, step.X, step.Y);
             camera.State.Position = ground.Project(camera.State.Position, 0.0);
-            flag = true;
+            changed = true;
         }
         if (yaw != 0.0 || pitch != 0.0 || roll != 0.0)
         {
             camera.State.Rotate(yaw, pitch, roll);
             orbiting = (roll != 0.0);
-            flag = true;
+            changed = true;
         }
         else
         {
@@ -170,19 +169,19 @@ internal sealed class CameraOrbitMode : CameraMode
         }
         if (camera.State.Zoom != targetZoom)
         {
-            double num8 = MathUtil.Clamp(MathUtil.Pow(0.001, elapsed), 0.0, 1.0);
-            double num9 = MathUtil.Max(1.0, camera.State.Zoom * num8 + targetZoom * (1.0 - num8));
-            if (MathUtil.Abs(num9 - targetZoom) < 0.001)
+            double blend = MathUtil.Clamp(MathUtil.Pow(0.001, elapsed), 0.0, 1.0);
+            double zoom = MathUtil.Max(1.0, camera.State.Zoom * blend + targetZoom * (1.0 - blend));
+            if (MathUtil.Abs(zoom - targetZoom) < 0.001)
             {
-                num9 = targetZoom;
+                zoom = targetZoom;
             }
-            camera.State.Zoom = num9;
-            flag = true;
+            camera.State.Zoom = zoom;
+            changed = true;
         }
-        if (flag)
+        if (changed)
         {
             this.ApplyLimits(2.0);
         }
-        return flag;
+        return changed;
     }
 }

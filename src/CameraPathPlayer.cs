@@ -49,23 +49,23 @@ internal sealed class CameraPathPlayer : SerializableBase, IHitTest
         keysPerSecond = stream.ReadInt32();
         time = stream.ReadDouble();
         playbackSpeed = stream.ReadDouble();
-        int num = stream.ReadInt32();
+        int keyCount = stream.ReadInt32();
         // Each key is position, forward and up as three doubles each, then zoom; Encode writes the
         // same order.
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < keyCount; i++)
         {
-            double d = stream.ReadDouble();
-            double val = stream.ReadDouble();
-            double val2 = stream.ReadDouble();
-            positionCurve.AddKey(d, val, val2);
-            d = stream.ReadDouble();
-            val = stream.ReadDouble();
-            val2 = stream.ReadDouble();
-            forwardCurve.AddKey(d, val, val2);
-            d = stream.ReadDouble();
-            val = stream.ReadDouble();
-            val2 = stream.ReadDouble();
-            upCurve.AddKey(d, val, val2);
+            double x = stream.ReadDouble();
+            double y = stream.ReadDouble();
+            double z = stream.ReadDouble();
+            positionCurve.AddKey(x, y, z);
+            x = stream.ReadDouble();
+            y = stream.ReadDouble();
+            z = stream.ReadDouble();
+            forwardCurve.AddKey(x, y, z);
+            x = stream.ReadDouble();
+            y = stream.ReadDouble();
+            z = stream.ReadDouble();
+            upCurve.AddKey(x, y, z);
             zoomCurve.AddKey(stream.ReadDouble());
         }
         return this;
@@ -144,8 +144,8 @@ internal sealed class CameraPathPlayer : SerializableBase, IHitTest
             if (playing)
             {
                 time += playbackSpeed * elapsed;
-                double num = this.Duration;
-                if (time > num)
+                double duration = this.Duration;
+                if (time > duration)
                 {
                     if (looping)
                     {
@@ -156,7 +156,7 @@ internal sealed class CameraPathPlayer : SerializableBase, IHitTest
                         // StopPlayback clears the camera field, but this frame's sample still uses
                         // the local copy taken above.
                         StopPlayback();
-                        time = num;
+                        time = duration;
                     }
                 }
                 this.Sample(time, state);

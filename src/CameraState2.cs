@@ -200,19 +200,19 @@ internal sealed partial class CameraState2 : StateBase, IEquatable<CameraState2>
     [HotPath]
     public Matrix42 CreateProjection(int width, int height, bool reversedDepth, double near = 0.001, double far = 20000000.0)
     {
-        double num = fieldOfView;
+        double fov = fieldOfView;
         // A zero field of view means the distance value drives the projection, scaled by the
         // aspect ratio divided by zoom.
-        if (num == 0.0)
+        if (fov == 0.0)
         {
-            num = CameraSettings.ScaleFov(distance, ((double)height / width / zoom), false);
+            fov = CameraSettings.ScaleFov(distance, ((double)height / width / zoom), false);
         }
         else if (zoom != 1.0)
         {
-            num = CameraSettings.ScaleFov(num, 1.0 / zoom, false);
+            fov = CameraSettings.ScaleFov(fov, 1.0 / zoom, false);
         }
         // Degrees are converted to radians here; the stored field of view is in degrees.
-        return Matrix42.Perspective(num * 0.017453292519943295, (double)width / height, near, far, reversedDepth, handedness == Axis.Left);
+        return Matrix42.Perspective(fov * 0.017453292519943295, (double)width / height, near, far, reversedDepth, handedness == Axis.Left);
     }
     [HotPath]
     public Matrix42 CreateViewMatrix()
@@ -311,21 +311,21 @@ internal sealed partial class CameraState2 : StateBase, IEquatable<CameraState2>
 
     public void WriteToCamera(CameraSettings settings)
     {
-        double num;
+        double baseFov;
         // Zero distance selects the camera's own field-of-view projection; otherwise distance is
         // passed as the base value. EffectiveFov shrinks with zoom, e.g. 60 at zoom 2 gives 30.
         if (distance == 0.0)
         {
             settings.Projection = Choice.ownProjection;
-            num = fieldOfView;
+            baseFov = fieldOfView;
         }
         else
         {
             settings.Projection = Choice.sharedProjection;
-            num = distance;
+            baseFov = distance;
         }
-        settings.BaseFov = num;
-        settings.EffectiveFov = num / zoom;
+        settings.BaseFov = baseFov;
+        settings.EffectiveFov = baseFov / zoom;
     }
 
     public void WriteToBasis(ViewFrame frame)

@@ -16,22 +16,22 @@ sealed class ChannelRemapTexture : TextureSource {
 	public override Boolean Equals(IComparableKey comparee) {
 		if ((Object)comparee == (Object)this)
 			return true;
-		ChannelRemapTexture a;
-		if ((a = comparee as ChannelRemapTexture) == null)
+		ChannelRemapTexture texture;
+		if ((texture = comparee as ChannelRemapTexture) == null)
 			return false;
 		// Comparing hashes first rejects most unequal instances before the field-by-field check.
-		if (hash != a.hash)
+		if (hash != texture.hash)
 			return false;
-		return red == a.red && green == a.green && blue == a.blue && alpha == a.alpha && source.Equals((IComparableKey)a.source);
+		return red == texture.red && green == texture.green && blue == texture.blue && alpha == texture.alpha && source.Equals((IComparableKey)texture.source);
 	}
 	public override Int32 GetHashCode() =>
 		hash;
 	public override ColorBuffer Enter() {
-		ColorBuffer a = source.Enter();
-		Int64[] pixels = a.Samples;
-		for (Int32 c = 0; c < a.Height4; ++c) {
-			Int32 x = a.Offset(c);
-			for (Int32 d = 0; d < a.Width4; ++d) {
+		ColorBuffer buffer = source.Enter();
+		Int64[] pixels = buffer.Samples;
+		for (Int32 c = 0; c < buffer.Height4; ++c) {
+			Int32 x = buffer.Offset(c);
+			for (Int32 d = 0; d < buffer.Width4; ++d) {
 				Int32 r = PackedColor.GetRed16(pixels[x]);
 				Int32 g = PackedColor.GetGreen16(pixels[x]);
 				Int32 bl = PackedColor.GetBlue16(pixels[x]);
@@ -43,34 +43,34 @@ sealed class ChannelRemapTexture : TextureSource {
 				++x;
 			}
 		}
-		return a;
+		return buffer;
 	}
-	internal ChannelRemapTexture(IScopeNode a, Int32 b, Int32 x, Int32 y, Int32 c) {
-		source = a;
-		red = b;
-		green = x;
-		blue = y;
-		alpha = c;
+	internal ChannelRemapTexture(IScopeNode source, Int32 red, Int32 green, Int32 blue, Int32 alpha) {
+		this.source = source;
+		this.red = red;
+		this.green = green;
+		this.blue = blue;
+		this.alpha = alpha;
 		// Mixes the same fields that Equals compares, so equal instances always hash alike.
-		Int32 n1 = HashCodeCombiner.CombineObject(a, 1599133583);
-		n1 = HashCodeCombiner.MixInt(b, n1);
-		n1 = HashCodeCombiner.MixInt(x, n1);
-		n1 = HashCodeCombiner.MixInt(y, n1);
-		n1 = HashCodeCombiner.MixInt(c, n1);
+		Int32 n1 = HashCodeCombiner.CombineObject(source, 1599133583);
+		n1 = HashCodeCombiner.MixInt(red, n1);
+		n1 = HashCodeCombiner.MixInt(green, n1);
+		n1 = HashCodeCombiner.MixInt(blue, n1);
+		n1 = HashCodeCombiner.MixInt(alpha, n1);
 		hash = n1;
 	}
 	[HotPath]
-	private static Int32 Pack(Int32 a, Int32 b, Int32 x, Int32 y, Int32 c, Int32 d) {
-		switch (d) {
-		case -4: return 65535 - y;
-		case -3: return 65535 - x;
-		case -2: return 65535 - b;
-		case -1: return 65535 - a;
-		case 0: return c;
-		case 1: return a;
-		case 2: return b;
-		case 3: return x;
-		case 4: return y;
+	private static Int32 Pack(Int32 red, Int32 green, Int32 blue, Int32 alpha, Int32 luma, Int32 channel) {
+		switch (channel) {
+		case -4: return 65535 - alpha;
+		case -3: return 65535 - blue;
+		case -2: return 65535 - green;
+		case -1: return 65535 - red;
+		case 0: return luma;
+		case 1: return red;
+		case 2: return green;
+		case 3: return blue;
+		case 4: return alpha;
 		case 5: return 65535;
 		default: return 0;
 		}

@@ -31,10 +31,10 @@ internal struct CheckboxPainter
 
 	public void DrawBox(RenderContext context, int x, int y, bool vertical)
 	{
-		int num = (vertical ? Height : Width);
-		int num2 = (vertical ? Width : Height);
+		int boxWidth = (vertical ? Height : Width);
+		int boxHeight = (vertical ? Width : Height);
 		// Orientation swaps the two sides. The box is inset 4 on each edge, so sizes under 8 give
 		// a non-positive extent.
-		context.FillRect(x + 4, y + 4, num - 8, num2 - 8, 3, palette.Overlay, palette.Outline, BorderFlags.All);
+		context.FillRect(x + 4, y + 4, boxWidth - 8, boxHeight - 8, 3, palette.Overlay, palette.Outline, BorderFlags.All);
 	}
 }

@@ -14,32 +14,32 @@ sealed class ColorTexture : TextureSource {
 	public override Boolean Equals(IComparableKey other) {
 		if ((Object)other == (Object)this)
 			return true;
-		ColorTexture a;
-		if ((a = other as ColorTexture) == null)
+		ColorTexture texture;
+		if ((texture = other as ColorTexture) == null)
 			return false;
 		// Hashes are compared first as a cheap rejection.
-		if (hash != a.hash)
+		if (hash != texture.hash)
 			return false;
-		return color == a.color && srgb == a.srgb;
+		return color == texture.color && srgb == texture.srgb;
 	}
 	public override Int32 GetHashCode() =>
 		hash;
 	public override ColorBuffer Enter() {
-		ColorBuffer a;
+		ColorBuffer pixels;
 		// Every sample has the same value, so a 4x4 buffer is enough.
-		a = ColorBuffer.Create(4, 4);
-		a.FillValue(color, 0, 0, -1, -1, 1);
-		return a;
+		pixels = ColorBuffer.Create(4, 4);
+		pixels.FillValue(color, 0, 0, -1, -1, 1);
+		return pixels;
 	}
 	public override SampleLevel CreateTextureBuffer() =>
 		CreateBuffer(Format, srgb);
-	internal ColorTexture(Int64 a, bool b) {
-		color = a;
-		srgb = b;
-		Int32 x = HashCodeCombiner.CombineLong(a, 1920416505);
+	internal ColorTexture(Int64 color, bool srgb) {
+		this.color = color;
+		this.srgb = srgb;
+		Int32 hashCode = HashCodeCombiner.CombineLong(color, 1920416505);
 		// The srgb flag is folded in as -1 or 0, so the hash tracks both fields that Equals
 		// compares.
-		x = HashCodeCombiner.MixInt(b ? -1 : 0, x);
-		hash = x;
+		hashCode = HashCodeCombiner.MixInt(srgb ? -1 : 0, hashCode);
+		hash = hashCode;
 	}
 }

@@ -40,19 +40,19 @@ internal sealed partial class EncodedTexture : TextureSource
 
 
   internal
-  EncodedTexture                                      (sbyte[] a, PixelFormat b)
+  EncodedTexture                                      (sbyte[] blob, PixelFormat pixelFormat)
   {
-    m_pixelFormat         = b;
+    m_pixelFormat         = pixelFormat;
 
-    m_blob                = a;
+    m_blob                = blob;
     m_png                 = Guid128.Parse(BlockProcessorBase.Create().Copy().UpdateBytes(m_blob, 0, -1).ToByteArray(null, 0), 0);
 
 
-    int                                               c = 1954992223;
+    int                                               hashCode = 1954992223;
 
-    c = HashCodeCombiner.CombineLong(m_png.Upper, c);
-    c = HashCodeCombiner.CombineLong(m_png.Lower, c);
+    hashCode = HashCodeCombiner.CombineLong(m_png.Upper, hashCode);
+    hashCode = HashCodeCombiner.CombineLong(m_png.Lower, hashCode);
 
-    m_hashCode = c;
+    m_hashCode = hashCode;
   }
 }

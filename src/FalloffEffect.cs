@@ -16,19 +16,19 @@ internal sealed class FalloffEffect : ChannelEffectBase
 	/// </summary>
 	public override void ProcessRange(int start, int count)
 	{
-		int num = start * 3;
+		int offset = start * 3;
 		while (count-- > 0)
 		{
-			double num2 = center.X - accumulator[num];
-			double num3 = center.Y - accumulator[num + 1];
-			double num4 = center.Z - accumulator[num + 2];
-			double num5 = timeStep * strength / GeometryUtil.Length(num2, num3, num4);
-			num2 *= num5;
-			num3 *= num5;
-			num4 *= num5;
-			forces[num++] += (float)num2;
-			forces[num++] += (float)num3;
-			forces[num++] += (float)num4;
+			double dx = center.X - accumulator[offset];
+			double dy = center.Y - accumulator[offset + 1];
+			double dz = center.Z - accumulator[offset + 2];
+			double scale = timeStep * strength / GeometryUtil.Length(dx, dy, dz);
+			dx *= scale;
+			dy *= scale;
+			dz *= scale;
+			forces[offset++] += (float)dx;
+			forces[offset++] += (float)dy;
+			forces[offset++] += (float)dz;
 		}
 	}
 

@@ -25,60 +25,60 @@ internal static class SettingsExtensions
 	/// <summary>
 	/// Hilfsfunktion um den Knoten über den Kontext auszugeben.
 	/// </summary>
-	public static void SaveDocument(this IDocumentNode a, RenderContext b)
+	public static void SaveDocument(this IDocumentNode node, RenderContext context)
 	{
 		// Nothing is drawn or marked when the node's data is empty.
-		var x = a.Data;
-		if (x.IsEmpty) return;
+		var data = node.Data;
+		if (data.IsEmpty) return;
 		
 		// Pending work is processed before the viewport is set to the node's data, and the node is
 		// marked before loads are completed.
-		b.ProcessPending();
-		b.Viewport = x;
+		context.ProcessPending();
+		context.Viewport = data;
 		
-		a.Mark(b);
-		b.CompleteLoads();
+		node.Mark(context);
+		context.CompleteLoads();
 	}
 	
 	/// <summary>
 	/// Hilfsfunktion um die Projekt-Settings zu laden.
 	/// </summary>
 	/// <remarks>
-	/// Ist <paramref name="b"/> leer, wird "Settings.json" verwendet.
+	/// Ist <paramref name="fileName"/> leer, wird "Settings.json" verwendet.
 	/// </remarks>
-	public static FilePath LoadSettings(this IDocumentNode a, string b = null)
+	public static FilePath LoadSettings(this IDocumentNode node, string fileName = null)
 	{
 		// Returns null when the node has no location; otherwise the file name falls back to
-		// "Settings.json" when b is empty.
-		FilePath x;
-		if((x = a.Location) == null) return null;
+		// "Settings.json" when fileName is empty.
+		FilePath path;
+		if((path = node.Location) == null) return null;
 
-		x = x.Combine(StringUtil.IfEmpty(b, "Settings.json", true));
-	    if(!PathExtensions.IsFile(x)) return null;
+		path = path.Combine(StringUtil.IfEmpty(fileName, "Settings.json", true));
+	    if(!PathExtensions.IsFile(path)) return null;
 		
 		// The parsed file content is handed to the node's LoadState, and the method returns the
 		// parent of the settings path.
-		var widget = ArrayBuilder.Parse(PathExtensions.ReadAllText(x, null, false));
-		a.LoadState(widget);
-	    return x.Parent();
+		var widget = ArrayBuilder.Parse(PathExtensions.ReadAllText(path, null, false));
+		node.LoadState(widget);
+	    return path.Parent();
 	}
 	
 	/// <summary>
-	/// Saves the node's state through SaveState into "Settings.json", or into b when given, next to
+	/// Saves the node's state through SaveState into "Settings.json", or into fileName when given, next to
 	/// the node's location, and creates the parent directory first; returns null when the node has
 	/// no location.
 	/// </summary>
-	public static FilePath SaveSettings(this IDocumentNode a, string b = null)
+	public static FilePath SaveSettings(this IDocumentNode node, string fileName = null)
 	{
-		FilePath x;
-		if((x = a.Location) == null) return null;
+		FilePath path;
+		if((path = node.Location) == null) return null;
 		
 		var widget = new ArrayBuilder();
-		a.SaveState(widget);
+		node.SaveState(widget);
 		
-	    x = x.Combine(StringUtil.IfEmpty(b, "Settings.json", true));
-	    PathExtensions.WriteAllText(PathExtensions.CreateParentDirectory(x), widget.ToString(), null, false);
-	    return x.Parent();
+	    path = path.Combine(StringUtil.IfEmpty(fileName, "Settings.json", true));
+	    PathExtensions.WriteAllText(PathExtensions.CreateParentDirectory(path), widget.ToString(), null, false);
+	    return path.Parent();
 	}
 	
 	#endregion

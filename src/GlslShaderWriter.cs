@@ -380,34 +380,34 @@ internal sealed class GlslShaderWriter : ShaderCodeWriter
             base.Visit(a, b);
     }
 
-    public override void Visit(MemberAccessExpression a, object b)
+    public override void Visit(MemberAccessExpression node, object context)
     {
         // A function that uses a storage buffer needs the storage-buffer extension.
-        var type = (a.Node as StructField)?.Type as ValueTypeNode;
+        var type = (node.Node as StructField)?.Type as ValueTypeNode;
         if (type != null && (type.Name.ToString().StartsWith("ARRAY") || type.Name.ToString().StartsWith("BUFFER")))
             m_storageBuffer = true;
 
-        base.Visit(a, b);
+        base.Visit(node, context);
     }
 
-    public override void Visit(CastExpression a, object b)
+    public override void Visit(CastExpression node, object context)
     {
-        if (a.Type is PredefinedType)
+        if (node.Type is PredefinedType)
         {
-            a.Type.Accept(this, null);
+            node.Type.Accept(this, null);
             Writer.OpenParen();
-            a.Expression2.Accept(this, null);
+            node.Expression2.Accept(this, null);
             Writer.Close();
         }
         else
         {
-            base.Visit(a, b);
+            base.Visit(node, context);
         }
     }
 
-    public override void Visit(ExpressionStatement a, object b)
+    public override void Visit(ExpressionStatement node, object context)
     {
-        var call = a.Expression as InvocationExpression;
+        var call = node.Expression as InvocationExpression;
 
         if (call != null)
         {
@@ -418,42 +418,42 @@ internal sealed class GlslShaderWriter : ShaderCodeWriter
                 switch (function.SymbolName.DisplayText)
                 {
                 case "gxDiscard":
-                    Statement.Create("discard;").AttachTo(a).Accept(this, null);
+                    Statement.Create("discard;").AttachTo(node).Accept(this, null);
                     return;
 
                 case "gxDiscardIf":
                     Statement.Create(string.Format("if ({0}) discard;", call.Arguments.GetAt(0)))
-                        .AttachTo(a).Accept(this, null);
+                        .AttachTo(node).Accept(this, null);
                     return;
 
                 case "gxDiscardNegative":
                     // The emitted "0f" literal is itself parsed and visited, so its final spelling
                     // depends on how this writer prints float constants.
                     Statement.Create(string.Format("if (({0}) < 0f) discard;", call.Arguments.GetAt(0)))
-                        .AttachTo(a).Accept(this, null);
+                        .AttachTo(node).Accept(this, null);
                     return;
                 }
             }
         }
 
-        base.Visit(a, b);
+        base.Visit(node, context);
     }
 
-    public override void Visit(ValueTypeNode a, object b)
+    public override void Visit(ValueTypeNode node, object context)
     {
-        var uav = a.Definition as PrimitiveType;
+        var uav = node.Definition as PrimitiveType;
 
         if (uav != null)
         {
             // Referencing a primitive type declared in another file records an include of that
             // file's GLSL output.
-            AddInclude(((SymbolNode)a).AsAlias.SourceFile, a.Definition.AsAlias.SourceFile, ".glsl");
+            AddInclude(((SymbolNode)node).AsAlias.SourceFile, node.Definition.AsAlias.SourceFile, ".glsl");
 
             Writer.Write(uav.Identifier.ToString(), false);
             return;
         }
 
-        var type = a.TypeName.ToString();
+        var type = node.TypeName.ToString();
 
         switch (type)
         {
@@ -509,7 +509,7 @@ internal sealed class GlslShaderWriter : ShaderCodeWriter
             break;
 
         default:
-            throw CreateNotSupported(a);
+            throw CreateNotSupported(node);
         }
     }
 
@@ -534,22 +534,22 @@ internal sealed class GlslShaderWriter : ShaderCodeWriter
         get { return (false); }
     }
 
-    protected override string GetAssignmentOperator(Level a, TypeSymbol b)
+    protected override string GetAssignmentOperator(Level op, TypeSymbol type)
     {
         // A null result for "<>" on bools means there is no compound form. A bool XOR assignment
         // uses GLSL's logical "^^".
-        if (a == Level.LessGreater && b.IsExactly(PredefinedType.Bool))
+        if (op == Level.LessGreater && type.IsExactly(PredefinedType.Bool))
             return (null);
 
-        if (a == Level.BitwiseXor && b.IsExactly(PredefinedType.Bool))
+        if (op == Level.BitwiseXor && type.IsExactly(PredefinedType.Bool))
             return ("^^");
 
-        return (base.GetAssignmentOperator(a, b));
+        return (base.GetAssignmentOperator(op, type));
     }
 
-    protected override bool ShouldEmit(FilePath a)
+    protected override bool ShouldEmit(FilePath path)
     {
-        return (a.HasExtension(".glsl", true));
+        return (path.HasExtension(".glsl", true));
     }
 
     protected override FilePath GetExtraRoot()
@@ -592,9 +592,9 @@ float gxFace(bool frontFacing)
         return (path);
     }
 
-    protected override void WriteStage(ComputeStage a, OverloadCandidate b)
+    protected override void WriteStage(ComputeStage stage, OverloadCandidate method)
     {
-        EmitFunction(b);
+        EmitFunction(method);
 
         m_computeShader = true;
 
@@ -604,23 +604,23 @@ float gxFace(bool frontFacing)
 
         Writer.Write(string.Format(
                   "layout(local_size_x = {0}, local_size_y = {1}, local_size_z = {2}) in;",
-                  a.WorkGroupSize.X, a.WorkGroupSize.Y, a.WorkGroupSize.Z), false).NewLine(2);
+                  stage.WorkGroupSize.X, stage.WorkGroupSize.Y, stage.WorkGroupSize.Z), false).NewLine(2);
 
         // ..
         // Emit the 'main' function.
         // ..
 
         Writer.Write("void main()", false).NewLine(1).OpenBrace().Indent(1).NewLine(1);
-        Writer.Write(b.Name.DisplayText, false).OpenParen();
+        Writer.Write(method.Name.DisplayText, false).OpenParen();
 
         var comma = false;
 
-        for (int i = 0; i < b.Parameters.Length; i++)
+        for (int i = 0; i < method.Parameters.Length; i++)
         {
             if (comma)
                 Writer.Comma(true).Space(true);
 
-            switch (AttributeArgumentExtensions.WrapAsValue(b.Parameters.GetAt(i)).SystemValue)
+            switch (AttributeArgumentExtensions.WrapAsValue(method.Parameters.GetAt(i)).SystemValue)
             {
             case ShaderSystemValue.DispatchGroupID:
                 Writer.Write("ivec3(gl_WorkGroupID)", false);
@@ -637,12 +637,12 @@ float gxFace(bool frontFacing)
         Writer.Close().Semicolon(true).NewLine(1).Unindent(1).Close().NewLine(2);
     }
 
-    protected override void WriteStage(GeometryStage a, OverloadCandidate b)
+    protected override void WriteStage(GeometryStage stage, OverloadCandidate method)
     {
         // The geometry entry point must take an array of input vertices first and a generic stream
         // second. Its type argument becomes the output vertex type.
-        var type = ((ArrayType)b.Parameters.GetAt(0).ParameterType).ElementType;
-        var type2 = ((GenericTypeReference)b.Parameters.GetAt(1).ParameterType).TypeArguments.GetAt(0);
+        var type = ((ArrayType)method.Parameters.GetAt(0).ParameterType).ElementType;
+        var type2 = ((GenericTypeReference)method.Parameters.GetAt(1).ParameterType).TypeArguments.GetAt(0);
 
         // ..
         // Emit the method declaration.
@@ -656,30 +656,30 @@ float gxFace(bool frontFacing)
 
         Writer.Write("void gxStreamReset() { EndPrimitive(); }", false).NewLine(2);
 
-        BeginFunction(b);
+        BeginFunction(method);
 
         m_geometryShader = true;
 
-        var strm = b.Parameters.GetAt(0);
+        var strm = method.Parameters.GetAt(0);
 
         strm.ParameterType.Accept(this, null);
         Writer.Space(true).Write(strm.ParameterName.DisplayText, false);
 
         // The input array size follows the primitive: lines give 2 vertices, triangles give 3, and
         // any other value is treated as points with 1.
-        var inc = a.Input == PrimitiveLines ? 2 :
-                  a.Input == PrimitiveTriangles ? 3 : 1;
+        var inc = stage.Input == PrimitiveLines ? 2 :
+                  stage.Input == PrimitiveTriangles ? 3 : 1;
 
         Writer.OpenBracket()
            .Write(inc.ToString(), false)
            .Close();
 
-        EmitBody(b.Body);
+        EmitBody(method.Body);
         EmitSeparator();
 
         Writer.Write("layout", false).OpenParen()
-           .Write(a.Input == PrimitiveLines ? "lines" :
-                  a.Input == PrimitiveTriangles ? "triangles" : "points", false)
+           .Write(stage.Input == PrimitiveLines ? "lines" :
+                  stage.Input == PrimitiveTriangles ? "triangles" : "points", false)
            .Close().Space(true).Write("in", false).Semicolon(true).NewLine(2);
 
         // Geometry input must be an unsized "data[]" array block; its length is implied by the
@@ -687,9 +687,9 @@ float gxFace(bool frontFacing)
         EmitInterfaceBlock(true, type, "data[]", 0, 0);
 
         Writer.Write("layout", false).OpenParen()
-           .Write(a.Output == PrimitiveLines ? "line_strip" :
-                  a.Output == PrimitiveTriangles ? "triangle_strip" : "points", false).Comma(true)
-           .Space(true).Write("max_vertices", false).Space(true).Write("=", false).Space(true).Write(a.MaxVertices.ToString(), false).Close()
+           .Write(stage.Output == PrimitiveLines ? "line_strip" :
+                  stage.Output == PrimitiveTriangles ? "triangle_strip" : "points", false).Comma(true)
+           .Space(true).Write("max_vertices", false).Space(true).Write("=", false).Space(true).Write(stage.MaxVertices.ToString(), false).Close()
            .Space(true).Write("out", false).Semicolon(true).NewLine(2);
 
         EmitInterfaceBlock(false, type2, null, 0, 0);
@@ -716,18 +716,18 @@ float gxFace(bool frontFacing)
         // Each element of the "data[]" input block is converted into a local struct of the same
         // name. "::data" refers to the block instance, since the local shadows it.
         Writer.Write(string.Format("for (int i = 0; i < {0}; i++) data[i] = {1}(::data[i]);", inc, type), false).NewLine(2);
-        Writer.Write(string.Format("{0}(data);", b.Name), false).NewLine(1);
+        Writer.Write(string.Format("{0}(data);", method.Name), false).NewLine(1);
 
         Writer.Unindent(1).Close().NewLine(2);
     }
 
-    protected override void WriteStage(FragmentStage a, OverloadCandidate b)
+    protected override void WriteStage(FragmentStage stage, OverloadCandidate method)
     {
-        EmitFunction(b);
+        EmitFunction(method);
 
-        for (var i = 0; i < b.Parameters.Length; i++)
+        for (var i = 0; i < method.Parameters.Length; i++)
         {
-            var id = b.Parameters.GetAt(i);
+            var id = method.Parameters.GetAt(i);
 
             // Face parameters are not declared as varyings, because main feeds them from
             // gl_FrontFacing.
@@ -737,7 +737,7 @@ float gxFace(bool frontFacing)
                                    Attributes.NoPerspective | Attributes.Centroid | Attributes.Sample);
         }
 
-        var bindings = GetFields(b.Type);
+        var bindings = GetFields(method.Type);
 
         foreach (var binding in bindings)
         {
@@ -776,7 +776,7 @@ float gxFace(bool frontFacing)
         // Emit the 'main' function.
         // ..
 
-        EmitMain(b, null);
+        EmitMain(method, null);
 
         foreach (var binding in bindings)
         {
@@ -801,33 +801,33 @@ float gxFace(bool frontFacing)
         EndMain();
     }
 
-    protected override void WriteStage(TessControlStage a, OverloadCandidate b)
+    protected override void WriteStage(TessControlStage stage, OverloadCandidate method)
     {
-        var type = ((ArrayType)b.Parameters.GetAt(0).ParameterType).ElementType;
-        TypeSymbol type2 = b.Parameters.GetAt(1).ParameterType;
-        var type3 = b.Type;
+        var type = ((ArrayType)method.Parameters.GetAt(0).ParameterType).ElementType;
+        TypeSymbol type2 = method.Parameters.GetAt(1).ParameterType;
+        var type3 = method.Type;
 
         type2.Accept(this, null);
-        Writer.Space(true).Write(b.Name.DisplayText + "_Patch", false).OpenParen();
+        Writer.Space(true).Write(method.Name.DisplayText + "_Patch", false).OpenParen();
         type.Accept(this, null);
-        Writer.Space(true).Write("points", false).OpenBracket().Write(a.InputControlPoints.ToString(), false).Close().Close().NewLine(1);
+        Writer.Space(true).Write("points", false).OpenBracket().Write(stage.InputControlPoints.ToString(), false).Close().Close().NewLine(1);
 
         var bindings = new ArrayList<Statement>(12);
         var data = MethodName.FromName("data");
         bindings.Add(new VariableStatement(new ConstantSymbol(data, type2, null)));
         // Takes the true branch of the body's second statement as the per-patch code. The body
         // must have an IfStatement at index 1 whose true branch is a Block, or the casts throw.
-        bindings.AddRange(((Block)((IfStatement)b.Body.Statements.GetAt(1)).TrueStatement).Statements);
+        bindings.AddRange(((Block)((IfStatement)method.Body.Statements.GetAt(1)).TrueStatement).Statements);
         bindings.Add(new ReturnStatement(new NamedCallExpression(data, null)));
-        new Block(bindings).AttachTo(b).Accept(this, null);
+        new Block(bindings).AttachTo(method).Accept(this, null);
 
         Writer.NewLine(1);
-        BeginFunction(b);
+        BeginFunction(method);
 
         m_tessellationShader = true;
 
         type.Accept(this, null);
-        Writer.Space(true).Write("points", false).OpenBracket().Write(a.InputControlPoints.ToString(), false).Close().Comma(true).Space(true);
+        Writer.Space(true).Write("points", false).OpenBracket().Write(stage.InputControlPoints.ToString(), false).Close().Comma(true).Space(true);
 
         type2.Accept(this, null);
         Writer.Space(true);
@@ -835,16 +835,16 @@ float gxFace(bool frontFacing)
         Writer.Write("data", false).Comma(true).Space(true).Write("int", false).Space(true).Write("index", false);
 
         bindings.Clear();
-        bindings.AddRange(b.Body.Statements);
+        bindings.AddRange(method.Body.Statements);
         // The per-patch branch is removed from the per-control-point body, since it already runs
         // through the separate "_Patch" function emitted above.
         bindings.RemoveAt(1);
 
-        EmitBody((Block)new Block(bindings).AttachTo(b));
+        EmitBody((Block)new Block(bindings).AttachTo(method));
         EmitSeparator();
 
         EmitInterfaceBlock(true, type, "points[]", 0, 0);
-        Writer.Write(string.Format("layout(vertices = {0}) out;", a.OutputControlPoints), false).NewLine(2);
+        Writer.Write(string.Format("layout(vertices = {0}) out;", stage.OutputControlPoints), false).NewLine(2);
 
         EmitInterfaceBlock(false, type3, "result[]", 0, 0);
 
@@ -853,17 +853,17 @@ float gxFace(bool frontFacing)
 
         Writer.Write("void", false).Space(true).Write("main", false).OpenParen().Close().NewLine(1).OpenBrace().Indent(1).NewLine(1);
 
-        Writer.Write(string.Format("{0} points[{1}];", type, a.InputControlPoints), false).NewLine(1);
+        Writer.Write(string.Format("{0} points[{1}];", type, stage.InputControlPoints), false).NewLine(1);
         Writer.Write(string.Format("{0} data;", type2), false).NewLine(1);
         Writer.Write(string.Format("{0} result;", type3), false).NewLine(2);
 
-        Writer.Write(string.Format("for (int i = 0; i < {0}; i++) points[i] = {1}(::points[i]);", a.InputControlPoints, type), false).NewLine(2);
+        Writer.Write(string.Format("for (int i = 0; i < {0}; i++) points[i] = {1}(::points[i]);", stage.InputControlPoints, type), false).NewLine(2);
 
         // Only invocation 0 computes the patch data and the tessellation levels. barrier() then
         // makes the patch outputs visible before any invocation reads ::data.
         Writer.Write("if (gl_InvocationID == 0)", false).NewLine(1).OpenBrace().Indent(1).NewLine(1);
 
-        Writer.Write(string.Format("data = {0}_Patch", b.Name), false).OpenParen().Write("points", false).Close().Semicolon(true).NewLine(2);
+        Writer.Write(string.Format("data = {0}_Patch", method.Name), false).OpenParen().Write("points", false).Close().Semicolon(true).NewLine(2);
 
         var fields = GetFields(type2);
 
@@ -904,33 +904,33 @@ float gxFace(bool frontFacing)
 
         Writer.NewLine(1).Write("barrier();", false).NewLine(2);
 
-        Writer.Write(string.Format("result = {0}(points, {1}(::data), gl_InvocationID);", b.Name, type2), false).NewLine(2);
+        Writer.Write(string.Format("result = {0}(points, {1}(::data), gl_InvocationID);", method.Name, type2), false).NewLine(2);
 
         EmitFieldCopies("result[gl_InvocationID]", "result", GetFields(type3));
 
         Writer.Unindent(1).Close().NewLine(2);
     }
 
-    protected override void WriteStage(TessEvalStage a, OverloadCandidate b)
+    protected override void WriteStage(TessEvalStage stage, OverloadCandidate method)
     {
         TypeSymbol type;
 
-        var type2 = b.Parameters.GetAt(0).ParameterType;
-        type = ((ArrayType)b.Parameters.GetAt(1).ParameterType).ElementType;
-        var type3 = b.Type;
+        var type2 = method.Parameters.GetAt(0).ParameterType;
+        type = ((ArrayType)method.Parameters.GetAt(1).ParameterType).ElementType;
+        var type3 = method.Type;
 
         // ..
         // Emit the function declaration.
         // ..
 
-        BeginFunction(b);
+        BeginFunction(method);
 
         m_tessellationShader = true;
 
         type2.Accept(this, null);
-        Writer.Write(string.Format(" data, {0} points[{1}], vec3 domain", type, a.ControlPoints), false);
+        Writer.Write(string.Format(" data, {0} points[{1}], vec3 domain", type, stage.ControlPoints), false);
 
-        EmitBody(b.Body);
+        EmitBody(method.Body);
         EmitSeparator();
 
         // ..
@@ -939,7 +939,7 @@ float gxFace(bool frontFacing)
 
         String domain = null;
 
-        switch (a.Domain)
+        switch (stage.Domain)
         {
         case PrimitiveTriangles:
             domain = "triangles";
@@ -956,7 +956,7 @@ float gxFace(bool frontFacing)
 
         String partitioning = null;
 
-        switch (a.Partitioning)
+        switch (stage.Partitioning)
         {
         case SpacingEqual:
             partitioning = "equal_spacing";
@@ -973,7 +973,7 @@ float gxFace(bool frontFacing)
 
         String winding = null;
 
-        switch (a.Winding)
+        switch (stage.Winding)
         {
         case WindingClockwise:
             winding = ", cw";
@@ -999,13 +999,13 @@ float gxFace(bool frontFacing)
 
         Writer.Write("void", false).Space(true).Write("main", false).OpenParen().Close().NewLine(1).OpenBrace().Indent(1).NewLine(1);
 
-        Writer.Write(string.Format("{0} points[{1}];", type, a.ControlPoints), false).NewLine(1);
+        Writer.Write(string.Format("{0} points[{1}];", type, stage.ControlPoints), false).NewLine(1);
         Writer.Write(string.Format("{0} result;", type3), false).NewLine(2);
 
         Writer.Write(string.Format("for (int i = 0; i < {0}; i++) points[i] = {1}(::points[i]);",
-                  a.ControlPoints, type), false).NewLine(2);
+                  stage.ControlPoints, type), false).NewLine(2);
 
-        Writer.Write(string.Format("result = {0}({1}(::data), points, gl_TessCoord);", b.Name, type2), false).NewLine(2);
+        Writer.Write(string.Format("result = {0}({1}(::data), points, gl_TessCoord);", method.Name, type2), false).NewLine(2);
 
         EmitFieldCopies(null, "result", GetFields(type3));
         Writer.NewLine(1);
@@ -1015,13 +1015,13 @@ float gxFace(bool frontFacing)
         Writer.Unindent(1).Close().NewLine(2);
     }
 
-    protected override void WriteStage(VertexStage a, OverloadCandidate b)
+    protected override void WriteStage(VertexStage stage, OverloadCandidate method)
     {
-        EmitFunction(b);
+        EmitFunction(method);
 
-        for (int i = 0; i < b.Parameters.Length; i++)
+        for (int i = 0; i < method.Parameters.Length; i++)
         {
-            var strm = b.Parameters.GetAt(i);
+            var strm = method.Parameters.GetAt(i);
             var fields = GetFields(strm.ParameterType);
 
             foreach (var field in fields)
@@ -1047,10 +1047,10 @@ float gxFace(bool frontFacing)
             Writer.NewLine(1);
         }
 
-        EmitInterfaceBlock(false, b.Type, null, 0, 0);
-        EmitMain(b, "_");
+        EmitInterfaceBlock(false, method.Type, null, 0, 0);
+        EmitMain(method, "_");
 
-        var bindings = GetFields(b.Type);
+        var bindings = GetFields(method.Type);
 
         EmitFieldCopies(null, "result", bindings);
         Writer.NewLine(1);
@@ -1061,9 +1061,9 @@ float gxFace(bool frontFacing)
     }
 
 
-    protected override string GetSemanticName(Attributes a)
+    protected override string GetSemanticName(Attributes attribute)
     {
-        switch (a)
+        switch (attribute)
         {
         case Attributes.NoPerspective:
             return ("noperspective");
@@ -1082,21 +1082,21 @@ float gxFace(bool frontFacing)
         }
     }
 
-    protected override void EmitBufferRegister(int a)
+    protected override void EmitBufferRegister(int binding)
     {
-        m_nextBinding = a;
+        m_nextBinding = binding;
     }
 
-    protected override string GetRegisterSuffix(string a)
+    protected override string GetRegisterSuffix(string suffix)
     {
         // The "gles" check must come before the "gl" check, because every "gles..." string also
         // starts with "gl".
-        if (a.StartsWith("gles"))
+        if (suffix.StartsWith("gles"))
         {
             // Sample shading forces "32" and compute forces "31" whatever the requested target.
             // For example "gles30" with a compute entry point yields "#version 310 es", and
             // "gles30" with a sample-qualified input yields "#version 320 es".
-            var version = m_sampleShading ? "32" : m_computeShader ? "31" : a.Substring(4);
+            var version = m_sampleShading ? "32" : m_computeShader ? "31" : suffix.Substring(4);
 
             var header = "#version " + version + "0 es";
 
@@ -1108,12 +1108,12 @@ float gxFace(bool frontFacing)
 
             // String comparison works because the suffixes have equal length, so "gles31" sorts
             // before "gles32". A suffix with a different digit count would break this ordering.
-            if (m_geometryShader && a.CompareTo("gles32") < 0)
+            if (m_geometryShader && suffix.CompareTo("gles32") < 0)
             {
                 header += "\n#extension GL_EXT_geometry_shader : enable";
             }
 
-            if (m_tessellationShader && a.CompareTo("gles32") < 0)
+            if (m_tessellationShader && suffix.CompareTo("gles32") < 0)
             {
                 header += "\n#extension GL_ARB_tessellation_shader : enable";
                 header += "\n#extension GL_EXT_tessellation_shader : enable";
@@ -1122,20 +1122,20 @@ float gxFace(bool frontFacing)
 
             return (header);
         }
-        else if (a.StartsWith("gl"))
+        else if (suffix.StartsWith("gl"))
         {
             // The target digits are followed by "0". For example "gl45" gives "#version 450 core".
-            var header = "#version " + a.Substring(2) + "0 core";
+            var header = "#version " + suffix.Substring(2) + "0 core";
 
             // Same ordinal comparison as above: "gl42" < "gl43", so the ARB compute and storage
             // extensions are only requested below 4.3.
-            if (m_computeShader && a.CompareTo("gl43") < 0)
+            if (m_computeShader && suffix.CompareTo("gl43") < 0)
             {
                 header += "\n#extension GL_ARB_compute_shader : enable\n"
                        +  "#extension GL_ARB_shader_storage_buffer_object : enable";
             }
 
-            if (m_extDepth && a.CompareTo("gl42") < 0)
+            if (m_extDepth && suffix.CompareTo("gl42") < 0)
             {
                 header += "\n#extension GL_ARB_conservative_depth : enable";
                 header += "\n#extension GL_EXT_conservative_depth : enable";
@@ -1152,9 +1152,9 @@ float gxFace(bool frontFacing)
         throw CreateNotSupportedWithDetail("", "Unsupported target");
     }
 
-    protected override void WriteResourceField(StructField a, string b, string x, string y)
+    protected override void WriteResourceField(StructField field, string name, string typeName, string argument)
     {
-        switch (x)
+        switch (typeName)
         {
         case "ARRAY":
         case "ARRAY_RW":
@@ -1163,21 +1163,21 @@ float gxFace(bool frontFacing)
             // Each storage buffer takes the next binding slot, starting from the value set by
             // EmitBufferRegister. The order in which resources are emitted therefore fixes their
             // binding numbers.
-            Writer.Write(string.Format("layout(std430, binding = {0}) buffer SSB_{1} {{ ", m_nextBinding++, b), false);
-            if (!x.EndsWith("_RW")) Writer.Write("readonly", false).Space(true);
+            Writer.Write(string.Format("layout(std430, binding = {0}) buffer SSB_{1} {{ ", m_nextBinding++, name), false);
+            if (!typeName.EndsWith("_RW")) Writer.Write("readonly", false).Space(true);
             // Typed buffers use their single type argument as the element type. Anything else
             // falls back to an int array.
-            var arrayType = a.Type as GenericTypeReference;
+            var arrayType = field.Type as GenericTypeReference;
             if (arrayType != null) arrayType.TypeArguments.GetAt(0).Accept(this, null);
             else Writer.Write("int", false);
-            Writer.Write(" " + b + "[]; }", false);
+            Writer.Write(" " + name + "[]; }", false);
             break;
 
         default:
             {
                 string type;
 
-                switch (x)
+                switch (typeName)
                 {
                 case "TEXTURE_2D":
                     // Plain 2D textures are declared as sampler2DArray, which is why the
@@ -1198,10 +1198,10 @@ float gxFace(bool frontFacing)
                     break;
 
                 default:
-                    throw CreateNotSupportedWithDetail(a, "Unknown shader resource type.");
+                    throw CreateNotSupportedWithDetail(field, "Unknown shader resource type.");
                 }
 
-                Writer.Write("uniform", false).Space(true).Write(type, false).Space(true).Write(b, false);
+                Writer.Write("uniform", false).Space(true).Write(type, false).Space(true).Write(name, false);
             }
             break;
         }

@@ -12,11 +12,11 @@ internal partial struct GlyphEntry : IEquatable<GlyphEntry>, IComparable<GlyphEn
 	[Skip]
 	public int CompareTo(GlyphEntry other)
 	{
-		int num;
-		if ((num = ArrayUtil.Compare(Bitmap.Height4, other.Bitmap.Height4)) != 0)
-			return -num;
-		if ((num = ArrayUtil.Compare(Order, other.Order)) != 0)
-			return -num;
+		int comparison;
+		if ((comparison = ArrayUtil.Compare(Bitmap.Height4, other.Bitmap.Height4)) != 0)
+			return -comparison;
+		if ((comparison = ArrayUtil.Compare(Order, other.Order)) != 0)
+			return -comparison;
 		return ArrayUtil.Compare(Character, other.Character);
 	}
 

@@ -6,14 +6,14 @@ using System;
 /// </summary>
 internal sealed partial class GlyphShadow
 {
-    /// <summary>The brightness at column a, row b of the glyph (255, no ink, outside it).</summary>
+    /// <summary>The brightness at <paramref name="column"/>, <paramref name="row"/> of the glyph (255, no ink, outside it).</summary>
     [HotPath]
-    private int Sample(int a, int b)
+    private int Sample(int column, int row)
     {
         int width = Font.Width;
-        if (a < 0 || b < 0 || a >= width || b >= Font.Height)
+        if (column < 0 || row < 0 || column >= width || row >= Font.Height)
             return 255;
-        return (byte)sample_samples[b * width + a];
+        return (byte)sample_samples[row * width + column];
     }
 
     /// <summary>Builds the ink profiles, each row thickened by <paramref name="tracking"/> rows above and below.</summary>

@@ -186,14 +186,14 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 	public virtual Constraint Style {
 		get {
 			EnsureStyle();
-			Constraint a = Constraint.Create(margin);
-			a = a.WithAlignment(dockFlags);
-			a = a.WithWidth(foreground);
-			a = a.WithHeight(border);
-			a = a.WithOverflow(outline);
-			a = a.WithPadding(padding);
-			a = a.WithOffset(maxSize);
-			return a.WithGap(size);
+			Constraint constraint = Constraint.Create(margin);
+			constraint = constraint.WithAlignment(dockFlags);
+			constraint = constraint.WithWidth(foreground);
+			constraint = constraint.WithHeight(border);
+			constraint = constraint.WithOverflow(outline);
+			constraint = constraint.WithPadding(padding);
+			constraint = constraint.WithOffset(maxSize);
+			return constraint.WithGap(size);
 		}
 		// Getter and setter pair fields the same way: foreground as Width, border as Height,
 		// maxSize as Offset, size as Gap. Each setter raises a change only when its value differs.
@@ -216,10 +216,10 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		set {
 			EnsureStyle();
 			// Negative components become zero; for example, (-5, 10) is stored as (0, 10).
-			Size2 a = value.Max(Size2.Zero);
-			if (size.Equals(a))
+			Size2 clamped = value.Max(Size2.Zero);
+			if (size.Equals(clamped))
 				return;
-			size = a;
+			size = clamped;
 			RaiseChanged(CaseKind.Layout);
 		}
 	}
@@ -256,10 +256,10 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		}
 		set {
 			EnsureStyle();
-			Size2 a = value.Max(Size2.Zero);
-			if (maxSize.Equals(a))
+			Size2 clamped = value.Max(Size2.Zero);
+			if (maxSize.Equals(clamped))
 				return;
-			maxSize = a;
+			maxSize = clamped;
 			RaiseChanged(CaseKind.Layout);
 		}
 	}
@@ -269,38 +269,38 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		parent;
 	public BorderFlags BoundsMatchFlags {
 		get {
-			BorderFlags a = BorderFlags.None;
+			BorderFlags flags = BorderFlags.None;
 			if (parent == null)
-				return a;
+				return flags;
 			// Flags the edges that coincide with the parent's Bounds2. Returns None when there is
 			// no parent.
-			Rect b = parent.Bounds2;
-			if (bounds.LeftEdge.Equals(b.LeftEdge))
-				a |= BorderFlags.Left;
-			if (bounds.RightEdge.Equals(b.RightEdge))
-				a |= BorderFlags.Right;
-			if (bounds.TopEdge.Equals(b.TopEdge))
-				a |= BorderFlags.Top;
-			if (bounds.BottomEdge.Equals(b.BottomEdge))
-				a |= BorderFlags.Bottom;
-			return a;
+			Rect parentBounds = parent.Bounds2;
+			if (bounds.LeftEdge.Equals(parentBounds.LeftEdge))
+				flags |= BorderFlags.Left;
+			if (bounds.RightEdge.Equals(parentBounds.RightEdge))
+				flags |= BorderFlags.Right;
+			if (bounds.TopEdge.Equals(parentBounds.TopEdge))
+				flags |= BorderFlags.Top;
+			if (bounds.BottomEdge.Equals(parentBounds.BottomEdge))
+				flags |= BorderFlags.Bottom;
+			return flags;
 		}
 	}
 	public TextFlags PositionMatchFlags {
 		get {
-			TextFlags a = TextFlags.None;
+			TextFlags flags = TextFlags.None;
 			if (parent == null)
-				return a;
-			Rect b = parent.Bounds2;
-			if (bounds.Left == b.Left)
-				a |= TextFlags.Left;
-			if (bounds.Top == b.Top)
-				a |= TextFlags.Top;
-			if (bounds.Right == b.Right)
-				a |= TextFlags.Right;
-			if (bounds.Bottom == b.Bottom)
-				a |= TextFlags.Bottom;
-			return a;
+				return flags;
+			Rect parentBounds = parent.Bounds2;
+			if (bounds.Left == parentBounds.Left)
+				flags |= TextFlags.Left;
+			if (bounds.Top == parentBounds.Top)
+				flags |= TextFlags.Top;
+			if (bounds.Right == parentBounds.Right)
+				flags |= TextFlags.Right;
+			if (bounds.Bottom == parentBounds.Bottom)
+				flags |= TextFlags.Bottom;
+			return flags;
 		}
 	}
 	public Int32 ContentHeight =>
@@ -316,10 +316,10 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		set {
 			// Clamped to content size minus view size. Example: content 500 wide in a 200-wide
 			// view allows 0..300.
-			Size2 a = new Size2(MathUtil.Clamp(value, 0, contentSize.X - bounds.Width), scroll.Y);
-			if (scroll.Equals(a))
+			Size2 clamped = new Size2(MathUtil.Clamp(value, 0, contentSize.X - bounds.Width), scroll.Y);
+			if (scroll.Equals(clamped))
 				return;
-			scroll = a;
+			scroll = clamped;
 			MarkDirty();
 		}
 	}
@@ -328,10 +328,10 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 			return scroll.Y;
 		}
 		set {
-			Size2 a = new Size2(scroll.X, MathUtil.Clamp(value, 0, contentSize.Y - bounds.Height));
-			if (scroll.Equals(a))
+			Size2 clamped = new Size2(scroll.X, MathUtil.Clamp(value, 0, contentSize.Y - bounds.Height));
+			if (scroll.Equals(clamped))
 				return;
-			scroll = a;
+			scroll = clamped;
 			MarkDirty();
 		}
 	}
@@ -384,39 +384,39 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 	/// A disabled component clears hover and handles nothing. Register operands try TryHandleInput,
 	/// then TryHandleEvent. Slot operands are ignored while collapsed.
 	/// </summary>
-	public bool Dispatch(ShaderOperand a) {
-		bool b = hovered;
-		bool x = false;
+	public bool Dispatch(ShaderOperand input) {
+		bool hover = hovered;
+		bool handled = false;
 		if (visibility != ResultKind.Disabled) {
-			switch (a.Stage) {
+			switch (input.Stage) {
 			case ProcessingStage.PointerEnter:
-				b = true;
+				hover = true;
 				break;
 			case ProcessingStage.PointerLeave:
-				b = false;
+				hover = false;
 				break;
 			}
-			if (a.IsRegisterOperand) {
-				x = TryHandleInput(a);
-				if (!x)
-					x = TryHandleEvent(a);
-			} else if (a.IsSlotOperand && visibility != ResultKind.Collapsed) {
-				x = HandleFocusInput(a);
+			if (input.IsRegisterOperand) {
+				handled = TryHandleInput(input);
+				if (!handled)
+					handled = TryHandleEvent(input);
+			} else if (input.IsSlotOperand && visibility != ResultKind.Collapsed) {
+				handled = HandleFocusInput(input);
 				// A backward pressed slot on a non-topmost component opens it and counts as
 				// handled.
-				if (!x && !IsTopmost && a.IsSlot(SearchDirection.Backward, CodeFlags.Pressed)) {
+				if (!handled && !IsTopmost && input.IsSlot(SearchDirection.Backward, CodeFlags.Pressed)) {
 					Open();
-					x = true;
+					handled = true;
 				}
 			}
 		} else
-			b = false;
+			hover = false;
 		// A redraw is flagged only when hover actually changes.
-		if (hovered != b) {
-			hovered = b;
+		if (hovered != hover) {
+			hovered = hover;
 			MarkDirty();
 		}
-		return x;
+		return handled;
 	}
 	public void Open() {
 		if (!capturable || parent == null)
@@ -426,12 +426,12 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		MarkDirty();
 	}
 	public void Close() {
-		Panel a = parent;
+		Panel ancestor = parent;
 		// Skips ancestors whose focused child is this and that are not capturable. The first other
 		// ancestor is notified; if none exists, this component is notified.
-		for (; a != null && ((Object)a.focusedChild == (Object)this && !a.capturable); a = a.parent) { }
-		if (a != null) {
-			a.OnChildInvalidated();
+		for (; ancestor != null && ((Object)ancestor.focusedChild == (Object)this && !ancestor.capturable); ancestor = ancestor.parent) { }
+		if (ancestor != null) {
+			ancestor.OnChildInvalidated();
 			return;
 		}
 		OnChildInvalidated();
@@ -441,8 +441,8 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 			return this;
 		return null;
 	}
-	public void Begin(RenderContext a) {
-		OnRenderContextChanged(a);
+	public void Begin(RenderContext context) {
+		OnRenderContextChanged(context);
 	}
 	public virtual void DetachRenderContext() {
 		if (primaryBuffer != null) {
@@ -455,11 +455,11 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		}
 		renderContext = null;
 	}
-	public virtual void TrySetSize(Size2 a) {
+	public virtual void TrySetSize(Size2 size) {
 		MarkLayoutDirty();
 	}
 	[Hook]
-	public virtual void Reserve(Int32 a) {
+	public virtual void Reserve(Int32 count) {
 	}
 	public virtual GuiComponent HitTestInteractive() {
 		if (IsEffectivelyHovered)
@@ -467,39 +467,39 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		return null;
 	}
 	[HotPath]
-	public string Localize(string a) {
-		if (StringUtil.IsNullOrEmpty(a))
-			return a;
+	public string Localize(string text) {
+		if (StringUtil.IsNullOrEmpty(text))
+			return text;
 		// Null or empty input, or a missing or empty translation, returns the input unchanged.
-		string b = StyleProperties.LocalizedText.Get(this, (string)null, new StyleSelector(a));
-		if (b == null || b.Length <= 0)
-			return a;
-		return b;
+		string translated = StyleProperties.LocalizedText.Get(this, (string)null, new StyleSelector(text));
+		if (translated == null || translated.Length <= 0)
+			return text;
+		return translated;
 	}
-	public void SetLocalized(string a, string b) {
-		StyleSelector x = new StyleSelector(a);
+	public void SetLocalized(string text, string translation) {
+		StyleSelector selector = new StyleSelector(text);
 		// Null clears the override instead of storing null.
-		if (b == null) {
-			StyleProperties.LocalizedText.Reset(this, x);
+		if (translation == null) {
+			StyleProperties.LocalizedText.Reset(this, selector);
 			return;
 		}
-		StyleProperties.LocalizedText.Set(this, b, x);
+		StyleProperties.LocalizedText.Set(this, translation, selector);
 	}
-	public void Mark(RenderContext a) {
-		ResultKind b = Visibility;
-		if (b == ResultKind.Collapsed)
+	public void Mark(RenderContext context) {
+		ResultKind state = Visibility;
+		if (state == ResultKind.Collapsed)
 			return;
 		EnsureLayout();
 		Int32 x = scroll.X;
 		Int32 y = scroll.Y;
 		// Content is drawn in scrolled coordinates. The translation is undone before the disabled
 		// overlay, so the overlay covers the unscrolled frame.
-		a.Translate(-x, -y);
-		Draw(a);
+		context.Translate(-x, -y);
+		Draw(context);
 		if (layoutCallbacks != null) {
-			Rect c = Rect.Create(0, 0, ContentWidth, ContentHeight);
-			for (Int32 d = 0; d < layoutCallbacks.Count; ++d)
-				layoutCallbacks.Get(d)(a, this, c);
+			Rect content = Rect.Create(0, 0, ContentWidth, ContentHeight);
+			for (Int32 i = 0; i < layoutCallbacks.Count; ++i)
+				layoutCallbacks.Get(i)(context, this, content);
 		}
 		if (StyleProperties.DebugShowBounds.Get(this)) {
 			Int64 horizontal = -281474976645121L;
@@ -512,36 +512,36 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 			vertical &= -9187061764859101185L;
 			Int32 w = ContentWidth;
 			Int32 h = ContentHeight;
-			a.DrawHorizontalLine(0, 0, w, horizontal);
-			a.DrawHorizontalLine(0, h - 1, w, horizontal);
-			a.DrawVerticalLine(0, 1, h - 1, vertical);
-			a.DrawVerticalLine(w - 1, 1, h - 1, vertical);
+			context.DrawHorizontalLine(0, 0, w, horizontal);
+			context.DrawHorizontalLine(0, h - 1, w, horizontal);
+			context.DrawVerticalLine(0, 1, h - 1, vertical);
+			context.DrawVerticalLine(w - 1, 1, h - 1, vertical);
 		}
 		if ((DockFlags & TextFlags.Baseline) != 0 && StyleProperties.DebugShowBaselines.Get(this))
-			a.FillRect(0, ZOrder - 1, Width, 1, 4629700416936935423L, 0L);
+			context.FillRect(0, ZOrder - 1, Width, 1, 4629700416936935423L, 0L);
 		if (IsCapturable && StyleProperties.DebugShowCapture.Get(this))
-			a.FillRect(0, 0, ContentWidth, ContentHeight, 0L, 4629700416936935423L);
-		a.Translate(x, y);
-		if (b == ResultKind.Disabled)
-			a.FillRect(0, 0, Width, Height, 0L, renderState.Border & -9187061764859101185L);
+			context.FillRect(0, 0, ContentWidth, ContentHeight, 0L, 4629700416936935423L);
+		context.Translate(x, y);
+		if (state == ResultKind.Disabled)
+			context.FillRect(0, 0, Width, Height, 0L, renderState.Border & -9187061764859101185L);
 	}
-	public virtual bool Contains(float a) {
+	public virtual bool Contains(float elapsed) {
 		if (!initialized) {
 			initialized = true;
 			OnInitialize();
 		}
-		bool b = false;
+		bool changed = false;
 		if (redrawPending) {
 			redrawPending = false;
-			b = true;
+			changed = true;
 		}
 		if (highlightTime > 0f) {
-			// Counts the highlight down by the elapsed time a; for example, 0.25 becomes 0.15
-			// after a = 0.1. The component reports a redraw while it is fading.
-			highlightTime = MathUtil.Clamp(highlightTime - a, 0f);
-			b = true;
+			// Counts the highlight down by the elapsed time; for example, 0.25 becomes 0.15
+			// after elapsed = 0.1. The component reports a redraw while it is fading.
+			highlightTime = MathUtil.Clamp(highlightTime - elapsed, 0f);
+			changed = true;
 		}
-		return b;
+		return changed;
 	}
 	protected bool HasRenderTarget =>
 		renderContext != null;
@@ -569,21 +569,21 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 	protected virtual void RegisterForUpdate() {
 		Register(true);
 	}
-	protected void Register(bool a = true) {
+	protected void Register(bool highlight = true) {
 		children.NotifyTyped(this);
-		if (a)
+		if (highlight)
 			highlightTime = 0.25f;
 	}
-	protected Int64 SelectBorderColor(bool a) {
-		Int64 b;
+	protected Int64 SelectBorderColor(bool alternate) {
+		Int64 color;
 		// Precedence: topmost, then hover or highlight, then alternate or normal background.
 		if (IsTopmost)
-			b = renderState.ActiveBackground;
+			color = renderState.ActiveBackground;
 		else if (IsAnimating)
-			b = renderState.HoverBackground;
+			color = renderState.HoverBackground;
 		else
-			b = a ? renderState.AlternateBackground : renderState.Background;
-		return b;
+			color = alternate ? renderState.AlternateBackground : renderState.Background;
+		return color;
 	}
 	protected virtual Int32 ComputeZOrder() {
 		return StyleProperties.ZOrder.Get(this);
@@ -595,37 +595,37 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		return maxSize.Max(StyleProperties.MinimumSize.Get(this)).Add(baseSize.Vertical, baseSize.Horizontal);
 	}
 	[Hook]
-	protected virtual bool TryHandleInput(ShaderOperand a) {
+	protected virtual bool TryHandleInput(ShaderOperand input) {
 		return false;
 	}
-	protected bool HandleArrowKeys(ShaderOperand a, CodeFlags b = CodeFlags.Pressed) {
-		if (a.IsRegisterOrOther(KeyCode.Right, b)) {
+	protected bool HandleArrowKeys(ShaderOperand input, CodeFlags flags = CodeFlags.Pressed) {
+		if (input.IsRegisterOrOther(KeyCode.Right, flags)) {
 			// Arrow keys step by the font's line height, so primaryBuffer must already be built.
 			// Page keys step by the component height.
 			ScrollX += primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegisterOrOther(KeyCode.Left, b)) {
+		if (input.IsRegisterOrOther(KeyCode.Left, flags)) {
 			ScrollX -= primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegister(KeyCode.PageDown, b)) {
+		if (input.IsRegister(KeyCode.PageDown, flags)) {
 			ScrollY += Height;
 			return true;
 		}
-		if (a.IsRegister(KeyCode.PageUp, b)) {
+		if (input.IsRegister(KeyCode.PageUp, flags)) {
 			ScrollY -= Height;
 			return true;
 		}
-		if (a.IsRegisterOrOther(KeyCode.Down, b)) {
+		if (input.IsRegisterOrOther(KeyCode.Down, flags)) {
 			ScrollY += primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegisterOrOther(KeyCode.Up, b)) {
+		if (input.IsRegisterOrOther(KeyCode.Up, flags)) {
 			ScrollY -= primaryBuffer.LineHeight;
 			return true;
 		}
-		if (a.IsRegister(KeyCode.Home, b)) {
+		if (input.IsRegister(KeyCode.Home, flags)) {
 			// Home resets X first, then Y on a second press. End goes to the bottom first, then
 			// far right; Int32.MaxValue relies on the setter's clamp.
 			if (ScrollX != 0)
@@ -634,7 +634,7 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 				ScrollY = 0;
 			return true;
 		}
-		if (a.IsRegister(KeyCode.End, b)) {
+		if (input.IsRegister(KeyCode.End, flags)) {
 			if (ScrollY < ContentHeight - Height)
 				ScrollY = Int32.MaxValue;
 			else
@@ -643,8 +643,8 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		}
 		return false;
 	}
-	protected virtual bool HandleFocusInput(ShaderOperand a) {
-		if (capturable && a.IsSlotKind(SearchDirection.Forward))
+	protected virtual bool HandleFocusInput(ShaderOperand input) {
+		if (capturable && input.IsSlotKind(SearchDirection.Forward))
 			Open();
 		return false;
 	}
@@ -679,7 +679,7 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		base.ReleaseResources();
 	}
 	[Hook]
-	protected virtual void Draw(RenderContext a) {
+	protected virtual void Draw(RenderContext context) {
 	}
 	protected virtual void BuildRenderTargets() {
 		// Old handles are disposed before being replaced. This requires renderContext, which
@@ -695,30 +695,30 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 		}
 		secondaryBuffer = ResourceCacheExtensions.GetOrFallback(renderContext.Resources, StyleProperties.SecondaryFont.Get(this));
 		renderState = Palette.ForWidget(this);
-		Int32 a = StyleProperties.Padding.Get(this);
+		Int32 inset = StyleProperties.Padding.Get(this);
 		// A negative padding style means the padding is taken from the primary font's line height.
-		if (a < 0)
-			a = TextMeasure.MeasureLineHeight(primaryBuffer);
-		baseSize = new Margin(a);
+		if (inset < 0)
+			inset = TextMeasure.MeasureLineHeight(primaryBuffer);
+		baseSize = new Margin(inset);
 	}
-	protected void DrawFrame(bool a, Int32 b = 4) {
-		renderContext.DrawFrame(ScrollX, ScrollY, Width, Height, b, SelectBorderColor(a), renderState.Border, BorderFlags.All);
+	protected void DrawFrame(bool alternate, Int32 radius = 4) {
+		renderContext.DrawFrame(ScrollX, ScrollY, Width, Height, radius, SelectBorderColor(alternate), renderState.Border, BorderFlags.All);
 	}
-	protected void DrawTextSecondary(string a, Int32 b, Int32 x, TextFlags y) {
-		Palette.DrawText(renderContext, secondaryBuffer, a, b, x, IsTopmost ? renderState.ActiveForeground : renderState.Foreground, renderState.Background, y);
+	protected void DrawTextSecondary(string text, Int32 x, Int32 y, TextFlags align) {
+		Palette.DrawText(renderContext, secondaryBuffer, text, x, y, IsTopmost ? renderState.ActiveForeground : renderState.Foreground, renderState.Background, align);
 	}
-	protected void DrawTextPrimary(string a, Int32 b, Int32 x, TextFlags y) {
-		Palette.DrawText(renderContext, primaryBuffer, a, b, x, renderState.PrimaryText, renderState.Background, y);
+	protected void DrawTextPrimary(string text, Int32 x, Int32 y, TextFlags align) {
+		Palette.DrawText(renderContext, primaryBuffer, text, x, y, renderState.PrimaryText, renderState.Background, align);
 	}
-	protected void RaiseChanged(CaseKind a = CaseKind.Layout) {
-		if (a == CaseKind.None)
+	protected void RaiseChanged(CaseKind kind = CaseKind.Layout) {
+		if (kind == CaseKind.None)
 			return;
 		// Any kind other than None dirties all three caches and forwards the kind to the parent.
 		zOrderDirty = true;
 		cachedSizeDirty = true;
 		positionDirty = true;
 		if (parent != null)
-			parent.InvalidateLayout(a);
+			parent.InvalidateLayout(kind);
 		MarkDirty();
 	}
 	[Hook]
@@ -727,19 +727,19 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 	[Hook]
 	protected internal virtual void OnAttached() {
 	}
-	protected internal virtual void OnRenderContextChanged(RenderContext a) {
-		renderContext = a;
+	protected internal virtual void OnRenderContextChanged(RenderContext context) {
+		renderContext = context;
 		MarkLayoutDirty();
 	}
 	protected internal virtual void ResetHover() {
 		hovered = false;
 	}
-	protected virtual bool SetLayout(Rect a, Size2 b) {
+	protected virtual bool SetLayout(Rect newBounds, Size2 newContentSize) {
 		// If nothing changed, OnBoundsChanged is not called.
-		if (a.Equals(bounds) && contentSize.Equals(b))
+		if (newBounds.Equals(bounds) && contentSize.Equals(newContentSize))
 			return false;
-		bounds = a;
-		contentSize = b;
+		bounds = newBounds;
+		contentSize = newContentSize;
 		// Reassigning re-clamps scroll to the new sizes; for example, content shrinking to 300
 		// with width 200 pulls scroll 250 down to 100.
 		ScrollX = scroll.X;
@@ -760,8 +760,8 @@ abstract partial class GuiComponent : DisposableBase, IDispatcher, IHitTest, IRe
 			position = ComputePosition();
 		}
 	}
-	internal virtual bool TryHandleEvent(ShaderOperand a) {
-		if (inputFilter.Matches(a)) {
+	internal virtual bool TryHandleEvent(ShaderOperand input) {
+		if (inputFilter.Matches(input)) {
 			RegisterForUpdate();
 			return true;
 		}

@@ -50,7 +50,7 @@ internal sealed class ImageTexture : TextureSource
 
   public
   override
-  SignedIntRaster                                     Resolve         (ColorMapping a)
+  SignedIntRaster                                     Resolve         (ColorMapping mapping)
   {
     IMutableMeasurement                               map;
 
@@ -70,7 +70,7 @@ internal sealed class ImageTexture : TextureSource
     {
       SignedIntRaster                                 grid = SignedIntRaster.Create(map.Count, map.Precision);
 
-      grid.ColorMap = a;
+      grid.ColorMap = mapping;
       RasterExtensions2.ReadAll(grid, map);
       return  grid;
     }
@@ -112,20 +112,20 @@ internal sealed class ImageTexture : TextureSource
 
 
   internal
-  ImageTexture                                        (IUnitValue a, PixelFormat b, bool d)
+  ImageTexture                                        (IUnitValue image, PixelFormat pixelFormat, bool srgb)
   {
-    m_image               = a;
-    m_pixelFormat         = b;
-    m_srgb                = d;
+    m_image               = image;
+    m_pixelFormat         = pixelFormat;
+    m_srgb                = srgb;
 
 
     // The hash mixes the format name (or "" when there is none), the image and the srgb flag, and
     // is computed once because every input is readonly.
-    int                                               c = HashCodeCombiner.CombineString((m_pixelFormat == null ? "" : m_pixelFormat.UniformName), 1951067891, true);
+    int                                               hashCode = HashCodeCombiner.CombineString((m_pixelFormat == null ? "" : m_pixelFormat.UniformName), 1951067891, true);
 
-    c = HashCodeCombiner.CombineObject(a, c);
-    c = HashCodeCombiner.MixInt((d ? -1 : 0), c);
+    hashCode = HashCodeCombiner.CombineObject(image, hashCode);
+    hashCode = HashCodeCombiner.MixInt((srgb ? -1 : 0), hashCode);
 
-    m_hashCode = c;
+    m_hashCode = hashCode;
   }
 }

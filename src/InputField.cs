@@ -203,9 +203,9 @@ internal partial class InputField : TextWidget
 		blinkTime += elapsed;
 		// The caret is hidden for the second half of each 0.6 second cycle, so it alternates
 		// here. ResetBlink restarts the cycle with the caret shown.
-		bool num = (blinkTime % 0.6f) > 0.3f;
-		result = caretHidden != num;
-		caretHidden = num;
+		bool blinkOff = (blinkTime % 0.6f) > 0.3f;
+		result = caretHidden != blinkOff;
+		caretHidden = blinkOff;
 		// pendingScroll is -1 when no scroll is queued.
 		if (pendingScroll >= 0)
 		{
@@ -232,10 +232,10 @@ internal partial class InputField : TextWidget
 	protected override bool TryHandleInput(ShaderOperand input)
 	{
 		ResetBlink();
-		bool flag = EditMode > 0;
+		bool editing = EditMode > 0;
 		// While editing, Enter and Escape end focus, typed characters replace the selection, and
 		// editing and navigation keys are claimed here before the general handling below.
-		if (flag)
+		if (editing)
 		{
 			if (input.IsRegister(KeyCode.Enter, CodeFlags.None))
 			{
@@ -288,7 +288,7 @@ internal partial class InputField : TextWidget
 					case KeyCode.V:
 					{
 						string text;
-						if (flag)
+						if (editing)
 						{
 							text = InputNames.ClipboardText;
 							// A null clipboard leaves the text unchanged and the key is not
@@ -302,7 +302,7 @@ internal partial class InputField : TextWidget
 						break;
 					}
 					case KeyCode.X:
-						if (flag)
+						if (editing)
 						{
 							InputNames.ClipboardText = SelectedText;
 							SelectedText = null;
@@ -333,14 +333,14 @@ internal partial class InputField : TextWidget
 						MoveCaretTo(Text.Length, extendSelection);
 						return true;
 					case KeyCode.Delete:
-						if (flag)
+						if (editing)
 						{
 							RemoveCharacter(false);
 							return true;
 						}
 						break;
 					case KeyCode.Backspace:
-						if (flag)
+						if (editing)
 						{
 							RemoveCharacter(true);
 							return true;
@@ -374,7 +374,7 @@ internal partial class InputField : TextWidget
 		}
 		// Hover scrolling applies only when the field is read-only or not focused, so it never
 		// fights the caret while editing.
-		bool flag = ((EditMode <= 0) || !IsTopmost);
+		bool hoverScrolls = ((EditMode <= 0) || !IsTopmost);
 		if (input.Kind == ProcessingStage.PointerMove)
 		{
 			if (input.HasFlags(CodeFlags.PrimaryButton))
@@ -382,16 +382,16 @@ internal partial class InputField : TextWidget
 				SelectTo(CaretIndexAt(input.Position.X));
 				return true;
 			}
-			if (flag && ContentWidth > Width)
+			if (hoverScrolls && ContentWidth > Width)
 			{
 				// The pointer x is mapped across the middle 60% of the width. Below 20% shows the
 				// start and above 80% shows the end, e.g. x at 50% scrolls halfway.
-				double num = input.Position.X / (((double)Width) - 1.0);
-				num = MathUtil.Clamp((num - 0.2) / 0.6, 0.0, 1.0);
-				ScrollX = (int)((ContentWidth - Width) * num);
+				double fraction = input.Position.X / (((double)Width) - 1.0);
+				fraction = MathUtil.Clamp((fraction - 0.2) / 0.6, 0.0, 1.0);
+				ScrollX = (int)((ContentWidth - Width) * fraction);
 			}
 		}
-		if (input.Kind == ProcessingStage.PointerExit && flag)
+		if (input.Kind == ProcessingStage.PointerExit && hoverScrolls)
 		{
 			ScrollX = 0;
 		}
@@ -408,21 +408,20 @@ internal partial class InputField : TextWidget
 	protected override void Draw(RenderContext context)
 	{
 		base.Draw(context);
-		bool flag = EditMode > 0;
-		bool flag2 = flag && IsTopmost;
-		bool flag3 = flag;
-		TextFlags alignment = (flag2 ? TextFlags.Left : textAlignment);
-		int num = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, -1);
-		int num2 = Height;
+		bool editing = EditMode > 0;
+		bool editingFocused = editing && IsTopmost;
+		TextFlags alignment = (editingFocused ? TextFlags.Left : textAlignment);
+		int textWidth = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, -1);
+		int rowHeight = Height;
 		// While editing the text is always left-aligned so the caret maths holds. Otherwise the
 		// styled alignment decides the offset within the free width.
-		Size2 origin = new Size2(RenderContext.AlignOffset(alignment, Width - baseSize.Horizontal - num - (flag3 ? 14 : 0), 0), TextTop);
-		textOrigin = origin.Add(baseSize.Left + (flag3 ? 14 : 0), baseSize.Top);
+		Size2 origin = new Size2(RenderContext.AlignOffset(alignment, Width - baseSize.Horizontal - textWidth - (editing ? 14 : 0), 0), TextTop);
+		textOrigin = origin.Add(baseSize.Left + (editing ? 14 : 0), baseSize.Top);
 		DrawFrame(true, 4);
-		if (flag3)
+		if (editing)
 		{
-			int num3 = Height + 1 >> 1;
-			Palette.DrawFrame(context, (Drawable)context.Icons.Resolve(IconId.Edit, null), num3, num3, renderState.Accent, renderState.Background, TextFlags.None);
+			int iconCenter = Height + 1 >> 1;
+			Palette.DrawFrame(context, (Drawable)context.Icons.Resolve(IconId.Edit, null), iconCenter, iconCenter, renderState.Accent, renderState.Background, TextFlags.None);
 		}
 		if (Text.Length == 0 && !StringUtil.IsNullOrEmpty(placeholderText))
 		{
@@ -432,28 +431,28 @@ internal partial class InputField : TextWidget
 		{
 			if (selectionStart < selectionEnd)
 			{
-				int num4 = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, selectionStart);
-				int num5 = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, selectionEnd);
+				int selectionLeft = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, selectionStart);
+				int selectionRight = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, selectionEnd);
 				// A selection starting at column 0 is widened by two to the left so its rounded
 				// edge is not clipped.
 				if (selectionStart == 0)
 				{
-					num4 -= 2;
+					selectionLeft -= 2;
 				}
-				context.FillRect(textOrigin.X + num4 - 1, 0, num5 - num4 + 3, num2, 2, renderState.Accent, PackedColor.Multiply(renderState.Shade, 4629981891913580543L), BorderFlags.All);
+				context.FillRect(textOrigin.X + selectionLeft - 1, 0, selectionRight - selectionLeft + 3, rowHeight, 2, renderState.Accent, PackedColor.Multiply(renderState.Shade, 4629981891913580543L), BorderFlags.All);
 			}
-			else if (!caretHidden || !flag)
+			else if (!caretHidden || !editing)
 			{
-				int num6 = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, caretIndex);
-				int num7 = (flag2 ? 2 : 1);
-				long num8 = (flag ? renderState.Foreground : renderState.Accent);
+				int caretX = TextMeasure.MeasureWidth(primaryBuffer, Text, 0, caretIndex);
+				int caretWidth = (editingFocused ? 2 : 1);
+				long caretColor = (editing ? renderState.Foreground : renderState.Accent);
 				// The caret is drawn as a blended halo plus a solid core, and it is two columns
 				// wide while editing.
-				context.FillRect(textOrigin.X + num6 - 1, 2, 2 + num7, num2 - 4, 0L, Palette.BlendColor(num8, renderState.Background));
-				context.FillRect(textOrigin.X + num6, 2, num7, num2 - 4, 0L, num8);
+				context.FillRect(textOrigin.X + caretX - 1, 2, 2 + caretWidth, rowHeight - 4, 0L, Palette.BlendColor(caretColor, renderState.Background));
+				context.FillRect(textOrigin.X + caretX, 2, caretWidth, rowHeight - 4, 0L, caretColor);
 			}
 		}
-		context.DrawText(primaryBuffer, Text, textOrigin.X, textOrigin.Y, flag ? PackedColor.Average(renderState.Text, renderState.Shade) : PackedColor.Average(renderState.Text, renderState.Overlay), TextFlags.Left | TextFlags.Top);
+		context.DrawText(primaryBuffer, Text, textOrigin.X, textOrigin.Y, editing ? PackedColor.Average(renderState.Text, renderState.Shade) : PackedColor.Average(renderState.Text, renderState.Overlay), TextFlags.Left | TextFlags.Top);
 	}
 
 	protected override void BuildRenderTargets()
@@ -560,17 +559,17 @@ internal partial class InputField : TextWidget
 			return;
 		}
 		// The caret's x within the content, counting the padding and the 14-column icon offset.
-		int num = baseSize.Left + 14 + TextMeasure.Measure(primaryBuffer, Text, 0, caretIndex).Width;
-		int num2 = primaryBuffer.SpaceWidth + baseSize.Left;
-		if (num - num2 < ScrollX)
+		int caretX = baseSize.Left + 14 + TextMeasure.Measure(primaryBuffer, Text, 0, caretIndex).Width;
+		int gap = primaryBuffer.SpaceWidth + baseSize.Left;
+		if (caretX - gap < ScrollX)
 		{
-			pendingScroll = num - num2;
+			pendingScroll = caretX - gap;
 			return;
 		}
-		num2 = primaryBuffer.SpaceWidth + baseSize.Right;
-		if (num + num2 - Width > ScrollX)
+		gap = primaryBuffer.SpaceWidth + baseSize.Right;
+		if (caretX + gap - Width > ScrollX)
 		{
-			pendingScroll = num + num2 - Width;
+			pendingScroll = caretX + gap - Width;
 		}
 		else
 		{

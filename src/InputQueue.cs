@@ -42,27 +42,27 @@ internal sealed class InputQueue
         return this.queue.RemoveFirst();
     }
 
-    public void QueueFiltered(ShaderOperand a)
+    public void QueueFiltered(ShaderOperand input)
     {
-        ShaderOperand b = a.Offset(-this.bounds.Left, -this.bounds.Top);
-        if (!a.IsSlotOperand && !a.IsRegisterOperand)
+        ShaderOperand localInput = input.Offset(-this.bounds.Left, -this.bounds.Top);
+        if (!input.IsSlotOperand && !input.IsRegisterOperand)
         {
-            this.queue.AddLast(b);
+            this.queue.AddLast(localInput);
             return;
         }
 
         // Events sent while dragging pass through even outside the region, so a drag that started
         // inside keeps receiving input.
-        if ((a.Flags & CodeFlags.Dragging) != 0)
+        if ((input.Flags & CodeFlags.Dragging) != 0)
         {
-            this.queue.AddLast(b);
+            this.queue.AddLast(localInput);
         }
-        else if (this.bounds.Contains(a.Position) && this.limitBounds.Contains(a.Position))
+        else if (this.bounds.Contains(input.Position) && this.limitBounds.Contains(input.Position))
         {
-            this.lastPosition = b.Position;
+            this.lastPosition = localInput.Position;
             if (this.inside)
             {
-                this.queue.AddLast(b);
+                this.queue.AddLast(localInput);
             }
             else
             {
@@ -88,9 +88,9 @@ internal sealed class InputQueue
                     }
                 }
 
-                if (b.Stage != ProcessingStage.Entered)
+                if (localInput.Stage != ProcessingStage.Entered)
                 {
-                    this.queue.AddLast(b);
+                    this.queue.AddLast(localInput);
                 }
             }
         }
@@ -120,14 +120,14 @@ internal sealed class InputQueue
             this.queue.AddLast(ShaderOperand.CreateWithSecond(this.lastPosition));
         }
 
-        switch (a.Stage)
+        switch (input.Stage)
         {
             case ProcessingStage.Moved:
             case ProcessingStage.Scrolled:
             case ProcessingStage.Typed:
                 // Moves, scrolls and typed text are also queued a second time, in screen
                 // coordinates.
-                this.queue.AddLast(a);
+                this.queue.AddLast(input);
                 return;
 
             case ProcessingStage.Pressed:
@@ -140,14 +140,14 @@ internal sealed class InputQueue
 
         // Held state is tracked from every press and release, inside or out, so replays on the
         // next crossing are correct.
-        if (a.Slot != SearchDirection.None)
+        if (input.Slot != SearchDirection.None)
         {
-            this.buttonStates[(int) a.Slot] = a.Stage == ProcessingStage.Pressed;
+            this.buttonStates[(int) input.Slot] = input.Stage == ProcessingStage.Pressed;
         }
 
-        if (a.Register != KeyCode.None)
+        if (input.Register != KeyCode.None)
         {
-            this.keyStates[(int) a.Register] = a.Stage == ProcessingStage.Pressed;
+            this.keyStates[(int) input.Register] = input.Stage == ProcessingStage.Pressed;
         }
     }
 }

@@ -35,16 +35,16 @@ internal sealed partial class InputRouter : Panel
 		}
 		if (input.Stage == ProcessingStage.PointerDown)
 		{
-			bool flag = true;
+			bool outside = true;
 			for (int i = 0; i < Children2.Length; i++)
 			{
 				if (Children2.GetAt(i).Bounds.Contains(input.Position))
 				{
-					flag = false;
+					outside = false;
 					break;
 				}
 			}
-			if (flag)
+			if (outside)
 			{
 				ClearFocus();
 				Dismiss();

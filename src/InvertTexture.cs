@@ -48,20 +48,20 @@ internal sealed class InvertTexture : TextureSource
 
   public
   override
-  IScopeNode                                          GetChild        (int a)
+  IScopeNode                                          GetChild        (int channels)
   {
     // Inverting twice cancels out, so the masks are combined with XOR; when the result is zero the
     // plain source is returned, never a nested wrapper.
-    a &= 15;
+    channels &= 15;
 
-    if  (a == 0)  return  this;
+    if  (channels == 0)  return  this;
 
-    a ^= m_channels;
+    channels ^= m_channels;
 
-    if  (a == 0)  return  m_source;
+    if  (channels == 0)  return  m_source;
 
 
-    return  new InvertTexture(m_source, a);
+    return  new InvertTexture(m_source, channels);
   }
 
   public
@@ -110,16 +110,16 @@ internal sealed class InvertTexture : TextureSource
 
 
   internal
-  InvertTexture                                       (IScopeNode a, int b)
+  InvertTexture                                       (IScopeNode source, int channels)
   {
-    m_source              = a;
-    m_channels            = b;
+    m_source              = source;
+    m_channels            = channels;
 
 
-    int                                               x = HashCodeCombiner.MixInt(b, 784659042);
+    int                                               hashCode = HashCodeCombiner.MixInt(channels, 784659042);
 
-    x = HashCodeCombiner.CombineObject(a, x);
+    hashCode = HashCodeCombiner.CombineObject(source, hashCode);
 
-    m_hashCode = x;
+    m_hashCode = hashCode;
   }
 }

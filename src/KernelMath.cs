@@ -10,11 +10,11 @@ internal static class KernelMath
 	public static int KernelSize(FontHandle coloring)
 	{
 		// The result is always odd: a height of 14 becomes 15.
-		int num = TextMeasure.GetHeight(coloring);
-		if (num % 2 == 0)
+		int size = TextMeasure.GetHeight(coloring);
+		if (size % 2 == 0)
 		{
-			num++;
+			size++;
 		}
-		return num;
+		return size;
 	}
 }

@@ -18,35 +18,35 @@ internal partial struct KeyBinding
         get { return this.text == null; }
     }
 
-    public KeyBinding(KeyCode a, CodeFlags b = CodeFlags.None)
+    public KeyBinding(KeyCode key, CodeFlags modifiers = CodeFlags.None)
     {
         this.Button = SearchDirection.None;
-        this.Key = a;
+        this.Key = key;
         // Only the three modifier flags are kept; button flags are ignored for matching.
-        this.Modifiers = b & (CodeFlags.Shift | CodeFlags.Alt | CodeFlags.Control);
-        this.text = KeyBinding.Describe(a, SearchDirection.None, b);
+        this.Modifiers = modifiers & (CodeFlags.Shift | CodeFlags.Alt | CodeFlags.Control);
+        this.text = KeyBinding.Describe(key, SearchDirection.None, modifiers);
     }
 
     /// <summary>
     /// Only Click events match. Modifiers must match exactly, so Control+S does not match a
     /// Control+Shift+S click.
     /// </summary>
-    public bool Matches(ShaderOperand a)
+    public bool Matches(ShaderOperand input)
     {
-        if (this.IsEmpty || a.Stage != ProcessingStage.Click)
+        if (this.IsEmpty || input.Stage != ProcessingStage.Click)
         {
             return false;
         }
 
-        if (this.Key == KeyCode.None || a.Register != this.Key)
+        if (this.Key == KeyCode.None || input.Register != this.Key)
         {
-            if (this.Button == SearchDirection.None || a.Slot != this.Button)
+            if (this.Button == SearchDirection.None || input.Slot != this.Button)
             {
                 return false;
             }
         }
 
-        return (int) this.Modifiers == ((int) a.Flags & (int) (CodeFlags.Shift | CodeFlags.Alt | CodeFlags.Control));
+        return (int) this.Modifiers == ((int) input.Flags & (int) (CodeFlags.Shift | CodeFlags.Alt | CodeFlags.Control));
     }
 
     public override string ToString()
@@ -59,43 +59,43 @@ internal partial struct KeyBinding
         return "";
     }
 
-    private static string Describe(KeyCode a, SearchDirection b, CodeFlags x)
+    private static string Describe(KeyCode key, SearchDirection button, CodeFlags modifiers)
     {
-        if (a == KeyCode.None && b == SearchDirection.None)
+        if (key == KeyCode.None && button == SearchDirection.None)
         {
             return null;
         }
 
         // Modifiers are always written in the order Control, Alt, Shift, each followed by '+'.
-        CharArrayBuilder c = new CharArrayBuilder(32);
-        if ((x & CodeFlags.Control) != 0)
+        CharArrayBuilder builder = new CharArrayBuilder(32);
+        if ((modifiers & CodeFlags.Control) != 0)
         {
-            c.Append(InputNames.KeyName(KeyCode.Control));
-            c.Append('+', 1);
+            builder.Append(InputNames.KeyName(KeyCode.Control));
+            builder.Append('+', 1);
         }
 
-        if ((x & CodeFlags.Alt) != 0)
+        if ((modifiers & CodeFlags.Alt) != 0)
         {
-            c.Append(InputNames.KeyName(KeyCode.Alt));
-            c.Append('+', 1);
+            builder.Append(InputNames.KeyName(KeyCode.Alt));
+            builder.Append('+', 1);
         }
 
-        if ((x & CodeFlags.Shift) != 0)
+        if ((modifiers & CodeFlags.Shift) != 0)
         {
-            c.Append(InputNames.KeyName(KeyCode.Shift));
-            c.Append('+', 1);
+            builder.Append(InputNames.KeyName(KeyCode.Shift));
+            builder.Append('+', 1);
         }
 
-        if (a != KeyCode.None)
+        if (key != KeyCode.None)
         {
-            c.Append(InputNames.KeyName(a));
+            builder.Append(InputNames.KeyName(key));
         }
 
-        if (b != SearchDirection.None)
+        if (button != SearchDirection.None)
         {
-            c.Append(InputNames.ButtonName(b));
+            builder.Append(InputNames.ButtonName(button));
         }
 
-        return c.ToString();
+        return builder.ToString();
     }
 }

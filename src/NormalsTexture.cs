@@ -74,16 +74,16 @@ internal sealed class NormalsTexture : TextureSource
 
 
   internal
-  NormalsTexture                                      (IScopeNode a, double b)
+  NormalsTexture                                      (IScopeNode source, double height)
   {
-    m_source              = a;
-    m_height              = b;
+    m_source              = source;
+    m_height              = height;
 
 
-    int                                               c = HashCodeCombiner.CombineDouble(b, 863656313);
+    int                                               hashCode = HashCodeCombiner.CombineDouble(height, 863656313);
 
-    c = HashCodeCombiner.CombineObject(a, c);
+    hashCode = HashCodeCombiner.CombineObject(source, hashCode);
 
-    m_hashCode = c;
+    m_hashCode = hashCode;
   }
 }

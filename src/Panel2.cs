@@ -247,7 +247,7 @@ internal sealed class Panel2 : Panel, ITaggedText
 
 	protected override bool HandleFocusInput(ShaderOperand input)
 	{
-		bool flag = false;
+		bool handled = false;
 		// Only clicks above contentRect, on the header, toggle the panel. Clicks below fall
 		// through to the content.
 		if (selectable && hasCaption && input.IsSlot(SearchDirection.Click, CodeFlags.None) && input.Position.Y < contentRect.Top)
@@ -257,10 +257,10 @@ internal sealed class Panel2 : Panel, ITaggedText
 			{
 				revealPending = true;
 			}
-			flag = true;
+			handled = true;
 		}
-		flag |= base.HandleFocusInput(input);
-		if (flag)
+		handled |= base.HandleFocusInput(input);
+		if (handled)
 		{
 			return true;
 		}
@@ -275,14 +275,14 @@ internal sealed class Panel2 : Panel, ITaggedText
 			{
 				revealPending = true;
 			}
-			flag = true;
+			handled = true;
 		}
 		// The pointer is shifted into the content's own coordinates before forwarding.
 		if (content.DispatchInput(input.IsAt(content.Bounds.Location.Negate()), false, CodeFlags.Forwarded))
 		{
-			flag = true;
+			handled = true;
 		}
-		return flag;
+		return handled;
 	}
 
 	protected override void ReleaseResources()
@@ -320,8 +320,8 @@ internal sealed class Panel2 : Panel, ITaggedText
 				}
 			}
 			Palette.DrawText(context, primaryBuffer, layout.Title, layout.TextPosition.X + inset, layout.TextPosition.Y + inset, renderState.Text, selectable ? renderState.Frame : renderState.SurfaceRaised, TextFlags.Left | TextFlags.Top);
-			long num = (selectable ? (IsTopmost ? renderState.Accent : (IsAnimating ? renderState.Foreground : (collapsed ? renderState.Overlay : renderState.Background))) : renderState.Background);
-			Palette.DrawFrame(context, (Drawable)context.Icons.Resolve(layout.Icon, null), layout.ArrowPosition.X + inset, layout.ArrowPosition.Y + inset, num, renderState.Frame, TextFlags.Left | TextFlags.Top);
+			long arrowColor = (selectable ? (IsTopmost ? renderState.Accent : (IsAnimating ? renderState.Foreground : (collapsed ? renderState.Overlay : renderState.Background))) : renderState.Background);
+			Palette.DrawFrame(context, (Drawable)context.Icons.Resolve(layout.Icon, null), layout.ArrowPosition.X + inset, layout.ArrowPosition.Y + inset, arrowColor, renderState.Frame, TextFlags.Left | TextFlags.Top);
 		}
 		// The children are clipped to contentRect. PopClip runs whether or not the push succeeded,
 		// keeping the clip stack balanced.
@@ -349,14 +349,14 @@ internal sealed class Panel2 : Panel, ITaggedText
 	{
 		innerWidth = Width - shadow.Offset;
 		innerHeight = Height - shadow.Offset;
-		int num = inset;
-		int num2 = inset;
+		int left = inset;
+		int top = inset;
 		layout.Height = MathUtil.Max(0, innerWidth - 2 * inset);
 		if (hasCaption)
 		{
-			num2 += inset + headerHeight;
+			top += inset + headerHeight;
 		}
-		contentRect = Rect.Create(num, num2, innerWidth - num - inset, innerHeight - num2 - inset);
+		contentRect = Rect.Create(left, top, innerWidth - left - inset, innerHeight - top - inset);
 		// Revealing waits until the new bounds are known, so EnsureVisible scrolls to the final
 		// size.
 		if (revealPending)

@@ -155,17 +155,17 @@ internal sealed class ParticleBlendSampler : ParticleSamplerBase
 	[HotPath]
 	private static int BlendColor(int first, int second, int weight)
 	{
-		int num = 256 - weight;
-		int num2 = (((first & 0xFF) * num + (second & 0xFF) * weight) << 8) & 0xFF0000;
+		int inverseWeight = 256 - weight;
+		int result = (((first & 0xFF) * inverseWeight + (second & 0xFF) * weight) << 8) & 0xFF0000;
 		first >>= 8;
 		second >>= 8;
-		num2 |= ((first & 0xFF) * num + (second & 0xFF) * weight) & 0xFF00;
+		result |= ((first & 0xFF) * inverseWeight + (second & 0xFF) * weight) & 0xFF00;
 		first >>= 8;
 		second >>= 8;
-		num2 |= ((first & 0xFF) * num + (second & 0xFF) * weight) >> 8;
+		result |= ((first & 0xFF) * inverseWeight + (second & 0xFF) * weight) >> 8;
 		first >>= 8;
 		second >>= 8;
-		return num2 | (((first & 0xFF) * num + (second & 0xFF) * weight) << 16) & -16777216;
+		return result | (((first & 0xFF) * inverseWeight + (second & 0xFF) * weight) << 16) & -16777216;
 	}
 
 	/// <summary>

@@ -4,44 +4,44 @@ internal static class PressedStateExtensions
     /// Builds the modifier and button flags from the current key and button state.
     /// </summary>
     [HotPath]
-    public static CodeFlags GetPressedFlags(this IDispatchVisitor a)
+    public static CodeFlags GetPressedFlags(this IDispatchVisitor visitor)
     {
-        CodeFlags b = CodeFlags.None;
-        if (a.MatchesRegister(KeyCode.Shift))
+        CodeFlags flags = CodeFlags.None;
+        if (visitor.MatchesRegister(KeyCode.Shift))
         {
-            b |= CodeFlags.Shift;
+            flags |= CodeFlags.Shift;
         }
 
-        if (a.MatchesRegister(KeyCode.Control))
+        if (visitor.MatchesRegister(KeyCode.Control))
         {
-            b |= CodeFlags.Control;
+            flags |= CodeFlags.Control;
         }
 
-        if (a.MatchesRegister(KeyCode.Alt))
+        if (visitor.MatchesRegister(KeyCode.Alt))
         {
-            b |= CodeFlags.Alt;
+            flags |= CodeFlags.Alt;
         }
 
-        if (a.MatchesSlot(SearchDirection.Left))
+        if (visitor.MatchesSlot(SearchDirection.Left))
         {
-            b |= CodeFlags.LeftButton;
+            flags |= CodeFlags.LeftButton;
         }
 
-        if (a.MatchesSlot(SearchDirection.Middle))
+        if (visitor.MatchesSlot(SearchDirection.Middle))
         {
-            b |= CodeFlags.MiddleButton;
+            flags |= CodeFlags.MiddleButton;
         }
 
-        if (a.MatchesSlot(SearchDirection.Right))
+        if (visitor.MatchesSlot(SearchDirection.Right))
         {
-            b |= CodeFlags.RightButton;
+            flags |= CodeFlags.RightButton;
         }
 
-        return b;
+        return flags;
     }
 
-    public static bool HasPressedFlag(this IDispatchVisitor a, CodeFlags b)
+    public static bool HasPressedFlag(this IDispatchVisitor visitor, CodeFlags flags)
     {
-        return (a.GetPressedFlags() & b) != 0;
+        return (visitor.GetPressedFlags() & flags) != 0;
     }
 }

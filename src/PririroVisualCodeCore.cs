@@ -70,20 +70,20 @@ internal sealed partial class Palette
     }
 
     [HotPath]
-    public static long BlendColor(long a, long b)
+    public static long BlendColor(long baseColor, long highColor)
     {
         // Two 24-bit colours fill 48 bits of the key, so each ordered pair of colours has its own
         // cache entry.
-        long tempKey = (long)PackedColor.ToRgb24(a, true) << 24 | PackedColor.ToRgb24(b, true);
-        int num;
+        long tempKey = (long)PackedColor.ToRgb24(baseColor, true) << 24 | PackedColor.ToRgb24(highColor, true);
+        int slot;
         // As in Create, a negative slot means a miss, and the blend is computed once and stored;
         // hits return the stored value without recomputation.
-        if ((num = opParamsA.Fetch(tempKey)) < 0)
+        if ((slot = opParamsA.Fetch(tempKey)) < 0)
         {
-            num = -1 - num;
-            opParamsCC[num] = TestColorOverlapMain(a, b);
+            slot = -1 - slot;
+            opParamsCC[slot] = TestColorOverlapMain(baseColor, highColor);
         }
-        return opParamsCC[num];
+        return opParamsCC[slot];
     }
 
     #endregion
@@ -97,9 +97,9 @@ internal sealed partial class Palette
     [HotPath]
     private static long TestColorConstraint(long color, long referenceColor, long otherColor)
     {
-        double num = PackedColor.PerceptualDistance(color, referenceColor);
-        double num2 = PackedColor.PerceptualDistance(color, otherColor);
-        if (!(num > num2))
+        double referenceDistance = PackedColor.PerceptualDistance(color, referenceColor);
+        double otherDistance = PackedColor.PerceptualDistance(color, otherColor);
+        if (!(referenceDistance > otherDistance))
         {
             return otherColor;
         }
@@ -109,25 +109,25 @@ internal sealed partial class Palette
     [HotPath]
     private static long TestColorOverlapMain(long baseColor, long highColor)
     {
-        double num = double.MaxValue;
+        double bestError = double.MaxValue;
         int result = 0;
         // Steps of 257 walk the 16-bit mix range in 255 equal steps (257 × 255 = 65535), skipping
         // zero, and keep the step whose distance difference is smallest.
         for (int i = 257; i < 65536; i += 257)
         {
-            long num2 = PackedColor.Lerp(highColor, -281474976710656L, i);
-            double num3 = MathUtil.Abs(PackedColor.PerceptualDistance(highColor, num2) -
-                                  PackedColor.PerceptualDistance(baseColor, num2));
+            long candidate = PackedColor.Lerp(highColor, -281474976710656L, i);
+            double error = MathUtil.Abs(PackedColor.PerceptualDistance(highColor, candidate) -
+                                  PackedColor.PerceptualDistance(baseColor, candidate));
             // Uses "not greater", so on a tie the later, larger step wins.
-            if (!(num3 > num))
+            if (!(error > bestError))
             {
-                num = num3;
+                bestError = error;
                 result = i;
             }
         }
         // The best step, scaled by the remaining error, becomes only the alpha of a black colour;
         // the other channels are always zero.
-        return PackedColor.FromChannels(0, 0, 0, (int)(result * MathUtil.SmoothStep(num)));
+        return PackedColor.FromChannels(0, 0, 0, (int)(result * MathUtil.SmoothStep(bestError)));
     }
 
     /// <summary>
@@ -139,18 +139,18 @@ internal sealed partial class Palette
     private static long TestColorConstraint(double amount, long reference, long source, int i = -1000, int j = 1000)
     {
         long result = source;
-        double num = double.MaxValue;
+        double bestError = double.MaxValue;
         // Both bounds are inclusive.
         for (int k = i; k <= j; k++)
         {
-            long c = PackedColor.AdjustChannels(source, k, 0);
-            double num2 = MathUtil.Abs(amount - PackedColor.PerceptualDistance(reference, c));
+            long candidate = PackedColor.AdjustChannels(source, k, 0);
+            double error = MathUtil.Abs(amount - PackedColor.PerceptualDistance(reference, candidate));
             // Strict less-than keeps the first candidate among equals; if nothing beats MaxValue
             // the source colour is returned unchanged.
-            if (num2 < num)
+            if (error < bestError)
             {
-                num = num2;
-                result = c;
+                bestError = error;
+                result = candidate;
             }
         }
         return result;
@@ -312,19 +312,19 @@ internal struct StyleSelector : IEquatable<StyleSelector>
 {
     #region Constructors
 
-    public StyleSelector(string a)
+    public StyleSelector(string name)
     {
-        Name = a;
+        Name = name;
         Variant = null;
         // The hash is computed once here; GetHashCode returns it without recomputing.
-        hash = CalculateHash(a, null);
+        hash = CalculateHash(name, null);
     }
 
-    public StyleSelector(string a, string b)
+    public StyleSelector(string name, string variant)
     {
-        Name = a;
-        Variant = b;
-        hash = CalculateHash(a, b);
+        Name = name;
+        Variant = variant;
+        hash = CalculateHash(name, variant);
     }
 
     #endregion
@@ -340,19 +340,19 @@ internal struct StyleSelector : IEquatable<StyleSelector>
     /// Fallback order is name.variant, then name alone, then Any; Any, whose Name is null, has no
     /// parent and ends the chain.
     /// </summary>
-    public bool TryGetParent(out StyleSelector a)
+    public bool TryGetParent(out StyleSelector parent)
     {
         if (Variant != null)
         {
-            a = new StyleSelector(Name);
+            parent = new StyleSelector(Name);
             return true;
         }
         if (Name == null)
         {
-            a = this;
+            parent = this;
             return false;
         }
-        a = Any;
+        parent = Any;
         return true;
     }
 
@@ -370,24 +370,24 @@ internal struct StyleSelector : IEquatable<StyleSelector>
     }
 
     [HotPath]
-    public StyleSelector WithVariant(string a)
+    public StyleSelector WithVariant(string variant)
     {
         // An empty variant is treated as no variant, so it matches the plain-name selector.
-        if (StringUtil.HasNoText(a))
+        if (StringUtil.HasNoText(variant))
         {
             return new StyleSelector(Name);
         }
-        return new StyleSelector(Name, a);
+        return new StyleSelector(Name, variant);
     }
 
-    private static int CalculateHash(string a, string b)
+    private static int CalculateHash(string name, string variant)
     {
         // Matches the zero hash of the default value, Any.
-        if (a == null && b == null)
+        if (name == null && variant == null)
         {
             return 0;
         }
-        return HashCodeCombiner.CombineString(a, HashCodeCombiner.CombineString(b, 133565902, true), true);
+        return HashCodeCombiner.CombineString(name, HashCodeCombiner.CombineString(variant, 133565902, true), true);
     }
 
     #endregion
@@ -487,10 +487,10 @@ internal sealed partial class StyleKey<T> : ILabeledKey
                 StyleSelector spes = style;
                 do
                 {
-                    object obj;
-                    if ((obj = sets.Read(this, spes)) != null)
+                    object found;
+                    if ((found = sets.Read(this, spes)) != null)
                     {
-                        return obj;
+                        return found;
                     }
                 } while (spes.TryGetParent(out spes));
             }
@@ -582,9 +582,8 @@ internal sealed class StyleStore
         values = ((IPairCollection<StyleSelector, IDictionaryBase<string, object>>)entries).GetValueOrDefault(style, null);
         if (values == null)
         {
-            ConfigHashMap<string, object> obj = new ConfigHashMap<string, object>(StringUtil.knz, StringUtil.koa, 12);
-            values = obj;
-            entries.SetValue(style, obj);
+            values = new ConfigHashMap<string, object>(StringUtil.knz, StringUtil.koa, 12);
+            entries.SetValue(style, values);
         }
         values.SetValue(key.Label, what);
     }
@@ -1036,33 +1035,33 @@ internal sealed class ChoiceBox : GuiComponent
 
     protected override Size2 ComputePosition()
     {
-        Size2 a = base.ComputePosition();
-        int b = 0;
-        for (int x = 0; x < choicesCollection.Length; x++)
+        Size2 result = base.ComputePosition();
+        int labelWidth = 0;
+        for (int i = 0; i < choicesCollection.Length; i++)
         {
-            b = MathUtil.Max(b, TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, choicesCollection.GetAt(x).ResolveText(this), 0, -1));
+            labelWidth = MathUtil.Max(labelWidth, TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, choicesCollection.GetAt(i).ResolveText(this), 0, -1));
         }
         if (vertical)
         {
-            b += 2 + 2 * TextMeasure.Leading((ICharClassifier)primaryBuffer);
-            a = new Size2(choicesCollection.Length * b, TextMeasure.GetHeight(primaryBuffer) + 2);
+            labelWidth += 2 + 2 * TextMeasure.Leading((ICharClassifier)primaryBuffer);
+            result = new Size2(choicesCollection.Length * labelWidth, TextMeasure.GetHeight(primaryBuffer) + 2);
         }
         else
         {
-            int y = ChoiceRowMetrics.RowHeight(primaryBuffer);
-            choiceRowHeight = y;
-            checkPainter = new CheckboxPainter(renderState, y, choicesCollection.Length * choiceRowHeight);
-            b = MathUtil.Max(b, y);
-            a = a.Max(checkPainter.Width + b + 10, checkPainter.Height + 4);
+            int rowHeight = ChoiceRowMetrics.RowHeight(primaryBuffer);
+            choiceRowHeight = rowHeight;
+            checkPainter = new CheckboxPainter(renderState, rowHeight, choicesCollection.Length * choiceRowHeight);
+            labelWidth = MathUtil.Max(labelWidth, rowHeight);
+            result = result.Max(checkPainter.Width + labelWidth + 10, checkPainter.Height + 4);
         }
-        return a;
+        return result;
     }
 
-    protected override bool TryHandleInput(ShaderOperand a)
+    protected override bool TryHandleInput(ShaderOperand input)
     {
-        if (a.Stage == ProcessingStage.KeyDown && a.LacksFlags(CodeFlags.Shift | CodeFlags.Control | CodeFlags.Alt))
+        if (input.Stage == ProcessingStage.KeyDown && input.LacksFlags(CodeFlags.Shift | CodeFlags.Control | CodeFlags.Alt))
         {
-            switch (a.Register)
+            switch (input.Register)
             {
                 case KeyCode.Up:
                 case KeyCode.Left:
@@ -1094,16 +1093,16 @@ internal sealed class ChoiceBox : GuiComponent
                 case KeyCode.D9:
                     // D1 through D9 are assumed to be consecutive enum values, so D1 selects index
                     // 0 and D9 selects index 8; the setter clamps indices past the last choice.
-                    SelectedIndex = (int)a.Register - (int)KeyCode.D1;
+                    SelectedIndex = (int)input.Register - (int)KeyCode.D1;
                     return true;
             }
         }
         return false;
     }
 
-    protected override bool HandleFocusInput(ShaderOperand a)
+    protected override bool HandleFocusInput(ShaderOperand input)
     {
-        if (a.IsSlot(SearchDirection.Primary, CodeFlags.None) || a.Stage == ProcessingStage.PointerMove && a.Flags == CodeFlags.PrimaryButton)
+        if (input.IsSlot(SearchDirection.Primary, CodeFlags.None) || input.Stage == ProcessingStage.PointerMove && input.Flags == CodeFlags.PrimaryButton)
         {
             // Open runs before the index is set, so the selection change happens on the opened
             // state.
@@ -1113,17 +1112,17 @@ internal sealed class ChoiceBox : GuiComponent
                 // In the vertical mode the choices share the width equally, so the pointer x
                 // scaled by Length/Width gives the column; for example x=150, 3 choices, Width=300
                 // gives index 1.
-                SelectedIndex = a.First.X * choicesCollection.Length / Width;
+                SelectedIndex = input.First.X * choicesCollection.Length / Width;
             }
             else
             {
                 // In the other mode each choice is one row of choiceRowHeight, so pointer y
                 // divided by that height gives the row index; the setter clamps overshoot.
-                SelectedIndex = a.First.Y / choiceRowHeight;
+                SelectedIndex = input.First.Y / choiceRowHeight;
             }
             return true;
         }
-        return base.HandleFocusInput(a);
+        return base.HandleFocusInput(input);
     }
 
     protected override void ReleaseResources()
@@ -1133,25 +1132,25 @@ internal sealed class ChoiceBox : GuiComponent
         base.ReleaseResources();
     }
 
-    protected override void Draw(RenderContext a)
+    protected override void Draw(RenderContext context)
     {
         DrawFrame(vertical, 4);
-        int b = SelectedIndex;
+        int selected = SelectedIndex;
         if (vertical)
         {
             if (choicesCollection.Length > 0)
             {
-                int x = Width / choicesCollection.Length;
-                long y = SelectBorderColor(true);
+                int columnWidth = Width / choicesCollection.Length;
+                long separatorColor = SelectBorderColor(true);
                 for (int i = 0; i < choicesCollection.Length; i++)
                 {
-                    int right = (i + 1) * x;
+                    int right = (i + 1) * columnWidth;
                     int top = 1 + TextMeasure.MeasureBaseline(primaryBuffer);
                     string label = choicesCollection.GetAt(i).ResolveText(this);
-                    Palette.DrawText(a, primaryBuffer, label, RenderContext.Align(TextFlags.Center, right - TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, label, 0, -1), i * x), top, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
+                    Palette.DrawText(context, primaryBuffer, label, RenderContext.Align(TextFlags.Center, right - TextMeasure.MeasureAdvance((ICharClassifier)primaryBuffer, label, 0, -1), i * columnWidth), top, i == selected ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
                     if (i < choicesCollection.Length - 1)
                     {
-                        a.DrawVerticalSpan(right, 0, Height, y);
+                        context.DrawVerticalSpan(right, 0, Height, separatorColor);
                     }
                 }
                 return;
@@ -1162,12 +1161,12 @@ internal sealed class ChoiceBox : GuiComponent
             int top = 2 + ChoiceRowMetrics.MaxRowHeight(choiceRowHeight, choiceRowHeight) - primaryBuffer.Descent;
             for (int i = 0; i < choicesCollection.Length; i++)
             {
-                Palette.DrawText(a, primaryBuffer, choicesCollection.GetAt(i).ResolveText(this), RenderContext.Align(align, Width - 6, checkPainter.Width + 5), top + i * choiceRowHeight, i == b ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
+                Palette.DrawText(context, primaryBuffer, choicesCollection.GetAt(i).ResolveText(this), RenderContext.Align(align, Width - 6, checkPainter.Width + 5), top + i * choiceRowHeight, i == selected ? renderState.Text : renderState.Overlay, renderState.BackgroundShade, align);
             }
-            checkPainter.DrawBox(a, 2, 2, false);
-            if (b >= 0)
+            checkPainter.DrawBox(context, 2, 2, false);
+            if (selected >= 0)
             {
-                checkPainter.DrawIcon(a, (IComparableKey)IconId.Check, 2, 2 + b * choiceRowHeight);
+                checkPainter.DrawIcon(context, (IComparableKey)IconId.Check, 2, 2 + selected * choiceRowHeight);
             }
         }
     }
@@ -1176,11 +1175,11 @@ internal sealed class ChoiceBox : GuiComponent
     {
         base.BuildRenderTargets();
         align = TextFlags.Top | StyleProperties.TextAlign.Get(this) & (TextFlags.Left | TextFlags.Right);
-        for (int a = 0; a < choicesCollection.Length; a++)
+        for (int i = 0; i < choicesCollection.Length; i++)
         {
             // Passing null clears each item's cached text, so it is resolved again on the next
             // draw.
-            choicesCollection.GetAt(a).ResolveText(null);
+            choicesCollection.GetAt(i).ResolveText(null);
         }
     }
 
@@ -1209,12 +1208,12 @@ internal sealed class ChoiceBox : GuiComponent
         {
             // Clamps into -1 .. Length-1, where -1 means no selection; with an empty list every
             // value collapses to -1.
-            int a = MathUtil.Clamp(value, -1, choicesCollection.Length - 1);
-            if (choice == a)
+            int clamped = MathUtil.Clamp(value, -1, choicesCollection.Length - 1);
+            if (choice == clamped)
             {
                 return;
             }
-            choice = a;
+            choice = clamped;
             // Keeps the chosen item object in step with the index so the two never disagree.
             activeChoice = choice < 0 ? null : choicesCollection.GetAt(choice);
             MarkDirty();
@@ -1226,12 +1225,12 @@ internal sealed class ChoiceBox : GuiComponent
 
     #endregion
 
-    public ChoiceBox(params string[] a)
+    public ChoiceBox(params string[] labels)
     {
-        choicesCollection = new ArrayList<ChoiceItem>(a.Length);
-        for (int i = 0; i < a.Length; i++)
+        choicesCollection = new ArrayList<ChoiceItem>(labels.Length);
+        for (int i = 0; i < labels.Length; i++)
         {
-            choicesCollection.Add(new ChoiceItem { Text = a[i] });
+            choicesCollection.Add(new ChoiceItem { Text = labels[i] });
         }
     }
 
@@ -1332,34 +1331,34 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         return base.ComputePosition().Max(layout.LabelBounds.AddYX(4, 4));
     }
 
-    protected override bool TryHandleInput(ShaderOperand a)
+    protected override bool TryHandleInput(ShaderOperand input)
     {
-        if ((a.IsRegisterKind(KeyCode.Space) || a.IsRegisterKind(KeyCode.Enter)) && Activate(-1))
+        if ((input.IsRegisterKind(KeyCode.Space) || input.IsRegisterKind(KeyCode.Enter)) && Activate(-1))
         {
             return true;
         }
-        if ((a.IsRegisterAlt(KeyCode.Space) || a.IsRegisterAlt(KeyCode.Enter)) && Activate(1))
+        if ((input.IsRegisterAlt(KeyCode.Space) || input.IsRegisterAlt(KeyCode.Enter)) && Activate(1))
         {
             return true;
         }
-        if ((a.IsRegister(KeyCode.Space, CodeFlags.None) || a.IsRegister(KeyCode.Enter, CodeFlags.None)) && Activate(0))
+        if ((input.IsRegister(KeyCode.Space, CodeFlags.None) || input.IsRegister(KeyCode.Enter, CodeFlags.None)) && Activate(0))
         {
             return true;
         }
         return false;
     }
 
-    protected override bool HandleFocusInput(ShaderOperand a)
+    protected override bool HandleFocusInput(ShaderOperand input)
     {
-        if (a.IsSlotKind(SearchDirection.Primary) && Activate(-1))
+        if (input.IsSlotKind(SearchDirection.Primary) && Activate(-1))
         {
             return true;
         }
-        if ((a.IsSlotAlt(SearchDirection.Primary) || a.Stage == ProcessingStage.PointerLeave) && Activate(1))
+        if ((input.IsSlotAlt(SearchDirection.Primary) || input.Stage == ProcessingStage.PointerLeave) && Activate(1))
         {
             return true;
         }
-        if (a.IsSlot(SearchDirection.Primary, CodeFlags.None) && Activate(0))
+        if (input.IsSlot(SearchDirection.Primary, CodeFlags.None) && Activate(0))
         {
             return true;
         }
@@ -1374,48 +1373,48 @@ internal sealed class CheckBox : ToggleView, ITaggedText
         base.ReleaseResources();
     }
 
-    protected override void Draw(RenderContext a)
+    protected override void Draw(RenderContext context)
     {
         // The width and height values are assigned across to the layout's height and width here.
         layout.Height = Width - 4;
         layout.Width = Height - 4;
-        int b = 2;
-        int x = 2;
+        int left = 2;
+        int top = 2;
         // When checked, the face is drawn at 0,0 instead of 2,2 and the content shifts right by
         // one, so the button looks pressed.
-        a.Draw(0, 0, Width, Height, 4, 0L, renderState.SurfaceRaised, BorderFlags.All);
+        context.Draw(0, 0, Width, Height, 4, 0L, renderState.SurfaceRaised, BorderFlags.All);
         if (IsChecked)
         {
-            a.Draw(0, 0, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
-            a.Draw(0, 0, Width, Height, 4, 0L, PackedColor.Multiply(renderState.ForegroundSubtle, 4629981891913580543L), BorderFlags.All);
-            b++;
+            context.Draw(0, 0, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
+            context.Draw(0, 0, Width, Height, 4, 0L, PackedColor.Multiply(renderState.ForegroundSubtle, 4629981891913580543L), BorderFlags.All);
+            left++;
         }
         else
         {
-            a.Draw(2, 2, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
+            context.Draw(2, 2, Width - 2, Height - 2, 4, 0L, renderState.Accent, BorderFlags.All);
         }
-        a.Draw(0, 0, Width, Height, 4, IsAnimating ? renderState.ForegroundSubtle : renderState.Overlay, 0L, BorderFlags.All);
+        context.Draw(0, 0, Width, Height, 4, IsAnimating ? renderState.ForegroundSubtle : renderState.Overlay, 0L, BorderFlags.All);
         if (layout.Icon != null)
         {
-            Size2 ab = layout.ArrowPosition;
+            Size2 iconAt = layout.ArrowPosition;
             int offset = shadow.Offset;
-            Drawable by = (Drawable)a.Resources.Lookup(layout.Icon, null);
+            Drawable icon = (Drawable)context.Resources.Lookup(layout.Icon, null);
             // A negative shadow offset means no shadow is drawn.
             if (offset >= 0)
             {
-                a.Draw(by, b + ab.X + offset, x + ab.Y + offset, TextFlags.Left | TextFlags.Top, shadow.BlurColor);
+                context.Draw(icon, left + iconAt.X + offset, top + iconAt.Y + offset, TextFlags.Left | TextFlags.Top, shadow.BlurColor);
             }
-            a.Draw(by, b + ab.X, x + ab.Y, TextFlags.Left | TextFlags.Top, -1L);
+            context.Draw(icon, left + iconAt.X, top + iconAt.Y, TextFlags.Left | TextFlags.Top, -1L);
         }
         if (layout.Title != null)
         {
             Size2 titleAt = layout.TextPosition;
-            DrawTextPrimary(layout.Title, b + titleAt.X, x + titleAt.Y, TextFlags.Left | TextFlags.Top);
+            DrawTextPrimary(layout.Title, left + titleAt.X, top + titleAt.Y, TextFlags.Left | TextFlags.Top);
         }
         if (layout.Text != null)
         {
             Size2 textAt = layout.IconPosition;
-            DrawTextSecondary(layout.Text, b + textAt.X, x + textAt.Y, TextFlags.Left | TextFlags.Top);
+            DrawTextSecondary(layout.Text, left + textAt.X, top + textAt.Y, TextFlags.Left | TextFlags.Top);
         }
     }
 
@@ -1582,9 +1581,9 @@ internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : G
     /// The version changes only when the contents actually change; a rejected add or remove leaves
     /// it as it is.
     /// </summary>
-    public override bool Add(T a)
+    public override bool Add(T item)
     {
-        if (!items.Add(a))
+        if (!items.Add(item))
         {
             return false;
         }
@@ -1602,18 +1601,18 @@ internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : G
         items.Clear();
         version++;
     }
-    public override bool Contains(T a)
+    public override bool Contains(T item)
     {
-        return items.Contains(a);
+        return items.Contains(item);
     }
     public override System.Collections.Generic.IEnumerator<T> GetEnumerator()
     {
         return items.GetEnumerator();
     }
 
-    public override bool Remove(T a)
+    public override bool Remove(T item)
     {
-        if (!items.RemoveItem(a))
+        if (!items.RemoveItem(item))
         {
             return false;
         }
@@ -1621,9 +1620,9 @@ internal sealed class TrackedList<T> : MutableSetBase<T>, ConfigBase where T : G
         return true;
     }
 
-    public override T[] CopyTo(T[] a, int b = 0)
+    public override T[] CopyTo(T[] array, int index = 0)
     {
-        return ((ISequence<T>)items).CopyTo(a, b);
+        return ((ISequence<T>)items).CopyTo(array, index);
     }
     #endregion
 }
@@ -1638,11 +1637,11 @@ internal sealed class LayoutEntry
     public readonly IEnumerableSource node;
     public readonly Point position;
 
-    public LayoutEntry(IEnumerableSource a, int b, Point x)
+    public LayoutEntry(IEnumerableSource node, int index, Point position)
     {
-        index = b;
-        node = a;
-        position = x;
+        this.index = index;
+        this.node = node;
+        this.position = position;
     }
 
     #endregion

@@ -145,7 +145,7 @@ internal abstract partial class GlContextState : GraphicsObject, IDriverContextH
 
 	internal void CleanInputLayouts(IRenderGroup group, Grid2<int> view)
 	{
-		bool flag = context.MakeCurrent("GLContext.InputLayoutCleanup");
+		bool madeCurrent = context.MakeCurrent("GLContext.InputLayoutCleanup");
 		// Removes every cached layout that refers to the given group or view by reference; a null
 		// argument matches nothing.
 		PipelineStateKey[] akty = vertexArrays.FirstKeys.__n42825cb2f8ce69d3fd913986();
@@ -155,13 +155,13 @@ internal abstract partial class GlContextState : GraphicsObject, IDriverContextH
 			if ((group != null && (object)group == (object)key.Group) || (view != null && (object)view == (object)key.View))
 			{
 				int programID = vertexArrays.Remove(key, 0);
-				if (flag)
+				if (madeCurrent)
 				{
 					DeleteVertexArray(programID);
 				}
 			}
 		}
-		if (flag)
+		if (madeCurrent)
 		{
 			context.ReleaseCurrent();
 		}
@@ -582,7 +582,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 	/// </summary>
 	public void AssignSamplerState(string name, int sampler)
 	{
-		bool flag = false;
+		bool found = false;
 		CompilePasses();
 		for (int i = 0; i < passPrograms.Length; i++)
 		{
@@ -590,7 +590,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			int resource;
 			if ((resource = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
 			{
-				flag = true;
+				found = true;
 				int[] array = textureUnits.GetCell(pass, resource);
 				foreach (int unit in array)
 				{
@@ -598,7 +598,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				}
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			throw GraphicsException.Create("GLEffect.SamplerStateAssign", TextBuilder.Concat("No such texture resource: ", name));
 		}
@@ -841,7 +841,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			}
 			else
 			{
-				bool flag = false;
+				bool found = false;
 				for (int j = 0; j < passPrograms.Length; j++)
 				{
 					int pass;
@@ -853,11 +853,11 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 						if ((value = ((IPairCollection<string, int>)slotsByName).GetValueOrDefault(ScopedName(name, pass), -1)) >= 0)
 						{
 							uniformSlots.SetCell(parameter, pass, value);
-							flag = true;
+							found = true;
 						}
 					}
 				}
-				if (!flag)
+				if (!found)
 				{
 					throw GraphicsException.Create("GLEffect.DoParameterDeclare", TextBuilder.Concat("No such parameter: ", name));
 				}
@@ -923,7 +923,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 
 	void FlushBuffers()
 	{
-		bool flag = false;
+		bool uploaded = false;
 		// Only buffers with a non-empty dirty range are uploaded, and each range is cleared before
 		// the upload.
 		for (int i = 0; i < uniformData.Length; i++)
@@ -931,12 +931,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			Point range = dirtyRanges.GetSlot(i);
 			if (!range.ajjg)
 			{
-				flag = true;
+				uploaded = true;
 				dirtyRanges.SetSlot(i, Point.Cleared);
 				UploadUniformBuffer(uniformBuffers.GetSlot(i), uniformData.GetSlot(i).SetWindow(range.mat, range.ajjh));
 			}
 		}
-		if (flag)
+		if (uploaded)
 		{
 			// A final call with 0 runs only after at least one upload.
 			UploadUniformBuffer(0, null);
@@ -1028,7 +1028,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		}
 		CreateShaders(0);
 		passesCompiled = true;
-		string text = CacheKeyPrefix;
+		string prefix = CacheKeyPrefix;
 		agdi = new ConfigHashMap<string, int>(StringUtil.knz, StringUtil.koa, 12);
 		for (int i = 0; i < shaderSetCount; i++)
 		{
@@ -1047,12 +1047,12 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			}
 			platformHash = Guid128.HashStrings((IEnumerable<string>)ArrayUtil2<string>.Wrap(GetDriverStrings()));
 			program = 0;
-			bool flag = text != null && binaryCacheFolder != null;
+			bool useCache = prefix != null && binaryCacheFolder != null;
 			FilePath jsonPath;
 			FilePath binPath;
-			if (flag)
+			if (useCache)
 			{
-				FilePath basePath = binaryCacheFolder.ChildPath(contextState.DriverName).ChildPath(text)
+				FilePath basePath = binaryCacheFolder.ChildPath(contextState.DriverName).ChildPath(prefix)
 					.ChildPath(TextBuilder.CreateParser("pass-#").njh((long)i, NumberStyle.Plain));
 				binPath = basePath.AppendToName(".bin");
 				jsonPath = basePath.AppendToName(".json");
@@ -1060,11 +1060,11 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 				{
 					ArrayBuilder metadata = ArrayBuilder.Load(jsonPath);
 					int format = metadata.Get("binary-format").ToInt32(0);
-					string text2 = metadata.Get("source-hash").AsString(null);
-					string text3 = metadata.Get("platform-hash").AsString(null);
+					string cachedSourceHash = metadata.Get("source-hash").AsString(null);
+					string cachedPlatformHash = metadata.Get("platform-hash").AsString(null);
 					// The cached binary is used only when its format is nonzero and both the
 					// source hash and the platform hash match.
-					if (format != 0 && text2 == sourceHash.ToString() && text3 == platformHash.ToString())
+					if (format != 0 && cachedSourceHash == sourceHash.ToString() && cachedPlatformHash == platformHash.ToString())
 					{
 						ByteBuffer binary = PathExtensions.ReadAllBytes(binPath);
 						program = LoadProgramBinary(format, binary);
@@ -1085,7 +1085,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			if (program < 0)
 			{
 				program = -program;
-				flag = false;
+				useCache = false;
 			}
 			else
 			{
@@ -1096,7 +1096,7 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 			ReadProgramTables(program);
 			// Only newly compiled programs are cached, and only when a prefix and a cache
 			// directory both exist.
-			if (!flag)
+			if (!useCache)
 			{
 				continue;
 			}

@@ -9,13 +9,13 @@ internal sealed class RotationEffect : ChannelEffectBase
 		for (int i = 0; i < count; i++)
 		{
 			int index = i + start;
-			int num = index * 3;
-			int num2 = index * 4;
-			Quaternion rotation = Quaternion.FromAngularVelocity(timeStep, positionsA[num], positionsA[num + 1], positionsA[num + 2]).Multiply(outputB[num2], outputB[num2 + 1], outputB[num2 + 2], outputB[num2 + 3]).Normalized();
-			outputB[num2] = (float)rotation.X;
-			outputB[num2 + 1] = (float)rotation.Y;
-			outputB[num2 + 2] = (float)rotation.Z;
-			outputB[num2 + 3] = (float)rotation.W;
+			int vectorOffset = index * 3;
+			int quaternionOffset = index * 4;
+			Quaternion rotation = Quaternion.FromAngularVelocity(timeStep, positionsA[vectorOffset], positionsA[vectorOffset + 1], positionsA[vectorOffset + 2]).Multiply(outputB[quaternionOffset], outputB[quaternionOffset + 1], outputB[quaternionOffset + 2], outputB[quaternionOffset + 3]).Normalized();
+			outputB[quaternionOffset] = (float)rotation.X;
+			outputB[quaternionOffset + 1] = (float)rotation.Y;
+			outputB[quaternionOffset + 2] = (float)rotation.Z;
+			outputB[quaternionOffset + 3] = (float)rotation.W;
 		}
 	}
 

@@ -108,25 +108,25 @@ internal sealed class ScrollBar : GuiComponent
 		{
 			target.Open();
 			dragging = true;
-			int num;
-			int num2;
+			int scaledDelta;
+			int freeTrack;
 			if (vertical)
 			{
 				// The pointer delta is scaled by the scrollable range and divided by the free
 				// track length. The remainder carries over so slow drags still add up, e.g. a
 				// range of 300 over a free track of 200 makes 2 pixels scroll 3.
-				num = dragRemainder + input.Delta.Y * (target.ContentHeight - target.ViewHeight);
-				num2 = track.Height - thumb.Height;
+				scaledDelta = dragRemainder + input.Delta.Y * (target.ContentHeight - target.ViewHeight);
+				freeTrack = track.Height - thumb.Height;
 			}
 			else
 			{
-				num = dragRemainder + input.Delta.X * (target.ContentWidth - target.ViewWidth);
-				num2 = track.Width - thumb.Width;
+				scaledDelta = dragRemainder + input.Delta.X * (target.ContentWidth - target.ViewWidth);
+				freeTrack = track.Width - thumb.Width;
 			}
-			if (num != 0 && num2 != 0)
+			if (scaledDelta != 0 && freeTrack != 0)
 			{
-				dragRemainder = num % num2;
-				ScrollBy(num / num2);
+				dragRemainder = scaledDelta % freeTrack;
+				ScrollBy(scaledDelta / freeTrack);
 			}
 			return true;
 		}
@@ -146,15 +146,15 @@ internal sealed class ScrollBar : GuiComponent
 
 	protected override void Draw(RenderContext context)
 	{
-		long num = (IsAnimating ? renderState.Highlight : renderState.Text);
+		long iconColor = (IsAnimating ? renderState.Highlight : renderState.Text);
 		context.FillRect(backButton, radius, renderState.Surface, renderState.Background, backCorners);
-		Palette.DrawImage(context, (Drawable)context.Icons.Resolve(vertical ? IconId.ArrowUp : IconId.ArrowLeft, null), backButton.Center, num, renderState.Background, TextFlags.None);
+		Palette.DrawImage(context, (Drawable)context.Icons.Resolve(vertical ? IconId.ArrowUp : IconId.ArrowLeft, null), backButton.Center, iconColor, renderState.Background, TextFlags.None);
 		context.FillRect(forwardButton, radius, renderState.Surface, renderState.Background, forwardCorners);
-		Palette.DrawImage(context, (Drawable)context.Icons.Resolve(vertical ? IconId.ArrowDown : IconId.ArrowRight, null), forwardButton.Center, num, renderState.Background, TextFlags.None);
+		Palette.DrawImage(context, (Drawable)context.Icons.Resolve(vertical ? IconId.ArrowDown : IconId.ArrowRight, null), forwardButton.Center, iconColor, renderState.Background, TextFlags.None);
 		context.FillRect(track, radius, PackedColor.Multiply(renderState.Surface, -9187061764859101185L), renderState.Outline, trackCorners);
 		UpdateThumb();
 		context.FillRect(thumb, radius, renderState.Surface, renderState.Background, trackCorners);
-		Palette.DrawImage(context, (Drawable)context.Icons.Resolve(vertical ? IconId.GripVertical : IconId.GripHorizontal, null), thumb.Center, num, renderState.Background, TextFlags.None);
+		Palette.DrawImage(context, (Drawable)context.Icons.Resolve(vertical ? IconId.GripVertical : IconId.GripHorizontal, null), thumb.Center, iconColor, renderState.Background, TextFlags.None);
 	}
 
 	protected override void OnBoundsChanged()
@@ -163,16 +163,16 @@ internal sealed class ScrollBar : GuiComponent
 		TextFlags flags = PositionMatchFlags;
 		// Only the corners that the parent rounds and this bar actually touches are rounded,
 		// taking the radius from the parent's Origin.
-		int num = (int)BoundsMatchFlags & (int)origin.First;
+		int sharedCorners = (int)BoundsMatchFlags & (int)origin.First;
 		radius = origin.Second;
-		bool flag = (num & 1) != 0;
-		bool flag2 = (num & 2) != 0;
-		bool flag3 = (num & 4) != 0;
-		bool flag4 = (num & 8) != 0;
-		bool num2 = (flags & TextFlags.Left) == 0;
-		bool flag5 = (flags & TextFlags.Right) == 0;
-		bool flag6 = (flags & TextFlags.Top) == 0;
-		bool flag7 = (flags & TextFlags.Bottom) == 0;
+		bool roundTopLeft = (sharedCorners & 1) != 0;
+		bool roundTopRight = (sharedCorners & 2) != 0;
+		bool roundBottomLeft = (sharedCorners & 4) != 0;
+		bool roundBottomRight = (sharedCorners & 8) != 0;
+		bool offLeft = (flags & TextFlags.Left) == 0;
+		bool offRight = (flags & TextFlags.Right) == 0;
+		bool offTop = (flags & TextFlags.Top) == 0;
+		bool offBottom = (flags & TextFlags.Bottom) == 0;
 		if (vertical)
 		{
 			backButton = Rect.Create(0, 0, Width, Width);
@@ -180,18 +180,18 @@ internal sealed class ScrollBar : GuiComponent
 			// The track sits between the square arrow buttons with a 2-column gap at each end, and
 			// it is clamped to a length of 0 or more.
 			track = Rect.Create(0, Width + 2, Width, MathUtil.Max(0, Height - Width * 2 - 4));
-			backCorners = (BorderFlags)((((flag || (flag6 && num2)) ? 1 : 0) | ((flag2 || (flag6 && flag5)) ? 2 : 0) | (num2 ? 4 : 0) | (flag5 ? 8 : 0)));
-			forwardCorners = (BorderFlags)(((num2 ? 1 : 0) | (flag5 ? 2 : 0) | ((flag3 || (flag7 && num2)) ? 4 : 0) | ((flag4 || (flag7 && flag5)) ? 8 : 0)));
-			trackCorners = (BorderFlags)((num2 ? 5 : 0) | (flag5 ? 10 : 0));
+			backCorners = (BorderFlags)((((roundTopLeft || (offTop && offLeft)) ? 1 : 0) | ((roundTopRight || (offTop && offRight)) ? 2 : 0) | (offLeft ? 4 : 0) | (offRight ? 8 : 0)));
+			forwardCorners = (BorderFlags)(((offLeft ? 1 : 0) | (offRight ? 2 : 0) | ((roundBottomLeft || (offBottom && offLeft)) ? 4 : 0) | ((roundBottomRight || (offBottom && offRight)) ? 8 : 0)));
+			trackCorners = (BorderFlags)((offLeft ? 5 : 0) | (offRight ? 10 : 0));
 		}
 		else
 		{
 			backButton = Rect.Create(0, 0, Height, Height);
 			forwardButton = Rect.Create(Width - Height, 0, Height, Height);
 			track = Rect.Create(Height + 2, 0, MathUtil.Max(0, Width - Height * 2 - 4), Height);
-			backCorners = (BorderFlags)((((flag || (flag6 && num2)) ? 1 : 0) | ((flag3 || (flag7 && num2)) ? 4 : 0) | (flag6 ? 2 : 0) | (flag7 ? 8 : 0)));
-			forwardCorners = (BorderFlags)(((flag6 ? 1 : 0) | (flag7 ? 4 : 0) | ((flag2 || (flag6 && flag5)) ? 2 : 0) | ((flag4 || (flag7 && flag5)) ? 8 : 0)));
-			trackCorners = (BorderFlags)((flag6 ? 3 : 0) | (flag7 ? 12 : 0));
+			backCorners = (BorderFlags)((((roundTopLeft || (offTop && offLeft)) ? 1 : 0) | ((roundBottomLeft || (offBottom && offLeft)) ? 4 : 0) | (offTop ? 2 : 0) | (offBottom ? 8 : 0)));
+			forwardCorners = (BorderFlags)(((offTop ? 1 : 0) | (offBottom ? 4 : 0) | ((roundTopRight || (offTop && offRight)) ? 2 : 0) | ((roundBottomRight || (offBottom && offRight)) ? 8 : 0)));
+			trackCorners = (BorderFlags)((offTop ? 3 : 0) | (offBottom ? 12 : 0));
 		}
 		UpdateThumb();
 	}
@@ -221,21 +221,21 @@ internal sealed class ScrollBar : GuiComponent
 
 	private void UpdateThumb()
 	{
-		int num;
-		int num2;
+		int thumbLength;
+		int thumbOffset;
 		if (vertical)
 		{
 			// The thumb length is proportional to view over content but never shorter than the bar
 			// is thick. SafeDivide yields 0 when the divisor is zero.
-			num = MathUtil.Max(track.Width, MathUtil.SafeDivide(track.Height * target.ViewHeight, target.ContentHeight, 0));
-			num2 = MathUtil.SafeDivide(target.Maximum * (track.Height - num), target.ContentHeight - target.ViewHeight, 0);
-			thumb = Rect.Create(0, track.Top + num2, Width, num);
+			thumbLength = MathUtil.Max(track.Width, MathUtil.SafeDivide(track.Height * target.ViewHeight, target.ContentHeight, 0));
+			thumbOffset = MathUtil.SafeDivide(target.Maximum * (track.Height - thumbLength), target.ContentHeight - target.ViewHeight, 0);
+			thumb = Rect.Create(0, track.Top + thumbOffset, Width, thumbLength);
 		}
 		else
 		{
-			num = MathUtil.Max(track.Height, MathUtil.SafeDivide(track.Width * target.ViewWidth, target.ContentWidth, 0));
-			num2 = MathUtil.SafeDivide(target.Current * (track.Width - num), target.ContentWidth - target.ViewWidth, 0);
-			thumb = Rect.Create(track.Left + num2, 0, num, Height);
+			thumbLength = MathUtil.Max(track.Height, MathUtil.SafeDivide(track.Width * target.ViewWidth, target.ContentWidth, 0));
+			thumbOffset = MathUtil.SafeDivide(target.Current * (track.Width - thumbLength), target.ContentWidth - target.ViewWidth, 0);
+			thumb = Rect.Create(track.Left + thumbOffset, 0, thumbLength, Height);
 		}
 	}
 

@@ -16,22 +16,22 @@ sealed partial class TexelTexture : TextureSource {
 	public override Int32 GetHashCode() =>
 		hash;
 	public override ColorBuffer Enter() {
-		SampleLevel a = CreateTextureBuffer();
+		SampleLevel level = CreateTextureBuffer();
 		try {
-			ColorBuffer b = ColorBuffer.Create(a.Width, a.Height);
-			a.WriteRegion(b, 0, 0);
-			return b;
+			ColorBuffer pixels = ColorBuffer.Create(level.Width, level.Height);
+			level.WriteRegion(pixels, 0, 0);
+			return pixels;
 		} finally {
-			a.Dispose();
+			level.Dispose();
 		}
 	}
 	public override SampleLevel CreateTextureBuffer() =>
 		SampleLevel.Read(MemoryDataStream.FromBytes(stream), true);
-	internal TexelTexture(sbyte[] a) {
-		stream = a;
-		Int32 c;
+	internal TexelTexture(sbyte[] bytes) {
+		stream = bytes;
+		Int32 hashCode;
 		try {
-			format = SampleLevel.ReadInfoStream(MemoryDataStream.FromBytes(a)).Frame;
+			format = SampleLevel.ReadInfoStream(MemoryDataStream.FromBytes(bytes)).Frame;
 		} catch (ArchiveIoException x) {
 			TinmanException.ReportImpossible("ModelTexture_Texels.ModelTexture_Texels", x);
 			return;
@@ -39,9 +39,9 @@ sealed partial class TexelTexture : TextureSource {
 		// Identity comes from a digest of the stream bytes, so two instances with identical bytes
 		// get the same hash.
 		streamId = Guid128.FromBytes(BlockProcessorBase.Create().Copy().UpdateBytes(stream, 0, -1).ToByteArray(null, 0), 0);
-		c = 37401967;
-		c = HashCodeCombiner.CombineLong(streamId.High, c);
-		c = HashCodeCombiner.CombineLong(streamId.Low, c);
-		hash = c;
+		hashCode = 37401967;
+		hashCode = HashCodeCombiner.CombineLong(streamId.High, hashCode);
+		hashCode = HashCodeCombiner.CombineLong(streamId.Low, hashCode);
+		hash = hashCode;
 	}
 }

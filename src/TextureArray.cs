@@ -99,19 +99,19 @@ internal sealed class TextureArray : IStyleRef, IComparableKey, IEquatable<IComp
   }
 
   internal
-  TextureArray                                        (IScopeNode[] a)
+  TextureArray                                        (IScopeNode[] sources)
   {
-    m_sources             = a;
+    m_sources             = sources;
 
 
     // The hash covers the length and every source in order.
-    int                                               c = HashCodeCombiner.MixInt(a.Length, 1598818266);
+    int                                               hashCode = HashCodeCombiner.MixInt(sources.Length, 1598818266);
 
-    foreach  (IScopeNode source in a)
+    foreach  (IScopeNode source in sources)
     {
-      c = HashCodeCombiner.CombineObject(source, c);
+      hashCode = HashCodeCombiner.CombineObject(source, hashCode);
     }
 
-    m_hashCode = c;
+    m_hashCode = hashCode;
   }
 }

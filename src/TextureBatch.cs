@@ -139,9 +139,9 @@ internal sealed partial class TextureBatch : DisposableBase, IScopeBlock, IScope
   }
 
   public
-  IScopeNode                                          SwizzleChannels (int a, int b, int x, int y)
+  IScopeNode                                          SwizzleChannels (int red, int green, int blue, int alpha)
   {
-    return  TextureSource.Swizzle(this, a, b, x, y);
+    return  TextureSource.Swizzle(this, red, green, blue, alpha);
   }
 
   public

@@ -10,15 +10,15 @@ internal sealed class TextureBatchAccessor : IItemSource<SampleLevel>
   }
 
   public
-  SampleLevel                                         Get             (int a)
+  SampleLevel                                         Get             (int index)
   {
-    return  m_block.GetBuffer(a);
+    return  m_block.GetBuffer(index);
   }
 
   public
-  void                                                Remove          (int a)
+  void                                                Remove          (int index)
   {
-    // Rebinds the single layer a, with a depth of 1.
-    m_block.Bind(CubeBounds.Create(0, 0, a, m_block.Spacing, m_block.Columns, 1));
+    // Rebinds the single layer at index, with a depth of 1.
+    m_block.Bind(CubeBounds.Create(0, 0, index, m_block.Spacing, m_block.Columns, 1));
   }
 }

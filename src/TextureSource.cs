@@ -142,25 +142,25 @@ internal abstract class TextureSource : IScopeNode, IStyleRef, IComparableKey, I
   /// </summary>
   public
   virtual
-  IGridCell                                           Create          (RenderContext a)
+  IGridCell                                           Create          (RenderContext context)
   {
-    SampleLevel                                       b = CreateTextureBuffer();
+    SampleLevel                                       level = CreateTextureBuffer();
 
     try
     {
-      return  BufferFactoryExtensions.Allocate(a.Device.BufferFactory, b, true);
+      return  BufferFactoryExtensions.Allocate(context.Device.BufferFactory, level, true);
     }
     finally
     {
-      b.Dispose();
+      level.Dispose();
     }
   }
 
   public
   virtual
-  IScopeNode                                          GetChild        (int a)
+  IScopeNode                                          GetChild        (int channels)
   {
-    return  WithInversion(this, a);
+    return  WithInversion(this, channels);
   }
 
   /// <summary>
@@ -175,9 +175,9 @@ internal abstract class TextureSource : IScopeNode, IStyleRef, IComparableKey, I
 
   public
   virtual
-  SignedIntRaster                                     Resolve         (ColorMapping a)
+  SignedIntRaster                                     Resolve         (ColorMapping mapping)
   {
-    return  Render(this, a);
+    return  Render(this, mapping);
   }
 
   public
@@ -188,9 +188,9 @@ internal abstract class TextureSource : IScopeNode, IStyleRef, IComparableKey, I
   }
 
   public
-  IScopeNode                                          SwizzleChannels (int a, int b, int x, int y)
+  IScopeNode                                          SwizzleChannels (int red, int green, int blue, int alpha)
   {
-    return  Swizzle(this, a, b, x, y);
+    return  Swizzle(this, red, green, blue, alpha);
   }
 
   /// <summary>
@@ -221,37 +221,37 @@ internal abstract class TextureSource : IScopeNode, IStyleRef, IComparableKey, I
   /// returns the source itself, so for example 16 gives no wrapper.
   /// </summary>
   internal
-  static  IScopeNode                                  WithInversion   (IScopeNode a, int b)
+  static  IScopeNode                                  WithInversion   (IScopeNode source, int channels)
   {
-    b &= 15;
+    channels &= 15;
 
-    if  (b == 0)  return  a;
+    if  (channels == 0)  return  source;
 
 
-    return  new InvertTexture(a, b);
+    return  new InvertTexture(source, channels);
   }
 
   internal
-  static  SignedIntRaster                             Render          (IScopeNode a, ColorMapping b)
+  static  SignedIntRaster                             Render          (IScopeNode source, ColorMapping mapping)
   {
-    ColorBuffer                                       x = a.Enter();
-    SignedIntRaster                                   y = SignedIntRaster.Create(x.Width4, x.Height4);
+    ColorBuffer                                       pixels = source.Enter();
+    SignedIntRaster                                   raster = SignedIntRaster.Create(pixels.Width4, pixels.Height4);
 
 
-    y.ColorMap = b;
-    RasterExtensions2.ReadAll(y, RasterExtensions2.OpenCursor(x));
+    raster.ColorMap = mapping;
+    RasterExtensions2.ReadAll(raster, RasterExtensions2.OpenCursor(pixels));
 
-    return  y;
+    return  raster;
   }
 
   internal
-  static  IScopeNode                                  Swizzle         (IScopeNode a, int x=1, int y=2, int z=3, int w=4)
+  static  IScopeNode                                  Swizzle         (IScopeNode source, int x=1, int y=2, int z=3, int w=4)
   {
     // Swizzle 1, 2, 3, 4 is the identity order, so no wrapper is made for it.
-    if  (x == 1 && y == 2 && z == 3 && w == 4)  return  a;
+    if  (x == 1 && y == 2 && z == 3 && w == 4)  return  source;
 
 
-    return  new ChannelRemapTexture(a, x, y, z, w);
+    return  new ChannelRemapTexture(source, x, y, z, w);
   }
 
   protected

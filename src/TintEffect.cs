@@ -14,12 +14,12 @@ internal sealed class TintEffect : ChannelEffectBase
 	public override void ProcessRange(int start, int count)
 	{
 		Vector32 delta = new Vector32((float)(acceleration.X * (double)timeStep), (float)(acceleration.Y * (double)timeStep), (float)(acceleration.Z * (double)timeStep));
-		int num = start * 3;
+		int offset = start * 3;
 		while (count-- > 0)
 		{
-			forces[num++] += delta.X;
-			forces[num++] += delta.Y;
-			forces[num++] += delta.Z;
+			forces[offset++] += delta.X;
+			forces[offset++] += delta.Y;
+			forces[offset++] += delta.Z;
 		}
 	}
 

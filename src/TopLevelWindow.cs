@@ -23,20 +23,20 @@ internal sealed class TopLevelWindow : ApplicationWindow
     {
         get
         {
-            string a = null;
+            string text = null;
             if (StateExtensions.IsStarted(this))
             {
                 if (PlatformInfo.IsWindowsApi)
                 {
-                    int b = NativeMethods.GetWindowTextLength(this.windowHandle);
-                    if (b > 0)
+                    int length = NativeMethods.GetWindowTextLength(this.windowHandle);
+                    if (length > 0)
                     {
-                        StringBuilder c = new StringBuilder(b);
+                        StringBuilder buffer = new StringBuilder(length);
                         // The text is accepted only when the copied length equals the reported
                         // length; otherwise the default title is used.
-                        if (NativeMethods.GetWindowText(this.windowHandle, c, b + 1) == b)
+                        if (NativeMethods.GetWindowText(this.windowHandle, buffer, length + 1) == length)
                         {
-                            a = c.ToString();
+                            text = buffer.ToString();
                         }
                     }
                 }
@@ -46,7 +46,7 @@ internal sealed class TopLevelWindow : ApplicationWindow
                 }
             }
 
-            return TopLevelWindow.NormalizeTitle(a);
+            return TopLevelWindow.NormalizeTitle(text);
         }
         set
         {
@@ -55,10 +55,10 @@ internal sealed class TopLevelWindow : ApplicationWindow
                 return;
             }
 
-            string a = TopLevelWindow.NormalizeTitle(value);
+            string text = TopLevelWindow.NormalizeTitle(value);
             if (PlatformInfo.IsWindowsApi)
             {
-                NativeMethods.SetWindowText(this.windowHandle, a);
+                NativeMethods.SetWindowText(this.windowHandle, text);
             }
             else
             {
@@ -82,14 +82,14 @@ internal sealed class TopLevelWindow : ApplicationWindow
         {
             while (true)
             {
-                NativeMethods.NativeMessage a;
-                if (!NativeMethods.PeekMessage(out a, this.windowHandle, 0, 0, 1))
+                NativeMethods.NativeMessage message;
+                if (!NativeMethods.PeekMessage(out message, this.windowHandle, 0, 0, 1))
                 {
                     break;
                 }
 
-                NativeMethods.TranslateMessage(ref a);
-                NativeMethods.DispatchMessage(ref a);
+                NativeMethods.TranslateMessage(ref message);
+                NativeMethods.DispatchMessage(ref message);
             }
         }
         else
@@ -104,18 +104,18 @@ internal sealed class TopLevelWindow : ApplicationWindow
     /// A negative dimension means maximize and a zero dimension means full-screen; any other size
     /// restores to the saved normal bounds. A request that matches the current state does nothing.
     /// </summary>
-    public override void Resize(Size2 a)
+    public override void Resize(Size2 size)
     {
-        WindowShowState b = this.WindowState;
+        WindowShowState current = this.WindowState;
         bool fullScreen;
-        bool maximize = a.X < 0 || a.Y < 0;
-        if (maximize && b == WindowShowState.Maximized)
+        bool maximize = size.X < 0 || size.Y < 0;
+        if (maximize && current == WindowShowState.Maximized)
         {
             return;
         }
 
-        fullScreen = !maximize && (a.X == 0 || a.Y == 0);
-        if (fullScreen && b == WindowShowState.FullScreen)
+        fullScreen = !maximize && (size.X == 0 || size.Y == 0);
+        if (fullScreen && current == WindowShowState.FullScreen)
         {
             return;
         }
@@ -131,18 +131,18 @@ internal sealed class TopLevelWindow : ApplicationWindow
                 return;
             }
 
-            NativeMethods.NativeRect e;
-            e.Left = this.savedBounds.Left;
-            e.Top = this.savedBounds.Top;
+            NativeMethods.NativeRect rect;
+            rect.Left = this.savedBounds.Left;
+            rect.Top = this.savedBounds.Top;
             // The saved rect is treated as inclusive, so 1 is added to reach Win32's exclusive
             // right and bottom edges.
-            e.Right = this.savedBounds.Right + 1;
-            e.Bottom = this.savedBounds.Bottom + 1;
+            rect.Right = this.savedBounds.Right + 1;
+            rect.Bottom = this.savedBounds.Bottom + 1;
             // Client bounds are grown to outer bounds using the same style that is then applied.
-            NativeMethods.AdjustWindowRect(ref e, 0x0cf0000, false);
+            NativeMethods.AdjustWindowRect(ref rect, 0x0cf0000, false);
             NativeMethods.SetWindowLongPtr(this.windowHandle, -16, (nint) 0x0cf0000);
-            NativeMethods.SetWindowPos(this.windowHandle, IntPtr.Zero, e.Left, e.Top, e.Right - e.Left,
-                e.Bottom - e.Top, 1032);
+            NativeMethods.SetWindowPos(this.windowHandle, IntPtr.Zero, rect.Left, rect.Top, rect.Right - rect.Left,
+                rect.Bottom - rect.Top, 1032);
 
             NativeMethods.ShowWindow(this.windowHandle, maximize ? 3 : 1);
         }
@@ -158,8 +158,8 @@ internal sealed class TopLevelWindow : ApplicationWindow
     /// </summary>
     public override void Save()
     {
-        WindowShowState a = this.WindowState;
-        if (a == WindowShowState.FullScreen)
+        WindowShowState current = this.WindowState;
+        if (current == WindowShowState.FullScreen)
         {
             if (this.savedState == WindowShowState.Maximized)
             {
@@ -172,7 +172,7 @@ internal sealed class TopLevelWindow : ApplicationWindow
                 return;
             }
         }
-        else if (a == WindowShowState.Normal)
+        else if (current == WindowShowState.Normal)
         {
             return;
         }
@@ -234,16 +234,16 @@ internal sealed class TopLevelWindow : ApplicationWindow
     {
         if (PlatformInfo.IsWindowsApi)
         {
-            nint a;
-            NativeMethods.WindowInfo b = new NativeMethods.WindowInfo();
-            b.Size = (uint) Marshal.SizeOf<NativeMethods.WindowInfo>();
-            NativeMethods.GetWindowInfo(this.windowHandle, ref b);
-            a = NativeMethods.CreateWindowEx(0, "Solvedex.Engine.Application.ApplicationWindow",
-                this.Title, b.Style, b.WindowRect.Left, b.WindowRect.Top, b.WindowRect.Right - b.WindowRect.Left,
-                b.WindowRect.Bottom - b.WindowRect.Top, 0, 0, NativeMethods.GetModuleHandle((string) null),
+            nint handle;
+            NativeMethods.WindowInfo info = new NativeMethods.WindowInfo();
+            info.Size = (uint) Marshal.SizeOf<NativeMethods.WindowInfo>();
+            NativeMethods.GetWindowInfo(this.windowHandle, ref info);
+            handle = NativeMethods.CreateWindowEx(0, "Solvedex.Engine.Application.ApplicationWindow",
+                this.Title, info.Style, info.WindowRect.Left, info.WindowRect.Top, info.WindowRect.Right - info.WindowRect.Left,
+                info.WindowRect.Bottom - info.WindowRect.Top, 0, 0, NativeMethods.GetModuleHandle((string) null),
                 IntPtr.Zero);
 
-            if (a == 0)
+            if (handle == 0)
             {
                 throw GraphicsException.Create("ApplicationWindow_TopLevel.RecreateNativeWindow",
                     "CreateWindowEx");
@@ -251,7 +251,7 @@ internal sealed class TopLevelWindow : ApplicationWindow
 
             NativeMethods.DestroyWindow(this.windowHandle);
             ApplicationWindow.WindowsByHandle.Remove(this.windowHandle, null);
-            this.windowHandle = a;
+            this.windowHandle = handle;
             ApplicationWindow.WindowsByHandle.SetValue(this.windowHandle, this);
         }
         else
@@ -260,37 +260,37 @@ internal sealed class TopLevelWindow : ApplicationWindow
         }
     }
 
-    private static string NormalizeTitle(string a)
+    private static string NormalizeTitle(string title)
     {
-        if (StringUtil.IsNullOrEmpty(a))
+        if (StringUtil.IsNullOrEmpty(title))
         {
             return EngineInfo.Instance.ToString();
         }
 
-        return a;
+        return title;
     }
 
     private WindowShowState QueryState()
     {
         if (PlatformInfo.IsWindowsApi)
         {
-            NativeMethods.WindowInfo a = new NativeMethods.WindowInfo();
-            a.Size = (uint) Marshal.SizeOf<NativeMethods.WindowInfo>();
-            if (NativeMethods.GetWindowInfo(this.windowHandle, ref a))
+            NativeMethods.WindowInfo info = new NativeMethods.WindowInfo();
+            info.Size = (uint) Marshal.SizeOf<NativeMethods.WindowInfo>();
+            if (NativeMethods.GetWindowInfo(this.windowHandle, ref info))
             {
                 // Without a caption bit the window is treated as full-screen. This check comes
                 // before the maximized and minimized checks.
-                if ((a.Style & 8388608) == 0)
+                if ((info.Style & 8388608) == 0)
                 {
                     return WindowShowState.FullScreen;
                 }
 
-                if ((a.Style & 16777216) != 0)
+                if ((info.Style & 16777216) != 0)
                 {
                     return WindowShowState.Maximized;
                 }
 
-                if ((a.Style & 536870912) != 0)
+                if ((info.Style & 536870912) != 0)
                 {
                     return WindowShowState.Minimized;
                 }

@@ -23,19 +23,19 @@ internal sealed class WidgetConfigParser : ConfiguratorObject<IWorkspace>
             .With("fps", ConfigType.Integer, ConfigValue.NewNumber(100.0), "# >= 0").Build();
     }
 
-    protected override IWorkspace Deserialize(ConfigValue a)
+    protected override IWorkspace Deserialize(ConfigValue value)
     {
-        if (a.ValueType == this.widgetSchema)
+        if (value.ValueType == this.widgetSchema)
         {
-            int b = a.GetInt("fps");
-            ConfigList c = a.GetChild("widget", false).Elements;
-            WidgetApplication d = new WidgetApplication(b);
-            for (int j = 0; j < c.Count; j++)
+            int fps = value.GetInt("fps");
+            ConfigList widgets = value.GetChild("widget", false).Elements;
+            WidgetApplication application = new WidgetApplication(fps);
+            for (int j = 0; j < widgets.Count; j++)
             {
                 try
                 {
-                    d.AddWidget(WidgetBase.RegisteredWidgets.FromValue(
-                        c.GetAt(j)));
+                    application.AddWidget(WidgetBase.RegisteredWidgets.FromValue(
+                        widgets.GetAt(j)));
                 }
                 catch (GraphicsException e)
                 {
@@ -46,10 +46,10 @@ internal sealed class WidgetConfigParser : ConfiguratorObject<IWorkspace>
                 }
             }
 
-            return d;
+            return application;
         }
 
-        return base.Deserialize(a);
+        return base.Deserialize(value);
     }
 
     internal static readonly SingletonBase<WidgetConfigParser> Factory = new DefaultSingleton<WidgetConfigParser>();

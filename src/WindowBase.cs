@@ -26,9 +26,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     {
         get
         {
-            StateStore a = this.stateStore;
+            StateStore store = this.stateStore;
 
-            return a != null && a.IsLocked;
+            return store != null && store.IsLocked;
         }
     }
 
@@ -183,9 +183,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         return false;
     }
 
-    public bool MatchesRegister(KeyCode a)
+    public bool MatchesRegister(KeyCode register)
     {
-        int n = (int) a;
+        int n = (int) register;
         if (n < 0 || n >= this.keyStates.Length)
         {
             return false;
@@ -194,9 +194,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         return this.keyStates[n];
     }
 
-    public bool MatchesSlot(SearchDirection a)
+    public bool MatchesSlot(SearchDirection slot)
     {
-        int n = (int) a;
+        int n = (int) slot;
         if (n < 0 || n >= this.buttonStates.Length)
         {
             return false;
@@ -209,36 +209,36 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// Write only acts after WriteLine has stored text and the new text differs from it. The stored
     /// text is cleared before the native window is recreated, so a second Write does nothing.
     /// </summary>
-    public void Write(string a)
+    public void Write(string text)
     {
-        if (this.pendingText == null || a == this.pendingText)
+        if (this.pendingText == null || text == this.pendingText)
         {
             return;
         }
 
         this.pendingText = null;
-        StateStore b;
-        if ((b = this.stateStore) == null)
+        StateStore store;
+        if ((store = this.stateStore) == null)
         {
             return;
         }
 
         // The update lock stays held while the window is recreated, so HandleMessage ignores
         // messages from the old or new handle until EndUpdate.
-        b.BeginUpdate();
+        store.BeginUpdate();
         try
         {
             this.RecreateNativeWindow();
         }
         finally
         {
-            b.EndUpdate();
+            store.EndUpdate();
         }
     }
 
-    public void WriteLine(string a)
+    public void WriteLine(string text)
     {
-        this.pendingText = a;
+        this.pendingText = text;
     }
 
     public void Stop()
@@ -252,7 +252,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     }
 
     [Hook]
-    public virtual void Resize(Size2 a)
+    public virtual void Resize(Size2 size)
     {
     }
 
@@ -265,13 +265,13 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     {
         get
         {
-            CodeFlags a = PressedStateExtensions.GetPressedFlags(this);
+            CodeFlags flags = PressedStateExtensions.GetPressedFlags(this);
             if (this.dragging)
             {
-                a |= CodeFlags.Dragging;
+                flags |= CodeFlags.Dragging;
             }
 
-            return a;
+            return flags;
         }
     }
 
@@ -305,7 +305,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
 
     protected abstract bool SuppressLayout { set; }
 
-    protected abstract void ApplyCursor(ChangeKind a);
+    protected abstract void ApplyCursor(ChangeKind cursor);
     protected abstract void OnShown();
     private void ResetRepeat()
     {
@@ -318,36 +318,35 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// If the cursor has left the client area, the pointer exit is handled first and the button
     /// change is dropped.
     /// </summary>
-    protected void SetButton(SearchDirection a, bool b)
+    protected void SetButton(SearchDirection button, bool pressed)
     {
         if (this.EndTracking())
         {
             return;
         }
 
-        SearchDirection y = a;
-        int x = (int) y;
-        if ((int) y < 0 || x >= this.buttonStates.Length)
+        int index = (int) button;
+        if ((int) button < 0 || index >= this.buttonStates.Length)
         {
             return;
         }
 
         this.ApplyPendingShow();
-        if (this.buttonStates[x] == b)
+        if (this.buttonStates[index] == pressed)
         {
             return;
         }
 
-        this.buttonStates[x] = b;
-        if (b)
+        this.buttonStates[index] = pressed;
+        if (pressed)
         {
             // A button press while hidden marks the window shown before the press is posted.
             this.SetShown(true);
-            this.Post(ShaderOperand.CreateSlotAlt(a, this.currentPosition, this.PressedFlags));
+            this.Post(ShaderOperand.CreateSlotAlt(button, this.currentPosition, this.PressedFlags));
         }
         else
         {
-            this.Post(ShaderOperand.CreateSlotWide(a, this.currentPosition, this.PressedFlags));
+            this.Post(ShaderOperand.CreateSlotWide(button, this.currentPosition, this.PressedFlags));
         }
     }
 
@@ -368,11 +367,11 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// </summary>
     private void CenterCursor()
     {
-        Rect a = this.CurrentBounds;
+        Rect bounds = this.CurrentBounds;
         this.repositioning = true;
         this.SuppressLayout = false;
-        this.WindowBounds = a;
-        this.MoveCursorToCenter(a);
+        this.WindowBounds = bounds;
+        this.MoveCursorToCenter(bounds);
         this.repositioning = false;
         this.firstDragMove = true;
     }
@@ -395,41 +394,41 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         this.repositioning = false;
     }
 
-    private void UpdateCursor(ChangeKind a)
+    private void UpdateCursor(ChangeKind cursor)
     {
-        if (a == ChangeKind.None)
+        if (cursor == ChangeKind.None)
         {
             this.SuppressLayout = false;
             return;
         }
 
         this.SuppressLayout = true;
-        this.ApplyCursor(a);
+        this.ApplyCursor(cursor);
     }
 
     /// <summary>
     /// When entering from a move, the button state is synced from StyleFlags bits 1, 2 and 4, which
     /// stand for left, right and middle.
     /// </summary>
-    private void PostEnter(bool a)
+    private void PostEnter(bool syncButtons)
     {
         this.Post(ShaderOperand.CreateWithFirst(this.currentPosition));
-        if (!a)
+        if (!syncButtons)
         {
             return;
         }
 
-        int b = this.StyleFlags;
-        this.SetButton(SearchDirection.Left, (b & 1) != 0);
-        this.SetButton(SearchDirection.Right, (b & 2) != 0);
-        this.SetButton(SearchDirection.Middle, (b & 4) != 0);
+        int buttons = this.StyleFlags;
+        this.SetButton(SearchDirection.Left, (buttons & 1) != 0);
+        this.SetButton(SearchDirection.Right, (buttons & 2) != 0);
+        this.SetButton(SearchDirection.Middle, (buttons & 4) != 0);
     }
 
-    private void MoveCursorToCenter(Rect a)
+    private void MoveCursorToCenter(Rect bounds)
     {
-        Size2 b = a.Center;
-        this.WindowPosition = b;
-        this.currentPosition = this.WindowPosition.Subtract(a.Location);
+        Size2 center = bounds.Center;
+        this.WindowPosition = center;
+        this.currentPosition = this.WindowPosition.Subtract(bounds.Location);
     }
 
     /// <summary>
@@ -475,48 +474,48 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// Message numbers are Win32 WM_ codes. Position and delta words are read as signed 16-bit
     /// values. The wheel delta is divided by 120, so one notch gives 1.
     /// </summary>
-    protected bool HandleMessage(int a, long b, long x)
+    protected bool HandleMessage(int message, long wParam, long lParam)
     {
         if (this.IsUpdateLocked)
         {
             return false;
         }
 
-        switch (a)
+        switch (message)
         {
             case 7:
             // Messages 7 and 8 set focus gained and lost as shown true and false.
-            case 8: this.SetShown(a == 7); break;
+            case 8: this.SetShown(message == 7); break;
             case 16: this.Post(ShaderOperand.CloseRequest); return true;
             case 20: this.invalidated = true; break;
             case 71: this.OnWindowPosChanging(); break;
             case 256:
-            case 257: this.SetKey((int) b, a == 256); break;
-            case 258: this.PostChar((char) (b & 0xffff)); break;
+            case 257: this.SetKey((int) wParam, message == 256); break;
+            case 258: this.PostChar((char) (wParam & 0xffff)); break;
             case 260:
-            case 261: this.SetKey((int) b, a == 260); return true;
-            case 512: this.HandleMouseMove((int) (short) x, (int) (short) (x >> 16), 0); break;
+            case 261: this.SetKey((int) wParam, message == 260); return true;
+            case 512: this.HandleMouseMove((int) (short) lParam, (int) (short) (lParam >> 16), 0); break;
             case 513:
-            case 514: this.SetButton(SearchDirection.Left, a == 513); break;
+            case 514: this.SetButton(SearchDirection.Left, message == 513); break;
             // A double-click message is turned into a press followed by a release, so the normal
             // click detection applies.
             case 515: this.SetButton(SearchDirection.Left, true); this.SetButton(SearchDirection.Left, false); break;
             case 516:
-            case 517: this.SetButton(SearchDirection.Right, a == 516); break;
+            case 517: this.SetButton(SearchDirection.Right, message == 516); break;
             case 518: this.SetButton(SearchDirection.Right, true); this.SetButton(SearchDirection.Right, false); return true;
             case 519:
-            case 520: this.SetButton(SearchDirection.Middle, a == 519); break;
+            case 520: this.SetButton(SearchDirection.Middle, message == 519); break;
             case 521: this.SetButton(SearchDirection.Middle, true); this.SetButton(SearchDirection.Middle, false); break;
-            case 522: this.HandleMouseMove(this.currentPosition.X, this.currentPosition.Y, (short) (b >> 16) / 120); break;
+            case 522: this.HandleMouseMove(this.currentPosition.X, this.currentPosition.Y, (short) (wParam >> 16) / 120); break;
             case 675:
                 this.EndTracking();
                 break;
 
             // Both DPI words are averaged; for example 144 and 96 give (144 + 96) >> 1 = 120.
             case 736:
-                int e = (int) (b & 0xffff);
-                int f = (int) (b >> 16 & 0xffff);
-                this.dpi = (e + f) >> 1;
+                int dpiX = (int) (wParam & 0xffff);
+                int dpiY = (int) (wParam >> 16 & 0xffff);
+                this.dpi = (dpiX + dpiY) >> 1;
                 break;
         }
 
@@ -542,26 +541,26 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         return true;
     }
 
-    protected void HandleMouseMove(int a, int b, int c)
+    protected void HandleMouseMove(int x, int y, int wheel)
     {
         if (this.EndTracking())
         {
             return;
         }
 
-        Rect e = this.CurrentBounds;
+        Rect bounds = this.CurrentBounds;
         Size2 delta;
         // This is the first move inside the area after being shown: tracking starts here and the
         // enter event is posted.
         if (this.shown && !this.tracking && !this.repositioning && !this.dragging)
         {
-            Size2 f = this.WindowPosition;
-            if (!e.Contains(f))
+            Size2 cursor = this.WindowPosition;
+            if (!bounds.Contains(cursor))
             {
                 return;
             }
 
-            this.currentPosition = f.Subtract(e.Location);
+            this.currentPosition = cursor.Subtract(bounds.Location);
             this.tracking = true;
             this.shownPending = false;
             this.UpdateCursor(this.cursorType);
@@ -580,9 +579,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         // posted.
         if (this.repositioning)
         {
-            if (c != 0)
+            if (wheel != 0)
             {
-                this.Post(ShaderOperand.CreateRange(this.currentPosition, Size2.Zero, c, PressedStateExtensions.GetPressedFlags(this)));
+                this.Post(ShaderOperand.CreateRange(this.currentPosition, Size2.Zero, wheel, PressedStateExtensions.GetPressedFlags(this)));
             }
 
             return;
@@ -593,7 +592,7 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
             return;
         }
 
-        if (a == this.currentPosition.X && b == this.currentPosition.Y && c == 0)
+        if (x == this.currentPosition.X && y == this.currentPosition.Y && wheel == 0)
         {
             return;
         }
@@ -602,16 +601,16 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         // the center. The click position builds up the moves to stand for a virtual cursor.
         if (this.dragging && this.shown)
         {
-            delta = new Size2(a - this.currentPosition.X, b - this.currentPosition.Y);
+            delta = new Size2(x - this.currentPosition.X, y - this.currentPosition.Y);
             // The first move after recentering may still be measured from the pre-drag position.
             // The smaller of the two deltas is kept until the center-based delta is the smaller
             // one.
             if (this.firstDragMove)
             {
-                Size2 bw = new Size2(a - this.dragOrigin.X, b - this.dragOrigin.Y);
-                if (bw.LengthSquared < delta.LengthSquared)
+                Size2 originDelta = new Size2(x - this.dragOrigin.X, y - this.dragOrigin.Y);
+                if (originDelta.LengthSquared < delta.LengthSquared)
                 {
-                    delta = bw;
+                    delta = originDelta;
                 }
                 else
                 {
@@ -620,17 +619,17 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
             }
 
             this.repositioning = true;
-            this.MoveCursorToCenter(e);
+            this.MoveCursorToCenter(bounds);
             this.repositioning = false;
             this.clickPosition = this.clickPosition.Add(delta);
         }
         else
         {
-            delta = new Size2(a - this.currentPosition.X, b - this.currentPosition.Y);
-            this.currentPosition = new Size2(a, b);
+            delta = new Size2(x - this.currentPosition.X, y - this.currentPosition.Y);
+            this.currentPosition = new Size2(x, y);
         }
 
-        this.Post(ShaderOperand.CreateRange(this.currentPosition, delta, c, this.tracking ? this.PressedFlags : CodeFlags.None));
+        this.Post(ShaderOperand.CreateRange(this.currentPosition, delta, wheel, this.tracking ? this.PressedFlags : CodeFlags.None));
     }
 
     protected virtual void OnWindowPosChanging()
@@ -647,18 +646,18 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// While dragging, showing is deferred until the next input, and hiding restores the cursor. A
     /// hide request is ignored while a show is pending.
     /// </summary>
-    protected void SetShown(bool a)
+    protected void SetShown(bool visible)
     {
-        if (this.shown == a || this.pendingShow && !a)
+        if (this.shown == visible || this.pendingShow && !visible)
         {
             return;
         }
 
         // The flag records whether the enter event must be posted after the shown event.
-        bool c = false;
+        bool postEnter = false;
         if (this.dragging)
         {
-            if (a)
+            if (visible)
             {
                 this.pendingShow = true;
                 return;
@@ -668,36 +667,36 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
         }
         else
         {
-            if (!a)
+            if (!visible)
             {
                 this.ReleaseButtons();
                 this.ReleaseKeys();
             }
 
-            if (!a && this.tracking)
+            if (!visible && this.tracking)
             {
                 this.tracking = false;
                 this.UpdateCursor(ChangeKind.Default);
                 this.Post(ShaderOperand.CreateWithSecond(this.currentPosition));
             }
 
-            if (a && !this.tracking)
+            if (visible && !this.tracking)
             {
-                Size2 d = this.WindowPosition;
-                if (this.CurrentBounds.Contains(d))
+                Size2 cursor = this.WindowPosition;
+                if (this.CurrentBounds.Contains(cursor))
                 {
-                    this.currentPosition = d.Subtract(this.CurrentBounds.Location);
+                    this.currentPosition = cursor.Subtract(this.CurrentBounds.Location);
                     this.tracking = true;
                     this.shownPending = true;
                     this.UpdateCursor(this.cursorType);
-                    c = true;
+                    postEnter = true;
                 }
             }
         }
 
-        this.shown = a;
-        this.Post(a ? ShaderOperand.Terminator : ShaderOperand.Separator);
-        if (c)
+        this.shown = visible;
+        this.Post(visible ? ShaderOperand.Terminator : ShaderOperand.Separator);
+        if (postEnter)
         {
             this.PostEnter(false);
         }
@@ -708,50 +707,50 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// keyStates, are ignored. Duplicate down messages from OS auto-repeat are dropped because the
     /// state is unchanged.
     /// </summary>
-    protected void SetKey(int a, bool b)
+    protected void SetKey(int nativeKey, bool down)
     {
-        KeyCode c = ((IPairCollection<int, KeyCode>) this.keyMap).GetValueOrDefault(a, KeyCode.None);
-        if (c == KeyCode.None)
+        KeyCode key = ((IPairCollection<int, KeyCode>) this.keyMap).GetValueOrDefault(nativeKey, KeyCode.None);
+        if (key == KeyCode.None)
         {
             return;
         }
 
-        int d = (int) c;
-        if (d < 0 || d >= this.keyStates.Length)
+        int index = (int) key;
+        if (index < 0 || index >= this.keyStates.Length)
         {
             return;
         }
 
-        if (this.keyStates[d] == b)
+        if (this.keyStates[index] == down)
         {
             return;
         }
 
-        this.keyStates[d] = b;
-        CodeFlags e = this.PressedFlags;
-        if (b)
+        this.keyStates[index] = down;
+        CodeFlags flags = this.PressedFlags;
+        if (down)
         {
-            this.Post(ShaderOperand.CreateRegisterAlt(c, this.currentPosition, e));
-            this.repeatKey = c;
+            this.Post(ShaderOperand.CreateRegisterAlt(key, this.currentPosition, flags));
+            this.repeatKey = key;
             // The first repeat waits MaxWidth ms; later repeats use the Spacing rate set in Redo.
             this.repeatTime = PlatformInfo.ElapsedMilliseconds + this.timing.MaxWidth;
-            this.repeatFlags = e;
+            this.repeatFlags = flags;
         }
         else
         {
             this.ResetRepeat();
-            this.Post(ShaderOperand.CreateRegisterWide(c, this.currentPosition, e));
+            this.Post(ShaderOperand.CreateRegisterWide(key, this.currentPosition, flags));
         }
     }
 
-    protected void PostChar(char a)
+    protected void PostChar(char character)
     {
-        if (CharCategories.Is(a, CharClassFlags.Control))
+        if (CharCategories.Is(character, CharClassFlags.Control))
         {
             return;
         }
 
-        this.Post(ShaderOperand.CreateSymbol(a, this.currentPosition, this.PressedFlags));
+        this.Post(ShaderOperand.CreateSymbol(character, this.currentPosition, this.PressedFlags));
     }
 
     /// <summary>
@@ -759,19 +758,19 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
     /// flag. A matching release within ClickThreshold ms also posts a Click. For a button, the
     /// pointer must also have moved no more than Columns.
     /// </summary>
-    private void Post(ShaderOperand a)
+    private void Post(ShaderOperand input)
     {
-        if (a.Stage == ProcessingStage.Pressed)
+        if (input.Stage == ProcessingStage.Pressed)
         {
-            this.clickKey = a.Register;
-            this.clickButton = a.Slot;
-            this.clickFlags = a.Flags;
+            this.clickKey = input.Register;
+            this.clickButton = input.Slot;
+            this.clickFlags = input.Flags;
             // While dragging, the pointer is re-centered, so the origin is used instead of the
             // event position.
-            this.clickPosition = this.dragging ? this.dragOrigin : a.Position;
-            this.clickTime = a.Time;
-            this.clickFlags &= ~InputNames.KeyModifierFlag(a.Register);
-            this.clickFlags &= ~InputNames.MouseButtonFlag(a.Slot);
+            this.clickPosition = this.dragging ? this.dragOrigin : input.Position;
+            this.clickTime = input.Time;
+            this.clickFlags &= ~InputNames.KeyModifierFlag(input.Register);
+            this.clickFlags &= ~InputNames.MouseButtonFlag(input.Slot);
         }
 
         if (this.events == null)
@@ -779,9 +778,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
             return;
         }
 
-        this.events.NotifyTyped(a);
-        if (a.Stage == ProcessingStage.Released && a.Register == this.clickKey && a.Slot == this.clickButton &&
-            a.Time - this.clickTime <= this.timing.ClickThreshold)
+        this.events.NotifyTyped(input);
+        if (input.Stage == ProcessingStage.Released && input.Register == this.clickKey && input.Slot == this.clickButton &&
+            input.Time - this.clickTime <= this.timing.ClickThreshold)
         {
             if (this.clickKey != KeyCode.None)
             {
@@ -793,9 +792,9 @@ internal abstract partial class WindowBase : DisposableBase, IDocumentModel, IDo
 
             if (this.clickButton != SearchDirection.None)
             {
-                Size2 b = this.dragging ? this.dragOrigin : a.Position;
-                b = b.Subtract(this.clickPosition);
-                if (b.Length <= this.timing.Columns)
+                Size2 moved = this.dragging ? this.dragOrigin : input.Position;
+                moved = moved.Subtract(this.clickPosition);
+                if (moved.Length <= this.timing.Columns)
                 {
                     this.events.NotifyTyped(ShaderOperand.CreateSlot(this.clickButton, this.clickPosition,
                         this.clickFlags));

@@ -68,9 +68,9 @@ internal abstract class ApplicationWindow : WindowBase
         set { cursorVisible = value; }
     }
 
-    protected override void ApplyCursor(ChangeKind a)
+    protected override void ApplyCursor(ChangeKind cursor)
     {
-        cursorShape = a;
+        cursorShape = cursor;
     }
 
     /// <summary>Asks to be told when the pointer leaves the client area (it never does without a screen).</summary>
