@@ -19,16 +19,16 @@ internal sealed class AsciiEncoding : SingleByteEncoding {
 
     public override int ReadCharFromStream(BinaryStream stream)
     {
-        int num = stream.ReadByte();
-        if (num == -1)
+        int value = stream.ReadByte();
+        if (value == -1)
         {
             return -1;
         }
-        if (num >= 128)
+        if (value >= 128)
         {
             return 63;
         }
-        return num;
+        return value;
     }
 
     public override char ToChar(int code)

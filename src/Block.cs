@@ -17,7 +17,7 @@ internal sealed class Block : Statement, IMaskedSource, IStatementFlags, IConver
 	/// <summary>
 	/// A null sequence gives an empty block, which still writes its braces.
 	/// </summary>
-	public Block(ISequence<Statement> s = null) => statements = SymbolFinder<Statement>.SubstituteAll(s, this);
+	public Block(ISequence<Statement> sequence = null) => statements = SymbolFinder<Statement>.SubstituteAll(sequence, this);
 
 	public override void Accept(IVisitor visitor, object data = null) => visitor.Visit(this, data);
 

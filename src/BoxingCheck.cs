@@ -8,23 +8,23 @@ internal sealed class BoxingCheck : Checker<CoreTypeRegistry>
 	{
 	}
 
-	public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+	public void Analyze(CoreTypeRegistry registry, DiagnosticCollector result)
 	{
 		BoxingContext context = new BoxingContext();
-		context.Reporter = b;
-		ObjectTreeUtil.VisitAll<MaxSizeExpression>(a, false, context.CheckBoxing);
-		ObjectTreeUtil.VisitAll<ReturnNode>(a, false, context.CheckBoxing);
+		context.Reporter = result;
+		ObjectTreeUtil.VisitAll<MaxSizeExpression>(registry, false, context.CheckBoxing);
+		ObjectTreeUtil.VisitAll<ReturnNode>(registry, false, context.CheckBoxing);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	[Rule("AC896C47-ACB8-4CEF-90D0-952E37A6A855", "Boxing of non-object values is not supported.", RuleLevel.Warning)]
-	private static void ReportBoxing(DiagnosticCollector a, ContextBase b, LookupResult x)
+	private static void ReportBoxing(DiagnosticCollector result, ContextBase node, LookupResult type)
 	{
 		// A value-type source (struct, enum) is boxed where it stands for an object; a reference
 		// type is not.
-		if (x.SatisfiesConstraint(SymbolKind.ValueType))
+		if (type.SatisfiesConstraint(SymbolKind.ValueType))
 		{
-			a.Report(b, true, DiagnosticSeverity.Error);
+			result.Report(node, true, DiagnosticSeverity.Error);
 		}
 	}
 
@@ -32,22 +32,22 @@ internal sealed class BoxingCheck : Checker<CoreTypeRegistry>
 	{
 		public DiagnosticCollector Reporter;
 
-		internal void CheckBoxing(MaxSizeExpression a)
+		internal void CheckBoxing(MaxSizeExpression expression)
 		{
 			// Only reported when the rank's return type is object; the bound's return type decides
 			// the report.
-			if (a.Rank.Value.ReturnType.IsKind(SymbolKind.Object))
+			if (expression.Rank.Value.ReturnType.IsKind(SymbolKind.Object))
 			{
-				ReportBoxing(Reporter, a, a.Bound.Value.ReturnType);
+				ReportBoxing(Reporter, expression, expression.Bound.Value.ReturnType);
 			}
 		}
 
-		internal void CheckBoxing(ReturnNode a)
+		internal void CheckBoxing(ReturnNode node)
 		{
 			// Assignments without an operand are skipped, since there is no source value to test.
-			if (a.Operand.HasValue && a.Target.Scope4.Value.IsKind(SymbolKind.Object))
+			if (node.Operand.HasValue && node.Target.Scope4.Value.IsKind(SymbolKind.Object))
 			{
-				ReportBoxing(Reporter, a, a.Operand.Value.ReturnType);
+				ReportBoxing(Reporter, node, node.Operand.Value.ReturnType);
 			}
 		}
 	}

@@ -18,18 +18,18 @@ internal sealed class BuildLock : Checker<CoreTypeRegistry>
         this.dictionary = dictionary;
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        this.reporter = b;
-        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x =>
+        this.reporter = result;
+        ObjectTreeUtil.Traverse<DeclarationBase>(context, false, node =>
         {
-            if (!x.IsPartial)
-                Collect(x, x.Name.Target);
+            if (!node.IsPartial)
+                Collect(node, node.Name.Target);
         });
-        ObjectTreeUtil.Traverse<Symbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<Symbol>(context, false, node =>
         {
-            if (!x.IsContained)
-                Collect(x, x.Name.Target);
+            if (!node.IsContained)
+                Collect(node, node.Name.Target);
         });
     }
 

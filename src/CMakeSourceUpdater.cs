@@ -9,17 +9,17 @@ using System.Linq;
 /// </summary>
 internal sealed class CMakeSourceUpdater : ProjectUpdateBase
 {
-    public void UpdateCMakeSources(Project a, BuildTarget b, bool x, bool y)
+    public void UpdateCMakeSources(Project project, BuildTarget target, bool splitInternals, bool full)
     {
-        if (b.LanguageHandler.aibb != "C++")
+        if (target.LanguageHandler.aibb != "C++")
             return;
         FilePath cmakeFile;
         // The full variant reads CMakeLists.Full.txt instead, and a missing file leaves nothing to
         // do.
-        if ((cmakeFile = PathExtensions.FindAncestor(a.OwnerWorkspace.Load(null).NormalForm, y ? "CMakeLists.Full.txt" : "CMakeLists.txt")) == null)
+        if ((cmakeFile = PathExtensions.FindAncestor(project.OwnerWorkspace.Load(null).NormalForm, full ? "CMakeLists.Full.txt" : "CMakeLists.txt")) == null)
             return;
         string file = PathExtensions.ReadAllText(cmakeFile, null, false);
-        string targetName = a.ProjectPath.aidf.AppendToName(b.Suffix.aidf).ToString();
+        string targetName = project.ProjectPath.aidf.AppendToName(target.Suffix.aidf).ToString();
         int startIndex = 0;
         string t;
         // Only the first call whose target name matches is rewritten; the loop breaks after it
@@ -37,11 +37,11 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
             }) == null)
                 throw SyntaxError(startIndex);
             SkipWhitespace(file, ref startIndex);
-            int num1 = startIndex;
+            int tokenStart = startIndex;
             SkipToken(file, ref startIndex);
             // The target name is the first whitespace-delimited token after "(", so a name glued
             // to "(" or quoted will not match.
-            if (!(targetName != file.Substring(num1, startIndex - num1)))
+            if (!(targetName != file.Substring(tokenStart, startIndex - tokenStart)))
             {
                 if (t == "add_library")
                 {
@@ -57,14 +57,14 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 }
                 // The replaced span runs from just after the target name (or the library kind) up
                 // to and including the closing ")", which is why ")" is added back below.
-                int num2 = startIndex;
+                int listStart = startIndex;
                 string str;
                 do
                 {
                     SkipWhitespace(file, ref startIndex);
-                    num1 = startIndex;
+                    tokenStart = startIndex;
                     SkipToken(file, ref startIndex);
-                    str = file.Substring(num1, startIndex - num1);
+                    str = file.Substring(tokenStart, startIndex - tokenStart);
                     // An empty token means end of file was reached before ")", so the call is
                     // unterminated.
                     if (str == string.Empty)
@@ -72,15 +72,15 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 }
                 while (str != ")");
 
-                int num3 = startIndex;
+                int listEnd = startIndex;
                 // A null source list concatenates as empty, giving an empty call body.
-                string file1 = file.Substring(0, num2) + BuildSourceList(a, b, y) + ")" + file.Substring(num3);
+                string updated = file.Substring(0, listStart) + BuildSourceList(project, target, full) + ")" + file.Substring(listEnd);
                 // Writing only on change keeps the file timestamp unchanged when the list is
                 // already current.
-                if (file1 == file)
+                if (updated == file)
                     break;
 
-                PathExtensions.WriteAllText(cmakeFile, file1, SingleByteEncoding.Windows1252, false);
+                PathExtensions.WriteAllText(cmakeFile, updated, SingleByteEncoding.Windows1252, false);
                 break;
             }
         }
@@ -90,30 +90,30 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
     {
     }
 
-    private static FilePath GetRelativeSourcePath(Project a, BuildTarget b, ElementFilter x, DeclarationBase y, bool primary, bool full)
+    private static FilePath GetRelativeSourcePath(Project project, BuildTarget target, ElementFilter filter, DeclarationBase item, bool primary, bool full)
     {
-        FilePath targetDir = b.ResolvePath(a, full);
-        FilePath fileName = primary ? x.HeaderPath(y, false) : x.DefinitionsPath(y, false);
+        FilePath targetDir = target.ResolvePath(project, full);
+        FilePath fileName = primary ? filter.HeaderPath(item, false) : filter.DefinitionsPath(item, false);
         return targetDir.AppendPath(PathExtensions.MakeRelative(fileName, targetDir, false, true)).NormalForm;
     }
 
     [HotPath]
-    private static string FindNextKeyword(string a, ref int b, params string[] x)
+    private static string FindNextKeyword(string text, ref int position, params string[] keywords)
     {
-        int y = int.MaxValue;
+        int nearest = int.MaxValue;
         string found = null;
-        foreach (string str in x)
+        foreach (string str in keywords)
         {
-            int num;
-            if ((num = a.IndexOf(str, b)) >= 0 && num < y)
+            int index;
+            if ((index = text.IndexOf(str, position)) >= 0 && index < nearest)
             {
-                y = num;
+                nearest = index;
                 found = str;
             }
         }
-        if (y == int.MaxValue || found == null)
+        if (nearest == int.MaxValue || found == null)
             return null;
-        b = y + found.Length;
+        position = nearest + found.Length;
         return found;
     }
 
@@ -121,20 +121,20 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
     /// Lists generated files first (primary, then secondary where present), then any other .h, .hpp
     /// or .cpp under the target directory that the filter does not reject, without duplicates.
     /// </summary>
-    private static string BuildSourceList(Project a, BuildTarget b, bool x)
+    private static string BuildSourceList(Project project, BuildTarget target, bool full)
     {
         ElementFilter filter;
-        if ((filter = b.CreateCodeGenerator(a, x) as ElementFilter) == null)
+        if ((filter = target.CreateCodeGenerator(project, full) as ElementFilter) == null)
             return null;
         List<string> list = new List<string>();
-        DeclarationBase[] items = a.Items;
+        DeclarationBase[] items = project.Items;
 
-        FilePath root = a.OwnerWorkspace.Load(null).NormalForm.GetParentFolder();
+        FilePath root = project.OwnerWorkspace.Load(null).NormalForm.GetParentFolder();
         foreach (DeclarationBase item in items)
         {
             if (ElementFilter.IsGenerated(item))
             {
-                FilePath path = GetRelativeSourcePath(a, b, filter, item, true, x);
+                FilePath path = GetRelativeSourcePath(project, target, filter, item, true, full);
                 // Every generated file must already exist, so generation has to run before this
                 // update.
                 if (!PathExtensions.IsFile(path))
@@ -145,7 +145,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 list.Add(PathExtensions.MakeRelative(path, root, false, true).ToString().Replace('\\', '/'));
                 if (ElementFilter.HasDefinitionsFile(item))
                 {
-                    path = GetRelativeSourcePath(a, b, filter, item, false, x);
+                    path = GetRelativeSourcePath(project, target, filter, item, false, full);
                     if (!PathExtensions.IsFile(path))
                         throw new Exception("File not found: " + path?.ToString());
 
@@ -153,7 +153,7 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
                 }
             }
         }
-        foreach (string file in Directory.GetFiles(b.ResolvePath(a, x).ToString(), "*.*", SearchOption.AllDirectories).Where(IsSourceOrHeader).Where(path => !filter.IsNameAllowed(path)).ToArray())
+        foreach (string file in Directory.GetFiles(target.ResolvePath(project, full).ToString(), "*.*", SearchOption.AllDirectories).Where(IsSourceOrHeader).Where(path => !filter.IsNameAllowed(path)).ToArray())
         {
             string str = PathExtensions.MakeRelative(FilePath.ParseText(file), root, false, true).ToString().Replace('\\', '/');
             if (!list.Contains(str))
@@ -169,48 +169,48 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
     /// Never returns null: when no candidate matches it throws, so the null checks of its callers
     /// are never reached.
     /// </summary>
-    private static string MatchToken(string a, ref int b, params string[] x)
+    private static string MatchToken(string text, ref int position, params string[] tokens)
     {
-        foreach (string str in x)
+        foreach (string str in tokens)
         {
-            if (b + str.Length <= a.Length)
+            if (position + str.Length <= text.Length)
             {
-                int num = b;
+                int end = position;
                 foreach (char ch in str)
                 {
-                    if (a[num] == ch)
-                        ++num;
+                    if (text[end] == ch)
+                        ++end;
                     else
                     {
-                        num = -1;
+                        end = -1;
                         break;
                     }
                 }
-                if (num >= 0)
+                if (end >= 0)
                 {
-                    b = num;
+                    position = end;
                     return str;
                 }
             }
         }
-        throw SyntaxError(b);
+        throw SyntaxError(position);
     }
 
-    private static void SkipToken(string a, ref int b)
+    private static void SkipToken(string text, ref int position)
     {
-        while (b < a.Length && !char.IsWhiteSpace(a[b]))
-            ++b;
+        while (position < text.Length && !char.IsWhiteSpace(text[position]))
+            ++position;
     }
 
-    private static void SkipWhitespace(string a, ref int b)
+    private static void SkipWhitespace(string text, ref int position)
     {
-        while (b < a.Length && char.IsWhiteSpace(a[b]))
-            ++b;
+        while (position < text.Length && char.IsWhiteSpace(text[position]))
+            ++position;
     }
 
-    private static Exception SyntaxError(int a) => new Exception("Syntax error at offset: " + a.ToString());
+    private static Exception SyntaxError(int offset) => new Exception("Syntax error at offset: " + offset.ToString());
 
-    private static bool IsSourceOrHeader(string a) => a.EndsWith(".h") || a.EndsWith(".hpp") || a.EndsWith(".cpp");
+    private static bool IsSourceOrHeader(string path) => path.EndsWith(".h") || path.EndsWith(".hpp") || path.EndsWith(".cpp");
 
     /// <summary>
     /// Sorts .cpp files before headers, then ordinally within each group; for example "b.cpp" comes
@@ -218,11 +218,11 @@ internal sealed class CMakeSourceUpdater : ProjectUpdateBase
     /// </summary>
     private static int CompareSourceFirst(string a, string b)
     {
-        int num;
-        return ((num = a.EndsWith(".cpp").CompareTo(b.EndsWith(".cpp"))) != 0) ? -num : a.CompareTo(b);
+        int order;
+        return ((order = a.EndsWith(".cpp").CompareTo(b.EndsWith(".cpp"))) != 0) ? -order : a.CompareTo(b);
     }
 
-    private static string AppendPathLine(string a, string b) => a + b + "\n        ";
+    private static string AppendPathLine(string text, string path) => text + path + "\n        ";
 
     internal static readonly CMakeSourceUpdater Instance = new CMakeSourceUpdater();
 }

@@ -2,12 +2,12 @@
 internal static partial class ChildrenCheck<T>
 {
     /// <summary>Resolves every element; true when all resolved (every element is asked; a null array counts as resolved).</summary>
-    public static bool Resolve(T[] a)
+    public static bool Resolve(T[] elements)
     {
         bool ret = true;
-        if (a != null)
+        if (elements != null)
         {
-            foreach (T x in a)
+            foreach (T x in elements)
             {
                 ret &= !(x is DomItem item) || item.Resolved;
             }
@@ -15,7 +15,7 @@ internal static partial class ChildrenCheck<T>
         return ret;
     }
 
-    public static bool ResolveAll(T[] a) => Resolve(a);
+    public static bool ResolveAll(T[] elements) => Resolve(elements);
 
-    public static bool Check(IReadOnlyList<T> a) => AllResolved(a);
+    public static bool Check(IReadOnlyList<T> elements) => AllResolved(elements);
 }

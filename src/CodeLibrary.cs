@@ -108,8 +108,7 @@ internal sealed class CodeLibrary : SymbolNode, IQualifiedNameContainer<Qualifie
         // Every Enter must be matched by the Leave below, so that later checks are not reported
         // inside the "CodeUnits" scope.
         errors.Enter("CodeUnits", null); 
-        foreach (MapEntry<QualifiedName, CodeUnit> pair in units) { 
-            var entry = pair; 
+        foreach (MapEntry<QualifiedName, CodeUnit> entry in units) { 
             // Each unit is checked under its qualified name as text, so reported errors name the
             // unit they come from.
             errors.Check(entry.Key.ToString(), entry.Value); 

@@ -8,29 +8,29 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 	{
 	}
 
-	public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+	public void Analyze(CoreTypeRegistry registry, DiagnosticCollector result)
 	{
 		TypeCheckContext context = new TypeCheckContext();
-		context.Reporter = b;
-		ObjectTreeUtil.VisitAll<ConstructorInitializer>(a, false, context.CheckType);
+		context.Reporter = result;
+		ObjectTreeUtil.VisitAll<ConstructorInitializer>(registry, false, context.CheckType);
 	}
 
 	/// <summary>
 	/// The flag is true only on the outermost call; type arguments, locals and lazy expressions
 	/// count as dispatch targets there, but not as qualifiers of a named reference.
 	/// </summary>
-	private static bool IsDispatchTarget(CallableSymbol a, bool b)
+	private static bool IsDispatchTarget(CallableSymbol target, bool outermost)
 	{
-		if (b)
+		if (outermost)
 		{
-			if (a is TypeArgument || a is ThisExpression || a is LazyEvaluatedExpression)
+			if (target is TypeArgument || target is ThisExpression || target is LazyEvaluatedExpression)
 			{
 				return true;
 			}
 		}
 		// A named reference is followed through its qualifier with the flag cleared, so only a
 		// nested named reference can recurse further.
-		if (a is NamedReference reference)
+		if (target is NamedReference reference)
 		{
 			return IsDispatchTarget(reference.Qualifier.Value, false);
 		}
@@ -41,11 +41,11 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 	{
 		public DiagnosticCollector Reporter;
 
-		internal void CheckType(ConstructorInitializer a)
+		internal void CheckType(ConstructorInitializer initializer)
 		{
 			ConstructorCallScanner scanner = new ConstructorCallScanner();
 			scanner.Parent = this;
-			scanner.TypeDef = a;
+			scanner.TypeDef = initializer;
 			// Contained initializers are skipped before any member group is visited.
 			if (scanner.TypeDef.IsContained)
 			{
@@ -61,9 +61,9 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 
 		public TypeCheckContext Parent;
 
-		internal void CheckMethod(MemberGroup2 a)
+		internal void CheckMethod(MemberGroup2 call)
 		{
-			IContainer container = a.Scope5.Container;
+			IContainer container = call.Scope5.Container;
 			if (container == null)
 			{
 				return;
@@ -72,7 +72,7 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 			{
 				return;
 			}
-			if (!IsDispatchTarget(a.Members.Value, true))
+			if (!IsDispatchTarget(call.Members.Value, true))
 			{
 				return;
 			}
@@ -87,7 +87,7 @@ internal sealed class ConstructorVirtualCallCheck : Checker<CoreTypeRegistry>
 			{
 				return;
 			}
-			Parent.Reporter.Report(a, true, DiagnosticSeverity.Error, "Virtual method call in constructor!");
+			Parent.Reporter.Report(call, true, DiagnosticSeverity.Error, "Virtual method call in constructor!");
 		}
 	}
 }

@@ -377,7 +377,7 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         return sb.ToString();
     }
 
-    protected static string ToMacroName(string a) => ToMacroName("CODEX", a, "Attribute");
+    protected static string ToMacroName(string type) => ToMacroName("CODEX", type, "Attribute");
 
     protected static List<TypeReference> GetEmittedBaseTypes(TypeSymbol2 type)
     {
@@ -732,13 +732,13 @@ internal abstract partial class CppWriterBase : SourceWriterBase
         // When an accessor kind is given, override status comes from whether some overridden
         // property in the chain has that accessor (LeftBinding for a getter, RightBinding for a
         // setter), not merely from an overridden member existing.
-        Symbol b = member.OverriddenMember;
-        bool isOverride = b != null;
+        Symbol overridden = member.OverriddenMember;
+        bool isOverride = overridden != null;
         if(accessor.HasValue)
         {
             isOverride = false;
             bool getter = accessor == true;
-            for(var p = b as ValueNode2; p != null; p = p.OverriddenMember as ValueNode2)
+            for(var p = overridden as ValueNode2; p != null; p = p.OverriddenMember as ValueNode2)
                 if(getter ? p.LeftBinding.HasValue : p.RightBinding.HasValue)
                 {
                     isOverride = true;

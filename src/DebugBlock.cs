@@ -13,7 +13,7 @@ internal sealed class DebugBlock : Statement, IMaskedSource, IStatementFlags, IC
 
 	public IReadOnlyList<Statement> Statements => statements;
 
-	public DebugBlock(ISequence<Statement> s = null) => statements = SymbolFinder<Statement>.SubstituteAll(s, this);
+	public DebugBlock(ISequence<Statement> sequence = null) => statements = SymbolFinder<Statement>.SubstituteAll(sequence, this);
 
 	public override void Accept(IVisitor visitor, object data = null) => visitor.Visit(this, data);
 

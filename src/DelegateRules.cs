@@ -12,79 +12,79 @@ internal sealed class DelegateRules : Checker<CoreTypeRegistry>
     }
 
     /// <summary>
-    /// Reports a suggestion for each exception the callable y can throw that the delegate type x
+    /// Reports a suggestion for each exception the callable can throw that the delegateType
     /// does not list as allowed. Types carrying the async annotation are skipped entirely.
     /// </summary>
-    private static void CheckThrownExceptions(DiagnosticCollector a, CallableSymbol b, TypeSymbol3 x, CallableSymbol y)
+    private static void CheckThrownExceptions(DiagnosticCollector result, CallableSymbol location, TypeSymbol3 delegateType, CallableSymbol callable)
     {
-        if (AnnotationExtensions.HasAnnotation(x, WellKnownNames.AsyncName))
+        if (AnnotationExtensions.HasAnnotation(delegateType, WellKnownNames.AsyncName))
             return;
 
-        // When y's return type is a TypeSymbol3 with an implements list, that list is taken as the
-        // thrown set; otherwise the targets referenced by y's overloads are used instead.
-        HashSet<DeclarationBase> by = new HashSet<DeclarationBase>();
-        TypeSymbol3 t;
-        if (y.ReturnType.Declaration is TypeSymbol3 && (t = (TypeSymbol3)y.ReturnType.Declaration).ImplementsList.HasValue)
-            foreach (MemberSourceNode z in t.ImplementsList.Value.Items)
-                by.Add(z.Members.Definition);
+        // When the callable's return type is a TypeSymbol3 with an implements list, that list is taken as the
+        // thrown set; otherwise the targets referenced by its overloads are used instead.
+        HashSet<DeclarationBase> thrown = new HashSet<DeclarationBase>();
+        TypeSymbol3 returnType;
+        if (callable.ReturnType.Declaration is TypeSymbol3 && (returnType = (TypeSymbol3)callable.ReturnType.Declaration).ImplementsList.HasValue)
+            foreach (MemberSourceNode entry in returnType.ImplementsList.Value.Items)
+                thrown.Add(entry.Members.Definition);
         else
-            foreach (IContainer jl in y.Overloads)
-                if (jl is Symbol km)
-                    foreach (DeclarationBase md in km.References.Targets)
-                        by.Add(md);
+            foreach (IContainer overload in callable.Overloads)
+                if (overload is Symbol symbol)
+                    foreach (DeclarationBase target in symbol.References.Targets)
+                        thrown.Add(target);
 
         // Delegate exception constraints.
-        HashSet<DeclarationBase> zz = new HashSet<DeclarationBase>();
-        if (x.ImplementsList.HasValue)
-            foreach (MemberSourceNode zy in x.ImplementsList.Value.Items)
-                zz.Add(zy.Members.Definition);
+        HashSet<DeclarationBase> allowed = new HashSet<DeclarationBase>();
+        if (delegateType.ImplementsList.HasValue)
+            foreach (MemberSourceNode allowedEntry in delegateType.ImplementsList.Value.Items)
+                allowed.Add(allowedEntry.Members.Definition);
 
         // Exempt exceptions (disposable, serializable or value-annotated) never produce a report,
-        // even when x does not allow them.
-        foreach (DeclarationBase aa in by)
-            if (!ExceptionDocumentationRules.IsExceptionExempt(aa) && !zz.Contains(aa))
-                a.Report(b, true, DiagnosticSeverity.Suggestion, "{0} does not allow exception {1} thrown by: {2}", x.Name, aa.Name, y.ToSourceText());
+        // even when delegateType does not allow them.
+        foreach (DeclarationBase exception in thrown)
+            if (!ExceptionDocumentationRules.IsExceptionExempt(exception) && !allowed.Contains(exception))
+                result.Report(location, true, DiagnosticSeverity.Suggestion, "{0} does not allow exception {1} thrown by: {2}", delegateType.Name, exception.Name, callable.ToSourceText());
     }
 
     /// <summary>
-    /// True when following b's lookup target and parameter types never leads back to a. Calling it
-    /// with a equal to b therefore detects a self-referring delegate.
+    /// True when following type's lookup target and parameter types never leads back to origin. Calling it
+    /// with origin equal to type therefore detects a self-referring delegate.
     /// </summary>
-    private static bool IsAcyclic(TypeSymbol3 a, TypeSymbol3 b)
+    private static bool IsAcyclic(TypeSymbol3 origin, TypeSymbol3 type)
     {
-        return IsAcyclic(a, b, new HashSet<TypeSymbol3>());
+        return IsAcyclic(origin, type, new HashSet<TypeSymbol3>());
     }
 
-    private static bool IsAcyclic(TypeSymbol3 a, TypeSymbol3 b, HashSet<TypeSymbol3> visited)
+    private static bool IsAcyclic(TypeSymbol3 origin, TypeSymbol3 type, HashSet<TypeSymbol3> visited)
     {
         // A type that has already been seen counts as acyclic here. This stops infinite recursion
-        // on cycles that do not pass through a.
-        if (!visited.Add(b))
+        // on cycles that do not pass through origin.
+        if (!visited.Add(type))
             return true;
-        TypeSymbol3 x;
-        if ((x = b.LookupMap.ValueOrNull as TypeSymbol3) != null)
-            if (x == a)
+        TypeSymbol3 next;
+        if ((next = type.LookupMap.ValueOrNull as TypeSymbol3) != null)
+            if (next == origin)
                 return false;
-            else if (!IsAcyclic(a, x, visited))
+            else if (!IsAcyclic(origin, next, visited))
                 return false;
-        foreach (ParameterDeclaration y in b.modifiers)
-            if (!y.Type.IsEmpty && (x = y.Type.Value.Declaration as TypeSymbol3) != null)
-                if (x == a)
+        foreach (ParameterDeclaration parameter in type.modifiers)
+            if (!parameter.Type.IsEmpty && (next = parameter.Type.Value.Declaration as TypeSymbol3) != null)
+                if (next == origin)
                     return false;
-                else if (!IsAcyclic(a, x, visited))
+                else if (!IsAcyclic(origin, next, visited))
                     return false;
         return true;
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        DelegateChecks x = new DelegateChecks();
-        x.Reporter = b;
-        ObjectTreeUtil.Traverse<TypeSymbol3>(a, false, x.CheckDelegateType);
-        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x.CheckOverloadedDelegateParams);
-        ObjectTreeUtil.Traverse<MaxSizeExpression>(a, false, x.CheckDelegateEventSignature);
-        ObjectTreeUtil.Traverse<MemberGroup2>(a, false, x.CheckDelegateCallArguments);
-        ObjectTreeUtil.Traverse<OverloadSet3>(a, false, x.CheckDelegateInvokeArguments);
+        DelegateChecks checks = new DelegateChecks();
+        checks.Reporter = result;
+        ObjectTreeUtil.Traverse<TypeSymbol3>(context, false, checks.CheckDelegateType);
+        ObjectTreeUtil.Traverse<DeclarationBase>(context, false, checks.CheckOverloadedDelegateParams);
+        ObjectTreeUtil.Traverse<MaxSizeExpression>(context, false, checks.CheckDelegateEventSignature);
+        ObjectTreeUtil.Traverse<MemberGroup2>(context, false, checks.CheckDelegateCallArguments);
+        ObjectTreeUtil.Traverse<OverloadSet3>(context, false, checks.CheckDelegateInvokeArguments);
     }
 
     [Serializable]
@@ -115,57 +115,57 @@ internal sealed class DelegateRules : Checker<CoreTypeRegistry>
         {
         }
 
-        internal void CheckDelegateType(TypeSymbol3 x)
+        internal void CheckDelegateType(TypeSymbol3 type)
         {
-            if (x.IsPartial)
+            if (type.IsPartial)
                 return;
             // Runs before the constraint check, so a cyclic delegate can get both the error and
             // the suggestions.
-            if (!DelegateRules.IsAcyclic(x, x))
-                Reporter.Report(x, true, DiagnosticSeverity.Error, "Delegate type directly or indirectly refers back to itself!");
+            if (!DelegateRules.IsAcyclic(type, type))
+                Reporter.Report(type, true, DiagnosticSeverity.Error, "Delegate type directly or indirectly refers back to itself!");
             // Case: Delegate has parameters with constraints.
-            if (x.ImplementsList.HasValue)
-                foreach (ParameterDeclaration parameter in x.modifiers)
+            if (type.ImplementsList.HasValue)
+                foreach (ParameterDeclaration parameter in type.modifiers)
                 {
                     // A parameter counts as constrained when an entry with its name exists in the
                     // implements list and that entry has a non-empty key.
-                    NamedItemNode item = x.ImplementsList.Value.Find(parameter.Name.Value);
+                    NamedItemNode item = type.ImplementsList.Value.Find(parameter.Name.Value);
                     if (item != null && !item.Key.IsEmpty)
                         Reporter.Report(parameter, true, DiagnosticSeverity.Suggestion, "Delegate parameters should not have constraints!");
                 }
         }
 
-        internal void CheckOverloadedDelegateParams(DeclarationBase x)
+        internal void CheckOverloadedDelegateParams(DeclarationBase declaration)
         {
-            if (!x.IsPartial)
+            if (!declaration.IsPartial)
             {
                 // Sort methods by name and parameter count.
-                ClassSymbol3[] np = x.Methods.OfType<ClassSymbol3>().ToArray();
+                ClassSymbol3[] methods = declaration.Methods.OfType<ClassSymbol3>().ToArray();
                 // The comparison delegate is created once and then cached; a race between threads
                 // only builds an equal delegate twice.
                 Comparison<ClassSymbol3> comparison = OverloadComparer.SortComparison ?? (OverloadComparer.SortComparison = new Comparison<ClassSymbol3>(OverloadComparer.Instance.CompareByNameThenOrdinal));
-                Array.Sort(np, comparison);
+                Array.Sort(methods, comparison);
 
                 // Check overload for delegate types in the parameter list.
-                ClassSymbol3 l0 = null;
+                ClassSymbol3 first = null;
                 // After sorting, overloads with the same name and parameter count are adjacent, so
-                // each one is compared against the first of its run (l0).
-                foreach (ClassSymbol3 method in np)
+                // each one is compared against the first of its run.
+                foreach (ClassSymbol3 method in methods)
                 {
-                    if (l0 == null || !method.Name.Equals(l0.Name) || method.MemberCollection.Count != l0.MemberCollection.Count)
-                        l0 = method;
+                    if (first == null || !method.Name.Equals(first.Name) || method.MemberCollection.Count != first.MemberCollection.Count)
+                        first = method;
                     else
                         for (int i = 0; i < method.MemberCollection.Count; i++)
                         {
                             // Type.Value is read without checking for a value, so every parameter
                             // in a compared pair must have a type.
-                            bool a2 = l0.MemberCollection[i].Type.Value.SatisfiesConstraint(SymbolKind.Delegate);
-                            bool a3 = method.MemberCollection[i].Type.Value.SatisfiesConstraint(SymbolKind.Delegate);
+                            bool firstIsDelegate = first.MemberCollection[i].Type.Value.SatisfiesConstraint(SymbolKind.Delegate);
+                            bool methodIsDelegate = method.MemberCollection[i].Type.Value.SatisfiesConstraint(SymbolKind.Delegate);
                             // A pair differing only in whether a parameter at the same position is
                             // a delegate is reported on both methods, once per differing position.
-                            if (a2 != a3)
+                            if (firstIsDelegate != methodIsDelegate)
                             {
-                                Reporter.Report(l0, true, DiagnosticSeverity.Error, "Overloaded methods with delegate parameters are not supported!");
+                                Reporter.Report(first, true, DiagnosticSeverity.Error, "Overloaded methods with delegate parameters are not supported!");
                                 Reporter.Report(method, true, DiagnosticSeverity.Error, "Overloaded methods with delegate parameters are not supported!");
                             }
                         }
@@ -173,43 +173,43 @@ internal sealed class DelegateRules : Checker<CoreTypeRegistry>
             }
         }
 
-        internal void CheckDelegateEventSignature(MaxSizeExpression x)
+        internal void CheckDelegateEventSignature(MaxSizeExpression expression)
         {
-            TypeSymbol3 f;
+            TypeSymbol3 delegateType;
             // The cast to CallableSymbol assumes every MaxSizeExpression is one; otherwise this
             // throws rather than skipping.
-            if ((f = x.ReturnType.Declaration as TypeSymbol3) != null)
-                DelegateRules.CheckThrownExceptions(Reporter, x, f, x.Bound.Value);
+            if ((delegateType = expression.ReturnType.Declaration as TypeSymbol3) != null)
+                DelegateRules.CheckThrownExceptions(Reporter, expression, delegateType, expression.Bound.Value);
         }
 
-        internal void CheckDelegateCallArguments(MemberGroup2 x)
+        internal void CheckDelegateCallArguments(MemberGroup2 call)
         {
-            ItemList<ParameterDeclaration> ms = x.Scope5.Resolved.Parameters;
-            ItemList<CallableSymbol> tt = x.Children;
-            // Arguments are paired with parameters by index, so ms must have at least as many
-            // entries as tt.
-            for (int i = 0; i < tt.Count; i++)
+            ItemList<ParameterDeclaration> parameters = call.Scope5.Resolved.Parameters;
+            ItemList<CallableSymbol> arguments = call.Children;
+            // Arguments are paired with parameters by index, so parameters must have at least as many
+            // entries as arguments.
+            for (int i = 0; i < arguments.Count; i++)
             {
-                TypeSymbol3 f;
-                if ((f = ms[i].Type.Resolved as TypeSymbol3) != null)
-                    DelegateRules.CheckThrownExceptions(Reporter, x, f, tt[i]);
+                TypeSymbol3 delegateType;
+                if ((delegateType = parameters[i].Type.Resolved as TypeSymbol3) != null)
+                    DelegateRules.CheckThrownExceptions(Reporter, call, delegateType, arguments[i]);
             }
         }
 
-        internal void CheckDelegateInvokeArguments(OverloadSet3 x)
+        internal void CheckDelegateInvokeArguments(OverloadSet3 invocation)
         {
-            ConstructorInitializer f;
-            if ((f = x.Candidate) != null)
+            ConstructorInitializer candidate;
+            if ((candidate = invocation.Candidate) != null)
             {
-                ItemList<ParameterDeclaration> ms = f.MemberCollection;
-                ItemList<CallableSymbol> tt = x.Alternatives;
+                ItemList<ParameterDeclaration> parameters = candidate.MemberCollection;
+                ItemList<CallableSymbol> arguments = invocation.Alternatives;
                 // Same index pairing as for calls, but against the candidate's parameters; sets
                 // with no candidate are skipped.
-                for (int i = 0; i < tt.Count; i++)
+                for (int i = 0; i < arguments.Count; i++)
                 {
-                    TypeSymbol3 f2;
-                    if ((f2 = ms[i].Type.Resolved as TypeSymbol3) != null)
-                        DelegateRules.CheckThrownExceptions(Reporter, x, f2, tt[i]);
+                    TypeSymbol3 delegateType;
+                    if ((delegateType = parameters[i].Type.Resolved as TypeSymbol3) != null)
+                        DelegateRules.CheckThrownExceptions(Reporter, invocation, delegateType, arguments[i]);
                 }
             }
         }

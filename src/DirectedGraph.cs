@@ -79,18 +79,18 @@ internal sealed class DirectedGraph<T> : DisposableBase
     /// </summary>
     public void AddEdge(T from, T to)
     {
-        GraphNode<T> a = GetNode(from);
-        GraphNode<T> b = GetNode(to);
-        foreach (GraphEdge<T> edge in a.outgoing)
+        GraphNode<T> fromNode = GetNode(from);
+        GraphNode<T> toNode = GetNode(to);
+        foreach (GraphEdge<T> edge in fromNode.outgoing)
         {
-            if (edge.To == b)
+            if (edge.To == toNode)
             {
                 return;
             }
         }
-        var e = new GraphEdge<T>(a, b);
-        a.outgoing.Add(e);
-        b.incoming.Add(e);
+        var newEdge = new GraphEdge<T>(fromNode, toNode);
+        fromNode.outgoing.Add(newEdge);
+        toNode.incoming.Add(newEdge);
     }
 
     public T[] TakeRoots(Comparison2<T> order) => Take(Roots, order);

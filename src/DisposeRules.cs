@@ -108,10 +108,10 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
     // Only extension-method calls count as disposal calls, as decided by IsDisposeOrDisposable.
     if (!IsDisposeOrDisposable(node))
       return;
-    var x = GetDisposalReceiver(node);
-    if (x == null)
+    var receiver = GetDisposalReceiver(node);
+    if (receiver == null)
       return;
-    var owner = x.Owner2;
+    var owner = receiver.Owner2;
     if (owner == null || !TypeTestExtensions.IsOwnerScope(owner))
       return;
     // A readonly field cannot be assigned null, so it is exempt.
@@ -172,16 +172,16 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
         return;
       if (!value.ReturnType.Definition.HasEntryMethod)
         return;
-      var z = value.Trivia;
-      if (z != null && z.HasMarker("[!]"))
+      var trivia = value.Trivia;
+      if (trivia != null && trivia.HasMarker("[!]"))
         return;
     }
     if (left == ExprKind.Created && right == ExprKind.Borrowed)
     {
       if (!value.ReturnType.Definition.HasEntryMethod)
         return;
-      var z = value.Trivia;
-      if (z != null && z.HasMarker("[!]"))
+      var trivia = value.Trivia;
+      if (trivia != null && trivia.HasMarker("[!]"))
         return;
     }
     // Message arguments are swapped in the format string. The value text comes first, then left,
@@ -194,8 +194,8 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
   static void CheckOrphanedExpression(DiagnosticCollector result, CallableSymbol node)
   {
     // The "[!]" marker in trivia silences this rule for a single expression.
-    var z = node.Trivia;
-    if (z != null && z.HasMarker("[!]"))
+    var trivia = node.Trivia;
+    if (trivia != null && trivia.HasMarker("[!]"))
       return;
     result.CreateInspectionError(node, true, DiagnosticSeverity.Error);
   }
@@ -258,17 +258,17 @@ internal sealed partial class DisposeRules : Checker<CoreTypeRegistry>
   {
     if (!IsDisposeOrDisposable(node))
       return;
-    var x = GetDisposalReceiver(node);
-    if (x == null)
+    var receiver = GetDisposalReceiver(node);
+    if (receiver == null)
       return;
     // Owned or Created targets pass, and so does a receiver whose owner is owning. Anything else
     // is a borrowed value being disposed.
-    if (x.Visibility == ExprKind.Owned)
+    if (receiver.Visibility == ExprKind.Owned)
       return;
-    var owner = x.Owner2;
+    var owner = receiver.Owner2;
     if (owner != null && owner.IsOwning)
       return;
-    if (x.Visibility == ExprKind.Created)
+    if (receiver.Visibility == ExprKind.Created)
       return;
     result.CreateInspectionError(node, true, DiagnosticSeverity.Error);
   }

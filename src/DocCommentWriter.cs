@@ -25,14 +25,14 @@ internal sealed class DocCommentWriter : DisposableBase
     /// </summary>
     public bool AtLineStart => mDocumentLocation == mIndentBlocks * mIndentBlockLength + mDefaultIndent.Length;
 
-    public DocCommentWriter(int defaultLine, char c, int x, int y, string indent) : base(false)
+    public DocCommentWriter(int defaultLine, char indentCharacter, int indentBlockLength, int indentBlocks, string indent) : base(false)
     {
         mDefaultLine = defaultLine;
-        mIndentCharacter = c;
-        mIndentBlockLength = x;
+        mIndentCharacter = indentCharacter;
+        mIndentBlockLength = indentBlockLength;
         mDefaultIndent = indent;
         mBuilder = new StringBuilder();
-        mIndentBlocks = y;
+        mIndentBlocks = indentBlocks;
         mDocumentMarkers = new Stack<WriterState>();
         mTokenizer = new WordTokenizer(null);
         InvokeIndentBlockLengthUpdateMethod();

@@ -109,7 +109,7 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// NATIVE_INCLUDE blocks as Include; NATIVE_BLOCK blocks are Declaration blocks in a definitions
     /// file, and in a header the file prologue for the first block of an id, class body after it.
     /// </summary>
-    public override void EmitUnit(BlockHandler writer, ReportHandler p)
+    public override void EmitUnit(BlockHandler writer, ReportHandler report)
     {
         string root = FullPath("");
         if (!Directory.Exists(root))
@@ -162,34 +162,34 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
         }
     }
 
-    public override void Generate(GenerationContext c)
+    public override void Generate(GenerationContext context)
     {
         WriterCache cache = new WriterCache(null, this);
         string includeName = TargetNamespace == null || TargetNamespace.Depth == 0 ? Scope.ProjectName : TargetNamespace.JoinWith("/");
-        foreach (DeclarationBase e in Types)
+        foreach (DeclarationBase item in Types)
         {
-            if (!IsGenerated(e))
+            if (!IsGenerated(item))
                 continue;
-            WriteFile(HeaderPath(e, false).ToString(), c, includeName, false, e, cache);
-            if (HasDefinitionsFile(e))
-                WriteFile(DefinitionsPath(e, false).ToString(), c, includeName, true, e, cache);
+            WriteFile(HeaderPath(item, false).ToString(), context, includeName, false, item, cache);
+            if (HasDefinitionsFile(item))
+                WriteFile(DefinitionsPath(item, false).ToString(), context, includeName, true, item, cache);
         }
         FinishOutput();
     }
 
-    public override string GetFieldName(Symbol a)
+    public override string GetFieldName(Symbol field)
     {
-        return names.GetFieldName(a);
+        return names.GetFieldName(field);
     }
 
-    public override string GetMemberName(ParameterDeclaration a)
+    public override string GetMemberName(ParameterDeclaration member)
     {
-        return names.GetMemberName(a);
+        return names.GetMemberName(member);
     }
 
-    public override string GetClassName(DeclarationBase a, bool useQualifiers = false)
+    public override string GetClassName(DeclarationBase declaration, bool useQualifiers = false)
     {
-        return names.GetClassName(a, useQualifiers);
+        return names.GetClassName(declaration, useQualifiers);
     }
 
     /// <summary>
@@ -204,11 +204,11 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
     /// Writes the header or, with <paramref name="definitions"/> set, the definitions file of a
     /// declaration.
     /// </summary>
-    private void WriteFile(string fileName, GenerationContext c, string includeName, bool definitions, DeclarationBase e, WriterCache cache)
+    private void WriteFile(string fileName, GenerationContext context, string includeName, bool definitions, DeclarationBase declaration, WriterCache cache)
     {
         EnsureDirectory(fileName);
         StringWriter writer = new StringWriter();
-        using (CppWriterBase markup = definitions ? new CppHeaderWriter(writer, c, includeName) : new CodexHeaderWriter(writer, c, includeName))
+        using (CppWriterBase markup = definitions ? new CppHeaderWriter(writer, context, includeName) : new CodexHeaderWriter(writer, context, includeName))
         {
             ConfigureEmitter(markup);
             markup.Scope = Scope;
@@ -217,7 +217,7 @@ internal sealed class ElementFilter : GeneratorBase, NameProvider
             markup.CurrentScope = cache;
             markup.EmitApiMacro = true;
             // The writer is disposed before ToString, so its pending text is flushed.
-            e.Accept(markup, null);
+            declaration.Accept(markup, null);
         }
         WriteOutput(fileName, writer.ToString());
     }

@@ -3,36 +3,36 @@ internal static partial class ChildrenCheck<T> where T:ConfigNode{
    /// Non-short-circuit &amp;= checks every element even after a false result. A null list counts
    /// as all valid.
    /// </summary>
-   public static bool AllValid(IReadOnlyList<T> a)
+   public static bool AllValid(IReadOnlyList<T> elements)
    {
       bool ret = true;
-      if(a != null)
+      if(elements != null)
       {
-         for(int i = 0; i < a.Length; i++)
+         for(int i = 0; i < elements.Length; i++)
          {
-            ret &= ExpressionHelper.IsNullOrEmpty(a.GetAt(i));
+            ret &= ExpressionHelper.IsNullOrEmpty(elements.GetAt(i));
          }
       }
       return ret;
    }
-   public static bool AllValid(T[] a)
+   public static bool AllValid(T[] elements)
    {
       bool ret = true;
-      if(a != null)
+      if(elements != null)
       {
-         foreach(T x in a)
+         foreach(T x in elements)
          {
             ret &= ExpressionHelper.IsNullOrEmpty(x);
          }
       }
       return ret;
    }
-   public static bool AllValid(System.Collections.Generic.IEnumerable<T> a)
+   public static bool AllValid(System.Collections.Generic.IEnumerable<T> elements)
    {
       bool ret = true;
-      if(a != null)
+      if(elements != null)
       {
-         foreach(T x in a)
+         foreach(T x in elements)
          {
             ret &= ExpressionHelper.IsNullOrEmpty(x);
          }

@@ -5,17 +5,17 @@ internal sealed partial class ExceptionDocumentationRules
         /// <summary>
         /// Records the exceptions a reportable symbol throws, leaving out the exempt ones.
         /// </summary>
-        internal void VisitException(Symbol a)
+        internal void VisitException(Symbol symbol)
         {
-            if (!IsReportable(a))
+            if (!IsReportable(symbol))
                 return;
-            foreach (DeclarationBase exception in a.References)
+            foreach (DeclarationBase exception in symbol.References)
             {
                 if (IsExceptionExempt(exception))
                     continue;
-                IMutableList<DeclarationBase> thrown = ThrownExceptionMap.GetValueOrDefault(a, null);
+                IMutableList<DeclarationBase> thrown = ThrownExceptionMap.GetValueOrDefault(symbol, null);
                 if (thrown == null)
-                    ThrownExceptionMap.SetValue(a, thrown = new KeyBuffer<DeclarationBase>(4));
+                    ThrownExceptionMap.SetValue(symbol, thrown = new KeyBuffer<DeclarationBase>(4));
                 thrown.Add(exception);
             }
         }
@@ -23,10 +23,10 @@ internal sealed partial class ExceptionDocumentationRules
         /// <summary>
         /// An exception tag in a symbol's documentation removes that exception from its thrown set.
         /// </summary>
-        internal void VisitException(MemberSourceNode a)
+        internal void VisitException(MemberSourceNode node)
         {
-            Symbol symbol = a.Parent is FilterGroupNode group ? group.Parent as Symbol : null;
-            DeclarationBase exception = a.Members.OptionalItem;
+            Symbol symbol = node.Parent is FilterGroupNode group ? group.Parent as Symbol : null;
+            DeclarationBase exception = node.Members.OptionalItem;
             if (symbol == null || exception == null)
                 return;
             ThrownExceptionMap.GetValueOrDefault(symbol, null)?.Remove(exception);

@@ -15,36 +15,36 @@ internal sealed partial class ExceptionDocumentationRules : Checker<CoreTypeRegi
     // Undocumented types.
     [MethodImpl(MethodImplOptions.NoInlining)]
     [Rule("E321371A-8F95-4AE7-AFDF-4047C1295A6F", "Type has no documentation.", RuleLevel.Documentation)]
-    private static void ReportUndocumented(DiagnosticCollector a, DeclarationBase b)
+    private static void ReportUndocumented(DiagnosticCollector result, DeclarationBase type)
     {
         // Partial types, and types whose implements list is present but not set, are never
         // reported.
-        if (b.IsPartial || b.ImplementsList.HasValue && !b.ImplementsList.Value.IsSet)
+        if (type.IsPartial || type.ImplementsList.HasValue && !type.ImplementsList.Value.IsSet)
             return;
 
-        if (!RequiresDocumentation(b))
+        if (!RequiresDocumentation(type))
             return;
 
-        a.Report(b, false, DiagnosticSeverity.Suggestion);
+        result.Report(type, false, DiagnosticSeverity.Suggestion);
     }
 
-    internal static bool IsExceptionExempt(DeclarationBase a)
+    internal static bool IsExceptionExempt(DeclarationBase type)
     {
         // Exceptions that these checks ignore: the disposable type and types annotated as
         // serializable or value.
-        if (a.FullName.Matches(WellKnownNames.DisposableType) || AnnotationExtensions.HasAnnotation(a, WellKnownNames.SerializableName) || AnnotationExtensions.HasAnnotation(a, WellKnownNames.ValueName))
+        if (type.FullName.Matches(WellKnownNames.DisposableType) || AnnotationExtensions.HasAnnotation(type, WellKnownNames.SerializableName) || AnnotationExtensions.HasAnnotation(type, WellKnownNames.ValueName))
             return true;
         return false;
     }
 
-    private static bool RequiresDocumentation(DeclarationBase a)
+    private static bool RequiresDocumentation(DeclarationBase type)
     {
-        return a.IsPublic && !a.AllMethodsFlagged;
+        return type.IsPublic && !type.AllMethodsFlagged;
     }
 
-    private static bool IsReportable(Symbol a)
+    private static bool IsReportable(Symbol symbol)
     {
-        return a.RequiredOwner.IsPublic && (a is ConstantExpression || !ArgumentExtensions.IsPlainArgument(a));
+        return symbol.RequiredOwner.IsPublic && (symbol is ConstantExpression || !ArgumentExtensions.IsPlainArgument(symbol));
     }
 
     private sealed partial class ExceptionState
@@ -56,40 +56,40 @@ internal sealed partial class ExceptionDocumentationRules : Checker<CoreTypeRegi
         {
         }
 
-        internal void VisitException(DeclarationBase a)
+        internal void VisitException(DeclarationBase type)
         {
-            ReportUndocumented(Reporter, a);
+            ReportUndocumented(Reporter, type);
         }
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        ExceptionState z = new ExceptionState();
-        z.Reporter = b;
+        ExceptionState state = new ExceptionState();
+        state.Reporter = result;
 
         // Undocumented types.
-        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x => z.VisitException(x));
+        ObjectTreeUtil.Traverse<DeclarationBase>(context, false, x => state.VisitException(x));
 
         // Thrown exceptions and invoking methods and properties.
-        z.ThrownExceptionMap = new CountSet<Symbol, IMutableList<DeclarationBase>>(12);
+        state.ThrownExceptionMap = new CountSet<Symbol, IMutableList<DeclarationBase>>(12);
 
         // These passes are meant to fill ThrownExceptionMap, which the graph below reads.
-        ObjectTreeUtil.Traverse<Symbol>(a, false, x => z.VisitException(x));
-        ObjectTreeUtil.Traverse<MemberSourceNode>(a, false, x => z.VisitException(x));
+        ObjectTreeUtil.Traverse<Symbol>(context, false, x => state.VisitException(x));
+        ObjectTreeUtil.Traverse<MemberSourceNode>(context, false, x => state.VisitException(x));
 
         // Builds edges from each thrower to the callees that also throw, then walks the graph to
         // report per symbol.
         DependencyGraph<Symbol> cf = new DependencyGraph<Symbol>(null);
-        foreach (Symbol symbol in z.ThrownExceptionMap.FirstKeys)
+        foreach (Symbol symbol in state.ThrownExceptionMap.FirstKeys)
         {
             cf.Process(symbol);
             // Self-calls are excluded so a recursive method does not create a self-edge.
-            foreach (Symbol callee in from y in ObjectTreeUtil.Traverse<CallableSymbol>(symbol, null) select y.Callee into y where y != symbol && z.ThrownExceptionMap.ContainsKey(y) select y)
+            foreach (Symbol callee in from y in ObjectTreeUtil.Traverse<CallableSymbol>(symbol, null) select y.Callee into y where y != symbol && state.ThrownExceptionMap.ContainsKey(y) select y)
                 cf.Process(callee, symbol);
         }
 
         foreach (Symbol symbol in from y in cf.Process((Comparison2<Symbol>)null) where !ArgumentExtensions.IsPlainArgument(y) select y)
-            foreach (DeclarationBase exception in z.ThrownExceptionMap.GetValueOrDefault(symbol, null))
-                z.Reporter.Report(symbol, false, DiagnosticSeverity.Suggestion, "Thrown exception is not documented: " + (string)exception.FullName);
+            foreach (DeclarationBase exception in state.ThrownExceptionMap.GetValueOrDefault(symbol, null))
+                state.Reporter.Report(symbol, false, DiagnosticSeverity.Suggestion, "Thrown exception is not documented: " + (string)exception.FullName);
     }
 }

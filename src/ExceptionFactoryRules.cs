@@ -9,12 +9,12 @@ internal sealed partial class ExceptionFactoryRules : Checker<CoreTypeRegistry>
     {
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        ExceptionFactoryCheck x = new ExceptionFactoryCheck();
-        x.Reporter = b;
-        ObjectTreeUtil.Traverse<ClassSymbol3>(a, false, x.CheckFactoryMethod);
-        ObjectTreeUtil.Traverse<MemberGroup2>(a, false, x.CheckFactoryMethod);
+        ExceptionFactoryCheck check = new ExceptionFactoryCheck();
+        check.Reporter = result;
+        ObjectTreeUtil.Traverse<ClassSymbol3>(context, false, check.CheckFactoryMethod);
+        ObjectTreeUtil.Traverse<MemberGroup2>(context, false, check.CheckFactoryMethod);
     }
 
     private sealed partial class ExceptionFactoryCheck
@@ -25,36 +25,35 @@ internal sealed partial class ExceptionFactoryRules : Checker<CoreTypeRegistry>
         {
         }
 
-        internal void CheckFactoryMethod(ClassSymbol3 x)
+        internal void CheckFactoryMethod(ClassSymbol3 method)
         {
             // Contained methods are skipped, as are methods with no resolvable declaration in
             // Scope4.
-            if (x.IsContained)
+            if (method.IsContained)
                 return;
 
-            if (x.Scope4.IsEmpty)
+            if (method.Scope4.IsEmpty)
                 return;
 
-            DeclarationBase c;
-            if ((c = x.Scope4.Value.Declaration) == null)
+            DeclarationBase declaration;
+            if ((declaration = method.Scope4.Value.Declaration) == null)
                 return;
 
             // Not exception class.
-            if (!c.IsDerivedFrom(WellKnownNames.ExceptionType))
+            if (!declaration.IsDerivedFrom(WellKnownNames.ExceptionType))
                 return;
 
             // Allow a leading string parameter named source.
-            if (x.MemberSet.Count > 0)
+            if (method.MemberSet.Count > 0)
             {
-                ParameterDeclaration y = x.MemberSet[0];
-                ParameterDeclaration va = y;
-                if (y.Type.HasValue && va.Type.Value.MatchesType(WellKnownNames.StringName) &&
-                    va.Name.HasValue && va.Name.ValueEquals("source"))
+                ParameterDeclaration first = method.MemberSet[0];
+                if (first.Type.HasValue && first.Type.Value.MatchesType(WellKnownNames.StringName) &&
+                    first.Name.HasValue && first.Name.ValueEquals("source"))
                     return;
             }
 
             // Invalid exception factory method.
-            Reporter.Report(x, true, DiagnosticSeverity.Suggestion, "Invalid exception factory method!");
+            Reporter.Report(method, true, DiagnosticSeverity.Suggestion, "Invalid exception factory method!");
         }
     }
 }

@@ -27,9 +27,9 @@ internal static partial class ExpressionHelper
     /// <summary>
     /// An absent node counts as trivial; a node that is not a translator node does not.
     /// </summary>
-    public static bool IsTrivial(ConfigNode a)
+    public static bool IsTrivial(ConfigNode node)
     {
-        return a == null || (a is DomItem item && item.Trivial);
+        return node == null || (node is DomItem item && item.Trivial);
     }
 
     public static bool AreTrivial(ConfigNode a, ConfigNode b = null, ConfigNode c = null)
@@ -46,8 +46,8 @@ internal static partial class ExpressionHelper
         return IsResolved(a) & IsResolved(b) & IsResolved(c);
     }
 
-    private static bool IsResolved(ConfigNode a)
+    private static bool IsResolved(ConfigNode node)
     {
-        return !(a is DomItem item) || item.Resolved;
+        return !(node is DomItem item) || item.Resolved;
     }
 }

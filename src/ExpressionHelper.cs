@@ -14,7 +14,7 @@ internal static partial class ExpressionHelper{
             ).WithContext(context);
    }
 
-   public static bool IsNullOrEmpty(ConfigNode a) => a == null || a.IsValid();
+   public static bool IsNullOrEmpty(ConfigNode node) => node == null || node.IsValid();
 
    /// <summary>
    /// Uses non-short-circuit &amp; so that IsValid runs on every non-null argument, even after an

@@ -6,14 +6,14 @@ internal sealed partial class ExpressionRules : Checker<CoreTypeRegistry>
     {
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        ExpressionCheck x = new ExpressionCheck();
-        x.Reporter = b;
+        ExpressionCheck check = new ExpressionCheck();
+        check.Reporter = result;
         // The same ExpressionCheck instance handles both callables and statements, so it must not
         // keep state between visits.
-        ObjectTreeUtil.Traverse<CallableSymbol>(a, false, x.CheckExpression);
-        ObjectTreeUtil.Traverse<Statement2>(a, false, x.CheckExpression);
+        ObjectTreeUtil.Traverse<CallableSymbol>(context, false, check.CheckExpression);
+        ObjectTreeUtil.Traverse<Statement2>(context, false, check.CheckExpression);
     }
 
     private sealed partial class ExpressionCheck

@@ -11,7 +11,7 @@ internal sealed class ExpressionStatement : Statement, IRuleSource, IExpressionF
 	/// <summary>
 	/// The expression is attached to this statement so its flags report ExpressionStatement.
 	/// </summary>
-	public ExpressionStatement(Expression a) => expression = SymbolFinder<Expression>.SubstituteIn(a, this);
+	public ExpressionStatement(Expression value) => expression = SymbolFinder<Expression>.SubstituteIn(value, this);
 
 	public override void Accept(IVisitor visitor, object data = null) => visitor.Visit(this, data);
 

@@ -60,7 +60,7 @@ internal abstract class FileContext
     /// <summary>
     /// Reports the native code blocks found in the generated files.
     /// </summary>
-    internal abstract void ReportNativeBlocks(BlockHandler writer, ReportHandler p);
+    internal abstract void ReportNativeBlocks(BlockHandler writer, ReportHandler report);
 
     /// <summary>
     /// True for a declaration of another project that this model keeps track of: one that is

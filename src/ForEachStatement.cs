@@ -20,11 +20,11 @@ internal sealed class ForEachStatement : Statement, IDescriptorSource, IConverte
 	/// The variable's value is stripped because a foreach variable gets its value from the
 	/// expression, not an initializer.
 	/// </summary>
-	public ForEachStatement(ConstantSymbol a, Expression b, Statement x)
+	public ForEachStatement(ConstantSymbol loopVariable, Expression collection, Statement body)
 	{
-		variable = SymbolFinder<ConstantSymbol>.SubstituteIn(a.StripValue(), this);
-		expression = SymbolFinder<Expression>.SubstituteIn(b, this);
-		statement = SymbolFinder<Statement>.SubstituteIn(x, this);
+		variable = SymbolFinder<ConstantSymbol>.SubstituteIn(loopVariable.StripValue(), this);
+		expression = SymbolFinder<Expression>.SubstituteIn(collection, this);
+		statement = SymbolFinder<Statement>.SubstituteIn(body, this);
 	}
 
 	public override void Accept(IVisitor visitor, object data = null) => visitor.Visit(this, data);

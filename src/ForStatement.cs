@@ -26,12 +26,12 @@ internal sealed class ForStatement : Statement, IDescriptorSource, IConverter<Co
 	/// The variable and increments are optional; a null variable leaves the initializer empty, as
 	/// in "for (; cond; i++)".
 	/// </summary>
-	public ForStatement(Statement a, Expression b, ConstantSymbol x = null, ISequence<Expression> y = null)
+	public ForStatement(Statement body, Expression loopCondition, ConstantSymbol loopVariable = null, ISequence<Expression> loopIncrements = null)
 	{
-		statement = SymbolFinder<Statement>.SubstituteIn(a, this);
-		condition = SymbolFinder<Expression>.SubstituteIn(b, this);
-		variable = SymbolFinder<ConstantSymbol>.SubstituteIn(x, this);
-		increments = SymbolFinder<Expression>.SubstituteAll(y, this);
+		statement = SymbolFinder<Statement>.SubstituteIn(body, this);
+		condition = SymbolFinder<Expression>.SubstituteIn(loopCondition, this);
+		variable = SymbolFinder<ConstantSymbol>.SubstituteIn(loopVariable, this);
+		increments = SymbolFinder<Expression>.SubstituteAll(loopIncrements, this);
 	}
 
 	public override void Accept(IVisitor visitor, object data = null) => visitor.Visit(this, data);

@@ -27,15 +27,15 @@ internal abstract class GeneratorBase : FileContext, NameProvider
     /// <summary>
     /// Reports the native code blocks found in the generated files.
     /// </summary>
-    public abstract void EmitUnit(BlockHandler writer, ReportHandler p);
+    public abstract void EmitUnit(BlockHandler writer, ReportHandler report);
 
-    public abstract void Generate(GenerationContext c);
+    public abstract void Generate(GenerationContext context);
 
-    public abstract string GetFieldName(Symbol a);
+    public abstract string GetFieldName(Symbol field);
 
-    public abstract string GetMemberName(ParameterDeclaration a);
+    public abstract string GetMemberName(ParameterDeclaration member);
 
-    public abstract string GetClassName(DeclarationBase a, bool useQualifiers = false);
+    public abstract string GetClassName(DeclarationBase declaration, bool useQualifiers = false);
 
     /// <summary>
     /// Applies the generator arguments once they are all set.
@@ -56,9 +56,9 @@ internal abstract class GeneratorBase : FileContext, NameProvider
         Generate(target);
     }
 
-    internal sealed override void ReportNativeBlocks(BlockHandler writer, ReportHandler p)
+    internal sealed override void ReportNativeBlocks(BlockHandler writer, ReportHandler report)
     {
-        EmitUnit(writer, p);
+        EmitUnit(writer, report);
     }
 
     /// <summary>

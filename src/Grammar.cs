@@ -42,9 +42,9 @@ internal sealed partial class Grammar : DisposableBase
     internal static readonly SingletonBase<Grammar> LazyInstance = new FactorySingleton<Grammar>(new FactoryMethod<Grammar>(CreateInstance));
     [Configure]
     [Factory]
-    public static GrammarBuilder CreateRef(string a)
+    public static GrammarBuilder CreateRef(string name)
     {
-        return new GrammarBuilder(a);
+        return new GrammarBuilder(name);
     }
     [Configure]
     [Factory]
@@ -56,22 +56,22 @@ internal sealed partial class Grammar : DisposableBase
     {
         return RuleMap.GetValueOrDefault(this.StartRuleName, null);
     }
-    public GrammarSymbol GetRule(string a)
+    public GrammarSymbol GetRule(string name)
     {
-        GrammarSymbol thingie = this.FindRule(a);
+        GrammarSymbol thingie = this.FindRule(name);
         if (thingie == null)
         {
-            throw ExpressionHelper.RequireRule("Grammar.GetRule", a);
+            throw ExpressionHelper.RequireRule("Grammar.GetRule", name);
         }
         return thingie;
     }
-    public GrammarSymbol FindRule(string a)
+    public GrammarSymbol FindRule(string name)
     {
-        if (a == null)
+        if (name == null)
         {
             return RuleMap.GetValueOrDefault(this.StartRuleName, null);
         }
-        return RuleMap.GetValueOrDefault(a, null);
+        return RuleMap.GetValueOrDefault(name, null);
     }
     protected override void ReleaseResources()
     {
@@ -106,13 +106,13 @@ internal sealed partial class Grammar : DisposableBase
         this.Names = new ObjectIndex2<string>(StringUtil.EqualsOrdinal, StringUtil.HashOrdinal);
         this.Dependents.Add(this, true);
     }
-    private static string[] CollectLayers([Borrowed] DirectedGraph<string> a)
+    private static string[] CollectLayers([Borrowed] DirectedGraph<string> graph)
     {
         ArrayList<string> list = new ArrayList<string>(12);
-        while (a.Cycles.Length > 0)
+        while (graph.Cycles.Length > 0)
         {
             string[] items;
-            ArrayUtil2<string>.Sort(items = a.TakeCycle(null), StringUtil.CompareOrdinal);
+            ArrayUtil2<string>.Sort(items = graph.TakeCycle(null), StringUtil.CompareOrdinal);
             foreach (string item in items)
             {
                 list.Add(item);
@@ -120,35 +120,35 @@ internal sealed partial class Grammar : DisposableBase
             list.Add(null);
         }
         int fi = list.Length;
-        while (a.Roots.Length > 0)
+        while (graph.Roots.Length > 0)
         {
             string[] items;
-            ArrayUtil2<string>.Sort(items = a.TakeRoots(null), StringUtil.CompareOrdinal);
+            ArrayUtil2<string>.Sort(items = graph.TakeRoots(null), StringUtil.CompareOrdinal);
             list.Insert(fi, null);
             for (int i = items.Length - 1; i >= 0; i--)
             {
                 list.Insert(fi, items[i]);
             }
         }
-        if (a.Leaves.Length > 0)
+        if (graph.Leaves.Length > 0)
         {
             string[] items;
-            ArrayUtil2<string>.Sort(items = a.TakeLeaves((Comparison2<string>)null), StringUtil.CompareOrdinal);
+            ArrayUtil2<string>.Sort(items = graph.TakeLeaves((Comparison2<string>)null), StringUtil.CompareOrdinal);
             list.Insert(fi, null);
             for (int i = items.Length - 1; i >= 0; i--)
             {
                 list.Insert(fi, items[i]);
             }
         }
-        a.Dispose();
+        graph.Dispose();
         return list.ToArray();
     }
-    private static string[] CollectOrder([Borrowed] DirectedGraph<string> a)
+    private static string[] CollectOrder([Borrowed] DirectedGraph<string> graph)
     {
         IIndexedList<string> list = new ArrayList<string>(12);
-        while (a.Roots.Length > 0)
+        while (graph.Roots.Length > 0)
         {
-            string[] items = a.TakeRoots(null);
+            string[] items = graph.TakeRoots(null);
             ArrayUtil2<string>.Sort(items, StringUtil.CompareOrdinal);
             foreach (string item in items)
             {
@@ -156,42 +156,42 @@ internal sealed partial class Grammar : DisposableBase
             }
         }
         Comparison2<GraphNode<string>> f = new Comparison2<GraphNode<string>>(Grammar.CompareScopes);
-        while (a.Leaves.Length > 0)
+        while (graph.Leaves.Length > 0)
         {
-            string[] items = a.TakeLeaves(f);
+            string[] items = graph.TakeLeaves(f);
             ArrayUtil2<string>.Sort(items, StringUtil.CompareOrdinal);
             foreach (string item in items)
             {
                 list.Add(item);
             }
         }
-        a.Dispose();
+        graph.Dispose();
         return list.ToArray();
     }
     [HotPath]
-    internal static string EscapeChar(C a, bool q, bool b)
+    internal static string EscapeChar(C ch, bool escapeQuote, bool escapeBrackets)
     {
-        switch (a)
+        switch (ch)
         {
         case '\\' : return "\\" + "\\";
-        case '\'' : if (q) return "\\" + "'";
+        case '\'' : if (escapeQuote) return "\\" + "'";
             break;
         case '\r' : return "\\" + "r";
         case '\n' : return "\\" + "n";
         case '\t' : return "\\" + "t";
         case '\0' : return "\\" + "0";
-        case '[' : if (b) return "\\" + "[";
+        case '[' : if (escapeBrackets) return "\\" + "[";
             break;
-        case ']' : if (b) return "\\" + "]";
+        case ']' : if (escapeBrackets) return "\\" + "]";
             break;
         default:
-            if (a < ' ' || a > '~')
+            if (ch < ' ' || ch > '~')
             {
-                return "\\" + "x" + (a <= 0xFF ? StringUtil.ToHex((sbyte)a) : StringUtil.ToHex((short)a));
+                return "\\" + "x" + (ch <= 0xFF ? StringUtil.ToHex((sbyte)ch) : StringUtil.ToHex((short)ch));
             }
             break;
         }
-        return TextBuilder.RepeatChar(a, 1);
+        return TextBuilder.RepeatChar(ch, 1);
     }
     [Configure]
     private static Grammar CreateInstance()
@@ -220,48 +220,48 @@ internal sealed partial class Grammar : DisposableBase
         return StringUtil.Compare(a.Name, b.Name);
     }
     [HotPath]
-    internal static C UnescapeChar(string a)
+    internal static C UnescapeChar(string text)
     {
         {
-            if (a.Equals("\\" + "\\"))
+            if (text.Equals("\\" + "\\"))
             {
                 return '\\';
             }
-            if (a.Equals("\\" + "'"))
+            if (text.Equals("\\" + "'"))
             {
                 return '\'';
             }
-            if (a.Equals("\\" + "r"))
+            if (text.Equals("\\" + "r"))
             {
                 return '\r';
             }
-            if (a.Equals("\\" + "n"))
+            if (text.Equals("\\" + "n"))
             {
                 return '\n';
             }
-            if (a.Equals("\\" + "t"))
+            if (text.Equals("\\" + "t"))
             {
                 return '\t';
             }
-            if (a.Equals("\\" + "0"))
+            if (text.Equals("\\" + "0"))
             {
                 return '\0';
             }
-            if (a.Equals("\\" + "["))
+            if (text.Equals("\\" + "["))
             {
                 return '[';
             }
-            if (a.Equals("\\" + "]"))
+            if (text.Equals("\\" + "]"))
             {
                 return ']';
             }
-            if (a.StartsWith("\\" + "x"))
+            if (text.StartsWith("\\" + "x"))
             {
                 int t = 0;
-                for (int i = 2; i < a.Length; i++)
+                for (int i = 2; i < text.Length; i++)
                 {
                     t <<= 4;
-                    char c = a[i];
+                    char c = text[i];
                     if (c >= 'a' && c <= 'f')
                     {
                         t += 10 + c - 'a';
@@ -277,11 +277,11 @@ internal sealed partial class Grammar : DisposableBase
                 }
                 return (C)t;
             }
-            if (a.Length != 1)
+            if (text.Length != 1)
             {
                 return '\0';
             }
-            return a[0];
+            return text[0];
         }
     }
     [HotPath]
@@ -296,36 +296,36 @@ internal sealed partial class Grammar : DisposableBase
         }
     }
     [HotPath]
-    private static int ParseNumber(string a)
+    private static int ParseNumber(string text)
     {
         {
-            return (int)NumberParser.Create(a).ParseIntegerValue(NumberStyle.Default);
+            return (int)NumberParser.Create(text).ParseIntegerValue(NumberStyle.Default);
         }
     }
     [HotPath]
-    internal static string UnquoteCharLiteral(string a)
+    internal static string UnquoteCharLiteral(string literal)
     {
         {
-            if ((a == null) || (a.Length < 2))
+            if ((literal == null) || (literal.Length < 2))
             {
                 return null;
             }
-            if ((a[0] != '\'') || (a[a.Length - 1] != '\''))
+            if ((literal[0] != '\'') || (literal[literal.Length - 1] != '\''))
             {
                 return null;
             }
-            C[] r = new char[a.Length - 2];
+            C[] r = new char[literal.Length - 2];
             int rl = 0;
-            for (int i = 1; i < a.Length - 1; i++)
+            for (int i = 1; i < literal.Length - 1; i++)
             {
-                C c = a[i];
+                C c = literal[i];
                 if (c == '\\')
                 {
-                    if (++i >= a.Length - 1)
+                    if (++i >= literal.Length - 1)
                     {
                         return null;
                     }
-                    C d = a[i];
+                    C d = literal[i];
                     switch (d)
                     {
                     case '\\' : c = '\\';
@@ -347,14 +347,14 @@ internal sealed partial class Grammar : DisposableBase
                     case 'x':
                         int g = 0;
                         int l = 4;
-                        if (i >= a.Length - 2)
+                        if (i >= literal.Length - 2)
                         {
                             return null;
                         }
-                        while ((i < a.Length - 1) && (l-- > 0))
+                        while ((i < literal.Length - 1) && (l-- > 0))
                         {
                             g <<= 4;
-                            C f = a[++i];
+                            C f = literal[++i];
                             if (f >= 'a' && f <= 'f')
                             {
                                 g += 10 + f - 'a';
@@ -377,7 +377,7 @@ internal sealed partial class Grammar : DisposableBase
                         c = (C)g;
                         break;
                     default:
-                        c = a[i];
+                        c = literal[i];
                         break;
                     }
                 }
@@ -474,31 +474,31 @@ internal sealed partial class Grammar : DisposableBase
             }
             if (t == "EXPR_REPEAT")
             {
-                GrammarRule e = this.ConsumeExpression(context, es.GetAt(0), ruleName, implicitRules, symbolTable);
+                GrammarRule inner = this.ConsumeExpression(context, es.GetAt(0), ruleName, implicitRules, symbolTable);
                 NameSyntax sel = es.GetAt(1);
                 if (sel.Kind == "MIN_MAX")
                 {
                     int mn = Grammar.ParseNumber(sel.Children.GetAt(0).GetText(context));
                     int mx = sel.Children.Length > 1 ? Grammar.ParseNumber(sel.Children.GetAt(1).GetText(context)) : mn;
-                    return e.Repeat(mn, mx);
+                    return inner.Repeat(mn, mx);
                 }
                 else
                 {
                     if (sel.Kind == "ONE_OR_MORE")
                     {
-                        return e.OneOrMore();
+                        return inner.OneOrMore();
                     }
                     else
                     {
                         if (sel.Kind == "ZERO_OR_MORE")
                         {
-                            return e.ZeroOrMore();
+                            return inner.ZeroOrMore();
                         }
                         else
                         {
                             if (sel.Kind == "ZERO_OR_ONE")
                             {
-                                return e.Optional();
+                                return inner.Optional();
                             }
                             else
                             {
@@ -537,16 +537,16 @@ internal sealed partial class Grammar : DisposableBase
                 else
                 {
                     NameSyntax sel = es.GetAt(2);
-                    GrammarRule e = this.ConsumeExpression(context, es.GetAt(3), ruleName, implicitRules, symbolTable);
+                    GrammarRule inner = this.ConsumeExpression(context, es.GetAt(3), ruleName, implicitRules, symbolTable);
                     if (sel.Kind == "IF_LEFT")
                     {
-                        return x.UnionWith(e, n);
+                        return x.UnionWith(inner, n);
                     }
                     else
                     {
                         if (sel.Kind == "IF_RIGHT")
                         {
-                            return x.SuffixWith(e, n);
+                            return x.SuffixWith(inner, n);
                         }
                         else
                         {
@@ -676,9 +676,9 @@ internal sealed partial class Grammar : DisposableBase
         }
     }
     [Configure]
-    private GrammarRule DefineRule(string g, GrammarRule d, GrammarRuleFlags f = GrammarRuleFlags.None)
+    private GrammarRule DefineRule(string name, GrammarRule rule, GrammarRuleFlags flags = GrammarRuleFlags.None)
     {
-        GrammarSymbol r = d.CreateReference(g, f, this);
+        GrammarSymbol r = rule.CreateReference(name, flags, this);
         this.PutRule(r);
         return r;
     }
@@ -727,12 +727,12 @@ internal sealed partial class Grammar : DisposableBase
         this.StartRuleName = "grammar";
         this.PutRule(decl.Or(label1_, false).Untagged().OneOrMore().Ignored().Named("GRAMMAR").CreateReference(this.StartRuleName, GrammarRuleFlags.None, this));
     }
-    internal object CreatePsi(SourceText c, NameSyntax cs, ScopedSettings s)
+    internal object CreatePsi(SourceText source, NameSyntax node, ScopedSettings settings)
     {
         bool outmost;
-        if (!s.IsTrue("psi-nodes-outmost"))
+        if (!settings.IsTrue("psi-nodes-outmost"))
         {
-            s.SetBool("psi-nodes-outmost", true);
+            settings.SetBool("psi-nodes-outmost", true);
             outmost = true;
         }
         else
@@ -740,15 +740,15 @@ internal sealed partial class Grammar : DisposableBase
             outmost = false;
         }
         GrammarAction grammarPsiNode;
-        if (this.PsiCreators == null || (grammarPsiNode = PsiCreators.GetValueOrDefault(cs.Kind, null)) == null)
+        if (this.PsiCreators == null || (grammarPsiNode = PsiCreators.GetValueOrDefault(node.Kind, null)) == null)
         {
-            throw ParseFailure.InvalidNode(cs).WithContext("Grammar.CreatePsi", c);
+            throw ParseFailure.InvalidNode(node).WithContext("Grammar.CreatePsi", source);
         }
-        object r = grammarPsiNode(c, cs, s);
+        object r = grammarPsiNode(source, node, settings);
         ConfigNode rf = r as ConfigNode;
         if (rf != null)
         {
-            rf.SetSpan(cs.Span);
+            rf.SetSpan(node.Span);
             if (outmost)
             {
                 rf.Freeze();
@@ -756,7 +756,7 @@ internal sealed partial class Grammar : DisposableBase
         }
         if (outmost)
         {
-            s.Declare("psi-nodes-outmost");
+            settings.Declare("psi-nodes-outmost");
         }
         return r;
     }
@@ -767,12 +767,12 @@ internal sealed partial class Grammar : DisposableBase
             rule.Expression.CollectNames(this.Expressions, this.Names);
         }
     }
-    private void PutRule(GrammarSymbol c)
+    private void PutRule(GrammarSymbol rule)
     {
-        if (this.RuleMap.ContainsKey(c.Name))
+        if (this.RuleMap.ContainsKey(rule.Name))
         {
-            throw ExpressionHelper.RequireNewRule("Grammar.PutGrammarRule", c.Name);
+            throw ExpressionHelper.RequireNewRule("Grammar.PutGrammarRule", rule.Name);
         }
-        this.RuleMap.SetValue(c.Name, c);
+        this.RuleMap.SetValue(rule.Name, rule);
     }
 }

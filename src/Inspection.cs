@@ -235,10 +235,10 @@ internal sealed class MessageFormatter
   /// </summary>
   public string Message => string.Format(Name, localVariableName, FlagId);
 
-  public MessageFormatter(string name, string a, string flagId)
+  public MessageFormatter(string name, string variableName, string flagId)
   {
     Name = name;
-    localVariableName = StringUtil.OrDefault(a, "", true);
+    localVariableName = StringUtil.OrDefault(variableName, "", true);
     FlagId = StringUtil.OrDefault(flagId, "", true);
   }
 }

@@ -21,39 +21,39 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ClassSymbol2 e, object context)
+	public override void Visit(ClassSymbol2 node, object context)
 	{
-		this.WriteType(e, "class ");
+		this.WriteType(node, "class ");
 	}
 
 	/// <summary>
 	/// Writes an interface.
 	/// </summary>
-	public override void Visit(AnnotatedNode e, object context)
+	public override void Visit(AnnotatedNode node, object context)
 	{
-		this.WriteType(e, "interface ");
+		this.WriteType(node, "interface ");
 	}
 
 	/// <summary>
 	/// Writes a class or an interface: its head with the types it extends and implements, then its members.
 	/// </summary>
-	private void WriteType(TypeSymbol2 e, string keyword)
+	private void WriteType(TypeSymbol2 type, string keyword)
 	{
-		this.AccessLevel(e);
-		this.WriteModifiers(e.Modifiers.Value);
+		this.AccessLevel(type);
+		this.WriteModifiers(type.Modifiers.Value);
 		this.Writer2.WriteText(keyword);
-		this.Writer2.WriteText(this.Style.GetClassName(e, false));
-		this.WriteAngleList(e.ChildNodes);
+		this.Writer2.WriteText(this.Style.GetClassName(type, false));
+		this.WriteAngleList(type.ChildNodes);
 		// An interface extends its interfaces; a class extends its base class and implements its interfaces.
-		bool isInterface = e is AnnotatedNode;
-		this.WriteTypeList(" extends ", e.BaseTypes.Where(t => isInterface || !(t.Reference.Resolved is AnnotatedNode)));
-		this.WriteTypeList(" implements ", e.BaseTypes.Where(t => !isInterface && t.Reference.Resolved is AnnotatedNode));
+		bool isInterface = type is AnnotatedNode;
+		this.WriteTypeList(" extends ", type.BaseTypes.Where(t => isInterface || !(t.Reference.Resolved is AnnotatedNode)));
+		this.WriteTypeList(" implements ", type.BaseTypes.Where(t => !isInterface && t.Reference.Resolved is AnnotatedNode));
 		this.Writer2.EndLine();
 
 		this.Writer2.BeginBraceGroup();
 		this.Writer2.Indent();
 		bool first = true;
-		foreach (Symbol member in e.AttributeLists.SelectMany(section => section.Members))
+		foreach (Symbol member in type.AttributeLists.SelectMany(section => section.Members))
 		{
 			// Members stand one blank line apart.
 			if (!first)
@@ -93,35 +93,35 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a type parameter by its name.
 	/// </summary>
-	public override void Visit(NamespaceNode2 e, object context)
+	public override void Visit(NamespaceNode2 node, object context)
 	{
-		this.Writer2.WriteText(e.Label.Value);
+		this.Writer2.WriteText(node.Label.Value);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(OwnerScope e, object context)
+	public override void Visit(OwnerScope node, object context)
 	{
-		this.WriteField(e, e.Modifiers.Value, e.CallableRef);
+		this.WriteField(node, node.Modifiers.Value, node.CallableRef);
 	}
 
 	/// <summary>
 	/// Writes a constant as a static final field.
 	/// </summary>
-	public override void Visit(EmptyMember e, object context)
+	public override void Visit(EmptyMember node, object context)
 	{
-		this.WriteField(e, Modifiers.Static | Modifiers.Readonly, e.Arguments);
+		this.WriteField(node, Modifiers.Static | Modifiers.Readonly, node.Arguments);
 	}
 
 	/// <summary>
 	/// Writes a field with the given modifiers and its initial value, if it has one.
 	/// </summary>
-	private void WriteField(Symbol e, Modifiers flags, ReferenceNode.SingleReference<CallableSymbol> value)
+	private void WriteField(Symbol field, Modifiers flags, ReferenceNode.SingleReference<CallableSymbol> value)
 	{
-		this.AccessLevel(e);
+		this.AccessLevel(field);
 		this.WriteModifiers(flags);
-		this.EmitOptional<LookupResult>(e.Scope4, null);
+		this.EmitOptional<LookupResult>(field.Scope4, null);
 		this.Writer2.Space();
-		this.Writer2.WriteText(this.Style.GetFieldName(e));
+		this.Writer2.WriteText(this.Style.GetFieldName(field));
 		if (value.IsSet)
 		{
 			this.Writer2.WriteText(" = ");
@@ -134,28 +134,28 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a method, or a constructor (without a return type); a member without a body ends with ";".
 	/// </summary>
-	public override void Visit(ClassSymbol3 e, object context)
+	public override void Visit(ClassSymbol3 node, object context)
 	{
-		this.AccessLevel(e);
-		this.WriteModifiers(e.Modifiers.Value);
-		if (e.TypeParameters2.Count > 0)
+		this.AccessLevel(node);
+		this.WriteModifiers(node.Modifiers.Value);
+		if (node.TypeParameters2.Count > 0)
 		{
-			this.WriteAngleList(e.TypeParameters2);
+			this.WriteAngleList(node.TypeParameters2);
 			this.Writer2.Space();
 		}
-		if (!(e is ConstructorInitializer))
+		if (!(node is ConstructorInitializer))
 		{
-			this.EmitOptional<LookupResult>(e.Scope4, null);
+			this.EmitOptional<LookupResult>(node.Scope4, null);
 			this.Writer2.Space();
 		}
-		this.Writer2.WriteText(this.Style.GetFieldName(e));
+		this.Writer2.WriteText(this.Style.GetFieldName(node));
 		this.Writer2.BeginParenGroup();
-		this.EmitDelimitedList<ParameterDeclaration>(e.MemberSet, true, null);
+		this.EmitDelimitedList<ParameterDeclaration>(node.MemberSet, true, null);
 		this.Writer2.EndGroup();
-		ConstructorInitializer constructor = e as ConstructorInitializer;
+		ConstructorInitializer constructor = node as ConstructorInitializer;
 		if (constructor == null || constructor.Initializer.Value == InitializerKind.None)
 		{
-			this.WriteBody(e.Attributes2.Target);
+			this.WriteBody(node.Attributes2.Target);
 			return;
 		}
 		// Java calls the base constructor (super) or another of its own (this) as the first statement of the body.
@@ -168,7 +168,7 @@ internal sealed partial class JavaCodeEmitter
 		this.EmitDelimitedList<CallableSymbol>(constructor.BaseArguments, true, null);
 		this.Writer2.EndGroup();
 		this.Writer2.WriteText(";");
-		this.EmitStatements(e.Attributes2.Target.Children.Where(this.IsEmittable), null);
+		this.EmitStatements(node.Attributes2.Target.Children.Where(this.IsEmittable), null);
 		this.Writer2.Outdent();
 		this.Writer2.WriteText("}");
 		this.Writer2.EndLine();
@@ -177,26 +177,26 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a property as the accessor methods Get{Name}() and Set{Name}(value), as the C++ writers name them.
 	/// </summary>
-	public override void Visit(ValueNode2 e, object context)
+	public override void Visit(ValueNode2 node, object context)
 	{
-		if (e.LeftBinding.IsSet)
+		if (node.LeftBinding.IsSet)
 		{
-			this.AccessLevel(e);
-			this.WriteModifiers(e.Modifiers.Value);
-			this.EmitOptional<LookupResult>(e.Scope4, null);
-			this.Writer2.WriteText(" Get" + this.Style.GetFieldName(e) + "()");
-			this.WriteBody(e.LeftBinding.Target);
+			this.AccessLevel(node);
+			this.WriteModifiers(node.Modifiers.Value);
+			this.EmitOptional<LookupResult>(node.Scope4, null);
+			this.Writer2.WriteText(" Get" + this.Style.GetFieldName(node) + "()");
+			this.WriteBody(node.LeftBinding.Target);
 		}
-		if (e.RightBinding.IsSet)
+		if (node.RightBinding.IsSet)
 		{
-			if (e.LeftBinding.IsSet)
+			if (node.LeftBinding.IsSet)
 				this.Writer2.WriteBlankLines(1);
-			this.AccessLevel(e);
-			this.WriteModifiers(e.Modifiers.Value);
-			this.Writer2.WriteText("void Set" + this.Style.GetFieldName(e) + "(");
-			this.EmitOptional<LookupResult>(e.Scope4, null);
+			this.AccessLevel(node);
+			this.WriteModifiers(node.Modifiers.Value);
+			this.Writer2.WriteText("void Set" + this.Style.GetFieldName(node) + "(");
+			this.EmitOptional<LookupResult>(node.Scope4, null);
 			this.Writer2.WriteText(" value)");
-			this.WriteBody(e.RightBinding.Target);
+			this.WriteBody(node.RightBinding.Target);
 		}
 	}
 
@@ -218,35 +218,35 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ParameterDeclaration e, object context)
+	public override void Visit(ParameterDeclaration node, object context)
 	{
-		this.EmitOptional<LookupResult>(e.Type, null);
+		this.EmitOptional<LookupResult>(node.Type, null);
 		this.Writer2.Space();
-		this.Writer2.WriteText(this.Style.GetMemberName(e));
+		this.Writer2.WriteText(this.Style.GetMemberName(node));
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(TypeReference e, object context)
+	public override void Visit(TypeReference node, object context)
 	{
 		// A type parameter is written by its name, its type arguments follow in angle brackets.
 		// Java names the predefined object and string types Object and String.
-		if (e.IsGenericParameter)
-			this.Writer2.WriteText((string)e.Reference.Target);
-		else if (e.IsEquivalentTo(WellKnownNames.ObjectName))
+		if (node.IsGenericParameter)
+			this.Writer2.WriteText((string)node.Reference.Target);
+		else if (node.IsEquivalentTo(WellKnownNames.ObjectName))
 			this.Writer2.WriteText("Object");
-		else if (e.IsEquivalentTo(WellKnownNames.StringName))
+		else if (node.IsEquivalentTo(WellKnownNames.StringName))
 			this.Writer2.WriteText("String");
 		else
-			this.Writer2.WriteText(NameFormatting.Format<DeclarationBase>(this.Style, e.Reference));
-		this.WriteAngleList(e.Elements);
+			this.Writer2.WriteText(NameFormatting.Format<DeclarationBase>(this.Style, node.Reference));
+		this.WriteAngleList(node.Elements);
 	}
 
 	/// <summary>
 	/// Writes an array type: its element type, then "[]".
 	/// </summary>
-	public override void Visit(ArrayTypeReference e, object context)
+	public override void Visit(ArrayTypeReference node, object context)
 	{
-		this.EmitOptional<LookupResult>(e.Element, null);
+		this.EmitOptional<LookupResult>(node.Element, null);
 		this.Writer2.WriteText("[]");
 	}
 
@@ -254,24 +254,24 @@ internal sealed partial class JavaCodeEmitter
 	/// Writes a simple name; a property by its accessor; a called name's type arguments before it,
 	/// after "this." or its type, as Java's explicit type arguments need a qualifier.
 	/// </summary>
-	public override void Visit(TypeArgument e, object context)
+	public override void Visit(TypeArgument node, object context)
 	{
-		if (e.Arguments.Count > 0)
+		if (node.Arguments.Count > 0)
 		{
-			this.Writer2.WriteText(e.Callee.IsStatic ? NameFormatting.Format(this.Style, e.Callee.RequiredOwner) + "." : "this.");
-			this.WriteAngleList(e.Arguments);
+			this.Writer2.WriteText(node.Callee.IsStatic ? NameFormatting.Format(this.Style, node.Callee.RequiredOwner) + "." : "this.");
+			this.WriteAngleList(node.Arguments);
 		}
-		this.Writer2.WriteText(GetAccessName(e, NameFormatting.Format<DeferredMember>(this.Style, e.Argument)));
+		this.Writer2.WriteText(GetAccessName(node, NameFormatting.Format<DeferredMember>(this.Style, node.Argument)));
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ReturnNode e, object context)
+	public override void Visit(ReturnNode node, object context)
 	{
 		this.Writer2.WriteText("return");
-		if (e.Value.HasValue)
+		if (node.Value.HasValue)
 		{
 			this.Writer2.Space();
-			this.EmitOptional<CallableSymbol>(e.Value, null);
+			this.EmitOptional<CallableSymbol>(node.Value, null);
 		}
 		this.Writer2.WriteText(";");
 	}
@@ -303,22 +303,22 @@ internal sealed partial class JavaCodeEmitter
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ReferenceNode2 e, object context)
+	public override void Visit(ReferenceNode2 node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.TargetRef, null);
+		this.EmitOptional<CallableSymbol>(node.TargetRef, null);
 		this.Writer2.WriteText(";");
 	}
 
 	/// <summary>
 	/// Writes a local variable and its initial value, if it has one.
 	/// </summary>
-	public override void Visit(PairNode3 e, object context)
+	public override void Visit(PairNode3 node, object context)
 	{
-		this.EmitOptional<ParameterDeclaration>(e.Second, null);
-		if (e.First.HasValue)
+		this.EmitOptional<ParameterDeclaration>(node.Second, null);
+		if (node.First.HasValue)
 		{
 			this.Writer2.WriteText(" = ");
-			this.EmitOptional<CallableSymbol>(e.First, null);
+			this.EmitOptional<CallableSymbol>(node.First, null);
 		}
 		this.Writer2.WriteText(";");
 	}
@@ -326,91 +326,91 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes an if statement; an else branch that is an if statement follows "else" on its line.
 	/// </summary>
-	public override void Visit(ConditionNode e, object context)
+	public override void Visit(ConditionNode node, object context)
 	{
-		this.EmitConditional("if ", e.Receiver, e.Expression.Value);
-		if (!e.Alternative.HasValue)
+		this.EmitConditional("if ", node.Receiver, node.Expression.Value);
+		if (!node.Alternative.HasValue)
 			return;
 		this.Writer2.FlushPending();
 		this.Writer2.WriteText("else");
-		if (e.Alternative.Value is ConditionNode)
+		if (node.Alternative.Value is ConditionNode)
 		{
 			this.Writer2.Space();
-			e.Alternative.Value.Accept(this, null);
+			node.Alternative.Value.Accept(this, null);
 		}
 		else
 		{
-			this.EmitBody(e.Alternative.Value);
+			this.EmitBody(node.Alternative.Value);
 		}
 	}
 
 	/// <summary>
 	/// Writes a for loop: the loop variable with its initial value, the condition, the increments.
 	/// </summary>
-	public override void Visit(BranchNode e, object context)
+	public override void Visit(BranchNode node, object context)
 	{
 		this.Writer2.WriteText("for ");
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<ParameterDeclaration>(e.Guard, null);
-		if (e.Else.HasValue)
+		this.EmitOptional<ParameterDeclaration>(node.Guard, null);
+		if (node.Else.HasValue)
 		{
 			this.Writer2.WriteText(" = ");
-			this.EmitOptional<CallableSymbol>(e.Else, null);
+			this.EmitOptional<CallableSymbol>(node.Else, null);
 		}
 		this.Writer2.WriteText("; ");
-		this.EmitOptional<CallableSymbol>(e.Then, null);
+		this.EmitOptional<CallableSymbol>(node.Then, null);
 		this.Writer2.WriteText("; ");
-		this.EmitDelimitedList<CallableSymbol>(e.Candidates, false, null);
+		this.EmitDelimitedList<CallableSymbol>(node.Candidates, false, null);
 		this.Writer2.EndGroup();
-		this.EmitBody(e.Condition.Value);
+		this.EmitBody(node.Condition.Value);
 	}
 
 	/// <summary>
 	/// Writes a foreach loop as Java's for (T v : items).
 	/// </summary>
-	public override void Visit(CompositeNode e, object context)
+	public override void Visit(CompositeNode node, object context)
 	{
 		this.Writer2.WriteText("for ");
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<ParameterDeclaration>(e.Argument, null);
+		this.EmitOptional<ParameterDeclaration>(node.Argument, null);
 		this.Writer2.WriteText(" : ");
-		this.EmitOptional<CallableSymbol>(e.Callee, null);
+		this.EmitOptional<CallableSymbol>(node.Callee, null);
 		this.Writer2.EndGroup();
-		this.EmitBody(e.Body.Value);
+		this.EmitBody(node.Body.Value);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(BlockContainer e, object context)
+	public override void Visit(BlockContainer node, object context)
 	{
-		this.EmitConditional("while ", e.Statements, e.Body.Value);
+		this.EmitConditional("while ", node.Statements, node.Body.Value);
 	}
 
 	/// <summary>
 	/// Writes a do loop; "while" and the condition follow the body on a line of their own.
 	/// </summary>
-	public override void Visit(PairNode2 e, object context)
+	public override void Visit(PairNode2 node, object context)
 	{
 		this.Writer2.WriteText("do");
-		this.EmitBody(e.Statement.Value);
+		this.EmitBody(node.Statement.Value);
 		this.Writer2.FlushPending();
 		this.Writer2.WriteText("while ");
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<CallableSymbol>(e.Expression, null);
+		this.EmitOptional<CallableSymbol>(node.Expression, null);
 		this.Writer2.EndGroup();
 		this.Writer2.WriteText(";");
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(SwitchNode e, object context)
+	public override void Visit(SwitchNode node, object context)
 	{
 		this.Writer2.WriteText("switch ");
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<CallableSymbol>(e.Selector, null);
+		this.EmitOptional<CallableSymbol>(node.Selector, null);
 		this.Writer2.EndGroup();
 		this.Writer2.FlushPending();
 		this.Writer2.WriteText("{");
 		this.Writer2.Indent();
-		this.EmitAll<SwitchSection>(e.Sections);
+		this.EmitAll<SwitchSection>(node.Sections);
 		this.Writer2.Outdent();
 		this.Writer2.WriteText("}");
 	}
@@ -418,24 +418,24 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes the labels of a switch section, each on its own line, then its statements indented below them.
 	/// </summary>
-	public override void Visit(SwitchSection e, object context)
+	public override void Visit(SwitchSection node, object context)
 	{
-		this.EmitAll<CaseLabel>(e.Labels);
+		this.EmitAll<CaseLabel>(node.Labels);
 		this.Writer2.Indent();
-		this.EmitStatements(e.Statements, null);
+		this.EmitStatements(node.Statements, null);
 		this.Writer2.Outdent();
 	}
 
 	/// <summary>
 	/// Writes a case label; one without a value is the default label.
 	/// </summary>
-	public override void Visit(CaseLabel e, object context)
+	public override void Visit(CaseLabel node, object context)
 	{
 		this.Writer2.FlushPending();
-		if (e.Value.HasValue)
+		if (node.Value.HasValue)
 		{
 			this.Writer2.WriteText("case ");
-			this.EmitOptional<CallableSymbol>(e.Value, null);
+			this.EmitOptional<CallableSymbol>(node.Value, null);
 			this.Writer2.WriteText(":");
 		}
 		else
@@ -447,7 +447,7 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a break statement.
 	/// </summary>
-	public override void Visit(EmptyNode2 e, object context)
+	public override void Visit(EmptyNode2 node, object context)
 	{
 		this.Writer2.WriteText("break;");
 	}
@@ -455,7 +455,7 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a continue statement.
 	/// </summary>
-	public override void Visit(EmptyNode3 e, object context)
+	public override void Visit(EmptyNode3 node, object context)
 	{
 		this.Writer2.WriteText("continue;");
 	}
@@ -463,12 +463,12 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a throw statement; one without a value throws the variable of the catch it stands in again.
 	/// </summary>
-	public override void Visit(lv e, object context)
+	public override void Visit(lv node, object context)
 	{
 		this.Writer2.WriteText("throw");
 		this.Writer2.Space();
-		if (e.Value.HasValue)
-			this.EmitOptional<CallableSymbol>(e.Value, null);
+		if (node.Value.HasValue)
+			this.EmitOptional<CallableSymbol>(node.Value, null);
 		else
 			this.Writer2.WriteText(this.caught);
 		this.Writer2.WriteText(";");
@@ -482,16 +482,16 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a try statement with its catch and finally blocks, each keyword on a line of its own.
 	/// </summary>
-	public override void Visit(TryNode e, object context)
+	public override void Visit(TryNode node, object context)
 	{
 		this.Writer2.WriteText("try");
-		this.EmitBody(e.TryBody.Value);
-		if (e.CatchBody.HasValue)
+		this.EmitBody(node.TryBody.Value);
+		if (node.CatchBody.HasValue)
 		{
 			// Java names every catch variable; one without a name gets the name of the catch around it (or e)
 			// followed by "$", which no C# name has.
 			string outer = this.caught;
-			ParameterDeclaration variable = e.CatchVariable.Value;
+			ParameterDeclaration variable = node.CatchVariable.Value;
 			this.caught = variable.Name.HasValue ? this.Style.GetMemberName(variable) : (outer ?? "e") + "$";
 			this.Writer2.FlushPending();
 			this.Writer2.WriteText("catch ");
@@ -499,61 +499,61 @@ internal sealed partial class JavaCodeEmitter
 			this.EmitOptional<LookupResult>(variable.Type, null);
 			this.Writer2.WriteText(" " + this.caught);
 			this.Writer2.EndGroup();
-			this.EmitBody(e.CatchBody.Value);
+			this.EmitBody(node.CatchBody.Value);
 			this.caught = outer;
 		}
-		if (e.FinallyBody.HasValue)
+		if (node.FinallyBody.HasValue)
 		{
 			this.Writer2.FlushPending();
 			this.Writer2.WriteText("finally");
-			this.EmitBody(e.FinallyBody.Value);
+			this.EmitBody(node.FinallyBody.Value);
 		}
 	}
 
 	/// <summary>
 	/// Writes a comment line.
 	/// </summary>
-	public override void Visit(NamedNode e, object context)
+	public override void Visit(NamedNode node, object context)
 	{
-		this.Writer2.WriteText("// " + e.Name.Value);
+		this.Writer2.WriteText("// " + node.Name.Value);
 	}
 
 	/// <summary>
 	/// Writes this; every other expression is written by the visit of its own kind.
 	/// </summary>
-	public override void Visit(CallableSymbol e, object context)
+	public override void Visit(CallableSymbol node, object context)
 	{
-		if (e is ThisExpression)
+		if (node is ThisExpression)
 			this.Writer2.WriteText("this");
 	}
 
 	/// <summary>
 	/// Writes a binary operation, the operator between its operands; parentheses are nodes of their own.
 	/// </summary>
-	public override void Visit(BinaryExpression2 e, object context)
+	public override void Visit(BinaryExpression2 node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.Left, null);
-		this.Writer2.WriteText(" " + GetOperatorText(e.Operator.Value) + " ");
-		this.EmitOptional<CallableSymbol>(e.Right, null);
+		this.EmitOptional<CallableSymbol>(node.Left, null);
+		this.Writer2.WriteText(" " + GetOperatorText(node.Operator.Value) + " ");
+		this.EmitOptional<CallableSymbol>(node.Right, null);
 	}
 
 	/// <summary>
 	/// Writes an assignment; that of a property as the call of its setter, with the getter's value for a compound one.
 	/// </summary>
-	public override void Visit(MaxSizeExpression e, object context)
+	public override void Visit(MaxSizeExpression node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.Rank, null);
-		bool setter = IsSetterCall(e.Rank.Value);
-		if (setter && e.Sizes.Value != AssignOperator.Assign)
+		this.EmitOptional<CallableSymbol>(node.Rank, null);
+		bool setter = IsSetterCall(node.Rank.Value);
+		if (setter && node.Sizes.Value != AssignOperator.Assign)
 		{
-			this.WriteSetterValue(e.Rank.Value, GetOperatorText(e.Sizes.Value).TrimEnd('='), e.Bound.Value);
+			this.WriteSetterValue(node.Rank.Value, GetOperatorText(node.Sizes.Value).TrimEnd('='), node.Bound.Value);
 			return;
 		}
 		if (setter)
 			this.Writer2.BeginParenGroup();
 		else
-			this.Writer2.WriteText(" " + GetOperatorText(e.Sizes.Value) + " ");
-		this.EmitOptional<CallableSymbol>(e.Bound, null);
+			this.Writer2.WriteText(" " + GetOperatorText(node.Sizes.Value) + " ");
+		this.EmitOptional<CallableSymbol>(node.Bound, null);
 		if (setter)
 			this.Writer2.EndGroup();
 	}
@@ -562,11 +562,11 @@ internal sealed partial class JavaCodeEmitter
 	/// The name by which a body uses a member: a property is declared as its accessor methods, so it
 	/// is assigned through Set{Name}, to which the assignment passes the value, and read through Get{Name}().
 	/// </summary>
-	private string GetAccessName(CallableSymbol e, string name)
+	private string GetAccessName(CallableSymbol call, string name)
 	{
-		if (!(e.Owner2 is ValueNode2))
+		if (!(call.Owner2 is ValueNode2))
 			return name;
-		return IsSetterCall(e) && e != this.rereadProperty ? "Set" + name : "Get" + name + "()";
+		return IsSetterCall(call) && call != this.rereadProperty ? "Set" + name : "Get" + name + "()";
 	}
 
 	/// <summary>
@@ -609,72 +609,72 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes an expression in the parentheses its place needs.
 	/// </summary>
-	public override void Visit(Forwarder e, object context)
+	public override void Visit(Forwarder node, object context)
 	{
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<CallableSymbol>(e.Target, null);
+		this.EmitOptional<CallableSymbol>(node.Target, null);
 		this.Writer2.EndGroup();
 	}
 
 	/// <summary>
 	/// Writes a call: the called member and its arguments.
 	/// </summary>
-	public override void Visit(MemberGroup2 e, object context)
+	public override void Visit(MemberGroup2 node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.Members, null);
+		this.EmitOptional<CallableSymbol>(node.Members, null);
 		this.Writer2.BeginParenGroup();
-		this.EmitDelimitedList<CallableSymbol>(e.Children, true, null);
+		this.EmitDelimitedList<CallableSymbol>(node.Children, true, null);
 		this.Writer2.EndGroup();
 	}
 
 	/// <summary>
 	/// Writes a member access: the qualifier, ".", a called member's type arguments, the member's name (a property's accessor).
 	/// </summary>
-	public override void Visit(NamedReference e, object context)
+	public override void Visit(NamedReference node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.Qualifier, null);
+		this.EmitOptional<CallableSymbol>(node.Qualifier, null);
 		this.Writer2.WriteText(".");
-		this.WriteAngleList(e.MemberArguments);
-		this.Writer2.WriteText(GetAccessName(e, NameFormatting.Format<Symbol>(this.Style, e.namedMembers)));
+		this.WriteAngleList(node.MemberArguments);
+		this.Writer2.WriteText(GetAccessName(node, NameFormatting.Format<Symbol>(this.Style, node.namedMembers)));
 	}
 
 	/// <summary>
 	/// Writes the condition, then the value when it is true (ElsePart, as the converter fills it), then the value when it is false.
 	/// </summary>
-	public override void Visit(TernaryOperation e, object context)
+	public override void Visit(TernaryOperation node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.Condition, null);
+		this.EmitOptional<CallableSymbol>(node.Condition, null);
 		this.Writer2.WriteText(" ? ");
-		this.EmitOptional<CallableSymbol>(e.ElsePart, null);
+		this.EmitOptional<CallableSymbol>(node.ElsePart, null);
 		this.Writer2.WriteText(" : ");
-		this.EmitOptional<CallableSymbol>(e.ThenPart, null);
+		this.EmitOptional<CallableSymbol>(node.ThenPart, null);
 	}
 
 	/// <summary>
 	/// Writes a cast: the type in parentheses, then the value.
 	/// </summary>
-	public override void Visit(ReferenceExpression e, object context)
+	public override void Visit(ReferenceExpression node, object context)
 	{
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.EmitOptional<LookupResult>(node.Reference, null);
 		this.Writer2.EndGroup();
 		this.Writer2.Space();
-		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.EmitOptional<CallableSymbol>(node.Inner, null);
 	}
 
 	/// <summary>
 	/// Writes an as operation as Java's (x instanceof T ? (T) x : null).
 	/// </summary>
-	public override void Visit(WrappedExpression e, object context)
+	public override void Visit(WrappedExpression node, object context)
 	{
 		this.Writer2.BeginParenGroup();
-		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.EmitOptional<CallableSymbol>(node.Inner, null);
 		this.Writer2.WriteText(" instanceof ");
-		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.EmitOptional<LookupResult>(node.Reference, null);
 		this.Writer2.WriteText(" ? (");
-		this.EmitOptional<LookupResult>(e.Reference, null);
+		this.EmitOptional<LookupResult>(node.Reference, null);
 		this.Writer2.WriteText(") ");
-		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.EmitOptional<CallableSymbol>(node.Inner, null);
 		this.Writer2.WriteText(" : null");
 		this.Writer2.EndGroup();
 	}
@@ -682,9 +682,9 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes the default value of a type: false for boolean, a cast of zero for the other primitive types, null for the rest.
 	/// </summary>
-	public override void Visit(LeafNode e, object context)
+	public override void Visit(LeafNode node, object context)
 	{
-		LookupResult type = e.Reference.Value;
+		LookupResult type = node.Reference.Value;
 		if (type.IsPrimitive(PrimitiveKind.Bool))
 		{
 			this.Writer2.WriteText("false");
@@ -706,64 +706,64 @@ internal sealed partial class JavaCodeEmitter
 	/// Writes a unary operation; an increment or decrement after its operand is written after it, that of a property as
 	/// its setter's call.
 	/// </summary>
-	public override void Visit(PropertyAccessor e, object context)
+	public override void Visit(PropertyAccessor node, object context)
 	{
-		string text = UnaryOperatorTexts[(int)e.AccessorKind.Value];
-		if (IsSetterCall(e.Value.Value))
+		string text = UnaryOperatorTexts[(int)node.AccessorKind.Value];
+		if (IsSetterCall(node.Value.Value))
 		{
-			e.Value.Value.Accept(this, null);
-			this.WriteSetterValue(e.Value.Value, text.Substring(1), null);
+			node.Value.Value.Accept(this, null);
+			this.WriteSetterValue(node.Value.Value, text.Substring(1), null);
 			return;
 		}
-		if (!e.IsSetterOrInit)
+		if (!node.IsSetterOrInit)
 			this.Writer2.WriteText(text);
-		this.EmitOptional<CallableSymbol>(e.Value, null);
-		if (e.IsSetterOrInit)
+		this.EmitOptional<CallableSymbol>(node.Value, null);
+		if (node.IsSetterOrInit)
 			this.Writer2.WriteText(text);
 	}
 
 	/// <summary>
 	/// Writes an indexing: the array (the right operand), then the index (the left operand) in brackets.
 	/// </summary>
-	public override void Visit(BinaryOperation e, object context)
+	public override void Visit(BinaryOperation node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.RightOperand, null);
+		this.EmitOptional<CallableSymbol>(node.RightOperand, null);
 		this.Writer2.BeginBracketGroup();
-		this.EmitOptional<CallableSymbol>(e.LeftOperand, null);
+		this.EmitOptional<CallableSymbol>(node.LeftOperand, null);
 		this.Writer2.EndGroup();
 	}
 
 	/// <summary>
 	/// Writes the creation of an object: new T(arguments).
 	/// </summary>
-	public override void Visit(OverloadSet3 e, object context)
+	public override void Visit(OverloadSet3 node, object context)
 	{
 		this.Writer2.WriteText("new ");
-		this.EmitOptional<TypeReference>(e.Source, null);
+		this.EmitOptional<TypeReference>(node.Source, null);
 		this.Writer2.BeginParenGroup();
-		this.EmitDelimitedList<CallableSymbol>(e.Alternatives, true, null);
+		this.EmitDelimitedList<CallableSymbol>(node.Alternatives, true, null);
 		this.Writer2.EndGroup();
 	}
 
 	/// <summary>
 	/// Writes the creation of an array: new T[length] with a "[]" for each further rank, or new T[] { items }.
 	/// </summary>
-	public override void Visit(CompositeExpression e, object context)
+	public override void Visit(CompositeExpression node, object context)
 	{
 		this.Writer2.WriteText("new ");
-		this.EmitOptional<LookupResult>(e.Result, null);
-		if (e.Receiver.HasValue)
+		this.EmitOptional<LookupResult>(node.Result, null);
+		if (node.Receiver.HasValue)
 		{
 			this.Writer2.BeginBracketGroup();
-			this.EmitOptional<CallableSymbol>(e.Receiver, null);
+			this.EmitOptional<CallableSymbol>(node.Receiver, null);
 			this.Writer2.EndGroup();
-			for (int i = 0; i < e.Position.Value; i++)
+			for (int i = 0; i < node.Position.Value; i++)
 				this.Writer2.WriteText("[]");
 		}
 		else
 		{
 			this.Writer2.WriteText("[] { ");
-			this.EmitDelimitedList<CallableSymbol>(e.Arguments, true, null);
+			this.EmitDelimitedList<CallableSymbol>(node.Arguments, true, null);
 			this.Writer2.WriteText(" }");
 		}
 	}
@@ -771,56 +771,56 @@ internal sealed partial class JavaCodeEmitter
 	/// <summary>
 	/// Writes a literal.
 	/// </summary>
-	public override void Visit(ReferenceLeaf e, object context)
+	public override void Visit(ReferenceLeaf node, object context)
 	{
-		this.EmitOptional<ReferenceBase>(e.target, null);
+		this.EmitOptional<ReferenceBase>(node.target, null);
 	}
 
 	/// <summary>
 	/// Writes an integer literal; a long one gets the L suffix.
 	/// </summary>
-	public override void Visit(ModifierNode e, object context)
+	public override void Visit(ModifierNode node, object context)
 	{
-		this.Writer2.WriteText(e.Timestamp.Value.ToString(CultureInfo.InvariantCulture) + (e.IsStatic.Value ? "L" : ""));
+		this.Writer2.WriteText(node.Timestamp.Value.ToString(CultureInfo.InvariantCulture) + (node.IsStatic.Value ? "L" : ""));
 	}
 
 	/// <summary>
 	/// Writes a real literal in invariant round-trip form; a whole number gets ".0" and a float the f suffix.
 	/// </summary>
-	public override void Visit(RealLiteralNode e, object context)
+	public override void Visit(RealLiteralNode node, object context)
 	{
-		string text = e.IsDouble.Value ? e.Value.Value.ToString("R", CultureInfo.InvariantCulture) : ((float)e.Value.Value).ToString("R", CultureInfo.InvariantCulture);
+		string text = node.IsDouble.Value ? node.Value.Value.ToString("R", CultureInfo.InvariantCulture) : ((float)node.Value.Value).ToString("R", CultureInfo.InvariantCulture);
 		if (text.IndexOfAny(new[] { '.', 'E' }) < 0)
 			text += ".0";
-		this.Writer2.WriteText(e.IsDouble.Value ? text : text + "f");
+		this.Writer2.WriteText(node.IsDouble.Value ? text : text + "f");
 	}
 
 	/// <summary>
 	/// Writes a string literal; its text is stored escaped.
 	/// </summary>
-	public override void Visit(StringLiteralNode e, object context)
+	public override void Visit(StringLiteralNode node, object context)
 	{
-		this.Writer2.WriteText("\"" + e.Text.Value + "\"");
+		this.Writer2.WriteText("\"" + node.Text.Value + "\"");
 	}
 
 	/// <summary>
 	/// Writes a char literal; its text is stored escaped.
 	/// </summary>
-	public override void Visit(NameHolder e, object context)
+	public override void Visit(NameHolder node, object context)
 	{
-		this.Writer2.WriteText("'" + e.Names.Value + "'");
+		this.Writer2.WriteText("'" + node.Names.Value + "'");
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(BoolFlagNode e, object context)
+	public override void Visit(BoolFlagNode node, object context)
 	{
-		this.Writer2.WriteText(e.Enabled.Value ? "true" : "false");
+		this.Writer2.WriteText(node.Enabled.Value ? "true" : "false");
 	}
 
 	/// <summary>
 	/// Writes the null literal.
 	/// </summary>
-	public override void Visit(EmptyNode4 e, object context)
+	public override void Visit(EmptyNode4 node, object context)
 	{
 		this.Writer2.WriteText("null");
 	}

@@ -47,17 +47,17 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	#region Type Tokens
 
 	/// <inheritdoc/>
-	public override void Visit(ForwardingSymbol e, object context)
+	public override void Visit(ForwardingSymbol node, object context)
 	{
-		this.EmitOptional<CallableSymbol>(e.Inner, null);
+		this.EmitOptional<CallableSymbol>(node.Inner, null);
 		this.Writer2.WriteText(" instanceof ");
-		this.EmitOptional<LookupResult>(e.TypeMap, null);
+		this.EmitOptional<LookupResult>(node.TypeMap, null);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(Defaults p, object context)
+	public override void Visit(Defaults node, object context)
 	{
-		switch (p.Type.Value)
+		switch (node.Type.Value)
 		{
 			case PrimitiveKind.Bool:
 				this.Writer2.WriteText("boolean");
@@ -88,7 +88,7 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 				break;
 
 			default:
-				throw ContextErrors.UnknownValue(p.Type.Value);
+				throw ContextErrors.UnknownValue(node.Type.Value);
 		}
 	}
 
@@ -96,13 +96,13 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	#region Enumerations
 
 	/// <inheritdoc/>
-	public override void Visit(OverloadSet2 e, object context)
+	public override void Visit(OverloadSet2 node, object context)
 	{
-		this.AccessLevel(e);
+		this.AccessLevel(node);
 
 		this.Writer2.WriteText("enum ");
 
-		string name = this.Style.GetClassName(e, false);
+		string name = this.Style.GetClassName(node, false);
 		this.Writer2.WriteText(name);
 		// The space before EndLine is trailing, so EndLine trims it and the brace goes on the next
 		// line.
@@ -113,7 +113,7 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 		this.Writer2.Indent();
 		// Each constant ends with "," or, for the last, ";", which must close the constant list
 		// before the field and constructor below.
-		this.VisitAll<ConstantExpression>(e.Overloads, null);
+		this.VisitAll<ConstantExpression>(node.Overloads, null);
 
 		this.Writer2.WriteText("public final int value;");
 		this.Writer2.EndLine();
@@ -130,15 +130,15 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ConstantExpression e, object context)
+	public override void Visit(ConstantExpression node, object context)
 	{
-		this.Writer2.WriteText(this.Style.GetFieldName(e));
+		this.Writer2.WriteText(this.Style.GetFieldName(node));
 		this.Writer2.BeginParenGroup();
-		this.Writer2.WriteText(e.IntValue.Value.ToString());
+		this.Writer2.WriteText(node.IntValue.Value.ToString());
 		this.Writer2.EndGroup();
 
 		// The last constant ends with ";" so the field and constructor that follow are legal Java.
-		this.Writer2.WriteText(ObjectTreeUtil.IsLast(e, null) ? ";" : ",");
+		this.Writer2.WriteText(ObjectTreeUtil.IsLast(node, null) ? ";" : ",");
 		this.Writer2.EndLine();
 		this.Writer2.EndLine();
 	}
@@ -147,13 +147,13 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	#region Declarations
 
 	/// <inheritdoc/>
-	public override void Visit(Symbol t, object context)
+	public override void Visit(Symbol node, object context)
 	{
-		this.EmitNode(t.Declarations);
+		this.EmitNode(node.Declarations);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(DeclarationBase p, object context)
+	public override void Visit(DeclarationBase node, object context)
 	{
 		// The header comment is written with minifying paused so it keeps its line breaks.
 		this.PauseMinify();
@@ -163,12 +163,12 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 		this.Writer2.WriteText("package ");
 		// The package name is the lower-cased unit name, matching the folder Generate builds from
 		// the same name.
-		this.Writer2.WriteText(p.ContainingType.Unit.Name.GetFullName().ToString().ToLowerInvariant());
+		this.Writer2.WriteText(node.ContainingType.Unit.Name.GetFullName().ToString().ToLowerInvariant());
 		this.Writer2.WriteText(";");
 		this.Writer2.EndLine();
 		this.Writer2.EndLine();
 
-		this.EmitNode(p.ImplementsList);
+		this.EmitNode(node.ImplementsList);
 	}
 
 	#endregion
@@ -183,16 +183,16 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(TextFilterNode d, object context)
+	public override void Visit(TextFilterNode node, object context)
 	{
-		this.EmitTaggedDoc(d, "pre");
+		this.EmitTaggedDoc(node, "pre");
 		this.insert_open_p = false;
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(FilterGroupNode d, object context)
+	public override void Visit(FilterGroupNode node, object context)
 	{
-		if (d.IsUnset)
+		if (node.IsUnset)
 		{
 			return;
 		}
@@ -203,11 +203,11 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 		this.Writer2.EndLine();
 		this.insert_open_p = false;
 
-		this.VisitAll<SingleChildNode>(d.Secondary, null);
+		this.VisitAll<SingleChildNode>(node.Secondary, null);
 
-		if (d.Primary.HasItems)
+		if (node.Primary.HasItems)
 		{
-			this.EmitAll<SingleChildNode>(d.Primary);
+			this.EmitAll<SingleChildNode>(node.Primary);
 		}
 
 		this.Writer2.FlushPending();
@@ -218,19 +218,19 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(MemberSourceNode d, object context)
+	public override void Visit(MemberSourceNode node, object context)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(TextStyleNode d, object context)
+	public override void Visit(TextStyleNode node, object context)
 	{
 		this.OpenPrag();
 
 		string tagName;
 
-		switch (d.Style.Value)
+		switch (node.Style.Value)
 		{
 			case TextStyle.Monospaced:
 				tagName = "code";
@@ -246,90 +246,90 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 				break;
 
 			default:
-				throw ContextErrors.UnknownValue(d.Style.Value);
+				throw ContextErrors.UnknownValue(node.Style.Value);
 		}
 
-		this.EmitAttributes(d.Child, tagName);
+		this.EmitAttributes(node.Child, tagName);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(EmptyNode d, object context)
+	public override void Visit(EmptyNode node, object context)
 	{
 		this.OpenPrag();
 		this.Writer2.Write("<br>");
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ContextNode d, object context)
+	public override void Visit(ContextNode node, object context)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(ScopeNode d, object context)
+	public override void Visit(ScopeNode node, object context)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(SingleChildNode d, object context)
+	public override void Visit(SingleChildNode node, object context)
 	{
-		this.EmitAll<FilterNodeBase>(d.Child);
+		this.EmitAll<FilterNodeBase>(node.Child);
 		// After a paragraph the next text node opens a new <p>.
 		this.insert_open_p = true;
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(NamedItemNode d, object context)
+	public override void Visit(NamedItemNode node, object context)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(NameLookupNode d, object context)
+	public override void Visit(NameLookupNode node, object context)
 	{
 		this.OpenPrag();
-		this.Writer2.WriteFormat("<i>{0}</i>", d.Lookup.Name);
+		this.Writer2.WriteFormat("<i>{0}</i>", node.Lookup.Name);
 		this.insert_open_p = true;
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(PairNode d, object context)
+	public override void Visit(PairNode node, object context)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(TypeLookupNode d, object context)
+	public override void Visit(TypeLookupNode node, object context)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(TypeFilterNode d, object context)
+	public override void Visit(TypeFilterNode node, object context)
 	{
 		this.OpenPrag();
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(SingleTextNode ui, object context)
+	public override void Visit(SingleTextNode node, object context)
 	{
 		this.OpenPrag();
-		base.Visit(ui, context);
+		base.Visit(node, context);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(DefaultNode ui, object context)
+	public override void Visit(DefaultNode node, object context)
 	{
 		this.OpenPrag();
-		base.Visit(ui, context);
+		base.Visit(node, context);
 	}
 
 	/// <inheritdoc/>
-	public override void Visit(TextNode3 ui, object context)
+	public override void Visit(TextNode3 node, object context)
 	{
 		this.OpenPrag();
-		base.Visit(ui, context);
+		base.Visit(node, context);
 	}
 
 	/// <summary>
@@ -354,7 +354,7 @@ internal sealed partial class JavaCodeEmitter : SourceWriterBase
 	#region Expressions
 
 	/// <inheritdoc/>
-	public override void Visit(LazyEvaluatedExpression c, object context)
+	public override void Visit(LazyEvaluatedExpression node, object context)
 	{
 		this.Writer2.WriteText("super");
 	}

@@ -35,13 +35,13 @@ internal sealed class JavaGenerator2 : GeneratorBase
 	}
 
 	/// <inheritdoc/>
-	public override void EmitUnit(BlockHandler writer, ReportHandler p)
+	public override void EmitUnit(BlockHandler writer, ReportHandler report)
 	{
 
 	}
 
 	/// <inheritdoc/>
-	public override void Generate(GenerationContext c)
+	public override void Generate(GenerationContext context)
 	{
 		// Clears old .java files from the output tree before writing new ones.
 		this.CleanOutput("*.java", new string[] { "src", "main", "java" });
@@ -64,7 +64,7 @@ internal sealed class JavaGenerator2 : GeneratorBase
 
 			using (var writer = new StringWriter())
 			{
-				using (SourceWriterBase markup = new JavaCodeEmitter(writer, c))
+				using (SourceWriterBase markup = new JavaCodeEmitter(writer, context))
 				{
 					this.ConfigureEmitter(markup);
 
@@ -87,21 +87,21 @@ internal sealed class JavaGenerator2 : GeneratorBase
 	}
 
 	/// <inheritdoc/>
-	public override string GetFieldName(Symbol a)
+	public override string GetFieldName(Symbol field)
 	{
-		return this.resolverBase.GetFieldName(a);
+		return this.resolverBase.GetFieldName(field);
 	}
 
 	/// <inheritdoc/>
-	public override string GetMemberName(ParameterDeclaration a)
+	public override string GetMemberName(ParameterDeclaration member)
 	{
-		return this.resolverBase.GetMemberName(a);
+		return this.resolverBase.GetMemberName(member);
 	}
 
 	/// <inheritdoc/>
-	public override string GetClassName(DeclarationBase a, bool useQualifiers = false)
+	public override string GetClassName(DeclarationBase declaration, bool useQualifiers = false)
 	{
-		return this.resolverBase.GetClassName(a, useQualifiers);
+		return this.resolverBase.GetClassName(declaration, useQualifiers);
 	}
 
 	/// <inheritdoc/>
@@ -141,21 +141,21 @@ internal sealed class JavaGenerator2 : GeneratorBase
 		}
 
 		/// <inheritdoc/>
-		public string GetFieldName(Symbol a)
+		public string GetFieldName(Symbol field)
 		{
-			return RewriteName(this.Base.GetFieldName(a));
+			return RewriteName(this.Base.GetFieldName(field));
 		}
 
 		/// <inheritdoc/>
-		public string GetMemberName(ParameterDeclaration a)
+		public string GetMemberName(ParameterDeclaration member)
 		{
-			return RewriteName(this.Base.GetMemberName(a));
+			return RewriteName(this.Base.GetMemberName(member));
 		}
 
 		/// <inheritdoc/>
-		public string GetClassName(DeclarationBase a, bool useQualifiers = false)
+		public string GetClassName(DeclarationBase declaration, bool useQualifiers = false)
 		{
-			return RewriteName(this.Base.GetClassName(a, useQualifiers));
+			return RewriteName(this.Base.GetClassName(declaration, useQualifiers));
 		}
 
 		/// <summary>

@@ -7,16 +7,16 @@ internal sealed class MemberNameRules : Checker<CoreTypeRegistry>
     {
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        ObjectTreeUtil.Traverse<Symbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<Symbol>(context, false, symbol =>
         {
-            if (x.IsContained)
+            if (symbol.IsContained)
                 return;
 
             // ValueNode2 symbols may share their type's name without a report.
-            if (x.HasTypeName && !(x is ValueNode2))
-                b.Report(x, true, DiagnosticSeverity.Error, "Member name and type name must not be identical!");
+            if (symbol.HasTypeName && !(symbol is ValueNode2))
+                result.Report(symbol, true, DiagnosticSeverity.Error, "Member name and type name must not be identical!");
         });
     }
 }

@@ -16,15 +16,15 @@ internal sealed class MemoEntry {
             return v;
         }
     }
-    public bool Update(int p) {
+    public bool Update(int position) {
         // Same rule at the same position again means a cycle.
-        if (_recall == p) return false; // Circular
+        if (_recall == position) return false; // Circular
         if (_recall >= 0) {
             _layout.Push(_recall);
             // Tracks the deepest nesting reached since the last full unwind.
             _priority = MathUtil.Max(_priority, _layout.Length);
         }
-        _recall = p;
+        _recall = position;
         return true;
     }
 

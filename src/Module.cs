@@ -378,13 +378,13 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
 
         foreach (var child in GetNodes (element, "word-list"))
         {
-            var obj = new WordListEntry ();
+            var entry = new WordListEntry ();
 
-            obj.Kind.StoredValue = ReadEnum <WordListFlavour> (child, "kind");
+            entry.Kind.StoredValue = ReadEnum <WordListFlavour> (child, "kind");
             // Word list paths are stored relative to the base path when possible.
-            obj.Path.Target      = file.NormalizePath (ReadPath (child, "path"));
+            entry.Path.Target      = file.NormalizePath (ReadPath (child, "path"));
 
-            file.WordLists.Add (obj);
+            file.WordLists.Add (entry);
         }
     }
 
@@ -396,13 +396,13 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
     {
         foreach (var child in GetNodes (element, "ignore"))
         {
-            OperatorFilterNode obj;
-            rules.Add (obj = new OperatorFilterNode ());
+            OperatorFilterNode rule;
+            rules.Add (rule = new OperatorFilterNode ());
 
-            obj.LeftValue.Target          = ReadString (child, "message", "");
-            obj.LeftOperator.StoredValue  = ReadEnum <OperatorFilterNode.Operator> (child, "message-op", OperatorFilterNode.Operator.Equal);
-            obj.RightValue.Target         = ReadString (child, "node", "");
-            obj.RightOperator.StoredValue = ReadEnum <OperatorFilterNode.Operator> (child, "node-op", OperatorFilterNode.Operator.Prefix);
+            rule.LeftValue.Target          = ReadString (child, "message", "");
+            rule.LeftOperator.StoredValue  = ReadEnum <OperatorFilterNode.Operator> (child, "message-op", OperatorFilterNode.Operator.Equal);
+            rule.RightValue.Target         = ReadString (child, "node", "");
+            rule.RightOperator.StoredValue = ReadEnum <OperatorFilterNode.Operator> (child, "node-op", OperatorFilterNode.Operator.Prefix);
         }
     }
 
@@ -416,12 +416,12 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
 
         foreach (var child in GetNodes (element, "filter"))
         {
-            FilterRule obj;
-            list.Add (obj = new FilterRule ());
+            FilterRule filter;
+            list.Add (filter = new FilterRule ());
 
-            obj.Pattern.Target      = ReadPath   (child, "prefix", null);
-            obj.Name.Target         = ReadString (child, "suffix", null);
-            obj.Counter.StoredValue = ReadInt    (child, "priority", 0);
+            filter.Pattern.Target      = ReadPath   (child, "prefix", null);
+            filter.Name.Target         = ReadString (child, "suffix", null);
+            filter.Counter.StoredValue = ReadInt    (child, "priority", 0);
         }
     }
 
@@ -432,11 +432,11 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
 
         foreach (var child in GetNodes (element, "filter"))
         {
-            ScopeEntry obj;
-            list.Add (obj = new ScopeEntry ());
+            ScopeEntry entry;
+            list.Add (entry = new ScopeEntry ());
 
-            obj.Key.Target          = ReadString (child, "prefix");
-            obj.Counter.StoredValue = ReadInt    (child, "priority", 0);
+            entry.Key.Target          = ReadString (child, "prefix");
+            entry.Counter.StoredValue = ReadInt    (child, "priority", 0);
         }
     }
 
@@ -562,11 +562,11 @@ sealed partial class ProjectFile : ContextHolder, IProjectSource, ContextBase, I
 
         foreach (var child in GetNodes (element, "option"))
         {
-            GlobalProperty obj;
-            options.Add (obj = new GlobalProperty ());
+            GlobalProperty option;
+            options.Add (option = new GlobalProperty ());
 
-            obj.Name.Target  = ReadString (child, "name" );
-            obj.Value.Target = ReadString (child, "value");
+            option.Name.Target  = ReadString (child, "name" );
+            option.Value.Target = ReadString (child, "value");
         }
     }
 

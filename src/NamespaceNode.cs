@@ -36,7 +36,7 @@ internal sealed partial class NamespaceNode : SymbolNode, PrimitiveType, ICxName
         namespaces = new RankedTreeMap<MethodName, NamespaceNode>(new Comparison2<MethodName>(DefaultComparers<MethodName>.Compare), 12);
     }
 
-    // this: Parent,  a: Child
-    internal void AddType(CodeUnit a)
-        => types.SetValue(a.Declaration.Name, (CodeUnit)a.SetParent(this));
+    // this: Parent,  type: Child
+    internal void AddType(CodeUnit type)
+        => types.SetValue(type.Declaration.Name, (CodeUnit)type.SetParent(this));
 }

@@ -14,27 +14,27 @@ internal sealed class NamingWordLists
     /// Without a project file all lists stay empty; otherwise every listed word file is loaded
     /// before the project ids are checked.
     /// </summary>
-    public NamingWordLists(ProjectFile a = null)
+    public NamingWordLists(ProjectFile projectFile = null)
     {
         this.dictionaryWords = new KeyBuffer<string>(12);
         this.abbreviationWords = new KeyBuffer<string>(12);
         this.reservedWords = new KeyBuffer<string>(12);
-        if (a == null)
+        if (projectFile == null)
             return;
-        foreach (WordListEntry entry in a.WordLists)
-            this.LoadWordList(a.ResolvePath(entry.Path.aidf), entry.Kind.aidi);
-        a.VerifyProjectIds();
-        a.ResolveProjects();
+        foreach (WordListEntry entry in projectFile.WordLists)
+            this.LoadWordList(projectFile.ResolvePath(entry.Path.aidf), entry.Kind.aidi);
+        projectFile.VerifyProjectIds();
+        projectFile.ResolveProjects();
     }
 
     /// <summary>
     /// Appends trimmed, non-empty lines to the chosen list and drops the cached set built from it,
     /// so the next access rebuilds that set. Unknown kinds are ignored.
     /// </summary>
-    public void LoadWordList(FilePath a, WordListFlavour b)
+    public void LoadWordList(FilePath path, WordListFlavour kind)
     {
         KeyBuffer<string> words;
-        switch (b)
+        switch (kind)
         {
             case WordListFlavour.Reserved:
                 words = this.reservedWords;
@@ -53,13 +53,13 @@ internal sealed class NamingWordLists
             default:
                 return;
         }
-        words.AddRange(DocCommentParser.FromText(PathExtensions.ReadAllText(a, TextEncoding.Utf8, false)).Select(line => line.Trim()).Where(line => line.Length > 0));
+        words.AddRange(DocCommentParser.FromText(PathExtensions.ReadAllText(path, TextEncoding.Utf8, false)).Select(line => line.Trim()).Where(line => line.Length > 0));
     }
 
-    public ProjectBuilder CreateSession(Workspace a)
+    public ProjectBuilder CreateSession(Workspace workspace)
     {
-        a.PrepareSession();
-        return new ProjectBuilder(this, a);
+        workspace.PrepareSession();
+        return new ProjectBuilder(this, workspace);
     }
 
     internal ReservedWordRule ReservedWordSet => this.reservedWordSet ?? (this.reservedWordSet = new ReservedWordRule(this.reservedWords));

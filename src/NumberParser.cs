@@ -53,11 +53,11 @@ internal sealed class NumberParser {
     public static double ParseDoubleOrDefault(string text, double defaultValue = 0d) {
         if (StringUtil.IsNullOrEmpty(text)) return defaultValue;
         var sb = new CharArrayBuilder(32);
-        // The later of '.' and ',' is taken as the decimal mark. "1.234,5" gives a<b, so dots are
+        // The later of '.' and ',' is taken as the decimal mark. "1.234,5" gives lastDot<lastComma, so dots are
         // dropped and the comma becomes '.', giving 1234.5. "1,234.5" drops commas and gives
         // 1234.5.
-        var a = text.LastIndexOf("."); var b = text.LastIndexOf(",");
-        var dec = (a < b); var com = (a > b);
+        var lastDot = text.LastIndexOf("."); var lastComma = text.LastIndexOf(",");
+        var dec = (lastDot < lastComma); var com = (lastDot > lastComma);
         foreach (var c in text) {
             if (CharCategories.IsWhitespace(c)) continue;
             if (dec && c == '.') continue;
@@ -196,8 +196,8 @@ internal sealed class NumberParser {
         return _text.Substring(_pos, _len - _pos);
     }
 
-    private ParseException Fail(string prefix, int position, string o) {
-        return ParseDiagnostic.Expected(position, o).Fail(prefix, TokenReader.Create(_text));
+    private ParseException Fail(string prefix, int position, string expected) {
+        return ParseDiagnostic.Expected(position, expected).Fail(prefix, TokenReader.Create(_text));
     }
     private long ParseInteger10() {
         var p = _pos; long r = 0; long s = 1;
@@ -234,10 +234,10 @@ internal sealed class NumberParser {
             r = r * 16 + v;
         }
     }
-    private double ParseRange(int p, int q) {
-        // Only the p..q slice is parsed, so the caller's scan alone sets the bounds.
-        var v = DoubleFormatter.ParseDouble(_text, p, q);
-        if (MathUtil.IsNaN(v)) throw Fail("Parse.NumberInternal", p, "float");
+    private double ParseRange(int start, int end) {
+        // Only the start..end slice is parsed, so the caller's scan alone sets the bounds.
+        var v = DoubleFormatter.ParseDouble(_text, start, end);
+        if (MathUtil.IsNaN(v)) throw Fail("Parse.NumberInternal", start, "float");
         return v;
     }
 

@@ -174,20 +174,20 @@ internal sealed partial class ParserContext : DisposableBase {
         }
         return source.CharAt(offset);
     }
-    public ParserContext Reset(Grammar g = null, SourceText input = null) {
+    public ParserContext Reset(Grammar grammar = null, SourceText input = null) {
         source = input;
-        if (g == null) {
+        if (grammar == null) {
             _grammars = null;
             _rules = null;
             _tokenTypes = null;
             _idSizes = Edge.Empty;
         } else {
-            _grammars = g.Dependents;
-            _rules = g.Expressions;
-            _tokenTypes = g.Names;
+            _grammars = grammar.Dependents;
+            _rules = grammar.Expressions;
+            _tokenTypes = grammar.Names;
             // The memo table is created only once per context and only when the grammar has
             // memoized rules; after that it is cleared and kept.
-            if (_memos == null && g.MemoizedRules.Length > 0) _memos = new CountSet<GrammarRule, MemoEntry>(64);
+            if (_memos == null && grammar.MemoizedRules.Length > 0) _memos = new CountSet<GrammarRule, MemoEntry>(64);
             // Sizes come from the grammar's index tables; packing ids in AddNode and unpacking
             // them in BuildNodes both depend on them.
             _idSizes = new Edge(_tokenTypes.Count, _rules.Count, _grammars.Count);
@@ -287,18 +287,18 @@ internal sealed partial class ParserContext : DisposableBase {
     }
 
     internal void AddNode(GrammarRule rule, string tokenType, int start, int end) {
-        var a = _tokenTypes.IndexOf(tokenType, false);
+        var tokenId = _tokenTypes.IndexOf(tokenType, false);
         // Index 0 means not found; valid ids start at 1, so 1 is subtracted before packing.
-        if (a == 0) { TinmanException.Report("ParserContext.Ast", "Unknown token"); return; }
-        var b = _rules.IndexOf(rule, false);
-        if (b == 0) { TinmanException.Report("ParserContext.Ast", "Unknown rule"); return; }
+        if (tokenId == 0) { TinmanException.Report("ParserContext.Ast", "Unknown token"); return; }
+        var ruleId = _rules.IndexOf(rule, false);
+        if (ruleId == 0) { TinmanException.Report("ParserContext.Ast", "Unknown rule"); return; }
         var grammar = _rulesWithNodes.Peek().ParentGrammar;
-        var c = _grammars.IndexOf(grammar, false);
-        if (c == 0) { TinmanException.Report("ParserContext.Ast", "Unknown grammar"); return; }
+        var grammarId = _grammars.IndexOf(grammar, false);
+        if (grammarId == 0) { TinmanException.Report("ParserContext.Ast", "Unknown grammar"); return; }
         _outs.EnsureCapacity(_outs.Count + 3);
         // Mixed-radix packing offset by 3 to stay clear of the markers. With 5 token types and 4
-        // rules, ids a=2, b=3, c=1 give 3+1+2*5 = 14.
-        _outs.Add(3 + (a - 1) + ((b - 1) + (c - 1) * _idSizes.RuleCount) * _idSizes.TokenCount);
+        // rules, ids tokenId=2, ruleId=3, grammarId=1 give 3+1+2*5 = 14.
+        _outs.Add(3 + (tokenId - 1) + ((ruleId - 1) + (grammarId - 1) * _idSizes.RuleCount) * _idSizes.TokenCount);
         _outs.Add(start);
         _outs.Add(end);
     }

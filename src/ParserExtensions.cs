@@ -47,9 +47,9 @@ internal static class ParserExtensions {
             v.Input = ctx.source;
             state = new ConfigState(ArrayUtil2<Diagnostic2>.FromItem(v));
         }
-        var result2 = new ParseResult(ctx.endOffset, ctx.startOffset, ctx.errorCount, null, state);
+        var result = new ParseResult(ctx.endOffset, ctx.startOffset, ctx.errorCount, null, state);
         ctx.Reset(null, null);
-        return result2;
+        return result;
     }
 
     public static NameSyntax ParseToTree(this GrammarSymbol @this, string path) {

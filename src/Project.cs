@@ -391,19 +391,19 @@ internal sealed partial class Workspace : ContextHolder
 		}
 	}
 
-	private static byte[] read_bytes(System.IO.Stream s, int n)
+	private static byte[] read_bytes(System.IO.Stream stream, int n)
 	{
-		byte[] b = new byte[n];
+		byte[] buffer = new byte[n];
 		// Stream.Read may return fewer bytes than asked, so reading loops until n bytes arrive; a
 		// zero read means the file ended early.
 		for (int i = 0; i < n; )
 		{
 			int count;
-			if ((count = s.Read(b, i, n - i)) == 0)
+			if ((count = stream.Read(buffer, i, n - i)) == 0)
 				throw ContextErrors.FileFormatError("end of file");
 			i += count;
 		}
-		return b;
+		return buffer;
 	}
 
 	internal Scope CreateInfo(Project project)

@@ -206,8 +206,8 @@ internal sealed class ProjectBuilder
         // stable order; failed files share the empty name.
         Array.Sort(files, (a, b) =>
         {
-            int num;
-            return (num = a.Item3.CompareTo(b.Item3)) == 0 ? a.Item2.CompareTo(b.Item2) : num;
+            int order;
+            return (order = a.Item3.CompareTo(b.Item3)) == 0 ? a.Item2.CompareTo(b.Item2) : order;
         });
 
         ErrorCollector errors = new ErrorCollector();

@@ -10,5 +10,5 @@ internal interface ProjectGeneratorBase
     /// </summary>
     string aibb => Name;
 
-    FileContext BuildProjectModel(Project a, BuildTarget b, bool x = false);
+    FileContext BuildProjectModel(Project project, BuildTarget target, bool generationPass = false);
 }

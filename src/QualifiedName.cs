@@ -144,12 +144,12 @@ internal struct QualifiedName : IEquatable<QualifiedName>, IComparable<Qualified
         parts[0]  = new MethodName(key);
     }
 
-    internal QualifiedName(bool global, string p1, string p2)
+    internal QualifiedName(bool global, string qualifier, string name)
     {
         this.global = global;
         parts     = new MethodName[2];
-        parts[0]  = new MethodName(p1);
-        parts[1]  = new MethodName(p2);
+        parts[0]  = new MethodName(qualifier);
+        parts[1]  = new MethodName(name);
     }
 
     internal QualifiedName(bool global, MethodName[] parts)

@@ -9,31 +9,31 @@ internal sealed class QualifiedNameRules : Checker<CoreTypeRegistry>
     {
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
-        ObjectTreeUtil.Traverse<TypeReference>(a, false, x =>
+        ObjectTreeUtil.Traverse<TypeReference>(context, false, reference =>
         {
             // Invalid qualified type.
-            Context c = x.Reference.Value;
+            Context qualifiedName = reference.Reference.Value;
             // Root contexts and contexts of depth 1 have no qualifier to check.
-            if (c.IsRoot || c.Depth == 1)
+            if (qualifiedName.IsRoot || qualifiedName.Depth == 1)
                 return;
 
             // The disposable name is exempt, both as the type found through the qualifier and as
             // the resolved declaration.
-            DeclarationBase d; if ((d = FilterQueries.EnumerateMembers(x, c.Qualifier).FirstOrDefault()) == null || d.FullName == WellKnownNames.DisposableName)
+            DeclarationBase found; if ((found = FilterQueries.EnumerateMembers(reference, qualifiedName.Qualifier).FirstOrDefault()) == null || found.FullName == WellKnownNames.DisposableName)
                 return;
 
-            DeclarationBase e = x.Declaration;
-            if (e != null && d == e)
+            DeclarationBase declaration = reference.Declaration;
+            if (declaration != null && found == declaration)
                 return;
 
-            if (e != null && e.FullName == WellKnownNames.DisposableName)
+            if (declaration != null && declaration.FullName == WellKnownNames.DisposableName)
                 return;
 
             // A missing resolved declaration is reported with the text "null" on the right-hand
             // side.
-            b.Report(x, true, DiagnosticSeverity.Warning, "Qualified named type is invalid: '{0}' != '{1}'", d.FullName, e == null ? "null" : (string)e.FullName);
+            result.Report(reference, true, DiagnosticSeverity.Warning, "Qualified named type is invalid: '{0}' != '{1}'", found.FullName, declaration == null ? "null" : (string)declaration.FullName);
         });
     }
 }

@@ -13,25 +13,25 @@ internal sealed class ReservedWordRule : Checker<CoreTypeRegistry>
         this.words = new HashSet<string>(reservedWords);
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
         if (this.words.Count == 0)
             return;
-        ObjectTreeUtil.Traverse<DeclarationBase>(a, false, x =>
+        ObjectTreeUtil.Traverse<DeclarationBase>(context, false, node =>
         {
-            if (!x.IsPartial)
-                Check(b, x, x.Name.Target);
+            if (!node.IsPartial)
+                Check(result, node, node.Name.Target);
         });
-        ObjectTreeUtil.Traverse<Symbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<Symbol>(context, false, node =>
         {
-            if (!x.IsContained)
-                Check(b, x, x.Name.Target);
+            if (!node.IsContained)
+                Check(result, node, node.Name.Target);
         });
     }
 
-    private void Check(DiagnosticCollector b, ContextBase node, string name)
+    private void Check(DiagnosticCollector result, ContextBase node, string name)
     {
         if (name != null && this.words.Contains(name))
-            b.Report(node, true, DiagnosticSeverity.Error, "Name '{0}' is a reserved word!", name);
+            result.Report(node, true, DiagnosticSeverity.Error, "Name '{0}' is a reserved word!", name);
     }
 }

@@ -7,15 +7,15 @@ internal sealed class SideEffectRules : Checker<CoreTypeRegistry>
     {
     }
 
-    public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+    public void Analyze(CoreTypeRegistry context, DiagnosticCollector result)
     {
         // Expressions with multiple side effects.
-        ObjectTreeUtil.Traverse<CallableSymbol>(a, false, x =>
+        ObjectTreeUtil.Traverse<CallableSymbol>(context, false, expression =>
         {
             // An arity above 1 is taken to mean more than one side effect in a nested expression;
             // that is reported as an error.
-            if (x.Arity > 1)
-                b.Report(x, true, DiagnosticSeverity.Error, "Expressions with more than one side effect must not be nested!");
+            if (expression.Arity > 1)
+                result.Report(expression, true, DiagnosticSeverity.Error, "Expressions with more than one side effect must not be nested!");
         });
     }
 }

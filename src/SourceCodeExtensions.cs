@@ -1,14 +1,14 @@
 internal static class SourceCodeExtensions {
-    public static string ToSourceCode(this CodeNode b, int mw = 100, string sp = "  ", FormatOptions flags = FormatOptions.None) {
-        return ToSourceCode(b, null, mw, sp, flags);
+    public static string ToSourceCode(this CodeNode node, int maxWidth = 100, string indentUnit = "  ", FormatOptions flags = FormatOptions.None) {
+        return ToSourceCode(node, null, maxWidth, indentUnit, flags);
     }
-    public static string ToSourceCode(this CodeNode b, ScopedSettings settings, int mw = 100, string sp = "  ", FormatOptions flags = FormatOptions.None) {
+    public static string ToSourceCode(this CodeNode node, ScopedSettings settings, int maxWidth = 100, string indentUnit = "  ", FormatOptions flags = FormatOptions.None) {
         try {
             var sb = new MemoryTextStream(1024L);
-            using (var p = new CodeWriter(sb, mw, sp, flags)) {
+            using (var p = new CodeWriter(sb, maxWidth, indentUnit, flags)) {
                 // A null settings argument is replaced with an empty ScopedSettings for this call
                 // only.
-                b.WriteTo(p, settings ?? new ScopedSettings());
+                node.WriteTo(p, settings ?? new ScopedSettings());
                 p.Flush();
                 return sb.ToString();
             }

@@ -11,7 +11,7 @@ internal sealed class VariableStatement : Statement, IDescriptorSource, IConvert
 	/// <summary>
 	/// Emit writes the variable's own declaration text followed by a semicolon.
 	/// </summary>
-	public VariableStatement(ConstantSymbol a) => variable = SymbolFinder<ConstantSymbol>.SubstituteIn(a, this);
+	public VariableStatement(ConstantSymbol symbol) => variable = SymbolFinder<ConstantSymbol>.SubstituteIn(symbol, this);
 
 	public override void Accept(IVisitor visitor, object data = null) => visitor.Visit(this, data);
 

@@ -11,11 +11,11 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
     /// <summary>
     /// Does nothing for targets whose language is not C++.
     /// </summary>
-    public void UpdateVcxprojFilters(Project a, BuildTarget b, bool x, bool y)
+    public void UpdateVcxprojFilters(Project project, BuildTarget target, bool splitInternals, bool generationPass)
     {
-        if (b.LanguageHandler.aibb != "C++")
+        if (target.LanguageHandler.aibb != "C++")
             return;
-        UpdateProjectFiles(a, b, x, y);
+        UpdateProjectFiles(project, target, splitInternals, generationPass);
     }
 
     private VcxprojFilterWriter()
@@ -26,35 +26,35 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
     /// A missing file counts as empty content, so it is always written. The file is left untouched
     /// when the serialized bytes are equal, which keeps timestamps stable.
     /// </summary>
-    private static void SaveIfChanged(string a, XmlDocument b)
+    private static void SaveIfChanged(string path, XmlDocument document)
     {
-        byte[] a1;
+        byte[] existing;
         try
         {
-            a1 = File.ReadAllBytes(a);
+            existing = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)
         {
-            a1 = new byte[0];
+            existing = new byte[0];
         }
         byte[] array;
         using (MemoryStream memoryStream = new MemoryStream())
         {
-            b.Save(memoryStream);
+            document.Save(memoryStream);
             memoryStream.Flush();
             array = memoryStream.ToArray();
-            if (DefaultEquality<byte>.ArrayEquals(a1, array))
+            if (DefaultEquality<byte>.ArrayEquals(existing, array))
                 return;
         }
-        File.WriteAllBytes(a, array);
+        File.WriteAllBytes(path, array);
     }
 
-    private static void RemoveNodes(XmlNodeList a)
+    private static void RemoveNodes(XmlNodeList nodes)
     {
-        if (a == null)
+        if (nodes == null)
             return;
         // Nodes are removed one by one through their parents; a node already detached is skipped.
-        foreach (XmlNode oldChild in a)
+        foreach (XmlNode oldChild in nodes)
         {
             XmlNode parentNode;
             if ((parentNode = oldChild.ParentNode) != null)
@@ -63,92 +63,92 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
     }
 
     /// <summary>
-    /// Collects headers (items1) and sources (items2) relative to the target directory, and maps
+    /// Collects headers and sources relative to the target directory, and maps
     /// each file to a filter folder taken from the declaring type's path below the project target.
     /// </summary>
-    private static void UpdateProjectFiles(Project a, BuildTarget b, bool x, bool y)
+    private static void UpdateProjectFiles(Project project, BuildTarget target, bool splitInternals, bool generationPass)
     {
-        string str1 = b.ResolvePath(a, y).ToString();
+        string targetDir = target.ResolvePath(project, generationPass).ToString();
         ElementFilter filter;
-        if ((filter = b.CreateCodeGenerator(a, y) as ElementFilter) == null)
+        if ((filter = target.CreateCodeGenerator(project, generationPass) as ElementFilter) == null)
             return;
-        ISet<string> items1 = new SortedSet<string>();
-        ISet<string> items2 = new SortedSet<string>();
-        DeclarationBase[] items = a.Items;
+        ISet<string> headers = new SortedSet<string>();
+        ISet<string> sources = new SortedSet<string>();
+        DeclarationBase[] items = project.Items;
         ISet<string> set = new SortedSet<string>();
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         foreach (DeclarationBase item in items)
         {
             if (ElementFilter.IsGenerated(item))
             {
-                int start = a.Target.aidf.Depth;
-                string str2;
-                // With x set, non-public items go under "_Internals" and their primary file is
+                int start = project.Target.aidf.Depth;
+                string folder;
+                // With splitInternals set, non-public items go under "_Internals" and their primary file is
                 // left out of the project.
-                if (!x || item.IsPublic)
+                if (!splitInternals || item.IsPublic)
                 {
                     Context path = item.ContainingType.Names.aidf;
                     path = path.SubName(start, path.Depth - start);
-                    str2 = path.JoinWith("\\");
+                    folder = path.JoinWith("\\");
                 }
                 else
-                    str2 = "_Internals";
-                set.Add(str2);
-                if (!x || item.IsPublic)
+                    folder = "_Internals";
+                set.Add(folder);
+                if (!splitInternals || item.IsPublic)
                 {
                     // The substring drops the target directory and its separator, so keys are
                     // relative to it.
-                    string key = filter.HeaderPath(item, false).ToString().Substring(str1.Length + 1);
-                    dictionary[key] = str2;
-                    items1.Add(key);
+                    string key = filter.HeaderPath(item, false).ToString().Substring(targetDir.Length + 1);
+                    dictionary[key] = folder;
+                    headers.Add(key);
                 }
                 if (ElementFilter.HasDefinitionsFile(item))
                 {
-                    if (x)
+                    if (splitInternals)
                     {
-                        // With x set, a secondary file of an item with children is skipped
+                        // With splitInternals set, a secondary file of an item with children is skipped
                         // entirely, with no folder and no project entry.
                         if (item.HasChildren)
                             continue;
-                        str2 = "_Internals";
+                        folder = "_Internals";
                     }
-                    string key = filter.DefinitionsPath(item, false).ToString().Substring(str1.Length + 1);
-                    dictionary[key] = str2;
+                    string key = filter.DefinitionsPath(item, false).ToString().Substring(targetDir.Length + 1);
+                    dictionary[key] = folder;
                     if (item.HasChildren)
-                        items1.Add(key);
+                        headers.Add(key);
                     else
-                        items2.Add(key);
+                        sources.Add(key);
                 }
             }
         }
-        foreach (string file in Directory.GetFiles(str1, "*.vcxproj"))
+        foreach (string file in Directory.GetFiles(targetDir, "*.vcxproj"))
         {
             // Copies are passed because UpdateVcxprojItems adds existing entries to the sets it
             // receives.
-            UpdateVcxprojItems(file, new SortedSet<string>(items2), new SortedSet<string>(items1), path => !filter.IsNameAllowed(path));
+            UpdateVcxprojItems(file, new SortedSet<string>(sources), new SortedSet<string>(headers), path => !filter.IsNameAllowed(path));
             WriteFiltersDocument(file + ".filters", set, dictionary);
         }
     }
 
     /// <summary>
-    /// b receives ClCompile paths and x ClInclude paths. When y is given, existing entries that y
+    /// compileItems receives ClCompile paths and includeItems ClInclude paths. When keep is given, existing entries that keep
     /// accepts, or whose path starts with "..", are kept by adding them to those sets before all
     /// old entries are removed.
     /// </summary>
-    internal static void UpdateVcxprojItems(string a, ISet<string> b, ISet<string> x, ItemFilterDelegate y = null)
+    internal static void UpdateVcxprojItems(string projectFile, ISet<string> compileItems, ISet<string> includeItems, ItemFilterDelegate keep = null)
     {
-        if (!File.Exists(a))
+        if (!File.Exists(projectFile))
             return;
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.XmlResolver = null;
-        xmlDocument.Load(a);
+        xmlDocument.Load(projectFile);
         XmlElement documentElement;
         if ((documentElement = xmlDocument.DocumentElement) == null)
             return;
         XmlNamespaceManager nsmgr = new XmlNamespaceManager(new NameTable());
         nsmgr.AddNamespace("msb", "http://schemas.microsoft.com/developer/msbuild/2003");
         XmlElement xmlElement;
-        if (y != null)
+        if (keep != null)
         {
             XmlNodeList xmlNodeList;
             if ((xmlNodeList = xmlDocument.SelectNodes("/msb:Project/msb:ItemGroup/msb:ClCompile/@Include", nsmgr)) != null)
@@ -156,8 +156,8 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 foreach (XmlAttribute xmlAttribute in xmlNodeList)
                 {
                     string str = xmlAttribute.Value;
-                    if (y(str) || str.StartsWith(".."))
-                        b.Add(str);
+                    if (keep(str) || str.StartsWith(".."))
+                        compileItems.Add(str);
                 }
             }
             if ((xmlNodeList = xmlDocument.SelectNodes("/msb:Project/msb:ItemGroup/msb:ClInclude/@Include", nsmgr)) != null)
@@ -165,8 +165,8 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 foreach (XmlAttribute xmlAttribute in xmlNodeList)
                 {
                     string str = xmlAttribute.Value;
-                    if (y(str) || str.StartsWith(".."))
-                        x.Add(str);
+                    if (keep(str) || str.StartsWith(".."))
+                        includeItems.Add(str);
                 }
             }
         }
@@ -175,13 +175,13 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
         // Drops the item groups left empty by the removal above, so repeated runs do not pile up
         // empty groups.
         RemoveNodes(xmlDocument.SelectNodes("/msb:Project/msb:ItemGroup[count(*)=0]", nsmgr));
-        if (b != null && b.Count > 0)
+        if (compileItems != null && compileItems.Count > 0)
         {
             // Elements need the MSBuild namespace, otherwise they serialize with an empty xmlns
             // and MSBuild would not recognize them.
             xmlElement = xmlDocument.CreateElement("ItemGroup", "http://schemas.microsoft.com/developer/msbuild/2003");
             documentElement.AppendChild(xmlElement);
-            foreach (string str in b)
+            foreach (string str in compileItems)
             {
                 XmlElement element = xmlDocument.CreateElement("ClCompile", "http://schemas.microsoft.com/developer/msbuild/2003");
                 XmlAttribute attribute = xmlDocument.CreateAttribute("Include");
@@ -190,11 +190,11 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 xmlElement.AppendChild(element);
             }
         }
-        if (x != null && x.Count > 0)
+        if (includeItems != null && includeItems.Count > 0)
         {
             xmlElement = xmlDocument.CreateElement("ItemGroup", "http://schemas.microsoft.com/developer/msbuild/2003");
             documentElement.AppendChild(xmlElement);
-            foreach (string str in x)
+            foreach (string str in includeItems)
             {
                 XmlElement element = xmlDocument.CreateElement("ClInclude", "http://schemas.microsoft.com/developer/msbuild/2003");
                 XmlAttribute attribute = xmlDocument.CreateAttribute("Include");
@@ -203,7 +203,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 xmlElement.AppendChild(element);
             }
         }
-        SaveIfChanged(a, xmlDocument);
+        SaveIfChanged(projectFile, xmlDocument);
     }
 
     /// <summary>
@@ -211,9 +211,9 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
     /// entry per file. Files ending in .cpp become ClCompile and all others ClInclude.
     /// </summary>
     internal static void WriteFiltersDocument(
-      string a,
-      IEnumerable<string> b,
-      IEnumerable<KeyValuePair<string, string>> x)
+      string path,
+      IEnumerable<string> folders,
+      IEnumerable<KeyValuePair<string, string>> fileFolders)
     {
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.AppendChild(xmlDocument.CreateXmlDeclaration("1.0", "utf-8", null));
@@ -222,7 +222,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
         xmlElement.SetAttribute("xmlns", "http://schemas.microsoft.com/developer/msbuild/2003");
         xmlDocument.AppendChild(xmlElement);
         xmlElement.AppendChild(xmlElement = xmlDocument.CreateElement("ItemGroup"));
-        foreach (string str in b)
+        foreach (string str in folders)
         {
             if (!string.IsNullOrWhiteSpace(str))
             {
@@ -237,7 +237,7 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
                 xmlElement.AppendChild(element);
             }
         }
-        foreach (KeyValuePair<string, string> keyValuePair in x)
+        foreach (KeyValuePair<string, string> keyValuePair in fileFolders)
         {
             XmlElement element;
             if (keyValuePair.Key.EndsWith(".cpp"))
@@ -253,10 +253,10 @@ internal sealed class VcxprojFilterWriter : ProjectUpdateBase
             }
             xmlElement.AppendChild(element);
         }
-        SaveIfChanged(a, xmlDocument);
+        SaveIfChanged(path, xmlDocument);
     }
 
     public static readonly VcxprojFilterWriter Instance = new VcxprojFilterWriter();
 
-    internal delegate bool ItemFilterDelegate(string p0);
+    internal delegate bool ItemFilterDelegate(string path);
 }

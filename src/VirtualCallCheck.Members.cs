@@ -7,14 +7,14 @@ internal sealed partial class VirtualCallCheck
 		/// itself: no implementation stands behind such a call. An abstract member declared further
 		/// up may be implemented by the base type, so it is not reported.
 		/// </summary>
-		internal void CheckCall(CallExpression a)
+		internal void CheckCall(CallExpression call)
 		{
-			IContainer container = a.Method.Container;
-			if (container == null || a.Method.Value == null)
+			IContainer container = call.Method.Container;
+			if (container == null || call.Method.Value == null)
 			{
 				return;
 			}
-			NamedReference access = a.Method.Value.Items.Value as NamedReference;
+			NamedReference access = call.Method.Value.Items.Value as NamedReference;
 			if (access == null || !(access.Qualifier.Value is LazyEvaluatedExpression))
 			{
 				return;
@@ -25,12 +25,12 @@ internal sealed partial class VirtualCallCheck
 				return;
 			}
 			MemberFilterContext filter = new MemberFilterContext();
-			filter.Candidate = a;
-			if (a.Method.Value.Target.Declaration == null || !filter.Matches(container.DeclaringType))
+			filter.Candidate = call;
+			if (call.Method.Value.Target.Declaration == null || !filter.Matches(container.DeclaringType))
 			{
 				return;
 			}
-			Reporter.Report(a, true, DiagnosticSeverity.Error, "Base call to abstract method!");
+			Reporter.Report(call, true, DiagnosticSeverity.Error, "Base call to abstract method!");
 		}
 	}
 }

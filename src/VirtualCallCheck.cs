@@ -8,13 +8,13 @@ internal sealed partial class VirtualCallCheck : Checker<CoreTypeRegistry>
 	{
 	}
 
-	public void Analyze(CoreTypeRegistry a, DiagnosticCollector b)
+	public void Analyze(CoreTypeRegistry registry, DiagnosticCollector result)
 	{
 		ReporterContext context = new ReporterContext();
-		context.Reporter = b;
+		context.Reporter = result;
 		// Each Analyze call gets its own context, so the visitor callback reports to this run's
 		// collector only.
-		ObjectTreeUtil.VisitAll<CallExpression>(a, false, context.CheckCall);
+		ObjectTreeUtil.VisitAll<CallExpression>(registry, false, context.CheckCall);
 	}
 
 	private sealed partial class ReporterContext
@@ -30,9 +30,9 @@ internal sealed partial class VirtualCallCheck : Checker<CoreTypeRegistry>
 		/// True when the declaration is the same type as the declaration behind the candidate
 		/// call's target.
 		/// </summary>
-		internal bool Matches(DeclarationBase a)
+		internal bool Matches(DeclarationBase declaration)
 		{
-			return a.IsSameTypeAs(Candidate.Method.Value.Target.Declaration);
+			return declaration.IsSameTypeAs(Candidate.Method.Value.Target.Declaration);
 		}
 	}
 }

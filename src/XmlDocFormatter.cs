@@ -21,19 +21,19 @@ internal sealed partial class XmlDocFormatter
     }
 
     /// <summary>
-    /// Rewraps every /// block in the text to width w; returns null when the result equals the
+    /// Rewraps every /// block in the text to the width; returns null when the result equals the
     /// input after trimming, so callers can skip writing.
     /// </summary>
-    public string FormatFile(string fileid, string d, int w = 100)
+    public string FormatFile(string fileid, string text, int width = 100)
     {
-        string tokenid = d;
+        string tokenid = text;
 
         // use '\n' as line separator for convenience
-        d = d.Replace("\r\n", "\n");
-        d = d.Replace("\r", "\n");
+        text = text.Replace("\r\n", "\n");
+        text = text.Replace("\r", "\n");
 
         // split all lines and process each doc block
-        string[] lines = d.Split('\n');
+        string[] lines = text.Split('\n');
         StringBuilder formattedDoc = new StringBuilder();
         int index = 0;
         int i;
@@ -68,7 +68,7 @@ internal sealed partial class XmlDocFormatter
                     string fline;
                     try
                     {
-                        fline = FormatComment(sb.ToString(), startIndex, w);
+                        fline = FormatComment(sb.ToString(), startIndex, width);
 
                         // Text before the block is copied only after formatting succeeds, so a
                         // failure can copy it unchanged in the catch below.
@@ -81,7 +81,7 @@ internal sealed partial class XmlDocFormatter
                     catch (XmlException)
                     {
                         // Occurs when doc block contains missing, extra or invalid xml tags
-                        fline = FormatComment(sb.ToString().Replace("\"\"", "\""), startIndex, w).Replace("\"", "\"\"");
+                        fline = FormatComment(sb.ToString().Replace("\"\"", "\""), startIndex, width).Replace("\"", "\"\"");
 
                         // If that didn't work, an exception is thrown to to be caught below
 
@@ -129,13 +129,13 @@ internal sealed partial class XmlDocFormatter
         }
 
         // clean up
-        d = formattedDoc.ToString().Trim();
+        text = formattedDoc.ToString().Trim();
         // Compares with the original text, both trimmed and with line endings normalized, so only
         // content changes count as formatting.
-        if (d.Replace("\r\n", "\n") == tokenid.Replace("\r\n", "\n").Replace("\r", "\n").Trim()) return null;
+        if (text.Replace("\r\n", "\n") == tokenid.Replace("\r\n", "\n").Replace("\r", "\n").Trim()) return null;
 
         if (Logger.ReportError(Log)) Logger.ReportError(Log, $"Formatted XmlDoc blocks in file: {fileid}");
-        return d;
+        return text;
     }
 
     public string FormatComment(string xml, int margin, int width)

@@ -23,7 +23,7 @@ internal sealed class ta : GeneratorBase
     /// <summary>
     /// Reports every native region of the generated files with its first line and its text.
     /// </summary>
-    public override void EmitUnit(BlockHandler writer, ReportHandler p)
+    public override void EmitUnit(BlockHandler writer, ReportHandler report)
     {
         string root = ExecutionDirectory.Replace('\\', Path.DirectorySeparatorChar);
         if (!Directory.Exists(root))
@@ -54,7 +54,7 @@ internal sealed class ta : GeneratorBase
         }
     }
 
-    public override void Generate(GenerationContext c)
+    public override void Generate(GenerationContext context)
     {
         CleanOutput("*.cs", new string[0]);
 
@@ -71,7 +71,7 @@ internal sealed class ta : GeneratorBase
             string text;
             using (StringWriter writer = new StringWriter())
             {
-                using (SourceWriterBase markup = new CSharpWriter(writer, c))
+                using (SourceWriterBase markup = new CSharpWriter(writer, context))
                 {
                     ConfigureEmitter(markup);
                     markup.Scope = Scope;
@@ -90,19 +90,19 @@ internal sealed class ta : GeneratorBase
         FinishOutput();
     }
 
-    public override string GetFieldName(Symbol a)
+    public override string GetFieldName(Symbol field)
     {
-        return names.GetFieldName(a);
+        return names.GetFieldName(field);
     }
 
-    public override string GetMemberName(ParameterDeclaration a)
+    public override string GetMemberName(ParameterDeclaration member)
     {
-        return names.GetMemberName(a);
+        return names.GetMemberName(member);
     }
 
-    public override string GetClassName(DeclarationBase a, bool useQualifiers = false)
+    public override string GetClassName(DeclarationBase declaration, bool useQualifiers = false)
     {
-        return names.GetClassName(a, useQualifiers);
+        return names.GetClassName(declaration, useQualifiers);
     }
 
     /// <summary>
