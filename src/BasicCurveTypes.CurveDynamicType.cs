@@ -21,197 +21,197 @@ internal sealed class CurveSchemaBuilder : ConfiguratorObject<IVectorLike>
     /// Reads a curve from a configuration value; P types carry points and a continuity, T types
     /// carry points with explicit tangents.
     /// </summary>
-    protected override IVectorLike Deserialize(ConfigValue a)
+    protected override IVectorLike Deserialize(ConfigValue value)
     {
-        var b = a.ValueType;
+        var type = value.ValueType;
 
-        if (b == this.varType || b == this.varType2 || b == this.varType3 || b == this.varType4)
+        if (type == this.varType || type == this.varType2 || type == this.varType3 || type == this.varType4)
         {
             // The continuity value chooses which curve class is created, so the same points may
             // give a linear, Catmull-Rom or B-spline curve.
-            var x = CurveBase.Create(this.property1.GetValue(a, "continuity"));
-            var c = a.GetChild("points", false).Elements;
+            var curve = CurveBase.Create(this.property1.GetValue(value, "continuity"));
+            var points = value.GetChild("points", false).Elements;
 
             // Only the loop matching the value type runs; the dimension of each point decides how
             // many components the curve fills.
-            if (b == this.varType)
+            if (type == this.varType)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    x.AddCurvePoint(c.Get(i).AsNumber);
+                    curve.AddCurvePoint(points.Get(i).AsNumber);
                 }
             }
 
-            if (b == this.varType2)
+            if (type == this.varType2)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    TransformExtensions.Apply(x, Converter.Point2Configurator.FromValue(c.Get(i)));
+                    TransformExtensions.Apply(curve, Converter.Point2Configurator.FromValue(points.Get(i)));
                 }
             }
 
-            if (b == this.varType3)
+            if (type == this.varType3)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    TransformExtensions.Apply(x, Converter.Vector3Configurator.FromValue(c.Get(i)));
+                    TransformExtensions.Apply(curve, Converter.Vector3Configurator.FromValue(points.Get(i)));
                 }
             }
 
-            if (b == this.varType4)
+            if (type == this.varType4)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    TransformExtensions.Apply(x, Converter.Vector4Configurator.FromValue(c.Get(i)));
+                    TransformExtensions.Apply(curve, Converter.Vector4Configurator.FromValue(points.Get(i)));
                 }
             }
 
-            return x;
+            return curve;
         }
 
         // Tangent types always build the default curve, which takes explicit tangents.
-        if (b == this.varType5 || b == this.varType6 || b == this.varType7 || b == this.varType8)
+        if (type == this.varType5 || type == this.varType6 || type == this.varType7 || type == this.varType8)
         {
-            var c = a.GetChild("points", false).Elements;
+            var points = value.GetChild("points", false).Elements;
             // Tangents are read at the same index as points, so the tangent list is expected to be
             // at least as long as the points list.
-            var d = a.GetChild("tangents", false).Elements;
+            var tangents = value.GetChild("tangents", false).Elements;
 
-            var x = CurveBase.CreateDefault();
+            var curve = CurveBase.CreateDefault();
 
-            if (b == this.varType5)
+            if (type == this.varType5)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    x.AddCurvePointWithTangent(c.Get(i).AsNumber, d.Get(i).AsNumber);
+                    curve.AddCurvePointWithTangent(points.Get(i).AsNumber, tangents.Get(i).AsNumber);
                 }
             }
 
-            if (b == this.varType6)
+            if (type == this.varType6)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    var y = Converter.Point2Configurator.FromValue(c.Get(i));
-                    var z = Converter.Point2Configurator.FromValue(d.Get(i));
-                    TransformExtensions.Apply(x, y, z);
+                    var point = Converter.Point2Configurator.FromValue(points.Get(i));
+                    var tangent = Converter.Point2Configurator.FromValue(tangents.Get(i));
+                    TransformExtensions.Apply(curve, point, tangent);
                 }
             }
 
-            if (b == this.varType7)
+            if (type == this.varType7)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    var y = Converter.Vector3Configurator.FromValue(c.Get(i));
-                    var z = Converter.Vector3Configurator.FromValue(d.Get(i));
-                    TransformExtensions.Apply(x, y, z);
+                    var point = Converter.Vector3Configurator.FromValue(points.Get(i));
+                    var tangent = Converter.Vector3Configurator.FromValue(tangents.Get(i));
+                    TransformExtensions.Apply(curve, point, tangent);
                 }
             }
 
-            if (b == this.varType8)
+            if (type == this.varType8)
             {
-                for (var i = 0; i < c.Count; i++)
+                for (var i = 0; i < points.Count; i++)
                 {
-                    var y = Converter.Vector4Configurator.FromValue(c.Get(i));
-                    var z = Converter.Vector4Configurator.FromValue(d.Get(i));
-                    TransformExtensions.Apply(x, y, z);
+                    var point = Converter.Vector4Configurator.FromValue(points.Get(i));
+                    var tangent = Converter.Vector4Configurator.FromValue(tangents.Get(i));
+                    TransformExtensions.Apply(curve, point, tangent);
                 }
             }
 
-            return x;
+            return curve;
         }
 
         // Any other value type is left to the base configurator.
-        return base.Deserialize(a);
+        return base.Deserialize(value);
     }
 
     /// <summary>
     /// Writes a curve back to a configuration value, choosing the smallest point dimension that
     /// keeps every non-zero component.
     /// </summary>
-    protected override ConfigValue ToValueCore(IVectorLike a)
+    protected override ConfigValue ToValueCore(IVectorLike instance)
     {
-        // c counts dimensions from 1 to 4; the loop stops once 4 is reached since nothing can
+        // dimension counts from 1 to 4; the loop stops once 4 is reached since nothing can
         // raise it further.
-        var c = 1;
-        for (var i = 0; i < a.Dimension && c < 4; i++)
+        var dimension = 1;
+        for (var i = 0; i < instance.Dimension && dimension < 4; i++)
         {
-            var v = a.GetKeyTangents(i, false);
+            var v = instance.GetKeyTangents(i, false);
             // The highest non-zero component sets a lower bound, so a point (1, 0, 5, 0) needs
             // three dimensions.
             if (v.W != 0)
             {
-                c = 4;
+                dimension = 4;
             }
             else if (v.Z != 0)
             {
-                c = MathUtil.Max(c, 3);
+                dimension = MathUtil.Max(dimension, 3);
             }
             else if (v.Y != 0)
             {
-                c = MathUtil.Max(c, 2);
+                dimension = MathUtil.Max(dimension, 2);
             }
         }
 
         // Curves that report IsValid are written with tangents (T types), all others with a
         // continuity (P types).
-        var d = a.IsValid
-            ? (c == 4 ? this.varType8 : c == 3
+        var type = instance.IsValid
+            ? (dimension == 4 ? this.varType8 : dimension == 3
                 ? this.varType7
-                : c == 2 ? this.varType6 : this.varType5)
-            : (c == 4 ? this.varType4 : c == 3
+                : dimension == 2 ? this.varType6 : this.varType5)
+            : (dimension == 4 ? this.varType4 : dimension == 3
                 ? this.varType3
-                : c == 2
+                : dimension == 2
                     ? this.varType2 : this.varType);
 
-        // Points are written truncated to c components, so dropped components were zero for every
+        // Points are written truncated to dimension components, so dropped components were zero for every
         // key.
-        var e = d.Instantiate().NewInstance();
+        var result = type.Instantiate().NewInstance();
 
-        var x = e.GetChild("points", false).NewInstance().Elements;
-        for (var i = 0; i < a.Dimension; i++)
+        var elements = result.GetChild("points", false).NewInstance().Elements;
+        for (var i = 0; i < instance.Dimension; i++)
         {
-            var y = x.Add();
+            var element = elements.Add();
 
-            var v = a.GetKeyTangents(i, false);
-            switch (c)
+            var v = instance.GetKeyTangents(i, false);
+            switch (dimension)
             {
                 case 1:
-                    y.AsNumber = v.X;
+                    element.AsNumber = v.X;
                     break;
                 case 2:
-                    y.CopyFrom(Converter.Point2Configurator.ToValue(Converter.ToPoint2(v)));
+                    element.CopyFrom(Converter.Point2Configurator.ToValue(Converter.ToPoint2(v)));
                     break;
                 case 3:
-                    y.CopyFrom(Converter.Vector3Configurator.ToValue(Converter.ToVector3(v)));
+                    element.CopyFrom(Converter.Vector3Configurator.ToValue(Converter.ToVector3(v)));
                     break;
                 default:
-                    y.CopyFrom(Converter.Vector4Configurator.ToValue(v));
+                    element.CopyFrom(Converter.Vector4Configurator.ToValue(v));
                     break;
             }
         }
 
-        // The tangent list uses the same dimension c as the points, chosen from point values only.
-        if (a.IsValid)
+        // The tangent list uses the same dimension as the points, chosen from point values only.
+        if (instance.IsValid)
         {
-            x = e.GetChild("tangents", false).NewInstance().Elements;
-            for (int i = 0; i < a.Dimension; i++)
+            elements = result.GetChild("tangents", false).NewInstance().Elements;
+            for (int i = 0; i < instance.Dimension; i++)
             {
-                var y = x.Add();
-                var v = a.GetKeyTangents(i, true);
+                var element = elements.Add();
+                var v = instance.GetKeyTangents(i, true);
 
-                switch (c)
+                switch (dimension)
                 {
                     case 1:
-                        y.AsNumber = v.X;
+                        element.AsNumber = v.X;
                         break;
                     case 2:
-                        y.CopyFrom(Converter.Point2Configurator.ToValue(Converter.ToPoint2(v)));
+                        element.CopyFrom(Converter.Point2Configurator.ToValue(Converter.ToPoint2(v)));
                         break;
                     case 3:
-                        y.CopyFrom(Converter.Vector3Configurator.ToValue(Converter.ToVector3(v)));
+                        element.CopyFrom(Converter.Vector3Configurator.ToValue(Converter.ToVector3(v)));
                         break;
                     default:
-                        y.CopyFrom(Converter.Vector4Configurator.ToValue(v));
+                        element.CopyFrom(Converter.Vector4Configurator.ToValue(v));
                         break;
                 }
             }
@@ -220,10 +220,10 @@ internal sealed class CurveSchemaBuilder : ConfiguratorObject<IVectorLike>
         {
             // Curves without explicit tangents store continuity, which picks the curve class when
             // read back.
-            e.SetChild("continuity", this.property1.ToValue(a.Category));
+            result.SetChild("continuity", this.property1.ToValue(instance.Category));
         }
 
-        return e;
+        return result;
     }
 
     /// <summary>
@@ -299,27 +299,27 @@ internal sealed class CurveSchemaBuilder : ConfiguratorObject<IVectorLike>
     /// </summary>
     private static IBinder<Kind> CreateProperty()
     {
-        var a = EnumFactory<Kind>.Create("Tinman.Curve.Continuity", TerrainCacheConfig.Instance, null, null, false);
-        a.Add("Position", Kind.Position, null);
-        a.Add("Tangent", Kind.Tangent, null);
-        a.Add("Curvature", Kind.Curvature, null);
+        var builder = EnumFactory<Kind>.Create("Tinman.Curve.Continuity", TerrainCacheConfig.Instance, null, null, false);
+        builder.Add("Position", Kind.Position, null);
+        builder.Add("Tangent", Kind.Tangent, null);
+        builder.Add("Curvature", Kind.Curvature, null);
 
-        return a.Finish(false, false);
+        return builder.Finish(false, false);
     }
 
     /// <summary>
     /// Fills the computed length field from the curve's magnitude.
     /// </summary>
-    private static void CreateProperty(IFactory a, string b, ConfigValue x)
+    private static void CreateProperty(IFactory factory, string name, ConfigValue value)
     {
-        x.AsNumber = ((IVectorLike)a).Magnitude;
+        value.AsNumber = ((IVectorLike)factory).Magnitude;
     }
 
     /// <summary>
     /// Fills the computed continuity field from the curve's category.
     /// </summary>
-    private void CreateProperty2(IFactory a, string b, ConfigValue x)
+    private void CreateProperty2(IFactory factory, string name, ConfigValue value)
     {
-        x.CopyFrom(this.property1.ToValue(((IVectorLike)a).Category));
+        value.CopyFrom(this.property1.ToValue(((IVectorLike)factory).Category));
     }
 }

@@ -64,13 +64,13 @@ internal abstract class CodeTable
 
     public int Count => Total;
 
-    protected CodeTable(int a)
+    protected CodeTable(int radix)
     {
-        Radix = a;
+        Radix = radix;
         LastIndex = -1;
-        ShiftBits = MathUtil.Log2((long)a);
+        ShiftBits = MathUtil.Log2((long)radix);
         // Radix 4 gives ShiftBits 2 and Mask 15.
-        Mask = a * a - 1;
+        Mask = radix * radix - 1;
     }
 
     [HotPath]
@@ -302,10 +302,10 @@ internal static partial class ResolutionUtil
     [HotPath]
     public static AffineMatrix ToTransform(ErrorCode transform, Vector2f diagAt = default)
     {
-        var d = AffineMatrix.Translate(diagAt);
+        var translation = AffineMatrix.Translate(diagAt);
         // Wraps the matrix between translations by diagAt and its negation; with the default zero
         // it is the plain matrix.
-        return d.Transform(MatrixCodec.ToTransform2d(ToMatrix(transform)).Transform(AffineMatrix.Translate(diagAt.Negate())));
+        return translation.Transform(MatrixCodec.ToTransform2d(ToMatrix(transform)).Transform(AffineMatrix.Translate(diagAt.Negate())));
     }
 
     [HotPath]
@@ -657,32 +657,32 @@ internal static class PartitionUtil
     [HotPath]
     internal static int AngleBucket(Point2 point, int n)
     {
-        double l;
+        double angle;
         if (point.Y < point.X)
         {
             if (point.Y > -point.X)
             {
-                l = 8 + point.Y / point.X;
+                angle = 8 + point.Y / point.X;
             }
             else
             {
-                l = 6 - point.X / point.Y;
+                angle = 6 - point.X / point.Y;
             }
         }
         else
         {
             if (point.Y > -point.X)
             {
-                l = 2 - point.X / point.Y;
+                angle = 2 - point.X / point.Y;
             }
             else
             {
-                l = 4 + point.Y / point.X;
+                angle = 4 + point.Y / point.X;
             }
         }
-        // l runs counter-clockwise from about 0 to 8: (1,0) gives 8, (0,1) gives 2, (-1,0) gives
+        // angle runs counter-clockwise from about 0 to 8: (1,0) gives 8, (0,1) gives 2, (-1,0) gives
         // 4, (0,-1) gives 6. Values of 8 or more wrap through % n, so (1,0) lands in bucket 0.
-        return MathUtil.Max(0, (int)(l / 8 * n)) % n;
+        return MathUtil.Max(0, (int)(angle / 8 * n)) % n;
     }
 
     [HotPath]

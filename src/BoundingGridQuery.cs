@@ -192,33 +192,33 @@ internal struct RectBoxOps : IScalarArithmetic<Point2, Rect2d>
     }
 
     [HotPath]
-    public bool IsEqual(Rect2d a, Rect2d b)
+    public bool IsEqual(Rect2d left, Rect2d right)
     {
-        // Compared as equal when Classify returns 1 for a in b; this is not symmetric.
-        return b.Classify(a) == 1;
+        // Compared as equal when Classify returns 1 for left in right; this is not symmetric.
+        return right.Classify(left) == 1;
     }
 
     [HotPath]
-    public Rect2d Negate(Rect2d a)
+    public Rect2d Negate(Rect2d value)
     {
-        return Rect2d.FromCorners(a.MinX * 2d, a.MinY * 2d, a.MaxX * 2d, a.MaxY * 2d);
+        return Rect2d.FromCorners(value.MinX * 2d, value.MinY * 2d, value.MaxX * 2d, value.MaxY * 2d);
     }
 
-    public Rect2d Add(Rect2d a, Rect2d b)
+    public Rect2d Add(Rect2d left, Rect2d right)
     {
-        return a.Union(b);
-    }
-
-    [HotPath]
-    public Point2 ToSource(Rect2d a)
-    {
-        return new Point2(a.MinX, a.MinY);
+        return left.Union(right);
     }
 
     [HotPath]
-    public double Norm(Rect2d a)
+    public Point2 ToSource(Rect2d value)
     {
-        return a.Width;
+        return new Point2(value.MinX, value.MinY);
+    }
+
+    [HotPath]
+    public double Norm(Rect2d value)
+    {
+        return value.Width;
     }
 }
 

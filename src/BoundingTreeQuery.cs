@@ -322,34 +322,34 @@ internal struct BoxBoundsOps : IScalarArithmetic<Vector3, Bounds32>
     }
 
     [HotPath]
-    public bool IsEqual(Bounds32 a, Bounds32 b)
+    public bool IsEqual(Bounds32 left, Bounds32 right)
     {
-        // Compared as equal when Classify returns 1 for a in b; this is not symmetric.
-        return b.Classify(a) == 1;
+        // Compared as equal when Classify returns 1 for left in right; this is not symmetric.
+        return right.Classify(left) == 1;
     }
 
     [HotPath]
-    public Bounds32 Negate(Bounds32 a)
+    public Bounds32 Negate(Bounds32 value)
     {
         // Doubles every corner about the origin.
-        return Bounds32.FromCorners(a.MinX * 2d, a.MinY * 2d, a.MinZ * 2d, a.MaxX * 2d, a.MaxY * 2d, a.MaxZ * 2d);
+        return Bounds32.FromCorners(value.MinX * 2d, value.MinY * 2d, value.MinZ * 2d, value.MaxX * 2d, value.MaxY * 2d, value.MaxZ * 2d);
     }
 
     [HotPath]
-    public Bounds32 Add(Bounds32 a, Bounds32 b)
+    public Bounds32 Add(Bounds32 left, Bounds32 right)
     {
-        return a.Union(b);
+        return left.Union(right);
     }
 
     [HotPath]
-    public Vector3 ToSource(Bounds32 a)
+    public Vector3 ToSource(Bounds32 value)
     {
-        return new Vector3(a.MinX, a.MinY, a.MinZ);
+        return new Vector3(value.MinX, value.MinY, value.MinZ);
     }
 
     [HotPath]
-    public double Norm(Bounds32 a)
+    public double Norm(Bounds32 value)
     {
-        return a.Width;
+        return value.Width;
     }
 }

@@ -210,12 +210,12 @@ sealed class BoxShape : ShapeBase
             }
             return y - box.MaxY;
         }
-        // value is the distance to MaxX and value2 the distance to MaxY. The checks below test the
+        // toMaxX is the distance to MaxX and toMaxY the distance to MaxY. The checks below test the
         // left, top, right and bottom sides in that order, and the first one that matches wins a
         // tie.
-        double value = dx - (x - box.MinX);
-        double value2 = dy - (y - box.MinY);
-        if (x - box.MinX <= value && x - box.MinX <= y - box.MinY && x - box.MinX <= value2)
+        double toMaxX = dx - (x - box.MinX);
+        double toMaxY = dy - (y - box.MinY);
+        if (x - box.MinX <= toMaxX && x - box.MinX <= y - box.MinY && x - box.MinX <= toMaxY)
         {
             double distanceBias5;
             if ((distanceBias5 = (y - box.MinY) / dy) >= 0.5)
@@ -230,7 +230,7 @@ sealed class BoxShape : ShapeBase
             }
             return -(x - box.MinX);
         }
-        if (x - box.MinX >= value2 && y - box.MinY >= value2 && value >= value2)
+        if (x - box.MinX >= toMaxY && y - box.MinY >= toMaxY && toMaxX >= toMaxY)
         {
             double distanceBias6;
             if ((distanceBias6 = (x - box.MinX) / dx) > 0.5)
@@ -243,9 +243,9 @@ sealed class BoxShape : ShapeBase
                 edge = new Edge(3, 2, 0);
                 weights = new Vector3(1 - distanceBias6, distanceBias6, 0);
             }
-            return -value2;
+            return -toMaxY;
         }
-        if (x - box.MinX >= value && value <= y - box.MinY && value <= value2)
+        if (x - box.MinX >= toMaxX && toMaxX <= y - box.MinY && toMaxX <= toMaxY)
         {
             double distanceBias7;
             if ((distanceBias7 = (y - box.MinY) / dy) > 0.5)
@@ -258,7 +258,7 @@ sealed class BoxShape : ShapeBase
                 edge = new Edge(1, 2, 0);
                 weights = new Vector3(1 - distanceBias7, distanceBias7, 0);
             }
-            return -value;
+            return -toMaxX;
         }
         double distanceBias8; if ((distanceBias8 = (x - box.MinX) / dx) > 0.5)
         {

@@ -75,40 +75,40 @@ sealed class BufferedRowConverter : ColorConverterBase
 
                     row++;
 
-                    int value2 = RedFromCr[v];
+                    int red = RedFromCr[v];
                     // The green sum is shifted only here because GreenFromCr is stored unshifted
                     // and GreenFromCb carries the rounding bias.
-                    int value3 = GreenFromCb[u] + GreenFromCr[v] >> 16;
-                    int value4 = BlueFromCb[u];
-                    int value5 = data_units[0][mcu_column][column] & 0xff;
+                    int green = GreenFromCb[u] + GreenFromCr[v] >> 16;
+                    int blue = BlueFromCb[u];
+                    int luma = data_units[0][mcu_column][column] & 0xff;
 
                     // The clamp table is offset by 512 so that negative sums still index inside
                     // it.
-                    image_data[image_index] = (sbyte)d_colors[512 + value5 + value2];
-                    image_data[image_index + 1] = (sbyte)d_colors[512 + value5 + value3];
-                    image_data[image_index + 2] = (sbyte)d_colors[512 + value5 + value4];
+                    image_data[image_index] = (sbyte)d_colors[512 + luma + red];
+                    image_data[image_index + 1] = (sbyte)d_colors[512 + luma + green];
+                    image_data[image_index + 2] = (sbyte)d_colors[512 + luma + blue];
                     
                     image_index += 3;
 
-                    value5 = data_units[0][mcu_column][column + 1] & 0xff;
+                    luma = data_units[0][mcu_column][column + 1] & 0xff;
 
-                    image_data[image_index] = (sbyte)d_colors[512 + value5 + value2];
-                    image_data[image_index + 1] = (sbyte)d_colors[512 + value5 + value3];
-                    image_data[image_index + 2] = (sbyte)d_colors[512 + value5 + value4];
+                    image_data[image_index] = (sbyte)d_colors[512 + luma + red];
+                    image_data[image_index + 1] = (sbyte)d_colors[512 + luma + green];
+                    image_data[image_index + 2] = (sbyte)d_colors[512 + luma + blue];
 
                     image_index += 3;
-                    value5 = data_units[0][mcu_column_][column] & 0xff;
+                    luma = data_units[0][mcu_column_][column] & 0xff;
 
-                    d_swap_buffer[swap_index] = (sbyte)d_colors[512 + value5 + value2];
-                    d_swap_buffer[swap_index + 1] = (sbyte)d_colors[512 + value5 + value3];
-                    d_swap_buffer[swap_index + 2] = (sbyte)d_colors[512 + value5 + value4];
+                    d_swap_buffer[swap_index] = (sbyte)d_colors[512 + luma + red];
+                    d_swap_buffer[swap_index + 1] = (sbyte)d_colors[512 + luma + green];
+                    d_swap_buffer[swap_index + 2] = (sbyte)d_colors[512 + luma + blue];
 
                     swap_index += 3;
-                    value5 = data_units[0][mcu_column_][column + 1] & 0xff;
+                    luma = data_units[0][mcu_column_][column + 1] & 0xff;
 
-                    d_swap_buffer[swap_index] = (sbyte)d_colors[512 + value5 + value2];
-                    d_swap_buffer[swap_index + 1] = (sbyte)d_colors[512 + value5 + value3];
-                    d_swap_buffer[swap_index + 2] = (sbyte)d_colors[512 + value5 + value4];
+                    d_swap_buffer[swap_index] = (sbyte)d_colors[512 + luma + red];
+                    d_swap_buffer[swap_index + 1] = (sbyte)d_colors[512 + luma + green];
+                    d_swap_buffer[swap_index + 2] = (sbyte)d_colors[512 + luma + blue];
                     
                     swap_index += 3;
                     column += 2;
@@ -121,20 +121,20 @@ sealed class BufferedRowConverter : ColorConverterBase
                     int u = data_units[1][mcu_column_index][row] & 0xff;
                     int v = data_units[2][mcu_column_index][row] & 0xff;
 
-                    int value2 = RedFromCr[v];
-                    int value3 = GreenFromCb[u] + GreenFromCr[v] >> 16;
-                    int value4 = BlueFromCb[u];
-                    int value5 = data_units[0][mcu_column][column] & 0xff;
+                    int red = RedFromCr[v];
+                    int green = GreenFromCb[u] + GreenFromCr[v] >> 16;
+                    int blue = BlueFromCb[u];
+                    int luma = data_units[0][mcu_column][column] & 0xff;
 
-                    image_data[image_index] = (sbyte)d_colors[512 + value5 + value2];
-                    image_data[image_index + 1] = (sbyte)d_colors[512 + value5 + value3];
-                    image_data[image_index + 2] = (sbyte)d_colors[512 + value5 + value4];
+                    image_data[image_index] = (sbyte)d_colors[512 + luma + red];
+                    image_data[image_index + 1] = (sbyte)d_colors[512 + luma + green];
+                    image_data[image_index + 2] = (sbyte)d_colors[512 + luma + blue];
 
-                    value5 = data_units[0][mcu_column_][column] & 0xff;
+                    luma = data_units[0][mcu_column_][column] & 0xff;
 
-                    d_swap_buffer[swap_index] = (sbyte)d_colors[512 + value5 + value2];
-                    d_swap_buffer[swap_index + 1] = (sbyte)d_colors[512 + value5 + value3];
-                    d_swap_buffer[swap_index + 2] = (sbyte)d_colors[512 + value5 + value4];
+                    d_swap_buffer[swap_index] = (sbyte)d_colors[512 + luma + red];
+                    d_swap_buffer[swap_index + 1] = (sbyte)d_colors[512 + luma + green];
+                    d_swap_buffer[swap_index + 2] = (sbyte)d_colors[512 + luma + blue];
                 }
             }
 
@@ -156,35 +156,35 @@ sealed class BufferedRowConverter : ColorConverterBase
 
                 row++;
 
-                int value2 = RedFromCr[v];
-                int value3 = GreenFromCb[u] + GreenFromCr[v] >> 16;
-                int value4 = BlueFromCb[u];
-                int value5 = data_units[0][mcu_column_index][image_index++] & 0xff;
+                int red = RedFromCr[v];
+                int green = GreenFromCb[u] + GreenFromCr[v] >> 16;
+                int blue = BlueFromCb[u];
+                int luma = data_units[0][mcu_column_index][image_index++] & 0xff;
 
-                image_data[column] = (sbyte)d_colors[512 + value5 + value2];
-                image_data[column + 1] = (sbyte)d_colors[512 + value5 + value3];
-                image_data[column + 2] = (sbyte)d_colors[512 + value5 + value4];
+                image_data[column] = (sbyte)d_colors[512 + luma + red];
+                image_data[column + 1] = (sbyte)d_colors[512 + luma + green];
+                image_data[column + 2] = (sbyte)d_colors[512 + luma + blue];
 
                 column += 3;
 
-                value5 = data_units[0][mcu_column_index][image_index++] & 0xff;
+                luma = data_units[0][mcu_column_index][image_index++] & 0xff;
 
-                image_data[column] = (sbyte)d_colors[512 + value5 + value2];
-                image_data[column + 1] = (sbyte)d_colors[512 + value5 + value3];
-                image_data[column + 2] = (sbyte)d_colors[512 + value5 + value4];
+                image_data[column] = (sbyte)d_colors[512 + luma + red];
+                image_data[column + 1] = (sbyte)d_colors[512 + luma + green];
+                image_data[column + 2] = (sbyte)d_colors[512 + luma + blue];
 
                 column += 3;
             }
 
             if ((d_sample_width & 1) != 0)
             {
-                int value1 = data_units[0][mcu_column_index][image_index] & 0xff;
+                int luma = data_units[0][mcu_column_index][image_index] & 0xff;
                 int u = data_units[1][mcu_column_index][row] & 0xff;
                 int v = data_units[2][mcu_column_index][row] & 0xff;
 
-                image_data[column] = (sbyte)d_colors[512 + value1 + RedFromCr[v]];
-                image_data[column + 1] = (sbyte)d_colors[512 + value1 + (GreenFromCb[u] + GreenFromCr[v] >> 16)];
-                image_data[column + 2] = (sbyte)d_colors[512 + value1 + BlueFromCb[u]];
+                image_data[column] = (sbyte)d_colors[512 + luma + RedFromCr[v]];
+                image_data[column + 1] = (sbyte)d_colors[512 + luma + (GreenFromCb[u] + GreenFromCr[v] >> 16)];
+                image_data[column + 2] = (sbyte)d_colors[512 + luma + BlueFromCb[u]];
             }
 
             mcu_column_index++;

@@ -28,8 +28,8 @@ internal sealed class CellularNoise : ScalarNodeBase
         switch (_type)
         {
             case 1:
-                var d = CellularMath.Density1(x, y, z);
-                return (_a0 * d + _b0) * d + _c;
+                var density = CellularMath.Density1(x, y, z);
+                return (_a0 * density + _b0) * density + _c;
             case 2:
                 var cellular = CellularMath.Density2(x, y, z);
                 return (_a0 * cellular.X + _b0) * cellular.X + (_a1 * cellular.Y + _b1) * cellular.Y + _c;

@@ -16,10 +16,10 @@ internal sealed class ClampNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     /// </summary>
     public override double Evaluate(double x, double y, double z)
     {
-        var num = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
-        if (num < _minimum) return _minimum;
-        if (num > _maximum) return _maximum;
-        return num;
+        var value = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
+        if (value < _minimum) return _minimum;
+        if (value > _maximum) return _maximum;
+        return value;
     }
 
     public override ISerializable Decode(int version, BinaryStream2 reader)

@@ -15,15 +15,15 @@ internal sealed class PackedColorSetter : ColorSetterBase
 
         // Each channel is looked up through its own layout entry, so the packed order can differ
         // from red, green, blue, alpha.
-        var s = MaterialMath.FindChannelIndex(packed, layout.Red);
+        var red = MaterialMath.FindChannelIndex(packed, layout.Red);
 
-        var x = MaterialMath.FindChannelIndex(packed, layout.Green);
+        var green = MaterialMath.FindChannelIndex(packed, layout.Green);
 
-        var y = MaterialMath.FindChannelIndex(packed, layout.Blue);
+        var blue = MaterialMath.FindChannelIndex(packed, layout.Blue);
 
-        var w = MaterialMath.FindChannelIndex(packed, layout.Alpha);
+        var alpha = MaterialMath.FindChannelIndex(packed, layout.Alpha);
 
-        target.SetColor(s, x, y, w);
+        target.SetColor(red, green, blue, alpha);
     }
     #endregion // SetColorFromPacked
     #endregion // Base overrides
@@ -46,15 +46,15 @@ internal sealed class LongColorSetter : ColorSetterBase
         var packed = longValues[index];
 
         // Channels are taken by fixed positions 0 to 3 in red, green, blue, alpha order.
-        var s = MaterialMath.GetChannel(packed, 0);
+        var red = MaterialMath.GetChannel(packed, 0);
 
-        var x = MaterialMath.GetChannel(packed, 1);
+        var green = MaterialMath.GetChannel(packed, 1);
 
-        var y = MaterialMath.GetChannel(packed, 2);
+        var blue = MaterialMath.GetChannel(packed, 2);
 
-        var w = MaterialMath.GetChannel(packed, 3);
+        var alpha = MaterialMath.GetChannel(packed, 3);
 
-        target.SetColor(s, x, y, w);
+        target.SetColor(red, green, blue, alpha);
     }
     #endregion // SetColorFromLongBits
     #endregion // Base overrides

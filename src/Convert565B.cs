@@ -7,15 +7,15 @@ internal sealed class Convert565B : TexelBufferUnifierQABGR
 	/// </summary>
 	protected override void WriteTexels(ColorBuffer dst, int xOff, int yOff)
 	{
-		long[] p = dst.Samples;
+		long[] samples = dst.Samples;
 		for (int y = 0; y < Height2; y++)
 		{
-			int dp = dst.Offset(xOff, yOff + y);
+			int offset = dst.Offset(xOff, yOff + y);
 			for (int x = 0; x < Width2; x++)
 			{
 				// Conversion depends on flag, which spreads to the whole mipmap chain.
-				p[dp] = PackedColor.ToLinear(Data.ReadInt64(), flag);
-				++dp;
+				samples[offset] = PackedColor.ToLinear(Data.ReadInt64(), flag);
+				++offset;
 			}
 		}
 		Data.Rewind();
@@ -26,12 +26,12 @@ internal sealed class Convert565B : TexelBufferUnifierQABGR
 	/// </summary>
 	protected override void ReadTexels(ColorBuffer src, int xOff, int yOff)
 	{
-		long[] p = src.Samples;
+		long[] samples = src.Samples;
 		for (int y = 0; y < Height2; y++)
 		{
-			int dp = src.Offset(xOff, yOff + y);
+			int offset = src.Offset(xOff, yOff + y);
 			for (int x = 0; x < Width2; x++)
-				Data.PutLong(PackedColor.SwapRedBlue(p[dp++], flag));
+				Data.PutLong(PackedColor.SwapRedBlue(samples[offset++], flag));
 		}
 		Data.Rewind();
 	}

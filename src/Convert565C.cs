@@ -8,15 +8,15 @@ internal sealed class Convert565C : TexelBufferUnifierQABGR
 	/// </summary>
 	protected override void WriteTexels(ColorBuffer dst, int xOff, int yOff)
 	{
-		long[] p = dst.Samples;
+		long[] samples = dst.Samples;
 		for (int y = 0; y < Height2; y++)
 		{
-			int dp = dst.Offset(xOff, yOff + y);
+			int offset = dst.Offset(xOff, yOff + y);
 			for (int x = 0; x < Width2; x++)
 			{
 				// Uses the flag this level carries, set for the whole chain.
-				p[dp] = PackedColor.ToGamma(Data.ReadInt64(), flag);
-				++dp;
+				samples[offset] = PackedColor.ToGamma(Data.ReadInt64(), flag);
+				++offset;
 			}
 		}
 		Data.Rewind();
@@ -27,12 +27,12 @@ internal sealed class Convert565C : TexelBufferUnifierQABGR
 	/// </summary>
 	protected override void ReadTexels(ColorBuffer src, int xOff, int yOff)
 	{
-		long[] p = src.Samples;
+		long[] samples = src.Samples;
 		for (int y = 0; y < Height2; y++)
 		{
-			int dp = src.Offset(xOff, yOff + y);
+			int offset = src.Offset(xOff, yOff + y);
 			for (int x = 0; x < Width2; x++)
-				Data.PutLong(PackedColor.SwapRedBlueConverted(p[dp++], flag));
+				Data.PutLong(PackedColor.SwapRedBlueConverted(samples[offset++], flag));
 		}
 		Data.Rewind();
 	}

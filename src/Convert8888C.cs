@@ -7,15 +7,15 @@ internal sealed class Convert8888C : TexelBufferMixedAlpha
 	/// </summary>
 	protected override void WriteTexels(ColorBuffer dst, int xOff, int yOff)
 	{
-		long[] p = dst.Samples;
+		long[] samples = dst.Samples;
 		for (int y = 0; y < Height2; y++)
 		{
-			int dp = dst.Offset(xOff, yOff + y);
+			int offset = dst.Offset(xOff, yOff + y);
 			for (int x = 0; x < Width2; x++)
 			{
 				// Reads texels sequentially, one per unpadded column.
-				p[dp] = PackedColor.FromArgb4444(Data.ReadInt16(), flag);
-				++dp;
+				samples[offset] = PackedColor.FromArgb4444(Data.ReadInt16(), flag);
+				++offset;
 			}
 		}
 		Data.Rewind();
@@ -26,12 +26,12 @@ internal sealed class Convert8888C : TexelBufferMixedAlpha
 	/// </summary>
 	protected override void ReadTexels(ColorBuffer src, int xOff, int yOff)
 	{
-		long[] p = src.Samples;
+		long[] samples = src.Samples;
 		for (int y = 0; y < Height2; y++)
 		{
-			int dp = src.Offset(xOff, yOff + y);
+			int offset = src.Offset(xOff, yOff + y);
 			for (int x = 0; x < Width2; x++)
-				Data.PutShort((short)PackedColor.ToAbgr4444(p[dp++], flag));
+				Data.PutShort((short)PackedColor.ToAbgr4444(samples[offset++], flag));
 		}
 		Data.Rewind();
 	}

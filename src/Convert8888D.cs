@@ -7,15 +7,15 @@ internal sealed class Convert8888D : TexelBufferUnifierAlpha
     /// </summary>
     protected override void WriteTexels(ColorBuffer dst, int xOff, int yOff)
     {
-        long[] p = dst.Samples;
+        long[] samples = dst.Samples;
         for (int y = 0; y < Height2; y++)
         {
-            int dp = dst.Offset(xOff, yOff + y);
+            int offset = dst.Offset(xOff, yOff + y);
             for (int x = 0; x < Width2; x++)
             {
                 // Reads in sequence, converting with the level's flag.
-                p[dp] = PackedColor.FromAbgr8888(Data.ReadInt32(), flag);
-                ++dp;
+                samples[offset] = PackedColor.FromAbgr8888(Data.ReadInt32(), flag);
+                ++offset;
             }
         }
         Data.Rewind();
@@ -26,12 +26,12 @@ internal sealed class Convert8888D : TexelBufferUnifierAlpha
     /// </summary>
     protected override void ReadTexels(ColorBuffer src, int xOff, int yOff)
     {
-        long[] p = src.Samples;
+        long[] samples = src.Samples;
         for (int y = 0; y < Height2; y++)
         {
-            int dp = src.Offset(xOff, yOff + y);
+            int offset = src.Offset(xOff, yOff + y);
             for (int x = 0; x < Width2; x++)
-                Data.PutInt32(PackedColor.ToAbgr8888(p[dp++], flag));
+                Data.PutInt32(PackedColor.ToAbgr8888(samples[offset++], flag));
         }
         Data.Rewind();
     }

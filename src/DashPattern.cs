@@ -19,32 +19,32 @@ internal	struct	DashPattern : System.IEquatable<DashPattern>
 	{
 		get
 		{
-			int	z	= 0;
+			int	total	= 0;
 			if (lengths != null)
-				foreach (int w in lengths)
-					z	+= w;
-			return z;
+				foreach (int length in lengths)
+					total	+= length;
+			return total;
 		}
 	}
 	public double					Offset	=> offset;
 
  
-	private						DashPattern(int[] a, double b)
+	private						DashPattern(int[] dashLengths, double dashOffset)
 	{
-		lengths	= a;
-		offset	= b;
+		lengths	= dashLengths;
+		offset	= dashOffset;
 	}
 
 	[HotPath]
-	public DashPattern						Append(int a)									=> Append(a, a);
+	public DashPattern						Append(int length)									=> Append(length, length);
 	[HotPath]
-	public DashPattern						Append(int a, int b)
+	public DashPattern						Append(int on, int off)
 	{
-		var z	= Count;
-		var w	= ArrayUtil2<int>.Resize(lengths, z, z + 2);
-		w[z]	= a;
-		w[z+1]	= b;
-		return new DashPattern(w, offset);
+		var count	= Count;
+		var resized	= ArrayUtil2<int>.Resize(lengths, count, count + 2);
+		resized[count]	= on;
+		resized[count+1]	= off;
+		return new DashPattern(resized, offset);
 	}
 
 	/// <summary>
@@ -53,19 +53,19 @@ internal	struct	DashPattern : System.IEquatable<DashPattern>
 	public bool						Equals(DashPattern other)							=> ArrayUtil.AreEqual(lengths, other.lengths);
 	
 	[HotPath]
-	public int						GetLength(int a)									=> lengths[a];
+	public int						GetLength(int index)									=> lengths[index];
 	
 	public override string			ToString()
 	{
-		int			z	= Count;
-		var			o	= new CharArrayBuilder(32);
-		o.Append('[', 1);
-		if (z == 0)
-			o.Append('-', 1);
+		int			count	= Count;
+		var			text	= new CharArrayBuilder(32);
+		text.Append('[', 1);
+		if (count == 0)
+			text.Append('-', 1);
 		else
-			for (int n = 0; n < z; ++n)
-				o.Append(n % 2 == 0 ? '-' : ' ', lengths[n]);
-		o.Append(']', 1);
-		return o.ToString();
+			for (int n = 0; n < count; ++n)
+				text.Append(n % 2 == 0 ? '-' : ' ', lengths[n]);
+		text.Append(']', 1);
+		return text.ToString();
 	}
 }

@@ -12,7 +12,7 @@ internal sealed class FloatColorSetter : ColorSetterBase
     /// </summary>
     public override void SetColorFromFloats(int index)
     {
-        float s, x, y, w;
+        float red, green, blue, alpha;
 
         if (intValues != null)
         {
@@ -20,27 +20,27 @@ internal sealed class FloatColorSetter : ColorSetterBase
             // at offset 6.
             index *= channelCount;
 
-            s = ToUnit(intValues[index++]);
+            red = ToUnit(intValues[index++]);
 
             // Channels beyond channelCount become 0.
-            x = channelCount > 1 ? ToUnit(intValues[index++]) : 0.0f;
+            green = channelCount > 1 ? ToUnit(intValues[index++]) : 0.0f;
 
-            y = channelCount > 2 ? ToUnit(intValues[index++]) : 0.0f;
+            blue = channelCount > 2 ? ToUnit(intValues[index++]) : 0.0f;
 
-            w = channelCount > 3 ? ToUnit(intValues[index]) : 0.0f;
+            alpha = channelCount > 3 ? ToUnit(intValues[index]) : 0.0f;
         }
         else
         {
-            s = ToUnit(source.GetValue(index, Channel.Red));
+            red = ToUnit(source.GetValue(index, Channel.Red));
 
-            x = channelCount > 1 ? ToUnit(source.GetValue(index, Channel.Green)) : 0.0f;
+            green = channelCount > 1 ? ToUnit(source.GetValue(index, Channel.Green)) : 0.0f;
 
-            y = channelCount > 2 ? ToUnit(source.GetValue(index, Channel.Blue)) : 0.0f;
+            blue = channelCount > 2 ? ToUnit(source.GetValue(index, Channel.Blue)) : 0.0f;
 
-            w = channelCount > 3 ? ToUnit(source.GetValue(index, Channel.Alpha)) : 0.0f;
+            alpha = channelCount > 3 ? ToUnit(source.GetValue(index, Channel.Alpha)) : 0.0f;
         }
 
-        target.SetColor(s, x, y, w);
+        target.SetColor(red, green, blue, alpha);
     }
     #endregion // SetColorFromFloats
     #endregion // Base overrides

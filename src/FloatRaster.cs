@@ -69,17 +69,17 @@ internal sealed class FloatRaster : FloatSampleBuffer
     }
 
     [HotPath]
-    public float ToFloat(int a)
+    public float ToFloat(int value)
     {
         // No rounding or clamping: the mapped value is kept as a float.
-        return (float) (a*MapScale.Factor + MapScale.Bias);
+        return (float) (value*MapScale.Factor + MapScale.Bias);
     }
 
     [HotPath]
-    public int ToInt(float a)
+    public int ToInt(float value)
     {
         // The 0.5 rounds to nearest before the clamp to the 24-bit scanline range.
-        return (int) MathUtil.Clamp(a*MapOffset.Factor + MapOffset.Bias + 0.5, 0, 0xffffff);
+        return (int) MathUtil.Clamp(value*MapOffset.Factor + MapOffset.Bias + 0.5, 0, 0xffffff);
     }
 
     /// <summary>

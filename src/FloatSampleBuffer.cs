@@ -5,9 +5,9 @@ internal abstract class FloatSampleBuffer : SampleBuffer<float>
 {
 	#region Operations
 
-	public override void Move(double alpha, double beta = 0)
+	public override void Move(double scale, double offset = 0)
 	{
-		ScaleClamped(alpha, beta, float.MinValue, float.MaxValue);
+		ScaleClamped(scale, offset, float.MinValue, float.MaxValue);
 	}
 
 	#endregion

@@ -43,14 +43,14 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
     /// </summary>
     protected override void FillCell(
         FloatRaster raster,
-        int n,
         int x,
         int y,
-        int w,
-        double f)
+        int width,
+        int height,
+        double value)
     {
-        // Fills w cells on a single row with one value.
-        raster.FillValue((float) f, n, x, y, w, 1);
+        // Fills the width by height cells with one value.
+        raster.FillValue((float) value, x, y, width, height, 1);
     }
     #endregion // FillCell
 
@@ -61,43 +61,43 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
     /// </summary>
     protected override void FillRegion(
         FloatRaster raster,
-        int s,
         int x,
         int y,
-        int w,
-        double f,
-        double d,
-        double sx,
-        double sy,
-        double r,
-        bool flag)
+        int width,
+        int height,
+        double startX,
+        double startY,
+        double stepX,
+        double stepY,
+        double scale,
+        bool supersample)
     {
         var samples = raster.Samples;
 
         var stride = raster.RowStride;
 
-        var scale = raster.ColorMap.Scale;
+        var mapScale = raster.ColorMap.Scale;
 
-        var index = raster.Offset(s, x);
-        var fe = d;
+        var index = raster.Offset(x, y);
+        var sampleY = startY;
 
-        // The outer loop steps rows, advancing fe by sy and index by stride; the inner loop walks
-        // y cells along a row, advancing fi by sx.
-        for (var i = 0; i < w; i++)
+        // The outer loop steps rows, advancing sampleY by stepY and index by stride; the inner loop walks
+        // width cells along a row, advancing sampleX by stepX.
+        for (var i = 0; i < height; i++)
         {
-            var fi = f;
+            var sampleX = startX;
 
-            for (var j = 0; j < y; j++)
+            for (var j = 0; j < width; j++)
             {
-                // Each sample is the field value times r.
-                samples[index + j] = (float)(Field.Evaluate(fi, fe, scale) * r);
+                // Each sample is the field value times scale.
+                samples[index + j] = (float)(Field.Evaluate(sampleX, sampleY, mapScale) * scale);
 
-                fi += sx;
+                sampleX += stepX;
             }
 
             index += stride;
 
-            fe += sy;
+            sampleY += stepY;
         }
     }
     #endregion // FillRegion
@@ -109,32 +109,32 @@ internal sealed partial class GridSampler : AdaptiveRasterizer<FloatRaster>
     /// </summary>
     protected override void FillRegionMapped(
         FloatRaster raster,
-        int s,
         int x,
         int y,
-        int w,
+        int width,
+        int height,
         Matrix3 transform,
-        double factor,
-        bool flag)
+        double scale,
+        bool supersample)
     {
         var samples = raster.Samples;
 
         var stride = raster.RowStride;
 
-        var scale = raster.ColorMap.Scale;
+        var mapScale = raster.ColorMap.Scale;
 
-        var index = raster.Offset(s, x);
+        var index = raster.Offset(x, y);
 
-        for (var i = 0; i < w; i++)
+        for (var i = 0; i < height; i++)
         {
-            for (var j = 0; j < y; j++)
+            for (var j = 0; j < width; j++)
             {
                 samples[index + j] =
                     (float)
                         (ShapeExtensions.MeasureLength(
                             Field,
                             transform.Transform(j, i, 1),
-                            scale) * factor);
+                            mapScale) * scale);
             }
 
             index += stride;

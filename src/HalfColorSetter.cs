@@ -14,15 +14,15 @@ internal sealed class HalfColorSetter : ColorSetterBase
         var packed = longValues[index];
 
         // Bytes 0 to 3 of the packed value supply the four channels in order.
-        var s = MaterialMath.GetByte(packed, 0);
+        var red = MaterialMath.GetByte(packed, 0);
 
-        var x = MaterialMath.GetByte(packed, 1);
+        var green = MaterialMath.GetByte(packed, 1);
 
-        var y = MaterialMath.GetByte(packed, 2);
+        var blue = MaterialMath.GetByte(packed, 2);
 
-        var w = MaterialMath.GetByte(packed, 3);
+        var alpha = MaterialMath.GetByte(packed, 3);
 
-        target.SetColor(s, x, y, w);
+        target.SetColor(red, green, blue, alpha);
     }
     #endregion // SetColorFromHalfBits
     #endregion // Base overrides

@@ -22,9 +22,9 @@ internal interface IGridLayout2 : IBoundedLayout, IBufferView, IBufferInfo, Syst
 	IGridLayout2 Invert();
 
 	/// <summary>
-	/// y defaults to 0.
+	/// offset defaults to 0.
 	/// </summary>
-	void Move(double x, double y = 0d);
+	void Move(double scale, double offset = 0d);
 
 	void AssignRow(int index, AudioChunk chunk);
 

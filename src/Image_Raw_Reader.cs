@@ -675,8 +675,8 @@ sealed class AverageShrinkFilter:ImageFilterBase
 			for (int index = 0; index < PixelWidth * 4; ++index) {
 				// The index goes up by 4 each pass: 3 steps inside the loop body and 1 in the
 				// header. Only the first channel decides whether a pixel is invalid.
-				ref bool flag = ref invalid[index >> 2];
-				flag = flag | (samples[index] = buffer.Values[index]) < 0;
+				ref bool pixelInvalid = ref invalid[index >> 2];
+				pixelInvalid = pixelInvalid | (samples[index] = buffer.Values[index]) < 0;
 				sums[index] += samples[index] * weight;
 				++index;
 				samples[index] = buffer.Values[index];
@@ -725,8 +725,8 @@ sealed class AverageShrinkFilter:ImageFilterBase
 				input.IndexOf(buffer);
 				long weight = remaining > RowCount ? RowCount : remaining;
 				for (int index = 0; index < PixelWidth * 4; ++index) {
-					ref bool flag = ref invalid[index >> 2];
-					flag = flag | (samples[index] = buffer.Values[index]) < 0;
+					ref bool pixelInvalid = ref invalid[index >> 2];
+					pixelInvalid = pixelInvalid | (samples[index] = buffer.Values[index]) < 0;
 					sums[index] += samples[index] * weight;
 					++index;
 					samples[index] = buffer.Values[index];

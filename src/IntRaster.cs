@@ -92,10 +92,10 @@ internal sealed class IntRaster : IntSampleBuffer
 
         for (var j = 0; j < ColumnCount; j++)
         {
-            var a = source.GetValue(j);
+            var value = source.GetValue(j);
             // Negative scanline values are stored as zero; the rest are scaled, rounded half up by
             // the 0.5 and clamped to the value range.
-            Storage[i++] = a < 0 ? 0 : (int) MathUtil.Clamp(a*MapScale.Factor + MapScale.Bias + 0.5, 0, 0x3fffffff);
+            Storage[i++] = value < 0 ? 0 : (int) MathUtil.Clamp(value*MapScale.Factor + MapScale.Bias + 0.5, 0, 0x3fffffff);
         }
     }
 

@@ -80,13 +80,13 @@ internal sealed class EdgeBounds : IValueComparer<Size2, Bounds32>
         return covers ? 2 : 0;
     }
 
-    public bool IsLess(Size2 a, Size2 b)
+    public bool IsLess(Size2 left, Size2 right)
     {
         // IsLess means equality here and IsGreater is always false.
-        return a.Equals(b);
+        return left.Equals(right);
     }
 
-    public bool IsGreater(Size2 a, Size2 b)
+    public bool IsGreater(Size2 left, Size2 right)
     {
         return false;
     }
@@ -157,12 +157,12 @@ internal sealed class PointBounds : IValueComparer<int, Bounds32>
         return 1;
     }
 
-    public bool IsLess(int a, int b)
+    public bool IsLess(int left, int right)
     {
-        return a == b;
+        return left == right;
     }
 
-    public bool IsGreater(int a, int b)
+    public bool IsGreater(int left, int right)
     {
         return false;
     }
@@ -284,12 +284,12 @@ internal sealed class TriangleBounds : IValueComparer<Edge, Bounds32>
         return covers ? 2 : 0;
     }
 
-    public bool IsLess(Edge a, Edge b)
+    public bool IsLess(Edge left, Edge right)
     {
-        return a.Equals(b);
+        return left.Equals(right);
     }
 
-    public bool IsGreater(Edge a, Edge b)
+    public bool IsGreater(Edge left, Edge right)
     {
         return false;
     }

@@ -299,14 +299,14 @@ internal sealed class JpegImageReader : ChannelNode {
    ArrayUtil.Copy(source[sourceRow+i],0,target[targetRow+i],0,length);
   }
  }
- internal ArchiveIoException CreateJpegErrorInstance(string a,string b) {
-  return CreateJpegError(a,inputStream.ajng,b);
+ internal ArchiveIoException CreateJpegErrorInstance(string content,string identifier) {
+  return CreateJpegError(content,inputStream.ajng,identifier);
  }
  internal static ArchiveIoException CreateJpegError(string content,FilePath encoding,string identifier) {
   return ArchiveIoException.ForInvalidFile(content,encoding,"JPEG",identifier);
  }
- internal ArchiveIoException CreateJpegWarningInstance(string a,string b) {
-  return CreateJpegWarning(a,inputStream.ajng,b);
+ internal ArchiveIoException CreateJpegWarningInstance(string content,string identifier) {
+  return CreateJpegWarning(content,inputStream.ajng,identifier);
  }
  internal static ArchiveIoException CreateJpegWarning(string content,FilePath encoding,string identifier) {
   return ArchiveIoException.ForUnsupported(content,encoding,"JPEG",identifier);

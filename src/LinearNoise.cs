@@ -80,9 +80,9 @@ internal sealed class LinearNoise : ScalarFunctionBaseGeneric<IScalarFunction>
     /// </summary>
     public override INumericValue<double> Combine(double scale, double value)
     {
-        var scale2 = _scale * scale;
-        var value2 = _value * scale + value;
-        return new LinearNoise(Noise, scale2, value2);
+        var newScale = _scale * scale;
+        var newValue = _value * scale + value;
+        return new LinearNoise(Noise, newScale, newValue);
     }
 
     public override IScalarFunction Max(IScalarFunction other)

@@ -73,15 +73,15 @@ internal sealed class LongColorRaster : LongSampleBuffer
             }
             else
             {
-                var b = ScaleIn(source.Values[j++]);
-                var c = ScaleIn(source.Values[j++]);
-                var d = ScaleIn(source.Values[j++]);
+                var channel0 = ScaleIn(source.Values[j++]);
+                var channel1 = ScaleIn(source.Values[j++]);
+                var channel2 = ScaleIn(source.Values[j++]);
                 // The fourth channel is inverted before scaling, so a full-scale input of 0xffffff
                 // is stored as 0.
-                var e = ScaleIn(0xffffff - source.Values[j++]);
+                var channel3 = ScaleIn(0xffffff - source.Values[j++]);
                 // The four scaled channels are packed into one long in the order given by
                 // channelOrder.
-                Storage[i++] = MaterialMath.SortWeights(channelOrder.X, channelOrder.Y, channelOrder.Z, channelOrder.W, b, c, d, e);
+                Storage[i++] = MaterialMath.SortWeights(channelOrder.X, channelOrder.Y, channelOrder.Z, channelOrder.W, channel0, channel1, channel2, channel3);
             }
         }
     }
@@ -103,12 +103,12 @@ internal sealed class LongColorRaster : LongSampleBuffer
 
         for (var k = 0; k < ColumnCount; k++)
         {
-            var a = Storage[i++];
-            target.Values[j++] = ScaleOut(MaterialMath.FindChannelIndex(a, channelOrder.X));
-            target.Values[j++] = ScaleOut(MaterialMath.FindChannelIndex(a, channelOrder.Y));
-            target.Values[j++] = ScaleOut(MaterialMath.FindChannelIndex(a, channelOrder.Z));
+            var packed = Storage[i++];
+            target.Values[j++] = ScaleOut(MaterialMath.FindChannelIndex(packed, channelOrder.X));
+            target.Values[j++] = ScaleOut(MaterialMath.FindChannelIndex(packed, channelOrder.Y));
+            target.Values[j++] = ScaleOut(MaterialMath.FindChannelIndex(packed, channelOrder.Z));
             // The fourth channel is inverted back, matching the inversion made in AssignRow.
-            target.Values[j++] = 0xffffff - ScaleOut(MaterialMath.FindChannelIndex(a, channelOrder.W));
+            target.Values[j++] = 0xffffff - ScaleOut(MaterialMath.FindChannelIndex(packed, channelOrder.W));
         }
     }
 
@@ -166,10 +166,10 @@ internal sealed class LongColorRaster : LongSampleBuffer
         // Stops at the first mismatch; a pixelCount of zero or less returns true.
         while (pixelCount-- > 0)
         {
-            var a = pixelsX[pixelsXIndex];
-            var b = pixelsY[pixelsYIndex];
+            var pixelX = pixelsX[pixelsXIndex];
+            var pixelY = pixelsY[pixelsYIndex];
 
-            if (a != b)
+            if (pixelX != pixelY)
             {
                 return false;
             }
@@ -230,15 +230,15 @@ internal sealed class LongColorRaster : LongSampleBuffer
     }
 
     [HotPath]
-    private int ScaleOut(int a)
+    private int ScaleOut(int value)
     {
-        return (int) MathUtil.Clamp(a*MapOffset.Factor + MapOffset.Bias + 0.5, 0, 0xffffff);
+        return (int) MathUtil.Clamp(value*MapOffset.Factor + MapOffset.Bias + 0.5, 0, 0xffffff);
     }
 
     [HotPath]
-    private int ScaleIn(int a)
+    private int ScaleIn(int value)
     {
         // Input is clamped to 0 to 0xff so each channel fits its packed slot.
-        return (int) MathUtil.Clamp(a * MapScale.Factor + MapScale.Bias + 0.5, 0, 0xff);
+        return (int) MathUtil.Clamp(value * MapScale.Factor + MapScale.Bias + 0.5, 0, 0xff);
     }
 }

@@ -6,9 +6,9 @@ internal abstract class LongSampleBuffer : SampleBuffer<long>
 {
 	#region Operations
 
-	public override void Move(double alpha, double beta = 0)
+	public override void Move(double scale, double offset = 0)
 	{
-		ScaleClamped(alpha, beta, long.MinValue, long.MaxValue);
+		ScaleClamped(scale, offset, long.MinValue, long.MaxValue);
 	}
 
 	#endregion

@@ -14,7 +14,7 @@ internal partial struct Matrix4 : IEquatable<Matrix4>
         M10 = m10; M11 = m11;
     }
 
-    public bool Equals(Matrix4 o) => M00 == o.M00 && M01 == o.M01 && M10 == o.M10 && M11 == o.M11;
+    public bool Equals(Matrix4 other) => M00 == other.M00 && M01 == other.M01 && M10 == other.M10 && M11 == other.M11;
     public override bool Equals(object obj) => obj is Matrix4 m && Equals(m);
     public override int GetHashCode() => HashCode.Combine(M00, M01, M10, M11);
 }

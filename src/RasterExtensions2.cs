@@ -4,32 +4,32 @@ using System.Runtime.CompilerServices;
 internal static class RasterExtensions2
 {
     [Configure]
-    public static IMutableMeasurement OpenCursor(this IGridLayout2 a)
+    public static IMutableMeasurement OpenCursor(this IGridLayout2 target)
     {
-        return new BufferForwarder(a);
+        return new BufferForwarder(target);
     }
 
-    public static void ReadAll(this IGridLayout2 a, [Borrowed] IMutableMeasurement b)
+    public static void ReadAll(this IGridLayout2 target, [Borrowed] IMutableMeasurement source)
     {
         // The grid is borrowed from the source and disposed here even when a row assignment
         // throws.
-        var c = ((ISelfFactory<IMutableMeasurement>) b).CreateGrid(a.Top, a.Width, Alignment2.None);
+        var grid = ((ISelfFactory<IMutableMeasurement>) source).CreateGrid(target.Top, target.Width, Alignment2.None);
 
         try
         {
-            var d = AudioChunk.Create((IMeasurement) c);
+            var scanline = AudioChunk.Create((IMeasurement) grid);
 
-            // Rows are counted with a.Width, and each pass refills the same scanline before it is
+            // Rows are counted with target.Width, and each pass refills the same scanline before it is
             // handed to AssignRow.
-            for (var e = 0; e < a.Width; e++)
+            for (var row = 0; row < target.Width; row++)
             {
-                c.IndexOf(d);
-                a.AssignRow(e, d);
+                grid.IndexOf(scanline);
+                target.AssignRow(row, scanline);
             }
         }
         finally
         {
-            c.Dispose();
+            grid.Dispose();
         }
     }
 }

@@ -15,37 +15,37 @@ internal sealed class RidgedMultiNoise : OctaveNoiseBase
     public override double Evaluate(double x, double y, double z)
     {
         // The first octave has weight 1 and is added at full amplitude.
-        var num = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
-        if (num < 0.0) num = -num;
-        num = _offset - num;
-        num *= num;
-        var num2 = num;
-        var num3 = 1d;
+        var signal = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
+        if (signal < 0.0) signal = -signal;
+        signal = _offset - signal;
+        signal *= signal;
+        var result = signal;
+        var octaveAmplitude = 1d;
         // Adds Octaves - 1 further octaves. When Octaves is 1 or less, only the first octave is
         // returned.
-        for (var num4 = Octaves - 1; num4 > 0; num4--)
+        for (var octave = Octaves - 1; octave > 0; octave--)
         {
             // Holds Amplitude^k for octave k. With Amplitude 0.5 that is 0.5, then 0.25, and so
             // on.
-            num3 *= Amplitude;
+            octaveAmplitude *= Amplitude;
             x *= Frequency;
             y *= Frequency;
             z *= Frequency;
             // The weight comes from the previous octave's squared signal times gain, limited to 0
             // through 1, so low ridges damp the next octave.
-            var num5 = num * _gain;
-            if (num5 > 1.0)
-                num5 = 1;
-            else if (num5 < 0.0) num5 = 0;
-            num = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
-            if (num < 0.0) num = -num;
-            num = _offset - num;
-            num *= num;
-            num *= num5;
-            num2 += num * num3;
+            var weight = signal * _gain;
+            if (weight > 1.0)
+                weight = 1;
+            else if (weight < 0.0) weight = 0;
+            signal = ((INumericValue<double>)Noise).ExecuteFunction(x, y, z);
+            if (signal < 0.0) signal = -signal;
+            signal = _offset - signal;
+            signal *= signal;
+            signal *= weight;
+            result += signal * octaveAmplitude;
         }
 
-        return num2;
+        return result;
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ internal abstract partial class SampleBuffer<T> : IGridLayout2, IBoundedLayout, 
 {
 	#region Operations
 
-	public abstract void Move(double alpha, double beta = 0);
+	public abstract void Move(double scale, double offset = 0);
 
 	public abstract void AssignRow(int index, AudioChunk chunk);
 

@@ -244,13 +244,13 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 			throw Remote("TexelBuffer.BufferDecode");
 		// Scratch buffer shared by all levels; each level rewinds it before use.
 		ByteBuffer tmp = CreateScratch();
-		SampleLevel t = this;
+		SampleLevel level = this;
 		do
 		{
 			if (tmp != null) tmp.Rewind();
-			t.WriteLevel(src, xOff, yOff, srcW, srcH, tmp);
+			level.WriteLevel(src, xOff, yOff, srcW, srcH, tmp);
 			// step down to the next mipmap level
-			t = t._mipmap;
+			level = level._mipmap;
 			// Halve the region's end and start separately, then subtract, so odd offsets keep the
 			// covered area. Example: xOff 3, srcW 5 gives end 8 to 4, start 1, width 3.
 			srcW = xOff + srcW >> 1;
@@ -259,7 +259,7 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 			yOff >>= 1;
 			srcW -= xOff;
 			srcH -= yOff;
-		} while (t != null && srcW > 0 && srcH > 0);
+		} while (level != null && srcW > 0 && srcH > 0);
 		if (tmp != null) tmp.Dispose();
 	}
 
@@ -293,34 +293,34 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 			ArrayUtil.WriteVarLong(buf, srcH);
 		}
 		// do the surface
-		ByteBuffer b = CreateScratch();
-		SampleLevel t = this;
+		ByteBuffer scratch = CreateScratch();
+		SampleLevel level = this;
 		do
 		{
-			if (b != null) b.Rewind();
+			if (scratch != null) scratch.Rewind();
 			// Region sizes are raised to at least one block, since block formats cannot encode
 			// less.
-			int s = t.EncodeLevel(buf, xOff, yOff, MathUtil.Max(Format2.BlockSize, srcW), MathUtil.Max(Format2.BlockSize, srcH), b);
-			if (s < 0)
+			int levelSize = level.EncodeLevel(buf, xOff, yOff, MathUtil.Max(Format2.BlockSize, srcW), MathUtil.Max(Format2.BlockSize, srcH), scratch);
+			if (levelSize < 0)
 			{
 				// requested more data, signal a fail, but continue with count for caller
 				overflow = true;
 				// EncodeLevel reports overflow as the complement of the needed size; undo it to
 				// keep summing.
-				s = ~s;
+				levelSize = ~levelSize;
 			}
-			dataSize += s;
+			dataSize += levelSize;
 
 			// see about mipmaps
-			t = t._mipmap;
+			level = level._mipmap;
 			srcW = xOff + srcW >> 1;
 			srcH = yOff + srcH >> 1;
 			xOff >>= 1;
 			yOff >>= 1;
 			srcW -= xOff;
 			srcH -= yOff;
-		} while (t != null && srcW > 0 && srcH > 0);
-		if (b != null) b.Dispose();
+		} while (level != null && srcW > 0 && srcH > 0);
+		if (scratch != null) scratch.Dispose();
 		// Complement keeps the total recoverable: WriteTo uses -1 - size, which equals ~size.
 		return overflow ? ~dataSize : dataSize;  // set sign for overflow indication
 	}
@@ -342,17 +342,17 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 		SampleLevel ret = target.TxlEmptyBuffer(Width, Height, LevelCount);
 		ret.Flag = forceNormalAlpha;
 		// color; apply mipmaps
-		SampleLevel t0 = this;
-		SampleLevel t1 = ret;
+		SampleLevel sourceLevel = this;
+		SampleLevel targetLevel = ret;
 		// One full-size color buffer is reused for every level; smaller levels use only its
 		// top-left part.
 		ColorBuffer dst = ColorBuffer.Create(Width, Height);
-		while (t0 != null)
+		while (sourceLevel != null)
 		{
-			t0.WriteRegion(dst, 0, 0);
-			t1.ReadRegion(dst, 0, 0);
-			t0 = t0.NextLevel;
-			t1 = t1.NextLevel;
+			sourceLevel.WriteRegion(dst, 0, 0);
+			targetLevel.ReadRegion(dst, 0, 0);
+			sourceLevel = sourceLevel.NextLevel;
+			targetLevel = targetLevel.NextLevel;
 		}
 		dst.MarkDirty();
 
@@ -424,13 +424,13 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 	public void ReadRegion(ColorBuffer src, int xOff = 0, int yOff = 0)
 	{
 		ColorBuffer region = src;
-		int w = src.Width4 - xOff;
-		int h = src.Height4 - yOff;
+		int availableWidth = src.Width4 - xOff;
+		int availableHeight = src.Height4 - yOff;
 		// When the source is smaller than this level past the offset, the region is cropped and
 		// padded to full size so ReadTexels never reads past it.
-		if (w < Width2 || h < Height2)
+		if (availableWidth < Width2 || availableHeight < Height2)
 		{
-			region = (ColorBuffer)src.Crop(xOff, yOff, w, h);
+			region = (ColorBuffer)src.Crop(xOff, yOff, availableWidth, availableHeight);
 			region = region.ResizeCanvas(Width2, Height2, 0L);
 		}
 		ReadTexels(region, region == src ? xOff : 0, region == src ? yOff : 0);
@@ -545,10 +545,10 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 		_mipmap = mipmap;
 		flag = true;
 
-		int s = format.BlockSize;
+		int blockSize = format.BlockSize;
 		// Pads to whole blocks. Example: width 10, block 4 gives 12.
-		PaddedWidth2 = MathUtil.CeilDiv(width, s) * s;
-		PaddedHeight2 = MathUtil.CeilDiv(height, s) * s;
+		PaddedWidth2 = MathUtil.CeilDiv(width, blockSize) * blockSize;
+		PaddedHeight2 = MathUtil.CeilDiv(height, blockSize) * blockSize;
 		texelBits = format.BitsPerTexel;
 		// Bytes per padded row. Example: 12 texels at 16 bits gives 24 bytes.
 		rowBytes = PaddedWidth2 * texelBits >> 3;
@@ -589,15 +589,15 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 
 	private static bool FitsBuffer(PixelFormat format, int width, int height)
 	{
-		long s = format.BlockSize;
+		long blockSize = format.BlockSize;
 		long bits = format.BitsPerTexel;
 		// Formats with no block size or bit count skip the size check.
-		if (s <= 0 || bits <= 0)
+		if (blockSize <= 0 || bits <= 0)
 			return true;
-		long pw = (width + s - 1) / s * s;
-		long ph = (height + s - 1) / s * s;
+		long paddedWidth = (width + blockSize - 1) / blockSize * blockSize;
+		long paddedHeight = (height + blockSize - 1) / blockSize * blockSize;
 		// Checks the padded texel count and the byte count, both limited to int range.
-		return pw * ph <= int.MaxValue && pw * ph <= (long)int.MaxValue * 8 / bits;
+		return paddedWidth * paddedHeight <= int.MaxValue && paddedWidth * paddedHeight <= (long)int.MaxValue * 8 / bits;
 	}
 
 	private static ArchiveIoException Remote(string msg, ErrorContext context = null, string extra = null)

@@ -170,7 +170,7 @@ sealed class SampledRowConverter : ColorConverterBase
             // Upsampling mode per component: 1 shares the decoded rows directly, 2 doubles width,
             // 3 doubles width and height, 4 repeats by whole-number factors, and 5 skips the
             // component. Other ratios throw.
-            int value2 = info.HorizontalSampling * info.MaxHorizontalSampling / context.mcuWidth;
+            int sample_width = info.HorizontalSampling * info.MaxHorizontalSampling / context.mcuWidth;
             int sample_height = info.VerticalSampling * info.MaxVerticalSampling / context.mcuHeight;
             
             d_sample_maximum_verticals[index] = sample_height;
@@ -179,21 +179,21 @@ sealed class SampledRowConverter : ColorConverterBase
             {
                 d_method_1_row[index] = 5;
             }
-            else if (value2 == context.maxHSampling && sample_height == context.maxVSampling)
+            else if (sample_width == context.maxHSampling && sample_height == context.maxVSampling)
             {
                 d_method_1_row[index] = 1;
             }
             else
             {
-                if (value2 * 2 == context.maxHSampling && sample_height == context.maxVSampling)
+                if (sample_width * 2 == context.maxHSampling && sample_height == context.maxVSampling)
                 {
                     d_method_1_row[index] = 2;
                 }
-                else if (value2 * 2 == context.maxHSampling && sample_height * 2 == context.maxVSampling)
+                else if (sample_width * 2 == context.maxHSampling && sample_height * 2 == context.maxVSampling)
                 {
                     d_method_1_row[index] = 3;
                 }
-                else if (context.maxHSampling % value2 == 0 && context.maxVSampling % sample_height == 0)
+                else if (context.maxHSampling % sample_width == 0 && context.maxVSampling % sample_height == 0)
                 {
                     d_method_1_row[index] = 4;
 
@@ -204,7 +204,7 @@ sealed class SampledRowConverter : ColorConverterBase
 
                     // Horizontal and vertical repeat counts. Example: max 4 and component 1 give 4
                     // copies of each sample.
-                    d_method_0_column[index] = context.maxHSampling / value2;
+                    d_method_0_column[index] = context.maxHSampling / sample_width;
 
                     if (d_method_1_column == null)
                     {
@@ -269,19 +269,19 @@ sealed class SampledRowConverter : ColorConverterBase
                         {
                             for (int index2 = 0; index2 < d_data_unit_count; index2++)
                             {
-                                int value2 = 0;
-                                int value3 = 0;
+                                int column = 0;
+                                int source_column = 0;
 
                                 // Writes two pixels per step, so an odd width writes one past it.
                                 // This stays within the rounded-up buffer.
-                                while (value2 < d_sample_width)
+                                while (column < d_sample_width)
                                 {
-                                    sbyte value4 = data_units[index][d_start_row + index2][value3];
+                                    sbyte sample = data_units[index][d_start_row + index2][source_column];
 
-                                    d_buffer[d_palette_index][index2][value2++] = value4;
-                                    d_buffer[d_palette_index][index2][value2++] = value4;
+                                    d_buffer[d_palette_index][index2][column++] = sample;
+                                    d_buffer[d_palette_index][index2][column++] = sample;
 
-                                    value3++;
+                                    source_column++;
                                 }
                             }
 
@@ -295,18 +295,18 @@ sealed class SampledRowConverter : ColorConverterBase
                             // Each source row fills an even row and is copied to the next odd row.
                             for (int index4 = 0; index4 < d_data_unit_count; index4 += 2)
                             {
-                                int value5 = d_start_row + index3;
-                                int value6 = 0;
-                                int value7 = 0;
+                                int source_row = d_start_row + index3;
+                                int column = 0;
+                                int source_column = 0;
 
-                                while (value6 < d_sample_width)
+                                while (column < d_sample_width)
                                 {
-                                    sbyte value8 = data_units[index][value5][value7];
+                                    sbyte sample = data_units[index][source_row][source_column];
 
-                                    d_buffer[d_palette_index][index4][value6++] = value8;
-                                    d_buffer[d_palette_index][index4][value6++] = value8;
+                                    d_buffer[d_palette_index][index4][column++] = sample;
+                                    d_buffer[d_palette_index][index4][column++] = sample;
 
-                                    value7++;
+                                    source_column++;
                                 }
 
                                 JpegImageReader.CopyPlane(d_buffer[d_palette_index], index4, d_buffer[d_palette_index], index4 + 1, 1, d_sample_width);
@@ -324,18 +324,18 @@ sealed class SampledRowConverter : ColorConverterBase
 
                             while (index6 < d_data_unit_count)
                             {
-                                int value9 = d_start_row + index5;
-                                int value11 = 0;
+                                int source_row = d_start_row + index5;
+                                int column = 0;
 
-                                // The check against value11 stops the loop once the output row is
+                                // The check against column stops the loop once the output row is
                                 // full.
-                                for (int index7 = 0; index7 < d_sample_width && value11 < d_sample_width; index7++)
+                                for (int index7 = 0; index7 < d_sample_width && column < d_sample_width; index7++)
                                 {
-                                    sbyte value10 = data_units[index][value9][index7];
+                                    sbyte sample = data_units[index][source_row][index7];
 
                                     for (int count = d_method_0_column[d_palette_index]; count > 0; count--)
                                     {
-                                        d_buffer[d_palette_index][index6][value11++] = value10;
+                                        d_buffer[d_palette_index][index6][column++] = sample;
                                     }
                                 }
 

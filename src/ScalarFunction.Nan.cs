@@ -24,19 +24,19 @@ internal sealed class NanFunction : ScalarFunctionBaseGeneric<IScalarFunction>
     }
 
     public override double Evaluate(
-        double a, double b, double x)
+        double x, double y, double z)
     {
-        double t = ((INumericValue<double>)Noise).ComputeValue(a, b, x);
+        double value = ((INumericValue<double>)Noise).ComputeValue(x, y, z);
 
         // The infinity tests come first. The order has no effect on the result, because NaN
         // matches neither infinity test.
-        if (MathUtil.IsNegativeInfinity(t))
+        if (MathUtil.IsNegativeInfinity(value))
             return _neg;
-        if (MathUtil.IsPositiveInfinity(t))
+        if (MathUtil.IsPositiveInfinity(value))
             return _pos;
-        if (MathUtil.IsNaN(t))
+        if (MathUtil.IsNaN(value))
             return _nan;
-        return t;
+        return value;
     }
 
     public override ISerializable Decode(int version, BinaryStream2 reader)

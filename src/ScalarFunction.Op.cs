@@ -30,59 +30,59 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
     }
 
     public override double Evaluate(
-        double a, double b, double x)
+        double x, double y, double z)
     {
-        double q;
+        double otherValue;
 
-        double y = ((INumericValue<double>)Noise).ComputeValue(a, b, x);
+        double value = ((INumericValue<double>)Noise).ComputeValue(x, y, z);
 
         switch (_op)
         {
             // The unary operators return before Other is evaluated, so Other may be null for them.
             // The constructor defaults it to null.
             case Level2.Abs:
-                return y < 0.0 ? -y : y;
+                return value < 0.0 ? -value : value;
             case Level2.Acos:
                 // The result is in degrees: 57.29577951308232 is 180/pi.
-                return MathUtil.Acos(y) * 57.29577951308232;
+                return MathUtil.Acos(value) * 57.29577951308232;
             case Level2.Log:
                 // This is a base-10 logarithm: the natural log divided by ln 10, which is
-                // 2.302585092994046. For example, y = 100 gives 2.
-                return MathUtil.Log(y) / 2.302585092994046;
+                // 2.302585092994046. For example, value = 100 gives 2.
+                return MathUtil.Log(value) / 2.302585092994046;
             case Level2.Neg:
-                return -y;
+                return -value;
             case Level2.Cos:
-                // The input is taken in degrees: 0.017453292519943295 is pi/180, so y = 180 gives
+                // The input is taken in degrees: 0.017453292519943295 is pi/180, so value = 180 gives
                 // -1.
-                return MathUtil.Cos(y * 0.017453292519943295);
+                return MathUtil.Cos(value * 0.017453292519943295);
             case Level2.Sqr:
-                return y * y;
+                return value * value;
             case Level2.Sqrt:
-                return MathUtil.Sqrt(y);
+                return MathUtil.Sqrt(value);
             case Level2.Inv:
-                return 1.0 / y;
+                return 1.0 / value;
             // Only the binary operators reach this branch. Other is evaluated once here, at the
             // same point as Noise.
             default:
                 {
-                    q = ((INumericValue<double>)Other).ComputeValue(a, b, x);
+                    otherValue = ((INumericValue<double>)Other).ComputeValue(x, y, z);
 
                     switch (_op)
                     {
                         case Level2.Add:
-                            return y + q;
+                            return value + otherValue;
                         case Level2.Div:
-                            return y / q;
+                            return value / otherValue;
                         case Level2.Max:
-                            return MathUtil.Max(y, q);
+                            return MathUtil.Max(value, otherValue);
                         case Level2.Min:
-                            return MathUtil.Min(y, q);
+                            return MathUtil.Min(value, otherValue);
                         case Level2.Mul:
-                            return y * q;
+                            return value * otherValue;
                         case Level2.Pow:
-                            return MathUtil.Pow(y, q);
+                            return MathUtil.Pow(value, otherValue);
                         case Level2.Sub:
-                            return y - q;
+                            return value - otherValue;
                         default:
                             // An unknown op code is reported. If the report returns, the method
                             // yields 0.0.
@@ -165,13 +165,13 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
     /// </summary>
     public override INumericValue<double> Zero()
     {
-        IScalarFunction n;
+        IScalarFunction result;
 
         switch (_op)
         {
             case Level2.Add:
-                if ((n = (IScalarFunction)SimplifyAdd(Noise, Other)) != null)
-                    return n;
+                if ((result = (IScalarFunction)SimplifyAdd(Noise, Other)) != null)
+                    return result;
                 if (Noise.Equals((IValueMarker)Other))
                     return Noise.Sum(2.0, 0.0);
                 break;
@@ -184,8 +184,8 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
                     return Other.Sqrt().Unit();
                 break;
             case Level2.Mul:
-                if ((n = (IScalarFunction)SimplifyMultiply(Noise, Other)) != null)
-                    return n;
+                if ((result = (IScalarFunction)SimplifyMultiply(Noise, Other)) != null)
+                    return result;
                 if (Noise.Equals((IValueMarker)Other))
                     return Noise.Round().Unit();
                 break;
@@ -208,8 +208,8 @@ internal sealed class ScalarOpFunction : BinaryFunctionBase<IScalarFunction, ISc
                     return Noise.Truncate().Unit();
                 break;
             case Level2.Sub:
-                if ((n = (IScalarFunction)SimplifyMin(Noise, Other)) != null)
-                    return n;
+                if ((result = (IScalarFunction)SimplifyMin(Noise, Other)) != null)
+                    return result;
                 if (Noise.IsEqualTo(0.0))
                     return Other.Floor().Unit();
                 break;

@@ -15,9 +15,9 @@ internal sealed class PerlinFunction : ScalarNodeBase
             .Resolve(this);
     }
 
-    public override double Evaluate(double a, double b, double x)
+    public override double Evaluate(double x, double y, double z)
     {
-        return CellularMath.Perlin(a, b, x);
+        return CellularMath.Perlin(x, y, z);
     }
 
     public override ISerializable Decode(int version, BinaryStream2 reader)

@@ -13,48 +13,48 @@ internal sealed class SelectFunction : ScalarNodeBase
 
     public override ConfigValue ToConfigValue()
     {
-        var t = ScalarFunctionSchema.Holder.GetInstance().SelectType
+        var config = ScalarFunctionSchema.Holder.GetInstance().SelectType
             .CreateValue()
             .NewInstance()
             .SetConfigured("index", (IFactory)_index);
-        ConfigList list = t.GetChild("noise", false).NewInstance().Elements;
+        ConfigList list = config.GetChild("noise", false).NewInstance().Elements;
 
         foreach (IScalarFunction noise in _noise)
             list.AddItem().CopyFrom(noise.ToConfig());
 
-        return t.Resolve(this);
+        return config.Resolve(this);
     }
 
-    public override double Evaluate(double a, double b, double x)
+    public override double Evaluate(double x, double y, double z)
     {
-        double p = ((INumericValue<double>)_index).ComputeValue(a, b, x);
-        // The rounded index y selects the central entry. d = p - y lies in [-0.5, 0.5].
-        double y = MathUtil.Round(p);
+        double position = ((INumericValue<double>)_index).ComputeValue(x, y, z);
+        // The rounded index nearest selects the central entry. fraction = position - nearest lies in [-0.5, 0.5].
+        double nearest = MathUtil.Round(position);
 
         // Far below the range, the first entry is returned directly. Above the last index, the
         // last entry is returned without interpolation.
-        if (y <= -2.0)
-            return ((INumericValue<double>)_noise[0]).ComputeValue(a, b, x);
-        if (y > _length)
-            return ((INumericValue<double>)_noise[_length]).ComputeValue(a, b, x);
+        if (nearest <= -2.0)
+            return ((INumericValue<double>)_noise[0]).ComputeValue(x, y, z);
+        if (nearest > _length)
+            return ((INumericValue<double>)_noise[_length]).ComputeValue(x, y, z);
 
-        double d = p - y;
+        double fraction = position - nearest;
 
-        // The neighbour indices are clamped to [0, _length]. For example, y = 0 with _length = 3
+        // The neighbour indices are clamped to [0, _length]. For example, nearest = 0 with _length = 3
         // gives the indices 0, 0, 1, 2.
-        double i0 = MathUtil.Clamp(y - 1.0, 0.0, _length);
-        double i1 = MathUtil.Clamp(y, 0.0, _length);
-        double i2 = MathUtil.Clamp(y + 1.0, 0.0, _length);
-        double i3 = MathUtil.Clamp(y + 2.0, 0.0, _length);
+        double i0 = MathUtil.Clamp(nearest - 1.0, 0.0, _length);
+        double i1 = MathUtil.Clamp(nearest, 0.0, _length);
+        double i2 = MathUtil.Clamp(nearest + 1.0, 0.0, _length);
+        double i3 = MathUtil.Clamp(nearest + 2.0, 0.0, _length);
 
-        double q0 = ((INumericValue<double>)_noise[(int)i0]).ComputeValue(a, b, x);
+        double q0 = ((INumericValue<double>)_noise[(int)i0]).ComputeValue(x, y, z);
         // When clamping makes two indices equal, the earlier result is reused instead of
         // evaluating the same entry again.
-        double q1 = (i1 == i0 ? q0 : ((INumericValue<double>)_noise[(int)i1]).ComputeValue(a, b, x));
-        double q2 = (i2 == i1 ? q1 : ((INumericValue<double>)_noise[(int)i2]).ComputeValue(a, b, x));
-        double q3 = (i3 == i2 ? q2 : ((INumericValue<double>)_noise[(int)i3]).ComputeValue(a, b, x));
+        double q1 = (i1 == i0 ? q0 : ((INumericValue<double>)_noise[(int)i1]).ComputeValue(x, y, z));
+        double q2 = (i2 == i1 ? q1 : ((INumericValue<double>)_noise[(int)i2]).ComputeValue(x, y, z));
+        double q3 = (i3 == i2 ? q2 : ((INumericValue<double>)_noise[(int)i3]).ComputeValue(x, y, z));
 
-        return MathUtil.CubicInterpolate(q0, q1, q2, q3, d);
+        return MathUtil.CubicInterpolate(q0, q1, q2, q3, fraction);
     }
 
     public override ISerializable Decode(int version, BinaryStream2 reader)

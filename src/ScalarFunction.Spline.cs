@@ -24,9 +24,9 @@ internal sealed class SplineFunction : ScalarFunctionBaseGeneric<IScalarFunction
             .Resolve(this);
     }
 
-    public override double Evaluate(double a, double b, double x)
+    public override double Evaluate(double x, double y, double z)
     {
-        double noise = ((INumericValue<double>)Noise).ComputeValue(a, b, x);
+        double noise = ((INumericValue<double>)Noise).ComputeValue(x, y, z);
 
         // For example, with min -1, max 1 and Dimension 4, a noise value of 0 becomes 0.5 and then
         // 2. Values outside [min, max] map outside [0, Dimension].

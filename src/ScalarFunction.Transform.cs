@@ -22,9 +22,9 @@ internal sealed class TransformFunction : BinaryFunctionBase<IScalarFunction, IV
         get { return (Noise.IsNumeric || Other.IsNumeric); }
     }
 
-    public override double Evaluate(double a, double b, double x)
+    public override double Evaluate(double x, double y, double z)
     {
-        return ((INumericValue<double>)Noise).ComputeValue(((INumericValue<Vector3>)Other).ComputeValue(a, b, x));
+        return ((INumericValue<double>)Noise).ComputeValue(((INumericValue<Vector3>)Other).ComputeValue(x, y, z));
     }
 
     public override IScalarFunction Transform(IVectorFunction function)

@@ -156,9 +156,9 @@ internal abstract partial class ScalarNodeBase : ValueFunctionBase<double>, ISca
     /// <summary>
     /// Values are compared through MathUtil.NearlyEqual, not with exact ==.
     /// </summary>
-    protected sealed override bool ValuesEqual(double a, double b)
+    protected sealed override bool ValuesEqual(double lhs, double rhs)
     {
-        return MathUtil.NearlyEqual(a, b);
+        return MathUtil.NearlyEqual(lhs, rhs);
     }
 
     protected sealed override double Inverse(double value)

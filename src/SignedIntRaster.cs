@@ -42,9 +42,9 @@ internal sealed class SignedIntRaster : IntSampleBuffer
     public static SignedIntRaster CreateFrom([Borrowed] IMutableMeasurement source)
     {
         // Dimensions come from the source: Count gives the rows and Precision the columns.
-        var a = Create(source.Count, source.Precision);
-        a.ReadAll(source);
-        return a;
+        var raster = Create(source.Count, source.Precision);
+        raster.ReadAll(source);
+        return raster;
     }
 
     /// <summary>Releases the current intance back to the localized pool.</summary>
@@ -59,11 +59,11 @@ internal sealed class SignedIntRaster : IntSampleBuffer
     /// <summary>
     /// Rescales the values by the given factor and offset, clamped to the signed value range.
     /// </summary>
-    /// <param name="backing">The scale factor.</param>
-    /// <param name="scale">The offset to add.</param>
-    public override void Move(double backing, double scale = 0d)
+    /// <param name="scale">The scale factor.</param>
+    /// <param name="offset">The offset to add.</param>
+    public override void Move(double scale, double offset = 0d)
     {
-        ScaleClamped(backing, scale, -0x3fffffff, 0x3fffffff);
+        ScaleClamped(scale, offset, -0x3fffffff, 0x3fffffff);
     }
 
     /// <summary>
@@ -79,31 +79,31 @@ internal sealed class SignedIntRaster : IntSampleBuffer
 
         for (var j = 0; j < ColumnCount; j++)
         {
-            int a;
+            int value;
 
             // Negative scanline input is stored as zero rather than mapped.
-            if ((a = source.GetValue(j)) < 0)
+            if ((value = source.GetValue(j)) < 0)
             {
                 Storage[i++] = 0;
             }
             else
             {
-                double b;
+                double scaled;
 
                 // Rounds away from zero, so -2.5 gives -3 and 2.5 gives 3, keeping the rounding
                 // symmetric for signed results.
-                if ((b = a*MapScale.Factor + MapScale.Bias) < 0)
+                if ((scaled = value*MapScale.Factor + MapScale.Bias) < 0)
                 {
-                    b -= 0.5;
+                    scaled -= 0.5;
                 }
                 else
                 {
-                    b += 0.5;
+                    scaled += 0.5;
                 }
 
                 // The clamp keeps results inside the signed range, so the cast to int cannot
                 // overflow.
-                Storage[i++] = (int) MathUtil.Clamp(b, -0x3fffffff, 0x3fffffff);
+                Storage[i++] = (int) MathUtil.Clamp(scaled, -0x3fffffff, 0x3fffffff);
             }
         }
     }

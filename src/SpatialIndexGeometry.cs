@@ -101,31 +101,31 @@ internal sealed class EdgeBoundsProvider : IValueComparer<int, Rect2d>
 	/// Two links are duplicates when they are the same, equal, or have both endpoints matching
 	/// through IntersectsLinear.
 	/// </summary>
-	public bool IsLess(int a, int b)
+	public bool IsLess(int left, int right)
 	{
-		if (a == b)
+		if (left == right)
 		{
 			return true;
 		}
 
-		Size2 la, lb;
-		la = this.links[a];
-		lb = this.links[b];
-		if (la.Equals(lb))
+		Size2 leftLink, rightLink;
+		leftLink = this.links[left];
+		rightLink = this.links[right];
+		if (leftLink.Equals(rightLink))
 		{
 			return true;
 		}
 
-		return this.vertices[la.X].IntersectsLinear(this.vertices[lb.X]) && this.vertices[la.Y].IntersectsLinear(this.vertices[lb.Y]);
+		return this.vertices[leftLink.X].IntersectsLinear(this.vertices[rightLink.X]) && this.vertices[leftLink.Y].IntersectsLinear(this.vertices[rightLink.Y]);
 	}
 
 	/// <summary>
-	/// True when link a is b reversed, so both directions of one graph edge can be matched.
+	/// True when link left is right reversed, so both directions of one graph edge can be matched.
 	/// </summary>
-	public bool IsGreater(int a, int b)
+	public bool IsGreater(int left, int right)
 	{
-		Size2 lb = this.links[b];
-		return this.links[a].Matches(lb.Y, lb.X);
+		Size2 rightLink = this.links[right];
+		return this.links[left].Matches(rightLink.Y, rightLink.X);
 	}
 
 	/// <summary>

@@ -10,19 +10,19 @@ internal sealed class SummedOctaveNoise : OctaveNoiseBase
 
     public override double Evaluate(double x, double y, double z)
     {
-        var num = 0.0;
-        double num2 = 1;
+        var sum = 0.0;
+        double weight = 1;
         // When Octaves is zero or negative the loop does not run and the result is 0.
         for (var i = Octaves; i > 0; i--)
         {
-            num += ((INumericValue<double>)Noise).ExecuteFunction(x, y, z) * num2;
-            num2 *= Amplitude;
+            sum += ((INumericValue<double>)Noise).ExecuteFunction(x, y, z) * weight;
+            weight *= Amplitude;
             x *= Frequency;
             y *= Frequency;
             z *= Frequency;
         }
 
-        return num;
+        return sum;
     }
 
     /// <summary>

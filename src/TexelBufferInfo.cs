@@ -6,13 +6,13 @@ internal sealed class TexelBufferInfo : IGridLayout
     private readonly int levels;
     private readonly PixelFormat format;
 
-    public TexelBufferInfo(int width, int height, int levels, PixelFormat format, bool flag)
+    public TexelBufferInfo(int width, int height, int levels, PixelFormat format, bool enabled)
     {
         this.width = width;
         this.height = height;
         this.levels = levels;
         this.format = format;
-        IsEnabled = flag;
+        IsEnabled = enabled;
     }
 
     // Same slots as SampleLevel's IGridLayout view: width, height and level count.

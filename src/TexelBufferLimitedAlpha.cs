@@ -29,72 +29,72 @@ internal abstract class TexelBufferLimitedAlpha : SampleLevel
 	{
 		// Starts at 1 for the color plane; each further plane counts only when its bit count is
 		// positive.
-		int c = 1;
+		int count = 1;
 		if (alpha_bits_0 > 0)
-			++c;
+			++count;
 		if (alpha_bits_1 > 0)
-			++c;
+			++count;
 		if (alpha_bits_2 > 0)
-			++c;
+			++count;
 		if (alpha_bits_3 > 0)
-			++c;
+			++count;
 		if (alpha_bits_4 > 0)
-			++c;
+			++count;
 		if (alpha_bits_5 > 0)
-			++c;
+			++count;
 		if (alpha_bits_6 > 0)
-			++c;
-		planeCount = c;
-		PlaneShifts = new int[c];
-		PlaneMasks = new long[c];
+			++count;
+		planeCount = count;
+		PlaneShifts = new int[count];
+		PlaneMasks = new long[count];
 
 		// Each mask has zeros only on its plane's bits, so "pix & mask" clears that plane before
 		// new bits go in. The first plane sits at bit 0.
 		PlaneMasks[0] = ~((1L << colorbits) - 1L);
-		// s is the plane index and a the running bit offset. Example: 5,5,5,1 gives shifts
+		// plane is the plane index and bitOffset the running bit offset. Example: 5,5,5,1 gives shifts
 		// 0,5,10,15.
-		int s = 0, a = colorbits;
+		int plane = 0, bitOffset = colorbits;
 		if (alpha_bits_0 > 0)
 		{
-			// A plane of n bits at offset a: ((1 << n) - 1) << a, then inverted.
-			PlaneMasks[++s] = ~((1L << alpha_bits_0) - 1L << a);
-			PlaneShifts[s] = a;
-			a += alpha_bits_0;
+			// A plane of n bits at offset bitOffset: ((1 << n) - 1) << bitOffset, then inverted.
+			PlaneMasks[++plane] = ~((1L << alpha_bits_0) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
+			bitOffset += alpha_bits_0;
 		}
 		if (alpha_bits_1 > 0)
 		{
-			PlaneMasks[++s] = ~((1L << alpha_bits_1) - 1L << a);
-			PlaneShifts[s] = a;
-			a += alpha_bits_1;
+			PlaneMasks[++plane] = ~((1L << alpha_bits_1) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
+			bitOffset += alpha_bits_1;
 		}
 		if (alpha_bits_2 > 0)
 		{
-			PlaneMasks[++s] = ~((1L << alpha_bits_2) - 1L << a);
-			PlaneShifts[s] = a;
-			a += alpha_bits_2;
+			PlaneMasks[++plane] = ~((1L << alpha_bits_2) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
+			bitOffset += alpha_bits_2;
 		}
 		if (alpha_bits_3 > 0)
 		{
-			PlaneMasks[++s] = ~((1L << alpha_bits_3) - 1L << a);
-			PlaneShifts[s] = a;
-			a += alpha_bits_3;
+			PlaneMasks[++plane] = ~((1L << alpha_bits_3) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
+			bitOffset += alpha_bits_3;
 		}
 		if (alpha_bits_4 > 0)
 		{
-			PlaneMasks[++s] = ~((1L << alpha_bits_4) - 1L << a);
-			PlaneShifts[s] = a;
-			a += alpha_bits_4;
+			PlaneMasks[++plane] = ~((1L << alpha_bits_4) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
+			bitOffset += alpha_bits_4;
 		}
 		if (alpha_bits_5 > 0)
 		{
-			PlaneMasks[++s] = ~((1L << alpha_bits_5) - 1L << a);
-			PlaneShifts[s] = a;
-			a += alpha_bits_5;
+			PlaneMasks[++plane] = ~((1L << alpha_bits_5) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
+			bitOffset += alpha_bits_5;
 		}
 		if (alpha_bits_6 > 0)
 		{
-			PlaneMasks[++s] = ~((1L << alpha_bits_6) - 1L << a);
-			PlaneShifts[s] = a;
+			PlaneMasks[++plane] = ~((1L << alpha_bits_6) - 1L << bitOffset);
+			PlaneShifts[plane] = bitOffset;
 		}
 	}
 

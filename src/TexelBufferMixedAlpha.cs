@@ -15,20 +15,20 @@ internal abstract class TexelBufferMixedAlpha : TexelBufferLimitedAlpha
 	{
 		for (int j = 0; j < planeCount; j++)
 		{
-			int s = PlaneShifts[j];
-			long m = PlaneMasks[j];
+			int shift = PlaneShifts[j];
+			long mask = PlaneMasks[j];
 			RangeCoder.Decompress(src, tmp.Rewind());
 			PredictiveFilter.FilterForward(tmp.Flip(), 0, srcW, srcH);
 			for (int i = 0; i < srcH; i++)
 			{
 				// 2 bytes per texel, so the column offset is xOff << 1.
-				int p = (yOff + i) * rowBytes + (xOff << 1);
+				int offset = (yOff + i) * rowBytes + (xOff << 1);
 				for (int x = 0; x < srcW; x++)
 				{
-					short pix = Data.GetInt16At(p);
+					short pix = Data.GetInt16At(offset);
 					// Clears the plane's bits and puts in the decoded byte at its shift.
-					Data.SetInt16At(p, (short)(pix & m | (tmp.ReadByte() & 255) << s));
-					p += 2;
+					Data.SetInt16At(offset, (short)(pix & mask | (tmp.ReadByte() & 255) << shift));
+					offset += 2;
 				}
 			}
 		}
@@ -39,9 +39,9 @@ internal abstract class TexelBufferMixedAlpha : TexelBufferLimitedAlpha
 		int dataSize = 0;
 		for (int j = 0; j < planeCount; j++)
 		{
-			int s = PlaneShifts[j];
+			int shift = PlaneShifts[j];
 			// Inverted mask keeps only this plane's bits.
-			long m = ~PlaneMasks[j];
+			long mask = ~PlaneMasks[j];
 			tmp.Rewind();
 			for (int i = 0; i < srcH; i++)
 			{
@@ -49,7 +49,7 @@ internal abstract class TexelBufferMixedAlpha : TexelBufferLimitedAlpha
 				for (int x = 0; x < srcW; x++)
 				{
 					int pix = Data.ReadInt16();
-					tmp.PutByte((sbyte)((pix & m) >> s));
+					tmp.PutByte((sbyte)((pix & mask) >> shift));
 				}
 			}
 			PredictiveFilter.FilterInverse(tmp, 0, srcW, srcH);

@@ -16,20 +16,20 @@ internal abstract class TexelBufferUnifierAlpha : TexelBufferLimitedAlpha
 	{
 		for (int j = 0; j < planeCount; j++)
 		{
-			int s = PlaneShifts[j];
-			long m = PlaneMasks[j];
+			int shift = PlaneShifts[j];
+			long mask = PlaneMasks[j];
 			RangeCoder.Decompress(src, tmp.Rewind());
 			PredictiveFilter.FilterForward(tmp.Flip(), 0, srcW, srcH);
 			for (int i = 0; i < srcH; i++)
 			{
 				// 4 bytes per texel, so the column offset is xOff << 2.
-				int p = (yOff + i) * rowBytes + (xOff << 2);
+				int offset = (yOff + i) * rowBytes + (xOff << 2);
 				for (int x = 0; x < srcW; x++)
 				{
-					int pix = Data.GetInt32At(p);
+					int pix = Data.GetInt32At(offset);
 					// pix is widened to long for the mask and then cut back to 32 bits.
-					Data.SetInt32At(p, (int)(pix & m | (tmp.ReadByte() & 255) << s));
-					p += 4;
+					Data.SetInt32At(offset, (int)(pix & mask | (tmp.ReadByte() & 255) << shift));
+					offset += 4;
 				}
 			}
 		}
@@ -44,8 +44,8 @@ internal abstract class TexelBufferUnifierAlpha : TexelBufferLimitedAlpha
 		int dataSize = 0;
 		for (int j = 0; j < planeCount; j++)
 		{
-			int s = PlaneShifts[j];
-			long m = ~PlaneMasks[j];
+			int shift = PlaneShifts[j];
+			long mask = ~PlaneMasks[j];
 			tmp.Rewind();
 			for (int i = 0; i < srcH; i++)
 			{
@@ -53,7 +53,7 @@ internal abstract class TexelBufferUnifierAlpha : TexelBufferLimitedAlpha
 				for (int x = 0; x < srcW; x++)
 				{
 					int pix = Data.ReadInt32();
-					tmp.PutByte((sbyte)((pix & m) >> s));
+					tmp.PutByte((sbyte)((pix & mask) >> shift));
 				}
 			}
 			PredictiveFilter.FilterInverse(tmp, 0, srcW, srcH);

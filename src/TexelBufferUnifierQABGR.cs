@@ -33,21 +33,21 @@ internal abstract class TexelBufferUnifierQABGR : TexelBufferLimitedAlpha
 	{
 		for (int j = 0; j < planeCount; j++)
 		{
-			int s = PlaneShifts[j];
-			long m = PlaneMasks[j];
+			int shift = PlaneShifts[j];
+			long mask = PlaneMasks[j];
 			RangeCoder.Decompress(src, tmp.Rewind());
 			PredictiveFilter.FilterForward(tmp.Flip(), 0, srcW, srcH);
 			for (int i = 0; i < srcH; i++)
 			{
 				// 8 bytes per texel, so the column offset is xOff << 3.
-				int p = (yOff + i) * rowBytes + (xOff << 3);
+				int offset = (yOff + i) * rowBytes + (xOff << 3);
 				for (int x = 0; x < srcW; x++)
 				{
-					long pix = Data.GetInt64At(p);
+					long pix = Data.GetInt64At(offset);
 					// 255L keeps the shift in 64 bits, so planes at offset 32 or above keep their
 					// bits.
-					Data.SetInt64At(p, pix & m | (tmp.ReadByte() & 255L) << s);
-					p += 8;
+					Data.SetInt64At(offset, pix & mask | (tmp.ReadByte() & 255L) << shift);
+					offset += 8;
 				}
 			}
 		}
@@ -61,8 +61,8 @@ internal abstract class TexelBufferUnifierQABGR : TexelBufferLimitedAlpha
 		int dataSize = 0;
 		for (int j = 0; j < planeCount; j++)
 		{
-			int s = PlaneShifts[j];
-			long m = ~PlaneMasks[j];
+			int shift = PlaneShifts[j];
+			long mask = ~PlaneMasks[j];
 			tmp.Rewind();
 			for (int i = 0; i < srcH; i++)
 			{
@@ -71,7 +71,7 @@ internal abstract class TexelBufferUnifierQABGR : TexelBufferLimitedAlpha
 				{
 					long pix = Data.ReadInt64();
 					// Planes wider than 8 bits would be truncated by this sbyte cast.
-					tmp.PutByte((sbyte)((pix & m) >> s));
+					tmp.PutByte((sbyte)((pix & mask) >> shift));
 				}
 			}
 			PredictiveFilter.FilterInverse(tmp, 0, srcW, srcH);

@@ -24,29 +24,29 @@ internal abstract partial class ValueFunctionBase<T0> : SerializableBase, INumer
 	/// z - The noise space z position for the color sample point.</para>
 	/// </summary>
 	public abstract T0 Evaluate(double x, double y, double z);
-	public bool IsEqualTo(T0 o) => this.IsConstant && ValuesEqual(ConstantValue, o);
-	public abstract bool Equals(IValueMarker parent);
-	public abstract INumericValue<T0> Combine(T0 b, T0 a);
+	public bool IsEqualTo(T0 other) => this.IsConstant && ValuesEqual(ConstantValue, other);
+	public abstract bool Equals(IValueMarker other);
+	public abstract INumericValue<T0> Combine(T0 scale, T0 offset);
 	protected abstract bool ValuesEqual(T0 lhs, T0 rhs);
 	/// <summary>
 	/// Precomputes some unnecessary parts of the color function.
 	/// </summary>
 	public virtual INumericValue<T0> Zero() { if (IsConstant) return Combine(p_right_identity_nmp, ConstantValue); return this; }
-	protected ValueFunctionBase(ReadContext f, bool r, T0 l, T0 le) : base(f) { p_can_consume_from_right_nmp = r; p_left_identity_nmp = le; p_right_identity_nmp = l; }
+	protected ValueFunctionBase(ReadContext schema, bool canConsumeFromRight, T0 rightIdentity, T0 leftIdentity) : base(schema) { p_can_consume_from_right_nmp = canConsumeFromRight; p_left_identity_nmp = leftIdentity; p_right_identity_nmp = rightIdentity; }
 	/// <summary>
 	/// Adding the right identity returns the other operand. Adding a constant is folded into the
 	/// non-constant side's Combine.
 	/// </summary>
-	protected INumericValue<T0> SimplifyAdd(INumericValue<T0> a, INumericValue<T0> b) { if (a.IsEqualTo(p_right_identity_nmp)) return b.Zero(); else if (b.IsEqualTo(p_right_identity_nmp)) return a.Zero(); else if (!a.IsNumeric && b.IsNumeric) return a.Combine(p_left_identity_nmp, b.Value).Zero(); else if (a.IsNumeric && !b.IsNumeric) return b.Combine(p_left_identity_nmp, a.Value).Zero(); return null; }
+	protected INumericValue<T0> SimplifyAdd(INumericValue<T0> left, INumericValue<T0> right) { if (left.IsEqualTo(p_right_identity_nmp)) return right.Zero(); else if (right.IsEqualTo(p_right_identity_nmp)) return left.Zero(); else if (!left.IsNumeric && right.IsNumeric) return left.Combine(p_left_identity_nmp, right.Value).Zero(); else if (left.IsNumeric && !right.IsNumeric) return right.Combine(p_left_identity_nmp, left.Value).Zero(); return null; }
 	/// <summary>
 	/// Multiplying by the right identity gives a constant made of the right identity; multiplying
 	/// by the left identity returns the other operand.
 	/// </summary>
-	protected INumericValue<T0> SimplifyMultiply(INumericValue<T0> a, INumericValue<T0> b) { if (a.IsEqualTo(p_right_identity_nmp) || b.IsEqualTo(p_right_identity_nmp)) return Combine(p_right_identity_nmp, p_right_identity_nmp); else if (a.IsEqualTo(p_left_identity_nmp)) return b.Zero(); else if (b.IsEqualTo(p_left_identity_nmp)) return a.Zero(); else if (!a.IsNumeric && b.IsNumeric) return a.Combine(b.Value, p_right_identity_nmp).Zero(); else if (a.IsNumeric && !b.IsNumeric) return b.Combine(a.Value, p_right_identity_nmp).Zero(); return null; }
+	protected INumericValue<T0> SimplifyMultiply(INumericValue<T0> left, INumericValue<T0> right) { if (left.IsEqualTo(p_right_identity_nmp) || right.IsEqualTo(p_right_identity_nmp)) return Combine(p_right_identity_nmp, p_right_identity_nmp); else if (left.IsEqualTo(p_left_identity_nmp)) return right.Zero(); else if (right.IsEqualTo(p_left_identity_nmp)) return left.Zero(); else if (!left.IsNumeric && right.IsNumeric) return left.Combine(right.Value, p_right_identity_nmp).Zero(); else if (left.IsNumeric && !right.IsNumeric) return right.Combine(left.Value, p_right_identity_nmp).Zero(); return null; }
 	/// <summary>
 	/// Equal operands give a constant made of the right identity. The other folds run only when the
 	/// right operand can be consumed, which is never the case for colours because they pass false.
 	/// </summary>
-	protected INumericValue<T0> SimplifyMin(INumericValue<T0> a, INumericValue<T0> b) { if (b.IsEqualTo(p_right_identity_nmp)) return a.Zero(); else if (a.Equals((IValueMarker)b)) return Combine(p_right_identity_nmp, p_right_identity_nmp); else if (!p_can_consume_from_right_nmp) return null; else if (a.IsEqualTo(p_right_identity_nmp)) return b.Combine(Inverse(p_left_identity_nmp), p_right_identity_nmp).Zero(); else if (b.IsNumeric) return a.Combine(p_left_identity_nmp, Inverse(b.Value)).Zero(); else if (a.IsNumeric) return b.Combine(Inverse(p_left_identity_nmp), a.Value).Zero(); return null; }
+	protected INumericValue<T0> SimplifyMin(INumericValue<T0> left, INumericValue<T0> right) { if (right.IsEqualTo(p_right_identity_nmp)) return left.Zero(); else if (left.Equals((IValueMarker)right)) return Combine(p_right_identity_nmp, p_right_identity_nmp); else if (!p_can_consume_from_right_nmp) return null; else if (left.IsEqualTo(p_right_identity_nmp)) return right.Combine(Inverse(p_left_identity_nmp), p_right_identity_nmp).Zero(); else if (right.IsNumeric) return left.Combine(p_left_identity_nmp, Inverse(right.Value)).Zero(); else if (left.IsNumeric) return right.Combine(Inverse(p_left_identity_nmp), left.Value).Zero(); return null; }
 	protected virtual T0 Inverse(T0 value) => default(T0);
 }

@@ -15,9 +15,9 @@ internal sealed class GradientFunction : VectorFunction
     }
 
     public override Vector3 Evaluate(
-        double a, double b, double x)
+        double x, double y, double z)
     {
-        return CellularMath.Gradient(a, b, x);
+        return CellularMath.Gradient(x, y, z);
     }
 
     public override bool Equals(IValueMarker other)

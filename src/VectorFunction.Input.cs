@@ -27,15 +27,15 @@ internal sealed class InputFunction : VectorFunction
     }
 
     public override Vector3 Evaluate(
-        double a, double b, double x)
+        double x, double y, double z)
     {
         if (_scale == 0.0)
             return _offset;
 
         return new Vector3(
-            a * _scale + _offset.X,
-            b * _scale + _offset.Y,
-            x * _scale + _offset.Z);
+            x * _scale + _offset.X,
+            y * _scale + _offset.Y,
+            z * _scale + _offset.Z);
     }
 
     public override ISerializable Decode(int version, BinaryStream2 reader)

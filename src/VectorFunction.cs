@@ -33,14 +33,14 @@ internal abstract partial class VectorFunction : ValueFunctionBase<Vector3>, IVe
         return new OpVectorFunction(this, Mode.Add, other).Unit();
     }
 
-    public IVectorFunction Sum(Vector3 a, Vector3 b)
+    public IVectorFunction Sum(Vector3 scale, Vector3 offset)
     {
-        return (IVectorFunction)Combine(a, b);
+        return (IVectorFunction)Combine(scale, offset);
     }
 
-    public override INumericValue<Vector3> Combine(Vector3 a, Vector3 b)
+    public override INumericValue<Vector3> Combine(Vector3 scale, Vector3 offset)
     {
-        return new LinearVectorFunction(this, a, b).Unit();
+        return new LinearVectorFunction(this, scale, offset).Unit();
     }
 
     public virtual IVectorFunction Union(IVectorFunction other)
@@ -75,14 +75,14 @@ internal abstract partial class VectorFunction : ValueFunctionBase<Vector3>, IVe
     {
     }
 
-    protected sealed override bool ValuesEqual(Vector3 a, Vector3 b)
+    protected sealed override bool ValuesEqual(Vector3 lhs, Vector3 rhs)
     {
-        return a.Equals(b);
+        return lhs.Equals(rhs);
     }
 
-    protected sealed override Vector3 Inverse(Vector3 a)
+    protected sealed override Vector3 Inverse(Vector3 value)
     {
-        return a.Scale(-1.0);
+        return value.Scale(-1.0);
     }
 
     public static readonly IVectorFunction Gradient = new GradientFunction();

@@ -12,9 +12,9 @@ sealed class ConstantImage:ImageSource
 	}
 	protected override bool IsEqualTo(ImageSource other)
 	{
-		if(other is ConstantImage o)
+		if(other is ConstantImage image)
 		{
-			return color==o.color&&height==o.height&&width==o.width;
+			return color==image.color&&height==image.height&&width==image.width;
 		}
 		return false;
 	}
@@ -72,21 +72,21 @@ sealed class CoverageImage:DerivedImage
 		// The constant is mixed in so a coverage view hashes differently from its source.
 		return HashCodeCombiner.MixInt(base.GetHashCode(),2025501689);
 	}
-	public override IUnitValue WithCoverage(Visibility a,bool b=false)
+	public override IUnitValue WithCoverage(Visibility requestedCoverage,bool requestedWrap=false)
 	{
 		// The same coverage and wrap give back this view; anything else is rebuilt from the
 		// underlying source, so views never stack.
-		if(coverage==a&&wrap==b)
+		if(coverage==requestedCoverage&&wrap==requestedWrap)
 		{
 			return this;
 		}
-		return ((ISelfFactory<IUnitValue>)Source).CreateTaggedOrDefault(a,b);
+		return ((ISelfFactory<IUnitValue>)Source).CreateTaggedOrDefault(requestedCoverage,requestedWrap);
 	}
 	protected override bool IsEqualTo(ImageSource other)
 	{
-		if(other is CoverageImage o)
+		if(other is CoverageImage image)
 		{
-			return coverage==o.coverage&&wrap==o.wrap&&base.IsEqualTo(other);
+			return coverage==image.coverage&&wrap==image.wrap&&base.IsEqualTo(other);
 		}
 		return false;
 	}

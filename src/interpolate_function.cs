@@ -9,16 +9,16 @@ internal sealed class ColorRampFunction : SingleInputFunction<IScalarFunction>
     /// <summary>
     /// Decoding must read the base data first and then the ramp, matching the order in Encode.
     /// </summary>
-    public override ISerializable Decode(int s, BinaryStream2 v) { base.Decode(s, v); p_color_ramp_nmp = (INumber)(object)v.ReadObject(); return this; }
-    public override bool Equals(IValueMarker o) { if (!(o is ColorRampFunction a)) return false; return p_color_ramp_nmp.Equals(a.p_color_ramp_nmp) && base.Equals(o); }
-    public override void Encode(int s, BinaryStream2 v) { base.Encode(s, v); v.WriteObject(p_color_ramp_nmp); }
+    public override ISerializable Decode(int version, BinaryStream2 stream) { base.Decode(version, stream); p_color_ramp_nmp = (INumber)(object)stream.ReadObject(); return this; }
+    public override bool Equals(IValueMarker other) { if (!(other is ColorRampFunction function)) return false; return p_color_ramp_nmp.Equals(function.p_color_ramp_nmp) && base.Equals(other); }
+    public override void Encode(int version, BinaryStream2 stream) { base.Encode(version, stream); stream.WriteObject(p_color_ramp_nmp); }
     /// <summary>
     /// The coordinate transform is pushed into the noise, so the ramp then applies to the
     /// transformed noise.
     /// </summary>
-    public override IColorFunction Transform(IVectorFunction a) => inner.Transform(a).ToColorRamp(p_color_ramp_nmp);
+    public override IColorFunction Transform(IVectorFunction transform) => inner.Transform(transform).ToColorRamp(p_color_ramp_nmp);
 
-    internal ColorRampFunction(IScalarFunction n, INumber p) : base(Descriptor, n) => p_color_ramp_nmp = p;
+    internal ColorRampFunction(IScalarFunction noise, INumber ramp) : base(Descriptor, noise) => p_color_ramp_nmp = ramp;
     [Constructor] public ColorRampFunction() : base(Descriptor) { }
     public static readonly ReadContext Descriptor = new ComponentFormatOf<ColorRampFunction>("ColorFunction_ColorRamp", 70);
 }
@@ -35,12 +35,12 @@ internal abstract class SingleInputFunction<T0> : ColorFunctionBase where T0 : c
     /// A function with no input, or with a numeric (constant) input, counts as constant.
     /// </summary>
     public override bool IsConstant => inner == null || inner.IsNumeric;
-    public override ISerializable Decode(int i, BinaryStream2 v) { inner = (T0)(object)v.ReadObject(); return this; }
-    public override bool Equals(IValueMarker o) { if (!(o is SingleInputFunction<T0> a)) return false; if (!EqualityHelper<IValueMarker>.AreEqual((IValueMarker)inner, (IValueMarker)a.inner)) return false; return true; }
-    public override void Encode(int s, BinaryStream2 v) => v.WriteObject((ISerializable)inner);
+    public override ISerializable Decode(int version, BinaryStream2 stream) { inner = (T0)(object)stream.ReadObject(); return this; }
+    public override bool Equals(IValueMarker other) { if (!(other is SingleInputFunction<T0> function)) return false; if (!EqualityHelper<IValueMarker>.AreEqual((IValueMarker)inner, (IValueMarker)function.inner)) return false; return true; }
+    public override void Encode(int version, BinaryStream2 stream) => stream.WriteObject((ISerializable)inner);
 
-    internal SingleInputFunction(ReadContext a) : base(a) { }
-    internal SingleInputFunction(ReadContext a, T0 n) : base(a) => inner = n;
+    internal SingleInputFunction(ReadContext schema) : base(schema) { }
+    internal SingleInputFunction(ReadContext schema, T0 input) : base(schema) => inner = input;
 }
 
 /// <summary>
@@ -53,10 +53,10 @@ internal abstract class DualInputFunction<T0, T1> : ColorFunctionBase where T0 :
     protected T1 second;
 
     public override bool IsConstant => (first == null || first.IsNumeric) && (second == null || second.IsNumeric);
-    public override ISerializable Decode(int i, BinaryStream2 v) { first = (T0)(object)v.ReadObject(); second = (T1)(object)v.ReadObject(); return this; }
-    public override bool Equals(IValueMarker q) { if (!(q is DualInputFunction<T0, T1> o)) return false; if (!EqualityHelper<IValueMarker>.AreEqual((IValueMarker)first, (IValueMarker)o.first)) return false; if (!EqualityHelper<IValueMarker>.AreEqual((IValueMarker)second, (IValueMarker)o.second)) return false; return true; }
-    public override void Encode(int s, BinaryStream2 v) { v.WriteObject((ISerializable)first); v.WriteObject((ISerializable)second); }
+    public override ISerializable Decode(int version, BinaryStream2 stream) { first = (T0)(object)stream.ReadObject(); second = (T1)(object)stream.ReadObject(); return this; }
+    public override bool Equals(IValueMarker other) { if (!(other is DualInputFunction<T0, T1> function)) return false; if (!EqualityHelper<IValueMarker>.AreEqual((IValueMarker)first, (IValueMarker)function.first)) return false; if (!EqualityHelper<IValueMarker>.AreEqual((IValueMarker)second, (IValueMarker)function.second)) return false; return true; }
+    public override void Encode(int version, BinaryStream2 stream) { stream.WriteObject((ISerializable)first); stream.WriteObject((ISerializable)second); }
 
-    internal DualInputFunction(ReadContext a) : base(a) { }
-    internal DualInputFunction(ReadContext a, T0 n, T1 o) : base(a) { first = n; second = o; }
+    internal DualInputFunction(ReadContext schema) : base(schema) { }
+    internal DualInputFunction(ReadContext schema, T0 firstInput, T1 secondInput) : base(schema) { first = firstInput; second = secondInput; }
 }

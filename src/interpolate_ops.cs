@@ -15,37 +15,37 @@ internal sealed class ColorFunctionSchema : ConfiguratorObject<IColorFunction>
 		TransformType = ClassType.NewBuilder("Tinman.Noise.Color.Transform", TerrainCacheConfig.Instance).Extends(BaseType).Field("noise", (ConfigType)BaseType, null).Field("other", ConfigType.CreateDeferred("Tinman.Noise.Vector"), null).Build();
 	}
 	public override ConfigType Schema => BaseType;
-	protected override IColorFunction Deserialize(ConfigValue d)
+	protected override IColorFunction Deserialize(ConfigValue value)
 	{
-		ConfigType a = d.ValueType;
+		ConfigType type = value.ValueType;
 		// Value types are matched by reference against the types built in the constructor. Any
 		// other type falls through to the base factory.
-		if ((object)a == ConstantType)
+		if ((object)type == ConstantType)
 		{
-			return ColorFunctionBase.Constant(PackedColor.BaseColors.ReadChild(d, "value"));
+			return ColorFunctionBase.Constant(PackedColor.BaseColors.ReadChild(value, "value"));
 		}
-		else if ((object)a == ColorRampType)
+		else if ((object)type == ColorRampType)
 		{
-			IScalarFunction b = ScalarNodeBase.NodeRegistry.ReadChild(d, "noise");
-			INumber c = ColorRamp.Descriptor.ReadChild(d, "ramp");
+			IScalarFunction noise = ScalarNodeBase.NodeRegistry.ReadChild(value, "noise");
+			INumber ramp = ColorRamp.Descriptor.ReadChild(value, "ramp");
 			// These branches go through the extension and op helpers rather than constructors, so
 			// the result is simplified just as it is for code-built functions.
-			return NoiseFunctionExtensions.ToColorRamp(b, c);
+			return NoiseFunctionExtensions.ToColorRamp(noise, ramp);
 		}
-		else if ((object)a == OpType)
+		else if ((object)type == OpType)
 		{
-			IColorFunction a2 = ReadChild(d, "noise");
-			ColorOperation b2 = PackedColor.ColorOperations.ReadChild(d, "op");
-			IColorFunction a3 = ReadChild(d, "other");
-			return ColorFunctionExtensions.ApplyOp(a2, b2, a3);
+			IColorFunction noise = ReadChild(value, "noise");
+			ColorOperation op = PackedColor.ColorOperations.ReadChild(value, "op");
+			IColorFunction other = ReadChild(value, "other");
+			return ColorFunctionExtensions.ApplyOp(noise, op, other);
 		}
-		else if ((object)a == TransformType)
+		else if ((object)type == TransformType)
 		{
-			IColorFunction a2 = ReadChild(d, "noise");
-			IVectorFunction b3 = VectorFunction.Registry.ReadChild(d, "other");
-			return a2.Transform(b3);
+			IColorFunction noise = ReadChild(value, "noise");
+			IVectorFunction transform = VectorFunction.Registry.ReadChild(value, "other");
+			return noise.Transform(transform);
 		}
-		return base.Deserialize(d);
+		return base.Deserialize(value);
 	}
 	internal readonly ClassType ColorRampType, ConstantType, OpType, TransformType;
 	private readonly ClassType BaseType;
@@ -69,17 +69,17 @@ internal abstract partial class ColorFunctionBase : ValueFunctionBase<long>, ICo
 	[Factory] public static IColorFunction Constant(long value) { return new LinearColorFunction(null, default, value); }
 	public virtual IColorFunction Add(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Add, other).Unit();
 	public virtual IColorFunction Subtract(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Subtract, other).Unit();
-	public IColorFunction Sum(long b, long a) => (IColorFunction)(object)Combine(b, a);
+	public IColorFunction Sum(long scale, long offset) => (IColorFunction)(object)Combine(scale, offset);
 	/// <summary>
 	/// Combine wraps this function in a linear scale and offset, then simplifies the result.
 	/// </summary>
-	public override INumericValue<long> Combine(long b, long a) => new LinearColorFunction(this, b, a).Zero();
+	public override INumericValue<long> Combine(long scale, long offset) => new LinearColorFunction(this, scale, offset).Zero();
 	public virtual IColorFunction Multiply(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Multiply, other).Unit();
 	public IColorFunction Unit() => (IColorFunction)(object)Zero();
 	public virtual IColorFunction Divide(IColorFunction other) => new ColorOpFunction(this, ColorOperation.Divide, other).Unit();
 	public virtual IColorFunction Transform(IVectorFunction transform) => new ColorTransformFunction(this, transform).Unit();
-	protected ColorFunctionBase(ReadContext t) : base(t, false, 0, -1) { }
-	protected sealed override bool ValuesEqual(long a, long b) => a == b;
+	protected ColorFunctionBase(ReadContext schema) : base(schema, false, 0, -1) { }
+	protected sealed override bool ValuesEqual(long lhs, long rhs) => lhs == rhs;
 }
 
 /// <summary>
@@ -95,30 +95,30 @@ internal sealed class LinearColorFunction : SingleInputFunction<IColorFunction>
 	/// otherwise it is the inner function, multiplied only when the scale is not -1 and then added
 	/// only when the offset is not 0.
 	/// </summary>
-	public override ConfigValue ToConfigValue() { ConfigValue a; if (p_a_nmp == 0) a = ColorFunctionSchema.Instance.GetInstance().ConstantType.CreateValue().NewInstance().SetChild("value", PackedColor.BaseColors.ToValue(p_b_nmp)); else { a = inner.ToConfigValue(); if (p_a_nmp != -1) a = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", a).SetChild("op", PackedColor.ColorOperations.ToValue(ColorOperation.Multiply)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_a_nmp)); if (p_b_nmp != 0) a = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", a).SetChild("op", PackedColor.ColorOperations.ToValue(ColorOperation.Add)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_b_nmp)); } return a.Resolve(this); }
+	public override ConfigValue ToConfigValue() { ConfigValue config; if (p_a_nmp == 0) config = ColorFunctionSchema.Instance.GetInstance().ConstantType.CreateValue().NewInstance().SetChild("value", PackedColor.BaseColors.ToValue(p_b_nmp)); else { config = inner.ToConfigValue(); if (p_a_nmp != -1) config = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", config).SetChild("op", PackedColor.ColorOperations.ToValue(ColorOperation.Multiply)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_a_nmp)); if (p_b_nmp != 0) config = ColorFunctionSchema.Instance.GetInstance().OpType.CreateValue().NewInstance().SetChild("noise", config).SetChild("op", PackedColor.ColorOperations.ToValue(ColorOperation.Add)).SetConfigured("other", (IFactory)ColorFunctionBase.Constant(p_b_nmp)); } return config.Resolve(this); }
 	public override bool IsConstant => p_a_nmp == 0 || base.IsConstant;
 	public override IColorFunction Add(IColorFunction other) { if (other.IsNumeric) return Sum(-1, other.Value); return base.Add(other); }
 	/// <summary>
 	/// Each channel is computed as a float, as channel(inner) * channel(scale) + channel(offset),
 	/// and the four channels are packed again.
 	/// </summary>
-	public override long Evaluate(double x, double y, double z) { if (p_a_nmp == 0) return p_b_nmp; long a = ((INumericValue<long>)inner).Evaluate(x, y, z); return PackedColor.FromFloats(PackedColor.GetRedFloat(a) * PackedColor.GetRedFloat(p_a_nmp) + PackedColor.GetRedFloat(p_b_nmp), PackedColor.GetGreenFloat(a) * PackedColor.GetGreenFloat(p_a_nmp) + PackedColor.GetGreenFloat(p_b_nmp), PackedColor.GetBlueFloat(a) * PackedColor.GetBlueFloat(p_a_nmp) + PackedColor.GetBlueFloat(p_b_nmp), PackedColor.GetAlphaFloat(a) * PackedColor.GetAlphaFloat(p_a_nmp) + PackedColor.GetAlphaFloat(p_b_nmp)); }
-	public override ISerializable Decode(int s, BinaryStream2 v) { base.Decode(s, v); p_a_nmp = v.ReadLong(); p_b_nmp = v.ReadLong(); return this; }
-	public override bool Equals(IValueMarker o) { if (!(o is LinearColorFunction a)) return false; return p_b_nmp == a.p_b_nmp && p_a_nmp == a.p_a_nmp && base.Equals(o); }
+	public override long Evaluate(double x, double y, double z) { if (p_a_nmp == 0) return p_b_nmp; long value = ((INumericValue<long>)inner).Evaluate(x, y, z); return PackedColor.FromFloats(PackedColor.GetRedFloat(value) * PackedColor.GetRedFloat(p_a_nmp) + PackedColor.GetRedFloat(p_b_nmp), PackedColor.GetGreenFloat(value) * PackedColor.GetGreenFloat(p_a_nmp) + PackedColor.GetGreenFloat(p_b_nmp), PackedColor.GetBlueFloat(value) * PackedColor.GetBlueFloat(p_a_nmp) + PackedColor.GetBlueFloat(p_b_nmp), PackedColor.GetAlphaFloat(value) * PackedColor.GetAlphaFloat(p_a_nmp) + PackedColor.GetAlphaFloat(p_b_nmp)); }
+	public override ISerializable Decode(int version, BinaryStream2 stream) { base.Decode(version, stream); p_a_nmp = stream.ReadLong(); p_b_nmp = stream.ReadLong(); return this; }
+	public override bool Equals(IValueMarker other) { if (!(other is LinearColorFunction function)) return false; return p_b_nmp == function.p_b_nmp && p_a_nmp == function.p_a_nmp && base.Equals(other); }
 	/// <summary>
-	/// Composing two linear maps gives scale = a*b and offset = offset*b + a, so the inner function
+	/// Composing two linear maps gives scale = this scale * scale and offset = this offset * scale + offset, so the inner function
 	/// is evaluated only once.
 	/// </summary>
-	public override INumericValue<long> Combine(long b, long a) { long x = PackedColor.Multiply(p_a_nmp, b), y = PackedColor.AddChannels(PackedColor.Multiply(p_b_nmp, b), a); return new LinearColorFunction(inner, x, y); }
+	public override INumericValue<long> Combine(long scale, long offset) { long newScale = PackedColor.Multiply(p_a_nmp, scale), newOffset = PackedColor.AddChannels(PackedColor.Multiply(p_b_nmp, scale), offset); return new LinearColorFunction(inner, newScale, newOffset); }
 	public override IColorFunction Multiply(IColorFunction other) { if (other.IsNumeric) return Sum(other.Value, 0); return base.Multiply(other); }
-	public override void Encode(int s, BinaryStream2 v) { base.Encode(s, v); v.WriteLong(p_a_nmp); v.WriteLong(p_b_nmp); }
-	public override IColorFunction Divide(IColorFunction o) { if (o.IsNumeric) return new LinearColorFunction(inner, p_a_nmp, PackedColor.SubtractSaturated(p_b_nmp, o.Value)); return base.Divide(o); }
+	public override void Encode(int version, BinaryStream2 stream) { base.Encode(version, stream); stream.WriteLong(p_a_nmp); stream.WriteLong(p_b_nmp); }
+	public override IColorFunction Divide(IColorFunction other) { if (other.IsNumeric) return new LinearColorFunction(inner, p_a_nmp, PackedColor.SubtractSaturated(p_b_nmp, other.Value)); return base.Divide(other); }
 
 	[Constructor] public LinearColorFunction() : base(Descriptor) { }
 	/// <summary>
 	/// When the scale is 0 the inner function is dropped, because Evaluate never reads it.
 	/// </summary>
-	internal LinearColorFunction(IColorFunction n, long a, long b) : base(Descriptor, a == 0 ? null : n) { p_a_nmp = a; p_b_nmp = b; }
+	internal LinearColorFunction(IColorFunction input, long scale, long offset) : base(Descriptor, scale == 0 ? null : input) { p_a_nmp = scale; p_b_nmp = offset; }
 	public static readonly ReadContext Descriptor = new ComponentFormatOf<LinearColorFunction>("ColorFunction_Linear", 71);
 }
 
@@ -141,15 +141,15 @@ internal sealed class ColorOpFunction : DualInputFunction<IColorFunction, IColor
 			default: TinmanException.ReportUnknownItem("ColorFunction_Op.ComputeValue", "ColorFunctionOpCode", (int)p_op_nmp); return 0;
 		}
 	}
-	public override ISerializable Decode(int s, BinaryStream2 v) { base.Decode(s, v); p_op_nmp = (ColorOperation)v.ReadInt(); return this; }
-	public override bool Equals(IValueMarker o) { if (!(o is ColorOpFunction a)) return false; return p_op_nmp == a.p_op_nmp && base.Equals(o); }
-	public override void Encode(int s, BinaryStream2 v) { base.Encode(s, v); v.WriteInt((int)p_op_nmp); }
+	public override ISerializable Decode(int version, BinaryStream2 stream) { base.Decode(version, stream); p_op_nmp = (ColorOperation)stream.ReadInt(); return this; }
+	public override bool Equals(IValueMarker other) { if (!(other is ColorOpFunction function)) return false; return p_op_nmp == function.p_op_nmp && base.Equals(other); }
+	public override void Encode(int version, BinaryStream2 stream) { base.Encode(version, stream); stream.WriteInt((int)p_op_nmp); }
 	/// <summary>
 	/// Add, Multiply and Divide try an algebraic shortcut first. If none applies, the op is kept
 	/// unless it is constant, in which case it folds to a constant.
 	/// </summary>
 	public override INumericValue<long> Zero() { IColorFunction result; switch (p_op_nmp) { case ColorOperation.Add: if ((result = (IColorFunction)(object)SimplifyAdd(first, second)) != null) return result; break; case ColorOperation.Multiply: if ((result = (IColorFunction)(object)SimplifyMultiply(first, second)) != null) return result; break; case ColorOperation.Divide: if ((result = (IColorFunction)(object)SimplifyMin(first, second)) != null) return result; break; } return base.Zero(); }
-	internal ColorOpFunction(IColorFunction a, ColorOperation o, IColorFunction b) : base(Descriptor, a, b) => p_op_nmp = o;
+	internal ColorOpFunction(IColorFunction function, ColorOperation op, IColorFunction other) : base(Descriptor, function, other) => p_op_nmp = op;
 
 	[Constructor] public ColorOpFunction() : base(Descriptor) { }
 	public static readonly ReadContext Descriptor = new ComponentFormatOf<ColorOpFunction>("ColorFunction_Op", 72);
@@ -158,7 +158,7 @@ internal sealed class ColorOpFunction : DualInputFunction<IColorFunction, IColor
 internal sealed class ColorTransformFunction : DualInputFunction<IColorFunction, IVectorFunction>
 {
 	[Constructor] public ColorTransformFunction() : base(Descriptor) { }
-	internal ColorTransformFunction(IColorFunction a, IVectorFunction b) : base(Descriptor, a, b) { }
+	internal ColorTransformFunction(IColorFunction function, IVectorFunction transform) : base(Descriptor, function, transform) { }
 	public override ConfigValue ToConfigValue() => ColorFunctionSchema.Instance.GetInstance().TransformType.CreateValue().NewInstance().SetChild("noise", first.ToConfigValue()).SetChild("other", second.ToConfigValue()).Resolve(this);
 	/// <summary>
 	/// The transform counts as constant if either the colour input or the vector input is numeric.
@@ -175,15 +175,15 @@ internal sealed class ColorTransformFunction : DualInputFunction<IColorFunction,
 
 internal static class ColorFunctionExtensions
 {
-	public static IColorFunction ApplyOp(this IColorFunction x, ColorOperation o, IColorFunction l = null)
+	public static IColorFunction ApplyOp(this IColorFunction function, ColorOperation op, IColorFunction other = null)
 	{
-		switch (o)
+		switch (op)
 		{
-			case ColorOperation.Add: return x.Add(l);
-			case ColorOperation.Subtract: return x.Subtract(l);
-			case ColorOperation.Multiply: return x.Multiply(l);
-			case ColorOperation.Divide: return x.Divide(l);
-			default: TinmanException.ReportUnknownItem("IColorFunctionExtensions.Op", "ColorFunctionOpCode", (int)o); return null;
+			case ColorOperation.Add: return function.Add(other);
+			case ColorOperation.Subtract: return function.Subtract(other);
+			case ColorOperation.Multiply: return function.Multiply(other);
+			case ColorOperation.Divide: return function.Divide(other);
+			default: TinmanException.ReportUnknownItem("IColorFunctionExtensions.Op", "ColorFunctionOpCode", (int)op); return null;
 		}
 	}
 }
@@ -194,60 +194,60 @@ internal static class NoiseFunctionExtensions
 	/// The ramp is simplified as soon as it is built, so a constant noise input folds to a constant
 	/// colour.
 	/// </summary>
-	[HotPath] public static IColorFunction ToColorRamp(this IScalarFunction x, INumber d) { return new ColorRampFunction(x, d).Unit(); }
+	[HotPath] public static IColorFunction ToColorRamp(this IScalarFunction noise, INumber ramp) { return new ColorRampFunction(noise, ramp).Unit(); }
 	/// <summary>
 	/// AddConstant calls Multiply, MultiplyConstant calls Max, and Pow calls Remainder. Callers get
 	/// these operations regardless of the method names.
 	/// </summary>
-	[HotPath] public static IScalarFunction AddConstant(this IScalarFunction x, double d) => x.Multiply(ScalarNodeBase.Create(d));
-	[HotPath] public static IScalarFunction MultiplyConstant(this IScalarFunction x, double d) => x.Max(ScalarNodeBase.Create(d));
-	[HotPath] public static IScalarFunction Fractal(this IScalarFunction x, int a, double d = 0.5, double b = 2, double s = 1, double g = 2) => new RidgedMultiNoise(a, d, b, g, s, x);
-	[HotPath] public static IScalarFunction Turbulence(this IScalarFunction x, int a, double b = 0.5, double c = 2) => new SummedOctaveNoise(a, b, c, x);
+	[HotPath] public static IScalarFunction AddConstant(this IScalarFunction noise, double value) => noise.Multiply(ScalarNodeBase.Create(value));
+	[HotPath] public static IScalarFunction MultiplyConstant(this IScalarFunction noise, double value) => noise.Max(ScalarNodeBase.Create(value));
+	[HotPath] public static IScalarFunction Fractal(this IScalarFunction noise, int octaves, double amplitude = 0.5, double frequency = 2, double offset = 1, double gain = 2) => new RidgedMultiNoise(octaves, amplitude, frequency, gain, offset, noise);
+	[HotPath] public static IScalarFunction Turbulence(this IScalarFunction noise, int octaves, double amplitude = 0.5, double frequency = 2) => new SummedOctaveNoise(octaves, amplitude, frequency, noise);
 	/// <summary>
 	/// Apply an operation to a scalar field. Unknown operations are reported and return null.
 	/// </summary>
-	public static IScalarFunction ApplyNoiseOp(this IScalarFunction x, Level2 o, IScalarFunction l = null)
+	public static IScalarFunction ApplyNoiseOp(this IScalarFunction noise, Level2 op, IScalarFunction other = null)
 	{
-		switch (o)
+		switch (op)
 		{
-			case Level2.Negate: return x.Negate();
-			case Level2.Add: return x.Add(l);
-			case Level2.Reciprocal: return x.Reciprocal();
-			case Level2.Multiply: return x.Multiply(l);
-			case Level2.Abs: return x.Abs();
-			case Level2.Power: return x.Power(l);
-			case Level2.Min: return x.Min(l);
-			case Level2.Max: return x.Max(l);
-			case Level2.Floor: return x.Floor();
-			case Level2.Remainder: return x.Remainder(l);
-			case Level2.Sqrt: return x.Sqrt();
-			case Level2.Sign: return x.Sign();
-			case Level2.Divide: return x.Divide(l);
-			case Level2.Round: return x.Round();
-			case Level2.Truncate: return x.Truncate();
-			default: TinmanException.ReportUnknownItem("IScalarFunctionExtensions.Op", "NoiseFunctionOp", (int)o); return null;
+			case Level2.Negate: return noise.Negate();
+			case Level2.Add: return noise.Add(other);
+			case Level2.Reciprocal: return noise.Reciprocal();
+			case Level2.Multiply: return noise.Multiply(other);
+			case Level2.Abs: return noise.Abs();
+			case Level2.Power: return noise.Power(other);
+			case Level2.Min: return noise.Min(other);
+			case Level2.Max: return noise.Max(other);
+			case Level2.Floor: return noise.Floor();
+			case Level2.Remainder: return noise.Remainder(other);
+			case Level2.Sqrt: return noise.Sqrt();
+			case Level2.Sign: return noise.Sign();
+			case Level2.Divide: return noise.Divide(other);
+			case Level2.Round: return noise.Round();
+			case Level2.Truncate: return noise.Truncate();
+			default: TinmanException.ReportUnknownItem("IScalarFunctionExtensions.Op", "NoiseFunctionOp", (int)op); return null;
 		}
 	}
-	[HotPath] public static IScalarFunction Pow(this IScalarFunction x, double d) => x.Remainder(ScalarNodeBase.Create(d));
-	[HotPath] public static IScalarFunction Combine(this IScalarFunction x, IScalarFunction[] d) => new SelectFunction(x, d);
-	public static IVectorFunction ToVector(this IScalarFunction x) => new WhirlVectorFunction(x);
+	[HotPath] public static IScalarFunction Pow(this IScalarFunction noise, double exponent) => noise.Remainder(ScalarNodeBase.Create(exponent));
+	[HotPath] public static IScalarFunction Combine(this IScalarFunction index, IScalarFunction[] noise) => new SelectFunction(index, noise);
+	public static IVectorFunction ToVector(this IScalarFunction noise) => new WhirlVectorFunction(noise);
 }
 
 internal static class VectorFunctionExtensions
 {
-	[HotPath] public static IVectorFunction VectorTurbulence(this IVectorFunction x, int a, double l = 0.5, double o = 2) => new MultiSumVectorFunction(a, l, o, x);
+	[HotPath] public static IVectorFunction VectorTurbulence(this IVectorFunction function, int octaves, double amplitude = 0.5, double frequency = 2) => new MultiSumVectorFunction(octaves, amplitude, frequency, function);
 	/// <summary>
 	/// Apply an operation to a vector field. Unknown operations are reported and return null.
 	/// </summary>
-	public static IVectorFunction ApplyVectorOp(this IVectorFunction x, Mode o, IVectorFunction l = null)
+	public static IVectorFunction ApplyVectorOp(this IVectorFunction function, Mode op, IVectorFunction other = null)
 	{
-		switch (o)
+		switch (op)
 		{
-			case Mode.Add: return x.Add(l);
-			case Mode.Divide: return x.Divide(l);
-			case Mode.Union: return x.Union(l);
-			case Mode.Invert: return x.Invert();
-			default: TinmanException.ReportUnknownItem("IVectorFunctionExtensions.Op", "VectorFunctionOpCode", (int)o); return null;
+			case Mode.Add: return function.Add(other);
+			case Mode.Divide: return function.Divide(other);
+			case Mode.Union: return function.Union(other);
+			case Mode.Invert: return function.Invert();
+			default: TinmanException.ReportUnknownItem("IVectorFunctionExtensions.Op", "VectorFunctionOpCode", (int)op); return null;
 		}
 	}
 }
