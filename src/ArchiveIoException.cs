@@ -144,8 +144,8 @@ public static ArchiveIoException FromException(string source, FilePath path, Exc
 {
 // Uses the exception's HResult for classification. Codes it cannot classify keep the exception's
 // own message instead.
-FileErrorCode e = ErrorKindFromCode(exception.HResult);
-if (e != FileErrorCode.Unknown) return FromKind(source, path, e);
+FileErrorCode kind = ErrorKindFromCode(exception.HResult);
+if (kind != FileErrorCode.Unknown) return FromKind(source, path, kind);
 return ForFileErrorText(source, path, exception.Message);
 }
 

@@ -4,12 +4,12 @@ using System.Security;
 [Figure]
 sealed class BadStateException : TinmanException {
     [Factory]
-    public static BadStateException CreateBadState(string f, string s=null) {
-        if (s==null)
-            return new BadStateException(f, "Bad state");
-        return new BadStateException(f, TextBuilder.CreateParser("Bad state: #").LastArg(s, null));
+    public static BadStateException CreateBadState(string component, string detail=null) {
+        if (detail==null)
+            return new BadStateException(component, "Bad state");
+        return new BadStateException(component, TextBuilder.CreateParser("Bad state: #").LastArg(detail, null));
     }
 
-    BadStateException(string f, string x) : base(f, x, null){
+    BadStateException(string component, string message) : base(component, message, null){
     }
 }

@@ -13,5 +13,5 @@ internal partial struct BlockLoadJob<T0, T1, T2>
 
     public T2 Area => Third;
 
-    public static BlockLoadJob<T0, T1, T2> Of(T0 a, T1 b, T2 x) => Create(a, b, x);
+    public static BlockLoadJob<T0, T1, T2> Of(T0 first, T1 second, T2 third) => Create(first, second, third);
 }

@@ -10,9 +10,9 @@ internal partial struct BlockLoadJob<T0, T1, T2> : System.IEquatable< BlockLoadJ
   public readonly T1 Second;
   public readonly T2 Third;
 
-  public static BlockLoadJob<T0, T1, T2> Create( T0 a = default, T1 b = default, T2 x = default )
+  public static BlockLoadJob<T0, T1, T2> Create( T0 first = default, T1 second = default, T2 third = default )
   {
-    return new BlockLoadJob<T0, T1, T2>( a, b, x );
+    return new BlockLoadJob<T0, T1, T2>( first, second, third );
   }
 
   /// <summary>
@@ -26,11 +26,11 @@ internal partial struct BlockLoadJob<T0, T1, T2> : System.IEquatable< BlockLoadJ
            ArrayMath<T2>.AreEqual( Third, other.Third );
   }
 
-  private BlockLoadJob( T0 a, T1 b, T2 x )
+  private BlockLoadJob( T0 first, T1 second, T2 third )
   {
-    this.First = a;
-    this.Second = b;
-    this.Third = x;
+    this.First = first;
+    this.Second = second;
+    this.Third = third;
   }
 
   public override string ToString()

@@ -153,19 +153,19 @@ sealed partial class CachedFile : FileBase, IBitWriter {
         base.ReleaseResources();
     }
 
-    internal CachedFile([Borrowed] FileHandle a, FixedSizeBuffer b, bool fresh) {
+    internal CachedFile([Borrowed] FileHandle file, FixedSizeBuffer cache, bool fresh) {
         try {
-            nbacking = a;
-            ncache = b;
-            npage_buffer = b.PageBuffer.AsByteBuffer();
-            nbuffer_length = b.PageSize;
+            nbacking = file;
+            ncache = cache;
+            npage_buffer = cache.PageBuffer.AsByteBuffer();
+            nbuffer_length = cache.PageSize;
             nbuffer_shift = MathUtil.Log2((long)nbuffer_length);
-            nsize = a.GetLength();
-            b.EnterLock();
+            nsize = file.GetLength();
+            cache.EnterLock();
             try {
-                nsource_id = b.RegisterSource(this);
+                nsource_id = cache.RegisterSource(this);
             }
-            finally { b.ExitLock(); }
+            finally { cache.ExitLock(); }
             this.nlast_page = ((this.nsize - 1L) >> nbuffer_shift);
             nlast_stored_page = fresh? -1L: this.nlast_page;
         }

@@ -3,7 +3,7 @@ using System;
 internal abstract class Callback : DisposableBase, IWorkItem, Disposable, IDisposableResource, IDisposable
 {
   // TaskHandler
-  public abstract void Execute( RunContext p0 );
+  public abstract void Execute( RunContext context );
 
   /// <summary>
   /// Job.Prepare calls this outside the job lock, and Job.Join calls Begin when it requests work.

@@ -23,12 +23,12 @@ sealed class ChangeSpaceShape : ShapeBase
             Rect2d bounds = inner.Origin;
             if (bounds.IsEmpty || bounds.Equals(Rect2d.Unbounded))
                 return bounds;
-            Point2 a = forward.Create(bounds.MinX, bounds.MinY), b = forward.Create(bounds.MaxX, bounds.MinY);
-            Point2 c = forward.Create(bounds.MinX, bounds.MaxY), d = forward.Create(bounds.MaxX, bounds.MaxY);
+            Point2 lowerLeft = forward.Create(bounds.MinX, bounds.MinY), lowerRight = forward.Create(bounds.MaxX, bounds.MinY);
+            Point2 upperLeft = forward.Create(bounds.MinX, bounds.MaxY), upperRight = forward.Create(bounds.MaxX, bounds.MaxY);
             // A corner outside the target system leaves the extent unknown.
-            if (a.IsEmpty || b.IsEmpty || c.IsEmpty || d.IsEmpty)
+            if (lowerLeft.IsEmpty || lowerRight.IsEmpty || upperLeft.IsEmpty || upperRight.IsEmpty)
                 return Rect2d.Unbounded;
-            return Rect2d.Inverted.Expand(a).Expand(b).Expand(c).Expand(d);
+            return Rect2d.Inverted.Expand(lowerLeft).Expand(lowerRight).Expand(upperLeft).Expand(upperRight);
         }
     }
 

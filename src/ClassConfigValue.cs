@@ -285,17 +285,17 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
     /// written before "@", then a multi-line list that aligns the names. Fields equal to their
     /// initializer are left out.
     /// </summary>
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
         if (this.IsNull)
         {
-            w.Write("null", false);
+            writer.Write("null", false);
             return;
         }
 
         ConfigType scope = ConfigContextExtensions.GetExpectedType(opts);
         int significant = this.CountSignificantFields();
-        if (this.TryWriteShortForm(w, opts, scope, this.actualType, significant))
+        if (this.TryWriteShortForm(writer, opts, scope, this.actualType, significant))
             return;
 
         int size = this.Size;
@@ -321,19 +321,19 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
                     return;
                 }
 
-                ConfigContextExtensions.WriteNode(w, firstValue, first.ResolvedType, opts);
-                w.Space(true).Write("@", false).Space(true);
-                ConfigContextExtensions.WriteNode(w, this.actualType, scope, opts);
-                w.OpenCall().Indent(1);
-                this.WriteArguments(w, opts, true, false);
-                w.CloseParenthesis().Unindent(1);
+                ConfigContextExtensions.WriteNode(writer, firstValue, first.ResolvedType, opts);
+                writer.Space(true).Write("@", false).Space(true);
+                ConfigContextExtensions.WriteNode(writer, this.actualType, scope, opts);
+                writer.OpenCall().Indent(1);
+                this.WriteArguments(writer, opts, true, false);
+                writer.CloseParenthesis().Unindent(1);
                 return;
             }
 
-            w.OpenParenthesis().Indent(1);
-            bool typeWritten = ConfigContextExtensions.WriteTypeName(w, this.actualType, scope, opts);
-            this.WriteArguments(w, opts, false, typeWritten);
-            w.CloseParenthesis().Unindent(1);
+            writer.OpenParenthesis().Indent(1);
+            bool typeWritten = ConfigContextExtensions.WriteTypeName(writer, this.actualType, scope, opts);
+            this.WriteArguments(writer, opts, false, typeWritten);
+            writer.CloseParenthesis().Unindent(1);
             return;
         }
 
@@ -351,15 +351,15 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
                 return;
             }
 
-            ConfigContextExtensions.WriteNode(w, firstValue, first.ResolvedType, opts);
-            w.NewLine(1).Write("@", false).Space(true);
+            ConfigContextExtensions.WriteNode(writer, firstValue, first.ResolvedType, opts);
+            writer.NewLine(1).Write("@", false).Space(true);
             // The type name is written in full after "@" even when the scope already equals it.
             if (scope != null && scope.Equals(this.actualType))
                 scope = null;
         }
 
-        ConfigContextExtensions.WriteTypeName(w, this.actualType, scope, opts);
-        w.EnsureNewLine().OpenParenthesis().Indent(1).NewLine(1);
+        ConfigContextExtensions.WriteTypeName(writer, this.actualType, scope, opts);
+        writer.EnsureNewLine().OpenParenthesis().Indent(1).NewLine(1);
 
         // skipFirst skips the first non-extern field, because it was already printed before "@".
         bool skipFirst = nested;
@@ -415,18 +415,18 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
             ConfigValue value = entry.Second;
 
             if (separator)
-                w.Comma(true).NewLine(1);
+                writer.Comma(true).NewLine(1);
 
-            w.Write(field.Name, false);
+            writer.Write(field.Name, false);
             // Pads each name to the longest one; for example, names "a" and "size" get three
             // spaces after "a".
-            w.Write(' ', width - field.Name.Length);
-            w.Space(true).Write("=", false).Space(true);
-            ConfigContextExtensions.WriteNode(w, value, field.ResolvedType, opts);
+            writer.Write(' ', width - field.Name.Length);
+            writer.Space(true).Write("=", false).Space(true);
+            ConfigContextExtensions.WriteNode(writer, value, field.ResolvedType, opts);
             separator = true;
         }
 
-        w.Unindent(1).EnsureNewLine().CloseParenthesis();
+        writer.Unindent(1).EnsureNewLine().CloseParenthesis();
     }
     /// <summary>
     /// An estimate of the inline width: the sum of the value sizes up to the last non-default
@@ -631,7 +631,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
     /// into a nested class value so that chains of one-field wrappers collapse into the innermost
     /// value.
     /// </summary>
-    private bool TryWriteShortForm(CodeWriter w, ScopedSettings opts, ConfigType scope, ConfigType type, int significant)
+    private bool TryWriteShortForm(CodeWriter writer, ScopedSettings opts, ConfigType scope, ConfigType type, int significant)
     {
         if (scope == null || significant != 1)
             return false;
@@ -650,10 +650,10 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
         if (value != null && scope.AcceptsShortForm(value, type))
         {
             ClassConfigValue nested = value as ClassConfigValue;
-            if (nested != null && nested.TryWriteShortForm(w, opts, scope, type, nested.CountSignificantFields()))
+            if (nested != null && nested.TryWriteShortForm(writer, opts, scope, type, nested.CountSignificantFields()))
                 return true;
 
-            w.Write(value, opts);
+            writer.Write(value, opts);
             return true;
         }
 
@@ -664,7 +664,7 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
     /// positions stay right. The ": " is written before the first argument only, when the type name
     /// was written.
     /// </summary>
-    private void WriteArguments(CodeWriter w, ScopedSettings opts, bool skipFirst, bool colon)
+    private void WriteArguments(CodeWriter writer, ScopedSettings opts, bool skipFirst, bool colon)
     {
         int start = skipFirst ? 1 : 0;
         int end = this.actualType.InheritedFieldCount;
@@ -687,18 +687,18 @@ internal sealed partial class ClassConfigValue : ConfigValue, IStringNode, IStri
 
             if (colon)
             {
-                w.Write(":", false).Space(true);
+                writer.Write(":", false).Space(true);
                 colon = false;
             }
 
             if (i > start)
-                w.Comma(true).Space(true);
+                writer.Comma(true).Space(true);
 
             // Each argument is written with its field's type as the scope, and the scope is popped
             // again afterwards.
             opts.ResetScope();
             ConfigContextExtensions.SetExpectedType(opts, field.ResolvedType);
-            w.Write(value, opts);
+            writer.Write(value, opts);
             opts.Pop();
         }
     }

@@ -15,24 +15,24 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
     /// <summary>
     /// Adding the same child twice is ignored, because it is compared by reference.
     /// </summary>
-    public void AddChild([Borrowed] T a)
+    public void AddChild([Borrowed] T child)
     {
         syncLock.Enter();
         try
         {
             for (int index = 0; index < items.Count; ++index)
             {
-                if (items.GetAt(index) == a)
+                if (items.GetAt(index) == child)
                 {
                     return;
                 }
             }
 
-            items.Add(a);
+            items.Add(child);
             // This flags the snapshot for rebuilding on the next ReadCount and makes that call
             // report 0 once.
             snapshotStale = childAdded = true;
-            this.OnChildAdded(a);
+            this.OnChildAdded(child);
         }
 
         finally
@@ -67,7 +67,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
         }
     }
 
-    public void RemoveChild(T a)
+    public void RemoveChild(T child)
     {
         syncLock.Enter();
         try
@@ -75,7 +75,7 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
             for (int index = 0; index < items.Count; ++index)
             {
                 T view = items.GetAt(index);
-                if (view == a)
+                if (view == child)
                 {
                     // The loop does not step back after RemoveAt, so the element that moves into
                     // this index is not tested. Duplicates cannot occur because AddChild rejects
@@ -145,5 +145,5 @@ internal abstract class Composite<T> : DisposableBase, ICountable2 where T : cla
     /// Called after a child has been added.
     /// </summary>
     [Hook]
-    protected virtual void OnChildAdded(T a) { }
+    protected virtual void OnChildAdded(T child) { }
 }

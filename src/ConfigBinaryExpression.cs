@@ -458,7 +458,7 @@ internal sealed class ConfigBinaryExpression : ConfigExpression
                 return;
         }
         writer.Space(true);
-        bool flag = false;
+        bool parenthesize = false;
         // Operators that do not associate get parentheses around an equal-precedence right
         // operand, so a - (b - c) is not printed as a - b - c. Addition, multiplication and the
         // logical and bitwise operators are left without them.
@@ -479,16 +479,16 @@ internal sealed class ConfigBinaryExpression : ConfigExpression
                 case Stage.Remainder:
                 case Stage.Power:
                 case Stage.Root:
-                    flag = true;
+                    parenthesize = true;
                     break;
             }
         }
-        if (flag)
+        if (parenthesize)
         {
             writer.OpenParen();
         }
         writer.Write(this.right, settings);
-        if (flag)
+        if (parenthesize)
         {
             writer.Close();
         }

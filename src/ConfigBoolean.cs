@@ -61,8 +61,8 @@ internal sealed class ConfigBoolean : ConfigValue
 	{
 		return other.AsBool == boolValue;
 	}
-	internal ConfigBoolean(bool flag)
+	internal ConfigBoolean(bool value)
 	{
-		boolValue = flag;
+		boolValue = value;
 	}
 }

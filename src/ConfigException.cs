@@ -18,7 +18,7 @@ internal sealed class ConfigException : TinmanException
     /// error, so the original stack stays reachable.
     /// </summary>
     [Factory]
-    public static ConfigException FunctionCallError(string activityId, string functionName, ErrorInfo e) => new ConfigException(activityId, TextBuilder.CreateEncoder("Error calling function '#': #").FillNext(functionName).FillLast(e.Message), e);
+    public static ConfigException FunctionCallError(string activityId, string functionName, ErrorInfo innerException) => new ConfigException(activityId, TextBuilder.CreateEncoder("Error calling function '#': #").FillNext(functionName).FillLast(innerException.Message), innerException);
     [Factory]
     public static ConfigException ImmutableValue(string activityId) => new ConfigException(activityId, "Value is immutable", null);
     [Factory]
@@ -60,10 +60,10 @@ internal sealed class ConfigException : TinmanException
     [Factory]
     public static ConfigException TypeAlreadyExists(string activityId, string name) => new ConfigException(activityId, TextBuilder.CreateParser("Type already exists: '#'").FillLast(name), null);
     /// <summary>
-    /// The message does not include e.Message; the cause is only reachable through the inner error.
+    /// The message does not include innerException.Message; the cause is only reachable through the inner error.
     /// </summary>
     [Factory]
-    public static ConfigException VirtualFieldError(string activityId, string typeName, string virtualFieldName, ErrorInfo e) => new ConfigException(activityId, TextBuilder.CreateEncoder("Error getting virtual field '#.#'.").FillNext(typeName).FillLast(virtualFieldName), e);
+    public static ConfigException VirtualFieldError(string activityId, string typeName, string virtualFieldName, ErrorInfo innerException) => new ConfigException(activityId, TextBuilder.CreateEncoder("Error getting virtual field '#.#'.").FillNext(typeName).FillLast(virtualFieldName), innerException);
     private ConfigException(string activityId, string message, ErrorInfo innerException = null) : base(activityId, message, innerException)
     {
     }

@@ -84,16 +84,16 @@ internal abstract class ConfigExpression : SyntaxNode
             ArrayList<string> arr = new ArrayList<string>(12);
             IIndexedList<string> values = arr;
             this.TryGetIdentifier(arr);
-            CharArrayBuilder str = new CharArrayBuilder(32);
+            CharArrayBuilder builder = new CharArrayBuilder(32);
             for (int i = 0; i < values.Length; i++)
             {
                 if (i > 0)
                 {
-                    str.Append('.', 1);
+                    builder.Append('.', 1);
                 }
-                str.Append(values.GetAt(i));
+                builder.Append(values.GetAt(i));
             }
-            return str.ToString();
+            return builder.ToString();
         }
     }
     [Factory]

@@ -139,14 +139,14 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	}
 
 	[Factory]
-	public static ConfigValue NewBool(bool flag)
+	public static ConfigValue NewBool(bool value)
 	{
 		ConfigValue result = ConfigType.BoolType.CreateValue();
 		try
 		{
 			// The setter on a fresh value is not expected to throw. A failure is reported as
 			// impossible and yields null rather than propagating.
-			result.AsBool = flag;
+			result.AsBool = value;
 		}
 		catch (ConfigException ex)
 		{
@@ -379,9 +379,9 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 		ConfigLookup.Lookup(Fields, name, null).CopyFrom(factory == null ? NullValue : factory.ToConfig());
 		return this;
 	}
-	public ConfigValue SetBool(string name, bool flag)
+	public ConfigValue SetBool(string name, bool value)
 	{
-		ConfigLookup.Lookup(Fields, name, null).AsBool = flag;
+		ConfigLookup.Lookup(Fields, name, null).AsBool = value;
 		return this;
 	}
 	public ConfigValue SetLong(string name, long number)
@@ -461,13 +461,13 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 			throw ConfigException.ImmutableValue(context);
 		}
 	}
-	internal static double BoolToNumber(bool flag)
+	internal static double BoolToNumber(bool value)
 	{
-		return flag ? 1 : 0;
+		return value ? 1 : 0;
 	}
-	internal static string BoolToString(bool flag)
+	internal static string BoolToString(bool value)
 	{
-		return flag ? "true" : "false";
+		return value ? "true" : "false";
 	}
 	internal static bool NumberToBool(double number)
 	{

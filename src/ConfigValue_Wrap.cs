@@ -9,25 +9,25 @@ internal class ConfigValueWrap
     /// </summary>
     internal static ConfigValue CallExternal(Producer func1, VariableDeclaration field, IReadOnlyList<ConfigValue> argv)
     {
-        ExternalCallWrap w = new ExternalCallWrap(func1, field, argv);
-        ErrorInfo error = SafeInvoker<object>.InvokeSafely("ConfigValue_Wrap.CallExternalFunction", new ReleaseAction<object>(w.InvokeTarget), null);
+        ExternalCallWrap wrap = new ExternalCallWrap(func1, field, argv);
+        ErrorInfo error = SafeInvoker<object>.InvokeSafely("ConfigValue_Wrap.CallExternalFunction", new ReleaseAction<object>(wrap.InvokeTarget), null);
         if (error != null)
             throw ConfigException.FunctionCallError("ConfigValue_Wrap.CallExternalFunction", field.Name, error);
 
-        return w.result;
+        return wrap.result;
     }
     /// <summary>
     /// Passes result to the setter, which fills it in place, and returns the same object.
     /// </summary>
     internal static ConfigValue GetVirtual(Handler vtableBinder, IFactory domain, VariableDeclaration field, ConfigValue result)
     {
-        VirtualFieldWrap w = new VirtualFieldWrap(vtableBinder, domain, field.Name);
-        w.result = result;
-        ErrorInfo error = SafeInvoker<object>.InvokeSafely("ConfigValue_Wrap.GetVirtualField", new ReleaseAction<object>(w.InvokeSetter), null);
+        VirtualFieldWrap wrap = new VirtualFieldWrap(vtableBinder, domain, field.Name);
+        wrap.result = result;
+        ErrorInfo error = SafeInvoker<object>.InvokeSafely("ConfigValue_Wrap.GetVirtualField", new ReleaseAction<object>(wrap.InvokeSetter), null);
         if (error != null)
             throw ConfigException.VirtualFieldError("ConfigValue_Wrap.GetVirtualField", field.ResolvedType2.TypeName, field.Name, error);
 
-        return w.result;
+        return wrap.result;
     }
     public ConfigValueWrap()
     {

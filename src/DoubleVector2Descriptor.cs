@@ -16,18 +16,18 @@ internal sealed class DoubleVector2Descriptor : DescriptorBase<Point2>
 			.Build();
 	}
 
-	public override ConfigValue Serialize(Point2 a) => 
-		type.CreateValue().NewInstance().SetNumber("x", a.X).SetNumber("y", a.Y);
+	public override ConfigValue Serialize(Point2 value) => 
+		type.CreateValue().NewInstance().SetNumber("x", value.X).SetNumber("y", value.Y);
 
-	protected override Point2 Deserialize(ConfigValue a)
+	protected override Point2 Deserialize(ConfigValue value)
 	{
 		// Values of any other configuration type fall back to the base conversion; only this exact
 		// type instance is read field by field.
-		if (!ReferenceEquals(a.ValueType, type))
-			return base.Deserialize(a);
+		if (!ReferenceEquals(value.ValueType, type))
+			return base.Deserialize(value);
 
-		var x = a.GetNumber("x");
-		var y = a.GetNumber("y");
+		var x = value.GetNumber("x");
+		var y = value.GetNumber("y");
 		return new Point2(x, y);
 	}
 

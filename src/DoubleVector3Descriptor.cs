@@ -17,19 +17,19 @@ internal sealed class DoubleVector3Descriptor : DescriptorBase<Vector3>
 			.Build();
 	}
 
-	public override ConfigValue Serialize(Vector3 a) =>
-		typ.CreateValue().NewInstance().SetNumber("x", a.X).SetNumber("y", a.Y).SetNumber("z", a.Z);
+	public override ConfigValue Serialize(Vector3 value) =>
+		typ.CreateValue().NewInstance().SetNumber("x", value.X).SetNumber("y", value.Y).SetNumber("z", value.Z);
 
-	protected override Vector3 Deserialize(ConfigValue a)
+	protected override Vector3 Deserialize(ConfigValue value)
 	{
 		// Only this exact type instance is read field by field; any other value type goes to the
 		// base conversion.
-		if (!ReferenceEquals(a.ValueType, typ))
-			return base.Deserialize(a);
+		if (!ReferenceEquals(value.ValueType, typ))
+			return base.Deserialize(value);
 
-		var x = a.GetNumber("x");
-		var y = a.GetNumber("y");
-		var z = a.GetNumber("z");
+		var x = value.GetNumber("x");
+		var y = value.GetNumber("y");
+		var z = value.GetNumber("z");
 		return new Vector3(x, y, z);
 	}
 

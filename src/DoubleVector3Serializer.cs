@@ -3,28 +3,28 @@
 /// </summary>
 internal sealed class DoubleVector3Serializer : SerializerBase<Vector3>, ISerializer<Vector3>, IDeserializer<Vector3>, Codec<Vector3>
 {
-	public Vector3 Read(ArrayReader a, Vector3 or = default)
+	public Vector3 Read(ArrayReader reader, Vector3 or = default)
 	{
 		// Fewer than three elements or no reader yields the fallback.
-		if (a == null || !a.GuardCount(3)) 
+		if (reader == null || !reader.GuardCount(3)) 
 			return or;
-		var x = a.Get(0).OptDouble(MathUtil.InvalidDouble);
-		var y = a.Get(1).OptDouble(MathUtil.InvalidDouble);
-		var z = a.Get(2).OptDouble(MathUtil.InvalidDouble);
+		var x = reader.Get(0).OptDouble(MathUtil.InvalidDouble);
+		var y = reader.Get(1).OptDouble(MathUtil.InvalidDouble);
+		var z = reader.Get(2).OptDouble(MathUtil.InvalidDouble);
 		var t = new Vector3(x, y, z);
 		// One invalid component rejects the whole vector in favour of the fallback.
 		return t.IsInvalid ? or : t;
 	}
 
-	public ArrayBuilder Baked(Vector3 a) => new ArrayBuilder().Append(a.X).Append(a.Y).Append(a.Z);
+	public ArrayBuilder Baked(Vector3 value) => new ArrayBuilder().Append(value.X).Append(value.Y).Append(value.Z);
 
-	public override Vector3 ReadBinary(BinaryStream2 a) => new Vector3(a.ReadDouble(), a.ReadDouble(), a.ReadDouble());
+	public override Vector3 ReadBinary(BinaryStream2 stream) => new Vector3(stream.ReadDouble(), stream.ReadDouble(), stream.ReadDouble());
 
-	public override void WriteBinary(BinaryStream2 a, Vector3 b)
+	public override void WriteBinary(BinaryStream2 stream, Vector3 value)
 	{
-		a.WriteDouble(b.X);
-		a.WriteDouble(b.Y);
-		a.WriteDouble(b.Z);
+		stream.WriteDouble(value.X);
+		stream.WriteDouble(value.Y);
+		stream.WriteDouble(value.Z);
 	}
 
 	protected override Vector3 Add(Vector3 a, Vector3 b) => a.Add(b);

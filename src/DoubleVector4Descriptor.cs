@@ -18,20 +18,20 @@ internal sealed class DoubleVector4Descriptor : DescriptorBase<DoubleVector4>
 			.Build();
 	}
 
-	public override ConfigValue Serialize(DoubleVector4 a) => 
-		typ.CreateValue().NewInstance().SetNumber("x", a.X).SetNumber("y", a.Y).SetNumber("z", a.Z).SetNumber("w", a.W);
+	public override ConfigValue Serialize(DoubleVector4 value) => 
+		typ.CreateValue().NewInstance().SetNumber("x", value.X).SetNumber("y", value.Y).SetNumber("z", value.Z).SetNumber("w", value.W);
 
-	protected override DoubleVector4 Deserialize(ConfigValue a)
+	protected override DoubleVector4 Deserialize(ConfigValue value)
 	{
 		// Only this exact type instance is read field by field; other value types use the base
 		// conversion.
-		if (!ReferenceEquals(a.ValueType, typ))
-			return base.Deserialize(a);
+		if (!ReferenceEquals(value.ValueType, typ))
+			return base.Deserialize(value);
 
-		var x = a.GetNumber("x");
-		var y = a.GetNumber("y");
-		var z = a.GetNumber("z");
-		var w = a.GetNumber("w");
+		var x = value.GetNumber("x");
+		var y = value.GetNumber("y");
+		var z = value.GetNumber("z");
+		var w = value.GetNumber("w");
 		return new DoubleVector4(x, y, z, w);
 	}
 

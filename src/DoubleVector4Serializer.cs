@@ -3,31 +3,31 @@
 /// </summary>
 internal sealed class DoubleVector4Serializer : SerializerBase<DoubleVector4>, ISerializer<DoubleVector4>, IDeserializer<DoubleVector4>, Codec<DoubleVector4>
 {
-	public DoubleVector4 Read(ArrayReader a, DoubleVector4 or = default)
+	public DoubleVector4 Read(ArrayReader reader, DoubleVector4 or = default)
 	{
 		// Fewer than four elements or no reader yields the fallback.
-		if (a == null || !a.GuardCount(4)) 
+		if (reader == null || !reader.GuardCount(4)) 
 			return or;
-		var x = a.Get(0).OptDouble(MathUtil.InvalidDouble);
-		var y = a.Get(1).OptDouble(MathUtil.InvalidDouble);
-		var z = a.Get(2).OptDouble(MathUtil.InvalidDouble);
-		var w = a.Get(3).OptDouble(MathUtil.InvalidDouble);
+		var x = reader.Get(0).OptDouble(MathUtil.InvalidDouble);
+		var y = reader.Get(1).OptDouble(MathUtil.InvalidDouble);
+		var z = reader.Get(2).OptDouble(MathUtil.InvalidDouble);
+		var w = reader.Get(3).OptDouble(MathUtil.InvalidDouble);
 		var n = new DoubleVector4(x, y, z, w);
 		// One invalid component rejects the whole vector, so the fallback is never mixed with read
 		// values.
 		return n.IsInvalid ? or : n;
 	}
 
-	public ArrayBuilder Baked(DoubleVector4 a) => new ArrayBuilder().Append(a.X).Append(a.Y).Append(a.Z).Append(a.W);
+	public ArrayBuilder Baked(DoubleVector4 value) => new ArrayBuilder().Append(value.X).Append(value.Y).Append(value.Z).Append(value.W);
 
-	public override DoubleVector4 ReadBinary(BinaryStream2 a) => new DoubleVector4(a.ReadDouble(), a.ReadDouble(), a.ReadDouble(), a.ReadDouble());
+	public override DoubleVector4 ReadBinary(BinaryStream2 stream) => new DoubleVector4(stream.ReadDouble(), stream.ReadDouble(), stream.ReadDouble(), stream.ReadDouble());
 
-	public override void WriteBinary(BinaryStream2 a, DoubleVector4 b)
+	public override void WriteBinary(BinaryStream2 stream, DoubleVector4 value)
 	{
-		a.WriteDouble(b.X);
-		a.WriteDouble(b.Y);
-		a.WriteDouble(b.Z);
-		a.WriteDouble(b.W);
+		stream.WriteDouble(value.X);
+		stream.WriteDouble(value.Y);
+		stream.WriteDouble(value.Z);
+		stream.WriteDouble(value.W);
 	}
 
 	protected override DoubleVector4 Add(DoubleVector4 a, DoubleVector4 b) => a.Add(b);

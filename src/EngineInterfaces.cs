@@ -797,7 +797,7 @@ internal interface PyramidSourceData : IRenderSurface<ColorBuffer>, IRenderTarge
 	ConfigValue __nc52c5cb159fd21bc7eede5ba() => ToConfig();
 	Interval GetDistortion(int level, int x, int y);
 	[Synchronized]
-	void Draw(Orientation orientation, int x, int y, int level, ColorBuffer buffer, int offsetX = 0, int offsetY = 0);
+	void Draw(Orientation orientation, int level, int x, int y, ColorBuffer buffer, int offsetX = 0, int offsetY = 0);
 	[Releases]
 	[Configure]
 	PyramidSourceData Apply(Point point, Interval interval);
@@ -827,7 +827,7 @@ internal interface IRenderSurface<in TBuffer> : IRenderTarget, IRenderLayer, Dis
 	[Synchronized]
 	Result Render(PatchKey key, TBuffer buffer, int offsetX = 0, int offsetY = 0);
 	[Synchronized]
-	Result RenderAt(Orientation orientation, int x, int y, int level, TBuffer buffer, int offsetX = 0, int offsetY = 0);
+	Result RenderAt(Orientation orientation, int level, int x, int y, TBuffer buffer, int offsetX = 0, int offsetY = 0);
 }
 
 internal interface IRenderTarget : IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory
@@ -852,7 +852,7 @@ internal interface IRenderTarget : IRenderLayer, Disposable, IDisposableResource
 	[Synchronized]
 	bool IsVisible2(PatchKey key);
 	[Synchronized]
-	bool Contains(Orientation orientation, int x, int y, int level);
+	bool Contains(Orientation orientation, int level, int x, int y);
 }
 
 internal interface ISampleSurface : IRenderSurface<SampleLevel>, IRenderTarget, IRenderLayer, Disposable, IDisposableResource, System.IDisposable, ISourced, ILayerInfo, FlushTarget, IFactory, IAcquirable<ISampleSurface>
@@ -1003,7 +1003,7 @@ internal interface IScalarFunction : IGenericArithmetic<double, IScalarFunction>
 	IScalarFunction Min(IScalarFunction other);
 	[HotPath]
 	IScalarFunction Max(IScalarFunction other);
-	IScalarFunction Make(double x = 0d, double y = 0d, double z = 0d);
+	IScalarFunction Make(double nan = 0d, double neg = 0d, double pos = 0d);
 	[HotPath]
 	IScalarFunction Floor();
 	[HotPath]

@@ -65,14 +65,14 @@ internal sealed class EnumConfigValue : ConfigValue
 
         return base.CopyFrom(that);
     }
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
         ConfigType currentScope = ConfigContextExtensions.GetCurrentType(opts);
         // The type prefix is left off only when the scope is this enum type.
         if (currentScope == null || !currentScope.Equals(this._ConfigType))
-            w.Write(this._ConfigType, opts).Write('.', 1);
+            writer.Write(this._ConfigType, opts).Write('.', 1);
 
-        w.Write(this._ConfigType.GetMember(this._index).Name, false);
+        writer.Write(this._ConfigType.GetMember(this._index).Name, false);
     }
     protected override int ComputedSize => this._ConfigType.GetMember(this._index).Name.Length;
     /// <summary>

@@ -24,7 +24,7 @@ internal sealed class EnumMember : NamedMember, IEquatable<EnumMember>, ICompara
         else
             return this.Name == other.Name;
     }
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
         ConfigType currentScope = ConfigContextExtensions.GetCurrentType(opts);
 
@@ -32,11 +32,11 @@ internal sealed class EnumMember : NamedMember, IEquatable<EnumMember>, ICompara
         // type object itself.
         if ((object)this.Owner != (object)currentScope)
         {
-            w.Write(this.ExplicitType, opts);
-            w.Write('.', 1);
+            writer.Write(this.ExplicitType, opts);
+            writer.Write('.', 1);
         }
 
-        w.Write(this.Name, false);
+        writer.Write(this.Name, false);
     }
     internal EnumMember(string name, string description = null)
         : base(name, null, Point.Empty)

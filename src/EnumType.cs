@@ -69,11 +69,11 @@ internal sealed class EnumType : ConfigType
         return new EnumConfigValue(this, this._defaultIndex);
     }
 
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
         NameNormalizer normalizer = ConfigContextExtensions.GetScript(opts);
 
-        w.Write(this.GetShortName(normalizer == null ? null : normalizer.usings, null), false);
+        writer.Write(this.GetShortName(normalizer == null ? null : normalizer.usings, null), false);
     }
 
     internal EnumType(string name, EnumMember[] strings, int defaultIndex, bool bitmapped)

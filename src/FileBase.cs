@@ -64,8 +64,8 @@ abstract partial class FileBase : DisposableBase, FileHandle {
 
     #region Parameter checking
 
-    protected static int ResolveOffset(ByteBuffer a, int b) { if (b == -1) { b = a.Position; } return b; }
-    protected static int ResolveLength(ByteBuffer a, int b) { if (b == -1) { return a.Remaining; } return b; }
+    protected static int ResolveOffset(ByteBuffer buffer, int offset) { if (offset == -1) { offset = buffer.Position; } return offset; }
+    protected static int ResolveLength(ByteBuffer buffer, int length) { if (length == -1) { return buffer.Remaining; } return length; }
 
     #endregion Parameter checking
 }

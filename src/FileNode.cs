@@ -43,11 +43,11 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	{
 		get
 		{
-			int	a		= 0;
+			int	depth		= 0;
 			if (isComposite)
-				for (IStringLike x = child; x != null; x = x.Empty)
-					a	= MathUtil.Max(a, x.Length);
-			return a;
+				for (IStringLike node = child; node != null; node = node.Empty)
+					depth	= MathUtil.Max(depth, node.Length);
+			return depth;
 		}
 	}
 
@@ -67,32 +67,32 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	/// Composites succeed if any child matches; otherwise the leaf inspects at most MaxDepth bytes
 	/// from the current position.
 	/// </summary>
-	public bool Matches(ByteBuffer a)
+	public bool Matches(ByteBuffer buffer)
 	{
 		if (isComposite)
-			for (IStringLike x = child; x != null; x = x.Empty)
-				if (x.Matches(a))
+			for (IStringLike node = child; node != null; node = node.Empty)
+				if (node.Matches(buffer))
 					return true;
 
-		int	c		= MaxDepth;
-		if (a.Remaining < c)
+		int	depth		= MaxDepth;
+		if (buffer.Remaining < depth)
 			return false;
 		
-		var e = a.Position;
-		var d = a.Limit;
+		var position = buffer.Position;
+		var limit = buffer.Limit;
 		// Limit is narrowed so OnRender cannot read past MaxDepth bytes; position and limit are
 		// restored afterwards whatever OnRender returns.
-		a.Limit	= a.Position + c;
-		var z = OnRender(a);
-		a.SetWindow(e, d - e);
-		return z;
+		buffer.Limit	= buffer.Position + depth;
+		var matched = OnRender(buffer);
+		buffer.SetWindow(position, limit - position);
+		return matched;
 	}
 
-	public virtual bool Matches(string a, bool b = false)
+	public virtual bool Matches(string key, bool ignoreCase = false)
 	{
 		if (isComposite)
-			for (IStringLike c = child; c != null; c = c.Empty)
-				if (c.Matches(a, b))
+			for (IStringLike node = child; node != null; node = node.Empty)
+				if (node.Matches(key, ignoreCase))
 					return true;
 		return false;
 	}
@@ -101,40 +101,40 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 	/// A leaf returns itself on a match, otherwise the search continues down the child chain;
 	/// composites never return themselves.
 	/// </summary>
-	public IStringLike FindNode(ByteBuffer a)
+	public IStringLike FindNode(ByteBuffer buffer)
 	{
-		if (!isComposite && Matches(a))
+		if (!isComposite && Matches(buffer))
 			return this;
 
-		var z = FirstChild;
-		return z != null ? z.FindNode(a) : null;
+		var firstChild = FirstChild;
+		return firstChild != null ? firstChild.FindNode(buffer) : null;
 	}
 
-	public IStringLike FindNodeByKey(string a, bool b = false)
+	public IStringLike FindNodeByKey(string key, bool ignoreCase = false)
 	{
-		if (!isComposite && Matches(a, b))
+		if (!isComposite && Matches(key, ignoreCase))
 			return this;
 
-		var z = FirstChild;
-		return z != null ? z.FindNodeByKey(a, b) : null;
+		var firstChild = FirstChild;
+		return firstChild != null ? firstChild.FindNodeByKey(key, ignoreCase) : null;
 	}
 
-	public virtual bool ContainsName(string a)
+	public virtual bool ContainsName(string name)
 	{
 		if (isComposite)
-			for (IStringLike b = child; b != null; b = b.Empty)
-				if (b.ContainsName(a))
+			for (IStringLike node = child; node != null; node = node.Empty)
+				if (node.ContainsName(name))
 					return true;
 		return false;
 	}
 
-	public IStringLike FindByName(string a)
+	public IStringLike FindByName(string name)
 	{
-		if (!isComposite && ContainsName(a))
+		if (!isComposite && ContainsName(name))
 			return this;
 
-		var z = FirstChild;
-		return z != null ? z.FindByName(a) : null;
+		var firstChild = FirstChild;
+		return firstChild != null ? firstChild.FindByName(name) : null;
 	}
 
 	public virtual void Refresh()
@@ -143,39 +143,39 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 
 	[Singleton]
 	private static readonly	IIndexedList<FileNode>	registry	= new ArrayList<FileNode>(12);
-	protected static ArchiveIoException CreateError(string a, FilePath b, string x, bool y, string z)
+	protected static ArchiveIoException CreateError(string source, FilePath path, string format, bool isDirectory, string z)
 	{
-		return StringUtil.IsEmptyText(z) ? ArchiveIoException.ForUnsupported(a, b, x, y ? "[directory]" : "[file]") :
-							ArchiveIoException.ForUnsupported(a, b, x, TextBuilder.CreateEncoder("[#:#]").Append(y ? "directory" : "file").njh(z));
+		return StringUtil.IsEmptyText(z) ? ArchiveIoException.ForUnsupported(source, path, format, isDirectory ? "[directory]" : "[file]") :
+							ArchiveIoException.ForUnsupported(source, path, format, TextBuilder.CreateEncoder("[#:#]").Append(isDirectory ? "directory" : "file").njh(z));
 	}
 
 	/// <summary>
 	/// Exact, case-sensitive comparison of the prefix, walking the chain from this node; a null
 	/// prefix finds nothing.
 	/// </summary>
-	private IStringLike FindByPrefix(string a)
+	private IStringLike FindByPrefix(string prefix)
 	{
-		if (a == null)
+		if (prefix == null)
 			return null;
-		for (IStringLike x = this; x != null; x = x.Empty)
-			if (a == x.Prefix)
-				return x;
+		for (IStringLike node = this; node != null; node = node.Empty)
+			if (prefix == node.Prefix)
+				return node;
 		return null;
 	}
 	/// <summary>
 	/// Returns the first node with this prefix, scanning each registered node's chain in
 	/// registration order.
 	/// </summary>
-	[Factory] public static IStringLike Find(string a)
+	[Factory] public static IStringLike Find(string prefix)
 	{
 		ThreadLock.lat();
 		try
 		{
 			for (int n = 0; n < registry.Length; ++n)
 			{
-				IStringLike	v;
-				if ((v = registry.GetAt(n).FindByPrefix(a)) != null)
-					return v;
+				IStringLike	node;
+				if ((node = registry.GetAt(n).FindByPrefix(prefix)) != null)
+					return node;
 			}
 		}
 		finally
@@ -185,26 +185,26 @@ internal abstract partial class FileNode : IStringLike, IDirectoryProvider	{
 		return null;
 	}
 	[HotPath]
-	public	static string NormalizeMimeType(string a)
+	public	static string NormalizeMimeType(string mimeType)
 	{
-		if (StringUtil.IsEmptyText(a))
+		if (StringUtil.IsEmptyText(mimeType))
 			return null;
-		var n	= StringUtil.LowerCase(a.Trim());
+		var n	= StringUtil.LowerCase(mimeType.Trim());
 		// The aliases are compared against the untrimmed input, so padded aliases fall through to
 		// the normalized value.
-		return a == "image/jpg" || a == "image/jpe" ? "image/jpeg" : a == "image/tif" ? "image/tiff" : n;
+		return mimeType == "image/jpg" || mimeType == "image/jpe" ? "image/jpeg" : mimeType == "image/tif" ? "image/tiff" : n;
 	}
-	protected	IStringLike		FindByLocation(string z)
+	protected	IStringLike		FindByLocation(string location)
 	{
-		string		n		= StringUtil.kof(z);
-		for (IStringLike x = this; x != null; x = x.Empty)
-			if (StringUtil.kof(x.Suffix) == n)
-				return x;
+		string		n		= StringUtil.kof(location);
+		for (IStringLike node = this; node != null; node = node.Empty)
+			if (StringUtil.kof(node.Suffix) == n)
+				return node;
 		return null;
 	}
 
 	[Hook]
-	protected virtual bool OnRender(ByteBuffer z) { return false; }
+	protected virtual bool OnRender(ByteBuffer buffer) { return false; }
 
 	/// <summary>
 	/// Registers the given node and appends this node to the end of its child chain; the lock keeps
@@ -283,43 +283,43 @@ internal static class InterpolationFilters
 	}
 	
 	[HotPath]
-	public static float CubicInterpolate([ArrayParam] float[] a, int b, int x, int y, int @as, int by)
+	public static float CubicInterpolate([ArrayParam] float[] samples, int index, int step, int stride, int fractionX, int fractionY)
 	{
-		var c		= @as / 65536d;
-		var d	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		b += y;
-		var e	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		b += y;
-		var f	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		b += y;
-		var w	= MathUtil.CatmullRom((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		return (float)MathUtil.CatmullRom(d, e, f, w, by / 65536d);
+		var fraction		= fractionX / 65536d;
+		var row0	= MathUtil.CatmullRom((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		index += stride;
+		var row1	= MathUtil.CatmullRom((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		index += stride;
+		var row2	= MathUtil.CatmullRom((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		index += stride;
+		var row3	= MathUtil.CatmullRom((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		return (float)MathUtil.CatmullRom(row0, row1, row2, row3, fractionY / 65536d);
 	}
 	[HotPath]
-	public static int CubicInterpolate([ArrayParam] int[] a, int b, int x, int y, int @as, int by)
+	public static int CubicInterpolate([ArrayParam] int[] samples, int index, int step, int stride, int fractionX, int fractionY)
 	{
 
-		var c		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var d		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var e		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var f		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		return CubicInterpolate(c, d, e, f,					by);
+		var row0		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row1		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row2		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row3		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		return CubicInterpolate(row0, row1, row2, row3,					fractionY);
 	}
 	[HotPath]
-	public static long CubicInterpolate([ArrayParam] long[] a, int b, int x, int y, int @as, int by)
+	public static long CubicInterpolate([ArrayParam] long[] samples, int index, int step, int stride, int fractionX, int fractionY)
 	{
 
-		var c	= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var d		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var e		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var f		= CubicInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		return CubicInterpolate(c, d, e, f,					by);
+		var row0	= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row1		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row2		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row3		= CubicInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		return CubicInterpolate(row0, row1, row2, row3,					fractionY);
 	}
 	[HotPath]
 	public static int CubicInterpolate(int m0, int m1, int m2, int m3, int i)
@@ -359,42 +359,42 @@ internal static class InterpolationFilters
 	}
 
 	[HotPath]
-	public static float SplineInterpolate([ArrayParam] float[] a, int b, int x, int y, int @as, int by)
+	public static float SplineInterpolate([ArrayParam] float[] samples, int index, int step, int stride, int fractionX, int fractionY)
 	{
-		var c		= @as / 65536d;
-		var d	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		b += y;
-		var e	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		b += y;
-		var f	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		b += y;
-		var w	= MathUtil.BSpline((double)a[b], (double)a[b + x], (double)a[b + x * 2], (double)a[b + x * 3], c);
-		return (float)MathUtil.BSpline(d, e, f, w, by / 65536d);
+		var fraction		= fractionX / 65536d;
+		var row0	= MathUtil.BSpline((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		index += stride;
+		var row1	= MathUtil.BSpline((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		index += stride;
+		var row2	= MathUtil.BSpline((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		index += stride;
+		var row3	= MathUtil.BSpline((double)samples[index], (double)samples[index + step], (double)samples[index + step * 2], (double)samples[index + step * 3], fraction);
+		return (float)MathUtil.BSpline(row0, row1, row2, row3, fractionY / 65536d);
 	}
 	[HotPath]
-	public static int SplineInterpolate([ArrayParam] int[] a, int b, int x, int y, int @as, int by)
+	public static int SplineInterpolate([ArrayParam] int[] samples, int index, int step, int stride, int fractionX, int fractionY)
 	{
 
-		var c		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var d		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var e		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var f		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		return SplineInterpolate(c, d, e, f,				by);
+		var row0		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row1		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row2		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row3		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		return SplineInterpolate(row0, row1, row2, row3,				fractionY);
 	}
 	[HotPath]
-	public static long SplineInterpolate([ArrayParam] long[] a, int b, int x, int y, int @as, int by)
+	public static long SplineInterpolate([ArrayParam] long[] samples, int index, int step, int stride, int fractionX, int fractionY)
 	{
-		var c	= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var d		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var e		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		b		+= y;
-		var f		= SplineInterpolate(a[b], a[b + x], a[b + x * 2], a[b + x * 3],			@as);
-		return SplineInterpolate(c, d, e, f,					by);
+		var row0	= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row1		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row2		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		index		+= stride;
+		var row3		= SplineInterpolate(samples[index], samples[index + step], samples[index + step * 2], samples[index + step * 3],			fractionX);
+		return SplineInterpolate(row0, row1, row2, row3,					fractionY);
 	}
 	[HotPath]
 	public static int SplineInterpolate(int m0, int m1, int m2, int m3, int i)

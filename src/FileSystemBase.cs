@@ -27,14 +27,14 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
         finally { ThreadLock.Leave(); }
     }
 
-    internal static void RegisterFileSystem(FileSystemBase a) {
+    internal static void RegisterFileSystem(FileSystemBase fileSystem) {
         ThreadLock.Enter(true);
         try {
             if (nhandler_registry == null) {
                 nhandler_registry = new ArrayList<FileSystemBase>(12);
             }
-            if (a != null && !nhandler_registry.Contains(a)) {
-                nhandler_registry.Add(a);
+            if (fileSystem != null && !nhandler_registry.Contains(fileSystem)) {
+                nhandler_registry.Add(fileSystem);
             }
         }
         finally { ThreadLock.Leave(); }
@@ -45,7 +45,7 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
         nhandler_registry = null;
     }
 
-    public virtual long GetFreeSpace(FilePath a)
+    public virtual long GetFreeSpace(FilePath path)
     {
         return 0L;
     }
@@ -55,9 +55,9 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
         CurrentDirectory = ncdir_path_stack.PopBack();
     }
 
-    public void PushDirectory(FilePath a) {
+    public void PushDirectory(FilePath directory) {
         ncdir_path_stack.PushBack(CurrentDirectory);
-        CurrentDirectory = a;
+        CurrentDirectory = directory;
     }
 
     protected FileSystemBase() : base(false) {
@@ -93,12 +93,12 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
     public virtual bool IsValidPath(FilePath path)
     {
         ISequence<char> blocked_char_scan = InvalidChars;
-        string s = path.ToString();
+        string text = path.ToString();
         for (int i = 0; i < (path.LengthOfBase - 1); ++i) {
-            if (blocked_char_scan.Contains(s[i])) { return false; }
+            if (blocked_char_scan.Contains(text[i])) { return false; }
         }
-        for (int i = path.LengthOfBase; i < s.Length; ++i) {
-            if ((s[i] != '/') && (s[i] != '\\') && blocked_char_scan.Contains(s[i])) { return false; }
+        for (int i = path.LengthOfBase; i < text.Length; ++i) {
+            if ((text[i] != '/') && (text[i] != '\\') && blocked_char_scan.Contains(text[i])) { return false; }
         }
         if (!path.IsFilePath) {
             if (path.PathLength > MaxDirectoryPathLength) { return false; }
@@ -141,13 +141,13 @@ abstract class FileSystemBase : DisposableBase, IFileSystem {
 
     public abstract FileHandle OpenFile(FilePath path, FileFlags flags);
 
-    public abstract FilePath[] ListDirectories(FilePath a, string pattern = null, bool recurse = true);
+    public abstract FilePath[] ListDirectories(FilePath path, string pattern = null, bool recurse = true);
 
-    public abstract FilePath[] ListFiles(FilePath a, string pattern = null, bool recurse = true);
+    public abstract FilePath[] ListFiles(FilePath path, string pattern = null, bool recurse = true);
 
     public abstract bool CanHandle(FilePath path);    // Return true if it's yours, else false.
 
-    public abstract FilePath Rename(FilePath a, string name);
+    public abstract FilePath Rename(FilePath path, string name);
 
     #endregion
 }

@@ -1,7 +1,7 @@
 static class FileSystemExtensions {
 
-    public static void RequireValidPath(this IFileSystem a, string msg, FilePath path) {
-        if (a.IsValidPath(path)) { return; }
+    public static void RequireValidPath(this IFileSystem fileSystem, string msg, FilePath path) {
+        if (fileSystem.IsValidPath(path)) { return; }
         throw ArchiveIoException.ForInvalidPath(msg, path.ToString());
     }
 }

@@ -3,31 +3,31 @@
 /// </summary>
 internal sealed class FloatVector4Serializer : SerializerBase<FloatVector4>, ISerializer<FloatVector4>, IDeserializer<FloatVector4>, Codec<FloatVector4>
 {
-	public FloatVector4 Read(ArrayReader a, FloatVector4 or = default)
+	public FloatVector4 Read(ArrayReader reader, FloatVector4 or = default)
 	{
 		// Fewer than four elements or no reader yields the fallback.
-		if (a == null || !a.GuardCount(4)) 
+		if (reader == null || !reader.GuardCount(4)) 
 			return or;
-		var x = a.Get(0).OptFloat(MathUtil.InvalidFloat);
-		var y = a.Get(1).OptFloat(MathUtil.InvalidFloat);
-		var z = a.Get(2).OptFloat(MathUtil.InvalidFloat);
-		var w = a.Get(3).OptFloat(MathUtil.InvalidFloat);
+		var x = reader.Get(0).OptFloat(MathUtil.InvalidFloat);
+		var y = reader.Get(1).OptFloat(MathUtil.InvalidFloat);
+		var z = reader.Get(2).OptFloat(MathUtil.InvalidFloat);
+		var w = reader.Get(3).OptFloat(MathUtil.InvalidFloat);
 		var n = new FloatVector4(x, y, z, w);
 		// One invalid component rejects the whole vector, so the fallback is never mixed with read
 		// values.
 		return n.IsInvalid ? or : n;
 	}
 
-	public ArrayBuilder Baked(FloatVector4 a) => new ArrayBuilder().Append(a.X).Append(a.Y).Append(a.Z).Append(a.W);
+	public ArrayBuilder Baked(FloatVector4 value) => new ArrayBuilder().Append(value.X).Append(value.Y).Append(value.Z).Append(value.W);
 
-	public override FloatVector4 ReadBinary(BinaryStream2 a) => new FloatVector4(a.ReadSingle(), a.ReadSingle(), a.ReadSingle(), a.ReadSingle());
+	public override FloatVector4 ReadBinary(BinaryStream2 stream) => new FloatVector4(stream.ReadSingle(), stream.ReadSingle(), stream.ReadSingle(), stream.ReadSingle());
 
-	public override void WriteBinary(BinaryStream2 a, FloatVector4 b)
+	public override void WriteBinary(BinaryStream2 stream, FloatVector4 value)
 	{
-		a.WriteSingle(b.X);
-		a.WriteSingle(b.Y);
-		a.WriteSingle(b.Z);
-		a.WriteSingle(b.W);
+		stream.WriteSingle(value.X);
+		stream.WriteSingle(value.Y);
+		stream.WriteSingle(value.Z);
+		stream.WriteSingle(value.W);
 	}
 
 	protected override FloatVector4 Add(FloatVector4 a, FloatVector4 b) => a.Add(b);

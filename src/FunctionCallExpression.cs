@@ -190,12 +190,12 @@ internal sealed class FunctionCallExpression : ConfigExpression
             if (function != null)
             {
                 this.convertedArguments = new ConfigExpression[this.arguments.Length];
-                int num = MathUtil.Min(this.arguments.Length, function.ChildrenOrEmpty.Length);
-                for (int i = 0; i < num; i++)
+                int count = MathUtil.Min(this.arguments.Length, function.ChildrenOrEmpty.Length);
+                for (int i = 0; i < count; i++)
                 {
                     this.convertedArguments[i] = function.ChildrenOrEmpty.GetAt(i).ResolvedType.Coerce(this.arguments[i]);
                 }
-                for (int j = num; j < this.convertedArguments.Length; j++)
+                for (int j = count; j < this.convertedArguments.Length; j++)
                 {
                     this.convertedArguments[j] = this.arguments[j];
                 }

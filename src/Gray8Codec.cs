@@ -57,8 +57,8 @@ internal sealed class Gray8Codec : SampleLevel
             int offset = buffer.Offset(left, top + i);
             for (int j = 0; j < Width2; j++)
             {
-                long c = samples[offset++];
-                int level = redOnly ? PackedColor.GetRed16(c) : PackedColor.ToLuma(c);
+                long color = samples[offset++];
+                int level = redOnly ? PackedColor.GetRed16(color) : PackedColor.ToLuma(color);
                 Data.PutByte((sbyte)(((flag ? Color.LinearToGamma(level) : level) + 128) / 257));
             }
         }

@@ -23,7 +23,7 @@ sealed class HttpFile : FileBase {
     public override void Flush() { nlength = -1L; }
     public override void SetTimestamp(long ticks) { throw ArchiveIoException.ForNoWriteAccess("HttpFile.SetTimestamp", nname); }
     public override void SetLength(long length) { throw ArchiveIoException.ForNoWriteAccess("HttpFile.SetLength", nname); }
-    public override void Write(long a, ByteBuffer b, int c = -1, int d = -1) { throw ArchiveIoException.ForNoWriteAccess("HttpFile.Write", nname); }
+    public override void Write(long position, ByteBuffer buffer, int offset = -1, int count = -1) { throw ArchiveIoException.ForNoWriteAccess("HttpFile.Write", nname); }
 
     public override long GetLength() {
         if (nlength == -1L) {

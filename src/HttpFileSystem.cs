@@ -48,16 +48,16 @@ sealed class HttpFileSystem : FileSystemBase, IDirectoryProvider {
         return new HttpFile(path.ToUriString(), nfetch_agent.Acquire(), path);
     }
 
-    public override FilePath[] ListDirectories(FilePath a, string pattern = null, bool recurse = true) { throw ArchiveIoException.FromKind("HttpFileSystem.ListDirectories", a, FileErrorCode.IO_NotSupported); }
+    public override FilePath[] ListDirectories(FilePath path, string pattern = null, bool recurse = true) { throw ArchiveIoException.FromKind("HttpFileSystem.ListDirectories", path, FileErrorCode.IO_NotSupported); }
 
-    public override FilePath[] ListFiles(FilePath a, string pattern = null, bool recurse = true) { throw ArchiveIoException.FromKind("HttpFileSystem.ListFiles", a, FileErrorCode.IO_NotSupported); }
+    public override FilePath[] ListFiles(FilePath path, string pattern = null, bool recurse = true) { throw ArchiveIoException.FromKind("HttpFileSystem.ListFiles", path, FileErrorCode.IO_NotSupported); }
 
     public override bool CanHandle(FilePath path) { return "http:" == path.NameOfBase || "https:" == path.NameOfBase; }
 
     public void Reset() {
     }
 
-    public override FilePath Rename(FilePath path, string x) { throw ArchiveIoException.ForNoWriteAccess("HttpFileSystem.Rename", path); }
+    public override FilePath Rename(FilePath path, string name) { throw ArchiveIoException.ForNoWriteAccess("HttpFileSystem.Rename", path); }
     
     protected override void ReleaseResources() {
         if (nfetch_agent != null) { nfetch_agent.Dispose(); nfetch_agent = null; }

@@ -3,27 +3,27 @@
 /// </summary>
 internal sealed class IntVector3Serializer : SerializerBase<Edge>, ISerializer<Edge>, IDeserializer<Edge>, Codec<Edge>
 {
-	public Edge Read(ArrayReader a, Edge or = default)
+	public Edge Read(ArrayReader reader, Edge or = default)
 	{
-		if (a == null || !a.GuardCount(3)) 
+		if (reader == null || !reader.GuardCount(3)) 
 			return or;
 		// Unreadable elements take the fallback's matching component, so a partial result is
 		// possible.
-		var x = a.Get(0).OptInt(or.X);
-		var y = a.Get(1).OptInt(or.Y);
-		var z = a.Get(2).OptInt(or.Z);
+		var x = reader.Get(0).OptInt(or.X);
+		var y = reader.Get(1).OptInt(or.Y);
+		var z = reader.Get(2).OptInt(or.Z);
 		return new Edge(x, y, z);
 	}
 
-	public ArrayBuilder Baked(Edge a) => new ArrayBuilder().Append(a.X).Append(a.Y).Append(a.Z);
+	public ArrayBuilder Baked(Edge value) => new ArrayBuilder().Append(value.X).Append(value.Y).Append(value.Z);
 
-	public override Edge ReadBinary(BinaryStream2 a) => new Edge(a.ReadInt32(), a.ReadInt32(), a.ReadInt32());
+	public override Edge ReadBinary(BinaryStream2 stream) => new Edge(stream.ReadInt32(), stream.ReadInt32(), stream.ReadInt32());
 
-	public override void WriteBinary(BinaryStream2 a, Edge b)
+	public override void WriteBinary(BinaryStream2 stream, Edge value)
 	{
-		a.WriteInt32(b.X);
-		a.WriteInt32(b.Y);
-		a.WriteInt32(b.Z);
+		stream.WriteInt32(value.X);
+		stream.WriteInt32(value.Y);
+		stream.WriteInt32(value.Z);
 	}
 
 	protected override Edge Add(Edge a, Edge b) => a.Add(b);

@@ -20,9 +20,9 @@ internal sealed class InvalidConfigValue : ConfigValue
         this.AssertMutable("ConfigValue_Invalid.Set");
         return this;
     }
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
-        w.Write("?", false);
+        writer.Write("?", false);
     }
     protected override int ComputedSize => 1;
     /// <summary>

@@ -68,14 +68,14 @@ internal sealed class LevelAllocator : FreeRangeAllocator<Size2, Size2, Rect>
 		last = lastCorner.ShiftRight(shift);
 		last = last.ShiftLeft(shift);
 
-		int w, h;
+		int width, height;
 		// Both corners are cell origins, so one cell side (2^shift) is added to reach the full
 		// extent.
 		y = 1 << shift;
-		w = MathUtil.Abs(first.X - last.X) + y;
-		h = MathUtil.Abs(first.Y - last.Y) + y;
+		width = MathUtil.Abs(first.X - last.X) + y;
+		height = MathUtil.Abs(first.Y - last.Y) + y;
 
-		return Rect.FromSize(MathUtil.Min(first.X, last.X), MathUtil.Min(first.Y, last.Y), w, h);
+		return Rect.FromSize(MathUtil.Min(first.X, last.X), MathUtil.Min(first.Y, last.Y), width, height);
 	}
 
 	[HotPath]

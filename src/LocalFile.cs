@@ -322,14 +322,14 @@ internal sealed class LocalFile : FileBase
 		{
 			uri          = path;
 			timestamp = Int64.MinValue;
-			var str = path.ToString();
+			var fileName = path.ToString();
 			var creation = flags & FileFlags.MaskCreation;
 			switch ( creation )
 			{
 			case FileFlags.Read:
 				try
 				{
-					file = new System.IO.FileInfo( str );
+					file = new System.IO.FileInfo( fileName );
 				}
 				catch ( Exception ex )
 				{
@@ -341,12 +341,12 @@ internal sealed class LocalFile : FileBase
 				if ( PlatformInfo.IsPosix )
 				{
 					// The flag and mode constants for each platform are passed through unchanged.
-					handle = NativeMethods2.Open( str, 0, 0 );
+					handle = NativeMethods2.Open( fileName, 0, 0 );
 					stream = null;
 				}
 				else if ( PlatformInfo.IsWindowsApi )
 				{
-					handle = NativeMethods2.CreateFileW( str, Int32.MinValue, noShare ? 0 : 3, IntPtr.Zero, 3, 128 | ( sequential ? 0x08000000 : 0x10000000 ), IntPtr.Zero );
+					handle = NativeMethods2.CreateFileW( fileName, Int32.MinValue, noShare ? 0 : 3, IntPtr.Zero, 3, 128 | ( sequential ? 0x08000000 : 0x10000000 ), IntPtr.Zero );
 					stream = null;
 				}
 				else
@@ -354,7 +354,7 @@ internal sealed class LocalFile : FileBase
 					handle = -1;
 					try
 					{
-						stream     = new System.IO.FileStream( str, FileMode.Open, System.IO.FileAccess.Read, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read | System.IO.FileShare.Write, 4096, true );
+						stream     = new System.IO.FileStream( fileName, FileMode.Open, System.IO.FileAccess.Read, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read | System.IO.FileShare.Write, 4096, true );
 					}
 					catch ( Exception ex )
 					{
@@ -373,7 +373,7 @@ internal sealed class LocalFile : FileBase
 			case FileFlags.Write:
 				try
 				{
-					file = new System.IO.FileInfo( str );
+					file = new System.IO.FileInfo( fileName );
 				}
 				catch ( Exception ex )
 				{
@@ -384,12 +384,12 @@ internal sealed class LocalFile : FileBase
 				noShare    = ( flags & FileFlags.NoShare )    != 0;
 				if ( PlatformInfo.IsPosix )
 				{
-					handle = NativeMethods2.Open( str, 2, 0 );
+					handle = NativeMethods2.Open( fileName, 2, 0 );
 					stream = null;
 				}
 				else if ( PlatformInfo.IsWindowsApi )
 				{
-					handle = NativeMethods2.CreateFileW( str, -1073741824, !noShare ? 1 : 0, IntPtr.Zero, 3, 128 | ( sequential ? 0x08000000 : 0x10000000 ), IntPtr.Zero );
+					handle = NativeMethods2.CreateFileW( fileName, -1073741824, !noShare ? 1 : 0, IntPtr.Zero, 3, 128 | ( sequential ? 0x08000000 : 0x10000000 ), IntPtr.Zero );
 					stream = null;
 				}
 				else
@@ -397,7 +397,7 @@ internal sealed class LocalFile : FileBase
 					handle = -1;
 					try
 					{
-						stream = new System.IO.FileStream( str, FileMode.Open, System.IO.FileAccess.ReadWrite, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read, 4096, true );
+						stream = new System.IO.FileStream( fileName, FileMode.Open, System.IO.FileAccess.ReadWrite, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read, 4096, true );
 					}
 					catch ( Exception ex )
 					{
@@ -415,7 +415,7 @@ internal sealed class LocalFile : FileBase
 			case FileFlags.Temporary:
 				try
 				{
-					file = new System.IO.FileInfo( str );
+					file = new System.IO.FileInfo( fileName );
 				}
 				catch ( Exception ex )
 				{
@@ -426,13 +426,13 @@ internal sealed class LocalFile : FileBase
 				noShare    = ( flags & FileFlags.NoShare )    != 0;
 				if ( PlatformInfo.IsPosix )
 				{
-					handle = NativeMethods2.Open( str, 578, 438 );
+					handle = NativeMethods2.Open( fileName, 578, 438 );
 					stream = null;
 				}
 				else if ( PlatformInfo.IsWindowsApi )
 				{
 					// Temporary files get a different attribute from regular created files.
-					handle = NativeMethods2.CreateFileW( str, -1073741824, !noShare ? 1 : 0, IntPtr.Zero, 2, ( creation == FileFlags.Temporary ? 256 : 128 ) | ( sequential ? 0x08000000 : 0x10000000 ), IntPtr.Zero );
+					handle = NativeMethods2.CreateFileW( fileName, -1073741824, !noShare ? 1 : 0, IntPtr.Zero, 2, ( creation == FileFlags.Temporary ? 256 : 128 ) | ( sequential ? 0x08000000 : 0x10000000 ), IntPtr.Zero );
 					stream = null;
 				}
 				else
@@ -440,7 +440,7 @@ internal sealed class LocalFile : FileBase
 					handle = -1;
 					try
 					{
-						stream = new System.IO.FileStream( str, FileMode.Create, System.IO.FileAccess.ReadWrite, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read, 4096, true );
+						stream = new System.IO.FileStream( fileName, FileMode.Create, System.IO.FileAccess.ReadWrite, noShare ? System.IO.FileShare.None : System.IO.FileShare.Read, 4096, true );
 					}
 					catch ( Exception ex )
 					{

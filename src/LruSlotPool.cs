@@ -49,21 +49,21 @@ sealed class LruSlotPool :
 
 
     /// <summary>
-    /// Removes v from the LRU list and returns it to the free tree. Slots not in the list are
+    /// Removes slot from the LRU list and returns it to the free tree. Slots not in the list are
     /// ignored.
     /// </summary>
-    public void Touch(int v)
+    public void Touch(int slot)
     {
-        if (previous[v] < 0) { return; }
-        Unlink(v); MarkFree(v);
+        if (previous[slot] < 0) { return; }
+        Unlink(slot); MarkFree(slot);
     }
 
     /// <summary>
-    /// Adds v as the newest entry; when the list grows past lruLimit, the oldest entries are freed.
+    /// Adds slot as the newest entry; when the list grows past lruLimit, the oldest entries are freed.
     /// </summary>
-    public void InsertAndTrim(int v)
+    public void InsertAndTrim(int slot)
     {
-        Link(v);
+        Link(slot);
         while (lruCount > lruLimit) { MarkFree(PopOldest()); }
     }
 
@@ -91,11 +91,11 @@ sealed class LruSlotPool :
         return result;
     }
 
-    public void Release(int v)
+    public void Release(int slot)
     {
         // A slot still counted as free is only marked used; otherwise it leaves the LRU list.
-        if (freeCounts[leafOffset + v] > 0) { MarkUsed(v); return; }
-        Unlink(v);
+        if (freeCounts[leafOffset + slot] > 0) { MarkUsed(slot); return; }
+        Unlink(slot);
     }
 
     /// <summary>

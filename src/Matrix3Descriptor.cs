@@ -16,11 +16,11 @@ internal sealed class Matrix3Descriptor : DescriptorBase<Matrix3>
         type = builder.Build();
     }
 
-    public override ConfigValue Serialize(Matrix3 m)
+    public override ConfigValue Serialize(Matrix3 value)
     {
-        return type.CreateValue().NewInstance().SetNumber("m00", m.M00).SetNumber("m01", m.M01).SetNumber("m02", m.M02)
-            .SetNumber("m10", m.M10).SetNumber("m11", m.M11).SetNumber("m12", m.M12)
-            .SetNumber("m20", m.M20).SetNumber("m21", m.M21).SetNumber("m22", m.M22);
+        return type.CreateValue().NewInstance().SetNumber("m00", value.M00).SetNumber("m01", value.M01).SetNumber("m02", value.M02)
+            .SetNumber("m10", value.M10).SetNumber("m11", value.M11).SetNumber("m12", value.M12)
+            .SetNumber("m20", value.M20).SetNumber("m21", value.M21).SetNumber("m22", value.M22);
     }
 
     protected override Matrix3 Deserialize(ConfigValue value)

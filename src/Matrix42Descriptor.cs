@@ -20,9 +20,9 @@ internal sealed class Matrix42Descriptor : DescriptorBase<Matrix42>
         type = builder.Build();
     }
 
-    public override ConfigValue Serialize(Matrix42 m)
+    public override ConfigValue Serialize(Matrix42 value)
     {
-        double[] values = { m.M00, m.M01, m.M02, m.M03, m.M10, m.M11, m.M12, m.M13, m.M20, m.M21, m.M22, m.M23, m.M30, m.M31, m.M32, m.M33 };
+        double[] values = { value.M00, value.M01, value.M02, value.M03, value.M10, value.M11, value.M12, value.M13, value.M20, value.M21, value.M22, value.M23, value.M30, value.M31, value.M32, value.M33 };
         ConfigValue result = type.CreateValue().NewInstance();
         for (int i = 0; i < names.Length; i++)
             result = result.SetNumber(names[i], values[i]);

@@ -126,10 +126,10 @@ internal sealed partial class MemoryDataStream : DataStreamBase, IBufferProvider
 			}
 			// Seeking in write mode keeps 1024 bytes of headroom past the target, so setting
 			// Position to 5000 grows capacity to at least 6024.
-			long num = value + 1024;
-			if (num > m_buffer.Capacity)
+			long desiredCapacity = value + 1024;
+			if (desiredCapacity > m_buffer.Capacity)
 			{
-				GrowCapacity(num);
+				GrowCapacity(desiredCapacity);
 			}
 			m_buffer.Position = (int)value;
 		}
@@ -632,13 +632,13 @@ internal sealed class MemoryTextStream : TextStreamBase
 	protected override int ReadBlock(char[] chars, int charsOffset, int charsCount)
 	{
 		ArchiveIoException.ThrowIfCannotRead(this);
-		int num = Math.Min(charsCount, m_charCount - m_position);
-		if (num > 0)
+		int count = Math.Min(charsCount, m_charCount - m_position);
+		if (count > 0)
 		{
-			Array.Copy(m_charBuf, m_position, chars, charsOffset, num);
-			m_position += num;
+			Array.Copy(m_charBuf, m_position, chars, charsOffset, count);
+			m_position += count;
 		}
-		return num;
+		return count;
 	}
 
 	private void EnsureCapacity(long requiredCapacity)

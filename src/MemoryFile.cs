@@ -8,7 +8,7 @@ sealed class MemoryFile : FileBase {
     public override bool IsFixedSize { get { return true; } }
     public override FilePath Path { get { return nname; } }
 
-    public override FileHandle WithCache(FixedSizeBuffer x) { return this; }
+    public override FileHandle WithCache(FixedSizeBuffer buffering_scheme) { return this; }
     public override void Flush() { }
     public override long GetLength() { return ncontent.Capacity; }
     public override long GetTimestamp() { return ntimestamp; }
@@ -21,12 +21,12 @@ sealed class MemoryFile : FileBase {
         return count;
     }
 
-    public override void SetLength(long x) {
-        if (x != ncontent.Capacity) { throw ArchiveIoException.ForNoWriteAccess("File_Memory.SetLength", nname); }
+    public override void SetLength(long position) {
+        if (position != ncontent.Capacity) { throw ArchiveIoException.ForNoWriteAccess("File_Memory.SetLength", nname); }
     }
 
-    public override void SetTimestamp(long x) { throw ArchiveIoException.ForNoWriteAccess("File_Memory.SetTimestamp", nname); }
-    public override void Write(long a, ByteBuffer b, int c = -1, int d = -1) { throw ArchiveIoException.ForNoWriteAccess("File_Memory.Write", nname); }
+    public override void SetTimestamp(long timestamp) { throw ArchiveIoException.ForNoWriteAccess("File_Memory.SetTimestamp", nname); }
+    public override void Write(long position, ByteBuffer buffer, int offset = -1, int count = -1) { throw ArchiveIoException.ForNoWriteAccess("File_Memory.Write", nname); }
 
     protected override void ReleaseResources() {
         if (ncontent != null) { ncontent.Dispose(); ncontent = null; }
@@ -34,9 +34,9 @@ sealed class MemoryFile : FileBase {
         base.ReleaseResources();
     }
 
-    internal MemoryFile(FilePath a, [Borrowed] ByteBuffer b) {
-        nname = a;
-        ncontent = b;
+    internal MemoryFile(FilePath name, [Borrowed] ByteBuffer content) {
+        nname = name;
+        ncontent = content;
         ntimestamp = Clock.CurrentTicks;
     }
 }

@@ -93,10 +93,10 @@ internal sealed class MemoryFileSystem : FileSystemBase, IBufferView
 	public void AddFile( FilePath path, [ Borrowed ] ByteBuffer data )
 	{
 		var uri  = ResolvePath( path );
-		var str  = contents.SetValue( uri, data );
+		var previous  = contents.SetValue( uri, data );
 		// Folders are implicit here.
-		if ( str != null )
-			str.Dispose();
+		if ( previous != null )
+			previous.Dispose();
 		for ( FilePath parent;
 			  ( parent = uri.Parent() ) != null;
 			  folders.Add( uri = parent ) ) {}

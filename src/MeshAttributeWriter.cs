@@ -64,8 +64,8 @@ internal sealed class MeshAttributeWriter : IUpdatable
     {
         if (colors != null)
         {
-            long c = colors[index];
-            writer.Emit(PackedColor.GetRedFloat(c), PackedColor.GetGreenFloat(c), PackedColor.GetBlueFloat(c), PackedColor.GetAlphaFloat(c));
+            long color = colors[index];
+            writer.Emit(PackedColor.GetRedFloat(color), PackedColor.GetGreenFloat(color), PackedColor.GetBlueFloat(color), PackedColor.GetAlphaFloat(color));
             return;
         }
         int i = index * components;

@@ -671,29 +671,29 @@ internal sealed class NameNormalizer : SyntaxNode
 	{
 		ConfigContextExtensions.GetExpectedType(settings);
 		string text = node.GetText(source);
-		string text2;
-		string text3;
+		string escapedQuote;
+		string quote;
 		if (text.StartsWith("\""))
 		{
-			text2 = "\"\"";
-			text3 = "\"";
+			escapedQuote = "\"\"";
+			quote = "\"";
 		}
 		else if (text.StartsWith("'"))
 		{
-			text2 = "''";
-			text3 = "'";
+			escapedQuote = "''";
+			quote = "'";
 		}
 		else
 		{
-			text3 = null;
-			text2 = null;
+			quote = null;
+			escapedQuote = null;
 		}
 		// The first and last characters are the quotes. A doubled quote of the same kind unescapes
 		// to one, and only \r and \n are recognized escapes.
 		text = text.Substring(1, text.Length - 2);
-		if (text2 != null)
+		if (escapedQuote != null)
 		{
-			text = StringUtil.Replace(text, text2, text3, 0);
+			text = StringUtil.Replace(text, escapedQuote, quote, 0);
 		}
 		text = StringUtil.Replace(text, "\\r", "\r", 0);
 		text = StringUtil.Replace(text, "\\n", "\n", 0);
@@ -1368,21 +1368,21 @@ internal sealed class NameNormalizer : SyntaxNode
 	private static ConfigValue Implement_string_find(VariableDeclaration function, IReadOnlyList<ConfigValue> arguments)
 	{
 		string text = arguments.GetAt(0).AsString;
-		string text2 = arguments.GetAt(1).AsString;
+		string substring = arguments.GetAt(1).AsString;
 		bool last = arguments.GetAt(2).AsBool;
 		// A null string or substring is reported as not found (-1) rather than raising.
-		if (text == null || text2 == null)
+		if (text == null || substring == null)
 		{
 			return ConfigValue.NewNumber(-1.0);
 		}
 		// An empty search string matches at 0, or at the length when searching for the last match,
 		// so "abc" gives 3.
-		if (text2.Length == 0)
+		if (substring.Length == 0)
 		{
 			return ConfigValue.NewNumber(last ? text.Length : 0);
 		}
-		int num = (last ? text.LastIndexOf(text2) : text.IndexOf(text2));
-		return ConfigValue.NewNumber(num < 0 ? -1 : num);
+		int index = (last ? text.LastIndexOf(substring) : text.IndexOf(substring));
+		return ConfigValue.NewNumber(index < 0 ? -1 : index);
 	}
 
 	private static ConfigValue Implement_string_length(VariableDeclaration function, IReadOnlyList<ConfigValue> arguments)
@@ -1398,37 +1398,37 @@ internal sealed class NameNormalizer : SyntaxNode
 	private static ConfigValue Implement_string_part(VariableDeclaration function, IReadOnlyList<ConfigValue> arguments)
 	{
 		string text = arguments.GetAt(0).AsString;
-		int num = (int)arguments.GetAt(1).AsNumber;
-		int num2 = (int)arguments.GetAt(2).AsNumber;
+		int start = (int)arguments.GetAt(1).AsNumber;
+		int end = (int)arguments.GetAt(2).AsNumber;
 		// A negative offset counts back from the length: for "abcdef" an offset of -2 becomes 6 -
 		// 2 = 4. Truncation by the int cast happens before this adjustment.
-		if (num < 0)
+		if (start < 0)
 		{
-			num = text.Length + num;
+			start = text.Length + start;
 		}
-		if (num2 < 0)
+		if (end < 0)
 		{
-			num2 = text.Length + num2;
+			end = text.Length + end;
 		}
-		if (num > num2)
+		if (start > end)
 		{
 			// A start beyond the end with an end of zero means "to the end of the string":
 			// string_part("abcdef", 2, 0) returns "cdef". Otherwise the offsets are swapped, so
 			// string_part("abcdef", 4, 1) returns "bcd".
-			if (num2 == 0)
+			if (end == 0)
 			{
-				num2 = text.Length;
+				end = text.Length;
 			}
 			else
 			{
 				// Swaps the two offsets in place with XOR so the substring runs from the smaller
 				// to the larger; with a == b the substring is empty.
-				num ^= num2;
-				num2 ^= num;
-				num ^= num2;
+				start ^= end;
+				end ^= start;
+				start ^= end;
 			}
 		}
-		return ConfigValue.NewString(text.Substring(num, num2 - num));
+		return ConfigValue.NewString(text.Substring(start, end - start));
 	}
 
 	private static ConfigValue Implement_string_split(VariableDeclaration function, IReadOnlyList<ConfigValue> arguments)

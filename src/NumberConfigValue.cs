@@ -45,23 +45,23 @@ internal sealed class NumberConfigValue : ConfigValue
         this.AsNumber = that.AsNumber;
         return base.CopyFrom(that);
     }
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
         // The hexadecimal form cuts the number to a long, so any fraction is lost, and NaN and the
         // infinities are not written as words on this path.
         if (opts.IsTrue("Hexadecimal"))
-            w.Write("0x", false).Write(TextBuilder.FormatLong((long)this._amount, NumberStyle.Hexadecimal), false);
+            writer.Write("0x", false).Write(TextBuilder.FormatLong((long)this._amount, NumberStyle.Hexadecimal), false);
         else
             if (MathUtil.IsNaN(this._amount))
-            w.Write("nan", false);
+            writer.Write("nan", false);
         else
             if (MathUtil.IsPositiveInfinity(this._amount))
-            w.Write("+inf", false);
+            writer.Write("+inf", false);
         else
             if (MathUtil.IsNegativeInfinity(this._amount))
-            w.Write("-inf", false);
+            writer.Write("-inf", false);
         else
-            w.Write(TextBuilder.FormatDouble(this._amount, NumberStyle.Decimal), false);
+            writer.Write(TextBuilder.FormatDouble(this._amount, NumberStyle.Decimal), false);
     }
     /// <summary>
     /// The size uses the style with no formatting, so it can differ from the length WriteTo prints.

@@ -87,25 +87,25 @@ internal sealed class FileCopyOperation
 				{
 					while (true)
 					{
-						Int64 num = sourceStream.Read(transferBlock.Rewind());
+						Int64 bytesRead = sourceStream.Read(transferBlock.Rewind());
 
 						// The abort check comes after the read, so an aborted copy leaves a
 						// partial target that a later resume can continue from.
-						if (num == 0L || a.IsCancelled == true)
+						if (bytesRead == 0L || a.IsCancelled == true)
 						{
 							break;
 						}
 
-						onePercentThreshold -= num;
+						onePercentThreshold -= bytesRead;
 						targetStream.Write(transferBlock.Flip());
-						this.progress.AddDone(num);
+						this.progress.AddDone(bytesRead);
 
-						Int64 num2;
+						Int64 now;
 
-						if ((num2 = Clock.Milliseconds) > threshold || onePercentThreshold <= 0L)
+						if ((now = Clock.Milliseconds) > threshold || onePercentThreshold <= 0L)
 						{
 							onePercentThreshold = 5242880L;
-							threshold = num2 + 5000L;
+							threshold = now + 5000L;
 
 							targetStream.Flush();
 						}
@@ -156,7 +156,7 @@ internal sealed class DeleteOperation : Operation
 		base.ReleaseResources();
 	}
 
-	protected override void RunCore(IProgress a)
+	protected override void RunCore(IProgress progress)
 	{
 		FilePath[] files;
 
@@ -197,7 +197,7 @@ internal sealed class DeleteOperation : Operation
 
 		// Progress counts files rather than bytes. A file that fails to delete is logged and still
 		// counted, so the total is always reached.
-		a.AddTotal(files.Length);
+		progress.AddTotal(files.Length);
 
 		foreach (FilePath file in files)
 		{
@@ -213,7 +213,7 @@ internal sealed class DeleteOperation : Operation
 				}
 			}
 
-			a.AddDone(1L);
+			progress.AddDone(1L);
 		}
 	}
 
@@ -259,9 +259,9 @@ internal sealed class FlushOperation : Operation
 		base.ReleaseResources();
 	}
 
-	protected override void RunCore(IProgress a)
+	protected override void RunCore(IProgress progress)
 	{
-		a.AddTotal(1L);
+		progress.AddTotal(1L);
 
 		this.flushTask = IOUtils.CreateFlushTask(true).Schedule(this.target, null, null, null);
 
@@ -271,12 +271,12 @@ internal sealed class FlushOperation : Operation
 		}
 		catch (TaskFailedException ex)
 		{
-			a.ReportError(ex.Info);
+			progress.ReportError(ex.Info);
 		}
 
 		this.flushTask = null;
 
-		a.AddDone(1L);
+		progress.AddDone(1L);
 	}
 }
 
@@ -298,7 +298,7 @@ internal sealed class Md5Operation : Operation
 
 	public override Int32 Priority => 10;
 
-	public override void Accept(ErrorCollector a)
+	public override void Accept(ErrorCollector collector)
 	{
 		Boolean notDirectory;
 
@@ -308,14 +308,14 @@ internal sealed class Md5Operation : Operation
 		}
 		catch (ArchiveIoException ex)
 		{
-			a.Add(ConfigMessageFactory.FromMessage(ex.Message, ConfigMessageKind.Error));
+			collector.Add(ConfigMessageFactory.FromMessage(ex.Message, ConfigMessageKind.Error));
 
 			return;
 		}
 
 		if (notDirectory == true)
 		{
-			a.Add(ConfigMessageFactory.FromPath(this.path, ConfigMessageKind.Error));
+			collector.Add(ConfigMessageFactory.FromPath(this.path, ConfigMessageKind.Error));
 		}
 	}
 
@@ -326,7 +326,7 @@ internal sealed class Md5Operation : Operation
 		base.ReleaseResources();
 	}
 
-	protected override void RunCore(IProgress a)
+	protected override void RunCore(IProgress progress)
 	{
 		try
 		{
@@ -341,7 +341,7 @@ internal sealed class Md5Operation : Operation
 
 				// The extra unit is for writing the checksum file, and it is credited only after
 				// that write succeeds.
-				a.AddTotal(dataSize + 1L);
+				progress.AddTotal(dataSize + 1L);
 
 				IByteStream md5Algorithm = BlockProcessorBase.Create().Copy();
 
@@ -349,9 +349,9 @@ internal sealed class Md5Operation : Operation
 				{
 					while (this.IsCancelled == false)
 					{
-						Int32 num = StreamExtensions.ReadAllEntries(fileStream, transferBlock.Rewind());
+						Int32 bytesRead = StreamExtensions.ReadAllEntries(fileStream, transferBlock.Rewind());
 
-						if (num == 0)
+						if (bytesRead == 0)
 						{
 							break;
 						}
@@ -360,9 +360,9 @@ internal sealed class Md5Operation : Operation
 
 						// Credit is capped at the length still expected, so a file that grows
 						// while being read never counts more than was measured.
-						a.AddDone(MathUtil.Min(dataSize, num));
+						progress.AddDone(MathUtil.Min(dataSize, bytesRead));
 
-						dataSize = MathUtil.Max(0L, dataSize - num);
+						dataSize = MathUtil.Max(0L, dataSize - bytesRead);
 					}
 				}
 
@@ -389,12 +389,12 @@ internal sealed class Md5Operation : Operation
 
 				PathExtensions.WriteAllText(this.path.RemoveExtension('.').AppendText(".md5"), byteList.ToString(), SingleByteEncoding.Windows1252, false);
 
-				a.AddDone(1L);
+				progress.AddDone(1L);
 			}
 		}
 		catch (ArchiveIoException ex)
 		{
-			a.ReportError(ex.Info);
+			progress.ReportError(ex.Info);
 		}
 	}
 }
@@ -419,14 +419,14 @@ internal sealed class ParallelOperation : Operation
 
 	public override String Name => this.name;
 
-	public override Drawing ThenParallel(Drawing a)
+	public override Drawing ThenParallel(Drawing other)
 	{
-		if (a == null)
+		if (other == null)
 		{
 			return this;
 		}
 
-		this.Operations.Add(a);
+		this.Operations.Add(other);
 
 		return this;
 	}
@@ -450,11 +450,11 @@ internal sealed class ParallelOperation : Operation
 		}
 	}
 
-	public override void Accept(ErrorCollector a)
+	public override void Accept(ErrorCollector collector)
 	{
 		for (Int32 k = 0; k < this.Operations.Length; ++k)
 		{
-			a.Add(k, (IDescribable)this.Operations.GetAt(k));
+			collector.Add(k, (IDescribable)this.Operations.GetAt(k));
 		}
 	}
 
@@ -472,11 +472,11 @@ internal sealed class ParallelOperation : Operation
 		base.ReleaseResources();
 	}
 
-	protected override void RunCore(IProgress a)
+	protected override void RunCore(IProgress progress)
 	{
 		ParallelScheduler scheduler = ParallelOperation.Scheduler.GetInstance();
 
-		ProgressAggregator operation = new ProgressAggregator(scheduler.Gate, a);
+		ProgressAggregator operation = new ProgressAggregator(scheduler.Gate, progress);
 
 		// Every child's weight is added to the total before any child starts, so the percentage
 		// cannot jump back down as later children add their share.
@@ -508,12 +508,12 @@ internal sealed class ParallelOperation : Operation
 			return;
 		}
 
-		a.ReportError(error);
+		progress.ReportError(error);
 	}
 
-	internal void AddOperation([Borrowed] Drawing a)
+	internal void AddOperation([Borrowed] Drawing operation)
 	{
-		this.Operations.Add(a);
+		this.Operations.Add(operation);
 	}
 
 	private static readonly SingletonBase<ParallelScheduler> Scheduler = new DefaultSingleton<ParallelScheduler>();
@@ -621,7 +621,7 @@ internal sealed class SubOperationTask : DisposableBase, IWorkItem, Disposable, 
 		}
 	}
 
-	public void Execute(RunContext a)
+	public void Execute(RunContext context)
 	{
 		this.Work.Execute(OperationRepeatExtensions.Repeat(this.Progress, Operation.ToPercent(this.Work.Priority)));
 	}
@@ -881,23 +881,23 @@ internal sealed class SequentialOperation : Operation
 		}
 	}
 
-	public override Drawing ThenSequential(Drawing a)
+	public override Drawing ThenSequential(Drawing other)
 	{
-		if (a == null)
+		if (other == null)
 		{
 			return this;
 		}
 
-		this.Operations.Add(a);
+		this.Operations.Add(other);
 
 		return this;
 	}
 
-	public override void Accept(ErrorCollector a)
+	public override void Accept(ErrorCollector collector)
 	{
 		for (Int32 k = 0; k < this.Operations.Length; ++k)
 		{
-			a.Add(k, (IDescribable)this.Operations.GetAt(k));
+			collector.Add(k, (IDescribable)this.Operations.GetAt(k));
 		}
 	}
 
@@ -915,18 +915,18 @@ internal sealed class SequentialOperation : Operation
 		base.ReleaseResources();
 	}
 
-	protected override void RunCore(IProgress a)
+	protected override void RunCore(IProgress progress)
 	{
 		for (Int32 i = 0; i < this.Operations.Length; ++i)
 		{
-			a.AddTotal(Operation.ToPercent(this.Operations.GetAt(i).Priority));
+			progress.AddTotal(Operation.ToPercent(this.Operations.GetAt(i).Priority));
 		}
 
 		for (Int32 j = 0; j < this.Operations.Length; ++j)
 		{
 			// A stop request from the parent progress ends the chain between children. A child
 			// that is already running is not interrupted.
-			if (this.IsCancelled == true || a.ShouldStop == true)
+			if (this.IsCancelled == true || progress.ShouldStop == true)
 			{
 				break;
 			}
@@ -935,7 +935,7 @@ internal sealed class SequentialOperation : Operation
 
 			try
 			{
-				core.Execute(OperationRepeatExtensions.Repeat(a, Operation.ToPercent(core.Priority)));
+				core.Execute(OperationRepeatExtensions.Repeat(progress, Operation.ToPercent(core.Priority)));
 			}
 			finally
 			{
@@ -946,9 +946,9 @@ internal sealed class SequentialOperation : Operation
 		}
 	}
 
-	internal void AddOperation([Borrowed] Drawing a)
+	internal void AddOperation([Borrowed] Drawing operation)
 	{
-		this.Operations.Add(a);
+		this.Operations.Add(operation);
 	}
 }
 

@@ -44,12 +44,12 @@ internal sealed class PathConfigValue : ConfigValue
 
         return base.CopyFrom(that);
     }
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
         if (this._value == null)
-            w.Write("null", false);
+            writer.Write("null", false);
         else
-            w.Write(TextBuilder.ConcatThree("<", this._value.ToString(), ">"), false);
+            writer.Write(TextBuilder.ConcatThree("<", this._value.ToString(), ">"), false);
     }
     /// <summary>
     /// 4 is the length of "null"; otherwise the path length plus the two angle brackets.

@@ -1187,8 +1187,8 @@ internal sealed class ConfigUnaryExpression : ConfigExpression
                 for (int i = 0; i < listTmp.Count; i++)
                     values.Add(listTmp.GetAt(i).AsNumber);
 
-                foreach (double value2 in values)
-                    listDest.AddNew().AsNumber = value2;
+                foreach (double number in values)
+                    listDest.AddNew().AsNumber = number;
             }
             else
             {

@@ -324,29 +324,29 @@ internal sealed class ResourcePackage : TinmanModule
 	/// The diagnostics module and the terrain cache configuration are listed as the modules this
 	/// package depends on.
 	/// </summary>
-	protected override void CollectDependencies(IMutableList<TinmanModule> a)
+	protected override void CollectDependencies(IMutableList<TinmanModule> dependencies)
 	{
-		a.Add(DiagnosticsModule.Instance);
-		a.Add(TerrainCacheConfig.Instance);
+		dependencies.Add(DiagnosticsModule.Instance);
+		dependencies.Add(TerrainCacheConfig.Instance);
 	}
 	
 	/// <summary>
 	/// Writes one block per format family, with one line per format in the form 'suffix' : text.
 	/// </summary>
-	protected override void WriteDiagnostics(CodeWriter a)
+	protected override void WriteDiagnostics(CodeWriter writer)
 	{
-		a.Append("ModelFormat").Indent(1).NewLine(1);
+		writer.Append("ModelFormat").Indent(1).NewLine(1);
 		// Follows the Empty link from Format1 and stops at null, so a format only shows up here if
 		// it is reachable from that chain.
-		for(IStringLike x = FormatBase.Format1; x is not null; x = x.Empty) a.NewLine(1).Append("'").Append(x.Suffix).Append("' : ").Append(x.Text);
-		a.Append(1).EndBlock().NewLine(1);
+		for(IStringLike format = FormatBase.Format1; format is not null; format = format.Empty) writer.NewLine(1).Append("'").Append(format.Suffix).Append("' : ").Append(format.Text);
+		writer.Append(1).EndBlock().NewLine(1);
 		
-		a.Append("SceneDataFormat").Indent(1).NewLine(1);
-		for(IStringLike x = SceneDataFormat.Automatic; x is not null; x = x.Empty) a.NewLine(1).Append("'").Append(x.Suffix).Append("' : ").Append(x.Text);
-		a.Append(1).EndBlock();
+		writer.Append("SceneDataFormat").Indent(1).NewLine(1);
+		for(IStringLike format = SceneDataFormat.Automatic; format is not null; format = format.Empty) writer.NewLine(1).Append("'").Append(format.Suffix).Append("' : ").Append(format.Text);
+		writer.Append(1).EndBlock();
 		
 		// The base output follows the format blocks, so it appears after them.
-		base.WriteDiagnostics(a);
+		base.WriteDiagnostics(writer);
 	}
 
 	/// <summary>

@@ -67,9 +67,9 @@ internal sealed class RingBuffer :
     /// Writes without checking Free; the caller must not write more than Free between commits, or
     /// unread data is overwritten.
     /// </summary>
-    public void Write(int v)
+    public void Write(int value)
     {
-        buffer[writeIndex++] = v;
+        buffer[writeIndex++] = value;
         if (writeIndex == capacity) { writeIndex = 0; }
         pendingWrite++;
     }

@@ -1,8 +1,8 @@
 internal interface IDrawSession : Disposable, IDisposableResource, System.IDisposable {
-    void RegisterDelegate(TerrainPrimitive p0);
-    void UnregisterDelegate(TerrainPrimitive p0);
-    void RegisterTarget(TerrainObject p0);
-    void UnregisterTarget(TerrainObject p0);
+    void RegisterDelegate(TerrainPrimitive primitive);
+    void UnregisterDelegate(TerrainPrimitive primitive);
+    void RegisterTarget(TerrainObject target);
+    void UnregisterTarget(TerrainObject target);
     void NotifyChanged();
 }
 internal delegate void SampleHandler(RenderContext p0, Rect p1, double p2);
@@ -21,15 +21,15 @@ internal enum RenderFlags3 {
 internal partial interface ISceneNode2 : ConfigBase, IPathHolder {
     bool IsEmpty { get; }
     Affine3d Transform { get; }
-    ISceneNode2 Combine(ISceneNode2 p0);
+    ISceneNode2 Combine(ISceneNode2 node);
     void Clear();
-    bool Contains(Vector3 p0);
+    bool Contains(Vector3 point);
 }
 internal interface IBindingSource : ConfigBase {
     CoordinateSystem CoordinateSystem { get; set; }
     Matrix3 Rotation { get; set; }
-    long GetAxisValue(AxisKind p0);
-    IVectorShape GetAxisShape(AxisKind p0);
+    long GetAxisValue(AxisKind axis);
+    IVectorShape GetAxisShape(AxisKind axis);
 }
 /// <summary>
 /// This enum is not marked Flags and its values are sequential, so OR-ing members gives meaningless
@@ -61,13 +61,13 @@ internal interface ITimedSource : INamedValue {
 internal interface IQueryBuilder {
     IQueryBuilder Any();
     [HotPath]
-    IQueryBuilder WithFlags(ValueFlags p0);
+    IQueryBuilder WithFlags(ValueFlags flags);
     [HotPath]
-    IQueryBuilder WithoutFlags(ValueFlags p0);
+    IQueryBuilder WithoutFlags(ValueFlags flags);
     [HotPath]
-    IQueryBuilder InInterval(Interval p0);
+    IQueryBuilder InInterval(Interval interval);
     [HotPath]
-    IQueryBuilder AtTime(long p0);
+    IQueryBuilder AtTime(long stamp);
     [HotPath]
     IQueryBuilder Distinct();
     [HotPath]
@@ -75,7 +75,7 @@ internal interface IQueryBuilder {
     IReadOnlyList<INamedValue> Execute();
 }
 internal interface IChangeListener {
-    void OnChanged(IDocumentSession p0, ISceneGraphNode p1, IValueMatcher p2);
+    void OnChanged(IDocumentSession session, ISceneGraphNode node, IValueMatcher matcher);
 }
 internal interface IListeningValueHolder<T0> : IChangeListener {
     T0 Value { get; set; }
@@ -88,17 +88,17 @@ internal interface INamedValue {
     /// Default values of optional parameters are compiled into each call site, so changing one has
     /// no effect on callers until they are rebuilt.
     /// </summary>
-    void Accept(INodeVisitor p0, object p1 = null);
-    INamedValue WithFlags(ValueFlags p0);
-    bool Matches(INamedValue p0);
+    void Accept(INodeVisitor visitor, object context = null);
+    INamedValue WithFlags(ValueFlags flags);
+    bool Matches(INamedValue other);
 }
 internal interface IValueMatcher : CacheObject {
     Interval Range { get; }
     [MemberTag]
-    void Add(INamedValue p0);
-    bool Accepts(long p0);
-    bool Accepts(Interval p0);
-    bool Accepts(ValueFlags p0);
+    void Add(INamedValue value);
+    bool Accepts(long mask);
+    bool Accepts(Interval interval);
+    bool Accepts(ValueFlags kind);
 }
 /// <summary>
 /// Overload resolution uses the static type of the argument. An argument typed as INamedValue
@@ -106,17 +106,17 @@ internal interface IValueMatcher : CacheObject {
 /// dispatches by itself.
 /// </summary>
 internal interface INodeVisitor {
-    void Visit(BoolValue p0, object p1);
-    void Visit(ColorValue p0, object p1);
-    void Visit(DoubleValue p0, object p1);
-    void Visit(INamedValue p0, object p1);
-    void Visit(EnumValue p0, object p1);
-    void Visit(IntValue p0, object p1);
-    void Visit(LongValue p0, object p1);
-    void Visit(PointValue p0, object p1);
-    void Visit(StringValue p0, object p1);
-    void Visit(TimeValue p0, object p1);
-    void Visit(VectorValue p0, object p1);
+    void Visit(BoolValue value, object context);
+    void Visit(ColorValue value, object context);
+    void Visit(DoubleValue value, object context);
+    void Visit(INamedValue value, object context);
+    void Visit(EnumValue value, object context);
+    void Visit(IntValue value, object context);
+    void Visit(LongValue value, object context);
+    void Visit(PointValue value, object context);
+    void Visit(StringValue value, object context);
+    void Visit(TimeValue value, object context);
+    void Visit(VectorValue value, object context);
 }
 [System.Flags]
 internal enum ValueFlags {
@@ -206,10 +206,10 @@ internal interface IWeighted {
     double Weight { get; set; }
 }
 internal interface IMetricsSource {
-    bool ContainsTime(double p0);
-    bool ContainsPoint(Vector3 p0);
-    double GetBounds(out Box p0);
-    bool IsValidAt(double p0);
+    bool ContainsTime(double time);
+    bool ContainsPoint(Vector3 point);
+    double GetBounds(out Box bounds);
+    bool IsValidAt(double time);
 }
 /// <summary>
 /// Original is readonly, so its reference cannot be reassigned after construction, while Current
@@ -257,17 +257,17 @@ internal enum SlotKind {
     Key = Time,
 }
 internal interface IVectorValue<T0> : IBoundedReference, IReadOnlyReference, IMatchTest<T0> where T0 : struct {
-    IVectorValue<T0> AppendAll(ISequence<T0> p0);
+    IVectorValue<T0> AppendAll(ISequence<T0> points);
     [HotPath]
     IVectorValue<T0> Clone();
     [HotPath]
-    T0 GetValueAtIndex(int p0);
+    T0 GetValueAtIndex(int index);
     [HotPath]
-    T0 GetValueAt(double p0);
+    T0 GetValueAt(double time);
     [HotPath]
-    IVectorValue<T0> Transform(SlotKind p0, double p1, double p2);
+    IVectorValue<T0> Transform(SlotKind kind, double scale, double offset);
     [HotPath]
-    IVectorValue<T0> Transform(int p0, double p1, double p2);
+    IVectorValue<T0> Transform(int component, double scale, double offset);
 }
 internal interface IBoundedReference : IReadOnlyReference {
     int PointCount { get; }
@@ -275,93 +275,93 @@ internal interface IBoundedReference : IReadOnlyReference {
     int ChannelCount { get; }
     SlotKind Kind { get; }
     [HotPath]
-    IBoundedReference Resample(GeocentricTransform p0, Interval p1, Interval p2, double p3, bool p4 = true, bool p5 = true);
+    IBoundedReference Resample(GeocentricTransform transform, Interval altitudeRange, Interval excludedTimes, double speedLimit, bool alignStart = true, bool alignEnd = true);
     [HotPath]
-    AircraftState GetStateAtIndex(int p0, GeocentricTransform p1 = null, bool p2 = true);
+    AircraftState GetStateAtIndex(int index, GeocentricTransform transform = null, bool ellipsoidal = true);
     [HotPath]
-    AircraftState GetStateAt(double p0, GeocentricTransform p1 = null, bool p2 = true);
+    AircraftState GetStateAt(double time, GeocentricTransform transform = null, bool ellipsoidal = true);
     [HotPath]
-    CameraPose GetPointAtIndex(int p0, GeocentricTransform p1 = null, bool p2 = true);
+    CameraPose GetPointAtIndex(int index, GeocentricTransform transform = null, bool ellipsoidal = true);
     [HotPath]
-    CameraPose GetPointAt(double p0, GeocentricTransform p1 = null, bool p2 = true);
+    CameraPose GetPointAt(double time, GeocentricTransform transform = null, bool ellipsoidal = true);
     [HotPath]
-    int FindIndex(double p0);
+    int FindIndex(double time);
     [HotPath]
-    LatLon GetCoordinateAtIndex(int p0);
+    LatLon GetCoordinateAtIndex(int index);
     [HotPath]
-    GeoPosition GetVectorAtIndex(int p0, bool p1 = true);
+    GeoPosition GetVectorAtIndex(int index, bool ellipsoidal = true);
     [HotPath]
-    GeoPosition GetVectorAt(double p0, bool p1 = true);
+    GeoPosition GetVectorAt(double time, bool ellipsoidal = true);
     [HotPath]
-    LatLon GetCoordinateAt(double p0);
+    LatLon GetCoordinateAt(double time);
     [HotPath]
-    Vector3 GetTransformAtIndex(GeocentricTransform p0, int p1);
+    Vector3 GetTransformAtIndex(GeocentricTransform transform, int index);
     [HotPath]
-    Vector3 GetTransformAt(GeocentricTransform p0, double p1);
+    Vector3 GetTransformAt(GeocentricTransform transform, double time);
     [HotPath]
-    double GetKnot(int p0);
+    double GetKnot(int index);
     [HotPath]
-    double GetChannelValueAtIndex(int p0, int p1);
+    double GetChannelValueAtIndex(int index, int component);
     [HotPath]
-    int IndexOfChannel(SlotKind p0);
+    int IndexOfChannel(SlotKind kind);
     [HotPath]
-    double GetChannelValueAt(double p0, int p1);
+    double GetChannelValueAt(double time, int component);
     [HotPath]
-    Vector3 GetOffsetAtIndex(int p0);
+    Vector3 GetOffsetAtIndex(int index);
     [HotPath]
-    Vector3 GetOffsetAt(double p0);
+    Vector3 GetOffsetAt(double time);
 }
 /// <summary>
 /// Each SetFrames overload returns a map, which allows calls to be chained. Both type parameters
 /// must be value types.
 /// </summary>
 internal interface IConverterMap<T0, T1> where T0 : struct where T1 : struct {
-    IVectorValue<T1> Convert(IVectorValue<T0> p0);
-    T1 ConvertPoint(T0 p0);
-    IConverterMap<T0, T1> SetFrames(Datum p0);
-    IConverterMap<T0, T1> SetFrames(Datum p0, Datum p1, ICopyable p2 = null);
-    IConverterMap<T0, T1> SetFrames(GeocentricTransform p0);
-    IConverterMap<T0, T1> SetFrames(GeocentricTransform p0, GeocentricTransform p1, ICopyable p2 = null);
+    IVectorValue<T1> Convert(IVectorValue<T0> points);
+    T1 ConvertPoint(T0 point);
+    IConverterMap<T0, T1> SetFrames(Datum datum);
+    IConverterMap<T0, T1> SetFrames(Datum source, Datum target, ICopyable shift = null);
+    IConverterMap<T0, T1> SetFrames(GeocentricTransform transform);
+    IConverterMap<T0, T1> SetFrames(GeocentricTransform source, GeocentricTransform target, ICopyable shift = null);
 }
 internal interface IBufferSource<T0> : IIndexedSource2, Disposable, IDisposableResource, System.IDisposable where T0 : struct {
     [Releases]
     T0[] ToArray();
     [Releases]
-    void ReadAllTo(IMatchTest<T0> p0);
+    void ReadAllTo(IMatchTest<T0> target);
     [Releases]
-    IReadOnlyList<T0> ReadAll(IIndexedList<T0> p0 = null);
+    IReadOnlyList<T0> ReadAll(IIndexedList<T0> list = null);
     [Releases]
-    IVectorValue<T0> ToTrajectory(Datum p0 = null);
-    bool TryReadNext(out T0 p0);
+    IVectorValue<T0> ToTrajectory(Datum datum = null);
+    bool TryReadNext(out T0 point);
     [Releases]
     [Configure]
-    IBufferSource<T0> WithCorrection(GeocentricTransform p0, Corner p1);
+    IBufferSource<T0> WithCorrection(GeocentricTransform transform, Corner reference);
 }
 internal interface IIndexedSource2 : Disposable, IDisposableResource, System.IDisposable {
     [HotPath]
-    int IndexOfComponent(SlotKind p0);
+    int IndexOfComponent(SlotKind kind);
 }
 /// <summary>
 /// The in and out variance markers have no effect here, because variance applies only to reference
 /// types and both parameters are constrained to struct.
 /// </summary>
 internal interface IFunction<in T0, out T1> where T0 : struct where T1 : struct {
-    T1 Compose(T0 p0, double p1, double p2, double p3);
+    T1 Compose(T0 point, double latitude, double longitude, double altitude);
 }
 [ValueLayout]
 internal interface IComponentLayout<T0> where T0 : struct {
     int ComponentCount { get; }
     SlotKind Kind { get; }
     [HotPath]
-    Alignment3 GetAlignment(int p0);
+    Alignment3 GetAlignment(int index);
     [HotPath]
-    double GetComponent(T0 p0, int p1);
+    double GetComponent(T0 p0, int index);
     [HotPath]
-    int IndexOfKind(SlotKind p0);
+    int IndexOfKind(SlotKind index);
     [HotPath]
-    T0 Build(double[][] p0, int p1);
+    T0 Build(double[][] data, int column);
     [HotPath]
-    T0 WithComponent(T0 p0, int p1, double p2);
+    T0 WithComponent(T0 p0, int index, double value);
 }
 internal interface IDocumentNode2 : Disposable, IDisposableResource, System.IDisposable {
     Bounds3 Bounds { get; }
@@ -379,70 +379,70 @@ internal interface IDocumentNode2 : Disposable, IDisposableResource, System.IDis
     double MaximumResolution { get; }
     [Configure]
     IDocumentBuilder CreateOptions();
-    IDocumentNode2 GetItem(int p0);
-    int IndexOfName(string p0);
-    int IndexOf(IDocumentNode2 p0);
+    IDocumentNode2 GetItem(int index);
+    int IndexOfName(string name);
+    int IndexOf(IDocumentNode2 node);
     [Synchronized]
-    IVectorShape ReadCustomShape(IProgress p0 = null);
+    IVectorShape ReadCustomShape(IProgress handler = null);
     [Synchronized]
-    IUnitValue ReadModel(IProgress p0 = null);
+    IUnitValue ReadModel(IProgress handler = null);
     [Synchronized]
-    IModelNode ReadLayer(IProgress p0 = null);
+    IModelNode ReadLayer(IProgress handler = null);
     [Configure]
     [Synchronized]
-    PyramidSourceData ReadPyramid(IProgress p0 = null);
+    PyramidSourceData ReadPyramid(IProgress handler = null);
     [Synchronized]
-    MapShape ReadPyramidShape(IProgress p0 = null);
+    MapShape ReadPyramidShape(IProgress handler = null);
     [Configure]
     [Synchronized]
-    ILayerCanvas ReadRaster(IProgress p0 = null);
+    ILayerCanvas ReadRaster(IProgress handler = null);
     [Synchronized]
-    Shape ReadRasterShape(IProgress p0 = null);
+    Shape ReadRasterShape(IProgress handler = null);
     [Synchronized]
-    void SaveCustomShape(IVectorShape p0, IProgress p1 = null);
+    void SaveCustomShape(IVectorShape data, IProgress handler = null);
     [Synchronized]
-    void AppendModel(IUnitValue p0, IProgress p1 = null);
+    void AppendModel(IUnitValue data, IProgress handler = null);
     [Synchronized]
-    void SaveModel(IUnitValue p0, IProgress p1 = null);
+    void SaveModel(IUnitValue data, IProgress handler = null);
     [Synchronized]
-    void SavePyramid(PyramidSourceData p0, IProgress p1 = null);
+    void SavePyramid(PyramidSourceData data, IProgress handler = null);
     [Synchronized]
-    void SavePyramidShape(MapShape p0, IProgress p1 = null);
+    void SavePyramidShape(MapShape data, IProgress handler = null);
     [Synchronized]
-    void SaveRaster(ILayerCanvas p0, IProgress p1 = null);
+    void SaveRaster(ILayerCanvas data, IProgress handler = null);
     [Synchronized]
-    void SaveRasterShape(Shape p0, IProgress p1 = null);
+    void SaveRasterShape(Shape data, IProgress handler = null);
 }
 /// <summary>
 /// Every With method returns a builder so calls can be chained, and Build produces the node.
 /// </summary>
 internal interface IDocumentBuilder : Disposable, IDisposableResource, System.IDisposable {
-    IDocumentBuilder WithBounds(Bounds3 p0);
-    IDocumentBuilder WithGeoBounds(GeoBox p0);
-    IDocumentBuilder WithExtent(Rect2d p0);
+    IDocumentBuilder WithBounds(Bounds3 bounds);
+    IDocumentBuilder WithGeoBounds(GeoBox geoBounds);
+    IDocumentBuilder WithExtent(Rect2d extent);
     [Releases]
     IDocumentNode2 Build();
-    IDocumentBuilder WithDatum(Datum p0);
-    IDocumentBuilder WithCoordinateSystem(CoordinateSystem p0);
-    IDocumentBuilder WithScene(ISceneNode2 p0);
-    IDocumentBuilder WithSourceCoordinateSystem(CoordinateSystem p0);
-    IDocumentBuilder WithName(string p0);
-    IDocumentBuilder WithMinimumResolution(double p0);
-    IDocumentBuilder WithMaximumResolution(double p0);
+    IDocumentBuilder WithDatum(Datum datum);
+    IDocumentBuilder WithCoordinateSystem(CoordinateSystem coordinateSystem);
+    IDocumentBuilder WithScene(ISceneNode2 scene);
+    IDocumentBuilder WithSourceCoordinateSystem(CoordinateSystem coordinateSystem);
+    IDocumentBuilder WithName(string name);
+    IDocumentBuilder WithMinimumResolution(double resolution);
+    IDocumentBuilder WithMaximumResolution(double resolution);
 }
 internal interface IRangeSource<T0> : ICountedSource, IIndexedSource2, Disposable, IDisposableResource, System.IDisposable, IBufferSource<T0> where T0 : struct {
-    IRangeSource<T0> SetValue(int p0, double p1);
-    IRangeSource<T0> SetColumn(int p0, int p1);
+    IRangeSource<T0> SetValue(int index, double value);
+    IRangeSource<T0> SetColumn(int index, int includedIndex);
     /// <summary>
     /// When omitted, the target range defaults to 0 through 1.
     /// </summary>
-    IRangeSource<T0> SetTransform(int p0, double p1 = 0, double p2 = 1);
+    IRangeSource<T0> SetTransform(int index, double locationCorrection = 0, double scaleCorrection = 1);
 }
 internal interface ICountedSource : IIndexedSource2, Disposable, IDisposableResource, System.IDisposable {
     int ValueCount { get; }
     int ColumnCount { get; }
-    int FindColumn(string p0);
-    string GetColumnName(int p0);
+    int FindColumn(string name);
+    string GetColumnName(int index);
 }
 [System.Flags]
 internal enum DocumentFlags {
@@ -465,10 +465,10 @@ internal partial interface IRenderGroup : IGridCell, IAcquirable<IGridCell>, Dis
     VertexArray Instances { get; }
 }
 internal interface IRenderEvents {
-    void Begin(RenderContext p0);
+    void Begin(RenderContext context);
     void End();
-    void TrySetSize(Size2 p0);
-    void Reserve(int p0);
+    void TrySetSize(Size2 size);
+    void Reserve(int count);
 }
 internal partial interface IElementNode : CacheObject, IResourceHandle, Disposable, IDisposableResource, System.IDisposable {
     [Indexed]
@@ -503,46 +503,46 @@ internal partial interface IElementNode : CacheObject, IResourceHandle, Disposab
     Rect ClipRect { get; }
     [Indexed]
     IStateProvider StateProvider { get; }
-    bool Supports(GraphicsObject2 p0);
-    bool CanLoad(IDocumentSource p0);
+    bool Supports(GraphicsObject2 technique);
+    bool CanLoad(IDocumentSource document);
     void Invalidate();
     [MemberTag]
-    void Clear(PaintFlags p0, long p1 = 0, float p2 = 1, int p3 = 0);
+    void Clear(PaintFlags flags, long color = 0, float depth = 1, int stencil = 0);
     [Configure]
     IDirtyTracker CreateDirtyTracker();
     [Configure]
-    IRenderGroup CreateGroup([Borrowed] VertexArray p0, [Borrowed] IndexBuffer p1 = null, [Borrowed] VertexArray p2 = null);
+    IRenderGroup CreateGroup([Borrowed] VertexArray vertices, [Borrowed] IndexBuffer indices = null, [Borrowed] VertexArray instances = null);
     [Configure]
-    IItemSource2 CreateItemSource(GraphicsObject2 p0);
+    IItemSource2 CreateItemSource(GraphicsObject2 technique);
     [Configure]
-    IContainerNode CreateContainer(int p0, int p1, SurfaceFlags p2, long p3 = 0, float p4 = 1, int p5 = 0);
+    IContainerNode CreateContainer(int width, int height, SurfaceFlags flags, long color = 0, float depth = 1, int stencil = 0);
     [Configure]
-    IRefreshableNode CreateRefreshable(IDocumentSource p0);
+    IRefreshableNode CreateRefreshable(IDocumentSource document);
     [Configure]
-    IRasterNode CreateRaster(int p0, PixelFormat p1, int p2 = 1, bool p3 = true);
+    IRasterNode CreateRaster(int size, PixelFormat format, int levels = 1, bool mipmapped = true);
     [Configure]
     IFloatSource CreateTimer();
     ResourceBindings CreateBindings();
     [MemberTag]
-    ColorBuffer ReadColors(int p0 = 0, bool p1 = true);
-    void AddFilter(IFilterRule p0);
+    ColorBuffer ReadColors(int index = 0, bool p1 = true);
+    void AddFilter(IFilterRule filter);
     [MemberTag]
-    void SetViewport(Rect p0);
+    void SetViewport(Rect rect);
     /// <summary>
     /// The defaults of null, -1 and 0 are applied at the call site when the arguments are omitted.
     /// </summary>
     [MemberTag]
-    void DrawGroup(IRenderGroup p0 = null, int p1 = -1, int p2 = 0);
+    void DrawGroup(IRenderGroup group = null, int count = -1, int start = 0);
     [MemberTag]
-    void ApplyBindings(ResourceBindings p0);
+    void ApplyBindings(ResourceBindings bindings);
     [MemberTag]
     void Flush();
     [MemberTag]
     void SwapBuffers();
     [MemberTag]
-    void SetScissor(Rect p0);
+    void SetScissor(Rect rect);
     bool IsReady();
-    bool SupportsSurface(SurfaceFlags p0);
+    bool SupportsSurface(SurfaceFlags flags);
     bool TryComplete();
 }
 internal interface IStyleKey : IFactory, System.IEquatable<IStyleKey> {
@@ -561,7 +561,7 @@ internal interface IDirtyTracker : Disposable, IDisposableResource, System.IDisp
     [MemberTag]
     void Start();
     [MemberTag]
-    bool TryComplete(int p0 = 0);
+    bool TryComplete(int timeout = 0);
 }
 internal interface IFloatSource : Disposable, IDisposableResource, System.IDisposable, CacheObject {
     [MemberTag]
@@ -589,8 +589,8 @@ internal interface IItemSource2 : Disposable, IDisposableResource, System.IDispo
     void Update();
     bool HasChanged();
     [MemberTag]
-    bool Select(int p0);
-    bool Contains(int p0);
+    bool Select(int pass);
+    bool Contains(int pass);
 }
 internal interface IFilterRule {
     bool Accepts(IElementNode p0, GraphicsObject2 p1);
@@ -599,28 +599,28 @@ internal interface IFilterRule {
 }
 internal partial interface ITableSource : IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable {
     int SlotCount { get; }
-    void SetBuffer(int p0, int p1, IGridBuffer p2);
-    int AddSlot(LayerKind p0, string p1, int p2 = 0);
-    void SetFloat(int p0, int p1, float p2);
+    void SetBuffer(int slot, int index, IGridBuffer value);
+    int AddSlot(LayerKind kind, string name, int count = 0);
+    void SetFloat(int slot, int index, float value);
     [HotPath]
-    int FindSlot(string p0);
+    int FindSlot(string name);
     [HotPath]
-    ShaderBinding GetBinding(int p0);
-    void SetInt(int p0, int p1, int p2);
-    void SetMatrix4(int p0, int p1, Matrix4 p2);
-    void SetAffine(int p0, int p1, AffineMatrix p2);
-    void SetBlend(int p0, int p1, BlendMode p2);
-    void SetBlendAlpha(int p0, int p1, BlendMode p2);
-    void SetTexture(int p0, int p1, IGridSlice p2);
-    void SetTexture(int p0, int p1, IRasterNode p2);
-    void ClearSlot(int p0, int p1);
+    ShaderBinding GetBinding(int id);
+    void SetInt(int slot, int index, int value);
+    void SetMatrix4(int slot, int index, Matrix4 value);
+    void SetAffine(int slot, int index, AffineMatrix value);
+    void SetBlend(int slot, int index, BlendMode value);
+    void SetBlendAlpha(int slot, int index, BlendMode value);
+    void SetTexture(int slot, int index, IGridSlice value);
+    void SetTexture(int slot, int index, IRasterNode value);
+    void ClearSlot(int slot, int index);
     [HotPath]
-    bool IsSet(int p0, int p1);
+    bool IsSet(int slot, int pass);
     [HotPath]
     TextRecord[] GetRecords();
-    void SetVector2(int p0, int p1, Vector2f p2);
-    void SetVector3(int p0, int p1, Vector32 p2);
-    void SetVector4(int p0, int p1, FloatVector4 p2);
+    void SetVector2(int slot, int index, Vector2f value);
+    void SetVector3(int slot, int index, Vector32 value);
+    void SetVector4(int slot, int index, FloatVector4 value);
 }
 internal interface IIntStyle {
     int Value { get; set; }
@@ -650,20 +650,20 @@ internal partial interface IResourceSet : Disposable, IDisposableResource, Syste
     int UsedMegabytes { get; }
     int TotalMegabytes { get; }
     void Flush();
-    ErrorInfo GetError(IComparableKey p0);
-    void Remove(IComparableKey p0);
-    IGridCell TryGetValue(IComparableKey p0);
-    IGridCell GetOrCreate(IComparableKey p0, IComparableKey p1 = null);
+    ErrorInfo GetError(IComparableKey key);
+    void Remove(IComparableKey key);
+    IGridCell TryGetValue(IComparableKey key);
+    IGridCell GetOrCreate(IComparableKey key, IComparableKey fallback = null);
     [Configure]
-    IGridCell Acquire(IComparableKey p0);
+    IGridCell Acquire(IComparableKey key);
 }
 internal interface IEventRegistry {
-    void Store(string p0, IComparableKey p1, [Borrowed] IGridCell p2, ErrorInfo p3);
+    void Store(string name, IComparableKey key, [Borrowed] IGridCell resource, ErrorInfo error);
 }
 [Singleton]
 internal interface IComparableKey : System.IEquatable<IComparableKey> {
     [Configure]
-    IGridCell Create(RenderContext p0);
+    IGridCell Create(RenderContext context);
 }
 internal interface IRefreshableNode : IContainerNode, IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
     void Refresh();
@@ -672,7 +672,7 @@ internal interface IRefreshableNode : IContainerNode, IResourceHandle, Disposabl
 internal partial interface IRasterNode : IGridRange, IResourceHandle, Disposable, IDisposableResource, System.IDisposable, IGridCell, IAcquirable<IGridCell>, IBufferView {
     [Indexed]
     int MipLevels { get; }
-    void CopyFace(SampleLevel p0, Orientation p1, int p2 = 0, int p3 = 0);
+    void CopyFace(SampleLevel level, Orientation face, int x = 0, int y = 0);
 }
 internal enum LayerKind {
     Unknown = 0,
@@ -876,19 +876,19 @@ internal enum MaskFlags {
 /// </summary>
 internal interface IMapper<in T0, T1, out T2> : IAllocator where T0 : struct where T1 : struct where T2 : struct {
     int BlockCount { get; }
-    int EncodeRegion(T0 p0);
+    int EncodeRegion(T0 region);
     [HotPath]
-    int GetBlockSize(int p0);
+    int GetBlockSize(int offset);
     [HotPath]
-    int GetBlockOffset(int p0);
+    int GetBlockOffset(int offset);
     [HotPath]
-    T2 GetRect(int p0);
-    bool Free(int p0);
+    T2 GetRect(int offset);
+    bool Free(int size);
     void Reset();
     [HotPath]
-    int PackCoord(T1 p0);
+    int PackCoord(T1 coord);
     [HotPath]
-    T1 UnpackCoord(int p0);
+    T1 UnpackCoord(int code);
 }
 internal partial interface IRenderContext : Disposable, IDisposableResource, System.IDisposable, IRenderEvents {
     IResourceSet RenderTarget { get; }
@@ -901,21 +901,21 @@ internal partial interface IRenderContext : Disposable, IDisposableResource, Sys
     void Begin();
     void Prepare();
     void Activate();
-    void Draw(CascadedShadowMap p0, RenderOptions p1 = null);
-    bool TryDraw(ShadowCascade p0);
+    void Draw(CascadedShadowMap map, RenderOptions options = null);
+    bool TryDraw(ShadowCascade cascade);
     void Deactivate();
     [Configure]
     [Releases]
-    IRenderContext WrapWithListener(IRenderObserver p0);
+    IRenderContext WrapWithListener(IRenderObserver observer);
     void End();
     void Reset();
 }
 internal interface IRenderObserver {
-    void OnPrepare(IRenderContext p0);
-    void OnBegin(IRenderContext p0);
-    void OnActivate(IRenderContext p0);
-    void OnElementDrawn(IRenderContext p0, int p1);
-    void OnDeactivate(IRenderContext p0);
+    void OnPrepare(IRenderContext context);
+    void OnBegin(IRenderContext context);
+    void OnActivate(IRenderContext context);
+    void OnElementDrawn(IRenderContext context, int index);
+    void OnDeactivate(IRenderContext context);
 }
 [System.Flags]
 internal enum BlendMode3 {
@@ -933,13 +933,13 @@ internal interface IThemed {
     Direction3 Direction { get; }
 }
 internal interface ILogSink {
-    void AddConstantBuffer(string p0);
+    void AddConstantBuffer(string name);
     void Reset();
-    void AddPass(int p0);
-    void AddShaders(int p0, string p1 = null, string p2 = null, string p3 = null, string p4 = null, string p5 = null);
-    void AddDefine(string p0, bool p1 = false);
-    void AddSampler(string p0, string p1 = null);
-    void AddVertexAttribute(string p0, int p1, Direction2 p2, int p3 = 0, int p4 = 1);
+    void AddPass(int pass);
+    void AddShaders(int pass, string shader1 = null, string shader2 = null, string shader3 = null, string shader4 = null, string shader5 = null);
+    void AddDefine(string name, bool p1 = false);
+    void AddSampler(string name, string sampler = null);
+    void AddVertexAttribute(string name, int location, Direction2 semantic, int start = 0, int count = 1);
 }
 internal partial interface IStreamSource : IEventSource<TerrainTechnique>, IItemSource2, Disposable, IDisposableResource, System.IDisposable, CacheObject, IDescribable, ITableSource {
     Edge2 Edge { get; }
@@ -980,20 +980,20 @@ internal enum Edge2 {
 }
 internal interface IAudioSource {
     IReadOnlyList<Dimension> Dimensions { get; }
-    IGainReader GetTracker(Dimension p0);
-    bool Contains(Dimension p0);
-    IGainWriter GetStatistic(Dimension p0);
-    Interval GetUnitFactor(Unit p0);
+    IGainReader GetTracker(Dimension dimension);
+    bool Contains(Dimension dimension);
+    IGainWriter GetStatistic(Dimension dimension);
+    Interval GetUnitFactor(Unit unit);
 }
 internal interface IAudioObserver {
     void SetStatsTarget(IAudioSource p0);
     void ClearStatsTarget();
 }
 internal interface IGainReader {
-    double GetValue(Unit p0);
+    double GetValue(Unit unit);
 }
 internal interface IGainWriter {
-    void AddValue(double p0, Unit p1);
+    void AddValue(double value, Unit unit);
 }
 /// <summary>
 /// Default is 0 and is what an unset field holds, kept separate from Horizontal and Vertical.
@@ -1006,19 +1006,19 @@ internal enum Orientation2 {
 }
 internal interface IHashKey : IAllocator, IComparableKey, System.IEquatable<IComparableKey> {
     Vector3 Anchor { get; set; }
-    bool IsSupportedSource(object p0);
-    int Sample(int p0, object p1);
+    bool IsSupportedSource(object source);
+    int Sample(int group, object target);
 }
 internal interface IVectorMath : CacheObject {
-    IVectorMath Chain(IVectorMath p0);
+    IVectorMath Chain(IVectorMath next);
     void Begin();
     void End();
     [MemberTag]
-    void Step(int p0, int p1);
-    void SetTimeStep(float p0);
-    void Bind(Mesh p0);
+    void Step(int start, int count);
+    void SetTimeStep(float step);
+    void Bind(Mesh mesh);
     [MemberTag]
-    void ProcessRange(int p0, int p1);
+    void ProcessRange(int start, int count);
     /// <summary>Sets up newly written particles (Step).</summary>
     void Initialize(int start, int count) => Step(start, count);
     /// <summary>Advances live particles (ProcessRange).</summary>
@@ -1042,7 +1042,7 @@ internal partial interface IStyleSheet : System.IEquatable<IStyleSheet>, IFactor
     MaterialParameter<float> Opacity { get; }
     Material Clone();
     [HotPath]
-    IStyleSheet Normalize(IDictionaryBase<IComparableKey, IComparableKey> p0 = null);
+    IStyleSheet Normalize(IDictionaryBase<IComparableKey, IComparableKey> folding = null);
 }
 internal partial interface IFrameState : System.IEquatable<IFrameState> {
     int Mode { get; set; }
@@ -1050,5 +1050,5 @@ internal partial interface IFrameState : System.IEquatable<IFrameState> {
     IScopeNode Texture { get; set; }
     void ResetToDefault();
     [HotPath]
-    bool IsDefault(bool p0 = true, bool p1 = true);
+    bool IsDefault(bool includeTexture = true, bool includeValue = true);
 }

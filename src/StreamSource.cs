@@ -42,26 +42,26 @@ internal sealed class StreamSource : DataSource
     public override BinaryStream OpenStream()
     {
         // Every call derives a new reader from the one wrapped stream.
-        BinaryStream y = this.stream.ToDataStream();
+        BinaryStream reader = this.stream.ToDataStream();
 
         // A null reader means the wrapped stream was disposed, and this is reported as an I/O
         // error.
-        if (y == null)
+        if (reader == null)
         {
             throw ArchiveIoException.ForFileErrorText("FileData_Wrap.OpenStream", this.path, "stream has been disposed");
         }
 
-        return y;
+        return reader;
     }
 
     /// <summary>Reports an error if the wrapped stream is no longer usable</summary>
-    /// <param name="a">The error collector</param>
-    public override void Validate(ErrorCollector a)
+    /// <param name="errors">The error collector</param>
+    public override void Validate(ErrorCollector errors)
     {
         // A stream that is no longer started is reported as a failure at the root.
         if (!StateExtensions.IsStarted(this.stream))
         {
-            a.Report(ConfigMessageFactory.Failure());
+            errors.Report(ConfigMessageFactory.Failure());
         }
     }
 

@@ -62,35 +62,35 @@ internal sealed class StringConfigValue : ConfigValue
 
         return base.CopyFrom(that);
     }
-    public override void WriteTo(CodeWriter w, ScopedSettings opts)
+    public override void WriteTo(CodeWriter writer, ScopedSettings opts)
     {
-        string str = this._value;
+        string text = this._value;
 
-        if (str == null)
-            w.Write("null", false);
+        if (text == null)
+            writer.Write("null", false);
         else
         {
             // Carriage returns and line feeds are written as escapes so the text stays on one
             // line.
-            str = StringUtil.Replace(str, "\r", "\\r", 0);
-            str = StringUtil.Replace(str, "\n", "\\n", 0);
+            text = StringUtil.Replace(text, "\r", "\\r", 0);
+            text = StringUtil.Replace(text, "\n", "\\n", 0);
 
             // Prefers single quotes, then double. When both kinds occur, it doubles whichever
             // quote gives the shorter text, and a tie goes to double quotes.
-            if (!str.Contains("'"))
-                w.Write(TextBuilder.ConcatThree("'", str, "'"), false);
+            if (!text.Contains("'"))
+                writer.Write(TextBuilder.ConcatThree("'", text, "'"), false);
             else
-                if (!str.Contains("\""))
-                w.Write(TextBuilder.ConcatThree("\"", str, "\""), false);
+                if (!text.Contains("\""))
+                writer.Write(TextBuilder.ConcatThree("\"", text, "\""), false);
             else
             {
-                string strq1 = StringUtil.Replace(str, "\"", "\"\"", 0);
-                string strq2 = StringUtil.Replace(str, "'", "''", 0);
+                string strq1 = StringUtil.Replace(text, "\"", "\"\"", 0);
+                string strq2 = StringUtil.Replace(text, "'", "''", 0);
 
                 if (strq1.Length <= strq2.Length)
-                    w.Write(TextBuilder.ConcatThree("\"", strq1, "\""), false);
+                    writer.Write(TextBuilder.ConcatThree("\"", strq1, "\""), false);
                 else
-                    w.Write(TextBuilder.ConcatThree("'", strq2, "'"), false);
+                    writer.Write(TextBuilder.ConcatThree("'", strq2, "'"), false);
             }
         }
     }

@@ -57,9 +57,9 @@ internal abstract class TableReaderBase<T0, T1> : SampleSource<T0, T1>, IRangeSo
     /// Stored as (scale, offset); for example, a scale of 0.3048 and an offset of 10 turn 100 into
     /// 40.48.
     /// </summary>
-    public IRangeSource<T0> SetTransform(int index, double locationCorrecction = 0, double scaleCorrection = 1)
+    public IRangeSource<T0> SetTransform(int index, double locationCorrection = 0, double scaleCorrection = 1)
     {
-        _dimensionsRange[index] = new Point2(scaleCorrection, locationCorrecction);
+        _dimensionsRange[index] = new Point2(scaleCorrection, locationCorrection);
 
         return this;
     }

@@ -1230,14 +1230,14 @@ internal sealed class CopyOperation : Operation
 
 	#region Constructors
 
-	internal CopyOperation(FilePath a,
-												FilePath b,
+	internal CopyOperation(FilePath file,
+												FilePath target,
 												bool resume,
 												bool timestamp,
 												bool manyFiles)
 	{
-		_file = a;
-		_target = b;
+		_file = file;
+		_target = target;
 		_resume = resume;
 		_timestamp = timestamp;
 		_multiFile = manyFiles;

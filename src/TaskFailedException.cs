@@ -2,13 +2,13 @@ internal sealed class TaskFailedException : TinmanException
 {
   // TaskProcessException
   [Factory]
-  public static TaskFailedException Create( string a, ErrorInfo b )
+  public static TaskFailedException Create( string component, ErrorInfo cause )
   {
-    // Every instance carries the same fixed message; only a and b vary.
-    return new TaskFailedException( a, "Task has failed.", b );
+    // Every instance carries the same fixed message; only component and cause vary.
+    return new TaskFailedException( component, "Task has failed.", cause );
   }
 
-  private TaskFailedException( string a, string b, ErrorInfo x ) : base( a, b, x )
+  private TaskFailedException( string component, string message, ErrorInfo cause ) : base( component, message, cause )
   {
   }
 }

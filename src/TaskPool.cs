@@ -487,7 +487,7 @@ internal sealed class TaskPool : DisposableBase
 			return false;
 		}
 
-		var flag = false;
+		var found = false;
 		SyncLock.Enter();
 
 		try
@@ -504,7 +504,7 @@ internal sealed class TaskPool : DisposableBase
 				if (item.group == group)
 				{
 					_readyItems.AddLast(item);
-					flag = true;
+					found = true;
 					continue;
 				}
 
@@ -526,7 +526,7 @@ internal sealed class TaskPool : DisposableBase
 			item.Run();
 		}
 
-		return flag;
+		return found;
 	}
 
 	internal void Enqueue(TaskItem element)

@@ -76,10 +76,10 @@ internal sealed partial class ThreadLock : DisposableBase, IPagedStorage, CacheO
   }
 
   /// <summary>
-  /// a is the timeout in milliseconds. The call returns after it even without a pulse, so callers
+  /// millisecondsTimeout is the timeout in milliseconds. The call returns after it even without a pulse, so callers
   /// recheck their condition in a loop.
   /// </summary>
-  public void Wait( int a = 50 )
+  public void Wait( int millisecondsTimeout = 50 )
   {
     int start = 0;
 
@@ -91,7 +91,7 @@ internal sealed partial class ThreadLock : DisposableBase, IPagedStorage, CacheO
     try
     {
       // An interrupt is swallowed, and Wait simply returns early.
-      Monitor.Wait( (object) this, a );
+      Monitor.Wait( (object) this, millisecondsTimeout );
     } catch( ThreadInterruptedException )
     {
     }

@@ -14,7 +14,7 @@ internal abstract partial class DataSource : IFlagged, ErrorContext, IDescribabl
 
     public abstract BinaryStream OpenStream();
 
-    public abstract void Validate(ErrorCollector p0);
+    public abstract void Validate(ErrorCollector errors);
 
     /// <summary>
     /// The shared schema used to convert data sources to and from configuration values.
@@ -23,41 +23,41 @@ internal abstract partial class DataSource : IFlagged, ErrorContext, IDescribabl
 
     /// <summary>Creates a data source for a file</summary>
     [Factory]
-    public static IFlagged FromPath(FilePath a, bool b = true)
+    public static IFlagged FromPath(FilePath path, bool makeAbsolute = true)
     {
-        FilePath x;
+        FilePath resolved;
         // By default the path is made absolute, so later changes of working directory do not
         // change the file referred to.
-        if (b)
+        if (makeAbsolute)
         {
-            x = a.Absolute;
+            resolved = path.Absolute;
         }
         else
         {
-            x = a;
+            resolved = path;
         }
 
-        return new FileSource(x);
+        return new FileSource(resolved);
     }
 
     /// <summary>Creates a data source for a byte array</summary>
     [Factory]
-    public static IFlagged FromBytes(sbyte[] a)
+    public static IFlagged FromBytes(sbyte[] data)
     {
-        return new ByteDataSource(a);
+        return new ByteDataSource(data);
     }
 
     /// <summary>Creates a data source for an open stream</summary>
     [Factory]
-    public static IFlagged FromStream(BinaryStream a)
+    public static IFlagged FromStream(BinaryStream stream)
     {
-        return new StreamSource(a);
+        return new StreamSource(stream);
     }
 
     /// <summary>Creates a data source for an entry in the zip archive of this instance</summary>
-    public IFlagged InZipEntry(string a)
+    public IFlagged InZipEntry(string entry)
     {
-        return new ZipEntrySource(this, a);
+        return new ZipEntrySource(this, entry);
     }
 
     protected DataSource()
@@ -119,16 +119,16 @@ internal sealed class ZipEntrySource : DataSource
         return BufferedStreamFactory.OpenEntry(this.zip.OpenStream(), this.entry);
     }
 
-    public override void Validate(ErrorCollector a)
+    public override void Validate(ErrorCollector errors)
     {
         // Without an archive there is nothing to check, so only the missing value is reported.
         if (this.zip == null)
         {
-            a.Report("zip", ConfigMessageFactory.Required(), null);
+            errors.Report("zip", ConfigMessageFactory.Required(), null);
             return;
         }
 
-        a.Report("zip", (IDescribable)this.zip);
+        errors.Report("zip", (IDescribable)this.zip);
     }
 
     internal ZipEntrySource(IFlagged a, string b)
@@ -173,13 +173,13 @@ internal sealed class ByteDataSource : DataSource
         return MemoryDataStream.FromBytes(this.data);
     }
 
-    public override void Validate(ErrorCollector a)
+    public override void Validate(ErrorCollector errors)
     {
     }
 
-    internal ByteDataSource(sbyte[] a)
+    internal ByteDataSource(sbyte[] bytes)
     {
-        this.data = a;
+        this.data = bytes;
     }
 }
 
@@ -198,59 +198,59 @@ internal sealed class DataSourceSchema : ConfiguratorObject<IFlagged>
     /// <summary>
     /// Only path values are checked here; a path must exist as either a file or a directory.
     /// </summary>
-    public override void Apply(ConfigValue a, ErrorCollector b)
+    public override void Apply(ConfigValue value, ErrorCollector errors)
     {
-        if (a.ValueType == this.PathType)
+        if (value.ValueType == this.PathType)
         {
-            FilePath x = a.GetPath("path", false);
-            if (x == null)
+            FilePath path = value.GetPath("path", false);
+            if (path == null)
             {
-                b.Report("path", ConfigMessageFactory.Required(), null);
+                errors.Report("path", ConfigMessageFactory.Required(), null);
                 return;
             }
 
-            bool y;
+            bool missing;
             try
             {
                 // I/O errors while probing are reported on the path field rather than thrown.
-                y = !PathExtensions.IsDirectory(x) && !PathExtensions.IsFile(x);
+                missing = !PathExtensions.IsDirectory(path) && !PathExtensions.IsFile(path);
             }
             catch (ArchiveIoException e)
             {
-                b.Report("path", ConfigMessageFactory.Failure(e.Message, ConfigMessageKind.Error), null);
+                errors.Report("path", ConfigMessageFactory.Failure(e.Message, ConfigMessageKind.Error), null);
                 return;
             }
 
-            if (y)
+            if (missing)
             {
-                b.Report("path", ConfigMessageFactory.FileNotFound(x, ConfigMessageKind.Error), a);
+                errors.Report("path", ConfigMessageFactory.FileNotFound(path, ConfigMessageKind.Error), value);
             }
         }
     }
 
-    protected override IFlagged Deserialize(ConfigValue a)
+    protected override IFlagged Deserialize(ConfigValue value)
     {
-        var b = a.ValueType;
-        if (b == this.PathType)
+        var type = value.ValueType;
+        if (type == this.PathType)
         {
-            return DataSource.FromPath(a.GetPath("path", true), true);
+            return DataSource.FromPath(value.GetPath("path", true), true);
         }
 
-        if (b == this.ZipType)
+        if (type == this.ZipType)
         {
-            IFlagged y = this.BindMember(a.RequireNonNull(), "zip");
+            IFlagged zip = this.BindMember(value.RequireNonNull(), "zip");
             // The entry name is normalized before use, so equivalent spellings give the same
             // entry.
-            string x = StringUtil.Normalize(a.GetString("entry", false), null, true);
-            return y.InZipEntry(x);
+            string entry = StringUtil.Normalize(value.GetString("entry", false), null, true);
+            return zip.InZipEntry(entry);
         }
 
-        if (b == this.BytesType)
+        if (type == this.BytesType)
         {
-            return DataSource.FromBytes(IOUtils.FromBase85(a.GetString("data", true)));
+            return DataSource.FromBytes(IOUtils.FromBase85(value.GetString("data", true)));
         }
 
-        return base.Deserialize(a);
+        return base.Deserialize(value);
     }
 
     [Constructor]
@@ -322,7 +322,7 @@ internal sealed class FileSource : DataSource
         return PathExtensions.OpenStream(this.path, FileFlags.Sequential, 65536);
     }
 
-    public override void Validate(ErrorCollector a)
+    public override void Validate(ErrorCollector errors)
     {
         bool b;
         try
@@ -333,13 +333,13 @@ internal sealed class FileSource : DataSource
         }
         catch (ArchiveIoException x)
         {
-            a.Report("path", ConfigMessageFactory.Failure(x.Message, ConfigMessageKind.Error), null);
+            errors.Report("path", ConfigMessageFactory.Failure(x.Message, ConfigMessageKind.Error), null);
             return;
         }
 
         if (b)
         {
-            a.Report("path", ConfigMessageFactory.FileNotFound(this.path, ConfigMessageKind.Error), null);
+            errors.Report("path", ConfigMessageFactory.FileNotFound(this.path, ConfigMessageKind.Error), null);
         }
     }
 

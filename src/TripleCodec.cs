@@ -18,18 +18,18 @@ internal sealed class TripleCodec<T0, T1, T2> : IKeyComparer< BlockLoadJob<T0, T
   /// Components are read in the same First, Second, Third order that Write emits them, and both
   /// orders must stay in step.
   /// </summary>
-  public BlockLoadJob<T0, T1, T2> Read( BinaryStream a )
+  public BlockLoadJob<T0, T1, T2> Read( BinaryStream stream )
   { // Decode
-    T0 first = firstCodec.Read( a );
-    T1 second = secondCodec.Read( a );
-    T2 third = thirdCodec.Read( a );
+    T0 first = firstCodec.Read( stream );
+    T1 second = secondCodec.Read( stream );
+    T2 third = thirdCodec.Read( stream );
     return BlockLoadJob<T0, T1, T2>.Create( first, second, third );
   }
 
-  public void Write( BinaryStream a, BlockLoadJob<T0, T1, T2> b )
+  public void Write( BinaryStream stream, BlockLoadJob<T0, T1, T2> value )
   {
-    firstCodec.Write( a, b.First );
-    secondCodec.Write( a, b.Second );
-    thirdCodec.Write( a, b.Third );
+    firstCodec.Write( stream, value.First );
+    secondCodec.Write( stream, value.Second );
+    thirdCodec.Write( stream, value.Third );
   }
 }

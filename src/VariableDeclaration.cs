@@ -46,9 +46,9 @@ sealed class VariableDeclaration : NamedMember
 		{
 			// Only a variable owned by a NameNormalizer can look up a value; every other owner,
 			// and a name that is not found, yields EmptyValue rather than null.
-			var q = Reference; if (q == null) {return ConfigValue.EmptyValue;}
-			var w = q.Symbols.Find(this.Name, null); if (w == null) {return ConfigValue.EmptyValue;}
-			return w;
+			var owner = Reference; if (owner == null) {return ConfigValue.EmptyValue;}
+			var value = owner.Symbols.Find(this.Name, null); if (value == null) {return ConfigValue.EmptyValue;}
+			return value;
 		}
 	}
 	
@@ -58,13 +58,13 @@ sealed class VariableDeclaration : NamedMember
 		if (condition == null) {return true;}
 		// The value under test is bound as "#" in a fresh child scope, so the condition can refer
 		// to it without changing the caller's scope.
-		var q = new VariableScope(context);
-		q.BindSymbol("#", ResolvedType).CopyFrom(value);
-		var w = condition.Evaluate(q, null);
+		var scope = new VariableScope(context);
+		scope.BindSymbol("#", ResolvedType).CopyFrom(value);
+		var result = condition.Evaluate(scope, null);
 		// A result that cannot convert to that type counts as failure and is never thrown as an
 		// error.
-		if (!w.ValueType.IsConvertibleTo(ConfigType.ConditionType, false)) {return false;}
-		return w.AsBool;
+		if (!result.ValueType.IsConvertibleTo(ConfigType.ConditionType, false)) {return false;}
+		return result.AsBool;
 	}
 	
 	
@@ -176,9 +176,9 @@ sealed class VariableDeclaration : NamedMember
 	
 	protected override bool Resolve()
 	{
-		bool f = base.Resolve();
-		f &= ExpressionHelper.Resolve(initializer, condition, (ConfigNode)null);
-		f &= ChildrenCheck<VariableDeclaration>.AllResolved(children);
+		bool resolved = base.Resolve();
+		resolved &= ExpressionHelper.Resolve(initializer, condition, (ConfigNode)null);
+		resolved &= ChildrenCheck<VariableDeclaration>.AllResolved(children);
 		
 		// The type is inferred only after the initializer has resolved, since it is read from the
 		// initializer's ResultType.
@@ -194,7 +194,7 @@ sealed class VariableDeclaration : NamedMember
 			initializer = declaredType.CoerceExpression(initializer);
 		}
 		
-		return f;
+		return resolved;
 	}
 	
 	

@@ -50,12 +50,12 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public void DefineDeclaration(string name, ConfigExpression expression)
 	{
-		ConfigType v;
+		ConfigType type;
 		// An expression whose type is already resolved is defined at once; only unresolved ones
 		// wait in the pending map.
-		if ((v = expression.ResultType).IsResolved)
+		if ((type = expression.ResultType).IsResolved)
 		{
-			DefineSymbol(name, v);
+			DefineSymbol(name, type);
 			return;
 		}
 		
@@ -69,10 +69,10 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public ConfigValue BindSymbol(string name, ConfigType type)
 	{
-		var v = type.MakeValue();
+		var value = type.MakeValue();
 		types.SetValue(name, type);
-		values.SetValue(name, v);
-		return v;
+		values.SetValue(name, value);
+		return value;
 	}
 	
 	
@@ -97,69 +97,69 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public ConfigType FindType(string name)
 	{
-		var v = types.GetValueOrDefault(name, null);
-		if (v == null)
+		var type = types.GetValueOrDefault(name, null);
+		if (type == null)
 		{
 			if (pendingDeclarations != null)
 			{
 				// The pending entry is taken out once it is bound, and the map is dropped when
 				// empty, so each declaration is bound a single time.
-				var z = pendingDeclarations.Remove(name, null);
-				if (z != null)
+				var declaration = pendingDeclarations.Remove(name, null);
+				if (declaration != null)
 				{
 					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}
-					var x = z.ResultType;
-					types.SetValue(name, x);
-					values.SetValue(name, x.MakeValue());
-					return x;
+					var resolvedType = declaration.ResultType;
+					types.SetValue(name, resolvedType);
+					values.SetValue(name, resolvedType.MakeValue());
+					return resolvedType;
 				}
 			}
 			
 			if (parent != null)
 			{
-				v = parent.FindType(name);
+				type = parent.FindType(name);
 			}
 		}
-		return v;
+		return type;
 	}
 	
 	public ConfigValue Find(string name, ConfigValue[] arguments = null)
 	{
 		// A call with arguments skips the local value and goes on to the pending declarations and
 		// the parent.
-		ConfigValue v = (arguments == null ? values.GetValueOrDefault(name, null) : null);
-		if (v == null)
+		ConfigValue result = (arguments == null ? values.GetValueOrDefault(name, null) : null);
+		if (result == null)
 		{
 			// A key that is present with a null value was defined without a value, so a value is
 			// created from its type and stored.
 			if (arguments == null && values.ContainsKey(name))
 			{
-				v = types.GetValueOrDefault(name, null).MakeValue();
-				values.SetValue(name, v);
-				return v;
+				result = types.GetValueOrDefault(name, null).MakeValue();
+				values.SetValue(name, result);
+				return result;
 			}
 			
 			if (pendingDeclarations != null)
 			{
-				var z = pendingDeclarations.Remove(name, null);
-				if (z != null)
+				var declaration = pendingDeclarations.Remove(name, null);
+				if (declaration != null)
 				{
 					if (pendingDeclarations.Length == 0) {pendingDeclarations = null;}
-					var x = z.ResultType;
-					types.SetValue(name, x);
-					ConfigValue y;
-					values.SetValue(name, y = x.MakeValue());
-					return y;
+					var type = declaration.ResultType;
+					types.SetValue(name, type);
+					ConfigValue value;
+					values.SetValue(name, value = type.MakeValue());
+					return value;
 				}
 			}
 		}
 		
-		if (v == null && parent != null)
+		if (result == null && parent != null)
 		{
-			v = parent.Find(name, arguments);
+			result = parent.Find(name, arguments);
 		}
 		
-		return v;
+		return result;
 	}
 	
 	
@@ -170,11 +170,11 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
 	
 	public void SetVariable(string name, ConfigValue value)
 	{
-		var v = ConfigLookup.Find(this, name, null);
+		var current = ConfigLookup.Find(this, name, null);
 		// An equal value is skipped, so the revision moves only on a real change and the cached
 		// names stay valid.
-		if (v.Equals(value)) {return;}
-		v.CopyFrom(value);
+		if (current.Equals(value)) {return;}
+		current.CopyFrom(value);
 		revision = ConfigRevision.NextFor(this);
 	}
 	
@@ -185,18 +185,18 @@ sealed class VariableScope : IResolver, IStringNode, IStringContainer, ConfigBas
     {
 		if (names != null)
 		{
-            int v;
+            int currentRevision;
 			// Names are rebuilt whenever the parent's revision or the local revision differs from
 			// the values cached at the last rebuild.
-			if (parent != null && (v = parent.NodeRevision) != cachedParentRevision)
+			if (parent != null && (currentRevision = parent.NodeRevision) != cachedParentRevision)
 			{
 				names = null;
-				cachedParentRevision = v;
+				cachedParentRevision = currentRevision;
 			}
-			if ((v = LocalRevision) != cachedLocalRevision)
+			if ((currentRevision = LocalRevision) != cachedLocalRevision)
 			{
 				names = null;
-				cachedLocalRevision = v;
+				cachedLocalRevision = currentRevision;
 			}
 		}
 		if (names != null) {return;}

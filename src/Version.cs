@@ -42,28 +42,28 @@ public abstract class ModuleVersion : IEquatable<ModuleVersion>, IComparable<Mod
 	}
 
 	public string Describe(bool withName, bool withVersion=true, bool withDate=true) {
-		var y = new CharArrayBuilder(32);
+		var builder = new CharArrayBuilder(32);
 
 		if (withName) {
-			y.Append(ModuleName);
-			y.Append(' ', 1);
+			builder.Append(ModuleName);
+			builder.Append(' ', 1);
 		}
 
 		if (withVersion) {
-			y.Append('v', 1);
-			y.Append(VersionMajor, NumberStyle.Default);
-			y.Append('.', 1);
-			y.Append(VersionMinor, NumberStyle.Default);
-			y.Append(' ', 1);
+			builder.Append('v', 1);
+			builder.Append(VersionMajor, NumberStyle.Default);
+			builder.Append('.', 1);
+			builder.Append(VersionMinor, NumberStyle.Default);
+			builder.Append(' ', 1);
 		}
 
 		if (withDate) {
 			// The trailing space and the separator are added unconditionally, so Trim removes any
 			// leading or trailing spaces when parts are left out.
-			if (withName | withVersion) y.Append("- ");
-			y.Append(BuildDate);
+			if (withName | withVersion) builder.Append("- ");
+			builder.Append(BuildDate);
 		}
-		return y.ToString().Trim();
+		return builder.ToString().Trim();
 	}
 
 	public abstract string BuildDate { get; }

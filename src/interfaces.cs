@@ -762,13 +762,13 @@ internal partial interface IVectorLike : System.IEquatable<IVectorLike>, ISerial
     IVectorLike Append(double x0, double y0, double x1, double y1, double x2, double y2, double x3, double y3);
     IVectorLike Reset();
     [HotPath]
-    double Evaluate(double t);
+    double Evaluate(double position);
     [HotPath]
-    Point2 EvaluateSegment(double t);
+    Point2 EvaluateSegment(double position);
     [HotPath]
-    Vector3 SampleBasis(double t);
+    Vector3 SampleBasis(double position);
     [HotPath]
-    DoubleVector4 EvaluateTangent(double t);
+    DoubleVector4 EvaluateTangent(double position);
     [HotPath]
     DoubleVector4 GetKeyTangents(int index, bool outgoing = false);
     /// <summary>
