@@ -227,7 +227,6 @@ internal interface IVectorShape : ILayoutInfo, IFactory, IVectorTransforms, ISer
 	Edge FrameAt(int index);
 	double Weight(int index, StyleFlags2 style);
 	Point2 VertexAt(int index);
-	Point2 __n44ad2bcf0abed7199ad028f0(int index);
 	double Evaluate(double x, double y, LinearMap map);
 }
 

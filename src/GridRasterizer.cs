@@ -205,8 +205,8 @@ internal sealed class GridRasterizer :  AdaptiveRasterizer<ColorBuffer>
     {
         double length;
         int repeats;
-        Point2 delta = Field.__n44ad2bcf0abed7199ad028f0(from);
-        delta = delta.Subtract(Field.__n44ad2bcf0abed7199ad028f0(to));
+        Point2 delta = Field.VertexAt(from);
+        delta = delta.Subtract(Field.VertexAt(to));
         
         // Edge length in output units decides how many whole pattern repeats fit along it.
         length = delta.Length * scale;

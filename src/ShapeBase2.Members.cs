@@ -13,8 +13,6 @@ abstract partial class ShapeBase2
 
     IVectorShape IVectorShape.Take(int index) => ChildAt(index);
 
-    public Point2 __n44ad2bcf0abed7199ad028f0(int index) => VertexAt(index);
-
     int ILayoutInfo.Width => EdgeCount;
 
     int ILayoutInfo.Height => WindingSign;

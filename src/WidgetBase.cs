@@ -372,7 +372,7 @@ internal abstract partial class WidgetBase : DisposableBase, IDocumentNode, Disp
         }
 
         // Add an override in the resolver.
-        m_ObjectResolver.__nf9ba08839afef3e08267ea9a(localResource, remoteResource);
+        m_ObjectResolver.Set(localResource, remoteResource);
 
         // See if we can erase the resolver if it isn't being used anymore.
         if (m_ObjectResolver.CacheCount == 0)
