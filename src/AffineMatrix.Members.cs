@@ -28,12 +28,12 @@ internal partial struct AffineMatrix
     }
 
     /// <summary>This matrix times other: the result applies other first, then this.</summary>
-    public AffineMatrix Multiply(AffineMatrix o)
+    public AffineMatrix Multiply(AffineMatrix other)
     {
         return new AffineMatrix(
-            M00 * o.M00 + M01 * o.M10 + M02 * o.M20, M00 * o.M01 + M01 * o.M11 + M02 * o.M21, M00 * o.M02 + M01 * o.M12 + M02 * o.M22,
-            M10 * o.M00 + M11 * o.M10 + M12 * o.M20, M10 * o.M01 + M11 * o.M11 + M12 * o.M21, M10 * o.M02 + M11 * o.M12 + M12 * o.M22,
-            M20 * o.M00 + M21 * o.M10 + M22 * o.M20, M20 * o.M01 + M21 * o.M11 + M22 * o.M21, M20 * o.M02 + M21 * o.M12 + M22 * o.M22);
+            M00 * other.M00 + M01 * other.M10 + M02 * other.M20, M00 * other.M01 + M01 * other.M11 + M02 * other.M21, M00 * other.M02 + M01 * other.M12 + M02 * other.M22,
+            M10 * other.M00 + M11 * other.M10 + M12 * other.M20, M10 * other.M01 + M11 * other.M11 + M12 * other.M21, M10 * other.M02 + M11 * other.M12 + M12 * other.M22,
+            M20 * other.M00 + M21 * other.M10 + M22 * other.M20, M20 * other.M01 + M21 * other.M11 + M22 * other.M21, M20 * other.M02 + M21 * other.M12 + M22 * other.M22);
     }
 }
 

@@ -8,18 +8,18 @@ internal static class AttachExtensions
     /// propagates.
     /// </summary>
     public static bool TryAttach(
-      this IPathHolder a, IDataSource b)
+      this IPathHolder holder, IDataSource source)
     {
         try
         {
-            a.Attach(b);
+            holder.Attach(source);
 
             return true;
         }
 
         catch (TinmanException)
         {
-            a.Detach();
+            holder.Detach();
             return default;
         }
     }

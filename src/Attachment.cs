@@ -34,15 +34,15 @@ partial class Attachment : IPathHolder
     /// <summary>
     /// Attaches the object to a job.
     /// </summary>
-    public virtual void Attach(IDataSource a)
+    public virtual void Attach(IDataSource source)
     {
-        // Reads Palette, Renderer, Cache and Model.Layer from a; a must not be null.
-        job = a;
-        heightSource = a.Palette;
-        chunkData = a.Renderer;
-        materialSource = a.Cache;
-        sourceA = a.Model.Layer.First;
-        sourceB = a.Model.Layer.Second;
+        // Reads Palette, Renderer, Cache and Model.Layer from source; source must not be null.
+        job = source;
+        heightSource = source.Palette;
+        chunkData = source.Renderer;
+        materialSource = source.Cache;
+        sourceA = source.Model.Layer.First;
+        sourceB = source.Model.Layer.Second;
     }
 
     /// <summary>

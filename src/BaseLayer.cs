@@ -255,12 +255,12 @@ internal abstract partial class BaseLayer : DisposableBase, ILayerCanvas
     }
 
     /// <summary>The 4 by 4 block from x-1, y-1 to x+2, y+2, row by row.</summary>
-    public virtual void SampleBlock(int x, int y, Orientation face, out Sample s0, out Sample s1, out Sample s2, out Sample s3, out Sample s4, out Sample s5, out Sample s6, out Sample s7, out Sample s8, out Sample s9, out Sample s10, out Sample s11, out Sample s12, out Sample s13, out Sample s14, out Sample s15)
+    public virtual void SampleBlock(int x, int y, Orientation face, out Sample sample0, out Sample sample1, out Sample sample2, out Sample sample3, out Sample sample4, out Sample sample5, out Sample sample6, out Sample sample7, out Sample sample8, out Sample sample9, out Sample sample10, out Sample sample11, out Sample sample12, out Sample sample13, out Sample sample14, out Sample sample15)
     {
-        SampleRow(x, y - 1, face, out s0, out s1, out s2, out s3);
-        SampleRow(x, y, face, out s4, out s5, out s6, out s7);
-        SampleRow(x, y + 1, face, out s8, out s9, out s10, out s11);
-        SampleRow(x, y + 2, face, out s12, out s13, out s14, out s15);
+        SampleRow(x, y - 1, face, out sample0, out sample1, out sample2, out sample3);
+        SampleRow(x, y, face, out sample4, out sample5, out sample6, out sample7);
+        SampleRow(x, y + 1, face, out sample8, out sample9, out sample10, out sample11);
+        SampleRow(x, y + 2, face, out sample12, out sample13, out sample14, out sample15);
     }
 
     private Sample SampleAt(int x, int y, Orientation face)

@@ -68,8 +68,8 @@ internal sealed class CanvasTransfer : DisposableBase
         }
         if (to.Shape == SwitchState.Cube)
         {
-            CubeDirection d = CubemapMath.VectorToCubeFace(v, to.Extent);
-            Edge point = CubemapMath.FaceCoordToCube((int)(d.U + 0.5), (int)(d.V + 0.5), d.Face, source.Count - 1);
+            CubeDirection cubeFace = CubemapMath.VectorToCubeFace(v, to.Extent);
+            Edge point = CubemapMath.FaceCoordToCube((int)(cubeFace.U + 0.5), (int)(cubeFace.V + 0.5), cubeFace.Face, source.Count - 1);
             return source.GetAt(point.X, point.Y, point.Z);
         }
         int sx = MathUtil.Clamp((int)(v.X + 0.5), 0, source.Depth - 1);

@@ -75,12 +75,12 @@ sealed partial class CommandQueue
         }
     }
 
-    internal void Configure(MeshBuffer a)
+    internal void Configure(MeshBuffer buffer)
     {
         // Per-tree arrays are reallocated only when the tree array instance changes.
-        if (trees != a.Trees)
+        if (trees != buffer.Trees)
         {
-            trees = a.Trees; edges = new Edge[trees.Length][];
+            trees = buffer.Trees; edges = new Edge[trees.Length][];
             strides = new int[trees.Length]; samples = new ChannelIndex[trees.Length];
             cursors = new int[trees.Length];
 

@@ -78,39 +78,39 @@ internal sealed class DatasetSerializer : ConfiguratorObject<IDictionaryStore>
         get { return _nodeType; }
     }
 
-    private static void PutGeoref(IFactory obj, string fieldName, ConfigValue n)
+    private static void PutGeoref(IFactory factory, string fieldName, ConfigValue value)
     {
-        ISourced d = obj as ISourced;
+        ISourced sourced = factory as ISourced;
         Raster georef;
         // No source, or an object without ISourced, is written as a config null.
-        if (d == null || (georef = d.Source) == null)
+        if (sourced == null || (georef = sourced.Source) == null)
         {
-            n.CopyFrom(ConfigValue.NullValue);
+            value.CopyFrom(ConfigValue.NullValue);
             return;
         }
-        n.CopyFrom(georef.ToConfig());
+        value.CopyFrom(georef.ToConfig());
     }
 
-    private static void PutId(IFactory obj, string fieldName, ConfigValue n)
+    private static void PutId(IFactory factory, string fieldName, ConfigValue value)
     {
-        IDictionaryStore d = obj as IDictionaryStore;
-        if (d == null)
+        IDictionaryStore store = factory as IDictionaryStore;
+        if (store == null)
         {
-            n.CopyFrom(ConfigValue.NullValue);
+            value.CopyFrom(ConfigValue.NullValue);
             return;
         }
-        n.CopyFrom(DatasetId.Serializer.ToValue(d.Document));
+        value.CopyFrom(DatasetId.Serializer.ToValue(store.Document));
     }
 
-    private static void PutMetadata(IFactory obj, string fieldName, ConfigValue n)
+    private static void PutMetadata(IFactory factory, string fieldName, ConfigValue value)
     {
-        IDictionaryStore d = obj as IDictionaryStore;
-        if (d == null)
+        IDictionaryStore store = factory as IDictionaryStore;
+        if (store == null)
         {
-            n.CopyFrom(ConfigValue.NullValue);
+            value.CopyFrom(ConfigValue.NullValue);
             return;
         }
-        n.CopyFrom(DatasetInfo.Serializer.ToValue(d.Registry));
+        value.CopyFrom(DatasetInfo.Serializer.ToValue(store.Registry));
     }
 
     [Constructor]

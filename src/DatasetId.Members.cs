@@ -20,12 +20,12 @@ internal partial struct DatasetId
     /// <summary>Orders by guid (high, then low half), then by revision.</summary>
     public int CompareTo(DatasetId other)
     {
-        int c = Guid.High.CompareTo(other.Guid.High);
-        if (c == 0)
+        int result = Guid.High.CompareTo(other.Guid.High);
+        if (result == 0)
         {
-            c = Guid.Low.CompareTo(other.Guid.Low);
+            result = Guid.Low.CompareTo(other.Guid.Low);
         }
-        return c != 0 ? c : Revision.CompareTo(other.Revision);
+        return result != 0 ? result : Revision.CompareTo(other.Revision);
     }
 
     public static bool operator ==(DatasetId a, DatasetId b)

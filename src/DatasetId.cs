@@ -30,11 +30,11 @@ internal sealed partial class DatasetIdSerializer : DescriptorBase<DatasetId>
     private readonly ClassType _nodeType;
     public override ConfigType Schema { get { return _nodeType; } }
 
-    protected override DatasetId Deserialize(ConfigValue a)
+    protected override DatasetId Deserialize(ConfigValue value)
     {
-        if (ReferenceEquals(a.ValueType, _nodeType))
+        if (ReferenceEquals(value.ValueType, _nodeType))
         {
-            var guid_str = a.GetString("guid", false);
+            var guid_str = value.GetString("guid", false);
             Guid128 guid;
             // A missing or empty guid string gives Guid128.Empty instead of being parsed.
             if (StringUtil.IsNullOrEmpty(guid_str))
@@ -45,11 +45,11 @@ internal sealed partial class DatasetIdSerializer : DescriptorBase<DatasetId>
             {
                 guid = Guid128.Parse(guid_str);
             }
-            int version = a.GetInt("revision");
+            int version = value.GetInt("revision");
             return new DatasetId(guid, version);
         }
         // Nodes of any other type are left to the base descriptor.
-        return base.Deserialize(a);
+        return base.Deserialize(value);
     }
 
     [Constructor]

@@ -74,14 +74,14 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
     /// <summary>
     /// Reads the count-prefixed key/value string pairs in the order Encode writes them.
     /// </summary>
-    public override ISerializable Decode(int catalogVersion, BinaryStream2 s)
+    public override ISerializable Decode(int catalogVersion, BinaryStream2 stream)
     {
         _dictionary.Clear();
-        int ctr = s.GetInt();
+        int ctr = stream.GetInt();
         while (ctr-- > 0)
         {
-            string key = s.GetString();
-            string value = s.GetString();
+            string key = stream.GetString();
+            string value = stream.GetString();
             Set(key, value);
         }
         return this;
@@ -109,13 +109,13 @@ internal sealed class DatasetInfo : SerializableBase, INameLookup, IEquatable<IN
     /// <summary>
     /// Layout: the entry count, then each key followed by its value. Decode relies on this order.
     /// </summary>
-    public override void Encode(int catalogVersion, BinaryStream2 s)
+    public override void Encode(int catalogVersion, BinaryStream2 stream)
     {
-        s.Put(_dictionary.Length);
+        stream.Put(_dictionary.Length);
         foreach (string key in _dictionary.FirstKeys)
         {
-            s.Put(key);
-            s.Put(_dictionary.GetValueOrDefault(key, null));
+            stream.Put(key);
+            stream.Put(_dictionary.GetValueOrDefault(key, null));
         }
     }
 
@@ -225,18 +225,18 @@ internal sealed class DatasetInfoSerializer : ConfiguratorObject<INameLookup>
         return base.Deserialize(a);
     }
 
-    protected override ConfigValue ToValueCore(INameLookup d)
+    protected override ConfigValue ToValueCore(INameLookup instance)
     {
         ConfigValue node = _nodeType.CreateNode().NewInstance();
         for (Category i = Category.Name; i <= Category.Remarks; ++i)
         {
             string fieldName = DatasetInfo.FieldName(i);
             string fieldValue;
-            if (StringUtil.IsNullOrEmpty( fieldValue = d.Lookup(fieldName, null) ) ) continue;
+            if (StringUtil.IsNullOrEmpty( fieldValue = instance.Lookup(fieldName, null) ) ) continue;
             node.SetString(StringUtil.FirstToLower(fieldName), fieldValue);
         }
         ConfigValue custom = ConfigType.Text.ArrayOf().ArrayOf().CreateNode().NewInstance();
-        foreach (string key in d.Keys)
+        foreach (string key in instance.Keys)
         {
             // Keys that match a schema field after lowercasing were written above as named fields,
             // or would clash with "custom", so they are left out here.
@@ -244,7 +244,7 @@ internal sealed class DatasetInfoSerializer : ConfiguratorObject<INameLookup>
             ConfigValue kvp = custom.Elements.AddNew();
             kvp.NewInstance();
             kvp.Elements.AddNew().AsString = key;
-            kvp.Elements.AddNew().AsString = d.Lookup(key, null);
+            kvp.Elements.AddNew().AsString = instance.Lookup(key, null);
         }
         // The "custom" child is only written when it holds at least one pair.
         if (custom.Elements.Count > 0)
@@ -257,13 +257,13 @@ internal sealed class DatasetInfoSerializer : ConfiguratorObject<INameLookup>
     [Constructor]
     public DatasetInfoSerializer()
     {
-        ClassTypeBuilder b = ClassType.NewBuilder("Tinman.Dataset.Info", TerrainCacheConfig.Instance).WithConfigurator(this);
+        ClassTypeBuilder builder = ClassType.NewBuilder("Tinman.Dataset.Info", TerrainCacheConfig.Instance).WithConfigurator(this);
         for (Category i = Category.Name; i <= Category.Remarks; ++i)
         {
-            b.AddField(StringUtil.FirstToLower(DatasetInfo.FieldName(i)), ConfigType.Text, null, null);
+            builder.AddField(StringUtil.FirstToLower(DatasetInfo.FieldName(i)), ConfigType.Text, null, null);
         }
-        b.AddField("custom", ConfigType.Text.ArrayOf().ArrayOf(), null, null);
-        _nodeType = b.Build();
+        builder.AddField("custom", ConfigType.Text.ArrayOf().ArrayOf(), null, null);
+        _nodeType = builder.Build();
     }
 
     internal static readonly SingletonBase<DatasetInfoSerializer> Instance = new DefaultSingleton<DatasetInfoSerializer>();

@@ -23,40 +23,40 @@ internal sealed partial class DistanceField : Attachment, IProgressReporter, IPa
         return this.DistanceAndNormalAt(point.X, point.Y, point.Z, out normal);
     }
     [HotPath]
-    public double DistanceAt(double a, double b, double x) {
+    public double DistanceAt(double x, double y, double z) {
         if (this.model == null) {
             // Infinity, rather than 0, is the result when no model is attached or the ray misses.
             return MathUtil.Infinity;
         }
-        Vector3 y, follow;
-        this.model.Solve(a, b, x, out follow);
-        y = this.intersector.Intersect(follow.Multiply((double)LayerSet.ScaleForCount(job.Layout.Count)));
-        if (y.IsInvalid) {
+        Vector3 hit, follow;
+        this.model.Solve(x, y, z, out follow);
+        hit = this.intersector.Intersect(follow.Multiply((double)LayerSet.ScaleForCount(job.Layout.Count)));
+        if (hit.IsInvalid) {
             return MathUtil.Infinity;
         }
         // The sign is flipped so points above the surface come out positive along the normal.
-        return -MathModelExtensions.Normal(this.model, follow).Dot(y.Subtract(a, b, x));
+        return -MathModelExtensions.Normal(this.model, follow).Dot(hit.Subtract(x, y, z));
     }
     [HotPath]
-    public double DistanceAndNormalAt(double a, double b, double x, out Vector3 y) {
+    public double DistanceAndNormalAt(double x, double y, double z, out Vector3 normal) {
         if (this.model == null) {
-            y = Vector3.Undefined;
+            normal = Vector3.Undefined;
             return MathUtil.Infinity;
         }
         Vector3 follow;
         Vector3 share;
-        this.model.Solve(a, b, x, out share);
-        y = MathModelExtensions.Normal(this.model, share);
+        this.model.Solve(x, y, z, out share);
+        normal = MathModelExtensions.Normal(this.model, share);
         follow = this.intersector.Intersect(share.Multiply((double)LayerSet.ScaleForCount(job.Layout.Count)));
         if (follow.IsInvalid) {
             return MathUtil.Infinity;
         }
-        return -y.Dot(follow.Subtract(a, b, x));
+        return -normal.Dot(follow.Subtract(x, y, z));
     }
-    public override void Attach(IDataSource e) {
-        base.Attach(e);
-        this.intersector.Attach(e);
-        this.model = e.Model;
+    public override void Attach(IDataSource source) {
+        base.Attach(source);
+        this.intersector.Attach(source);
+        this.model = source.Model;
     }
     public override void Detach() {
         this.intersector.Detach();

@@ -53,9 +53,9 @@ internal sealed class EdgeAngleLayer : FloatSampleBuffer {
     public override void AssignRow(int y, AudioChunk chunk) {
         var dstI = Offset(y);
         for (var x = 0; x < ColumnCount; ++x) {
-            var a = chunk.GetValue(x);
+            var value = chunk.GetValue(x);
             // Negative packed values load as 0 degrees rather than being mapped through MapOffset.
-            Storage[dstI++] = (float) (a < 0 ? 0.0 : a * MapOffset.Scale + MapOffset.Shift);
+            Storage[dstI++] = (float) (value < 0 ? 0.0 : value * MapOffset.Scale + MapOffset.Shift);
         }
     }
 

@@ -9,14 +9,14 @@ internal partial class FixedArray : ICursor {
             return this.length;
         }
     }
-    public FixedArray(int a) {
-        this.length = a;
-        this.items = new Plane[a];
+    public FixedArray(int size) {
+        this.length = size;
+        this.items = new Plane[size];
     }
     public Plane Seek(int i) {
         return this.items[i];
     }
-    public void SetItem(int i, Plane fb) {
-        this.items[i] = fb;
+    public void SetItem(int i, Plane item) {
+        this.items[i] = item;
     }
 }

@@ -34,37 +34,37 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
     public void ComputeNormals(IMathModel scene, IElementSink properties, HeightmapRegion material, CubeCoord transform, int scale)
     {
         // The sign flips the normals when the scene axis is not Up.
-        var a = scene.Axis != Axis.Up ? -1 : 1;
-        var b = new Integrator(scene, material.CurveMap);
+        var sign = scene.Axis != Axis.Up ? -1 : 1;
+        var integrator = new Integrator(scene, material.CurveMap);
         // The centre cell is evaluated first; its total becomes the reference subtracted from
         // every sample, which keeps the coordinates small.
-        var c = CubemapMath.FaceToCube(transform.X + ColumnCount / 2 * scale, transform.Y + RowCount / 2 * scale, transform.Face, scene.Layer.Extent);
-        b.Evaluate(c, material.GetCellAt(ColumnCount / 2, RowCount / 2));
+        var centre = CubemapMath.FaceToCube(transform.X + ColumnCount / 2 * scale, transform.Y + RowCount / 2 * scale, transform.Face, scene.Layer.Extent);
+        integrator.Evaluate(centre, material.GetCellAt(ColumnCount / 2, RowCount / 2));
 
         if (properties != null)
         {
-            properties.Accept(b);
+            properties.Accept(integrator);
         }
 
-        var d = b.total;
+        var reference = integrator.total;
         // The scratch buffer holds three floats per pixel in a dense layout of row times
         // ColumnCount plus column, times 3, with no pitch.
-        var e = BlockCompressedLayer.Rent(ColumnCount, RowCount, 3);
-        var f = e.Samples;
+        var scratch = BlockCompressedLayer.Rent(ColumnCount, RowCount, 3);
+        var f = scratch.Samples;
         // The trend buffer is rented only when the material or the properties request the trend
         // option.
-        var g = (material.Layers & BufferOptions.Trend) != 0 || properties != null && (properties.Options & BufferOptions.Trend) != 0;
-        BlockCompressedLayer h;
+        var useTrend = (material.Layers & BufferOptions.Trend) != 0 || properties != null && (properties.Options & BufferOptions.Trend) != 0;
+        BlockCompressedLayer trendBuffer;
         float[] i;
 
-        if (g)
+        if (useTrend)
         {
-            h = BlockCompressedLayer.Rent(ColumnCount, RowCount, 1);
-            i = h.Samples;
+            trendBuffer = BlockCompressedLayer.Rent(ColumnCount, RowCount, 1);
+            i = trendBuffer.Samples;
         }
         else
         {
-            h = null;
+            trendBuffer = null;
             i = null;
         }
 
@@ -75,23 +75,23 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
 
             for (var m = 0; m < ColumnCount; m++)
             {
-                c = CubemapMath.FaceToCube(transform.X + m*scale, transform.Y + j*scale, transform.Face, scene.Layer.Extent);
-                b.Evaluate(c, material.GetCellAt(m, j));
+                centre = CubemapMath.FaceToCube(transform.X + m*scale, transform.Y + j*scale, transform.Face, scene.Layer.Extent);
+                integrator.Evaluate(centre, material.GetCellAt(m, j));
 
                 if (properties != null)
                 {
-                    properties.Accept(b);
+                    properties.Accept(integrator);
                 }
 
-                var n = b.total;
-                // Positions are stored relative to the centre sample d.
-                f[l] = (float) (n.X - d.X);
-                f[l + 1] = (float) (n.Y - d.Y);
-                f[l + 2] = (float) (n.Z - d.Z);
+                var n = integrator.total;
+                // Positions are stored relative to reference, the centre sample.
+                f[l] = (float) (n.X - reference.X);
+                f[l + 1] = (float) (n.Y - reference.Y);
+                f[l + 2] = (float) (n.Z - reference.Z);
 
-                if (g)
+                if (useTrend)
                 {
-                    i[k] = (float) b.trend;
+                    i[k] = (float) integrator.trend;
                 }
 
                 k++;
@@ -100,9 +100,9 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
         }
 
         // The first pass writes unit normals into Storage from the position differences.
-        CrossNormals(f, a);
+        CrossNormals(f, sign);
 
-        if (g)
+        if (useTrend)
         {
             for (var j = 0; j < RowCount; j++)
             {
@@ -126,22 +126,22 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
                 }
             }
 
-            CrossNormals(f, a);
+            CrossNormals(f, sign);
         }
 
         // Both scratch buffers go back to their pool; h exists only when the trend option was
         // requested.
-        e.MarkDirty();
+        scratch.MarkDirty();
 
-        if (h != null)
+        if (trendBuffer != null)
         {
-            h.MarkDirty();
+            trendBuffer.MarkDirty();
         }
     }
 
     public void ComputeSecondDerivative(SignedIntRaster heightmap, AspectRatio scale)
     {
-        var a = heightmap.Samples;
+        var samples = heightmap.Samples;
 
         for (var i = 0; i < RowCount; i++)
         {
@@ -156,8 +156,8 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
             var n = scale.Ratio*((j == k || l == k) ? 2 : 1);
             // The first column uses a one-sided forward difference, doubled to match the
             // central-difference scale.
-            var o = (a[k + 1] - a[k])*2*scale.Ratio;
-            var p = (a[l] - a[j])*n;
+            var o = (samples[k + 1] - samples[k])*2*scale.Ratio;
+            var p = (samples[l] - samples[j])*n;
             ++j;
             ++k;
             ++l;
@@ -169,11 +169,11 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
             Storage[m++] = (float) (2*q);
 
             // The inner columns use central differences. Rows need at least two columns, because
-            // a[k + 1] is read in the first column.
+            // samples[k + 1] is read in the first column.
             for (var r = 1; r < ColumnCount - 1; ++r)
             {
-                o = (a[k + 1] - a[k - 1])*scale.Ratio;
-                p = (a[l] - a[j])*n;
+                o = (samples[k + 1] - samples[k - 1])*scale.Ratio;
+                p = (samples[l] - samples[j])*n;
                 ++j;
                 ++k;
                 ++l;
@@ -184,8 +184,8 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
             }
 
             // The last column uses a one-sided backward difference, doubled like the first column.
-            o = (a[k] - a[k - 1])*2*scale.Ratio;
-            p = (a[l] - a[j])*n;
+            o = (samples[k] - samples[k - 1])*2*scale.Ratio;
+            p = (samples[l] - samples[j])*n;
             q = 1/MathUtil.Sqrt(o*o + p*p + 4);
             Storage[m++] = (float) (-o*q);
             Storage[m++] = (float) (-p*q);
@@ -362,14 +362,14 @@ internal sealed class FloatNormalRaster : FloatSampleBuffer
     }
 
     [HotPath]
-    private float ToFloat(int a)
+    private float ToFloat(int value)
     {
-        return (float) (a*MapScale.Factor + MapScale.Bias);
+        return (float) (value*MapScale.Factor + MapScale.Bias);
     }
 
     [HotPath]
-    private int ToInt(float a)
+    private int ToInt(float value)
     {
-        return (int) MathUtil.Clamp(a*MapOffset.Factor + MapOffset.Bias + 0.5, 0, 0xffffff);
+        return (int) MathUtil.Clamp(value*MapOffset.Factor + MapOffset.Bias + 0.5, 0, 0xffffff);
     }
 }

@@ -415,7 +415,7 @@ MeshBuffer
     /// </summary>
     public long Flush(bool indices = true, bool vertices = true)
     {
-        long num = 0L;
+        long written = 0L;
         int count;
         if(vertices)
         {
@@ -435,7 +435,7 @@ MeshBuffer
                             {
                                 TryBeginExclusive(true);
                             }
-                            num += WriteAllFaces(stream);
+                            written += WriteAllFaces(stream);
                             if(!held)
                             {
                                 EndExclusive();
@@ -449,7 +449,7 @@ MeshBuffer
                     else if(mFaceWriteCount > 0)
                     {
                         stream.WriteIndices(mFaceWrites, mFaceWriteCount);
-                        num += mFaceWriteCount * 4;
+                        written += mFaceWriteCount * 4;
                         mFaceWriteCount = 0;
                     }
                 }
@@ -518,7 +518,7 @@ MeshBuffer
             }
             mVertexIndexCount = 0;
         }
-        return num;
+        return written;
     }
     #endregion
 
@@ -847,12 +847,12 @@ MeshBuffer
         }
         if(limit != 0)
         {
-            int num = mQueueTasks.Length;
+            int count = mQueueTasks.Length;
             if(limit > 0)
             {
-                num = MathUtil.Min(num, limit);
+                count = MathUtil.Min(count, limit);
             }
-            while(num-- > 0)
+            while(count-- > 0)
             {
                 // A negative limit drains without blocking while 32 or fewer tasks remain,
                 // stopping at the first task that has not finished.
@@ -970,7 +970,7 @@ MeshBuffer
 
     private long WriteAllFaces(IIndexedWriter stream)
     {
-        long num = 0L;
+        long written = 0L;
         int count = VertexCount;
         mFaceWriteCount = 0;
         for(int i = 0; i < count; i++)
@@ -980,7 +980,7 @@ MeshBuffer
             if(mFaceWriteCount + 12 > mFaceWrites.Length)
             {
                 stream.WriteIndices(mFaceWrites, mFaceWriteCount);
-                num += mFaceWriteCount * 4;
+                written += mFaceWriteCount * 4;
                 mFaceWriteCount = 0;
             }
             int face = i << 2;
@@ -992,9 +992,9 @@ MeshBuffer
             SetFaceData(i, mFaceTypes[i]);
         }
         stream.WriteIndices(mFaceWrites, mFaceWriteCount);
-        num += mFaceWriteCount * 4;
+        written += mFaceWriteCount * 4;
         mFaceWriteCount = 0;
-        return num;
+        return written;
     }
 
     internal bool RefreshBudget()
@@ -1076,58 +1076,58 @@ MeshBuffer
     /// </summary>
     private void UnlinkFace(int face)
     {
-        int num;
-        if((num = mFaceStates[face | 0]) >= 0)
+        int parent;
+        if((parent = mFaceStates[face | 0]) >= 0)
         {
             mFaceStates[face | 0] = -1;
-            if(mFaceNeighbours[num | 0] == face)
+            if(mFaceNeighbours[parent | 0] == face)
             {
-                mFaceNeighbours[num | 0] = -2;
+                mFaceNeighbours[parent | 0] = -2;
             }
             else
             {
-                mFaceNeighbours[num | 2] = -2;
+                mFaceNeighbours[parent | 2] = -2;
             }
-            DecrementRef(num);
+            DecrementRef(parent);
         }
-        if((num = mFaceStates[face | 1]) >= 0)
+        if((parent = mFaceStates[face | 1]) >= 0)
         {
             mFaceStates[face | 1] = -1;
-            if(mFaceNeighbours[num | 3] == face)
+            if(mFaceNeighbours[parent | 3] == face)
             {
-                mFaceNeighbours[num | 3] = -2;
+                mFaceNeighbours[parent | 3] = -2;
             }
             else
             {
-                mFaceNeighbours[num | 1] = -2;
+                mFaceNeighbours[parent | 1] = -2;
             }
-            DecrementRef(num);
+            DecrementRef(parent);
         }
     }
 
     internal int AllocateFace(long key)
     {
-        int num;
-        if((num = mFaceAllocator.Allocate(key)) < 0)
+        int face;
+        if((face = mFaceAllocator.Allocate(key)) < 0)
         {
             return -2;
         }
-        num <<= 2;
-        UnlinkFace(num);
+        face <<= 2;
+        UnlinkFace(face);
         // 512 is one reference in the count field of bits 9-12.
-        mFaceStates[num | 3] = 512;
-        return num;
+        mFaceStates[face | 3] = 512;
+        return face;
     }
 
     internal void DecrementRef(int face)
     {
-        int num;
+        int faceState;
         // The reference count sits in bits 9-12 (mask 7680), 512 per step, so it holds 0-15. The
         // slot is freed when the last reference goes.
-        int num2 = (num = mFaceStates[face | 3]) & 7680;
-        if(num2 != 0)
+        int countBits = (faceState = mFaceStates[face | 3]) & 7680;
+        if(countBits != 0)
         {
-            if(num2 == 512)
+            if(countBits == 512)
             {
                 mFaceAllocator.Free(face >> 2);
             }
@@ -1137,13 +1137,13 @@ MeshBuffer
             TinmanException.Report("MeshBuffer.XDagLockDecrement", null);
             return;
         }
-        mFaceStates[face | 3] = num - 512;
+        mFaceStates[face | 3] = faceState - 512;
     }
 
     internal void IncrementRef(int face)
     {
-        int num;
-        switch((num = mFaceStates[face | 3]) & 7680)
+        int faceState;
+        switch((faceState = mFaceStates[face | 3]) & 7680)
         {
             case 0:
                 mFaceAllocator.Acquire(face >> 2);
@@ -1153,7 +1153,7 @@ MeshBuffer
                 TinmanException.Report("MeshBuffer.XDagLockIncrement", null);
                 return;
         }
-        mFaceStates[face | 3] = num + 512;
+        mFaceStates[face | 3] = faceState + 512;
     }
     #endregion
 }

@@ -93,23 +93,23 @@ internal sealed class GltfModelBuilder
     /// <summary>The node's matrix, or its translation, rotation (a quaternion) and scale.</summary>
     private static Affine3d GetTransform(ArrayReader node)
     {
-        ArrayReader m = node.Get("matrix");
-        if (m.Count == 16)
+        ArrayReader matrix = node.Get("matrix");
+        if (matrix.Count == 16)
         {
             // glTF matrices are column-major.
             return Affine3d.Decompose(new Matrix42(
-                m.Get(0).OptDouble(0d), m.Get(4).OptDouble(0d), m.Get(8).OptDouble(0d), m.Get(12).OptDouble(0d),
-                m.Get(1).OptDouble(0d), m.Get(5).OptDouble(0d), m.Get(9).OptDouble(0d), m.Get(13).OptDouble(0d),
-                m.Get(2).OptDouble(0d), m.Get(6).OptDouble(0d), m.Get(10).OptDouble(0d), m.Get(14).OptDouble(0d),
-                m.Get(3).OptDouble(0d), m.Get(7).OptDouble(0d), m.Get(11).OptDouble(0d), m.Get(15).OptDouble(1d)));
+                matrix.Get(0).OptDouble(0d), matrix.Get(4).OptDouble(0d), matrix.Get(8).OptDouble(0d), matrix.Get(12).OptDouble(0d),
+                matrix.Get(1).OptDouble(0d), matrix.Get(5).OptDouble(0d), matrix.Get(9).OptDouble(0d), matrix.Get(13).OptDouble(0d),
+                matrix.Get(2).OptDouble(0d), matrix.Get(6).OptDouble(0d), matrix.Get(10).OptDouble(0d), matrix.Get(14).OptDouble(0d),
+                matrix.Get(3).OptDouble(0d), matrix.Get(7).OptDouble(0d), matrix.Get(11).OptDouble(0d), matrix.Get(15).OptDouble(1d)));
         }
-        ArrayReader t = node.Get("translation"), r = node.Get("rotation"), s = node.Get("scale");
-        double x = r.Get(0).OptDouble(0d), y = r.Get(1).OptDouble(0d), z = r.Get(2).OptDouble(0d), w = r.Get(3).OptDouble(1d);
-        double sx = s.Get(0).OptDouble(1d), sy = s.Get(1).OptDouble(1d), sz = s.Get(2).OptDouble(1d);
+        ArrayReader translation = node.Get("translation"), rotation = node.Get("rotation"), scale = node.Get("scale");
+        double x = rotation.Get(0).OptDouble(0d), y = rotation.Get(1).OptDouble(0d), z = rotation.Get(2).OptDouble(0d), w = rotation.Get(3).OptDouble(1d);
+        double sx = scale.Get(0).OptDouble(1d), sy = scale.Get(1).OptDouble(1d), sz = scale.Get(2).OptDouble(1d);
         return Affine3d.Decompose(new Matrix42(
-            (1d - 2d * (y * y + z * z)) * sx, 2d * (x * y - z * w) * sy, 2d * (x * z + y * w) * sz, t.Get(0).OptDouble(0d),
-            2d * (x * y + z * w) * sx, (1d - 2d * (x * x + z * z)) * sy, 2d * (y * z - x * w) * sz, t.Get(1).OptDouble(0d),
-            2d * (x * z - y * w) * sx, 2d * (y * z + x * w) * sy, (1d - 2d * (x * x + y * y)) * sz, t.Get(2).OptDouble(0d),
+            (1d - 2d * (y * y + z * z)) * sx, 2d * (x * y - z * w) * sy, 2d * (x * z + y * w) * sz, translation.Get(0).OptDouble(0d),
+            2d * (x * y + z * w) * sx, (1d - 2d * (x * x + z * z)) * sy, 2d * (y * z - x * w) * sz, translation.Get(1).OptDouble(0d),
+            2d * (x * z - y * w) * sx, 2d * (y * z + x * w) * sy, (1d - 2d * (x * x + y * y)) * sz, translation.Get(2).OptDouble(0d),
             0d, 0d, 0d, 1d));
     }
 

@@ -80,7 +80,7 @@ internal sealed class GraticuleLayer : BaseLayer
     base.ReleaseResources();
   }
   protected override void DrawTileInto(CubemapRect rect, int level, HeightmapRegion region,
-    int x, int y, int width, int height, BufferOptions options, bool flag)
+    int x, int y, int width, int height, BufferOptions options, bool flip)
   {
     // Each tile is read straight from the precomputed face buffer for its level; nothing is drawn
     // per request.

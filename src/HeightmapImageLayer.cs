@@ -55,11 +55,11 @@ internal sealed partial class HeightmapImageLayer : ChannelNode {
                             Int32 code = ChannelScale.ScaleTo32(src[k++]);
                             if ((code < 0xFFFFFF)) {
                                 // Alpha is the fourth channel of each pixel, at index 4*i+3.
-                                Int32 a = ((i << 2) | 3);
+                                Int32 alphaIndex = ((i << 2) | 3);
                                 // Alpha times coverage over 0xFFFFFF, rounded to nearest; the
                                 // product is done in 64 bits so it cannot overflow. With coverage
                                 // 0x7FFFFF, alpha 255 becomes 128.
-                                buffer.Pixels[a] = ((Int32)(((((Int64)(buffer.Pixels[a])) * code) + 0x7FFFFFL) / 0xFFFFFFL));
+                                buffer.Pixels[alphaIndex] = ((Int32)(((((Int64)(buffer.Pixels[alphaIndex])) * code) + 0x7FFFFFL) / 0xFFFFFFL));
                             }
                         }
                     }

@@ -41,15 +41,15 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	/// Returns four horizontally adjacent samples, x-1 through x+2, all read under one
 	/// BeginAccess/EndAccess pair.
 	/// </summary>
-	public sealed override void SampleRow(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3)
+	public sealed override void SampleRow(int x, int y, Orientation lod, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
 		BeginAccess();
 		try
 		{
-			coords0 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
-			coords1 = LodBlockFilter(GetBlockCoords(x, y, lod));
-			coords2 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
-			coords3 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
+			first = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
+			second = LodBlockFilter(GetBlockCoords(x, y, lod));
+			third = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
+			fourth = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
 		}
 		finally
 		{
@@ -57,15 +57,15 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		}
 	}
 
-	public sealed override void SampleColumn(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3)
+	public sealed override void SampleColumn(int x, int y, Orientation lod, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
 		BeginAccess();
 		try
 		{
-			coords0 = LodBlockFilter(GetBlockCoords(x, y - 1, lod));
-			coords1 = LodBlockFilter(GetBlockCoords(x, y, lod));
-			coords2 = LodBlockFilter(GetBlockCoords(x, y + 1, lod));
-			coords3 = LodBlockFilter(GetBlockCoords(x, y + 2, lod));
+			first = LodBlockFilter(GetBlockCoords(x, y - 1, lod));
+			second = LodBlockFilter(GetBlockCoords(x, y, lod));
+			third = LodBlockFilter(GetBlockCoords(x, y + 1, lod));
+			fourth = LodBlockFilter(GetBlockCoords(x, y + 2, lod));
 		}
 		finally
 		{
@@ -77,31 +77,31 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	/// Returns a 4x4 neighbourhood, rows y-1..y+2 and columns x-1..x+2, filled row by row; y is
 	/// moved in place, so each group of four depends on the increments above it.
 	/// </summary>
-	public sealed override void SampleBlock(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3, out Sample coords4, out Sample coords5, out Sample coords6, out Sample coords7, out Sample coords8, out Sample coords9, out Sample coords10, out Sample coords11, out Sample coords12, out Sample coords13, out Sample coords14, out Sample coords15)
+	public sealed override void SampleBlock(int x, int y, Orientation lod, out Sample sample0, out Sample sample1, out Sample sample2, out Sample sample3, out Sample sample4, out Sample sample5, out Sample sample6, out Sample sample7, out Sample sample8, out Sample sample9, out Sample sample10, out Sample sample11, out Sample sample12, out Sample sample13, out Sample sample14, out Sample sample15)
 	{
 		BeginAccess();
 		try
 		{
 			y--;
-			coords0 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
-			coords1 = LodBlockFilter(GetBlockCoords(x, y, lod));
-			coords2 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
-			coords3 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
+			sample0 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
+			sample1 = LodBlockFilter(GetBlockCoords(x, y, lod));
+			sample2 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
+			sample3 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
 			y++;
-			coords4 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
-			coords5 = LodBlockFilter(GetBlockCoords(x, y, lod));
-			coords6 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
-			coords7 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
+			sample4 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
+			sample5 = LodBlockFilter(GetBlockCoords(x, y, lod));
+			sample6 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
+			sample7 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
 			y++;
-			coords8 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
-			coords9 = LodBlockFilter(GetBlockCoords(x, y, lod));
-			coords10 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
-			coords11 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
+			sample8 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
+			sample9 = LodBlockFilter(GetBlockCoords(x, y, lod));
+			sample10 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
+			sample11 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
 			y++;
-			coords12 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
-			coords13 = LodBlockFilter(GetBlockCoords(x, y, lod));
-			coords14 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
-			coords15 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
+			sample12 = LodBlockFilter(GetBlockCoords(x - 1, y, lod));
+			sample13 = LodBlockFilter(GetBlockCoords(x, y, lod));
+			sample14 = LodBlockFilter(GetBlockCoords(x + 1, y, lod));
+			sample15 = LodBlockFilter(GetBlockCoords(x + 2, y, lod));
 		}
 		finally
 		{
@@ -137,12 +137,12 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	/// </summary>
 	protected internal bool HasData(long key)
 	{
-		long num = LodCodec.StripLevel(key);
-		if (num == 0L)
+		long strippedKey = LodCodec.StripLevel(key);
+		if (strippedKey == 0L)
 		{
 			return false;
 		}
-		return LodCodec.CellSize(num) >> TileShift == 2;
+		return LodCodec.CellSize(strippedKey) >> TileShift == 2;
 	}
 
 	protected override void ReleaseResources()
@@ -240,15 +240,15 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		BeginAccess();
 		try
 		{
-			int num = 0;
-			long num2 = -1L;
+			int runStart = 0;
+			long previousKey = -1L;
 			HeightmapRegion block = null;
 			// The extra pass at j == nodeCount uses the sentinel key -2, which never matches a
 			// real key, so the final run is flushed; -1 is the starting "no previous key" value.
 			for (int j = 0; j <= nodeCount; j++)
 			{
-				long num3 = ((j < nodeCount) ? sortBuffer.Keys[sortBuffer.Order[j]] : (-2L));
-				if (num3 == num2)
+				long currentKey = ((j < nodeCount) ? sortBuffer.Keys[sortBuffer.Order[j]] : (-2L));
+				if (currentKey == previousKey)
 				{
 					continue;
 				}
@@ -256,21 +256,21 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 				// a block is written in a single call.
 				if (block == null)
 				{
-					for (int k = num; k < j; k++)
+					for (int k = runStart; k < j; k++)
 					{
 						channels.Fill(true, sortBuffer.Order[k], 1, options);
 					}
 				}
 				else
 				{
-					block.WriteChannels(channels, sortBuffer.Bounds, sortBuffer.Order, num, j - num, options);
+					block.WriteChannels(channels, sortBuffer.Bounds, sortBuffer.Order, runStart, j - runStart, options);
 				}
-				num = j;
-				num2 = num3;
+				runStart = j;
+				previousKey = currentKey;
 				// The sentinel -2 is skipped so no lookup is made after the last run.
-				if (num3 >= 0)
+				if (currentKey >= 0)
 				{
-					block = GetBlock(num3);
+					block = GetBlock(currentKey);
 				}
 			}
 		}
@@ -502,19 +502,19 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 	/// </summary>
 	private static MirrorMode MeasureCell(CubemapRect rect, LodTile layout, bool partial)
 	{
-		int val = MathUtil.Max(0, MathUtil.FloorDiv(rect.Left - layout.OriginX, layout.Step));
-		int val2 = MathUtil.Max(0, MathUtil.FloorDiv(rect.Top - layout.OriginY, layout.Step));
-		int num = MathUtil.Min(layout.Extent - 1, MathUtil.CeilDiv(rect.Right - layout.OriginX, layout.Step));
-		int num2 = MathUtil.Min(layout.Depth - 1, MathUtil.CeilDiv(rect.Bottom - layout.OriginY, layout.Step));
-		if (val > num || val2 > num2)
+		int firstColumn = MathUtil.Max(0, MathUtil.FloorDiv(rect.Left - layout.OriginX, layout.Step));
+		int firstRow = MathUtil.Max(0, MathUtil.FloorDiv(rect.Top - layout.OriginY, layout.Step));
+		int lastColumn = MathUtil.Min(layout.Extent - 1, MathUtil.CeilDiv(rect.Right - layout.OriginX, layout.Step));
+		int lastRow = MathUtil.Min(layout.Depth - 1, MathUtil.CeilDiv(rect.Bottom - layout.OriginY, layout.Step));
+		if (firstColumn > lastColumn || firstRow > lastRow)
 		{
 			return MirrorMode.None;
 		}
-		if (val == num && (rect.Left - layout.OriginX) % layout.Step != 0)
+		if (firstColumn == lastColumn && (rect.Left - layout.OriginX) % layout.Step != 0)
 		{
 			return MirrorMode.None;
 		}
-		if (val2 == num2 && (rect.Top - layout.OriginY) % layout.Step != 0)
+		if (firstRow == lastRow && (rect.Top - layout.OriginY) % layout.Step != 0)
 		{
 			return MirrorMode.None;
 		}
@@ -575,18 +575,18 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		ReadBlockBegin(key);
 		try
 		{
-			int num = BlockCount(key, deltaCount);
+			int blockCount = BlockCount(key, deltaCount);
 			// Counts must stay within -9..8; anything outside is reported and propagation stops.
-			if (num < -9 || num > 8)
+			if (blockCount < -9 || blockCount > 8)
 			{
 				TinmanException.Report("Heightmap_LodPartition.BlockCountParent", null);
 				return;
 			}
 			// A negative result means the counter was just created. -9 means a full child arrived
 			// on a new entry, so 2 is passed up, otherwise 1.
-			if (num < 0)
+			if (blockCount < 0)
 			{
-				deltaCount = ((num == -9) ? 2 : 1);
+				deltaCount = ((blockCount == -9) ? 2 : 1);
 				SplitBlock(key, deltaCount);
 			}
 			else
@@ -594,12 +594,12 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 				// Upward delta: -1 if this key just stopped being full. It drops one more when the
 				// count reaches zero, since the entry was removed, and rises by one when the count
 				// reaches 8.
-				deltaCount = ((num - deltaCount == 8) ? (-1) : 0);
-				if (num == 0)
+				deltaCount = ((blockCount - deltaCount == 8) ? (-1) : 0);
+				if (blockCount == 0)
 				{
 					deltaCount--;
 				}
-				if (num == 8)
+				if (blockCount == 8)
 				{
 					deltaCount++;
 				}
@@ -622,21 +622,21 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 		}
 		MirrorMode contextCoverage;
 		LodTile layout;
-		int val = MathUtil.Min(minCoordsX, LimitX);
-		int val2 = MathUtil.Min(minCoordsY, LimitY);
-		int val3 = rect.Left;
-		int val4 = rect.Top;
-		int num = rect.Right;
-		int num2 = rect.Bottom;
-		if (val3 > val || val4 > val2 || num < originX || num2 < originY)
+		int maxX = MathUtil.Min(minCoordsX, LimitX);
+		int maxY = MathUtil.Min(minCoordsY, LimitY);
+		int left = rect.Left;
+		int top = rect.Top;
+		int right = rect.Right;
+		int bottom = rect.Bottom;
+		if (left > maxX || top > maxY || right < originX || bottom < originY)
 		{
 			return MirrorMode.None;
 		}
-		val3 = MathUtil.Max(val3, originX);
-		val4 = MathUtil.Max(val4, originY);
-		num = MathUtil.Min(num, minCoordsX);
-		num2 = MathUtil.Min(num2, minCoordsY);
-		CubemapRect clipped = CubemapRect.FromCorners(val3, val4, num, num2, rect.Face);
+		left = MathUtil.Max(left, originX);
+		top = MathUtil.Max(top, originY);
+		right = MathUtil.Min(right, minCoordsX);
+		bottom = MathUtil.Min(bottom, minCoordsY);
+		CubemapRect clipped = CubemapRect.FromCorners(left, top, right, bottom, rect.Face);
 		// 1073741824 is passed as both limits, so decoding here does not clip to the map bounds.
 		layout = LodCodec.DecodeTile(key, 1073741824, 1073741824);
 		if (layout.Step <= scale)
@@ -653,25 +653,25 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 			int result = ComputeLod(key2);
 			if (result <= 0)
 			{
-				bool num3 = originX == val && originX == layout.OriginX - layout.Step / 2;
-				bool flag = originY == val2 && originY == layout.OriginY - layout.Step / 2;
+				bool sharesLeftEdge = originX == maxX && originX == layout.OriginX - layout.Step / 2;
+				bool sharesTopEdge = originY == maxY && originY == layout.OriginY - layout.Step / 2;
 				// The offsets 17592186044416 and 35184372088832 step to neighbouring keys in x and
 				// y. A full neighbour on a shared edge makes this edge count as full.
-				if (num3 && ComputeLod(key2 - 17592186044416L) == 8)
+				if (sharesLeftEdge && ComputeLod(key2 - 17592186044416L) == 8)
 				{
 					return MirrorMode.Full;
 				}
-				if (flag && ComputeLod(key2 - 35184372088832L) == 8)
+				if (sharesTopEdge && ComputeLod(key2 - 35184372088832L) == 8)
 				{
 					return MirrorMode.Full;
 				}
-				return (num3 & flag) ? MirrorMode.None : MirrorMode.Empty;
+				return (sharesLeftEdge & sharesTopEdge) ? MirrorMode.None : MirrorMode.Empty;
 			}
 			if (result == 8)
 			{
 				return MirrorMode.Full;
 			}
-			if (originX >= val3 && originY >= val4 && val <= num && val2 <= num2)
+			if (originX >= left && originY >= top && maxX <= right && maxY <= bottom)
 			{
 				return MirrorMode.Mixed;
 			}
@@ -698,24 +698,24 @@ internal abstract class HeightmapLodPartition : BaseLayer, IPagedStorage, CacheO
 			EndAccess();
 		}
 		// The midpoint is computed in long so that large origins do not overflow before the shift.
-		val = (int)((long)originX + (long)minCoordsX >> 1);
-		val2 = (int)((long)originY + (long)minCoordsY >> 1);
-		contextCoverage = ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 0), originX, originY, val, val2, parentCoverage);
+		maxX = (int)((long)originX + (long)minCoordsX >> 1);
+		maxY = (int)((long)originY + (long)minCoordsY >> 1);
+		contextCoverage = ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 0), originX, originY, maxX, maxY, parentCoverage);
 		if ((contextCoverage & parentCoverage) == parentCoverage)
 		{
 			return contextCoverage;
 		}
-		contextCoverage |= ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 1), val + 1, originY, minCoordsX, val2, parentCoverage & ~contextCoverage);
+		contextCoverage |= ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 1), maxX + 1, originY, minCoordsX, maxY, parentCoverage & ~contextCoverage);
 		if ((contextCoverage & parentCoverage) == parentCoverage)
 		{
 			return contextCoverage;
 		}
-		contextCoverage |= ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 2), originX, val2 + 1, val, minCoordsY, parentCoverage & ~contextCoverage);
+		contextCoverage |= ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 2), originX, maxY + 1, maxX, minCoordsY, parentCoverage & ~contextCoverage);
 		if ((contextCoverage & parentCoverage) == parentCoverage)
 		{
 			return contextCoverage;
 		}
-		contextCoverage |= ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 3), val + 1, val2 + 1, minCoordsX, minCoordsY, parentCoverage & ~contextCoverage);
+		contextCoverage |= ComputeCoverage(clipped, scale, LodCodec.ParentKey(key, 3), maxX + 1, maxY + 1, minCoordsX, minCoordsY, parentCoverage & ~contextCoverage);
 		return contextCoverage;
 	}
 

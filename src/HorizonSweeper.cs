@@ -75,9 +75,9 @@ internal sealed partial class HorizonSweeper : TileSearchBase, IResettable, ISca
         up = Vector3.Zero;
         this.EnsureCapacity(1024L);
     }
-    public override void Attach(IDataSource a) {
-        base.Attach(a);
-        model = a.Model;
+    public override void Attach(IDataSource source) {
+        base.Attach(source);
+        model = source.Model;
         positions = materialSource.GetDoubles(VertexAttribute.Position);
         radii = materialSource.GetFloats(VertexAttribute.Radius);
         baseHeights = materialSource.GetFloats(VertexAttribute.BaseHeight);
@@ -97,16 +97,16 @@ internal sealed partial class HorizonSweeper : TileSearchBase, IResettable, ISca
         if (!IsReady) {
             return;
         }
-        double a;
-        Vector3 b;
-        a = MathModelExtensions.ProjectPoint(model, frame.Center, out b);
-        Vector3 x;
-        MathModelExtensions.SamplePair(model, b, a, out x, out up);
-        Vector3 y = frame.AxisX;
-        y = y.Cross(up);
-        axisU = y.Normalized();
-        y = axisU.Cross(up);
-        axisV = y.Normalized();
+        double height;
+        Vector3 coord;
+        height = MathModelExtensions.ProjectPoint(model, frame.Center, out coord);
+        Vector3 position;
+        MathModelExtensions.SamplePair(model, coord, height, out position, out up);
+        Vector3 axis = frame.AxisX;
+        axis = axis.Cross(up);
+        axisU = axis.Normalized();
+        axis = axisU.Cross(up);
+        axisV = axis.Normalized();
         for (int i = 0; i < horizon.Length; i++) {
             // 32767, the largest short, means nothing in that bucket occludes yet.
             horizon[i] = 32767;
@@ -119,8 +119,8 @@ internal sealed partial class HorizonSweeper : TileSearchBase, IResettable, ISca
             // write the horizon before farther ones are tested.
             this.SortRange(0, count - 1);
         }
-        for (int by = 0; by < count; by++) {
-            int slot = order[by];
+        for (int k = 0; k < count; k++) {
+            int slot = order[k];
             int node = nodes[slot];
             if (!(minimumDepth > 0f) || !(radii[node] < minimumDepth)) {
                 slot <<= 2;
@@ -153,27 +153,27 @@ internal sealed partial class HorizonSweeper : TileSearchBase, IResettable, ISca
             }
         }
     }
-    public override void Move(int f, int off) {
+    public override void Move(int cell, int off) {
     }
     public override void Select(int index) {
         IntVector4 corners = chunkData.GetChildren(index);
         this.Collect(index, corners.X, corners.Y, corners.Z, corners.W);
     }
     /// <summary>
-    /// Maps a 2D direction to an azimuth bucket in [0, 1024), 256 per octant pair. For example, a =
-    /// 1, b = 0 gives bucket 0 and a = 0, b = 1 gives bucket 256.
+    /// Maps a 2D direction to an azimuth bucket in [0, 1024), 256 per octant pair. For example, along =
+    /// 1, across = 0 gives bucket 0 and along = 0, across = 1 gives bucket 256.
     /// </summary>
-    internal static int ComputeBucket(double a, double b) {
-        if (b < a) {
-            if (b > -a) {
-                return (int)MathUtil.Floor(1024d + 128d * b / a + 0.5) & 1023;
+    internal static int ComputeBucket(double along, double across) {
+        if (across < along) {
+            if (across > -along) {
+                return (int)MathUtil.Floor(1024d + 128d * across / along + 0.5) & 1023;
             }
-            return (int)MathUtil.Floor(768d - 128d * a / b + 0.5);
+            return (int)MathUtil.Floor(768d - 128d * along / across + 0.5);
         }
-        if (b > -a) {
-            return (int)MathUtil.Floor(256d - 128d * a / b + 0.5);
+        if (across > -along) {
+            return (int)MathUtil.Floor(256d - 128d * along / across + 0.5);
         }
-        return (int)MathUtil.Floor(512d + 128d * b / a + 0.5);
+        return (int)MathUtil.Floor(512d + 128d * across / along + 0.5);
     }
     /// <summary>
     /// Elevation value in the same 128-per-unit-slope scale; the results sit between 512 and 768 as

@@ -96,20 +96,20 @@ internal sealed partial class ImportPixelsOperation : Operation {
         this.report = builder.Build(false, false, 16);
     }
 
-    private static Double GetUnitScale(Raster from1, BufferOptions kind, Raster to1) {
+    private static Double GetUnitScale(Raster fromRaster, BufferOptions kind, Raster toRaster) {
         switch (kind) {
             case BufferOptions.Elevation:
             case BufferOptions.Displacement:
                 UnitOfMeasure fromUnit = null;
-                if (from1 != null) {
-                    fromUnit = from1.CoordSystem.VerticalUnit;
+                if (fromRaster != null) {
+                    fromUnit = fromRaster.CoordSystem.VerticalUnit;
                 }
                 if (fromUnit == null) {
                     fromUnit = UnitOfMeasure.Metre;
                 }
                 UnitOfMeasure toUnit = null;
-                if (to1 != null) {
-                    toUnit = to1.CoordSystem.VerticalUnit;
+                if (toRaster != null) {
+                    toUnit = toRaster.CoordSystem.VerticalUnit;
                 }
                 if (toUnit == null) {
                     toUnit = UnitOfMeasure.Metre;

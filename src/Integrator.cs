@@ -17,10 +17,10 @@ internal sealed partial class Integrator
     /// <summary>
     /// Adds step scaled by the change since the previous sample, so total integrates incrementally.
     /// </summary>
-    public void Accumulate(double a)
+    public void Accumulate(double sample)
     {
-        total = total.Add(step.Scale(a - lastSample));
-        lastSample = a;
+        total = total.Add(step.Scale(sample - lastSample));
+        lastSample = sample;
     }
 
     internal Integrator(IMathModel a, VerticalRange b) { total = Vector3.Zero; step = Vector3.Zero; model = a; range = b; }

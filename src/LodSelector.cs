@@ -139,9 +139,9 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		this.averageError = 0f;
 	}
 
-	public override void Attach(IDataSource a)
+	public override void Attach(IDataSource source)
 	{
-		base.Attach(a);
+		base.Attach(source);
 		this.corners = (IntVec3)this.materialSource.GetAttribute(VertexAttribute.Corners);
 		this.positions = (DoubleVec3)this.materialSource.GetAttribute(VertexAttribute.Positions);
 		this.radii = this.materialSource.GetFloats(VertexAttribute.Radii);
@@ -155,10 +155,10 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		base.Detach();
 	}
 
-	public void Bind(ITree a, int b = 0)
+	public void Bind(ITree a, int index = 0)
 	{
 		TreeLevel level;
-		if (a == null || (level = a.GetLevel(b)) == null)
+		if (a == null || (level = a.GetLevel(index)) == null)
 		{
 			this.tree = null;
 			this.lodLevel = 0;
@@ -166,27 +166,27 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 			return;
 		}
 		this.tree = a;
-		this.lodLevel = b;
+		this.lodLevel = index;
 		this.maxLevel = level.Height - 1;
 		this.margin = level.Left;
 		this.innerSize = this.tree.Resolution - 2 * this.margin;
 		this.Reset();
 	}
 
-	public override void Move(int a, int b)
+	public override void Move(int cell, int edge)
 	{
 	}
 
-	public override void Select(int a)
+	public override void Select(int cell)
 	{
-		if (this.Visit(0, a, -1, -1) || !this.detailed)
+		if (this.Visit(0, cell, -1, -1) || !this.detailed)
 		{
 			return;
 		}
 		if (this.allowEmit)
 		{
-			this.Add(this.CreatePatch(new PatchKey(this.currentEdge, 0, 0, 0), a, -1, a, -1, 15, FloatVector4.Zero));
-			this.chunkData.SetMarks(a);
+			this.Add(this.CreatePatch(new PatchKey(this.currentEdge, 0, 0, 0), cell, -1, cell, -1, 15, FloatVector4.Zero));
+			this.chunkData.SetMarks(cell);
 		}
 	}
 
@@ -233,11 +233,11 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		second = matrix.Transform(new FloatVector4(c00.Y, c10.Y - c00.Y, c01.Y - c00.Y, c00.Y - c10.Y - c01.Y + c11.Y));
 	}
 
-	private double ComputeWeight(float a, double b)
+	private double ComputeWeight(float error, double distance)
 	{
 		// This maps the error-to-distance ratio linearly to [0,1]: it is 0 at the low threshold
 		// and 1 at the high one.
-		return MathUtil.Clamp(this.sharpnessScale * a / b + this.sharpnessOffset, 0d, 1d);
+		return MathUtil.Clamp(this.sharpnessScale * error / distance + this.sharpnessOffset, 0d, 1d);
 	}
 
 	private void UpdateSharpness()
@@ -251,7 +251,7 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		this.sharpnessOffset = -low * this.sharpnessScale;
 	}
 
-	private FloatVector4 ComputeErrors(int a, IntVector4 b, bool x)
+	private FloatVector4 ComputeErrors(int node, IntVector4 b, bool outside)
 	{
 		bool flipped = this.chunkData.HasLink(b.X);
 		Vector3 p0 = this.positions.GetVector(b.X);
@@ -261,7 +261,7 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		Vector3 n0, n1, n2, n3, n4, n5, n6, n7;
 		double e0, e1, e2, e3;
 		int k;
-		if (this.chunkData.HasLink(a))
+		if (this.chunkData.HasLink(node))
 		{
 			int adjacent0 = this.chunkData.GetAdjacent(b.X, 1);
 			int adjacent1 = this.chunkData.GetAdjacent(b.Y, 0);
@@ -305,14 +305,14 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		e3 = (n0.Subtract(p3).Length + n2.Subtract(p3).Length + p1.Subtract(p3).Length + p0.Subtract(p3).Length) / 4d;
 		// The per-corner error is the mean length of the four edges around that corner, normalised
 		// to the tile's inner size.
-		e3 = this.filter.Normalize(e3, this.innerSize, x);
-		e2 = this.filter.Normalize(e2, this.innerSize, x);
-		e0 = this.filter.Normalize(e0, this.innerSize, x);
-		e1 = this.filter.Normalize(e1, this.innerSize, x);
+		e3 = this.filter.Normalize(e3, this.innerSize, outside);
+		e2 = this.filter.Normalize(e2, this.innerSize, outside);
+		e0 = this.filter.Normalize(e0, this.innerSize, outside);
+		e1 = this.filter.Normalize(e1, this.innerSize, outside);
 		return new FloatVector4((float)e0, (float)e1, (float)e2, (float)e3);
 	}
 
-	private RegionPatch CreatePatch(PatchKey a, int b, int x, int y, int slot, int mask, FloatVector4 errors)
+	private RegionPatch CreatePatch(PatchKey key, int level, int x, int y, int slot, int mask, FloatVector4 errors)
 	{
 		int flips = MeshTree.CompareCorners(this.chunkData.GetCorners(y), this.corners, this.currentEdge);
 		Vector2f c00 = new Vector2f(this.sharpnessScale * errors.W, this.sharpnessOffset);
@@ -354,12 +354,12 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		FloatVector4 first;
 		FloatVector4 second;
 		LodSelector.SolveBilinear(c00, c10, c01, c11, new Vector2f(scale, -(rect.MinX + this.margin) * scale / size), new Vector2f(scale, -(rect.MinY + this.margin) * scale / size), out first, out second);
-		return new RegionPatch(new MeshJob(y, mask, a.Face), a, this.tree, b, x == -1 ? slot : x, slot, first, second);
+		return new RegionPatch(new MeshJob(y, mask, key.Face), key, this.tree, level, x == -1 ? slot : x, slot, first, second);
 	}
 
-	private bool Visit(int a, int b, int x, int y)
+	private bool Visit(int level, int node, int x, int y)
 	{
-		if (a > this.maxLevel)
+		if (level > this.maxLevel)
 		{
 			return false;
 		}
@@ -373,15 +373,15 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		double weight, maxWeight, minWeight;
 		int mask;
 		bool detail;
-		IntVector4 corner = this.chunkData.GetCorners(b);
+		IntVector4 corner = this.chunkData.GetCorners(node);
 		Vector3 p0 = this.positions.GetVector(corner.X);
 		Vector3 p1 = this.positions.GetVector(corner.Y);
 		Vector3 p2 = this.positions.GetVector(corner.Z);
 		Vector3 p3 = this.positions.GetVector(corner.W);
-		Vector3 center = this.positions.GetVector(b);
+		Vector3 center = this.positions.GetVector(node);
 		relative = this.viewSource.ToRelative(center);
 		distance = relative.Length;
-		radius = this.radii[b];
+		radius = this.radii[node];
 		// This is a far cull; returning true makes the parent treat the chunk as handled.
 		if (this.zoomFactor * distance - radius > this.zoom)
 		{
@@ -389,7 +389,7 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		}
 		relative = relative.Multiply(1d / distance);
 		detail = this.forceDetail || this.filter.CullingEnabled && !this.filter.IsVisible(relative.X, relative.Y, relative.Z, (double)radius);
-		errors = this.ComputeErrors(b, corner, detail);
+		errors = this.ComputeErrors(node, corner, detail);
 		maxWeight = minWeight = this.ComputeWeight(errors.X, this.viewSource.Distance(p0));
 		weight = this.ComputeWeight(errors.Y, this.viewSource.Distance(p1));
 		if (weight > maxWeight)
@@ -423,7 +423,7 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		{
 			return false;
 		}
-		key = PatchKey.Create(this.corners.GetVec3(b), 1073741825);
+		key = PatchKey.Create(this.corners.GetVec3(node), 1073741825);
 		// The results mean: -1 is missing and gets queued; -2 is pending; -3 is usable without a
 		// slot; -4 is beyond the data and becomes a leaf unless detailed.
 		slot = this.tree.Request(this.lodLevel, key, true);
@@ -447,10 +447,10 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 					return false;
 				}
 				slot = -2;
-				a = this.maxLevel;
+				level = this.maxLevel;
 				break;
 		}
-		if (a == this.maxLevel && slot < 0)
+		if (level == this.maxLevel && slot < 0)
 		{
 			if (minWeight >= 1d)
 			{
@@ -461,17 +461,17 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 				return !this.detailed;
 			}
 		}
-		if (a < this.maxLevel)
+		if (level < this.maxLevel)
 		{
-			a++;
+			level++;
 			mask = 0;
 			for (int i = 0; i < 4; i++)
 			{
 				int child;
-				if ((child = this.chunkData.FindNeighbor(b, i)) != -1)
+				if ((child = this.chunkData.FindNeighbor(node, i)) != -1)
 				{
 					// Quadrants whose child is missing or declined are emitted by this chunk.
-					if (child < 0 || !this.Visit(a, child, b, slot))
+					if (child < 0 || !this.Visit(level, child, node, slot))
 					{
 						mask |= 1 << i;
 					}
@@ -491,8 +491,8 @@ internal sealed partial class LodSelector : BatchedElementBase<RegionPatch>, IHa
 		// When emitting is off, a patch is still added if it has a parent or a slot.
 		if (this.allowEmit || y >= 0 || slot >= 0)
 		{
-			this.Add(this.CreatePatch(key, x, y, b, slot, mask, errors));
-			this.chunkData.SetMarks(b);
+			this.Add(this.CreatePatch(key, x, y, node, slot, mask, errors));
+			this.chunkData.SetMarks(node);
 		}
 		return true;
 	}

@@ -18,67 +18,67 @@ internal sealed class MaskedHeightmap : HeightmapBase
 		}
 	}
 
-	public override void SampleRow(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4)
+	public override void SampleRow(int x, int y, Orientation level_of_detail, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
-		Source.SampleRow(x, y, level_of_detail, out n1, out n2, out n3, out n4);
+		Source.SampleRow(x, y, level_of_detail, out first, out second, out third, out fourth);
 
-		n1 = Force_Info_Flags(n1);
+		first = Force_Info_Flags(first);
 
-		n2 = Force_Info_Flags(n2);
+		second = Force_Info_Flags(second);
 
-		n3 = Force_Info_Flags(n3);
+		third = Force_Info_Flags(third);
 
-		n4 = Force_Info_Flags(n4);
+		fourth = Force_Info_Flags(fourth);
 	}
 
-	public override void SampleColumn(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4)
+	public override void SampleColumn(int x, int y, Orientation level_of_detail, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
-		Source.SampleColumn(x, y, level_of_detail, out n1, out n2, out n3, out n4);
+		Source.SampleColumn(x, y, level_of_detail, out first, out second, out third, out fourth);
 
-		n1 = Force_Info_Flags(n1);
+		first = Force_Info_Flags(first);
 
-		n2 = Force_Info_Flags(n2);
+		second = Force_Info_Flags(second);
 
-		n3 = Force_Info_Flags(n3);
+		third = Force_Info_Flags(third);
 
-		n4 = Force_Info_Flags(n4);
+		fourth = Force_Info_Flags(fourth);
 	}
 
-	public override void SampleBlock(int x, int y, Orientation level_of_detail, out Sample n1, out Sample n2, out Sample n3, out Sample n4, out Sample n5, out Sample n6, out Sample n7, out Sample n8, out Sample n9, out Sample n10, out Sample n11, out Sample n12, out Sample n13, out Sample n14, out Sample n15, out Sample n16)
+	public override void SampleBlock(int x, int y, Orientation level_of_detail, out Sample sample0, out Sample sample1, out Sample sample2, out Sample sample3, out Sample sample4, out Sample sample5, out Sample sample6, out Sample sample7, out Sample sample8, out Sample sample9, out Sample sample10, out Sample sample11, out Sample sample12, out Sample sample13, out Sample sample14, out Sample sample15)
 	{
-		Source.SampleBlock(x, y, level_of_detail, out n1, out n2, out n3, out n4, out n5, out n6, out n7, out n8, out n9, out n10, out n11, out n12, out n13, out n14, out n15, out n16);
+		Source.SampleBlock(x, y, level_of_detail, out sample0, out sample1, out sample2, out sample3, out sample4, out sample5, out sample6, out sample7, out sample8, out sample9, out sample10, out sample11, out sample12, out sample13, out sample14, out sample15);
 
-		n1 = Force_Info_Flags(n1);
+		sample0 = Force_Info_Flags(sample0);
 
-		n2 = Force_Info_Flags(n2);
+		sample1 = Force_Info_Flags(sample1);
 
-		n3 = Force_Info_Flags(n3);
+		sample2 = Force_Info_Flags(sample2);
 
-		n4 = Force_Info_Flags(n4);
+		sample3 = Force_Info_Flags(sample3);
 
-		n5 = Force_Info_Flags(n5);
+		sample4 = Force_Info_Flags(sample4);
 
-		n6 = Force_Info_Flags(n6);
+		sample5 = Force_Info_Flags(sample5);
 
-		n7 = Force_Info_Flags(n7);
+		sample6 = Force_Info_Flags(sample6);
 
-		n8 = Force_Info_Flags(n8);
+		sample7 = Force_Info_Flags(sample7);
 
-		n9 = Force_Info_Flags(n9);
+		sample8 = Force_Info_Flags(sample8);
 
-		n10 = Force_Info_Flags(n10);
+		sample9 = Force_Info_Flags(sample9);
 
-		n11 = Force_Info_Flags(n11);
+		sample10 = Force_Info_Flags(sample10);
 
-		n12 = Force_Info_Flags(n12);
+		sample11 = Force_Info_Flags(sample11);
 
-		n13 = Force_Info_Flags(n13);
+		sample12 = Force_Info_Flags(sample12);
 
-		n14 = Force_Info_Flags(n14);
+		sample13 = Force_Info_Flags(sample13);
 
-		n15 = Force_Info_Flags(n15);
+		sample14 = Force_Info_Flags(sample14);
 
-		n16 = Force_Info_Flags(n16);
+		sample15 = Force_Info_Flags(sample15);
 	}
 
 	/// <summary>
@@ -119,30 +119,30 @@ internal sealed class MaskedHeightmap : HeightmapBase
 		Source.SetFromArray(points, count, channels, layers);
 	}
 
-	protected override ILayerCanvas WithOptions(BufferOptions a)
+	protected override ILayerCanvas WithOptions(BufferOptions options)
 	{
 		// The masks are combined with a bitwise AND, so a channel stays unmasked only when neither
 		// mask names it.
-		ILayerCanvas canvas = Source.Acquire().WithOptions(Layers_Base_Base & a);
+		ILayerCanvas canvas = Source.Acquire().WithOptions(Layers_Base_Base & options);
 
 		Dispose();
 
 		return canvas;
 	}
 
-	internal MaskedHeightmap([Borrowed] ILayerCanvas a, BufferOptions c)
-		: base(a)
+	internal MaskedHeightmap([Borrowed] ILayerCanvas source, BufferOptions options)
+		: base(source)
 	{
-		Layers_Base_Base = c;
+		Layers_Base_Base = options;
 
-		Link(a);
+		Link(source);
 	}
 
 	/// <summary>
 	/// Select with the complement of the mask keeps only the channels that are not masked.
 	/// </summary>
-	private Sample Force_Info_Flags(Sample a)
+	private Sample Force_Info_Flags(Sample sample)
 	{
-		return a.Select(~Layers_Base_Base);
+		return sample.Select(~Layers_Base_Base);
 	}
 }

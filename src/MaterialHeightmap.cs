@@ -12,43 +12,43 @@ internal sealed class MaterialHeightmap : HeightmapBase
 	/// <summary>
 	/// Takes the four samples from Source and replaces each texture through the reduced palette.
 	/// </summary>
-	public override void SampleRow(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3)
+	public override void SampleRow(int x, int y, Orientation lod, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
-		Source.SampleRow(x, y, lod, out coords0, out coords1, out coords2, out coords3);
-		coords0 = GetMaterial(coords0);
-		coords1 = GetMaterial(coords1);
-		coords2 = GetMaterial(coords2);
-		coords3 = GetMaterial(coords3);
+		Source.SampleRow(x, y, lod, out first, out second, out third, out fourth);
+		first = GetMaterial(first);
+		second = GetMaterial(second);
+		third = GetMaterial(third);
+		fourth = GetMaterial(fourth);
 	}
 
-	public override void SampleColumn(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3)
+	public override void SampleColumn(int x, int y, Orientation lod, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
-		Source.SampleColumn(x, y, lod, out coords0, out coords1, out coords2, out coords3);
-		coords0 = GetMaterial(coords0);
-		coords1 = GetMaterial(coords1);
-		coords2 = GetMaterial(coords2);
-		coords3 = GetMaterial(coords3);
+		Source.SampleColumn(x, y, lod, out first, out second, out third, out fourth);
+		first = GetMaterial(first);
+		second = GetMaterial(second);
+		third = GetMaterial(third);
+		fourth = GetMaterial(fourth);
 	}
 
-	public override void SampleBlock(int x, int y, Orientation lod, out Sample coords0, out Sample coords1, out Sample coords2, out Sample coords3, out Sample coords4, out Sample coords5, out Sample coords6, out Sample coords7, out Sample coords8, out Sample coords9, out Sample coords10, out Sample coords11, out Sample coords12, out Sample coords13, out Sample coords14, out Sample coords15)
+	public override void SampleBlock(int x, int y, Orientation lod, out Sample sample0, out Sample sample1, out Sample sample2, out Sample sample3, out Sample sample4, out Sample sample5, out Sample sample6, out Sample sample7, out Sample sample8, out Sample sample9, out Sample sample10, out Sample sample11, out Sample sample12, out Sample sample13, out Sample sample14, out Sample sample15)
 	{
-		Source.SampleBlock(x, y, lod, out coords0, out coords1, out coords2, out coords3, out coords4, out coords5, out coords6, out coords7, out coords8, out coords9, out coords10, out coords11, out coords12, out coords13, out coords14, out coords15);
-		coords0 = GetMaterial(coords0);
-		coords1 = GetMaterial(coords1);
-		coords2 = GetMaterial(coords2);
-		coords3 = GetMaterial(coords3);
-		coords4 = GetMaterial(coords4);
-		coords5 = GetMaterial(coords5);
-		coords6 = GetMaterial(coords6);
-		coords7 = GetMaterial(coords7);
-		coords8 = GetMaterial(coords8);
-		coords9 = GetMaterial(coords9);
-		coords10 = GetMaterial(coords10);
-		coords11 = GetMaterial(coords11);
-		coords12 = GetMaterial(coords12);
-		coords13 = GetMaterial(coords13);
-		coords14 = GetMaterial(coords14);
-		coords15 = GetMaterial(coords15);
+		Source.SampleBlock(x, y, lod, out sample0, out sample1, out sample2, out sample3, out sample4, out sample5, out sample6, out sample7, out sample8, out sample9, out sample10, out sample11, out sample12, out sample13, out sample14, out sample15);
+		sample0 = GetMaterial(sample0);
+		sample1 = GetMaterial(sample1);
+		sample2 = GetMaterial(sample2);
+		sample3 = GetMaterial(sample3);
+		sample4 = GetMaterial(sample4);
+		sample5 = GetMaterial(sample5);
+		sample6 = GetMaterial(sample6);
+		sample7 = GetMaterial(sample7);
+		sample8 = GetMaterial(sample8);
+		sample9 = GetMaterial(sample9);
+		sample10 = GetMaterial(sample10);
+		sample11 = GetMaterial(sample11);
+		sample12 = GetMaterial(sample12);
+		sample13 = GetMaterial(sample13);
+		sample14 = GetMaterial(sample14);
+		sample15 = GetMaterial(sample15);
 	}
 
 	protected override void ReleaseResources()
@@ -79,11 +79,11 @@ internal sealed class MaterialHeightmap : HeightmapBase
 		}
 	}
 
-	internal MaterialHeightmap([Borrowed] ILayerCanvas hm, MaterialPalette palette)
-		: base(hm)
+	internal MaterialHeightmap([Borrowed] ILayerCanvas source, MaterialPalette palette)
+		: base(source)
 	{
 		material = palette;
-		Link(hm);
+		Link(source);
 	}
 
 	/// <summary>

@@ -18,15 +18,15 @@ internal	struct	MaterialKey : System.IEquatable<MaterialKey>, System.IComparable
 	/// A negative material becomes -1; any non-positive distance, weight or clamp zeroes all three,
 	/// which disables the key.
 	/// </summary>
-	public MaterialKey(int a, long b, double x = 1, double y = 1, double z = 1)
+	public MaterialKey(int material, long color, double distance = 1, double weight = 1, double clamp = 1)
 	{
-		Material		= a >= 0 ? a : -1;
-		Color	= b;
-		if (y <= 0 || x <= 0 || z <= 0)
-			a	= -1;
-		Distance	= a >= 0 ? x : 0;
-		Weight	= a >= 0 ? y : 0;
-		Clamp	= a >= 0 ? z : 0;
+		Material		= material >= 0 ? material : -1;
+		Color	= color;
+		if (weight <= 0 || distance <= 0 || clamp <= 0)
+			material	= -1;
+		Distance	= material >= 0 ? distance : 0;
+		Weight	= material >= 0 ? weight : 0;
+		Clamp	= material >= 0 ? clamp : 0;
 	}
 	
 	public	static readonly	MaterialKey	Sentinel = new MaterialKey(-1, 0, 1, 1, 1);
@@ -36,12 +36,12 @@ internal	struct	MaterialKey : System.IEquatable<MaterialKey>, System.IComparable
 	/// Cost falls off with perceptual distance scaled by Distance and reaches 0 once the scaled
 	/// distance exceeds Clamp.
 	/// </summary>
-	public int					ComputeCost(long a)
+	public int					ComputeCost(long color)
 	{
 		if (Distance == 0)
 			return 0;
 			
-		var d	= (double)PackedColor.PerceptualDistance(Color, a) / Distance;
+		var d	= (double)PackedColor.PerceptualDistance(Color, color) / Distance;
 		d		= Clamp - d;
 		if (d <= 0)
 			return 0;

@@ -16,26 +16,26 @@ internal sealed class MaterialKeySerializer : DescriptorBase<MaterialKey>
 					.BuildClass();
 	}
 	
-	public override ConfigValue			Serialize(MaterialKey a)
+	public override ConfigValue			Serialize(MaterialKey value)
 	{
-		return schema.NewValue().NewInstance().SetLong("material", (long)a.Material).SetChild("color", PackedColor.BaseColors.ToValue(a.Color))
-					.SetNumber("distance", a.Distance).SetNumber("weight", a.Weight).SetNumber("clamp", a.Clamp);
+		return schema.NewValue().NewInstance().SetLong("material", (long)value.Material).SetChild("color", PackedColor.BaseColors.ToValue(value.Color))
+					.SetNumber("distance", value.Distance).SetNumber("weight", value.Weight).SetNumber("clamp", value.Clamp);
 	}
 	
-	protected override MaterialKey		Deserialize(ConfigValue a)
+	protected override MaterialKey		Deserialize(ConfigValue value)
 	{
-		if (a.ValueType == schema)
+		if (value.ValueType == schema)
 		{
-			var b	= a.GetInt("material");
-			var c	= PackedColor.BaseColors.GetValue(a, "color");
-			var x	= a.GetNumber("distance");
-			var y	= a.GetNumber("weight");
-			var z	= a.GetNumber("clamp");
+			var material	= value.GetInt("material");
+			var color	= PackedColor.BaseColors.GetValue(value, "color");
+			var x	= value.GetNumber("distance");
+			var y	= value.GetNumber("weight");
+			var z	= value.GetNumber("clamp");
 			// Rebuilt through the constructor, so non-positive values read from config disable the
 			// key.
-			return new MaterialKey(b, c, x, y, z);
+			return new MaterialKey(material, color, x, y, z);
 		}
-		return base.Deserialize(a);
+		return base.Deserialize(value);
 	}
 	
 	internal	static readonly		SingletonBase<MaterialKeySerializer>	Instance		= new DefaultSingleton<MaterialKeySerializer>();

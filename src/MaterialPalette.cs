@@ -12,41 +12,41 @@ internal sealed class MaterialPalette : IFactory
 	
 	public	ConfigValue					ToConfig()
 	{
-		var z	= MaterialPaletteSerializer.Instance.GetInstance().schema.NewValue().NewInstance().Resolve(this);
+		var config	= MaterialPaletteSerializer.Instance.GetInstance().schema.NewValue().NewInstance().Resolve(this);
 		if (!isDefault)
 		{
-			z.SetChild("default", MaterialMath.Materials.ToValue(defaultColor));
-			var w	= z.GetChild("keys", false);
-			w.NewInstance();
+			config.SetChild("default", MaterialMath.Materials.ToValue(defaultColor));
+			var keyList	= config.GetChild("keys", false);
+			keyList.NewInstance();
 			for (var i = 0; i < activeKeys.Count; i++)
-				w.Elements.AddEntry().CopyFrom(MaterialKey.Descriptor.Write(activeKeys.GetAt(i)));
+				keyList.Elements.AddEntry().CopyFrom(MaterialKey.Descriptor.Write(activeKeys.GetAt(i)));
 		}
-		return z;
+		return config;
 	}
 	[Factory]
 	public static MaterialPalette	CreateDefault()
 	{
-		var z	= new MaterialPalette();
+		var palette	= new MaterialPalette();
 		for (var i = 0; i < 256; i++)
-			z.SetKey(new MaterialKey(i, PackedColor.FromPaletteIndex(i), 0, 1, 1));
+			palette.SetKey(new MaterialKey(i, PackedColor.FromPaletteIndex(i), 0, 1, 1));
 		// Set after the keys so ToConfig writes no default colour or keys for this palette.
-		z.isDefault	= true;
-		return z;
+		palette.isDefault	= true;
+		return palette;
 	}
 
 	 
-	public						MaterialPalette(long a = 0)
+	public						MaterialPalette(long color = 0)
 	{
-		defaultColor	= a;
+		defaultColor	= color;
 	}
 
-	public MaterialPalette					SetKey(MaterialKey a)
+	public MaterialPalette					SetKey(MaterialKey key)
 	{
 		// Keys with a non-zero distance trigger a rebuild of activeKeys in material order;
 		// zero-distance keys leave it as it was.
-		keys[a.Material] = a;
+		keys[key.Material] = key;
 		isDefault = false;
-		if (!a.IsZeroDistance)
+		if (!key.IsZeroDistance)
 		{
 			activeKeys.Clear();
 			foreach (var v in keys)
@@ -56,7 +56,7 @@ internal sealed class MaterialPalette : IFactory
 		return this;
 	}
 
-	public long					MixColor(long a)
+	public long					MixColor(long value)
 	{
 		long n			= 0;
 		for (int x = 0; x < 4; x++)
@@ -64,10 +64,10 @@ internal sealed class MaterialPalette : IFactory
 			double z;
 			// Each of the four channels holds a material index and a byte weight; weight 0 skips
 			// the channel.
-			if ((z = MaterialMath.GetByte(a, x) / 255d) != 0)
+			if ((z = MaterialMath.GetByte(value, x) / 255d) != 0)
 			{
-				var b	= keys[MaterialMath.GetChannel(a, x)];
-				n		= PackedColor.AddChannels(n, PackedColor.Scale(b.Color, z));
+				var key	= keys[MaterialMath.GetChannel(value, x)];
+				n		= PackedColor.AddChannels(n, PackedColor.Scale(key.Color, z));
 			}
 		}
 		return n;
@@ -76,7 +76,7 @@ internal sealed class MaterialPalette : IFactory
 	/// Sums the cost per material, keeps the four largest, and converts them to weights that add to
 	/// 255.
 	/// </summary>
-	public long					ReducePalette(long a)
+	public long					ReducePalette(long value)
 	{
 		var length						= activeKeys.Count;
 		var kt							= activeKeys.Items;
@@ -139,7 +139,7 @@ internal sealed class MaterialPalette : IFactory
 				prev					= l.Material;
 				w						= 0;
 			}
-			w							+= l.ComputeCost(a);
+			w							+= l.ComputeCost(value);
 		}
 		w								= Kt + Vt + Ct + Ut;
 		if (w == 0)

@@ -14,26 +14,26 @@ internal sealed class MaterialPaletteSerializer : ConfiguratorObject<MaterialPal
 					.BuildClass();
 	}
 	
-	protected override MaterialPalette Deserialize(ConfigValue a)
+	protected override MaterialPalette Deserialize(ConfigValue value)
 	{
-		if (a.ValueType == schema)
+		if (value.ValueType == schema)
 		{
-			var v	= a.GetChild("keys", false);
-			MaterialPalette z;
+			var v	= value.GetChild("keys", false);
+			MaterialPalette palette;
 			ConfigList k;
 			// A missing or empty key list yields the default palette, and the stored default
 			// colour is ignored.
 			if (v.IsNull || (k = v.Elements).Size == 0)
-				z	= MaterialPalette.CreateDefault();
+				palette	= MaterialPalette.CreateDefault();
 			else
 			{
-				z	= new MaterialPalette(MaterialMath.Materials.GetValue(a, "default"));
+				palette	= new MaterialPalette(MaterialMath.Materials.GetValue(value, "default"));
 				for (var n = 0; n < k.Size; n++)
-					z.SetKey(MaterialKey.Descriptor.FromValue(k.GetAt(n)));
+					palette.SetKey(MaterialKey.Descriptor.FromValue(k.GetAt(n)));
 			}
-			return z;
+			return palette;
 		}
-		return base.Deserialize(a);
+		return base.Deserialize(value);
 	}
 
 	internal	static readonly		SingletonBase<MaterialPaletteSerializer>	Instance	= new DefaultSingleton<MaterialPaletteSerializer>();

@@ -13,21 +13,21 @@ internal sealed class MinDistanceQuery : TileSearchBase {
     public double Query(Vector3 point) {
         return this.QueryPoint(point.X, point.Y, point.Z);
     }
-    public double QueryPoint(double a, double b, double c) {
+    public double QueryPoint(double x, double y, double z) {
         if (job == null || !job.IsReady) {
             // Returns 0 when there is no ready job, which looks the same as a point lying on the
             // surface.
             return 0d;
         }
-        this.queryX = a;
-        this.queryY = b;
-        this.queryZ = c;
+        this.queryX = x;
+        this.queryY = y;
+        this.queryZ = z;
         this.bestDistance = double.MaxValue;
         this.Apply(Orientation.All);
         return this.bestDistance;
     }
-    public override void Attach(IDataSource e) {
-        base.Attach(e);
+    public override void Attach(IDataSource source) {
+        base.Attach(source);
         this.positions = (DoubleVec3)materialSource.GetAttribute(VertexAttribute.Position);
         this.radii = materialSource.GetFloats(VertexAttribute.Radius);
     }
@@ -36,9 +36,9 @@ internal sealed class MinDistanceQuery : TileSearchBase {
         this.radii = null;
         base.Detach();
     }
-    public override void Move(int f, int off) {
+    public override void Move(int cell, int off) {
         IntVector4 quad;
-        job.Palette.GetQuad(f, off, out quad);
+        job.Palette.GetQuad(cell, off, out quad);
         Vector3 first = this.positions.GetVector(quad.X);
         Vector3 second = this.positions.GetVector(quad.Y);
         Vector3 third = this.positions.GetVector(quad.Z);

@@ -464,13 +464,13 @@ internal abstract partial class NodeTreeBase : MeshSolver
                 edgeLinks[sbdEbis | 3] |= 128;
             }
 
-            Edge p;
+            Edge position;
 
-            CoordHelper.Position(s, p = ds.Vector);
-            p = p.Scale(levelShift);
+            CoordHelper.Position(s, position = ds.Vector);
+            position = position.Scale(levelShift);
 
-            Sample obj = CellInfoFactory.Create(sampleContext, p);
-            sampleBuilder.Reset(p, obj);
+            Sample sample = CellInfoFactory.Create(sampleContext, position);
+            sampleBuilder.Reset(position, sample);
 
             if (sampleFilter != null)
             {
@@ -485,7 +485,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
                 vertexSink.Store(s, sampleBuilder.Output);
             }
 
-            this.ApplyTriangleSample(s, ns0, ns1, ns2, ns3, sampleBuilder, p, false, isEdgeStrong);
+            this.ApplyTriangleSample(s, ns0, ns1, ns2, ns3, sampleBuilder, position, false, isEdgeStrong);
 
             if (pool.IsTracing(10))
             {
@@ -519,7 +519,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
         pendingEdges.PushBack(ebi);
     }
 
-    private void EnqueueIfInside(int ebi, CubeBounds bl)
+    private void EnqueueIfInside(int ebi, CubeBounds bounds)
     {
         if ((edgeLinks[ebi | 3] & 1 << 5) != 0)
         {
@@ -528,19 +528,19 @@ internal abstract partial class NodeTreeBase : MeshSolver
 
         // An edge is queued when its own vertex, any of its three links, or its parent lies inside
         // the bounds; only when all five are outside or missing is it skipped.
-        if (!bl.Contains(CoordHelper.Position(ebi >> 2)))
+        if (!bounds.Contains(CoordHelper.Position(ebi >> 2)))
         {
             int ret0;
-            if ((ret0 = edgeLinks[ebi | 0]) < 0 || !bl.Contains(CoordHelper.Position(ret0 >> 2)))
+            if ((ret0 = edgeLinks[ebi | 0]) < 0 || !bounds.Contains(CoordHelper.Position(ret0 >> 2)))
             {
                 int ret1;
-                if ((ret1 = edgeLinks[ebi | 1]) < 0 || !bl.Contains(CoordHelper.Position(ret1 >> 2)))
+                if ((ret1 = edgeLinks[ebi | 1]) < 0 || !bounds.Contains(CoordHelper.Position(ret1 >> 2)))
                 {
                     int bs2;
-                    if ((bs2 = edgeLinks[ebi | 2]) < 0 || !bl.Contains(CoordHelper.Position(bs2 >> 2)))
+                    if ((bs2 = edgeLinks[ebi | 2]) < 0 || !bounds.Contains(CoordHelper.Position(bs2 >> 2)))
                     {
                         int r3;
-                        if ((r3 = NodeParentLookup.FindParent(edgeLinks, ebi)) < 0 || !bl.Contains(CoordHelper.Position(r3 >> 2)))
+                        if ((r3 = NodeParentLookup.FindParent(edgeLinks, ebi)) < 0 || !bounds.Contains(CoordHelper.Position(r3 >> 2)))
                         {
                             return;
                         }
@@ -577,7 +577,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
         }
     }
 
-    private void EnqueueInBounds(int ebi, int firstCoord, CubeBounds bl)
+    private void EnqueueInBounds(int ebi, int firstCoord, CubeBounds bounds)
     {
         CubeBounds mt = CubeBounds.Span(CoordHelper.Position(edgeLinks[ebi | 2] >> 2), CoordHelper.Position(firstCoord >> 2));
 
@@ -586,7 +586,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
             // A span that compares as -1 lies wholly outside and is skipped; one that compares as
             // 1 lies wholly inside, so the whole subtree is queued without any further bounds
             // tests.
-            if ((q = mt.Compare(bl)) == -1)
+            if ((q = mt.Compare(bounds)) == -1)
             {
                 return;
             }
@@ -597,25 +597,25 @@ internal abstract partial class NodeTreeBase : MeshSolver
             }
         }
 
-        EnqueueIfInside(ebi, bl);
+        EnqueueIfInside(ebi, bounds);
 
         int k;
 
         if ((k = edgeChildren[ebi | 0]) >= 0)
         {
-            EnqueueChildrenInBounds(k, ebi, bl);
+            EnqueueChildrenInBounds(k, ebi, bounds);
         }
         if ((k = edgeChildren[ebi | 1]) >= 0)
         {
-            EnqueueIfInside(k, bl);
+            EnqueueIfInside(k, bounds);
         }
         if ((k = edgeChildren[ebi | 2]) >= 0)
         {
-            EnqueueChildrenInBounds(k, ebi, bl);
+            EnqueueChildrenInBounds(k, ebi, bounds);
         }
         if ((k = edgeChildren[ebi | 3]) >= 0)
         {
-            EnqueueIfInside(k, bl);
+            EnqueueIfInside(k, bounds);
         }
     }
 
@@ -634,18 +634,18 @@ internal abstract partial class NodeTreeBase : MeshSolver
         }
     }
 
-    private void EnqueueChildrenInBounds(int ebi, int firstCoord, CubeBounds bl)
+    private void EnqueueChildrenInBounds(int ebi, int firstCoord, CubeBounds bounds)
     {
-        EnqueueIfInside(ebi, bl);
+        EnqueueIfInside(ebi, bounds);
 
         int k;
         if ((k = edgeChildren[ebi | 0]) >= 0)
         {
-            EnqueueInBounds(k, firstCoord, bl);
+            EnqueueInBounds(k, firstCoord, bounds);
         }
         if ((k = edgeChildren[ebi | 1]) >= 0)
         {
-            EnqueueInBounds(k, firstCoord, bl);
+            EnqueueInBounds(k, firstCoord, bounds);
         }
     }
 
@@ -1279,10 +1279,10 @@ internal abstract partial class NodeTreeBase : MeshSolver
         pool.Retain(ebi4);
         pool.Retain(ebi4);
 
-        Edge p = CoordHelper.Position(ebi);
-        p = p.Scale(levelShift);
+        Edge position = CoordHelper.Position(ebi);
+        position = position.Scale(levelShift);
 
-        sampleBuilder.Reset(p, clr);
+        sampleBuilder.Reset(position, clr);
 
         if (sampleFilter != null)
         {
@@ -1295,7 +1295,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
             vertexSink.Store(ebi, sampleBuilder.Output);
         }
 
-        this.ApplyTriangleSample(ebi, vi0, vi1, q, bi1, sampleBuilder, p, false, (bi5 & (1 << 7)) != 0);
+        this.ApplyTriangleSample(ebi, vi0, vi1, q, bi1, sampleBuilder, position, false, (bi5 & (1 << 7)) != 0);
 
         UpdateSeams(ebi4);
 
@@ -1835,11 +1835,11 @@ internal abstract partial class NodeTreeBase : MeshSolver
         a3 = (a1 = edgeLinks[bi4 + 2]) >> 2;
         ma = edgeLinks[bi4 + 3];
 
-        Edge p;
+        Edge position;
 
-        p = CoordHelper.Position(bi).Scale(levelShift);
+        position = CoordHelper.Position(bi).Scale(levelShift);
 
-        sampleBuilder.Reset(p, clr);
+        sampleBuilder.Reset(position, clr);
 
         if (sampleFilter != null)
         {
@@ -1852,7 +1852,7 @@ internal abstract partial class NodeTreeBase : MeshSolver
             vertexSink.Store(bi, sampleBuilder.Output);
         }
 
-        this.ApplyTriangleSample(bi, vi0, vi1, q, a3, sampleBuilder, p, true, (ma & (1 << 7)) != 0);
+        this.ApplyTriangleSample(bi, vi0, vi1, q, a3, sampleBuilder, position, true, (ma & (1 << 7)) != 0);
 
         UpdateSeams(bi4);
 

@@ -15,7 +15,7 @@ internal sealed class NullSink : IVertexElementWriter, ColorTarget, IDrawable, I
     }
     public void Emit(float x, float y = 0f, float z = 0f, float w = 0f) {
     }
-    public void SetColor(float r, float g = 0f, float b = 0f, float a = 0f) {
+    public void SetColor(float red, float green = 0f, float blue = 0f, float alpha = 0f) {
     }
     public void SetPosition(int x, int y = 0, int z = 0, int w = 0) {
     }

@@ -16,9 +16,9 @@ internal sealed class ReadAccessOperation : BrushPair {
 	}
 
 
-	protected override void ApplyLayers(Painter a, RenderTarget b, BufferOptions x) {
-		first.Paint(a, b, x);
-		second.Paint(a, b, x);
+	protected override void ApplyLayers(Painter painter, RenderTarget target, BufferOptions options) {
+		first.Paint(painter, target, options);
+		second.Paint(painter, target, options);
 	}
 	internal ReadAccessOperation([Borrowed] ILayerState a, [Borrowed] ILayerState b) : base(a, b) {
 	}

@@ -9,16 +9,16 @@ internal sealed class ReadWriteAccessOperation : BrushPair {
 	}
 
 
-	protected override void ApplyLayers(Painter a, RenderTarget b, BufferOptions x) {
-		RenderTarget y = b.Derive(second, (BufferOptions)1073741824);
-		first.Paint(a, b, x);
-		second.Paint(a, y, (BufferOptions)1073741824);
+	protected override void ApplyLayers(Painter painter, RenderTarget target, BufferOptions options) {
+		RenderTarget derived = target.Derive(second, (BufferOptions)1073741824);
+		first.Paint(painter, target, options);
+		second.Paint(painter, derived, (BufferOptions)1073741824);
 		IntRaster raster;
-		// When y has no raster, nothing is copied back and b keeps only first's painting.
-		if ((raster = y.Canvas.HeightsIfAllocated) == null) {
+		// When derived has no raster, nothing is copied back and target keeps only first's painting.
+		if ((raster = derived.Canvas.HeightsIfAllocated) == null) {
 			return;
 		}
-		b.Canvas.MultiplyBy(raster, x);
+		target.Canvas.MultiplyBy(raster, options);
 	}
 	internal ReadWriteAccessOperation([Borrowed] ILayerState a, [Borrowed] ILayerState b) : base(a, b) {
 	}

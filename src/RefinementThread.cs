@@ -8,13 +8,13 @@ sealed partial class RefinementThread : Callback
     /// buffer.Sync, and the refinement work runs outside the lock so other threads are not blocked.
     /// </summary>
     public override void Execute(
-      RunContext a)
+      RunContext context)
     {
-        buffer = (MeshBuffer)a.Argument;
+        buffer = (MeshBuffer)context.Argument;
 
         ThreadLock sync = buffer.Sync;
 
-        while (!a.IsCancelled)
+        while (!context.IsCancelled)
         {
             if (buffer.Stopping) { break; }
 

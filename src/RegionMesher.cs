@@ -79,13 +79,13 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 		this.checkQueue = builder.Build(false, false, -1);
 	}
 
-	public override void Attach(IDataSource a)
+	public override void Attach(IDataSource source)
 	{
-		base.Attach(a);
+		base.Attach(source);
 		this.corners = (IntVec3)this.materialSource.GetAttribute(VertexAttribute.Corners);
 		this.positions = (DoubleVec3)this.materialSource.GetAttribute(VertexAttribute.Positions);
 		this.errors = this.materialSource.GetFloats(VertexAttribute.Errors);
-		this.context = a.Settings;
+		this.context = source.Settings;
 		this.storage = this.context.Storage;
 		this.checkQueue.Options.Context = this.context;
 	}
@@ -115,7 +115,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 	/// This can be called from another thread, so pendingChanges is only touched while inside the
 	/// storage lock.
 	/// </summary>
-	public void NotifyTyped(RegionChange a)
+	public void NotifyTyped(RegionChange value)
 	{
 		if (this.storage == null)
 		{
@@ -125,7 +125,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 		this.storage.Enter();
 		try
 		{
-			if (a.Layer != this.layer)
+			if (value.Layer != this.layer)
 			{
 				return;
 			}
@@ -135,7 +135,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 				this.pendingChanges = TileCoverage.Create(this.layer);
 			}
 
-			this.pendingChanges.Add(a.Rect);
+			this.pendingChanges.Add(value.Rect);
 		}
 		finally
 		{
@@ -143,13 +143,13 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 		}
 	}
 
-	public override void Move(int a, int b)
+	public override void Move(int cell, int edge)
 	{
 	}
 
-	public override void Select(int a)
+	public override void Select(int cell)
 	{
-		this.Visit(a, false);
+		this.Visit(cell, false);
 	}
 
 	/// <summary>
@@ -224,10 +224,10 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 	}
 
 	/// <summary>
-	/// The value a being true means the results are discarded. Each result unlocks its slot and
+	/// The value discard being true means the results are discarded. Each result unlocks its slot and
 	/// clears bit 7, the in-flight bit; bit 0, the dirty bit, is kept.
 	/// </summary>
-	private void CollectResults(bool a)
+	private void CollectResults(bool discard)
 	{
 		while (this.checkQueue.HasResults)
 		{
@@ -253,7 +253,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 			if (index >= 0)
 			{
 				this.regionCache.Unlock(index);
-				if (!a)
+				if (!discard)
 				{
 					mode = result.Value;
 					this.regionModes[index] = mode;
@@ -267,10 +267,10 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 	/// Flags every cached region that overlaps the changed rectangle at the finest level, so the
 	/// next query re-checks it. It always returns true so that Bind keeps iterating.
 	/// </summary>
-	private bool MarkDirty(CubemapRect a)
+	private bool MarkDirty(CubemapRect dirtyRect)
 	{
 		int level = this.layer.Count - 1;
-		CubeBounds changed = CubemapMath.RectToBounds(a, level);
+		CubeBounds changed = CubemapMath.RectToBounds(dirtyRect, level);
 		for (int i = 0; i < this.regionCache.Capacity2; i++)
 		{
 			CubemapRect rect = this.regionCache.KeyAt(i);
@@ -303,13 +303,13 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 
 	/// <summary>
 	/// The results mean: 0 is empty, so skip it; 1 is full or assumed full, so emit it whole; 2 is
-	/// a check in flight, so revisit with b true; 3 is partial, so subdivide. When b is true no new
+	/// a check in flight, so revisit with noQueue true; 3 is partial, so subdivide. When noQueue is true no new
 	/// jobs are queued.
 	/// </summary>
-	private int QueryRegion(CubemapRect a, bool b)
+	private int QueryRegion(CubemapRect rect, bool noQueue)
 	{
-		int index = this.regionCache.IndexOf(a, true);
-		if (b)
+		int index = this.regionCache.IndexOf(rect, true);
+		if (noQueue)
 		{
 			if (index >= 0)
 			{
@@ -357,17 +357,17 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 			{
 				// A dirty region is re-queued and locked, so LRU eviction cannot reuse its slot
 				// before the result arrives.
-				this.checkQueue.Enqueue(Pair<ILayerCanvas, CubemapRect>.Create(this.layer, a));
+				this.checkQueue.Enqueue(Pair<ILayerCanvas, CubemapRect>.Create(this.layer, rect));
 				this.regionCache.Lock(index);
 				this.regionFlags[index] |= -128;
 				return 2;
 			}
 			if (index < 0)
 			{
-				this.checkQueue.Enqueue(Pair<ILayerCanvas, CubemapRect>.Create(this.layer, a));
+				this.checkQueue.Enqueue(Pair<ILayerCanvas, CubemapRect>.Create(this.layer, rect));
 				// Fetch returns the inserted slot encoded as -1 - index. Until the check returns,
 				// the region counts as partial and is drawn whole.
-				index = -1 - this.regionCache.Fetch(a, WriteMode2.None, true);
+				index = -1 - this.regionCache.Fetch(rect, WriteMode2.None, true);
 				this.regionModes[index] = MirrorMode.Partial;
 				this.regionFlags[index] = -128;
 				return 1;
@@ -376,43 +376,43 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 		return 3;
 	}
 
-	private void Visit(int a, bool b)
+	private void Visit(int node, bool noQueue)
 	{
-		IntVector4 corner = this.chunkData.GetCorners(a);
+		IntVector4 corner = this.chunkData.GetCorners(node);
 		CubemapRect region = this.GetRegion(corner.Z, corner.W);
 		int mask;
-		int state = this.QueryRegion(region, b);
+		int state = this.QueryRegion(region, noQueue);
 		switch (state)
 		{
 			case 0:
 				return;
 			case 1:
-				this.chunkData.SetMarks(a);
+				this.chunkData.SetMarks(node);
 				// 15 means all four quadrants are drawn.
-				this.Add(new MeshJob(a, 15, this.currentEdge));
+				this.Add(new MeshJob(node, 15, this.currentEdge));
 				return;
 			case 2:
 				// While a check is pending, the chunk is re-walked in non-queuing mode so the
 				// cached mode or the full fallback is used.
-				this.Visit(a, true);
+				this.Visit(node, true);
 				return;
 			default:
 				mask = 15;
 				if (region.Width > this.minSize && region.Height > this.minSize)
 				{
-					Vector3 position = this.positions.GetVector(a);
+					Vector3 position = this.positions.GetVector(node);
 					double distance = this.viewpoint.SquaredDistance(position.X, position.Y, position.Z);
 					// A chunk is refined only when it is larger than minSize on both axes and its
 					// screen error exceeds the squared view distance; otherwise it is drawn with
 					// every quadrant set.
-					if (this.quality.GetScreenError(this.errors[a << 1], distance, false) > this.viewDistanceSquared)
+					if (this.quality.GetScreenError(this.errors[node << 1], distance, false) > this.viewDistanceSquared)
 					{
 						bool pending = false;
 						mask = 0;
 						for (int i = 0; i < 4; i++)
 						{
 							int child;
-							if ((child = this.chunkData.FindNeighbor(a, i)) != -1)
+							if ((child = this.chunkData.FindNeighbor(node, i)) != -1)
 							{
 								// A negative neighbour means a child that is not loaded. The
 								// parent covers that quadrant, and a second region check decides
@@ -421,7 +421,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 								{
 									mask |= 1 << i;
 									int other = ArrayUtil2<int>.Pick(i, corner.X, corner.Z, corner.Y, corner.W);
-									state = this.QueryRegion(this.GetRegion(a, other), b);
+									state = this.QueryRegion(this.GetRegion(node, other), noQueue);
 									if (state >= 1 && state <= 3)
 									{
 										pending = true;
@@ -429,7 +429,7 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 								}
 								else
 								{
-									this.Visit(child, b);
+									this.Visit(child, noQueue);
 								}
 							}
 						}
@@ -445,8 +445,8 @@ internal sealed partial class RegionMesher : BatchedElementBase<MeshJob>, IFloat
 				{
 					return;
 				}
-				this.Add(new MeshJob(a, mask, this.currentEdge));
-				this.chunkData.SetMarks(a);
+				this.Add(new MeshJob(node, mask, this.currentEdge));
+				this.chunkData.SetMarks(node);
 				return;
 		}
 	}

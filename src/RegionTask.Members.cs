@@ -21,7 +21,7 @@ internal sealed partial class RegionTask
         {
             for (int column = 0; column < region.Width; column++)
             {
-                Edge p = CubemapMath.FaceToCube(region.Left + column, region.Top + row, region.Face, cubeSize);
+                Edge point = CubemapMath.FaceToCube(region.Left + column, region.Top + row, region.Face, cubeSize);
                 Sample sample = Sample.Empty;
                 Vector3 position, up, hit, normal;
                 if (sphere.IsEmpty)
@@ -30,16 +30,16 @@ internal sealed partial class RegionTask
                 }
                 else if (!hasSource)
                 {
-                    geometry.Split(p.X, p.Y, p.Z, 0d, out position, out up);
+                    geometry.Split(point.X, point.Y, point.Z, 0d, out position, out up);
                     Box ray = new Box(origin.Add(up.Multiply(reach)), up.Multiply(-1d));
                     if (model.RayCast(ray, out hit, out normal, 2d * reach))
                         sample = new Sample(targetRange.ToIndex(hit.Subtract(origin).Dot(up) - w));
                 }
                 else
                 {
-                    Sample height = source.GetAt(p.X, p.Y, p.Z);
+                    Sample height = source.GetAt(point.X, point.Y, point.Z);
                     double elevation = source.Range.ValueAt(height.Elevation);
-                    geometry.Split(p.X, p.Y, p.Z, elevation, out position, out up);
+                    geometry.Split(point.X, point.Y, point.Z, elevation, out position, out up);
                     Vector3 start = origin.Add(position);
                     // The nearer of the outward and inward hits gives the signed displacement.
                     double displacement = 0d;

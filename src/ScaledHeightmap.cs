@@ -73,22 +73,22 @@ internal sealed class ScaledHeightmap : HeightmapBase {
         return layer.Repeat(lod);
     }
 
-    public override ILayerCanvas Crop(Int32 x, Int32 y, Boolean flag) {
+    public override ILayerCanvas Crop(Int32 x, Int32 y, Boolean swap) {
         if (SourceBase.IsCompatible(x, y, Flags)) {
             return this;
         }
         try {
-            return Source.Acquire().Crop(x, y, flag).Repeat(Size);
+            return Source.Acquire().Crop(x, y, swap).Repeat(Size);
         } finally {
             Dispose();
         }
     }
 
-    protected override void DrawTileInto(CubemapRect rect, Int32 scale, HeightmapRegion target, Int32 targetX, Int32 targetY, Int32 width, Int32 height, BufferOptions mode, Boolean flag) {
+    protected override void DrawTileInto(CubemapRect rect, Int32 scale, HeightmapRegion target, Int32 targetX, Int32 targetY, Int32 width, Int32 height, BufferOptions mode, Boolean flip) {
         // When the requested step covers whole source cells, the copy goes straight to the source
         // with no interpolation.
         if (scale >> levelShift >= 1) {
-            Source.Clone(rect.ScaleByPowerOfTwo(-levelShift), mode, scale >> levelShift, target, targetX, targetY, flag);
+            Source.Clone(rect.ScaleByPowerOfTwo(-levelShift), mode, scale >> levelShift, target, targetX, targetY, flip);
             return;
         }
         Int32 step = fractionMask + 1;
@@ -127,7 +127,7 @@ internal sealed class ScaledHeightmap : HeightmapBase {
                 } else {
                     skipX = 0;
                 }
-                region.CopyRegion(region.Offset((tx - left) >> levelShift, (ty - top) >> levelShift), target, targetX + column, targetY + row, columnEnd - column + 1, rowEnd - row + 1, skipX, skipY, count, flag);
+                region.CopyRegion(region.Offset((tx - left) >> levelShift, (ty - top) >> levelShift), target, targetX + column, targetY + row, columnEnd - column + 1, rowEnd - row + 1, skipX, skipY, count, flip);
             }
         }
         region.Recycle();

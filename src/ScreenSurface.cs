@@ -117,14 +117,14 @@ internal sealed partial class ScreenSurface : RenderSurfaceBase, IHasPrimary, IH
             return false;
 
         // Perform camera culling on the sample
-        bool t;
+        bool outside;
         if (camera.IsEnabled) {
             // The offset from the sample to the view is rotated into frame axes before the camera
             // test.
             v = frame.ToWorld(tx, ty, tz);
-            t = !camera.Intersects(v.X, v.Y, v.Z, radii[index]);
+            outside = !camera.Intersects(v.X, v.Y, v.Z, radii[index]);
         } else
-            t = false;
+            outside = false;
 
         // Calculate the refinement terms
         double u = MathUtil.Sqrt(w);
@@ -139,7 +139,7 @@ internal sealed partial class ScreenSurface : RenderSurfaceBase, IHasPrimary, IH
             edge = r * 2;
 
         // Adjust the threshold for the camera
-        threshold = camera.AdjustThreshold(threshold, w, t);
+        threshold = camera.AdjustThreshold(threshold, w, outside);
 
         // Calculate the slope taper
         double map;
@@ -225,7 +225,7 @@ internal sealed partial class ScreenSurface : RenderSurfaceBase, IHasPrimary, IH
         }
 
         // Do dead-zone taper
-        return camera.Measure(edge, w, t) > snapDistanceSquared;
+        return camera.Measure(edge, w, outside) > snapDistanceSquared;
     }
 
     ///<inheritdoc />

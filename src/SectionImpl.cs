@@ -105,9 +105,9 @@ internal sealed class SectionImpl : GeometryBase
         }
     }
 
-    private void ReadFloats(BinaryStream stream, Mesh mesh, NameFlags flag, VertexAttribute attribute, int count)
+    private void ReadFloats(BinaryStream stream, Mesh mesh, NameFlags formatFlag, VertexAttribute attribute, int count)
     {
-        if ((format & flag) != 0)
+        if ((format & formatFlag) != 0)
         {
             stream.ReadSingles(mesh.GetFloats(attribute), 0, count);
         }

@@ -109,24 +109,24 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		Pair<Shape[], TransformTable[]> sorted = Shape_Infos_Init();
 
-		HeightmapRegion height_Load_Info2 = height_Load_Info;
+		HeightmapRegion scratch = height_Load_Info;
 
-		int num2 = sorted.First.Length;
+		int shapeIndex = sorted.First.Length;
 
 		// Each hit shape rasterizes into the scratch region, which is then transformed back into
 		// tile space and merged into the page. On the first hit a scratch buffer is created, so
 		// the page itself receives the first shape's result directly.
-		while ((num2 = num2 - 1) >= 0)
+		while ((shapeIndex = shapeIndex - 1) >= 0)
 		{
 			TransformTable table;
 
-			if ((table = sorted.Second[num2]) != null)
+			if ((table = sorted.Second[shapeIndex]) != null)
 			{
 				ViewTransform transform;
 
 				if ((transform = table.Lookup(face)) != null)
 				{
-					Shape shape_Info_Base = sorted.First[num2];
+					Shape shape_Info_Base = sorted.First[shapeIndex];
 
 					IVectorShape vector_Shape = shape_Info_Base.VectorShape;
 
@@ -134,19 +134,19 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 					{
 						Rect2d other = transform.TransformRect(bounds_2d);
 
-						double num3 = transform.ScaleValue(World_Scale, false);
+						double scale = transform.ScaleValue(World_Scale, false);
 
-						if (vector_Shape.Measure(other, -shape_Info_Base.Falloff / num3, transform.Simplify()) != -1 && shape_Info_Base.Tiles.TryRoute(height_Load_Info2, other, num3, Visibility.Visible, face, transform.Simplify()))
+						if (vector_Shape.Measure(other, -shape_Info_Base.Falloff / scale, transform.Simplify()) != -1 && shape_Info_Base.Tiles.TryRoute(scratch, other, scale, Visibility.Visible, face, transform.Simplify()))
 						{
-							height_Load_Info2.ApplyTransform(0, 0, height_Load_Info2.Width, height_Load_Info2.Height, transform.Matrix);
+							scratch.ApplyTransform(0, 0, scratch.Width, scratch.Height, transform.Matrix);
 
-							if (height_Load_Info2 == height_Load_Info)
+							if (scratch == height_Load_Info)
 							{
-								height_Load_Info2 = HeightmapRegion.Create(height_Load_Info.Width, height_Load_Info.Height, height_Load_Info.Layers, false);
+								scratch = HeightmapRegion.Create(height_Load_Info.Width, height_Load_Info.Height, height_Load_Info.Layers, false);
 							}
 							else
 							{
-								height_Load_Info.CopyFrom(height_Load_Info2, 0, 0, 0, 0, height_Load_Info.Width, height_Load_Info.Height, height_Load_Info.Layers, false);
+								height_Load_Info.CopyFrom(scratch, 0, 0, 0, 0, height_Load_Info.Width, height_Load_Info.Height, height_Load_Info.Layers, false);
 							}
 						}
 					}
@@ -155,9 +155,9 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 		}
 
 		// Only a scratch buffer allocated here is recycled. The page buffer stays in the cache.
-		if (height_Load_Info2 != height_Load_Info)
+		if (scratch != height_Load_Info)
 		{
-			height_Load_Info2.Recycle();
+			scratch.Recycle();
 		}
 
 		// A page no shape covers is released and set to null, so readers see it as empty and fill
@@ -199,7 +199,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	/// preparation stops the add. Pages under the shape are evicted while the lock is held, and
 	/// change notices are queued after the lock is released.
 	/// </summary>
-	public Shape Store(Shape a, bool b = false)
+	public Shape Store(Shape item, bool replace = false)
 	{
 		Height_Infos.EnterLock();
 
@@ -209,12 +209,12 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		try
 		{
-			if (Shape_Infos.Contains(a))
+			if (Shape_Infos.Contains(item))
 			{
-				return a;
+				return item;
 			}
 
-			if ((shape_Info_Base = Evict(a, b)) == null)
+			if ((shape_Info_Base = Evict(item, replace)) == null)
 			{
 				return null;
 			}
@@ -240,25 +240,25 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	}
 
 	/// <summary>
-	/// Prepares a shape for storage. With b set it is rescaled for cubemaps, or reprojected into
+	/// Prepares a shape for storage. With force set it is rescaled for cubemaps, or reprojected into
 	/// the grid's coordinate system. The falloff is scaled by the unit ratio, so a falloff of 10
 	/// with feet-to-meters (0.3048/1) becomes 3.048.
 	/// </summary>
-	public Shape Evict(Shape a, bool b = false)
+	public Shape Evict(Shape item, bool force = false)
 	{
-		Shape shape_Info_Base = a;
+		Shape shape_Info_Base = item;
 
-		if (b)
+		if (force)
 		{
 			if (IsCubemap)
 			{
-				shape_Info_Base = a.CreateScaled(Shape_Accuracy_Base);
+				shape_Info_Base = item.CreateScaled(Shape_Accuracy_Base);
 			}
 			else
 			{
-				double num = a.VectorShape.Anchor.PrimaryUnit.Factor / Spatial_Base_Base.CoordSystem.PrimaryUnit.Factor;
+				double unitRatio = item.VectorShape.Anchor.PrimaryUnit.Factor / Spatial_Base_Base.CoordSystem.PrimaryUnit.Factor;
 
-				shape_Info_Base = a.CreateAt(Spatial_Base_Base.CoordSystem, Shape_Accuracy_Base).WithFalloff(a.Falloff * num);
+				shape_Info_Base = item.CreateAt(Spatial_Base_Base.CoordSystem, Shape_Accuracy_Base).WithFalloff(item.Falloff * unitRatio);
 			}
 		}
 
@@ -269,7 +269,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	/// Removes a shape. Its bounds must be taken before the sorted arrays are cleared, because
 	/// Bounds_Of_Shapes finds the shape in those arrays.
 	/// </summary>
-	public void Touch(Shape a)
+	public void Touch(Shape item)
 	{
 		Height_Infos.EnterLock();
 
@@ -277,12 +277,12 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		try
 		{
-			if (!Shape_Infos.Remove(a))
+			if (!Shape_Infos.Remove(item))
 			{
 				return;
 			}
 
-			array = Bounds_Of_Shapes(a);
+			array = Bounds_Of_Shapes(item);
 
 			Shapes_Arr = null;
 
@@ -352,11 +352,11 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 			// copied, or its area is reset when that page holds no data.
 			LodPartList heights = Height_Cache_Array_Indices_Request(bounds, level_of_detail);
 
-			int heights2 = 0;
+			int index = 0;
 
-			while (heights2 < heights.Count)
+			while (index < heights.Count)
 			{
-				LodPart height_Loaded_Entry = heights.GetAt(heights2);
+				LodPart height_Loaded_Entry = heights.GetAt(index);
 
 				HeightmapRegion height;
 
@@ -369,7 +369,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 					height.CopyLayersFrom(arr, height_Loaded_Entry.Flags, height_Loaded_Entry.Level, layers, height_Loaded_Entry.X, height_Loaded_Entry.Width, x + height_Loaded_Entry.Offset, y + height_Loaded_Entry.Stride, height_Loaded_Entry.Y, height_Loaded_Entry.Height, ErrorCode.None);
 				}
 
-				heights2++;
+				index++;
 			}
 
 			Height_Cache_Array_Indices_Pool.Return(heights);
@@ -493,11 +493,11 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		Orientation tds = bounds.Face;
 
-		for (int num = 0; num < sorted.First.Length; num++)
+		for (int index = 0; index < sorted.First.Length; index++)
 		{
 			TransformTable table;
 
-			if ((table = sorted.Second[num]) == null)
+			if ((table = sorted.Second[index]) == null)
 			{
 				continue;
 			}
@@ -509,7 +509,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 				continue;
 			}
 
-			Shape shape_Info_Base = sorted.First[num];
+			Shape shape_Info_Base = sorted.First[index];
 
 			IVectorShape vector_Shape = shape_Info_Base.VectorShape;
 
@@ -671,15 +671,15 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	{
 		Pair<Shape[], TransformTable[]> sorted = Shape_Infos_Init();
 
-		int num = sorted.First.Length;
+		int index = sorted.First.Length;
 
-		while (--num >= 0)
+		while (--index >= 0)
 		{
-			if (sorted.First[num] == shape)
+			if (sorted.First[index] == shape)
 			{
 				TransformTable table;
 
-				if ((table = sorted.Second[num]) == null)
+				if ((table = sorted.Second[index]) == null)
 				{
 					break;
 				}
@@ -706,16 +706,16 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		int Length = Height_Infos.entries.Length;
 
-		int num = 0;
+		int slot = 0;
 
-		while (num < Length)
+		while (slot < Length)
 		{
-			long num2;
+			long pageKey;
 
-			if ((num2 = Height_Infos.FindPageKey(Store_Index, num)) != -1)
+			if ((pageKey = Height_Infos.FindPageKey(Store_Index, slot)) != -1)
 			{
 				// 1073741824 is 2^30, the full tile extent used to decode a page key.
-				LodTile current = LodCodec.DecodeTile(LodCodec.StripLevel(num2), 1073741824, 1073741824);
+				LodTile current = LodCodec.DecodeTile(LodCodec.StripLevel(pageKey), 1073741824, 1073741824);
 
 				CubemapRect[] array = hzmps_bounds;
 
@@ -725,7 +725,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 					{
 						try
 						{
-							Height_Infos.EvictPage(Store_Index, num2);
+							Height_Infos.EvictPage(Store_Index, pageKey);
 						}
 						catch (ArchiveIoException ex)
 						{
@@ -737,7 +737,7 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 				}
 			}
 
-			num++;
+			slot++;
 		}
 	}
 

@@ -52,8 +52,8 @@ internal sealed partial class SmoothRefiner : TileSearchBase, IResettable, IScat
     public SmoothRefiner() {
         this.Tolerance = 256f;
     }
-    public override void Attach(IDataSource e) {
-        base.Attach(e);
+    public override void Attach(IDataSource source) {
+        base.Attach(source);
         this.positions = (DoubleVec3)materialSource.GetAttribute(VertexAttribute.Position);
         this.radii = materialSource.GetFloats(VertexAttribute.Radius);
         this.errorMetrics = materialSource.GetFloats(VertexAttribute.ErrorMetric);
@@ -70,7 +70,7 @@ internal sealed partial class SmoothRefiner : TileSearchBase, IResettable, IScat
         }
         this.Apply(Orientation.All);
     }
-    public override void Move(int a, int b) {
+    public override void Move(int cell, int edge) {
     }
     public override void Select(int index) {
         Vector3 position = this.positions.GetVector(index);

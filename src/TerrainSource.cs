@@ -20,17 +20,17 @@ sealed class TerrainSource : DisposableBase, IDescribable
     /// <summary>
     /// Reports only a missing heightmap when canvas is absent; the geometry check needs the canvas.
     /// </summary>
-    public void Validate(ErrorCollector a)
+    public void Validate(ErrorCollector errors)
     {
         if (canvas == null)
         {
-            a.Add("heightmap", ConfigMessageFactory.Required(), null);
+            errors.Add("heightmap", ConfigMessageFactory.Required(), null);
             return;
         }
 
         if (canvas.Source == null && model == null)
         {
-            a.Add("geometry", ConfigMessageFactory.Required(), null);
+            errors.Add("geometry", ConfigMessageFactory.Required(), null);
         }
     }
 

@@ -56,8 +56,8 @@ internal sealed partial class ThresholdRefiner : TileSearchBase, IResettable, IS
     public ThresholdRefiner() {
         Tolerance = 256f;
     }
-    public override void Attach(IDataSource a) {
-        base.Attach(a);
+    public override void Attach(IDataSource source) {
+        base.Attach(source);
         positions = (DoubleVec3)materialSource.GetAttribute(VertexAttribute.Position);
         radii = materialSource.GetFloats(VertexAttribute.Radius);
         errorMetrics = materialSource.GetFloats(VertexAttribute.ErrorMetric);
@@ -74,13 +74,13 @@ internal sealed partial class ThresholdRefiner : TileSearchBase, IResettable, IS
         }
         Apply(Orientation.All);
     }
-    public override void Move(int a, int off) {
+    public override void Move(int cell, int off) {
     }
-    public override void Select(int f) {
+    public override void Select(int cell) {
         // Without a frame, camera or positive tolerance, refinement is driven by the clip mask
         // alone.
         useMetric = frame != null && camera != null && toleranceSquared > 0f;
-        Refine(f, startMask);
+        Refine(cell, startMask);
     }
     private void Refine(int node, int mask) {
         Vector3 position;
@@ -105,15 +105,15 @@ internal sealed partial class ThresholdRefiner : TileSearchBase, IResettable, IS
             }
         }
         culled = 0;
-        for (int b = 0; b < 4; b++) {
-            int child = chunkData.GetChild(node, b);
+        for (int slot = 0; slot < 4; slot++) {
+            int child = chunkData.GetChild(node, slot);
             if (child == -1) {
                 continue;
             }
             if (child == -2) {
-                Bounds3 bounds = ComputeBounds(node, b);
+                Bounds3 bounds = ComputeBounds(node, slot);
                 if (ClipMaskExtensions.ComputeMask(cursor, bounds.Center, bounds.Radius, mask) == -1) {
-                    culled |= 1 << b;
+                    culled |= 1 << slot;
                 }
             }
             else {

@@ -50,13 +50,13 @@ internal struct TreeNodeAccess : IBlockProcessor<Bounds32, Vector3, Affine3d, do
         // reverse: the node is in the first tree and the seed in the second, so the seed is mapped back.
         Bounds32 other = Map(seed, context, reverse);
         int first = node * ChildCount;
-        double[] d = new double[ChildCount];
+        double[] distances = new double[ChildCount];
         for (int i = 0; i < ChildCount; i++)
         {
             int child = children[first + i];
-            d[i] = child < 0 ? double.MaxValue : Distance(bounds[child], other);
+            distances[i] = child < 0 ? double.MaxValue : Distance(bounds[child], other);
         }
-        return ArrayUtil.SortOrder(d[0], d[1], d[2], d[3], d[4], d[5], d[6], d[7]);
+        return ArrayUtil.SortOrder(distances[0], distances[1], distances[2], distances[3], distances[4], distances[5], distances[6], distances[7]);
     }
 
     /// <summary>The box holding the transformed (or inversely transformed) corners of a box.</summary>

@@ -76,7 +76,7 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		this.MinDistance = 16f;
 	}
 
-	public void Flush(VisitorAction a = null)
+	public void Flush(VisitorAction action = null)
 	{
 		if (this.mesher == null)
 		{
@@ -91,9 +91,9 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 				this.Apply(Orientation.All);
 			}
 		}
-		if (a != null)
+		if (action != null)
 		{
-			a(this.cursor, this.mesher);
+			action(this.cursor, this.mesher);
 		}
 
 		if (this.cursor == null)
@@ -119,10 +119,10 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		base.Detach();
 	}
 
-	public override void Move(int a, int b)
+	public override void Move(int cell, int edge)
 	{
 		IntVector4 corner;
-		int collapse = this.heightSource.GetCollapse(a, b, out corner);
+		int collapse = this.heightSource.GetCollapse(cell, edge, out corner);
 
 		Vector3 p0 = this.positions.GetVector(corner.X);
 		Vector3 p1 = this.positions.GetVector(corner.Y);
@@ -164,8 +164,8 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		}
 		// The top is the chunk's maximum height plus the view-dependent padding, and each corner
 		// is lifted along one shared direction.
-		float top = (float)(this.ranges[a << 1 | 1] + distance);
-		Vector3 direction = MathModelExtensions.DirectionAt(this.model, this.corners.GetVec3(a).ShiftRight(this.shift));
+		float top = (float)(this.ranges[cell << 1 | 1] + distance);
+		Vector3 direction = MathModelExtensions.DirectionAt(this.model, this.corners.GetVec3(cell).ShiftRight(this.shift));
 		Vector3 p0Top = p0.Add(direction.Multiply((double)(top - h0)));
 		Vector3 p1Top = p1.Add(direction.Multiply((double)(top - h1)));
 		Vector3 p2Top = p2.Add(direction.Multiply((double)(top - h2)));
@@ -173,34 +173,34 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		this.mesher.AddCube(p0, p0Top, p3, p3Top, p2, p2Top, p1, p1Top);
 	}
 
-	public override void Select(int a)
+	public override void Select(int cell)
 	{
 		// Without a cursor the sphere test is skipped; int.MaxValue marks it as skipped.
-		this.Search(a, this.cursor == null ? int.MaxValue : 0);
+		this.Search(cell, this.cursor == null ? int.MaxValue : 0);
 	}
 
-	private void Search(int a, int b)
+	private void Search(int node, int skipMask)
 	{
-		Vector3 position = this.positions.GetVector(a);
-		float radius = this.radii[a];
+		Vector3 position = this.positions.GetVector(node);
+		float radius = this.radii[node];
 		double distance;
-		if (b != int.MaxValue)
+		if (skipMask != int.MaxValue)
 		{
-			int offset = a << 1;
-			double height = this.ranges[offset | 1] - this.heights[a];
-			offset += a;
+			int offset = node << 1;
+			double height = this.ranges[offset | 1] - this.heights[node];
+			offset += node;
 			Vector3 up = this.model.Evaluate(this.corners.Data[offset] >> this.shift, this.corners.Data[offset + 1] >> this.shift, this.corners.Data[offset + 2] >> this.shift);
-			b = ClipMaskExtensions.ComputeMask(this.cursor, position, (double)radius, up.Multiply(height), b);
+			skipMask = ClipMaskExtensions.ComputeMask(this.cursor, position, (double)radius, up.Multiply(height), skipMask);
 		}
 		// A negative mask means the bounding sphere lies fully outside the cursor's clip region.
-		if (b < 0)
+		if (skipMask < 0)
 		{
 			return;
 		}
 		distance = this.viewSource.SquaredDistance(position);
 		// A chunk becomes one prism when it is small or its screen error is within limits;
 		// otherwise the walk descends into its children.
-		if (radius < this.viewRadius || this.quality.GetScreenError(this.errors[a << 1], distance, true) < this.viewDistanceSquared)
+		if (radius < this.viewRadius || this.quality.GetScreenError(this.errors[node << 1], distance, true) < this.viewDistanceSquared)
 		{
 			double extra;
 			if (this.minDistanceSquared > 0f)
@@ -211,10 +211,10 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 			{
 				extra = 0d;
 			}
-			float bottom = this.ranges[a << 1];
-			float top = (float)(this.ranges[a << 1 | 1] + extra);
-			IntVector4 corner = this.chunkData.GetCorners(a);
-			Vector3 direction = MathModelExtensions.DirectionAt(this.model, this.corners.GetVec3(a).ShiftRight(this.shift));
+			float bottom = this.ranges[node << 1];
+			float top = (float)(this.ranges[node << 1 | 1] + extra);
+			IntVector4 corner = this.chunkData.GetCorners(node);
+			Vector3 direction = MathModelExtensions.DirectionAt(this.model, this.corners.GetVec3(node).ShiftRight(this.shift));
 			Vector3 p0 = this.positions.GetVector(corner.X).Add(direction.Multiply((double)(bottom - this.heights[corner.X])));
 			Vector3 p0Top = p0.Add(direction.Multiply((double)(top - bottom)));
 			Vector3 p1 = this.positions.GetVector(corner.Y).Add(direction.Multiply((double)(bottom - this.heights[corner.Y])));
@@ -229,13 +229,13 @@ internal sealed partial class VertexUpdater : TileSearchBase, IFloatScalar, IPat
 		for (int i = 0; i < 4; i++)
 		{
 			int child;
-			if ((child = this.chunkData.FindNeighbor(a, i)) >= 0)
+			if ((child = this.chunkData.FindNeighbor(node, i)) >= 0)
 			{
-				this.Search(child, b);
+				this.Search(child, skipMask);
 			}
 			else if (child == -2)
 			{
-				this.Move(a, i);
+				this.Move(node, i);
 			}
 		}
 	}

@@ -191,12 +191,12 @@ internal struct Sample : IEquatable<Sample>
     [HotPath]
     public Sample Blend(Sample other, BufferOptions mask = BufferOptions.All)
     {
-        // Example: other.Coverage = 536870911 (half) gives num = 536870912, so an Elevation of
+        // Example: other.Coverage = 536870911 (half) gives scale = 536870912, so an Elevation of
         // 1000 adds about 500 to other.Elevation.
-        int num = 1073741823 - other.Coverage;
-        // Coverage is combined on its own rule; the other channels use num. Unmasked channels keep
+        int scale = 1073741823 - other.Coverage;
+        // Coverage is combined on its own rule; the other channels use scale. Unmasked channels keep
         // this sample's values.
-        return new Sample(((mask & BufferOptions.Elevation) != 0) ? ScaleAddClamped(Elevation, other.Elevation, num) : Elevation, ((mask & BufferOptions.Texture) != 0) ? BlendPacked(Texture, other.Texture, num) : Texture, ((mask & BufferOptions.Material) != 0) ? BlendBytes(Material, other.Material, num) : Material, ((mask & BufferOptions.Coverage) != 0) ? CombineCoverage(Coverage, other.Coverage) : Coverage, ((mask & BufferOptions.Displacement) != 0) ? ScaleAddClamped(Displacement, other.Displacement, num) : Displacement);
+        return new Sample(((mask & BufferOptions.Elevation) != 0) ? ScaleAddClamped(Elevation, other.Elevation, scale) : Elevation, ((mask & BufferOptions.Texture) != 0) ? BlendPacked(Texture, other.Texture, scale) : Texture, ((mask & BufferOptions.Material) != 0) ? BlendBytes(Material, other.Material, scale) : Material, ((mask & BufferOptions.Coverage) != 0) ? CombineCoverage(Coverage, other.Coverage) : Coverage, ((mask & BufferOptions.Displacement) != 0) ? ScaleAddClamped(Displacement, other.Displacement, scale) : Displacement);
     }
 
     /// <summary>
@@ -210,20 +210,20 @@ internal struct Sample : IEquatable<Sample>
     {
         // Both weights sum to 65536, so weight 0 returns this sample and weight 65536 returns
         // other for the integer channels.
-        int b = 65536 - weight;
-        int c = weight;
+        int thisWeight = 65536 - weight;
+        int otherWeight = weight;
         // Products are taken in long; an int product of a 2^30 value and a 2^16 weight would
         // overflow.
-        int coverage = (int)((long)Coverage * (long)b + (long)other.Coverage * (long)c + 32678 >> 16);
-        int displacement = (int)((long)Displacement * (long)b + (long)other.Displacement * (long)c + 32678 >> 16);
-        int elevation = (int)((long)Elevation * (long)b + (long)other.Elevation * (long)c + 32678 >> 16);
+        int coverage = (int)((long)Coverage * (long)thisWeight + (long)other.Coverage * (long)otherWeight + 32678 >> 16);
+        int displacement = (int)((long)Displacement * (long)thisWeight + (long)other.Displacement * (long)otherWeight + 32678 >> 16);
+        int elevation = (int)((long)Elevation * (long)thisWeight + (long)other.Elevation * (long)otherWeight + 32678 >> 16);
         // This rescales the weight to 0..65535 for the packed texture, e.g. 65536 becomes 65535.
-        c = (int)(c * 65535L >> 16);
-        long texture = PackedColor.Lerp(Texture, other.Texture, c);
+        otherWeight = (int)(otherWeight * 65535L >> 16);
+        long texture = PackedColor.Lerp(Texture, other.Texture, otherWeight);
         // Dividing by 257 maps 0..65535 onto 0..255 for the material weights. For example, 65535 /
         // 257 = 255.
-        c /= 257;
-        long material = MaterialMath.BlendTopFour(Material, other.Material, 255 - c, c);
+        otherWeight /= 257;
+        long material = MaterialMath.BlendTopFour(Material, other.Material, 255 - otherWeight, otherWeight);
         return new Sample(elevation, texture, material, coverage, displacement);
     }
 
@@ -302,20 +302,20 @@ internal struct Sample : IEquatable<Sample>
     /// <summary>
     /// Blends the four 16-bit channels of a packed value.
     /// </summary>
-    /// <param name="a">The source.</param>
-    /// <param name="b">The destination.</param>
+    /// <param name="source">The source.</param>
+    /// <param name="destination">The destination.</param>
     /// <param name="scale">The scale.</param>
     /// <returns>The blended value.</returns>
     [HotPath]
-    internal static long BlendPacked(long a, long b, int scale)
+    internal static long BlendPacked(long source, long destination, int scale)
     {
         // A zero scale or an all-zero source leaves the destination unchanged.
-        if (scale != 0 && a != 0L)
+        if (scale != 0 && source != 0L)
         {
-            return (long)ScaleAdd((int)(a & 0xFFFFL), (int)(b & 0xFFFFL), scale) | (long)ScaleAdd((int)((a >> 16) & 0xFFFFL), (int)((b >> 16) & 0xFFFFL), scale) << 16 | (long)ScaleAdd((int)((a >> 32) & 0xFFFFL), (int)((b >> 32) & 0xFFFFL), scale) << 32 | (long)ScaleAdd((int)((a >> 48) & 0xFFFFL), (int)((b >> 48) & 0xFFFFL), scale) << 48;
+            return (long)ScaleAdd((int)(source & 0xFFFFL), (int)(destination & 0xFFFFL), scale) | (long)ScaleAdd((int)((source >> 16) & 0xFFFFL), (int)((destination >> 16) & 0xFFFFL), scale) << 16 | (long)ScaleAdd((int)((source >> 32) & 0xFFFFL), (int)((destination >> 32) & 0xFFFFL), scale) << 32 | (long)ScaleAdd((int)((source >> 48) & 0xFFFFL), (int)((destination >> 48) & 0xFFFFL), scale) << 48;
         }
 
-        return b;
+        return destination;
     }
 
     /// <summary>
@@ -353,26 +353,26 @@ internal struct Sample : IEquatable<Sample>
     /// <summary>
     /// Combines two coverages.
     /// </summary>
-    /// <param name="a">The first coverage.</param>
-    /// <param name="b">The second coverage.</param>
+    /// <param name="first">The first coverage.</param>
+    /// <param name="second">The second coverage.</param>
     /// <returns>The combined coverage.</returns>
     [HotPath]
-    private static int CombineCoverage(int a, int b)
+    private static int CombineCoverage(int first, int second)
     {
         // A zero coverage on either side returns the other side unchanged.
-        if (a == 0)
+        if (first == 0)
         {
-            return b;
+            return second;
         }
 
-        if (b == 0)
+        if (second == 0)
         {
-            return a;
+            return first;
         }
 
-        // This is the "over" rule: b + a * (1 - b). Two half coverages give about 0.75 full
+        // This is the "over" rule: second + first * (1 - second). Two half coverages give about 0.75 full
         // (805306367). The result is clamped to 0..full.
-        return (int)MathUtil.Clamp(b + (long)a * (long)(1073741823 - b) / 1073741823L, 0L, 1073741823L);
+        return (int)MathUtil.Clamp(second + (long)first * (long)(1073741823 - second) / 1073741823L, 0L, 1073741823L);
     }
 
     /// <summary>
@@ -426,21 +426,21 @@ internal struct Sample : IEquatable<Sample>
     /// <summary>
     /// Blends the bytes of a material value.
     /// </summary>
-    /// <param name="a">The source.</param>
-    /// <param name="b">The destination.</param>
+    /// <param name="source">The source.</param>
+    /// <param name="destination">The destination.</param>
     /// <param name="scale">The scale.</param>
     /// <returns>The blended value.</returns>
     [HotPath]
-    internal static long BlendBytes(long a, long b, int scale)
+    internal static long BlendBytes(long source, long destination, int scale)
     {
-        if (scale != 0 && a != 0L)
+        if (scale != 0 && source != 0L)
         {
             // The 2^30 fixed point scale is turned into an 8-bit weight by multiplying by 255 and
             // shifting right by 30. Full scale (2^30 - 1) gives 254; half gives about 127.
-            return MaterialMath.BlendTopFour(a, b, (int)(255L * scale >> 30), 255);
+            return MaterialMath.BlendTopFour(source, destination, (int)(255L * scale >> 30), 255);
         }
 
-        return b;
+        return destination;
     }
 
     /// <summary>
@@ -478,41 +478,41 @@ internal struct Sample : IEquatable<Sample>
     /// <summary>
     /// Adds a scaled 16-bit channel value.
     /// </summary>
-    /// <param name="a">The source.</param>
-    /// <param name="b">The destination.</param>
+    /// <param name="source">The source.</param>
+    /// <param name="destination">The destination.</param>
     /// <param name="scale">The scale.</param>
     /// <returns>The resulting value.</returns>
     [HotPath]
-    internal static int ScaleAdd(int a, int b, int scale)
+    internal static int ScaleAdd(int source, int destination, int scale)
     {
-        // Zero scale or a zero source returns b. Otherwise the scaled source is added to b and
+        // Zero scale or a zero source returns destination. Otherwise the scaled source is added to destination and
         // capped at 65535, the 16-bit lane maximum.
-        if (scale != 0 && a != 0)
+        if (scale != 0 && source != 0)
         {
-            return MathUtil.Min((int)((long)a * (long)scale / 1073741823L + b), 65535);
+            return MathUtil.Min((int)((long)source * (long)scale / 1073741823L + destination), 65535);
         }
 
-        return b;
+        return destination;
     }
 
     /// <summary>
     /// Adds a scaled value and clamps the result.
     /// </summary>
-    /// <param name="a">The source.</param>
-    /// <param name="b">The destination.</param>
+    /// <param name="source">The source.</param>
+    /// <param name="destination">The destination.</param>
     /// <param name="scale">The scale.</param>
     /// <returns>The resulting value.</returns>
     [HotPath]
-    internal static int ScaleAddClamped(int a, int b, int scale)
+    internal static int ScaleAddClamped(int source, int destination, int scale)
     {
-        if (scale != 0 && a != 0)
+        if (scale != 0 && source != 0)
         {
             // The sum is computed in long and clamped to plus or minus 1073741823, so two
             // near-full values cannot overflow int.
-            return (int)MathUtil.Clamp((long)a * (long)scale / 1073741823L + b, -1073741823L, 1073741823L);
+            return (int)MathUtil.Clamp((long)source * (long)scale / 1073741823L + destination, -1073741823L, 1073741823L);
         }
 
-        return b;
+        return destination;
     }
 
     /// <summary>
