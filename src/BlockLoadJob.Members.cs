@@ -1,12 +1,6 @@
 /// <summary>The names the canvas and copy code use for the three parts.</summary>
 internal partial struct BlockLoadJob<T0, T1, T2>
 {
-    public T0 kzw => First;
-
-    public T1 kzx => Second;
-
-    public T2 kzy => Third;
-
     public T0 Source => First;
 
     public T1 Target => Second;

@@ -259,7 +259,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     void OnBlockLoaded(BlockLoadJob<int, CubemapRect, BlockKey> job)
     {
         pendingJobs--;
-        BlockCache.EvictSlot(job.kzw);
+        BlockCache.EvictSlot(job.First);
     }
     /// <summary>
     /// Counts the blocks needed to cover size at each level, doubling the step until one block
@@ -473,10 +473,10 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     }
     void LoadBlock(BlockLoadJob<int, CubemapRect, BlockKey> job)
     {
-        int block = job.kzw;
-        CubemapRect rect = job.kzx;
-        int level = job.kzy.Level;
-        ErrorCode transform = job.kzy.Face;
+        int block = job.First;
+        CubemapRect rect = job.Second;
+        int level = job.Third.Level;
+        ErrorCode transform = job.Third.Face;
         ColorBuffer buffer = this.RenderTile(rect, level, transform);
         // Only the flat layout clips tiles that reach past the grid's right or bottom edge.
         if (gridPosition.Shape == SwitchState.Off)
@@ -495,7 +495,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
     void CollectRegions(BlockLoadJob<CubemapRect[], int, TileCoverage> job)
     {
         RegionCollector collector = new RegionCollector(this, TileCoverage.Create(gridPosition));
-        foreach (CubemapRect rect in job.kzw)
+        foreach (CubemapRect rect in job.First)
         {
             if (!rect.IsEmpty)
             {
@@ -504,7 +504,7 @@ abstract partial class CanvasBase : DisposableBase, ISequenced, ISourced, ILayer
                 {
                     return;
                 }
-                this.GetTilesFor(collector, rect, job.kzx);
+                this.GetTilesFor(collector, rect, job.Second);
             }
         }
         // Target is null here if the canvas became dirty during collection.

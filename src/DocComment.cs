@@ -205,13 +205,13 @@ internal sealed class DocComment : SymbolNode {
 		int start;
 		if ( syntax.Head.Kind == "WS" ) {
 			kind = BlockKind.LeadingSpace;
-			start = syntax.Second.Range.mat;
+			start = syntax.Second.Range.Start;
 			}
 		else {
 			kind = default( BlockKind );
-			start = syntax.Head.Range.mat;
+			start = syntax.Head.Range.Start;
 			}
-		return new TextNode2( TextRangeExtensions.GetTextRange( source, start, syntax.Tail.Range.ajjf ), true, true, kind );
+		return new TextNode2( TextRangeExtensions.GetTextRange( source, start, syntax.Tail.Range.End ), true, true, kind );
 		}
 
 	private static object BuildCodeBlock( SourceText source, NameSyntax syntax, ScopedSettings settings ) {
@@ -222,8 +222,8 @@ internal sealed class DocComment : SymbolNode {
 			string line;
 			lines.Add( line = syntax.GetChild( i ).GetText( source ) );
 			Point position = StringUtil.kod( line, -1 );
-			if ( !position.ajjg ) {
-				indent = MathUtil.Min( indent, position.mat );
+			if ( !position.IsEmpty ) {
+				indent = MathUtil.Min( indent, position.Start );
 				}
 			}
 		text = new CharArrayBuilder( 32 );

@@ -38,11 +38,6 @@ internal sealed class EnumFactory<T> : DescriptorBase<T>, IBuilder<T>
         return Create(name, module, equality, itemAction, flags);
     }
 
-    public static IBuilder<T> pfb(string name, TinmanModule module)
-    {
-        return Create(name, module);
-    }
-
     /// <summary>The enum type; the item action may add values before it is made.</summary>
     public override ConfigType Schema
     {

@@ -5,15 +5,6 @@ internal partial struct Point
     /// </summary>
     public static Point OfChar(char value) => new Point(value, value + 1);
 
-    /// <summary>Same as <see cref="IsEmpty"/>.</summary>
-    public bool ajjg => IsEmpty;
-
-    /// <summary>Same as <see cref="Start"/>.</summary>
-    public int mat => Start;
-
-    /// <summary>Same as <see cref="End"/>.</summary>
-    public int ajjf => End;
-
     /// <summary>The position of the last int in the range.</summary>
     public int Last => End - 1;
 
@@ -43,8 +34,6 @@ internal partial struct Point
     /// <summary>The empty range a dirty range is reset to.</summary>
     public static Point Cleared => Empty;
 
-    /// <summary>Same as <see cref="Length"/>.</summary>
-    public int ajjh => Length;
 }
 
 internal partial struct Point

@@ -929,11 +929,11 @@ internal abstract partial class EffectBase2<T0> : EffectCore<T0> where T0 : Grap
 		for (int i = 0; i < uniformData.Length; i++)
 		{
 			Point range = dirtyRanges.GetSlot(i);
-			if (!range.ajjg)
+			if (!range.IsEmpty)
 			{
 				uploaded = true;
 				dirtyRanges.SetSlot(i, Point.Cleared);
-				UploadUniformBuffer(uniformBuffers.GetSlot(i), uniformData.GetSlot(i).SetWindow(range.mat, range.ajjh));
+				UploadUniformBuffer(uniformBuffers.GetSlot(i), uniformData.GetSlot(i).SetWindow(range.Start, range.Length));
 			}
 		}
 		if (uploaded)

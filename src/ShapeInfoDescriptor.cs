@@ -61,7 +61,7 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
     /// </summary>
     private static IBinder<Alignment> CreateShapeTypes()
     {
-        IBuilder<Alignment> builder = EnumFactory<Alignment>.pfb("Tinman.Shape.Type", 
+        IBuilder<Alignment> builder = EnumFactory<Alignment>.Create("Tinman.Shape.Type", 
                     (TinmanModule)TerrainCacheConfig.Instance);
         builder.Define("Implicit", Alignment.Implicit, null);
         builder.Define("Group", Alignment.Group, null);
@@ -80,7 +80,7 @@ internal sealed class ShapeInfoDescriptor :  ConfiguratorObject<ShapeFeature>
     /// </summary>
     private static IBinder<StyleFlags2> CreateValueKinds()
     {
-        IBuilder<StyleFlags2> builder = EnumFactory<StyleFlags2>.pfb("Tinman.Shape.Value", 
+        IBuilder<StyleFlags2> builder = EnumFactory<StyleFlags2>.Create("Tinman.Shape.Value", 
                     (TinmanModule)TerrainCacheConfig.Instance);
         builder.Define("Custom", StyleFlags2.Custom, null);
         builder.Define("Vertical", StyleFlags2.Vertical, null);

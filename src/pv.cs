@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class pv : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jhm = new pv();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new pv();
 
     private pv()
     {

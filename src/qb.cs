@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qb : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jhy = new qb();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qb();
 
     private qb()
     {

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qe : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jii = new qe();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qe();
 
     private qe()
     {

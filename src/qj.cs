@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qj : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jit = new qj();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qj();
 
     private qj()
     {

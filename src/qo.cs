@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qo : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jje = new qo();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qo();
 
     private qo()
     {

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qq : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jjh = new qq();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qq();
 
     private qq()
     {

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qu : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jjr = new qu();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qu();
 
     private qu()
     {

@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed class qx : Checker<CoreTypeRegistry>
 {
-    internal static readonly Checker<CoreTypeRegistry> jjx = new qx();
+    internal static readonly Checker<CoreTypeRegistry> Instance = new qx();
 
     private qx()
     {
