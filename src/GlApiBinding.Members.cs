@@ -10,14 +10,14 @@ internal sealed partial class GlApiBinding
 
 	public static LogChannel Api => api;
 
-	private bool aebo, aebp, aebq, aebr, aebs, aebt, aebu, aebv, aebw, aebx, aeby, aebz, aeca, aecb, aecc, aecd,
-		aece, aecf, aecg, aech, aeci, aecj, aeck, aecl, aecm, aecn, aeco, aecp, aecq, aecr, aecs, aect, aecu, aecv,
-		aecw, aecx, aecy, aecz, aeda, aedb, aedc, aedd, aede, aedf, aedg, aedh, aedi, aedj, aedk, aedl, aedm, aedn,
-		aedo, aedp, aedq, aedr, aeds, aedt, aedu, aedv, aedw, aedx, aedy, aedz, aeea, aeeb, aeec, aeed, aeee, aeef,
-		aeeg, aeeh, aeei, aeej, aeek, aeel, aeem, aeen, aeeo, aeep, aeeq, aeer, aees, aeet, aeeu, aeev, aeew, aeex,
-		aeey, aeez, aefa, aefb, aefc, aefd, aefe, aeff, aefg, aefh, aefi, aefj, aefk, aefl, aefm, aefn, aefo, aefp,
-		aefq, aefr, aefs, aeft, aefu, aefv, aefw, aefx, aefy, aefz, aega, aegb, aegc, aegd, aege, aegf, aegg, aegh,
-		aegi, aegj, aegk, aegl, aegm, aegn, aego, aegp, aegq, aegr, aegs, aegt, aegu, aegv, aegw;
+	private bool hasAmdFramebufferMultisampleAdvanced, hasAmdPerformanceMonitor, hasArbBaseInstance, hasArbBindlessTexture, hasArbBufferStorage, hasArbClEvent, hasArbClearBufferObject, hasArbClearTexture, hasArbClipControl, hasArbCompressedTexturePixelStorage, hasArbComputeShader, hasArbComputeVariableGroupSize, hasArbConditionalRenderInverted, hasArbCopyImage, hasArbCullDistance, hasArbDebugOutput,
+		hasArbDirectStateAccess, hasArbEnhancedLayouts, hasArbEs31Compatibility, hasArbEs32Compatibility, hasArbEs3Compatibility, hasArbExplicitUniformLocation, hasArbFramebufferNoAttachments, hasArbGeometryShader4, hasArbGetTextureSubImage, hasArbGlSpirv, hasArbGpuShaderInt64, hasArbIndirectParameters, hasArbInternalformatQuery, hasArbInternalformatQuery2, hasArbInvalidateSubdata, hasArbMapBufferAlignment, hasArbMultiBind, hasArbMultiDrawIndirect,
+		hasArbParallelShaderCompile, hasArbPipelineStatisticsQuery, hasArbPolygonOffsetClamp, hasArbProgramInterfaceQuery, hasArbQueryBufferObject, hasArbRobustness, hasArbSampleLocations, hasArbShaderAtomicCounters, hasArbShaderImageLoadStore, hasArbShaderStorageBufferObject, hasArbShadingLanguageInclude, hasArbSparseBuffer, hasArbSparseTexture, hasArbSpirvExtensions, hasArbStencilTexturing, hasArbTextureBarrier, hasArbTextureBufferObject, hasArbTextureBufferRange,
+		hasArbTextureCompressionBptc, hasArbTextureFilterAnisotropic, hasArbTextureFilterMinmax, hasArbTextureGather, hasArbTextureMirrorClampToEdge, hasArbTextureStorage, hasArbTextureStorageMultisample, hasArbTextureView, hasArbTransformFeedbackInstanced, hasArbTransformFeedbackOverflowQuery, hasArbVertexAttribBinding, hasArbViewportArray, hasExtDebugLabel, hasExtDebugMarker, hasExtDirectStateAccess, hasExtEglImageStorage, hasExtPolygonOffsetClamp, hasExtRasterMultisample,
+		hasExtSeparateShaderObjects, hasExtShaderFramebufferFetch, hasExtShaderFramebufferFetchNonCoherent, hasExtTextureCompressionS3tc, hasExtTextureFilterMinmax, hasExtTextureSRGB, hasExtTextureSRGBDecode, hasExtTextureSRGBR8, hasExtTextureSRGBRg8, hasExtTextureStorage, hasExtWindowRectangles, hasIntelBlackholeRender, hasIntelConservativeRasterization, hasIntelFramebufferCmaa, hasIntelPerformanceQuery, hasKhrBlendEquationAdvanced, hasKhrBlendEquationAdvancedCoherent, hasKhrContextFlushControl,
+		hasKhrDebug, hasKhrNoError, hasKhrParallelShaderCompile, hasKhrRobustness, hasKhrShaderSubgroup, hasKhrTextureCompressionAstcHdr, hasKhrTextureCompressionAstcLdr, hasNvBindlessMultiDrawIndirect, hasNvBindlessMultiDrawIndirectCount, hasNvBindlessTexture, hasNvBlendEquationAdvanced, hasNvBlendEquationAdvancedCoherent, hasNvBlendMinmaxFactor, hasNvClipSpaceWScaling, hasNvCommandList, hasNvConservativeRaster, hasNvConservativeRasterDilate, hasNvConservativeRasterPreSnap,
+		hasNvConservativeRasterPreSnapTriangles, hasNvDepthBufferFloat, hasNvDrawVulkanImage, hasNvFillRectangle, hasNvFragmentCoverageToColor, hasNvFramebufferMixedSamples, hasNvFramebufferMultisampleCoverage, hasNvGpuShader5, hasNvInternalformatSampleQuery, hasNvMemoryAttachment, hasNvMemoryObjectSparse, hasNvMeshShader, hasNvPathRendering, hasNvPathRenderingSharedEdge, hasNvPrimitiveShadingRate, hasNvRepresentativeFragmentTest, hasNvSampleLocations, hasNvScissorExclusive,
+		hasNvShaderBufferLoad, hasNvShaderBufferStore, hasNvShaderSubgroupPartitioned, hasNvShaderThreadGroup, hasNvShadingRateImage, hasNvTextureBarrier, hasNvUniformBufferUnifiedMemory, hasNvVertexAttribInteger64bit, hasNvVertexBufferUnifiedMemory, hasNvViewportSwizzle, hasVersion42, hasVersion43, hasVersion44, hasVersion45, hasVersion46;
 
 	private eea aegy;
 	private eeb aegz;

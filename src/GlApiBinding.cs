@@ -79,7 +79,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 	{
 		// All three flags keep their default of false unless LoadEntryPoints set them, so this
 		// check only means something after loading has run.
-		if (!this.aegt && !this.aecd && !this.aeey)
+		if (!this.hasVersion43 && !this.hasArbDebugOutput && !this.hasKhrDebug)
 		{
 			return 0;
 		}
@@ -601,7 +601,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.feh>("glNamedRenderbufferStorageMultisampleAdvancedAMD", -1, out this.afhf, false);
 			supported &= this.llo<GlApiBinding.fko>("glRenderbufferStorageMultisampleAdvancedAMD", -1, out this.afnm, false);
-			this.aebo = supported;
+			this.hasAmdFramebufferMultisampleAdvanced = supported;
 		}
 		if (this.HasExtension("GL_AMD_performance_monitor"))
 		{
@@ -617,7 +617,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.etq>("glGetPerfMonitorGroupsAMD", -1, out this.aewo, false);
 			supported &= this.llo<GlApiBinding.etr>("glGetPerfMonitorGroupStringAMD", -1, out this.aewp, false);
 			supported &= this.llo<GlApiBinding.fli>("glSelectPerfMonitorCountersAMD", -1, out this.afog, false);
-			this.aebp = supported;
+			this.hasAmdPerformanceMonitor = supported;
 		}
 		if (this.HasExtension("GL_ARB_base_instance"))
 		{
@@ -625,7 +625,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ema>("glDrawArraysInstancedBaseInstance", -1, out this.aeoy, false);
 			supported &= this.llo<GlApiBinding.eml>("glDrawElementsInstancedBaseInstance", -1, out this.aepj, false);
 			supported &= this.llo<GlApiBinding.emn>("glDrawElementsInstancedBaseVertexBaseInstance", -1, out this.aepl, false);
-			this.aebq = supported;
+			this.hasArbBaseInstance = supported;
 		}
 		if (this.HasExtension("GL_ARB_bindless_texture"))
 		{
@@ -646,64 +646,64 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.frs>("glUniformHandleui64vARB", -1, out this.afup, false);
 			supported &= this.llo<GlApiBinding.fwn>("glVertexAttribL1ui64ARB", -1, out this.afzk, false);
 			supported &= this.llo<GlApiBinding.fwp>("glVertexAttribL1ui64vARB", -1, out this.afzm, false);
-			this.aebr = supported;
+			this.hasArbBindlessTexture = supported;
 		}
 		if (this.HasExtension("GL_ARB_buffer_storage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.egc>("glBufferStorage", -1, out this.aeja, false);
-			this.aebs = supported;
+			this.hasArbBufferStorage = supported;
 		}
 		if (this.HasExtension("GL_ARB_cl_event"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ekb>("glCreateSyncFromCLeventARB", -1, out this.aemz, false);
-			this.aebt = supported;
+			this.hasArbClEvent = supported;
 		}
 		if (this.HasExtension("GL_ARB_clear_buffer_object"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.egk>("glClearBufferData", -1, out this.aeji, false);
 			supported &= this.llo<GlApiBinding.ego>("glClearBufferSubData", -1, out this.aejm, false);
-			this.aebu = supported;
+			this.hasArbClearBufferObject = supported;
 		}
 		if (this.HasExtension("GL_ARB_clear_texture"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ehd>("glClearTexImage", -1, out this.aekb, false);
 			supported &= this.llo<GlApiBinding.ehe>("glClearTexSubImage", -1, out this.aekc, false);
-			this.aebv = supported;
+			this.hasArbClearTexture = supported;
 		}
 		if (this.HasExtension("GL_ARB_clip_control"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ehh>("glClipControl", -1, out this.aekf, false);
-			this.aebw = supported;
+			this.hasArbClipControl = supported;
 		}
 		// Some extensions add no new functions. For those, the flag is simply whether the name is
 		// advertised.
-		this.aebx = this.HasExtension("GL_ARB_compressed_texture_pixel_storage");
+		this.hasArbCompressedTexturePixelStorage = this.HasExtension("GL_ARB_compressed_texture_pixel_storage");
 		if (this.HasExtension("GL_ARB_compute_shader"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.elu>("glDispatchCompute", -1, out this.aeos, false);
 			supported &= this.llo<GlApiBinding.elw>("glDispatchComputeIndirect", -1, out this.aeou, false);
-			this.aeby = supported;
+			this.hasArbComputeShader = supported;
 		}
 		if (this.HasExtension("GL_ARB_compute_variable_group_size"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.elv>("glDispatchComputeGroupSizeARB", -1, out this.aeot, false);
-			this.aebz = supported;
+			this.hasArbComputeVariableGroupSize = supported;
 		}
-		this.aeca = this.HasExtension("GL_ARB_conditional_render_inverted");
+		this.hasArbConditionalRenderInverted = this.HasExtension("GL_ARB_conditional_render_inverted");
 		if (this.HasExtension("GL_ARB_copy_image"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ein>("glCopyImageSubData", -1, out this.aell, false);
-			this.aecb = supported;
+			this.hasArbCopyImage = supported;
 		}
-		this.aecc = this.HasExtension("GL_ARB_cull_distance");
+		this.hasArbCullDistance = this.HasExtension("GL_ARB_cull_distance");
 		if (this.HasExtension("GL_ARB_debug_output"))
 		{
 			bool supported = true;
@@ -711,7 +711,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ekh>("glDebugMessageControlARB", -1, out this.aenf, false);
 			supported &= this.llo<GlApiBinding.eki>("glDebugMessageInsertARB", -1, out this.aeng, false);
 			supported &= this.llo<GlApiBinding.eqb>("glGetDebugMessageLogARB", -1, out this.aesz, false);
-			this.aecd = supported;
+			this.hasArbDebugOutput = supported;
 		}
 		if (this.HasExtension("GL_ARB_direct_state_access"))
 		{
@@ -813,29 +813,29 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ftf>("glVertexArrayElementBuffer", -1, out this.afwc, false);
 			supported &= this.llo<GlApiBinding.ftv>("glVertexArrayVertexBuffer", -1, out this.afws, false);
 			supported &= this.llo<GlApiBinding.ftw>("glVertexArrayVertexBuffers", -1, out this.afwt, false);
-			this.aece = supported;
+			this.hasArbDirectStateAccess = supported;
 		}
-		this.aecf = this.HasExtension("GL_ARB_enhanced_layouts");
+		this.hasArbEnhancedLayouts = this.HasExtension("GL_ARB_enhanced_layouts");
 		if (this.HasExtension("GL_ARB_ES3_1_compatibility"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbe>("glMemoryBarrierByRegion", -1, out this.afec, false);
-			this.aecg = supported;
+			this.hasArbEs31Compatibility = supported;
 		}
 		if (this.HasExtension("GL_ARB_ES3_2_compatibility"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.ffw>("glPrimitiveBoundingBoxARB", -1, out this.afiu, false);
-			this.aech = supported;
+			this.hasArbEs32Compatibility = supported;
 		}
-		this.aeci = this.HasExtension("GL_ARB_ES3_compatibility");
-		this.aecj = this.HasExtension("GL_ARB_explicit_uniform_location");
+		this.hasArbEs3Compatibility = this.HasExtension("GL_ARB_ES3_compatibility");
+		this.hasArbExplicitUniformLocation = this.HasExtension("GL_ARB_explicit_uniform_location");
 		if (this.HasExtension("GL_ARB_framebuffer_no_attachments"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eoa>("glFramebufferParameteri", -1, out this.aeqy, false);
 			supported &= this.llo<GlApiBinding.eql>("glGetFramebufferParameteriv", -1, out this.aetj, false);
-			this.aeck = supported;
+			this.hasArbFramebufferNoAttachments = supported;
 		}
 		if (this.HasExtension("GL_ARB_geometry_shader4"))
 		{
@@ -846,20 +846,20 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eof>("glFramebufferTextureARB", -1, out this.aerd, false);
 			supported &= this.llo<GlApiBinding.eoj>("glFramebufferTextureFaceARB", -1, out this.aerh, false);
 			supported &= this.llo<GlApiBinding.eok>("glFramebufferTextureLayerARB", -1, out this.aeri, false);
-			this.aecl = supported;
+			this.hasArbGeometryShader4 = supported;
 		}
 		if (this.HasExtension("GL_ARB_get_texture_sub_image"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.epz>("glGetCompressedTextureSubImage", -1, out this.aesx, false);
 			supported &= this.llo<GlApiBinding.ewl>("glGetTextureSubImage", -1, out this.aezj, false);
-			this.aecm = supported;
+			this.hasArbGetTextureSubImage = supported;
 		}
 		if (this.HasExtension("GL_ARB_gl_spirv"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fls>("glSpecializeShaderARB", -1, out this.afoq, false);
-			this.aecn = supported;
+			this.hasArbGlSpirv = supported;
 		}
 		if (this.HasExtension("GL_ARB_gpu_shader_int64"))
 		{
@@ -900,27 +900,27 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.frg>("glUniform4i64vARB", -1, out this.afud, false);
 			supported &= this.llo<GlApiBinding.frk>("glUniform4ui64ARB", -1, out this.afuh, false);
 			supported &= this.llo<GlApiBinding.frm>("glUniform4ui64vARB", -1, out this.afuj, false);
-			this.aeco = supported;
+			this.hasArbGpuShaderInt64 = supported;
 		}
 		if (this.HasExtension("GL_ARB_indirect_parameters"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbk>("glMultiDrawArraysIndirectCountARB", -1, out this.afei, false);
 			supported &= this.llo<GlApiBinding.fbq>("glMultiDrawElementsIndirectCountARB", -1, out this.afeo, false);
-			this.aecp = supported;
+			this.hasArbIndirectParameters = supported;
 		}
 		if (this.HasExtension("GL_ARB_internalformat_query"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqy>("glGetInternalformativ", -1, out this.aetw, false);
-			this.aecq = supported;
+			this.hasArbInternalformatQuery = supported;
 		}
 		if (this.HasExtension("GL_ARB_internalformat_query2"))
 		{
 			// The load result is ignored, so the flag is set true whenever the name is advertised,
 			// even if the function failed to resolve.
 			this.llo<GlApiBinding.eqx>("glGetInternalformati64v", -1, out this.aetv, false);
-			this.aecr = true;
+			this.hasArbInternalformatQuery2 = true;
 		}
 		if (this.HasExtension("GL_ARB_invalidate_subdata"))
 		{
@@ -931,9 +931,9 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eyd>("glInvalidateSubFramebuffer", -1, out this.afbb, false);
 			supported &= this.llo<GlApiBinding.eye>("glInvalidateTexImage", -1, out this.afbc, false);
 			supported &= this.llo<GlApiBinding.eyf>("glInvalidateTexSubImage", -1, out this.afbd, false);
-			this.aecs = supported;
+			this.hasArbInvalidateSubdata = supported;
 		}
-		this.aect = this.HasExtension("GL_ARB_map_buffer_alignment");
+		this.hasArbMapBufferAlignment = this.HasExtension("GL_ARB_map_buffer_alignment");
 		if (this.HasExtension("GL_ARB_multi_bind"))
 		{
 			bool supported = true;
@@ -943,27 +943,27 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.efa>("glBindSamplers", -1, out this.aehy, false);
 			supported &= this.llo<GlApiBinding.efd>("glBindTextures", -1, out this.aeib, false);
 			supported &= this.llo<GlApiBinding.efi>("glBindVertexBuffers", -1, out this.aeig, false);
-			this.aecu = supported;
+			this.hasArbMultiBind = supported;
 		}
 		if (this.HasExtension("GL_ARB_multi_draw_indirect"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbh>("glMultiDrawArraysIndirect", -1, out this.afef, false);
 			supported &= this.llo<GlApiBinding.fbn>("glMultiDrawElementsIndirect", -1, out this.afel, false);
-			this.aecv = supported;
+			this.hasArbMultiDrawIndirect = supported;
 		}
 		if (this.HasExtension("GL_ARB_parallel_shader_compile"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbc>("glMaxShaderCompilerThreadsARB", -1, out this.afea, false);
-			this.aecw = supported;
+			this.hasArbParallelShaderCompile = supported;
 		}
-		this.aecx = this.HasExtension("GL_ARB_pipeline_statistics_query");
+		this.hasArbPipelineStatisticsQuery = this.HasExtension("GL_ARB_pipeline_statistics_query");
 		if (this.HasExtension("GL_ARB_polygon_offset_clamp"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fft>("glPolygonOffsetClamp", -1, out this.afir, false);
-			this.aecy = supported;
+			this.hasArbPolygonOffsetClamp = supported;
 		}
 		if (this.HasExtension("GL_ARB_program_interface_query"))
 		{
@@ -974,9 +974,9 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.euh>("glGetProgramResourceLocation", -1, out this.aexf, false);
 			supported &= this.llo<GlApiBinding.eui>("glGetProgramResourceLocationIndex", -1, out this.aexg, false);
 			supported &= this.llo<GlApiBinding.euj>("glGetProgramResourceName", -1, out this.aexh, false);
-			this.aecz = supported;
+			this.hasArbProgramInterfaceQuery = supported;
 		}
-		this.aeda = this.HasExtension("GL_ARB_query_buffer_object");
+		this.hasArbQueryBufferObject = this.HasExtension("GL_ARB_query_buffer_object");
 		if (this.HasExtension("GL_ARB_robustness"))
 		{
 			bool supported = true;
@@ -988,7 +988,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.esv>("glGetnUniformivARB", -1, out this.aevt, false);
 			supported &= this.llo<GlApiBinding.esy>("glGetnUniformuivARB", -1, out this.aevw, false);
 			supported &= this.llo<GlApiBinding.fkj>("glReadnPixelsARB", -1, out this.afnh, false);
-			this.aedb = supported;
+			this.hasArbRobustness = supported;
 		}
 		if (this.HasExtension("GL_ARB_sample_locations"))
 		{
@@ -996,26 +996,26 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eno>("glEvaluateDepthValuesARB", -1, out this.aeqm, false);
 			supported &= this.llo<GlApiBinding.eod>("glFramebufferSampleLocationsfvARB", -1, out this.aerb, false);
 			supported &= this.llo<GlApiBinding.fdi>("glNamedFramebufferSampleLocationsfvARB", -1, out this.afgg, false);
-			this.aedc = supported;
+			this.hasArbSampleLocations = supported;
 		}
 		if (this.HasExtension("GL_ARB_shader_atomic_counters"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.epb>("glGetActiveAtomicCounterBufferiv", -1, out this.aerz, false);
-			this.aedd = supported;
+			this.hasArbShaderAtomicCounters = supported;
 		}
 		if (this.HasExtension("GL_ARB_shader_image_load_store"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eeu>("glBindImageTexture", -1, out this.aehs, false);
 			supported &= this.llo<GlApiBinding.fbd>("glMemoryBarrier", -1, out this.afeb, false);
-			this.aede = supported;
+			this.hasArbShaderImageLoadStore = supported;
 		}
 		if (this.HasExtension("GL_ARB_shader_storage_buffer_object"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fll>("glShaderStorageBlockBinding", -1, out this.afoj, false);
-			this.aedf = supported;
+			this.hasArbShaderStorageBufferObject = supported;
 		}
 		if (this.HasExtension("GL_ARB_shading_language_include"))
 		{
@@ -1026,7 +1026,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.esj>("glGetNamedStringivARB", -1, out this.aevh, false);
 			supported &= this.llo<GlApiBinding.eyp>("glIsNamedStringARB", -1, out this.afbn, false);
 			supported &= this.llo<GlApiBinding.fek>("glNamedStringARB", -1, out this.afhi, false);
-			this.aedg = supported;
+			this.hasArbShadingLanguageInclude = supported;
 		}
 		if (this.HasExtension("GL_ARB_sparse_buffer"))
 		{
@@ -1036,21 +1036,21 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			// missing while the flag stays true.
 			this.llo<GlApiBinding.fcv>("glNamedBufferPageCommitmentARB", -1, out this.afft, false);
 			this.llo<GlApiBinding.fcw>("glNamedBufferPageCommitmentEXT", -1, out this.affu, false);
-			this.aedh = supported;
+			this.hasArbSparseBuffer = supported;
 		}
 		if (this.HasExtension("GL_ARB_sparse_texture"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fms>("glTexPageCommitmentARB", -1, out this.afpq, false);
-			this.aedi = supported;
+			this.hasArbSparseTexture = supported;
 		}
-		this.aedj = this.HasExtension("GL_ARB_spirv_extensions");
-		this.aedk = this.HasExtension("GL_ARB_stencil_texturing");
+		this.hasArbSpirvExtensions = this.HasExtension("GL_ARB_spirv_extensions");
+		this.hasArbStencilTexturing = this.HasExtension("GL_ARB_stencil_texturing");
 		if (this.HasExtension("GL_ARB_texture_barrier"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fnj>("glTextureBarrier", -1, out this.afqh, false);
-			this.aedl = supported;
+			this.hasArbTextureBarrier = supported;
 		}
 		if (this.HasExtension("GL_ARB_texture_buffer_object"))
 		{
@@ -1058,48 +1058,48 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			// This shares its field with core glTexBuffer, which was loaded earlier. A successful
 			// load here replaces the core pointer.
 			supported &= this.llo<GlApiBinding.fmk>("glTexBufferARB", -1, out this.afpi, false);
-			this.aedm = supported;
+			this.hasArbTextureBufferObject = supported;
 		}
 		if (this.HasExtension("GL_ARB_texture_buffer_range"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fml>("glTexBufferRange", -1, out this.afpj, false);
-			this.aedn = supported;
+			this.hasArbTextureBufferRange = supported;
 		}
-		this.aedo = this.HasExtension("GL_ARB_texture_compression_bptc");
-		this.aedp = this.HasExtension("GL_ARB_texture_filter_anisotropic");
-		this.aedq = this.HasExtension("GL_ARB_texture_filter_minmax");
-		this.aedr = this.HasExtension("GL_ARB_texture_gather");
-		this.aeds = this.HasExtension("GL_ARB_texture_mirror_clamp_to_edge");
+		this.hasArbTextureCompressionBptc = this.HasExtension("GL_ARB_texture_compression_bptc");
+		this.hasArbTextureFilterAnisotropic = this.HasExtension("GL_ARB_texture_filter_anisotropic");
+		this.hasArbTextureFilterMinmax = this.HasExtension("GL_ARB_texture_filter_minmax");
+		this.hasArbTextureGather = this.HasExtension("GL_ARB_texture_gather");
+		this.hasArbTextureMirrorClampToEdge = this.HasExtension("GL_ARB_texture_mirror_clamp_to_edge");
 		if (this.HasExtension("GL_ARB_texture_storage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fna>("glTexStorage1D", -1, out this.afpy, false);
 			supported &= this.llo<GlApiBinding.fnb>("glTexStorage2D", -1, out this.afpz, false);
 			supported &= this.llo<GlApiBinding.fnd>("glTexStorage3D", -1, out this.afqb, false);
-			this.aedt = supported;
+			this.hasArbTextureStorage = supported;
 		}
 		if (this.HasExtension("GL_ARB_texture_storage_multisample"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fnc>("glTexStorage2DMultisample", -1, out this.afqa, false);
 			supported &= this.llo<GlApiBinding.fne>("glTexStorage3DMultisample", -1, out this.afqc, false);
-			this.aedu = supported;
+			this.hasArbTextureStorageMultisample = supported;
 		}
 		if (this.HasExtension("GL_ARB_texture_view"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.foy>("glTextureView", -1, out this.afrv, false);
-			this.aedv = supported;
+			this.hasArbTextureView = supported;
 		}
 		if (this.HasExtension("GL_ARB_transform_feedback_instanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.emt>("glDrawTransformFeedbackInstanced", -1, out this.aepr, false);
 			supported &= this.llo<GlApiBinding.emv>("glDrawTransformFeedbackStreamInstanced", -1, out this.aept, false);
-			this.aedw = supported;
+			this.hasArbTransformFeedbackInstanced = supported;
 		}
-		this.aedx = this.HasExtension("GL_ARB_transform_feedback_overflow_query");
+		this.hasArbTransformFeedbackOverflowQuery = this.HasExtension("GL_ARB_transform_feedback_overflow_query");
 		if (this.HasExtension("GL_ARB_vertex_attrib_binding"))
 		{
 			bool supported = true;
@@ -1109,7 +1109,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fwg>("glVertexAttribIFormat", -1, out this.afzd, false);
 			supported &= this.llo<GlApiBinding.fxj>("glVertexAttribLFormat", -1, out this.agag, false);
 			supported &= this.llo<GlApiBinding.fxv>("glVertexBindingDivisor", -1, out this.agas, false);
-			this.aedy = supported;
+			this.hasArbVertexAttribBinding = supported;
 		}
 		if (this.HasExtension("GL_ARB_viewport_array"))
 		{
@@ -1130,14 +1130,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fxy>("glViewportArrayv", -1, out this.agav, false);
 			supported &= this.llo<GlApiBinding.fxz>("glViewportIndexedf", -1, out this.agaw, false);
 			supported &= this.llo<GlApiBinding.fya>("glViewportIndexedfv", -1, out this.agax, false);
-			this.aedz = supported;
+			this.hasArbViewportArray = supported;
 		}
 		if (this.HasExtension("GL_EXT_debug_label"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eta>("glGetObjectLabelEXT", -1, out this.aevy, false);
 			supported &= this.llo<GlApiBinding.ezg>("glLabelObjectEXT", -1, out this.afce, false);
-			this.aeea = supported;
+			this.hasExtDebugLabel = supported;
 		}
 		if (this.HasExtension("GL_EXT_debug_marker"))
 		{
@@ -1145,7 +1145,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.exw>("glInsertEventMarkerEXT", -1, out this.afau, false);
 			supported &= this.llo<GlApiBinding.ffv>("glPopGroupMarkerEXT", -1, out this.afit, false);
 			supported &= this.llo<GlApiBinding.fkf>("glPushGroupMarkerEXT", -1, out this.afnd, false);
-			this.aeeb = supported;
+			this.hasExtDebugMarker = supported;
 		}
 		if (this.HasExtension("GL_EXT_direct_state_access"))
 		{
@@ -1372,7 +1372,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ftt>("glVertexArrayVertexAttribOffsetEXT", -1, out this.afwq, false);
 			supported &= this.llo<GlApiBinding.ftu>("glVertexArrayVertexBindingDivisorEXT", -1, out this.afwr, false);
 			supported &= this.llo<GlApiBinding.ftx>("glVertexArrayVertexOffsetEXT", -1, out this.afwu, false);
-			this.aeec = supported;
+			this.hasExtDirectStateAccess = supported;
 		}
 		if (this.HasExtension("GL_EXT_EGL_image_storage"))
 		{
@@ -1381,19 +1381,19 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			// Only the tex-storage form is required. The texture-storage form is loaded and its
 			// result ignored.
 			this.llo<GlApiBinding.emz>("glEGLImageTargetTextureStorageEXT", -1, out this.aepx, false);
-			this.aeed = supported;
+			this.hasExtEglImageStorage = supported;
 		}
 		if (this.HasExtension("GL_EXT_polygon_offset_clamp"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fft>("glPolygonOffsetClampEXT", -1, out this.afir, false);
-			this.aeee = supported;
+			this.hasExtPolygonOffsetClamp = supported;
 		}
 		if (this.HasExtension("GL_EXT_raster_multisample"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fkh>("glRasterSamplesEXT", -1, out this.afnf, false);
-			this.aeef = supported;
+			this.hasExtRasterMultisample = supported;
 		}
 		if (this.HasExtension("GL_EXT_separate_shader_objects"))
 		{
@@ -1401,21 +1401,21 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eea>("glActiveProgramEXT", -1, out this.aegy, false);
 			supported &= this.llo<GlApiBinding.ejy>("glCreateShaderProgramEXT", -1, out this.aemw, false);
 			supported &= this.llo<GlApiBinding.fsu>("glUseShaderProgramEXT", -1, out this.afvr, false);
-			this.aeeg = supported;
+			this.hasExtSeparateShaderObjects = supported;
 		}
-		this.aeeh = this.HasExtension("GL_EXT_shader_framebuffer_fetch");
+		this.hasExtShaderFramebufferFetch = this.HasExtension("GL_EXT_shader_framebuffer_fetch");
 		if (this.HasExtension("GL_EXT_shader_framebuffer_fetch_non_coherent"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.enz>("glFramebufferFetchBarrierEXT", -1, out this.aeqx, false);
-			this.aeei = supported;
+			this.hasExtShaderFramebufferFetchNonCoherent = supported;
 		}
-		this.aeej = this.HasExtension("GL_EXT_texture_compression_s3tc");
-		this.aeek = this.HasExtension("GL_EXT_texture_filter_minmax");
-		this.aeel = this.HasExtension("GL_EXT_texture_sRGB");
-		this.aeem = this.HasExtension("GL_EXT_texture_sRGB_decode");
-		this.aeen = this.HasExtension("GL_EXT_texture_sRGB_R8");
-		this.aeeo = this.HasExtension("GL_EXT_texture_sRGB_RG8");
+		this.hasExtTextureCompressionS3tc = this.HasExtension("GL_EXT_texture_compression_s3tc");
+		this.hasExtTextureFilterMinmax = this.HasExtension("GL_EXT_texture_filter_minmax");
+		this.hasExtTextureSRGB = this.HasExtension("GL_EXT_texture_sRGB");
+		this.hasExtTextureSRGBDecode = this.HasExtension("GL_EXT_texture_sRGB_decode");
+		this.hasExtTextureSRGBR8 = this.HasExtension("GL_EXT_texture_sRGB_R8");
+		this.hasExtTextureSRGBRg8 = this.HasExtension("GL_EXT_texture_sRGB_RG8");
 		if (this.HasExtension("GL_EXT_texture_storage"))
 		{
 			bool supported = true;
@@ -1427,21 +1427,21 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.foi>("glTextureStorage1DEXT", -1, out this.afrg, false);
 			this.llo<GlApiBinding.fok>("glTextureStorage2DEXT", -1, out this.afri, false);
 			this.llo<GlApiBinding.foo>("glTextureStorage3DEXT", -1, out this.afrm, false);
-			this.aeep = supported;
+			this.hasExtTextureStorage = supported;
 		}
 		if (this.HasExtension("GL_EXT_window_rectangles"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fyg>("glWindowRectanglesEXT", -1, out this.agbd, false);
-			this.aeeq = supported;
+			this.hasExtWindowRectangles = supported;
 		}
-		this.aeer = this.HasExtension("GL_INTEL_blackhole_render");
-		this.aees = this.HasExtension("GL_INTEL_conservative_rasterization");
+		this.hasIntelBlackholeRender = this.HasExtension("GL_INTEL_blackhole_render");
+		this.hasIntelConservativeRasterization = this.HasExtension("GL_INTEL_conservative_rasterization");
 		if (this.HasExtension("GL_INTEL_framebuffer_CMAA"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eed>("glApplyFramebufferAttachmentCMAAINTEL", -1, out this.aehb, false);
-			this.aeet = supported;
+			this.hasIntelFramebufferCmaa = supported;
 		}
 		if (this.HasExtension("GL_INTEL_performance_query"))
 		{
@@ -1456,16 +1456,16 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ets>("glGetPerfQueryDataINTEL", -1, out this.aewq, false);
 			supported &= this.llo<GlApiBinding.ett>("glGetPerfQueryIdByNameINTEL", -1, out this.aewr, false);
 			supported &= this.llo<GlApiBinding.etu>("glGetPerfQueryInfoINTEL", -1, out this.aews, false);
-			this.aeeu = supported;
+			this.hasIntelPerformanceQuery = supported;
 		}
 		if (this.HasExtension("GL_KHR_blend_equation_advanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efj>("glBlendBarrierKHR", -1, out this.aeih, false);
-			this.aeev = supported;
+			this.hasKhrBlendEquationAdvanced = supported;
 		}
-		this.aeew = this.HasExtension("GL_KHR_blend_equation_advanced_coherent");
-		this.aeex = this.HasExtension("GL_KHR_context_flush_control");
+		this.hasKhrBlendEquationAdvancedCoherent = this.HasExtension("GL_KHR_blend_equation_advanced_coherent");
+		this.hasKhrContextFlushControl = this.HasExtension("GL_KHR_context_flush_control");
 		if (this.HasExtension("GL_KHR_debug"))
 		{
 			bool supported = true;
@@ -1481,14 +1481,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fen>("glObjectPtrLabel", -1, out this.afhl, false);
 			supported &= this.llo<GlApiBinding.ffu>("glPopDebugGroup", -1, out this.afis, false);
 			supported &= this.llo<GlApiBinding.fke>("glPushDebugGroup", -1, out this.afnc, false);
-			this.aeey = supported;
+			this.hasKhrDebug = supported;
 		}
-		this.aeez = this.HasExtension("GL_KHR_no_error");
+		this.hasKhrNoError = this.HasExtension("GL_KHR_no_error");
 		if (this.HasExtension("GL_KHR_parallel_shader_compile"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbc>("glMaxShaderCompilerThreadsKHR", -1, out this.afea, false);
-			this.aefa = supported;
+			this.hasKhrParallelShaderCompile = supported;
 		}
 		if (this.HasExtension("GL_KHR_robustness"))
 		{
@@ -1498,24 +1498,24 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.esu>("glGetnUniformiv", -1, out this.aevs, false);
 			supported &= this.llo<GlApiBinding.esx>("glGetnUniformuiv", -1, out this.aevv, false);
 			supported &= this.llo<GlApiBinding.fkj>("glReadnPixels", -1, out this.afnh, false);
-			this.aefb = supported;
+			this.hasKhrRobustness = supported;
 		}
-		this.aefc = this.HasExtension("GL_KHR_shader_subgroup");
-		this.aefd = this.HasExtension("GL_KHR_texture_compression_astc_hdr");
-		this.aefe = this.HasExtension("GL_KHR_texture_compression_astc_ldr");
+		this.hasKhrShaderSubgroup = this.HasExtension("GL_KHR_shader_subgroup");
+		this.hasKhrTextureCompressionAstcHdr = this.HasExtension("GL_KHR_texture_compression_astc_hdr");
+		this.hasKhrTextureCompressionAstcLdr = this.HasExtension("GL_KHR_texture_compression_astc_ldr");
 		if (this.HasExtension("GL_NV_bindless_multi_draw_indirect"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbj>("glMultiDrawArraysIndirectBindlessNV", -1, out this.afeh, false);
 			supported &= this.llo<GlApiBinding.fbp>("glMultiDrawElementsIndirectBindlessNV", -1, out this.afen, false);
-			this.aeff = supported;
+			this.hasNvBindlessMultiDrawIndirect = supported;
 		}
 		if (this.HasExtension("GL_NV_bindless_multi_draw_indirect_count"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fbi>("glMultiDrawArraysIndirectBindlessCountNV", -1, out this.afeg, false);
 			supported &= this.llo<GlApiBinding.fbo>("glMultiDrawElementsIndirectBindlessCountNV", -1, out this.afem, false);
-			this.aefg = supported;
+			this.hasNvBindlessMultiDrawIndirectCount = supported;
 		}
 		if (this.HasExtension("GL_NV_bindless_texture"))
 		{
@@ -1533,22 +1533,22 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fiy>("glProgramUniformHandleui64vNV", -1, out this.aflw, false);
 			supported &= this.llo<GlApiBinding.frr>("glUniformHandleui64NV", -1, out this.afuo, false);
 			supported &= this.llo<GlApiBinding.frt>("glUniformHandleui64vNV", -1, out this.afuq, false);
-			this.aefh = supported;
+			this.hasNvBindlessTexture = supported;
 		}
 		if (this.HasExtension("GL_NV_blend_equation_advanced"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.efk>("glBlendBarrierNV", -1, out this.aeii, false);
 			supported &= this.llo<GlApiBinding.efu>("glBlendParameteriNV", -1, out this.aeis, false);
-			this.aefi = supported;
+			this.hasNvBlendEquationAdvanced = supported;
 		}
-		this.aefj = this.HasExtension("GL_NV_blend_equation_advanced_coherent");
-		this.aefk = this.HasExtension("GL_NV_blend_minmax_factor");
+		this.hasNvBlendEquationAdvancedCoherent = this.HasExtension("GL_NV_blend_equation_advanced_coherent");
+		this.hasNvBlendMinmaxFactor = this.HasExtension("GL_NV_blend_minmax_factor");
 		if (this.HasExtension("GL_NV_clip_space_w_scaling"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fyb>("glViewportPositionWScaleNV", -1, out this.agay, false);
-			this.aefl = supported;
+			this.hasNvClipSpaceWScaling = supported;
 		}
 		if (this.HasExtension("GL_NV_command_list"))
 		{
@@ -1570,26 +1570,26 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.eyz>("glIsStateNV", -1, out this.afbx, false);
 			supported &= this.llo<GlApiBinding.ezj>("glListDrawCommandsStatesClientNV", -1, out this.afch, false);
 			supported &= this.llo<GlApiBinding.flt>("glStateCaptureNV", -1, out this.afor, false);
-			this.aefm = supported;
+			this.hasNvCommandList = supported;
 		}
 		if (this.HasExtension("GL_NV_conservative_raster"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fmi>("glSubpixelPrecisionBiasNV", -1, out this.afpg, false);
-			this.aefn = supported;
+			this.hasNvConservativeRaster = supported;
 		}
 		if (this.HasExtension("GL_NV_conservative_raster_dilate"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eik>("glConservativeRasterParameterfNV", -1, out this.aeli, false);
-			this.aefo = supported;
+			this.hasNvConservativeRasterDilate = supported;
 		}
-		this.aefp = this.HasExtension("GL_NV_conservative_raster_pre_snap");
+		this.hasNvConservativeRasterPreSnap = this.HasExtension("GL_NV_conservative_raster_pre_snap");
 		if (this.HasExtension("GL_NV_conservative_raster_pre_snap_triangles"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eil>("glConservativeRasterParameteriNV", -1, out this.aelj, false);
-			this.aefq = supported;
+			this.hasNvConservativeRasterPreSnapTriangles = supported;
 		}
 		if (this.HasExtension("GL_NV_depth_buffer_float"))
 		{
@@ -1597,7 +1597,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.egs>("glClearDepthdNV", -1, out this.aejq, false);
 			supported &= this.llo<GlApiBinding.elb>("glDepthBoundsdNV", -1, out this.aenz, false);
 			supported &= this.llo<GlApiBinding.elh>("glDepthRangedNV", -1, out this.aeof, false);
-			this.aefr = supported;
+			this.hasNvDepthBufferFloat = supported;
 		}
 		if (this.HasExtension("GL_NV_draw_vulkan_image"))
 		{
@@ -1607,14 +1607,14 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.flq>("glSignalVkFenceNV", -1, out this.afoo, false);
 			supported &= this.llo<GlApiBinding.flr>("glSignalVkSemaphoreNV", -1, out this.afop, false);
 			supported &= this.llo<GlApiBinding.fye>("glWaitVkSemaphoreNV", -1, out this.agbb, false);
-			this.aefs = supported;
+			this.hasNvDrawVulkanImage = supported;
 		}
-		this.aeft = this.HasExtension("GL_NV_fill_rectangle");
+		this.hasNvFillRectangle = this.HasExtension("GL_NV_fill_rectangle");
 		if (this.HasExtension("GL_NV_fragment_coverage_to_color"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.enw>("glFragmentCoverageColorNV", -1, out this.aequ, false);
-			this.aefu = supported;
+			this.hasNvFragmentCoverageToColor = supported;
 		}
 		if (this.HasExtension("GL_NV_framebuffer_mixed_samples"))
 		{
@@ -1625,13 +1625,13 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			// glRasterSamplesEXT is loaded again into afnf, the field GL_EXT_raster_multisample
 			// uses, and here it also counts toward this flag.
 			supported &= this.llo<GlApiBinding.fkh>("glRasterSamplesEXT", -1, out this.afnf, false);
-			this.aefv = supported;
+			this.hasNvFramebufferMixedSamples = supported;
 		}
 		if (this.HasExtension("GL_NV_framebuffer_multisample_coverage"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fkp>("glRenderbufferStorageMultisampleCoverageNV", -1, out this.afnn, false);
-			this.aefw = supported;
+			this.hasNvFramebufferMultisampleCoverage = supported;
 		}
 		if (this.HasExtension("GL_NV_gpu_shader5"))
 		{
@@ -1671,13 +1671,13 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.frh>("glUniform4i64vNV", -1, out this.afue, false);
 			supported &= this.llo<GlApiBinding.frl>("glUniform4ui64NV", -1, out this.afui, false);
 			supported &= this.llo<GlApiBinding.frn>("glUniform4ui64vNV", -1, out this.afuk, false);
-			this.aefx = supported;
+			this.hasNvGpuShader5 = supported;
 		}
 		if (this.HasExtension("GL_NV_internalformat_sample_query"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eqz>("glGetInternalformatSampleivNV", -1, out this.aetx, false);
-			this.aefy = supported;
+			this.hasNvInternalformatSampleQuery = supported;
 		}
 		if (this.HasExtension("GL_NV_memory_attachment"))
 		{
@@ -1689,7 +1689,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkq>("glResetMemoryObjectParameterNV", -1, out this.afno, false);
 			supported &= this.llo<GlApiBinding.fmj>("glTexAttachMemoryNV", -1, out this.afph, false);
 			this.llo<GlApiBinding.fni>("glTextureAttachMemoryNV", -1, out this.afqg, false);
-			this.aefz = supported;
+			this.hasNvMemoryAttachment = supported;
 		}
 		if (this.HasExtension("GL_NV_memory_object_sparse"))
 		{
@@ -1700,7 +1700,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			this.llo<GlApiBinding.fcx>("glNamedBufferPageCommitmentMemNV", -1, out this.affv, false);
 			supported &= this.llo<GlApiBinding.fmt>("glTexPageCommitmentMemNV", -1, out this.afpr, false);
 			this.llo<GlApiBinding.fnt>("glTexturePageCommitmentMemNV", -1, out this.afqr, false);
-			this.aega = supported;
+			this.hasNvMemoryObjectSparse = supported;
 		}
 		if (this.HasExtension("GL_NV_mesh_shader"))
 		{
@@ -1709,7 +1709,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.emp>("glDrawMeshTasksNV", -1, out this.aepn, false);
 			supported &= this.llo<GlApiBinding.fbr>("glMultiDrawMeshTasksIndirectCountNV", -1, out this.afep, false);
 			supported &= this.llo<GlApiBinding.fbs>("glMultiDrawMeshTasksIndirectNV", -1, out this.afeq, false);
-			this.aegb = supported;
+			this.hasNvMeshShader = supported;
 		}
 		if (this.HasExtension("GL_NV_path_rendering"))
 		{
@@ -1792,25 +1792,25 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fmh>("glStencilThenCoverStrokePathNV", -1, out this.afpf, false);
 			supported &= this.llo<GlApiBinding.fpc>("glTransformPathNV", -1, out this.afrz, false);
 			supported &= this.llo<GlApiBinding.fyf>("glWeightPathsNV", -1, out this.agbc, false);
-			this.aegc = supported;
+			this.hasNvPathRendering = supported;
 		}
-		this.aegd = this.HasExtension("GL_NV_path_rendering_shared_edge");
-		this.aege = this.HasExtension("GL_NV_primitive_shading_rate");
-		this.aegf = this.HasExtension("GL_NV_representative_fragment_test");
+		this.hasNvPathRenderingSharedEdge = this.HasExtension("GL_NV_path_rendering_shared_edge");
+		this.hasNvPrimitiveShadingRate = this.HasExtension("GL_NV_primitive_shading_rate");
+		this.hasNvRepresentativeFragmentTest = this.HasExtension("GL_NV_representative_fragment_test");
 		if (this.HasExtension("GL_NV_sample_locations"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.eoe>("glFramebufferSampleLocationsfvNV", -1, out this.aerc, false);
 			supported &= this.llo<GlApiBinding.fdj>("glNamedFramebufferSampleLocationsfvNV", -1, out this.afgh, false);
 			supported &= this.llo<GlApiBinding.fkr>("glResolveDepthValuesNV", -1, out this.afnp, false);
-			this.aegg = supported;
+			this.hasNvSampleLocations = supported;
 		}
 		if (this.HasExtension("GL_NV_scissor_exclusive"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fld>("glScissorExclusiveArrayvNV", -1, out this.afob, false);
 			supported &= this.llo<GlApiBinding.fle>("glScissorExclusiveNV", -1, out this.afoc, false);
-			this.aegh = supported;
+			this.hasNvScissorExclusive = supported;
 		}
 		if (this.HasExtension("GL_NV_shader_buffer_load"))
 		{
@@ -1829,11 +1829,11 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fkb>("glProgramUniformui64vNV", -1, out this.afmz, false);
 			supported &= this.llo<GlApiBinding.fsn>("glUniformui64NV", -1, out this.afvk, false);
 			supported &= this.llo<GlApiBinding.fso>("glUniformui64vNV", -1, out this.afvl, false);
-			this.aegi = supported;
+			this.hasNvShaderBufferLoad = supported;
 		}
-		this.aegj = this.HasExtension("GL_NV_shader_buffer_store");
-		this.aegk = this.HasExtension("GL_NV_shader_subgroup_partitioned");
-		this.aegl = this.HasExtension("GL_NV_shader_thread_group");
+		this.hasNvShaderBufferStore = this.HasExtension("GL_NV_shader_buffer_store");
+		this.hasNvShaderSubgroupPartitioned = this.HasExtension("GL_NV_shader_subgroup_partitioned");
+		this.hasNvShaderThreadGroup = this.HasExtension("GL_NV_shader_thread_group");
 		if (this.HasExtension("GL_NV_shading_rate_image"))
 		{
 			bool supported = true;
@@ -1844,15 +1844,15 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fln>("glShadingRateImagePaletteNV", -1, out this.afol, false);
 			supported &= this.llo<GlApiBinding.flo>("glShadingRateSampleOrderCustomNV", -1, out this.afom, false);
 			supported &= this.llo<GlApiBinding.flp>("glShadingRateSampleOrderNV", -1, out this.afon, false);
-			this.aegm = supported;
+			this.hasNvShadingRateImage = supported;
 		}
 		if (this.HasExtension("GL_NV_texture_barrier"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fnk>("glTextureBarrierNV", -1, out this.afqi, false);
-			this.aegn = supported;
+			this.hasNvTextureBarrier = supported;
 		}
-		this.aego = this.HasExtension("GL_NV_uniform_buffer_unified_memory");
+		this.hasNvUniformBufferUnifiedMemory = this.HasExtension("GL_NV_uniform_buffer_unified_memory");
 		if (this.HasExtension("GL_NV_vertex_attrib_integer_64bit"))
 		{
 			bool supported = true;
@@ -1875,7 +1875,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fxh>("glVertexAttribL4ui64NV", -1, out this.agae, false);
 			supported &= this.llo<GlApiBinding.fxi>("glVertexAttribL4ui64vNV", -1, out this.agaf, false);
 			supported &= this.llo<GlApiBinding.fxk>("glVertexAttribLFormatNV", -1, out this.agah, false);
-			this.aegp = supported;
+			this.hasNvVertexAttribInteger64bit = supported;
 		}
 		if (this.HasExtension("GL_NV_vertex_buffer_unified_memory"))
 		{
@@ -1892,13 +1892,13 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fvl>("glVertexAttribFormatNV", -1, out this.afyi, false);
 			supported &= this.llo<GlApiBinding.fwh>("glVertexAttribIFormatNV", -1, out this.afze, false);
 			supported &= this.llo<GlApiBinding.fxw>("glVertexFormatNV", -1, out this.agat, false);
-			this.aegq = supported;
+			this.hasNvVertexBufferUnifiedMemory = supported;
 		}
 		if (this.HasExtension("GL_NV_viewport_swizzle"))
 		{
 			bool supported = true;
 			supported &= this.llo<GlApiBinding.fyc>("glViewportSwizzleNV", -1, out this.agaz, false);
-			this.aegr = supported;
+			this.hasNvViewportSwizzle = supported;
 		}
 		// The core-version blocks run after every extension block. Where a core name shares a
 		// field with an extension name, the core pointer is the one kept when it resolves.
@@ -1917,7 +1917,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fna>("glTexStorage1D", -1, out this.afpy, false);
 			supported &= this.llo<GlApiBinding.fnb>("glTexStorage2D", -1, out this.afpz, false);
 			supported &= this.llo<GlApiBinding.fnd>("glTexStorage3D", -1, out this.afqb, false);
-			this.aegs = supported;
+			this.hasVersion42 = supported;
 		}
 		if (this.IsVersionAtLeast(4, 3))
 		{
@@ -1969,7 +1969,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fxj>("glVertexAttribLFormat", -1, out this.agag, false);
 			supported &= this.llo<GlApiBinding.fxv>("glVertexBindingDivisor", -1, out this.agas, false);
 			// GetSupportedFlag reads this flag.
-			this.aegt = supported;
+			this.hasVersion43 = supported;
 		}
 		if (this.IsVersionAtLeast(4, 4))
 		{
@@ -1983,7 +1983,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.egc>("glBufferStorage", -1, out this.aeja, false);
 			supported &= this.llo<GlApiBinding.ehd>("glClearTexImage", -1, out this.aekb, false);
 			supported &= this.llo<GlApiBinding.ehe>("glClearTexSubImage", -1, out this.aekc, false);
-			this.aegu = supported;
+			this.hasVersion44 = supported;
 		}
 		if (this.IsVersionAtLeast(4, 5))
 		{
@@ -2098,7 +2098,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.ftf>("glVertexArrayElementBuffer", -1, out this.afwc, false);
 			supported &= this.llo<GlApiBinding.ftv>("glVertexArrayVertexBuffer", -1, out this.afws, false);
 			supported &= this.llo<GlApiBinding.ftw>("glVertexArrayVertexBuffers", -1, out this.afwt, false);
-			this.aegv = supported;
+			this.hasVersion45 = supported;
 		}
 		if (this.IsVersionAtLeast(4, 6))
 		{
@@ -2107,7 +2107,7 @@ internal sealed partial class GlApiBinding : ShaderMessagePump
 			supported &= this.llo<GlApiBinding.fbq>("glMultiDrawElementsIndirectCount", -1, out this.afeo, false);
 			supported &= this.llo<GlApiBinding.fft>("glPolygonOffsetClamp", -1, out this.afir, false);
 			supported &= this.llo<GlApiBinding.fls>("glSpecializeShader", -1, out this.afoq, false);
-			this.aegw = supported;
+			this.hasVersion46 = supported;
 		}
 	}
 

@@ -48,10 +48,10 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 
 	protected override int GetMaxDebugMessageLength()
 	{
-		// The queried state is read only when agei or aghm was set in LoadEntryPoints. Both flags
+		// The queried state is read only when hasVersion32 or hasKhrDebug was set in LoadEntryPoints. Both flags
 		// are set only when their gate passed and all of their entry points loaded. Otherwise this
 		// returns 0 without touching the driver.
-		if (agei || aghm)
+		if (hasVersion32 || hasKhrDebug)
 		{
 			int[] values;
 			// NewResultArray(1) supplies the one-element array the driver writes into. The result is read
@@ -331,8 +331,8 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		this.llo<gye>("glWaitSync", -1, out ahjw, true);
 		// Feature flags for extensions that add no entry points take the HasExtension result directly.
 		// Extensions that add entry points follow the pattern below.
-		agdt = HasExtension("GL_AMD_compressed_3DC_texture");
-		agdu = HasExtension("GL_AMD_compressed_ATC_texture");
+		hasAmdCompressed3dcTexture = HasExtension("GL_AMD_compressed_3DC_texture");
+		hasAmdCompressedAtcTexture = HasExtension("GL_AMD_compressed_ATC_texture");
 		// The same pattern repeats for each extension: flag starts as the HasExtension result, and each
 		// llo result is ANDed in. The feature field is assigned only inside the if, so an
 		// extension the driver does not list leaves its field untouched. When it is listed, the
@@ -344,7 +344,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			// Every function in the group is looked up even when an earlier one is missing.
 			flag &= this.llo<goj>("glNamedRenderbufferStorageMultisampleAdvancedAMD", -1, out ahab, false);
 			flag &= this.llo<grn>("glRenderbufferStorageMultisampleAdvancedAMD", -1, out ahdf, false);
-			agdv = flag;
+			hasAmdFramebufferMultisampleAdvanced = flag;
 		}
 		if (flag = HasExtension("GL_AMD_performance_monitor"))
 		{
@@ -359,84 +359,84 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gir>("glGetPerfMonitorGroupsAMD", -1, out aguj, false);
 			flag &= this.llo<gis>("glGetPerfMonitorGroupStringAMD", -1, out aguk, false);
 			flag &= this.llo<gsj>("glSelectPerfMonitorCountersAMD", -1, out aheb, false);
-			agdw = flag;
+			hasAmdPerformanceMonitor = flag;
 		}
-		agdx = HasExtension("GL_AMD_program_binary_Z400");
-		agdy = HasExtension("GL_ANGLE_depth_texture");
+		hasAmdProgramBinaryZ400 = HasExtension("GL_AMD_program_binary_Z400");
+		hasAngleDepthTexture = HasExtension("GL_ANGLE_depth_texture");
 		if (flag = HasExtension("GL_ANGLE_framebuffer_blit"))
 		{
 			flag &= this.llo<gae>("glBlitFramebufferANGLE", -1, out aglx, false);
-			agdz = flag;
+			hasAngleFramebufferBlit = flag;
 		}
 		if (flag = HasExtension("GL_ANGLE_framebuffer_multisample"))
 		{
 			flag &= this.llo<gro>("glRenderbufferStorageMultisampleANGLE", -1, out ahdg, false);
-			agea = flag;
+			hasAngleFramebufferMultisample = flag;
 		}
-		ageb = HasExtension("GL_ANGLE_pack_reverse_row_order");
-		agec = HasExtension("GL_ANGLE_program_binary");
-		aged = HasExtension("GL_ANGLE_texture_compression_dxt3");
-		agee = HasExtension("GL_ANGLE_texture_compression_dxt5");
-		agef = HasExtension("GL_ANGLE_texture_usage");
+		hasAnglePackReverseRowOrder = HasExtension("GL_ANGLE_pack_reverse_row_order");
+		hasAngleProgramBinary = HasExtension("GL_ANGLE_program_binary");
+		hasAngleTextureCompressionDxt3 = HasExtension("GL_ANGLE_texture_compression_dxt3");
+		hasAngleTextureCompressionDxt5 = HasExtension("GL_ANGLE_texture_compression_dxt5");
+		hasAngleTextureUsage = HasExtension("GL_ANGLE_texture_usage");
 		if (flag = HasExtension("GL_ANGLE_translated_shader_source"))
 		{
 			flag &= this.llo<gkp>("glGetTranslatedShaderSourceANGLE", -1, out agwh, false);
-			ageg = flag;
+			hasAngleTranslatedShaderSource = flag;
 		}
 		if (flag = HasExtension("GL_EXT_base_instance"))
 		{
 			flag &= this.llo<gdx>("glDrawArraysInstancedBaseInstanceEXT", -1, out agpq, false);
 			flag &= this.llo<gef>("glDrawElementsInstancedBaseInstanceEXT", -1, out agpy, false);
 			flag &= this.llo<geh>("glDrawElementsInstancedBaseVertexBaseInstanceEXT", -1, out agqa, false);
-			agej = flag;
+			hasExtBaseInstance = flag;
 		}
 		if (flag = HasExtension("GL_EXT_blend_func_extended"))
 		{
 			flag &= this.llo<fzf>("glBindFragDataLocationEXT", -1, out agky, false);
 			flag &= this.llo<fzg>("glBindFragDataLocationIndexedEXT", -1, out agkz, false);
 			flag &= this.llo<ghe>("glGetFragDataIndexEXT", -1, out agsw, false);
-			agek = flag;
+			hasExtBlendFuncExtended = flag;
 		}
 		if (flag = HasExtension("GL_EXT_buffer_storage"))
 		{
 			flag &= this.llo<gak>("glBufferStorageEXT", -1, out agmd, false);
-			agel = flag;
+			hasExtBufferStorage = flag;
 		}
 		if (flag = HasExtension("GL_EXT_clear_texture"))
 		{
 			flag &= this.llo<gay>("glClearTexImageEXT", -1, out agmr, false);
 			flag &= this.llo<gaz>("glClearTexSubImageEXT", -1, out agms, false);
-			agem = flag;
+			hasExtClearTexture = flag;
 		}
 		if (flag = HasExtension("GL_EXT_clip_control"))
 		{
 			flag &= this.llo<gbb>("glClipControlEXT", -1, out agmu, false);
-			agen = flag;
+			hasExtClipControl = flag;
 		}
-		ageo = HasExtension("GL_EXT_clip_cull_distance");
+		hasExtClipCullDistance = HasExtension("GL_EXT_clip_cull_distance");
 		if (flag = HasExtension("GL_EXT_copy_image"))
 		{
 			flag &= this.llo<gbn>("glCopyImageSubDataEXT", -1, out agng, false);
-			agep = flag;
+			hasExtCopyImage = flag;
 		}
 		if (flag = HasExtension("GL_EXT_debug_label"))
 		{
 			flag &= this.llo<gib>("glGetObjectLabelEXT", -1, out agtt, false);
 			flag &= this.llo<gmo>("glLabelObjectEXT", -1, out agyg, false);
-			ageq = flag;
+			hasExtDebugLabel = flag;
 		}
 		if (flag = HasExtension("GL_EXT_debug_marker"))
 		{
 			flag &= this.llo<glm>("glInsertEventMarkerEXT", -1, out agxe, false);
 			flag &= this.llo<gpm>("glPopGroupMarkerEXT", -1, out ahbe, false);
 			flag &= this.llo<grb>("glPushGroupMarkerEXT", -1, out ahct, false);
-			ager = flag;
+			hasExtDebugMarker = flag;
 		}
-		ages = HasExtension("GL_EXT_depth_clamp");
+		hasExtDepthClamp = HasExtension("GL_EXT_depth_clamp");
 		if (flag = HasExtension("GL_EXT_discard_framebuffer"))
 		{
 			flag &= this.llo<gdr>("glDiscardFramebufferEXT", -1, out agpk, false);
-			aget = flag;
+			hasExtDiscardFramebuffer = flag;
 		}
 		if (flag = HasExtension("GL_EXT_disjoint_timer_query"))
 		{
@@ -453,7 +453,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gjp>("glGetQueryObjectuivEXT", -1, out agvh, false);
 			flag &= this.llo<gme>("glIsQueryEXT", -1, out agxw, false);
 			flag &= this.llo<grc>("glQueryCounterEXT", -1, out ahcu, false);
-			ageu = flag;
+			hasExtDisjointTimerQuery = flag;
 		}
 		if (flag = HasExtension("GL_EXT_draw_buffers_indexed"))
 		{
@@ -465,32 +465,32 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gdp>("glDisableiEXT", -1, out agpi, false);
 			flag &= this.llo<geu>("glEnableiEXT", -1, out agqm, false);
 			flag &= this.llo<gls>("glIsEnablediEXT", -1, out agxk, false);
-			agev = flag;
+			hasExtDrawBuffersIndexed = flag;
 		}
 		if (flag = HasExtension("GL_EXT_draw_elements_base_vertex"))
 		{
 			flag &= this.llo<gec>("glDrawElementsBaseVertexEXT", -1, out agpv, false);
 			flag &= this.llo<geg>("glDrawElementsInstancedBaseVertexEXT", -1, out agpz, false);
 			flag &= this.llo<gel>("glDrawRangeElementsBaseVertexEXT", -1, out agqe, false);
-			agew = flag;
+			hasExtDrawElementsBaseVertex = flag;
 		}
 		if (flag = HasExtension("GL_EXT_draw_transform_feedback"))
 		{
 			flag &= this.llo<gem>("glDrawTransformFeedbackEXT", -1, out agqf, false);
 			flag &= this.llo<gen>("glDrawTransformFeedbackInstancedEXT", -1, out agqg, false);
-			agex = flag;
+			hasExtDrawTransformFeedback = flag;
 		}
 		if (flag = HasExtension("GL_EXT_EGL_image_storage"))
 		{
 			flag &= this.llo<geq>("glEGLImageTargetTexStorageEXT", -1, out agqj, false);
-			agey = flag;
+			hasExtEglImageStorage = flag;
 		}
-		agez = HasExtension("GL_EXT_EGL_image_storage_compression");
+		hasExtEglImageStorageCompression = HasExtension("GL_EXT_EGL_image_storage_compression");
 		if (flag = HasExtension("GL_EXT_external_buffer"))
 		{
 			flag &= this.llo<gal>("glBufferStorageExternalEXT", -1, out agme, false);
 			flag &= this.llo<goh>("glNamedBufferStorageExternalEXT", -1, out agzz, false);
-			agfa = flag;
+			hasExtExternalBuffer = flag;
 		}
 		if (flag = HasExtension("GL_EXT_fragment_shading_rate"))
 		{
@@ -498,18 +498,18 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<ghg>("glGetFragmentShadingRatesEXT", -1, out agsy, false);
 			flag &= this.llo<gsp>("glShadingRateCombinerOpsEXT", -1, out aheh, false);
 			flag &= this.llo<gsq>("glShadingRateEXT", -1, out ahei, false);
-			agfb = flag;
+			hasExtFragmentShadingRate = flag;
 		}
 		if (flag = HasExtension("GL_EXT_framebuffer_blit_layers"))
 		{
 			flag &= this.llo<gaf>("glBlitFramebufferLayerEXT", -1, out agly, false);
 			flag &= this.llo<gag>("glBlitFramebufferLayersEXT", -1, out aglz, false);
-			agfc = flag;
+			hasExtFramebufferBlitLayers = flag;
 		}
 		if (flag = HasExtension("GL_EXT_geometry_shader"))
 		{
 			flag &= this.llo<gfo>("glFramebufferTextureEXT", -1, out agrg, false);
-			agfd = flag;
+			hasExtGeometryShader = flag;
 		}
 		if (flag = HasExtension("GL_EXT_memory_object"))
 		{
@@ -527,48 +527,48 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<guk>("glTexStorageMem2DMultisampleEXT", -1, out ahgc, false);
 			flag &= this.llo<gul>("glTexStorageMem3DEXT", -1, out ahgd, false);
 			flag &= this.llo<gum>("glTexStorageMem3DMultisampleEXT", -1, out ahge, false);
-			agfe = flag;
+			hasExtMemoryObject = flag;
 		}
 		if (flag = HasExtension("GL_EXT_memory_object_fd"))
 		{
 			flag &= this.llo<glg>("glImportMemoryFdEXT", -1, out agwy, false);
-			agff = flag;
+			hasExtMemoryObjectFd = flag;
 		}
 		if (flag = HasExtension("GL_EXT_memory_object_win32"))
 		{
 			flag &= this.llo<glh>("glImportMemoryWin32HandleEXT", -1, out agwz, false);
 			flag &= this.llo<gli>("glImportMemoryWin32NameEXT", -1, out agxa, false);
-			agfg = flag;
+			hasExtMemoryObjectWin32 = flag;
 		}
 		if (flag = HasExtension("GL_EXT_multi_draw_arrays"))
 		{
 			flag &= this.llo<gob>("glMultiDrawArraysEXT", -1, out agzt, false);
 			flag &= this.llo<god>("glMultiDrawElementsEXT", -1, out agzv, false);
-			agfh = flag;
+			hasExtMultiDrawArrays = flag;
 		}
 		if (flag = HasExtension("GL_EXT_multi_draw_indirect"))
 		{
 			flag &= this.llo<goc>("glMultiDrawArraysIndirectEXT", -1, out agzu, false);
 			flag &= this.llo<goe>("glMultiDrawElementsIndirectEXT", -1, out agzw, false);
-			agfi = flag;
+			hasExtMultiDrawIndirect = flag;
 		}
-		agfj = HasExtension("GL_EXT_multisampled_compatibility");
+		hasExtMultisampledCompatibility = HasExtension("GL_EXT_multisampled_compatibility");
 		if (flag = HasExtension("GL_EXT_multisampled_render_to_texture"))
 		{
 			flag &= this.llo<gfq>("glFramebufferTexture2DMultisampleEXT", -1, out agri, false);
-			agfk = flag;
+			hasExtMultisampledRenderToTexture = flag;
 		}
 		if (flag = HasExtension("GL_EXT_multiview_draw_buffers"))
 		{
 			flag &= this.llo<gdz>("glDrawBuffersIndexedEXT", -1, out agps, false);
 			flag &= this.llo<ghp>("glGetIntegeri_vEXT", -1, out agth, false);
 			flag &= this.llo<grf>("glReadBufferIndexedEXT", -1, out ahcx, false);
-			agfl = flag;
+			hasExtMultiviewDrawBuffers = flag;
 		}
 		if (flag = HasExtension("GL_EXT_occlusion_query_boolean"))
 		{
 			// These rebind the same fields as GL_EXT_disjoint_timer_query under the same names.
-			// agfm depends only on these seven, while ageu also needs the 64-bit and counter
+			// hasExtOcclusionQueryBoolean depends only on these seven, while hasExtDisjointTimerQuery also needs the 64-bit and counter
 			// functions.
 			flag &= this.llo<fyz>("glBeginQueryEXT", -1, out agks, false);
 			flag &= this.llo<gcx>("glDeleteQueriesEXT", -1, out agoq, false);
@@ -577,27 +577,27 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gjl>("glGetQueryivEXT", -1, out agvd, false);
 			flag &= this.llo<gjp>("glGetQueryObjectuivEXT", -1, out agvh, false);
 			flag &= this.llo<gme>("glIsQueryEXT", -1, out agxw, false);
-			agfm = flag;
+			hasExtOcclusionQueryBoolean = flag;
 		}
 		if (flag = HasExtension("GL_EXT_polygon_offset_clamp"))
 		{
 			flag &= this.llo<gpk>("glPolygonOffsetClampEXT", -1, out ahbc, false);
-			agfn = flag;
+			hasExtPolygonOffsetClamp = flag;
 		}
 		if (flag = HasExtension("GL_EXT_primitive_bounding_box"))
 		{
 			flag &= this.llo<gpn>("glPrimitiveBoundingBoxEXT", -1, out ahbf, false);
-			agfo = flag;
+			hasExtPrimitiveBoundingBox = flag;
 		}
-		agfp = HasExtension("GL_EXT_protected_textures");
-		agfq = HasExtension("GL_EXT_pvrtc_sRGB");
+		hasExtProtectedTextures = HasExtension("GL_EXT_protected_textures");
+		hasExtPvrtcSRGB = HasExtension("GL_EXT_pvrtc_sRGB");
 		if (flag = HasExtension("GL_EXT_raster_multisample"))
 		{
 			flag &= this.llo<grd>("glRasterSamplesEXT", -1, out ahcv, false);
-			agfr = flag;
+			hasExtRasterMultisample = flag;
 		}
-		agfs = HasExtension("GL_EXT_read_format_bgra");
-		agft = HasExtension("GL_EXT_render_snorm");
+		hasExtReadFormatBgra = HasExtension("GL_EXT_read_format_bgra");
+		hasExtRenderSnorm = HasExtension("GL_EXT_render_snorm");
 		if (flag = HasExtension("GL_EXT_robustness"))
 		{
 			// agtc, agtp, agtq and ahcz are shared with GL_KHR_robustness and the IsVersionAtLeast(3, 2)
@@ -606,7 +606,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<ghx>("glGetnUniformfvEXT", -1, out agtp, false);
 			flag &= this.llo<ghy>("glGetnUniformivEXT", -1, out agtq, false);
 			flag &= this.llo<grh>("glReadnPixelsEXT", -1, out ahcz, false);
-			agfu = flag;
+			hasExtRobustness = flag;
 		}
 		if (flag = HasExtension("GL_EXT_semaphore"))
 		{
@@ -619,18 +619,18 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gsl>("glSemaphoreParameterui64vEXT", -1, out ahed, false);
 			flag &= this.llo<gsv>("glSignalSemaphoreEXT", -1, out ahen, false);
 			flag &= this.llo<gyd>("glWaitSemaphoreEXT", -1, out ahjv, false);
-			agfv = flag;
+			hasExtSemaphore = flag;
 		}
 		if (flag = HasExtension("GL_EXT_semaphore_fd"))
 		{
 			flag &= this.llo<glj>("glImportSemaphoreFdEXT", -1, out agxb, false);
-			agfw = flag;
+			hasExtSemaphoreFd = flag;
 		}
 		if (flag = HasExtension("GL_EXT_semaphore_win32"))
 		{
 			flag &= this.llo<glk>("glImportSemaphoreWin32HandleEXT", -1, out agxc, false);
 			flag &= this.llo<gll>("glImportSemaphoreWin32NameEXT", -1, out agxd, false);
-			agfx = flag;
+			hasExtSemaphoreWin32 = flag;
 		}
 		if (flag = HasExtension("GL_EXT_separate_shader_objects"))
 		{
@@ -677,33 +677,33 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gqz>("glProgramUniformMatrix4x3fvEXT", -1, out ahcr, false);
 			flag &= this.llo<gwx>("glUseProgramStagesEXT", -1, out ahip, false);
 			flag &= this.llo<gxa>("glValidateProgramPipelineEXT", -1, out ahis, false);
-			agfy = flag;
+			hasExtSeparateShaderObjects = flag;
 		}
-		agfz = HasExtension("GL_EXT_shader_framebuffer_fetch");
+		hasExtShaderFramebufferFetch = HasExtension("GL_EXT_shader_framebuffer_fetch");
 		if (flag = HasExtension("GL_EXT_shader_framebuffer_fetch_non_coherent"))
 		{
 			flag &= this.llo<gfi>("glFramebufferFetchBarrierEXT", -1, out agra, false);
-			agga = flag;
+			hasExtShaderFramebufferFetchNonCoherent = flag;
 		}
-		aggb = HasExtension("GL_EXT_shader_pixel_local_storage");
+		hasExtShaderPixelLocalStorage = HasExtension("GL_EXT_shader_pixel_local_storage");
 		if (flag = HasExtension("GL_EXT_shader_pixel_local_storage2"))
 		{
 			flag &= this.llo<gaw>("glClearPixelLocalStorageuiEXT", -1, out agmp, false);
 			flag &= this.llo<gfk>("glFramebufferPixelLocalStorageSizeEXT", -1, out agrc, false);
 			flag &= this.llo<ghj>("glGetFramebufferPixelLocalStorageSizeEXT", -1, out agtb, false);
-			aggc = flag;
+			hasExtShaderPixelLocalStorage2 = flag;
 		}
 		if (flag = HasExtension("GL_EXT_sparse_texture"))
 		{
 			flag &= this.llo<gtu>("glTexPageCommitmentEXT", -1, out ahfm, false);
-			aggd = flag;
+			hasExtSparseTexture = flag;
 		}
-		agge = HasExtension("GL_EXT_sRGB");
-		aggf = HasExtension("GL_EXT_sRGB_write_control");
+		hasExtSRGB = HasExtension("GL_EXT_sRGB");
+		hasExtSRGBWriteControl = HasExtension("GL_EXT_sRGB_write_control");
 		if (flag = HasExtension("GL_EXT_tessellation_shader"))
 		{
 			flag &= this.llo<gom>("glPatchParameteriEXT", -1, out ahae, false);
-			aggg = flag;
+			hasExtTessellationShader = flag;
 		}
 		if (flag = HasExtension("GL_EXT_texture_border_clamp"))
 		{
@@ -715,64 +715,64 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gry>("glSamplerParameterIuivEXT", -1, out ahdq, false);
 			flag &= this.llo<gtz>("glTexParameterIivEXT", -1, out ahfr, false);
 			flag &= this.llo<gua>("glTexParameterIuivEXT", -1, out ahfs, false);
-			aggh = flag;
+			hasExtTextureBorderClamp = flag;
 		}
 		if (flag = HasExtension("GL_EXT_texture_buffer"))
 		{
 			flag &= this.llo<gtp>("glTexBufferEXT", -1, out ahfh, false);
 			flag &= this.llo<gtq>("glTexBufferRangeEXT", -1, out ahfi, false);
-			aggi = flag;
+			hasExtTextureBuffer = flag;
 		}
-		aggj = HasExtension("GL_EXT_texture_compression_astc_decode_mode");
-		aggk = HasExtension("GL_EXT_texture_compression_bptc");
-		aggl = HasExtension("GL_EXT_texture_compression_dxt1");
-		aggm = HasExtension("GL_EXT_texture_compression_rgtc");
-		aggn = HasExtension("GL_EXT_texture_compression_s3tc");
-		aggo = HasExtension("GL_EXT_texture_compression_s3tc_srgb");
-		aggp = HasExtension("GL_EXT_texture_cube_map_array");
-		aggq = HasExtension("GL_EXT_texture_filter_anisotropic");
-		aggr = HasExtension("GL_EXT_texture_filter_minmax");
-		aggs = HasExtension("GL_EXT_texture_format_BGRA8888");
-		aggt = HasExtension("GL_EXT_texture_format_sRGB_override");
-		aggu = HasExtension("GL_EXT_texture_mirror_clamp_to_edge");
-		aggv = HasExtension("GL_EXT_texture_norm16");
-		aggw = HasExtension("GL_EXT_texture_sRGB_decode");
-		aggx = HasExtension("GL_EXT_texture_sRGB_R8");
-		aggy = HasExtension("GL_EXT_texture_sRGB_RG8");
+		hasExtTextureCompressionAstcDecodeMode = HasExtension("GL_EXT_texture_compression_astc_decode_mode");
+		hasExtTextureCompressionBptc = HasExtension("GL_EXT_texture_compression_bptc");
+		hasExtTextureCompressionDxt1 = HasExtension("GL_EXT_texture_compression_dxt1");
+		hasExtTextureCompressionRgtc = HasExtension("GL_EXT_texture_compression_rgtc");
+		hasExtTextureCompressionS3tc = HasExtension("GL_EXT_texture_compression_s3tc");
+		hasExtTextureCompressionS3tcSrgb = HasExtension("GL_EXT_texture_compression_s3tc_srgb");
+		hasExtTextureCubeMapArray = HasExtension("GL_EXT_texture_cube_map_array");
+		hasExtTextureFilterAnisotropic = HasExtension("GL_EXT_texture_filter_anisotropic");
+		hasExtTextureFilterMinmax = HasExtension("GL_EXT_texture_filter_minmax");
+		hasExtTextureFormatBgra8888 = HasExtension("GL_EXT_texture_format_BGRA8888");
+		hasExtTextureFormatSRGBOverride = HasExtension("GL_EXT_texture_format_sRGB_override");
+		hasExtTextureMirrorClampToEdge = HasExtension("GL_EXT_texture_mirror_clamp_to_edge");
+		hasExtTextureNorm16 = HasExtension("GL_EXT_texture_norm16");
+		hasExtTextureSRGBDecode = HasExtension("GL_EXT_texture_sRGB_decode");
+		hasExtTextureSRGBR8 = HasExtension("GL_EXT_texture_sRGB_R8");
+		hasExtTextureSRGBRg8 = HasExtension("GL_EXT_texture_sRGB_RG8");
 		if (flag = HasExtension("GL_EXT_texture_storage"))
 		{
 			flag &= this.llo<guc>("glTexStorage1DEXT", -1, out ahfu, false);
-			aggz = flag;
+			hasExtTextureStorage = flag;
 		}
 		if (flag = HasExtension("GL_EXT_texture_storage_compression"))
 		{
 			flag &= this.llo<guh>("glTexStorageAttribs2DEXT", -1, out ahfz, false);
 			flag &= this.llo<gui>("glTexStorageAttribs3DEXT", -1, out ahga, false);
-			agha = flag;
+			hasExtTextureStorageCompression = flag;
 		}
 		if (flag = HasExtension("GL_EXT_texture_view"))
 		{
 			flag &= this.llo<guq>("glTextureViewEXT", -1, out ahgi, false);
-			aghb = flag;
+			hasExtTextureView = flag;
 		}
 		if (flag = HasExtension("GL_EXT_win32_keyed_mutex"))
 		{
 			flag &= this.llo<fyp>("glAcquireKeyedMutexWin32EXT", -1, out agki, false);
 			flag &= this.llo<grj>("glReleaseKeyedMutexWin32EXT", -1, out ahdb, false);
-			aghc = flag;
+			hasExtWin32KeyedMutex = flag;
 		}
 		if (flag = HasExtension("GL_EXT_window_rectangles"))
 		{
 			flag &= this.llo<gyh>("glWindowRectanglesEXT", -1, out ahjz, false);
-			aghd = flag;
+			hasExtWindowRectangles = flag;
 		}
-		aghe = HasExtension("GL_EXT_YUV_target");
-		aghf = HasExtension("GL_INTEL_blackhole_render");
-		aghg = HasExtension("GL_INTEL_conservative_rasterization");
+		hasExtYuvTarget = HasExtension("GL_EXT_YUV_target");
+		hasIntelBlackholeRender = HasExtension("GL_INTEL_blackhole_render");
+		hasIntelConservativeRasterization = HasExtension("GL_INTEL_conservative_rasterization");
 		if (flag = HasExtension("GL_INTEL_framebuffer_CMAA"))
 		{
 			flag &= this.llo<fyt>("glApplyFramebufferAttachmentCMAAINTEL", -1, out agkm, false);
-			aghh = flag;
+			hasIntelFramebufferCmaa = flag;
 		}
 		if (flag = HasExtension("GL_INTEL_performance_query"))
 		{
@@ -786,20 +786,20 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<git>("glGetPerfQueryDataINTEL", -1, out agul, false);
 			flag &= this.llo<giu>("glGetPerfQueryIdByNameINTEL", -1, out agum, false);
 			flag &= this.llo<giv>("glGetPerfQueryInfoINTEL", -1, out agun, false);
-			aghi = flag;
+			hasIntelPerformanceQuery = flag;
 		}
 		if (flag = HasExtension("GL_KHR_blend_equation_advanced"))
 		{
 			flag &= this.llo<fzs>("glBlendBarrierKHR", -1, out agll, false);
-			aghj = flag;
+			hasKhrBlendEquationAdvanced = flag;
 		}
-		aghk = HasExtension("GL_KHR_blend_equation_advanced_coherent");
-		aghl = HasExtension("GL_KHR_context_flush_control");
+		hasKhrBlendEquationAdvancedCoherent = HasExtension("GL_KHR_blend_equation_advanced_coherent");
+		hasKhrContextFlushControl = HasExtension("GL_KHR_context_flush_control");
 		if (flag = HasExtension("GL_KHR_debug"))
 		{
 			// These fields are shared with the unsuffixed debug functions in the IsVersionAtLeast(3, 2) group,
-			// which run later and rebind them when that gate passes. aghm alone still lets
-			// ReadIntState query the driver when agei ends up false.
+			// which run later and rebind them when that gate passes. hasKhrDebug alone still lets
+			// ReadIntState query the driver when hasVersion32 ends up false.
 			flag &= this.llo<gcj>("glDebugMessageCallbackKHR", -1, out agoc, false);
 			flag &= this.llo<gck>("glDebugMessageControlKHR", -1, out agod, false);
 			flag &= this.llo<gcl>("glDebugMessageInsertKHR", -1, out agoe, false);
@@ -811,13 +811,13 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gol>("glObjectPtrLabelKHR", -1, out ahad, false);
 			flag &= this.llo<gpl>("glPopDebugGroupKHR", -1, out ahbd, false);
 			flag &= this.llo<gra>("glPushDebugGroupKHR", -1, out ahcs, false);
-			aghm = flag;
+			hasKhrDebug = flag;
 		}
-		aghn = HasExtension("GL_KHR_no_error");
+		hasKhrNoError = HasExtension("GL_KHR_no_error");
 		if (flag = HasExtension("GL_KHR_parallel_shader_compile"))
 		{
 			flag &= this.llo<gnw>("glMaxShaderCompilerThreadsKHR", -1, out agzo, false);
-			agho = flag;
+			hasKhrParallelShaderCompile = flag;
 		}
 		if (flag = HasExtension("GL_KHR_robustness"))
 		{
@@ -826,11 +826,11 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<ghy>("glGetnUniformivKHR", -1, out agtq, false);
 			flag &= this.llo<ghz>("glGetnUniformuivKHR", -1, out agtr, false);
 			flag &= this.llo<grh>("glReadnPixelsKHR", -1, out ahcz, false);
-			aghp = flag;
+			hasKhrRobustness = flag;
 		}
-		aghq = HasExtension("GL_KHR_shader_subgroup");
-		aghr = HasExtension("GL_KHR_texture_compression_astc_hdr");
-		aghs = HasExtension("GL_KHR_texture_compression_astc_ldr");
+		hasKhrShaderSubgroup = HasExtension("GL_KHR_shader_subgroup");
+		hasKhrTextureCompressionAstcHdr = HasExtension("GL_KHR_texture_compression_astc_hdr");
+		hasKhrTextureCompressionAstcLdr = HasExtension("GL_KHR_texture_compression_astc_ldr");
 		if (flag = HasExtension("GL_NV_bindless_texture"))
 		{
 			flag &= this.llo<ghl>("glGetImageHandleNV", -1, out agtd, false);
@@ -846,7 +846,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gqq>("glProgramUniformHandleui64vNV", -1, out ahci, false);
 			flag &= this.llo<gwj>("glUniformHandleui64NV", -1, out ahib, false);
 			flag &= this.llo<gwk>("glUniformHandleui64vNV", -1, out ahic, false);
-			aght = flag;
+			hasNvBindlessTexture = flag;
 		}
 		if (flag = HasExtension("GL_NV_blend_equation_advanced"))
 		{
@@ -854,43 +854,43 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			// IsVersionAtLeast(3, 2) group. The last successful lookup wins.
 			flag &= this.llo<fzs>("glBlendBarrierNV", -1, out agll, false);
 			flag &= this.llo<gac>("glBlendParameteriNV", -1, out aglv, false);
-			aghu = flag;
+			hasNvBlendEquationAdvanced = flag;
 		}
-		aghv = HasExtension("GL_NV_blend_equation_advanced_coherent");
-		aghw = HasExtension("GL_NV_blend_minmax_factor");
+		hasNvBlendEquationAdvancedCoherent = HasExtension("GL_NV_blend_equation_advanced_coherent");
+		hasNvBlendMinmaxFactor = HasExtension("GL_NV_blend_minmax_factor");
 		if (flag = HasExtension("GL_NV_clip_space_w_scaling"))
 		{
 			flag &= this.llo<gyb>("glViewportPositionWScaleNV", -1, out ahjt, false);
-			aghx = flag;
+			hasNvClipSpaceWScaling = flag;
 		}
 		if (flag = HasExtension("GL_NV_conditional_render"))
 		{
 			flag &= this.llo<fyv>("glBeginConditionalRenderNV", -1, out agko, false);
 			flag &= this.llo<gew>("glEndConditionalRenderNV", -1, out agqo, false);
-			aghy = flag;
+			hasNvConditionalRender = flag;
 		}
 		if (flag = HasExtension("GL_NV_conservative_raster"))
 		{
 			flag &= this.llo<gtm>("glSubpixelPrecisionBiasNV", -1, out ahfe, false);
-			aghz = flag;
+			hasNvConservativeRaster = flag;
 		}
-		agia = HasExtension("GL_NV_conservative_raster_pre_snap");
+		hasNvConservativeRasterPreSnap = HasExtension("GL_NV_conservative_raster_pre_snap");
 		if (flag = HasExtension("GL_NV_conservative_raster_pre_snap_triangles"))
 		{
 			flag &= this.llo<gbl>("glConservativeRasterParameteriNV", -1, out agne, false);
-			agib = flag;
+			hasNvConservativeRasterPreSnapTriangles = flag;
 		}
 		if (flag = HasExtension("GL_NV_coverage_sample"))
 		{
 			flag &= this.llo<gbt>("glCoverageMaskNV", -1, out agnm, false);
 			flag &= this.llo<gbw>("glCoverageOperationNV", -1, out agnp, false);
-			agic = flag;
+			hasNvCoverageSample = flag;
 		}
-		agid = HasExtension("GL_NV_depth_nonlinear");
+		hasNvDepthNonlinear = HasExtension("GL_NV_depth_nonlinear");
 		if (flag = HasExtension("GL_NV_draw_buffers"))
 		{
 			flag &= this.llo<gea>("glDrawBuffersNV", -1, out agpt, false);
-			agie = flag;
+			hasNvDrawBuffers = flag;
 		}
 		if (flag = HasExtension("GL_NV_draw_vulkan_image"))
 		{
@@ -899,7 +899,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gsw>("glSignalVkFenceNV", -1, out aheo, false);
 			flag &= this.llo<gsx>("glSignalVkSemaphoreNV", -1, out ahep, false);
 			flag &= this.llo<gyf>("glWaitVkSemaphoreNV", -1, out ahjx, false);
-			agif = flag;
+			hasNvDrawVulkanImage = flag;
 		}
 		if (flag = HasExtension("GL_NV_fence"))
 		{
@@ -910,23 +910,23 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<glt>("glIsFenceNV", -1, out agxl, false);
 			flag &= this.llo<gsm>("glSetFenceNV", -1, out ahee, false);
 			flag &= this.llo<gtn>("glTestFenceNV", -1, out ahff, false);
-			agig = flag;
+			hasNvFence = flag;
 		}
-		agih = HasExtension("GL_NV_fill_rectangle");
+		hasNvFillRectangle = HasExtension("GL_NV_fill_rectangle");
 		if (flag = HasExtension("GL_NV_fragment_coverage_to_color"))
 		{
 			flag &= this.llo<gfh>("glFragmentCoverageColorNV", -1, out agqz, false);
-			agii = flag;
+			hasNvFragmentCoverageToColor = flag;
 		}
 		if (flag = HasExtension("GL_NV_framebuffer_mixed_samples"))
 		{
 			flag &= this.llo<gbu>("glCoverageModulationNV", -1, out agnn, false);
 			flag &= this.llo<gbv>("glCoverageModulationTableNV", -1, out agno, false);
 			flag &= this.llo<ggw>("glGetCoverageModulationTableNV", -1, out agso, false);
-			// ahcv is the same field that GL_EXT_raster_multisample binds. agij therefore needs
+			// ahcv is the same field that GL_EXT_raster_multisample binds. hasNvFramebufferMixedSamples therefore needs
 			// that EXT-named function as well as the NV ones.
 			flag &= this.llo<grd>("glRasterSamplesEXT", -1, out ahcv, false);
-			agij = flag;
+			hasNvFramebufferMixedSamples = flag;
 		}
 		if (flag = HasExtension("GL_NV_gpu_shader5"))
 		{
@@ -947,12 +947,12 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gwc>("glUniform4i64vNV", -1, out ahhu, false);
 			flag &= this.llo<gwf>("glUniform4ui64NV", -1, out ahhx, false);
 			flag &= this.llo<gwg>("glUniform4ui64vNV", -1, out ahhy, false);
-			agik = flag;
+			hasNvGpuShader5 = flag;
 		}
 		if (flag = HasExtension("GL_NV_internalformat_sample_query"))
 		{
 			flag &= this.llo<ghs>("glGetInternalformatSampleivNV", -1, out agtk, false);
-			agil = flag;
+			hasNvInternalformatSampleQuery = flag;
 		}
 		if (flag = HasExtension("GL_NV_memory_attachment"))
 		{
@@ -960,13 +960,13 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<ght>("glGetMemoryObjectDetachedResourcesuivNV", -1, out agtl, false);
 			flag &= this.llo<grp>("glResetMemoryObjectParameterNV", -1, out ahdh, false);
 			flag &= this.llo<gto>("glTexAttachMemoryNV", -1, out ahfg, false);
-			agim = flag;
+			hasNvMemoryAttachment = flag;
 		}
 		if (flag = HasExtension("GL_NV_memory_object_sparse"))
 		{
 			flag &= this.llo<gaj>("glBufferPageCommitmentMemNV", -1, out agmc, false);
 			flag &= this.llo<gtv>("glTexPageCommitmentMemNV", -1, out ahfn, false);
-			agin = flag;
+			hasNvMemoryObjectSparse = flag;
 		}
 		if (flag = HasExtension("GL_NV_mesh_shader"))
 		{
@@ -974,7 +974,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gej>("glDrawMeshTasksNV", -1, out agqc, false);
 			flag &= this.llo<gof>("glMultiDrawMeshTasksIndirectCountNV", -1, out agzx, false);
 			flag &= this.llo<gog>("glMultiDrawMeshTasksIndirectNV", -1, out agzy, false);
-			agio = flag;
+			hasNvMeshShader = flag;
 		}
 		if (flag = HasExtension("GL_NV_path_rendering"))
 		{
@@ -1054,35 +1054,35 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gtl>("glStencilThenCoverStrokePathNV", -1, out ahfd, false);
 			flag &= this.llo<gut>("glTransformPathNV", -1, out ahgl, false);
 			flag &= this.llo<gyg>("glWeightPathsNV", -1, out ahjy, false);
-			agip = flag;
+			hasNvPathRendering = flag;
 		}
-		agiq = HasExtension("GL_NV_path_rendering_shared_edge");
+		hasNvPathRenderingSharedEdge = HasExtension("GL_NV_path_rendering_shared_edge");
 		if (flag = HasExtension("GL_NV_polygon_mode"))
 		{
 			flag &= this.llo<gpi>("glPolygonModeNV", -1, out ahba, false);
-			agir = flag;
+			hasNvPolygonMode = flag;
 		}
-		agis = HasExtension("GL_NV_primitive_shading_rate");
+		hasNvPrimitiveShadingRate = HasExtension("GL_NV_primitive_shading_rate");
 		if (flag = HasExtension("GL_NV_read_buffer"))
 		{
 			flag &= this.llo<grg>("glReadBufferNV", -1, out ahcy, false);
-			agit = flag;
+			hasNvReadBuffer = flag;
 		}
-		agiu = HasExtension("GL_NV_representative_fragment_test");
+		hasNvRepresentativeFragmentTest = HasExtension("GL_NV_representative_fragment_test");
 		if (flag = HasExtension("GL_NV_sample_locations"))
 		{
 			flag &= this.llo<gfm>("glFramebufferSampleLocationsfvNV", -1, out agre, false);
 			flag &= this.llo<goi>("glNamedFramebufferSampleLocationsfvNV", -1, out ahaa, false);
 			flag &= this.llo<grq>("glResolveDepthValuesNV", -1, out ahdi, false);
-			agiv = flag;
+			hasNvSampleLocations = flag;
 		}
 		if (flag = HasExtension("GL_NV_scissor_exclusive"))
 		{
 			flag &= this.llo<gsd>("glScissorExclusiveArrayvNV", -1, out ahdv, false);
 			flag &= this.llo<gse>("glScissorExclusiveNV", -1, out ahdw, false);
-			agiw = flag;
+			hasNvScissorExclusive = flag;
 		}
-		agix = HasExtension("GL_NV_shader_subgroup_partitioned");
+		hasNvShaderSubgroupPartitioned = HasExtension("GL_NV_shader_subgroup_partitioned");
 		if (flag = HasExtension("GL_NV_shading_rate_image"))
 		{
 			flag &= this.llo<fzn>("glBindShadingRateImageNV", -1, out aglg, false);
@@ -1092,16 +1092,16 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gss>("glShadingRateImagePaletteNV", -1, out ahek, false);
 			flag &= this.llo<gst>("glShadingRateSampleOrderCustomNV", -1, out ahel, false);
 			flag &= this.llo<gsu>("glShadingRateSampleOrderNV", -1, out ahem, false);
-			agiy = flag;
+			hasNvShadingRateImage = flag;
 		}
-		agiz = HasExtension("GL_NV_sRGB_formats");
-		agja = HasExtension("GL_NV_texture_border_clamp");
+		hasNvSRGBFormats = HasExtension("GL_NV_sRGB_formats");
+		hasNvTextureBorderClamp = HasExtension("GL_NV_texture_border_clamp");
 		if (flag = HasExtension("GL_NV_timeline_semaphore"))
 		{
 			flag &= this.llo<gce>("glCreateSemaphoresNV", -1, out agnx, false);
 			flag &= this.llo<gjv>("glGetSemaphoreParameterivNV", -1, out agvn, false);
 			flag &= this.llo<gsk>("glSemaphoreParameterivNV", -1, out ahec, false);
-			agjb = flag;
+			hasNvTimelineSemaphore = flag;
 		}
 		if (flag = HasExtension("GL_NV_viewport_array"))
 		{
@@ -1120,23 +1120,23 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gxv>("glViewportArrayvNV", -1, out ahjn, false);
 			flag &= this.llo<gxx>("glViewportIndexedfNV", -1, out ahjp, false);
 			flag &= this.llo<gxz>("glViewportIndexedfvNV", -1, out ahjr, false);
-			agjc = flag;
+			hasNvViewportArray = flag;
 		}
 		if (flag = HasExtension("GL_NV_viewport_swizzle"))
 		{
 			flag &= this.llo<gyc>("glViewportSwizzleNV", -1, out ahju, false);
-			agjd = flag;
+			hasNvViewportSwizzle = flag;
 		}
-		agje = HasExtension("GL_OES_compressed_ETC1_RGB8_texture");
-		agjf = HasExtension("GL_OES_compressed_paletted_texture");
+		hasOesCompressedEtc1Rgb8Texture = HasExtension("GL_OES_compressed_ETC1_RGB8_texture");
+		hasOesCompressedPalettedTexture = HasExtension("GL_OES_compressed_paletted_texture");
 		if (flag = HasExtension("GL_OES_copy_image"))
 		{
 			// agng is bound under three names: EXT, OES and the unsuffixed one in the IsVersionAtLeast(3, 2)
 			// group. The ordering lets the unsuffixed name, loaded last, win when it is present.
 			flag &= this.llo<gbn>("glCopyImageSubDataOES", -1, out agng, false);
-			agjg = flag;
+			hasOesCopyImage = flag;
 		}
-		agjh = HasExtension("GL_OES_depth32");
+		hasOesDepth32 = HasExtension("GL_OES_depth32");
 		if (flag = HasExtension("GL_OES_draw_buffers_indexed"))
 		{
 			flag &= this.llo<fzv>("glBlendEquationiOES", -1, out aglo, false);
@@ -1147,50 +1147,50 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gdp>("glDisableiOES", -1, out agpi, false);
 			flag &= this.llo<geu>("glEnableiOES", -1, out agqm, false);
 			flag &= this.llo<gls>("glIsEnablediOES", -1, out agxk, false);
-			agji = flag;
+			hasOesDrawBuffersIndexed = flag;
 		}
 		if (flag = HasExtension("GL_OES_draw_elements_base_vertex"))
 		{
 			flag &= this.llo<gec>("glDrawElementsBaseVertexOES", -1, out agpv, false);
 			flag &= this.llo<geg>("glDrawElementsInstancedBaseVertexOES", -1, out agpz, false);
 			flag &= this.llo<gel>("glDrawRangeElementsBaseVertexOES", -1, out agqe, false);
-			agjj = flag;
+			hasOesDrawElementsBaseVertex = flag;
 		}
 		if (flag = HasExtension("GL_OES_EGL_image"))
 		{
 			flag &= this.llo<gep>("glEGLImageTargetRenderbufferStorageOES", -1, out agqi, false);
 			flag &= this.llo<ger>("glEGLImageTargetTexture2DOES", -1, out agqk, false);
-			agjk = flag;
+			hasOesEglImage = flag;
 		}
-		agjl = HasExtension("GL_OES_EGL_image_external");
+		hasOesEglImageExternal = HasExtension("GL_OES_EGL_image_external");
 		if (flag = HasExtension("GL_OES_geometry_shader"))
 		{
 			flag &= this.llo<gfo>("glFramebufferTextureOES", -1, out agrg, false);
-			agjm = flag;
+			hasOesGeometryShader = flag;
 		}
 		if (flag = HasExtension("GL_OES_mapbuffer"))
 		{
 			flag &= this.llo<gmv>("glMapBufferOES", -1, out agyn, false);
-			agjn = flag;
+			hasOesMapbuffer = flag;
 		}
 		if (flag = HasExtension("GL_OES_primitive_bounding_box"))
 		{
 			flag &= this.llo<gpn>("glPrimitiveBoundingBoxOES", -1, out ahbf, false);
-			agjo = flag;
+			hasOesPrimitiveBoundingBox = flag;
 		}
-		agjp = HasExtension("GL_OES_required_internalformat");
+		hasOesRequiredInternalformat = HasExtension("GL_OES_required_internalformat");
 		if (flag = HasExtension("GL_OES_sample_shading"))
 		{
 			flag &= this.llo<goa>("glMinSampleShadingOES", -1, out agzs, false);
-			agjq = flag;
+			hasOesSampleShading = flag;
 		}
-		agjr = HasExtension("GL_OES_shader_multisample_interpolation");
-		agjs = HasExtension("GL_OES_stencil1");
-		agjt = HasExtension("GL_OES_stencil4");
+		hasOesShaderMultisampleInterpolation = HasExtension("GL_OES_shader_multisample_interpolation");
+		hasOesStencil1 = HasExtension("GL_OES_stencil1");
+		hasOesStencil4 = HasExtension("GL_OES_stencil4");
 		if (flag = HasExtension("GL_OES_tessellation_shader"))
 		{
 			flag &= this.llo<gom>("glPatchParameteriOES", -1, out ahae, false);
-			agju = flag;
+			hasOesTessellationShader = flag;
 		}
 		if (flag = HasExtension("GL_OES_texture_3D"))
 		{
@@ -1200,7 +1200,7 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gfr>("glFramebufferTexture3DOES", -1, out agrj, false);
 			flag &= this.llo<gtt>("glTexImage3DOES", -1, out ahfl, false);
 			flag &= this.llo<gup>("glTexSubImage3DOES", -1, out ahgh, false);
-			agjv = flag;
+			hasOesTexture3d = flag;
 		}
 		if (flag = HasExtension("GL_OES_texture_border_clamp"))
 		{
@@ -1212,36 +1212,36 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gry>("glSamplerParameterIuivOES", -1, out ahdq, false);
 			flag &= this.llo<gtz>("glTexParameterIivOES", -1, out ahfr, false);
 			flag &= this.llo<gua>("glTexParameterIuivOES", -1, out ahfs, false);
-			agjw = flag;
+			hasOesTextureBorderClamp = flag;
 		}
 		if (flag = HasExtension("GL_OES_texture_buffer"))
 		{
 			flag &= this.llo<gtp>("glTexBufferOES", -1, out ahfh, false);
 			flag &= this.llo<gtq>("glTexBufferRangeOES", -1, out ahfi, false);
-			agjx = flag;
+			hasOesTextureBuffer = flag;
 		}
-		agjy = HasExtension("GL_OES_texture_compression_astc");
-		agjz = HasExtension("GL_OES_texture_cube_map_array");
-		agka = HasExtension("GL_OES_texture_half_float");
-		agkb = HasExtension("GL_OES_texture_stencil8");
+		hasOesTextureCompressionAstc = HasExtension("GL_OES_texture_compression_astc");
+		hasOesTextureCubeMapArray = HasExtension("GL_OES_texture_cube_map_array");
+		hasOesTextureHalfFloat = HasExtension("GL_OES_texture_half_float");
+		hasOesTextureStencil8 = HasExtension("GL_OES_texture_stencil8");
 		if (flag = HasExtension("GL_OES_texture_storage_multisample_2d_array"))
 		{
 			flag &= this.llo<gug>("glTexStorage3DMultisampleOES", -1, out ahfy, false);
-			agkc = flag;
+			hasOesTextureStorageMultisample2dArray = flag;
 		}
 		if (flag = HasExtension("GL_OES_texture_view"))
 		{
 			flag &= this.llo<gur>("glTextureViewOES", -1, out ahgj, false);
-			agkd = flag;
+			hasOesTextureView = flag;
 		}
-		agke = HasExtension("GL_OES_vertex_half_float");
-		agkf = HasExtension("GL_OES_vertex_type_10_10_10_2");
+		hasOesVertexHalfFloat = HasExtension("GL_OES_vertex_half_float");
+		hasOesVertexType1010102 = HasExtension("GL_OES_vertex_type_10_10_10_2");
 		if (flag = HasExtension("GL_OES_viewport_array"))
 		{
 			flag &= this.llo<gdj>("glDepthRangeArrayfvOES", -1, out agpc, false);
 			flag &= this.llo<gdm>("glDepthRangeIndexedfOES", -1, out agpf, false);
 			// These three rebind the same OES-named functions as GL_OES_draw_buffers_indexed.
-			// Loading them again costs only a lookup and keeps agkg independent of that group.
+			// Loading them again costs only a lookup and keeps hasOesViewportArray independent of that group.
 			flag &= this.llo<gdp>("glDisableiOES", -1, out agpi, false);
 			flag &= this.llo<geu>("glEnableiOES", -1, out agqm, false);
 			flag &= this.llo<ghc>("glGetFloati_vOES", -1, out agsu, false);
@@ -1252,10 +1252,10 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gxw>("glViewportArrayvOES", -1, out ahjo, false);
 			flag &= this.llo<gxy>("glViewportIndexedfOES", -1, out ahjq, false);
 			flag &= this.llo<gya>("glViewportIndexedfvOES", -1, out ahjs, false);
-			agkg = flag;
+			hasOesViewportArray = flag;
 		}
 		// Unlike the extension checks, this gate is the IsVersionAtLeast(3, 1) result rather than an HasExtension name
-		// test. ageh is assigned only when the gate passes.
+		// test. hasVersion31 is assigned only when the gate passes.
 		if (flag = IsVersionAtLeast(3, 1))
 		{
 			// Many of these fields, such as ahbj to ahcr, were already bound by
@@ -1329,17 +1329,17 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 			flag &= this.llo<gxl>("glVertexAttribFormat", -1, out ahjd, false);
 			flag &= this.llo<gxq>("glVertexAttribIFormat", -1, out ahji, false);
 			flag &= this.llo<gxt>("glVertexBindingDivisor", -1, out ahjl, false);
-			ageh = flag;
+			hasVersion31 = flag;
 		}
 		// This group comes last so its unsuffixed names take precedence over the KHR, EXT, OES and
-		// NV aliases bound above. When the gate fails the method returns here, and agei keeps
+		// NV aliases bound above. When the gate fails the method returns here, and hasVersion32 keeps
 		// whatever value it had before.
 		if (!(flag = IsVersionAtLeast(3, 2)))
 		{
 			return;
 		}
 		// Each lookup here overwrites a field possibly set by an extension group. A failed lookup
-		// can still clear agei even though the extension alias loaded earlier.
+		// can still clear hasVersion32 even though the extension alias loaded earlier.
 		flag &= this.llo<fzs>("glBlendBarrier", -1, out agll, false);
 		flag &= this.llo<fzv>("glBlendEquationi", -1, out aglo, false);
 		flag &= this.llo<fzx>("glBlendEquationSeparatei", -1, out aglq, false);
@@ -1384,8 +1384,8 @@ internal sealed partial class OpenGlesApi : ShaderMessagePump
 		flag &= this.llo<gtz>("glTexParameterIiv", -1, out ahfr, false);
 		flag &= this.llo<gua>("glTexParameterIuiv", -1, out ahfs, false);
 		flag &= this.llo<gug>("glTexStorage3DMultisample", -1, out ahfy, false);
-		// agei is what ReadIntState checks together with aghm.
-		agei = flag;
+		// hasVersion32 is what ReadIntState checks together with hasKhrDebug.
+		hasVersion32 = flag;
 	}
 
 	/// <summary>
