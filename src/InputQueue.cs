@@ -125,9 +125,7 @@ internal sealed class InputQueue
             case ProcessingStage.Moved:
             case ProcessingStage.Scrolled:
             case ProcessingStage.Typed:
-                // Moves, scrolls and typed text are also queued a second time, in screen
-                // coordinates.
-                this.queue.AddLast(input);
+                // Moves, scrolls and typed text were queued above if at all; they hold no state.
                 return;
 
             case ProcessingStage.Pressed:
