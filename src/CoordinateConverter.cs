@@ -68,8 +68,8 @@ where TInput : struct where TInputLayout : struct, IComponentLayout<TInput> wher
     }
 
     public IVectorValue<TOutput> Convert(IVectorValue<TInput> points) {
-        // The result is tagged with the source datum, even when the target differs.
-        IVectorValue<TOutput> result = new InterpolatedTrajectory<TOutput, TOutputLayout>(sourceTransform.GeoReference.Geographic);
+        // The result is tagged with the target datum, the frame its points are expressed in.
+        IVectorValue<TOutput> result = new InterpolatedTrajectory<TOutput, TOutputLayout>(targetTransform.GeoReference.Geographic);
         for (int i = 0; i < points.PointCount; i++) result.Add(ConvertPoint(points.GetValueAtIndex(i)));
         return result;
     }
