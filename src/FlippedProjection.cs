@@ -10,7 +10,7 @@ internal sealed class FlippedProjection : ProjectionMethodBase
    /// <summary>
    /// Each active flag toggles the wrapped wrapping state.
    /// </summary>
-   public override Boolean IsWrapping => base.IsWrapping ^ swap ^ inv;
+   public override Boolean IsWrapping => proj.IsOpen ^ swap ^ inv;
 
    public override IRangeValue WithFlags(LayerFlags flags)
    {
