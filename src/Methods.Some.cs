@@ -663,8 +663,7 @@ internal sealed class ToastMethod : CoordinateOperationMethod
 internal sealed class TransverseMercatorMethod : CoordinateOperationMethod
 {
 	/// <summary>
-	/// Stored, compared, hashed and written, but not passed to the transforms created here, which
-	/// always receive false.
+	/// Stored, compared, hashed and written, and passed to the transforms created here.
 	/// </summary>
 	private bool southern_hemisphere;
 
@@ -684,15 +683,14 @@ internal sealed class TransverseMercatorMethod : CoordinateOperationMethod
 	}
 
 	/// <summary>
-	/// Both transforms are built with false as the third argument, regardless of the hemisphere
-	/// flag.
+	/// Both transforms are built with the hemisphere flag as the third argument.
 	/// </summary>
 	public override IRangeValue CreateTransform( Ellipsoid ellipsoid, IMeasurer measurer )
 	{
 		if( ellipsoid.IsSphere )
-			return new TransverseMercatorSphere( ellipsoid, measurer, false );
+			return new TransverseMercatorSphere( ellipsoid, measurer, southern_hemisphere );
 		else
-			return new TransverseMercatorProjection( ellipsoid, measurer, false );
+			return new TransverseMercatorProjection( ellipsoid, measurer, southern_hemisphere );
 	}
 
 	/// <summary>
