@@ -116,8 +116,8 @@ internal sealed partial class ImportPixelsOperation : Operation {
                 }
                 // This is the ratio of the two vertical unit factors; either side falls back to
                 // metres when it has no unit. Going from metres to a unit with factor 0.3048 gives
-                // 0.3048 / 1.
-                return toUnit.Factor / fromUnit.Factor;
+                // 1 / 0.3048.
+                return fromUnit.Factor / toUnit.Factor;
         }
         // Only elevation and displacement carry vertical units; other kinds are copied unscaled.
         return 1.0;
