@@ -791,9 +791,9 @@ internal sealed partial class AsciidocPageWriter : PageGenerator<DeclarationBase
         {
           PrintParameter(docs, property.ValueBinding.Value, ParameterSemantics.In);
         }
-        // A property's value slot is shown as out when its setter is visible, as in when only the
-        // getter is visible, and as ref otherwise.
-        PrintParameter(docs, property.ValueSlot.Value, property.RightBinding.HasValue ? ParameterSemantics.Out : property.LeftBinding.HasValue ? ParameterSemantics.In : ParameterSemantics.Ref);
+        // A property's value slot is shown as out when only its getter is visible, as in when only
+        // the setter is visible, and as ref otherwise.
+        PrintParameter(docs, property.ValueSlot.Value, property.LeftBinding.HasValue == property.RightBinding.HasValue ? ParameterSemantics.Ref : property.LeftBinding.HasValue ? ParameterSemantics.Out : ParameterSemantics.In);
       }
       if (constructor != null)
       {
