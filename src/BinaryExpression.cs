@@ -365,11 +365,17 @@ internal sealed class BinaryExpression : Expression, IExpressionFlags, IConverte
             {
                 TypeSymbol leftType = left.ResultType;
                 TypeSymbol rightType = right.ResultType;
-                // Identical types are returned as they are. Otherwise the widest of double, float
-                // and long wins, and everything else falls back to int, so byte + short gives int.
+                // Identical types are returned as they are, and an addition with a string operand
+                // gives string. Otherwise the widest of double, float and long wins, and everything
+                // else falls back to int, so byte + short gives int.
                 if (leftType.IsExactly(rightType))
                 {
                     return leftType;
+                }
+
+                if (local_op == Level.Add && (leftType == PredefinedType.String || rightType == PredefinedType.String))
+                {
+                    return PredefinedType.String;
                 }
 
                 if (leftType == PredefinedType.Double || rightType == PredefinedType.Double)
