@@ -107,11 +107,12 @@ internal sealed class JavaGenerator2 : GeneratorBase
 	/// <inheritdoc/>
 	public override void ValidateSettings()
 	{
-		// With a naming style set, names come from this generator's own overrides instead of the
-		// default provider.
+		// With a naming style set, names come from the default provider, which looks the
+		// project's naming style up for each declaration; this generator's own overrides only
+		// delegate to it.
 		if (this.Arguments.GetValue(BuildFlags.NamingStyle) != null)
 		{
-			this.resolverBase = this;
+			this.resolverBase = new DefaultNameProvider();
 		}
 
 		if (this.Arguments.Has(BuildFlags.AvoidReservedWords))
