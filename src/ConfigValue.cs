@@ -449,6 +449,7 @@ internal abstract class ConfigValue : ConfigBase, CodeNode, IEquatable<ConfigVal
 	protected ConfigValue()
 	{
 		state = ConfigState.Unknown;
+		cachedSizeVersion = -1;
 	}
 	[Hook]
 	protected virtual void SerializeContent(ErrorCollector errors)
