@@ -241,10 +241,9 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 		{
 			var width=Element.GetInt("width");
 			var height=Element.GetInt("height");
-			// The void share is clamped to 0..100 to match the field rule; the last argument is
-			// always 0 here.
+			// The void share is clamped to 0..100 to match the field rule.
 			var void2=MathUtil.Clamp(Element.GetInt("void"),0,100);
-			return ImageSource.Random(width,height,void2,0);
+			return ImageSource.Random(width,height,void2,Element.GetInt("seed"));
 		}
 		if(kind==RawOp)
 		{
@@ -489,6 +488,7 @@ sealed class ImageOperations:ConfiguratorObject<IUnitValue>
 			.Field("width",ConfigType.Number,"# > 0")
 			.Field("height",ConfigType.Number,"# > 0")
 			.Field("void",ConfigType.Number,ConfigValue.ZeroValue,"# >= 0 && # <= 100")
+			.Field("seed",ConfigType.Number,ConfigValue.ZeroValue,(string)null)
 			.Build();
 		RangeOp=ClassType.NewBuilder("Tinman.Image.Range",TerrainCacheConfig.Instance)
 			.Extends(ImageType)

@@ -1388,7 +1388,7 @@ internal sealed class DitherOperation : ImageNode
 
 	protected override ConfigValue CreateConfigValue()
 	{
-		return ImageOperations.Factory.GetInstance().RandomOp.CreateValue().NewInstance().SetLong("width", (long)_Width).SetLong("height", (long)_Height).SetLong("void", (long)_VoidPercent);
+		return ImageOperations.Factory.GetInstance().RandomOp.CreateValue().NewInstance().SetLong("width", (long)_Width).SetLong("height", (long)_Height).SetLong("void", (long)_VoidPercent).SetLong("seed", (long)_Seed);
 	}
 
 	internal DitherOperation(int seed, int width, int height, int voidPercent = 0)
