@@ -96,6 +96,13 @@ public class ConfigTests
         Assert.False(shape.IsSameOrSubtype(box));
     }
 
+    // A fresh value whose version was never bumped still computes its size.
+    [Fact]
+    public void FreshValueComputesItsSize()
+    {
+        Assert.Equal(4, ConfigType.Text.CreateValue().Size);
+    }
+
     // Unknown and duplicate type names are errors; the script grammar is a licence resource, so
     // without the key a script does not load.
     [Fact]

@@ -199,6 +199,17 @@ public class GeneratorTests
     }
 
     [Fact]
+    public void JavaGenerator_NamesWithTheProjectStyleWhenANamingStyleIsSet()
+    {
+        string dir = LoadProject("", out _, out Workspace workspace);
+        var generator = new JavaGenerator2();
+        generator.Settings.jvl(BuildFlags.NamingStyle, "Declared");
+        generator.ApplySettings();
+        Assert.Equal("Bar", generator.GetClassName(Declare(workspace.Options.Target, new ClassSymbol2(), "Bar", Modifiers.Public)));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
     public void VcxprojFilterWriter_ListsGeneratedFilesKeepsHandWrittenOnesAndWritesFilters()
     {
         string dir = CppProject(out Project project, out BuildTarget target);

@@ -68,6 +68,17 @@ public class GeoTests
     }
 
     [Fact]
+    public void TransverseMercatorSouth_MeasuresSouthingFromTheFalseNorthing()
+    {
+        foreach (Ellipsoid ellipsoid in new[] { Ellipsoid.WGS84, Ellipsoid.GRS1980AuthalicSphere })
+        {
+            Point2 north = Params(new TransverseMercatorMethod(false)).Lookup(ellipsoid).Interpolate(0.8, -1.7);
+            Point2 south = Params(new TransverseMercatorMethod(true)).Lookup(ellipsoid).Interpolate(0.8, -1.7);
+            Assert.Equal(200000 - north.Y, south.Y, 6);
+        }
+    }
+
+    [Fact]
     public void PolarStereographic_RoundTripsNearThePoleOnEllipsoidAndSphere()
     {
         foreach (Ellipsoid ellipsoid in new[] { Ellipsoid.WGS84, Ellipsoid.GRS1980AuthalicSphere })
@@ -341,6 +352,13 @@ public class GeoTests
     }
 
     [Fact]
+    public void FlippedProjection_FlipTogglesTheInnerProjectionsWrapping()
+    {
+        IRangeValue face = Params(new CubemapFaceMethod(), 0, 0).Lookup(Ellipsoid.WGS84);
+        Assert.False(face.WithFlags(LayerFlags.Flip).IsOpen);
+    }
+
+    [Fact]
     public void CubemapFaceMethod_QuadTreeProjectionRoundTripsOnItsFace()
     {
         IRangeValue face = new CoordinateOperation(new CubemapFaceMethod())
@@ -572,6 +590,16 @@ public class GeoTests
         IVectorValue<AircraftState> converted = converter.SetFrames(ConstantGeoid(30)).Convert(track);
         Assert.Equal(2, converted.PointCount);
         Assert.Equal(21, converted.GetValueAtIndex(1).longitude, 9);
+    }
+
+    [Fact]
+    public void CoordinateConverter_TagsTheResultWithTheTargetDatum()
+    {
+        var converter = new CoordinateConverter<AircraftState, StateVectorAccessor, AircraftState, StateVectorAccessor>(new MoveState());
+        var track = new InterpolatedTrajectory<AircraftState, StateVectorAccessor>();
+        track.Add(new AircraftState(0, 10, 20, 100, 90));
+        var converted = (InterpolatedTrajectory<AircraftState, StateVectorAccessor>)converter.SetFrames(Datum.Wgs84, new Datum(Ellipsoid.Bessel1841)).Convert(track);
+        Assert.Equal(Ellipsoid.Bessel1841.SemiMajorAxisValue, converted.Datum.Ellipsoid.SemiMajorAxisValue, 3);
     }
 
     // The job a pose layer is attached to: only its model and layout are read.

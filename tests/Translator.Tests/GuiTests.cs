@@ -202,6 +202,16 @@ public class GuiTests
     }
 
     [Fact]
+    public void InputQueue_QueuesTypedTextOnceInRegionCoordinates()
+    {
+        InputQueue queue = new InputQueue { Bounds = Rect.Create(10, 10, 20, 20) };
+        queue.QueueFiltered(ShaderOperand.CreateSymbol('a', new Size2(15, 16)));
+        Assert.Equal(ProcessingStage.Entered, queue.Dequeue().Stage);
+        Assert.Equal(new Size2(5, 6), queue.Dequeue().Position);
+        Assert.Equal(ProcessingStage.None, queue.Dequeue().Stage);
+    }
+
+    [Fact]
     public void FileSystemDataModel_ListsDirectoriesFirstAndExpandsOnlyDirectories()
     {
         System.IO.DirectoryInfo dir = System.IO.Directory.CreateTempSubdirectory();

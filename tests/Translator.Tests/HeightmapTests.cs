@@ -691,6 +691,14 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void ImportPixels_ScalesMetreHeightsIntoAFootDataset()
+    {
+        var feet = new Raster(CoordinateSystem.WGS84.WithVertical(UnitOfMeasure.Foot), RasterTransform.CreateFromExtent(-180, 90, 180, -90, 8, 8));
+        var scale = typeof(ImportPixelsOperation).GetMethod("GetUnitScale", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        Assert.Equal(1 / 0.3048, (double)scale.Invoke(null, new object[] { World(8, 8), BufferOptions.Elevation, feet }), 6);
+    }
+
+    [Fact]
     public void Brush_InvertPaintsTheFirstAndScalesItByTheSecondsCoverage()
     {
         var target = new RenderTarget(5, 5, BufferOptions.All);
