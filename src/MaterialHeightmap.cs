@@ -10,7 +10,7 @@ internal sealed class MaterialHeightmap : HeightmapBase
 	public override BufferOptions Flags => Source.Options | BufferOptions.Material;
 
 	/// <summary>
-	/// Takes the four samples from Source and replaces each texture through the reduced palette.
+	/// Takes the four samples from Source and replaces each material with its texture through the reduced palette.
 	/// </summary>
 	public override void SampleRow(int x, int y, Orientation lod, out Sample first, out Sample second, out Sample third, out Sample fourth)
 	{
@@ -87,10 +87,10 @@ internal sealed class MaterialHeightmap : HeightmapBase
 	}
 
 	/// <summary>
-	/// Only the texture is replaced; the other fields of the sample are kept as they are.
+	/// Only the material is replaced, from the texture; the other fields of the sample are kept as they are.
 	/// </summary>
 	private Sample GetMaterial(Sample sample)
 	{
-		return sample.WithTexture(material.ReducePalette(sample.Texture));
+		return sample.WithMaterial(material.ReducePalette(sample.Texture));
 	}
 }

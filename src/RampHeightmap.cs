@@ -25,7 +25,7 @@ internal sealed class RampHeightmap : HeightmapBase
     {
         Sample sample = Source.GetAt(x, y, z);
         // The ramp is read at the height in range units.
-        return sample.WithMaterial(ramp.ColorAt(Range.ValueAt(sample.Elevation)));
+        return sample.WithTexture(ramp.ColorAt(Range.ValueAt(sample.Elevation)));
     }
 
     protected override void DrawTileInto(CubemapRect rect, int scale, HeightmapRegion target, int targetX, int targetY, int width, int height, BufferOptions options, bool flip)

@@ -252,25 +252,25 @@ internal struct Sample : IEquatable<Sample>
     }
 
     /// <summary>
-    /// Replaces the material channel.
+    /// Replaces the texture channel.
     /// </summary>
     /// <param name="value">The value.</param>
     /// <returns>The resulting sample.</returns>
     [HotPath]
     public Sample WithTexture(long value)
     {
-        return new Sample(Elevation, Texture, value, Coverage, Displacement);
+        return new Sample(Elevation, value, Material, Coverage, Displacement);
     }
 
     /// <summary>
-    /// Replaces the texture channel.
+    /// Replaces the material channel.
     /// </summary>
     /// <param name="value">The value.</param>
     /// <returns>The resulting sample.</returns>
     [HotPath]
     public Sample WithMaterial(long value)
     {
-        return new Sample(Elevation, value, Material, Coverage, Displacement);
+        return new Sample(Elevation, Texture, value, Coverage, Displacement);
     }
 
     /// <summary>
