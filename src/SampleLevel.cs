@@ -367,9 +367,8 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 	[Releases]
 	public SampleLevel Resize(int width, int height, PixelFormat fmt_nullSame, bool forceNormalAlpha)
 	{
-		// Only the size is compared, so a format or flag change alone leaves this instance
-		// unchanged.
-		if (width == Width2 && height == Height2)
+		// Returns the same instance only when neither size, format nor flag changes.
+		if (width == Width2 && height == Height2 && (fmt_nullSame ?? Format2) == Format2 && flag == forceNormalAlpha)
 			return this;
 		PixelFormat tgt = fmt_nullSame ?? Format2;
 		// decode current
