@@ -255,7 +255,7 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
                                                         scratch = ColorBuffer.Create(tileSize, tileSize);
                                                     }
                                                     if (queue.TryRoute(scratch, local, resolution, Visibility.Default, face, transform.Simplify())) {
-                                                        view.Paint(0, 0, view.Width4, view.Height4, transform.Matrix);
+                                                        scratch.Paint(0, 0, scratch.Width4, scratch.Height4, transform.Matrix);
                                                         view.Composite(view, scratch, shape.Operation, 0, 0, 0, 0, 0, 0, -1, -1);
                                                     }
                                                 }
