@@ -6,9 +6,9 @@ internal sealed class OffsetTileSource : DelegatingLayer<PyramidSourceData> {
     private readonly Interval valueShift;
     private readonly Point levelShift;
     public override PyramidSourceData Apply(Point levels, Interval values) {
-        // When the requested shifts equal the ones already applied, this wrapper already answers
-        // the request.
-        if (levels.Matches(levelShift) && values.Matches(valueShift)) {
+        // When the requested levels, taken within this wrapper's, are the ones already applied and
+        // the value range is the one already applied, this wrapper already answers the request.
+        if (levels.Combine(levelShift).Matches(levelShift) && values.Matches(valueShift)) {
             return this;
         }
         try {
