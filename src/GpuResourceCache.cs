@@ -9,12 +9,12 @@ internal sealed partial class GpuResourceCache : DisposableBase, IResourceSet, D
 {
 	public int UsedMegabytes
 	{
-		get { return (int) ( budgetBytes >> 20 ); }
+		get { return (int) ( ( usedBytes + 1048577L ) >> 20 ); }
 	}
 
 	public int TotalMegabytes
 	{
-		get { return (int) ( ( usedBytes + 1048577L ) >> 20 ); }
+		get { return (int) ( budgetBytes >> 20 ); }
 	}
 
 	public int Generation
