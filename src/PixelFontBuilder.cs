@@ -59,13 +59,13 @@ internal sealed class PixelFontBuilder
 				stream.WriteByte((sbyte) effectiveHeight);
 				stream.WriteByte((sbyte) effectivePaddingTop);
 				stream.WriteByte((sbyte) effectivePadding);
-				stream.WriteByte((sbyte) strideMultiple);
+				stream.WriteInt32(strideMultiple);
 				foreach (var kerning in kernings)
 				{
 					stream.WriteByte(3);
 					stream.WriteInt16((short) kerning.Key.First);
 					stream.WriteInt16((short) kerning.Key.Second);
-					stream.WriteByte(kerning.Value);
+					stream.WriteInt32(kerning.Value);
 				}
 				stream.WriteByte(-1);
 				stream.SwitchToRead();
@@ -105,7 +105,8 @@ internal sealed class PixelFontBuilder
 					pen += glyphImage.Width4;
 					rowHeight = MathUtil.Max(rowHeight, glyphImage.Height4);
 				}
-				var py = rows + rowHeight + (int)((stream.Length + px - 1L) / px);
+				// The trailer rows hold one blank pixel, which ends the glyph table, before the trailer bytes.
+				var py = rows + rowHeight + (int)((stream.Length + px) / px);
 				if (alignTexture)
 				{
 					py = (int)MathUtil.NextPowerOfTwo(py);
