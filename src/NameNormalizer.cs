@@ -799,7 +799,9 @@ internal sealed class NameNormalizer : SyntaxNode
 				for (; end < node.ChildCount && node.Child(end).Name == "SUFFIX_OP_CHAIN"; end++)
 				{
 				}
+				int last = end - 1;
 				ObjectExpression chain = null;
+				ConfigExpression outermost = null;
 				// Chained object suffixes are consumed from the last one backwards, so each
 				// object's expected type is the first-field type of the object to its right. Each
 				// consumed item becomes the Base of the one after it, and the leftmost chain link
@@ -825,6 +827,10 @@ internal sealed class NameNormalizer : SyntaxNode
 					{
 						chain.Base = item;
 					}
+					if (outermost == null)
+					{
+						outermost = item;
+					}
 					chain = item as ObjectExpression;
 				}
 				// The prefix expression is consumed at most once, either here with the chain's
@@ -843,7 +849,8 @@ internal sealed class NameNormalizer : SyntaxNode
 				{
 					chain.Base = result;
 				}
-				result = chain;
+				result = outermost;
+				i = last;
 				continue;
 			}
 			if (result == null)
