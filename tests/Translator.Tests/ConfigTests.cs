@@ -115,6 +115,27 @@ public class ConfigTests
         Assert.ThrowsAny<TinmanException>(() => NameNormalizer.LoadText("script T;\n\na = 1;\n"));
     }
 
+    // Two chained object suffixes (the tree built by hand, as the script grammar is licence-locked)
+    // are each consumed once: the outer, last one is the result and the inner one its base.
+    [Fact]
+    public void ChainedObjectSuffixesAreConsumedOnce()
+    {
+        int consumed = 0;
+        var suffix = typeof(NameNormalizer).GetMethod("Consume_EXPR_SUFFIX", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).CreateDelegate<SyntaxHandler>();
+        Grammar grammar = Grammar.CreateRef("x := 'x' ;").Bind("EXPR_SUFFIX", new GrammarAction(suffix))
+            .Bind("N", new GrammarAction((source, node, settings) => new HexLiteralExpression(ConfigValue.NewNumber(++consumed), false)))
+            .Bind((GrammarCallback<GrammarSymbol>)null);
+        NameSyntax Node(string kind, params NameSyntax[] children) { var n = new NameSyntax((GrammarSymbol)null, grammar, kind, 0, 1, 2); foreach (var c in children) n.AddChild(c); return n; }
+        NameSyntax Link() => Node("SUFFIX_OP_CHAIN", Node("TYPE"), Node("LIST", Node("N")));
+        var inner = new ClassType("A", new[] { new VariableDeclaration("v", Point.Empty, ConfigType.Number, Point.Empty, false, Behavior.None, null, null, null, null, null) });
+        var outer = new ClassType("B", new[] { new VariableDeclaration("a", Point.Empty, inner, Point.Empty, false, Behavior.None, null, null, null, null, null) });
+        var scope = new ScopedSettings();
+        ConfigContextExtensions.SetExpectedType(scope, outer);
+        var result = (ObjectExpression)Node("EXPR_SUFFIX", Node("N"), Link(), Link()).Consume(new SourceText("x"), scope);
+        Assert.Same(inner, result.Base.ResultType);
+        Assert.Equal(3, consumed);
+    }
+
     // The heightmap, pyramid and WKT loaders (behind the licence-locked config language) collect
     // their errors and throw them with a null message: the text is the source and the diagnostic.
     [Fact]

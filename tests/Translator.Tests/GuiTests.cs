@@ -134,6 +134,18 @@ public class GuiTests
     }
 
     [Fact]
+    public void PixelFontBuilder_BuildsAnImageThatPixelFontLoads()
+    {
+        ColorBuffer glyph = ColorBuffer.Create(8, 8);
+        glyph.FillRect(0, 0, 8, 8, PackedColor.FromBytes(255, 255, 255));
+        glyph.FillRect(2, 1, 3, 5, PackedColor.FromBytes(0, 0, 0));
+        PixelFontBuilder builder = new PixelFontBuilder();
+        builder.TryAddGlyph('A', glyph);
+        PixelFont font = PixelFont.Load(builder.Build());
+        Assert.Equal(3, font.GetGlyph('A').Advance);
+    }
+
+    [Fact]
     public void EventSource_BuildsAPanelThatSignalsItsListenersOnRelease()
     {
         var signals = new System.Collections.Generic.List<FieldDescriptor>();

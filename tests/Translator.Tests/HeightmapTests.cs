@@ -89,6 +89,14 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void Sample_WithTextureAndWithMaterialReplaceTheirOwnChannel()
+    {
+        var sample = new Sample(5, 1L, 2L, One, 0);
+        Assert.Equal(new Sample(5, 9L, 2L, One, 0), sample.WithTexture(9L));
+        Assert.Equal(new Sample(5, 1L, 9L, One, 0), sample.WithMaterial(9L));
+    }
+
+    [Fact]
     public void LodCodec_LevelsNestByThreeAndParentsUndoChildren()
     {
         LodTile root = LodCodec.DecodeTile(0);

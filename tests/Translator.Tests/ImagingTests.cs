@@ -610,6 +610,13 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void SampleLevel_ResizeToTheSameSizeStillConvertsTheFormat()
+    {
+        SampleLevel level = PixelFormat.Rgba8888.CreateLevel(4, 4, 0);
+        Assert.Same(PixelFormat.Rgb565, level.Resize(4, 4, PixelFormat.Rgb565, level.Flag).Format);
+    }
+
+    [Fact]
     public void SampleLevel_ReadRegionTakesTheTexelsFromTheOffsetAndPadsPastTheImage()
     {
         ColorBuffer image = ColorBuffer.Create(10, 10);

@@ -387,6 +387,18 @@ public class PyramidTests
     }
 
     [Fact]
+    public void MapShapes_ASecondShapeIsPaintedWhereItLiesInTheTile()
+    {
+        IShapeTileSource view = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildView();
+        view.Store(MapShape.Create(ShapeBase.Create(Rect2d.FromCorners(0, 0, 5e6, 5e6), CoordinateSystem.PseudoMercator)).WithGradient(Interval.Unbounded), false);
+        view.Store(MapShape.Create(ShapeBase.Create(Rect2d.FromCorners(5e6, 5e6, 1e7, 1e7), CoordinateSystem.PseudoMercator)).WithGradient(Interval.Unbounded), false);
+        ColorBuffer tile = ColorBuffer.Create(256, 256);
+        Assert.Equal(Result.Ok, view.Render(new PatchKey(view.Layer.PrimaryFace, 2, 2, 1), tile));
+        Assert.Equal((-1L, -1L), (tile.GetPixel(64, 192), tile.GetPixel(192, 64)));
+        Assert.Equal((0L, 0L), (tile.GetPixel(64, 64), tile.GetPixel(192, 192)));
+    }
+
+    [Fact]
     public void PyramidSource_OpensATileCanvasGeoreferencedInPixelsOfTheFinestLevel()
     {
         RuntimeTests.EnsureTaskPool();
@@ -434,6 +446,15 @@ public class PyramidTests
         // The same shift again is the same pyramid; a value range over all levels keeps the shift.
         Assert.Same(shifted, shifted.ReprojectTo(Point.Of(0, 1)));
         Assert.Equal(2, shifted.Reproject(Interval.Unit).Height);
+    }
+
+    [Fact]
+    public void ReprojectTo_OfAShiftedPyramidTakesTheLevelsWithinTheShift()
+    {
+        PyramidSourceData shifted = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid().ReprojectTo(Point.Of(1, 2));
+        PyramidSourceData combined = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).BuildPyramid().ReprojectTo(Point.Of(2, 2));
+        // Levels 1..2 of levels 1..2 are level 2 alone, not the shift already applied.
+        Assert.Equal(combined.Height, shifted.ReprojectTo(Point.Of(1, 2)).Height);
     }
 
     [Fact]

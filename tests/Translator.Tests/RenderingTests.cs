@@ -473,6 +473,13 @@ public class RenderingTests
         Assert.Equal((121, 128), (cache.Used, cache.Capacity));
     }
     [Fact]
+    public void ResourceCache_UsedMegabytesIsWhatIsInUseAndTotalMegabytesTheBudget()
+    {
+        GpuResourceCache cache = Device(memory: 128).Cache;
+        cache.GetOrCreate(new Block(0));
+        Assert.Equal((41, 128), (cache.UsedMegabytes, cache.TotalMegabytes));
+    }
+    [Fact]
     public void ShaderEffectBase_AMalformedShaderSpecificationIsAGraphicsError()
     {
         GraphicsException e = Assert.Throws<GraphicsException>(() => ShaderEffectBase.ParseShaderSpec("XS | a | b"));
