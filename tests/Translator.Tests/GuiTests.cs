@@ -115,7 +115,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void PixelFontBuilder_TrimsGlyphsAndLaysOutRecordsAndTrailer()
+    public void PixelFontBuilder_TrimsGlyphsAndLaysOutRecordsAndTrailerThatPixelFontLoads()
     {
         ColorBuffer glyph = ColorBuffer.Create(8, 8);
         glyph.FillRect(0, 0, 8, 8, PackedColor.FromBytes(255, 255, 255));
@@ -131,18 +131,8 @@ public class GuiTests
         Assert.Equal(255, PixelFontBuilder.GetPixelAlpha(image, 1, 3));
         // The trailer opens one pixel into the row after the glyphs.
         Assert.Equal((1, 1, 2), (PixelFontBuilder.GetPixelAlpha(image, 1, 6), PixelFontBuilder.GetPixelAlpha(image, 2, 6), PixelFontBuilder.GetPixelAlpha(image, 3, 6)));
-    }
-
-    [Fact]
-    public void PixelFontBuilder_BuildsAnImageThatPixelFontLoads()
-    {
-        ColorBuffer glyph = ColorBuffer.Create(8, 8);
-        glyph.FillRect(0, 0, 8, 8, PackedColor.FromBytes(255, 255, 255));
-        glyph.FillRect(2, 1, 3, 5, PackedColor.FromBytes(0, 0, 0));
-        PixelFontBuilder builder = new PixelFontBuilder();
-        builder.TryAddGlyph('A', glyph);
-        PixelFont font = PixelFont.Load(builder.Build());
-        Assert.Equal(3, font.GetGlyph('A').Advance);
+        // PixelFont reads back what the builder wrote.
+        Assert.Equal(3, PixelFont.Load(image).GetGlyph('A').Advance);
     }
 
     [Fact]
