@@ -242,7 +242,7 @@ internal readonly partial struct Bounds32 : IEquatable<Bounds32>
 			&& MaxZ == other.MaxZ;
 
 	public Bounds32 Intersect(Bounds32 other)
-		=> new Bounds32(Min(other.MinX, MinX), Min(other.MinY, MinY), Min(other.MinZ, MinZ), Max(other.MaxX, MaxX), Max(other.MaxY, MaxY), Max(other.MaxZ, MaxZ));
+		=> new Bounds32(Max(other.MinX, MinX), Max(other.MinY, MinY), Max(other.MinZ, MinZ), Min(other.MaxX, MaxX), Min(other.MaxY, MaxY), Min(other.MaxZ, MaxZ));
 
 	public Bounds32 Clamp(Vector3 point)
 		=> Clamp(point.X, point.Y, point.Z);
