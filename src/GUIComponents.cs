@@ -656,9 +656,9 @@ internal sealed class FileSystemDataView
 			{
 				try
 				{
-					// Entries that are not directories show an empty size column. Only directory
-					// entries are opened for their length, and a failure to open shows "?".
-					if (!PathExtensions.IsDirectory(value))
+					// Entries that are not files show an empty size column. Only file entries are
+					// opened for their length, and a failure to open shows "?".
+					if (!PathExtensions.IsFile(value))
 					{
 						label.Text = "";
 						return;
