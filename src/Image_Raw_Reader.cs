@@ -180,7 +180,7 @@ sealed class ImageResizeSource:FilteredImageValue
 		}
 		return ((ISelfFactory<IMutableMeasurement>)value).CreateGrid(width, height, alignment);
 	}
-	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().ScaleOp.MakeValue().NewInstance().SetConfigured("image", sourceImage).SetLong("width", targetWidth).SetLong("height", targetHeight);
+	protected override ConfigValue CreateConfig() => ImageOperations.Factory.GetShared().ScaleOp.MakeValue().NewInstance().SetConfigured("image", sourceImage).SetLong("width", targetWidth).SetLong("height", targetHeight).SetChild("mode", ErrorFactory.ScaleModeType.ToValue(alignment));
 	internal ImageResizeSource(IUnitValue image, int width, int height, Alignment2 alignment): base(image)
 	{
 		targetWidth = width;
