@@ -197,14 +197,15 @@ internal sealed partial class CameraState : GraphicsObject2
         matrixSlot = table.Declare(LayerKind.Matrix, "g_viewProjectionMatrix", 2);
     }
     /// <summary>
-    /// Reuses the camera block for a shadow cascade. The light direction goes into Transform and
-    /// the cascade's max depth into Brightness, so the far value becomes log2(1 + depth).
+    /// Reuses the camera block for a shadow cascade. The view point goes into Transform, the view
+    /// direction into ViewMatrix and the cascade's max depth into Brightness, so the far value
+    /// becomes log2(1 + depth).
     /// </summary>
     public void LoadLightView(CascadedShadowMap map, int cascade)
     {
-        Vector3 direction = map.ViewDirection;
-        Transform = direction;
-        ViewMatrix = Converter.ToSingle(map.ViewPoint);
+        Vector3 position = map.ViewPoint;
+        Transform = position;
+        ViewMatrix = Converter.ToSingle(map.ViewDirection);
         ShadowCascade shadowCascade = map.GetCascade(cascade);
         ViewportBounds = MatrixCodec.Encode(shadowCascade.ShadowMatrix);
         Brightness = (float)shadowCascade.MaxDepth;

@@ -125,13 +125,13 @@ internal sealed partial class CascadedShadowMap : Attachment, IFlagA, IComparabl
 
     public Vector3 ViewPoint {
         get {
-            return viewAxis;
+            return viewPosition;
         }
     }
 
     public Vector3 ViewDirection {
         get {
-            return viewPosition;
+            return viewAxis;
         }
     }
 
