@@ -1321,17 +1321,16 @@ internal sealed class NameNormalizer : SyntaxNode
 		{
 			return ConfigValue.FalseValue;
 		}
-		// With file = true this checks IsDirectory, and with false it checks IsFile, the reverse
-		// of the builtin's documentation.
+		// With file = true this checks IsFile, and with false it checks IsDirectory.
 		if (arguments.GetAt(1).AsBool)
 		{
-			if (!PathExtensions.IsDirectory(path))
+			if (!PathExtensions.IsFile(path))
 			{
 				return ConfigValue.FalseValue;
 			}
 			return ConfigValue.TrueValue;
 		}
-		if (!PathExtensions.IsFile(path))
+		if (!PathExtensions.IsDirectory(path))
 		{
 			return ConfigValue.FalseValue;
 		}
