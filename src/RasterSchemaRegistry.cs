@@ -64,7 +64,7 @@ internal sealed class RasterSchemaRegistry : ConfiguratorObject<IOrigin>
 				IOrigin inner = this.ReadField(value, "raster");
 				Point2 scale = Converter.Point2Format.ReadField(value, "scale");
 				// Goes through Offset, so scaling a cube transform has no effect. The schema
-				// default scale is (0,0), not (1,1).
+				// default scale is (1,1), which leaves the inner transform as it is.
 				return inner.Offset(scale.X, scale.Y);
 			}
 			if (valueType == this.OffsetType)
@@ -106,7 +106,7 @@ internal sealed class RasterSchemaRegistry : ConfiguratorObject<IOrigin>
 			this.MatrixType = ClassType.NewBuilder("Tinman.Georef.Raster.Matrix", TerrainCacheConfig.Instance).With(this.rasterType).With("a", ConfigType.Number, null).With("b", ConfigType.Number, null).With("d", ConfigType.Number, null).With("e", ConfigType.Number, null).With("f", ConfigType.Number, null).With("h", ConfigType.Number, null).Build();
 			this.OffsetType = ClassType.NewBuilder("Tinman.Georef.Raster.Offset", TerrainCacheConfig.Instance).With(this.rasterType).With("raster", this.rasterType, null).With("offset", Converter.Point2Format, Converter.Point2Format.ToValue(Point2.Zero), null).Build();
 			this.ProjectType = ClassType.NewBuilder("Tinman.Georef.Raster.Project", TerrainCacheConfig.Instance).With(this.rasterType).With("matrix", MatrixCodec.Matrix3Format, "# != null").Build();
-			this.ScaleType = ClassType.NewBuilder("Tinman.Georef.Raster.Scale", TerrainCacheConfig.Instance).With(this.rasterType).With("raster", this.rasterType, null).With("scale", Converter.Point2Format, Converter.Point2Format.ToValue(Point2.Zero), null).Build();
+			this.ScaleType = ClassType.NewBuilder("Tinman.Georef.Raster.Scale", TerrainCacheConfig.Instance).With(this.rasterType).With("raster", this.rasterType, null).With("scale", Converter.Point2Format, Converter.Point2Format.ToValue(new Point2(1.0, 1.0)), null).Build();
 			this.TiepointScaleType = ClassType.NewBuilder("Tinman.Georef.Raster.TiepointScale", TerrainCacheConfig.Instance).With(this.rasterType).With("raster", Converter.Point2Format, null).With("map", Converter.Point2Format, null).With("scale", Converter.Point2Format, null).Build();
 		}
 		internal static readonly SingletonBase<RasterSchemaRegistry> Instance = new DefaultSingleton<RasterSchemaRegistry>();
