@@ -266,8 +266,8 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 	}
 
 	/// <summary>
-	/// Removes a shape. Its bounds must be taken before the sorted arrays are cleared, because
-	/// Bounds_Of_Shapes finds the shape in those arrays.
+	/// Removes a shape. Its bounds must be taken before it leaves the list and the sorted arrays
+	/// are cleared, because Bounds_Of_Shapes finds the shape in those arrays.
 	/// </summary>
 	public void Touch(Shape item)
 	{
@@ -277,12 +277,12 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		try
 		{
+			array = Bounds_Of_Shapes(item);
+
 			if (!Shape_Infos.Remove(item))
 			{
 				return;
 			}
-
-			array = Bounds_Of_Shapes(item);
 
 			Shapes_Arr = null;
 
