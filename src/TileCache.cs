@@ -24,7 +24,14 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
     private TransformTable[] transforms;
     private CandidateSearch<PatchKey> search;
     public override ConfigValue ToConfig() {
-        return PyramidNodeSchema.Instance.Get().MapShapesSchema.CreateConfig().NewInstance().SetLong("size", (long)Size).SetLong("tile", (long)TileSize).SetLong("pad", (long)Pad).SetBool("cube", Layout.State == SwitchState.Cube).SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView((ISourced)this)).SetNumber("accuracy", accuracy).SetChild("shapes", MapShape.Instance.Serialize(this.Snapshot().First)).Resolve(this);
+        sync.Enter();
+        Pair<MapShape[], TransformTable[]> snapshot;
+        try {
+            snapshot = this.Snapshot();
+        } finally {
+            sync.Exit();
+        }
+        return PyramidNodeSchema.Instance.Get().MapShapesSchema.CreateConfig().NewInstance().SetLong("size", (long)Size).SetLong("tile", (long)TileSize).SetLong("pad", (long)Pad).SetBool("cube", Layout.State == SwitchState.Cube).SetConfigured("georef", (IFactory)ZoomLevelExtensions.GetFullResolutionView((ISourced)this)).SetNumber("accuracy", accuracy).SetChild("shapes", MapShape.Instance.Serialize(snapshot.First)).Resolve(this);
     }
     public override Fit PixelFormat {
         get {
@@ -285,7 +292,13 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
     /// square of 2^30 &gt;&gt; level units on its face.
     /// </summary>
     protected override void Render(TileCoverage coverage) {
-        Pair<MapShape[], TransformTable[]> snapshot = this.Snapshot();
+        sync.Enter();
+        Pair<MapShape[], TransformTable[]> snapshot;
+        try {
+            snapshot = this.Snapshot();
+        } finally {
+            sync.Exit();
+        }
         for (int i = 0; i < snapshot.First.Length; i++) {
             TransformTable table;
             if ((table = snapshot.Second[i]) != null) {
