@@ -802,10 +802,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglGetGPUIDsAMD", -1, out getGpuIdsAmd, false);
             supported &= this.TryGetStdcallDelegate("wglGetGPUInfoAMD", -1, out getGpuInfoAmd, false);
             supported &= this.TryGetStdcallDelegate("wglMakeAssociatedContextCurrentAMD", -1, out makeAssociatedContextCurrentAmd, false);
-            // The flag is assigned only inside the block, so when the name is not listed it keeps
-            // whatever value it already had.
-            SupportsAmdGpuAssociation = supported;
         }
+        SupportsAmdGpuAssociation = supported;
 
         if ((supported = HasExtension("WGL_ARB_buffer_region")))
         {
@@ -813,8 +811,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglDeleteBufferRegionARB", -1, out deleteBufferRegionArb, false);
             supported &= this.TryGetStdcallDelegate("wglRestoreBufferRegionARB", -1, out restoreBufferRegionArb, false);
             supported &= this.TryGetStdcallDelegate("wglSaveBufferRegionARB", -1, out saveBufferRegionArb, false);
-            SupportsArbBufferRegion = supported;
         }
+        SupportsArbBufferRegion = supported;
 
         // Extensions that add only tokens and no functions need just the name check.
         SupportsArbContextFlushControl = HasExtension("WGL_ARB_context_flush_control");
@@ -824,8 +822,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
         if ((supported = HasExtension("WGL_ARB_create_context")))
         {
             supported &= this.TryGetStdcallDelegate("wglCreateContextAttribsARB", -1, out createContextAttribsArb, false);
-            SupportsArbCreateContext = supported;
         }
+        SupportsArbCreateContext = supported;
 
         SupportsArbCreateContextNoError = HasExtension("WGL_ARB_create_context_no_error");
         SupportsArbCreateContextProfile = HasExtension("WGL_ARB_create_context_profile");
@@ -836,8 +834,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
         if ((supported = HasExtension("WGL_ARB_extensions_string")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetExtensionsStringARB", -1, out getExtensionsStringArb, false);
-            SupportsArbExtensionsString = supported;
         }
+        SupportsArbExtensionsString = supported;
 
         SupportsArbFramebufferSrgb = HasExtension("WGL_ARB_framebuffer_sRGB");
 
@@ -845,8 +843,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
         {
             supported &= this.TryGetStdcallDelegate("wglGetCurrentReadDCARB", -1, out getCurrentReadDcArb, false);
             supported &= this.TryGetStdcallDelegate("wglMakeContextCurrentARB", -1, out makeContextCurrentArb, false);
-            SupportsArbMakeCurrentRead = supported;
         }
+        SupportsArbMakeCurrentRead = supported;
 
         SupportsArbMultisample = HasExtension("WGL_ARB_multisample");
 
@@ -857,16 +855,16 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglGetPbufferDCARB", -1, out getPbufferDcArb, false);
             supported &= this.TryGetStdcallDelegate("wglQueryPbufferARB", -1, out queryPbufferArb, false);
             supported &= this.TryGetStdcallDelegate("wglReleasePbufferDCARB", -1, out releasePbufferDcArb, false);
-            SupportsArbPbuffer = supported;
         }
+        SupportsArbPbuffer = supported;
 
         if ((supported = HasExtension("WGL_ARB_pixel_format")))
         {
             supported &= this.TryGetStdcallDelegate("wglChoosePixelFormatARB", -1, out choosePixelFormatArb, false);
             supported &= this.TryGetStdcallDelegate("wglGetPixelFormatAttribfvARB", -1, out getPixelFormatAttribFvArb, false);
             supported &= this.TryGetStdcallDelegate("wglGetPixelFormatAttribivARB", -1, out getPixelFormatAttribIvArb, false);
-            SupportsArbPixelFormat = supported;
         }
+        SupportsArbPixelFormat = supported;
 
         SupportsArbPixelFormatFloat = HasExtension("WGL_ARB_pixel_format_float");
 
@@ -875,8 +873,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglBindTexImageARB", -1, out bindTexImageArb, false);
             supported &= this.TryGetStdcallDelegate("wglReleaseTexImageARB", -1, out releaseTexImageArb, false);
             supported &= this.TryGetStdcallDelegate("wglSetPbufferAttribARB", -1, out setPbufferAttribArb, false);
-            SupportsArbRenderTexture = supported;
         }
+        SupportsArbRenderTexture = supported;
 
         SupportsArbRobustnessApplicationIsolation = HasExtension("WGL_ARB_robustness_application_isolation");
         SupportsArbRobustnessShareGroupIsolation = HasExtension("WGL_ARB_robustness_share_group_isolation");
@@ -893,15 +891,15 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglCreateDisplayColorTableEXT", -1, out createDisplayColorTableExt, false);
             supported &= this.TryGetStdcallDelegate("wglDestroyDisplayColorTableEXT", -1, out destroyDisplayColorTableExt, false);
             supported &= this.TryGetStdcallDelegate("wglLoadDisplayColorTableEXT", -1, out loadDisplayColorTableExt, false);
-            SupportsExtDisplayColorTable = supported;
         }
+        SupportsExtDisplayColorTable = supported;
 
         // Same as the ARB extensions string block, for the variant that takes no device context.
         if ((supported = HasExtension("WGL_EXT_extensions_string")))
         {
             supported &= this.TryGetStdcallDelegate("wglGetExtensionsStringEXT", -1, out getExtensionsStringExt, false);
-            SupportsExtExtensionsString = supported;
         }
+        SupportsExtExtensionsString = supported;
 
         SupportsExtFramebufferSrgb = HasExtension("WGL_EXT_framebuffer_sRGB");
 
@@ -909,8 +907,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
         {
             supported &= this.TryGetStdcallDelegate("wglGetCurrentReadDCEXT", -1, out getCurrentReadDcExt, false);
             supported &= this.TryGetStdcallDelegate("wglMakeContextCurrentEXT", -1, out makeContextCurrentExt, false);
-            SupportsExtMakeCurrentRead = supported;
         }
+        SupportsExtMakeCurrentRead = supported;
 
         SupportsExtMultisample = HasExtension("WGL_EXT_multisample");
 
@@ -921,16 +919,16 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglGetPbufferDCEXT", -1, out getPbufferDcExt, false);
             supported &= this.TryGetStdcallDelegate("wglQueryPbufferEXT", -1, out queryPbufferExt, false);
             supported &= this.TryGetStdcallDelegate("wglReleasePbufferDCEXT", -1, out releasePbufferDcExt, false);
-            SupportsExtPbuffer = supported;
         }
+        SupportsExtPbuffer = supported;
 
         if ((supported = HasExtension("WGL_EXT_pixel_format")))
         {
             supported &= this.TryGetStdcallDelegate("wglChoosePixelFormatEXT", -1, out choosePixelFormatExt, false);
             supported &= this.TryGetStdcallDelegate("wglGetPixelFormatAttribfvEXT", -1, out getPixelFormatAttribFvExt, false);
             supported &= this.TryGetStdcallDelegate("wglGetPixelFormatAttribivEXT", -1, out getPixelFormatAttribIvExt, false);
-            SupportsExtPixelFormat = supported;
         }
+        SupportsExtPixelFormat = supported;
 
         SupportsExtPixelFormatPackedFloat = HasExtension("WGL_EXT_pixel_format_packed_float");
 
@@ -940,20 +938,20 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
         {
             supported &= this.TryGetStdcallDelegate("wglGetSwapIntervalEXT", -1, out getSwapIntervalExt, false);
             supported &= this.TryGetStdcallDelegate("wglSwapIntervalEXT", -1, out swapIntervalExt, false);
-            SupportsExtSwapControl = supported;
         }
+        SupportsExtSwapControl = supported;
 
         if ((supported = HasExtension("WGL_NV_copy_image")))
         {
             supported &= this.TryGetStdcallDelegate("wglCopyImageSubDataNV", -1, out copyImageSubDataNv, false);
-            SupportsNvCopyImage = supported;
         }
+        SupportsNvCopyImage = supported;
 
         if ((supported = HasExtension("WGL_NV_delay_before_swap")))
         {
             supported &= this.TryGetStdcallDelegate("wglDelayBeforeSwapNV", -1, out delayBeforeSwapNv, false);
-            SupportsNvDelayBeforeSwap = supported;
         }
+        SupportsNvDelayBeforeSwap = supported;
 
         if ((supported = HasExtension("WGL_NV_DX_interop")))
         {
@@ -965,8 +963,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglDXSetResourceShareHandleNV", -1, out dxSetResourceShareHandleNv, false);
             supported &= this.TryGetStdcallDelegate("wglDXUnlockObjectsNV", -1, out dxUnlockObjectsNv, false);
             supported &= this.TryGetStdcallDelegate("wglDXUnregisterObjectNV", -1, out dxUnregisterObjectNv, false);
-            SupportsNvDxInterop = supported;
         }
+        SupportsNvDxInterop = supported;
 
         SupportsNvFloatBuffer = HasExtension("WGL_NV_float_buffer");
 
@@ -977,8 +975,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglEnumGpuDevicesNV", -1, out enumGpuDevicesNv, false);
             supported &= this.TryGetStdcallDelegate("wglEnumGpusFromAffinityDCNV", -1, out enumGpusFromAffinityDcNv, false);
             supported &= this.TryGetStdcallDelegate("wglEnumGpusNV", -1, out enumGpusNv, false);
-            SupportsNvGpuAffinity = supported;
         }
+        SupportsNvGpuAffinity = supported;
 
         SupportsNvMultigpuContext = HasExtension("WGL_NV_multigpu_context");
         SupportsNvMultisampleCoverage = HasExtension("WGL_NV_multisample_coverage");
@@ -988,8 +986,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglBindVideoDeviceNV", -1, out bindVideoDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglEnumerateVideoDevicesNV", -1, out enumerateVideoDevicesNv, false);
             supported &= this.TryGetStdcallDelegate("wglQueryCurrentContextNV", -1, out queryCurrentContextNv, false);
-            SupportsNvPresentVideo = supported;
         }
+        SupportsNvPresentVideo = supported;
 
         SupportsNvRenderDepthTexture = HasExtension("WGL_NV_render_depth_texture");
         SupportsNvRenderTextureRectangle = HasExtension("WGL_NV_render_texture_rectangle");
@@ -1002,15 +1000,15 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglQueryMaxSwapGroupsNV", -1, out queryMaxSwapGroupsNv, false);
             supported &= this.TryGetStdcallDelegate("wglQuerySwapGroupNV", -1, out querySwapGroupNv, false);
             supported &= this.TryGetStdcallDelegate("wglResetFrameCountNV", -1, out resetFrameCountNv, false);
-            SupportsNvSwapGroup = supported;
         }
+        SupportsNvSwapGroup = supported;
 
         if ((supported = HasExtension("WGL_NV_vertex_array_range")))
         {
             supported &= this.TryGetStdcallDelegate("wglAllocateMemoryNV", -1, out allocateMemoryNv, false);
             supported &= this.TryGetStdcallDelegate("wglFreeMemoryNV", -1, out freeMemoryNv, false);
-            SupportsNvVertexArrayRange = supported;
         }
+        SupportsNvVertexArrayRange = supported;
 
         if ((supported = HasExtension("WGL_NV_video_capture")))
         {
@@ -1019,8 +1017,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglLockVideoCaptureDeviceNV", -1, out lockVideoCaptureDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglQueryVideoCaptureDeviceNV", -1, out queryVideoCaptureDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglReleaseVideoCaptureDeviceNV", -1, out releaseVideoCaptureDeviceNv, false);
-            SupportsNvVideoCapture = supported;
         }
+        SupportsNvVideoCapture = supported;
 
         if ((supported = HasExtension("WGL_NV_video_output")))
         {
@@ -1030,8 +1028,8 @@ internal sealed class WglExtensionsLoader : GraphicsApiLibrary
             supported &= this.TryGetStdcallDelegate("wglReleaseVideoDeviceNV", -1, out releaseVideoDeviceNv, false);
             supported &= this.TryGetStdcallDelegate("wglReleaseVideoImageNV", -1, out releaseVideoImageNv, false);
             supported &= this.TryGetStdcallDelegate("wglSendPbufferToVideoNV", -1, out sendPbufferToVideoNv, false);
-            SupportsNvVideoOutput = supported;
         }
+        SupportsNvVideoOutput = supported;
     }
 
     /// <inheritdoc/>
