@@ -155,6 +155,35 @@ public class ConfigTests
         Assert.Equal(FilePath.Parse("/o/out.log"), sum.Evaluate().AsPath);
     }
 
+    // path_exists (called directly, as the script grammar is licence-locked) checks for a file with
+    // its default flag true and for a directory with false.
+    [Fact]
+    public void PathExistsTellsFilesFromDirectories()
+    {
+        var exists = typeof(NameNormalizer).GetMethod("Implement_path_exists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).CreateDelegate<Producer>();
+        var dir = System.IO.Directory.CreateTempSubdirectory();
+        try
+        {
+            string file = System.IO.Path.Combine(dir.FullName, "a.txt");
+            System.IO.File.WriteAllText(file, "a");
+            bool Exists(string path, bool isFile)
+            {
+                var arguments = new ArrayList<ConfigValue>(2);
+                arguments.Add(ConfigValue.NewPath(FilePath.Parse(path)));
+                arguments.Add(ConfigValue.NewBool(isFile));
+                return exists(null, arguments).AsBool;
+            }
+            Assert.True(Exists(file, true));
+            Assert.False(Exists(dir.FullName, true));
+            Assert.True(Exists(dir.FullName, false));
+            Assert.False(Exists(file, false));
+        }
+        finally
+        {
+            dir.Delete(true);
+        }
+    }
+
     // The script parser builds unary nodes with Minus, Plus and Inv; the evaluator must take them
     // as negation, parent directory of a path and bitwise complement.
     [Fact]

@@ -227,6 +227,13 @@ public class GuiTests
             Assert.Equal(new[] { "sub", "b.txt" }, new[] { model.ItemAt(0).Name, model.ItemAt(1).Name });
             Assert.Equal(1, ((FileSystemDataModel)model.GetChildAt(0)).Count8);
             Assert.Null(model.GetChildAt(1));
+            // The size column shows the length of a file and stays empty for a folder.
+            FileSystemDataView view = new FileSystemDataView();
+            LabelView size = (LabelView)view.GetMap(2);
+            view.Fill(model, 1, 2, size);
+            Assert.Equal("1 B", size.Text);
+            view.Fill(model, 0, 2, size);
+            Assert.Equal("", size.Text);
             Assert.Equal(0, new FileSystemDataModel(FilePath.Parse(System.IO.Path.Combine(dir.FullName, "none"))).Count8);
         }
         finally

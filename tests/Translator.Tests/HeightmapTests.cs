@@ -640,6 +640,21 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void ShapeHeightmap_TouchRightAfterAnotherTouchStillRemovesTheShape()
+    {
+        IShapeSource layer = BaseLayer.Create(1025, 513, Visibility.Visible).Georef(World(1025, 513)).Range(VerticalRange.Full).Shapes(BufferOptions.Elevation);
+        var shapes = (IItemCache<Shape>)layer;
+        Shape west = shapes.Store(Shape.FromSample(ShapeBase.Create(Rect2d.FromCorners(-170, -45, -100, 45)), new Sample(100), 1), false);
+        Shape east = shapes.Store(Shape.FromSample(ShapeBase.Create(Rect2d.FromCorners(100, -45, 170, 45)), new Sample(100), 1), false);
+        Assert.Equal((100, 100), (layer.GetAt(101, 301).Elevation, layer.GetAt(901, 301).Elevation));
+        // The first Touch clears the sorted arrays; the east page was read, lies apart from the
+        // west shape, and must still be evicted by the second Touch.
+        shapes.Touch(west);
+        shapes.Touch(east);
+        Assert.Equal((0, 0), (layer.GetAt(101, 301).Elevation, layer.GetAt(901, 301).Elevation));
+    }
+
+    [Fact]
     public void ImageProject_ReprojectsAPlateCareeLayerOntoEveryCubeFace()
     {
         RuntimeTests.EnsureTaskPool();

@@ -45,6 +45,7 @@ public class MathTests
         Assert.Equal(1, new Bounds32(1, 1, 1, 2, 2, 2).Relate(box));
         Assert.Equal(0, box.Inflate(1).Relate(box));
         Assert.Equal(-1, new Bounds32(3, 3, 3, 4, 4, 4).Relate(box));
+        Assert.Equal(new Bounds32(1, 1, 1, 2, 2, 2), box.Intersect(new Bounds32(1, 1, 1, 3, 3, 3)));
         Assert.True(box.Intersects(new Box(new Vector3(-1, 1, 1), new Vector3(1, 0, 0))));
         Assert.False(box.Intersects(new Box(new Vector3(-1, 1, 1), new Vector3(1, 0, 0)), 0.5));
         Assert.False(box.Intersects(new Box(new Vector3(-1, 1, 1), new Vector3(-1, 0, 0))));

@@ -683,6 +683,11 @@ public class RenderingTests
         // Neighbouring cascades overlap, and the last one ends where the casters do.
         Assert.True(shadows.RangeOf(0).Max > shadows.RangeOf(1).Min && shadows.RangeOf(1).Max > shadows.RangeOf(2).Min);
         Assert.Equal(100.0, shadows.RangeOf(2).Max, 6);
+        // The view point and axis of the last Update, and a shadow pass's camera block takes them.
+        Assert.Equal((Vector3.Zero, new Vector3(0, 0, 1)), (shadows.ViewPoint, shadows.ViewDirection));
+        CameraState camera = new CameraState();
+        camera.LoadLightView(shadows, 0);
+        Assert.Equal(Vector3.Zero, camera.Transform);
     }
 
     [Fact]
