@@ -94,14 +94,15 @@ internal sealed class ShapeHeightmap : BaseLayer, IShapeSource, ILayerCanvas, IR
 
 		HeightmapRegion height_Load_Info;
 
-		// A page buffer is allocated once at full 256x256 size and cleared, then reused through a
-		// subregion sized to the tile.
+		// A page buffer is allocated once at full 256x256 size and reused through a subregion
+		// sized to the tile. It is cleared on every load, since a reused buffer still holds the
+		// tile it had before.
 		if ((height_Load_Info = Height_Infos.buffers[index]) == null)
 		{
 			Height_Infos.buffers[index] = height_Load_Info = HeightmapRegion.Create(256, 256, Flags, false);
-
-			height_Load_Info.ResetLayers(true, height_Load_Info.Width, height_Load_Info.Height, BufferOptions.Elevation | BufferOptions.Texture | BufferOptions.Color | BufferOptions.Displacement | BufferOptions.Coverage, 0, 0, 1);
 		}
+
+		height_Load_Info.ResetLayers(true, height_Load_Info.Width, height_Load_Info.Height, BufferOptions.Elevation | BufferOptions.Texture | BufferOptions.Color | BufferOptions.Displacement | BufferOptions.Coverage, 0, 0, 1);
 
 		Rect2d bounds_2d = Rect2d.FromCorners(tile_bounds_on_lod.ColumnAt(0), tile_bounds_on_lod.RowAt(0), tile_bounds_on_lod.ColumnAt(tile_bounds_on_lod.Extent - 1), tile_bounds_on_lod.RowAt(tile_bounds_on_lod.Depth - 1));
 
