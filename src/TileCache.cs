@@ -104,9 +104,7 @@ internal sealed partial class TileCache : PixelPyramidBase, IShapeTileSource, Py
             }
         }
         if (result.Ramp == null) {
-            // The default is built from the original shape, so any adaptation above is dropped in
-            // this case.
-            result = shape.CreateDefault();
+            result = result.CreateDefault();
         }
         return result.CreateFrom(result.Shape3.Normalize());
     }
