@@ -243,14 +243,21 @@ internal sealed class CubeShape : ShapeBase
     bool fresh = faces == null;
     if (fresh) faces = new IVectorShape[6];
     IIndexedList<int> indices = new ArrayList<int>(12);
-    if (fresh && shape != null)
+    try
+    {
+      if (fresh && shape != null)
+        for (int i = 0; i < faces.Length; i++)
+          faces[i] = ((IVectorTransforms)shape).Extrude(
+            new CoordinateTransformation(shape.Anchor, shape.Anchor.WithProjection((Orientation)i)), accuracy);
+    }
+    finally
+    {
+      // A face whose extrusion failed stays empty; the indices always match the faces.
       for (int i = 0; i < faces.Length; i++)
-        faces[i] = ((IVectorTransforms)shape).Extrude(
-          new CoordinateTransformation(shape.Anchor, shape.Anchor.WithProjection((Orientation)i)), accuracy);
-    for (int i = 0; i < faces.Length; i++)
-      if (faces[i] != null)
-        indices.Add(i);
-    faceIndices = indices.ToArray();
+        if (faces[i] != null)
+          indices.Add(i);
+      faceIndices = indices.ToArray();
+    }
   }
 
   private void TryExplode()
