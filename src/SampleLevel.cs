@@ -40,14 +40,14 @@ internal abstract partial class SampleLevel : DisposableBase, IBufferView, IEqua
 	#region Properties
 
 	/// <summary>Raw texel buffer size, in bytes. Includes all lower mipmaps recursively.</summary>
-	public int ByteSize { get { return (PaddedWidth2 * PaddedHeight2 * texelBits >> 3) + (_mipmap == null ? 0 : _mipmap.ByteSize); } }
+	public int ByteSize { get { return (int)((long)PaddedWidth2 * PaddedHeight2 * texelBits >> 3) + (_mipmap == null ? 0 : _mipmap.ByteSize); } }
 
 	public PixelFormat Format { get { return Format2; } }
 	public int Height { get { return Height2; } }
 	public int PaddedHeight { get { return PaddedHeight2; } }
 
 	/// <summary>Raw texel buffer size, in bytes. Includes all lower mipmaps recursively.</summary>
-	long IBufferView.ByteSize { get { return (PaddedWidth2 * PaddedHeight2 * texelBits >> 3) + ArrayUtil.SizeOf(_mipmap); } }
+	long IBufferView.ByteSize { get { return ((long)PaddedWidth2 * PaddedHeight2 * texelBits >> 3) + ArrayUtil.SizeOf(_mipmap); } }
 
 	/// <summary>Next (lower) mipmap level in the list. May be null if no next level exists.</summary>
 	public SampleLevel NextLevel { get { return _mipmap; } }
