@@ -766,6 +766,13 @@ internal sealed class ParallelScheduler : DisposableBase
 					}
 					else if (task.Join(false) == true)
 					{
+						ErrorInfo taskError;
+
+						if ((taskError = task.Error) != null)
+						{
+							((SubOperationTask)task.Work).Progress.ReportError(taskError);
+						}
+
 						task.Dispose();
 					}
 					else
