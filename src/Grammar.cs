@@ -618,6 +618,10 @@ internal sealed partial class Grammar : DisposableBase
                 {
                     implicitRule.Bind(ruleDef, flags);
                     implicitRules.Remove(ruleName, null);
+                    if (this.StartRuleName == null)
+                    {
+                        this.StartRuleName = ruleName;
+                    }
                 }
                 else
                 {
