@@ -111,7 +111,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             {
                 try
                 {
-                    return PathExtensions.DeleteDirectory( target);
+                    if (PathExtensions.DeleteDirectory( target)) return true;
                 }
                 catch (ArchiveIoException e)
                 {
@@ -162,7 +162,7 @@ internal sealed class VirtualFileSystem : FileSystemBase, IFactory
             {
                 try
                 {
-                    return PathExtensions.DeleteFile( target);
+                    if (PathExtensions.DeleteFile( target)) return true;
                 }
                 catch (ArchiveIoException e)
                 {
