@@ -48,10 +48,10 @@ internal sealed class PageLayoutCache : DisposableBase
 			return null;
 		}
 		IComparableKey key = m_converter.Convert(m_view, node);
-		// The page is recorded against its node, replacing any earlier entry for the same node, so
-		// that ReleaseResources can dispose of every page still held.
+		// The page is recorded against its node, replacing and disposing of any earlier entry for
+		// the same node, so that ReleaseResources can dispose of every page still held.
 		Drawable page = DisposableHelper<Drawable>.Coerce((Disposable)ResourceLoader.Acquire(key));
-		m_pages.SetValue(node, page);
+		DisposableHelper<Drawable>.DisposeOne(m_pages.SetValue(node, page));
 		return page;
 	}
 
