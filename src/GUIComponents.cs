@@ -181,7 +181,7 @@ internal sealed class AlignedSequence : BoxSequence
 		// are shifted as well.
 		for (int i = 0; i < offsets.Length; i++)
 		{
-			offsets[i] = offsets[i].Offset(0, top);
+			offsets[i] = offsets[i].Offset(0, -top);
 		}
 		// Height spans from the highest top to the lowest bottom, inclusive. For example, with a
 		// top of -10 and a bottom of 4, the height is 15 and the baseline is 10.
