@@ -15,6 +15,13 @@ public class GrammarTests
     }
 
     [Fact]
+    public void FirstRuleIsStartEvenWhenItRefersToItself()
+    {
+        Grammar grammar = Grammar.CreateRef("nest := '(' nest ')' | 'x' ;\nother := 'y' ;").Build();
+        Assert.Equal("nest", grammar.StartRule().RuleName);
+    }
+
+    [Fact]
     public void ParsesTextIntoSyntaxTree()
     {
         Grammar grammar = Grammar.CreateRef(Digits).Build();

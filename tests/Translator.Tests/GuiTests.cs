@@ -333,6 +333,56 @@ public class GuiTests
         Assert.NotEqual(ink, context.WidgetCanvas.GetPixel(1, 0));
     }
 
+    private sealed class Probe : LayoutBox
+    {
+        private readonly int baseline, advance;
+        public int DrawnAtY;
+        public Probe(int baseline, int advance) { this.baseline = baseline; this.advance = advance; }
+        public override int Baseline => baseline;
+        public override int Advance => advance;
+        public override int Height => 2;
+        public override Margin Bounds => Margin.Empty;
+        protected override void Render(RenderContext context) => DrawnAtY = context.Origin.Y;
+    }
+
+    [Fact]
+    public void AlignedSequence_LinesUpBaselinesWithTheHighestTopAtZero()
+    {
+        Probe tall = new Probe(3, 5), low = new Probe(1, 2);
+        var line = new AlignedSequence(0);
+        line.Add(tall);
+        line.Add(low);
+        line.Paint(new RenderContext((IResourceSet)null), Size2.Zero);
+        Assert.Equal((0, 2, 3), (tall.DrawnAtY, low.DrawnAtY, line.Baseline));
+    }
+
+    private sealed class ShownDocument : Panel, DocumentView { }
+
+    private sealed class MadeBy : IComparableKey, IPageKeyConverter
+    {
+        private readonly System.Func<IGridCell> create;
+        public MadeBy(System.Func<IGridCell> create) => this.create = create;
+        public IGridCell Create(RenderContext context) => create();
+        public bool Equals(IComparableKey other) => ReferenceEquals(this, other);
+        public IComparableKey Convert(DocumentView view, ImageNode node) => this;
+    }
+
+    [Fact]
+    public void PageLayoutCache_ReleasesAPageFetchedTwiceForOneNode()
+    {
+        var view = new ShownDocument();
+        ColorBuffer image = FontImage(2, Trailer);
+        StyleProperties.Font.Set(view, new MadeBy(() => new FontHandle(PixelFont.Load(image), image)));
+        var pages = new MadeBy(() => new Drawable(ColorBuffer.Create(1, 1), null, 0, Rect.FromSize(0, 0, 1, 1), new Size2(1, 1), Size2.Zero, LineFlags.None));
+        GpuResourceCache cache = ((StandInDevice)new StandInGraphics(8, 8, Multisample.Off).GetGraphicsContext()).Cache;
+        var layout = new PageLayoutCache(view, cache, pages);
+        var node = new DitherOperation(1, 2, 2);
+        Drawable page = layout.GetPage(node);
+        Assert.Same(page, layout.GetPage(node));
+        layout.Dispose();
+        Assert.Equal(DisposeState.Disposed, page.State);
+    }
+
     [Fact]
     public void Panel_MeasuresAgainAfterAChildIsAddedOrRemoved()
     {

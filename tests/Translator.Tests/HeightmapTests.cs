@@ -655,6 +655,16 @@ public class HeightmapTests
     }
 
     [Fact]
+    public void ShapeHeightmap_PageLoadedIntoAReusedSlotHoldsNoDataOfTheEarlierTile()
+    {
+        // One cache slot: the east page reuses the buffer the west page was drawn into.
+        var layer = new ShapeHeightmap(SwitchState.Off, 1025, 513, BufferOptions.Elevation, World(1025, 513), VerticalRange.Full, new BlockCache(1));
+        layer.Store(Shape.FromSample(ShapeBase.Create(Rect2d.FromCorners(-170, -45, -100, 45)), new Sample(100), 1), false);
+        Assert.Equal(100, layer.GetAt(101, 301).Elevation);
+        Assert.Equal(0, layer.GetAt(612, 301).Elevation);
+    }
+
+    [Fact]
     public void ImageProject_ReprojectsAPlateCareeLayerOntoEveryCubeFace()
     {
         RuntimeTests.EnsureTaskPool();

@@ -617,6 +617,16 @@ public class ImageReaderTests
     }
 
     [Fact]
+    public void SampleLevel_ByteSizeOfALevelOf256MiB()
+    {
+        // 16384 x 16384 texels of 8 bits are 2^31 bits, but only 2^28 bytes.
+        SampleLevel level = PixelFormat.R8.CreateLevel(16384, 16384, 1);
+        Assert.Equal(1 << 28, level.ByteSize);
+        Assert.Equal(1L << 28, ((IBufferView)level).ByteSize);
+        level.Dispose();
+    }
+
+    [Fact]
     public void SampleLevel_ReadRegionTakesTheTexelsFromTheOffsetAndPadsPastTheImage()
     {
         ColorBuffer image = ColorBuffer.Create(10, 10);

@@ -387,6 +387,15 @@ public class PyramidTests
     }
 
     [Fact]
+    public void MapShapes_AdaptedShapeWithoutARampIsStoredInTheViewsSystem()
+    {
+        IShapeTileSource view = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildView();
+        MapShape stored = view.Store(MapShape.Create(ShapeBase.Create(Rect2d.FromCorners(0, 0, 45, 40), CoordinateSystem.WGS84)), true);
+        Assert.NotNull(stored.Ramp);
+        Assert.Same(Raster.WebMercator.CoordSystem, stored.Shape3.Anchor);
+    }
+
+    [Fact]
     public void MapShapes_ASecondShapeIsPaintedWhereItLiesInTheTile()
     {
         IShapeTileSource view = PixelPyramidBase.Create().WithExtent(1024).WithTileSize(256).WithGeoref(Raster.WebMercator).BuildView();

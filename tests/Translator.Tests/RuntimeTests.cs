@@ -321,6 +321,29 @@ public class RuntimeTests
         dir.Delete(true);
     }
 
+    private sealed class FailingWork : DisposableBase, Drawing
+    {
+        public string Name => "Failing";
+        public int Priority => 50;
+        public bool IsCancelled => false;
+        public void Cancel() { }
+        public ConfigValue ToConfig() => null;
+        public void Execute(IProgress progress) => throw new InvalidOperationException("failed");
+    }
+
+    [Fact]
+    public void ParallelDrainKeepsTheErrorOfAnotherCallersJob()
+    {
+        var scheduler = new ParallelScheduler();
+        var other = new ProgressAggregator(scheduler.Gate, new ProgressCounter());
+        scheduler.Enqueue(new FailingWork(), other);
+        // Another caller drains until the failed job has finished and left the scheduler.
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!other.HasErrors && watch.ElapsedMilliseconds < 5000)
+            scheduler.DrainFor(new ProgressCounter());
+        Assert.True(other.HasErrors);
+    }
+
     [Fact]
     public void BlockCompressedLayersAreRentedBackBySizeAndChannels()
     {

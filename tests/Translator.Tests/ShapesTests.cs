@@ -550,6 +550,15 @@ public class ShapesTests
     }
 
     [Fact]
+    public void CubeShape_FaceExtrusionThatFailsLeavesACubeWithoutFaces()
+    {
+        // A rectangle without a geographic or projected system cannot be extruded onto the faces.
+        var cube = (CubeShape)((IVectorTransforms)ShapeBase.Create(Rect2d.FromCorners(0, 0, 10, 10))).Rotate(0);
+        Assert.Equal(0, cube.ChildCount2);
+        Assert.Null(cube.WithMode(Orientation.PositiveZ));
+    }
+
+    [Fact]
     public void CubeShapeTiles_RouteEachFaceToItsOwnRasterizer()
     {
         Shape brush = Shape.FromSample(Cube(), new Sample(1000), 2.0);

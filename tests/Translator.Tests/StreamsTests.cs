@@ -254,6 +254,25 @@ public class StreamsTests
         dir.Delete(true);
     }
 
+    // A file or folder held only by a later writable mapping is deleted there.
+    [Fact]
+    public void VirtualDeleteReachesLaterMapping()
+    {
+        var a = Directory.CreateTempSubdirectory();
+        var b = Directory.CreateTempSubdirectory();
+        File.WriteAllText(Path.Combine(b.FullName, "w.txt"), "w");
+        Directory.CreateDirectory(Path.Combine(b.FullName, "sub"));
+        var vfs = new VirtualFileSystem("w2:", new[] { new VirtualPathMapping(P(a.FullName + "/"), P("/d/"), VirtualPathUsage.Write),
+            new VirtualPathMapping(P(b.FullName + "/"), P("/d/"), VirtualPathUsage.Write) });
+        Assert.True(vfs.DeleteFile(P("w2:/d/w.txt")));
+        Assert.True(vfs.DeleteDirectory(P("w2:/d/sub/")));
+        Assert.False(vfs.FileExists(P("w2:/d/w.txt")));
+        Assert.False(vfs.DirectoryExists(P("w2:/d/sub/")));
+        vfs.Dispose();
+        a.Delete(true);
+        b.Delete(true);
+    }
+
     // A mapping at /a/b/ makes a listing of / contain /a, on the volume's paths.
     [Fact]
     public void VirtualListingShowsMountPoints()
