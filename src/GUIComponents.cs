@@ -48,10 +48,10 @@ internal sealed class PageLayoutCache : DisposableBase
 			return null;
 		}
 		IComparableKey key = m_converter.Convert(m_view, node);
-		// The page is recorded against its node, replacing any earlier entry for the same node, so
-		// that ReleaseResources can dispose of every page still held.
+		// The page is recorded against its node, replacing and disposing of any earlier entry for
+		// the same node, so that ReleaseResources can dispose of every page still held.
 		Drawable page = DisposableHelper<Drawable>.Coerce((Disposable)ResourceLoader.Acquire(key));
-		m_pages.SetValue(node, page);
+		DisposableHelper<Drawable>.DisposeOne(m_pages.SetValue(node, page));
 		return page;
 	}
 
@@ -181,7 +181,7 @@ internal sealed class AlignedSequence : BoxSequence
 		// are shifted as well.
 		for (int i = 0; i < offsets.Length; i++)
 		{
-			offsets[i] = offsets[i].Offset(0, top);
+			offsets[i] = offsets[i].Offset(0, -top);
 		}
 		// Height spans from the highest top to the lowest bottom, inclusive. For example, with a
 		// top of -10 and a bottom of 4, the height is 15 and the baseline is 10.
